@@ -1,0 +1,18 @@
+using System.Windows;
+using Quaneren.Presentation.Core.Controls;
+using Quaneren.Presentation.Core.DragDrop;
+
+namespace Plugin.Templates.UI.Generation {
+    /// <summary>
+    /// Interaction logic for PatternGenerationWindow.xaml
+    /// </summary>
+    public partial class PatternGenerationWindow : UniformWindow {
+        /// <summary>
+        /// Window for PatternGenerationDialog. The dialog view model is set as its DataContext by
+        /// PatternGenerationDialog.ShowDialog.
+        /// </summary>
+        public PatternGenerationWindow() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+using Quaneren.Presentation.Core.Inputs.Profiles;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+using Quaneren.Presentation.Core.Editors;
+using Profile = Quaneren.Presentation.Core.Inputs.Profile;
+
+namespace Quaneren.Presentation.Project.Actions {
+    /// <summary>
+    /// Alt+Shift+Down rotates the selection 45° counter-clockwise about its centroid.
+    /// </summary>
+    public sealed class RotatePatterns45CcwAboutCentroid : RotatePatterns {
+        public RotatePatterns45CcwAboutCentroid(IEditor editor) : base(editor) { }
+        public override string Id => nameof(IProjectEditor.RotatePatterns45CcwAboutCentroid);
+        public override IEnumerable<Profile> Profiles {
+            get {
+                // Two profiles, so Alt and Shift must both be on the left side or both on the
+                // right.
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Pressed, false, new[] {
+                    Key.LeftAlt, Key.LeftShift
+                }, ModifierKeyState.PressedAlt);
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Pressed, false, new[] {
+                    Key.RightAlt, Key.RightShift
+                }, ModifierKeyState.PressedAlt);
+            }
+        }
+        /// <summary>
+        /// Positive degrees mean counter-clockwise.
+        /// </summary>
+        protected override double Degrees => 45;
+        protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+    }
+}

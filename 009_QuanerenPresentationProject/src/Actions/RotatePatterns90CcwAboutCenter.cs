@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+using Quaneren.Presentation.Core.Inputs.Profiles;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+using Quaneren.Presentation.Core.Editors;
+using Profile = Quaneren.Presentation.Core.Inputs.Profile;
+
+namespace Quaneren.Presentation.Project.Actions {
+    /// <summary>
+    /// Alt+Left rotates the selection 90° counter-clockwise about its centre.
+    /// </summary>
+    public sealed class RotatePatterns90CcwAboutCenter : RotatePatterns {
+        public RotatePatterns90CcwAboutCenter(IEditor editor) : base(editor) { }
+        public override string Id => nameof(IProjectEditor.RotatePatterns90CcwAboutCenter);
+        public override IEnumerable<Profile> Profiles {
+            get {
+                // Only Alt is listed, keeping this apart from the Alt+Shift centroid variant on
+                // Left.
+                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Pressed, false, new[] {
+                    Key.LeftAlt, Key.RightAlt
+                }, ModifierKeyState.Pressed);
+            }
+        }
+        /// <summary>
+        /// Positive degrees mean counter-clockwise.
+        /// </summary>
+        protected override double Degrees => 90;
+        protected override RotateAbout RotateAbout => RotateAbout.Center;
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+using Quaneren.Presentation.Core.Inputs.Profiles;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+using Quaneren.Presentation.Core.Editors;
+using Profile = Quaneren.Presentation.Core.Inputs.Profile;
+
+namespace Quaneren.Presentation.Project.Actions {
+    /// <summary>
+    /// Alt+Shift+Right rotates the selection 90° clockwise about its centroid.
+    /// </summary>
+    public sealed class RotatePatterns90CwAboutCentroid : RotatePatterns {
+        public RotatePatterns90CwAboutCentroid(IEditor editor) : base(editor) { }
+        public override string Id => nameof(IProjectEditor.RotatePatterns90CwAboutCentroid);
+        public override IEnumerable<Profile> Profiles {
+            get {
+                // Two profiles, so Alt and Shift must both be on the left side or both on the
+                // right.
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Pressed, false, new[] {
+                    Key.LeftAlt, Key.LeftShift
+                }, ModifierKeyState.PressedAlt);
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Pressed, false, new[] {
+                    Key.RightAlt, Key.RightShift
+                }, ModifierKeyState.PressedAlt);
+            }
+        }
+        /// <summary>
+        /// Negative degrees mean clockwise here.
+        /// </summary>
+        protected override double Degrees => -90;
+        protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+    }
+}

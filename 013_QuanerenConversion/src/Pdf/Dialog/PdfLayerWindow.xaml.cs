@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Quaneren.Conversion.Pdf.Dialog
+{
+    /// <summary>
+    /// Interaction logic for PdfLayerWindow.xaml
+    /// </summary>
+    public partial class PdfLayerWindow : Presentation.Core.Controls.UniformWindow
+    {
+        /// <summary>
+        /// Window view; all state lives in the PdfLayerWindowContext set as DataContext.
+        /// </summary>
+        public PdfLayerWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Quaneren.Conversion.Psxml {
+	/// <summary>
+	/// Parses a string into an object.
+	/// </summary>
+	public delegate Boolean Parser<T> ( String str, out T value );
+
+}

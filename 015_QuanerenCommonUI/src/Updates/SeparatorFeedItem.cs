@@ -1,0 +1,13 @@
+using System.Reflection;
+
+namespace Quaneren.Common.UI.Updates
+{
+	[Obfuscation(Exclude = true)]
+	public class SeparatorFeedItem : BaseFeedItem
+	{
+		internal SeparatorFeedItem(UpdateNotificationDialog owner)
+			: base(owner)
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Quaneren.Presentation.Core.Behaviors
+{
+    public interface IScrollIntoViewWithContextItem
+    {
+        object ScrollIntoViewItem { get; set; }
+    }
+}

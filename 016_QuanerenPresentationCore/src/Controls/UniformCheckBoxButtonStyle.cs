@@ -1,0 +1,17 @@
+namespace Quaneren.Presentation.Core.Controls
+{
+    /// <summary>
+    /// Defines check box button styles of <see cref="UniformCheckBoxButton"/>.
+    /// </summary>
+    public enum UniformCheckBoxButtonStyle
+    {
+        /// <summary>
+        /// Normal (box) style.
+        /// </summary>
+        Box,
+
+        ExternalContentSwitch,
+
+        InternalContentSwitch,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Quaneren.Presentation.Core.Controls
+{
+    /// <summary>
+    /// Defines the vertical origin of a ruler.
+    /// </summary>
+    public enum UniformRulerVerticalOrigin
+    {
+        Top,
+        Bottom,
+    }
+}

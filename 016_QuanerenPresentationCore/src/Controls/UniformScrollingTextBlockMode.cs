@@ -1,0 +1,9 @@
+namespace Quaneren.Presentation.Core.Controls
+{
+    public enum UniformScrollingTextBlockMode
+    {
+        NoScroll,
+        AutoScroll,
+        HoverScroll
+    }
+}

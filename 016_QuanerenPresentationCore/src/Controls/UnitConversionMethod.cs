@@ -1,0 +1,7 @@
+namespace Quaneren.Presentation.Core.Controls
+{
+    /// <summary>
+    /// Represents a method that converts a value between units.
+    /// </summary>
+    public delegate double UnitConversionMethod(double value);
+}

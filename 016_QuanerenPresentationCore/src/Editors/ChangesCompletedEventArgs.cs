@@ -1,0 +1,21 @@
+using System;
+
+namespace Quaneren.Presentation.Core.Editors
+{
+  public class ChangesCompletedEventArgs : EventArgs
+  {
+    /// <summary>
+    /// Both arguments are optional; a bare instance carries a null parameter and no initial
+    /// request.
+    /// </summary>
+    public ChangesCompletedEventArgs(object parameter = null, bool isInitialRequested = false)
+    {
+      Parameter = parameter;
+      IsInitialRequested = isInitialRequested;
+    }
+
+
+    public object Parameter { get; }
+    public bool IsInitialRequested { get; }
+  }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Spline
+{
+  public partial class SplineGeometryView : UserControl
+  {
+    /// <summary>
+    /// The view carries no logic and only loads its XAML.
+    /// </summary>
+    public SplineGeometryView() {
+      InitializeComponent();
+    }
+  }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
+{
+    public partial class SharedPropertiesView : UserControl
+    {
+        public SharedPropertiesView()
+        {
+            InitializeComponent();
+        }
+    }
+}

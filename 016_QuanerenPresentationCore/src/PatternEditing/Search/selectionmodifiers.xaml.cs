@@ -1,0 +1,19 @@
+namespace Quaneren.Presentation.Core.PatternEditing.Search
+{
+	using System.Windows;
+	using System.Windows.Controls;
+
+	/// <summary>
+	/// Interaction logic for SelectionModifiers.xaml
+	/// </summary>
+	public partial class SelectionModifiers : UserControl
+	{
+		/// <summary>
+		/// The visual tree and bindings come from the markup, so the constructor only loads it.
+		/// </summary>
+		public SelectionModifiers()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Core.Statistics
+{
+	/// <summary>
+	/// Interaction logic for SpatialGridStatistics.xaml
+	/// </summary>
+	public partial class SpatialGridStatistics : UserControl
+	{
+		public SpatialGridStatistics()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Core.ThemeEditor.Preferences
+{
+    public partial class BrowsingPreferencesView : UserControl
+    {
+        public BrowsingPreferencesView()
+        {
+            // Loads the XAML-defined content.
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quaneren.Presentation.Core.Data
+{
+    /// <summary>
+    /// Supplies the current transform for placing copies.
+    /// </summary>
+    public interface ITransformSource
+    {
+        TransformContainer GetTransform();
+    }
+}

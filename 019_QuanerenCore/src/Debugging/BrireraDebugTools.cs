@@ -1,0 +1,9 @@
+namespace Quaneren.Core.Debugging
+{
+    /// <summary>
+    /// No members.
+    /// </summary>
+    public class BrireraDebugTools
+    {
+    }
+}

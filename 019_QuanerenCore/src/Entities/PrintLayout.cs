@@ -1,0 +1,12 @@
+namespace Quaneren.Core.Entities
+{
+    /// <summary>
+    /// TextAndBarcode is a separate member, not a combination of flags.
+    /// </summary>
+    public enum PrintLayout
+    {
+        Text,
+        Barcode,
+        TextAndBarcode
+    }
+}

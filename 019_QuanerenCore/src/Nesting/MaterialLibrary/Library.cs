@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Reflection;
+using System.Collections.ObjectModel;
+using System.Runtime.Serialization;
+using Quaneren.Core.Exceptions;
+using Quaneren.Core.Mathematics;
+using Quaneren.Core.Nesting.Materials;
+using Quaneren.Core.Nesting.Materials.Patterns;
+
+namespace Quaneren.Core.Nesting.MaterialLibrary
+{
+	/// <summary>
+	/// This is the binary representation of nesting material library files, which are
+	/// of the form *.library.
+	/// </summary>
+	[DataContract( Name = "Library", Namespace = NestingXMLNamespaces.MATERIAL_LIBRARY )]
+	[Obfuscation( Exclude = true )]
+	public class Library
+	{
+		#region Mementos
+		
+		public const string MaterialCollectionRootNamespace = "MaterialTemplates";
+		
+		#endregion Mementos
+
+		#region Constructors
+
+		/// <summary>
+		/// Construct a new instance of Library with the default root group.
+		/// </summary>
+		public Library()
+			: this( GetDefaultRootGroup() )
+		{
+		}
+
+
+		/// <summary>
+		/// Construct a new instance of Library with the given root value.
+		/// </summary>
+		/// <param name="rootGroup">Root of library group tree.</param>
+		public Library( MaterialGroup rootGroup )
+		{
+			this._root = rootGroup;
+		}
+
+		#endregion Constructors
+
+		#region Methods
+
+		/// <summary>
+		/// Get a serializer that can be used to serialize library objects.
+		/// </summary>
+		/// <returns>A <see cref="DataContractSerializer"/> that can be used to serialize library objects.</returns>
+		public static DataContractSerializer GetSerializer()
+		{
+			// The arguments after the namespace allow up to int.MaxValue objects in the graph,
+			// skip unknown data contract members and preserve object references, so shared groups
+			// or templates are written once and referenced by id.
+			return new DataContractSerializer(
+				typeof( Library ),
+				"Library",
+				NestingXMLNamespaces.MATERIAL_LIBRARY,
+				null,
+				int.MaxValue,
+				false,
+				true,
+				null,
+				null );
+		}
+
+        /// <summary>
+		/// Get a serializer that can be used to serialize a Collection of MaterialTemplates.
+		/// </summary>
+		/// <returns>A <see cref="DataContractSerializer"/> that can be used to serialize library MaterialTemplates.</returns>
+		public static DataContractSerializer GetMaterialCollectionSerializer()
+		{
+			// Same settings as the library serializer, but the root element is MaterialTemplates
+			// in the template namespace, so this XML is not interchangeable with a *.library file.
+			return new DataContractSerializer( 
+                typeof( ReadOnlyCollection<MaterialTemplate> ), 
+                Library.MaterialCollectionRootNamespace, 
+                NestingXMLNamespaces.MATERIAL_TEMPLATE,
+                null,
+                int.MaxValue,
+                false,
+                true,
+                null,
+                null );
+		}
+
+        /// <summary>
+        /// Returns XML representation of the set of templates as a string.
+        /// </summary>
+        /// <param name="templates">Collection of templates.</param>
+        /// <returns>string containing the XML representation.</returns>
+        public static string GetSerializedMaterialCollectionText( ReadOnlyCollection<MaterialTemplate> templates )
+        {
+            var serializer = Library.GetMaterialCollectionSerializer();
+
+            var serializedData = new StringBuilder();
+
+            using ( var xw = XmlWriter.Create( serializedData ) )
+            {
+                // Writing start, attributes and content separately is what lets the two extra
+                // namespace declarations land on the root element; WriteObject would close the
+                // start tag before they could be added.
+                serializer.WriteStartObject( xw, templates );
+
+                // Magic: we need to write these namespaces manually so they'll be included as object attributes.
+                // Otherwise the SQLXML printer won't find them and won't insert the structure automatically.
+                xw.WriteAttributeString( "xmlns", "a1", null, "http://quaneren.com/xml" );
+                xw.WriteAttributeString( "xmlns", "a2", null, "http://quaneren.com/xml/nesting" );
+     
+                // Must follow the namespace attributes, because once child content is written no
+                // more attributes can be added to the root element.
+                serializer.WriteObjectContent( xw, templates );
+
+                serializer.WriteEndObject( xw );
+            }
+
+            return serializedData.ToString();
+        }
+
+        /// <summary>
+        /// Expects XML produced by GetSerializedMaterialCollectionText. Returns null if the root
+        /// deserializes to some type other than ReadOnlyCollection&lt;MaterialTemplate&gt;.
+        /// </summary>
+        public static ReadOnlyCollection<MaterialTemplate> DeserializeMaterialCollection( string xml )
+        {
+            using ( var stream = new MemoryStream() )
+            {
+                // The string is encoded as UTF-16 because the reader has to detect the encoding
+                // from the bytes; the in-memory text carries no encoding of its own.
+                var arr = Encoding.Unicode.GetBytes( xml );
+                stream.Write( arr, 0, arr.Length );
+                // Rewind so ReadObject starts at the first byte rather than at the end of what was
+                // just written.
+                stream.Position = 0;
+                return Library.GetMaterialCollectionSerializer()
+                    .ReadObject( stream ) as ReadOnlyCollection<MaterialTemplate>;
+            }
+        }
+
+		/// <summary>
+		/// Create a default material template for use in a new library.
+		/// </summary>
+		/// <returns>The new MaterialTemplate object.</returns>
+		public static MaterialTemplate GetDefaultMaterialTemplate()
+		{
+			// The default library material: a roll of width 60 and length 20 with a solid pattern
+			// of 60, a light grey with lightness 0.9, measured in linear yards.
+			return new RollTemplate(
+				Library.DefaultMaterialId,
+				new NonnegativeDouble( 0.125 ),
+				new NonnegativeDouble( 0.5 ),
+				new PositiveDouble( 60 ),
+				new PositiveDouble( 20 ),
+				new SolidMaterialPattern( 60 ),
+				Library.DefaultMaterialName,
+				new HSLColor( 0, 0, 0.9 ),
+				0.0,
+				MaterialUnit.LinearYards,
+				PowerLevelSettings.Default,
+				false );
+		}
+
+		/// <summary>
+		/// Builds a placeholder roll from tab-separated text laid out as id, name, hex colour
+		/// without '#', and a flag, as produced by BasicMaterialData.TabDelimitedData. Fields after
+		/// the fourth are ignored; sizes are fixed at 1.0 and margins at zero.
+		/// </summary>
+		public static MaterialTemplate GetMaterialTemplate( string data )
+		{
+			var split = data.Split( '\t' );
+
+			// We don't want to fail here but we need to know about the material issue
+			// as we are handing revision marks in the future, protect the app
+			if ( split.Length < 4 )
+			{
+				// Short input gives null rather than an exception, so callers must check. A
+				// malformed colour or a flag other than "True" or "False" still throws.
+				return null;
+			}
+
+			return new RollTemplate(
+				split[0],
+				NonnegativeDouble.Zero,
+				NonnegativeDouble.Zero,
+				new PositiveDouble( 1.0 ),
+				new PositiveDouble( 1.0 ),
+				new SolidMaterialPattern( 60.0 ),
+				split[1],
+				HSLColor.FromWebColor( "#" + split[2] ),
+				0,
+				MaterialUnit.LinearYards,
+				PowerLevelSettings.Default,
+				bool.Parse( split[3] ) );
+		}
+
+		/// <summary>
+		/// Create a default group for use in a new library.
+		/// </summary>
+		/// <returns>The new MaterialTemplateGroup object.</returns>
+		public static MaterialGroup GetDefaultRootGroup()
+		{
+			// The tree is always Root, then Default group, then the default roll template, so a
+			// new library always has at least one material.
+			var root = new MaterialGroup(
+							Library.DefaultRootName,
+							new MaterialGroup(
+								Library.DefaultGroupName,
+								Library.GetDefaultMaterialTemplate() ) );
+
+			return root;
+		}
+
+		#endregion Methods
+
+		#region Properties
+
+		/// <summary>
+		/// Gets the tree root of layout material libraries.  Material templates are always leaf nodes.
+		/// </summary>
+		public MaterialGroup Root
+		{
+			// The data contract serializer does not run constructors, so _root can be null after
+			// loading a file without a Root element; the default tree is created on first read.
+			get { return _root ?? ( _root = GetDefaultRootGroup() ); }
+		}
+
+		#endregion Properties
+
+		#region Data Members
+
+		/// <summary>
+		/// The default library root name.
+		/// </summary>
+		public static readonly string DefaultRootName = "Root";
+		/// <summary>
+		/// The default material id.
+		/// </summary>
+		public static readonly string DefaultMaterialId = "0001";
+		/// <summary>
+		/// The default material name.
+		/// </summary>
+		public static readonly string DefaultMaterialName = "Default";
+		/// <summary>
+		/// The default template group.
+		/// </summary>
+		public static readonly string DefaultGroupName = "Default";
+
+		/// <summary>
+		/// The member name "Root" is part of the saved file format; renaming it would stop existing
+		/// libraries from loading.
+		/// </summary>
+		[DataMember( Name = "Root" )]
+		private MaterialGroup _root;
+
+		#endregion Data Members
+	}
+}

@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+using Quaneren.Core.Serialization;
+
+namespace Quaneren.Core.Plotting.LabelPrinting
+{
+    /// <summary>
+    /// Defines XML methods and types for the <see cref="LabelTemplateSize"/> type.
+    /// </summary>
+    public static class LabelTemplateSizeXml
+    {
+        /// <summary>
+        /// Defines one-time used XML constants for the <see cref="LabelTemplateSize"/> type.
+        /// </summary>
+        public static class Constants
+        {
+            /// <summary>
+            /// Defines constants for version 1.
+            /// </summary>
+            public static class V0001
+            {
+                /// <summary>
+                /// The width.
+                /// </summary>
+                public static readonly XName Width = XName.Get(nameof(Width));
+
+                /// <summary>
+                /// The height.
+                /// </summary>
+                public static readonly XName Height = XName.Get(nameof(Height));
+            }
+        }
+
+        /// <summary>
+        /// Defines the element builder methods for the <see cref="LabelTemplateSize"/> type.
+        /// </summary>
+        public static class Builder
+        {
+            #region private
+
+            /// <summary>
+            /// Gets a dictionary of version-specific element builder methods.
+            /// </summary>
+            private static Dictionary<int, AtomicElementBuilderMethod<LabelTemplateSize>> GetBuilders()
+            {
+                // This version table must match the one in Reader.
+                return new Dictionary<int, AtomicElementBuilderMethod<LabelTemplateSize>>
+                {
+                    { 1, Build0001 },
+                };
+            }
+
+            /// <summary>
+            /// An immutable dictionary of version-specific XElement builder methods.
+            /// </summary>
+            private static readonly AtomicElementBuilderDictionary<LabelTemplateSize> Builders = new AtomicElementBuilderDictionary<LabelTemplateSize>(GetBuilders());
+
+            #endregion private
+
+            #region public
+
+            /// <summary>
+            /// Builds an XML element.
+            /// </summary>
+            /// <param name="name">The root element name.</param>
+            /// <param name="data">The data to be serialized.</param>
+            /// <param name="version">The XML configuration version to use.</param>
+            /// <returns>The XML element for the specified version configuration.</returns>
+            public static XElement BuildElement(XName name, LabelTemplateSize data, int version)
+            {
+                // Version selection is left to AtomicBuilder.
+                return AtomicBuilder.BuildElement(Builders, name, data, version);
+            }
+
+            /// <summary>
+            /// Builds an XML element for the object.
+            /// </summary>
+            /// <param name="data">The data being serialized.</param>
+            /// <returns>An enumeration of sub-element properties.</returns>
+            private static IEnumerable<XElement> Build0001(LabelTemplateSize data)
+            {
+                // A null builder means AtomicBuilder picks the property elements by itself.
+                return AtomicBuilder.BuildPropertyElements<LabelTemplateSize>(data, 1, null);
+            }
+
+            #endregion public
+        }
+
+        /// <summary>
+        /// Defines the builder methods for a specific type and builder configuration.
+        /// </summary>
+        public static class Reader
+        {
+            #region private
+
+            /// <summary>
+            /// Gets a dictionary of version-specific default value builders.
+            /// </summary>
+            private static Dictionary<int, AtomicObjectBuilderMethod<LabelTemplateSize>> GetBuilders()
+            {
+                // Keys mirror the Builder dictionary versions.
+                return new Dictionary<int, AtomicObjectBuilderMethod<LabelTemplateSize>>
+                {
+                    { 1, Build0001 },
+                };
+            }
+
+            /// <summary>
+            /// An immutable dictionary of version-specific type default value builders.
+            /// </summary>
+            private static readonly AtomicObjectBuilderDictionary<LabelTemplateSize> Builders = new AtomicObjectBuilderDictionary<LabelTemplateSize>(GetBuilders());
+
+            #endregion private
+
+            #region public
+
+            /// <summary>
+            /// Builds an instance of the mapped type from an element.
+            /// </summary>
+            /// <param name="element">The element to convert.</param>
+            /// <param name="version">The XML configuration version to use.</param>
+            /// <param name="defaultValueFunction">An optional function to return a default value.</param>
+            /// <param name="errorRecord">A record of any exceptions encountered during deserialization.</param>
+            /// <returns>An instance of the mapped type.</returns>
+            public static LabelTemplateSize BuildObject(XElement element, int version, System.Func<LabelTemplateSize> defaultValueFunction, AtomicErrorRecord errorRecord)
+            {
+                // The defaultValueFunction argument is ignored.
+                return AtomicReader.BuildObject(Builders, element, version, errorRecord);
+            }
+
+            /// <summary>
+            /// Builds an instance of the mapped type from an element.
+            /// </summary>
+            /// <param name="element">The element to convert.</param>
+            /// <param name="errorRecord">A record of any exceptions encountered during deserialization.</param>
+            /// <returns>An instance of the mapped type.</returns>
+            private static LabelTemplateSize Build0001(XElement element, AtomicErrorRecord errorRecord)
+            {
+                // A null propertyOrder leaves the read order to AtomicReader.
+                return AtomicReader.BuildObject<LabelTemplateSize>(element, version: 1, errorRecord, propertyOrder: null);
+            }
+
+            #endregion public
+        }
+    }
+}

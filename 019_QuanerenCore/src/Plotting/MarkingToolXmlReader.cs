@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Quaneren.Core.Serialization;
+
+namespace Quaneren.Core.Plotting
+{
+    /// <summary>
+    /// Provides methods to read an instance of a <see cref="Quaneren.Core.Plotting.MarkingTool"/>
+    /// from an <see cref="XElement"/>.
+    /// </summary>
+    [AtomicBuilderMethod(nameof(BuildObject))]
+    public static class MarkingToolXmlReader
+    {
+        /// <summary>
+        /// The keys are XML format versions read back from stored data. The table must list every
+        /// version that the matching builder can write.
+        /// </summary>
+        private static Dictionary<Int32, AtomicObjectBuilderMethod<MarkingTool>> GetBuilders()
+        {
+            var builders = new Dictionary<Int32, AtomicObjectBuilderMethod<MarkingTool>>();
+
+            builders[1] = Build0001;
+
+            return builders;
+        }
+
+        ///
+        public static MarkingTool BuildObject(XElement element, Int32 version, MarkingTool defaultValue, AtomicErrorRecord errorRecord)
+        {
+            // The version selects the reader from Builders, and errors go to errorRecord.
+            return AtomicReader.BuildObject(Builders, element, version, errorRecord);
+        }
+
+        /// <summary>
+        /// Converts an instance of a <see cref="XElement"/> to an instance of a <see cref="Quaneren.Core.Plotting.MarkingTool"/>
+        /// using XML version <c>0001</c>.
+        /// </summary>
+        /// <param name="element">
+        /// The instance of a <see cref="XElement"/> to convert to a
+        /// <see cref="Quaneren.Core.Plotting.MarkingTool"/>.
+        /// </param>
+        /// <param name="errorRecord">
+        /// An optional container to record deserialization errors.
+        /// </param>
+        /// <returns>
+        /// An instance of a <see cref="Quaneren.Core.Plotting.MarkingTool"/>.
+        /// </returns>
+        private static MarkingTool Build0001(XElement element, AtomicErrorRecord errorRecord)
+        {
+            // Version 1 reads the registered property elements back into a new tool.
+            return AtomicReader.BuildObject<MarkingTool>(element, 1, errorRecord);
+        }
+
+        private static readonly AtomicObjectBuilderDictionary<MarkingTool> Builders = new AtomicObjectBuilderDictionary<MarkingTool>(GetBuilders());
+    }
+}

@@ -1,0 +1,17 @@
+using Quaneren.Presentation.Core;
+using Quaneren.Presentation.Core.Controls;
+
+namespace Quaneren.SharpProbe
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : UniformWindow
+    {
+        public MainWindow()
+        {
+            // Loads the markup, which declares no content of its own.
+            InitializeComponent();
+        }
+    }
+}

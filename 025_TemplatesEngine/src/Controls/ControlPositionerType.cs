@@ -1,0 +1,70 @@
+using Quaneren.Core.Geometry;
+using Quaneren.Core.View;
+using Templates.Engine.Annotations;
+using Templates.Engine.Controls.Adjusters;
+using Templates.Engine.Controls.Positioners;
+using Templates.Engine.Exceptions;
+using Templates.Engine.Geometry;
+using Templates.Engine.Properties;
+using Templates.Engine.Utilities;
+using Templates.Engine.Utilities.GeometryConstructors;
+using Templates.Engine.Variables;
+using Templates.Engine.Variables.Expressions;
+using Templates.Engine.VersionConversion;
+using System;
+using System.Data.SqlClient;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+using Templates.Engine.VersionConversion.Converters;
+using Quaneren.Core;
+using Quaneren.Core.Data;
+using Quaneren.Core.Global;
+using Templates.Engine.Configuration;
+using ValueType = Templates.Engine.Variables.ValueType;
+#pragma warning disable 659
+#pragma warning disable 660
+#pragma warning disable 661
+#pragma warning disable 67
+
+namespace Templates.Engine.Controls
+{
+    /// <summary>
+    /// Kinds of control. Tangent is the value that TangentAdjuster reports.
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    [Obfuscation(Exclude = true)]
+    public enum ControlPositionerType
+    {
+        [EnumMember]
+        Angle,
+        [EnumMember]
+        Horizontal,
+        [EnumMember]
+        Vertical,
+        [EnumMember]
+        Distance,
+        [EnumMember]
+        Tangent,
+        [EnumMember]
+        Radius,
+        [EnumMember]
+        Fillet,
+        [EnumMember]
+        Point,
+        [EnumMember]
+        Text,
+        [EnumMember]
+        Measure,
+        [EnumMember]
+        Tool,
+        [EnumMember]
+        Scale,
+        /// <summary>
+        /// New kinds should be appended at the end so existing integer values stay the same.
+        /// </summary>
+        [EnumMember]
+        Duplicate
+    }
+}

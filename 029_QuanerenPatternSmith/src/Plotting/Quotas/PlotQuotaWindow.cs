@@ -1,0 +1,15 @@
+using Quaneren.Presentation.Core.Controls;
+
+namespace Quaneren.PatternSmith.Plotting.Quotas
+{
+    public partial class PlotQuotaWindow : UniformWindow
+    {
+        /// <summary>
+        /// The window that shows PlotQuotaContext.
+        /// </summary>
+        public PlotQuotaWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Quaneren.Core;
+using Quaneren.Presentation.ProjectData;
+
+namespace Quaneren.PatternSmith.Plugins
+{
+    /// <summary>
+    /// Merges a list of patterns into one pattern and returns it.
+    /// </summary>
+    public delegate Quaneren.Core.Pattern PatternCombiner(IReadOnlyList<Quaneren.Core.Pattern> patterns);
+}

@@ -1,0 +1,10 @@
+namespace Quaneren.PatternSmith.Preferences.Options
+{
+	public partial class DebugView
+	{
+		public DebugView()
+		{
+			InitializeComponent();
+		}
+	}
+}

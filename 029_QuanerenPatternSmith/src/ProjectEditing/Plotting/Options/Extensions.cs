@@ -1,0 +1,29 @@
+using Quaneren.Core.Plotting.Sorting;
+using Quaneren.PatternSmith.Properties;
+
+namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
+{
+  /// <summary>
+  /// Maps each sort-order category to its localized name for display.
+  /// </summary>
+  public static class Extensions
+  {
+    public static string Description(this HorizontalVerticalSortingOrder enumVal)
+    {
+      switch (enumVal)
+      {
+        case HorizontalVerticalSortingOrder.Drilling:
+          return Resources.TextDrillingPunching;
+        case HorizontalVerticalSortingOrder.AllOtherElements:
+          return Resources.AllOtherElements;
+        case HorizontalVerticalSortingOrder.HorizontalLines:
+          return Resources.HorizontalLines;
+        case HorizontalVerticalSortingOrder.VerticalLines:
+          return Resources.VerticalLines;
+        // Values not listed here get an empty name rather than an exception.
+        default:
+          return "";
+      }
+    }
+  }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using Quaneren.Common.UI.CallabexDiscovery;
+using Quaneren.CadShotVision.Composition;
+using Quaneren.CadShotVision.Properties;
+using Quaneren.CadShotVision.Settings;
+using Quaneren.Core;
+using Quaneren.Core.CallabexDiscovery;
+using Quaneren.Presentation.Core;
+using Quaneren.Vision;
+
+namespace Quaneren.CadShotVision.IO
+{
+  // ReSharper disable once InconsistentNaming  (this is what Callabex is spelled)
+  internal static class CallabexDiscoveryUtilities
+  {
+    private static readonly object PictureLock = new object();
+    
+    /// <summary>
+    /// Discovered devices are checked first; an empty string means no device is known.
+    /// </summary>
+    public static string GetVisionSystemIpAddressAsStr()
+    {
+      ICallabexUdpDevice device;
+      if (CallabexDiscoveryManager.HasDiscoveredDevice(ApplicationContainer.ApplicationDataPath, out device) ||
+          CallabexDiscoveryManager.HasUndiscoveredDevice(ApplicationContainer.ApplicationDataPath, out device))
+      {
+        return device.IpAddressStr;
+      }
+
+      return string.Empty;
+    }
+
+    public static IVisionSystemDevice GetDiscoveredVisionSystem(Window ownerWindow)
+    {
+      return CallabexDiscoveryUiUtilities.GetDiscoveredDevice(ownerWindow, 
+        CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
+    }
+    
+    public static IVisionSystemDevice PromptForVisionSystem(Window ownerWindow)
+    {
+      var visionSystemDevice = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow,
+          CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
+      if (visionSystemDevice == null)
+      {
+        return null;
+      }
+
+      // Calibration files are backed up only after a device was chosen, so a cancelled prompt
+      // leaves them untouched.
+      VisionCalibrationManager.BackupCalibrationFiles(VisionSystemConstants.CalibrationFolder);
+
+      // check our logic to see if they are using the light and in the operating mode to determine when to use the projector
+      if (Settings.Settings.Default.ProjectorSettings.TurnOnProjectorWhenTakingPicture &&
+          visionSystemDevice.HasProjector() &&
+          !ProjectorManager.IsPoweredOn(visionSystemDevice.IpAddressStr))
+      {
+        var projectorController = CallabexProjectorsUtilities.StartupSavedProjector(ownerWindow, ApplicationContainer.ApplicationDataPath);
+        // When the saved discovery info differs, the projector controller is saved and returned in
+        // place of the prompted device; the cast gives null if it is not a vision system.
+        if (CallabexDiscoveryInfo.DevicesNeedsSaving(visionSystemDevice,projectorController))
+        {
+          CallabexDiscoveryManager.SetAndSaveDiscoveredDevice(projectorController, ApplicationContainer.ApplicationDataPath);
+          visionSystemDevice = projectorController as IVisionSystemDevice;
+        }
+      }
+
+      return visionSystemDevice;
+    }
+
+    public static void StartupVisionSystem(Window ownerWindow)
+    {
+      VisionCalibrationManager.BackupCalibrationFiles(VisionSystemConstants.CalibrationFolder);
+
+      // see if the port is accessible to the software
+      try
+      {
+        CallabexDiscoveryHelpers.CreateUdpClient().Close();
+      }
+      catch
+      {
+        UniformMessageBox.ShowError(string.Format(Quaneren.Core.Properties.Resources.UnableToOpenCallabexUdpPort, 9460),
+          String.Empty, MessageBoxButton.OK);
+        
+        return;
+      }
+      
+      // Projector start-up runs on a background task at below-normal priority; finally restores
+      // normal priority, since the pool thread is reused.
+      Task.Run(
+        () =>
+          {
+            try
+            {
+              Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
+              
+              // check our logic to see if they are using the light and in the operating mode to determine when to use the projector
+              ICallabexUdpDevice visionSystemDevice;
+              if (Settings.Settings.Default.ProjectorSettings.TurnOnProjectorWhenTakingPicture &&
+                  CallabexDiscoveryManager.HasUndiscoveredDevice(ApplicationContainer.ApplicationDataPath, out visionSystemDevice) &&
+                  visionSystemDevice.HasProjector())
+              {
+                ActivateProjectorTask(ApplicationContainer.ApplicationDataPath, visionSystemDevice.IpAddressStr);
+              }
+            }
+            finally
+            {
+              Thread.CurrentThread.Priority = ThreadPriority.Normal;
+            }
+          });
+    }
+
+    private static void ActivateProjectorTask(string appDataDir, string newProjectorIp)
+    {
+      // Skips an empty address or a projector already active, so repeated start-ups do not
+      // activate it twice.
+      if (string.IsNullOrEmpty(newProjectorIp) || ProjectorManager.IsActive(newProjectorIp))
+      {
+        return;
+      }
+
+      var projectorController = ProjectorController.DiscoverProjector(appDataDir, newProjectorIp);
+      ProjectorManager.ActivateProjector(projectorController);
+    }
+
+    public static void ShutdownVisionSystem()
+    {
+      ProjectorManager.ShutDownAllProjectors();
+    }
+  }
+}

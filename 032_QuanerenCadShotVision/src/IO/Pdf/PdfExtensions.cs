@@ -1,0 +1,21 @@
+using Quaneren.Core.Geometry;
+using PdfSharp.Drawing;
+
+namespace Quaneren.CadShotVision.IO.Pdf
+{
+  internal static class PdfExtensions
+  {
+    internal static XPoint ToXPoint(this Point2d point)
+    {
+      return new XPoint(point.X, point.Y);
+    }
+
+    internal static XRect ToXRect(this RectangularBounds bounds)
+    {
+      // Top is taken from Max.Y, so the rectangle starts at the bounds' upper edge, not at Min.Y.
+      var top = bounds.Max.Y;
+
+      return new XRect(bounds.Min.X, top, bounds.Width, bounds.Height);
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Quaneren.CadShotVision.Presentation.Parameters
+{
+    /// <summary>
+    /// Carries no data; its type alone is the message.
+    /// </summary>
+    public class UpdateHitTestableElements
+    {
+    }
+}

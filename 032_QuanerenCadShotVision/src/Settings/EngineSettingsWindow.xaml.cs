@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using Quaneren.Presentation.Core.Controls;
+using Quaneren.Presentation.Core.Extensions;
+
+namespace Quaneren.CadShotVision.Settings
+{
+    /// <summary>
+    /// Interaction logic for EngineSettingsWindow.xaml
+    /// </summary>
+    public partial class EngineSettingsWindow
+    {
+        public EngineSettingsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Quaneren.Presentation.Core.Controls;
+
+namespace Quaneren.MaterialLibrary.Editor.Replacement
+{
+public partial class ResolveLibraryConflictsWindow : UniformWindow
+{
+/// <summary>
+/// Code-behind only; ResolveLibraryConflictsDialog.Show supplies the DataContext and owner.
+/// </summary>
+public ResolveLibraryConflictsWindow()
+{ 
+InitializeComponent();
+}
+}
+}

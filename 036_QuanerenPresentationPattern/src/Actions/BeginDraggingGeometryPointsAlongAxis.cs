@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+
+using Quaneren.Core.Geometry;
+using Quaneren.Core.Linear;
+using Quaneren.Core.Linear.Extensions;
+using Quaneren.Presentation.Core;
+using Quaneren.Presentation.Core.Editors;
+using Quaneren.Presentation.Core.Inputs;
+using Quaneren.Presentation.Core.Inputs.Profiles;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+using Quaneren.Presentation.Core.Rendering;
+using Quaneren.Presentation.Core.Rendering.Extensions;
+
+using Quaneren.Presentation.Pattern.Snapping;
+using Quaneren.Presentation.Pattern.States;
+
+
+namespace Quaneren.Presentation.Pattern.Actions {
+
+    /// <summary>
+    /// Defines the behaviour and commands for the dragging of geometry points along an axis normal.
+    /// </summary>
+    public sealed class BeginDraggingGeometryPointsAlongAxis : Action {
+
+        #region Constructors
+
+        public BeginDraggingGeometryPointsAlongAxis(IEditor editor) : base(editor, isOpExclusive: false) {
+            ((IPatternEditor)Editor).Canvas.Viewer.ViewChanged += Viewer_ViewChanged;
+        }
+        #endregion
+
+
+        #region Resources
+
+        public override void Cleanup() {
+            ((IPatternEditor)Editor).Canvas.Viewer.ViewChanged -= Viewer_ViewChanged;
+            base.Cleanup();
+        }
+        #endregion
+
+
+        #region Properties
+        public override string Id => nameof(BeginDraggingGeometryPointsAlongAxis);
+
+        /// <summary>
+        /// Pressing either Shift key switches a plain point drag onto the axis.
+        /// </summary>
+        public override IEnumerable<Profile> Profiles {
+            get {
+                yield return new KeyProfile(Id, Key.LeftShift);
+                yield return new KeyProfile(Id, Key.RightShift);
+            }
+        }
+        #endregion
+
+
+        #region Methods
+        /// <summary>
+        /// Called when the operation for dragging along an axis is to be cancelled.
+        /// </summary>
+        private void CancelOperation() {
+            // The cancel action runs before the operation is finalized.
+            this.Run<CancelDraggingGeometryPointsAlongAxis>();
+            this.Run<FinalizeOperation>();
+        }
+        #endregion
+
+
+        #region Command Methods
+        /// <summary>
+        /// Enables snapping and switches into the dragging of geometry points along a
+        /// normal axis.
+        /// </summary>
+        /// <param name="data">The profile state data associated with the current executed command.</param>
+        public override void Execute(ProfileData data) {
+            // This only runs from a plain point drag; any other state is ignored.
+            if (!(CurrentState is States.DragGeometryPoints earlierState)) return;
+
+            // Snapping is limited to the dragged points, includes points that are not yet
+            // finalized, and uses only the Shift modifier.
+            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, isFinalizedOnly: false, modifierFlags: ModifierFlags.Shift));
+            // The cross guide is centred on the first dragged point, so at least one point is
+            // required; First throws on an empty set.
+            CurrentState = new States.DragGeometryPointsAlongAxis(earlierState, 
+                                                           AddCrossGuide(earlierState.GeometryPoints.First().Position), 
+                                                           CancelOperation);
+            this.Run<DragGeometryPointsAlongAxis>();
+        }
+
+        /// <summary>
+        /// After a pan or zoom the guide is rebuilt at the point's new screen position.
+        /// </summary>
+        private void Viewer_ViewChanged(object sender, EventArgs e) {
+            if (!(CurrentState is States.DragGeometryPointsAlongAxis dragState)) return;
+
+            // The work is queued on the canvas. The old guide is removed first, so only one guide
+            // remains.
+            Canvas.QueueDispatch(() => {
+                Canvas.RemoveRenderDescriptions(dragState.GuideRenderDescriptions, includeInListOfAppendedRenderDescriptions: true);
+                dragState.GuideRenderDescriptions = AddCrossGuide(dragState.PreviousState.GeometryPoints.First().Position).ToList().AsReadOnly();
+            });
+        }
+        #endregion
+    }
+}

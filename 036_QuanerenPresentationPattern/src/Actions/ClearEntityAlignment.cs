@@ -1,0 +1,41 @@
+using Quaneren.Presentation.Core.Editors;
+using Quaneren.Presentation.Core.Inputs;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+using System.Collections.Generic;
+using System.Windows.Input;
+
+namespace Quaneren.Presentation.Pattern.Actions
+{
+    using Task = ActionTask;
+
+    /// <summary>
+    /// Ctrl+Alt+0 clears alignment, with both keys required on the same side of the keyboard.
+    /// </summary>
+    public sealed class ClearEntityAlignment : Action
+    {
+        public ClearEntityAlignment(IEditor editor) : base(editor) { }
+
+        public override string Id => nameof(ClearEntityAlignment);
+
+        public override IEnumerable<Profile> Profiles
+        {
+            get
+            {
+                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Pressed);
+                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Pressed, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Pressed);
+            }
+        }
+
+        public override void Execute(ProfileData data)
+        {
+            // Both the busy check and the feature's own CanExecute must pass; the action adds no
+            // checks of its own.
+            if (IsBusy) return;
+
+            var feature = this.GetFeature<Features.ClearEntityAlignment>();
+            if (!feature.CanExecute()) return;
+
+            feature.Execute();
+        }
+    }
+}

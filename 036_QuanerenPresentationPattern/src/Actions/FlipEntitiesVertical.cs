@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+
+using Quaneren.Presentation.Core.Inputs;
+using Quaneren.Presentation.Core.Inputs.Profiles;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+
+using Quaneren.Presentation.Pattern.Features;
+
+namespace Quaneren.Presentation.Pattern.Actions {
+
+    /// <summary>
+    /// Defines the behaviours and commands for the flip entity vertical command.
+    /// </summary>
+    public sealed class FlipEntitiesVertical : Action {
+
+        #region Constructors
+
+        public FlipEntitiesVertical(IEditor editor) : base(editor, isOpExclusive: false) {
+
+        }
+        #endregion
+
+
+        #region Properties
+        public override string Id => nameof(FlipEntitiesHorizontal);
+
+        public override IEnumerable<Profile> Profiles {
+            get {
+                // Triggered by V together with either Ctrl or Alt on either side.
+                yield return new ModifierKeyProfile(Id, Key.V, modifierKeyState: ModifierKeyState.Down,
+                                                      modifierKeys: new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl });
+            }
+        }
+        #endregion
+
+
+        #region Methods
+
+        public override void Execute(ProfileData data) {
+            // Nothing happens while the editor is busy. The feature's CanExecute is also checked
+            // before the flip runs.
+            if (IsBusy) return;
+
+            var feature = this.GetFeature<FlipVertical>();
+            if (!feature.CanExecute()) return;
+
+            feature.Execute();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,42 @@
+namespace Quaneren.Presentation.Pattern.Actions
+{
+    using System.Collections.Generic;
+    using System.Windows.Input;
+    using Quaneren.Presentation.Core.Editors;
+    using Quaneren.Presentation.Core.Inputs.Profiles;
+    using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
+
+    /// <inheritdoc />
+    public class MoveEntitiesUp : MoveEntities
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MoveEntitiesUp"/> class.
+        /// </summary>
+        /// <param name="editor">The editor.</param>
+        public MoveEntitiesUp(IEditor editor) : base(editor)
+        {
+        }
+
+        /// <inheritdoc />
+        public override string Id { get; } = nameof(MoveEntitiesUp);
+
+        /// <summary>
+        /// Gets the profiles that represent the inputs that are awaited to execute this
+        /// action.
+        /// </summary>
+        public override IEnumerable<Profile> Profiles
+        {
+            get
+            {
+                // Each arrow press moves the shapes up by one grid cell.
+                yield return new KeyProfile(Id, Key.Up, KeyState.Down);
+                // The release profile lets a held key end its repeat run and commit the
+                // accumulated move as a single change.
+                yield return new KeyProfile(Id, Key.Up, KeyState.Released, true);
+            }
+        }
+
+        /// <inheritdoc />
+        public override MoveDirection Direction { get; } = MoveDirection.Up;
+    }
+}

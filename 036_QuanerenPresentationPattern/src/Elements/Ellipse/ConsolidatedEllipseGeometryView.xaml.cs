@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Pattern.Elements.Ellipse
+{
+    public partial class ConsolidatedEllipseGeometryView : UserControl
+    {
+        /// <summary>
+        /// The view has no code of its own; its content is defined in XAML.
+        /// </summary>
+        public ConsolidatedEllipseGeometryView()
+        {
+            InitializeComponent();
+        }
+    }
+}

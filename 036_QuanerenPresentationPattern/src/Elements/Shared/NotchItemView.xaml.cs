@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Pattern.Elements.Shared
+{
+	public partial class NotchItemView : UserControl
+	{
+		/// <summary>
+		/// Code-behind holds only component initialization; data comes from the bound view model.
+		/// </summary>
+		public NotchItemView()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using Quaneren.Core.Geometry;
+using SharpDX.Direct2D1;
+
+// ReSharper disable CheckNamespace
+
+namespace Quaneren.Presentation.Pattern
+{
+	/// <summary>
+	/// Provides the calculation method to use for building a transformation <see cref="Geometry" /> from another
+	/// <see cref="Geometry" /> and a <see cref="Point2d" />.
+	/// </summary>
+	public delegate Geometry GeometryPointBuildFigureMethod(GeometryPointMutationSource source, Point2d point);
+}

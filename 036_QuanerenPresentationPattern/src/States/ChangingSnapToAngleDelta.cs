@@ -1,0 +1,11 @@
+using Quaneren.Presentation.Core.Editors;
+
+namespace Quaneren.Presentation.Pattern.States
+{
+	/// <summary>
+	/// Marker state with no data.
+	/// </summary>
+	public sealed class ChangingSnapToAngleDelta : State
+	{
+	}
+}

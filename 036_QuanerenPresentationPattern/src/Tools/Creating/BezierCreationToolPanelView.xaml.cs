@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Quaneren.Presentation.Pattern.Tools.Creating
+{
+    public partial class BezierCreationToolPanelView : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML panel holding the shared group and accept button.
+        /// </summary>
+        public BezierCreationToolPanelView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using Quaneren.Presentation.Pattern.Tools.Common.Behaviors;
+using Quaneren.Presentation.Pattern.Tools.Mapping.Attributes;
+
+namespace Quaneren.Presentation.Pattern.Tools.Creating
+{
+    public partial class MidpointNotchCreationToolPanelView : UserControl
+    {        
+        /// <summary>
+        /// The panel holds no logic; its content is placed into _sharedGroupPanel.
+        /// </summary>
+        public MidpointNotchCreationToolPanelView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace Quaneren.Presentation.Pattern.Tools.Editing
+{
+    using System.ComponentModel;
+
+    /// <summary>
+    /// Defines what segments to apply the trimming operation against.
+    /// </summary>
+    public enum ExtendTrimSegmentTrimmingMode
+    {
+        /// <summary>
+        /// Segments are trimmed individually.
+        /// </summary>
+        [Description(nameof(Resources.Strings.SegmentsIndividually))]
+        Individually,
+
+        /// <summary>
+        /// Segments are trimmed between intersections.
+        /// </summary>
+        [Description(nameof(Resources.Strings.SegmentsBetweenIntersections))]
+        BetweenIntersections
+    }
+}

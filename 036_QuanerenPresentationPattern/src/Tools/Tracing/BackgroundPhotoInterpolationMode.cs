@@ -1,0 +1,16 @@
+namespace Quaneren.Presentation.Pattern.Tools.Tracing
+{
+    using System.ComponentModel;
+
+    /// <summary>
+    /// How a background photo is scaled when drawn; each name matches its resource string.
+    /// </summary>
+    public enum BackgroundPhotoInterpolationMode
+    {
+        [Description(nameof(Resources.Strings.NearestNeighbor))]
+        NearestNeighbor,
+
+        [Description(nameof(Resources.Strings.LinearInterpolation))]
+        LinearInterpolation
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quaneren.Presentation.Nesting
+{
+    /// <summary>
+    /// Callback that builds flaw visuals.
+    /// </summary>
+    internal delegate void FlawBuilderFunction();
+}

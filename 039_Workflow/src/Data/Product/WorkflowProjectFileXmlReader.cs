@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Quaneren.Core.Serialization;
+
+namespace Workflow.Data.Product
+{
+	/// <summary>
+	/// Reads WorkflowProjectFile objects from XML through a table of per-version readers. Only
+	/// format version 1 is registered.
+	/// </summary>
+	public static class WorkflowProjectFileXmlReader
+	{
+		public static WorkflowProjectFile BuildObject(XElement element, int version, WorkflowProjectFile defaultValue, AtomicErrorRecord errorRecord)
+		{
+			return AtomicReader.BuildObject(Builders, element, version, errorRecord);
+		}
+
+		public static List<WorkflowProjectFile> BuildList(XElement element, int version, Func<List<WorkflowProjectFile>> defaultValueFunction, AtomicErrorRecord errorRecord)
+		{
+			// Every child element becomes one entry, in document order, whatever the child's name.
+			// An empty element gives an empty list.
+			return element.Elements().Select(e => BuildObject(e, version, null, errorRecord)).ToList();
+		}
+
+
+		private static readonly AtomicObjectBuilderDictionary<WorkflowProjectFile> Builders = new AtomicObjectBuilderDictionary<WorkflowProjectFile>(GetBuilders());
+
+		private static Dictionary<int, AtomicObjectBuilderMethod<WorkflowProjectFile>> GetBuilders()
+		{
+			// A new format version needs its own entry here, keyed by its version number.
+			return new Dictionary<int, AtomicObjectBuilderMethod<WorkflowProjectFile>> { { 1, Build0001 } };
+		}
+
+		private static WorkflowProjectFile Build0001(XElement element, AtomicErrorRecord errorRecord)
+		{
+			return AtomicReader.BuildObject<WorkflowProjectFile>(element, 1, errorRecord);
+		}
+	}
+}

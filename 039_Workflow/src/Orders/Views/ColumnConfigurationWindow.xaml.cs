@@ -1,0 +1,17 @@
+using Quaneren.Presentation.Core.Controls;
+
+namespace Workflow.Orders.Views
+{
+    /// <summary>
+    /// Interaction logic for ColumnConfigurationWindow.xaml
+    /// </summary>
+    public partial class ColumnConfigurationWindow : UniformWindow
+    {
+        public ColumnConfigurationWindow()
+        {
+            // Loads the XAML and creates the panel field, so it must run before the window is
+            // used.
+            InitializeComponent();
+        }
+    }
+}

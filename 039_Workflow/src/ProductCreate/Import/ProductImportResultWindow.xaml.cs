@@ -1,0 +1,15 @@
+using Quaneren.Presentation.Core.Controls;
+
+namespace Workflow.ProductCreate.Import
+{
+    /// <summary>
+    /// Interaction logic for ProductImportResultWindow.xaml
+    /// </summary>
+    public partial class ProductImportResultWindow : UniformWindow
+    {
+        public ProductImportResultWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

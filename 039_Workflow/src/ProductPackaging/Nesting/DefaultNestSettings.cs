@@ -1,0 +1,22 @@
+using System;
+
+using Quaneren.Presentation.Core.Data;
+
+namespace Workflow.ProductPackaging.Nesting
+{
+    /// <summary>
+    /// Fixed nesting settings; the conveyor nest length has to be supplied elsewhere.
+    /// </summary>
+    internal class DefaultNestSettings : INestSettings
+    {
+        public bool EnableSpecialPlacement => true;
+
+        public CutCopyRestrictionCondition CutCopyRestrictionCondition => CutCopyRestrictionCondition.SameMaterial;
+
+        /// <summary>
+        /// Reading this always throws NotSupportedException.
+        /// </summary>
+        public double ConveyorNestLengthOverride =>
+            throw new NotSupportedException("This property cannot be used.  The value must come from somewhere else");
+    }
+}
