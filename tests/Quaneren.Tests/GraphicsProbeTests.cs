@@ -1,0 +1,17 @@
+using Xunit;
+
+namespace Quaneren.Tests
+{
+    public class GraphicsProbeTests
+    {
+        private static int Run(params string[] args) =>
+            (int)typeof(GraphicsProbe.GraphicsProbe).Assembly.EntryPoint.Invoke(null, new object[] { args });
+
+        [Fact]
+        public void MissingOrNonNumericMinimumExitsWithTwo()
+        {
+            Assert.Equal(2, Run());
+            Assert.Equal(2, Run("abc"));
+        }
+    }
+}
