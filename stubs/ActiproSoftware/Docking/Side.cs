@@ -1,6 +1,6 @@
 // Stand-in for the Actipro Side enumeration, which no registry serves: the edge a tool window is
 // docked or auto-hidden at.
-namespace ActiproSoftware.Windows.Controls
+namespace ActiproSoftware.Windows.Controls.Docking
 {
     public enum Side
     {
