@@ -53,6 +53,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
 
             _view = new DockSiteView(this);
             Content = _view.Root;
+            Refresh();
         }
 
         /// <summary>

@@ -331,9 +331,20 @@ namespace ActiproSoftware.Windows.Controls.Docking.Controls
                 HideFlyout();
             }
 
-            foreach (var host in _hosts.Where(h => h.Items.Contains(window)))
+            // The tab control then selects another tab; that is no user's choice, so it activates
+            // nothing.
+            bool building = _building;
+            _building = true;
+            try
             {
-                host.Items.Remove(window);
+                foreach (var host in _hosts.Where(h => h.Items.Contains(window)))
+                {
+                    host.Items.Remove(window);
+                }
+            }
+            finally
+            {
+                _building = building;
             }
         }
     }
