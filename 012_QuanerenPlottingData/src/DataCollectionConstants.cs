@@ -25,6 +25,13 @@ namespace Quaneren.Plotting.Data
             DiagnosticFile = 1 << 4,
             ClientSnapshot = 1 << 5,
             /// <summary>
+            /// The names the settings use for the same bits.
+            /// </summary>
+            FaultReporting = EStops,
+            JobSummaryData = JobSummaries,
+            CrashReporting = Exceptions,
+            MachineUsageData = MachineUsage,
+            /// <summary>
             /// Maximum integer value
             /// </summary>
             All = 2147483647,
