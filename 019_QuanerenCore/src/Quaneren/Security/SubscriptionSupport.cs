@@ -62,6 +62,9 @@ namespace Quaneren.Security
         public const string ActivationKeyHeader = "Activation-Key";
         public const string ErrorCodesHeader = "Error-Code";
 
+        // appSettings key holding the root URL of the unlock server (e.g. http://127.0.0.1:8080/)
+        public const string UnlockServerSetting = "UnlockServer";
+
 
         // timeout constants
         private const int ShortConnectTimeoutMs = 1000;                  // time in milliseconds to allow for a connection
@@ -1114,7 +1117,14 @@ namespace Quaneren.Security
         /// </summary>
         private static Uri BuildRootPath(UnlockHost unlockHost)
         {
-            return new Uri(Uri.UriSchemeHttps + Uri.SchemeDelimiter + (unlockHost == UnlockHost.Staging ? StagingHost : LiveHost) + SeverHost);
+            // The appSettings value UnlockServerSetting, when given, is the root of the unlock server to use instead
+            var unlockServer = System.Configuration.ConfigurationManager.AppSettings[UnlockServerSetting];
+            if (!string.IsNullOrEmpty(unlockServer))
+            {
+                return new Uri(unlockServer);
+            }
+
+            return new Uri(Uri.UriSchemeHttps + Uri.SchemeDelimiter + (unlockHost == UnlockHost.UseStagingHost ? StagingHost : LiveHost) + SeverHost);
         }
 
         /// <summary>

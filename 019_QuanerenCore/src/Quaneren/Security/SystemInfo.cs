@@ -37,7 +37,7 @@ namespace Quaneren.Security
         /// validation result with a live check.
         /// </summary>
         internal SystemInfo(TimeoutType systemValidationTimeout)
-            : this(0)
+            : this((byte)0)
         {
             // This check uses the default host and passes no cancellation token.
             SystemSubscriptionValidation = ValidateSystemSubscription(systemValidationTimeout);

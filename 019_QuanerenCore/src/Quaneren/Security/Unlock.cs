@@ -130,7 +130,7 @@ namespace Quaneren.Security
                 throw new FipsEnabledException();
             var decryptionKey = Rsa.Decrypt(Key, parameters);
             var initVector = Rsa.Decrypt(IV, parameters);
-            string xml = Rijndael.Decrypt(Data, decryptionKey, initVector);
+            var xml = Rijndael.Decrypt(Data, decryptionKey, initVector);
             return Serialization.Inflate<Authorization>(xml);
         }
 

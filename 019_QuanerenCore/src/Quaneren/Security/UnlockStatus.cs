@@ -149,9 +149,9 @@ namespace Quaneren.Security
         /// <returns>True or false</returns>
         public bool IsPluginAvailable(Guid permissionGuid)
         {
-            // Any status other than Success hides every plug-in, even ones held as permanent
+            // Any status other than Unlocked hides every plug-in, even ones held as permanent
             // rights.
-            if (LoadStatus != PermissionStatus.Success)
+            if (LoadStatus != PermissionStatus.Unlocked)
             {
                 return false;
             }
@@ -176,7 +176,7 @@ namespace Quaneren.Security
 
             // The plug-in is about to expire when it is held through the subscription list and the
             // end date is within five days.
-            return (LoadStatus == PermissionStatus.Success &&
+            return (LoadStatus == PermissionStatus.Unlocked &&
                     _expiringPermissions?.Contains(permissionGuid) == true &&
                     IsSubscriptionAboutToExpire);
         }
@@ -189,7 +189,7 @@ namespace Quaneren.Security
                 return true;
             }
 
-            return (LoadStatus == PermissionStatus.Success &&
+            return (LoadStatus == PermissionStatus.Unlocked &&
                     _expiringPermissions?.Contains(permissionGuid) == true &&
                     HasSubscriptionExpired);
         }
@@ -227,9 +227,9 @@ namespace Quaneren.Security
         /// </summary>
         public bool DoesSubscriptionNeedRenewal => (HasEndDate) && _currentDate >= UnlockEndDate.AddDays(-7); // 7 days from the end date
 
-        public bool ShouldUnlockUpdateShowDialog => (LoadStatus != PermissionStatus.Success) || IsSubscriptionAboutToExpire || InternetConnectionWarning;
+        public bool ShouldUnlockUpdateShowDialog => (LoadStatus != PermissionStatus.Unlocked) || IsSubscriptionAboutToExpire || InternetConnectionWarning;
 
-        public bool ShouldUnlockUpdateShowProgress => (LoadStatus != PermissionStatus.Success) || IsSubscriptionAboutToExpire;
+        public bool ShouldUnlockUpdateShowProgress => (LoadStatus != PermissionStatus.Unlocked) || IsSubscriptionAboutToExpire;
 
         /// <summary>
         /// The five-day window lies inside the seven-day renewal window, so a subscription that is
@@ -261,7 +261,7 @@ namespace Quaneren.Security
         public bool HasInternetConnectionIssue()
         {
             var hasInternetConnectionIssue = LoadStatus == PermissionStatus.UnableToConnectToInternet ||
-                                             (LoadStatus == PermissionStatus.Success && InternetConnectionWarning);
+                                             (LoadStatus == PermissionStatus.Unlocked && InternetConnectionWarning);
             // Offline unlocks are never reported as having a connection issue, whatever the load
             // status says.
             return (!IsOfflineUnlock() && hasInternetConnectionIssue);
@@ -385,7 +385,7 @@ namespace Quaneren.Security
             var hasExpirationDate = HasEndDate;
             var permissionExpires = (_expiringPermissions?.Contains(permissionGuid) == true);
 
-            // Subscription permissions whose status is neither expired, expiring nor Success fall
+            // Subscription permissions whose status is neither expired, expiring nor Unlocked fall
             // through to the general checks below.
             if (hasExpirationDate && permissionExpires)
             {
@@ -401,7 +401,7 @@ namespace Quaneren.Security
                         string.Format(SecurityStrings.UnlockStatusSubscriptionExpiringOn,
                         pluginName, GetUnlockEndDateAsText()));
                 }
-                else if (LoadStatus == PermissionStatus.Success)
+                else if (LoadStatus == PermissionStatus.Unlocked)
                 {
                     return (SecurityStrings.UnlockStatusActivated,
                         string.Format(SecurityStrings.UnlockStatusSubscriptionValidUntil,
@@ -426,7 +426,7 @@ namespace Quaneren.Security
                     pluginName, GetUnlockEndDateAsText()));
             }
 
-            // Reached when the permission is held but the load status is not Success.
+            // Reached when the permission is held but the load status is not Unlocked.
             if (IsPluginAvailable(permissionGuid) == false)
             {
                 return (string.Empty,

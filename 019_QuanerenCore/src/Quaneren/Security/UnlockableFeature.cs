@@ -1,4 +1,3 @@
-using Quaneren.Security.Plugins;
 using System;
 using System.Security.Cryptography;
 
