@@ -618,6 +618,7 @@ namespace Quaneren.Core.CallabexDiscovery
         [Flags]
         public enum DiscoveryDeviceType
         {
+            CallabexNoDevice = 0,
             CallabexVision = 0x00000002,
             CallabexProjector = 0x00000004,
             CallabexSmrtScreen = 0x00000010,

@@ -81,10 +81,11 @@ namespace Quaneren.Core.CallabexDiscovery
             Logger.LogException(Logger.GetInnerMostException(exception), null, (writer, data) => writer.WriteLine((string)data), additionalMessage);
         }
 
-        private static UdpClient CreateUdpClient()
+        public static UdpClient CreateUdpClient()
         {
-            // A single shared client bound to port 9460 is reused until CloseUdpClient runs.
-            if (_udpClient != null)
+            // A single shared client bound to port 9460 is reused until CloseUdpClient runs, or
+            // until a caller closes it (its socket is then gone).
+            if (_udpClient?.Client != null)
             {
                 return _udpClient;
             }

@@ -301,7 +301,7 @@ public static class CallabexDiscoveryManager
 			// After an IP change the long wait is kept without querying the device.
 			if (!changedIp) {
 				//Firmware FS 8.0 introduced the ability to restart the Vision even while busy
-				waitType = callabexDevice.HasShortReboot(cancellationToken) ? CallabexDiscoveryHelpers.RestartWaitType.ShortRestartWait : CallabexDiscoveryHelpers.RestartWaitType.MediumRestartWait;
+				waitType = callabexDevice.HasShortReboot(cancellationToken) ? CallabexDiscoveryHelpers.RestartWaitType.ShortRestartWait : CallabexDiscoveryHelpers.RestartWaitType.LongRestartWait;
 			}
 		}
 

@@ -314,7 +314,7 @@ namespace Quaneren.Core.CallabexDiscovery
             }
 
             int numBytesWritten = reader.ReadInt32();
-            CachedCallabexTableType = (numBytesWritten == 0) ? callabexTableType : CallabexDiscoveryConstants.TCallabexTableType.TableUnknown;
+            CachedCallabexTableType = (numBytesWritten == 0) ? callabexTableType : CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_UNDEFINED;
             CachedMotionTypes = (numBytesWritten == 0) ? motionTypes : 0xFFFFFFFF;
             return (numBytesWritten == 0);
         }

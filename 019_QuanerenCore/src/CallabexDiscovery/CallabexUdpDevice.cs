@@ -1035,7 +1035,7 @@ namespace Quaneren.Core.CallabexDiscovery
                         if (length > 0)
                         {
                             var msg = new CallabexDiscoveryWriter(MacAddress);
-                            msg.WriteSaveFileRequest(devFileName, (uint)startPos, buffer, offset: 0, length: length);
+                            msg.WriteSaveFileRequest(devFileName, (uint)startPos, buffer, index: 0, count: length);
                             var callabexResponse = CallabexDiscoveryHelpers.SendUdpMessageAndWaitForResponse(IpAddress, msg, cancellationToken, 3 * 1000);
                             if (callabexResponse == null)
                                 return false;

@@ -12,6 +12,7 @@ using Quaneren.Core.Debugging;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.IO;
 using Quaneren.Core.Logging;
+using Quaneren.Core.Machines;
 using Quaneren.Core.Properties;
 
 namespace Quaneren.Core.CallabexDiscovery

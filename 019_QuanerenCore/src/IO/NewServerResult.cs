@@ -8,6 +8,9 @@ namespace Quaneren.Core.IO
         Success,
         MissingClientInformation,
         InvalidClientInformation,
-        Unknown
+        Unknown,
+        FailedSendingInformation,
+        Incompatibility,
+        Exception
     }
 }

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using Quaneren.Core.Properties;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.XML;
 using NamedPipeServer = Quaneren.Core.IO.NamedPipeServer;
 
 namespace Quaneren.Core.IO {
