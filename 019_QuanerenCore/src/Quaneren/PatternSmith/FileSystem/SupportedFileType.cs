@@ -21,6 +21,7 @@ namespace Quaneren.PatternSmith.FileSystem
         Tpl,
         Cmd,
         Pdf,
-        Pan
+        Pan,
+        UnknownFile
     }
 }
