@@ -30,7 +30,7 @@ namespace Quaneren.Core.Plotting
         /// defaultValue is not used; the version is resolved through Builders.
         /// </summary>
         public static CuttingTool BuildObject(XElement element, int version, CuttingTool defaultValue, AtomicErrorRecord errorRecord)
-            => Builders.BuildObject(element, version, errorRecord);
+            => AtomicReader.BuildObject(Builders, element, version, errorRecord);
 
         private static CuttingTool Build0001(XElement element, AtomicErrorRecord errorRecord)
             => AtomicReader.BuildObject<CuttingTool>(element, 1, errorRecord);

@@ -25,7 +25,7 @@ namespace Quaneren.Core.Plotting
         }
 
         public static XElement BuildElement(XName name, DrillTool data, int version)
-             => Builders.BuildElement(name, data, version);
+             => AtomicBuilder.BuildElement(Builders, name, data, version);
 
         /// <summary>
         /// Version 1 writes the properties marked for version 1.

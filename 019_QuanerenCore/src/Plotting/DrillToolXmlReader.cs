@@ -28,7 +28,7 @@ namespace Quaneren.Core.Plotting
         /// defaultValue is not used; the version is resolved through Builders.
         /// </summary>
         public static DrillTool BuildObject(XElement element, int version, DrillTool defaultValue, AtomicErrorRecord errorRecord)
-            => Builders.BuildObject(element, version, errorRecord);
+            => AtomicReader.BuildObject(Builders, element, version, errorRecord);
 
         private static DrillTool Build0001(XElement element, AtomicErrorRecord errorRecord)
             => AtomicReader.BuildObject<DrillTool>(element, 1, errorRecord);

@@ -31,7 +31,7 @@ namespace Quaneren.Core.Plotting
         /// defaultValue is not used; the version is resolved through Builders.
         /// </summary>
         public static InkjetTool BuildObject(XElement element, int version, InkjetTool defaultValue, AtomicErrorRecord errorRecord)
-            => Builders.BuildObject(element, version, errorRecord);
+            => AtomicReader.BuildObject(Builders, element, version, errorRecord);
 
         private static InkjetTool Build0001(XElement element, AtomicErrorRecord errorRecord)
             => AtomicReader.BuildObject<InkjetTool>(element, 1, errorRecord);
