@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 using Quaneren.Core.Mathematics;
@@ -36,6 +37,18 @@ namespace Quaneren.Core.Plotting
 
         [DataMember(Name = "DefaultMaxSpeed")]
         protected PositiveDouble _defaultMaxSpeed;
+
+        /// <summary>
+        /// A null id gives the tool a new one.
+        /// </summary>
+        protected ContinuousTool(ProcessType processType, string name, HSLColor color, PositiveDouble defaultMaxSpeed,
+            Tool remap = null, ToolMountConstraint toolMountConstraint = ToolMountConstraint.Any,
+            bool mountPointOffsetOverride = false, double mountpointOffsetX = 0.0, double mountpointOffsetY = 0.0,
+            Guid? id = null)
+            : base(id ?? IdDefault, processType, name, color, remap, toolMountConstraint, mountPointOffsetOverride, mountpointOffsetX, mountpointOffsetY)
+        {
+            _defaultMaxSpeed = defaultMaxSpeed;
+        }
 
         /// <summary>
         /// Leaves _defaultMaxSpeed as it is; a missing DefaultMaxSpeed member stays at the type's

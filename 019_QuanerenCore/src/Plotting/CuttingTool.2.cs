@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Quaneren.Core.Globalization;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Properties;

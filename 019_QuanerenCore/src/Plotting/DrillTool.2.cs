@@ -22,14 +22,25 @@ namespace Quaneren.Core.Plotting
         public DrillTool(string name) : this(name, DefaultColor, DefaultDwellTime) { }
         public DrillTool(string name, HSLColor color) : this(name, color, DefaultDwellTime) { }
 
+        /// <summary>
+        /// A null id gives the tool a new one.
+        /// </summary>
+        public DrillTool(string name, HSLColor color, PositiveDouble dwellTime, Tool remap = null,
+            ToolMountConstraint toolMountConstraint = ToolMountConstraint.Any, bool mountPointOffsetOverride = false,
+            double mountpointOffsetX = 0.0, double mountpointOffsetY = 0.0, Guid? id = null)
+            : base(id ?? IdDefault, ProcessType.Drill, name, color, remap, toolMountConstraint, mountPointOffsetOverride, mountpointOffsetX, mountpointOffsetY)
+        {
+            _dwellTime = dwellTime;
+        }
+
         public static readonly Serialization.AtomicElement<PositiveDouble> DwellTimeElement = new Serialization.AtomicElement<PositiveDouble>(
-            memberName: nameof(_dwellTime),
+            nameof(_dwellTime),
             defaultValue: DefaultDwellTime,
             versions: new[]
             {
                 new Serialization.AtomicVersion<PositiveDouble>(
                     version: 1,
-                    xmlName: DrillToolXmlConstants.V0001.DwellTime,
+                    DrillToolXmlConstants.V0001.DwellTime,
                     valueConverter: AtomicReader.ReadAsPositiveDouble,
                     objectConverter: AtomicBuilder.BuildAsIs<PositiveDouble>
                 ),

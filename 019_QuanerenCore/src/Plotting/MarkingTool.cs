@@ -2,9 +2,6 @@ using System;
 using System.Drawing;
 using System.Runtime.Serialization;
 
-using Quaneren.Core.MarkFiles.Writers;
-using Quaneren.Core.MarkFiles.Readers;
-using Quaneren.Core.Plotting.PaintColors;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Properties;

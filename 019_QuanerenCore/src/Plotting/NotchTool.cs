@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using JetBrains.Annotations;
 
-using Quaneren.Core.NotchFiles.Readers;
-using Quaneren.Core.NotchFiles.Writers;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Properties;
 using Quaneren.Core.Serialization;
@@ -69,6 +67,16 @@ namespace Quaneren.Core.Plotting
         public NotchTool(String name, HSLColor color)
             : this(name, color, DefaultWidth)
         {
+        }
+        /// <summary>
+        /// Construct a new instance; a null id gives the tool a new one.
+        /// </summary>
+        public NotchTool(String name, HSLColor color, PositiveDouble width, Tool remap = null,
+            ToolMountConstraint toolMountConstraint = ToolMountConstraint.Any, bool mountPointOffsetOverride = false,
+            double mountpointOffsetX = 0.0, double mountpointOffsetY = 0.0, Guid? id = null)
+            : base(id ?? IdDefault, ProcessType.Notch, name, color, remap, toolMountConstraint, mountPointOffsetOverride, mountpointOffsetX, mountpointOffsetY)
+        {
+            _width = width;
         }
 
 		/// <summary>

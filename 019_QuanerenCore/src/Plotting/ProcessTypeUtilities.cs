@@ -1,6 +1,4 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Plotting.Cardinality;
-using Quaneren.Core.Plotting.Cardinality.Markers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

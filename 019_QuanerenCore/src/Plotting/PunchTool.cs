@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Properties;
-using Quaneren.Core.PunchFiles.Readers;
-using Quaneren.Core.PunchFiles.Writers;
 using Quaneren.Core.Serialization;
 using Point = System.Drawing.Point;
 
@@ -68,6 +66,16 @@ namespace Quaneren.Core.Plotting
 		public PunchTool(Guid id, ToolMountConstraint toolMountConstraint)
 			: this(null, DefaultColor, RevolutionsDefault, null, toolMountConstraint, id)
 		{
+		}
+
+		/// <summary>
+		/// Construct a new instance; a null id gives the tool a new one.
+		/// </summary>
+		public PunchTool(String name, HSLColor color, int revolutions, Tool remap = null,
+			ToolMountConstraint toolMountConstraint = ToolMountConstraint.Any, Guid? id = null)
+			: base(id ?? IdDefault, ProcessType.Punch, name, color, remap, toolMountConstraint)
+		{
+			_revolutions = revolutions;
 		}
 
 		/// <summary>

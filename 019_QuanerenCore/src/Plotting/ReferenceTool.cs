@@ -19,6 +19,12 @@ namespace Quaneren.Core.Plotting
         public ReferenceTool(System.Guid? id = null) : this(string.Empty, DefaultColor, null, id) { }
 
         /// <summary>
+        /// A null id gives the tool a new one.
+        /// </summary>
+        public ReferenceTool(string name, HSLColor color, Tool remap, System.Guid? id)
+            : base(id ?? IdDefault, ProcessType.Reference, name, color, remap) { }
+
+        /// <summary>
         /// An empty or null stored name is replaced by the resource default on read, so the default
         /// follows the current UI language instead of being saved.
         /// </summary>

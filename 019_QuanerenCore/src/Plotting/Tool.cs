@@ -24,13 +24,13 @@ namespace Quaneren.Core.Plotting
     {
         public static readonly ProcessType ProcessTypeDefault = ProcessType.Mark;
         public static readonly Quaneren.Core.Serialization.AtomicElement<ProcessType> ProcessTypeElement = new Quaneren.Core.Serialization.AtomicElement<ProcessType>(
-            memberName: nameof(_processType),
+            nameof(_processType),
             defaultValue: ProcessTypeDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<ProcessType>(
                     version: 1,
-                    xmlName: ToolXmlConstants.V0001.ProcessType,
+                    ToolXmlConstants.V0001.ProcessType,
                     valueConverter: AtomicReader.ReadAsEnum<ProcessType>,
                     objectConverter: AtomicBuilder.BuildAsIs
                 )
@@ -58,13 +58,13 @@ namespace Quaneren.Core.Plotting
         /// </summary>
         public static Guid IdDefault { get { return Guid.NewGuid(); } }
         public static readonly Quaneren.Core.Serialization.AtomicElement<Guid> IdElement = new Quaneren.Core.Serialization.AtomicElement<Guid>(
-            memberName: nameof(_id),
+            nameof(_id),
             defaultValue: IdDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<Guid>(
                     version: 1,
-                    xmlName: ToolXmlConstants.V0001.Id,
+                    ToolXmlConstants.V0001.Id,
                     valueConverter: AtomicReader.ReadAsGuid,
                     objectConverter: AtomicBuilder.BuildAsIs
                 )
@@ -78,13 +78,13 @@ namespace Quaneren.Core.Plotting
         /// </summary>
         public static readonly string NameDefault = Resources.MarkProcessType;
         public static readonly Quaneren.Core.Serialization.AtomicElement<string> NameElement = new Quaneren.Core.Serialization.AtomicElement<string>(
-            memberName: nameof(_name),
+            nameof(_name),
             defaultValue: NameDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<string>(
                     version: 1,
-                    xmlName: ToolXmlConstants.V0001.Name,
+                    ToolXmlConstants.V0001.Name,
                     valueConverter: AtomicReader.ReadAsString,
                     objectConverter: AtomicBuilder.BuildAsIs
                 )
@@ -95,14 +95,14 @@ namespace Quaneren.Core.Plotting
         readonly HSLColor _color = ColorDefault;
         public static readonly HSLColor ColorDefault = new HSLColor(0, 1, 0.5, AlphaComponent.Opaque);
         public static readonly Quaneren.Core.Serialization.AtomicElement<HSLColor> ColorElement = new Quaneren.Core.Serialization.AtomicElement<HSLColor>(
-            memberName: nameof(_color),
+            nameof(_color),
             defaultValue: ColorDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<HSLColor>(
                     version: 1,
-                    xmlName: ToolXmlConstants.V0001.Color,
-                    valueConverter: HSLColorXmlReader.BuildObject,
+                    ToolXmlConstants.V0001.Color,
+                    elementConverter: HSLColorXmlReader.BuildObject,
                     objectConverter: HSLColorXmlBuilder.BuildElement
                 )
             }

@@ -1,6 +1,4 @@
 using Quaneren.Core.Mathematics;
-using Quaneren.Core.Plotting.Cardinality;
-using Quaneren.Core.Plotting.Cardinality.Markers;
 using Quaneren.Core.Plotting.Sorting;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

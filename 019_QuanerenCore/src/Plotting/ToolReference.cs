@@ -15,13 +15,13 @@ namespace Quaneren.Core.Plotting
         public readonly ProcessType ProcessType = ProcessTypeDefault;
         public static readonly ProcessType ProcessTypeDefault = ProcessType.Mark;
         public static readonly Quaneren.Core.Serialization.AtomicElement<ProcessType> ProcessTypeElement = new Quaneren.Core.Serialization.AtomicElement<ProcessType>(
-            memberName: nameof(ProcessType),
+            nameof(ProcessType),
             defaultValue: ProcessTypeDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<ProcessType>(
                     version: 1,
-                    xmlName: ToolReferenceXml.Constants.V0001.ProcessType,
+                    ToolReferenceXml.Constants.V0001.ProcessType,
                     valueConverter: AtomicReader.ReadAsEnum<ProcessType>,
                     objectConverter: AtomicBuilder.BuildAsIs
                 )
@@ -32,13 +32,13 @@ namespace Quaneren.Core.Plotting
         public readonly int Index = IndexDefault;
         public static readonly int IndexDefault = 0;
         public static readonly Quaneren.Core.Serialization.AtomicElement<int> IndexElement = new Quaneren.Core.Serialization.AtomicElement<int>(
-            memberName: nameof(Index),
+            nameof(Index),
             defaultValue: IndexDefault,
             versions: new[]
             {
                 new Quaneren.Core.Serialization.AtomicVersion<int>(
                     version: 1,
-                    xmlName: ToolReferenceXml.Constants.V0001.Index,
+                    ToolReferenceXml.Constants.V0001.Index,
                     valueConverter: AtomicReader.ReadAsInteger,
                     objectConverter: AtomicBuilder.BuildAsIs
                 )

@@ -61,7 +61,7 @@ namespace Quaneren.Core.Plotting
             /// <returns>An enumeration of sub-element properties.</returns>
             private static IEnumerable<XElement> Build0001(ToolReference data)
             {
-                return AtomicBuilder.BuildPropertyElements(data, 1, builder: null);
+                return AtomicBuilder.BuildPropertyElements(data, 1, null);
             }
         }
 
@@ -107,7 +107,7 @@ namespace Quaneren.Core.Plotting
             /// <returns>An instance of the mapped type.</returns>
             private static ToolReference Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<ToolReference>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<ToolReference>(element, version: 1, errorRecord, null);
             }
         }
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 
 using Quaneren.Core.Serialization;
-using Quaneren.Core.UI;
 
 namespace Quaneren.Core.Plotting.CustomData
 {

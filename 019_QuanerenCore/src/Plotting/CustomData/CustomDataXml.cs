@@ -74,7 +74,7 @@ namespace Quaneren.Core.Plotting.CustomData
             /// <returns>An enumeration of sub-element properties.</returns>
             private static IEnumerable<XElement> Build0001(CustomDataTemplate data)
             {
-                return AtomicBuilder.BuildPropertyElements(data, 1, builder: null);
+                return AtomicBuilder.BuildPropertyElements(data, 1, null);
             }
 
             #endregion public
@@ -146,7 +146,7 @@ namespace Quaneren.Core.Plotting.CustomData
             /// <returns>An instance of the mapped type.</returns>
             private static CustomDataTemplate Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<CustomDataTemplate>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<CustomDataTemplate>(element, version: 1, errorRecord, null);
             }
 
             #endregion public

@@ -154,7 +154,7 @@ namespace Quaneren.Core.Plotting.LabelPrinting
             private static LabelBarcode Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
                 // A null propertyOrder leaves the read order to AtomicReader.
-                return AtomicReader.BuildObject<LabelBarcode>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<LabelBarcode>(element, version: 1, errorRecord, null);
             }
 
             #endregion public

@@ -138,7 +138,7 @@ namespace Quaneren.Core.Plotting.LabelPrinting
             private static LabelTemplateSize Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
                 // A null propertyOrder leaves the read order to AtomicReader.
-                return AtomicReader.BuildObject<LabelTemplateSize>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<LabelTemplateSize>(element, version: 1, errorRecord, null);
             }
 
             #endregion public

@@ -179,7 +179,7 @@ namespace Quaneren.Core.Plotting.LabelPrinting
             /// <returns>An instance of the mapped type.</returns>
             private static LabelTemplate Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<LabelTemplate>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<LabelTemplate>(element, version: 1, errorRecord, null);
             }
 
             /// <summary>

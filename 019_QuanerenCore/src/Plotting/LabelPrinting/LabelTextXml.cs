@@ -161,7 +161,7 @@ namespace Quaneren.Core.Plotting.LabelPrinting
             private static LabelText Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
                 // A null propertyOrder leaves the read order to AtomicReader.
-                return AtomicReader.BuildObject<LabelText>(element, version: 1, errorRecord, propertyOrder: null);
+                return AtomicReader.BuildObject<LabelText>(element, version: 1, errorRecord, null);
             }
 
             #endregion public

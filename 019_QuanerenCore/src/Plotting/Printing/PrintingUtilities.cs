@@ -3,7 +3,6 @@ using System.Globalization;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Logging;
-using Quaneren.Core.Utilities;
 
 namespace Quaneren.Core.Plotting.Printing
 {

@@ -391,9 +391,9 @@ namespace Quaneren.Core.Plotting.Sorting {
 							continue;
 						}
 
-						// A path is reordered only when it has at least two entities and element
-						// optimization is on.
-						if (cycleEntityList.Skip(1).Any() && sortingOptions.ElementOptimization != ElementOptimization.None) {
+						// A path is reordered only when it has at least two entities and direction
+						// is enforced.
+						if (cycleEntityList.Skip(1).Any() && sortingOptions.ElementOptimization != ElementOptimization.AllowReversal) {
 							cycleEntityList = cycleEntityList.GetContinuousPath(DirectionOptimization.EnforceDirection).ToList();
 						}
 
@@ -465,9 +465,9 @@ namespace Quaneren.Core.Plotting.Sorting {
 				return GetInternalStartPoints(tolerance).ToList().AsReadOnly();
 			}
 
-			// Element optimization, or a single discrete entity, limits the figure to its head
+			// An enforced direction, or a single discrete entity, limits the figure to its head
 			// start. Otherwise an open path can also be run from its end.
-			if (SortingOptions.ElementOptimization != ElementOptimization.None || Entities.Count == 1 &&
+			if (SortingOptions.ElementOptimization != ElementOptimization.AllowReversal || Entities.Count == 1 &&
 				Entities.First() is DiscreteEntity) {
 				// special case - discontinous entities are present and they cannot be internal entities
 				return new List<Point2d>() { GetStart(tolerance) }.AsReadOnly();
@@ -518,7 +518,7 @@ namespace Quaneren.Core.Plotting.Sorting {
 				return GetInternalEndPoints(tolerance).ToList().AsReadOnly();
 			}
 
-			if (SortingOptions.ElementOptimization != ElementOptimization.None || Entities.Count == 1 &&
+			if (SortingOptions.ElementOptimization != ElementOptimization.AllowReversal || Entities.Count == 1 &&
 				Entities.First() is DiscreteEntity) {
 				// special case - discontinous entities are present and they cannot be internal entities
 				return new List<Point2d>() { GetEnd(tolerance) }.AsReadOnly();

@@ -5,7 +5,6 @@ using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
-using Quaneren.Core.Nesting.Geometry;
 
 namespace Quaneren.Core.Plotting.Sorting
 {

@@ -2,7 +2,6 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting.Sorting.Collections;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Wincam.Profiles;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting.Sorting.Sorters;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Wincam.Profiles;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,10 +4,7 @@ using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Curves;
-using Quaneren.Core.Geometry.Point;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.Plotting.Optimization;
 using Quaneren.Core.Plotting.Sorting.Collections;
 
 namespace Quaneren.Core.Plotting.Sorting.Extensions

@@ -31,7 +31,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             var bVal = 0.0;
 
 
-            if (_verticalOrder == VerticalOrder.ByMinimum)
+            if (_verticalOrder == VerticalOrder.Ascending)
             {
                 aVal = aRec.Min.Y;
                 bVal = bRec.Min.Y;
@@ -46,14 +46,14 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             var yDif = Math.Abs(bVal - aVal);
 
             var flipY = 0;
-            // ByMinimum sorts ascending and ByMaximum sorts descending. For example, ByMinimum
+            // Ascending compares the minimum, Descending the maximum. For example, Ascending
             // with Y values of 2 and 5 gives -1.
             if (yDif < .1) flipY = 0;
-            else if (_verticalOrder == VerticalOrder.ByMinimum) flipY = aVal < bVal ? -1 : 1;
+            else if (_verticalOrder == VerticalOrder.Ascending) flipY = aVal < bVal ? -1 : 1;
             else flipY = aVal < bVal ? 1 : -1;
 
 
-            if (_horizontalOrder == HorizontalOrder.ByMinimum)
+            if (_horizontalOrder == HorizontalOrder.Ascending)
             {
                 aVal = aRec.Min.X;
                 bVal = bRec.Min.X;
@@ -68,7 +68,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             var xDif = Math.Abs(bVal - aVal);
             var flipX = 0;
             if (xDif < .1) flipX = 0;
-            else if (_horizontalOrder == HorizontalOrder.ByMinimum) flipX = aVal < bVal ? -1 : 1;
+            else if (_horizontalOrder == HorizontalOrder.Ascending) flipX = aVal < bVal ? -1 : 1;
             else flipX = aVal < bVal ? 1 : -1;
 
 

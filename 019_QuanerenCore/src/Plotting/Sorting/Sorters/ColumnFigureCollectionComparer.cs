@@ -34,7 +34,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             var bVal = 0.0;
 
 
-            if (_verticalOrder == VerticalOrder.ByMinimum)
+            if (_verticalOrder == VerticalOrder.Ascending)
             {
                 aVal = a.GetBounds().Min.Y;
                 bVal = b.GetBounds().Min.Y;
@@ -50,14 +50,14 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             // fall through to the X comparison.
             if (Math.Abs(aVal - bVal) > .1)
             {
-                if (_verticalOrder == VerticalOrder.ByMinimum)
+                if (_verticalOrder == VerticalOrder.Ascending)
                     return aVal < bVal ? -1 : 1;
                 else
                     return aVal < bVal ? 1 : -1;
             }
 
 
-            if (_horizontalOrder == HorizontalOrder.ByMinimum)
+            if (_horizontalOrder == HorizontalOrder.Ascending)
             {
                 aVal = a.GetBounds().Min.X;
                 bVal = b.GetBounds().Min.X;
@@ -70,8 +70,8 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             }
 
             // With no tolerance here, two different collections with equal X both get 1 when
-            // ByMinimum is used.
-            if (_horizontalOrder == HorizontalOrder.ByMinimum)
+            // Ascending is used.
+            if (_horizontalOrder == HorizontalOrder.Ascending)
                 return aVal < bVal ? -1 : 1;
             else
                 return aVal < bVal ? 1 : -1;

@@ -8,7 +8,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting.Sorting.Collections;
-using Quaneren.Core.Plotting.Sorting.Filters;
 
 namespace Quaneren.Core.Plotting.Sorting.Sorters;
 

@@ -103,7 +103,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             }
 
             // Only travel optimization lets a path be run backwards, starting from its end.
-            if (sortingOptions.ElementOptimization == ElementOptimization.Travel)
+            if (sortingOptions.ElementOptimization == ElementOptimization.AllowReversal)
             {
                 //go again and take the end points into account
                 foreach (var entity in entities)

@@ -50,7 +50,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             RectangleBuilder rectangleBuilder = new RectangleBuilder();
             foreach (var copyComponent in tablePass)
             {
-                foreach (var figCollection in copyComponent)
+                foreach (FigureCollection figCollection in copyComponent)
                     rectangleBuilder.Include(figCollection.GetBounds());
             }
 
@@ -113,7 +113,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
                 // side follows from which half of the bounds holds the start point.
                 var firstElement = sortLeft ? 0 : 1;
                 var secondElement = startPoint.Y < (bounds.Min.Y + bounds.Max.Y) / 2 ? 0 : 1;
-                FigureCollectionComparer comparer = new ColumnFigureCollectionComparer((HorizontalOrder) firstElement, (VerticalOrder) secondElement, tablePass.SortingOptions.ElementOptimization == ElementOptimization.AllowReversal);
+                IComparer<FigureCollection> comparer = new ColumnFigureCollectionComparer((HorizontalOrder) firstElement, (VerticalOrder) secondElement, tablePass.SortingOptions.ElementOptimization == ElementOptimization.AllowReversal);
 
                 columnFigures.Sort(comparer);
                 List<PatternElements<Entity>> pes = new List<PatternElements<Entity>>();

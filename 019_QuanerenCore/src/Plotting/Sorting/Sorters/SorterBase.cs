@@ -271,8 +271,8 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             // Reversal of reconnected elements is attempted only when the figure's options allow
             // it.
             var directionToReconnectFigureTo = figure.SortingOptions.ElementOptimization == ElementOptimization.AllowReversal
-                ? DirectionOptimization.TryReversing
-                : DirectionOptimization.KeepForward;
+                ? DirectionOptimization.AllowReversal
+                : DirectionOptimization.EnforceDirection;
             var startIndex = figure.GetStartIndex(localStart);
             // A closed figure is walked from startIndex to the end, then wraps round to the
             // entities before startIndex.
