@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Quaneren.MotionControl.Engine.Tools;
 
 namespace Quaneren.MotionControl.Engine
 {

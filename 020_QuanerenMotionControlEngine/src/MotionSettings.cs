@@ -9,6 +9,12 @@ namespace Quaneren.MotionControl.Engine
     /// </summary>
     public class MotionSettings
     {
+        /// <summary>
+        /// Time of one controller heartbeat in seconds; the pulse player plays one buffer slot per
+        /// heartbeat.
+        /// </summary>
+        public const double ApproximateCycleTime = Constants.HeartBeatTime;
+
         /// <param name="consumers">All consumers in the motion system</param>
         /// <param name="minimumConstantVelocityFraction">
         /// The fraction of the velocity when a move is going to cool or heat. This sets a upper limit

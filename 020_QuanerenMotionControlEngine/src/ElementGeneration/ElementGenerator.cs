@@ -116,7 +116,7 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
                 // so it is dropped like an invalid one. A repair that returns false leaves the
                 // entity as it is.
                 if (plottableEntity.Entity is IRepairableEntity repairableEntity
-                    && repairableEntity.TryRepairEntity(out Entity newEntity))
+                    && repairableEntity.TryRepairEntity(out ContinuousEntity newEntity))
                 {
                     if (newEntity != null)
                     {
@@ -997,7 +997,7 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
                 case PointEntity point:
                     throw new NotSupportedException($"Point with process type {toolMap[point.Layer].ProcessType} is not supported yet.");
 
-                case NotchPrimitive notch when toolMap[notch.Layer].ProcessType == ProcessType.SlotPunch:
+                case NotchPrimitive notch when toolMap[notch.Layer].ProcessType == ProcessType.Notch:
                     end = notch.Start;
                     isToolUp = true;
                     var punchSlotList = new List<Element>

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Quaneren.MotionControl.Core;
-using Quaneren.MotionControl.Engine.Motion;
 using Quaneren.MotionControl.Engine.Utilities;
 
 namespace Quaneren.MotionControl.Engine.Elements
@@ -59,7 +57,7 @@ namespace Quaneren.MotionControl.Engine.Elements
 
         public override double GetLength(ConsumerType type) { return _length; }
         public override double Radius { get; }
-        public override ConsumerType[] SupportedTypes => new [] { ConsumerType.Simple };
+        public override ConsumerType[] SupportedTypes => new [] { ConsumerType.Gantry };
 
         internal override ThetaChange ThetaChangeType => ThetaChange.Dependent;
         public BezierTangentVector[] TangentVectors => _tangentVectors;

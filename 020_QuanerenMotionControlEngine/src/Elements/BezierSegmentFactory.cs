@@ -305,12 +305,12 @@ namespace Quaneren.MotionControl.Engine.Elements {
     /// </summary>
     public static void TryInsertTurn(double angle, double toolUpDelay, double toolDownDelay, int toolIndex, List<Element> elements, bool includeDelays) {
       if (Math.Abs(angle) > 1e-6 && !Utilities.Utilities.IsWithinTangentTolerance(angle)) {
-        elements.Add(new Command(SteeringCommands.LIFT_TABLE_UP, toolIndex, ConsumerType.Gantry));
+        elements.Add(new Command(Constants.RaiseToolCommand, toolIndex, ConsumerType.Gantry));
         if (includeDelays) {
           elements.Add(new Delay(toolUpDelay, ConsumerType.Gantry, toolIndex));
         }
         elements.Add(new StopAndTurn(angle, toolIndex));
-        elements.Add(new Command(SteeringCommands.LIFT_TABLE_DOWN, toolIndex, ConsumerType.Gantry));
+        elements.Add(new Command(Constants.LowerToolCommand, toolIndex, ConsumerType.Gantry));
         if (includeDelays) {
           elements.Add(new Delay(toolDownDelay, ConsumerType.Gantry, toolIndex));
         }

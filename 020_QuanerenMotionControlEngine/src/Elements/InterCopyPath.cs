@@ -1,0 +1,21 @@
+namespace Quaneren.MotionControl.Engine.Elements
+{
+    /// <summary>
+    /// A travel move between two pieces, made with the free tool; the affected tool turns by
+    /// independentThetaChange (revolutions) on the way.
+    /// </summary>
+    public sealed class InterCopyPath : ElementPath
+    {
+        public InterCopyPath(Point start, Point end, double independentThetaChange, int affectedToolIndex)
+            : base(start, end, (end - start).Length, Constants.FreeToolIndex, affectedToolIndex, 0)
+        {
+            IndependentThetaChange = independentThetaChange;
+        }
+
+        public override ConsumerType[] SupportedTypes => new[] { ConsumerType.Gantry };
+
+        internal override ThetaChange ThetaChangeType => ThetaChange.None;
+
+        public override bool CanTangentElementBeCombined(Element element) => false;
+    }
+}
