@@ -1,5 +1,4 @@
 using Quaneren.Core.Plotting.LabelPrinting;
-using Quaneren.Plotting.Drawables;
 using Quaneren.Plotting.Plotters;
 
 namespace Quaneren.Plotting

@@ -1,7 +1,6 @@
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Sorting;
-using Quaneren.Core.Plotting.TerminalOutput;
 using Quaneren.MotionControl.Engine;
 using System;
 using System.Collections.Generic;

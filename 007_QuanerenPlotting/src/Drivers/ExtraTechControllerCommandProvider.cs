@@ -11,7 +11,7 @@ using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
 using Quaneren.Core.Plotting.Sorting;
-using Quaneren.Core.Units;
+using static Quaneren.Core.Units;
 using Quaneren.MotionControl.Engine.ElementGeneration;
 using Quaneren.Plotting.Plotters;
 

@@ -9,16 +9,12 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Quaneren.Core.Data;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
-using Quaneren.MotionControl.Engine.ChannelProviders;
 using Quaneren.Plotting.Channels;
-using Quaneren.Plotting.Converters;
-using Quaneren.Core.Core;
 
 namespace Quaneren.Plotting.Drivers
 {

@@ -1,4 +1,3 @@
-using Quaneren.Core.Localization;
 
 namespace Quaneren.Plotting.Info
 {

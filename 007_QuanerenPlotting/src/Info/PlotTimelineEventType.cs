@@ -1,4 +1,3 @@
-using Quaneren.Core.Localization;
 using Quaneren.Plotting.Properties;
 
 namespace Quaneren.Plotting.Info

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Quaneren.Core.Localization;
 using Quaneren.Core.Plotting;
 
 namespace Quaneren.Plotting.Plotters

@@ -29,7 +29,7 @@ namespace Quaneren.Plotting.Sorting
 
             // Contains a boolean indicating if the mount point is in use.
             public bool InUse { get; private set; }
-            public bool SetInUse(ToolMountConstraint constraint = ToolMountConstraint.None)
+            public bool SetInUse(ToolMountConstraint constraint = ToolMountConstraint.Any)
             {
                 if (InUse) return false;
                 ToolConstraint = constraint;
@@ -39,7 +39,7 @@ namespace Quaneren.Plotting.Sorting
 
             // Contains a boolean indicating if the mount point is temporarily in use.
             public bool TempInUse { get; private set; }
-            public bool SetTempInUse(ToolMountConstraint constraint = ToolMountConstraint.None)
+            public bool SetTempInUse(ToolMountConstraint constraint = ToolMountConstraint.Any)
             {
                 if (TempInUse) return false;
                 ToolConstraint = constraint;
@@ -53,13 +53,13 @@ namespace Quaneren.Plotting.Sorting
                 if (keepSteered && MountPoint.MountPointType == MountPointType.Steering) return;
                 InUse = false;
                 TempInUse = false;
-                ToolConstraint = ToolMountConstraint.None;
+                ToolConstraint = ToolMountConstraint.Any;
             }
 
             public void ClearTemp()
             {
                 TempInUse = false;
-                ToolConstraint = ToolMountConstraint.None;
+                ToolConstraint = ToolMountConstraint.Any;
             }
 
             public void SyncTemp()
@@ -194,8 +194,8 @@ namespace Quaneren.Plotting.Sorting
             // every point free; only two marking tools together make the set fail here.
             foreach (var tool in tools)
             {
-                // If the tool type is BlankProcess then it wont be mounted
-                if (tool.ProcessType == ProcessType.BlankProcess) continue;
+                // If the tool type is Reference then it wont be mounted
+                if (tool.ProcessType == ProcessType.Reference) continue;
 
                 // Check if the tool can be mounted
                 if (CanMountTool(tool) < 0)
@@ -299,7 +299,7 @@ namespace Quaneren.Plotting.Sorting
             // Handle the tool's mount constraint
             switch (tool.ToolMountConstraint)
             {
-                case ToolMountConstraint.Steered:
+                case ToolMountConstraint.Steered1:
                     // If there is no available steered tool, we can swap the "in use" status of the normal tool
                     // with a surface mounted tool
                     if (_steeredMountPoints.Count >= 1) //We have at least one steered MP
@@ -316,7 +316,7 @@ namespace Quaneren.Plotting.Sorting
 
                             // The first steered point holds a plain tool, so that tool moves to
                             // the second point to free the first for the steered tool.
-                            if (_steeredMountPoints.Count >= 2 && mpItem0.ToolConstraint == ToolMountConstraint.None) //We have a second steered MP, it isn't in use and there is a normal tool in the first steered MP
+                            if (_steeredMountPoints.Count >= 2 && mpItem0.ToolConstraint == ToolMountConstraint.Any) //We have a second steered MP, it isn't in use and there is a normal tool in the first steered MP
                             {
                                 MountPointItem mpItem1 = _mountPointItems[_steeredMountPoints[1]];
 
@@ -335,7 +335,7 @@ namespace Quaneren.Plotting.Sorting
                                 return _steeredMountPoints[0];
                             }
 
-                            if (_steeredMountPoints.Count >= 2 && mpItem0.ToolConstraint == ToolMountConstraint.None) //We have a second steered MP, it isn't in use and there is a normal tool in the first steered MP
+                            if (_steeredMountPoints.Count >= 2 && mpItem0.ToolConstraint == ToolMountConstraint.Any) //We have a second steered MP, it isn't in use and there is a normal tool in the first steered MP
                             {
                                 MountPointItem mpItem1 = _mountPointItems[_steeredMountPoints[1]];
 
@@ -351,7 +351,7 @@ namespace Quaneren.Plotting.Sorting
                     }
                     break;
 
-                case ToolMountConstraint.SteeringTool:
+                case ToolMountConstraint.Steered2:
                     // If there isn't an available steeringTool and a steered tool is using a normal tool
                     // we can swap the "inUse" state of the normal and the steered tools mount points
                     if (_steeredMountPoints.Count >= 2)
@@ -367,7 +367,7 @@ namespace Quaneren.Plotting.Sorting
 
                             // This mirrors the steered case: the plain tool in the steering slot
                             // moves to the first point.
-                            if (mpItem1.ToolConstraint == ToolMountConstraint.None)
+                            if (mpItem1.ToolConstraint == ToolMountConstraint.Any)
                             {
                                 MountPointItem mpItem0 = _mountPointItems[_steeredMountPoints[0]];
 
@@ -386,7 +386,7 @@ namespace Quaneren.Plotting.Sorting
                                 return _steeredMountPoints[1];
                             }
 
-                            if (mpItem1.ToolConstraint == ToolMountConstraint.None)
+                            if (mpItem1.ToolConstraint == ToolMountConstraint.Any)
                             {
                                 MountPointItem mpItem0 = _mountPointItems[_steeredMountPoints[0]];
 
