@@ -107,7 +107,7 @@ namespace Quaneren.Conversion
                 new MaterialCollection(reader.MaterialTemplates, reader.MaterialInstances),
                 reader.Nests,
                 importLayers.ToolReferenceMap,
-                SavedState.Created,
+                SavedState.NotPersisted,
                 reader.CurrentNest);
         }
 
@@ -397,7 +397,7 @@ namespace Quaneren.Conversion
                 new MaterialCollection(allMaterials, instances),
                 nests,
                 importLayers.ToolReferenceMap,
-                SavedState.Created,
+                SavedState.NotPersisted,
                 nests.First());
         }
 
@@ -498,7 +498,7 @@ namespace Quaneren.Conversion
                 new MaterialCollection(materialTemplates, materialInstances),
                 nests,
                 importLayers.ToolReferenceMap,
-                SavedState.Created,
+                SavedState.NotPersisted,
                 nest);
         }
 
@@ -517,7 +517,7 @@ namespace Quaneren.Conversion
                 new MaterialCollection(materialTemplates, materialInstances),
                 nests,
                 importLayers.ToolReferenceMap,
-                SavedState.Created,
+                SavedState.NotPersisted,
                 nests.First());
         }
 

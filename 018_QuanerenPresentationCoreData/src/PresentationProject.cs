@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Core.Data
                 Nests, 
                 PatternGroups,
                 ToolReferences, 
-                SavedState.NotSaved, 
+                SavedState.NotPersisted, 
                 CurrentNest, CurrentMaterialTemplate);
         }
 		#endregion
@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Core.Data
 				_currentNest = value;
 
 				// Selecting a nest counts as an unsaved change to the project.
-				PersistenceState = SavedState.NotSaved;
+				PersistenceState = SavedState.NotPersisted;
 
 				RaisePropertyChanged(() => CurrentNest);
 				RaisePropertyChanged(() => CurrentNestNumber);
@@ -131,7 +131,7 @@ namespace Quaneren.Presentation.Core.Data
 				CurrentNest = nextCurrentNest;
 				// The CurrentNest setter has already marked the project as unsaved; this repeats
 				// it.
-				PersistenceState = SavedState.NotSaved;
+				PersistenceState = SavedState.NotPersisted;
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace Quaneren.Presentation.Core.Data
 					throw new ArgumentOutOfRangeException("value", "Material template must be added to template collection before it can be assigned to CurrentMaterialTemplate property.");
 
 				_currentMaterialTemplate = value;
-				PersistenceState = SavedState.NotSaved;
+				PersistenceState = SavedState.NotPersisted;
 
 				RaisePropertyChanged(() => CurrentMaterialTemplate);
 

@@ -711,10 +711,10 @@ namespace Quaneren.Core
 
 			foreach (var oldNest in this._nests)
 			{
-				var copies = new List<Pattern.Copy>();
+				var copies = new List<Nesting.Pattern.Copy>();
 				foreach (var oldCopy in oldNest.Copies)
 				{
-					Pattern.Copy newCopy;
+					Nesting.Pattern.Copy newCopy;
 					if (oldCopy.Source.References(oldPattern))
 					{
 						newCopy = oldCopy.WithSource(newPattern);
@@ -760,7 +760,7 @@ namespace Quaneren.Core
 		{
 			// One working copy list per nest, in the same order as _nests, so oldCopyMap[n] lines
 			// up with _nests[n] below.
-			var oldCopyMap = (this._nests.Select(nest => new List<Pattern.Copy>(nest.Copies)).ToList());
+			var oldCopyMap = (this._nests.Select(nest => new List<Nesting.Pattern.Copy>(nest.Copies)).ToList());
 			var changes = new ReplacePatternChanges();
 			foreach (Pattern oldPattern in patterns.Keys)
 			{
@@ -781,7 +781,7 @@ namespace Quaneren.Core
 				{
 					for (int i = 0; i < copies.Count; ++i)
 					{
-						Pattern.Copy oldCopy = copies[i];
+						Nesting.Pattern.Copy oldCopy = copies[i];
 
 						if (oldCopy.Source.PersistentId != oldPattern.PersistentId) continue;
 
@@ -1674,7 +1674,7 @@ namespace Quaneren.Core
 			Dictionary<Nest, Nest> replacementMap = new Dictionary<Nest, Nest>();
 			foreach (Nest nest in this._nests)
 			{
-				var replacementCopyMap = new Dictionary<Pattern.Copy, Pattern.Copy>();
+				var replacementCopyMap = new Dictionary<Nesting.Pattern.Copy, Nesting.Pattern.Copy>();
 				foreach (var copy in nest.Copies)
 				{
 					if (_patterns.Contains(copy.Source) == false)
@@ -1922,13 +1922,13 @@ namespace Quaneren.Core
 			{
 				Pattern pattern = this._patterns[i];
 				if (Math.Abs(pattern.Constraints.Rotation.Step) >= double.Epsilon &&
-					pattern.Constraints.Rotation.Step < Pattern.RotationConstraint.FreeRotationValue)
+					pattern.Constraints.Rotation.Step < Nesting.Pattern.RotationConstraint.FreeRotationValue)
 				{
 					this._patterns[i] = pattern.With(
 						constraints: pattern.Constraints.With(
 							rotation: pattern.Constraints.Rotation.With(
 								step: new NonnegativeDouble(
-									Pattern.RotationConstraint.FreeRotationValue,
+									Nesting.Pattern.RotationConstraint.FreeRotationValue,
 									1e-5))));
 				}
 			}

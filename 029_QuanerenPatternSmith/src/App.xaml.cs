@@ -212,7 +212,7 @@ public partial class App : Application, IApp, IUniformThemeApp
 		if( docs.Count > 0 )
 		{
 			//only allow save when there are unsaved project documents
-			return docs.Any( d => d.Project.PersistenceState == Project.SavedState.Saved );
+			return docs.Any( d => d.Project.PersistenceState == Project.SavedState.NotPersisted );
 		}
 
 		return false;

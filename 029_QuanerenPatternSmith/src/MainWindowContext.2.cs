@@ -228,7 +228,7 @@ namespace Quaneren.PatternSmith
                                              .ToDictionary(g => g.Id, g => g);
 
             var presentationProject = new PresentationProject(new List<Pattern>(), collection, nests, groups,
-                                                              Project.DefaultToolReferenceMap, Project.SavedState.Normal,
+                                                              Project.DefaultToolReferenceMap, Project.SavedState.Persisted,
                                                               nests[0], nests[0].Material.Template);
             return presentationProject;
         }

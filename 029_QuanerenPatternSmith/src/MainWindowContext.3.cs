@@ -97,7 +97,7 @@ namespace Quaneren.PatternSmith
                         // the first material instance. With no material instances First throws,
                         // and the catch below reports the error.
                         var presentationProject = new PresentationProject(patterns, document.Project.Materials, new[] { new Nest(document.Project.Materials.Instances.First(), Array.Empty<Copy>(), Properties.Resources.Default) },
-                            document.Project.ToolReferences, SavedState.Unspecified);
+                            document.Project.ToolReferences, SavedState.NotPersisted);
                         ProjectFileUtility.SaveAsProject(path, presentationProject, LogHelper, true,
                             ProjectUtilities.GetBitmapSource(presentationProject, ProjectFileSupport.PreviewImageSize, _sourcesService.ToolCollectionSource, AppSettings.Default.ProjectSettings.GetChildSettings<INestSettings>()));
                     });
@@ -167,7 +167,7 @@ namespace Quaneren.PatternSmith
                     {
                         new(defaultMaterialInstance, new List<Copy>(), Presentation.Core.Properties.Resources.Default)
                     };
-                    var project = new PresentationProject(patterns, materialCollection, nests, document.Project.ToolReferences, SavedState.Nonproduction);
+                    var project = new PresentationProject(patterns, materialCollection, nests, document.Project.ToolReferences, SavedState.NotPersisted);
                     SaveAsPsxml(fileName, project);
                 }
                 else if (FileUtilities.HasExtension(fileName, ".cmd"))

@@ -473,7 +473,7 @@ namespace Quaneren.PatternSmith
             document.EditingMode = EditingMode.ProjectEditing;
             // Marks the project unsaved and refreshes the templates cache for the document before
             // the container is released.
-            document.ProjectDefinition.Project.PersistenceState = Project.SavedState.Modified;
+            document.ProjectDefinition.Project.PersistenceState = Project.SavedState.NotPersisted;
             document.ProjectDefinition.TemplatesDataSource.UpdateCache(document);
             CleanupTemplatesContainer();
 
@@ -528,7 +528,7 @@ namespace Quaneren.PatternSmith
                 nests,
                 groups,
                 oldProject.ToolReferences,
-                Project.SavedState.Modified,
+                Project.SavedState.NotPersisted,
                 nests[0],
                 nests[0].Material.Template);
             CreateDocument(Quaneren.Presentation.Core.Properties.Resources.UntitledProjectName, newProject);

@@ -384,7 +384,7 @@ namespace Quaneren.PatternSmith
             // changes are offered for saving.
             if (project.CriticalChangesMadeOnLoad())
             {
-                project.PersistenceState = Core.Project.SavedState.Unsaved;
+                project.PersistenceState = Core.Project.SavedState.NotPersisted;
             }
 
             var document = new ProjectDocument(documentName ?? fileName, project, _sourcesService);
@@ -551,7 +551,7 @@ namespace Quaneren.PatternSmith
             // save them to a real location.
             if (AutoSave.FileNameIsInAutoSaveFolder(source.FileName))
             {
-                document.Project.PersistenceState = Core.Project.SavedState.Unsaved;
+                document.Project.PersistenceState = Core.Project.SavedState.NotPersisted;
             }
 
             // The loader's completion handlers run once, after the editor's first

@@ -299,7 +299,7 @@ namespace Quaneren.Conversion.Psxml
         materialNestInfo.Nests,
         mapGroupGuidToGroups,
         new ReadOnlyDictionary<Layer, ToolReference>(mapLayerToToolReference),
-        Project.SavedState.Saved,
+        Project.SavedState.Persisted,
         onSheetNest,
         onSheetMaterialTemplate);
     }

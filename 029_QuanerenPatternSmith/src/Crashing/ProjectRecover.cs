@@ -137,7 +137,7 @@ namespace Quaneren.PatternSmith.Crashing
             string path = Path.Combine(ApplicationContainer.RecoveryPath, recoveryFile);
             bool failedRecovery = false;
             // An unchanged project needs no copy; the original file is reopened instead.
-            bool loadOriginal = document.Project.PersistenceState == Project.SavedState.Saved;
+            bool loadOriginal = document.Project.PersistenceState == Project.SavedState.Persisted;
             int index = _contextForRecoveryPattern is null ? -1 : document.Project.Patterns.IndexOf(_contextForRecoveryPattern.OriginalPattern);
             if(!loadOriginal)
             {
@@ -328,7 +328,7 @@ namespace Quaneren.PatternSmith.Crashing
             ProjectDocument document = _context.CreateDocument(originalFile, helper.Project);
             if(helper.IsRecoveryFile)
             {
-                ((Project)document.Project).PersistenceState = Project.SavedState.Modified;
+                ((Project)document.Project).PersistenceState = Project.SavedState.NotPersisted;
                 try
                 {
                     // migrate any attached template data to new project

@@ -152,7 +152,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             Project.RequestNestLengthAdaptation = adaptation;
             // mark the project as dirty so the changed setting gets saved
-            Project.PersistenceState = Core.Project.SavedState.Dirty;
+            Project.PersistenceState = Core.Project.SavedState.NotPersisted;
         }
 
         /// <summary>

@@ -618,7 +618,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             var icon = FileIcons.GetPageIconFileImageName(FileName, "New");
             // The reload question depends on whether the project has unsaved changes.
-            var reloadQuestion = Project.PersistenceState == Quaneren.Core.Project.SavedState.Unsaved;
+            var reloadQuestion = Project.PersistenceState == Quaneren.Core.Project.SavedState.NotPersisted;
 
             switch (ProjectChangedDialog.ShowDialog(reloadQuestion, icon))
             {
