@@ -1,4 +1,3 @@
-using Quaneren.Core.Nesting.AutoNest;
 
 namespace Quaneren.Core.Nesting
 {

@@ -3,8 +3,8 @@ using System;
 using System.IO.Compression;
 using GalaSoft.MvvmLight;
 using Quaneren.Core.Serialization;
-using static ScaposSettingsXml.Constants;
-using ScaposSettingsXml;
+using static Quaneren.Core.Nesting.ScaposSettingsXml.Constants;
+using static Quaneren.Core.Nesting.ScaposSettingsXml;
 
 namespace Quaneren.Core.Nesting
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Quaneren.Core.ExceptionHandling;
 
 namespace Quaneren.Core.Nesting.Grades
 {

@@ -3,8 +3,15 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Reflection;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO.Compression;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Quaneren.Core.Nesting.MaterialLibrary.TaskStates;
 using Quaneren.Core.Exceptions;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Materials;
@@ -219,6 +226,382 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 
 		#endregion Methods
 
+		#region Load & Save
+
+		/// <summary>
+		/// The archive entry holding the library's group tree.
+		/// </summary>
+		public static readonly string LibraryEntryName = "Library.xml";
+		/// <summary>
+		/// Textures are stored as "Textures\&lt;material id&gt;&lt;extension&gt;".
+		/// </summary>
+		public static readonly string TexturesBaseEntryName = "Textures";
+		/// <summary>
+		/// Thumbnails are stored as "Thumbnails\&lt;material id&gt;.png".
+		/// </summary>
+		public static readonly string ThumbnailsBaseEntryName = "Thumbnails";
+		public static readonly int MaximumThumbnailWidth = 64;
+		public static readonly int MaximumThumbnailHeight = 64;
+
+		/// <summary>
+		/// Guards the archive file; every read and write of it goes through this lock.
+		/// </summary>
+		private object _archiveLock = new object();
+
+		/// <summary>
+		/// The deserializer does not run constructors or field initializers, so the lock would be
+		/// null after Load without this.
+		/// </summary>
+		[OnDeserialized]
+		private void OnDeserialized( StreamingContext context )
+		{
+			_archiveLock = new object();
+		}
+
+		/// <summary>
+		/// The library written as XML, with the namespace prefixes declared once on the root.
+		/// </summary>
+		private byte[] GetLibraryXml()
+		{
+			var serializer = GetSerializer();
+			using ( var stream = new MemoryStream() )
+			{
+				using ( var writer = XmlDictionaryWriter.CreateTextWriter( stream, Encoding.UTF8, false ) )
+				{
+					serializer.WriteStartObject( writer, this );
+					writer.WriteAttributeString( "xmlns", "a1", null, "http://quaneren.com/xml" );
+					writer.WriteAttributeString( "xmlns", "a2", null, NestingXMLNamespaces.MATERIAL_TEMPLATE );
+					serializer.WriteObjectContent( writer, this );
+					serializer.WriteEndObject( writer );
+				}
+				return stream.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Reads the library from an open archive; null when the archive has no library entry.
+		/// </summary>
+		public static Library GetLibrary( ZipArchive archive )
+		{
+			var libraryEntry = archive.GetEntry( LibraryEntryName );
+			if ( libraryEntry == null )
+				return null;
+
+			using ( var libraryEntryStream = libraryEntry.Open() )
+			{
+				return (Library) GetSerializer().ReadObject( libraryEntryStream );
+			}
+		}
+
+		/// <summary>
+		/// Returns null when the file exists but cannot be read or parsed. A missing file or a
+		/// missing library entry gives a new library with the default tree, which is saved at once
+		/// to that path.
+		/// </summary>
+		public static Library Load( string archivePath )
+		{
+			if ( File.Exists( archivePath ) )
+			{
+				try
+				{
+					using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Read ) )
+					{
+						var library = GetLibrary( archive );
+						if ( library != null )
+							return library;
+					}
+				}
+				catch ( Exception )
+				{
+					return null;
+				}
+			}
+
+			var newLibrary = new Library();
+			newLibrary.Save( archivePath, false );
+			return newLibrary;
+		}
+
+		/// <summary>
+		/// Writes the group tree into the archive, keeping its textures and thumbnails. The tree is
+		/// written to XML at once, so later changes do not reach a save still running on the
+		/// background thread.
+		/// </summary>
+		public void Save( string archivePath, bool useBackgroundThread = true )
+		{
+			var libraryXml = GetLibraryXml();
+			if ( useBackgroundThread )
+				Task.Factory.StartNew( () => WriteLibraryEntry( archivePath, libraryXml ) );
+			else
+				WriteLibraryEntry( archivePath, libraryXml );
+		}
+
+		private void WriteLibraryEntry( string archivePath, byte[] libraryXml )
+		{
+			lock ( _archiveLock )
+			{
+				var mode = File.Exists( archivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
+				using ( var archive = ZipFile.Open( archivePath, mode ) )
+				{
+					// A zip may hold two entries with the same name, so the old entry goes first.
+					archive.GetEntry( LibraryEntryName )?.Delete();
+
+					var libraryEntry = archive.CreateEntry( LibraryEntryName, CompressionLevel.Optimal );
+					using ( var libraryEntryStream = libraryEntry.Open() )
+					{
+						libraryEntryStream.Write( libraryXml, 0, libraryXml.Length );
+					}
+				}
+			}
+		}
+
+		#endregion Load & Save
+
+		#region Textures
+
+		private static string GetTextureEntryName( string materialId )
+		{
+			return TexturesBaseEntryName + "\\" + materialId;
+		}
+
+		private static string GetThumbnailEntryName( string materialId )
+		{
+			return ThumbnailsBaseEntryName + "\\" + materialId + ".png";
+		}
+
+		/// <summary>
+		/// The texture of a material, whatever its extension; null when there is none. Names match
+		/// without case.
+		/// </summary>
+		public static ZipArchiveEntry GetTextureEntry( ZipArchive archive, string materialId )
+		{
+			var baseName = GetTextureEntryName( materialId );
+			return archive.Entries.FirstOrDefault( e =>
+				e.FullName.StartsWith( baseName, StringComparison.OrdinalIgnoreCase ) &&
+				string.Equals( Path.GetFileNameWithoutExtension( e.FullName.Substring( TexturesBaseEntryName.Length + 1 ) ), materialId, StringComparison.OrdinalIgnoreCase ) );
+		}
+
+		public static ZipArchiveEntry GetThumbnailEntry( ZipArchive archive, string materialId )
+		{
+			var name = GetThumbnailEntryName( materialId );
+			return archive.Entries.FirstOrDefault( e => string.Equals( e.FullName, name, StringComparison.OrdinalIgnoreCase ) );
+		}
+
+		private T ReadArchive<T>( string archivePath, Func<ZipArchive, T> read )
+		{
+			lock ( _archiveLock )
+			{
+				if ( !File.Exists( archivePath ) )
+					return default( T );
+
+				using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Read ) )
+				{
+					return read( archive );
+				}
+			}
+		}
+
+		public bool HasTexture( string archivePath, string materialId )
+		{
+			return ReadArchive( archivePath, a => GetTextureEntry( a, materialId ) != null );
+		}
+
+		/// <summary>
+		/// The texture's extension including its dot, such as ".png"; null without a texture.
+		/// </summary>
+		public string GetTextureExtension( string archivePath, string materialId )
+		{
+			return ReadArchive( archivePath, a =>
+			{
+				var entry = GetTextureEntry( a, materialId );
+				return entry == null ? null : Path.GetExtension( entry.FullName );
+			} );
+		}
+
+		/// <summary>
+		/// Writes the texture to the file, overwriting it; false without a texture.
+		/// </summary>
+		public bool ExtractTexture( string archivePath, string materialId, string filePath )
+		{
+			return ReadArchive( archivePath, a =>
+			{
+				var entry = GetTextureEntry( a, materialId );
+				if ( entry == null )
+					return false;
+
+				entry.ExtractToFile( filePath, true );
+				return true;
+			} );
+		}
+
+		/// <summary>
+		/// The material's thumbnail; null when it has none or it cannot be decoded.
+		/// </summary>
+		public ImageSource GetThumbnail( string archivePath, string materialId )
+		{
+			return ReadArchive( archivePath, a =>
+			{
+				var entry = GetThumbnailEntry( a, materialId );
+				if ( entry == null )
+					return null;
+
+				using ( var entryStream = entry.Open() )
+				{
+					return (ImageSource) entryStream.LoadAsImage().Image;
+				}
+			} );
+		}
+
+		private static void RemoveTextureEntries( ZipArchive archive, string materialId )
+		{
+			GetTextureEntry( archive, materialId )?.Delete();
+			GetThumbnailEntry( archive, materialId )?.Delete();
+		}
+
+		private static void CopyEntry( ZipArchive archive, ZipArchiveEntry source, string entryName, CompressionLevel compressionLevel )
+		{
+			using ( var buffer = new MemoryStream() )
+			{
+				using ( var sourceStream = source.Open() )
+				{
+					sourceStream.CopyTo( buffer );
+				}
+
+				var entry = archive.CreateEntry( entryName, compressionLevel );
+				using ( var entryStream = entry.Open() )
+				{
+					buffer.Position = 0;
+					buffer.CopyTo( entryStream );
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gives the destination material a copy of the source's texture and thumbnail, replacing
+		/// what it had.
+		/// </summary>
+		public void CloneTexture( string archivePath, string sourceId, string destinationId )
+		{
+			lock ( _archiveLock )
+			{
+				using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Update ) )
+				{
+					var texture = GetTextureEntry( archive, sourceId );
+					if ( texture == null )
+						return;
+
+					var thumbnail = GetThumbnailEntry( archive, sourceId );
+					var textureName = GetTextureEntryName( destinationId ) + Path.GetExtension( texture.FullName );
+
+					RemoveTextureEntries( archive, destinationId );
+					CopyEntry( archive, texture, textureName, CompressionLevel.Optimal );
+					if ( thumbnail != null )
+						CopyEntry( archive, thumbnail, GetThumbnailEntryName( destinationId ), CompressionLevel.NoCompression );
+				}
+			}
+		}
+
+		private void UpdateTexturesTask( object state )
+		{
+			var typedState = (TexturesUpdateTaskState) state;
+			lock ( _archiveLock )
+			{
+				var mode = File.Exists( typedState.ArchivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
+				using ( var archive = ZipFile.Open( typedState.ArchivePath, mode ) )
+				{
+					RemoveTextureEntries( archive, typedState.OldMaterialId );
+					RemoveTextureEntries( archive, typedState.NewMaterialId );
+
+					if ( !typedState.HasImage )
+						return;
+
+					// The texture keeps the bytes and the extension of the file it came from.
+					var extension = typedState.ImageUriSource != null && typedState.ImageUriSource.IsFile
+						? Path.GetExtension( typedState.ImageUriSource.LocalPath )
+						: ".png";
+					var textureEntry = archive.CreateEntry( GetTextureEntryName( typedState.NewMaterialId ) + extension, typedState.CompressionLevel );
+					using ( var textureStream = textureEntry.Open() )
+					{
+						if ( typedState.ImageUriSource != null && typedState.ImageUriSource.IsFile )
+						{
+							using ( var file = File.OpenRead( typedState.ImageUriSource.LocalPath ) )
+								file.CopyTo( textureStream );
+						}
+						else
+						{
+							typedState.ImageStreamSource.Position = 0;
+							typedState.ImageStreamSource.CopyTo( textureStream );
+						}
+					}
+
+					if ( typedState.ThumbnailImage == null )
+						return;
+
+					var encoder = new PngBitmapEncoder();
+					encoder.Frames.Add( BitmapFrame.Create( typedState.ThumbnailImage ) );
+					var thumbnailEntry = archive.CreateEntry( GetThumbnailEntryName( typedState.NewMaterialId ), CompressionLevel.NoCompression );
+					using ( var thumbnailStream = thumbnailEntry.Open() )
+					{
+						encoder.Save( thumbnailStream );
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Replaces the texture of the old id by the image, stored under the new id, together with a
+		/// thumbnail of at most MaximumThumbnailWidth by MaximumThumbnailHeight. A null image only
+		/// removes the texture. The archive is written on a background task.
+		/// </summary>
+		public void UpdateTexture( string archivePath, CompressionLevel compressionLevel, string oldMaterialId, string newMaterialId, ImageSource imageSource )
+		{
+			var image = imageSource as BitmapImage;
+			BitmapImage thumbnail = null;
+			if ( image != null )
+			{
+				var scale = Math.Min( 1.0, Math.Min( MaximumThumbnailWidth / (double) image.PixelWidth, MaximumThumbnailHeight / (double) image.PixelHeight ) );
+				var width = Math.Max( 1, (int) Math.Round( image.PixelWidth * scale ) );
+				var height = Math.Max( 1, (int) Math.Round( image.PixelHeight * scale ) );
+				var result = image.UriSource != null
+					? image.UriSource.LoadAsImage( configurator: i => { i.DecodePixelWidth = width; i.DecodePixelHeight = height; } )
+					: image.StreamSource.LoadAsImage( configurator: i => { i.DecodePixelWidth = width; i.DecodePixelHeight = height; } );
+				thumbnail = result.Image;
+			}
+
+			Task.Factory.StartNew( UpdateTexturesTask, new TexturesUpdateTaskState( archivePath, compressionLevel, oldMaterialId, newMaterialId, image, thumbnail ) );
+		}
+
+		private void RemoveTexturesTask( object state )
+		{
+			var typedState = (TexturesRemoveTaskState) state;
+			lock ( _archiveLock )
+			{
+				if ( !File.Exists( typedState.ArchivePath ) )
+					return;
+
+				using ( var archive = ZipFile.Open( typedState.ArchivePath, ZipArchiveMode.Update ) )
+				{
+					foreach ( var materialId in typedState.MaterialIds )
+						RemoveTextureEntries( archive, materialId );
+				}
+			}
+		}
+
+		/// <summary>
+		/// Removes the texture and thumbnail on a background task.
+		/// </summary>
+		public void RemoveTexture( string archivePath, string materialId )
+		{
+			RemoveTextures( archivePath, new[] { materialId } );
+		}
+
+		public void RemoveTextures( string archivePath, IEnumerable<string> materialIds )
+		{
+			Task.Factory.StartNew( RemoveTexturesTask, new TexturesRemoveTaskState( archivePath, materialIds ) );
+		}
+
+		#endregion Textures
+
 		#region Properties
 
 		/// <summary>
@@ -251,6 +634,14 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		/// The default template group.
 		/// </summary>
 		public static readonly string DefaultGroupName = "Default";
+		/// <summary>
+		/// The group that materials read from PSXML files are added to.
+		/// </summary>
+		public static readonly string PsxmlGroupName = "Psxml";
+		/// <summary>
+		/// The group that materials taken from projects are added to.
+		/// </summary>
+		public static readonly string ProjectGroupName = "Project";
 
 		/// <summary>
 		/// The member name "Root" is part of the saved file format; renaming it would stop existing

@@ -169,11 +169,11 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 				// Returns a clone so callers can't change the stored default. On any failure it
 				// builds a fresh default template.
 				var material = Default.Library?.Root.GetMaterial(Library.DefaultMaterialId);
-				return material != null ? material.Clone() : Library.MakeDefaultMaterialTemplate();
+				return material != null ? material.Clone() : Library.GetDefaultMaterialTemplate();
 			}
 			catch (Exception)
 			{
-				return Library.MakeDefaultMaterialTemplate();
+				return Library.GetDefaultMaterialTemplate();
 			}
 		}
 

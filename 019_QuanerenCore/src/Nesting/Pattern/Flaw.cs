@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Geometry;
-using Quaneren.Tools;
 
 namespace Quaneren.Core.Nesting.Pattern
 {

@@ -3,8 +3,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Nesting;
-using Quaneren.Core.Persistence;
-using Quaneren.Tools;
 using Constraint = Quaneren.Core.Nesting.Pattern.Constraint;
 
 namespace Quaneren.Core.Nesting.Pattern

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Tools;
 
 namespace Quaneren.Core.Nesting.Pattern
 {
