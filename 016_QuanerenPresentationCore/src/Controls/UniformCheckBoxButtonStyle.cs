@@ -13,5 +13,10 @@ namespace Quaneren.Presentation.Core.Controls
         ExternalContentSwitch,
 
         InternalContentSwitch,
+
+        /// <summary>
+        /// The box beside the content, measured from both (see UniformCheckBox.MeasureOverride).
+        /// </summary>
+        Button,
     }
 }

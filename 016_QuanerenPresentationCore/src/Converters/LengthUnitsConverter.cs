@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Quaneren.Core;
+using LengthConverter = Quaneren.Core.LengthConverter;
 
 namespace Quaneren.Presentation.Core.Converters
 {

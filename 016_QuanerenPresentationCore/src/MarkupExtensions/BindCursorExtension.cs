@@ -187,7 +187,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
         /// Convenience method for code-behind. The kind of result depends on serviceProvider, as
         /// described in BindCursorCacher.
         /// </summary>
-        public static object Get(string name, IServiceProvider serviceProvider)
+        public static object Get(string name, IServiceProvider serviceProvider = null)
         {
             return new BindCursorExtension(name).ProvideValue(serviceProvider);
         }

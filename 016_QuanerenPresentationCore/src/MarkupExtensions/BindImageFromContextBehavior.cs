@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
         /// <summary>
         /// A null result, from an unknown name or size, changes nothing on the element.
         /// </summary>
-        private void TrySetImageOnElement(IContextWithBindImage context)
+        private void TrySetImageOnElement(Quaneren.Core.IContextWithBindImage context)
         {
             var result = BindImageExtension.Get(context.ImageName, context.ImageWidth, context.ImageHeight, this);
             // Known control types are handled first; order matters only if one of these types
@@ -144,14 +144,14 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
             // not.
             if (e.PropertyName == "ImageName")
             {
-                if (sender is IContextWithBindImage context)
+                if (sender is Quaneren.Core.IContextWithBindImage context)
                 {
                     TrySetImageOnElement(context);
                 }
             }
         }
 
-        private void TryRegisterPropertyChangeEvent(IContextWithBindImage context, bool register)
+        private void TryRegisterPropertyChangeEvent(Quaneren.Core.IContextWithBindImage context, bool register)
         {
             // Only ObservableObject contexts are watched, so other implementations get the image
             // once and no updates.
@@ -173,12 +173,12 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
         {
             // Unhooking the old context first keeps it from keeping this behavior alive or
             // refreshing a control it no longer feeds.
-            if (e.OldValue is IContextWithBindImage oldContext)
+            if (e.OldValue is Quaneren.Core.IContextWithBindImage oldContext)
             {
                 TryRegisterPropertyChangeEvent(oldContext, false);
             }
 
-            if (!(e.NewValue is IContextWithBindImage newContext))
+            if (!(e.NewValue is Quaneren.Core.IContextWithBindImage newContext))
             {
                 return;
             }
@@ -200,7 +200,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
             base.OnAttached();
 
             AssociatedObject.DataContextChanged += AssociatedObject_DataContextChanged;
-            if (!(AssociatedObject.DataContext is IContextWithBindImage context))
+            if (!(AssociatedObject.DataContext is Quaneren.Core.IContextWithBindImage context))
             {
                 return;
             }
@@ -214,7 +214,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
 
         protected override void OnDetaching()
         {
-            if (AssociatedObject.DataContext is IContextWithBindImage context)
+            if (AssociatedObject.DataContext is Quaneren.Core.IContextWithBindImage context)
             {
                 TryRegisterPropertyChangeEvent(context, false);
             }

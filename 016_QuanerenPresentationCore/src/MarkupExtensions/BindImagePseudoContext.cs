@@ -5,7 +5,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
     /// <summary>
     /// Makes a fixed image name and size available as an image context.
     /// </summary>
-    public class BindImagePseudoContext : ObservableObject, IContextWithBindImage
+    public class BindImagePseudoContext : ObservableObject, Quaneren.Core.IContextWithBindImage
     {
         public BindImagePseudoContext(string name, int width, int height)
         {

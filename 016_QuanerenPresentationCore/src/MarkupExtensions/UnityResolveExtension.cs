@@ -60,7 +60,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
 
             // A blank name is treated as unnamed, resolving the default registration.
             return !string.IsNullOrWhiteSpace(TargetName)
-                ? container.Resolve(TargetType, TargetName)
+                ? ((IUnityContainer)container).Resolve(TargetType, TargetName)
                 : container.Resolve(TargetType);
         }
 

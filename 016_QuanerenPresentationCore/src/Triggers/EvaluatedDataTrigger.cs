@@ -1,4 +1,5 @@
 using Microsoft.Expression.Interactivity.Core;
+using DataTrigger = Microsoft.Expression.Interactivity.Core.DataTrigger;
 using System;
 using System.Windows;
 

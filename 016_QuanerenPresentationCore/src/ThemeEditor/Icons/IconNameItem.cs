@@ -8,6 +8,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Icons
 
     using Quaneren.Core;
     using Quaneren.Presentation.Core.MarkupExtensions;
+    using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 
     /// <summary>
     /// Represents an item in a list containing an image that is part of the application and the
