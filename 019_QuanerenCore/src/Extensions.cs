@@ -109,7 +109,7 @@ namespace Quaneren.Core {
         /// Edits the list in place and returns it. Each point is compared with the point kept
         /// before it, and removal stops once the count falls below minimumPoints.
         /// </summary>
-        public static List<Point2d> RemoveOverlappingPoints(this List<Point2d> points, double tolerance, int minimumPoints = 1) {
+        public static List<Point2d> RemoveOverlappingPoints(this List<Point2d> points, double tolerance = 0.001, int minimumPoints = 1) {
             for (int i = 1; i < points.Count && points.Count >= minimumPoints; ) {
                 if (points[i].IsWithinCircle(points[i - 1], tolerance))
                     points.RemoveAt(i);

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using static Quaneren.Core.Serialization.AtomicBuilder;
 using static Quaneren.Core.Serialization.AtomicReader;
-using static Quaneren.Core.Serialization.AtomicWriter;
 
 
 namespace Quaneren.Core

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
-using Quaneren.Core.Entities.Asa;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;

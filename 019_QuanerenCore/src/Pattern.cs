@@ -23,7 +23,6 @@ using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Sorting;
 using Quaneren.Core.Slicer;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Profiling;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.ExtendedProperties;
@@ -280,15 +279,15 @@ namespace Quaneren.Core
             RegisterEntityCollectionEvents();
         }
 
-        protected Pattern(
-            EntityCollection entities, Guid group, PerimeterType perimeterType, PerimeterOptions perimeterOptions, PatternConstraintContainer constraints,
+        public Pattern(
+            IEnumerable<Entity> entities, Guid group, PerimeterType perimeterType, PerimeterOptions perimeterOptions, PatternConstraintContainer constraints,
             ExtendedPropertyCollection extendedPatternProperties, Point2d location, double rotation, string name, bool isSelected, PatternFillColorStyle patternFillColorStyle,
             HSLColor patternFillColor, PatternFillColorStyle quotaFillColorStyle, HSLColor quotaFillColor,
             CopyFillColorStyle copyFillColorStyle, HSLColor copyFillColor,
             Poly2d perimeter, PerimeterResult perimeterResult, RectangularBounds bounds, Guid backgroundId, BackgroundPhoto backgroundPhoto,
-            Point2d entityBackgroundPhotoLocation, Point2d localOrigin)
+            Point2d? entityBackgroundPhotoLocation, Point2d? localOrigin)
             : this(
-                entities, group, perimeterType, perimeterOptions, constraints, extendedPatternProperties, location, rotation, name, isSelected, patternFillColorStyle, patternFillColor,
+                entities as EntityCollection ?? new EntityCollection(entities), group, perimeterType, perimeterOptions, constraints, extendedPatternProperties, location, rotation, name, isSelected, patternFillColorStyle, patternFillColor,
                 quotaFillColorStyle, quotaFillColor, copyFillColorStyle, copyFillColor
                 )
         {
@@ -297,8 +296,8 @@ namespace Quaneren.Core
             _bounds = bounds;
             _backgroundId = backgroundId;
             _backgroundPhoto = backgroundPhoto;
-            _entityBackgroundPhotoLocation = entityBackgroundPhotoLocation;
-            _localOrigin = localOrigin;
+            _entityBackgroundPhotoLocation = entityBackgroundPhotoLocation ?? Point2d.Zero;
+            _localOrigin = localOrigin ?? Point2d.Zero;
         }
 
         public Pattern(

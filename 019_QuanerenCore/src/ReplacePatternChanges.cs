@@ -11,7 +11,7 @@ namespace Quaneren.Core
 		public Pattern OldPattern { get; }
 		public Pattern NewPattern { get; }
 		public Dictionary<Nest, Nest> Nests { get; } = new Dictionary<Nest, Nest>();
-		public Dictionary<Pattern.Copy, Pattern.Copy> Copies { get; } = new Dictionary<Pattern.Copy, Pattern.Copy>();
+		public Dictionary<Nesting.Pattern.Copy, Nesting.Pattern.Copy> Copies { get; } = new Dictionary<Nesting.Pattern.Copy, Nesting.Pattern.Copy>();
 		#endregion
 
 		#region Constructors

@@ -290,7 +290,7 @@ public class ArcEntity : CurveEntity
 
         // The allowance side depends on direction: counterclockwise grows the radius, clockwise
         // shrinks it; radius 2, width 0.5 gives 2.5 or 1.5.
-        var radius = Radius + (Direction == CircularDirection.Ccw ? Seam.Width : -Seam.Width);
+        var radius = Radius + (Direction == CircularDirection.Counterclockwise ? Seam.Width : -Seam.Width);
 
         // Keeps the radius positive when the width exceeds the radius of a clockwise arc.
         radius = Max(radius, 0.005);

@@ -9,6 +9,7 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
+using JetBrains.Annotations;
 
 namespace Quaneren.Core.Entities
 {

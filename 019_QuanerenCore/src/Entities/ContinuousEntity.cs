@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Notches;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using static Quaneren.Core.Geometry.ContinuousGeometry;
 using Quaneren.Core.Mathematics;
@@ -212,7 +211,7 @@ namespace Quaneren.Core.Entities
 
         public abstract SplitXEntityCollection SplitX(double x);
 
-        public EntitySplitResult SplitAtIntersections(ContinuousEntity other, double tolerance)
+        public EntitySplitResult SplitAtIntersections(ContinuousEntity other, double tolerance = JoinTolerance)
         {
             if (other == null)
             {
@@ -658,7 +657,7 @@ namespace Quaneren.Core.Entities
             return new LineEntity(seamEntity.Layer, entity.SecondaryLayers, start, end, null, EmptyDynamicEntityCollection);
         }
 
-        public ContinuousEntity GetTrimmedEntity(ContinuousEntity other, JoinStyle joinStyle, TrimStyle trimStyle, double tolerance)
+        public ContinuousEntity GetTrimmedEntity(ContinuousEntity other, JoinStyle joinStyle, TrimStyle trimStyle = TrimStyle.Greedy, double tolerance = 0.005)
         {
             if (joinStyle == JoinStyle.None)
             {
@@ -679,9 +678,9 @@ namespace Quaneren.Core.Entities
                 {
                     case JoinStyle.StartToEnd:
                     case JoinStyle.EndToEnd:
-                        // Heel keeps the first piece. Toe joins every piece except the last back
+                        // Reluctant keeps the first piece. Greedy joins every piece except the last back
                         // into one entity.
-                        chosenPart = trimStyle == TrimStyle.Heel ? result.Result.First() : CombineExcludingLast(result.Result);
+                        chosenPart = trimStyle == TrimStyle.Reluctant ? result.Result.First() : CombineExcludingLast(result.Result);
                         break;
                     case JoinStyle.EquiDistantStartToStart:
                         chosenPart = result.Result.FirstOrDefault(entity => entity.Start.IsWithinCircle(other.Start) && entity.End.IsWithinCircle(other.End))
@@ -694,7 +693,7 @@ namespace Quaneren.Core.Entities
                                      ?? result.Result.Last();
                         break;
                     default:
-                        chosenPart = trimStyle == TrimStyle.Heel ? result.Result.Last() : CombineExcludingFirst(result.Result);
+                        chosenPart = trimStyle == TrimStyle.Reluctant ? result.Result.Last() : CombineExcludingFirst(result.Result);
                         break;
                 }
             }
@@ -1375,7 +1374,7 @@ namespace Quaneren.Core.Entities
             }
         }
 
-        public IEnumerable<Point2d> GetIntersectionPoints(ContinuousEntity intersecter, double tolerance)
+        public IEnumerable<Point2d> GetIntersectionPoints(ContinuousEntity intersecter, double tolerance = JoinTolerance)
         {
             // Strict matches are tried first with a tolerance of at most 1E-12. The loose search
             // only runs when strict finds nothing.
@@ -1505,7 +1504,7 @@ namespace Quaneren.Core.Entities
             var endOffset = distanceB - anchorPoints.Last().Distance;
             // The tolerance on NonnegativeDouble lets a small negative offset caused by rounding
             // pass.
-            return anchor.With(numPoints: anchorPoints.Count, startOffset: new NonnegativeDouble(startOffset, 1E-05), endOffset: new NonnegativeDouble(endOffset, 1E-05));
+            return anchor.With(anchorCount: anchorPoints.Count, distanceFromStart: new NonnegativeDouble(startOffset, 1E-05), distanceFromEnd: new NonnegativeDouble(endOffset, 1E-05));
         }
 
         private IEnumerable<DynamicEntity> GetUpdatedNotchEntities(Interval<double> range)
@@ -1558,7 +1557,7 @@ namespace Quaneren.Core.Entities
                         throw new InvalidEnumArgumentException("Unknown notch distance units value");
                 }
 
-                var position = new Position(newDistance, notch.Position.Placement, notch.Position.DistanceUnits, notch.Position.Side, -1);
+                var position = new Notches.Position(newDistance, notch.Position.Placement, notch.Position.DistanceUnits, notch.Position.Side, -1);
                 var result = notch.WithPosition(position);
 
                 yield return result;

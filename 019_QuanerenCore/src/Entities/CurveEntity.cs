@@ -269,9 +269,9 @@ namespace Quaneren.Core.Entities
                 pp += seamVector;
             }
 
-            // Leading notches point 90 degrees to the left of the tangent and all other sides
+            // Internal notches point 90 degrees to the left of the tangent and all other sides
             // point 90 degrees to the right.
-            double notchAngle = notch.Position.Side == Side.Leading ? ang + (Math.PI / 2.0) : ang - (Math.PI / 2.0);
+            double notchAngle = notch.Position.Side == Notches.Side.Internal ? ang + (Math.PI / 2.0) : ang - (Math.PI / 2.0);
 
             return new Position(pp, notchAngle);
         }

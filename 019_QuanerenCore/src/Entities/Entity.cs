@@ -5,8 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Parsing;
-using Quaneren.Utilities;
 
 namespace Quaneren.Core.Entities
 {
@@ -25,6 +23,11 @@ namespace Quaneren.Core.Entities
 		/// down from it without overflow.
 		/// </summary>
 		public static readonly int PerimeterStartOrder = Int32.MinValue / 2;
+
+		/// <summary>
+		/// Distance within which the end points of two entities count as joined.
+		/// </summary>
+		public const double JoinTolerance = 0.011;
 
 		[DataMember(Name = "Order")]
 		private readonly int _order;

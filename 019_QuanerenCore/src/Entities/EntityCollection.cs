@@ -598,7 +598,7 @@ namespace Quaneren.Core.Entities
             // Circles and ellipses carry their own direction, so area is not used for them.
             if (startDirectedEnt.Entity is CircleEntity circle)
             {
-                if (circle.Direction == GraphDirectedEntityType.End)
+                if (circle.Direction == CircularDirection.Clockwise)
                 {
                     return startDirectedEnt.End;
                 }
@@ -608,7 +608,7 @@ namespace Quaneren.Core.Entities
 
             if (startDirectedEnt.Entity is EllipseEntity ell)
             {
-                if (ell.Direction == GraphDirectedEntityType.End)
+                if (ell.Direction == CircularDirection.Clockwise)
                 {
                     return startDirectedEnt.End;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Quaneren.Core.Entities.Notches;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 
 namespace Quaneren.Core.Entities

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
-using Quaneren.Core.Auxiliary;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Entities.Notches;
-using Quaneren.Core.Entities.Template;
 using Quaneren.Core.Mathematics;
 using System.Runtime.Serialization;
-using Quaneren.Core.Geometry.ContinuousGeometry;
+using static Quaneren.Core.Geometry.ContinuousGeometry;
 
 namespace Quaneren.Core.Entities
 {

@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Mathematics;
 using System.Xml.Serialization;
 using System.Windows;
-using Vector = Quaneren.Core.Mathematics.Vector;
 
 
 namespace Quaneren.Core.Geometry
@@ -447,6 +446,11 @@ namespace Quaneren.Core.Geometry
         public Arc2d(Circle2d circle) : this(circle.Center, circle.Radius, circle.StartAngle, 2 * Math.PI, true)
         {
         }
+
+        /// <summary>
+        /// The full circle this arc lies on.
+        /// </summary>
+        public Circle2d ToCircle() => new Circle2d(this);
 
         //********************************************************************************
         public override double GetClosestTval(Point2d point)

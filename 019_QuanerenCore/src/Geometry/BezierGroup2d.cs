@@ -1,5 +1,4 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Geometry.Measurement;
 using Quaneren.Core.Mathematics;
 using System;
 using System.Collections.Generic;
@@ -380,7 +379,7 @@ namespace Quaneren.Core.Geometry
         {
             get
             {
-                return GetControlPoints(_curves, bez => bez.ControlPoints);
+                return GetControlPoints<Bezier2d>(_curves, bez => bez.ControlPoints);
             }
         }
 
@@ -395,7 +394,7 @@ namespace Quaneren.Core.Geometry
             // segments.
             get
             {
-                return GetControlPoints(_curves, bez => bez.ControlPoints).ToList().AsReadOnly();
+                return GetControlPoints<Bezier2d>(_curves, bez => bez.ControlPoints).ToList().AsReadOnly();
             }
             // Only deserialization sets this; it may run before any constructor code, which is why
             // _curves can still be null here.
@@ -489,7 +488,7 @@ namespace Quaneren.Core.Geometry
         /// </summary>
         public virtual BezierGroup2d Expand(
             double distance,
-            bool trimSelfIntersections)
+            bool trimSelfIntersections = true)
         {
             var asPoly = GetPoly(Bezier2d.OffsetDeviation);
             // A two-point polyline is a straight segment, so a plain line offset is used instead

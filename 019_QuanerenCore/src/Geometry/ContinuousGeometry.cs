@@ -24,7 +24,7 @@ namespace Quaneren.Core.Geometry
 
         public enum IntersectionStyle
         {
-            Loose, Strict
+            Loose, Strict, Touch, Lazy, Exclusive
         }
 
         /// <summary>

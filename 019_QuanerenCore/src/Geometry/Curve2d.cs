@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using Quaneren.Core.Extensions.LinqExtensions;
 using Quaneren.Core.Mathematics;
 using JetBrains.Annotations;
 
@@ -356,7 +355,7 @@ namespace Quaneren.Core.Geometry
             {
                 return new ReadOnlyCollection<double>(new List<double>());
             }
-            switch (curve)
+            switch ((ContinuousGeometry)curve)
             {
                 case LineCurve2d lineCurve2d:
                     return GetIntersectionTvals(lineCurve2d, tolerance);
@@ -862,7 +861,7 @@ namespace Quaneren.Core.Geometry
         /// appended, so SplitCore always gets strictly increasing end parameters that finish at 1.
         /// With no usable values, a single clone is returned.
         /// </summary>
-        public List<Curve2d> Split(double[] tValues)
+        public List<Curve2d> Split(params double[] tValues)
         {
             List<Curve2d> results = new List<Curve2d>();
             if (tValues.Length == 0)

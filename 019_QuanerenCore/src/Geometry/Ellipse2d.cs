@@ -1,4 +1,3 @@
-using Quaneren.Core.Bezier;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Mathematics;
 using System;

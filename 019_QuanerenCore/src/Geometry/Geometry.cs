@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Quaneren.Core.Entities;
-using GalriLio.Utilities.Core;
 
 namespace Quaneren.Core.Geometry
 {

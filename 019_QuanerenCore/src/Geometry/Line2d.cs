@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using GalriLio.Utilities.Core;
 
 
 namespace Quaneren.Core.Geometry

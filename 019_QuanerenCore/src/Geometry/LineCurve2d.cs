@@ -171,7 +171,7 @@ namespace Quaneren.Core.Geometry
 			Point2d ptInt;
 			var intCode = _ln.Intersection(ln, out ptInt);
 			
-			if(intCode == IntersectionCode.Invalid)
+			if(intCode == IntersectionCode.InputWasPoint)
 			{
 				return (new double[0]);
 			}
@@ -277,7 +277,7 @@ namespace Quaneren.Core.Geometry
 		public override RoCValue CurvaturePair(double t)
 		{
 			// A straight segment has no curvature, so the pair is fixed.
-			return new RoCValue(1.0, 0.0);
+			return new RoCValue(0.0, 1.0);
 		}
 		
 		/// <summary>

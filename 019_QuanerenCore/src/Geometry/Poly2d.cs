@@ -851,10 +851,10 @@ namespace Quaneren.Core.Geometry
                 i++;
                 Point2d ptInt;
                 IntersectionCode intCode = segment.Intersection(line, out ptInt);
-                // test sees every code except None. A point off the segment is kept only for the
+                // test sees every code except InputWasPoint. A point off the segment is kept only for the
                 // end segments: from the first when nearer segment.A, from the last when nearer
                 // segment.B. So the poly acts as if extended past its two ends.
-                if ((intCode != IntersectionCode.None) && test(intCode))
+                if ((intCode != IntersectionCode.InputWasPoint) && test(intCode))
                 {
                     if ((intCode == IntersectionCode.OnA) || (intCode == IntersectionCode.OnAandB))
                     {
@@ -1871,7 +1871,7 @@ namespace Quaneren.Core.Geometry
             return GetSegment(ClosestSegment(point)).ClosestCurvePoint(point);
         }
 
-        public IEnumerable<Poly2d> Split(double[] fractions)
+        public IEnumerable<Poly2d> Split(params double[] fractions)
         {
             // Duplicates are removed and the fractions sorted, so each split point is handled
             // once, in path order. Fractions outside 0 to 1 fall in no segment's range.

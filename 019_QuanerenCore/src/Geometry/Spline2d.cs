@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using Quaneren.Core.Primitives;
 using static Quaneren.Core.Geometry.BezierGroup2d;
 using System.Collections.ObjectModel;
 
@@ -23,7 +22,7 @@ namespace Quaneren.Core.Geometry
 	{
 		private readonly bool _isClosed;
 
-		public Spline2d( IEnumerable<Point2d> points, bool isClosed ) // takes the points and creates splines between them
+		public Spline2d( IEnumerable<Point2d> points, bool isClosed = false ) // takes the points and creates splines between them
 		{
 			var pointsList = points as List<Point2d> ?? points.ToList();
 
@@ -311,7 +310,7 @@ namespace Quaneren.Core.Geometry
 		{
 			var resultPointList = controlPoints.ToList();
 			var reflectionedPoint = new Transform2d();
-			reflectionedPoint.Rotate( startTangentPoint.Angle - Constants.TWO_PI / 2.0 );
+			reflectionedPoint.Rotate( startTangentPoint.Angle - CallabexMath.TwoPi / 2.0 );
 			reflectionedPoint.Translate( start.X, start.Y );
 			var extension = reflectionedPoint.Transform( new Point2d( extensionLength, 0 ) );
 			// remove first control point and replace

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
+using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Core.Graphs
 {

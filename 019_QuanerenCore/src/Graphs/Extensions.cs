@@ -152,8 +152,8 @@ namespace Quaneren.Core.Graphs
             Point2d startPoint,
             DirectionOptimization directionOptimization)
         {
-            // With DirectionOptimization.None every entity keeps its given direction.
-            if (directionOptimization != DirectionOptimization.None)
+            // With DirectionOptimization.EnforceDirection every entity keeps its given direction.
+            if (directionOptimization != DirectionOptimization.EnforceDirection)
             {
                 // if this is a chained entity, attempt to order it to be optimally chained with the previous one
                 if (previousEntity != null)

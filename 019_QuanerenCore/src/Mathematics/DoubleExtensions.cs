@@ -18,7 +18,11 @@ namespace Quaneren.Core.Mathematics
 			return double.TryParse(s, NumberStyles.AllowDecimalPoint | NumberStyles.Float | NumberStyles.AllowThousands, culture, out result);
 		}
 
-		public static double ConstrainAngle(this double angle, bool isRadians)
+		public static double ToDegrees(this double radians) => CallabexMath.ToDegrees(radians);
+
+		public static double ToRadians(this double degrees) => CallabexMath.ToRadians(degrees);
+
+		public static double ConstrainAngle(this double angle, bool isRadians = true)
 		{
 			// Result lies in [0, tau); a negative exact multiple gives tau instead of 0.
 			double tau = isRadians ? MathUtils.Tau : 360;

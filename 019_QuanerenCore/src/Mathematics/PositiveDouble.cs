@@ -29,7 +29,7 @@ namespace Quaneren.Core.Mathematics
 			return d._value;
 		}
 
-		public static explicit operator PositiveDouble(double d)
+		public static implicit operator PositiveDouble(double d)
 		{
 			if (d <= 0)
 				throw new ArgumentException("Value must be greater than zero.");

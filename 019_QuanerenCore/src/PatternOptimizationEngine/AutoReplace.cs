@@ -6,7 +6,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.PatternOptimizationEngine.Entities;
 using Quaneren.Core.Graphs;
 using Quaneren.Core.Properties;
 using Quaneren.Core.Tools;
@@ -308,14 +307,14 @@ namespace Quaneren.Core.PatternOptimizationEngine
                 data.ProcessNotificationSource.ProgressValue = 100;
             }
 
-            var newPattern = pattern.With(entities: newEntitiesToKeep3, perimeter: PerimeterType.Derived)
+            var newPattern = pattern.With(entities: newEntitiesToKeep3, perimeterType: PerimeterType.Derived)
                 .WithCounterClockwisePerimeter();
 
             // A derived perimeter that cannot be built is replaced by the bounding box, so the
             // pattern always has a usable perimeter.
             if (newPattern.HasInvalidDerivedPerimeter(out _))
             {
-                newPattern = newPattern.With(perimeter: PerimeterType.Box);
+                newPattern = newPattern.With(perimeterType: PerimeterType.Box);
             }
             return newPattern;
         }
@@ -391,7 +390,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
             }
 
             var replacedOptimizedPattern = pattern
-                .With(entities: collection, perimeter: PerimeterType.Derived)
+                .With(entities: collection, perimeterType: PerimeterType.Derived)
                 .WithCounterClockwisePerimeter();
 
             // With rejoining on, the optimized result is joined again and then split at the corner
@@ -403,7 +402,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
                 {
                     rebreakCollection = BreakPolyLinesAtAngle(rebreakCollection, _curConfig.Breakpoints.CornerAngle);
 
-                    replacedOptimizedPattern = replacedOptimizedPattern.With(entities: rebreakCollection, perimeter: PerimeterType.Derived)
+                    replacedOptimizedPattern = replacedOptimizedPattern.With(entities: rebreakCollection, perimeterType: PerimeterType.Derived)
                         .WithCounterClockwisePerimeter();
                 }
             }
@@ -417,7 +416,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
 
             if (replacedOptimizedPattern.HasInvalidDerivedPerimeter(out _))
             {
-                replacedOptimizedPattern = replacedOptimizedPattern.With(perimeter: PerimeterType.Box);
+                replacedOptimizedPattern = replacedOptimizedPattern.With(perimeterType: PerimeterType.Box);
             }
             return replacedOptimizedPattern;
         }

@@ -1,8 +1,6 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Messages;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.PatternOptimizationEngine.Graphs;
 using Quaneren.Core.Graphs;
 
 namespace Quaneren.Core.PatternOptimizationEngine

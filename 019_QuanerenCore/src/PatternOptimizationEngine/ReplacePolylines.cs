@@ -141,7 +141,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
                         // when that fit fails too.
                         if (beg is null)
                             MakeSpline(info, config.Smoothing.Curves.MaxDeviation);
-                        else if (config.Smoothing.ReplacementMode == ADUSchema.ConfigurationSchemaV1.Drip.DriplingConfig.CurvesReplacementMode.OutputSpline)
+                        else if (config.Smoothing.ReplacementMode == AutomaticReplacementSmoothing.ReplaceMode.Spline)
                         {                            
                             // If no spline approximation is found, ReplacementEntity stays null
                             // and the Bézier group is dropped.

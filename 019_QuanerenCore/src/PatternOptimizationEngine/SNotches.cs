@@ -1,5 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.ContinuousEntity;
+using static Quaneren.Core.Entities.ContinuousEntity;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
@@ -126,7 +126,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
                         // layer. First throws if the map has neither.
                         var first = toolMap.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Notch).Key ?? toolMap.First(p => p.Value.ProcessType == ProcessType.Cut).Key;
 
-                        newdynEntCollection.Add(new Notch(sourceLayer: first, style: Style.Slit, length: length2, width: gen_nt, position: new Position(0.0, Placement.Start, DistanceUnits.Native, Side.Internal, -1)));
+                        newdynEntCollection.Add(new Notch(layer: first, style: Style.Slit, depth: length2, width: gen_nt, position: new Entities.Notches.Position(0.0, Placement.Start, DistanceUnits.Native, Side.Internal, -1)));
                     }
 
                     // The end of the outline is checked the same way, using the outline shortened
@@ -194,7 +194,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
                             lastOptimalPointInPatternsetPotentialSet.RemoveAt(lastOptimalPointInPatternsetPotentialSet.Count - 1);
                             var length2 = new PositiveDouble(bc.DistanceTo(Point2d.Zero));
                             var first = toolMap.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Notch).Key ?? toolMap.First(p => p.Value.ProcessType == ProcessType.Cut).Key;
-                            newdynEntCollection.Add(new Notch(sourceLayer: first, style: Style.Slit, length: length2, width: gen_nt, position: new Position(0.0, Placement.End, DistanceUnits.Native, Side.Internal, -1)));
+                            newdynEntCollection.Add(new Notch(layer: first, style: Style.Slit, depth: length2, width: gen_nt, position: new Entities.Notches.Position(0.0, Placement.End, DistanceUnits.Native, Side.Internal, -1)));
                         }
                     }
 

@@ -1,5 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.ContinuousEntity;
+using static Quaneren.Core.Entities.ContinuousEntity;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
@@ -179,7 +179,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
                         var pnt = new PositiveDouble(actualLength);
                         var first = toolMap.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Notch).Key ?? toolMap.First(p => p.Value.ProcessType == ProcessType.Cut).Key;
 
-                        var n = new Notch(first, notchStyle, pnt, gen_nt, new Position(pos, Placement.Start, DistanceUnits.Native, Side.Internal, -1),
+                        var n = new Notch(first, notchStyle, pnt, gen_nt, new Entities.Notches.Position(pos, Placement.Start, DistanceUnits.Native, Side.Internal, -1),
                              ExecutionStyle.Discrete);
                         if (notchType == Side.External)
                             allDynEnts.Add(n.WithExecutionStyle(ExecutionStyle.Inline)

@@ -97,7 +97,7 @@ namespace Quaneren.Core.Patterns
 
             // The perimeter is marked as derived because the explicit border lines now form it.
             return _pattern
-                .With(entities: _entities, perimeter: PerimeterType.Derived)
+                .With(entities: _entities, perimeterType: PerimeterType.Derived)
                 .CenterEntities(false)
                 .WithCounterClockwisePerimeter();
         }

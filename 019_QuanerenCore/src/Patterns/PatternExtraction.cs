@@ -112,7 +112,7 @@ public static class PatternExtraction
          // A closed outline becomes a Perimeter pattern; otherwise it falls back to a Box.
          var newPattern = new Pattern( newPatternEntities,
                                  pattern.Group,
-                                 entityPartition.PerimeterIsClosed ? PerimeterType.Perimeter : PerimeterType.Box,
+                                 entityPartition.PerimeterIsClosed ? PerimeterType.Derived : PerimeterType.Box,
                                  PerimeterOptions.OnlyContinuous,
                                  Pattern.DefaultConstraints,
                                  Pattern.DefaultExtendedPatternProperties,

@@ -66,7 +66,7 @@ namespace Quaneren.Core.Tools
             }
 
             var result = polyEntity.Split(segmentsToBreakAfterList.ToArray());
-            if (result.Type == EntitySplitResultType.Failure)
+            if (result.Type == EntitySplitResult.SplitType.None)
             {
                 yield break;
             }

@@ -1,11 +1,9 @@
 using System;
 using Quaneren.Core.Entities.Extensions;
-using Quaneren.Core.Entities.Intersections;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Graphs;
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Core.Geometry.Extensions;
 using Quaneren.Core.Mathematics;
 using Point2d = Quaneren.Core.Geometry.Point2d;
 
@@ -207,7 +205,7 @@ namespace Quaneren.Core.Entities.Cycles
 					if (Math.Abs(arcEntity.Start.X - boundsX) < CadConversionConstants.VertexMatchingTolerance
 						&& Math.Abs(arcEntity.End.X - boundsX) < CadConversionConstants.VertexMatchingTolerance)
 					{
-						return arcEntity.Direction == CircularDirection.CounterClockwise ? arcEntity.Start : arcEntity.End;
+						return arcEntity.Direction == CircularDirection.Counterclockwise ? arcEntity.Start : arcEntity.End;
 					}
 
 					// not an arc segment associated with the bounds
@@ -218,7 +216,7 @@ namespace Quaneren.Core.Entities.Cycles
 					}
 
 					// convex arc
-					return arcEntity.Direction == CircularDirection.CounterClockwise ? arcEntity.End : arcEntity.Start;
+					return arcEntity.Direction == CircularDirection.Counterclockwise ? arcEntity.End : arcEntity.Start;
 			}
 
 			Poly2d entityGeometry = null;
@@ -345,7 +343,7 @@ namespace Quaneren.Core.Entities.Cycles
             // picking an arbitrary winner.
             double fromAngle = Math.Round(fromVector.Angle, 3);
 
-            double smallestAngleChange = Constants.TwoPi;
+            double smallestAngleChange = CallabexMath.TwoPi;
             ContinuousEntity bestEntity = null;
             foreach (ContinuousEntity entity in connectableEntities)
             {
@@ -378,7 +376,7 @@ namespace Quaneren.Core.Entities.Cycles
 		
 		private static void ReverseEntityIfDirectionDoesNotMatch(IList<ContinuousEntity> list, int index, DirectionConstraint directionConstraint, CircularDirection entityDirection)
 		{
-			if (directionConstraint == DirectionConstraint.Clockwise && entityDirection == CircularDirection.CounterClockwise
+			if (directionConstraint == DirectionConstraint.Clockwise && entityDirection == CircularDirection.Counterclockwise
 				|| directionConstraint == DirectionConstraint.CounterClockwise && entityDirection == CircularDirection.Clockwise)
 			{
 				ReverseEntityAtIndex(list, index);
@@ -405,9 +403,9 @@ namespace Quaneren.Core.Entities.Cycles
 						ArcEntity castEntity = arcEntity;
 						// Effective rotation combines the declared direction with the sign of the
 						// sweep; a negative sweep flips it.
-						bool isCounterClockwise = castEntity.Direction == CircularDirection.CounterClockwise && castEntity.SweepAngle > 0.0
+						bool isCounterClockwise = castEntity.Direction == CircularDirection.Counterclockwise && castEntity.SweepAngle > 0.0
 							|| (castEntity.Direction == CircularDirection.Clockwise && castEntity.SweepAngle < 0.0);
-						ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, isCounterClockwise ? CircularDirection.CounterClockwise : CircularDirection.Clockwise);
+						ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, isCounterClockwise ? CircularDirection.Counterclockwise : CircularDirection.Clockwise);
 						break;
 					}
 				case RectangleEntity rectangleEntity:
@@ -423,14 +421,14 @@ namespace Quaneren.Core.Entities.Cycles
 						// A positive signed area is treated as counter-clockwise here; the
 						// variable name reads the other way.
 						bool isClockwise = castEntity.Geometry.GetSignedArea() > 0;
-						ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, isClockwise ? CircularDirection.CounterClockwise : CircularDirection.Clockwise);
+						ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, isClockwise ? CircularDirection.Counterclockwise : CircularDirection.Clockwise);
 						break;
 					}
 				case SplineEntity _:
                 case BezierEntity _:
                 case BezierGroupEntity _:
 					var entitySignedArea = cycle[0].GetPoly(CadConversionConstants.MinimumTessellationStep).GetSignedArea();
-					ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, entitySignedArea > 0 ? CircularDirection.CounterClockwise : CircularDirection.Clockwise);
+					ReverseEntityIfDirectionDoesNotMatch(cycle, 0, directionConstraint, entitySignedArea > 0 ? CircularDirection.Counterclockwise : CircularDirection.Clockwise);
 					break;
 			}
 

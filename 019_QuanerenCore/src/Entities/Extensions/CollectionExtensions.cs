@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Core.Entities.Readers;
 using Quaneren.Core.Entities.Extends;
 using System.Collections.ObjectModel;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.ContinuousGeometry;
+using static Quaneren.Core.Geometry.ContinuousGeometry;
 using Quaneren.Core.Mathematics;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
 using System.Collections;
@@ -1597,7 +1595,7 @@ namespace Quaneren.Core.Entities.Extensions {
 			return new Line2d(theEntity.End - theEntity.EndVector, theEntity.End);
 		}
 
-		public static ReadOnlyCollection<ContinuousEntity> GetSeamEntities(ContinuousEntity entity,
+		public static ReadOnlyCollection<ContinuousEntity> GetSeamEntities(this ContinuousEntity entity,
             ContinuousEntity previousEntity, ContinuousEntity nextEntity, PerimeterPathOptions perimeterPathOptions) {
 			// Entities without a seam keep their own geometry with dynamics spliced in.
 			if (!entity.HasSeam) {
@@ -2117,7 +2115,7 @@ namespace Quaneren.Core.Entities.Extensions {
 			var newBez = BezierGroup2d.Join(beziers, tangentStyle, new PositiveDouble(1e-05));
 			ContinuousEntity entity1 = entitiesEnumerable.FirstOrDefault((ContinuousEntity e) => e is BezierGroupEntity) ??
 			                           entitiesEnumerable[0];
-			BezierGroupEntity tmpBezier = new BezierGroupEntity(entity1.Layer, entity1.SecondaryLayers, newBez, entity1.Seam);
+			BezierGroupEntity tmpBezier = new BezierGroupEntity(entity1.Layer, entity1.SecondaryLayers, newBez, entity1.Seam, ContinuousEntity.EmptyDynamicEntityCollection);
 
 			List<DynamicEntity> newDynEnts = new List<DynamicEntity>(tmpBezier.GetUpdatedNotchesFromDynamicEntities(entitiesEnumerable));
 
@@ -2155,7 +2153,7 @@ namespace Quaneren.Core.Entities.Extensions {
             }
             var joinStyle = Point2d.GetJoinStyle(out _, connectedEntity1.Start, connectedEntity1.End,
                 connectedEntity2.Start, connectedEntity2.End);
-            if (joinStyle != JoinStyle.Connected) {
+            if (joinStyle == JoinStyle.None) {
                 return 0.0;
             }
             var intersectionCode = Point2d.Intersection(connectedEntity1.Start, connectedEntity1.End,

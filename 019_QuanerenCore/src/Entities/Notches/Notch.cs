@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Entities.Extensions;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
@@ -231,7 +230,7 @@ namespace Quaneren.Core.Entities.Notches
           var castleFuturePoint1OrStart = Position.Side == Side.External
             ? new Point2d( castleFuturePoint2.X, castleFuturePoint2.Y )
             : new Point2d( castleFuturePoint1.X, castleFuturePoint1.Y );
-          var castleInnerSegment = new NotchPrimitive( Layer, parent.SecondaryLayers, castleFuturePoint1, castleFuturePoint2, castleFuturePoint1OrStart, this, parent )
+          var castleInnerSegment = (NotchPrimitive)new NotchPrimitive( Layer, parent.SecondaryLayers, castleFuturePoint1, castleFuturePoint2, castleFuturePoint1OrStart, this, parent )
             .WithToeExtension( (double)Depth );
 
           var castleInnerSegment2 = new Point2d( (double) Depth, -(double) Width / 4 );
@@ -240,7 +239,7 @@ namespace Quaneren.Core.Entities.Notches
           var castleInnerSegment2OrStart = Position.Side == Side.External
             ? new Point2d( castleInnerSegment3.X, castleInnerSegment3.Y )
             : new Point2d( castleInnerSegment2.X, castleInnerSegment2.Y );
-          var castleInnerSegment4 = new NotchPrimitive( Layer, parent.SecondaryLayers, castleInnerSegment2, castleInnerSegment3, castleInnerSegment2OrStart, this, parent )
+          var castleInnerSegment4 = (NotchPrimitive)new NotchPrimitive( Layer, parent.SecondaryLayers, castleInnerSegment2, castleInnerSegment3, castleInnerSegment2OrStart, this, parent )
             .WithToeExtension( (double)Depth );
 
           notchPrimitives.Add( castleInnerSegment );
@@ -285,12 +284,12 @@ namespace Quaneren.Core.Entities.Notches
 
           var notch1StartOrEnd = new Point2d( head );
 
-          var notchSegment1V = ( new NotchPrimitive( Layer, parent.SecondaryLayers, head, notch2V, notch1StartOrEnd, this, parent ) ).WithToeExtension( (double)Depth );
+          var notchSegment1V = (NotchPrimitive)( new NotchPrimitive( Layer, parent.SecondaryLayers, head, notch2V, notch1StartOrEnd, this, parent ) ).WithToeExtension( (double)Depth );
 
           var headTail = new Point2d((double) Depth, 0);
           var notch4 = new Point2d(0, -(double) Width / 2);
 
-          var notchSegment4 = new NotchPrimitive( Layer, parent.SecondaryLayers, headTail, notch4, notch1StartOrEnd, this, parent )
+          var notchSegment4 = (NotchPrimitive)new NotchPrimitive( Layer, parent.SecondaryLayers, headTail, notch4, notch1StartOrEnd, this, parent )
             .WithToeExtension( (double)Depth );
           notchPrimitives.Add( notchSegment1V );
           notchPrimitives.Add( notchSegment4 );
@@ -325,7 +324,7 @@ namespace Quaneren.Core.Entities.Notches
         else
         {
           //did not intersect the exterior boundary, therefore extend the end to originate from the exterior boundary 
-          notchPrimitives[ 0 ] = v1.WithToeExtension( - (double) Depth );
+          notchPrimitives[ 0 ] = (NotchPrimitive)v1.WithToeExtension( - (double) Depth );
         }
 
         var v2Intersections = v2.GetIntersectionPoints( containingEntity, 0.011 ).ToList();
@@ -337,7 +336,7 @@ namespace Quaneren.Core.Entities.Notches
         else
         {
           //did not intersect the exterior boundary, therefore extend the end to originate from the exterior boundary 
-          notchPrimitives[ notchPrimitives.Count - 1 ] = v2.WithToeExtension( - (double) Depth );
+          notchPrimitives[ notchPrimitives.Count - 1 ] = (NotchPrimitive)v2.WithToeExtension( - (double) Depth );
         }
       }
       return notchPrimitives;
