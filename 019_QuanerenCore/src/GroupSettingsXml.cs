@@ -80,9 +80,9 @@ namespace Quaneren.Core
             /// <returns>An enumeration of sub-element properties.</returns>
             private static IEnumerable<XElement> Build0001(GroupSettings data)
             {
-                // Passing a null builder leaves the choice of property elements to AtomicBuilder's
-                // reflection over the instance.
-                return AtomicBuilder.BuildPropertyElements(data, 1, builder: null);
+                // Passing a null override map leaves the choice of property elements to
+                // AtomicBuilder's reflection over the instance.
+                return AtomicBuilder.BuildPropertyElements(data, 1, overrideMap: null);
             }
 
             #endregion public
@@ -159,8 +159,8 @@ namespace Quaneren.Core
             /// <returns>An instance of the mapped type.</returns>
             private static GroupSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                // A null propertyOrder leaves the order of property reads to AtomicReader.
-                return AtomicReader.BuildObject<GroupSettings>(element, version: 1, errorRecord, propertyOrder: null);
+                // A null override map leaves the property reads to AtomicReader.
+                return AtomicReader.BuildObject<GroupSettings>(element, version: 1, errorRecord, overrideMap: null);
             }
 
             #endregion public

@@ -6,6 +6,7 @@ using Quaneren.Core.Graphs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Core.Patterns
 {
@@ -221,7 +222,7 @@ namespace Quaneren.Core.Patterns
                 // When the split produces nothing, the polyline is kept as it is.
                 var result = polyLine.Split(splitPositions.ToArray());
 
-                if (result.Type.Equals(EntitySplitType.None))
+                if (result.Type.Equals(EntitySplitResult.SplitType.None))
                     continue;
 
                 entitiesToRemove.Add(polyLine);
