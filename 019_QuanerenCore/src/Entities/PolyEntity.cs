@@ -218,12 +218,12 @@ namespace Quaneren.Core.Entities
         }
 
         /// <summary>
-        /// The pieces of this polyline after breaking it at every bend of at least the given angle;
-        /// empty when there is no such bend.
+        /// The pieces of this polyline after breaking it at every bend of at least the given angle
+        /// in degrees; empty when there is no such bend.
         /// </summary>
         public IEnumerable<ContinuousEntity> BreakAtAngle(double angle)
         {
-            return BreakAtCornersTool.BreakAtCorners(this, angle).Cast<ContinuousEntity>();
+            return BreakAtCornersTool.BreakAtCorners(this, CallabexMath.ToRadians(angle)).Cast<ContinuousEntity>();
         }
 
         protected override IEnumerable<Point2d> GetIntersectionPointsCore(ContinuousEntity intersecter, double tolerance, IntersectionStyle intersectionStyle)

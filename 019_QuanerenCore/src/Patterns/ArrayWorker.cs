@@ -6,10 +6,11 @@ using Quaneren.Core.Graphs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Core.Patterns
 {
+    using Position = Quaneren.Core.Entities.Notches.Position;
+
     /// <summary>
     /// Builds a rows-by-columns grid from one pattern. The pattern's bounds are used as the cell
     /// size, so each copy sits exactly one width or one height away from its neighbour.
