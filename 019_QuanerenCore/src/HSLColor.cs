@@ -58,6 +58,11 @@ namespace Quaneren.Core
 				AtomicBuilder.BuildAsIs));
 
 		public static readonly double		AlphaDefault		= 1.0;
+
+		/// <summary>
+		/// Alpha of a fully opaque colour, taken when a colour is given without alpha.
+		/// </summary>
+		public const double AlphaOpaque = 1.0;
         public static readonly AtomicElement<Double> AlphaElement = new AtomicElement<Double>
 		    ("_alpha", AlphaDefault,
 			new AtomicVersion<Double>(1, 
@@ -108,7 +113,7 @@ namespace Quaneren.Core
 		/// <param name="saturation">The saturation value between 0 and 1.</param>
 		/// <param name="lightness">The lightness value between 0 and 1.</param>
 		/// <param name="alpha">The alpha value between 0 and 1 (0=transparent, 1=opaque).</param>
-		public HSLColor(double hue, double saturation, double lightness, double alpha)
+		public HSLColor(double hue, double saturation, double lightness, double alpha = AlphaOpaque)
 		{
 			// Values are stored as given with no clamping, so out-of-range components pass
 			// straight through to ConvertToColor, where the byte casts do not saturate.
