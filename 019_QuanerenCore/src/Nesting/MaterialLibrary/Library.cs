@@ -259,6 +259,18 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		}
 
 		/// <summary>
+		/// Opens the archive file: for reading shared, otherwise exclusively, creating it for
+		/// ZipArchiveMode.Create.
+		/// </summary>
+		private static ZipArchive OpenArchive( string archivePath, ZipArchiveMode mode )
+		{
+			var stream = mode == ZipArchiveMode.Read
+				? new FileStream( archivePath, FileMode.Open, FileAccess.Read, FileShare.Read )
+				: new FileStream( archivePath, mode == ZipArchiveMode.Create ? FileMode.Create : FileMode.Open, FileAccess.ReadWrite, FileShare.None );
+			return new ZipArchive( stream, mode, false );
+		}
+
+		/// <summary>
 		/// The library written as XML, with the namespace prefixes declared once on the root.
 		/// </summary>
 		private byte[] GetLibraryXml()
@@ -304,7 +316,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			{
 				try
 				{
-					using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Read ) )
+					using ( var archive = OpenArchive( archivePath, ZipArchiveMode.Read ) )
 					{
 						var library = GetLibrary( archive );
 						if ( library != null )
@@ -341,7 +353,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			lock ( _archiveLock )
 			{
 				var mode = File.Exists( archivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
-				using ( var archive = ZipFile.Open( archivePath, mode ) )
+				using ( var archive = OpenArchive( archivePath, mode ) )
 				{
 					// A zip may hold two entries with the same name, so the old entry goes first.
 					archive.GetEntry( LibraryEntryName )?.Delete();
@@ -394,7 +406,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 				if ( !File.Exists( archivePath ) )
 					return default( T );
 
-				using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Read ) )
+				using ( var archive = OpenArchive( archivePath, ZipArchiveMode.Read ) )
 				{
 					return read( archive );
 				}
@@ -429,7 +441,11 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 				if ( entry == null )
 					return false;
 
-				entry.ExtractToFile( filePath, true );
+				using ( var entryStream = entry.Open() )
+				using ( var file = File.Create( filePath ) )
+				{
+					entryStream.CopyTo( file );
+				}
 				return true;
 			} );
 		}
@@ -484,7 +500,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		{
 			lock ( _archiveLock )
 			{
-				using ( var archive = ZipFile.Open( archivePath, ZipArchiveMode.Update ) )
+				using ( var archive = OpenArchive( archivePath, ZipArchiveMode.Update ) )
 				{
 					var texture = GetTextureEntry( archive, sourceId );
 					if ( texture == null )
@@ -507,7 +523,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			lock ( _archiveLock )
 			{
 				var mode = File.Exists( typedState.ArchivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
-				using ( var archive = ZipFile.Open( typedState.ArchivePath, mode ) )
+				using ( var archive = OpenArchive( typedState.ArchivePath, mode ) )
 				{
 					RemoveTextureEntries( archive, typedState.OldMaterialId );
 					RemoveTextureEntries( archive, typedState.NewMaterialId );
@@ -579,7 +595,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 				if ( !File.Exists( typedState.ArchivePath ) )
 					return;
 
-				using ( var archive = ZipFile.Open( typedState.ArchivePath, ZipArchiveMode.Update ) )
+				using ( var archive = OpenArchive( typedState.ArchivePath, ZipArchiveMode.Update ) )
 				{
 					foreach ( var materialId in typedState.MaterialIds )
 						RemoveTextureEntries( archive, materialId );
