@@ -82,7 +82,7 @@ namespace Quaneren.Plotting
 							break;
 
 						// font entities on a raster tool are kept as is
-						case FontEntity fontEntity when toolMap[fontEntity.Layer].ProcessType == ProcessType.Raster:
+						case FontEntity fontEntity when toolMap[fontEntity.Layer].ProcessType == ProcessType.Inkjet:
 							yield return fontEntity;
 							break;
 
@@ -104,7 +104,7 @@ namespace Quaneren.Plotting
 
         private static bool IsValidPointProcesstype(Core.Plotting.ProcessType processType)
         {
-            return processType == ProcessType.PointWetPunch || processType == ProcessType.Ablation;
+            return processType == ProcessType.Drill || processType == ProcessType.Punch;
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Quaneren.Plotting
 		
 		public RectangularBounds GetBounds()
 		{
-			return new RectangularBounds(this);
+			return new RectangularBounds((IEnumerable<Entity>)this);
 		}
 	}
 }

@@ -76,14 +76,14 @@ namespace Quaneren.Plotting
 		{
 			// The folder is created first because FileMode.Create does not create missing
 			// directories.
-			Constants.DevicePoolPath.GetDirectoryName().CreateAppDataFolder();
+			CommonFolderAccess.CreateAppDataFolder(Path.GetDirectoryName(Constants.DevicePoolPath));
 			Save(plotters, Constants.DevicePoolPath);
 		}
 		
 		public static Task<IEnumerable<ConnectionInfo>> FindTcpIpConnectionsAsync()
 		{
 			// Discovery waits five seconds for machines to answer.
-			return TcpIPChannelHelpers.FindConnectionsAsync(TimeSpan.FromSeconds(5));
+			return TcpIPChannelHelpers.FindConnectionsAsync(TimeSpan.FromSeconds(5), CancellationToken.None, null);
 		}
 		
 		/// <summary>

@@ -182,7 +182,7 @@ namespace Quaneren.Plotting
                     // A controller passed to the constructor skips discovery; otherwise it is
                     // found on the network and cached for later failures.
                     if (_tableController == null)
-                        _tableController = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(tcpChannel.Address, CallabexDiscoveryConstants.DiscoveryDeviceType.TableController, currCancelToken);
+                        _tableController = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(tcpChannel.Address, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController, currCancelToken);
 
                     if (!currCancelToken.IsCancellationRequested && _tableController != null)
                     {

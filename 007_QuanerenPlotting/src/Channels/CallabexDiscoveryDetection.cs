@@ -50,29 +50,29 @@ namespace Quaneren.Plotting.Channels
 			// are still reported.
 			switch (tableType)
 			{
-				case CallabexDiscoveryConstants.TCallabexTableType.Radium:
-				case CallabexDiscoveryConstants.TCallabexTableType.Quasar:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_RADIUM:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_EMULATOR:
 					callabexType = QuanerenPlotterType.QuanerenAdvantageRadium;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.Argon:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_ARGON:
 					callabexType = QuanerenPlotterType.QuanerenAdvantageArgon;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.Nova:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_ADVANTAGE:
 					callabexType = QuanerenPlotterType.QuanerenAdvantage;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.Carbon:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_CARBON:
 					callabexType = QuanerenPlotterType.QuanerenCarbon;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.M8:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_M8:
 					callabexType = QuanerenPlotterType.QuanerenM8;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.M4:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_M4:
 					callabexType = QuanerenPlotterType.QuanerenM4;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.M3:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_7KM3:
 					callabexType = QuanerenPlotterType.Quaneren7kM3;
 					break;
-				case CallabexDiscoveryConstants.TCallabexTableType.CHP:
+				case CallabexDiscoveryConstants.TCallabexTableType.TABLE_TYPE_X5:
 					callabexType = QuanerenPlotterType.QuanerenX5;
 					break;
 				default:
@@ -110,7 +110,7 @@ namespace Quaneren.Plotting.Channels
 			};
 
 			// The task ends when the search ends. Progress reports arrive while it runs.
-			return CallabexDiscoveryHelpers.FindCallabexDevicesAsync(DiscoveryDeviceType.AllTables, deviceList, cancellationToken);
+			return CallabexDiscoveryHelpers.FindCallabexDevicesAsync(DiscoveryDeviceType.CallabexTableController, deviceList, cancellationToken);
 		}
 		#endregion CONNECT: Plotter Connections
 	}

@@ -256,7 +256,7 @@ namespace Quaneren.Plotting.Channels
                 if (_manager.CurrentState != Uninitialized &&
                     _manager.CurrentState != Disconnecting)
                 {
-                    _manager.Transition(Disconnecting, StateManager.FailureStyle.Forceful);
+                    _manager.Transition(Disconnecting, StateManager.FailureStyle.Hard);
                 }
             }
 

@@ -86,11 +86,11 @@ namespace Quaneren.Plotting.Drivers
                 linearPulseDistance: plotter.ControllerSettings.LinearPulseDistance,
                 enableFillets: plotter.ControllerSettings.EnableFillets,
                 filletCloseness: plotter.ControllerSettings.FilletCloseness,
-                filletMinRadius: plotter.ControllerSettings.FilletMinRadius,
-                keepDrillOnElementDistance: plotter.ControllerSettings.KeepDrillOnElementDistance,
-                encapsulateFrames: true,
-                addElementsForAllTools: false,
-                useInterElementMoves: false);
+                filletMinimumRadius: plotter.ControllerSettings.FilletMinRadius,
+                drillElementKeepOnDistance: plotter.ControllerSettings.KeepDrillOnElementDistance,
+                plotDiscreteEntities: true,
+                includeToolDelays: false,
+                subdivideBeziers: false);
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Quaneren.Plotting.Drivers
                 return -1;
             }
 
-            IReadOnlyList<Tool> referencedTools = input.Leaves.GetReferencedTools(commandState.ToolMap);
+            IReadOnlyList<Tool> referencedTools = input.Leaves.GetReferencedTools(commandState.ToolMap).ToList();
             // Maps each referenced tool to the first mount point whose type matches its process
             // type; GetToolInstances depends on this map, so it must be set first.
             commandState.MountPointMap = referencedTools.
@@ -138,17 +138,18 @@ namespace Quaneren.Plotting.Drivers
 
             GetToolInstances(commandState, jobOptions, out List<ToolInstance> toolInstances, out Dictionary<Layer, int> layerToToolInstanceMap);
 
-            // Unlike the configuration used for real output, this one adds elements for all tools
-            // and uses inter-element moves so the estimate includes those motions.
+            // Unlike the configuration used for real output, this one adds the tool delays and
+            // splits Beziers into segments the motion engine can time, so the estimate includes
+            // those.
             var config = new ElementGeneratorConfig(
                 linearPulseDistance: commandState.Plotter.ControllerSettings.LinearPulseDistance,
                 enableFillets: commandState.Plotter.ControllerSettings.EnableFillets,
                 filletCloseness: commandState.Plotter.ControllerSettings.FilletCloseness,
-                filletMinRadius: commandState.Plotter.ControllerSettings.FilletMinRadius,
-                keepDrillOnElementDistance: commandState.Plotter.ControllerSettings.KeepDrillOnElementDistance,
-                encapsulateFrames: true,
-                addElementsForAllTools: true,
-                useInterElementMoves: true);
+                filletMinimumRadius: commandState.Plotter.ControllerSettings.FilletMinRadius,
+                drillElementKeepOnDistance: commandState.Plotter.ControllerSettings.KeepDrillOnElementDistance,
+                plotDiscreteEntities: true,
+                includeToolDelays: true,
+                subdivideBeziers: true);
 
             double conveyTime = 0;
             if (input is ConveyerFrames<Entity> conveyerFrames)
@@ -177,8 +178,8 @@ namespace Quaneren.Plotting.Drivers
                 toolInstances,
                 layerToToolInstanceMap,
                 commandState.PrinterInfo,
-                ref lastLocation,
-                ref lastTool,
+                out lastLocation,
+                out lastTool,
                 ref zeroThetaVector,
                 false,
                 false);
@@ -186,8 +187,8 @@ namespace Quaneren.Plotting.Drivers
             var freeToolSettingsInclusiveOfUserLimits = GetUserDefinedFreeToolSettings(commandState, freeToolSettings);
 
             var freeToolProfile = new ToolProfile(
-                supportsMirroring: true,
-                supportsTranslation: false,
+                supportsTheta: true,
+                isSteered: false,
                 maxAcceleration: freeToolSettingsInclusiveOfUserLimits.MaxAcceleration,
                 maxDeceleration: freeToolSettingsInclusiveOfUserLimits.MaxDeceleration,
                 maxVelocity: freeToolSettingsInclusiveOfUserLimits.MaxVelocity,
@@ -195,14 +196,14 @@ namespace Quaneren.Plotting.Drivers
                 maxThetaDeceleration: freeToolSettingsInclusiveOfUserLimits.MaxThetaDeceleration,
                 maxThetaVelocity: freeToolSettingsInclusiveOfUserLimits.MaxThetaVelocity,
                 reducedAccelerationElementLength: freeToolSettingsInclusiveOfUserLimits.ReducedAccelerationElementLength,
-                accelerationElementLengthFractions: freeToolSettingsInclusiveOfUserLimits.AccelerationElementLengthFractions,
+                accelerationLengthFractions: freeToolSettingsInclusiveOfUserLimits.AccelerationElementLengthFractions,
                 accelerationFractions: freeToolSettingsInclusiveOfUserLimits.AccelerationFractions);
 
             // Only a gantry consumer with zero theta per pulse is modelled for the estimate.
             MotionConsumer consumer = new MotionConsumer(ConsumerType.Gantry, freeToolProfile, toolInstances,
                 linearPulseDistance: commandState.Plotter.ControllerSettings.LinearPulseDistance,
-                deltaThetaPerPulse: 0);
-            MotionSettings motionSettings = new MotionSettings(new[] { consumer }, minimumConstantVelocityDistance: commandState.Plotter.ControllerSettings.MinimumConstantVelocityDistance);
+                angularPulseDistance: 0);
+            MotionSettings motionSettings = new MotionSettings(new[] { consumer }, minimumConstantVelocityFraction: commandState.Plotter.ControllerSettings.MinimumConstantVelocityDistance);
 
             var copies = new List<Copy>();
             double numCutOffs = 0;
@@ -401,8 +402,8 @@ namespace Quaneren.Plotting.Drivers
                 toolInstances,
                 layerToToolInstanceMap,
                 commandState.PrinterInfo,
-                ref newLastPosition,
-                ref newLastTool,
+                out newLastPosition,
+                out newLastTool,
                 ref commandState.CurrentThetaVector,
                 false,
                 commandState.SkipInitialMove);
@@ -642,14 +643,14 @@ namespace Quaneren.Plotting.Drivers
 
             // Only vector, fill, all-vector and notch/slit tools allow both mirroring and
             // translation of copies.
-            bool supportsTranslation = tool.ProcessType == ProcessType.Vector ||
-                                       tool.ProcessType == ProcessType.Fill ||
-                                       tool.ProcessType == ProcessType.AllVector ||
-                                       tool.ProcessType == ProcessType.NotchOrSlit;
+            bool supportsTranslation = tool.ProcessType == ProcessType.Cut ||
+                                       tool.ProcessType == ProcessType.Notch ||
+                                       tool.ProcessType == ProcessType.Crease ||
+                                       tool.ProcessType == ProcessType.Punch;
 
             return new ToolProfile(
-                supportsMirroring: supportsTranslation,
-                supportsTranslation: supportsTranslation,
+                supportsTheta: supportsTranslation,
+                isSteered: supportsTranslation,
                 maxAcceleration: maxAcceleration,
                 maxDeceleration: maxDeceleration,
                 maxVelocity: maxPlotSpeed,
@@ -657,7 +658,7 @@ namespace Quaneren.Plotting.Drivers
                 maxThetaDeceleration: toolSettings.MaxThetaDeceleration,
                 maxThetaVelocity: toolSettings.MaxThetaVelocity,
                 reducedAccelerationElementLength: toolSettings.ReducedAccelerationElementLength,
-                accelerationElementLengthFractions: toolSettings.AccelerationElementLengthFractions,
+                accelerationLengthFractions: toolSettings.AccelerationElementLengthFractions,
                 accelerationFractions: toolSettings.AccelerationFractions);
         }
 
@@ -1018,7 +1019,7 @@ namespace Quaneren.Plotting.Drivers
             bool moreTablesAvailable)
         {
             var jobOptionValue = 0;
-            if (plotOptions.ParkPosition == MachineParkOptions.Left)
+            if (plotOptions.ParkPosition == MachineParkOptions.HomeWhenFinished)
             {
                 jobOptionValue += 1;
             }

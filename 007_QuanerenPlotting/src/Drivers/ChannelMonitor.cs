@@ -16,7 +16,7 @@ namespace Quaneren.Plotting.Drivers
 	/// <summary>
 	/// Class used to monitor the response from the Active Channel
 	/// </summary>
-	public class ChannelMonitor
+	public class ChannelMonitor : IDisposable
 	{
 		private int _logLevel;
 		private StreamWriter _logFile;            // Optional log file

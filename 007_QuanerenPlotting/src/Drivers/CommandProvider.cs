@@ -122,7 +122,7 @@ namespace Quaneren.Plotting.Drivers
             public Dictionary<Tool, MountPoint> MountPointMap;
             public bool IsMarkerOn;
             public bool SkipInitialMove;
-            public ElementGenerator.PrintMode LastElementMode = ElementGenerator.PrintMode.RectMarking;
+            public ElementGenerator.PrintMode LastElementMode = ElementGenerator.PrintMode.NotPrinting;
             public double DotScaleDPI;
             public PrinterTextInformation PrinterTextInfo;
             public PrinterInfo PrinterInfo => Driver?.PrinterInfo;
@@ -240,7 +240,7 @@ namespace Quaneren.Plotting.Drivers
             // controller keeps the state it already has.
             if (firstTableInJob || (finalizationMode != PolarisDriver.JobFinalizationMode.ConveyorFrame && finalizationMode != PolarisDriver.JobFinalizationMode.ConveyorTable && finalizationMode != PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame))
             {
-                if (ControllerType == ControllerType.MotionControl)
+                if (ControllerType == ControllerType.Quaneren)
                 {
                     AddFeedRateString(commandState, result);
                     result.Add("normal_speeds");
@@ -255,7 +255,7 @@ namespace Quaneren.Plotting.Drivers
             // The tool index is always cleared, so the first element of this table emits a tool
             // select even when the same tool was active before.
             commandState.CurrentToolIndex = -1;
-            if (ControllerType == ControllerType.MotionControl || finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorFrame || finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame)
+            if (ControllerType == ControllerType.Quaneren || finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorFrame || finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame)
             {
                 result.Add("pickup_all_devices");
             }
@@ -273,14 +273,14 @@ namespace Quaneren.Plotting.Drivers
             {
                 case PolarisDriver.JobFinalizationMode.Pass:
                     // Move in toward the start of the cut line.
-                    if (input.TablePassOptions != PassOptions.NoOverrides)
+                    if (input.TablePassOptions != PassOptions.ContinueOnComplete)
                     {
                         // On the first table, a Quaneren controller that groups marks by tool and
                         // has only marking mount points needs a plain move rather than a tool
                         // change. MountPointMap is set during pass generation, so it must not be
                         // null here.
                         if (firstTableInJob && ControllerType == ControllerType.Quaneren &&
-                            translatedOutput.SortingOptions.MarkingOrder == MarkSortOrder.GroupByTools &&
+                            translatedOutput.SortingOptions.MarkingOrder == MarkSortOrder.MarkAllFirstThenPause &&
                             commandState.MountPointMap.All(m => m.Value.MountPointType == MountPointType.Marking))
                         {
                             result.AddRange(GetMoveToInstructions(localOrigin.X, ToolChangeYPosition));
@@ -298,10 +298,10 @@ namespace Quaneren.Plotting.Drivers
 
                     switch (plotOptions.ParkPosition)
                     {
-                        case MachineParkOptions.ParkAtHome:
+                        case MachineParkOptions.HomeWhenFinished:
                             result.AddRange(GetMoveToInstructions(localOrigin.X, localOrigin.Y));
                             break;
-                        case MachineParkOptions.ParkAtNest:
+                        case MachineParkOptions.ParkBeyondNest:
                             // The parking point is clamped to the plotter length, e.g. origin 0,
                             // nest 3000 and 200 beyond on a 3100 long table parks at 3100.
                             double xpos = Math.Min(localOrigin.X + nestedLength + plotOptions.DistanceBeyondNest, plotter.Length);
@@ -356,7 +356,7 @@ namespace Quaneren.Plotting.Drivers
                     var outAngle = leadingEntity.EndVector.Angle;
                     var inAngle = followingEntity.StartVector.Angle;
                     var differenceAngle = Math.Abs(outAngle - inAngle);
-                    if (differenceAngle < maximumAngle || MathExtensions.TWO_PI - differenceAngle < maximumAngle)
+                    if (differenceAngle < maximumAngle || 2 * Math.PI - differenceAngle < maximumAngle)
                     {
                         isContinuousWithNext = true;
                     }
@@ -415,7 +415,7 @@ namespace Quaneren.Plotting.Drivers
                 var final = continuousEntity;
 
                 ContinuousEntity heelExtension = null;
-                if (!continuousWithPrevious && extension.Start != 0.0 && Math.Abs(extension.Start) >= 0.01 && final.ExtensionStyles.HeelExtensionStyle != ExtensionStyle.Fade)
+                if (!continuousWithPrevious && extension.Start != 0.0 && Math.Abs(extension.Start) >= 0.01 && final.ExtensionStyles.HeelExtensionStyle != ExtensionStyle.Unextended)
                 {
                     if (extension.Start < 0.0)
                     {
@@ -439,7 +439,7 @@ namespace Quaneren.Plotting.Drivers
                 ContinuousEntity toeExtension = null;
                 // The toe is only handled when the heel trim left something, since final may
                 // already be null.
-                if (final != null && !continuousWithNext && extension.End != 0.0 && Math.Abs(extension.End) >= 0.01 && final.ExtensionStyles.ToeExtensionStyle != ExtensionStyle.Fade)
+                if (final != null && !continuousWithNext && extension.End != 0.0 && Math.Abs(extension.End) >= 0.01 && final.ExtensionStyles.ToeExtensionStyle != ExtensionStyle.Unextended)
                 {
                     if (extension.End < 0.0)
                     {
@@ -576,7 +576,7 @@ namespace Quaneren.Plotting.Drivers
 
         protected bool IsContinuousContactTool(Tool tool)
         {
-            return tool.ProcessType == ProcessType.Cutting || tool.ProcessType == ProcessType.Reciprocating || tool.ProcessType == ProcessType.Probe;
+            return tool.ProcessType == ProcessType.Cut || tool.ProcessType == ProcessType.Crease;
         }
 
         public Dictionary<Tool, MountPoint> GetMountPointMap(IEnumerable<Tool> referencedTools, ReadOnlyCollection<MountPoint> mountPoints)
@@ -715,7 +715,7 @@ namespace Quaneren.Plotting.Drivers
                 return result;
             }
 
-            if (!(cutOffTool.ProcessType == ProcessType.Reciprocating || cutOffTool.ProcessType.IsMarkingProcess()))
+            if (!(cutOffTool.ProcessType == ProcessType.Cut || cutOffTool.ProcessType.IsMarkingProcess()))
             {
                 return result;
             }

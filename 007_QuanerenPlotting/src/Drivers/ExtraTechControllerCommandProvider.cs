@@ -153,7 +153,7 @@ namespace Quaneren.Plotting.Drivers
 
 				MarkerOff(commandState, result);
 
-				if (IsContinuousContactTool(commandState.CurrentTool) || currentToolType == ProcessType.Printhead || currentToolType == ProcessType.PrintheadBulk)
+				if (IsContinuousContactTool(commandState.CurrentTool) || currentToolType == ProcessType.Inkjet || currentToolType == ProcessType.Print)
 					result.AddRange(GetToolUpInstruction(toolIndex));
 			}
 
@@ -167,7 +167,7 @@ namespace Quaneren.Plotting.Drivers
 
 			// Pattern begin and end markers are left out when plotting to file.
 			bool includePatternMarkers = commandState.Driver != PlotToFile;
-			foreach (var patternElements in node)
+			foreach (PlottableEntityCollection patternElements in node)
 			{
 				instructionsResult = GetEntityRepresentations(patternElements, commandState, jobOptions, includePatternMarkers);
 				result.AddRange(instructionsResult.Output);
@@ -214,7 +214,7 @@ namespace Quaneren.Plotting.Drivers
 				// Outline text without a printhead is expanded into its primitives and plotted
 				// recursively. No pattern markers are added, because the outer call already wrote
 				// them.
-				if (entity is TextEntity text && currentEntityTool.ProcessType != ProcessType.Printhead)
+				if (entity is TextEntity text && currentEntityTool.ProcessType != ProcessType.Inkjet)
 				{
 					result.Add(GetComment($"Text: {text.Text.ToUpper()}"));
 					PlottableEntityCollection entityCollection = new PlottableEntityCollection(entities.PatternInfo, text.AbsolutePrimitives, commandState.ToolMap);
@@ -281,7 +281,7 @@ namespace Quaneren.Plotting.Drivers
 					result.AddRange(GetToolUpInstruction(toolIndex));
 				}
 
-				bool isPrinting = currentEntityTool.ProcessType == ProcessType.Printhead;
+				bool isPrinting = currentEntityTool.ProcessType == ProcessType.Inkjet;
 				//move to next entity begining
 				if (!commandState.CurrentPosition.IsWithinCircle(pos, 0.01))
 				{
@@ -295,7 +295,7 @@ namespace Quaneren.Plotting.Drivers
 						{
 							result.AddRange(GetToolUpInstruction(toolIndex));
 						}
-						else if (commandState.CurrentTool.ProcessType == ProcessType.Printhead)
+						else if (commandState.CurrentTool.ProcessType == ProcessType.Inkjet)
 						{
 							// Determine whether we need to lift the tool or if the endpoint point is within the engagement distance
 							if (!commandState.CurrentPosition.IsWithinCircle(pos, 24.0))
@@ -322,15 +322,15 @@ namespace Quaneren.Plotting.Drivers
 
 					ElementGenerator.PrintMode currentMode;
 					if (linePassIsGlyphing)
-						currentMode = ElementGenerator.PrintMode.Glyph;
+						currentMode = ElementGenerator.PrintMode.GlyphWithPrinter;
 					else if (isPrinting)
-						currentMode = ElementGenerator.PrintMode.Solid;
+						currentMode = ElementGenerator.PrintMode.SinglePrint;
 					else
-						currentMode = ElementGenerator.PrintMode.PrintheadUp;
+						currentMode = ElementGenerator.PrintMode.NotPrinting;
 
-					var modeChange = commandState.LastElementMode == ElementGenerator.PrintMode.Glyph && currentMode == ElementGenerator.PrintMode.Solid;
-					var modeChangeBack = commandState.LastElementMode == ElementGenerator.PrintMode.Solid && currentMode == ElementGenerator.PrintMode.Glyph;
-					var printerMovingUp = commandState.LastElementMode == ElementGenerator.PrintMode.PrintheadUp && isPrinting;
+					var modeChange = commandState.LastElementMode == ElementGenerator.PrintMode.GlyphWithPrinter && currentMode == ElementGenerator.PrintMode.SinglePrint;
+					var modeChangeBack = commandState.LastElementMode == ElementGenerator.PrintMode.SinglePrint && currentMode == ElementGenerator.PrintMode.GlyphWithPrinter;
+					var printerMovingUp = commandState.LastElementMode == ElementGenerator.PrintMode.NotPrinting && isPrinting;
 
 					// Printhead Workaround: Always have a descending strip to the start of each entity
 					if (modeChange || modeChangeBack || printerMovingUp)
@@ -341,11 +341,11 @@ namespace Quaneren.Plotting.Drivers
 							commandsContainToolDown = false;
 						}
 
-						int esqueImageId = currentMode == ElementGenerator.PrintMode.Glyph ? -5 : -4;
+						int esqueImageId = currentMode == ElementGenerator.PrintMode.GlyphWithPrinter ? -5 : -4;
 						var toMoveDistance = commandState.CurrentPosition.DistanceTo(pos);
 						// Glyph moves longer than 6 units jump first and then print a short
 						// 0.2-unit back-and-forth strip at the target.
-						var shiftToMove = toMoveDistance > 6 && currentMode == ElementGenerator.PrintMode.Glyph;
+						var shiftToMove = toMoveDistance > 6 && currentMode == ElementGenerator.PrintMode.GlyphWithPrinter;
 						// If the movement distance is greater than 0.4mm, do a linear movement with the esque strip instead of immediate jump
 						if (toMoveDistance >= 0.4 && !shiftToMove)
 						{
@@ -396,7 +396,7 @@ namespace Quaneren.Plotting.Drivers
 
 					// Head-up travel does not overwrite the last print mode, so the next mode
 					// change is still detected.
-					if (currentMode != ElementGenerator.PrintMode.PrintheadUp)
+					if (currentMode != ElementGenerator.PrintMode.NotPrinting)
 						commandState.LastElementMode = currentMode;
 				}
 
@@ -447,7 +447,7 @@ namespace Quaneren.Plotting.Drivers
 
 				// Punch tools handle only notches. Other entities on a puncher emit no cut
 				// geometry.
-				if (commandState.CurrentTool.ProcessType == ProcessType.Puncher)
+				if (commandState.CurrentTool.ProcessType == ProcessType.Punch)
 				{
 					if (entity is NotchPrimitive notchEntity)
 					{
@@ -455,9 +455,9 @@ namespace Quaneren.Plotting.Drivers
 						// The angle is normalised to [0, 2π) and sent as a fraction of a turn. For
 						// example, -π/2 becomes 0.75.
 						if (notchFlAngle < 0)
-							notchFlAngle += Constants.TwoPi;
+							notchFlAngle += 2 * Math.PI;
 
-						result.Add(GetCommandString("u_notch", toolIndex, notchFlAngle / Constants.TwoPi));
+						result.Add(GetCommandString("u_notch", toolIndex, notchFlAngle / (2 * Math.PI)));
 
 						commandState.CurrentPosition = pos;
 					}
@@ -795,7 +795,7 @@ namespace Quaneren.Plotting.Drivers
 			{
 				// Printhead text needs PrinterTextInfo from GetEntityRepresentations. Without it
 				// only a comment is written.
-				if (commandState.CurrentTool.ProcessType == ProcessType.Printhead && (object)commandState.PrinterTextInfo != null)
+				if (commandState.CurrentTool.ProcessType == ProcessType.Inkjet && (object)commandState.PrinterTextInfo != null)
 				{
 					var printerResult = GetPrinterPlotInstructions(text, commandState);
 					outstring.AddRange(printerResult.Item1);
@@ -960,7 +960,7 @@ namespace Quaneren.Plotting.Drivers
 		{
 			// ExtraTech doesn't have a mode parameter for ToolParam commands (it seems to use the last given mode setting), so only include the
 			// accelerationFactor value for the printhead
-			if (commandState.CurrentTool.ProcessType == ProcessType.Printhead && accelerationFactor > 1.0)
+			if (commandState.CurrentTool.ProcessType == ProcessType.Inkjet && accelerationFactor > 1.0)
 			{
 				accelerationFactor = 1.0;
 			}
@@ -1103,7 +1103,7 @@ namespace Quaneren.Plotting.Drivers
 		public override int GetJobOptionValue(bool isConveyor, PlotOptions plotOptions, bool isFirstPass, bool startJobAtLocalHome, bool moreTablesAvailable)
 		{
 			var result = 0;
-			if (plotOptions.ParkPosition == MachineParkOptions.ParkHome)
+			if (plotOptions.ParkPosition == MachineParkOptions.HomeWhenFinished)
 				result += 1;
 			if (plotOptions.IsCutoffEnabled)
 				result += 4;

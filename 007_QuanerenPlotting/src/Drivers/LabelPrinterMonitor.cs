@@ -273,11 +273,11 @@ namespace Quaneren.Plotting.Drivers
             {
                 case ValueSource.None:
                     return string.Empty;
-                case ValueSource.BinId:
+                case ValueSource.PatternBinId:
                     return pattern.ExtendedPatternProperties.BinId;
-                case ValueSource.OrderId:
+                case ValueSource.PatternOrderId:
                     return pattern.ExtendedPatternProperties.OrderId;
-                case ValueSource.PatternGroupName:
+                case ValueSource.PatternGroup:
                     // A pattern whose group is missing from the project prints no group name.
                     if (!_currentDataSource.Project.PatternGroups.TryGetValue(pattern.Group, out var group))
                         return string.Empty;
@@ -286,23 +286,23 @@ namespace Quaneren.Plotting.Drivers
                     return pattern.Name;
                 case ValueSource.MaterialName:
                     return _currentDataSource.Nest.Material.Template.FriendlyName;
-                case ValueSource.MaterialPartNumber:
+                case ValueSource.MaterialId:
                     return _currentDataSource.Nest.Material.Template.MaterialId;
-                case ValueSource.CustomData1:
+                case ValueSource.JobCustomData1:
                     // Each custom data slot prints empty when the list is null or too short for
                     // that index.
                     if (!(_currentDataSource.JobOptions.CustomData?.Count > 0))
                         return string.Empty;
                     return _currentDataSource.JobOptions.CustomData[0].Value;
-                case ValueSource.CustomData2:
+                case ValueSource.JobCustomData2:
                     if (!(_currentDataSource.JobOptions.CustomData?.Count > 1))
                         return string.Empty;
                     return _currentDataSource.JobOptions.CustomData[1].Value;
-                case ValueSource.CustomData3:
+                case ValueSource.JobCustomData3:
                     if (!(_currentDataSource.JobOptions.CustomData?.Count > 2))
                         return string.Empty;
                     return _currentDataSource.JobOptions.CustomData[2].Value;
-                case ValueSource.CustomData4:
+                case ValueSource.JobCustomData4:
                     if (!(_currentDataSource.JobOptions.CustomData?.Count > 3))
                         return string.Empty;
                     return _currentDataSource.JobOptions.CustomData[3].Value;
@@ -310,13 +310,13 @@ namespace Quaneren.Plotting.Drivers
                     return _currentDataSource.Nest.Name;
                 case ValueSource.NestPly:
                     return _currentDataSource.Nest.Ply.ToString();
-                case ValueSource.CurrentDate:
+                case ValueSource.Date:
                     return DateTime.Now.ToShortDateString();
-                case ValueSource.CurrentTime:
+                case ValueSource.Time:
                     return DateTime.Now.ToShortTimeString();
-                case ValueSource.CurrentDateTime:
+                case ValueSource.DateTime:
                     return DateTime.Now.ToString("g");
-                case ValueSource.MaterialPlatformName:
+                case ValueSource.PlotterName:
                     return _currentDataSource.Plotter.ConnectionInfo.Name;
                 default:
                     // Any source not listed here throws instead of printing empty.
@@ -328,15 +328,15 @@ namespace Quaneren.Plotting.Drivers
         {
             switch (textSize)
             {
-                case LabelTextSize.Tiny:
+                case LabelTextSize.FontSize10:
                     return "C";
-                case LabelTextSize.ExtraSmall:
+                case LabelTextSize.FontSize12:
                     return "D";
-                case LabelTextSize.Small:
+                case LabelTextSize.FontSize14:
                     return "E";
-                case LabelTextSize.Medium:
+                case LabelTextSize.FontSize18:
                     return "F";
-                case LabelTextSize.Large:
+                case LabelTextSize.FontSize24:
                     return "G";
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -352,7 +352,7 @@ namespace Quaneren.Plotting.Drivers
             // Right-aligns the number using about 27 dots per digit, 10 dots from the right edge;
             // for width 2 and number 12 this gives 406 - 54 - 10 = 342.
             var x = 203 * size.Width - digits * 27 - 10;
-            return $"A{GetSizeCode(LabelTextSize.Medium)},{x},{y},1,1,0,0E,{number}\r";
+            return $"A{GetSizeCode(LabelTextSize.FontSize18)},{x},{y},1,1,0,0E,{number}\r";
         }
     }
 }

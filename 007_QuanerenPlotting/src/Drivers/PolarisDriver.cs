@@ -451,11 +451,11 @@ namespace Quaneren.Plotting.Drivers
             {
                 try
                 {
-                    var logPath = Path.Combine(Constants.LogPath, "PlotState.log");
+                    var logPath = Path.Combine(Plotting.Constants.LogPath, "PlotState.log");
 
                     if (File.Exists(logPath))
                     {
-                        var prevLogPath = Path.Combine(Constants.LogPath, "PrevPlotState.log");
+                        var prevLogPath = Path.Combine(Plotting.Constants.LogPath, "PrevPlotState.log");
 
                         FileUtilities.CopyFile(logPath, prevLogPath, true);
                     }
@@ -723,12 +723,12 @@ namespace Quaneren.Plotting.Drivers
         /// </summary>
         private int GetMonitorLogLevel()
         {
-            if(File.Exists(Path.Combine(Constants.LogPath, "PlotLogDetail.1")))
+            if(File.Exists(Path.Combine(Plotting.Constants.LogPath, "PlotLogDetail.1")))
             {
                 return 1;
             }
 
-            if(File.Exists(Path.Combine(Constants.LogPath, "PlotLogDetail.2")))
+            if(File.Exists(Path.Combine(Plotting.Constants.LogPath, "PlotLogDetail.2")))
             {
                 return 2;
             }
@@ -787,7 +787,7 @@ namespace Quaneren.Plotting.Drivers
 
         private void LogException(Exception ex)
         {
-            var logPath = Path.Combine(Constants.LogPath, "PlotException.txt");
+            var logPath = Path.Combine(Plotting.Constants.LogPath, "PlotException.txt");
             Logger.LogException(ex, logPath);
         }
 
@@ -894,7 +894,7 @@ namespace Quaneren.Plotting.Drivers
 
                     LogEvent("Connect To Label Printer Async: " + InternalErrorMessage);
                     DisposeLabelPrinterConnection();
-                    _manager.Transition(LabelPrinterConnectionFailure, StateManager.FailureStyle.Force);
+                    _manager.Transition(LabelPrinterConnectionFailure, StateManager.FailureStyle.Hard);
                 }
             });
         }
@@ -962,14 +962,14 @@ namespace Quaneren.Plotting.Drivers
                     // Unhealthy, missing or empty ink abort the job. Low ink stops in
                     // PrinterInkLow until ContinueWithJob.
                     if (!tempPrinterInfo.PrinterHealthy) throw new Exception("Internal Printer Error");
-                    if (tempPrinterInfo.InkStatus == InkStatusType.Missing) throw new Exception("Missing Ink Cartridge");
-                    if (tempPrinterInfo.InkStatus == InkStatusType.Empty) throw new Exception("Out of Ink");
+                    if (tempPrinterInfo.InkStatus == InkStatusType.MissingCartridge) throw new Exception("Missing Ink Cartridge");
+                    if (tempPrinterInfo.InkStatus == InkStatusType.OutOfInk) throw new Exception("Out of Ink");
 
                     _tijMonitor.InitializeJob(_plottingCommandSettings);
 
                     LogEvent("Printer Connection complete");
 
-                    if (tempPrinterInfo.InkStatus == InkStatusType.Low)
+                    if (tempPrinterInfo.InkStatus == InkStatusType.InkLevelLow)
                     {
                         _manager.Transition(PrinterInkLow);
                     }
@@ -994,14 +994,14 @@ namespace Quaneren.Plotting.Drivers
                     {
                         LogEvent("Connect To Printer Async: " + InternalErrorMessage);
                         DisposePrinterConnection();
-                        _manager.Transition(PrinterConnectionFailure, StateManager.FailureStyle.Force);
+                        _manager.Transition(PrinterConnectionFailure, StateManager.FailureStyle.Hard);
                     }
                     else
                     {
                         LogEvent("Printer Status Failure: " + InternalErrorMessage);
                         _jobTaskSource?.SetResult(PrinterInitError);
                         _jobTaskSource = null;
-                        _manager.Transition(PrinterInitError, StateManager.FailureStyle.Force);
+                        _manager.Transition(PrinterInitError, StateManager.FailureStyle.Hard);
                     }
                 }
             });
@@ -1058,7 +1058,7 @@ namespace Quaneren.Plotting.Drivers
 
                 LogEvent("Connect To Status Channel: " + InternalErrorMessage);
                 DisposeStatusConnection();
-                _manager.Transition(failureState, StateManager.FailureStyle.Force);
+                _manager.Transition(failureState, StateManager.FailureStyle.Hard);
             }
 
             return connectSucceeded;
@@ -1157,7 +1157,7 @@ namespace Quaneren.Plotting.Drivers
                             // After a connect failure execution still continues into the block
                             // below, so a cancellation or later exception can also take the
                             // disconnect path.
-                            _manager.Transition(ConnectionFailure, StateManager.FailureStyle.Force);
+                            _manager.Transition(ConnectionFailure, StateManager.FailureStyle.Hard);
                         }
 
                         try
@@ -1225,7 +1225,7 @@ namespace Quaneren.Plotting.Drivers
                             }
                             if (CurrentState != Uninitialized)
                             {
-                                _manager.Transition(Disconnecting, StateManager.FailureStyle.Force);
+                                _manager.Transition(Disconnecting, StateManager.FailureStyle.Hard);
                             }
                         }
                 }
@@ -1814,7 +1814,7 @@ namespace Quaneren.Plotting.Drivers
             }
             else
             {
-                _manager.Transition(WaitingForStart, StateManager.FailureStyle.Force);
+                _manager.Transition(WaitingForStart, StateManager.FailureStyle.Hard);
             }
         }
 
@@ -1832,12 +1832,12 @@ namespace Quaneren.Plotting.Drivers
                 return;
             }
 
-            _manager.Transition(QueryJobStart, StateManager.FailureStyle.Force);
+            _manager.Transition(QueryJobStart, StateManager.FailureStyle.Hard);
         }
 
         private void UnhomedHandler(Match m)
         {
-            _manager.Transition(MachineUnhomed, StateManager.FailureStyle.Force);
+            _manager.Transition(MachineUnhomed, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -1859,7 +1859,7 @@ namespace Quaneren.Plotting.Drivers
         {
             if (CurrentState == InitGetCtrlState && "#getctrlstate".Equals(m.Groups[1].Value, StringComparison.OrdinalIgnoreCase))
             {
-                _manager.Transition(MachineReady, StateManager.FailureStyle.Force);
+                _manager.Transition(MachineReady, StateManager.FailureStyle.Hard);
             }
             else
             {
@@ -1870,7 +1870,7 @@ namespace Quaneren.Plotting.Drivers
         private void CancelHandler(Match m)
         {
             _clearPrintError = false;
-            _manager.Transition(MachineReady, StateManager.FailureStyle.Force);
+            _manager.Transition(MachineReady, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -1886,7 +1886,7 @@ namespace Quaneren.Plotting.Drivers
                 _machineInfo = _plotter.MachineInfo;
                 _plotterSource.ReplacePlotter(_plotter, _plotter);
             }
-            _manager.Transition(Initializing, StateManager.FailureStyle.Force);
+            _manager.Transition(Initializing, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -1910,7 +1910,7 @@ namespace Quaneren.Plotting.Drivers
                     case "WaitingForNextComponent":
                         Task.Run(() =>
                                      {
-                                         _manager.Transition(_previousToPausedState, StateManager.FailureStyle.Force);
+                                         _manager.Transition(_previousToPausedState, StateManager.FailureStyle.Hard);
                                          RaisePauseChanged(false);
                                      });
                         return;
@@ -1919,13 +1919,13 @@ namespace Quaneren.Plotting.Drivers
 
             if (CurrentState != ExecutingJob && CurrentState != QueryJobStart)
             {
-                _manager.Transition(CurrentState == Initializing ? InitGetCtrlState : FaultCleared, StateManager.FailureStyle.Force);
+                _manager.Transition(CurrentState == Initializing ? InitGetCtrlState : FaultCleared, StateManager.FailureStyle.Hard);
             }
         }
 
         private void EndPassHandler(Match m)
         {
-            _manager.Transition(WaitingForNextComponent, StateManager.FailureStyle.Force);
+            _manager.Transition(WaitingForNextComponent, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -1935,7 +1935,7 @@ namespace Quaneren.Plotting.Drivers
         {
             if (_jobFinalizationMode != JobFinalizationMode.ConveyorFrame && _jobFinalizationMode != JobFinalizationMode.ConveyorTable && _jobFinalizationMode != JobFinalizationMode.ConveyorPrintShotFrame)
             {
-                _manager.Transition(WaitingForNextComponent, StateManager.FailureStyle.Force);
+                _manager.Transition(WaitingForNextComponent, StateManager.FailureStyle.Hard);
             }
         }        
 
@@ -1963,7 +1963,7 @@ namespace Quaneren.Plotting.Drivers
                     GantryClearEvent?.Invoke(this, new EventArgs());
                     Thread.Sleep(1000);
                 }
-                _manager.Transition(WaitingForStartImmediate, StateManager.FailureStyle.Force);
+                _manager.Transition(WaitingForStartImmediate, StateManager.FailureStyle.Hard);
             }
 
             NextConveyorFrame?.Invoke(this, new EventArgs());
@@ -1974,7 +1974,7 @@ namespace Quaneren.Plotting.Drivers
             _clearPrintError = false;
             EndTableEvent?.Invoke(this, new EventArgs());
 
-            _manager.Transition(JobCompleted, StateManager.FailureStyle.Force);
+            _manager.Transition(JobCompleted, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -1984,7 +1984,7 @@ namespace Quaneren.Plotting.Drivers
         private void FaultHandler(Match m)
         {
             _clearPrintError = false;
-            _manager.Transition(MachineFaulted, StateManager.FailureStyle.Force);
+            _manager.Transition(MachineFaulted, StateManager.FailureStyle.Hard);
 
             int faultId;
             if(!int.TryParse(m.Groups["FaultId"].Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out faultId))
@@ -2034,7 +2034,7 @@ namespace Quaneren.Plotting.Drivers
         private void OutOfBoundsHandler(Match m)
         {
             _clearPrintError = false;
-            _manager.Transition(JobOutOfBounds, StateManager.FailureStyle.Force);
+            _manager.Transition(JobOutOfBounds, StateManager.FailureStyle.Hard);
             RaiseOutOfBounds(new QuanerenPlottingFaultException(50, Resources.ErrorControllerOutOfBounds));
         }
 
@@ -2095,7 +2095,7 @@ namespace Quaneren.Plotting.Drivers
                 _previousToPausedState = currentState;
             }
 
-            _manager.Transition(MachinePaused, StateManager.FailureStyle.Force);
+            _manager.Transition(MachinePaused, StateManager.FailureStyle.Hard);
         }
 
         /// <summary>
@@ -2119,7 +2119,7 @@ namespace Quaneren.Plotting.Drivers
                              }
                              else
                              {
-                                 _manager.Transition(ExecutingJob, StateManager.FailureStyle.Force);
+                                 _manager.Transition(ExecutingJob, StateManager.FailureStyle.Hard);
                              }
                              RaisePauseChanged(false);
                          });
@@ -2154,23 +2154,23 @@ namespace Quaneren.Plotting.Drivers
             switch(stateId)
             {
                 case 0:
-                    _manager.Transition(MachineReady, StateManager.FailureStyle.Force);
+                    _manager.Transition(MachineReady, StateManager.FailureStyle.Hard);
                     break;
 
                 case 1:
-                    _manager.Transition((CurrentState == InitGetCtrlState) ? AlreadyOnline : JobCompleted, StateManager.FailureStyle.Force);
+                    _manager.Transition((CurrentState == InitGetCtrlState) ? AlreadyOnline : JobCompleted, StateManager.FailureStyle.Hard);
                     break;
 
                 case 3:
-                    _manager.Transition(MachineFaulted, StateManager.FailureStyle.Force);
+                    _manager.Transition(MachineFaulted, StateManager.FailureStyle.Hard);
                     break;
 
                 case 4:
-                    _manager.Transition(MachineUnhomed, StateManager.FailureStyle.Force);
+                    _manager.Transition(MachineUnhomed, StateManager.FailureStyle.Hard);
                     break;
 
                 default:
-                    _manager.Transition(MachineFaulted, StateManager.FailureStyle.Force);
+                    _manager.Transition(MachineFaulted, StateManager.FailureStyle.Hard);
                     break;
             }
         }
@@ -2802,10 +2802,10 @@ namespace Quaneren.Plotting.Drivers
                     Point2d? finalPoint = null;
                     switch (plotOptions.ParkPosition)
                     {
-                        case MachineParkOptions.HomeAfterPlot:
+                        case MachineParkOptions.HomeWhenFinished:
                             finalPoint = localOrigin;
                             break;
-                        case MachineParkOptions.ParkMechAfterPlot:
+                        case MachineParkOptions.ParkBeyondNest:
                         {
                             var x = Math.Min(localOrigin.X + nestedLength + plotOptions.DistanceBeyondNest, plotter.Length);
                             if (conveyDistance > 0)
@@ -3164,7 +3164,7 @@ namespace Quaneren.Plotting.Drivers
                         {
                             File.WriteAllText(Quaneren.Core.Constants.ControllerLogFileSemaphoreFilePath, semaphoreFileContent);
 
-                            var device = channelInfo.Address.FindCallabexDevice<CallabexTableController>(
+                            var device = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(channelInfo.Address, 
                                 CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController, tokenSource.Token);
                             device.ReadFileFromDevice(
                                 Path.Combine(Quaneren.Core.Constants.QuanerenCommonLogPath, "CallabexTableController-previous.log"),
@@ -3201,7 +3201,7 @@ namespace Quaneren.Plotting.Drivers
                 try
                 {
                     return UserDataSettings.ReadUserDataFromDevice(
-                        channelInfo.Address.FindCallabexDevice<CallabexTableController>(
+                        CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(channelInfo.Address, 
                             CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController, tokenSource.Token), Quaneren.Core.Constants.QuanerenPatternSmithDataPath, tokenSource.Token);
                 }
                 catch

@@ -160,12 +160,12 @@ namespace Quaneren.Plotting.Drivers
             }
         }
 
-        public static void InitializeJob()
+        public static void InitializeJob(IPlottingCommandSettings source)
         {
             // Calls made with no live monitor are ignored rather than raising an error.
             if (TijMonitor != null && TijMonitor.IsDisposed == false)
             {
-                TijMonitor.InitializeJob();
+                TijMonitor.InitializeJob(source);
             }
         }
 

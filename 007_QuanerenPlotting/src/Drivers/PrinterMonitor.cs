@@ -625,13 +625,13 @@ namespace Quaneren.Plotting.Drivers
                             printerHealthy = true;
                             string inkStatus = tokens[0];
                             if(tokens[7] == "1")
-                                _printerInfo.InkStatus = InkStatusType.Empty;
+                                _printerInfo.InkStatus = InkStatusType.OutOfInk;
                             else if( inkStatus == "1" )
-                                _printerInfo.InkStatus = InkStatusType.Low;
+                                _printerInfo.InkStatus = InkStatusType.InkLevelLow;
                             else if (inkStatus == "2")
-                                _printerInfo.InkStatus = InkStatusType.First100;
+                                _printerInfo.InkStatus = InkStatusType.InkOk;
                             else
-                                _printerInfo.InkStatus = InkStatusType.Good;
+                                _printerInfo.InkStatus = InkStatusType.InkOk;
 
                             _printerInfo.InkLevel = int.Parse(tokens[2], NumberStyles.Integer, CultureInfo.InvariantCulture);
                             if (tokens[4] != "0")

@@ -78,14 +78,14 @@ namespace Quaneren.Plotting.Plotters
         {
             switch (processType)
             {
-                case ProcessType.ThermalInkJet:
-                case ProcessType.ThermalInkJet_90pL:
-                case ProcessType.ThermalInkJet_120pL:
+                case ProcessType.Mark:
+                case ProcessType.Inkjet:
+                case ProcessType.Print:
                     return MountPointType.Marking;
-                case ProcessType.Ultrasonic:
-                case ProcessType.LowForceUltrasonic:
-                case ProcessType.Compliant:
-                case ProcessType.CallabexCompliant:
+                case ProcessType.Cut:
+                case ProcessType.Notch:
+                case ProcessType.Crease:
+                case ProcessType.Punch:
                     return MountPointType.Steering;
                 case ProcessType.Drill:
                     return MountPointType.Drilling;

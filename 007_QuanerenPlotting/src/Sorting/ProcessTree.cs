@@ -46,7 +46,7 @@ namespace Quaneren.Plotting.Sorting
             }
 
             // Create the list of Tool requirements from the nest
-            var perimeterPathOptions = new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Wrap);
+            var perimeterPathOptions = new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Inline, false);
             var requiredTools = TimelineManager.GetToolList(nest, perimeterPathOptions, resolvedToolMap).ToList();
 
             // Ensure that if we're trying to frame the layout, a mark tool
@@ -63,7 +63,7 @@ namespace Quaneren.Plotting.Sorting
             }
 
             // Set up the container for Mount Points
-            var globalMountPointsContainer = new MountPointsContainer(plotter.MountPoints ?? plotter.MountPoints.ToList());
+            var globalMountPointsContainer = new MountPointsContainer((IEnumerable<MountPoint>)plotter.MountPoints ?? plotter.MountPoints.ToList());
 
             // Every required tool, including an added mark tool, must fit the plotter's mount
             // points before any ordering is attempted.
@@ -139,7 +139,7 @@ namespace Quaneren.Plotting.Sorting
                     var sortedFrames = new TablePass<Entity>((IEnumerable<PatternGroupingList<Entity>>)sorter.Sort(node, localStart, tempToolMap), sortOptions, node.TablePassOptions, node.Bounds);
                     // Only a CollapseTop pass carries its end point into the next pass; any other
                     // pass makes the next one start from the origin.
-                    localStart = node.TablePassOptions == PassOptions.CollapseTop ? sortedFrames.Leaves.GetLastPoint() : new Point2d(0, 0);
+                    localStart = node.TablePassOptions == PassOptions.ContinueOnComplete ? sortedFrames.Leaves.GetLastPoint() : new Point2d(0, 0);
                     return sortedFrames;
                 });
                 output = output.Transform(delegate (PatternElements<Entity> node)
@@ -170,7 +170,7 @@ namespace Quaneren.Plotting.Sorting
                 return new SortingResult(SortingResultCode.IncompatibleTools, Resources.TooManyConveyorMountPointsSortingResult);
             }
 
-            var perimeterPathOptions = new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Wrap);
+            var perimeterPathOptions = new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Inline, false);
             var perimeterResults = nest.Copies.Select(x => x.GetPlotPerimeterResult(perimeterPathOptions)).ToList();
             var perimeterResultsFiltered = new List<PlotPerimeterResult>();
 
@@ -248,7 +248,7 @@ namespace Quaneren.Plotting.Sorting
 
                 // Remaining pieces are moved left by the advance so the next frame again starts
                 // near X 0.
-                var correctionTransform = new Position(new Point2d(-advanceDistance, 0), 0);
+                var correctionTransform = new Quaneren.Core.Position(new Point2d(-advanceDistance, 0), 0);
                 foreach (var currentFigure in frames)
                 {
                     currentFigure.Transform(correctionTransform);
@@ -342,8 +342,8 @@ namespace Quaneren.Plotting.Sorting
         {
             // A group ending without a PassBreak uses internals only and a conditional pass.
             var passBreak = timelineContainer.Contents.Last() as PassBreak;
-            parsingDirective = passBreak?.ParsingDirective ?? ParsingDirective.ExternalsIgnored;
-            passOptions = passBreak?.PassOptions ?? PassOptions.Conditional;
+            parsingDirective = passBreak?.ParsingDirective ?? ParsingDirective.InternalsOnly;
+            passOptions = passBreak?.PassOptions ?? PassOptions.PauseOnComplete;
 
             return new Timeline(((Timeline)timelineContainer.Contents).Tools);
         }
@@ -363,7 +363,7 @@ namespace Quaneren.Plotting.Sorting
                 // narrowed to the tools of this pass, and a copy with nothing left adds no figure.
                 switch (parsingDirective)
                 {
-                    case ParsingDirective.ExternalsIgnored:
+                    case ParsingDirective.InternalsOnly:
                         {
                             var strippedInternals = new EntityCollection(internals.ToList().GetEntitiesByTools(tools, toolMap));
                             if (strippedInternals.Count > 0)
@@ -374,7 +374,7 @@ namespace Quaneren.Plotting.Sorting
                             break;
                         }
 
-                    case ParsingDirective.BothInternalsAndExternals:
+                    case ParsingDirective.InternalsAndPerimeter:
                         {
                             var ninternals = internals.ToList();
                             var nperimeter = perimeter.ToList();
@@ -387,8 +387,8 @@ namespace Quaneren.Plotting.Sorting
 
                             break;
                         }
-                    case ParsingDirective.ExternalsOnlyEndFrame:
-                    case ParsingDirective.ExternalsOnlyNoFrame:
+                    case ParsingDirective.PerimeterOnly:
+                    case ParsingDirective.PartialPerimeter:
                         {
                             var strippedPerimeter = new EntityCollection(perimeter.ToList().GetEntitiesByTools(tools, toolMap));
                             if (strippedPerimeter.Count > 0)
@@ -396,7 +396,7 @@ namespace Quaneren.Plotting.Sorting
                                 // Only ExternalsOnlyEndFrame passes true to BuildPerimeter; the
                                 // two externals-only directives otherwise produce the same
                                 // figures.
-                                concreteFigures.Add(new FigureCollection(pseudoCopy.PatternInfo, new[] { Figure.BuildPerimeter(pseudoCopy.PatternInfo, strippedPerimeter, toolsInPass.SortingOptions, parsingDirective == ParsingDirective.ExternalsOnlyEndFrame) }));
+                                concreteFigures.Add(new FigureCollection(pseudoCopy.PatternInfo, new[] { Figure.BuildPerimeter(pseudoCopy.PatternInfo, strippedPerimeter, toolsInPass.SortingOptions, parsingDirective == ParsingDirective.PerimeterOnly) }));
                             }
 
                             break;

@@ -37,11 +37,11 @@ namespace Quaneren.Plotting.Sorting
         {
             // Go through the available tools twice.  Note that single-pickup marking has been deprecated, but I'm keeping it compatible with older logic just in case.
             // First check to see if there is a pre-mark tool.  This will be the most conservative marking tool in terms of energy.
-            return tools.FirstOrDefault(t => t.ProcessType == ProcessType.PreMark)
+            return tools.FirstOrDefault(t => t.ProcessType == ProcessType.Mark)
                 // Next fall back to any and all single-pickup marking.
-                ?? tools.FirstOrDefault(t => t.ProcessType == ProcessType.SinglePickupMark)
+                ?? tools.FirstOrDefault(t => t.ProcessType == ProcessType.Inkjet)
                 // Finally fall back on bulk marking.
-                ?? tools.FirstOrDefault(t => t.ProcessType == ProcessType.BulkMark);
+                ?? tools.FirstOrDefault(t => t.ProcessType == ProcessType.Print);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Quaneren.Plotting.Sorting
         /// </summary>
         /// <param name="toolMap">ToolMap to select the (first) marking tool from.</param>
         /// <returns>First marking tool, of any type; null if the ToolMap does not contain a mark tool.</returns>
-        public static Tool GetMarkTool(ToolMap toolMap)
+        public static Tool GetMarkTool(this ToolMap toolMap)
         {
             // The map can give the same tool to several layers, so duplicates are dropped before
             // the priority lookup. The PreMark, then SinglePickupMark, then BulkMark order still
@@ -62,7 +62,7 @@ namespace Quaneren.Plotting.Sorting
         /// </summary>
         /// <param name="tools">Tools to analyze for a marking tool.</param>
         /// <returns>True if the list contains a marking tool; false if it does not.</returns>
-        public static bool HasMarkTool(IReadOnlyCollection<Tool> tools)
+        public static bool HasMarkTool(this IReadOnlyCollection<Tool> tools)
         {
             // Any marking process type counts here, not only the three kinds GetMarkTool looks
             // for, so this can be true while GetMarkTool still returns null.
@@ -128,7 +128,7 @@ namespace Quaneren.Plotting.Sorting
             // The 0.020 allowance keeps a nest that is only slightly wider than one frame from
             // counting as two. For example, with frameLength 60 and Max.X 60.01, the result is
             // ceil(60.01 / 60.02) = 1.
-            int horzCount = (int)Math.Ceiling(nestPerimeterBounds.Max.X / (frameLength.AsDouble + 0.020));
+            int horzCount = (int)Math.Ceiling(nestPerimeterBounds.Max.X / ((double)frameLength + 0.020));
 
             // More than one frame means the nest is wider than the machine. That is only allowed
             // when framing is on; otherwise the method returns a failure.
@@ -162,7 +162,7 @@ namespace Quaneren.Plotting.Sorting
             // All copies become perimeter results once, up front. With framing, this set is
             // consumed and refilled with translated remainders, one frame at a time.
             HashSet<PlotPerimeterResult> workingList = new HashSet<PlotPerimeterResult>(nest.Copies.Select(
-                copy => copy.GetPlotPerimeterResult(new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.FullscaleRetrace, true))));
+                copy => copy.GetPlotPerimeterResult(new PerimeterPathOptions(plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Inline, true))));
 
             // Each pass of this loop produces at most one frame; a pass whose path ends up empty
             // adds none.
@@ -178,7 +178,7 @@ namespace Quaneren.Plotting.Sorting
                     // width and the nest width.
                     cutLine = new RectangularBounds(new Point2d(0, nestPerimeterBounds.Min.Y),
                                                new Point2d(sortingOptions.FrameSize,
-                                                           Math.Max(frameWidth.AsDouble, nest.Width)));
+                                                           Math.Max((double)frameWidth, nest.Width)));
                     // The 0.020 margin matches the allowance used in the frame count, so content
                     // that only touches the frame edge stays in this frame and is not split.
                     RectangularBounds cutLineWithRadius = cutLine.Inflate(new Point2d(0.020, 0.020));
@@ -194,7 +194,7 @@ namespace Quaneren.Plotting.Sorting
                         RectangleBuilder performanceBuilder = new RectangleBuilder(perimeter.Bounds);
                         // Only internals on mapped layers are added to the test bounds. Notch and
                         // single-point marking are left out, as the comment above explains.
-                        performanceBuilder.Include(perimeter.Internals.Where(e => toolMap.ContainsKey(e.Layer) && toolMap[e.Layer].ProcessType != ProcessType.NotchAndSinglePointMarking));
+                        performanceBuilder.Include(perimeter.Internals.Where(e => toolMap.ContainsKey(e.Layer) && toolMap[e.Layer].ProcessType != ProcessType.Notch));
                         RectangularBounds toTest = performanceBuilder.GetBounds();
                         // Copies that lie fully inside the window go to this frame whole and are
                         // never split.
@@ -435,16 +435,16 @@ namespace Quaneren.Plotting.Sorting
                             {
                                 switch (item)
                                 {
-                                    case HorizontalVerticalSortingOrder.DiscreteEntities:
+                                    case HorizontalVerticalSortingOrder.Discrete:
                                         currentPath.Add(discreteList);
                                         break;
-                                    case HorizontalVerticalSortingOrder.NonAxialEntities:
+                                    case HorizontalVerticalSortingOrder.Other:
                                         currentPath.Add(continuousList);
                                         break;
-                                    case HorizontalVerticalSortingOrder.HorizontalLines:
+                                    case HorizontalVerticalSortingOrder.Horizontal:
                                         currentPath.Add(horzList);
                                         break;
-                                    case HorizontalVerticalSortingOrder.VerticalLines:
+                                    case HorizontalVerticalSortingOrder.Vertical:
                                         currentPath.Add(vertList);
                                         break;
                                     default:
@@ -551,13 +551,13 @@ namespace Quaneren.Plotting.Sorting
             Stack<Tool> listOfTools = new Stack<Tool>(markToolsList.Reverse<Tool>());
             Stack<Tool> retryList = new Stack<Tool>();
             List<ProcessListItem> pattern = new List<ProcessListItem>();
-            ParsingDirective parsingStyle = ParsingDirective.Form;
-            ParsingDirective parsingForCutter = ParsingDirective.Form;
+            ParsingDirective parsingStyle = ParsingDirective.InternalsOnly;
+            ParsingDirective parsingForCutter = ParsingDirective.InternalsOnly;
             //If the mark tool is on the perimeter list we need to remove it from there
             //and make sure the mark tools are placed first
-            if (sortingOptions.MarkingOrder == MarkSortOrder.MarksFirst || 
-                sortingOptions.MarkingOrder == MarkSortOrder.MarksLast ||
-                (sortingOptions.MarkingOrder == MarkSortOrder.Automatic && isSpecialSorting))
+            if (sortingOptions.MarkingOrder == MarkSortOrder.MarkAllFirstThenContinue || 
+                sortingOptions.MarkingOrder == MarkSortOrder.MarkAllFirstThenPause ||
+                (sortingOptions.MarkingOrder == MarkSortOrder.Normal && isSpecialSorting))
             {
                 // In this mode, marking gets its own passes ahead of the internal and perimeter
                 // tools.
@@ -576,7 +576,7 @@ namespace Quaneren.Plotting.Sorting
                             if (perimeterToolsList.Contains(tool))
                             {
                                 perimeterToolsList.Remove(tool);
-                                parsingForCutter = ParsingDirective.Cycle;
+                                parsingForCutter = ParsingDirective.InternalsAndPerimeter;
                             }
 
                             pattern.Add(tool);
@@ -615,8 +615,7 @@ namespace Quaneren.Plotting.Sorting
 
                     //I dont know if this needs to be done, I think it does BUT we should look at replacing the lot of these objects
                     //with an actual object at some point.
-                    SortingOptions specialPassOptions = sortingOptions.With(
-                        EnableColorMatching: false);
+                    SortingOptions specialPassOptions = sortingOptions.With();
 
                     result.Add(new PassBreak(specialPassOptions,
                                              parsingForCutter));
@@ -626,7 +625,7 @@ namespace Quaneren.Plotting.Sorting
                 if (result.Any())
                 {
                     // With MarksFirst, the final break after the marks skips ahead to cycle.
-                    PassOptions passOptions = sortingOptions.MarkingOrder == MarkSortOrder.MarksFirst ? PassOptions.SKIP_TO_CYCLE : PassOptions.NONE;
+                    PassOptions passOptions = sortingOptions.MarkingOrder == MarkSortOrder.MarkAllFirstThenContinue ? PassOptions.ContinueOnComplete : PassOptions.PauseOnComplete;
                     result.Add(new PassBreak(sortingOptions, parsingForCutter, passOptions));
                 }
 
@@ -641,7 +640,7 @@ namespace Quaneren.Plotting.Sorting
                     if (perimeterToolsList.Contains(markTool))
                     {
                         perimeterToolsList.Remove(markTool);
-                        parsingStyle = ParsingDirective.Cycle;
+                        parsingStyle = ParsingDirective.InternalsAndPerimeter;
                     }
                 }
 
@@ -653,12 +652,12 @@ namespace Quaneren.Plotting.Sorting
 
             // Without cycle optimisation, or with special sorting, perimeter tools are folded into
             // internals too, so there is no separate perimeter phase.
-            if (sortingOptions.CycleOptimization == CycleOptimization.None || isSpecialSorting)
+            if (sortingOptions.CycleOptimization == CycleOptimization.EnforceInsideOut || isSpecialSorting)
             {
                 internalToolsList.AddRange(perimeterToolsList);
                 perimeterToolsList.Clear();
                 internalToolsList = OrderedToolList(desiredToolPriority, internalToolsList);
-                parsingStyle = isSpecialSorting ? ParsingDirective.Form : ParsingDirective.Cycle;
+                parsingStyle = isSpecialSorting ? ParsingDirective.InternalsOnly : ParsingDirective.InternalsAndPerimeter;
             }
 
             // Same pass-by-pass mounting as for marks. Mount points are not cleared first when the
@@ -740,7 +739,7 @@ namespace Quaneren.Plotting.Sorting
             {
                 result.AddRange(perimeterToolsList);
 
-                result.Add(new PassBreak(sortingOptions, ParsingDirective.Cycle));
+                result.Add(new PassBreak(sortingOptions, ParsingDirective.InternalsAndPerimeter));
 
                 return SortingResult.Success;
             }
@@ -749,7 +748,7 @@ namespace Quaneren.Plotting.Sorting
             {
                 // Otherwise the internal passes are closed with Form, and perimeter work starts
                 // again, keeping the shared tools mounted.
-                result.Add(new PassBreak(sortingOptions, ParsingDirective.Form));
+                result.Add(new PassBreak(sortingOptions, ParsingDirective.InternalsOnly));
             }
 
             parsingList.Clear();
@@ -792,11 +791,11 @@ namespace Quaneren.Plotting.Sorting
                 result.AddRange(pattern);
                 if (!listOfTools.Any())
                 {
-                    result.Add(new PassBreak(sortingOptions, ParsingDirective.Continuous));
+                    result.Add(new PassBreak(sortingOptions, ParsingDirective.PerimeterOnly));
                     return SortingResult.Success;
                 }
 
-                result.Add(new PassBreak(sortingOptions, ParsingDirective.ContinuousMultiPass));
+                result.Add(new PassBreak(sortingOptions, ParsingDirective.PartialPerimeter));
                 pattern.Clear();
                 parsingList.Clear();
                 mountpoints.ClearMountPoints(false);

@@ -1,22 +1,17 @@
 namespace Quaneren.MotionControl.Engine.Elements
 {
     /// <summary>
-    /// Moves the conveyor by ConveyDistance.
+    /// Moves the conveyor by ConveyDistance; the table goes to End meanwhile.
     /// </summary>
-    public sealed class Convey : ElementPath
+    public sealed class Convey : InterCopyPath
     {
         public Convey(Point start, Point end, double independentThetaChange, double conveyDistance, int affectedToolIndex)
-            : base(start, end, conveyDistance, Constants.FreeToolIndex, affectedToolIndex, 0)
+            : base(start, end, conveyDistance, independentThetaChange, affectedToolIndex)
         {
-            IndependentThetaChange = independentThetaChange;
         }
 
         public double ConveyDistance => Length;
 
         public override ConsumerType[] SupportedTypes => new[] { ConsumerType.Conveyor };
-
-        internal override ThetaChange ThetaChangeType => ThetaChange.None;
-
-        public override bool CanTangentElementBeCombined(Element element) => false;
     }
 }

@@ -4,10 +4,15 @@ namespace Quaneren.MotionControl.Engine.Elements
     /// A travel move between two pieces, made with the free tool; the affected tool turns by
     /// independentThetaChange (revolutions) on the way.
     /// </summary>
-    public sealed class InterCopyPath : ElementPath
+    public class InterCopyPath : ElementPath
     {
         public InterCopyPath(Point start, Point end, double independentThetaChange, int affectedToolIndex)
-            : base(start, end, (end - start).Length, Constants.FreeToolIndex, affectedToolIndex, 0)
+            : this(start, end, (end - start).Length, independentThetaChange, affectedToolIndex)
+        {
+        }
+
+        protected InterCopyPath(Point start, Point end, double length, double independentThetaChange, int affectedToolIndex)
+            : base(start, end, length, Constants.FreeToolIndex, affectedToolIndex, 0)
         {
             IndependentThetaChange = independentThetaChange;
         }

@@ -48,7 +48,7 @@ namespace Quaneren.Core.Plotting.Printing
             _sPrinterImageInfo.Clear();
         }
 
-        public static bool TryGetImageCodes(Guid key, out IReadOnlyList<ImageCodeData> codes)
+        public static bool TryGetImageCodes(this Guid key, out IReadOnlyList<ImageCodeData> codes)
         {
             return _sPrinterImageData.TryGetValue(key, out codes);
         }
@@ -57,7 +57,7 @@ namespace Quaneren.Core.Plotting.Printing
         /// Builds print placement for a text entity, reusing cached codes when the same text,
         /// rotation, height, font, scale and layout were rendered before.
         /// </summary>
-        public static PrinterTextInformation GetTextEntityPrinterTextInfo(IDiscreteTextEntity entity)
+        public static PrinterTextInformation GetTextEntityPrinterTextInfo(this IDiscreteTextEntity entity)
         {
             var textHeight = entity.GetTextHeight();
             // With no printed font, the size is 72 points per unit of height, so a height of 0.5

@@ -176,6 +176,7 @@ namespace Quaneren.Core.Plotting.Printing
         public int DPI = 600;
 
         public PrinterVersion Version = PrinterVersion.NoVersion;
+        public bool BarCodeSupported;
     }
 
     public class PrinterTextInformation

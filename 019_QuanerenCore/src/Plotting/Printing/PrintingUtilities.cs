@@ -50,7 +50,7 @@ namespace Quaneren.Core.Plotting.Printing
         public static readonly PrinterVersion NozzleRowOffsetFixVersion = new PrinterVersion(4, 31, 'k');
         public static readonly double MaxPrinterSpeed = 40.0;
 
-        public static string GetQueueImageDataString(Guid key, int index)
+        public static string GetQueueImageDataString(this Guid key, int index)
         {
             return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", key, index, QueueImageData);
         }
