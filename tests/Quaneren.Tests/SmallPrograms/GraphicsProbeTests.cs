@@ -1,6 +1,6 @@
 using Xunit;
 
-namespace Quaneren.Tests
+namespace Quaneren.Tests.SmallPrograms
 {
     public class GraphicsProbeTests
     {
