@@ -10,7 +10,7 @@ namespace Quaneren.SharpProbe
     {
         public MainWindow()
         {
-            // Loads the markup, which declares no content of its own.
+            // Loads the markup: the probe's view, bound to its MainWindowContext.
             InitializeComponent();
         }
     }

@@ -38,9 +38,10 @@ namespace Quaneren.SharpProbe
         {
             var formatNames = Enum.GetNames(typeof(Format));
             var alphaModeNames = Enum.GetNames(typeof(AlphaMode));
-            // Total progress units, for example 3 Format names, 2 alpha modes and 5 WIC formats
-            // give 3 + 5 × 3 × 2 = 33.
-            return formatNames.Length + formats.Count * formatNames.Length * alphaModeNames.Length;
+            // Total progress units: one per WIC format in the bitmap phase, then one per Format and
+            // alpha mode for each of them; 3 Format names, 2 alpha modes and 5 WIC formats give
+            // 5 + 5 × 3 × 2 = 35.
+            return formats.Count + formats.Count * formatNames.Length * alphaModeNames.Length;
         }
 
         static Bitmap GetBitmap(Guid pixelFormat)
