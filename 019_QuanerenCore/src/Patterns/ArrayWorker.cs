@@ -9,6 +9,8 @@ using System.Linq;
 
 namespace Quaneren.Core.Patterns
 {
+    using Position = Quaneren.Core.Entities.Notches.Position;
+
     /// <summary>
     /// Builds a rows-by-columns grid from one pattern. The pattern's bounds are used as the cell
     /// size, so each copy sits exactly one width or one height away from its neighbour.
@@ -97,7 +99,7 @@ namespace Quaneren.Core.Patterns
 
             // The perimeter is marked as derived because the explicit border lines now form it.
             return _pattern
-                .With(entities: _entities, perimeter: PerimeterType.Derived)
+                .With(entities: _entities, perimeterType: PerimeterType.Derived)
                 .CenterEntities(false)
                 .WithCounterClockwisePerimeter();
         }
@@ -221,7 +223,7 @@ namespace Quaneren.Core.Patterns
                 // When the split produces nothing, the polyline is kept as it is.
                 var result = polyLine.Split(splitPositions.ToArray());
 
-                if (result.Type.Equals(EntitySplitType.None))
+                if (result.Type.Equals(EntitySplitResult.SplitType.None))
                     continue;
 
                 entitiesToRemove.Add(polyLine);
