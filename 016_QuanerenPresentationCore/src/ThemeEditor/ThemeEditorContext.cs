@@ -36,7 +36,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 	/// The theme editor's context.
 	/// </summary>
 	[Obfuscation(Exclude = true)]
-	public class ThemeEditorContext : ObservableObject
+	public class ThemeEditorContext : ObservableObject, ISnoopingPreviewSettings
 	{
 		#region Properties
 
