@@ -52,7 +52,7 @@ namespace Quaneren.Core.Geometry
 		/// </summary>
 		private const int MinimumFitPointCount = 4;
 
-		private const int FitIterations = 8;
+		private const int FitIterations = 40;
 
 		[DataMember(Name = "ControlPoints")]
 		private Point2d[] _pts;
