@@ -1,4 +1,3 @@
-using Quaneren.Core.Collections;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Notches;
@@ -993,15 +992,16 @@ namespace Quaneren.Core
 			{
 				var editedPattern = patterns[pattern];
 				// Patterns that end up ungrouped drop the Group fill styles, switching to Grade
-				// when they have a grade property and to Layer or Individual otherwise.
+				// when they have a grade property and otherwise to the Material quota fill and Custom
+				// pattern and copy fills.
 				if (pattern.Group != Guid.Empty && editedPattern.Group == Guid.Empty)
 				{
 					var patternGrade = editedPattern.ExtendedPatternProperties.GetProperty<PatternGradeProperty>();
 
 					patterns[pattern] = editedPattern.With(
-						cutLineFillStyle: patternGrade != null ? PatternFillColorStyle.Grade : PatternFillColorStyle.Layer,
-						patternFillStyle: patternGrade != null ? PatternFillColorStyle.Grade : PatternFillColorStyle.Individual,
-						copyFillStyle: patternGrade != null ? CopyFillColorStyle.Grade : CopyFillColorStyle.Individual);
+						quotaFillColorStyle: patternGrade != null ? PatternFillColorStyle.Grade : PatternFillColorStyle.Material,
+						patternFillColorStyle: patternGrade != null ? PatternFillColorStyle.Grade : PatternFillColorStyle.Custom,
+						copyFillColorStyle: patternGrade != null ? CopyFillColorStyle.Grade : CopyFillColorStyle.Custom);
 
 					continue;
 				}
@@ -1885,7 +1885,7 @@ namespace Quaneren.Core
 
 				if (sameFillColor && commonFillColor != null)
 				{
-					_patternGroups[group.Id] = group.With(fill: commonFillColor);
+					_patternGroups[group.Id] = group.With(color: commonFillColor);
 				}
 
 				String name = null;

@@ -9,7 +9,7 @@ namespace Quaneren.Core.Nesting
     /// <summary>
     /// The Forge auto-nesting options kept with a project and in the application settings.
     /// </summary>
-    public class ForgeSettings : ObservableObject
+    public class ForgeSettings : GalaSoft.MvvmLight.ObservableObject
     {
         private const string ArchiveEntryName = "autonest_forge.settings";
 

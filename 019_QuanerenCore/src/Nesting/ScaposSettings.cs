@@ -94,7 +94,7 @@ namespace Quaneren.Core.Nesting
                     return null;
                 }
 
-                var versionAttribute = xDocument.Root.Attribute(Constants.Version);
+                var versionAttribute = xDocument.Root.Attribute(ScaposSettingsXml.Constants.Version);
                 if (versionAttribute == null)
                 {
                     atomicErrorRecord.Add("Missing version attribute on scapos settings.");

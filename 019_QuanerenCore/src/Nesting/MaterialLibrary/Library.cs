@@ -9,8 +9,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using Quaneren.Core.Nesting.MaterialLibrary.TaskStates;
 using Quaneren.Core.Exceptions;
 using Quaneren.Core.Mathematics;
@@ -246,7 +244,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		/// <summary>
 		/// Guards the archive file; every read and write of it goes through this lock.
 		/// </summary>
-		private object _archiveLock = new object();
+		internal object ArchiveLock = new object();
 
 		/// <summary>
 		/// The deserializer does not run constructors or field initializers, so the lock would be
@@ -255,14 +253,14 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		[OnDeserialized]
 		private void OnDeserialized( StreamingContext context )
 		{
-			_archiveLock = new object();
+			ArchiveLock = new object();
 		}
 
 		/// <summary>
 		/// Opens the archive file: for reading shared, otherwise exclusively, creating it for
 		/// ZipArchiveMode.Create.
 		/// </summary>
-		private static ZipArchive OpenArchive( string archivePath, ZipArchiveMode mode )
+		internal static ZipArchive OpenArchive( string archivePath, ZipArchiveMode mode )
 		{
 			var stream = mode == ZipArchiveMode.Read
 				? new FileStream( archivePath, FileMode.Open, FileAccess.Read, FileShare.Read )
@@ -350,13 +348,14 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 
 		private void WriteLibraryEntry( string archivePath, byte[] libraryXml )
 		{
-			lock ( _archiveLock )
+			lock ( ArchiveLock )
 			{
 				var mode = File.Exists( archivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
 				using ( var archive = OpenArchive( archivePath, mode ) )
 				{
 					// A zip may hold two entries with the same name, so the old entry goes first.
-					archive.GetEntry( LibraryEntryName )?.Delete();
+					if ( mode == ZipArchiveMode.Update )
+						archive.GetEntry( LibraryEntryName )?.Delete();
 
 					var libraryEntry = archive.CreateEntry( LibraryEntryName, CompressionLevel.Optimal );
 					using ( var libraryEntryStream = libraryEntry.Open() )
@@ -371,12 +370,12 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 
 		#region Textures
 
-		private static string GetTextureEntryName( string materialId )
+		internal static string GetTextureEntryName( string materialId )
 		{
 			return TexturesBaseEntryName + "\\" + materialId;
 		}
 
-		private static string GetThumbnailEntryName( string materialId )
+		internal static string GetThumbnailEntryName( string materialId )
 		{
 			return ThumbnailsBaseEntryName + "\\" + materialId + ".png";
 		}
@@ -399,9 +398,9 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			return archive.Entries.FirstOrDefault( e => string.Equals( e.FullName, name, StringComparison.OrdinalIgnoreCase ) );
 		}
 
-		private T ReadArchive<T>( string archivePath, Func<ZipArchive, T> read )
+		internal T ReadArchive<T>( string archivePath, Func<ZipArchive, T> read )
 		{
-			lock ( _archiveLock )
+			lock ( ArchiveLock )
 			{
 				if ( !File.Exists( archivePath ) )
 					return default( T );
@@ -450,25 +449,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			} );
 		}
 
-		/// <summary>
-		/// The material's thumbnail; null when it has none or it cannot be decoded.
-		/// </summary>
-		public ImageSource GetThumbnail( string archivePath, string materialId )
-		{
-			return ReadArchive( archivePath, a =>
-			{
-				var entry = GetThumbnailEntry( a, materialId );
-				if ( entry == null )
-					return null;
-
-				using ( var entryStream = entry.Open() )
-				{
-					return (ImageSource) entryStream.LoadAsImage().Image;
-				}
-			} );
-		}
-
-		private static void RemoveTextureEntries( ZipArchive archive, string materialId )
+		internal static void RemoveTextureEntries( ZipArchive archive, string materialId )
 		{
 			GetTextureEntry( archive, materialId )?.Delete();
 			GetThumbnailEntry( archive, materialId )?.Delete();
@@ -498,7 +479,7 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 		/// </summary>
 		public void CloneTexture( string archivePath, string sourceId, string destinationId )
 		{
-			lock ( _archiveLock )
+			lock ( ArchiveLock )
 			{
 				using ( var archive = OpenArchive( archivePath, ZipArchiveMode.Update ) )
 				{
@@ -517,80 +498,10 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			}
 		}
 
-		private void UpdateTexturesTask( object state )
-		{
-			var typedState = (TexturesUpdateTaskState) state;
-			lock ( _archiveLock )
-			{
-				var mode = File.Exists( typedState.ArchivePath ) ? ZipArchiveMode.Update : ZipArchiveMode.Create;
-				using ( var archive = OpenArchive( typedState.ArchivePath, mode ) )
-				{
-					RemoveTextureEntries( archive, typedState.OldMaterialId );
-					RemoveTextureEntries( archive, typedState.NewMaterialId );
-
-					if ( !typedState.HasImage )
-						return;
-
-					// The texture keeps the bytes and the extension of the file it came from.
-					var extension = typedState.ImageUriSource != null && typedState.ImageUriSource.IsFile
-						? Path.GetExtension( typedState.ImageUriSource.LocalPath )
-						: ".png";
-					var textureEntry = archive.CreateEntry( GetTextureEntryName( typedState.NewMaterialId ) + extension, typedState.CompressionLevel );
-					using ( var textureStream = textureEntry.Open() )
-					{
-						if ( typedState.ImageUriSource != null && typedState.ImageUriSource.IsFile )
-						{
-							using ( var file = File.OpenRead( typedState.ImageUriSource.LocalPath ) )
-								file.CopyTo( textureStream );
-						}
-						else
-						{
-							typedState.ImageStreamSource.Position = 0;
-							typedState.ImageStreamSource.CopyTo( textureStream );
-						}
-					}
-
-					if ( typedState.ThumbnailImage == null )
-						return;
-
-					var encoder = new PngBitmapEncoder();
-					encoder.Frames.Add( BitmapFrame.Create( typedState.ThumbnailImage ) );
-					var thumbnailEntry = archive.CreateEntry( GetThumbnailEntryName( typedState.NewMaterialId ), CompressionLevel.NoCompression );
-					using ( var thumbnailStream = thumbnailEntry.Open() )
-					{
-						encoder.Save( thumbnailStream );
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Replaces the texture of the old id by the image, stored under the new id, together with a
-		/// thumbnail of at most MaximumThumbnailWidth by MaximumThumbnailHeight. A null image only
-		/// removes the texture. The archive is written on a background task.
-		/// </summary>
-		public void UpdateTexture( string archivePath, CompressionLevel compressionLevel, string oldMaterialId, string newMaterialId, ImageSource imageSource )
-		{
-			var image = imageSource as BitmapImage;
-			BitmapImage thumbnail = null;
-			if ( image != null )
-			{
-				var scale = Math.Min( 1.0, Math.Min( MaximumThumbnailWidth / (double) image.PixelWidth, MaximumThumbnailHeight / (double) image.PixelHeight ) );
-				var width = Math.Max( 1, (int) Math.Round( image.PixelWidth * scale ) );
-				var height = Math.Max( 1, (int) Math.Round( image.PixelHeight * scale ) );
-				var result = image.UriSource != null
-					? image.UriSource.LoadAsImage( configurator: i => { i.DecodePixelWidth = width; i.DecodePixelHeight = height; } )
-					: image.StreamSource.LoadAsImage( configurator: i => { i.DecodePixelWidth = width; i.DecodePixelHeight = height; } );
-				thumbnail = result.Image;
-			}
-
-			Task.Factory.StartNew( UpdateTexturesTask, new TexturesUpdateTaskState( archivePath, compressionLevel, oldMaterialId, newMaterialId, image, thumbnail ) );
-		}
-
 		private void RemoveTexturesTask( object state )
 		{
 			var typedState = (TexturesRemoveTaskState) state;
-			lock ( _archiveLock )
+			lock ( ArchiveLock )
 			{
 				if ( !File.Exists( typedState.ArchivePath ) )
 					return;

@@ -11,7 +11,7 @@ namespace Quaneren.Core.Nesting.Pattern
         public RectangularBounds GetBounds()
         {
             // Recomputed from the current copies on each call, so it follows later changes.
-            return new RectangularBounds(this);
+            return new RectangularBounds((IEnumerable<Copy>)this);
         }
 
         public CopyCollection()

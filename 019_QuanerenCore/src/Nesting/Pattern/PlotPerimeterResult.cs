@@ -53,8 +53,8 @@ namespace Quaneren.Core.Nesting.Pattern
         /// </summary>
         public List<PlotPerimeterResult> Split(LineEntity splitter)
         {
-            var start = splitter.StartPoint();
-            var end = splitter.EndPoint();
+            var start = splitter.Start;
+            var end = splitter.End;
             if (System.Math.Abs(start.X - end.X) > 1e-6)
                 return null;
 

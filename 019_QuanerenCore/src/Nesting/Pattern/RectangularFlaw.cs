@@ -82,7 +82,7 @@ namespace Quaneren.Core.Nesting.Pattern
             move.Rotate(Rotation);
             move.Translate(Center);
 
-            return polys.Transform(move).Result;
+            return (Poly2d)polys.Transform(move).Result;
         }
 
         /// <summary>
