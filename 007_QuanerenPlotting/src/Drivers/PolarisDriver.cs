@@ -476,6 +476,8 @@ namespace Quaneren.Plotting.Drivers
             _labelPrintingDataSource = labelPrintingDataSource;
             _startBlowerOnJobStart = startBlowerOnJobStart;
             _stopBlowerOnJobComplete = stopBlowerOnJobComplete;
+            // The commands for this plotter's jobs are built by the provider for its controller.
+            PolarisPlottingCommandProvider.Initialize(plotter, plottingCommandSettings);
             var transitionList = new[]
             {
                 //// 
