@@ -6,7 +6,7 @@ namespace Quaneren.Plotting.Connections
     /// <summary>
     /// Categories of devices found on a connection.
     /// </summary>
-    [DataContract(Name = "DeviceCategory", Namespace = "http://vendor.example/xml/plotting")]
+    [DataContract(Name = "DeviceCategory", Namespace = "http://quaneren.com/xml/plotting")]
     [Obfuscation(Exclude = true)]
     public enum DeviceCategory
     {

@@ -6,7 +6,7 @@ namespace Quaneren.Plotting.Connections
     /// <summary>
     /// Plotter models.
     /// </summary>
-    [DataContract(Name = "QuanerenPlotterType", Namespace = "http://vendor.example/xml/plotting")]
+    [DataContract(Name = "QuanerenPlotterType", Namespace = "http://quaneren.com/xml/plotting")]
     [Obfuscation(Exclude = true)]
     public enum QuanerenPlotterType
     {

@@ -8,7 +8,7 @@ namespace Quaneren.Plotting.Info
     /// Serialized as a data contract, so the DataMember names below are the stored form; renaming
     /// them breaks reading saved connections.
     /// </summary>
-    [DataContract(Name = "Connection", Namespace = "http://plotting.example/xml/plotting")]
+    [DataContract(Name = "Connection", Namespace = "http://quaneren.com/xml/plotting")]
     [Obfuscation(Exclude = true)]
     public class ConnectionInfo
     {

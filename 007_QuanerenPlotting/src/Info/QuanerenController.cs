@@ -6,7 +6,7 @@ namespace Quaneren.Plotting.Info
     /// <summary>
     /// Tells which controller family a plotter uses, and discovery always sets NotKinematix.
     /// </summary>
-    [DataContract(Name = "QuanerenController", Namespace = "http://vendor.example/xml/plotting")]
+    [DataContract(Name = "QuanerenController", Namespace = "http://quaneren.com/xml/plotting")]
     [Obfuscation(Exclude = true)]
     public enum QuanerenController
     {

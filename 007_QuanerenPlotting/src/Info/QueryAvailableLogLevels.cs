@@ -7,7 +7,7 @@ using Quaneren.Core.Logging;
 namespace Quaneren.Plotting.Info
 {
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "LogLevel", Namespace = "http://plotting.example/xml/plotting")]
+    [DataContract(Name = "LogLevel", Namespace = "http://quaneren.com/xml/plotting")]
     public class LogLevel
     {
         /// <summary>
@@ -21,7 +21,7 @@ namespace Quaneren.Plotting.Info
     }
 
     [Obfuscation(Exclude = true)]
-    [CollectionDataContract(Namespace = "http://plotting.example/xml/plotting", Name = "LogLevelCollection")]
+    [CollectionDataContract(Namespace = "http://quaneren.com/xml/plotting", Name = "LogLevelCollection")]
     public class LogLevelCollection : List<LogLevel>
     { }
 
@@ -29,7 +29,7 @@ namespace Quaneren.Plotting.Info
     /// Holds the parsed response from the plotter after calling GetAvailableLogLevels command
     /// </summary>
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "AvailableLogLevels", Namespace = "http://plotting.example/xml/plotting")]
+    [DataContract(Name = "AvailableLogLevels", Namespace = "http://quaneren.com/xml/plotting")]
     public sealed class QueryAvailableLogLevelsResult : QueryResultBase
     {
         [DataMember]

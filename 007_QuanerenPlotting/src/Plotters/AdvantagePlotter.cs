@@ -12,7 +12,7 @@ namespace Quaneren.Plotting.Plotters
     /// data from loading.
     /// </summary>
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "AdvantagePlotter", Namespace = "http://quaneren.example/xml/plotting")]
+    [DataContract(Name = "AdvantagePlotter", Namespace = "http://quaneren.com/xml/plotting")]
     public class AdvantagePlotter
         :QuanerenRectangularPlotter
     {

@@ -11,7 +11,7 @@ namespace Quaneren.Plotting.Plotters
     ///     Encapsulates an Quaneren rectangular plotter
     /// </summary>
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "ExportPlotter", Namespace = "http://quaneren.example/xml/plotting")]
+    [DataContract(Name = "ExportPlotter", Namespace = "http://quaneren.com/xml/plotting")]
     public class ExportPlotter
         :QuanerenRectangularPlotter
     {

@@ -12,7 +12,7 @@ namespace Quaneren.Plotting.Plotters
     /// plotters.
     /// </summary>
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "M8Plotter", Namespace = "http://quaneren.example/xml/plotting")]
+    [DataContract(Name = "M8Plotter", Namespace = "http://quaneren.com/xml/plotting")]
     public class M8Plotter : QuanerenRectangularPlotter
     {
         /// <summary>

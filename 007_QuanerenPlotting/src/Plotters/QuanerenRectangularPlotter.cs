@@ -13,7 +13,7 @@ namespace Quaneren.Plotting.Plotters
     ///     Encapsulates an Quaneren rectangular plotter
     /// </summary>
     [Obfuscation(Exclude = true)]
-    [DataContract(Name = "QuanerenRectangularPlotter", Namespace = "http://quaneren.example/xml/plotting")]
+    [DataContract(Name = "QuanerenRectangularPlotter", Namespace = "http://quaneren.com/xml/plotting")]
     public abstract class QuanerenRectangularPlotter
         :RectangularPlotter
     {

@@ -12,7 +12,7 @@ namespace Quaneren.Plotting.Plotters
     /// <summary>
     /// Shares the contract name "Plotter" with the base class.
     /// </summary>
-    [DataContract(Name = "Plotter", Namespace = "http://quaneren.com/xml/plotting")]
+    [DataContract(Name = "RectangularPlotter", Namespace = "http://quaneren.com/xml/plotting")]
     [Obfuscation(Exclude = true)]
     public abstract class RectangularPlotter : Plotter
     {
