@@ -46,7 +46,7 @@ namespace Quaneren.Plotting.Channels
 			// Devices that are not table controllers fall back to the enum's zero value.
 			var tableType = (value as CallabexTableController)?.TableType ?? 0;
 			QuanerenPlotterType callabexType;
-			// Radium and Quasar share one plotter type. Unmatched table types become Unknown but
+			// Radium and the emulator share one plotter type. Unmatched table types become Unknown but
 			// are still reported.
 			switch (tableType)
 			{

@@ -137,7 +137,7 @@ namespace Quaneren.Plotting.Sorting
                 output = outputFigurePass1.Transform(delegate (TablePass<Figure> node)
                 {
                     var sortedFrames = new TablePass<Entity>((IEnumerable<PatternGroupingList<Entity>>)sorter.Sort(node, localStart, tempToolMap), sortOptions, node.TablePassOptions, node.Bounds);
-                    // Only a CollapseTop pass carries its end point into the next pass; any other
+                    // Only a ContinueOnComplete pass carries its end point into the next pass; any other
                     // pass makes the next one start from the origin.
                     localStart = node.TablePassOptions == PassOptions.ContinueOnComplete ? sortedFrames.Leaves.GetLastPoint() : new Point2d(0, 0);
                     return sortedFrames;
@@ -393,7 +393,7 @@ namespace Quaneren.Plotting.Sorting
                             var strippedPerimeter = new EntityCollection(perimeter.ToList().GetEntitiesByTools(tools, toolMap));
                             if (strippedPerimeter.Count > 0)
                             {
-                                // Only ExternalsOnlyEndFrame passes true to BuildPerimeter; the
+                                // Only PerimeterOnly passes true to BuildPerimeter; the
                                 // two externals-only directives otherwise produce the same
                                 // figures.
                                 concreteFigures.Add(new FigureCollection(pseudoCopy.PatternInfo, new[] { Figure.BuildPerimeter(pseudoCopy.PatternInfo, strippedPerimeter, toolsInPass.SortingOptions, parsingDirective == ParsingDirective.PerimeterOnly) }));

@@ -52,7 +52,7 @@ namespace Quaneren.Plotting.Sorting
         public static Tool GetMarkTool(this ToolMap toolMap)
         {
             // The map can give the same tool to several layers, so duplicates are dropped before
-            // the priority lookup. The PreMark, then SinglePickupMark, then BulkMark order still
+            // the priority lookup. The Mark, then Inkjet, then Print order still
             // decides which tool is returned.
             return GetMarkTool(toolMap.Values.Distinct().ToList());
         }
@@ -572,7 +572,7 @@ namespace Quaneren.Plotting.Sorting
                         if (mountpoints.MountTool(tool))
                         {
                             // A mark tool that is also a perimeter tool is handled here. Its
-                            // cutter pass then uses the Cycle directive.
+                            // cutter pass then uses the InternalsAndPerimeter directive.
                             if (perimeterToolsList.Contains(tool))
                             {
                                 perimeterToolsList.Remove(tool);
@@ -624,7 +624,7 @@ namespace Quaneren.Plotting.Sorting
 
                 if (result.Any())
                 {
-                    // With MarksFirst, the final break after the marks skips ahead to cycle.
+                    // With MarkAllFirstThenContinue, the final break after the marks continues without a pause.
                     PassOptions passOptions = sortingOptions.MarkingOrder == MarkSortOrder.MarkAllFirstThenContinue ? PassOptions.ContinueOnComplete : PassOptions.PauseOnComplete;
                     result.Add(new PassBreak(sortingOptions, parsingForCutter, passOptions));
                 }
@@ -746,7 +746,7 @@ namespace Quaneren.Plotting.Sorting
 
             if (internalExists)
             {
-                // Otherwise the internal passes are closed with Form, and perimeter work starts
+                // Otherwise the internal passes are closed with InternalsOnly, and perimeter work starts
                 // again, keeping the shared tools mounted.
                 result.Add(new PassBreak(sortingOptions, ParsingDirective.InternalsOnly));
             }
@@ -761,7 +761,7 @@ namespace Quaneren.Plotting.Sorting
             retryList.Clear();
             toolCount = perimeterToolsList.Count;
 
-            // Each pass ends with ContinuousMultiPass; the last one ends with Continuous.
+            // Each pass ends with PartialPerimeter; the last one ends with PerimeterOnly.
             do
             {
                 while (mountpoints.HasAvailableMountPoints() && listOfTools.Any())
