@@ -597,7 +597,8 @@ namespace Quaneren.Plotting.Drivers
 							splitIndices[i] = (i + 1) * maxPtsPerSpline;
 						}
 
-						EntitySplitResult splitResult = splineEntity.Split(splitIndices);
+						// A spline's t runs evenly over its segments, so point index i sits at i / (count - 1).
+						EntitySplitResult splitResult = splineEntity.Split(splitIndices.Select(index => (double)index / (splineEntity.Geometry.GetControlPointCount() - 1)).ToArray(), Entity.JoinTolerance);
 
 						outstring.Add(GetComment($"Splitting spline with {splineEntity.Geometry.GetControlPointCount()} points into {numSplines} splines"));
 

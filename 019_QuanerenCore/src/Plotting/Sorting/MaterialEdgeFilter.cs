@@ -5,6 +5,7 @@ using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
+using Quaneren.Core.Nesting.Pattern;
 
 namespace Quaneren.Core.Plotting.Sorting
 {
@@ -116,12 +117,12 @@ namespace Quaneren.Core.Plotting.Sorting
             }
         }
 
-        public static List<Pattern.PlotPerimeterResult> RemoveEntitiesOnMaterialEdge(
+        public static List<PlotPerimeterResult> RemoveEntitiesOnMaterialEdge(
             Nest nest,
             SortingOptions sortingOptions,
-            List<Pattern.PlotPerimeterResult> framePerimeterResults)
+            List<PlotPerimeterResult> framePerimeterResults)
         {
-            var result = new List<Pattern.PlotPerimeterResult>();
+            var result = new List<PlotPerimeterResult>();
             foreach (var patternResult in framePerimeterResults)
             {
                 var perims =
@@ -151,7 +152,7 @@ namespace Quaneren.Core.Plotting.Sorting
                     var remainingEntities =
                         ReplaceChangedEntities(patternResult.Internals, replacements);
 
-                    result.Add(new Pattern.PlotPerimeterResult(
+                    result.Add(new PlotPerimeterResult(
                         patternResult.PatternInfo, newPerimeterEntities, remainingEntities));
                 }
             }
