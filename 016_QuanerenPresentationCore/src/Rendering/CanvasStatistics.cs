@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Rendering.Actions;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 using Quaneren.Presentation.Core.Statistics;
 using SharpDX;
 

@@ -10,6 +10,7 @@ using SharpDX;
 using SharpDX.Direct2D1;
 using SharpDX.WIC;
 using PixelFormat = System.Windows.Media.PixelFormat;
+using ImageSource = System.Windows.Media.ImageSource;
 
 namespace Quaneren.Presentation.Core.Rendering
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Preferences;
 using SharpDX;
 
 namespace Quaneren.Presentation.Core.Rendering

@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Core.Editors.Selectors
 
                 // Every visual is set to Enabled or Disabled on each call, even when its cached
                 // value has not changed.
-                visual.SetVisualState(state, SelectionStateRenderOption.Disabled);
+                visual.SetVisualState(state, SelectionStateRenderOption.DoNotRender);
             }
 
             if (render)
@@ -94,7 +94,7 @@ namespace Quaneren.Presentation.Core.Editors.Selectors
                 if (visual.State != VisualAvailabilityState.Normal)
                 {
                     result = true;
-                    visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Disabled);
+                    visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
                 }
             }
 

@@ -1,5 +1,5 @@
 using System;
-namespace Quaneren.Presentation.Core.Editors.States
+namespace Quaneren.Presentation.Core.Editors
 {
     /// <summary>
     /// Class State.

@@ -1,3 +1,5 @@
+using JetBrains.Annotations;
+
 namespace Quaneren.Presentation.Core.Rendering.Actions
 {
     /// <summary>

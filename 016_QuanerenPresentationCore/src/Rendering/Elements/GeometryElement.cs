@@ -3,6 +3,7 @@ using System.Threading;
 using SharpDX;
 using SharpDX.Direct2D1;
 using Quaneren.Presentation.Core.Rendering.Extensions;
+using JetBrains.Annotations;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {

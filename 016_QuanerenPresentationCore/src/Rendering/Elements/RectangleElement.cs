@@ -1,5 +1,6 @@
 using System;
 using SharpDX;
+using JetBrains.Annotations;
 
 
 namespace Quaneren.Presentation.Core.Rendering.Elements

@@ -5,6 +5,7 @@ using System.Threading;
 using SharpDX;
 using SharpDX.Direct2D1;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using JetBrains.Annotations;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SharpDX;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using JetBrains.Annotations;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using SharpDX;
+using JetBrains.Annotations;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {

@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         /// </summary>
         public AlternateElement GetAlternateElement(RenderDescription renderDescription)
         {
-            if (AlternateElementMode != AlternateElementMode.Default)
+            if (AlternateElementMode != AlternateElementMode.Enabled)
             {
                 return null;
             }

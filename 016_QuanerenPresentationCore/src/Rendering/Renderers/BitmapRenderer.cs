@@ -4,7 +4,6 @@ namespace Quaneren.Presentation.Core.Rendering.Renderers
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using Quaneren.Presentation.Core.Rendering.Actions;
-    using Quaneren.Presentation.Data;
     using Color = SharpDX.Color;
     using PixelFormat = System.Windows.Media.PixelFormat;
     using SharpDX.WIC;
