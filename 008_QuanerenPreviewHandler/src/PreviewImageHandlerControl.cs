@@ -135,7 +135,19 @@ namespace Quaneren.PreviewHandler
                 // The JPEG entry wins when both exist. When neither exists, the result is null and
                 // the no-preview message is shown.
                 ZipArchiveEntry entry = zip.GetEntry("preview.jpg") ?? zip.GetEntry("preview.png");
-                return entry == null ? null : new Bitmap(entry.Open());
+                if (entry == null)
+                {
+                    return null;
+                }
+
+                // A bitmap reads its stream for as long as it lives, and the entry's stream closes
+                // with the zip, so the bitmap gets a copy in memory.
+                var image = new MemoryStream();
+                using (Stream stream = entry.Open())
+                {
+                    stream.CopyTo(image);
+                }
+                return new Bitmap(image);
             }
         }
 
