@@ -1,4 +1,5 @@
 using OpenCvSharp;
+using Point2d = Quaneren.Core.Geometry.Point2d;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Quaneren.Core.Geometry;
 using OpenCvSharp;
+using Point2d = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Vision.ImageProcessing 
 {
