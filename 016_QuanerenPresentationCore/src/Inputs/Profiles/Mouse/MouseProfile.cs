@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Core.Inputs.Profiles.Mouse
         {
             // A plain mouse profile fires only when no keyboard modifier is held, which keeps it
             // from stealing modifier bindings.
-            return Keyboard.Modifiers == ModifierKeys.None;
+            return System.Windows.Input.Keyboard.Modifiers == ModifierKeys.None;
         }
 
         /// <summary>
