@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Core.UndoRedo {
         /// discards it.
         /// </summary>
         public PrimeOperation(OperationReport report)
-            : base(report, null) {
+            : base(report, (CleanupAction)null) {
         }
     }
 }
