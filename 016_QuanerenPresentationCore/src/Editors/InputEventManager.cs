@@ -93,12 +93,12 @@ namespace Quaneren.Presentation.Core.Editors
 
         private static void ExecuteKeyDownProfiles(ProfileManager manager, KeyEventArgs e)
         {
-            // Repeats use the None group name so they are grouped apart from the first press.
-            InputEventGroupName name = e.IsRepeat ? InputEventGroupName.None : InputEventGroupName.KeyDown;
+            // Repeats use a group name of their own so they are grouped apart from the first press.
+            InputEventGroupName name = e.IsRepeat ? InputEventGroupName.RepeatKeyDown : InputEventGroupName.RepeatlessKeyDown;
 
             // Matches either Key or SystemKey so Alt-modified presses still hit their profiles,
             // and requires the profile's Repeat flag to equal the event's.
-            manager.Execute(e, GetGroupName(e, name),
+            manager.Execute<KeyProfile>(e, GetGroupName(e, name),
                 p => (p.Key == e.Key || p.Key == e.SystemKey) &&
                      p.State == KeyState.Down && p.Repeat == e.IsRepeat);
         }
@@ -140,7 +140,7 @@ namespace Quaneren.Presentation.Core.Editors
         private static void ExecuteKeyUpProfiles(ProfileManager manager, KeyEventArgs e)
         {
             // Key-up profiles never fire for repeat-flagged profiles.
-            manager.Execute(e, GetGroupName(e, InputEventGroupName.KeyUp),
+            manager.Execute<KeyProfile>(e, GetGroupName(e, InputEventGroupName.KeyUp),
                 p => (p.Key == e.Key || IsSystemKey(p, e)) && 
                      p.State == KeyState.Up && !p.Repeat);
         }
@@ -178,21 +178,21 @@ namespace Quaneren.Presentation.Core.Editors
         {
             // The click count is part of the group name, so single and double clicks form separate
             // groups.
-            manager.Execute(e, $"{InputEventGroupName.LeftMouseDown} + {e.ClickCount}", p =>
+            manager.Execute<MouseProfile>(e, $"{InputEventGroupName.LeftMouseDown} + {e.ClickCount}", p =>
                                 p.MouseEvent == MouseEvent.MouseDown &&
                                 p.LeftButton == MouseButtonState.Pressed && p.RightButton == MouseButtonState.Released && IncludeClickCount(p, e.ClickCount));
         }
 
         private static void ExecuteRightMouseDownProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
-            manager.Execute(e, $"{InputEventGroupName.RightMouseDown} + {e.ClickCount}", p =>
+            manager.Execute<MouseProfile>(e, $"{InputEventGroupName.RightMouseDown} + {e.ClickCount}", p =>
                                 p.MouseEvent == MouseEvent.MouseDown &&
                                 p.RightButton == MouseButtonState.Pressed && p.LeftButton == MouseButtonState.Released && IncludeClickCount(p, e.ClickCount));
         }
 
         private static void ExecuteLeftRightMouseDownProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
-            manager.Execute(e, $"{InputEventGroupName.LeftRightMouseDown} + {e.ClickCount}", p =>
+            manager.Execute<MouseProfile>(e, $"{InputEventGroupName.LeftRightMouseDown} + {e.ClickCount}", p =>
                                 p.MouseEvent == MouseEvent.MouseDown &&
                                 p.LeftButton == MouseButtonState.Pressed && p.RightButton == MouseButtonState.Pressed && IncludeClickCount(p, e.ClickCount));
         }
@@ -200,7 +200,7 @@ namespace Quaneren.Presentation.Core.Editors
         private static void ExecuteMiddleMouseDownProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
             // Middle-button profiles match only when left and right are both released.
-            manager.Execute(e, $"{InputEventGroupName.MiddleMouseDown} + {e.ClickCount}", p =>
+            manager.Execute<MouseProfile>(e, $"{InputEventGroupName.MiddleMouseDown} + {e.ClickCount}", p =>
                                 p.MouseEvent == MouseEvent.MouseDown &&
                                 p.LeftButton == MouseButtonState.Released && p.RightButton == MouseButtonState.Released && p.MiddleButton == MouseButtonState.Pressed && IncludeClickCount(p, e.ClickCount));
         }
@@ -239,19 +239,19 @@ namespace Quaneren.Presentation.Core.Editors
 
         private static void ExecuteLeftMouseUpProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.LeftMouseUp.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.LeftMouseUp.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseUp && p.ChangedButton == MouseButton.Left);
         }
 
         private static void ExecuteRightMouseUpProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.RightMouseUp.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.RightMouseUp.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseUp && p.ChangedButton == MouseButton.Right);
         }
 
         private static void ExecuteMiddleMouseUpProfiles(ProfileManager manager, MouseButtonEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.MiddleMouseUp.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.MiddleMouseUp.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseUp && p.ChangedButton == MouseButton.Middle);
         }
 
@@ -306,35 +306,35 @@ namespace Quaneren.Presentation.Core.Editors
 
         private static void ExecuteMouseMoveProfiles(ProfileManager manager, MouseEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.MouseMove.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.MouseMove.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseMove &&
                      p.LeftButton == MouseButtonState.Released && p.RightButton == MouseButtonState.Released && p.MiddleButton == MouseButtonState.Released);
         }
 
         private static void ExecuteLeftMouseMoveProfiles(ProfileManager manager, MouseEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.LeftMouseMove.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.LeftMouseMove.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseMove &&
                      p.LeftButton == MouseButtonState.Pressed && p.RightButton == MouseButtonState.Released && p.MiddleButton == MouseButtonState.Released);
         }
 
         private static void ExecuteRightMouseMoveProfiles(ProfileManager manager, MouseEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.RightMouseMove.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.RightMouseMove.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseMove &&
                      p.LeftButton == MouseButtonState.Released && p.RightButton == MouseButtonState.Pressed && p.MiddleButton == MouseButtonState.Released);
         }
 
         private static void ExecuteLeftRightMouseMoveProfiles(ProfileManager manager, MouseEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.LeftRightMouseMove.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.LeftRightMouseMove.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseMove &&
                      p.LeftButton == MouseButtonState.Pressed && p.RightButton == MouseButtonState.Pressed && p.MiddleButton == MouseButtonState.Released);
         }
 
         private static void ExecuteMiddleMouseMoveProfiles(ProfileManager manager, MouseEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.MiddleMouseMove.ToString(),
+            manager.Execute<MouseProfile>(e, InputEventGroupName.MiddleMouseMove.ToString(),
                 p => p.MouseEvent == MouseEvent.MouseMove &&
                      p.LeftButton == MouseButtonState.Released && p.RightButton == MouseButtonState.Released && p.MiddleButton == MouseButtonState.Pressed);
         }
@@ -402,13 +402,13 @@ namespace Quaneren.Presentation.Core.Editors
 
         private static void ExecuteMouseWheelDeltaMinusProfiles(ProfileManager manager, MouseWheelEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.MouseWheelDeltaMinus.ToString(),
+            manager.Execute<MouseWheelProfile>(e, InputEventGroupName.MouseWheelDeltaMinus.ToString(),
                 p => p.Direction == WheelDirection.Down);
         }
 
         private static void ExecuteMouseWheelDeltaPlusProfiles(ProfileManager manager, MouseWheelEventArgs e)
         {
-            manager.Execute(e, InputEventGroupName.MouseWheelDeltaPlus.ToString(),
+            manager.Execute<MouseWheelProfile>(e, InputEventGroupName.MouseWheelDeltaPlus.ToString(),
                 p => p.Direction == WheelDirection.Up);
         }
 

@@ -1,6 +1,7 @@
 using System.Windows;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
+using LengthConverter = Quaneren.Core.LengthConverter;
 
 namespace Quaneren.Presentation.Core.ExtensionMethods
 {

@@ -1,3 +1,4 @@
+using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
@@ -24,8 +25,11 @@ namespace Quaneren.Presentation.Core.Editors.Imaging
 			}
 
 			_bitmap = bitmap;
-			var sharpDxBitmap = new Bitmap(ResourceManager.ImagingFactory, _bitmap,
+			// WIC copies the pixels of the GDI bitmap handle, which is freed straight after.
+			var hBitmap = _bitmap.GetHbitmap();
+			var sharpDxBitmap = new Bitmap(ResourceManager.ImagingFactory, hBitmap, System.IntPtr.Zero,
 				BitmapAlphaChannelOption.UsePremultipliedAlpha);
+			NativeMethods.DeleteObject(hBitmap);
 
 			// The y axis is flipped so the bitmap rows run in the direction of the scene's y axis.
 			var transform = Scaling(1, -1);
