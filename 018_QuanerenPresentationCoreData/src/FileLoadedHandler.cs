@@ -1,7 +1,6 @@
 using System;
 
 
-using Quaneren.Core.Math;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 

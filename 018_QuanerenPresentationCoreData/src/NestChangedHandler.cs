@@ -1,6 +1,5 @@
 using Quaneren.Core.Nesting;
 using System;
-using Quaneren.Core.CSharpExtensions;
 
 namespace Quaneren.Presentation.Core.Data
 {
