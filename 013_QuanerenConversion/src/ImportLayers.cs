@@ -10,6 +10,7 @@ using Quaneren.Core.Plotting;
 
 namespace Quaneren.Conversion
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// In order to preserve backwards compatibility, we will forgo traditional serialization and
     /// implement our own adapter classes.  These classes will load various text-based file 

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Windows;
 namespace Quaneren.Conversion.Abl
 {
+	using Project = Quaneren.Core.Project;
 	/// <summary>
 	/// Builds a cut pattern from a file that gives a units line, then a baseline length, then one
 	/// pair of distances per outline point, measured from the two baseline ends.

@@ -13,6 +13,7 @@ using Quaneren.Presentation.Core;
 
 namespace Quaneren.Conversion.Cmd
 {
+	using Project = Quaneren.Core.Project;
 	public class CmdImporter
 	{
 		#region Fields ======================================================

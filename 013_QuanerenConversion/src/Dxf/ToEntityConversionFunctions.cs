@@ -14,6 +14,7 @@ using WW.Math;
 
 namespace Quaneren.Conversion.Dxf
 {
+    using Project = Quaneren.Core.Project;
     internal class ToEntityConversionFunctions
     {
         public static void ConvertArc(DxfEntity dxfEntity, LengthUnits units, EntityCollection entities, Layer layer)

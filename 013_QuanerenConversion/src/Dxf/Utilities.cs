@@ -13,6 +13,7 @@ using WW.Math;
 
 namespace Quaneren.Conversion.Dxf
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Shared layer and unit helpers for DXF import; subclasses decide how entity colors and layer
     /// names map to output layers.

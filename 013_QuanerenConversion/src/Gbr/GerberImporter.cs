@@ -18,6 +18,7 @@ using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Conversion.Gbr
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Converts one cutting-table command stream into patterns. Instances hold parse state across
     /// calls, so each one is meant for a single BuildPatterns run.

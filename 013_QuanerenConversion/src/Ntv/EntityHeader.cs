@@ -6,6 +6,7 @@ using Quaneren.Core.Mathematics;
 using static Quaneren.Conversion.Ntv.NtvToEntityConversionFunctions;
 
 namespace Quaneren.Conversion.Ntv {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// One parsed entity header: its type, target layer, alignment code and closed flag.
     /// </summary>

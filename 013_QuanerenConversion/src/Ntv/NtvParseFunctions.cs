@@ -13,6 +13,7 @@ using System.Linq;
 using static Quaneren.Core.Project;
 
 namespace Quaneren.Conversion.Ntv {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Converters for each entity record type; each reads its data lines from the shared reader and
     /// adds zero or more entities.

@@ -1,5 +1,6 @@
 namespace Quaneren.Conversion.Pat
 {
+    using Project = Quaneren.Core.Project;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

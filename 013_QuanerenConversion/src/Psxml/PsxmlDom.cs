@@ -18,6 +18,7 @@ using Group = Quaneren.Core.Group;
 
 namespace Quaneren.Conversion.Psxml
 {
+  using Project = Quaneren.Core.Project;
   /// <summary>
   /// Wrapper around XMLDocument (XML DOM, Document Object Model)
   /// that also has capabilities for writing/reading Quaneren Pattern files.

@@ -12,6 +12,7 @@ using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Conversion.Psxml
 {
+    using Project = Quaneren.Core.Project;
     public class PsxmlToProjectEntities
     {
         private readonly DomReader _domReader;

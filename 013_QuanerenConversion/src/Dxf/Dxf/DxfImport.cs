@@ -16,6 +16,7 @@ using WW.Cad.Model.Tables;
 
 namespace Quaneren.Conversion.Dxf.Dxf
 {
+    using Project = Quaneren.Core.Project;
     public static class DxfImport
     {
         private static DxfUtilities _utilities;

@@ -11,6 +11,7 @@ using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Conversion.Dxf.Dxf
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Maps drawing colors and layer names onto the project's machine layers on import, and machine
     /// layers back to drawing layers and colors on export.

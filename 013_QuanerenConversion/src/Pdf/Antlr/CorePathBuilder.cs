@@ -12,6 +12,7 @@ using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Conversion.Pdf.Antlr
 {
+    using Project = Quaneren.Core.Project;
     public class CorePathBuilder : PathBuilder
     {
         private List<Entity> _currentPath;

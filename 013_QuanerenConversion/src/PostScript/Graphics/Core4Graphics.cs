@@ -1,4 +1,3 @@
-using Quaneren.CAD.Conversion;
 using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
@@ -9,6 +8,7 @@ using System.Linq;
 
 namespace Quaneren.Conversion.PostScript.Graphics
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Builds pattern entities from PostScript path operators. Segments of the open path collect in
     /// CurrentPath and reach Entities only when ClosePath runs.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using Quaneren.Conversion.PostScript.Handlers;
 using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;

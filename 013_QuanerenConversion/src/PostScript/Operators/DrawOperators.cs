@@ -97,7 +97,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             Point2d p2 = postScriptContext.PopPoint();
             Point2d p1 = postScriptContext.PopPoint();
 
-            postScriptContext.CurveTo(p1, p2, p3);
+            postScriptContext.CurrentGraphics.CurveTo(p1, p2, p3);
         }
     }
 }
