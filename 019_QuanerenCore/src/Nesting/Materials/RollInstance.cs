@@ -15,12 +15,12 @@ namespace Quaneren.Core.Nesting.Materials
         /// <summary>
         /// Casts to RollTemplate, so any other template type throws InvalidCastException here.
         /// </summary>
-        public RollInstance(MaterialTemplate template, PositiveDouble sectionLength, IEnumerable<Flaw> flaws)
+        public RollInstance(MaterialTemplate template, PositiveDouble sectionLength, IEnumerable<Flaw> flaws = null)
             : this((RollTemplate)template, sectionLength, flaws)
         {
         }
 
-        public RollInstance(RollTemplate template, PositiveDouble sectionLength, IEnumerable<Flaw> flaws)
+        public RollInstance(RollTemplate template, PositiveDouble sectionLength, IEnumerable<Flaw> flaws = null)
             : base(template, flaws)
         {
             _length = sectionLength;
