@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Core.Rendering
             }
 
             return new View(
-                Viewer.LookAt(Viewer.GetViewRectangle(viewSize, 0), bounds), DpiScale, _strokeWidth);
+                Viewer.LookAt(Viewer.GetViewRectangle(viewSize, 0, 0, 0, 0), bounds), DpiScale, _strokeWidth);
         }
 
         public View GetZoomToView(Size2F viewSize, RectangleF bounds)
