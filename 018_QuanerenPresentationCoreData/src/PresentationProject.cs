@@ -318,13 +318,13 @@ namespace Quaneren.Presentation.Core.Data
 			if (_currentMaterialTemplate == null)
 				_currentMaterialTemplate = Materials.Templates.First();
 
-			// Notched patterns have their perimeter requested after loading, with generation of a
-			// missing one suppressed.
+			// Derived (notched) patterns have their perimeter requested after loading: one saved
+			// with the pattern is taken as it is, a missing one is worked out here.
 			foreach (var pattern in Patterns)
 			{
-				if (pattern.PerimeterType == PerimeterType.Notched)
+				if (pattern.PerimeterType == PerimeterType.Derived)
 				{
-					pattern.GetPerimeterWithNotches(doNotGenerateIfMissing: true);
+					pattern.GetPerimeterWithNotches();
 				}
 			}
 		}

@@ -147,10 +147,10 @@ namespace Quaneren.Presentation.Core.Data
 
                 bool multiMount = tool.ProcessType.SupportsMultiMountPoints();
                 ToolReference toolReference;
-                if (multiMount && tool.ToolMountConstraint != ToolMountConstraint.None)
+                if (multiMount && tool.ToolMountConstraint != ToolMountConstraint.Any)
                 {
-                    // A Left constraint maps to mount point 0, and any other constraint maps to 1.
-                    var targetMP = tool.ToolMountConstraint == ToolMountConstraint.Left ? 0 : 1;
+                    // A Steered1 constraint maps to mount point 0, and any other constraint maps to 1.
+                    var targetMP = tool.ToolMountConstraint == ToolMountConstraint.Steered1 ? 0 : 1;
                     toolReference = toolReferences.FirstOrDefault(x => x.ProcessType == tool.ProcessType && x.Index == targetMP);
                     if (toolReference != null)
                         continue;

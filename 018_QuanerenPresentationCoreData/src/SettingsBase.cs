@@ -52,7 +52,7 @@ namespace Quaneren.Presentation.Core.Data
         /// <summary>
         /// With no source attached, lengths are converted as millimetres.
         /// </summary>
-        public LengthConverter LengthConverter => _settingsSource == null ? new LengthConverter(LengthUnits.Mm) : _settingsSource.LengthConverter;
+        public LengthConverter LengthConverter => _settingsSource == null ? new LengthConverter(LengthUnits.Millimeters) : _settingsSource.LengthConverter;
 
         #endregion
 

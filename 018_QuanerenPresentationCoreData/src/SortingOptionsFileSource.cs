@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Core.Data
         /// Also used as the sorting options of the default priority list, so both default objects
         /// share this instance.
         /// </summary>
-        public static readonly SortingOptions DefaultSortingOptions = new SortingOptions(SingleColumnSorter.DefaultColumnWidth, ElementOptimization.LoadedUnloaded, CycleOptimization.MinimumChange, MarkSortOrder.Descending, false, new List<HorizontalVerticalSortingOrder>(SortingOptions.DefaultHorizontalVerticalSortingOrder()), 0.001, false, 0.011, false, 118d, 0.5, false, 0.011);
+        public static readonly SortingOptions DefaultSortingOptions = new SortingOptions(SingleColumnSorter.DefaultColumnWidth, ElementOptimization.AllowReversal, CycleOptimization.EnforceInsideOut, MarkSortOrder.Normal, false, new List<HorizontalVerticalSortingOrder>(SortingOptions.DefaultHorizontalVerticalSortingOrder()), 0.001, false, 0.011, false, 118d, 0.5, false, 0.011);
 
         private SortingOptions _options;
         private readonly string _appDataDir;

@@ -24,11 +24,11 @@ namespace Quaneren.Presentation.Core.Data
             return new ReadOnlyCollection<Tool>(new List<Tool>
             {
                 new MarkingTool(new Guid("{4be229ea-4acd-46c4-b9f0-bd7dadb0b36c}")),  // marking tool
-                new CuttingTool(1, CuttingTool.DefaultColor, new Guid("{7a63ab0f-5b5b-4e7e-876e-2452f6a214c2}")).With(toolMountConstraint: ToolMountConstraint.Left), // left mounted cutting tool
-                new CuttingTool(2, CuttingTool.DefaultColor2, new Guid("{7be49ec5-d155-4f88-84bb-deff9c52c36e}")).With(toolMountConstraint: ToolMountConstraint.Right), // right mounted cutting tool
+                new CuttingTool(1, CuttingTool.DefaultColor, new Guid("{7a63ab0f-5b5b-4e7e-876e-2452f6a214c2}")).With(toolMountConstraint: ToolMountConstraint.Steered1), // left mounted cutting tool
+                new CuttingTool(2, CuttingTool.DefaultColor2, new Guid("{7be49ec5-d155-4f88-84bb-deff9c52c36e}")).With(toolMountConstraint: ToolMountConstraint.Steered2), // right mounted cutting tool
                 new NotchTool(new Guid("{e3ac7544-3e98-4f9b-96fe-f757fdaeb0d5}")), // notch tool
                 new DrillTool(new Guid("{e48b5bab-3a37-43ae-bace-2c02c88231a7}")), // drilling tool
-                new PunchTool(new Guid("{e9f6871d-73e6-4544-a9bb-040d91fc877c}"),  ToolMountConstraint.Right) , // punch tool
+                new PunchTool(new Guid("{e9f6871d-73e6-4544-a9bb-040d91fc877c}"),  ToolMountConstraint.Steered2) , // punch tool
                 new ReferenceTool(new Guid("{b6202e1d-5777-457e-8021-ae05dd0bc358}")) //reference tool
             });
         }
