@@ -144,7 +144,7 @@ namespace Quaneren.Presentation.Core.FileSystem
 
             try
             {
-                using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, retryDelayMs: 100))
+                using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
                 {
                     serializer.WriteObject(fileResult.Stream, collection);
                 }
@@ -160,7 +160,7 @@ namespace Quaneren.Presentation.Core.FileSystem
 
                 try
                 {
-                    using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, retryDelayMs: 100))
+                    using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
                     {
                         serializer.WriteObject(fileResult.Stream, collection);
                     }
@@ -176,7 +176,7 @@ namespace Quaneren.Presentation.Core.FileSystem
         {
             // Failures to open or read propagate to the caller, unlike Serialize, which swallows
             // them.
-            using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None, retryDelayMs: 100))
+            using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
             {
                 var serializer = GetSerializer();
                 var result = (RecentItemCollection)serializer.ReadObject(fileResult.Stream);

@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Core.Help
             // Inititalize tooltip content.
             var screentip = new ScreenTip
             {
-                HelpUri = TypeToUri.Get(helpControl.GetType()), // Sets the URI to the html document the being shown in the top right corner of the dialog.
+                HelpUri = TypeToUri.Get(helpControl.GetType(), null), // Sets the URI to the html document the being shown in the top right corner of the dialog.
                 Header = helpControl.HasHotkey ? helpControl.Title + " (" + helpControl.HotKey + ")" : helpControl.Title,
                 Description = helpControl.Description,
                 Footer = helpControl.Footer,

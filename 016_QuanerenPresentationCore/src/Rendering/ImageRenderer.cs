@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Core.Rendering
                     // A small 32x32 bitmap is enough to probe whether the format pair is accepted.
                     // Any exception moves on to the next candidate.
                     testBitmap = new Bitmap(ResourceManager.ImagingFactory, 32, 32, pixelTarget.BitmapPixelFormat, BitmapCreateCacheOption.CacheOnLoad);
-                    var renderingProps = new RenderTargetProperties(RenderTargetType.Default, new SharpDX.Direct2D1.PixelFormat(pixelTarget.RenderPixelFormat, pixelTarget.AlphaMode), Dpi, Dpi, RenderTargetUsage.None, FeatureLevel.Default);
+                    var renderingProps = new RenderTargetProperties(RenderTargetType.Default, new SharpDX.Direct2D1.PixelFormat(pixelTarget.RenderPixelFormat, pixelTarget.AlphaMode), Dpi, Dpi, RenderTargetUsage.None, FeatureLevel.Level_DEFAULT);
                     var renderTarget = new WicRenderTarget(ResourceManager.Direct2DFactory, testBitmap, renderingProps);
 
                     return pixelTarget;
@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Core.Rendering
             // BeginInit must run before RenderTo, and EndInit after it. Width and height are in
             // pixels.
             _bitmap = new Bitmap(ResourceManager.ImagingFactory, width, height, PixelTarget.BitmapPixelFormat, BitmapCreateCacheOption.CacheOnLoad);
-            var renderingProps = new RenderTargetProperties(RenderTargetType.Default, new SharpDX.Direct2D1.PixelFormat(PixelTarget.RenderPixelFormat, PixelTarget.AlphaMode), Dpi, Dpi, RenderTargetUsage.None, FeatureLevel.Default);
+            var renderingProps = new RenderTargetProperties(RenderTargetType.Default, new SharpDX.Direct2D1.PixelFormat(PixelTarget.RenderPixelFormat, PixelTarget.AlphaMode), Dpi, Dpi, RenderTargetUsage.None, FeatureLevel.Level_DEFAULT);
             RenderTarget = new WicRenderTarget(ResourceManager.Direct2DFactory, _bitmap, renderingProps);
             _defaultBrush = new SolidColorBrush(RenderTarget, Color4.Black);
         }

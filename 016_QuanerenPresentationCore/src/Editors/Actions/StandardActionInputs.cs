@@ -92,20 +92,20 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                 {
                     "ResizeSelectionMarquee", new[]
                     {
-                        new MouseProfile("ResizeSelectionMarquee", MouseEvent.Moving,
+                        new MouseProfile("ResizeSelectionMarquee", MouseEvent.MouseMove,
                             MouseButtonState.Pressed, MouseButtonState.Released),
-                        new ModifierMouseProfile("ResizeSelectionMarquee", MouseEvent.Moving,
+                        new ModifierMouseProfile("ResizeSelectionMarquee", MouseEvent.MouseMove,
                             MouseButtonState.Pressed,
                             MouseButtonState.Released, 1, new[] {Key.LeftShift, Key.RightShift},
                             ModifierKeyState.One)
                     }
                 },
                 {
-                    "Drag", IncludeAllModifierMouseProfiles("Drag", MouseEvent.Moving,
+                    "Drag", IncludeAllModifierMouseProfiles("Drag", MouseEvent.MouseMove,
                         MouseButtonState.Pressed,
                         MouseButtonState.Released, new[]
                     {
-                        new MouseProfile("Drag", MouseEvent.Moving,
+                        new MouseProfile("Drag", MouseEvent.MouseMove,
                             MouseButtonState.Pressed, MouseButtonState.Released)
                     })
                 },
@@ -129,12 +129,12 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                     }
                 },
                 {
-                    "Pan", IncludeAllModifierMouseProfiles("Pan", MouseEvent.Moving,
+                    "Pan", IncludeAllModifierMouseProfiles("Pan", MouseEvent.MouseMove,
                         MouseButtonState.Released, MouseButtonState.Released, new[]
                         {
-                            new MouseProfile("Pan", MouseEvent.Moving,
+                            new MouseProfile("Pan", MouseEvent.MouseMove,
                                 MouseButtonState.Released, MouseButtonState.Released),
-                            new MouseProfile("Pan", MouseEvent.Moving,
+                            new MouseProfile("Pan", MouseEvent.MouseMove,
                                 MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed)
                         }, MiddleMouseProfile.Both)
                 },
@@ -173,16 +173,16 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                     }
                 },
                 {
-                    "HoverOnVisual", IncludeAllModifierMouseProfiles("HoverOnVisual", MouseEvent.Moving,
+                    "HoverOnVisual", IncludeAllModifierMouseProfiles("HoverOnVisual", MouseEvent.MouseMove,
                         MouseButtonState.Released, MouseButtonState.Released, new Profile[]
                         {
-                            new MouseProfile("HoverOnVisual", MouseEvent.Moving,
+                            new MouseProfile("HoverOnVisual", MouseEvent.MouseMove,
                                 MouseButtonState.Released,
                                 MouseButtonState.Released),
-                            new MouseProfile("HoverOnVisual", MouseEvent.Moving,
+                            new MouseProfile("HoverOnVisual", MouseEvent.MouseMove,
                                 MouseButtonState.Pressed,
                                 MouseButtonState.Released),
-                            new MouseProfile("HoverOnVisual", MouseEvent.Moving,
+                            new MouseProfile("HoverOnVisual", MouseEvent.MouseMove,
                                 MouseButtonState.Released,
                                 MouseButtonState.Released, MouseButtonState.Pressed),
                             new MouseProfile("HoverOnVisual", MouseEvent.MouseUp,
@@ -236,7 +236,7 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                 {
                     "RotateAboutCenter", new[]
                     {
-                        new ModifierMouseProfile("RotateAboutCenter", MouseEvent.Moving, MouseButtonState.Pressed,
+                        new ModifierMouseProfile("RotateAboutCenter", MouseEvent.MouseMove, MouseButtonState.Pressed,
                             MouseButtonState.Released,
                             new[] {Key.LeftAlt, Key.RightAlt}, ModifierKeyState.One)
                     }
@@ -244,7 +244,7 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                 {
                     "RotateAboutCentroid", new[]
                     {
-                        new ModifierMouseProfile("RotateAboutCentroid", MouseEvent.Moving, MouseButtonState.Pressed,
+                        new ModifierMouseProfile("RotateAboutCentroid", MouseEvent.MouseMove, MouseButtonState.Pressed,
                             MouseButtonState.Released,
                             new[] {Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt}, ModifierKeyState.Two)
                     }

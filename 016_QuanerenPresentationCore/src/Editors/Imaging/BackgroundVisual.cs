@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
@@ -25,11 +24,19 @@ namespace Quaneren.Presentation.Core.Editors.Imaging
 			}
 
 			_bitmap = bitmap;
-			// WIC copies the pixels of the GDI bitmap handle, which is freed straight after.
-			var hBitmap = _bitmap.GetHbitmap();
-			var sharpDxBitmap = new Bitmap(ResourceManager.ImagingFactory, hBitmap, System.IntPtr.Zero,
-				BitmapAlphaChannelOption.UsePremultipliedAlpha);
-			NativeMethods.DeleteObject(hBitmap);
+			// WIC copies the premultiplied pixels of the locked GDI+ bitmap.
+			var data = _bitmap.LockBits(new System.Drawing.Rectangle(0, 0, _bitmap.Width, _bitmap.Height),
+				System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+			Bitmap sharpDxBitmap;
+			try
+			{
+				sharpDxBitmap = new Bitmap(ResourceManager.ImagingFactory, _bitmap.Width, _bitmap.Height,
+					PixelFormat.Format32bppPBGRA, new DataRectangle(data.Scan0, data.Stride), data.Stride * _bitmap.Height);
+			}
+			finally
+			{
+				_bitmap.UnlockBits(data);
+			}
 
 			// The y axis is flipped so the bitmap rows run in the direction of the scene's y axis.
 			var transform = Scaling(1, -1);

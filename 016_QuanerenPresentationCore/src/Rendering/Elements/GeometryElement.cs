@@ -329,7 +329,8 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
                     if (_geometry == null)
                         return RectangleF.Infinite;
 
-                    var bounds = _geometry.GetBounds();
+                    var raw = _geometry.GetBounds();
+                    var bounds = new RectangleF(raw.Left, raw.Top, raw.Right - raw.Left, raw.Bottom - raw.Top);
 
                     if (!Flags.HasFlag(BasicElementFlags.Scaled))
                         return bounds;

@@ -30,7 +30,8 @@ namespace Quaneren.Presentation.Core.Rendering.Extensions
         /// </summary>
         public static RectangleF Union(this RectangleF currentBounds, Geometry geometry, float strokeWidth = 1)
         {
-            var elementBounds = geometry.GetWidenedBounds(strokeWidth);
+            var widened = geometry.GetWidenedBounds(strokeWidth);
+            var elementBounds = new RectangleF(widened.Left, widened.Top, widened.Right - widened.Left, widened.Bottom - widened.Top);
 
             if (IsInvalidBounds(elementBounds))
             {

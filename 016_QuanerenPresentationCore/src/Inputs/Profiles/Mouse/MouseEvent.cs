@@ -5,7 +5,7 @@ namespace Quaneren.Presentation.Core.Inputs.Profiles.Mouse
     /// </summary>
     public enum MouseEvent
     {
-        Moving = 0,
+        MouseMove = 0,
         MouseDown = 1,
         MouseUp = 2
     }
