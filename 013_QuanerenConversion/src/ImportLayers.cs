@@ -10,7 +10,6 @@ using Quaneren.Core.Plotting;
 
 namespace Quaneren.Conversion
 {
-    using Project = Quaneren.Core.Project;
     /// <summary>
     /// In order to preserve backwards compatibility, we will forgo traditional serialization and
     /// implement our own adapter classes.  These classes will load various text-based file 
@@ -32,20 +31,20 @@ namespace Quaneren.Conversion
 
             // The default map is copied, so layers added below or by GetLayer never change
             // Project.DefaultToolReferenceMap.
-            _toolReferenceMap = new Dictionary<Layer, ToolReference>(Project.DefaultToolReferenceMap);
+            _toolReferenceMap = new Dictionary<Layer, ToolReference>(Core.Project.DefaultToolReferenceMap);
 
             // Dictionary.Add throws if the key already exists, so the default map must not already
             // hold the print or crease layer.
             if (HasPrinter())
             {
-                _toolReferenceMap.Add(Project.DefaultPrintLayer, new ToolReference(ProcessType.PrintPlot, 0)); 
+                _toolReferenceMap.Add(Core.Project.DefaultPrintLayer, new ToolReference(ProcessType.PrintPlot, 0)); 
             }
 
             // The crease layer is mapped only when crease tool 0 exists, so crease geometry on a
             // machine without one falls back to reference in ValidateLayer.
             if (_toolCollection.HasTool(new ToolReference(ProcessType.Crease, 0)))
             {
-                _toolReferenceMap.Add(Project.DefaultCreaseLayer, new ToolReference(ProcessType.Crease, 0));
+                _toolReferenceMap.Add(Core.Project.DefaultCreaseLayer, new ToolReference(ProcessType.Crease, 0));
             }
         }
 
@@ -117,11 +116,11 @@ namespace Quaneren.Conversion
             // An unmapped layer cannot produce output, so it becomes reference.
             if (!_toolReferenceMap.TryGetValue(initialLayer, out toolRef))
             {
-                return Project.DefaultReferenceLayer;
+                return Core.Project.DefaultReferenceLayer;
             }
 
             return ProcessTypeUtilities.GetProcessTypesByEntityType(entityType).Contains(toolRef.ProcessType) ? 
-                initialLayer : Project.DefaultReferenceLayer;
+                initialLayer : Core.Project.DefaultReferenceLayer;
         }
 
         /// <summary>
@@ -140,24 +139,24 @@ namespace Quaneren.Conversion
                 {
                     case Style.Line:
                     case Style.Hybrid:
-                        return Project.DefaultNotchLayer;
+                        return Core.Project.DefaultNotchLayer;
                     case Style.Tangent:
-                        return Project.DefaultPlotLayer;
+                        return Core.Project.DefaultPlotLayer;
                     case Style.Radial:
-                        return Project.DefaultCutLayer;
+                        return Core.Project.DefaultCutLayer;
                     default:
-                        return Project.DefaultNotchLayer;
+                        return Core.Project.DefaultNotchLayer;
                 }
             }
 
-            if (parentEntity.Layer == Project.DefaultPlotLayer)
+            if (parentEntity.Layer == Core.Project.DefaultPlotLayer)
             {
-                return Project.DefaultPlotLayer;
+                return Core.Project.DefaultPlotLayer;
             }
 
             // A notch follows a plot or reference parent. A parent on any other layer, cut
             // included, sends the notch to the notch layer.
-            return parentEntity.Layer == Project.DefaultReferenceLayer ? Project.DefaultReferenceLayer : Project.DefaultNotchLayer;
+            return parentEntity.Layer == Core.Project.DefaultReferenceLayer ? Core.Project.DefaultReferenceLayer : Core.Project.DefaultNotchLayer;
         }
 
         /// <summary>
@@ -186,18 +185,18 @@ namespace Quaneren.Conversion
 
             if (layer == "R")
             {
-                return Project.DefaultReferenceLayer;
+                return Core.Project.DefaultReferenceLayer;
             }
             if (layer == "C")
             {
-                return Project.DefaultCutLayer;
+                return Core.Project.DefaultCutLayer;
             }
             if (layer == "P")
             {
-                return Project.DefaultPlotLayer;
+                return Core.Project.DefaultPlotLayer;
             }
 
-            return Project.DefaultReferenceLayer;
+            return Core.Project.DefaultReferenceLayer;
         }
 
         /// <summary>
@@ -214,26 +213,26 @@ namespace Quaneren.Conversion
 
             if (layer == "ref" || plotLayer == "2")
             {
-                return Project.DefaultReferenceLayer;
+                return Core.Project.DefaultReferenceLayer;
             }
             if (layer == "cut" || layer == "cut1" || plotLayer == "1")
             {
-                return Project.DefaultCutLayer;
+                return Core.Project.DefaultCutLayer;
             }
             if (layer == "cut2" || plotLayer == "3")
             {
-                return Project.DefaultCut2Layer;
+                return Core.Project.DefaultCut2Layer;
             }
             if (layer == "plot" || plotLayer == "0")
             {
-                return Project.DefaultPlotLayer;
+                return Core.Project.DefaultPlotLayer;
             }
             if (layer == "crease" || plotLayer == "4")
             {
-                return Project.DefaultCreaseLayer;
+                return Core.Project.DefaultCreaseLayer;
             }
 
-            return Project.DefaultReferenceLayer;
+            return Core.Project.DefaultReferenceLayer;
         }
 
         public Layer GetNotchLayerFromPsxmlString(string plotLayer)
@@ -242,12 +241,12 @@ namespace Quaneren.Conversion
 
             // Unrecognised or reference strings put notches on plot rather than reference. Cut and
             // cut2 become the notch layer, while plot and crease pass through.
-            if (layer == Project.DefaultReferenceLayer)
+            if (layer == Core.Project.DefaultReferenceLayer)
             {
-                return Project.DefaultPlotLayer;
+                return Core.Project.DefaultPlotLayer;
             }
             
-            return layer == Project.DefaultCutLayer || layer == Project.DefaultCut2Layer ? Project.DefaultNotchLayer : layer;
+            return layer == Core.Project.DefaultCutLayer || layer == Core.Project.DefaultCut2Layer ? Core.Project.DefaultNotchLayer : layer;
         }
 
         public Layer GetAnchorLayerFromPsxmlString(string plotLayer, AnchorEntityType entityType)
@@ -256,7 +255,7 @@ namespace Quaneren.Conversion
 
             // Only Cross anchors on cut are moved to drill. Cut2 and all other anchor types keep
             // their layer.
-            return entityType == AnchorEntityType.Cross && layer == Project.DefaultCutLayer ? Project.DefaultDrillLayer : layer;
+            return entityType == AnchorEntityType.Cross && layer == Core.Project.DefaultCutLayer ? Core.Project.DefaultDrillLayer : layer;
         }
     }
 }

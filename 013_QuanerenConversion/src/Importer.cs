@@ -27,11 +27,10 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.Project;
+using static Quaneren.Core.Project;
 using Quaneren.Core.Slicer;
 using Color = Quaneren.Core.HSLColor;
 using Point = Quaneren.Core.Geometry.Point2d;
-using Vector = Quaneren.Core.Geometry.Vector2d;
 using Transform = Quaneren.Core.Geometry.Transform2d;
 using System.Drawing.Drawing2D;
 

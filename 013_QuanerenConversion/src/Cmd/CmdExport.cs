@@ -67,7 +67,7 @@ namespace Quaneren.Conversion.Cmd
             _notchesProcessed.Clear();
             StringBuilder sb = new StringBuilder();
             sb.Append(PatternProlog(pattern.Name));
-            Pattern.PerimeterResult perimeter = pattern.GetPerimeterResult(new PerimeterPathOptions(_cmdExportOptions.CutNotchesInline, true));
+            Core.Nesting.Pattern.PerimeterResult perimeter = pattern.GetPerimeterResult(new PerimeterPathOptions(_cmdExportOptions.CutNotchesInline, true));
             // Internals are written before the perimeter. All three process groups run over the
             // internals before any perimeter command is emitted.
             sb.Append(CreateEntityCommands(perimeter.Internals, pattern.Location, pattern.Rotation));

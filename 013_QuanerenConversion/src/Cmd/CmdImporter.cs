@@ -6,6 +6,7 @@ using System.Linq;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.ExtendedProperties;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;

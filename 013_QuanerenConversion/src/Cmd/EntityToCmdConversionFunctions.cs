@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Versioning;
 
 namespace Quaneren.Conversion.Cmd
 {

@@ -410,16 +410,15 @@ namespace Quaneren.Conversion.Dxf
         /// </summary>
         public static Transform2d Transform2dFromTransform4d(Matrix4D tm)
         {
-            // Only the upper-left 3x3 block is copied. For a 2D affine matrix that block holds
-            // rotation, scale and, in the third column, X and Y translation; any Z terms in the
-            // fourth row and column are lost.
+            // Only the X and Y rows and columns of the linear part are copied; the Z terms are
+            // dropped, so an extrusion direction of (0, 0, -1) mirrors about the Y axis.
             Transform2d transform = new Transform2d
             {
                 Data = new[,]
                 {
-                    { tm.M00, tm.M01, tm.M02 },
-                    { tm.M10, tm.M11, tm.M12 },
-                    { tm.M20, tm.M21, tm.M22 }
+                    { tm.M00, tm.M01, 0 },
+                    { tm.M10, tm.M11, 0 },
+                    { 0, 0, 1.0 }
                 }
             };
 

@@ -1,6 +1,5 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Material;
 using System.Collections.Generic;
 namespace Quaneren.Conversion.Pan
 {

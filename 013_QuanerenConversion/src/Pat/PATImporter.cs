@@ -1,6 +1,7 @@
 namespace Quaneren.Conversion.Pat
 {
     using Project = Quaneren.Core.Project;
+    using Position = Quaneren.Core.Entities.Notches.Position;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -13,7 +14,6 @@ namespace Quaneren.Conversion.Pat
     using Quaneren.Core.Entities.Notches;
     using Quaneren.Core.ExtendedProperties;
     using Quaneren.Core.Geometry;
-    using Quaneren.Core.Geometry.NotchUtility;
     using Quaneren.Core.Imaging;
     using Quaneren.Core.Mathematics;
     using Quaneren.Core.Nesting;
@@ -1121,7 +1121,7 @@ namespace Quaneren.Conversion.Pat
                 }
                 else if (poly.Count > 1)
                 {
-                    newEntity = new LineEntity(entityLayer, Project.DefaultSecondaryLayers, poly.get_FromIndex(0), poly.get_FromIndex(1), seam);
+                    newEntity = new LineEntity(entityLayer, Project.DefaultSecondaryLayers, poly[0], poly[1], seam);
                 }
             }
 

@@ -1,4 +1,3 @@
-using Quaneren.Core.Global;
 
 namespace Quaneren.Conversion.Pat {
     /// <summary>

@@ -1,9 +1,8 @@
 using Quaneren.Core;
-using Quaneren.Core.Data.Utilities;
-using Quaneren.Core.Data.WorkingData;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Notches;
+using Notches = Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Mathematics;
@@ -102,7 +101,7 @@ namespace Quaneren.Conversion.Psxml
             return null;
         }
 
-        public bool GetBoolAttribute(XmlElement ele, String qname, bool def)
+        public bool GetBoolAttribute(XmlElement ele, String qname, bool def = false)
         {
             bool? attribute = GetBoolAttribute(ele, qname);
             if (attribute != null)
@@ -203,7 +202,7 @@ namespace Quaneren.Conversion.Psxml
             }
             return null;
         }
-        public AnchorEntityType GetAnchorEntityType(XmlElement ele, string qname, AnchorEntityType def)
+        public AnchorEntityType GetAnchorEntityType(XmlElement ele, string qname, AnchorEntityType def = default(AnchorEntityType))
         {
             var np = GetAnchorEntityType(ele, qname);
             if (np != null)

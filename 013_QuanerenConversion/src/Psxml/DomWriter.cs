@@ -1,5 +1,4 @@
 using Quaneren.Core;
-using Quaneren.Core.Data.Utilities;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;

@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Entities.Notches;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 

@@ -7,6 +7,7 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 

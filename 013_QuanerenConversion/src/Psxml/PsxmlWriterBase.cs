@@ -47,6 +47,15 @@ namespace Quaneren.Conversion.Psxml
 				AddDataTag( parent, value, id);
 		}
 
+		/// <summary>
+		/// AddDataTagWithDefault for each value, with the default and name at the same index.
+		/// </summary>
+		public void AddDataTags( XmlElement parent, T[] values, T[] defaultValues, string[] ids)
+		{
+			for( int i = 0; i < values.Length; i++)
+				AddDataTagWithDefault( parent, values[i], defaultValues[i], ids[i]);
+		}
+
 		public void AddDataTag( XmlElement parent, T value)
 		{
 			AddDataTag( parent, value, null);

@@ -9,6 +9,7 @@ using Quaneren.Core.IO;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.Mathematics;
 using WW.Cad.Model.Entities;
 using WW.Cad.Model.Tables;
@@ -231,8 +232,8 @@ namespace Quaneren.Conversion.Dxf.Aama {
                             // closest segment and adds up the vertex-to-vertex lengths. This gives
                             // the notch position as a distance along the outline. If the segment
                             // start never turns up as a vertex, the loop does not end by itself.
-                            for(int x = 0; poly.FromIndex(x) != start; x++)
-                                entityDistance += poly.FromIndex(x).DistanceTo(poly.FromIndex(x + 1));
+                            for(int x = 0; poly[x] != start; x++)
+                                entityDistance += poly[x].DistanceTo(poly[x + 1]);
                             // Adds the run from the segment start to the foot of the
                             // perpendicular. For example, vertex runs of 3 and 4 plus 1.5 put the
                             // notch at 8.5.
@@ -317,8 +318,8 @@ namespace Quaneren.Conversion.Dxf.Aama {
                         if(segment.DistanceTo(smallPoint) - 0.001 <= 0) {
                             Point2d start = segment.A;
                             double entityDistance = 0.0;
-                            for(int x2 = 0; poly.FromIndex(x2) != start; x2++)
-                                entityDistance += poly.FromIndex(x2).DistanceTo(poly.FromIndex(x2 + 1));
+                            for(int x2 = 0; poly[x2] != start; x2++)
+                                entityDistance += poly[x2].DistanceTo(poly[x2 + 1]);
                             entityDistance += start.DistanceTo(smallPoint);
                             PositiveDouble notchWidth = new PositiveDouble(wormholeWidth);
                             Notch notchOut = new Notch(importLayers.GetNotchLayer(notchStyle, contEnt), notchStyle, notchWidth, length, new Position(entityDistance, Placement.Absolute, DistanceUnits.Inch, Side.A));

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Xml.Linq;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Scene;
 using Quaneren.Core.Serialization;
 
 namespace Quaneren.Conversion.Dxf.Dxf

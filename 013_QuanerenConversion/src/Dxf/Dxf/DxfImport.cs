@@ -101,9 +101,9 @@ namespace Quaneren.Conversion.Dxf.Dxf
             var insertTransform = new Transform2d();
             // The scale factor is read in centimetres for a cached block and in the caller's units
             // for one loaded just now, so both kinds of block come out at the same size.
-            insertTransform.Scale(dxfInsert.ScaleFactor.ToPoint(wasCachedBlock ? LengthUnits.Centimeters : units));
+            insertTransform.Scale(Utilities.ToPoint(dxfInsert.ScaleFactor, wasCachedBlock ? LengthUnits.Centimeters : units));
             insertTransform.Rotate(dxfInsert.Rotation);
-            insertTransform.Translate(dxfInsert.InsertionPoint.ToPoint(units));
+            insertTransform.Translate(Utilities.ToPoint(dxfInsert.InsertionPoint, units));
 
             return new EntityCollection(blockCollection.GetTransformedEntities(insertTransform));
         }

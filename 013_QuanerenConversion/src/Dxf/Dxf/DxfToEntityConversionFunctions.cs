@@ -1,9 +1,7 @@
 using Quaneren.Core;
-using Quaneren.Core.Conversion;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Validation;
 using WW.Cad.Model.Entities;
 using WW.Cad.Util;
 using WW.Math;
@@ -218,7 +216,7 @@ namespace Quaneren.Conversion.Dxf.Dxf
         /// are ignored.
         /// </summary>
         public void ConvertAttributeDefinition(WW.Cad.Model.Entities.DxfEntity dxfEntity, Quaneren.Core.LengthUnits units,
-            Quaneren.Core.Entities.EntityCollection entities, Quaneren.Conversion.Dxf.DxfLoadOptions options, Quaneren.Conversion.Dxf.ImportLayers importLayers)
+            Quaneren.Core.Entities.EntityCollection entities, Quaneren.Conversion.Dxf.DxfLoadOptions options, Quaneren.Conversion.ImportLayers importLayers)
         {
             ToEntityConversionFunctions.ConvertAttributeDefinition(dxfEntity, units, 
                 entities, _dxfUtilities.GetLayerFromEntity(dxfEntity));
