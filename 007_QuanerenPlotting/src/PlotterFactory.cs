@@ -76,7 +76,7 @@ namespace Quaneren.Plotting
 		{
 			// The folder is created first because FileMode.Create does not create missing
 			// directories.
-			CommonFolderAccess.CreateAppDataFolder(Path.GetDirectoryName(Constants.DevicePoolPath));
+			CommonFolderAccess.CreateAppDataFolder(FileUtilities.GetDirectoryName(Constants.DevicePoolPath));
 			Save(plotters, Constants.DevicePoolPath);
 		}
 		
