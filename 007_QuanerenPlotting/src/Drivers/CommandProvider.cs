@@ -356,7 +356,7 @@ namespace Quaneren.Plotting.Drivers
                     var outAngle = leadingEntity.EndVector.Angle;
                     var inAngle = followingEntity.StartVector.Angle;
                     var differenceAngle = Math.Abs(outAngle - inAngle);
-                    if (differenceAngle < maximumAngle || 2 * Math.PI - differenceAngle < maximumAngle)
+                    if (differenceAngle < maximumAngle || CallabexMath.TwoPi - differenceAngle < maximumAngle)
                     {
                         isContinuousWithNext = true;
                     }

@@ -455,9 +455,9 @@ namespace Quaneren.Plotting.Drivers
 						// The angle is normalised to [0, 2π) and sent as a fraction of a turn. For
 						// example, -π/2 becomes 0.75.
 						if (notchFlAngle < 0)
-							notchFlAngle += 2 * Math.PI;
+							notchFlAngle += CallabexMath.TwoPi;
 
-						result.Add(GetCommandString("u_notch", toolIndex, notchFlAngle / (2 * Math.PI)));
+						result.Add(GetCommandString("u_notch", toolIndex, notchFlAngle / CallabexMath.TwoPi));
 
 						commandState.CurrentPosition = pos;
 					}
