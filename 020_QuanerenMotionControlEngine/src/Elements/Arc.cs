@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Quaneren.Core.Mathematics;
 using Quaneren.MotionControl.Engine.Utilities;
 using static Quaneren.MotionControl.Engine.Utilities.Utilities;
 
@@ -51,7 +52,7 @@ namespace Quaneren.MotionControl.Engine.Elements {
     public override Point GetTangentVector(ConsumerType type, double displacement) {
       // Displacement is clamped to the arc, and the tangent is the radius direction turned by a
       // quarter turn, following the travel direction.
-      double angle = Math.Max(0, Math.Min(displacement, _length)) / Radius + MathConstants.HALF_PI;
+      double angle = Math.Max(0, Math.Min(displacement, _length)) / Radius + CallabexMath.HalfPI;
       double rAngle = IsClockwise ? StartAngle - angle : StartAngle + angle;
       double x = Math.Cos(rAngle);
       double y = Math.Sin(rAngle);
