@@ -14,7 +14,7 @@ namespace Quaneren.Core.Plotting
         [DataMember(Name = "DwellTime")]
         PositiveDouble _dwellTime;
 
-        public static readonly HSLColor DefaultColor = new HSLColor(0.2, 0.6, 0.5, AlphaComponent.Opaque);
+        public static readonly HSLColor DefaultColor = new HSLColor(0.2, 0.6, 0.5, HSLColor.AlphaOpaque);
         public static readonly PositiveDouble DefaultDwellTime = new PositiveDouble(200);
 
         public DrillTool() : this(string.Empty, DefaultColor, DefaultDwellTime) { }

@@ -10,7 +10,7 @@ namespace Quaneren.Core.Plotting
     [System.Reflection.Obfuscation(Exclude = true)]
     public class ReferenceTool : Tool
     {
-        public static readonly HSLColor DefaultColor = new HSLColor(0, 0, 0.65, AlphaComponent.Opaque);
+        public static readonly HSLColor DefaultColor = new HSLColor(0, 0, 0.65, HSLColor.AlphaOpaque);
 
         /// <summary>
         /// Passes an empty name so the Name getter falls back to the localized default; a null id

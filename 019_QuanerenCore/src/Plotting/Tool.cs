@@ -93,7 +93,7 @@ namespace Quaneren.Core.Plotting
 
         [DataMember(Name = "Color", Order = 20)]
         readonly HSLColor _color = ColorDefault;
-        public static readonly HSLColor ColorDefault = new HSLColor(0, 1, 0.5, AlphaComponent.Opaque);
+        public static readonly HSLColor ColorDefault = new HSLColor(0, 1, 0.5, HSLColor.AlphaOpaque);
         public static readonly Quaneren.Core.Serialization.AtomicElement<HSLColor> ColorElement = new Quaneren.Core.Serialization.AtomicElement<HSLColor>(
             nameof(_color),
             defaultValue: ColorDefault,
