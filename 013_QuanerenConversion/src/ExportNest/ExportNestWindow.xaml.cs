@@ -11,5 +11,13 @@ namespace Quaneren.Conversion.ExportNest
 		{
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// The OK button closes the dialog with a true result; Cancel closes it through IsCancel.
+		/// </summary>
+		private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
 	}
 }

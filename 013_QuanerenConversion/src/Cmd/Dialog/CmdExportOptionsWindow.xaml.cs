@@ -10,5 +10,13 @@ namespace Quaneren.Conversion.Cmd.Dialog
 		{
 			this.InitializeComponent();
 		}
+
+		/// <summary>
+		/// The OK button closes the dialog with a true result; Cancel closes it through IsCancel.
+		/// </summary>
+		private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
 	}
 }

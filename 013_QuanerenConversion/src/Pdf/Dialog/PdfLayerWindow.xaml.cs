@@ -15,5 +15,13 @@ namespace Quaneren.Conversion.Pdf.Dialog
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The OK button closes the dialog with a true result; Cancel closes it through IsCancel.
+        /// </summary>
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }
