@@ -149,7 +149,7 @@ namespace Quaneren.Conversion.Pdf
             // PDF user space is 1/72 inch per unit; the large-canvas marker multiplies that by 10.
             visitor.Scale = (1.0 / 72) * scaleFactor;
             // Coordinates are taken relative to the page's crop box origin.
-            visitor.Offset = page.CropBox.Location;
+            visitor.Offset = new Point(page.CropBox.Location.X, page.CropBox.Location.Y);
             try
             {
                 foreach (PdfContent content in page.Contents)
