@@ -12,12 +12,9 @@ using Quaneren.Core.Imaging;
 using Quaneren.Core.IO;
 using Quaneren.Core.PatternOptimizationEngine;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Slicing;
 using Quaneren.Presentation.Core.Documents;
 using Quaneren.Presentation.Core.FileSystem;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Core.PromptSystem;
-using Quaneren.Presentation.Core.Serialization;
 
 namespace Quaneren.Presentation.Core.AutoSave;
 

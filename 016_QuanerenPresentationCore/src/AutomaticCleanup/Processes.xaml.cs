@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Quaneren.Core.Diagnostics;
 using Quaneren.Core;
 
 namespace Quaneren.Presentation.Core.AutomaticCleanup

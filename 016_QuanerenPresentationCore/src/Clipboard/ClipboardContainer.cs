@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.Nesting.Pattern.Two;
 using Quaneren.Core.Plotting;
 
 namespace Quaneren.Presentation.Core.Clipboard

@@ -1,16 +1,13 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Geometry;
 using Quaneren.Core.Entities.Text;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Entity;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Managed.Elements;
 using Quaneren.Presentation.Core.UndoRedo;
 using SharpDX;
 using SharpDX.Direct2D1;

@@ -1,4 +1,3 @@
-using Quaneren.Core.Objects;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
 

@@ -7,7 +7,6 @@ using Quaneren.Core.Nesting.Grades;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;

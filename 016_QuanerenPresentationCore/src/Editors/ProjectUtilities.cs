@@ -7,7 +7,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Grades;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.ExtensionMethods;

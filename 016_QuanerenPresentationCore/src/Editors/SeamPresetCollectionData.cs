@@ -3,7 +3,6 @@ using Quaneren.Core;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using System.Linq;
-using Quaneren.Presentation.Core.CoreCandidates;
 
 namespace Quaneren.Presentation.Core.Editors
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Interfaces;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using System.Windows;
 

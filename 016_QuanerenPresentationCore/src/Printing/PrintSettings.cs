@@ -3,12 +3,8 @@ namespace Quaneren.Presentation.Core.Printing {
 	using System.Runtime.CompilerServices;
 	using System.Windows;
 	using Quaneren.Core;
-	using Quaneren.Core.Interrogation;
 	using Quaneren.Core.Serialization;
-	using Quaneren.Core.Serialization.Xml;
 	using Quaneren.Presentation.Core.Controls;
-	using Quaneren.Presentation.Core.MessageBox;
-	using Quaneren.Presentation.Core.Serialization;
 	using Microsoft.Win32;
 
 	/// <summary>

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Core.Serialization;
 using System.Drawing.Printing;
-using Quaneren.Core.Measurement.Geometry;
 
 namespace Quaneren.Presentation.Core.Printing
 {

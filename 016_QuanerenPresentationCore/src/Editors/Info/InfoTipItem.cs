@@ -1,7 +1,6 @@
 using System;
 using Quaneren.Core;
 using Quaneren.Core.Nesting.Grades;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Properties;
 

@@ -17,6 +17,7 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     public abstract class VisualBuilder : VisualResource, IVisualBuilder
     {

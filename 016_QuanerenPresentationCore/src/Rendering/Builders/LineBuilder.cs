@@ -7,6 +7,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
     using System;
 
     public static class LineBuilder

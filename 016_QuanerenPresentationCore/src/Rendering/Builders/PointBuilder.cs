@@ -9,6 +9,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     /// <summary>
     /// Chooses between a drill cross-hair and the entity's own primitives depending on the tool

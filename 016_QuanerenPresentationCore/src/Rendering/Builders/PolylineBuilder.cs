@@ -8,6 +8,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     public static class PolylineBuilder
     {

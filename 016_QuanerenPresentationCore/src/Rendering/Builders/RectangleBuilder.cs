@@ -6,6 +6,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Quaneren.Presentation.Core.Rendering.Elements;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     public static class RectangleBuilder
     {

@@ -5,6 +5,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Quaneren.Core.Geometry;
     using Extensions;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     public static class SplineBuilder
     {

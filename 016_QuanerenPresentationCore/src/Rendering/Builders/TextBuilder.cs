@@ -9,6 +9,8 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
     using Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
+    using Layer = Quaneren.Core.Layer;
 
     public static class TextBuilder
     {

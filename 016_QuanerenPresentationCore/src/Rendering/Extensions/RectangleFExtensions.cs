@@ -2,6 +2,7 @@ using System.Windows;
 using Quaneren.Core.Geometry;
 using SharpDX;
 using SharpDX.Direct2D1;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Core.Rendering.Extensions
 {
