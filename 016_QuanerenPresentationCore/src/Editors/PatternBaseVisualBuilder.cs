@@ -132,7 +132,7 @@ namespace Quaneren.Presentation.Core.Editors
         }
 
         /// <summary>
-        /// A derived outline is used only when the perimeter type is Actual and at least one
+        /// A derived outline is used only when the perimeter type is Derived and at least one
         /// perimeter entity exists; every other case, including an empty perimeter, gets the dashed
         /// bounding box.
         /// </summary>
@@ -140,7 +140,7 @@ namespace Quaneren.Presentation.Core.Editors
         {
             if (perimeterResult.Perimeter.Count > 0)
             {
-                if(PerimeterType == PerimeterType.Actual)
+                if(PerimeterType == PerimeterType.Derived)
                 {
                     BuildDerivedPerimeter(perimeterResult);
 
@@ -156,8 +156,8 @@ namespace Quaneren.Presentation.Core.Editors
             // A single continuous entity becomes one geometry directly; anything else is joined
             // into a path so that several pieces render as one outline.
             SharpDX.Direct2D1.Geometry perimeter = IsSingleContinuousEntity(perimeterResult.Perimeter[0]) ?
-                GeometryBuilders.Get(perimeterResult.Perimeter[0], transform: Transform) :
-                GeometryBuilders.GetPath(perimeterResult.Perimeter, Transform);
+                Rendering.GeometryBuilders.Get(perimeterResult.Perimeter[0], transform: Transform) :
+                Rendering.GeometryBuilders.GetPath(perimeterResult.Perimeter, Transform);
 
             // The fine tolerance keeps curved outlines smooth when flattened at high zoom.
             perimeter.FlatteningTolerance = 0.01f;

@@ -76,6 +76,45 @@ namespace Quaneren.Presentation.Core.Editors
         }
 
         /// <summary>
+        /// A flat grid of the builder's rows and columns over its bounds; the builder places the
+        /// items with <see cref="Add"/>.
+        /// </summary>
+        public SpatialGrid(SpatialGridBuilder builder)
+        {
+            if (builder == null)
+            {
+                throw new ArgumentNullException(nameof(builder));
+            }
+
+            Bounds = builder.Bounds;
+            Rows = builder.Rows;
+            Columns = builder.Columns;
+
+            _cells = new SpatialCell<T>[Rows, Columns];
+            for (var i = 0; i < Rows; i++)
+            {
+                for (var j = 0; j < Columns; j++)
+                {
+                    _cells[i, j] = new SpatialCell<T>(this, i, j);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the item to every cell of the row and column ranges, both ends included.
+        /// </summary>
+        public void Add(int minimumRow, int maximumRow, int minimumColumn, int maximumColumn, T item)
+        {
+            for (var i = minimumRow; i <= maximumRow; i++)
+            {
+                for (var j = minimumColumn; j <= maximumColumn; j++)
+                {
+                    _cells[i, j].Add(item);
+                }
+            }
+        }
+
+        /// <summary>
         /// This builds a nested grid. The root is depth 1, so a nested grid must be depth 2 or
         /// more. Settings and the bounds function come from the root.
         /// </summary>

@@ -45,9 +45,9 @@ namespace Quaneren.Presentation.Core.Editors
 		/// </summary>
 		private RenderDescription BuildRenderDescription(SharpDX.Vector2 a, SharpDX.Vector2 b)
 		{
-			var geometry = LineBuilder.Make(_canvas.Factory, a, b, 0);
+			var geometry = LineBuilder.Make(a, b, 0);
 
-			var element = new GeometryElement(_canvas.Factory, geometry, _brushIndex, BasicElementFlags.None, GeometryDrawMethod.Stroked, 1, GeometryStrokeWidthOptions.UseStrokeWidthFromView, null, null, 1, null);
+			var element = new GeometryElement(geometry, _brushIndex, BasicElementFlags.None, GeometryDrawMethod.Stroked, 1, GeometryStrokeWidthOptions.UseStrokeWidthFromView, null, 1, null);
 
 			return new RenderDescription(element, null)
 			{

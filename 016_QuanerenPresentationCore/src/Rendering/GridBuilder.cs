@@ -188,7 +188,7 @@ namespace Quaneren.Presentation.Core.Rendering
                 ? new StrokeStyle(ResourceManager.Direct2DFactory, new StrokeStyleProperties { DashStyle = DashStyle.Custom }, properties.Dashes)
                 : null;
 
-            var geometryElement = new GeometryElement(LineBuilder.Make(a, b), brush, strokeWidth: properties.StrokeWidth,
+            var geometryElement = new GeometryElement(LineBuilder.Make(a, b, 0), brush, strokeWidth: properties.StrokeWidth,
                 strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled, strokeStyle: strokeStyle);
 
             // Aliased rendering keeps thin axis-aligned grid lines crisp rather than blurred
@@ -311,7 +311,7 @@ namespace Quaneren.Presentation.Core.Rendering
             var a = new Vector2(minimumX, y);
             var b = new Vector2((float)maximumX, y);
 
-            var renderElement = new RenderDescription(new GeometryElement(LineBuilder.Make(a, b), _backgroundBrush,
+            var renderElement = new RenderDescription(new GeometryElement(LineBuilder.Make(a, b, 0), _backgroundBrush,
                 strokeWidth: backdropHeight, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
             {
                 // The band is marked to ignore panning translation and is drawn one step below the
@@ -353,7 +353,7 @@ namespace Quaneren.Presentation.Core.Rendering
             var a = new Vector2(x, minimumY + backdropHeight / view.ScaleFactor);
             var b = new Vector2(x, (float)maximumY);
 
-            var renderElement = new RenderDescription(new GeometryElement(LineBuilder.Make(a, b), _backgroundBrush,
+            var renderElement = new RenderDescription(new GeometryElement(LineBuilder.Make(a, b, 0), _backgroundBrush,
                 strokeWidth: backdropWidth, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
             {
                 Flags = RenderDescriptionFlags.IgnoreTranslatingWhenPanning,

@@ -7,6 +7,8 @@ using JetBrains.Annotations;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {
+    using Utilities = SharpDX.Utilities;
+
     /// <summary>
     /// A wrapper for what will be eventually rendered in
     /// the canvas.

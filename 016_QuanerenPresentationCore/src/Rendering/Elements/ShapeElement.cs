@@ -3,6 +3,8 @@ using SharpDX.Direct2D1;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {
+    using Utilities = SharpDX.Utilities;
+
     public abstract class ShapeElement : RenderElement
     {
         /// <summary>

@@ -12,6 +12,8 @@ using FontWeight = SharpDX.DirectWrite.FontWeight;
 
 namespace Quaneren.Presentation.Core.Rendering.Elements
 {
+    using Utilities = SharpDX.Utilities;
+
     /// <summary>
     /// Represents an element that renders text on screen.
     /// </summary>
