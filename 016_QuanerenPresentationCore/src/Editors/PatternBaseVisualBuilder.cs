@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Core.Editors
         public virtual float PlacementGroupFontSize => 12;
 
         protected PatternBaseVisualBuilder(IResourceLifetimeManager lifetimeManager, VisualDependencyContainer dependencyContainer, Matrix3x2 transform)
-            : base(lifetimeManager, dependencyContainer.ToolMap, transform, visibleFromConstruct: true)
+            : base(lifetimeManager, dependencyContainer.ToolMap, transform, isVisible: true)
         {
             DependencyContainer = dependencyContainer;
         }
@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Core.Editors
         /// existing resource; a description that is missing leaves its property null.
         /// </summary>
         protected PatternBaseVisualBuilder(VisualDependencyContainer dependencyContainer, VisualResource resource, Matrix3x2 transform)
-            : base(dependencyContainer.ToolMap, resource, transform, visibleFromConstruct: true)
+            : base(dependencyContainer.ToolMap, resource, transform, isVisible: true)
         {
             DependencyContainer = dependencyContainer;
 
@@ -156,7 +156,7 @@ namespace Quaneren.Presentation.Core.Editors
             // A single continuous entity becomes one geometry directly; anything else is joined
             // into a path so that several pieces render as one outline.
             SharpDX.Direct2D1.Geometry perimeter = IsSingleContinuousEntity(perimeterResult.Perimeter[0]) ?
-                Rendering.GeometryBuilders.Get(perimeterResult.Perimeter[0], transform: Transform) :
+                Rendering.GeometryBuilders.Get(perimeterResult.Perimeter[0], null, Transform) :
                 Rendering.GeometryBuilders.GetPath(perimeterResult.Perimeter, Transform);
 
             // The fine tolerance keeps curved outlines smooth when flattened at high zoom.

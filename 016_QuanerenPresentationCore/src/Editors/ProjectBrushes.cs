@@ -859,7 +859,7 @@ namespace Quaneren.Presentation.Core.Editors
                     brushMap.Add(brush);
                     // Every striped brush is registered as scalable with proportion 1. Solid
                     // brushes are not, because their look does not depend on scale.
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                     return brushMap.Count - 1;
                 });
 
@@ -909,7 +909,7 @@ namespace Quaneren.Presentation.Core.Editors
                         p.PatternFillColor,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
 
                 if (!stripedCustomMap.ContainsKey(p.QuotaFillColor) && p.QuotaFillStriped)
@@ -924,7 +924,7 @@ namespace Quaneren.Presentation.Core.Editors
                         p.QuotaFillColor,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
 
                 }
 
@@ -941,7 +941,7 @@ namespace Quaneren.Presentation.Core.Editors
                         brushMap.Count - 1
                     );
 
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 
@@ -982,7 +982,7 @@ namespace Quaneren.Presentation.Core.Editors
                         grade,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 
@@ -1012,7 +1012,7 @@ namespace Quaneren.Presentation.Core.Editors
                         g.Color,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 

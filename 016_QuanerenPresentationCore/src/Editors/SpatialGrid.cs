@@ -282,6 +282,19 @@ namespace Quaneren.Presentation.Core.Editors
             return cell.SpatialGrid?.GetCell(point) ?? cell;
         }
 
+        /// <summary>
+        /// The cell at the row and column of this grid, or null outside it.
+        /// </summary>
+        public SpatialCell<T> GetCell(int row, int column)
+        {
+            if (row < 0 || row > Rows - 1 || column < 0 || column > Columns - 1)
+            {
+                return null;
+            }
+
+            return _cells[row, column];
+        }
+
         public IEnumerable<T> GetElementsInBounds(RectangularBounds bounds)
         {
             // Whole cells of intersecting grids are returned, so results may include elements

@@ -64,9 +64,9 @@ namespace Quaneren.Presentation.Core.Editors
 			// Create the rows.
 			for (int row = 0; row <= _builder.Rows; ++row)
 			{
-				float y = _builder.Bounds.Min.Y + (row * _builder.CellHeight);
-				var a = new SharpDX.Vector2(_builder.Bounds.Min.X, y);
-				var b = new SharpDX.Vector2(_builder.Bounds.Min.X + _builder.Bounds.Width, y);
+				float y = (float)(_builder.Bounds.Min.Y + (row * _builder.CellHeight));
+				var a = new SharpDX.Vector2((float)_builder.Bounds.Min.X, y);
+				var b = new SharpDX.Vector2((float)(_builder.Bounds.Min.X + _builder.Bounds.Width), y);
 
 				yield return this.BuildRenderDescription(a, b);
 			}
@@ -74,9 +74,9 @@ namespace Quaneren.Presentation.Core.Editors
 			// Create the columns.
 			for (int column = 0; column <= _builder.Columns; ++column)
 			{
-				float x = _builder.Bounds.Min.X + (column * _builder.CellWidth);
-				var a = new SharpDX.Vector2(x, _builder.Bounds.Min.Y);
-				var b = new SharpDX.Vector2(x, _builder.Bounds.Min.Y + _builder.Bounds.Height);
+				float x = (float)(_builder.Bounds.Min.X + (column * _builder.CellWidth));
+				var a = new SharpDX.Vector2(x, (float)_builder.Bounds.Min.Y);
+				var b = new SharpDX.Vector2(x, (float)(_builder.Bounds.Min.Y + _builder.Bounds.Height));
 
 				yield return this.BuildRenderDescription(a, b);
 			}

@@ -54,7 +54,7 @@ namespace Quaneren.Presentation.Core.Editors
         {
             return new RenderDescription(
                                          new GeometryElement(
-                                                             LineBuilder.Make(a, b),
+                                                             LineBuilder.Make(a, b, 0),
                                                              brushIndex,
                                                              BasicElementFlags.None,
                                                              GeometryDrawMethod.Stroked,

@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Core.Help
             }
             finally
             {
-                errors.WriteToFile(fileName + ".log");
+                errors.WriteToFile(fileName + ".log", CurrentVersion.ToString());
             }
         }
 

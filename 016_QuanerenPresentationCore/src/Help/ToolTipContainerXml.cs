@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Core.Help
 
       private static IEnumerable<XElement> Build0001(ToolTipContainer data)
       {
-        return data.BuildPropertyElements(1);
+        return AtomicBuilder.BuildPropertyElements(data, 1);
       }
     }
 
@@ -113,7 +113,7 @@ namespace Quaneren.Presentation.Core.Help
 
       private static ToolTipContainer Build0001(XElement element, AtomicErrorRecord errorRecord)
       {
-        return element.BuildObject<ToolTipContainer>(1, errorRecord);
+        return AtomicReader.BuildObject<ToolTipContainer>(element, 1, errorRecord);
       }
     }
 

@@ -38,7 +38,7 @@ namespace Quaneren.Presentation.Core.Printing
       private static IEnumerable<XElement> Build0001(PrintSettings data)
       {
         // The 1 passed here must match this method's key in GetBuilders.
-        return data.BuildPropertyElements(1);
+        return AtomicBuilder.BuildPropertyElements(data, 1);
       }
     }
 
@@ -68,7 +68,7 @@ namespace Quaneren.Presentation.Core.Printing
       private static PrintSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
       {
         // Reads with version 1, matching this method's key in GetBuilders.
-        return element.BuildObject<PrintSettings>(1, errorRecord);
+        return AtomicReader.BuildObject<PrintSettings>(element, 1, errorRecord);
       }
     }
 

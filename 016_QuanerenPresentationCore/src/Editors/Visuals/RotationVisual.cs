@@ -89,11 +89,11 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
         {
 
             // Two lines through the center, each spanning twice the radius, form the cross.
-            Geometry l1 = LineBuilder.Make(new Point2d(center.X, center.Y - radius), new Point2d(center.X, center.Y + radius));
-            Geometry l2 = LineBuilder.Make(new Point2d(center.X + radius, center.Y), new Point2d(center.X - radius, center.Y));
+            Geometry l1 = LineBuilder.Make(new Point2d(center.X, center.Y - radius), new Point2d(center.X, center.Y + radius), 0);
+            Geometry l2 = LineBuilder.Make(new Point2d(center.X + radius, center.Y), new Point2d(center.X - radius, center.Y), 0);
 
             var el = new GeometryElement(
-                new GeometryGroup(ResourceManager.Direct2DFactory, FillMode.Winding, l1, l2),
+                new GeometryGroup(ResourceManager.Direct2DFactory, FillMode.Winding, new[] { l1, l2 }),
                 brush)
             { Opacity = 0.5f };
 
@@ -142,7 +142,7 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
                 fontFamily,
                 fontSize,
                 brush,
-                BasicElementFlags.NoScale,
+                BasicElementFlags.Scaled,
                 SharpDX.DirectWrite.FontWeight.Normal,
                 SharpDX.DirectWrite.FontStyle.Normal,
                 TextElementHorizontalAlignment.Left,
@@ -182,7 +182,7 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
                     // the circle, while pOut on the circle is kept as its position.
                     var pIn = pOut + new Point2d(dashOffset, 0).Rotate(currentAngle);
                     var pEnd = pOut + new Point2d(dashOffset + dashLength, 0).Rotate(currentAngle);
-                    var l = LineBuilder.Make(pIn, pEnd);
+                    var l = LineBuilder.Make(pIn, pEnd, 0);
                     
                     var elt = new GeometryElement(l, brush);
                     var rd = new RenderDescription(elt)

@@ -18,6 +18,7 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
     using SharpDX;
     using SharpDX.Direct2D1;
     using Geometry = SharpDX.Direct2D1.Geometry;
+    using RectangleBuilder = Quaneren.Presentation.Core.Rendering.Builders.RectangleBuilder;
 
     public abstract class VisualBuilder : VisualResource, IVisualBuilder
     {
