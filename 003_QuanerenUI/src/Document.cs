@@ -45,7 +45,7 @@ namespace Quaneren.UI
 			if (_proj.Materials.CurrentMaterial != null)
 				_proj.Materials.CurrentMaterial.Tables.CurrentTableChanged += new EventHandler(Tables_CurrentTableChanged);
 
-			if (valid == RegistrationDisplayMode.Ok)
+			if (valid == RegistrationDisplayMode.Valid)
 				_proj.NewProject();
 		}
 

@@ -239,7 +239,7 @@ namespace Quaneren.UI
             Color color;
             switch (e.PlotType)
             {
-                case PlotType.Reference:
+                case PlotType.Ref:
                     color = Color.FromArgb((int)_opts.DeselectedAlpha, _opts.ReferenceColor);
                     break;
                 case PlotType.Cut:

@@ -133,7 +133,7 @@ namespace Quaneren.UI
                     LineEntity line = ent as LineEntity;
                     double closest = Double.MaxValue;
                     Point2d closestPoint = Point2d.Zero;
-                    foreach (Point2d p in pathHit.Intersect(line.Line, code => code > IntersectionCode.None))
+                    foreach (Point2d p in pathHit.Intersect(line.Line, code => code > IntersectionCode.InputWasColinear))
                     {
                         double dist = p.DistanceTo(ptDown);
                         if (dist < closest)

@@ -10,9 +10,6 @@ using System.Collections.Generic;
 using Quaneren;
 using Quaneren.Core;
 using Quaneren.Mathematics;
-using Quaneren.TechDraw;
-using Quaneren.Sensors;
-using Quaneren.ExecutionEngine;
 
 // NOTE: FxCop rule exclusions must be applied at the assembly
 // level, so they are stored in either this assembly level

@@ -10,7 +10,7 @@ namespace Quaneren.Core
 
     public enum PlotType
     {
-        Plot, Cut, Ref, Cut2
+        Plot, Cut, Ref, Cut2, DxfText, Stitches
     }
 
     public interface ILocation2d
@@ -38,7 +38,7 @@ namespace Quaneren.Core
 
     public enum SelectionStyle
     {
-        Single, Toggle, Add
+        Single, Toggle, Add, First
     }
 
     public enum Constraint
@@ -71,7 +71,7 @@ namespace Quaneren.Core
 
     public enum HandleStyle
     {
-        Through, Control, Start, End
+        Through, Control, Start, End, Close, OffTmpt, OffTpmt, Inactive, Square, Rectangle, Circle, SnapStart, SnapMiddle, SnapEnd
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ namespace Quaneren.Core
 
     public enum NestingMode
     {
-        Free, Nest
+        Free, Nest, Lengthwise
     }
 
     public enum SeamStyle
@@ -100,7 +100,7 @@ namespace Quaneren.Core
 
     public enum PskLockInStatus
     {
-        None, Single, Double
+        None, Single, Double, LockInRw
     }
 
     /// <summary>

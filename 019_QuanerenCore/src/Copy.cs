@@ -10,7 +10,7 @@ namespace Quaneren.Core
 	/// One placed instance of a pattern: position, rotation and flip over the owner's geometry,
 	/// with a cached transform and perimeter.
 	/// </summary>
-	public class Copy : IMinMaxable, ILocation2d
+	public class Copy : IMinMaxable, ILocation2d, IRectangularBoundsProvider
 	{	
 		private Pattern _owner;
 		private Point2d _pt;
@@ -256,6 +256,11 @@ namespace Quaneren.Core
 			get {
 				return new MinMax(Perimeter);
 			}
+		}
+
+		public MinMax GetBounds()
+		{
+			return MinMax;
 		}
 
 		#endregion

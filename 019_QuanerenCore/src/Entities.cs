@@ -203,7 +203,7 @@ namespace Quaneren.Core
 
             // The middle point is pushed to the side opposite the center, so the fitted arc bulges
             // away from it.
-            if (ch.SameSide(cv, center - poly.Start) != SameSideCode.SameSide)
+            if ((SameSideCode)ch.SameSide(cv, center - poly.Start) != SameSideCode.SameSide)
                 cv = -cv;
 
             return new ArcEntity(new ThreePointArc2d(poly.Start, center + cv, poly.End));

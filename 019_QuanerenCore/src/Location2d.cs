@@ -6,7 +6,7 @@ namespace Quaneren.Core
     /// </summary>
     public struct Location2d : ILocation2d
     {
-        Mathematics.Point2d _position;
+        Point2d _position;
         double _rotation;
 
         /// <summary>
@@ -18,13 +18,13 @@ namespace Quaneren.Core
             _rotation = location.Rotation;
         }
 
-        public Location2d(Mathematics.Point2d position, double rotation)
+        public Location2d(Point2d position, double rotation)
         {
             _position = position;
             _rotation = rotation;
         }
 
-        public Mathematics.Point2d Position
+        public Point2d Position
         {
             get { return _position; }
             set

@@ -5,7 +5,6 @@ namespace Quaneren.UI.Wpf {
     using System.Reflection;
     using System.Text.RegularExpressions;
     using System.Windows.Input;
-    using Quaneren.UI.Attributes;
 
     public class CommandCollection : ICommandCollection {
         private readonly string _canName = "$can";

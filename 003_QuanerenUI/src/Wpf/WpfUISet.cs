@@ -1136,7 +1136,7 @@ namespace Quaneren.UI.Wpf
         /// <summary>
         /// Updates all presets with a certain name to the specified vector of inch values, automatically noting current units.
         /// </summary>
-        public void UpdatePresetFromInches(string name, Mathematics.Point2d value)
+        public void UpdatePresetFromInches(string name, Point2d value)
         {
             // Both coordinates are converted with the same length units, for example "(1,2 in)" if
             // the unit's name prints as "in".

@@ -316,7 +316,7 @@ namespace Quaneren.Mathematics
             Point2d p2 = new Point2d(midEnd.X - MidToEnd.Y, midEnd.Y + MidToEnd.X);
 
             Point2d center;
-            IntersectionCode code = Point2d.Intersection(midStart, p1, midEnd, p2, out center);
+            IntersectionCode code = (IntersectionCode)Point2d.Intersection(midStart, p1, midEnd, p2, out center);
             // Collinear points have parallel bisectors. A far-away sentinel center is returned,
             // and ThreePointCenter then scores it with a very large error.
             if(code == IntersectionCode.InputWasColinear)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Quaneren.Exceptions;
 using Quaneren.Psxml;
 
 namespace Quaneren.Mathematics

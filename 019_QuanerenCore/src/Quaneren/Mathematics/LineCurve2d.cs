@@ -65,7 +65,7 @@ public class LineCurve2d : Curve2d {
         Point2d n = new Point2d(-_ln.V.Y, _ln.V.X);
         Line2d ln = Line2d.FromVector(pt, n);
         Point2d p = Point2d.Zero;
-        IntersectionCode i = _ln.Intersection(ln, out p);
+        IntersectionCode i = (IntersectionCode)_ln.Intersection(ln, out p);
         if (i == IntersectionCode.OnA) return new Point2d[] { p };
         return new Point2d[0];
     }

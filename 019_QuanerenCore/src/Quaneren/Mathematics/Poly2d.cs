@@ -518,7 +518,7 @@ namespace Quaneren.Mathematics
             {
                 Line2d seg = new Line2d(this[i - 1], this[i]);
                 Point2d pt;
-                IntersectionCode ic = seg.Intersection(end, out pt);
+                IntersectionCode ic = (IntersectionCode)seg.Intersection(end, out pt);
                 if (ic == IntersectionCode.OnAandB)
                 {
                     // Found intersection.
@@ -706,7 +706,7 @@ namespace Quaneren.Mathematics
                 last = endline.Expand(width,true,true);
                 IntersectionCode result2;
                 Point2d pt;
-                result2 = original.Intersection(last, out pt);
+                result2 = (IntersectionCode)original.Intersection(last, out pt);
                 // Intersection codes below 1 are handled as no usable intersection, for example
                 // parallel lines. The previous offset end is kept as it is.
                 if ((int)result2 < 1)
@@ -763,7 +763,7 @@ namespace Quaneren.Mathematics
             foreach (Line2d seg in Segments)
             {
                 Point2d pt;
-                IntersectionCode ic = seg.Intersection( line, out pt );
+                IntersectionCode ic = (IntersectionCode)seg.Intersection( line, out pt );
 
                 if (ic == IntersectionCode.OnAandB)
                 {
@@ -783,7 +783,7 @@ namespace Quaneren.Mathematics
             {
                 ++i;
                 Point2d pt;
-                IntersectionCode ic = seg.Intersection(line, out pt);
+                IntersectionCode ic = (IntersectionCode)seg.Intersection(line, out pt);
                 // Only positive intersection codes are considered, so codes of 0 or less never
                 // reach the test.
                 if (ic > 0 && test(ic))
@@ -1252,7 +1252,7 @@ namespace Quaneren.Mathematics
                         continue;
                     Line2d seg2 = segs[j];
                     Point2d pt;
-                    if (seg1.Intersection(seg2, out pt) >= IntersectionCode.OnBoth)
+                    if ((IntersectionCode)seg1.Intersection(seg2, out pt) >= IntersectionCode.OnAandB)
                         return true;
                 }
             }
@@ -1349,7 +1349,7 @@ namespace Quaneren.Mathematics
                         // ring whose only kept indices are its equal ends.
                         if (last != null && pt == last)
                             continue;
-                        yield return last = pt;
+                        yield return (Point2d)(last = pt);
                     }
                 }
             }

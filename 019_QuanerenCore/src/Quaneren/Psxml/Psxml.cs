@@ -20,8 +20,8 @@ namespace Quaneren.Psxml
     /// </summary>
     public class PsxmlDTScalarWriter : PsxmlDTWriter<double>
     {
-        public PsxmlDTScalarWriter(PsxmlWriter writer, PsxmlDT dt)
-            : base(writer, value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture))
+        public PsxmlDTScalarWriter(PsxmlDT dt)
+            : base("s", "sa", value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture), dt)
         {
         }
 
@@ -33,16 +33,16 @@ namespace Quaneren.Psxml
     /// </summary>
     public class PsxmlDTVectorWriter : PsxmlDTWriter<Point2d>
     {
-        public PsxmlDTVectorWriter(PsxmlWriter writer, PsxmlDT dt) :
-            base(writer, value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture))
+        public PsxmlDTVectorWriter(PsxmlDT dt) :
+            base("v", "va", value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture), dt)
         {
         }
     }
 
     public class PsxmlDTVector3dWriter : PsxmlDTWriter<Point3d>
     {
-        public PsxmlDTVector3dWriter(PsxmlWriter writer, PsxmlDT dt)
-            : base(writer, value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture))
+        public PsxmlDTVector3dWriter(PsxmlDT dt)
+            : base("v3", "v3a", value => value.ToString(dt.ScalarFormat, CultureInfo.InvariantCulture), dt)
         {
         }
     }

@@ -115,10 +115,14 @@ namespace Quaneren.Psxml
                     _mapPlotType.Add("cut",  PlotType.Cut);
                     _mapPlotType.Add("ref",  PlotType.Ref);
                     _mapPlotType.Add("cut2", PlotType.Cut2);
+                    _mapPlotType.Add("dxftext", PlotType.DxfText);
+                    _mapPlotType.Add("stitches", PlotType.Stitches);
                     _mapPlotType.Add("0", PlotType.Plot);
                     _mapPlotType.Add("1", PlotType.Cut);
                     _mapPlotType.Add("2", PlotType.Ref);
                     _mapPlotType.Add("3", PlotType.Cut2);
+                    _mapPlotType.Add("4", PlotType.DxfText);
+                    _mapPlotType.Add("5", PlotType.Stitches);
                 }
 
                 return _mapPlotType;
@@ -462,7 +466,7 @@ namespace Quaneren.Psxml
             }
         } // AddConstraintAttribute()
 
-        private static string[] _strPT = new string[] { "plot", "cut", "ref", "cut2" };
+        private static string[] _strPT = new string[] { "plot", "cut", "ref", "cut2", "dxftext", "stitches" };
         public void AddPTAttribute(XmlElement tag, string name, PlotType value)
         {
             // Guards the array index: the enum value selects a word from _strPT, so PlotType and

@@ -69,6 +69,14 @@ namespace Quaneren.Psxml {
 			_dt.AddAttribute(el, "d", stValue);
 		}
 
+		/// <summary>
+		/// Adds one tag per value, each named by its id and left out when it equals its default.
+		/// </summary>
+		public void AddDataTags(System.Xml.XmlElement parent, T[] values, T[] defaultValues, string[] ids) {
+			for (int i = 0; i < values.Length; i++)
+				AddDataTagWithDefault(parent, values[i], defaultValues[i], ids[i]);
+		}
+
 		public void AddArray(System.Xml.XmlElement parent, IEnumerable<T> data) {
 			AddArray(parent, data, null);
 		}

@@ -12,6 +12,11 @@ namespace Quaneren.Psxml
         /// Accepts any string, including empty, unchanged.
         /// </summary>
         private static Parser<string> EmptyOkStringParser = delegate(string str, out string value) { value = str; return true; };
+
+        public PsxmlDTStringReader(PsxmlDT dt) :
+            base("st", "sta", EmptyOkStringParser, dt)
+        {
+        }
     }
 
     /// <summary>
