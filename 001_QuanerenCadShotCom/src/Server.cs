@@ -15,6 +15,10 @@ namespace Quaneren.CadShot.Com
 	/// </summary>
 	[ComSourceInterfaces ( typeof(IDataEvent) )]
 	[ComVisible ( true )]
+	[Guid ( "5A0E8E3B-7C11-4A3E-9B58-2F6C1D4E7A91" )]
+	[ProgId ( "Quaneren.CadShot.Com.Server" )]
+	[ClassInterface ( ClassInterfaceType.None )]
+	[ComDefaultInterface ( typeof(ICadShot) )]
 	public class Server : StandardOleMarshalObject, ICadShot
 	{
 		CadShotWindow w;

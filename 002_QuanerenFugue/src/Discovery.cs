@@ -151,8 +151,31 @@ namespace Quaneren.Fugue
 			// leaves the path empty.
 			Int32 pchBuf = 512;
 			StringBuilder lpPathBuf = new StringBuilder(pchBuf);
-			MsiGetProductInfo(module.Guid, "InstallLocation", lpPathBuf, ref pchBuf);
+			try
+			{
+				MsiGetProductInfo(module.Guid, "InstallLocation", lpPathBuf, ref pchBuf);
+			}
+			catch (DllNotFoundException)
+			{
+				// Without Windows Installer the install location is read from the product's
+				// uninstall record, where installers keep it too.
+				return GetUninstallInstallLocation(module.Guid);
+			}
 			return lpPathBuf.ToString();
+		}
+
+		private static string GetUninstallInstallLocation(string productCode)
+		{
+			string keyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + productCode;
+			foreach (Microsoft.Win32.RegistryKey root in new[] { Microsoft.Win32.Registry.LocalMachine, Microsoft.Win32.Registry.CurrentUser })
+			{
+				using (Microsoft.Win32.RegistryKey key = root.OpenSubKey(keyPath))
+				{
+					if (key != null && key.GetValue("InstallLocation") is string location)
+						return location;
+				}
+			}
+			return "";
 		}
 	}
 }

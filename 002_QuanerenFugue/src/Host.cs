@@ -85,7 +85,7 @@ namespace Quaneren.Fugue
 				pipeName,
 				PipeDirection.In,
 				1,
-				PipeTransmissionMode.Message,
+				PipeTransmissionMode.Byte,
 				PipeOptions.Asynchronous);
 
 			pipeServer.BeginWaitForConnection(s =>

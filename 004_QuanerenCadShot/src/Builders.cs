@@ -8,6 +8,7 @@ using System.Windows.Data;
 using System.Windows.Shapes;
 using System.Diagnostics;
 
+using Quaneren.CadShot.Core;
 using Quaneren.CadShot.Properties;
 using Quaneren.CadShot.UI;
 using Quaneren.Core;

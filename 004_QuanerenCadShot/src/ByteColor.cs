@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows;
-using Quaneren.CadShot.Platform;
 using System.Globalization;
 
 namespace Quaneren.CadShot {

@@ -3,9 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
-using Quaneren.BitmapProcessing;
 using Quaneren.CadShot.Core;
-using Quaneren.Rasterizer;
 using Quaneren.Mathematics;
 using System.ComponentModel;
 

@@ -1046,7 +1046,7 @@ namespace Quaneren.CadShot.UI
             return ps.Select(p => InkToInches(p));
         }
 
-        private Transform2d InkTransform
+        private GdiTransform2d InkTransform
         {
             get
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Quaneren.Mathematics
@@ -37,6 +38,12 @@ namespace Quaneren.Mathematics
                     n++;
                 }
                 return n == 0 ? Point2d.Zero : sum / n;
+            }
+
+            /// <summary>Reads "x,y" written with the invariant culture (as PSXML holds points).</summary>
+            public static bool TryParse(string str, out Point2d pt)
+            {
+                return Point2d.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out pt);
             }
         }
 
