@@ -1,3 +1,6 @@
+// Stand-in for the GPC (General Polygon Clipper) native library behind the old GpcWrapper: the
+// wrapper's Polygon / Clip surface that PolygonSetGPC calls, with the clipping handed on to the
+// served Clipper2 package.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,3 +1,5 @@
+// Stand-in for the old embedded-key document cipher (Quaneren.Security.Unlock) that PSXML and the
+// .psk use: its keys and cipher are not here, so it can neither decode nor encode anything.
 using System.Xml;
 
 namespace Quaneren.Security.Unlock
