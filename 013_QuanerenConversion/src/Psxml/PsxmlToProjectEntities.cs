@@ -7,11 +7,13 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Conversion.Psxml
 {
+    using Project = Quaneren.Core.Project;
     public class PsxmlToProjectEntities
     {
         private readonly DomReader _domReader;
