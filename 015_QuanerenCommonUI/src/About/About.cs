@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
-using AssemblyExtensions = Quaneren.Core.AssemblyExtensions;
 
 namespace Quaneren.Common.UI.About
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using Quaneren.Common.UI.About.Diagnostics;
 using Quaneren.Common.UI.CadShotMobile;
-using Quaneren.Common.UI.Help;
 using Quaneren.Common.UI.Security;
 using Quaneren.Common.UI.Updates;
 using Quaneren.Core;

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Quaneren.Common.UI.Properties;
-using Quaneren.Common.UI.WizardFramework.Navigation;
 using Quaneren.Common.UI.WizardFramework;
 using System.Windows;
 using Quaneren.Core.CallabexDiscovery;

@@ -13,8 +13,6 @@ using Quaneren.Common.UI.About;
 using Quaneren.Common.UI.Progress;
 using Quaneren.Core.IO;
 using Quaneren.Core.Logging;
-using Quaneren.Core.Platform;
-using Quaneren.Core.Values;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Security;

@@ -1,8 +1,6 @@
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Core.IO;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.ViewModels;
-using Quaneren.Presentation.Core.ViewModels.Framework;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Net;
