@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Quaneren.Common.UI.DecimalDigits
@@ -18,5 +19,13 @@ namespace Quaneren.Common.UI.DecimalDigits
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Accepting closes the window that holds the bar with a true dialog result.
+		/// </summary>
+		private void OkButton_Click(object sender, RoutedEventArgs e)
+		{
+			Window.GetWindow(this).DialogResult = true;
+		}
 	}
 }
