@@ -178,6 +178,16 @@ namespace Quaneren.Common.UI.CadShotMobile
                 return Path.Combine(Constants.QuanerenCommonApplicationDataPath, "CadShotMobile2");
             }
         }
+        /// <summary>
+        /// The capture engine's own calibration files (*.yaml), under the version 2 server data.
+        /// </summary>
+        public static string EngineCustomCalibrationPath
+        {
+            get
+            {
+                return Path.Combine(CadShotMobileV2ServerDataPath, "Engine", "CustomCalibration");
+            }
+        }
         public const string CadShotMobile2OutputDirectorySettingName = "OutputDirectory";
         public static string CadShotMobile2SettingsPath
         {
