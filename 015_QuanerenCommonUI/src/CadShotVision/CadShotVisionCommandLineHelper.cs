@@ -96,17 +96,17 @@ namespace Quaneren.Common.UI.CadShotVision
             switch (s)
             {
                 case InchesString:
-                    return LengthUnits.INCHES;
+                    return LengthUnits.Inches;
                 case FeetString:
-                    return LengthUnits.FEET;
+                    return LengthUnits.Feet;
                 case YardsString:
-                    return LengthUnits.YARDS;
+                    return LengthUnits.Yards;
                 case MillimetersString:
-                    return LengthUnits.MILLIMETERS;
+                    return LengthUnits.Millimeters;
                 case CentimetersString:
-                    return LengthUnits.CENTIMETERS;
+                    return LengthUnits.Centimeters;
                 case MetersString:
-                    return LengthUnits.METERS;
+                    return LengthUnits.Meters;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(s), s, null);
             }
@@ -119,17 +119,17 @@ namespace Quaneren.Common.UI.CadShotVision
         {
             switch (units)
             {
-                case LengthUnits.INCHES:
+                case LengthUnits.Inches:
                     return InchesString;
-                case LengthUnits.FEET:
+                case LengthUnits.Feet:
                     return FeetString;
-                case LengthUnits.YARDS:
+                case LengthUnits.Yards:
                     return YardsString;
-                case LengthUnits.MILLIMETERS:
+                case LengthUnits.Millimeters:
                     return MillimetersString;
-                case LengthUnits.CENTIMETERS:
+                case LengthUnits.Centimeters:
                     return CentimetersString;
-                case LengthUnits.METERS:
+                case LengthUnits.Meters:
                     return MetersString;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(units), units, null);
