@@ -87,7 +87,7 @@ namespace Templates.Engine
         [DataMember(Name = "EntityPointIndex")]
         private readonly int _entityPointIndex;
 
-        public PointEntityMap(Guid entityId, EntityPointRelationship relationship, int entityPointIndex)
+        public PointEntityMap(Guid entityId, EntityPointRelationship relationship, int entityPointIndex = ExternalPointIndex)
         {
             _entityId = entityId;
             _relationship = relationship;

@@ -4,8 +4,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Templates.Engine.Annotations;
-using Templates.Engine.Configuration;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Adjusters;
 using Templates.Engine.Exceptions;
@@ -16,12 +14,7 @@ using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
 using Templates.Engine.Variables.Expressions;
 using Point2d = Quaneren.Core.Geometry.Point2d;
-using Rectangle = Quaneren.Core.Geometry.Rectangle;
 using Quaneren.Core;
-using Quaneren.Core.Data;
-using Quaneren.Core.Global;
-using Templates.Engine.VersionConversion;
-using Templates.Engine.VersionConversion.Converters;
 #pragma warning disable 659
 
 namespace Templates.Engine

@@ -4,6 +4,7 @@ using Templates.Engine.Groups;
 using Templates.Engine.Variables;
 using System.Collections.Generic;
 using System.Linq;
+using Group = Templates.Engine.Groups.Group;
 
 namespace Templates.Engine
 {

@@ -27,6 +27,7 @@ using Templates.Engine.Properties;
 using Templates.Engine.Settings;
 using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
+using Group = Templates.Engine.Groups.Group;
 
 namespace Templates.Engine
 {
@@ -840,7 +841,7 @@ namespace Templates.Engine
             foreach (var e in _controls.TwoPointControls.GetExtenders().Where(e => e.IsPathControl && path.PathPoints.Contains(e.StartPointId)
                                                                             && path.PathPoints.Contains(e.EndPointId)).ToList())
             {
-                _controls.TwoPointControls.ReplaceControl(e, e.With(directionDetermined: determined));
+                _controls.TwoPointControls.ReplaceControl(e, e.With(orientationDetermined: determined));
             }
         }
 
@@ -1094,10 +1095,10 @@ namespace Templates.Engine
                 if (pathPt.Positioners.Count == 1 && i < pathPoints.Count - 1 && pathPt.Positioners.AnyPositionersOfTypeStartingAt(ControlPositionerType.Distance, pathPoints[i + 1]))
                 {
                     var dirExt = _controls.TwoPointControls.GetExtenders().FirstOrDefault(c => c.EndPointId == pathPoints[i] && c.StartPointId == pathPoints[i + 1]);
-                    if (dirExt == null) { throw new TwoPointControlException(Resources.ControlNotFoundInOldPath); }
+                    if (dirExt == null) { throw new TwoPointControlException(Resources.ControlNotFoundInOldPath, null); }
 
-                    var newExt = dirExt.With(startPointId: dirExt.EndPointId, endPointId: dirExt.StartPointId,
-                                                        directionDetermined: foundDirection);
+                    var newExt = dirExt.With(startId: dirExt.EndPointId, endId: dirExt.StartPointId,
+                                                        orientationDetermined: foundDirection);
                     _controls.TwoPointControls.ReplaceControl(dirExt, newExt);
 
                     //if there's a distance positioner at the bounds of the angle start, move it to the new point
@@ -1556,7 +1557,8 @@ namespace Templates.Engine
             //Find and transform the paths in our template pattern
             foreach (var transform in pathResults)
             {
-                foreach (var kvp in Templates.Engine.Paths.TemplatePath.TransformPathPoints(transform, nonPathPoints, out TemplatePoint pathLastPoint))
+                var pathPoints = Templates.Engine.Paths.TemplatePath.TransformPathPoints(transform, nonPathPoints, out TemplatePoint pathLastPoint);
+                foreach (var kvp in pathPoints)
                 {
                     newLocations.Add(kvp.Key, kvp.Value);
                 }
@@ -1730,7 +1732,7 @@ namespace Templates.Engine
             {
                 newEntity = newPoint.HasValue
                     ? modifyableEnt.GetModifiedEntity(newPoint.Value, variable.Expression)
-                    : modifyableEnt.GetModifiedEntity(newVarState: variable.Expression);
+                    : modifyableEnt.GetModifiedEntity(text: variable.Expression);
                 return true;
             }
 

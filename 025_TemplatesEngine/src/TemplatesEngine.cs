@@ -34,7 +34,7 @@ namespace Templates.Engine
             // Set new values for basic variables
             PrepareTemplateVariables(template, newBasicData);
 
-            return template.ApplyVariables(template.TemplatePatterns,new EngineSettings(true, true, true),toolMap).Select(p => p.Value).ToList();
+            return template.ApplyVariables(template.TemplatePatterns,new EngineSettings(true, true, true),toolMap).Select(p => (Pattern)p.Value).ToList();
         }
 
         private static void PrepareTemplateVariables(Template template, Dictionary<string, string> newBasicData)
@@ -49,9 +49,9 @@ namespace Templates.Engine
                 {
                     continue;
                 }
-                // The new definition is marked as not modified, so it is treated as the template's
-                // own value.
-                template.BasicData.SetVariableByNameInsensitive(v.Key, existing.With(definition: v.Value, isModified: false));
+                // The new value becomes the variable's expression; basic data never uses a
+                // measured length.
+                template.BasicData.SetVariableByNameInsensitive(v.Key, existing.With(expression: v.Value, usesMeasured: false));
             }
 
             // Evaluate Basic variables

@@ -1,26 +1,16 @@
 using Quaneren.Core.Geometry;
-using Quaneren.Core.View;
-using Templates.Engine.Annotations;
 using Templates.Engine.Controls.Adjusters;
-using Templates.Engine.Controls.Positioners;
 using Templates.Engine.Exceptions;
-using Templates.Engine.Geometry;
 using Templates.Engine.Properties;
 using Templates.Engine.Utilities;
-using Templates.Engine.Utilities.GeometryConstructors;
 using Templates.Engine.Variables;
 using Templates.Engine.Variables.Expressions;
-using Templates.Engine.VersionConversion;
 using System;
 using System.Data.SqlClient;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using Templates.Engine.VersionConversion.Converters;
 using Quaneren.Core;
-using Quaneren.Core.Data;
-using Quaneren.Core.Global;
-using Templates.Engine.Configuration;
 using ValueType = Templates.Engine.Variables.ValueType;
 #pragma warning disable 659
 #pragma warning disable 660

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Templates.Engine.Annotations;
 
 namespace Templates.Engine.IO
 {

@@ -30,9 +30,9 @@ namespace Templates.Engine.IO
         private const string TemplatesSettingsEntryName = "Settings";
 
         /// <summary>
-        /// Path.Combine joins with the platform separator, so these entry paths use a backslash,
-        /// for example "Templates\Variables"; both reads and writes must build paths the same way
-        /// to match.
+        /// Path.Combine joins with the platform separator, so these entry paths use a backslash on
+        /// Windows, for example "Templates\Variables", and a slash elsewhere; entries are looked up
+        /// with either separator (see GetEntry).
         /// </summary>
         private static readonly string VariablesEntryPath = Path.Combine(TemplatesFolderName, VariablesEntryName);
         private static readonly string BasicDataEntryPath = Path.Combine(TemplatesFolderName, BasicDataEntryName);
@@ -44,7 +44,7 @@ namespace Templates.Engine.IO
         public static bool HasTemplateData(string filePath)
         {
             if (!File.Exists(filePath)) return false;
-            if (!filePath.HasZipHeader()) return false;
+            if (!FileUtilities.HasZipHeader(filePath)) return false;
             try
             {
                 using (var streamResult = filePath.CallabexOpenStream(FileMode.Open, FileAccess.Read, FileShare.None))
@@ -78,7 +78,7 @@ namespace Templates.Engine.IO
         {
             try
             {
-                var fileType = filePath.GetLcExtension();
+                var fileType = FileUtilities.GetLcExtension(filePath);
                 switch (fileType)
                 {
                     case ".var":
@@ -137,7 +137,7 @@ namespace Templates.Engine.IO
         /// <param name="oldFilePath">The old file path</param>
         /// <param name="newFilePath">The new file path</param>
         /// <param name="deleteOldFile">Whether to delete the old file after the move completes sucessfully</param>
-        public static void MoveTemplateData(string oldFilePath, string newFilePath, bool deleteOldFile)
+        public static void MoveTemplateData(string oldFilePath, string newFilePath, bool deleteOldFile = false)
         {
             using (var newArchive = ZipFile.Open(newFilePath, ZipArchiveMode.Update))
             {
@@ -151,7 +151,7 @@ namespace Templates.Engine.IO
         /// <param name="oldFilePath">The old file path</param>
         /// <param name="newArchive">The new archive</param>
         /// <param name="deleteOldFile">Whether to delete the old file after the move completes sucessfully</param>
-        public static void MoveTemplateData(string oldFilePath, ZipArchive newArchive, bool deleteOldFile)
+        public static void MoveTemplateData(string oldFilePath, ZipArchive newArchive, bool deleteOldFile = false)
         {
             // Everything is read into memory and the old archive is closed before anything is
             // written, so the old file is released before it is deleted and before the new archive
@@ -168,7 +168,7 @@ namespace Templates.Engine.IO
                     // Entries are matched on the bare entry name. Any name other than the three
                     // fixed ones is read as a pattern, so an unexpected entry in the folder fails
                     // deserialization.
-                    switch (entry.Name)
+                    switch (GetEntryName(entry))
                     {
                         case BasicDataEntryName:
                         case VariablesEntryName:
@@ -180,14 +180,14 @@ namespace Templates.Engine.IO
                         case TemplatesSettingsEntryName:
                             using (var stream = entry.Open())
                             {
-                                moveJobs.Add(entry.FullName, stream.Read<TemplateSettings>());
+                                moveJobs.Add(entry.FullName, Operations.Read<TemplateSettings>(stream));
                             }
 
                             break;
                         default:
                             using (var stream = entry.Open())
                             {
-                                moveJobs.Add(entry.FullName, stream.Read<SerializableTemplatePattern>());
+                                moveJobs.Add(entry.FullName, Operations.Read<SerializableTemplatePattern>(stream));
                             }
 
                             break;
@@ -199,27 +199,43 @@ namespace Templates.Engine.IO
             foreach (var job in moveJobs)
             {
                 // raw copy should not blow up on redundant files but just in case we're in update mode, remove the file if it exists first
-                if (newArchive.Mode != ZipArchiveMode.Create) newArchive.GetEntry(job.Key)?.Delete();
+                if (newArchive.Mode != ZipArchiveMode.Create) GetEntry(newArchive, job.Key)?.Delete();
 
                 using (var stream = newArchive.CreateEntry(job.Key).Open())
                 {
-                    job.Value.Write(stream);
+                    Operations.Write(job.Value, stream);
                 }
             }
 
             // The old file is deleted only after every entry is written; an exception earlier
             // leaves it in place.
-            if (deleteOldFile) oldFilePath.DeleteFile();
+            if (deleteOldFile) FileUtilities.DeleteFile(oldFilePath);
+        }
+
+        /// <summary>
+        /// Finds an entry whatever separator the archive it was written to used.
+        /// </summary>
+        private static ZipArchiveEntry GetEntry(ZipArchive archive, string entryPath)
+        {
+            return archive.GetEntry(entryPath) ?? archive.Entries.FirstOrDefault(e => e.FullName.Replace('\\', '/') == entryPath.Replace('\\', '/'));
+        }
+
+        /// <summary>
+        /// The name of an entry after its last separator, either one.
+        /// </summary>
+        private static string GetEntryName(ZipArchiveEntry entry)
+        {
+            return entry.FullName.Substring(entry.FullName.Replace('\\', '/').LastIndexOf('/') + 1);
         }
 
         private static void ReplaceEntry(ZipArchive archive, string name, object value)
         {
             // Deleting before creating keeps a single entry per name; CreateEntry alone would add
             // a second entry with the same path.
-            archive.GetEntry(name)?.Delete();
+            GetEntry(archive, name)?.Delete();
             using (var stream = archive.CreateEntry(name).Open())
             {
-                value.Write(stream);
+                Operations.Write(value, stream);
             }
         }
 
@@ -251,14 +267,14 @@ namespace Templates.Engine.IO
 
         private static VariableCollectionPair LoadVariablesFromArchive(string filePath, bool preserveTextVariables)
         {
-            if (!filePath.HasZipHeader()) return new VariableCollectionPair();
+            if (!FileUtilities.HasZipHeader(filePath)) return new VariableCollectionPair();
 
             VariableCollection variables, basicData;
             using (var streamResult = filePath.CallabexOpenStream(FileMode.Open, FileAccess.Read, FileShare.None))
             using (var zip = new ZipArchive(streamResult.Stream))
             {
-                var basicDataEntry = zip.GetEntry(BasicDataEntryPath);
-                var variablesEntry = zip.GetEntry(VariablesEntryPath);
+                var basicDataEntry = GetEntry(zip, BasicDataEntryPath);
+                var variablesEntry = GetEntry(zip, VariablesEntryPath);
                 basicData = basicDataEntry != null ? ReadVariableCollection(basicDataEntry) : new VariableCollection();
                 variables = variablesEntry != null ? ReadVariableCollection(variablesEntry) : new VariableCollection();
             }
@@ -322,7 +338,7 @@ namespace Templates.Engine.IO
             }
             else
             {
-                if (!fileName.HasZipHeader()) return false;
+                if (!FileUtilities.HasZipHeader(fileName)) return false;
             }
 
             try
@@ -332,7 +348,7 @@ namespace Templates.Engine.IO
                 {
                     foreach (var pattern in patterns)
                     {
-                        var entry = zip.GetEntry(Path.Combine(TemplatesFolderName, pattern.PersistentId.ToString()));
+                        var entry = GetEntry(zip, Path.Combine(TemplatesFolderName, pattern.PersistentId.ToString()));
 
                         // if we've found the pattern, we can check its groups and controls
                         // and we'll know whether this pattern had a template or not.
@@ -345,7 +361,7 @@ namespace Templates.Engine.IO
                             using (var stream = entry.Open())
                             {
                                 // read the serializable template pattern's groups and controls
-                                var tplPattern = stream.Read<SerializableTemplatePattern>();
+                                var tplPattern = Operations.Read<SerializableTemplatePattern>(stream);
                                 // A pattern counts as having data only when its entry deserializes
                                 // and holds at least one group or control.
                                 var hasData = tplPattern != null && (tplPattern.Groups.Any() || tplPattern.Controls.AnyControls);
@@ -383,7 +399,7 @@ namespace Templates.Engine.IO
             var settings = TemplateSettings.GetDefaultSettings();
 
             // read the template pattern entries, variables and settings from the zip archive.
-            if (filePath.HasZipHeader())
+            if (FileUtilities.HasZipHeader(filePath))
             {
                 using (var streamResult = filePath.CallabexOpenStream(FileMode.Open, FileAccess.Read, FileShare.None))
                 using (var zip = new ZipArchive(streamResult.Stream))
@@ -394,35 +410,35 @@ namespace Templates.Engine.IO
                         // variables, basic data and settings entries, are skipped here.
                         var newPattern =
                             patterns.FirstOrDefault(p =>
-                                p.NewPattern.PersistentId.ToString() == entry.Name);
+                                p.NewPattern.PersistentId.ToString() == GetEntryName(entry));
                         if (newPattern != null)
                         {
                             // open and populate a template pattern from the base file name serialization
                             using (var stream = entry.Open())
                             {
-                                serialPatterns.Add(newPattern, stream.Read<SerializableTemplatePattern>());
+                                serialPatterns.Add(newPattern, Operations.Read<SerializableTemplatePattern>(stream));
                             }
                         }
                     }
 
-                    var basicDataEntry = zip.GetEntry(BasicDataEntryPath);
+                    var basicDataEntry = GetEntry(zip, BasicDataEntryPath);
                     if (basicDataEntry != null)
                     {
                         basicData = ReadVariableCollection(basicDataEntry);
                     }
 
-                    var variablesEntry = zip.GetEntry(VariablesEntryPath);
+                    var variablesEntry = GetEntry(zip, VariablesEntryPath);
                     if (variablesEntry != null)
                     {
                         variables = ReadVariableCollection(variablesEntry);
                     }
 
-                    var settingsEntry = zip.GetEntry(TemplatesSettingsEntryPath);
+                    var settingsEntry = GetEntry(zip, TemplatesSettingsEntryPath);
                     if (settingsEntry != null)
                     {
                         using (var stream = settingsEntry.Open())
                         {
-                            settings = stream.Read<TemplateSettings>();
+                            settings = Operations.Read<TemplateSettings>(stream);
                         }
                     }
                 }
@@ -633,14 +649,14 @@ namespace Templates.Engine.IO
             {
                 using (var stream = entry.Open())
                 {
-                    return stream.Read<VariableCollection>();
+                    return Operations.Read<VariableCollection>(stream);
                 }
             }
             catch (SerializationException)
             {
                 using (var stream = entry.Open())
                 {
-                    return stream.Read<LegacySerializableVariableCollection>().ToVariableCollection();
+                    return Operations.Read<LegacySerializableVariableCollection>(stream).ToVariableCollection();
                 }
             }
         }

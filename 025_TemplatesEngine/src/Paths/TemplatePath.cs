@@ -6,7 +6,6 @@ using Quaneren.Core.Mathematics;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Constraints;
 using Templates.Engine.Exceptions;
-using Templates.Engine.Measurements;
 using Templates.Engine.Positioners;
 using Templates.Engine.Properties;
 using Templates.Engine.Utilities;

@@ -206,9 +206,9 @@ namespace Templates.Engine.Positioners {
                     case ControlPositionerType.Distance:
                         throw new PositionerComputationException(Resources.PositionerErrorOnlyOneDistance, currentPoint);
                     case ControlPositionerType.Horizontal:
-                        return EngineUtilities.GetPositionFromVerticalAndHorizontal(0, measuredLengths.GetControlValue(patternId, p), currentPoint, points[p.StartPointId], yIsAbsolute: true, p.Direction == ControlDirection.Right);
+                        return EngineUtilities.GetPositionFromVerticalAndHorizontal(0, measuredLengths.GetControlValue(patternId, p), currentPoint, points[p.StartPointId], isVerticalUp: true, p.Direction == ControlDirection.Right);
                     case ControlPositionerType.Vertical:
-                        return EngineUtilities.GetPositionFromVerticalAndHorizontal(measuredLengths.GetControlValue(patternId, p), 0, points[p.StartPointId], currentPoint, p.Direction == ControlDirection.Up, xIsAbsolute: true);
+                        return EngineUtilities.GetPositionFromVerticalAndHorizontal(measuredLengths.GetControlValue(patternId, p), 0, points[p.StartPointId], currentPoint, p.Direction == ControlDirection.Up, isHorizontalRight: true);
                     default:
                         throw new PositionerComputationException(string.Format(Resources.PositionerErrorInvalidType, p.Type), currentPoint);
                 }

@@ -539,10 +539,10 @@ namespace Templates.Engine.Utilities
             return point.Y < lineStart.Y;
         }
 
-        public static double ConvertValue(double value, ValueType type, LengthConverter converter, UnitConversion conversion)
+        public static double ConvertValue(double value, ValueType type, LengthConverter converter, UnitConversion conversion = UnitConversion.FromNative)
         {
-            // early return if it cannot convert (text values) or converter.Units == NoConversion
-            if (!type.CanConvert() || converter.Units == LengthUnits.NoConversion) return value;
+            // early return if it cannot convert (text values) or converter.Units are the native inches
+            if (!type.CanConvert() || converter.Units == LengthUnits.Inches) return value;
             return conversion == UnitConversion.FromNative ? converter.FromNative(value) : converter.ToNative(value);
         }
 
@@ -611,7 +611,7 @@ namespace Templates.Engine.Utilities
         /// transitively. The Contains check stops dependency cycles from recursing forever. The
         /// variable itself is added even if it is already present, so the list can hold duplicates.
         /// </summary>
-        public static List<Variable> GetAffectedVariables(Variable variable, IReadOnlyCollection<Variable> variables, List<Variable> affectedVars)
+        public static List<Variable> GetAffectedVariables(this Variable variable, IReadOnlyCollection<Variable> variables, List<Variable> affectedVars)
         {
             affectedVars.Add(variable);
             foreach (var v in variables)
@@ -625,7 +625,7 @@ namespace Templates.Engine.Utilities
             return affectedVars;
         }
 
-        public static List<Variable> GetAffectedVariables(IEnumerable<Variable> variables, IReadOnlyCollection<Variable> existingVariables)
+        public static List<Variable> GetAffectedVariables(this IEnumerable<Variable> variables, IReadOnlyCollection<Variable> existingVariables)
         {
             var affectedVars = new List<Variable>();
             foreach (var v in variables)
@@ -636,7 +636,7 @@ namespace Templates.Engine.Utilities
             return affectedVars;
         }
 
-        public static VariableNameValidityResult CheckVariableName(string name, VariableCollection vars)
+        public static VariableNameValidityResult CheckVariableName(this string name, VariableCollection vars)
         {
             if (string.IsNullOrWhiteSpace(name)) return VariableNameValidityResult.Empty;
             // Only the first character must be a token start. Later characters may use the wider
@@ -788,13 +788,13 @@ namespace Templates.Engine.Utilities
             return true;
         }
 
-        public static List<Variable> CreateTextVariables(IEnumerable<TemplatePattern> patterns, VariableCollection variables)
+        public static List<Variable> CreateTextVariables(this IEnumerable<TemplatePattern> patterns, VariableCollection variables)
         {
             var varsToCreate = new List<Variable>();
 
             foreach (var p in patterns)
             {
-                var textEntities = p.ModifiableTextEntities;
+                var textEntities = p.ModifiableTextEntities.ToList();
                 for (var i = 0; i < textEntities.Count; i++)
                 {
                     var ent = textEntities[i];
@@ -804,8 +804,8 @@ namespace Templates.Engine.Utilities
                         && !variables.ContainsVariableInsensitive(varName)
                         && !varsToCreate.Any(v => v.Name.Equals(varName, StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        // New text variables start empty and unitless.
-                        varsToCreate.Add(new Variable(varName, "", null, ValueType.Text, LengthUnits.NoConversion, false));
+                        // New text variables start empty and in the native inches, which convert nothing.
+                        varsToCreate.Add(new Variable(varName, "", null, ValueType.Text, LengthUnits.Inches, false));
                     }
                 }
             }

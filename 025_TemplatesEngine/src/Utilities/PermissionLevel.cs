@@ -1,5 +1,3 @@
-using Quaneren.Core.Finishes.Text;
-using Templates.Engine.Annotations;
 using Templates.Engine.Variables;
 
 namespace Templates.Engine.Utilities

@@ -12,9 +12,9 @@ namespace Templates.Engine.Variables
         /// <returns><c>true</c> if a value of this type of measure can be converted, <c>false</c> if not.</returns>
         public static bool CanConvert(this ValueType type)
         {
-            // Only constant and tool values carry length units; measured, angle and text values
-            // are stored and returned as given, with no conversion.
-            return type == ValueType.Constant || type == ValueType.Tool;
+            // Only length and tool values carry length units; constant, measured, angle and text
+            // values are stored and returned as given, with no conversion.
+            return type == ValueType.Length || type == ValueType.Tool;
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Templates.Engine.Controls.Adjusters
                     {
                         var arc = entityArc;
                         // Coincident ends give no chord to fit a radius to.
-                        if (helper.Start.DistanceTo(helper.End) < EngineUtilities.FuzzFactor)
+                        if (helper.Start.DistanceTo(helper.End) < Constants.TinyTolerance)
                             throw new EntityComputationException(Resources.EntityErrorArcEndPointsOverlap, entity);
                         // A negative length is a request to put the arc's middle on the other side
                         // of the chord.

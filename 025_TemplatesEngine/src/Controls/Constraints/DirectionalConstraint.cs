@@ -106,7 +106,7 @@ namespace Templates.Engine.Controls.Constraints
                 0,
                 _controlType,
                 Direction,
-                locked: false,
-                isAutomaticControl: true);
+                isPathPositioner: false,
+                isOrientationDetermined: true);
     }
 }

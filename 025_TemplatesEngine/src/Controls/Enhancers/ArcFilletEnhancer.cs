@@ -11,10 +11,11 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
-using Properties = Templates.Engine.Properties.Resources;
 
 namespace Templates.Engine.Controls.Enhancers
 {
+    using Properties = Templates.Engine.Properties.Resources;
+
     /// <summary>
     /// An enhancer that creates a fillet out of an arc or a line
     /// </summary>
@@ -138,7 +139,7 @@ namespace Templates.Engine.Controls.Enhancers
 
             var result = o0Line.Intersection(o1Line, out var center);
             // Parallel or collinear neighbors have no such crossing, so no fillet can be built.
-            if (result != IntersectionCode.Intersect)
+            if (result != IntersectionCode.OnAandB)
                 throw new InvalidOperationException(Properties.EnhancerErrorNoCenter);
 
             // Stepping back from the center by each offset lands on the tangent points on the
@@ -178,7 +179,7 @@ namespace Templates.Engine.Controls.Enhancers
             if (n1isLine)
                 nent0 = n1line.With(geometry: new Line2d(line0AIsCp ? endA : line0.A, line0AIsCp ? line0.B : endA));
             else
-                nent0 = n1poly.With(poly: new Poly2d(new[]
+                nent0 = n1poly.With(geometry: new Poly2d(new[]
                 {
                     line0AIsCp ? endA : line0.A,
                     line0AIsCp ? line0.B : endA
@@ -187,7 +188,7 @@ namespace Templates.Engine.Controls.Enhancers
             if (n2isLine)
                 nent1 = n2line.With(geometry: new Line2d(line1AIsCp ? endB : line1.A, line1AIsCp ? line1.B : endB));
             else
-                nent1 = n2poly.With(poly: new Poly2d(new[]
+                nent1 = n2poly.With(geometry: new Poly2d(new[]
                 {
                     line1AIsCp ? endB : line1.A,
                     line1AIsCp ? line1.B : endB
@@ -199,10 +200,10 @@ namespace Templates.Engine.Controls.Enhancers
             // end.
             points.Add(new TemplatePoint(endA, null, null, null,
                 new EntityMapCollection(new PointEntityMap(newArc.PersistentId, EntityPointRelationship.StartPoint)),
-                internalControl: true));
+                isTransient: true));
             points.Add(new TemplatePoint(endB, null, null, null,
                 new EntityMapCollection(new PointEntityMap(newArc.PersistentId, EntityPointRelationship.EndPoint)),
-                internalControl: true));
+                isTransient: true));
         }
 
         /// <summary>

@@ -333,13 +333,14 @@ namespace Templates.Engine.Controls.Extenders
                 //Get the simple two-point points out of the way.
                 //Create another two points for the control first.
                 Point2d max;
-                // Vertical controls pass orientIndependent as true, horizontal ones as false; the
+                // Vertical controls pass isVertical as true, horizontal ones as false; the
                 // max output is not used.
-                var controlPoints = start.GetTwoPointControlPoints(
+                var controlPoints = EngineUtilities.GetTwoPointControlPoints(
+                    start,
                     end,
-                    offset: Offset,
-                    orientIndependent: ControlType == ControlPositionerType.Vertical,
-                    max: out max);
+                    Offset,
+                    ControlType == ControlPositionerType.Vertical,
+                    out max);
 
                 return CheckBounds(new RectangularBounds(controlPoints));
             }

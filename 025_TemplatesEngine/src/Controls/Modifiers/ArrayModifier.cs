@@ -23,16 +23,16 @@ namespace Templates.Engine.Controls.Modifiers
         /// The serialized names are the property names, not the field names, so the fields can be
         /// renamed without breaking stored data.
         /// </summary>
-        [DataMember( Name = nameof( Rows ) )]
+        [DataMember( Name = "Rows" )]
         private readonly ChildControl _rowControl;
 
-        [DataMember( Name = nameof( Columns ) )]
+        [DataMember( Name = "Columns" )]
         private readonly ChildControl _columnControl;
 
-        [DataMember( Name = nameof( SpacingX ) )]
+        [DataMember( Name = "SpacingX" )]
         private readonly ChildControl _xSpacingControl;
 
-        [DataMember( Name = nameof( SpacingY ) )]
+        [DataMember( Name = "SpacingY" )]
         private readonly ChildControl _ySpacingControl;
 
         [DataMember( Name = nameof( InsertionPointId ) )]

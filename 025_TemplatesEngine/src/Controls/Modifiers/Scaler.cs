@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Geometry;
-using Templates.Engine.Entities;
 
 namespace Templates.Engine.Controls.Modifiers
 {

@@ -192,7 +192,7 @@ namespace Templates.Engine.IO.Serialization
 		    var name = Archive.ReadCString();
 		    var expr = Archive.ReadCString();
 		
-		    return new Variable(name, expr, false, Engine.Variables.ValueType.Length);
+		    return new Variable(name, expr, false, Engine.Variables.ValueType.Length, LengthUnits.Inches);
 		}
         
         private TemplatePointDictionary LoadTemplatePoints(EntityCollection entities)
@@ -413,7 +413,7 @@ namespace Templates.Engine.IO.Serialization
 		    }	
             case LengthDimension:
             case PathDimension:
-			    return new Extender(guid1, guid2, ControlPositionerType.AnyDirection, ControlDirection.Undetermined, expression, 0, distance, true);
+			    return new Extender(guid1, guid2, ControlPositionerType.Distance, ControlDirection.Undetermined, expression, 0, distance, true);
 
             case RadiusDimension:
                 // Lookup is by Guid here, not by position. An Empty result means no entity is
@@ -526,7 +526,7 @@ namespace Templates.Engine.IO.Serialization
             // The seam length is only stored in files flagged as saved from V11. Other files keep
             // a reference-layer seam with length 0 and no styles.
             var saveLength = savedFromV11 ? Archive.ReadPsxmlDouble() : 0;
-            var seam = new Quaneren.Core.Entities.Seam(Project.DefaultReferenceLayer, 0, Quaneren.Core.Entities.SeamStyle.None, Quaneren.Core.Entities.SeamStyle.None);
+            var seam = new Quaneren.Core.Entities.Seam(Project.DefaultReferenceLayer, 0, Quaneren.Core.Entities.SeamStyle.Extend, Quaneren.Core.Entities.SeamStyle.Extend);
             if (savedFromV11)
             {
                 // Create the entities seam.
@@ -800,7 +800,7 @@ namespace Templates.Engine.IO.Serialization
                         fontStyle |= FontStyle.Italic;
 
 					// The font size is the Y scale times 72. For example, a scale of 0.5 gives 36.
-					entity = new FontEntity(plotType, Project.DefaultSecondaryLayers, fontCenter, fontHeight, eString, new Font(fontName, (float) (fontScaleY*72), fontStyle), new Point2d(1, fontAngle), true, null);
+					entity = new FontEntity(plotType, Project.DefaultSecondaryLayers, fontCenter, fontAngle, eString, new Font(fontName, (float) (fontScaleY*72), fontStyle), new Point2d(1, 1), true, null);
                     break;
                 #endregion
                 #region EInsert/EPlotGroup
@@ -913,10 +913,11 @@ namespace Templates.Engine.IO.Serialization
                     Archive.ReadPsxmlDouble();   //paragraphspacing
                     Archive.ReadPsxmlDouble();   //unknown2
 
-                    var textEntity = new TextEntity(plotType, Project.DefaultSecondaryLayers, new Point2d(t2X, t2Y), t2Height, tText, t2Ang, t2ScaleY);
+                    var textEntity = new TextEntity(plotType, Project.DefaultSecondaryLayers, Point2d.Zero, 0, tText, t2Height);
                     // The file stores the baseline point, and the entity is re-anchored at its
-                    // center.
-                    entity = TextEntity.TranslateCenterPointFromBaselinePoint(textEntity);
+                    // center, which lies from the start of the base line as the centre of the
+                    // unturned text lies from its lower left corner.
+                    entity = textEntity.With(center: new Point2d(t2X, t2Y) - textEntity.GetBounds().Min.Rotate(t2Ang), rotation: t2Ang);
                     break;
                 #endregion
 
@@ -1015,9 +1016,9 @@ namespace Templates.Engine.IO.Serialization
                         if ((notchType & GradeNotchByInc) != 0)
                             Archive.ReadPsxmlDouble();
 					
-						// fromEnd maps to Side.Left and its absence to Side.Right. Distance codes
-						// other than 1 and 2 give Placement.Undefined.
-						var notch = new Quaneren.Core.Entities.Notches.Notch(GetNotchLayer(GetNotchType(notchType & NotchStyleMask), null), GetNotchType(notchType & NotchStyleMask), new PositiveDouble(notchSize), new NonnegativeDouble(notchDepth), new Quaneren.Core.Entities.Notches.Position(tpt, GetNotchPlacementType(dist), percent ? Quaneren.Core.Entities.Notches.DistanceUnits.Percentage : Quaneren.Core.Entities.Notches.DistanceUnits.Length, fromEnd ? Quaneren.Core.Entities.Notches.Side.Left : Quaneren.Core.Entities.Notches.Side.Right, -1), Quaneren.Core.Entities.Notches.ExecutionStyle.Linked);
+						// Every notch cuts into the piece (Side.Internal). Distance codes other
+						// than 1 and 2 give Placement.Start.
+						var notch = new Quaneren.Core.Entities.Notches.Notch(GetNotchLayer(GetNotchType(notchType & NotchStyleMask), null), GetNotchType(notchType & NotchStyleMask), new PositiveDouble(notchSize), new NonnegativeDouble(notchDepth), new Quaneren.Core.Entities.Notches.Position(tpt, GetNotchPlacementType(dist), percent ? Quaneren.Core.Entities.Notches.DistanceUnits.Percentage : Quaneren.Core.Entities.Notches.DistanceUnits.Native, Quaneren.Core.Entities.Notches.Side.Internal, -1), Quaneren.Core.Entities.Notches.ExecutionStyle.Discrete);
                         yield return notch;
                         break;
 					}
@@ -1060,19 +1061,19 @@ namespace Templates.Engine.IO.Serialization
             switch(notchType)
             {
                 case 1:
-                    return Quaneren.Core.Entities.Notches.Style.Line;
+                    return Quaneren.Core.Entities.Notches.Style.Slit;
 
                 case 2:
-                    return Quaneren.Core.Entities.Notches.Style.Dart;
+                    return Quaneren.Core.Entities.Notches.Style.V;
 
                 case 3:
-                    return Quaneren.Core.Entities.Notches.Style.Foldline;
+                    return Quaneren.Core.Entities.Notches.Style.T;
 
                 case 4:
-                    return Quaneren.Core.Entities.Notches.Style.Drill;
+                    return Quaneren.Core.Entities.Notches.Style.Castle;
 
                 default:
-                    return Quaneren.Core.Entities.Notches.Style.Line;
+                    return Quaneren.Core.Entities.Notches.Style.Slit;
             }
         }
         private static Quaneren.Core.Entities.Notches.Placement GetNotchPlacementType(int notchPlaceType)
@@ -1086,7 +1087,7 @@ namespace Templates.Engine.IO.Serialization
                     return Quaneren.Core.Entities.Notches.Placement.End;
 
                 default:
-                    return Quaneren.Core.Entities.Notches.Placement.Undefined;
+                    return Quaneren.Core.Entities.Notches.Placement.Start;
             }
         }
 
@@ -1096,14 +1097,14 @@ namespace Templates.Engine.IO.Serialization
             {
                 switch (notchStyle)
                 {
-                    case Quaneren.Core.Entities.Notches.Style.Line:
-                    case Quaneren.Core.Entities.Notches.Style.Dart:
+                    case Quaneren.Core.Entities.Notches.Style.Slit:
+                    case Quaneren.Core.Entities.Notches.Style.V:
                         return Project.DefaultNotchLayer;
 
-                    case Quaneren.Core.Entities.Notches.Style.Foldline:
+                    case Quaneren.Core.Entities.Notches.Style.T:
                         return Project.DefaultPlotLayer;
 
-                    case Quaneren.Core.Entities.Notches.Style.Drill:
+                    case Quaneren.Core.Entities.Notches.Style.Castle:
                         return Project.DefaultCutLayer;
 
                     default:
@@ -1154,15 +1155,15 @@ namespace Templates.Engine.IO.Serialization
             switch (value)
             {
             case 0:
-                return Quaneren.Core.Entities.SeamStyle.None;
+                return Quaneren.Core.Entities.SeamStyle.Extend;
             case 1:
-                return Quaneren.Core.Entities.SeamStyle.Straight;
+                return Quaneren.Core.Entities.SeamStyle.Slant;
             case 2:
-                return Quaneren.Core.Entities.SeamStyle.Angle;
+                return Quaneren.Core.Entities.SeamStyle.Square;
             case 3:
-                return Quaneren.Core.Entities.SeamStyle.Undetermined;
+                return Quaneren.Core.Entities.SeamStyle.Mirror;
             case 4:
-				return Quaneren.Core.Entities.SeamStyle.Bastedif;
+				return Quaneren.Core.Entities.SeamStyle.Return;
             default:
                 // Seam codes above 4 make the entity fail to load. LoadEntities then skips it.
                 throw new TplParseException("Invalid seam value.");
