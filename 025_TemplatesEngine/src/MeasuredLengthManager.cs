@@ -101,7 +101,7 @@ namespace Templates.Engine
         private double? GetValue(Guid patternId, string variableName, VariableCollection variables, bool wait)
         {
             if (!variables.TryGetVariableByName(variableName, out var variable))
-                throw new TemplatesEngineException(string.Format(Resources.VariableErrorNotFound, variableName), null);
+                throw new TemplatesEngineException(Resources.VariableErrorNotFound, null);
 
             if (!variable.InvolvesMeasuredLength) return variable.NativeValue;
 

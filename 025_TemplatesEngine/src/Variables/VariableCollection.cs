@@ -217,7 +217,7 @@ namespace Templates.Engine.Variables
                 // The name is checked before the parent, so an unknown name fails first even when
                 // no parent is given.
                 throw new TemplatesEngineException(
-                    string.Format(Resources.VariableErrorNotFound, variableName), null);
+                    Resources.VariableErrorNotFound, null);
             }
 
             //find parent variable
