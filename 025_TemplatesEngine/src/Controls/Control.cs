@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Quaneren.Core.Geometry;
+using Templates.Engine.Controls.Adjusters;
+using Templates.Engine.Controls.Constraints;
+using Templates.Engine.Controls.Enhancers;
+using Templates.Engine.Controls.Expanders;
+using Templates.Engine.Controls.Extenders;
+using Templates.Engine.Controls.Modifiers;
 
 namespace Templates.Engine.Controls
 {
@@ -30,11 +35,25 @@ namespace Templates.Engine.Controls
         }
 
         /// <summary>
-        /// The concrete controls the data contract serializer may meet behind a control reference.
+        /// The concrete controls the data contract serializer may meet behind a control reference;
+        /// a new control not yielded here cannot be read back from a saved template.
         /// </summary>
         internal static IEnumerable<Type> GetDerivedTypes()
         {
-            return typeof(Control).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
+            yield return typeof(AngleConstraint);
+            yield return typeof(DirectionalConstraint);
+            yield return typeof(Extender);
+            yield return typeof(MeasuredLengthAdjuster);
+            yield return typeof(PointAdjuster);
+            yield return typeof(RadiusAdjuster);
+            yield return typeof(TangentAdjuster);
+            yield return typeof(ToolAdjuster);
+            yield return typeof(ArcFilletEnhancer);
+            yield return typeof(Expander);
+            yield return typeof(ArrayModifier);
+            yield return typeof(PolarArrayModifier);
+            yield return typeof(Scaler);
+            yield return typeof(ChildControl);
         }
 
         /// <summary>
