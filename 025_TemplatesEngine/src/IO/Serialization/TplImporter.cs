@@ -1016,9 +1016,9 @@ namespace Templates.Engine.IO.Serialization
                         if ((notchType & GradeNotchByInc) != 0)
                             Archive.ReadPsxmlDouble();
 					
-						// Every notch cuts into the piece (Side.Internal). Distance codes other
-						// than 1 and 2 give Placement.Start.
-						var notch = new Quaneren.Core.Entities.Notches.Notch(GetNotchLayer(GetNotchType(notchType & NotchStyleMask), null), GetNotchType(notchType & NotchStyleMask), new PositiveDouble(notchSize), new NonnegativeDouble(notchDepth), new Quaneren.Core.Entities.Notches.Position(tpt, GetNotchPlacementType(dist), percent ? Quaneren.Core.Entities.Notches.DistanceUnits.Percentage : Quaneren.Core.Entities.Notches.DistanceUnits.Native, Quaneren.Core.Entities.Notches.Side.Internal, -1), Quaneren.Core.Entities.Notches.ExecutionStyle.Discrete);
+						// Every notch cuts into the piece (Side.Internal); its size is the width.
+						// Distance codes other than 1 and 2 give Placement.Start.
+						var notch = new Quaneren.Core.Entities.Notches.Notch(GetNotchLayer(GetNotchType(notchType & NotchStyleMask), null), GetNotchType(notchType & NotchStyleMask), new PositiveDouble(notchDepth), new NonnegativeDouble(notchSize), new Quaneren.Core.Entities.Notches.Position(tpt, GetNotchPlacementType(dist), percent ? Quaneren.Core.Entities.Notches.DistanceUnits.Percentage : Quaneren.Core.Entities.Notches.DistanceUnits.Native, Quaneren.Core.Entities.Notches.Side.Internal, -1), Quaneren.Core.Entities.Notches.ExecutionStyle.Discrete);
                         yield return notch;
                         break;
 					}
