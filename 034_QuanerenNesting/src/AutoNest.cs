@@ -17,7 +17,6 @@ using Quaneren.Nesting.Scapos;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Microsoft.Win32;
 
 namespace Quaneren.Nesting
@@ -157,11 +156,11 @@ namespace Quaneren.Nesting
 		private static int GetMarkerCombinationModeAsInteger(ScaposMarkerCombinationMode mode)
 		{
 			switch (mode) {
-				case ScaposMarkerCombinationMode.Off:
+				case ScaposMarkerCombinationMode.Chain:
 					return 0;
-				case ScaposMarkerCombinationMode.Simple:
+				case ScaposMarkerCombinationMode.Gear:
 					return 1;
-				case ScaposMarkerCombinationMode.Full:
+				case ScaposMarkerCombinationMode.Mix:
 					return 2;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(mode), mode, null);
@@ -246,21 +245,21 @@ namespace Quaneren.Nesting
 						nestedRotation = alignmentRotation;
 					} else {
 						switch (pattern.Constraints.InitialCopyRotation.Type) {
-							case RotationType.AtStep:
+							case RotationType.Custom:
 								nestedRotation = pattern.Constraints.InitialCopyRotation.Rotation;
 								nestingPerimeter = pattern.GetRotatedNestingPerimeter(nestedRotation);
 								break;
-							case RotationType.AsShown:
+							case RotationType.Zero:
 								nestingPerimeter = pattern.GetNestingPerimeter();
 								break;
-							case RotationType.AsRotated:
+							case RotationType.CurrentRotation:
 								nestedRotation = pattern.Rotation;
 								nestingPerimeter = pattern.GetRotatedNestingPerimeter(nestedRotation);
 								break;
 							// Unspecified leaves nestingPerimeter null and rotation 0.
 							default:
 								throw new ArgumentOutOfRangeException();
-							case RotationType.Unspecified:
+							case RotationType.Invalid:
 								break;
 						}
 						if (pattern.Constraints.Rotation == null) {
@@ -547,9 +546,9 @@ namespace Quaneren.Nesting
 							if (alignmentEntity != null) {
 								double alignmentRotation = AlignmentManager.GetAlignmentRotation(alignmentEntity, alignmentManager.AlignmentDirection);
 								transform.Rotate(alignmentRotation);
-							} else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.AtStep) {
+							} else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.Custom) {
 								transform.Rotate(pattern.Constraints.InitialCopyRotation.Rotation);
-							} else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.AsRotated) {
+							} else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.CurrentRotation) {
 								transform.Rotate(pattern.Rotation);
 							}
 

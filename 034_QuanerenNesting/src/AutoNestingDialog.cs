@@ -1,4 +1,4 @@
-using AutoNest;
+using static Quaneren.Nesting.AutoNest;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.IO;
@@ -14,7 +14,6 @@ using Quaneren.Presentation.Core.Editors;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using AutoNesting = Quaneren.Core.Nesting.AutoNesting;
 
 namespace Quaneren.Nesting
 {

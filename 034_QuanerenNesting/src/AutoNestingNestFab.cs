@@ -16,6 +16,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using NestFab = Quaneren.Nesting.NestFab.NestFab;
+using static Quaneren.Nesting.Properties.Nesting;
 
 namespace Quaneren.Nesting
 {

@@ -15,7 +15,6 @@ namespace Quaneren.Nesting
   using Quaneren.Core.Nesting;
   using Quaneren.Core.Nesting.Materials;
   using Quaneren.Core.Nesting.Materials.Patterns;
-  using Quaneren.Core.Utilities;
   using Quaneren.Nesting.Properties;
   using Quaneren.Nesting.Scapos;
   using Quaneren.Presentation.Core;
@@ -121,7 +120,7 @@ namespace Quaneren.Nesting
       var template = project.CurrentMaterialTemplate as RollTemplate;
       if (template == null) return true;
 
-      if (snappingAxes == Axis.Horizontal
+      if (snappingAxes == Axis.Y
           && template.Pattern is PlaidMaterialPattern)
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.ScaposPlaidRequiresHorizontal);
@@ -130,7 +129,7 @@ namespace Quaneren.Nesting
 
       // Axis is tested as flags from here on. Plaid with exactly horizontal snapping has already
       // returned, so plaid only reaches the later checks when vertical snapping is also on.
-      if ((snappingAxes & Axis.Horizontal) > 0
+      if ((snappingAxes & Axis.Y) > 0
           && template.Pattern is VerticalStripeMaterialPattern)
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.NoScaposVerticalStripes);
@@ -140,13 +139,13 @@ namespace Quaneren.Nesting
       // Rejects when the offset along a snapped axis is smaller than the edge spacing. Plaid
       // checks each offset against its own axis; stripes are checked only when vertical snapping
       // is on.
-      if (((snappingAxes & Axis.Horizontal) > 0
+      if (((snappingAxes & Axis.Y) > 0
         && template.Pattern is PlaidMaterialPattern pattern1 && pattern1.HorizontalOffset < edgeSpacing)
 
-        || ((snappingAxes & Axis.Vertical) > 0
+        || ((snappingAxes & Axis.X) > 0
         && template.Pattern is PlaidMaterialPattern pattern2 && pattern2.VerticalOffset < edgeSpacing)
 
-        || ((snappingAxes & Axis.Vertical) > 0
+        || ((snappingAxes & Axis.X) > 0
         && template.Pattern is StripeMaterialPattern pattern3 && pattern3.Offset < edgeSpacing))
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.StripeOffsetMustBeLessThanEdgeSpacing);
@@ -155,7 +154,7 @@ namespace Quaneren.Nesting
 
       // Reached only for plaid with both axes snapped. The "don't ask again" choice is stored even
       // when the answer is No.
-      if ((snappingAxes & Axis.Horizontal) > 0
+      if ((snappingAxes & Axis.Y) > 0
           && template.Pattern is PlaidMaterialPattern
           && _settings.ShowScaposVerticalStripeConfirmation)
       {
@@ -364,7 +363,7 @@ namespace Quaneren.Nesting
       // The mode is sent as None whenever placement groups are off.
       var placementGroupMode = _enablePlacementGroups
             ? _selectedMarkerCombinationMode
-            : ScaposMarkerCombinationMode.None;
+            : ScaposMarkerCombinationMode.Chain;
 
       var result = AutoNest.NestWithScapos(
           _scaposVersion,

@@ -22,7 +22,6 @@ using Quaneren.Core.Slicer;
 using Quaneren.Nesting.MultiPlyNesting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Actions;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -734,7 +733,7 @@ namespace Quaneren.Nesting.Forge
             PatternConstraintContainer adjustedConstraint = new PatternConstraintContainer(
                 adjustedQuota, constraint.Rotation, constraint.MaterialId, constraint.InitialCopyRotation);
 
-            return pattern.With(constraintContainer: adjustedConstraint);
+            return pattern.With(constraints: adjustedConstraint);
         }
 
         private static (int, int) FindLargestMultiplier(int plyCount, int totalQuota)
@@ -823,7 +822,7 @@ namespace Quaneren.Nesting.Forge
             _currentGroupIndex = 0;
 
             bool isMultiplePlyValueNesting = EnableMultiPlyNesting &&
-                                    MultiPlyNestingType == MultiPlyNestingOption.UseAllValues;
+                                    MultiPlyNestingType == MultiPlyNestingOption.Exact;
             MultiPlyNesting.NestingTaskParameters parameters;
             if (isMultiplePlyValueNesting)
             {
@@ -1057,7 +1056,7 @@ namespace Quaneren.Nesting.Forge
                 }
 
                 Nest replacementNest = new Nest(new RollInstance(_project.CurrentMaterialTemplate, new PositiveDouble(preset.Width)),
-                    new List<Pattern.Copy>(), preset.Name);
+                    new List<Core.Nesting.Pattern.Copy>(), preset.Name);
                 unusedNests.Add(replacementNest);
                 preset.GeneratedNestId = replacementNest.PersistentId;
                 LogDebugMessage($"Adding & mapping preset nest: {replacementNest.PersistentId}");
@@ -1199,14 +1198,14 @@ namespace Quaneren.Nesting.Forge
 
                     switch (pattern.Constraints.InitialCopyRotation.Type)
                     {
-                        case RotationType.Absolute:
+                        case RotationType.Custom:
                             nestedRotation = pattern.Constraints.InitialCopyRotation.Rotation;
                             unrotatedPerimeter = pattern.GetRotatedNestingPerimeter(nestedRotation);
                             break;
-                        case RotationType.Free:
+                        case RotationType.Zero:
                             unrotatedPerimeter = pattern.GetNestingPerimeter();
                             break;
-                        case RotationType.Inherited:
+                        case RotationType.CurrentRotation:
                             nestedRotation = pattern.Rotation;
                             unrotatedPerimeter = pattern.GetRotatedNestingPerimeter(nestedRotation);
                             break;
@@ -1256,21 +1255,21 @@ namespace Quaneren.Nesting.Forge
                     {
                         switch (roll.Pattern)
                         {
-                            case StripeMaterialPattern stripePattern when _snappingAxes.HasFlag(Axis.Horizontal):
+                            case StripeMaterialPattern stripePattern when _snappingAxes.HasFlag(Axis.Y):
                                 AddHorizontalStripeConstraint(part, snappingEntities, stripePattern.Offset, stripePattern.RepeatWidth,
                                     ref rotationAngleStep, ref rotationAngleTilt);
                                 break;
-                            case VerticalStripeMaterialPattern verticalStripePattern when _snappingAxes.HasFlag(Axis.Vertical):
+                            case VerticalStripeMaterialPattern verticalStripePattern when _snappingAxes.HasFlag(Axis.X):
                                 AddVerticalStripeConstraint(part, snappingEntities, verticalStripePattern.HorizontalOffset, verticalStripePattern.HorizontalRepeatWidth,
                                     ref rotationAngleStep, ref rotationAngleTilt);
                                 break;
                             case PlaidMaterialPattern plaidPattern:
-                                if (_snappingAxes.HasFlag(Axis.Horizontal))
+                                if (_snappingAxes.HasFlag(Axis.Y))
                                 {
                                     AddHorizontalStripeConstraint(part, snappingEntities, plaidPattern.VerticalOffset, plaidPattern.VerticalRepeatWidth,
                                         ref rotationAngleStep, ref rotationAngleTilt);
                                 }
-                                if (_snappingAxes.HasFlag(Axis.Vertical))
+                                if (_snappingAxes.HasFlag(Axis.X))
                                 {
                                     AddVerticalStripeConstraint(part, snappingEntities, plaidPattern.HorizontalOffset, plaidPattern.HorizontalRepeatWidth,
                                         ref rotationAngleStep, ref rotationAngleTilt);
@@ -1321,7 +1320,7 @@ namespace Quaneren.Nesting.Forge
                 nestedSheets.Add(nest.PersistentId, sheet);
 
                 // Add already cut copies to sheet as defects
-                foreach (Pattern.Copy copy in nest.Copies)
+                foreach (Core.Nesting.Pattern.Copy copy in nest.Copies)
                 {
                     Poly2d nestingPerimeter = copy.GetNestingPerimeter();
 
@@ -1338,7 +1337,7 @@ namespace Quaneren.Nesting.Forge
                 }
 
                 // Add all defects (currently only hole patterns are implemented) as defects to the sheet
-                foreach (Pattern.Flaw flaw in nest.Material.Flaws)
+                foreach (Core.Nesting.Pattern.Flaw flaw in nest.Material.Flaws)
                 {
                     CNS.AddDefectToSheet(sheet.Sheet, GetElementPerimeter(flaw.GetNestingPerimeter()));
                 }
@@ -1635,8 +1634,8 @@ namespace Quaneren.Nesting.Forge
             // A flipped copy at 0 or π mirrors about the horizontal axis; any other angle mirrors
             // about the vertical axis.
             return Math.Abs(rotation) < Double.Epsilon || Math.Abs(rotation - Math.PI) < Double.Epsilon
-                       ? Axis.Horizontal
-                       : Axis.Vertical;
+                       ? Axis.Y
+                       : Axis.X;
         }
 
         private static int GetForgeQuality(int quality)
@@ -1724,7 +1723,7 @@ namespace Quaneren.Nesting.Forge
                         angle = angle.ConstrainAngle(true);
 
                         // Finally, add the copy to the copies collection
-                        copies.Add(new Pattern.Copy(sourcePattern, partOrigin, angle,
+                        copies.Add(new Core.Nesting.Pattern.Copy(sourcePattern, partOrigin, angle,
                                                     hFlip ? GetFlipAxis(angle) : Axis.None));
                     }
 

@@ -12,7 +12,7 @@ namespace Quaneren.Nesting.Forge
         private double _width;
         private double _height;
 
-        public NestPreset(IPresetParent parent, string name, double width, double height, bool isTemporary) {
+        public NestPreset(IPresetParent parent, string name, double width, double height, bool isTemporary = false) {
             Parent      = parent;
             Name        = name;
             Width       = width;

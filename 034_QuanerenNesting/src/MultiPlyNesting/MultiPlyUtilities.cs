@@ -62,7 +62,7 @@ namespace Quaneren.Nesting.MultiPlyNesting
         {
             // Patterns not yet final are scaled by the multiplier.
             return patterns.Sum(pattern =>
-                pattern.PerimeterType == PerimeterType.Final
+                pattern.PerimeterType == PerimeterType.Box
                     ? pattern.GetArea() * pattern.Constraints.Quota.TotalQuota
                     : pattern.GetArea() * pattern.Constraints.Quota.TotalQuota * derivedPerimeterMultiplier
             );

@@ -9,7 +9,6 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Nesting.NestFab.Serialization;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 
@@ -59,7 +58,7 @@ namespace Quaneren.Nesting.NestFab
                     break;
                 case LengthUnits.Centimeters:
                 case LengthUnits.Millimeters:
-                case LengthUnits.Nanometers:
+                case LengthUnits.Meters:
                     units = Properties.Resources.MillimetersAbbreviation;
                     break;
                 default:
@@ -127,18 +126,18 @@ namespace Quaneren.Nesting.NestFab
                     }
                     switch (pattern.Constraints.InitialCopyRotation.Type)
                     {
-                        case CopyRotation.CopyRotationType.Random:
+                        case RotationType.Invalid:
                             // Random initial rotation sends no outline, so the cluster has no
                             // External lines.
                             initialCopyRotationConstrainedPerimeter = null;
                             break;
-                        case CopyRotation.CopyRotationType.Fixed:
+                        case RotationType.Custom:
                             initialCopyRotationConstrainedPerimeter = pattern.GetRotatedNestingPerimeter(pattern.Constraints.InitialCopyRotation.Rotation);
                             break;
-                        case CopyRotation.CopyRotationType.Free:
+                        case RotationType.Zero:
                             initialCopyRotationConstrainedPerimeter = pattern.GetNestingPerimeter();
                             break;
-                        case CopyRotation.CopyRotationType.Current:
+                        case RotationType.CurrentRotation:
                             initialCopyRotationConstrainedPerimeter = pattern.GetRotatedNestingPerimeter(pattern.Rotation);
                             break;
                         default:

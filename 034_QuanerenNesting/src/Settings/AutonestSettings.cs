@@ -6,7 +6,6 @@ namespace Quaneren.Nesting.Settings
   using Quaneren.Core;
   using Quaneren.Core.Nesting;
   using Quaneren.Core.Serialization;
-  using Quaneren.Core.XmlSchemas;
   using Quaneren.Presentation.Core.Data;
 
   //
