@@ -8,7 +8,6 @@ using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Overlays;
-using Quaneren.Presentation.Core.Plotting;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;

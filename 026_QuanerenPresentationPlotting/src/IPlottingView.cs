@@ -5,9 +5,7 @@ using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Actions;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Rendering.Hits;
 using Quaneren.Presentation.Plotting.Recuts;
-using Quaneren.Presentation.Plotting.Services.InstanceCollection;
 using System.Collections.Generic;
 
 namespace Quaneren.Presentation.Plotting

@@ -5,8 +5,6 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Hittesting;
-using Quaneren.Presentation.Core.Rendering.Statistics;
 using SharpDX;
 using SharpDX.Direct2D1;
 using System;

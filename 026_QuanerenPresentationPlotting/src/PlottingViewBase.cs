@@ -2,7 +2,6 @@ using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Pipelines;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Plotting.Parameters;
 using SharpDX;

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using Quaneren.Core;
 using Quaneren.Core.Nesting.Grades;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;

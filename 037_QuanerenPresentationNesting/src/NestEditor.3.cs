@@ -16,25 +16,15 @@ using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Imaging;
-using Quaneren.Presentation.Core.Editors.Measurement;
-using Quaneren.Presentation.Core.Editors.ViewModels;
-using Quaneren.Presentation.Core.Editors.Widgets;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Mathematics;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Core.Utilities;
 using Quaneren.Presentation.Nesting.Data;
-using Quaneren.Presentation.Nesting.ExtensionMethods;
 using Quaneren.Presentation.Nesting.Features;
-using Quaneren.Presentation.Nesting.Imaging;
 using Quaneren.Presentation.Nesting.Parameters;
-using Quaneren.Presentation.Nesting.Rendering;
-using Quaneren.Presentation.Nesting.Widgets;
-using Quaneren.Core.ExtensionMethods;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
-using Quaneren.Core.Nesting.Widgets;
 
 namespace Quaneren.Presentation.Nesting
 {

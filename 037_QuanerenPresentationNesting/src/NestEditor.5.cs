@@ -1,13 +1,8 @@
 using Quaneren.Core;
-using Quaneren.Core.Drawing;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Generation;
 using Quaneren.Core.Nesting;
-using Quaneren.Core.Nesting.Flaws;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.Project;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Commands.Parameters;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
@@ -18,7 +13,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Nesting.Editor.Parameters;
 using Quaneren.Presentation.Nesting.Parameters;
 using Quaneren.Presentation.Nesting.States;
 using Quaneren.Presentation.Nesting.Visuals;
@@ -34,9 +28,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Core.Extensions;
-using Quaneren.Presentation.Core.Editors.Extensions;
-using Quaneren.Presentation.Core.Generation;
 
 namespace Quaneren.Presentation.Nesting
 {

@@ -1,8 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Imaging;
-using Quaneren.Core.Imaging.Comparison;
-using Quaneren.Core.Messages;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Grades;
 using Quaneren.Core.Nesting.Pattern;
@@ -12,7 +10,6 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Parameters;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Nesting.Data;
-using Quaneren.Presentation.Nesting.Imaging;
 using Quaneren.Presentation.Nesting.Parameters;
 using Quaneren.Presentation.Nesting.Properties;
 using System;

@@ -5,20 +5,16 @@ using System.Threading;
 using Quaneren.Core;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.Nesting.Pattern.Serialization;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.Background;
 using Quaneren.Presentation.Core.Editors.Imaging;
 using Quaneren.Presentation.Core.Editors.Parameters;
-using Quaneren.Presentation.Core.Editors.Parameters.VisualBuilding;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Nesting.Parameters;
 using Quaneren.Presentation.Nesting.Visuals;
-using Quaneren.Core.Nesting.Pattern.Flaws;
 
 namespace Quaneren.Presentation.Nesting
 {

@@ -8,7 +8,6 @@ using Quaneren.Presentation.Core.Editors.Actions;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Profiles.PointLocations;
 using Quaneren.Presentation.Imaging.States;
 
 namespace Quaneren.Presentation.Imaging.Actions

@@ -3,7 +3,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors.Actions;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Profiles.PointLocations;
 using Quaneren.Presentation.Imaging.States;
 
 namespace Quaneren.Presentation.Imaging.Actions

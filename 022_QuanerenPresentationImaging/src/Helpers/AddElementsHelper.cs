@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Quaneren.Presentation.Core.Editors.History;
 using JetBrains.Annotations;
 using Action = Quaneren.Presentation.Core.Editors.History.Action;
 

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.History;
 using JetBrains.Annotations;
 using Action = Quaneren.Presentation.Core.Editors.History.Action;
 

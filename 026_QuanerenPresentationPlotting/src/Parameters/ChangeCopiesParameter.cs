@@ -1,5 +1,4 @@
 using Quaneren.Core.CallabexDiscovery;
-using Quaneren.Core.Graphics;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Plotting;
 using Quaneren.Presentation.Core.Data;

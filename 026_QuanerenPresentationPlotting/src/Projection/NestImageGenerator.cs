@@ -17,7 +17,6 @@ using Quaneren.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Projection;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;

@@ -3,7 +3,6 @@ using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Nesting.CopyInfoTipViews.Data;
 using Quaneren.Presentation.Nesting.States;
 using System.Collections.Generic;
 using System.Windows.Input;

@@ -6,7 +6,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Core.Wpf.ExtensionMethods;
 using Quaneren.Presentation.Nesting.Properties;
 
 namespace Quaneren.Presentation.Nesting.Data

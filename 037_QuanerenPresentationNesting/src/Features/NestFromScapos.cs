@@ -11,14 +11,11 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Automation;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.Tools;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Core.Views;
 using Quaneren.Nesting.NestFab.Serialization;
 using GalaSoft.MvvmLight.Messaging;
 
