@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Plotting
              nameof(RendererOption),
              typeof(RendererOption),
              typeof(PlottingViewBase),
-             new PropertyMetadata(RendererOption.Optimal));
+             new PropertyMetadata(RendererOption.Surface));
 
         public RendererOption RendererOption
         {

@@ -59,7 +59,7 @@ namespace Quaneren.Presentation.Nesting
             new PropertyMetadata(null));
 
         public static readonly DependencyProperty RendererOptionProperty = DependencyProperty.Register("RendererOption", typeof(RendererOption),     typeof(NestEditor), 
-            new PropertyMetadata(RendererOption.SoftwarePlusHardware));
+            new PropertyMetadata(RendererOption.Surface));
 
         public static readonly DependencyProperty EnableGeometrySmoothingProperty = DependencyProperty.Register("EnableGeometrySmoothing", typeof(bool), typeof(NestEditor),
             new PropertyMetadata(true));
