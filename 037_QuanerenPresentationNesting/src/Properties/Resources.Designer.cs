@@ -199,6 +199,15 @@ namespace Quaneren.Presentation.Nesting.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Change Nest Image.
+        /// </summary>
+        public static string ChangeNestImage {
+            get {
+                return ResourceManager.GetString("ChangeNestImage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Change Material Width.
         /// </summary>
         public static string ChangeMaterialWidth {
@@ -980,6 +989,15 @@ namespace Quaneren.Presentation.Nesting.Properties {
         public static string NestleCopyTop {
             get {
                 return ResourceManager.GetString("NestleCopyTop", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Nest image changed..
+        /// </summary>
+        public static string NestImageChanged {
+            get {
+                return ResourceManager.GetString("NestImageChanged", resourceCulture);
             }
         }
         
