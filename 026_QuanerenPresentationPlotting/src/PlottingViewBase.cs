@@ -2,7 +2,6 @@ using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Pipelines;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Plotting.Parameters;
 using SharpDX;
@@ -126,7 +125,7 @@ namespace Quaneren.Presentation.Plotting
              nameof(RendererOption),
              typeof(RendererOption),
              typeof(PlottingViewBase),
-             new PropertyMetadata(RendererOption.Optimal));
+             new PropertyMetadata(RendererOption.Surface));
 
         public RendererOption RendererOption
         {
