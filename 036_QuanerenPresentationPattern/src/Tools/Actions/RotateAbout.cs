@@ -10,20 +10,20 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         /// <summary>
         /// Each element should be rotated individually.
         /// </summary>
-        [Description(nameof(Resources.Strings.RotateElementsIndividually))]
+        [Description(nameof(Properties.Resources.RotateElementsIndividually))]
         Element,
         
         /// <summary>
         /// All elements should rotate together, based on their collective bounds.
         /// </summary>
-        [Description(nameof(Resources.Strings.RotateElementsTogether))]
+        [Description(nameof(Properties.Resources.RotateElementsTogether))]
 
         Bounds,
         
         /// <summary>
         /// The elements should be rotated about a user-selectable point that is yet to be determined.
         /// </summary>
-        [Description(nameof(Resources.Strings.RotateElementsAboutCustomPoint))]
+        [Description(nameof(Properties.Resources.RotateElementsAboutCustomPoint))]
         Point
     }
 }

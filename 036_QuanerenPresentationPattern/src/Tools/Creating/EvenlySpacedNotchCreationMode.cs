@@ -10,13 +10,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// <summary>
         /// Repeats the notch pattern evenly from start to end.
         /// </summary>
-        [Description(nameof(Resources.Strings.RepeatEvenlyBetweenWithEllipsis))]
+        [Description(nameof(Properties.Resources.RepeatEvenlyBetweenWithEllipsis))]
         RepeatEvenlyBetween,
 
         /// <summary>
         /// Repeats the notch pattern from the start, in repeats continuously with the story that was provided for how far apart to repeat.
         /// </summary>
-        [Description(nameof(Resources.Strings.RepeatStartingWithEllipsis))]
+        [Description(nameof(Properties.Resources.RepeatStartingWithEllipsis))]
         RepeatStartingFrom
     }
 }

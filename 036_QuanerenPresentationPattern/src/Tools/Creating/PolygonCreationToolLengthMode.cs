@@ -12,19 +12,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// <summary>
         /// Defines the polygon size in regards with the length of each side.
         /// </summary>
-        [Description(nameof(Resources.Strings.SideLengthLabel))]
+        [Description(nameof(Properties.Resources.SideLengthLabel))]
         SideLength,
 
         /// <summary>
         /// Determines size of the polygon based on how far it ranges from its center to one of its sides.
         /// </summary>
-        [Description(nameof(Resources.Strings.CenterToSideLabel))]
+        [Description(nameof(Properties.Resources.CenterToSideLabel))]
         CenterToSide,
 
         /// <summary>
         /// Determines size of the polygon based on the distance of its center to one of its points.
         /// </summary>
-        [Description(nameof(Resources.Strings.CenterToPointLabel))]
+        [Description(nameof(Properties.Resources.CenterToPointLabel))]
         CenterToPoint
     }
 }

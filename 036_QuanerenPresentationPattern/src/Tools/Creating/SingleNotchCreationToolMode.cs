@@ -10,13 +10,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// <summary>
         /// Intended to be placed interactively, next to the content box.
         /// </summary>
-        [Description(nameof(Resources.Strings.FreeHandEntryDescription))]
+        [Description(nameof(Properties.Resources.FreeHandEntryDescription))]
         FreeHand,
 
         /// <summary>
         /// Intended to be placed by manu input.
         /// </summary>
-        [Description(nameof(Resources.Strings.ManualEntryDescription))]
+        [Description(nameof(Properties.Resources.ManualEntryDescription))]
         ManualEntry
     }
 }

@@ -10,13 +10,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         /// <summary>
         /// Segments are trimmed individually.
         /// </summary>
-        [Description(nameof(Resources.Strings.SegmentsIndividually))]
+        [Description(nameof(Properties.Resources.SegmentsIndividually))]
         Individually,
 
         /// <summary>
         /// Segments are trimmed between intersections.
         /// </summary>
-        [Description(nameof(Resources.Strings.SegmentsBetweenIntersections))]
+        [Description(nameof(Properties.Resources.SegmentsBetweenIntersections))]
         BetweenIntersections
     }
 }

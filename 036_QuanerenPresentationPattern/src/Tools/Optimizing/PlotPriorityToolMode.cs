@@ -11,19 +11,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         /// Assign priority by detecting camera hover action.
         /// </summary>
         // ReSharper disable once IdentifierTypo
-        [Description(nameof(Resources.Strings.AssignByElementSelection))]
+        [Description(nameof(Properties.Resources.AssignByElementSelection))]
         AssignPriorityBySelection = 0,
 
         /// <summary>
         /// Assign priority by detecting mouse hover and click action.
         /// </summary>
-        [Description(nameof(Resources.Strings.AssignByElementClicking))]
+        [Description(nameof(Properties.Resources.AssignByElementClicking))]
         AssignPriorityByClicking,
 
         /// <summary>
         /// Change element direction, used for arc, ellipse, etc.
         /// </summary>
-        [Description(nameof(Resources.Strings.ChangeElementDirection))]
+        [Description(nameof(Properties.Resources.ChangeElementDirection))]
         ChangingElementDirection
     }
 }

@@ -10,13 +10,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Searching
         /// <summary>
         /// Selects only elements that satisfy both the tool and the element type given.
         /// </summary>
-        [Description(nameof(Resources.Strings.ToolAndElementType))]
+        [Description(nameof(Properties.Resources.ToolAndElementType))]
         ToolAndEntityType,
 
         /// <summary>
         /// Selects elements that satisfy either the tool or the element type given, but not necessarily both.
         /// </summary>
-        [Description(nameof(Resources.Strings.ToolOrElementType))]
+        [Description(nameof(Properties.Resources.ToolOrElementType))]
         ToolOrEntityType
     }
 }

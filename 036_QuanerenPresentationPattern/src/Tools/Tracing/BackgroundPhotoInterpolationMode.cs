@@ -7,10 +7,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
     /// </summary>
     public enum BackgroundPhotoInterpolationMode
     {
-        [Description(nameof(Resources.Strings.NearestNeighbor))]
+        [Description(nameof(Properties.Resources.NearestNeighbor))]
         NearestNeighbor,
 
-        [Description(nameof(Resources.Strings.LinearInterpolation))]
+        [Description(nameof(Properties.Resources.LinearInterpolation))]
         LinearInterpolation
     }
 }
