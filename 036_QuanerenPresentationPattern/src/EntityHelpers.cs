@@ -5,16 +5,12 @@ using System.Windows;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Interfaces;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Converters;
-using Quaneren.Presentation.Core.UserSettings;
-using Quaneren.Presentation.Core.ViewModels;
 using JetBrains.Annotations;
 using LineGroup = System.Collections.Generic.IEnumerable<Quaneren.Core.Entities.LineEntity>;
 
-using Quaneren.Core.Editing;
 
 namespace Quaneren.Presentation.Pattern
 {

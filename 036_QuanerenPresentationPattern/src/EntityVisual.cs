@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls.Primitives;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Properties;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
@@ -243,7 +242,7 @@ namespace Quaneren.Presentation.Pattern
                                                  });
         }
 
-        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Update)
+        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             // A repeat call with the same state returns early, so no property change, render or
             // event is raised.
@@ -262,22 +261,22 @@ namespace Quaneren.Presentation.Pattern
 
             switch (renderOption)
             {
-                case SelectionStateRenderOption.Update:
+                case SelectionStateRenderOption.Render:
                     Canvas.Render();
                     // Canvas is rendered before the event, so handlers see the updated drawing.
                     IsSelectedChanged?.Invoke(this, EventArgs.Empty);
                     break;
-                case SelectionStateRenderOption.OnlyRaiseEvent:
+                case SelectionStateRenderOption.DoNotRender:
                     IsSelectedChanged?.Invoke(this, EventArgs.Empty);
                     break;
                 default:
-                    // Any value other than Update or OnlyRaiseEvent throws after the state, points
+                    // Any value other than Render or DoNotRender throws after the state, points
                     // and highlight have already changed.
                     throw new ArgumentOutOfRangeException(nameof(renderOption), renderOption, null);
             }
         }
         
-        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Update)
+        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
             => SetSelectionState(!_isSelected, renderOption);
 
         public event EventHandler IsSelectedChanged;

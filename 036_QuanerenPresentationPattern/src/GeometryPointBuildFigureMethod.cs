@@ -1,5 +1,6 @@
 using Quaneren.Core.Geometry;
 using SharpDX.Direct2D1;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 // ReSharper disable CheckNamespace
 

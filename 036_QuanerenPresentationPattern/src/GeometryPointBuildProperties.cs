@@ -1,6 +1,5 @@
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Entities;
 
 namespace Quaneren.Presentation.Pattern
 {

@@ -14,7 +14,6 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Pattern.Aligners;
 using Quaneren.Presentation.Pattern.Tools.Tracing;
 using Quaneren.Presentation.Pattern.Visuals;
 using BackendLayer = Quaneren.Core.Layer;
@@ -27,8 +26,6 @@ using Quaneren.Core.Plotting;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Entities.Cycles;
-using Quaneren.Presentation.Pattern.Shared_UserControls.ContextMenu;
-using CommonLayerLibrary = Quaneren.Core.CommonLayerLibrary;
 using Quaneren.Core.Entities;
 using SharpDX.Mathematics.Interop;
 

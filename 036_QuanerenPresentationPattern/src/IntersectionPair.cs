@@ -1,5 +1,4 @@
 using Quaneren.Core;
-using Quaneren.Core.Entities.Segments;
 using Quaneren.Core.Exceptions;
 using Quaneren.Core.Properties;
 using Quaneren.Core.Entities;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using JetBrains.Annotations;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;

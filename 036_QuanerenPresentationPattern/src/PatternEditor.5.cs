@@ -20,26 +20,16 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.Controls.VisualTools;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Navigation;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Rendering.Controls.Canvas;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Views;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Editors.Axillary.Setup;
-using Quaneren.Presentation.Pattern.Notching;
-using Quaneren.Presentation.Pattern.Operations.Checking;
-using Quaneren.Presentation.Pattern.Operations.Commit;
 using Quaneren.Presentation.Pattern.Parameters;
 using SharpDX.Direct2D1;
-using SoftwareConfiguration;
 using DashStyle = SharpDX.Direct2D1.DashStyle;
-using VisibilityMode = Quaneren.Presentation.Core.Editors.VisibilityMode;
 
 namespace Quaneren.Presentation.Pattern
 {

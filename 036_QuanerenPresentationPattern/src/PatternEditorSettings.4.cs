@@ -1,10 +1,8 @@
-using Quaneren.Core.Completions;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Pattern.Glyphs;
 using Quaneren.Presentation.Pattern.Tools.Replacing;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,16 +1,11 @@
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Core;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Plotting;
 
 using System.Collections.Generic;
-using Quaneren.Presentation.Core.Helpers;
-using Quaneren.Presentation.Core.ViewModels.Tools;
-using Quaneren.Presentation.Pattern.Tools.Drawing;
 using Quaneren.Presentation.Pattern.Tools.Editing;
 using Quaneren.Presentation.Pattern.Tools.Actions;
 using Quaneren.Presentation.Pattern.Tools.Guides;
-using Quaneren.Presentation.Pattern.Tools.Mirroring;
 using Quaneren.Presentation.Pattern.Tools.Optimizing;
 using Quaneren.Presentation.Pattern.Tools.Replacing;
 

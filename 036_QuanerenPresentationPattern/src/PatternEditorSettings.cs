@@ -1,7 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Actions;
 using Quaneren.Presentation.Pattern.Tools.Coordinates;

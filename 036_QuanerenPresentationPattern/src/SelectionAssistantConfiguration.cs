@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using JetBrains.Annotations;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 

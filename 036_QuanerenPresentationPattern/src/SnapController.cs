@@ -18,7 +18,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Pattern.Features;
-using Quaneren.Presentation.Pattern.Features.Editing.Selecting;
 using Quaneren.Presentation.Pattern.Snapping;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Visuals;

@@ -1,7 +1,7 @@
 using System;
+using JetBrains.Annotations;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Input;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Pattern;
 using SharpDX;
@@ -26,7 +26,7 @@ namespace Quaneren.Presentation.Pattern
     /// </summary>
     public abstract class SnapControllerMode
     {
-        protected SnapControllerMode(SnapControllerFlags flags = SnapControllerFlags.HideInteractivePointsOutsideShowDistance, ModifierFlags allowedModifierKeys = ModifierFlags.Control)
+        protected SnapControllerMode(SnapControllerFlags flags = SnapControllerFlags.HideInteractivePointsOutsideShowDistance, ModifierFlags allowedModifierKeys = ModifierFlags.Ctrl)
         {
             Flags = flags;
             AllowedModifierKeys = allowedModifierKeys;

@@ -13,7 +13,6 @@ using VectorExtensions = Quaneren.Presentation.Core.Rendering.Extensions.VectorE
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
-    using Task = ActionTask;
 
     /// <summary>
     /// Starts dragging, or snapping with Ctrl, from a selected entity's center point after a press

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Linear;
-using Quaneren.Core.Linear.Extensions;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;

@@ -5,8 +5,6 @@ using System.Windows.Input;
 
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Linear;
-using Quaneren.Core.Linear.Extensions;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
@@ -88,7 +86,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
             // Snapping is limited to the dragged points, includes points that are not yet
             // finalized, and uses the Shift and Control modifiers.
-            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, isFinalizedOnly: false, modifierFlags: ModifierFlags.Shift | ModifierFlags.Control));
+            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, isFinalizedOnly: false, modifierFlags: ModifierFlags.Shift | ModifierFlags.Ctrl));
             // The cross guide is centred on the first dragged point, so at least one point is
             // required; First throws on an empty set.
             CurrentState = new States.DragGeometryPointsAlongAxisWithScaling(earlierState, 

@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
-    using Task = ActionTask;
 
     /// <summary>
     /// Ctrl+Alt+0 clears alignment, with both keys required on the same side of the keyboard.

@@ -7,7 +7,6 @@ using Quaneren.Core.Patterns;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.States;
-using Quaneren.Presentation.Core.Entities;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
@@ -18,7 +17,7 @@ using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Elements;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.States;
-using Action = Quaneren.Presentation.Core.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using Point = Quaneren.Core.Geometry.Point2d;
 using Entity = Quaneren.Core.Entities.Entity;
 

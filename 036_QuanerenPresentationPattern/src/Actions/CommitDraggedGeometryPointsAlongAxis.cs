@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Hosting;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Controllers;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;

@@ -5,7 +5,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Patterns;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Entities;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
@@ -15,7 +14,7 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.States;
-using Action = Quaneren.Presentation.Core.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Actions

@@ -3,7 +3,6 @@ using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Patterns;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Entities;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
@@ -15,7 +14,7 @@ using Quaneren.Presentation.Pattern.States;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Action = Quaneren.Presentation.Core.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

@@ -15,7 +15,6 @@ using System.Windows.Input;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
-    using Task = ActionTask;
 
     /// <summary>
     /// Commits an in-progress rotation about the selection's centroid when a modifier key or the

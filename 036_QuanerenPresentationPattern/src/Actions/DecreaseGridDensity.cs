@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
-    using Task = ActionTask;
 
     /// <summary>
     /// Alt with either minus key lowers the grid density by one step.

@@ -8,7 +8,6 @@ using System.Linq;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
-    using Task = ActionTask;
 
     /// <summary>
     /// Scrolling the wheel down makes radial or rotation snapping finer while such a state is

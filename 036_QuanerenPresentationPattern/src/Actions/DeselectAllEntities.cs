@@ -5,7 +5,6 @@ namespace Quaneren.Presentation.Pattern.Actions
     using Quaneren.Presentation.Core.Inputs;
     using Quaneren.Presentation.Core.Inputs.Profiles;
     using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
-    using Quaneren.Presentation.Pattern.Panels;
 
     /// <summary>
     /// Escape on key release clears the selection and refreshes the panel.

@@ -1,7 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Visuals;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
@@ -17,9 +15,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Input;
 
-using Action = Quaneren.Presentation.Core.Editors.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
 
 namespace Quaneren.Presentation.Pattern.Actions

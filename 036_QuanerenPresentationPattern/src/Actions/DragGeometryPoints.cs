@@ -1,5 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
@@ -9,7 +9,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Entities.Visuals;
 using Quaneren.Presentation.Pattern.States;
 
 using SharpDX;
@@ -21,7 +20,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Action = Quaneren.Presentation.Core.Editors.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
 
 namespace Quaneren.Presentation.Pattern.Actions

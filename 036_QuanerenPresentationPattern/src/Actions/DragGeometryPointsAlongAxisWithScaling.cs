@@ -7,7 +7,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Pattern.States;
 
-using EditingSource = Quaneren.Core.Events.Diagnostics.EditingSource;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

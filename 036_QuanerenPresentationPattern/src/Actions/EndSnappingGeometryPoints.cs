@@ -2,7 +2,6 @@ using Quaneren.Core.Entities;
 
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
@@ -10,7 +9,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Entities.Visuals;
 using Quaneren.Presentation.Pattern.States;
 
 using SharpDX;
@@ -21,7 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Action = Quaneren.Presentation.Core.Editors.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
 
 namespace Quaneren.Presentation.Pattern.Actions

@@ -1,7 +1,6 @@
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
@@ -19,7 +18,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Action = Quaneren.Presentation.Core.Editors.Action;
+using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
 
 namespace Quaneren.Presentation.Pattern.Actions

@@ -1,6 +1,7 @@
 namespace Quaneren.Presentation.Pattern.Actions
 {
     using System;
+    using Action = Quaneren.Presentation.Pattern.Action;
     using System.Collections.Generic;
     using System.Linq;
     using Quaneren.Core.Mathematics;

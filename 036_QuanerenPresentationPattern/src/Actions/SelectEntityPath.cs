@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;

@@ -25,7 +25,6 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using Core;
   using Quaneren.Core.Entities;
   using GalaSoft.MvvmLight.Command;
-  using Panels;
   using Pattern.States;
   using SharpDX;
   using Snapping;

@@ -15,7 +15,6 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using Core;
   using Core.ExtensionMethods;
   using Quaneren.Core.Entities;
-  using Helpers;
   using Pattern.States;
   using SharpDX;
   using Snapping;
@@ -128,7 +127,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         // A centre point snaps by cursor among all selected points; any other point snaps together
         // with its entities under Ctrl.
-        SnapControllerMode snapControllerMode = interactivePoint is CenterPoint ? GetCursorPointModeForCenterPoint(previousState) : new InteractivePointWithEntityMode(interactivePoint, entities, ModifierFlags.Control);
+        SnapControllerMode snapControllerMode = interactivePoint is CenterPoint ? GetCursorPointModeForCenterPoint(previousState) : new InteractivePointWithEntityMode(interactivePoint, entities, ModifierFlags.Ctrl);
         SnapController.Enable(snapControllerMode);
 
         Canvas.BeginBitmapRendering(GenerateBitmapOption.AllGridLinesAndError, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);

@@ -1,10 +1,8 @@
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Controllers;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Pattern.Routes;
 using Quaneren.Presentation.Pattern.Snapping;
 using Quaneren.Presentation.Pattern.States;
 using System.Linq;

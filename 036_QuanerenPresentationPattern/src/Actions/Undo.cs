@@ -2,7 +2,6 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using Core.Editors;
   using Core.Inputs;
   using Core.Inputs.Profiles.Keyboard;
-  using Core.Rendering.PanelContent;
   using System.Collections.Generic;
   using System.Windows.Input;
   using States;

@@ -6,7 +6,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Pattern.Actions.Reports;
 using Quaneren.Presentation.Pattern.Elements.Shared;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Core;

@@ -13,7 +13,6 @@ using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Actions.Reports;
 
 namespace Quaneren.Presentation.Pattern.Features
 {

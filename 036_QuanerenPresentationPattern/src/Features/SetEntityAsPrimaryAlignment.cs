@@ -6,7 +6,6 @@ using Quaneren.Presentation.Core.UndoRedo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Core.Entities.Trimming;
 using Quaneren.Presentation.Pattern.Properties;
 
 namespace Quaneren.Presentation.Pattern.Features

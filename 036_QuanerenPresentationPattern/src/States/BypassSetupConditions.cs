@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Pattern.Entities;
-using Quaneren.Presentation.Pattern.Rendering;
 
 namespace Quaneren.Presentation.Pattern.States
 {

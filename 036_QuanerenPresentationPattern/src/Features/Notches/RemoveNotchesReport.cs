@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Text;
-using Quaneren.Core.Delegates;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Presentation.Core.UndoRedo;

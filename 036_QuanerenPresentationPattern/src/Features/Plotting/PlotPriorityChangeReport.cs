@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System.Collections.Generic;
-using Quaneren.Core.Delegates;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Properties;
