@@ -23,6 +23,7 @@ using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Parameters;
 using Quaneren.Presentation.Core.Editors.States;
+using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;

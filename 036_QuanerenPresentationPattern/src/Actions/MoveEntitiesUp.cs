@@ -3,6 +3,7 @@ namespace Quaneren.Presentation.Pattern.Actions
     using System.Collections.Generic;
     using System.Windows.Input;
     using Quaneren.Presentation.Core.Editors;
+    using Quaneren.Presentation.Core.Inputs;
     using Quaneren.Presentation.Core.Inputs.Profiles;
     using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 

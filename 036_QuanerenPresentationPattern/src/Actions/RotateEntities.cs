@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             switch (RotateAbout)
             {
-                case RotateAbout.CenterOfPattern:
+                case RotateAbout.Center:
                     // Read the photo rotation before anything changes, so undo can restore this
                     // exact value and redo can apply it minus the step.
                     var photoRotation = BackgroundPhotoEditor.Rotation;
@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     return (entities, report);
                 // Each shape turns about its own centroid, so no shared pivot is passed and the
                 // background photo is left untouched.
-                case RotateAbout.EntityCentroid:
+                case RotateAbout.Centroid:
                     entities = oldEntities.Select(c => CommitRotatedEntitiesAboutCentroid.RotateEntity(c, radians)).ToReadOnly();
                     report = new CommitRotatedEntitiesAboutCentroidReport(oldEntities, Degrees);
 
@@ -119,7 +119,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         protected override double Degrees => 45;
 
-        protected override RotateAbout RotateAbout => RotateAbout.CenterOfPattern;
+        protected override RotateAbout RotateAbout => RotateAbout.Center;
     }
 
     public sealed class RotateEntities45CcwAboutCentroid : RotateEntities
@@ -142,7 +142,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.EntityCentroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
 	}
 
     public sealed class RotateEntities45CwAboutCenter : RotateEntities
@@ -162,7 +162,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.CenterOfPattern;
+		protected override RotateAbout RotateAbout => RotateAbout.Center;
 	}
 
     public sealed class RotateEntities45CwAboutCentroid : RotateEntities
@@ -183,7 +183,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.EntityCentroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
 	}
 
     public sealed class RotateEntities90CcwAboutCenter : RotateEntities
@@ -203,7 +203,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.CenterOfPattern;
+		protected override RotateAbout RotateAbout => RotateAbout.Center;
 	}
 
     public sealed class RotateEntities90CcwAboutCentroid : RotateEntities
@@ -224,7 +224,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.EntityCentroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
 	}
 
     public sealed class RotateEntities90CwAboutCenter : RotateEntities
@@ -244,7 +244,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.CenterOfPattern;
+		protected override RotateAbout RotateAbout => RotateAbout.Center;
 	}
 
     public sealed class RotateEntities90CwAboutCentroid : RotateEntities
@@ -265,6 +265,6 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.EntityCentroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
 	}
 }

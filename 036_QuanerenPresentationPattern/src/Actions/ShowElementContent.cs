@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
   /// Opens the properties panel for the element under the cursor; it does not take part in snapping
   /// or undo.
   /// </summary>
-  public sealed class ShowElementContent : Pattern.Actions.Action {
+  public sealed class ShowElementContent : Pattern.Action {
     public ShowElementContent(IEditor editor) : base(editor, false) {
     }
 

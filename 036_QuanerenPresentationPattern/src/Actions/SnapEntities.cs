@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
   /// Ctrl-drag of a geometry point snaps the whole selection. A bitmap of the selection is rendered
   /// first, and the drag preview then moves that bitmap instead of redrawing the shapes.
   /// </summary>
-  public sealed class SnapEntities : Pattern.Actions.Action {
+  public sealed class SnapEntities : Pattern.Action {
     public SnapEntities(IEditor editor) : base(editor, false) {
     }
 

@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
   /// Moves the snap target with the cursor while the editor is in the geometry-point snapping
   /// state.
   /// </summary>
-  public sealed class SnapGeometryPoints : Pattern.Actions.Action {
+  public sealed class SnapGeometryPoints : Pattern.Action {
     public SnapGeometryPoints(IEditor editor) : base(editor, false) {
     }
 

@@ -6,7 +6,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using System.Windows.Input;
   using States;
 
-  public sealed class Undo : Pattern.Actions.Action {
+  public sealed class Undo : Pattern.Action {
     public Undo(IEditor editor) : base(editor, false) {
     }
 
