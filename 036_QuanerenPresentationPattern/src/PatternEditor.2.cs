@@ -369,7 +369,7 @@ namespace Quaneren.Presentation.Pattern
 
         public void RestorePanelContentDockingState()
         {
-            // Unpinned needs no action. Any value outside the enum throws, so a new state must be
+            // None (not docked) needs no action. Any value outside the enum throws, so a new state must be
             // added here.
             switch (_panelContentDockingState)
             {
@@ -377,11 +377,11 @@ namespace Quaneren.Presentation.Pattern
                     DockPanelContent(_panelContentDockingSide);
                     break;
 
-                case PanelContentDockingState.Hidden:
+                case PanelContentDockingState.Hiding:
                     HidePanelContent(_panelContentDockingSide);
                     break;
 
-                case PanelContentDockingState.Unpinned:
+                case PanelContentDockingState.None:
                     break;
 
                 default:

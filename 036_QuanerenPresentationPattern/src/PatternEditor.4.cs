@@ -53,12 +53,12 @@ namespace Quaneren.Presentation.Pattern
 
             Data.ChangePerimeterTypeUndoData undoData, redoData;
 
-            if (perimeterType == PerimeterType.EndOnEnd)
+            if (perimeterType == PerimeterType.Box)
             {
                 // Switching to end-on-end swaps no entities, so both records carry empty lists and
                 // differ only in the target perimeter type.
-                undoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Continuous);
-                redoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.EndOnEnd);
+                undoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Derived);
+                redoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Box);
             }
             else
             {
@@ -103,8 +103,8 @@ namespace Quaneren.Presentation.Pattern
                 // The undo and redo records mirror each other: undo swaps the clockwise entities
                 // back to the undirected ones and restores end-on-end, redo applies the reverse.
                 // Both lists stay empty when the perimeter has no entities or none differ.
-                undoData = new Data.ChangePerimeterTypeUndoData(newEntities, oldEntities, PerimeterType.EndOnEnd);
-                redoData = new Data.ChangePerimeterTypeUndoData(oldEntities, newEntities, PerimeterType.Continuous);
+                undoData = new Data.ChangePerimeterTypeUndoData(newEntities, oldEntities, PerimeterType.Box);
+                redoData = new Data.ChangePerimeterTypeUndoData(oldEntities, newEntities, PerimeterType.Derived);
             }
 
             var report = new ChangePerimeterTypeReport(perimeterType);
@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Pattern
             EntityGroupResult =
                 EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.PerforationArea | CycleGroups.Contour);
 
-            if (EditingSource.EditablePattern.PerimeterType == PerimeterType.EndOnEnd)
+            if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Box)
             {
                 // If the perimeter type is end on end, we do not need to rebuild the entire pattern, just the perimeter.
                 // This has the benefit of faster time when updating entities

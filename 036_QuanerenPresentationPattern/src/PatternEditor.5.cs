@@ -246,7 +246,7 @@ namespace Quaneren.Presentation.Pattern
         {
             // A lone entity with a maximum perimeter uses its seam entity directly as the
             // perimeter. This skips perimeter path generation.
-            if (dataSource.Pattern.Entities.Count == 1 && dataSource.Pattern.PerimeterType == PerimeterType.Max)
+            if (dataSource.Pattern.Entities.Count == 1 && dataSource.Pattern.PerimeterType == PerimeterType.Derived)
             {
                 List<EntityVisual> seamVisuals = new List<EntityVisual>();
                 if (dataSource.Pattern.Entities[0] is ContinuousEntity { HasSeam: true } source)
@@ -293,7 +293,7 @@ namespace Quaneren.Presentation.Pattern
                         isSeamless = true;
                     }
 
-                    if (dataSource.Pattern.PerimeterType == PerimeterType.Exact)
+                    if (dataSource.Pattern.PerimeterType == PerimeterType.Derived)
                     {
                         var visual = BuildNonInteractiveVisual(dataSource, source, entity, PatternRenderingZOrders.Perimeter);
                         // In exact mode a piece is marked overlapping when it is itself a pattern

@@ -569,7 +569,7 @@ namespace Quaneren.Presentation.Pattern
             // The circle around the external point with the tangent length as its radius meets the
             // entity exactly at the tangent points. It is a temporary entity that is never added
             // to the drawing.
-            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.CounterClockwise), new Seam(new Layer(), 1, SeamStyle.Backstitch), new DynamicEntityCollection().AsReadOnly());
+            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.Counterclockwise), new Seam(new Layer(), 1, SeamStyle.Backstitch), new DynamicEntityCollection().AsReadOnly());
             var points = entity.GetIntersectionPoints(perpenticularCircle, GeometryTolerance);
             foreach (var point in points)
             {

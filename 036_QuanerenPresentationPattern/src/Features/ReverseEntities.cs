@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Pattern.Features
             }
             // With an open perimeter type and a closed perimeter, entities that form part of that
             // perimeter are excluded. Otherwise every continuous entity qualifies.
-            return editor.EditingSource.EditablePattern.PerimeterType != PerimeterType.Open || !editor.EntityGroupResult.PerimeterIsClosed ||
+            return editor.EditingSource.EditablePattern.PerimeterType != PerimeterType.Box || !editor.EntityGroupResult.PerimeterIsClosed ||
                    !editor.EntityGroupResult.Perimeter.Contains(continuousEntity);
         }
 

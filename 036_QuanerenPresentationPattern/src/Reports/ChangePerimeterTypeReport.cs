@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Pattern.Reports
         {
             Details = $"PerimeterType: {perimeterType}";
 
-            // Only Box and Elements have icons; any new perimeter type throws here until it is
+            // Only Box and Derived have icons; any new perimeter type throws here until it is
             // given one.
             switch (perimeterType)
             {
@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Pattern.Reports
                     ImageName = "PerimeterBox";
                     break;
 
-                case PerimeterType.Elements:
+                case PerimeterType.Derived:
                     ImageName = "PerimeterElements";
                     break;
 

@@ -176,7 +176,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             ClearRenderDescriptions();
 
             if (dataSource.Pattern == null ||
-                dataSource.Pattern.PerimeterType == PerimeterType.Open ||
+                dataSource.Pattern.PerimeterType == PerimeterType.Box ||
                 dataSource.EntityGroupResult.PerimeterIsClosed ||
                 !dataSource.EntityGroupResult.Perimeter.Any())
             {
@@ -204,7 +204,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
         /// </summary>
         public void ChangeStyleOnClosedPerimeter()
         {
-            if ((EditingSource.EditablePattern.PerimeterType == PerimeterType.Open) ||
+            if ((EditingSource.EditablePattern.PerimeterType == PerimeterType.Box) ||
                 EntityGroupResult == null ||
                 EntityGroupResult.PerimeterIsClosed)
             {
