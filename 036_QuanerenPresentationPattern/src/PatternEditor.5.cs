@@ -20,26 +20,16 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.Controls.VisualTools;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Navigation;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Rendering.Controls.Canvas;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Views;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Editors.Axillary.Setup;
-using Quaneren.Presentation.Pattern.Notching;
-using Quaneren.Presentation.Pattern.Operations.Checking;
-using Quaneren.Presentation.Pattern.Operations.Commit;
 using Quaneren.Presentation.Pattern.Parameters;
 using SharpDX.Direct2D1;
-using SoftwareConfiguration;
 using DashStyle = SharpDX.Direct2D1.DashStyle;
-using VisibilityMode = Quaneren.Presentation.Core.Editors.VisibilityMode;
 
 namespace Quaneren.Presentation.Pattern
 {
@@ -256,7 +246,7 @@ namespace Quaneren.Presentation.Pattern
         {
             // A lone entity with a maximum perimeter uses its seam entity directly as the
             // perimeter. This skips perimeter path generation.
-            if (dataSource.Pattern.Entities.Count == 1 && dataSource.Pattern.PerimeterType == PerimeterType.Max)
+            if (dataSource.Pattern.Entities.Count == 1 && dataSource.Pattern.PerimeterType == PerimeterType.Derived)
             {
                 List<EntityVisual> seamVisuals = new List<EntityVisual>();
                 if (dataSource.Pattern.Entities[0] is ContinuousEntity { HasSeam: true } source)
@@ -303,7 +293,7 @@ namespace Quaneren.Presentation.Pattern
                         isSeamless = true;
                     }
 
-                    if (dataSource.Pattern.PerimeterType == PerimeterType.Exact)
+                    if (dataSource.Pattern.PerimeterType == PerimeterType.Derived)
                     {
                         var visual = BuildNonInteractiveVisual(dataSource, source, entity, PatternRenderingZOrders.Perimeter);
                         // In exact mode a piece is marked overlapping when it is itself a pattern

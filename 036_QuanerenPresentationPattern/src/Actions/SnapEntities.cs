@@ -15,7 +15,6 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using Core;
   using Core.ExtensionMethods;
   using Quaneren.Core.Entities;
-  using Helpers;
   using Pattern.States;
   using SharpDX;
   using Snapping;
@@ -24,7 +23,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
   /// Ctrl-drag of a geometry point snaps the whole selection. A bitmap of the selection is rendered
   /// first, and the drag preview then moves that bitmap instead of redrawing the shapes.
   /// </summary>
-  public sealed class SnapEntities : Pattern.Actions.Action {
+  public sealed class SnapEntities : Pattern.Action {
     public SnapEntities(IEditor editor) : base(editor, false) {
     }
 
@@ -128,7 +127,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         // A centre point snaps by cursor among all selected points; any other point snaps together
         // with its entities under Ctrl.
-        SnapControllerMode snapControllerMode = interactivePoint is CenterPoint ? GetCursorPointModeForCenterPoint(previousState) : new InteractivePointWithEntityMode(interactivePoint, entities, ModifierFlags.Control);
+        SnapControllerMode snapControllerMode = interactivePoint is CenterPoint ? GetCursorPointModeForCenterPoint(previousState) : new InteractivePointWithEntityMode(interactivePoint, entities, ModifierFlags.Ctrl);
         SnapController.Enable(snapControllerMode);
 
         Canvas.BeginBitmapRendering(GenerateBitmapOption.AllGridLinesAndError, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
