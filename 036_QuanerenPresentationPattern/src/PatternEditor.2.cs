@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
 using Quaneren.Core;
-using Quaneren.Core.Compaction;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Exceptions;
 using Quaneren.Core.Geometry;
@@ -18,58 +17,32 @@ using Quaneren.Core.Imaging;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Slicer;
-using Quaneren.Old.Interfaces;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.DockingPanels.PanelServices;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Parameters;
 using Quaneren.Presentation.Core.Editors.States;
-using Quaneren.Presentation.Core.Editors.Subeditors;
-using Quaneren.Presentation.Core.Exceptions;
-using Quaneren.Presentation.Core.ExplorerTree.Items;
-using Quaneren.Presentation.Core.Extensions;
-using Quaneren.Presentation.Core.Helpers;
-using Quaneren.Presentation.Core.IO.Settings;
-using Quaneren.Presentation.Core.Markup;
+using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Ribbon;
-using Quaneren.Presentation.Core.UndoRedo.Services;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Commands;
 using Quaneren.Presentation.Pattern.Data;
 using Quaneren.Presentation.Pattern.Elements;
-using Quaneren.Presentation.Pattern.Helpers;
-using Quaneren.Presentation.Pattern.PatternResources;
 using Quaneren.Presentation.Pattern.Properties;
-using Quaneren.Presentation.Pattern.Resources;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Subeditors;
 using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Coordinates;
 using Quaneren.Presentation.Pattern.Tools.Creating;
-using Quaneren.Presentation.Pattern.Tools.CrossHatchGeneration;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Quaneren.Presentation.Pattern.Visuals;
 using GalaSoft.MvvmLight.Threading;
 using Point = System.Windows.Point;
 using Vector2 = SharpDX.Vector2;
 using SharpDX.Direct2D1;
-using Quaneren.Core.Messaging;
-using Quaneren.Presentation.Core.Messages;
-using Quaneren.Presentation.Core.Projects;
-using Quaneren.Presentation.Core.Resources;
-using Quaneren.Presentation.Pattern.Extensions;
-using Quaneren.Presentation.Pattern.Visuals.BackgroundPhotos;
-using Quaneren.Presentation.Pattern.DesignMetricsAnalysis;
-using Quaneren.Presentation.Pattern.DesignMetricsAnalysis.DesignOutcomes;
-using Quaneren.Presentation.Pattern.DesignMetricsAnalysis.Resources;
-using Quaneren.Presentation.Pattern.DesignMetricsAnalysis.Visuals.AnalysisVisuals;
 using MouseButton = System.Windows.Input.MouseButton;
 
 namespace Quaneren.Presentation.Pattern
@@ -396,7 +369,7 @@ namespace Quaneren.Presentation.Pattern
 
         public void RestorePanelContentDockingState()
         {
-            // Unpinned needs no action. Any value outside the enum throws, so a new state must be
+            // None (not docked) needs no action. Any value outside the enum throws, so a new state must be
             // added here.
             switch (_panelContentDockingState)
             {
@@ -404,11 +377,11 @@ namespace Quaneren.Presentation.Pattern
                     DockPanelContent(_panelContentDockingSide);
                     break;
 
-                case PanelContentDockingState.Hidden:
+                case PanelContentDockingState.Hiding:
                     HidePanelContent(_panelContentDockingSide);
                     break;
 
-                case PanelContentDockingState.Unpinned:
+                case PanelContentDockingState.None:
                     break;
 
                 default:

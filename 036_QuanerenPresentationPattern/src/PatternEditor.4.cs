@@ -8,83 +8,32 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xaml;
-using Annotations.Geometry.Shapes;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Assets;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.ExtendedProperties;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Constraints;
 using Quaneren.Core.Graphs;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Core.NonNestableAreas;
-using Quaneren.Core.Printing;
 using Quaneren.Core.Slicer;
 using Quaneren.Core.Tools;
-using Quaneren.Core.Validation;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Annotations;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.Settings;
-using Quaneren.Presentation.Core.Editors.Settings.Data;
-using Quaneren.Presentation.Core.Editors.Settings.Parameters;
-using Quaneren.Presentation.Core.Editors.Settings.Parameters.Periodicity;
-using Quaneren.Presentation.Core.Editors.Settings.Parameters.Size;
-using Quaneren.Presentation.Core.Editors.Settings.Parameters.Types;
-using Quaneren.Presentation.Core.EntityVisualDataStructure;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Rendering.Commands;
-using Quaneren.Presentation.Core.Rendering.Commands.Data;
-using Quaneren.Presentation.Core.Rendering.Data;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Parameters;
-using Quaneren.Presentation.Core.Styling.Messages;
 using Quaneren.Presentation.Core.Tools;
-using Quaneren.Presentation.Core.Tools.Data;
-using Quaneren.Presentation.Core.Tools.Projectors;
-using Quaneren.Presentation.Core.Tools.Projectors.IntegratedPerimeter;
-using Quaneren.Presentation.Core.Tools.Renderers;
-using Quaneren.Presentation.Core.Tools.Renderers.Parameters;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Data;
-using Quaneren.Presentation.Pattern.DataStructure;
-using Quaneren.Presentation.Pattern.Description;
-using Quaneren.Presentation.Pattern.Events;
 using Quaneren.Presentation.Pattern.Features;
-using Quaneren.Presentation.Pattern.Features.Communications;
-using Quaneren.Presentation.Pattern.Features.ConstraintBuilders;
-using Quaneren.Presentation.Pattern.Features.DistributionRules;
-using Quaneren.Presentation.Pattern.Features.LayerManager;
-using Quaneren.Presentation.Pattern.Features.MergeLoopAdtc;
-using Quaneren.Presentation.Pattern.Features.NonNestableArea;
-using Quaneren.Presentation.Pattern.Features.PerimeterEditor;
-using Quaneren.Presentation.Pattern.Features.PerimeterEditor.Toolpaths;
-using Quaneren.Presentation.Pattern.Features.PerimeterPrinter;
-using Quaneren.Presentation.Pattern.Features.PointInspector;
-using Quaneren.Presentation.Pattern.Features.RevisionManager;
-using Quaneren.Presentation.Pattern.Features.RoundDistributions;
-using Quaneren.Presentation.Pattern.Features.ShortenE2e;
-using Quaneren.Presentation.Pattern.Features.SoloPatternEdit;
-using Quaneren.Presentation.Pattern.Features.YarnPathGenerator;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Parameters.Dialogs;
-using Quaneren.Presentation.Pattern.Parameters.Messages;
-using Quaneren.Presentation.Pattern.Parameters.Snap;
-using Quaneren.Presentation.Pattern.Parameters.Strings;
-using Quaneren.Presentation.Pattern.PropertyGrid;
 using Quaneren.Presentation.Pattern.Reports;
-using Quaneren.Presentation.Pattern.RuleBuilders;
-using Quaneren.Presentation.Pattern.SelectedObjects;
-using Quaneren.Presentation.Pattern.Slicer;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
-using AssemblyResourceExtension = Quaneren.Presentation.Core.AssemblyResourceExtension;
 using Canvas = Quaneren.Presentation.Core.Rendering.Canvas;
-using InterpolationMode = Quaneren.Core.Tools.InterpolationMode;
 using OperationReport = Quaneren.Presentation.Core.UndoRedo.OperationReport;
 using Size = System.Windows.Size;
 
@@ -104,12 +53,12 @@ namespace Quaneren.Presentation.Pattern
 
             Data.ChangePerimeterTypeUndoData undoData, redoData;
 
-            if (perimeterType == PerimeterType.EndOnEnd)
+            if (perimeterType == PerimeterType.Box)
             {
                 // Switching to end-on-end swaps no entities, so both records carry empty lists and
                 // differ only in the target perimeter type.
-                undoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Continuous);
-                redoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.EndOnEnd);
+                undoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Derived);
+                redoData = new Data.ChangePerimeterTypeUndoData(new List<Entity>().AsReadOnly(), new List<Entity>().AsReadOnly(), PerimeterType.Box);
             }
             else
             {
@@ -154,8 +103,8 @@ namespace Quaneren.Presentation.Pattern
                 // The undo and redo records mirror each other: undo swaps the clockwise entities
                 // back to the undirected ones and restores end-on-end, redo applies the reverse.
                 // Both lists stay empty when the perimeter has no entities or none differ.
-                undoData = new Data.ChangePerimeterTypeUndoData(newEntities, oldEntities, PerimeterType.EndOnEnd);
-                redoData = new Data.ChangePerimeterTypeUndoData(oldEntities, newEntities, PerimeterType.Continuous);
+                undoData = new Data.ChangePerimeterTypeUndoData(newEntities, oldEntities, PerimeterType.Box);
+                redoData = new Data.ChangePerimeterTypeUndoData(oldEntities, newEntities, PerimeterType.Derived);
             }
 
             var report = new ChangePerimeterTypeReport(perimeterType);
@@ -203,7 +152,7 @@ namespace Quaneren.Presentation.Pattern
             EntityGroupResult =
                 EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.PerforationArea | CycleGroups.Contour);
 
-            if (EditingSource.EditablePattern.PerimeterType == PerimeterType.EndOnEnd)
+            if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Box)
             {
                 // If the perimeter type is end on end, we do not need to rebuild the entire pattern, just the perimeter.
                 // This has the benefit of faster time when updating entities
