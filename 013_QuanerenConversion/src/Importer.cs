@@ -91,7 +91,7 @@ namespace Quaneren.Conversion
             if (!reader.MaterialTemplates.Any())
             {
                 var instances = materialTemplates.Select(t => new RollInstance(t, new PositiveDouble(materialLength), new FlawCollection())).ToList();
-                var nests = instances.Select(i => new Nest(i, new List<Pattern.Copy>(), Resources.Default)).ToList();
+                var nests = instances.Select(i => new Nest(i, new List<Copy>(), Resources.Default)).ToList();
 
                 reader.MaterialTemplates.AddRange(materialTemplates);
                 reader.MaterialInstances.AddRange(instances);
@@ -388,7 +388,7 @@ namespace Quaneren.Conversion
                 instances.Add(instance);
                 // Each material gets its own empty nest, named after the material. The first one
                 // becomes current, so MaterialNames being non-empty is what keeps First() valid.
-                var nest = new Nest(instance, new List<Pattern.Copy>(), materialName);
+                var nest = new Nest(instance, new List<Copy>(), materialName);
                 nests.Add(nest);
             }
 
@@ -447,7 +447,7 @@ namespace Quaneren.Conversion
                 .Select(t => new RollInstance(t, new PositiveDouble(materialLength), new FlawCollection()))
                 .ToList();
 
-            var nests = materialInstances.Select(i => new Nest(i, new List<Pattern.Copy>(), Resources.Default)).ToList();
+            var nests = materialInstances.Select(i => new Nest(i, new List<Copy>(), Resources.Default)).ToList();
             RollInstance material = materialInstances.First();
             var spacing = material.EdgeSpacing;
             var nestIsInMaterialBounds = true;
@@ -469,7 +469,7 @@ namespace Quaneren.Conversion
                 }
             }
 
-            var copies = new List<Pattern.Copy>();
+            var copies = new List<Copy>();
             var nest = nests.First();
             if (nestIsInMaterialBounds)
             {
@@ -485,7 +485,7 @@ namespace Quaneren.Conversion
 
                 // Every piece gets the same offset, so the pieces keep their positions relative to
                 // each other as read from the file.
-                copies.AddRange(patterns.Select(pattern => new Pattern.Copy(pattern, pattern.Location + offsetPoint)));
+                copies.AddRange(patterns.Select(pattern => new Copy(pattern, pattern.Location + offsetPoint)));
 
                 nest = new Nest(material, copies, Resources.AllPatterns);
                 // The first nest, which belongs to the first roll, is replaced by the nest holding
@@ -510,7 +510,7 @@ namespace Quaneren.Conversion
                 .Select(t => new RollInstance(t, new PositiveDouble(materialLength), new FlawCollection()))
                 .ToList();
 
-            var nests = materialInstances.Select(i => new Nest(i, new List<Pattern.Copy>(), Resources.Default)).ToList();
+            var nests = materialInstances.Select(i => new Nest(i, new List<Copy>(), Resources.Default)).ToList();
 
             return new PresentationProject(patterns,
                 new MaterialCollection(materialTemplates, materialInstances),

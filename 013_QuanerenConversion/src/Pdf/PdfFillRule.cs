@@ -5,7 +5,7 @@ namespace Quaneren.Conversion.Pdf
 	/// </summary>
 	public enum PdfFillRule
 	{
-		NonZero,
+		Nonzero,
 		EvenOdd
 	}
 }

@@ -119,7 +119,7 @@ namespace Quaneren.Conversion.Project
             {
                 // The image is rendered before the archive is opened, so a rendering failure never
                 // touches the file.
-                var bitmapSource = project.GetBitmapSource(imageSize, toolCollectionSource, nestSettings);
+                var bitmapSource = ProjectUtilities.GetBitmapSource(project, imageSize, toolCollectionSource, nestSettings);
 
                 using (var archive = ZipFile.Open(fileName, ZipArchiveMode.Update))
                 {

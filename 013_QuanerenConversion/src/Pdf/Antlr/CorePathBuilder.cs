@@ -286,7 +286,7 @@ namespace Quaneren.Conversion.Pdf.Antlr
                 var otherEntitiesFiducial = otherEntities.Where(FiducialLayer.IsUnsupportedEntityWithFiducialLayer).ToList();
                 // Fiducial entities of an unsupported type are replaced by their fiducial form.
                 otherEntities.RemoveAll(otherEntitiesFiducial.Contains);
-                otherEntities.AddRange(otherEntitiesFiducial.Select(entity => FiducialLayer.SetEntityAsFiducial(entity)));
+                otherEntities.AddRange(otherEntitiesFiducial.Select(entity => FiducialLayer.SetEntityAsFiducial(entity, true)));
 
                 return otherEntities;
             }
@@ -296,7 +296,7 @@ namespace Quaneren.Conversion.Pdf.Antlr
             {
                 if (FiducialLayer.IsUnsupportedEntityWithFiducialLayer(entity))
                 {
-                    updatedEntities.Add(FiducialLayer.SetEntityAsFiducial(entity));
+                    updatedEntities.Add(FiducialLayer.SetEntityAsFiducial(entity, true));
                 }
                 else
                 {
