@@ -41,6 +41,30 @@ namespace Quaneren.Presentation.Core
         }
 
         /// <summary>
+        /// Device-independent units to the screen's own pixels; for example, 1000 at scale 1.25
+        /// becomes 1250.
+        /// </summary>
+        public static double ToNativeWidth(double width, DpiScale dpiScale)
+        {
+            return width * dpiScale.DpiScaleX;
+        }
+
+        public static double ToNativeHeight(double height, DpiScale dpiScale)
+        {
+            return height * dpiScale.DpiScaleY;
+        }
+
+        public static double ToNativeXLocation(double x, DpiScale dpiScale)
+        {
+            return x * dpiScale.DpiScaleX;
+        }
+
+        public static double ToNativeYLocation(double y, DpiScale dpiScale)
+        {
+            return y * dpiScale.DpiScaleY;
+        }
+
+        /// <summary>
         /// Fits the window now, or once it has loaded.
         /// </summary>
         public void SetWindowSize()

@@ -283,7 +283,7 @@ namespace Quaneren.Presentation.Core.Editors
             }
 
             // The result is normalized into a full-turn range.
-            return angle.ConstrainAngle(typical360: true);
+            return angle.ConstrainAngle(isRadians: true);
         }
     }
 }

@@ -32,9 +32,9 @@ namespace Quaneren.Presentation.Core.Editors
       {
         switch (fillStyle)
         {
-          case PatternFillColorStyle.Transparent:
+          case PatternFillColorStyle.None:
             return brushes.Common[ProjectBrush.Transparent];
-          case PatternFillColorStyle.CustomColor:
+          case PatternFillColorStyle.Custom:
             if (!isStriped)
             {
               return brushes.Custom[fillColor];
@@ -58,7 +58,7 @@ namespace Quaneren.Presentation.Core.Editors
               var fillStyleBackup = pattern.PatternFillColorStyle;
               if (fillStyleBackup == PatternFillColorStyle.Material)
               {
-                fillStyleBackup = PatternFillColorStyle.CustomColor;
+                fillStyleBackup = PatternFillColorStyle.Custom;
               }
 
               return GetFillBrushIndex(fillStyleBackup, pattern.PatternFillStriped, pattern.PatternFillColor);
@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Core.Editors
       var cutAndNestedCopyCount = project.GetCutAndNestedCopyCount(pattern, nestSettings.CutCopyRestrictionCondition);
       var quotaCount = pattern.Constraints.Quota.TotalQuota;
 
-      if (cutAndNestedCopyCount >= quotaCount && pattern.QuotaFillColorStyle != PatternFillColorStyle.Transparent)
+      if (cutAndNestedCopyCount >= quotaCount && pattern.QuotaFillColorStyle != PatternFillColorStyle.None)
       {
         return GetFillBrushIndex(pattern.QuotaFillColorStyle, pattern.QuotaFillStriped, pattern.QuotaFillColor);
       }
@@ -140,7 +140,7 @@ namespace Quaneren.Presentation.Core.Editors
 
           // A real outline is drawn only for a non-empty perimeter of perimeter type; anything
           // else falls back to the nesting box.
-          if (perimeterResult.Perimeter.Any() && pattern.PerimeterType == PerimeterType.Perimeter)
+          if (perimeterResult.Perimeter.Any() && pattern.PerimeterType == PerimeterType.Derived)
           {
             renderDescriptions.AddRange(VisualBuilder.BuildPerimeterRenderDescriptions(perimeterResult, fillBrush, -1, false, transform));
           }

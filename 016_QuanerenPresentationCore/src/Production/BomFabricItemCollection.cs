@@ -52,11 +52,11 @@ namespace Quaneren.Presentation.Core.Production
         {
             switch (unit)
             {
-                case MaterialUnit.Yards:
+                case MaterialUnit.LinearYards:
                     return Resources.BomUnitStringYards;
                 case MaterialUnit.SquareYards:
                     return Resources.BomUnitStringSquareYards;
-                case MaterialUnit.Meters:
+                case MaterialUnit.LinearMeters:
                     return Resources.BomUnitStringMeters;
                 case MaterialUnit.SquareMeters:
                     return Resources.BomUnitStringSquareMeters;

@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 		private static AlternateElement GetPrimitivesAlternateElementLevel1(RectangleF bounds, float height, Matrix3x2 transform) {
 			// The box is drawn in the same transform as the full geometry so the outline lands
 			// where the primitives would be.
-			var primitive = new RectangleElement(bounds: bounds, transform: transform);
+			var primitive = new RectangleElement(rectangle: bounds, transform: transform);
 			var threshold = TextBuilder.AlternateElementLevel1 / height;
 			return new AlternateElement(primitive, threshold);
 		}
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 
 			// The group is wrapped once in the view transform, so individual geometries stay in
 			// entity coordinates.
-			var renderElement = new GeometryElement(geometry: new SharpDX.Direct2D1.TransformedGeometry(ResourceManager.Direct2DFactory, geometryGroup, builder.Transform), brushIndex: builder.GetBrushIndex(entity));
+			var renderElement = new GeometryElement(geometry: new SharpDX.Direct2D1.TransformedGeometry(ResourceManager.Direct2DFactory, geometryGroup, builder.Transform), brush: builder.GetBrushIndex(entity));
 			var alternateRenderings = BuildAlternateElementsForPrimitives(entity, builder.Transform);
 
 			return new RenderDescription(renderElement, alternateRenderings) { ZOrder = zOrder };
@@ -77,7 +77,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 			var geometries = entity.AbsolutePrimitives.Select(e => GeometryBuilders.Get(e, toolMap, Matrix3x2.Identity)).ToArray();
 			var geometryGroup = new D2DGeometryGroup(ResourceManager.Direct2DFactory, SharpDX.Direct2D1.FillMode.Winding, geometries);
 
-			var renderElement = new GeometryElement(geometry: new SharpDX.Direct2D1.TransformedGeometry(ResourceManager.Direct2DFactory, geometryGroup, transform), brushIndex: brushIndex);
+			var renderElement = new GeometryElement(geometry: new SharpDX.Direct2D1.TransformedGeometry(ResourceManager.Direct2DFactory, geometryGroup, transform), brush: brushIndex);
 			var alternateRenderings = buildAlternateElements ? BuildAlternateElementsForPrimitives(entity, transform) : null;
 
 			return new RenderDescription(renderElement, alternateRenderings) { IsVisible = isVisible, ZOrder = zOrder };
@@ -103,12 +103,12 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 		public static IEnumerable<RenderDescription> Make(IVisualBuilder builder, Quaneren.Core.Entities.BarcodeEntity entity, int zOrder, float opacity = 1.0f) {
 
 			// Compute bitmap from qr code string data
-			var qrBitmap = BarcodeImageUtility.GenerateQrCodeBitmap(entity.Text);
+			var qrBitmap = BarcodeImageUtility.GenerateQrCodeBitmap(entity.Text, false);
 			// The generated bitmap is turned 180 degrees and mirrored horizontally before upload,
 			// which nets a vertical flip; dropping this would show the code upside down.
 			qrBitmap.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
 
-			var bitmap = new WICBitmap(ResourceManager.ImagingFactory, qrBitmap, WICBitmapAlphaChannelOption.UsePremultipliedAlpha);
+			var bitmap = qrBitmap.ToWicBitmap();
 
 			var height = (float)entity.Height;
 			var center = entity.Center.ToVector2();
@@ -122,11 +122,11 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 			// The constructor opacity is overwritten by the initializer, so the opacity argument
 			// of this method is the one that applies.
 			var renderElement = new BitmapElement(
-					bitmap: bitmap,
+					wicBitmap: bitmap,
 					opacity: 1.0f,
-					viewMatrix: builder.Transform,
-					entityMatrix: transform,
-					destinationRect: dest
+					transform: builder.Transform,
+					displacementTransform: transform,
+					destinationRectangle: dest
 				) {
 				Opacity = opacity
 			};
@@ -152,10 +152,10 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 		) {
 			// Same bitmap steps as the builder overload, but the view matrix, brush and tool map
 			// come from the caller.
-			var qrBitmap = BarcodeImageUtility.GenerateQrCodeBitmap(entity.Text);
+			var qrBitmap = BarcodeImageUtility.GenerateQrCodeBitmap(entity.Text, false);
 			qrBitmap.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
 
-			var bitmap = new WICBitmap(ResourceManager.ImagingFactory, qrBitmap, WICBitmapAlphaChannelOption.UsePremultipliedAlpha);
+			var bitmap = qrBitmap.ToWicBitmap();
 
 			var height = (float)entity.Height;
 			var center = entity.Center.ToVector2();
@@ -166,11 +166,11 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 			var rotation = Matrix3x2.Translation(-center) * Matrix3x2.Rotation((float)entity.Rotation) * Matrix3x2.Translation(center);
 
 			var renderElement = new BitmapElement(
-					bitmap: bitmap,
+					wicBitmap: bitmap,
 					opacity: 1.0f,
-					viewMatrix: transform,
-					entityMatrix: rotation,
-					destinationRect: dest
+					transform: transform,
+					displacementTransform: rotation,
+					destinationRectangle: dest
 				) {
 				Opacity = opacity
 			};

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders {
 		private static AlternateElement GetAlternateElementLevel1(FontEntity entity, Matrix3x2 transform) {
 
 			// At this level only a bounding box of the entity is going to be rendered
-			var primitive = new RectangleElement(bounds: entity.GetBounds().ToRectangleF(), transform: transform);
+			var primitive = new RectangleElement(rectangle: entity.GetBounds().ToRectangleF(), transform: transform);
 			// Level 1 is 10 over height against 1.5 over height for level 0, so the box appears
 			// across a wide range before the text is skipped.
 			var threshold = AlternateElementLevel1 / (float)entity.Height;

@@ -21,7 +21,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         /// <summary>
         /// Creates a new instance of the <see cref="AlternateElement"/> class.
         /// </summary>
-        public AlternateElement(RenderElement element, float scaleFactorLevel, LogicComparison scaleFactorComparison)
+        public AlternateElement(RenderElement element, float scaleFactorLevel, LogicComparison scaleFactorComparison = LogicComparison.LessThanOrEqual)
         {
             Element = element;
             ScaleFactorLevel = scaleFactorLevel;

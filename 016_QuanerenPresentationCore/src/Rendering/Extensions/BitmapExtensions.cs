@@ -40,5 +40,23 @@ namespace Quaneren.Presentation.Core.Rendering.Extensions
             return SharpDX.WIC.Bitmap.New(ResourceManager.ImagingFactory, bitmapImage.PixelWidth, bitmapImage.PixelHeight,
                 ImageRenderer.PixelTarget.BitmapPixelFormat, pixels, stride);
         }
+
+        /// <summary>
+        /// WIC copies the premultiplied pixels of the locked GDI+ bitmap.
+        /// </summary>
+        public static SharpDX.WIC.Bitmap ToWicBitmap(this System.Drawing.Bitmap bitmap)
+        {
+            var data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+            try
+            {
+                return new SharpDX.WIC.Bitmap(ResourceManager.ImagingFactory, bitmap.Width, bitmap.Height,
+                    SharpDX.WIC.PixelFormat.Format32bppPBGRA, new SharpDX.DataRectangle(data.Scan0, data.Stride), data.Stride * bitmap.Height);
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+        }
     }
 }
