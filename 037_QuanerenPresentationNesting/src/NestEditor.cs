@@ -9,23 +9,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Quaneren.Core.CallabexDiscovery;
-using Quaneren.Core.Editors;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Gems.Cutting;
-using Quaneren.Core.Gems.Nesting;
-using Quaneren.Core.Gems.Nesting.Events;
-using Quaneren.Core.Toolkit;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Imaging;
-using Quaneren.Presentation.Core.Editors.Infotips;
 using Quaneren.Presentation.Core.Editors.Parameters;
 using Quaneren.Presentation.Core.Editors.States;
-using Quaneren.Presentation.Core.Geometry;
-using Quaneren.Presentation.Core.Input;
-using Quaneren.Presentation.Core.Masks;
-using Quaneren.Presentation.Core.Nesting;
 using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Parameters;
@@ -69,7 +59,7 @@ namespace Quaneren.Presentation.Nesting
             new PropertyMetadata(null));
 
         public static readonly DependencyProperty RendererOptionProperty = DependencyProperty.Register("RendererOption", typeof(RendererOption),     typeof(NestEditor), 
-            new PropertyMetadata(RendererOption.SoftwarePlusHardware));
+            new PropertyMetadata(RendererOption.Surface));
 
         public static readonly DependencyProperty EnableGeometrySmoothingProperty = DependencyProperty.Register("EnableGeometrySmoothing", typeof(bool), typeof(NestEditor),
             new PropertyMetadata(true));

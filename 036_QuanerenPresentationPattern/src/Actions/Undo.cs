@@ -2,12 +2,11 @@ namespace Quaneren.Presentation.Pattern.Actions {
   using Core.Editors;
   using Core.Inputs;
   using Core.Inputs.Profiles.Keyboard;
-  using Core.Rendering.PanelContent;
   using System.Collections.Generic;
   using System.Windows.Input;
   using States;
 
-  public sealed class Undo : Pattern.Actions.Action {
+  public sealed class Undo : Pattern.Action {
     public Undo(IEditor editor) : base(editor, false) {
     }
 
