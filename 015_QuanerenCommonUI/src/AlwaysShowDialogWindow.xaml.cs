@@ -32,7 +32,7 @@ namespace Quaneren.Common.UI
                 _ => "Help",
             };
 
-            Icon = BindImageExtension.Get(tempType, 16, 16) as ImageSource;
+            Icon = BindImageExtension.Get(tempType, 16, 16, null) as ImageSource;
         }
 
         /// <summary>

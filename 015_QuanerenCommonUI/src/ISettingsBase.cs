@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Quaneren.Common.UI
 {
-    public interface ISettingsBase
+    public interface ISettingsBase : Quaneren.Core.ISettingsBase
     {
         // Main Window
         Size MainWindowSize { get; set; }

@@ -293,7 +293,7 @@ namespace Quaneren.Common.UI
             }
         }
 
-        public string ApplicationName=> Assembly.GetEntryAssembly().GetAttribute<AssemblyTitleAttribute>().Title;
+        public string ApplicationName=> Assembly.GetEntryAssembly().GetCustomAttribute<AssemblyTitleAttribute>().Title;
 
         public string LocationHeader => _selectedServerNameItem.ServerName == "." ? Resources.MaterialLibraryOnLocal : Resources.MaterialLibraryOn + " " + ServerName;
 
@@ -365,7 +365,7 @@ namespace Quaneren.Common.UI
                     case ServerConnectionState.Connected:
                         ConnectionStatus = Presentation.Core.Properties.Resources.Connected;
                         break;
-                    case ServerConnectionState.Buggin:
+                    case ServerConnectionState.FailingConnection:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(value), value, null);
@@ -404,7 +404,7 @@ namespace Quaneren.Common.UI
             }
             // A pending start attempt is abandoned first, so ConnectToServer sees the Disconnected
             // state that CanConnectToServer needs.
-            if ((ConnectionState == ServerConnectionState.Buggin) || (ConnectionState == ServerConnectionState.Connecting))
+            if ((ConnectionState == ServerConnectionState.FailingConnection) || (ConnectionState == ServerConnectionState.Connecting))
             {
                 CleanupServerStarter();
                 ConnectionState = ServerConnectionState.Disconnected;
@@ -699,7 +699,7 @@ namespace Quaneren.Common.UI
             // the Buggin case in the ConnectionState setter leaves ConnectionStatus alone.
             if (ConnectionState == ServerConnectionState.Connecting)
             {
-                ConnectionState = ServerConnectionState.Buggin;
+                ConnectionState = ServerConnectionState.FailingConnection;
             }
 
             // Stop for good when the failure result cannot be retried, or when
@@ -1024,7 +1024,7 @@ namespace Quaneren.Common.UI
                         return "Cancel";
                     case ServerConnectionState.Connected:
                         return "Cancel";
-                    case ServerConnectionState.Buggin:
+                    case ServerConnectionState.FailingConnection:
                         return "Cancel";
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -1078,7 +1078,7 @@ namespace Quaneren.Common.UI
                         return Presentation.Core.Properties.Resources.Cancel;
                     case ServerConnectionState.Connected:
                         return DisconnectTitle;
-                    case ServerConnectionState.Buggin:
+                    case ServerConnectionState.FailingConnection:
                         return Presentation.Core.Properties.Resources.Cancel;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -1098,7 +1098,7 @@ namespace Quaneren.Common.UI
                         return CancelConnectingDescription;
                     case ServerConnectionState.Connected:
                         return DisconnectDescription;
-                    case ServerConnectionState.Buggin:
+                    case ServerConnectionState.FailingConnection:
                         return CancelConnectingDescription;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -1131,7 +1131,7 @@ namespace Quaneren.Common.UI
                     }
                     DisconnectFromServer();
                     break;
-                case ServerConnectionState.Buggin:
+                case ServerConnectionState.FailingConnection:
                     CleanupServerStarter();
                     ConnectionState = ServerConnectionState.Disconnected;
                     ConnectionFailed?.Invoke(this, new NewServerResultsEventArgs(new NewServerResultsData()));

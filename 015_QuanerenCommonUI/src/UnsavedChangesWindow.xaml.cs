@@ -65,9 +65,9 @@ namespace Quaneren.Common.UI
             // the check box is collapsed and DoForAllItems stays at its default of false.
             MultipleItems = multipleItems;
 
-            SaveDescription = string.Format(Resources.SaveDescription, item);
-            DontSaveDescription = string.Format(Resources.DontSaveDescription, item);
-            CancelDescription = string.Format(Resources.CancelDescription, item);
+            SaveDescription = string.Format(Presentation.Core.Properties.Resources.SaveDescription, item);
+            DontSaveDescription = string.Format(Presentation.Core.Properties.Resources.DontSaveDescription, item);
+            CancelDescription = string.Format(Presentation.Core.Properties.Resources.CancelDescription, item);
 
             DoForAllLabel = string.Format(Common.UI.Properties.Resources.DoForAllItems, item);
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using Quaneren.Common.UI.About.Diagnostics;
 using Quaneren.Common.UI.CadShotMobile;
+using Quaneren.Common.UI.Help;
 using Quaneren.Common.UI.Security;
 using Quaneren.Common.UI.Updates;
 using Quaneren.Core;
@@ -222,11 +223,11 @@ namespace Quaneren.Common.UI.CadShot
 				// when the destination file already exists.
 				FileUtilities.DeleteFileAndWait( destinationFilePath, true );
 				ZipFile.CreateFromDirectory( CadShotMobileConstants.EngineCustomCalibrationPath, destinationFilePath );
-				UniformMessageBox.ShowInformation( string.Format( CadShotResources.CalibrationPackageSuccess, CalibrationFileName ), CadShotResources.CadShotMobile );
+				UniformMessageBox.ShowInformation( string.Format( CadShotResources.CalibrationPackageSuccess, CalibrationFileName ) );
 			}
 			catch
 			{
-				UniformMessageBox.ShowError( CadShotResources.CalibrationPackageFailed, CadShotResources.CadShotMobile, System.Windows.MessageBoxButton.OK );
+				UniformMessageBox.ShowError( CadShotResources.CalibrationPackageFailed, System.Windows.MessageBoxButton.OK );
 			}
 		}
 
@@ -264,7 +265,7 @@ namespace Quaneren.Common.UI.CadShot
 
 			if ( string.IsNullOrEmpty( serverPath ) )
 			{
-				UniformMessageBox.ShowError( string.Format( CadShotResources.CalibrationImageNotFound, CalibrationImageFileName ), CadShotResources.CadShotMobile, System.Windows.MessageBoxButton.OK );
+				UniformMessageBox.ShowError( string.Format( CadShotResources.CalibrationImageNotFound, CalibrationImageFileName ), System.Windows.MessageBoxButton.OK );
 				return;
 			}
 
@@ -277,7 +278,7 @@ namespace Quaneren.Common.UI.CadShot
 		{
 			// The request is queued on the UI dispatcher, so the command returns before it is
 			// sent.
-			Application.Current.Dispatcher?.BeginInvoke( new Action( () => CadShotMobileServerUtility.SendRestartServerRequest() ) );
+			Application.Current.Dispatcher?.BeginInvoke( new Action( () => CadShotMobileServerUtility.SendRestartServerRequest( true ) ) );
 		}
 
 		private void UnlockApplied( object sender, EventArgs e )

@@ -1,3 +1,4 @@
+using Quaneren.Common.UI.CadShot;
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Presentation.Core;
@@ -45,6 +46,16 @@ namespace Quaneren.Common.UI.CadShotMobile
             return SendServerRequest(displaySuccess, displayFailure, CadShotMobileConstants.ServerRestartHttpCommand,
                                     Resources.CadShotMobileServerRestartSuccess, Resources.CadShotMobileServerRestartFailedNotFound,
                                     Resources.CadShotMobileServerRestartFailed);
+        }
+
+        /// <summary>
+        /// Asks the server to load the unlock again, after the licence changed here.
+        /// </summary>
+        public static bool SendReloadUnlockRequest(bool displaySuccess = false, bool displayFailure = false)
+        {
+            return SendServerRequest(displaySuccess, displayFailure, CadShotMobileConstants.ServerLoadUnlockHttpCommand,
+                                    CadShotResources.ServerLoadUnlockSuccess, CadShotResources.CadShotServerNotRunning,
+                                    CadShotResources.CadShotServerNotRunning);
         }
 
         /// <summary>
@@ -117,6 +128,7 @@ namespace Quaneren.Common.UI.CadShotMobile
         public const string Port = "9594";
 
         public const string ServerRestartHttpCommand = "Restart";
+        public const string ServerLoadUnlockHttpCommand = "LoadUnlock";
 
         public const string CadShotMobileName = "CadShotMobile";
         public const string PictureCache = "PictureCache";

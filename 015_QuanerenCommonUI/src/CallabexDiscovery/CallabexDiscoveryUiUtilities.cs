@@ -167,7 +167,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
                         if (!device.DeviceHasBeenFound)
                         {
                             var foundDevice = device as CallabexUdpDevice;
-                            foundDevice = CallabexDiscoveryHelpers.FindCallabexDevice(foundDevice, cancelToken);
+                            foundDevice = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexUdpDevice>(foundDevice, cancelToken);
                             if (foundDevice == null || cancelToken.IsCancellationRequested)
                             {
                                 return uint.MaxValue;
@@ -200,7 +200,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
                             }
                         }
 
-                        if ((device.SearchType & ~CallabexDiscoveryConstants.DiscoveryDeviceType.Projector) == 0)
+                        if ((device.SearchType & ~CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector) == 0)
                         {
                             // No need to query health status if this device by itself does not have any health status issues.
                             return 0;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Quaneren.Common.UI.Properties;
+using Quaneren.Common.UI.WizardFramework.Navigation;
 using Quaneren.Common.UI.WizardFramework;
 using System.Windows;
 using Quaneren.Core.CallabexDiscovery;
@@ -107,22 +108,22 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 			{
 				switch (CallabexDiscoveryDeviceType)
 				{
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision:
 						return VisionSystemDevice.DeviceTypeString;
 
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.Projector:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector:
 						return ProjectorController.DeviceTypeString;
 
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.VisionProjector:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision | CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector:
 						return VisionProjectorController.DeviceTypeString;
 
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.SmrtScreen:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexSmrtScreen:
 						return SmrtScreenDevice.DeviceTypeString;
 
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.TableController:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController:
 						return CallabexTableController.DeviceTypeString;
 
-					case CallabexDiscoveryConstants.DiscoveryDeviceType.MotionController:
+					case CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexMotionController:
 						return CallabexMotionController.DeviceTypeString;
 
 					default:

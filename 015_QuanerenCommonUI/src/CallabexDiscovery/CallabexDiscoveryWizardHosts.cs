@@ -28,42 +28,42 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 	{
 		public override string DeviceType => VisionSystemDevice.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision;
 	}
 
 	public sealed class VisionProjectorCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => VisionProjectorController.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.VisionProjector;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision | CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector;
 	}
 
 	public sealed class ProjectorCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => ProjectorController.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.Projector;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector;
 	}
 
 	public sealed class SmrtScreenCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => SmrtScreenDevice.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.SmrtScreen;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexSmrtScreen;
 	}
 
 	public sealed class TableControllerCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => CallabexTableController.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.TableController;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController;
 	}
 
 	public sealed class MotionControllerCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => CallabexMotionController.DeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.MotionController;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexMotionController;
 	}
 
 	/// <summary>
@@ -73,13 +73,13 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 	{
 		public override string DeviceType => "Kinematix Table & Motion Controllers";
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.TableController | CallabexDiscoveryConstants.DiscoveryDeviceType.MotionController;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController | CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexMotionController;
 	}
 
 	public sealed class AllDevicesCallabexDiscoveryHost : DiscoveryHost
 	{
 		public override string DeviceType => CallabexUdpDevice.GenericDeviceTypeString;
 
-		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.All;
+		public override CallabexDiscoveryConstants.DiscoveryDeviceType CallabexDiscoveryDeviceType => CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexAllDevices;
 	}
 }

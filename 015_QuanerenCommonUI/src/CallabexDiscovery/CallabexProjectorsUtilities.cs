@@ -46,7 +46,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 
             if (device == null)
             {
-                device = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow, CallabexDiscoveryConstants.DiscoveryDeviceType.Projector, appDataDir, configFileName) as IProjectorController;
+                device = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector, appDataDir, configFileName) as IProjectorController;
                 if (device == null)
                 {
                     return null;
@@ -104,7 +104,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 
                         // The wait applies only when the UI is shown immediately and the projector
                         // is not yet in the Power state. In every other case the wait is skipped.
-                        if (startUiImmediately && device.QueryPowerState() != ProjectorController.ProjectorStateType.Power)
+                        if (startUiImmediately && device.QueryPowerState() != ProjectorController.ProjectorStateType.ProjectorOn)
                         {
                             // Subtract some time if the projector wasn't ready to show the GUI, and is thus partially on already.
                             waitSeconds -= 2;
@@ -160,7 +160,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
             // With no app data folder nothing can be saved, so only the device status is shown.
             if (String.IsNullOrEmpty(appDataDir))
             {
-                CallabexDiscoveryWizard.ShowDeviceStatus(ownerWindow, projectorIp, CallabexDiscoveryConstants.DiscoveryDeviceType.Projector);
+                CallabexDiscoveryWizard.ShowDeviceStatus(ownerWindow, projectorIp, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector);
             }
             else
             {
@@ -171,7 +171,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
                     return null;
                 }
 
-                discoveredDevice = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow, CallabexDiscoveryConstants.DiscoveryDeviceType.Projector, appDataDir, configFileName, discoveredDevice, startByDiscoveringDevice: false) as IProjectorController;
+                discoveredDevice = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector, appDataDir, configFileName, discoveredDevice, startByDiscoveringDevice: false) as IProjectorController;
             }
             return discoveredDevice;
         }

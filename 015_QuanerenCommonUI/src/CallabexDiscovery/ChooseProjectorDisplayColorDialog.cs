@@ -32,7 +32,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 		private ChooseProjectorDisplayColorDialog(Dictionary<ProjectorController, Rectangle?> projectors, Color? initialColor)
 		{
 			_projectors = projectors;
-			_selectedColor = initialColor ?? Colors.White;
+			_selectedColor = initialColor ?? System.Windows.Media.Colors.White;
 
 			// Seed the queue so the projectors show the initial colour as soon as the sender task
 			// starts.
@@ -76,7 +76,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 				{
 					// Unparsable text turns the colour red instead of throwing back into the
 					// binding.
-					SelectedColor = Colors.Red;
+					SelectedColor = System.Windows.Media.Colors.Red;
 				}
 			}
 		}

@@ -102,7 +102,7 @@ namespace Quaneren.Common.UI.Progress
         /// <param name="progressTime">Total process time estimate</param>
         /// <param name="closeWhenDone">Close the window automatically if taken too long</param>
         /// <returns>Window</returns>
-        public static ProgressWindow Create(Window owner, string heading, TimeSpan progressTime, bool closeWhenDone)
+        public static ProgressWindow Create(Window owner, string heading, TimeSpan progressTime, bool closeWhenDone = false)
         {
             if (owner != null && !owner.IsLoaded)
             {

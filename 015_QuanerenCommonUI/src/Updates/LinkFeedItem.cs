@@ -60,7 +60,7 @@ namespace Quaneren.Common.UI.Updates
 								}
 							}
 
-							var imageLoadResult = icoUri.LoadAsImage(decodeFailedAction: null, forceRetrieveSize: true);
+							var imageLoadResult = icoUri.LoadAsImage();
 							return imageLoadResult.Image;
 						}
 					}

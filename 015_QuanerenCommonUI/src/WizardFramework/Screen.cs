@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Actions;
+using Quaneren.Presentation.Core.PatternEditing;
 using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Quaneren.Common.UI.WizardFramework

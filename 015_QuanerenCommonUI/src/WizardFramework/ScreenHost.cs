@@ -132,7 +132,7 @@ namespace Quaneren.Common.UI.WizardFramework
         /// <summary>
         /// Sets the current screen.
         /// </summary>
-        protected void SetCurrentScreen(Screen screen, bool previous, bool newScreen)
+        protected void SetCurrentScreen(Screen screen, bool previous = false, bool newScreen = true)
         {
             // The outgoing screen is detached and told it is hidden before either stack changes.
             RegisterCurrentScreenEvents(CurrentScreen, false, newScreen);

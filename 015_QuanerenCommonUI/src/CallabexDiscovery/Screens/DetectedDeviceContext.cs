@@ -129,9 +129,9 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 		{
 			switch (state)
 			{
-				case ProjectorController.ProjectorStateType.CallabexProjectorStateOn:
+				case ProjectorController.ProjectorStateType.ProjectorOn:
 					return Resources.ProjectorOn;
-				case ProjectorController.ProjectorStateType.CallabexProjectorStateOff:
+				case ProjectorController.ProjectorStateType.ProjectorOff:
 					return Resources.ProjectorOff;
 				default:
 					return Resources.ProjectorErrorState;
@@ -193,7 +193,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 				state = string.Format(Resources.ProjectorsPowerState, QueryStateToString(theState));
 				// Owners are asked for only when the projector is on; with none returned, the
 				// plain state message stays.
-				if ( theState == ProjectorController.ProjectorStateType.CallabexProjectorStateOn )
+				if ( theState == ProjectorController.ProjectorStateType.ProjectorOn )
 				{
 					if ( controller.IsCommandSupported(11403528 /*CALLABEX_PROP_PROJECTOR_POWER_OWNERS*/) )
 					{
@@ -213,7 +213,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 			}
 
 			// An error state is shown as an error box; on and off states are shown as information.
-			if (theState == ProjectorController.ProjectorStateType.CallabexProjectorStateError)
+			if (theState == ProjectorController.ProjectorStateType.ProjectorError)
 				UniformMessageBox.ShowError(_wizardWindow, state, MessageBoxButton.OK);
 			else UniformMessageBox.ShowInformation(_wizardWindow, state);
 		}
@@ -258,7 +258,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 					for (var i = 0; i < 10; i++)
 					{
 						Thread.Sleep(500);
-						var discoveredDevice = CallabexDiscoveryHelpers.FindCallabexDevice(device, dialog.CancellationToken.Token);
+						var discoveredDevice = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexUdpDevice>(device, dialog.CancellationToken.Token);
 						if (discoveredDevice == null)
 						{
 							didShutdown = true;
@@ -393,7 +393,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 
 		public bool CanConnectToPutty
 		{
-			get { return !string.IsNullOrEmpty(GetPuttyDirectory()) && !Device.IsDeviceType(CallabexDiscoveryConstants.DiscoveryDeviceType.SimulatedDevice); }
+			get { return !string.IsNullOrEmpty(GetPuttyDirectory()) && !Device.IsDeviceType(CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexNoDevice); }
 		}
 
 		public RelayCommand ConnectViaSshCommand
@@ -526,7 +526,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 
 		public bool CanConnectViaWinScp
 		{
-			get { return !string.IsNullOrEmpty(GetWinScpExe()) && !Device.IsDeviceType(CallabexDiscoveryConstants.DiscoveryDeviceType.SimulatedDevice); }
+			get { return !string.IsNullOrEmpty(GetWinScpExe()) && !Device.IsDeviceType(CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexNoDevice); }
 		}
 
 		public RelayCommand ConnectViaWinScpCommand

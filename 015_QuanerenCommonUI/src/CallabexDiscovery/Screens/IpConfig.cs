@@ -543,7 +543,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 							UniformMessageBox.ShowError(WizardWindow, Resources.ComputerAndDeviceIPConflictError);
 							return false;
 						}
-						if (visibleStatus != NetworkUtilities.IpVisibleStatus.Visible)
+						if (visibleStatus != NetworkUtilities.IpVisibleStatus.IpIsVisible)
 						{
                             if (UniformMessageBox.ShowWarning(WizardWindow, string.Format(Resources.MakingIpNotVisibleWarning, device.DeviceCategoryName), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                             {
@@ -712,7 +712,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 
             // Reachability matters only for devices with a web server, so for other devices an
             // unreachable address is accepted without asking.
-            if (device.SupportsWebServer && visibleStatus != NetworkUtilities.IpVisibleStatus.Visible
+            if (device.SupportsWebServer && visibleStatus != NetworkUtilities.IpVisibleStatus.IpIsVisible
                 && UniformMessageBox.ShowConfirmation(WizardWindow, string.Format(Resources.NotOnVisibleSubnetWarning, device.DeviceCategoryName), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
             {
                 return false;
