@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Imaging.Actions
         public override IEnumerable<Profile> GetProfiles()
         {
             // Bound on preview so the nudge runs before child controls can handle the key.
-            yield return new KeyProfile(Id, Key.Left, KeyState.PreviewKeyDown, false);
+            yield return new KeyProfile(Id, Key.Left, KeyState.Down, false);
         }
     }
 }

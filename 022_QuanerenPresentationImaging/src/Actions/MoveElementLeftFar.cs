@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Imaging.Actions
         public override IEnumerable<Profile> GetProfiles()
         {
             // Either Shift key qualifies; key-repeat follows PreviewKeyDown.
-            yield return new ModifierKeyProfile(Id, Key.Left, KeyState.PreviewKeyDown, false, new[]{Key.RightShift, Key.LeftShift});
+            yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[]{Key.RightShift, Key.LeftShift}, ModifierKeyState.One);
         }
     }
 }

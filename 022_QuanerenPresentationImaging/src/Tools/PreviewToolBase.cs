@@ -33,10 +33,10 @@ namespace Quaneren.Presentation.Imaging.Tools
         {
             // Escape and a right-button release both map to BackId, so either one cancels the
             // tool.
-            yield return new KeyProfile(BackId, Key.Escape, KeyState.None, false);
+            yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
             // Fires on mouse up with the left button released and the right button pressed, as
             // passed here.
-            yield return new MouseProfile(BackId, MouseEvent.Up, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Pressed);
+            yield return new MouseProfile(BackId, MouseEvent.MouseUp, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Pressed);
         }
         #endregion
 
@@ -49,9 +49,9 @@ namespace Quaneren.Presentation.Imaging.Tools
         {
             // The move profile requires both buttons to be released, so moves during a drag do not
             // reach HandleMouseMove.
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
             // A left-button press, with the right button released, accepts the tool.
-            yield return new MouseProfile(MouseDownId, MouseEvent.Down, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
+            yield return new MouseProfile(MouseDownId, MouseEvent.MouseDown, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
             foreach (var profile in GetBackProfiles())
             {
                 yield return profile;

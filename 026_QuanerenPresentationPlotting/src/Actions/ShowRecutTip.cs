@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Plotting.Actions
                 // Fires only on mouse movement with both buttons released, so dragging does not
                 // change the highlight.
                 yield return new MouseProfile(Id,
-                                              MouseEvent.MouseMoved,
+                                              MouseEvent.MouseMove,
                                               MouseButtonState.Released,
                                               MouseButtonState.Released);
             }

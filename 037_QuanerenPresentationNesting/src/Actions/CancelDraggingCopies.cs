@@ -28,8 +28,8 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.Down);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 

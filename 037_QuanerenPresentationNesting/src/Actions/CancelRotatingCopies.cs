@@ -30,23 +30,23 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Move,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     MouseButton.Right,
-                    KeyState.Down,
+                    1,
                     new List<Key> {Key.LeftAlt, Key.RightAlt},
-                    ModifierKeyState.Down);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Move,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     MouseButton.Right,
-                    KeyState.Down,
+                    1,
                     new List<Key> { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift },
                     ModifierKeyState.Two);
             }

@@ -30,9 +30,9 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.Down);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Pressed, KeyState.Down, new List<Key> { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed, 1, new List<Key> { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 

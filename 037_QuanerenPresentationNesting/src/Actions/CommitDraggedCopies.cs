@@ -26,14 +26,14 @@ namespace Quaneren.Presentation.Nesting.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
 				// Mouse-up is registered under many modifier combinations, so releasing the button
 				// ends a drag whatever keys are held.
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, modifierState: ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, modifierState: ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt }, modifierState: ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftCtrl, Key.RightShift, Key.RightCtrl }, modifierState: ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, modifierState: ModifierKeyState.Up | ModifierKeyState.Down);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, modifierState: ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, modifierState: ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt }, modifierState: ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftCtrl, Key.RightShift, Key.RightCtrl }, modifierState: ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, modifierState: ModifierKeyState.Three);
 			}
 		}
 

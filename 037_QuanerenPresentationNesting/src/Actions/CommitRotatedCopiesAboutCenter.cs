@@ -31,10 +31,10 @@ namespace Quaneren.Presentation.Nesting.Actions
 			get
 			{
 				// Releasing Alt or the left mouse button ends a rotation.
-				yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-				yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.Down);
+				yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.One);
 			}
 		}
 

@@ -39,13 +39,13 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 // Releasing any modifier also ends the rotation, so letting go of Shift or Alt
                 // mid-drag commits what was previewed.
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.KeyUp);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
                 yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
                 yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
-                                                      ModifierKeyState.Press);
+                                                      ModifierKeyState.Two);
                 yield break;
             }
         }

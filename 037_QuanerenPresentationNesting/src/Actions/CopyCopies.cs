@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.C, KeyState.KeyDown, false, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.C, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

@@ -29,7 +29,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             get
             {
                 // Ctrl+X.
-                yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new List<Key>{Key.LeftCtrl, Key.RightCtrl}, ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new List<Key>{Key.LeftCtrl, Key.RightCtrl}, ModifierKeyState.One);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.Escape);
+				yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
 			}
 		}
 

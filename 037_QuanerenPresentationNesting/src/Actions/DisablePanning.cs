@@ -31,9 +31,9 @@ namespace Quaneren.Presentation.Nesting.Actions
                 yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle);
                 // Registered for every modifier state, so panning stops however the keys stand
                 // when the button comes up.
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.None);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.Press);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.Release);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
                 yield break;
             }
         }

@@ -23,10 +23,10 @@ namespace Quaneren.Presentation.Nesting.Actions
 			get
 			{
 				// Releasing either Shift key, alone or while Alt is held, ends multi-selection.
-				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up);
-				yield return new KeyProfile(Id, Key.RightShift, KeyState.Up);
-				yield return new ModifierKeyProfile(Id, Key.LeftShift, KeyState.Up, modifiers: new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.Down);
-				yield return new ModifierKeyProfile(Id, Key.RightShift, KeyState.Up, modifiers: new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.Down);
+				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
+				yield return new ModifierKeyProfile(Id, Key.LeftShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierKeyProfile(Id, Key.RightShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
 			}
 		}
 

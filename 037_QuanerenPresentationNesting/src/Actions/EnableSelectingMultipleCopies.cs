@@ -23,8 +23,8 @@ namespace Quaneren.Presentation.Nesting.Actions
 			get
 			{
 				// Pressing either Shift key enters multi-selection.
-				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down);
-				yield return new KeyProfile(Id, Key.RightShift, KeyState.Down);
+				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down, false);
+				yield return new KeyProfile(Id, Key.RightShift, KeyState.Down, false);
 			}
 		}
 

@@ -32,12 +32,12 @@ namespace Quaneren.Presentation.Nesting.Actions
                 // Any of these releases clears the cancelled state, so a leftover button or
                 // modifier release cannot begin a new action.
                 yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.KeyUp);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.KeyUp);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
                 yield break;
             }
         }

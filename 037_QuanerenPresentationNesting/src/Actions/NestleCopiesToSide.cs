@@ -24,16 +24,16 @@ namespace Quaneren.Presentation.Nesting.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.Left);
+				yield return new KeyProfile(Id, Key.Left, KeyState.Down, false);
 				// Each arrow is registered both bare and with Shift; the Shift variant also
 				// compacts the copies.
-				yield return new ModifierKeyProfile(Id, Key.Left, modifiers: new Key[] { Key.LeftShift, Key.RightShift }, modifierState: ModifierKeyState.Down);
-				yield return new KeyProfile(Id, Key.Right);
-				yield return new ModifierKeyProfile(Id, Key.Right, modifiers: new Key[] { Key.LeftShift, Key.RightShift }, modifierState: ModifierKeyState.Down);
-				yield return new KeyProfile(Id, Key.Up);
-				yield return new ModifierKeyProfile(Id, Key.Up, modifiers: new Key[] { Key.LeftShift, Key.RightShift }, modifierState: ModifierKeyState.Down);
-				yield return new KeyProfile(Id, Key.Down);
-				yield return new ModifierKeyProfile(Id, Key.Down, modifiers: new Key[] { Key.LeftShift, Key.RightShift }, modifierState: ModifierKeyState.Down);
+				yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new KeyProfile(Id, Key.Right, KeyState.Down, false);
+				yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new KeyProfile(Id, Key.Up, KeyState.Down, false);
+				yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new KeyProfile(Id, Key.Down, KeyState.Down, false);
+				yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 		}
 

@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 			{
 				// Ctrl+Right moves to the next layout, Ctrl+Left to the previous one. Either runs
 				// only while idle and only if the command allows it.
-				yield return new ModifierKeyProfile(Id, Key.Right, modifierState: ModifierKeyState.Down, modifiers: new Key[] { Key.LeftCtrl, Key.RightCtrl });
+				yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 		{
 			get
 			{
-				yield return new ModifierKeyProfile(Id, Key.Left, modifierState: ModifierKeyState.Down, modifiers: new Key[] { Key.LeftCtrl, Key.RightCtrl });
+				yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						MouseButton.Middle,
 						1,
 						ModifierMouseProfile.AllModifiers,
-						ModifierKeyState.LeftButtonDown
+						ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -63,7 +63,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						MouseButton.Middle,
 						1,
 						ModifierMouseProfile.AllModifiers,
-						ModifierKeyState.RightButtonDown
+						ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						MouseButton.Middle,
 						1,
 						ModifierMouseProfile.AllModifiers,
-						ModifierKeyState.Both
+						ModifierKeyState.Three
 				);
 			}
 		}

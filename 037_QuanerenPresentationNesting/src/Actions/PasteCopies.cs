@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						KeyState.Down,
 						false,
 						new[] { Key.LeftCtrl, Key.RightCtrl },
-						ModifierKeyState.LeftButtonDown
+						ModifierKeyState.One
 				);
 			}
 		}

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						KeyState.Down,
 						false,
 						new[] { Key.LeftCtrl, Key.RightCtrl },
-						ModifierKeyState.LeftButtonDown
+						ModifierKeyState.One
 				);
 
 				// The Shift keys are listed as modifiers so Ctrl+Shift+Z is taken here rather than
@@ -44,7 +44,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						KeyState.Down,
 						false,
 						new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift },
-						ModifierKeyState.RightButtonDown
+						ModifierKeyState.Two
 				);
 			}
 		}

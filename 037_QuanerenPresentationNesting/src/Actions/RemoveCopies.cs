@@ -34,7 +34,8 @@ namespace Quaneren.Presentation.Nesting.Actions
 				yield return new KeyProfile(
 						Id,
 						Key.Delete,
-						KeyState.Down
+						KeyState.Down,
+						false
 				);
 			}
 		}

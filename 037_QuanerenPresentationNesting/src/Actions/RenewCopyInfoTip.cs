@@ -29,20 +29,20 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Middle);
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Right);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Right);
                 // Covers plain moves and moves with exactly one button held, so the tooltip keeps
                 // following the pointer while a button is down.
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Pressed);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
                 // With the first button held, moves count whatever the modifier keys are doing:
                 // some, all or none pressed.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.AllPressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.None);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						MouseButtonState.Pressed,
 						MouseButtonState.Released,
 						new[] { Key.LeftAlt },
-						ModifierKeyState.LeftButtonDown
+						ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -59,7 +59,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 						MouseButtonState.Pressed,
 						MouseButtonState.Released,
 						new[] { Key.LeftAlt, Key.LeftShift },
-						ModifierKeyState.None
+						ModifierKeyState.Two
 				);
 			}
 		}

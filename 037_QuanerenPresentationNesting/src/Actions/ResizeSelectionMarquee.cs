@@ -26,10 +26,10 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
                 // Shift is taken as a single modifier, either left or right.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed,
-                    MouseButtonState.Released, 1, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Pressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed,
+                    MouseButtonState.Released, 1, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 

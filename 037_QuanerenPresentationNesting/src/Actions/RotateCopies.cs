@@ -145,10 +145,10 @@ namespace Quaneren.Presentation.Nesting.Actions
                 // arrow keys selects the selection-centre variants below.
                 yield return new ModifierKeyProfile(Id,
                     Key.Up,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.AllPressed);
+                    ModifierKeyState.Two);
             }
         }
 
@@ -174,10 +174,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Left,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.AllPressed);
+                    ModifierKeyState.Two);
             }
         }
 
@@ -203,10 +203,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Right,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.AllPressed);
+                    ModifierKeyState.Two);
             }
         }
 
@@ -229,10 +229,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Down,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.AllPressed);
+                    ModifierKeyState.Two);
             }
         }
 
@@ -255,10 +255,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Down,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 
@@ -282,10 +282,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Left,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 
@@ -308,10 +308,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Right,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 
@@ -333,10 +333,10 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                     Key.Up,
-                    KeyState.Pressed,
+                    KeyState.Down,
                     false,
                     new[] { Key.LeftAlt, Key.RightAlt },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 

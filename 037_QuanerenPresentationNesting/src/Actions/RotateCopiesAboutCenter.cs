@@ -31,11 +31,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                                     id: Id,
-                                    mouseEvent: MouseEvent.Move,
-                                    leftButtonState: MouseButtonState.Pressed,
-                                    rightButtonState: MouseButtonState.Released,
-                                    modifierKeys: new[] { Key.LeftAlt, Key.RightAlt },
-                                    modifierKeyState: ModifierKeyState.Pressed);
+                                    mouseEvent: MouseEvent.MouseMove,
+                                    leftButton: MouseButtonState.Pressed,
+                                    rightButton: MouseButtonState.Released,
+                                    modifiers: new[] { Key.LeftAlt, Key.RightAlt },
+                                    modifierState: ModifierKeyState.One);
             }
         }
 

@@ -35,11 +35,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                                     id: Id,
-                                    mouseEvent: MouseEvent.Move,
-                                    leftButtonState: MouseButtonState.Pressed,
-                                    rightButtonState: MouseButtonState.Released,
-                                    modifierKeys: new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
-                                    modifierKeyState: ModifierKeyState.AtLeastOnePressed);
+                                    mouseEvent: MouseEvent.MouseMove,
+                                    leftButton: MouseButtonState.Pressed,
+                                    rightButton: MouseButtonState.Released,
+                                    modifiers: new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
+                                    modifierState: ModifierKeyState.Two);
             }
         }
 

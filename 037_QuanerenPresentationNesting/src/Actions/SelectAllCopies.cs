@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             get
             {
                 // Ctrl+A. The false flag is passed through to the profile unchanged.
-                yield return new ModifierKeyProfile(Id, Key.A, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Pressed);
+                yield return new ModifierKeyProfile(Id, Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Nesting.Actions
                 // A plain left release replaces the selection, while a left release with Shift
                 // held takes the modifier profile so the selection can be extended.
                 yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Released, MouseButton.Left, 1, new []{ Key.LeftShift, Key.RightShift });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Released, MouseButton.Left, 1, new []{ Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 

@@ -22,9 +22,9 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.LeftButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
                 // Second profile, needed for the button-up narrowing case.
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
             }
         }
 
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 
             // On button down a selected copy in a multi-selection keeps the selection, so the drag
             // can move the whole group. Button up then narrows the selection to the clicked copy.
-            if (isCopySelected && data.Profile is MouseProfile mouseProfile && mouseProfile.MouseEvent == MouseEvent.LeftButtonDown)
+            if (isCopySelected && data.Profile is MouseProfile mouseProfile && mouseProfile.MouseEvent == MouseEvent.MouseDown)
             {
                 // skip deselecting when clicking on a selected copy when multiple copies are selected
                 return;

@@ -26,11 +26,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                     id: Id,
-                    mouseEvent: MouseEvent.LeftButtonDown,
-                    leftButtonState: MouseButtonState.Pressed,
-                    rightButtonState: MouseButtonState.Released,
-                    modifierKeys: new[] { Key.LeftShift, Key.RightShift },
-                    modifierKeyState: ModifierKeyState.Pressed);
+                    mouseEvent: MouseEvent.MouseDown,
+                    leftButton: MouseButtonState.Pressed,
+                    rightButton: MouseButtonState.Released,
+                    modifiers: new[] { Key.LeftShift, Key.RightShift },
+                    modifierState: ModifierKeyState.One);
             }
         }
 

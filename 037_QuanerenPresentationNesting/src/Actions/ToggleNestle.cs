@@ -17,7 +17,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new KeyProfile(Id, Key.Space, KeyState.Pressed); }
+            get { yield return new KeyProfile(Id, Key.Space, KeyState.Down, false); }
         }
 
         public override void Execute(ProfileData data)

@@ -20,8 +20,8 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Pressed, false,
-                    new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Down, false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

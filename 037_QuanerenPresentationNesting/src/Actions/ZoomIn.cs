@@ -22,8 +22,8 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new MouseWheelProfile(Id, WheelDirection.Forward);
-                yield return new KeyProfile(Id, Key.Add, KeyState.Pressed);
+                yield return new MouseWheelProfile(Id, WheelDirection.Up);
+                yield return new KeyProfile(Id, Key.Add, KeyState.Down, false);
             }
         }
 

@@ -22,8 +22,8 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new MouseWheelProfile(Id, WheelDirection.Backward);
-                yield return new KeyProfile(Id, Key.Subtract, KeyState.Pressed);
+                yield return new MouseWheelProfile(Id, WheelDirection.Down);
+                yield return new KeyProfile(Id, Key.Subtract, KeyState.Down, false);
             }
         }
 

@@ -25,9 +25,9 @@ namespace Quaneren.Presentation.Nesting.Actions
                 // The four profiles cover no modifier and any modifier in the pressed or Alt key
                 // states, so the same two-button press matches each time.
                 yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers, ModifierKeyState.Alt);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.F12, KeyState.Pressed);
+                yield return new KeyProfile(Id, Key.F12, KeyState.Down, false);
             }
         }
 
