@@ -533,7 +533,7 @@ namespace Quaneren.Presentation.Imaging {
             foreach (var key in elements) {
                 // Every key must already be present in Elements.
                 Elements[key]
-                    .ToggleSelectionState(SelectionStateRenderOption.AffectChildren);
+                    .ToggleSelectionState(SelectionStateRenderOption.DoNotRender);
             }
 
             Canvas.Render();
@@ -741,12 +741,12 @@ namespace Quaneren.Presentation.Imaging {
             ReadOnlyCollection<Element> selectElements) {
             foreach (var element in deselectElements) {
                 Elements[element]
-                    .SetSelectionState(false, SelectionStateRenderOption.AffectChildren);
+                    .SetSelectionState(false, SelectionStateRenderOption.DoNotRender);
             }
 
             foreach (var element in selectElements) {
                 Elements[element]
-                    .SetSelectionState(true, SelectionStateRenderOption.AffectChildren);
+                    .SetSelectionState(true, SelectionStateRenderOption.DoNotRender);
             }
 
             Canvas.Render();

@@ -148,7 +148,7 @@ namespace Quaneren.Presentation.Imaging
         /// </summary>
         /// <param name="state">The new visual availability state to set.</param>
         /// <param name="renderOption">Specifies whether to render the screen.</param>
-        public virtual bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.RenderCanvas)
+        public virtual bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             // Returns false when nothing changes, so overrides can skip redraw work. The
             // renderOption parameter is ignored in this base implementation.
@@ -163,7 +163,7 @@ namespace Quaneren.Presentation.Imaging
         /// <summary>
         /// Sets whether this <see cref="ElementVisual"/> is selected.
         /// </summary>
-        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.RenderCanvas)
+        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             // A repeated value is a no-op: no state change, no render and no event.
             if (_isSelected == state)
@@ -171,19 +171,19 @@ namespace Quaneren.Presentation.Imaging
                 return;
             }
             _isSelected = state;
-            // Selection is shown through the availability state, so selected maps to Hover and
-            // deselected maps to Available.
-            SetVisualState(state ? VisualAvailabilityState.Hover : VisualAvailabilityState.Available);
+            // Selection is shown through the availability state, so selected maps to Selected and
+            // deselected maps to Normal.
+            SetVisualState(state ? VisualAvailabilityState.Selected : VisualAvailabilityState.Normal);
             // Both valid options raise IsSelectedChanged, and the canvas render only ever happens
             // before the event. An undefined enum value throws after the field and state are
             // already updated.
             switch (renderOption)
             {
-                case SelectionStateRenderOption.RenderCanvas:
+                case SelectionStateRenderOption.Render:
                     Editor.Canvas.Render();
                     OnIsSelectedChanged();
                     break;
-                case SelectionStateRenderOption.DoNotRenderCanvas:
+                case SelectionStateRenderOption.DoNotRender:
                     OnIsSelectedChanged();
                     break;
                 default:
@@ -194,9 +194,9 @@ namespace Quaneren.Presentation.Imaging
         /// <summary>
         /// Toggles whether this <see cref="ElementVisual"/> is selected.
         /// </summary>
-        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.RenderCanvas)
+        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
-            // Passes the render option through, so bulk toggles can use DoNotRenderCanvas and then
+            // Passes the render option through, so bulk toggles can use DoNotRender and then
             // render once at the end.
             SetSelectionState(!_isSelected, renderOption);
         }

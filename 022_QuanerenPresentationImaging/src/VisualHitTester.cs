@@ -106,11 +106,11 @@ namespace Quaneren.Presentation.Imaging
             // An unknown draw method throws instead of reporting a miss.
             switch (element.DrawMethod)
             {
-                case GeometryDrawMethod.DrawOutlineOnly:
+                case GeometryDrawMethod.Stroked:
                     return element.Geometry.StrokeContainsPoint(point, strokeWidth, element.StrokeStyle, null, flatteningTolerance);
-                case GeometryDrawMethod.FillOnly:
+                case GeometryDrawMethod.Filled:
                     return element.Geometry.FillContainsPoint(point, null, flatteningTolerance);
-                case GeometryDrawMethod.DrawOutlineAndFill:
+                case GeometryDrawMethod.FilledAndStroked:
                     {
                         // The stroke is checked first so that a hit on the outline returns without
                         // the fill test.

@@ -39,7 +39,7 @@ namespace Quaneren.Presentation.Plotting
       bool result = value.Copy.GetBounds().Contains(point.ToPoint2d());
       // A copy without a perimeter that is at least 20 pixels wide and high on screen is hit by
       // its bounding box alone.
-      if ((value.Copy.Source.PerimeterType == PerimeterType.None) && (viewRectangle.Width >= MinimumViewSize) && (viewRectangle.Height >= MinimumViewSize))
+      if ((value.Copy.Source.PerimeterType == PerimeterType.Box) && (viewRectangle.Width >= MinimumViewSize) && (viewRectangle.Height >= MinimumViewSize))
         return result;
       if (result && value.PerimeterGeometry.FillContainsPoint(point))
         return true;

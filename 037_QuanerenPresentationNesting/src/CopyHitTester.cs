@@ -54,7 +54,7 @@ namespace Quaneren.Presentation.Nesting
 
 			// Irregular copies that are at least 5 view units in each direction use a bounding-box
 			// test, which avoids a geometry query.
-			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Irregular && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
+			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Derived && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
 			{
 				return inside;
 			}

@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Nesting {
     /// <summary>
     /// A call with the current state returns at once, so it raises no events and does not render.
     /// </summary>
-    public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Immediate) {
+    public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render) {
       if (_isSelected == state) {
         return;
       }
@@ -148,12 +148,12 @@ namespace Quaneren.Presentation.Nesting {
       CentermarkDescription.IsVisible = state;
       PlacementGroupDescription.IsVisible = !_isSelected;
       switch (renderOption) {
-        case SelectionStateRenderOption.Immediate:
+        case SelectionStateRenderOption.Render:
           Canvas.Render();
-          // Immediate renders and then falls through to Notify, so both options raise
+          // Render renders and then falls through to DoNotRender, so both options raise
           // IsSelectedChanged, and the dictionary's lists depend on that.
-          goto case SelectionStateRenderOption.Notify;
-        case SelectionStateRenderOption.Notify:
+          goto case SelectionStateRenderOption.DoNotRender;
+        case SelectionStateRenderOption.DoNotRender:
           IsSelectedChanged?.Invoke(this, EventArgs.Empty);
           break;
         default:
@@ -161,7 +161,7 @@ namespace Quaneren.Presentation.Nesting {
       }
     }
 
-    public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Immediate) {
+    public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render) {
       SetSelectionState(!_isSelected, renderOption);
     }
 

@@ -343,7 +343,7 @@ namespace Quaneren.Presentation.Nesting
 		/// through IEditor uses the default declared on the interface instead.
 		/// </summary>
 		public void AddCopies(ReadOnlyCollection<Copy> copies, OperationReport report,
-			NewItemSelectionAction selectionAction = NewItemSelectionAction.Select) =>
+			NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew) =>
 			Editor.AddCopies(copies, report, selectionAction);
 
 		public void RemoveCopies(ReadOnlyCollection<Copy> copies, OperationReport report) =>
@@ -383,7 +383,7 @@ namespace Quaneren.Presentation.Nesting
 		/// inner editor depends on the static type used at the call site.
 		/// </summary>
 		public void ReplaceNestWithMixedChanges(Nest oldNest, Nest newNest, ReadOnlyCollection<Copy> changedCopies,
-			OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.Select) =>
+			OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew) =>
 			Editor.ReplaceNestWithMixedChanges(oldNest, newNest, changedCopies, report, selectionAction);
 
 		/// <summary>
@@ -393,7 +393,7 @@ namespace Quaneren.Presentation.Nesting
 		public void ReplaceNestsWithMixedChanges(
 			System.Collections.Generic.IReadOnlyDictionary<Nest, Nest> nests,
 			System.Collections.Generic.IReadOnlyCollection<Copy> changedCopies, OperationReport report,
-			NewItemSelectionAction selectionAction = NewItemSelectionAction.Select) =>
+			NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew) =>
 			Editor.ReplaceNestsWithMixedChanges(nests, changedCopies, report, selectionAction);
 
 		public void ReplaceFlaws(Nest oldNest, Nest newNest, OperationReport report) =>

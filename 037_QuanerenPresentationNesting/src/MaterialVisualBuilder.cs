@@ -177,7 +177,7 @@ namespace Quaneren.Presentation.Nesting
                 var polygon = PolylineBuilder.Make(zone.Perimeter);
                 var renderDescriptions = new[]
                 {
-                    new RenderDescription(new GeometryElement(polygon, Brushes.TranslucentGrades[zone.Grade], drawMethod: GeometryDrawMethod.Fill)) { ZOrder = ProjectRenderingZOrders.QualityZones },
+                    new RenderDescription(new GeometryElement(polygon, Brushes.TranslucentGrades[zone.Grade], drawMethod: GeometryDrawMethod.Filled)) { ZOrder = ProjectRenderingZOrders.QualityZones },
                     new RenderDescription(new GeometryElement(polygon, Brushes.Grades[zone.Grade], strokeWidth: 2, strokeWidthOptions: GeometryStrokeWidthOptions.Centered)) { ZOrder = ProjectRenderingZOrders.QualityZones }
                 };
                 _renderDescriptions.AddRange(renderDescriptions);

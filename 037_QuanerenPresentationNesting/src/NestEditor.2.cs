@@ -484,11 +484,11 @@ namespace Quaneren.Presentation.Nesting
             if (isFocused)
             {
                 View?.Focus();
-                FocusMode = IsNestle ? NestEditorFocusMode.Nestle : NestEditorFocusMode.Editor;
+                FocusMode = IsNestle ? NestEditorFocusMode.FocusedNestle : NestEditorFocusMode.Focused;
                 return;
             }
 
-            FocusMode = IsNestle ? NestEditorFocusMode.InactiveNestle : NestEditorFocusMode.InactiveEditor;
+            FocusMode = IsNestle ? NestEditorFocusMode.UnfocusedNestle : NestEditorFocusMode.Unfocused;
         }
 
         #endregion
@@ -506,7 +506,7 @@ namespace Quaneren.Presentation.Nesting
         {
             foreach (var copy in copies)
             {
-                CurrentCopies[copy].ToggleSelectionState(SelectionStateRenderOption.UpdateSelectedAxisLines);
+                CurrentCopies[copy].ToggleSelectionState(SelectionStateRenderOption.DoNotRender);
             }
             Canvas.Render();
 
@@ -574,11 +574,11 @@ namespace Quaneren.Presentation.Nesting
         {
             foreach (var copy in deselectCopies)
             {
-                CurrentCopies[copy].SetSelectionState(false, SelectionStateRenderOption.UpdateSelectedAxisLines);
+                CurrentCopies[copy].SetSelectionState(false, SelectionStateRenderOption.DoNotRender);
             }
             foreach (var copy in selectCopies)
             {
-                CurrentCopies[copy].SetSelectionState(true, SelectionStateRenderOption.UpdateSelectedAxisLines);
+                CurrentCopies[copy].SetSelectionState(true, SelectionStateRenderOption.DoNotRender);
             }
             Canvas.Render();
 

@@ -171,7 +171,7 @@ namespace Quaneren.Presentation.Nesting
 		/// <param name="copies">The copies to add within the nest.</param>
 		/// <param name="report">The <see cref="OperationReport">report</see> that generated the action.</param>
 		/// <param name="selectionAction">The <see cref="NewItemSelectionAction"/> to take on <paramref name="copies">copies</paramref> that are already selected.</param>
-		public void AddCopies(ReadOnlyCollection<Copy> copies, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+		public void AddCopies(ReadOnlyCollection<Copy> copies, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
 		{
 			// When nesting is not allowed, ChangesCompleted is still raised with false, so
 			// listeners waiting for completion are released without any change.
@@ -183,7 +183,7 @@ namespace Quaneren.Presentation.Nesting
 
 			// Existing selections are cleared before the nest is replaced, so only the added
 			// copies can end up selected.
-			if (selectionAction == NewItemSelectionAction.DeselectAll)
+			if (selectionAction == NewItemSelectionAction.SelectOnlyNew)
 			{
 				DeselectAllCopies();
 			}
@@ -208,7 +208,7 @@ namespace Quaneren.Presentation.Nesting
 
 			Nest currentNest = this.Project.CurrentNest;
 			Nest newNest = currentNest.With(null, currentNest.Copies.Except(copies));
-			this.ReplaceNestWithMixedChanges(currentNest, newNest, copies, report, NewItemSelectionAction.DeselectAll);
+			this.ReplaceNestWithMixedChanges(currentNest, newNest, copies, report, NewItemSelectionAction.SelectOnlyNew);
 		}
 
 		/// <summary>
@@ -245,7 +245,7 @@ namespace Quaneren.Presentation.Nesting
 				}
 			}
 
-			this.ReplaceNestsWithMixedChanges(nestsBeforeReplace, copies, report, NewItemSelectionAction.SelectNewItems);
+			this.ReplaceNestsWithMixedChanges(nestsBeforeReplace, copies, report, NewItemSelectionAction.SelectNew);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Nesting
         }
 
         public void ReplaceNestWithMixedChanges(Nest oldNest, Nest newNest, ReadOnlyCollection<Copy> changedCopies,
-            OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+            OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
         {
             var data = new ReplaceMixedNestData(oldNest, newNest, changedCopies, selectionAction);
             // The undo delegate comes first and the redo delegate second; passing the public
@@ -109,7 +109,7 @@ namespace Quaneren.Presentation.Nesting
         }
 
         public void ReplaceNestsWithMixedChanges(IReadOnlyDictionary<Nest, Nest> nests, IReadOnlyCollection<Copy> changedCopies, OperationReport report, 
-            NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+            NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
         {
             var data = new ReplaceMixedNestsData(nests, changedCopies, selectionAction);
             UndoRedoManager.DualAction(data, this.UndoReplaceNestsWithMixedChanges, this.ReplaceNestsWithMixedChanges, report);

@@ -214,7 +214,7 @@ namespace Quaneren.Presentation.Nesting
                 copies
                     .FirstOrDefault(p => p.Key.References(copy))
                     .Value?
-                    .SetSelectionState(true, SelectionStateRenderOption.ReverseBackground);
+                    .SetSelectionState(true, SelectionStateRenderOption.DoNotRender);
             }
 
             BuildAdditionalNestVisuals(parameter.VisualBuildingDependencies);

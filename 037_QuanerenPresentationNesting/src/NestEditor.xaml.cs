@@ -416,12 +416,12 @@ namespace Quaneren.Presentation.Nesting
 			VerticalRuler.SizeConversionRequested += _partVerticalRuler_SizeConversionRequested;
 			VerticalRuler.PointConversionRequested += _partVerticalRuler_PointConversionRequested;
 			// Falls back to English units when no settings source is available.
-			VerticalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.English;
+			VerticalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.Inches;
 
 			HorizontalRuler = GetTemplatePart<UniformRuler>("PART_HorizontalRuler");
 			HorizontalRuler.SizeConversionRequested += _partHorizontalRuler_SizeConversionRequested;
 			HorizontalRuler.PointConversionRequested += _partHorizontalRuler_PointConversionRequested;
-			HorizontalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.English;
+			HorizontalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.Inches;
 			
 
 			// Runs after both rulers are assigned, since the border and the visibility handling

@@ -95,7 +95,7 @@ namespace Quaneren.Presentation.Imaging.Actions
         }
 
         /// <summary>
-        /// Returns true if any highlighted visual was reset to Available; visuals in other states
+        /// Returns true if any highlighted visual was reset to Normal; visuals in other states
         /// are left alone.
         /// </summary>
         private static bool DeactivateVisuals(IEnumerable<ElementVisual> visuals)
@@ -103,15 +103,15 @@ namespace Quaneren.Presentation.Imaging.Actions
             var hasStateChanged = false;
             foreach (var visual in visuals)
             {
-                if (visual.State != VisualAvailabilityState.Highlighted) { continue; }
+                if (visual.State != VisualAvailabilityState.Active) { continue; }
                 hasStateChanged = true;
-                visual.SetVisualState(VisualAvailabilityState.Available, SelectionStateRenderOption.Render);
+                visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
             }
             return hasStateChanged;
         }
 
         /// <summary>
-        /// Highlights Available visuals, and also visuals marked Selected whose element is no
+        /// Highlights Normal visuals, and also visuals marked Selected whose element is no
         /// longer in the selection.
         /// </summary>
         private bool ActivateVisuals(IEnumerable<ElementVisual> visuals)
@@ -119,10 +119,10 @@ namespace Quaneren.Presentation.Imaging.Actions
             var hasStateChanged = false;
             foreach (var visual in visuals)
             {
-                if (visual.State != VisualAvailabilityState.Available &&
+                if (visual.State != VisualAvailabilityState.Normal &&
                     !(visual.State == VisualAvailabilityState.Selected && !Editor.Elements.Selected.Contains(visual.Element))) { continue; }
                 hasStateChanged = true;
-                visual.SetVisualState(VisualAvailabilityState.Highlighted, SelectionStateRenderOption.Render);
+                visual.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.Render);
             }
             return hasStateChanged;
         }

@@ -118,7 +118,7 @@ namespace Quaneren.Presentation.Plotting.Projection
 
             // Real perimeters are computed once and cached. Bounding copies need none because they
             // are drawn from the box perimeter.
-            if (copy.PerimeterType != PerimeterType.Bounding && !_copyPerimeters.ContainsKey(copy))
+            if (copy.PerimeterType != PerimeterType.Box && !_copyPerimeters.ContainsKey(copy))
                _copyPerimeters[copy] = copy.GetPerimeterResult();
          }
 
@@ -377,7 +377,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             brushMap[BackgroundBrushKey], 
             -1, 
             BasicElementFlags.None,
-            GeometryDrawMethod.Fill, 
+            GeometryDrawMethod.Filled, 
             1.0f, 
             false))
          {
@@ -638,7 +638,7 @@ namespace Quaneren.Presentation.Plotting.Projection
          var transform = SMatrix3x2.Scaling(PerimeterScaling, PerimeterScaling) * PatternBaseVisualBuilder.GetTransform(copy) *  SMatrix3x2.Translation(_jobStartPoint.ToVector2());
          var perimeterFillColorBrushIndex = GetCopyFillColorIndex(copy, brushMap, renderTarget, out pickupText);
 
-         if (copy.PerimeterType == PerimeterType.Bounding)
+         if (copy.PerimeterType == PerimeterType.Box)
             return VisualBuilder.BuildBoxPerimeterRenderDescriptions(copy.Source.GetNestingBoxPerimeter(), perimeterFillColorBrushIndex, -1, transform);
 
          if (!_copyPerimeters.ContainsKey(copy))
@@ -657,7 +657,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             brushMap[CautionLineBrushKey],
             -1,
             BasicElementFlags.None,
-            GeometryDrawMethod.Fill,
+            GeometryDrawMethod.Filled,
             1.0f,
             false))
          {
@@ -798,7 +798,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                   renderDescriptions.Add(new RenderDescription(new GeometryElement(geometry,
                         brushMap[HideFillBrushKey],
                         BasicElementFlags.None,
-                        GeometryDrawMethod.Fill,
+                        GeometryDrawMethod.Filled,
                         1.0F,
                         GeometryStrokeWidthOptions.Center))
                   {
@@ -809,7 +809,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                renderDescriptions.Add(new RenderDescription(new GeometryElement(geometry,
                      brushMap[HideBorderBrushKey],
                      BasicElementFlags.None,
-                     GeometryDrawMethod.Stroke,
+                     GeometryDrawMethod.Stroked,
                      3.0F,
                      GeometryStrokeWidthOptions.Outside))
                {

@@ -183,7 +183,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 			// Subscribes before AddCopies so a completion raised during the call is not missed.
 			ChangesCompleted += Editor_ChangesCompleted;
 
-			AddCopies(copies, new PasteCopiesReport(copies), NewItemSelectionAction.Select);
+			AddCopies(copies, new PasteCopiesReport(copies), NewItemSelectionAction.SelectNew);
 		}
 	}
 }

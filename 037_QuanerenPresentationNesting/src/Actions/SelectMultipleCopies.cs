@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Nesting.Actions
                 {
                     // Toggling lets shift-click both add and remove a copy without clearing the
                     // rest of the selection.
-                    CurrentCopies[c].ToggleSelectionState(SelectionStateRenderOption.None);
+                    CurrentCopies[c].ToggleSelectionState(SelectionStateRenderOption.Render);
                     OnSelectedChanged();
                 },
                 SelectCopiesReport.SelectCopies(new[] { SelectedCopy }),

@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Nesting.Features
             ChangesCompleted += RestoreEditorNoneStateAfterCommittedChangesCompleted;
             // The duplicates are added as new items and become the selection, replacing the
             // selected originals.
-            AddCopies(copies.Select(c => GetDuplicatedCopy(c, offset, flip, transform)).ToReadOnly(), report, NewItemSelectionAction.SelectNewItems);
+            AddCopies(copies.Select(c => GetDuplicatedCopy(c, offset, flip, transform)).ToReadOnly(), report, NewItemSelectionAction.SelectOnlyNew);
         }
 
         public void Mirror(IReadOnlyList<Copy> copies, MirrorDirection direction)

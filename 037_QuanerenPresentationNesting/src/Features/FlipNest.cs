@@ -41,10 +41,10 @@ namespace Quaneren.Presentation.Nesting.Features
                 // Mirroring the position alone would not reverse the pattern, so the vertical flip
                 // flag is toggled as well.
                 var flip = copy.Flip;
-                if (flip.HasFlag(Axis.Vertical))
-                    flip = flip & ~Axis.Vertical;
+                if (flip.HasFlag(Axis.Y))
+                    flip = flip & ~Axis.Y;
                 else
-                    flip = flip | Axis.Vertical;
+                    flip = flip | Axis.Y;
                 newCopies.Add(copy.Transform(transform).WithFlip(flip));
             }
 
@@ -80,12 +80,12 @@ namespace Quaneren.Presentation.Nesting.Features
         {
             SetItems(copies);
 
-            var directionLabel = axis == Axis.Horizontal ? Resources.Horizontal : Resources.Vertical;
+            var directionLabel = axis == Axis.X ? Resources.Horizontal : Resources.Vertical;
             var format = GetTitle(Resources.FlipCopyDirection, Resources.FlipCopiesDirection);
             Title = string.Format(format, directionLabel);
             Description = string.Format(Resources.CopiesWereFlippedDirection, directionLabel.ToLower());
             Details = CopyReportHelpers.BuildCopyIdentificationList($"Axis: {axis}", copies);
-            ImageName = axis == Axis.Horizontal ? "FlipHorizontal" : "FlipVertical";
+            ImageName = axis == Axis.X ? "FlipHorizontal" : "FlipVertical";
         }
         public override string Title { get; }
         public override string Description { get; }

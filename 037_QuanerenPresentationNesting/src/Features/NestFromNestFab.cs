@@ -85,7 +85,7 @@ namespace Quaneren.Presentation.Nesting.Features
                         {
                             angle += pattern.Constraints.InitialCopyRotation.Rotation;
                         }
-                        else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.AlongGrain)
+                        else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.CurrentRotation)
                         {
                             angle += pattern.Rotation;
                         }

@@ -72,7 +72,7 @@ namespace Quaneren.Presentation.Nesting.Features
                     return new Point2d(value, point.Y);
                 case Axis.Y:
                     return new Point2d(point.X, value);
-                case Axis.All:
+                case Axis.X | Axis.Y:
                     return point;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(axis), axis, null);

@@ -69,7 +69,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
 			CopyVisual oldVisual = null;
 			// Unless new items are selected, a copy keeps its earlier selection if any old visual
 			// of it was selected.
-			if (_selectionAction != NewItemSelectionAction.SelectNew) {
+			if (_selectionAction != NewItemSelectionAction.SelectOnlyNew) {
 				// If any one of the old dictionaries contains this, and the visual is selected, then create selected.
 				if (OldCopyVisuals.Any(visuals => visuals.Value.TryGetValue(copy, out oldVisual)) && oldVisual.IsSelected) {
 					return true;
@@ -77,7 +77,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
 			}
 
 			// If the selection action is to select the modified copies, or select the new, whichever one is first on the list of changed copies.
-			return (_selectionAction == NewItemSelectionAction.SelectModified || _selectionAction == NewItemSelectionAction.SelectNew) && _changedCopies.Contains(copy);
+			return (_selectionAction == NewItemSelectionAction.SelectNew || _selectionAction == NewItemSelectionAction.SelectOnlyNew) && _changedCopies.Contains(copy);
 		}
 	}
 }

@@ -46,7 +46,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
       {
          // SelectOnlyNewItems ignores earlier selection, so an old visual that was selected does
          // not carry it over.
-         if (_selectionAction != NewItemSelectionAction.SelectOnlyNewItems)
+         if (_selectionAction != NewItemSelectionAction.SelectOnlyNew)
          {
             CopyVisual visual;
             if (OldCopyVisuals.TryGetValue(copy, out visual))
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
          }
          // Select and SelectOnlyNewItems both select copies in the changed set; any other action
          // selects only what was already selected.
-         return (_selectionAction == NewItemSelectionAction.Select || _selectionAction == NewItemSelectionAction.SelectOnlyNewItems)
+         return (_selectionAction == NewItemSelectionAction.SelectNew || _selectionAction == NewItemSelectionAction.SelectOnlyNew)
             && _changedCopies.Contains(copy);
       }
    }

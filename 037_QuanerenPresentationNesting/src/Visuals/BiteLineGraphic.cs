@@ -88,7 +88,7 @@ namespace Quaneren.Presentation.Nesting.Visuals {
                 lineGeometry,
                 Brushes.Common [ ProjectBrush.Green2 ],
                 BasicElementFlags.None,
-                GeometryDrawMethod.Stroke,
+                GeometryDrawMethod.Stroked,
                 2,
                 GeometryStrokeWidthOptions.HardLine,
                 strokeStyle
