@@ -193,32 +193,32 @@ namespace Quaneren.Presentation.Plotting
           if (visualIndex < _currentCopyIndex)
           {
             state = PlottingVisualState.Waiting;
-            brush = Brushes.Common[ProjectBrush.DarkGray];
+            brush = Brushes.Common[ProjectBrush.PickupLabelPrevious];
             opacity = LabeledDimOpacity;
           }
           else if (visualIndex == _currentCopyIndex)
           {
             state = PlottingVisualState.Source;
-            brush = Brushes.Common[ProjectBrush.Blue];
+            brush = Brushes.Common[ProjectBrush.PickupLabelCurrent];
             opacity = 1.0f;
           }
           else if (visualIndex == _currentCopyIndex + 1)
           {
             state = PlottingVisualState.Source;
-            brush = Brushes.Common[ProjectBrush.Black];
+            brush = Brushes.Common[ProjectBrush.PickupLabel];
             opacity = NextUpDimOpacity;
           }
           else
           {
             state = PlottingVisualState.Source;
-            brush = Brushes.Common[ProjectBrush.Black];
+            brush = Brushes.Common[ProjectBrush.PickupLabel];
             opacity = NextUpDimOpacity;
           }
         }
         else
         {
           state = PlottingVisualState.Source;
-          brush = Brushes.Common[ProjectBrush.Black];
+          brush = Brushes.Common[ProjectBrush.PickupLabel];
           opacity = 1.0f;
         }
         visual.SetVisualState(state);

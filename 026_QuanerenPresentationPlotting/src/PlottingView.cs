@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Plotting
                 nameof(ViewMode),
                 typeof (PlottingViewMode),
                 typeof (PlottingView),
-                new FrameworkPropertyMetadata(PlottingViewMode.Fit, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewModeChanged));
+                new FrameworkPropertyMetadata(PlottingViewMode.Zoomable, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewModeChanged));
 
         public static readonly DependencyProperty EnableRecutsProperty;
 
@@ -192,21 +192,21 @@ namespace Quaneren.Presentation.Plotting
 
             switch (ViewMode)
             {
-                case PlottingViewMode.Fit:
-                    if (Canvas.ZoomOrientation != ZoomOrientation.Landscape)
-                        Canvas.ZoomOrientation = ZoomOrientation.Landscape;
+                case PlottingViewMode.Zoomable:
+                    if (Canvas.ZoomOrientation != ZoomOrientation.Center)
+                        Canvas.ZoomOrientation = ZoomOrientation.Center;
                     break;
                 // When the orientation is already FillHorizontal the range is recalculated here.
                 // Otherwise only the orientation is switched, and Canvas_ViewerReset calls
                 // CalculateScrollBarRange when the viewer resets.
-                case PlottingViewMode.Crop:
+                case PlottingViewMode.Scrollable:
                     // If a workpiece width is initially too wide for the viewer area
                     // then we must open the viewer using a FillHorizontal zoom to make
                     // place for the Scrollbar.
-                    if (Canvas.ZoomOrientation == ZoomOrientation.FillHorizontal)
+                    if (Canvas.ZoomOrientation == ZoomOrientation.FitToHeight)
                         CalculateScrollBarRange();
                     else
-                        Canvas.ZoomOrientation = ZoomOrientation.FillHorizontal;
+                        Canvas.ZoomOrientation = ZoomOrientation.FitToHeight;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -273,7 +273,7 @@ namespace Quaneren.Presentation.Plotting
             if (!Visuals.TryGetValue(recut.Copy, out var visual))
                 return;
 
-            visual.VisualState = recut.Recut ? PlottingVisualState.Recut : PlottingVisualState.Normal;
+            visual.VisualState = recut.Recut ? PlottingVisualState.Recut : PlottingVisualState.Finished;
             RecutCountChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -408,8 +408,8 @@ namespace Quaneren.Presentation.Plotting
             _spatialGridVisual = new SpatialGridVisual<Copy>(
                 Canvas,
                 parameter.SpatialGrid,
-                Brushes.Common[ProjectBrush.Blue],
-                Brushes.Common[ProjectBrush.Red]);
+                Brushes.Common[ProjectBrush.SpatialGridLine],
+                Brushes.Common[ProjectBrush.Background]);
 
             Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, owner: _spatialGridVisual);
         }
@@ -507,7 +507,7 @@ namespace Quaneren.Presentation.Plotting
             if (ProjectDefinition == null || Canvas.Bounds == RectangleF.Infinite)
                 return;
 
-            if (ViewMode == PlottingViewMode.Fit)
+            if (ViewMode == PlottingViewMode.Zoomable)
             {
                 ScrollBar.Visibility = Visibility.Collapsed;
                 return;
@@ -521,7 +521,7 @@ namespace Quaneren.Presentation.Plotting
 
         private void CalculateScrollBarRange()
         {
-            if (ViewMode != PlottingViewMode.Crop)
+            if (ViewMode != PlottingViewMode.Scrollable)
                 return;
 
             var width = View.ActualWidth;
@@ -555,7 +555,7 @@ namespace Quaneren.Presentation.Plotting
 
         public void ScrollCanvasLeft()
         {
-            if (ViewMode != PlottingViewMode.Crop)
+            if (ViewMode != PlottingViewMode.Scrollable)
                 return;
 
             // Raising the value pans the content left by LargeChange, clamped to Maximum.
@@ -565,7 +565,7 @@ namespace Quaneren.Presentation.Plotting
 
         public void ScrollCanvasRight()
         {
-            if (ViewMode != PlottingViewMode.Crop)
+            if (ViewMode != PlottingViewMode.Scrollable)
                 return;
 
             // Lowering the value pans back by LargeChange, clamped to Minimum.

@@ -84,32 +84,32 @@ namespace Quaneren.Presentation.Plotting
 				// Hover outranks every plotting state and fill style.
 				if (_isHovered)
 				{
-					return View.Brushes.Common[ProjectBrush.UIHoverHighlight];
+					return View.Brushes.Common[ProjectBrush.PlottingVisualRecutHovered];
 				}
 				if (VisualState == PlottingVisualState.Source)
 				{
 					switch (Copy.Source.CopyFillColorStyle)
 					{
-						case CopyFillColorStyle.NoColor:
-							return View.Brushes.Common[ProjectBrush.PatternFill];
-						case CopyFillColorStyle.SpecificColor:
+						case CopyFillColorStyle.None:
+							return View.Brushes.Common[ProjectBrush.BoxPerimeter];
+						case CopyFillColorStyle.Custom:
 							// SpecificColor, grade and group colours each pick the striped brush
 							// set when CopyFillStriped is true, otherwise the plain set.
 							return Copy.Source.CopyFillStriped ? View.Brushes.StripedCustom[Copy.Source.CopyFillColor] : View.Brushes.Custom[Copy.Source.CopyFillColor];
-						case CopyFillColorStyle.GradeColor:
+						case CopyFillColorStyle.Grade:
 							var pgp = Copy.Source.ExtendedPatternProperties.GetProperty<Quaneren.Core.Nesting.Grades.PatternGradeProperty>();
 							// A copy without a grade property falls back to the plain pattern
 							// fill, as does a group id not found in the project.
 							if (pgp != null)
 								return Copy.Source.CopyFillStriped ? View.Brushes.StripedGrades[pgp.Grade] : View.Brushes.Grades[pgp.Grade];
 							else
-								return View.Brushes.Common[ProjectBrush.PatternFill];
-						case CopyFillColorStyle.PlacementGroupColor:
-						case CopyFillColorStyle.PickupGroupColor:
+								return View.Brushes.Common[ProjectBrush.BoxPerimeter];
+						case CopyFillColorStyle.Group:
+						case CopyFillColorStyle.Assembly:
 							if (DependencyContainer.Project.PatternGroups.TryGetValue(Copy.Source.Group, out var group))
 								return Copy.Source.CopyFillStriped ? View.Brushes.StripedGroups[group.Color] : View.Brushes.Groups[group.Color];
 							else
-								return View.Brushes.Common[ProjectBrush.PatternFill];
+								return View.Brushes.Common[ProjectBrush.BoxPerimeter];
 						default:
 							// A new CopyFillColorStyle value must get a case here, or reading the
 							// brush throws.
@@ -139,13 +139,13 @@ namespace Quaneren.Presentation.Plotting
 			switch (state)
 			{
 				case PlottingVisualState.Waiting:
-					return ProjectBrush.PlottingViewWaiting;
+					return ProjectBrush.PlottingVisualWaiting;
 				case PlottingVisualState.Started:
-					return ProjectBrush.PlottingViewStarted;
+					return ProjectBrush.PlottingVisualStarted;
 				case PlottingVisualState.Finished:
-					return ProjectBrush.PlottingViewFinished;
+					return ProjectBrush.PlottingVisualFinished;
 				case PlottingVisualState.Recut:
-					return ProjectBrush.PlottingViewRecut;
+					return ProjectBrush.PlottingVisualRecut;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(state), state, null);
 			}
@@ -166,22 +166,22 @@ namespace Quaneren.Presentation.Plotting
 			var perimeterResult = Copy.GetPerimeterResult(new PerimeterPathOptions(true, false));
 			BuildPerimeterDescriptions(perimeterResult);
 			BuildEntityDescriptions(perimeterResult, false, -1, -1);
-			BuildCentermarkDescription(new SharpDX.Size2F(6, 6), view.Brushes.Common[ProjectBrush.TextAndItems], view.Brushes.Common[ProjectBrush.TextBox]);
+			BuildCentermarkDescription(new SharpDX.Size2F(6, 6), view.Brushes.Common[ProjectBrush.Centermark], view.Brushes.Common[ProjectBrush.Background]);
 			BuildPlacementGroupDescription(() =>
 				{
 					var fillType = default(ProjectionFillColorType);
 					var path = ProjectionUtilities.PickupGroupText(Copy.Source, View.PlacementGroups, dependencyContainer.ProjectorSettings, ref fillType);
 					return path;
 				},
-				view.Brushes.Common[ProjectBrush.UILightLiteWhite],
-				view.Brushes.Common[ProjectBrush.UIHighlight],
-				view.Brushes.Common[ProjectBrush.UIHighlightFore]);
-			BuildPickupLabelDescription(copy.Number, view.Brushes.Common[ProjectBrush.TrafficWidget]);
+				view.Brushes.Common[ProjectBrush.PlacementGroupText],
+				view.Brushes.Common[ProjectBrush.PlacementGroupFill],
+				view.Brushes.Common[ProjectBrush.PlacementGroupStroke]);
+			BuildPickupLabelDescription(copy.Number, view.Brushes.Common[ProjectBrush.PickupLabel]);
 		}
 
 		public PlottingViewBase View { get; }
 		public override Canvas Canvas => View.Canvas;
-		protected override int BoxPerimeterBrushIndex => View.Brushes.Common[ProjectBrush.NestSelectionLast];
+		protected override int BoxPerimeterBrushIndex => View.Brushes.Common[ProjectBrush.BoxPerimeter];
 		public Quaneren.Core.Nesting.Pattern.Copy Copy => _copy.Copy;
 		public Quaneren.Plotting.NumberedCopy NumberedCopy => _copy;
 		protected override Quaneren.Core.Geometry.Point2d Location => Copy.Location;

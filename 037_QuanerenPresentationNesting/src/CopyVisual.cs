@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Nesting {
     public override int CurrentFillBrushIndex {
       get {
         if (_isSelected || _isVirtuallySelected) {
-          return Editor.Brushes.Common[ProjectBrush.ProjectPerimeter];
+          return Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
         }
 
         // Any negative value, -1 by default, means no override; zero and above are used as brush
@@ -86,8 +86,8 @@ namespace Quaneren.Presentation.Nesting {
         }
 
         switch (Copy.Source.CopyFillColorStyle) {
-          case CopyFillColorStyle.Normal:
-            return Editor.Brushes.Common[ProjectBrush.ProjectPerimeter];
+          case CopyFillColorStyle.None:
+            return Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
           case CopyFillColorStyle.Custom:
             return Copy.Source.CopyFillStriped
                 ? Editor.Brushes.StripedCustom[Copy.Source.CopyFillColor]
@@ -102,18 +102,18 @@ namespace Quaneren.Presentation.Nesting {
                   : Editor.Brushes.Grades[grade.Grade];
             }
 
-            return Editor.Brushes.Common[ProjectBrush.ProjectPerimeter];
-          case CopyFillColorStyle.CutGroup:
+            return Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
+          case CopyFillColorStyle.Group:
           // Cut-group and marker-group styles share one lookup by the source's group, and an
           // unknown group falls back to the common brush.
-          case CopyFillColorStyle.MarkerGroup:
+          case CopyFillColorStyle.Assembly:
             if (DependencyContainer.Project.PatternGroups.TryGetValue(Copy.Source.Group, out var group)) {
               return Copy.Source.CopyFillStriped
                   ? Editor.Brushes.StripedGroups[group.Color]
                   : Editor.Brushes.Groups[group.Color];
             }
 
-            return Editor.Brushes.Common[ProjectBrush.ProjectPerimeter];
+            return Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
           default:
             // A new CopyFillColorStyle value throws here until it gets a case of its own.
             throw new ArgumentOutOfRangeException();
@@ -268,18 +268,18 @@ namespace Quaneren.Presentation.Nesting {
       BuildEntityDescriptions(result);
       // The centermark size is converted from the editor's double-based size to a SharpDX float
       // size.
-      BuildCentermarkDescription(new SharpDX.Size2F((float) editor.CentermarkSize.Width, (float) editor.CentermarkSize.Height), editor.Brushes.Common[ProjectBrush.TextStroke], editor.Brushes.Common[ProjectBrush.TextFill]);
+      BuildCentermarkDescription(new SharpDX.Size2F((float) editor.CentermarkSize.Width, (float) editor.CentermarkSize.Height), editor.Brushes.Common[ProjectBrush.Centermark], editor.Brushes.Common[ProjectBrush.Background]);
 
       var bounds = Copy.Source.GetBounds();
       var padding = new Vector2(6, 2);
       var position = padding;
       var labelDescription = new PatternLabelProperties(
-          editor.Brushes.Common[ProjectBrush.TextStroke],
-          editor.Brushes.Common[ProjectBrush.TextFill],
-          editor.Brushes.Common[ProjectBrush.StackedTextPlaceholder],
+          editor.Brushes.Common[ProjectBrush.Centermark],
+          editor.Brushes.Common[ProjectBrush.Background],
+          editor.Brushes.Common[ProjectBrush.Transparent],
           padding,
           TextElementHorizontalAlignment.Left,
-          TextElementVerticalAlignment.Above,
+          TextElementVerticalAlignment.Bottom,
           SharpDX.Matrix3x2.Translation(0, -(float) (bounds.Height / 2.0)),
           new Vector2(0, (-position.Y - 8) * (float)WindowScaleManager.CurrentDpiScale.DpiScaleY));
       BuildLabelDescription(() => Label, labelDescription);
@@ -287,11 +287,11 @@ namespace Quaneren.Presentation.Nesting {
      // PickupGroupText takes this argument by ref, and the value it sets is not read afterwards.
      Core.Projection.ProjectionFillColorType mustUseTheReturn = default;
       BuildPlacementGroupDescription(Core.Projection.ProjectionUtilities.PickupGroupText(Copy.Source, Editor.PlacementGroups, dependencyContainer.ProjectorSettings, ref mustUseTheReturn),
+          editor.Brushes.Common[ProjectBrush.PlacementGroupText],
           editor.Brushes.Common[ProjectBrush.PlacementGroupFill],
-          editor.Brushes.Common[ProjectBrush.PlacementGroupStroke],
-          editor.Brushes.Common[ProjectBrush.PlacementGroupText]);
+          editor.Brushes.Common[ProjectBrush.PlacementGroupStroke]);
 
-      BuildPickupLabelDescription(-1, editor.Brushes.Common[ProjectBrush.PickupOutOfBounds]);
+      BuildPickupLabelDescription(-1, editor.Brushes.Common[ProjectBrush.PickupLabel]);
     }
 
     /// <summary>
@@ -307,7 +307,7 @@ namespace Quaneren.Presentation.Nesting {
     public IEditor Editor { get; }
     public override Core.Rendering.Canvas Canvas => Editor.Canvas;
 
-    protected override int BoxPerimeterBrushIndex => Editor.Brushes.Common[ProjectBrush.Placed];
+    protected override int BoxPerimeterBrushIndex => Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
     public Quaneren.Core.Nesting.Nest Nest { get; }
     public Quaneren.Core.Nesting.Pattern.Copy Copy { get; }
 

@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Nesting
 
             // A pattern with no material constraint fits any material; otherwise its material id
             // must equal the current template's exactly.
-            return materialConstraint.ConstraintType == MaterialConstraintType.None
+            return materialConstraint.ConstraintType == MaterialConstraintType.Loose
                 || materialConstraint.MaterialId == materialId;
         }
 
@@ -326,7 +326,7 @@ namespace Quaneren.Presentation.Nesting
             Canvas.EnableContinuousRendering(true);
             // The bitmap description arrives through the callback; until then DragOver does
             // nothing.
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.PrepareDragOver, descriptions,
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, descriptions,
                 new BitmapGridConfiguration(0, 0, size, size, false), d => _bitmapDescription = d);
         }
 

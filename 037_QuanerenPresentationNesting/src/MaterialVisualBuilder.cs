@@ -94,7 +94,7 @@ namespace Quaneren.Presentation.Nesting
                 DashCap = CapStyle.Square
             };
             var strokeStyle = new StrokeStyle(ResourceManager.Direct2DFactory, style);
-            var element = new GeometryElement(line, Brushes.Common[ProjectBrush.Dashed], strokeStyle: strokeStyle);
+            var element = new GeometryElement(line, Brushes.Common[ProjectBrush.MaterialStripeLine], strokeStyle: strokeStyle);
             var description = new RenderDescription(element)
             {
                 AntialiasMode = AntialiasMode.PerPrimitive
@@ -178,7 +178,7 @@ namespace Quaneren.Presentation.Nesting
                 var renderDescriptions = new[]
                 {
                     new RenderDescription(new GeometryElement(polygon, Brushes.TranslucentGrades[zone.Grade], drawMethod: GeometryDrawMethod.Filled)) { ZOrder = ProjectRenderingZOrders.QualityZones },
-                    new RenderDescription(new GeometryElement(polygon, Brushes.Grades[zone.Grade], strokeWidth: 2, strokeWidthOptions: GeometryStrokeWidthOptions.Centered)) { ZOrder = ProjectRenderingZOrders.QualityZones }
+                    new RenderDescription(new GeometryElement(polygon, Brushes.Grades[zone.Grade], strokeWidth: 2, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElement)) { ZOrder = ProjectRenderingZOrders.QualityZones }
                 };
                 _renderDescriptions.AddRange(renderDescriptions);
             }

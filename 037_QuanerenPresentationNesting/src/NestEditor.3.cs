@@ -38,10 +38,10 @@ namespace Quaneren.Presentation.Nesting
 		public List<Obstruction> GetNestingObstructions(Nest currentNest, IEnumerable<Copy> obstructingCopies)
 		{
 			var obstructions = new List<Obstruction>();
-			obstructions.AddRange(obstructingCopies.Select(c => new Obstruction(c, false, 0, ObstructionType.Patterns, ObstructionCondition.IndividualMinimum)));
+			obstructions.AddRange(obstructingCopies.Select(c => new Obstruction(c, false, 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle)));
 			foreach (Flaw flaw in currentNest.Material.Flaws)
 			{
-				obstructions.Add(new Obstruction(flaw, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum));
+				obstructions.Add(new Obstruction(flaw, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle));
 			}
 
 			foreach (var zone in currentNest.QualityZones)
@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Nesting
 					// Copies are checked against this predicate one at a time. It returns true
 					// only when the copy carries a grade property whose quality is below this
 					// zone's grade quality. Copies with no grade property always get false.
-					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum, c =>
+					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle, c =>
 					{
 						var gradeProperty = c.Source.ExtendedPatternProperties.GetProperty<PatternGradeProperty>();
 						if (gradeProperty == null)
@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Nesting
 				}
 				else
 				{
-					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum));
+					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle));
 				}
 			}
 
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Nesting
 			// becomes an edge obstacle kept at the edge spacing from the whole material.
 			foreach (var hideArea in currentNest.HidePerimeter.InvertPerimeter())
 			{
-				obstructions.Add(new Obstruction(hideArea, true, nestEdgeSpacing, ObstructionType.Edge, ObstructionCondition.WholeMaterial));
+				obstructions.Add(new Obstruction(hideArea, true, nestEdgeSpacing, ObstructionType.NestPerimeter, ObstructionCondition.Always));
 			}
 
 			return obstructions;
@@ -295,7 +295,7 @@ namespace Quaneren.Presentation.Nesting
 			this.UndoRedoManager.PreventExecutionFrom(this);
 			// Visual lookups use the old nest because the visuals still belong to it until the
 			// rebuild is applied.
-			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.OldNest], this.Materials[data.OldNest], this.Copies[data.OldNest], data.OldCopies, data.NewCopies, data.OldNest, data.NewNest, GeometryResourceGeneration.Normal));
+			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.OldNest], this.Materials[data.OldNest], this.Copies[data.OldNest], data.OldCopies, data.NewCopies, data.OldNest, data.NewNest, GeometryResourceGeneration.New));
 		}
 
 		/// <summary>
@@ -314,7 +314,7 @@ namespace Quaneren.Presentation.Nesting
 			this.UndoRedoManager.PreventExecutionFrom(this);
 			// Here the roles are reversed: visuals are looked up by the new nest and rebuilt back
 			// to the old one.
-			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.NewNest], this.Materials[data.NewNest], this.Copies[data.NewNest], data.NewCopies, data.OldCopies, data.NewNest, data.OldNest, GeometryResourceGeneration.Normal));
+			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.NewNest], this.Materials[data.NewNest], this.Copies[data.NewNest], data.NewCopies, data.OldCopies, data.NewNest, data.OldNest, GeometryResourceGeneration.New));
 		}
 
 		#region Nested Methods

@@ -235,8 +235,8 @@ namespace Quaneren.Presentation.Nesting
             }
             
             // if we are in orientation 0 (normal orientation), else we switch to 0 or fit in the window
-            if (Canvas.ZoomOrientation != ZoomOrientation.Normal)
-                Canvas.ZoomOrientation = ZoomOrientation.Normal;
+            if (Canvas.ZoomOrientation != ZoomOrientation.Center)
+                Canvas.ZoomOrientation = ZoomOrientation.Center;
             else
                 Canvas.ZoomAll();
         }
@@ -264,8 +264,8 @@ namespace Quaneren.Presentation.Nesting
 
             // Switching orientation is assumed to refit the view on its own; only when already
             // horizontal is ZoomAll called explicitly.
-            if (Canvas.ZoomOrientation != ZoomOrientation.Horizontal)
-                Canvas.ZoomOrientation = ZoomOrientation.Horizontal;
+            if (Canvas.ZoomOrientation != ZoomOrientation.FitToHeight)
+                Canvas.ZoomOrientation = ZoomOrientation.FitToHeight;
             else
                 Canvas.ZoomAll();
         }

@@ -393,7 +393,7 @@ namespace Quaneren.Presentation.Nesting
 			Canvas.InvertZoomDirection = InvertZoomDirection;
 			// In scrollable mode zoom is limited to the horizontal axis, to match horizontal-only
 			// scrolling.
-			Canvas.ZoomOrientation = ViewMode == NestEditorViewMode.Scrollable ? Quaneren.Presentation.Core.Rendering.ZoomOrientation.Horizontal : Quaneren.Presentation.Core.Rendering.ZoomOrientation.Both;
+			Canvas.ZoomOrientation = ViewMode == NestEditorViewMode.Scrollable ? Quaneren.Presentation.Core.Rendering.ZoomOrientation.FitToHeight : Quaneren.Presentation.Core.Rendering.ZoomOrientation.Center;
 			Canvas.MaximumZoomFactor = 250;
 
 			InputEventManager.Initialize(View, Canvas, null);

@@ -460,8 +460,8 @@ namespace Quaneren.Presentation.Nesting
       _spatialGridVisual = new SpatialGridVisual<Copy>(
         Canvas,
         parameter.SpatialGrid,
-        Brushes.Common[ProjectBrush.Handle],
-        Brushes.Common[ProjectBrush.CropLineVisionHeight],
+        Brushes.Common[ProjectBrush.SpatialGridLine],
+        Brushes.Common[ProjectBrush.Background],
         ProjectRenderingZOrders.Material + 1);
 
       // The visual is passed as the owner, so RemoveSpatialGridVisual can remove exactly these

@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Plotting.Actions
         {
             // Ignored outside the recut bar mode or before a canvas exists.
             if (Editor.Canvas is null ||
-                Editor.ViewMode is not PlottingViewMode.RecutBar)
+                Editor.ViewMode is not PlottingViewMode.Scrollable)
                 return;
 
             Editor.ScrollCanvasLeft();

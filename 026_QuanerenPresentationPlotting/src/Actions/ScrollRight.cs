@@ -29,7 +29,7 @@ namespace Quaneren.Presentation.Plotting.Actions
             // Scrolling applies only in the recut bar mode; in other modes the gesture does
             // nothing here.
             if (Editor.Canvas is null ||
-                Editor.ViewMode is not PlottingViewMode.RecutBar)
+                Editor.ViewMode is not PlottingViewMode.Scrollable)
                 return;
 
             Editor.ScrollCanvasRight();

@@ -508,7 +508,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             verticalAlignment: TextElementVerticalAlignment.Center, 
             localTransform: localTransform)
          {
-            BackgroundFlags = TextElementBackgroundFlags.Slant,
+            BackgroundFlags = TextElementBackgroundFlags.Filled,
             BackgroundFillBrush = brushMap[TextBackgroundBrushKey]
          };
       }
@@ -696,13 +696,13 @@ namespace Quaneren.Presentation.Plotting.Projection
                case CopyFillColorStyle.None:
                   return defaultColor;
 
-               case CopyFillColorStyle.CopyColor:
+               case CopyFillColorStyle.Custom:
                   return copy.Source.CopyFillColor.Color;
 
-               case CopyFillColorStyle.GradeColor:
+               case CopyFillColorStyle.Grade:
                   return copy.Source.ExtendedPatternProperties.GetProperty<PatternGradeProperty>()?.Grade.Color.Color ?? defaultColor;
 
-               case CopyFillColorStyle.GroupColor:
+               case CopyFillColorStyle.Group:
                   return Project.PatternGroups.TryGetValue(copy.Source.Group, out var group) ? group.Color.Color : defaultColor;
 
                default:
@@ -720,9 +720,8 @@ namespace Quaneren.Presentation.Plotting.Projection
 
          switch (fillType)
          {
-            case ProjectionFillColorType.CopyColor:
-            case ProjectionFillColorType.None:
-            case ProjectionFillColorType.Material:
+            case ProjectionFillColorType.Copy:
+            case ProjectionFillColorType.BinId:
                fillColor = GetCopyFillColor();
                // The key is the pickup text, so all copies with the same text share one brush.
                // Because AddBrush adds only missing keys, the first copy's colour wins for that
@@ -735,7 +734,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                fillColor = Project.PatternGroups[copy.Source.Group].Color.Color;
                break;
 
-            case ProjectionFillColorType.Schedule:
+            case ProjectionFillColorType.OrderId:
                // Schedule fills are keyed per source pattern instead, so copies of different
                // patterns keep separate colours even with equal text.
                brushKey = copy.Source.PersistentId;
@@ -800,7 +799,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                         BasicElementFlags.None,
                         GeometryDrawMethod.Filled,
                         1.0F,
-                        GeometryStrokeWidthOptions.Center))
+                        GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
                   {
                      ZOrder = ProjectRenderingZOrders.HidePerimeter
                   });
@@ -811,7 +810,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                      BasicElementFlags.None,
                      GeometryDrawMethod.Stroked,
                      3.0F,
-                     GeometryStrokeWidthOptions.Outside))
+                     GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
                {
                   ZOrder = ProjectRenderingZOrders.HidePerimeter
                });

@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Plotting.Visuals
 			var dashedStyle = new StrokeStyle(ResourceManager.Direct2DFactory, lineStyle, new[] { 6.0f, 2.0f });
 
 			// Width 2 is in screen pixels, so the line keeps its thickness when zooming.
-			var ren = new RenderDescription(new GeometryElement(geometry, brushes.Common[ProjectBrush.PlottingSelectedAxis], BasicElementFlags.None, GeometryDrawMethod.Stroked, 2, GeometryStrokeWidthOptions.Screen, dashedStyle), null)
+			var ren = new RenderDescription(new GeometryElement(geometry, brushes.Common[ProjectBrush.NestBiteLine], BasicElementFlags.None, GeometryDrawMethod.Stroked, 2, GeometryStrokeWidthOptions.UseStrokeWidthFromElement, dashedStyle), null)
 			{
 				AntialiasMode = AntialiasMode.Aliased,
 				IsVisible = false,

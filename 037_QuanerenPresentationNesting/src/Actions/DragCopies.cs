@@ -124,7 +124,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 			// Obstructions leave out the initially overlapping copies; see _overlappingCopies.
 			_obstructions = GetNestingObstructions(CurrentNest, CurrentCopies.Unselected.Except(_overlappingCopies));
 
-			Canvas.BeginBitmapRendering(GenerateBitmapOption.DeselectedEntities, copiesToRender, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+			Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, copiesToRender, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
 		}
 
 		static Point2d SnapToStripeOffsetHorizontal(StripeMaterialPattern pattern, Copy copy, Point2d vector, double offset)
@@ -284,12 +284,12 @@ namespace Quaneren.Presentation.Nesting.Actions
 			foreach (var oc in _overlappingCopies.Except(NestHelpers.GetOverlappingCopies(copies, _overlappingCopies)).ToList())
 			{
 				_overlappingCopies.Remove(oc);
-				_obstructions.Add(new Obstruction(oc, hidePerimeter: false, expandFactor: 0, ObstructionType.Hard));
+				_obstructions.Add(new Obstruction(oc, useSpacingOverride: false, spacing: 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle));
 			}
 
 			// The dragged copies are added as obstructions too, presumably so NestCopies can keep
 			// them apart from each other.
-			var allObstructions = _obstructions.Concat(copies.Select(c => new Obstruction(c, hidePerimeter: false, expandFactor: 0, ObstructionType.Hard)));
+			var allObstructions = _obstructions.Concat(copies.Select(c => new Obstruction(c, useSpacingOverride: false, spacing: 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle)));
 			var args = new NestingArguments(copies, allObstructions, _materialBounds, CurrentNest.HidePerimeter, _interCopySpacing);
 			var point = Canvas.Viewer.GetCanvasPoint(InputEventManager.TrackedPoint.ToVector2()).ToPoint2d() + _centerOffset;
 			var point2 = copies.First().Location;

@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             CurrentState = new PreparingToTransformCopies(InputEventManager.ClickPoint);
 
             Canvas.BeginBitmapRendering(
-                generateBitmapOption: AUMX.Rendering.GenerateBitmapOption.Selection,
+                generateBitmapOption: AUMX.Rendering.GenerateBitmapOption.BackgroundAndForeground,
                 renderData: CurrentCopies.Selected.SelectMany(c => CurrentCopies[c].RenderDescriptions),
                 bitmapGridConfiguration: AUMX.Rendering.BitmapGridConfiguration.Foreground3,
                 callback: OnBitmapSetupCompleted);

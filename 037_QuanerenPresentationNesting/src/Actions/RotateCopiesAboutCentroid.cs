@@ -89,7 +89,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             var copyToDescription = CurrentCopies.Selected.ToDictionary(c => (Object)c, c => CurrentCopies[c].RenderDescriptions.ToList());
 
             Canvas.BeginBitmapRendering(
-                AUMX.Rendering.GenerateBitmapOption.Selection,
+                AUMX.Rendering.GenerateBitmapOption.BackgroundAndForeground,
                 copyToDescription,
                 AUMX.Rendering.BitmapGridConfiguration.Foreground3,
                 OnBitmapSetupCompleted);

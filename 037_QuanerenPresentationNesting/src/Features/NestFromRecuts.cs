@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Nesting.Features
                 true,
                 NestDataQuerySource.GetCopySpacing(),
                 NestDataQuerySource.GetEdgeSpacing(),
-                SimpleNesterStackOption.BySheet,
+                SimpleNesterStackOption.UseCustomHeight,
                 materialWidth,
                 r => { }));
 

@@ -53,7 +53,7 @@ namespace Quaneren.Presentation.Nesting.Features
 
             foreach (var copy in copiesOutOfBounds)
             {
-                CurrentCopies[copy].OverrideDeselectionBrushIndex = Brushes.Common[ProjectBrush.SearchHighlightError];
+                CurrentCopies[copy].OverrideDeselectionBrushIndex = Brushes.Common[ProjectBrush.CopyOutOfBounds];
                 CurrentCopies[copy].BrushPerimeterWithCurrentState();
             }
 

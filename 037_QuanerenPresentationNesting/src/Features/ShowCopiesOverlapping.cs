@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Nesting.Features
             foreach (var copy in copiesOverlapping)
             {
                 // Uses the warning brush, where out-of-bounds copies use the error brush.
-                CurrentCopies[copy].OverrideDeselectionBrushIndex = Brushes.Common[ProjectBrush.SearchHighlightWarning];
+                CurrentCopies[copy].OverrideDeselectionBrushIndex = Brushes.Common[ProjectBrush.CopyOverlapping];
                 CurrentCopies[copy].BrushPerimeterWithCurrentState();
             }
 

@@ -26,7 +26,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
           ReadOnlyCollection<Copy> newCopies,
           Nest oldNest,
           Nest newNest,
-          GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+          GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
           : base(visualBuildingDependencies)
       {
          BackgroundVisual = backgroundVisual;

@@ -86,11 +86,11 @@ namespace Quaneren.Presentation.Nesting.Visuals {
             );
             var geometryElement = new GeometryElement (
                 lineGeometry,
-                Brushes.Common [ ProjectBrush.Green2 ],
+                Brushes.Common [ ProjectBrush.NestBiteLine ],
                 BasicElementFlags.None,
                 GeometryDrawMethod.Stroked,
                 2,
-                GeometryStrokeWidthOptions.HardLine,
+                GeometryStrokeWidthOptions.UseStrokeWidthFromElement,
                 strokeStyle
             );
             _renderDescription = new RenderDescription ( geometryElement ) {

@@ -56,7 +56,7 @@ namespace Quaneren.Presentation.Nesting.Visuals {
             }
 
             var geometryElement = new GeometryElement ( PolylineBuilder.Make ( nest.HidePerimeter ),
-                Brushes.Common [ ProjectBrush.Yellow1 ]
+                Brushes.Common [ ProjectBrush.HidePerimeter ]
             );
             _renderDescription = new RenderDescription ( geometryElement ) {
                 ZOrder = ProjectRenderingZOrders.HidePerimeter

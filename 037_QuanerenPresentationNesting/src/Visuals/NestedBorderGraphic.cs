@@ -143,11 +143,11 @@ namespace Quaneren.Presentation.Nesting.Visuals
 				DashCap = CapStyle.Square
 			};
 			return new RenderDescription(
-				new GeometryElement(geometry, Brushes.Common[ProjectBrush.Somewhat_Transparent_White_50], 0, 0, 1.0f, GeometryStrokeWidthOptions.FixedWidthWithZoom, 
+				new GeometryElement(geometry, Brushes.Common[ProjectBrush.NestAreaLine], 0, 0, 1.0f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement, 
 					new StrokeStyle(ResourceManager.Direct2DFactory, strokeStyleProperties)),
 				null) {
 				AntialiasMode = AntialiasMode.PerPrimitive,
-				Flags = RenderDescriptionFlags.DecilitersOpacityUpdate | RenderDescriptionFlags.NormalizeDpiScale,
+				Flags = RenderDescriptionFlags.ExcludeInBitmapGeneration | RenderDescriptionFlags.NormalRenderInBitmapRendering,
 				ZOrder = ProjectRenderingZOrders.AreaLines
 			};
 		}
