@@ -7,7 +7,6 @@ using Quaneren.Core.Nesting.Grades;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
@@ -860,7 +859,7 @@ namespace Quaneren.Presentation.Core.Editors
                     brushMap.Add(brush);
                     // Every striped brush is registered as scalable with proportion 1. Solid
                     // brushes are not, because their look does not depend on scale.
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                     return brushMap.Count - 1;
                 });
 
@@ -910,7 +909,7 @@ namespace Quaneren.Presentation.Core.Editors
                         p.PatternFillColor,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
 
                 if (!stripedCustomMap.ContainsKey(p.QuotaFillColor) && p.QuotaFillStriped)
@@ -925,7 +924,7 @@ namespace Quaneren.Presentation.Core.Editors
                         p.QuotaFillColor,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
 
                 }
 
@@ -942,7 +941,7 @@ namespace Quaneren.Presentation.Core.Editors
                         brushMap.Count - 1
                     );
 
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 
@@ -983,7 +982,7 @@ namespace Quaneren.Presentation.Core.Editors
                         grade,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 
@@ -1013,7 +1012,7 @@ namespace Quaneren.Presentation.Core.Editors
                         g.Color,
                         brushMap.Count - 1
                     );
-                    scalableBrushes.Add(brush, new ScalableBrushProperties(ScaleProportion: 1));
+                    scalableBrushes.Add(brush, new ScalableBrushProperties(strokeWidthMultiplier: 1));
                 }
             }
 

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Interfaces;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using System.Windows;
 
@@ -74,6 +73,45 @@ namespace Quaneren.Presentation.Core.Editors
             _cancellationToken = new CancellationTokenSource(MaximumMillisecondsSubdividing).Token;
 
             Subdivide(_cells[0, 0]);
+        }
+
+        /// <summary>
+        /// A flat grid of the builder's rows and columns over its bounds; the builder places the
+        /// items with <see cref="Add"/>.
+        /// </summary>
+        public SpatialGrid(SpatialGridBuilder builder)
+        {
+            if (builder == null)
+            {
+                throw new ArgumentNullException(nameof(builder));
+            }
+
+            Bounds = builder.Bounds;
+            Rows = builder.Rows;
+            Columns = builder.Columns;
+
+            _cells = new SpatialCell<T>[Rows, Columns];
+            for (var i = 0; i < Rows; i++)
+            {
+                for (var j = 0; j < Columns; j++)
+                {
+                    _cells[i, j] = new SpatialCell<T>(this, i, j);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the item to every cell of the row and column ranges, both ends included.
+        /// </summary>
+        public void Add(int minimumRow, int maximumRow, int minimumColumn, int maximumColumn, T item)
+        {
+            for (var i = minimumRow; i <= maximumRow; i++)
+            {
+                for (var j = minimumColumn; j <= maximumColumn; j++)
+                {
+                    _cells[i, j].Add(item);
+                }
+            }
         }
 
         /// <summary>
@@ -242,6 +280,19 @@ namespace Quaneren.Presentation.Core.Editors
 
             var cell = _cells[row, column];
             return cell.SpatialGrid?.GetCell(point) ?? cell;
+        }
+
+        /// <summary>
+        /// The cell at the row and column of this grid, or null outside it.
+        /// </summary>
+        public SpatialCell<T> GetCell(int row, int column)
+        {
+            if (row < 0 || row > Rows - 1 || column < 0 || column > Columns - 1)
+            {
+                return null;
+            }
+
+            return _cells[row, column];
         }
 
         public IEnumerable<T> GetElementsInBounds(RectangularBounds bounds)

@@ -17,6 +17,8 @@ namespace Quaneren.Presentation.Core.Editors.Visuals
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using SharpDX;
     using SharpDX.Direct2D1;
+    using Geometry = SharpDX.Direct2D1.Geometry;
+    using RectangleBuilder = Quaneren.Presentation.Core.Rendering.Builders.RectangleBuilder;
 
     public abstract class VisualBuilder : VisualResource, IVisualBuilder
     {
