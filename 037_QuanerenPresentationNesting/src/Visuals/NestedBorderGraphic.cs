@@ -12,6 +12,9 @@ using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Nesting.Actions;
 using Quaneren.Presentation.Nesting.States;
+using DragCopies = Quaneren.Presentation.Nesting.States.DragCopies;
+using RotateCopiesAboutCenter = Quaneren.Presentation.Nesting.States.RotateCopiesAboutCenter;
+using RotateCopiesAboutCentroid = Quaneren.Presentation.Nesting.States.RotateCopiesAboutCentroid;
 
 using SharpDX;
 using SharpDX.Direct2D1;
