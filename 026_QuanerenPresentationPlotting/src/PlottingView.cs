@@ -26,7 +26,6 @@ using Quaneren.Presentation.Plotting.Recuts;
 using Quaneren.Presentation.Plotting.Visuals;
 using Quaneren.Plotting;
 using SharpDX;
-using Rectangle = Quaneren.Core.Nesting.Measure.Rectangle;
 
 namespace Quaneren.Presentation.Plotting
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Action = Quaneren.Presentation.Core.Editors.History.Action;
 
 namespace Quaneren.Presentation.Imaging.Helpers
 {

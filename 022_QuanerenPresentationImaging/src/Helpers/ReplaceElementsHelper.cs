@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Quaneren.Presentation.Core.Editors;
 using JetBrains.Annotations;
-using Action = Quaneren.Presentation.Core.Editors.History.Action;
 
 namespace Quaneren.Presentation.Imaging.Helpers
 {

@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Nesting.Actions
     /// </summary>
     public class RotateCopiesAboutCenter : Action
     {
-        public RotateCopiesAboutCenter(AUMX.IEditor editor) : base(editor)
+        public RotateCopiesAboutCenter(IEditor editor) : base(editor)
         {
         }
 

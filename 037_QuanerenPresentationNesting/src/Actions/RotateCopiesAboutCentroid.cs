@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Nesting.Actions
     /// </summary>
     public class RotateCopiesAboutCentroid : Action
     {
-        public RotateCopiesAboutCentroid(AUMX.IEditor editor) : base(editor)
+        public RotateCopiesAboutCentroid(IEditor editor) : base(editor)
         {
         }
 

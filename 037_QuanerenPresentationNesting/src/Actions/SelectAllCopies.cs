@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 {
     public class SelectAllCopies : Action
     {
-        public SelectAllCopies(AUMX.IEditor editor) : base(editor)
+        public SelectAllCopies(IEditor editor) : base(editor)
         {
         }
 

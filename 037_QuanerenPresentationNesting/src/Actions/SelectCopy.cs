@@ -12,7 +12,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 {
     public class SelectCopy : Action
     {
-        public SelectCopy(AUMX.IEditor editor) : base(editor)
+        public SelectCopy(IEditor editor) : base(editor)
         {
         }
 

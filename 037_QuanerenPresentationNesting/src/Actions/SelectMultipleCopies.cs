@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 {
     public class SelectMultipleCopies : Action
     {
-        public SelectMultipleCopies(AUMX.IEditor editor) : base(editor)
+        public SelectMultipleCopies(IEditor editor) : base(editor)
         {
         }
 
