@@ -118,7 +118,7 @@ namespace Quaneren.Presentation.Plotting.Projection
 
             // Real perimeters are computed once and cached. Bounding copies need none because they
             // are drawn from the box perimeter.
-            if (copy.PerimeterType != PerimeterType.Bounding && !_copyPerimeters.ContainsKey(copy))
+            if (copy.PerimeterType != PerimeterType.Box && !_copyPerimeters.ContainsKey(copy))
                _copyPerimeters[copy] = copy.GetPerimeterResult();
          }
 
@@ -377,7 +377,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             brushMap[BackgroundBrushKey], 
             -1, 
             BasicElementFlags.None,
-            GeometryDrawMethod.Fill, 
+            GeometryDrawMethod.Filled, 
             1.0f, 
             false))
          {
@@ -508,7 +508,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             verticalAlignment: TextElementVerticalAlignment.Center, 
             localTransform: localTransform)
          {
-            BackgroundFlags = TextElementBackgroundFlags.Slant,
+            BackgroundFlags = TextElementBackgroundFlags.Filled,
             BackgroundFillBrush = brushMap[TextBackgroundBrushKey]
          };
       }
@@ -638,7 +638,7 @@ namespace Quaneren.Presentation.Plotting.Projection
          var transform = SMatrix3x2.Scaling(PerimeterScaling, PerimeterScaling) * PatternBaseVisualBuilder.GetTransform(copy) *  SMatrix3x2.Translation(_jobStartPoint.ToVector2());
          var perimeterFillColorBrushIndex = GetCopyFillColorIndex(copy, brushMap, renderTarget, out pickupText);
 
-         if (copy.PerimeterType == PerimeterType.Bounding)
+         if (copy.PerimeterType == PerimeterType.Box)
             return VisualBuilder.BuildBoxPerimeterRenderDescriptions(copy.Source.GetNestingBoxPerimeter(), perimeterFillColorBrushIndex, -1, transform);
 
          if (!_copyPerimeters.ContainsKey(copy))
@@ -657,7 +657,7 @@ namespace Quaneren.Presentation.Plotting.Projection
             brushMap[CautionLineBrushKey],
             -1,
             BasicElementFlags.None,
-            GeometryDrawMethod.Fill,
+            GeometryDrawMethod.Filled,
             1.0f,
             false))
          {
@@ -696,13 +696,13 @@ namespace Quaneren.Presentation.Plotting.Projection
                case CopyFillColorStyle.None:
                   return defaultColor;
 
-               case CopyFillColorStyle.CopyColor:
+               case CopyFillColorStyle.Custom:
                   return copy.Source.CopyFillColor.Color;
 
-               case CopyFillColorStyle.GradeColor:
+               case CopyFillColorStyle.Grade:
                   return copy.Source.ExtendedPatternProperties.GetProperty<PatternGradeProperty>()?.Grade.Color.Color ?? defaultColor;
 
-               case CopyFillColorStyle.GroupColor:
+               case CopyFillColorStyle.Group:
                   return Project.PatternGroups.TryGetValue(copy.Source.Group, out var group) ? group.Color.Color : defaultColor;
 
                default:
@@ -720,9 +720,8 @@ namespace Quaneren.Presentation.Plotting.Projection
 
          switch (fillType)
          {
-            case ProjectionFillColorType.CopyColor:
-            case ProjectionFillColorType.None:
-            case ProjectionFillColorType.Material:
+            case ProjectionFillColorType.Copy:
+            case ProjectionFillColorType.BinId:
                fillColor = GetCopyFillColor();
                // The key is the pickup text, so all copies with the same text share one brush.
                // Because AddBrush adds only missing keys, the first copy's colour wins for that
@@ -735,7 +734,7 @@ namespace Quaneren.Presentation.Plotting.Projection
                fillColor = Project.PatternGroups[copy.Source.Group].Color.Color;
                break;
 
-            case ProjectionFillColorType.Schedule:
+            case ProjectionFillColorType.OrderId:
                // Schedule fills are keyed per source pattern instead, so copies of different
                // patterns keep separate colours even with equal text.
                brushKey = copy.Source.PersistentId;
@@ -798,9 +797,9 @@ namespace Quaneren.Presentation.Plotting.Projection
                   renderDescriptions.Add(new RenderDescription(new GeometryElement(geometry,
                         brushMap[HideFillBrushKey],
                         BasicElementFlags.None,
-                        GeometryDrawMethod.Fill,
+                        GeometryDrawMethod.Filled,
                         1.0F,
-                        GeometryStrokeWidthOptions.Center))
+                        GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
                   {
                      ZOrder = ProjectRenderingZOrders.HidePerimeter
                   });
@@ -809,9 +808,9 @@ namespace Quaneren.Presentation.Plotting.Projection
                renderDescriptions.Add(new RenderDescription(new GeometryElement(geometry,
                      brushMap[HideBorderBrushKey],
                      BasicElementFlags.None,
-                     GeometryDrawMethod.Stroke,
+                     GeometryDrawMethod.Stroked,
                      3.0F,
-                     GeometryStrokeWidthOptions.Outside))
+                     GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
                {
                   ZOrder = ProjectRenderingZOrders.HidePerimeter
                });

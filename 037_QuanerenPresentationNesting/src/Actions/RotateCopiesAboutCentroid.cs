@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Nesting.Actions
     /// </summary>
     public class RotateCopiesAboutCentroid : Action
     {
-        public RotateCopiesAboutCentroid(AUMX.IEditor editor) : base(editor)
+        public RotateCopiesAboutCentroid(IEditor editor) : base(editor)
         {
         }
 
@@ -35,11 +35,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                                     id: Id,
-                                    mouseEvent: MouseEvent.Move,
-                                    leftButtonState: MouseButtonState.Pressed,
-                                    rightButtonState: MouseButtonState.Released,
-                                    modifierKeys: new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
-                                    modifierKeyState: ModifierKeyState.AtLeastOnePressed);
+                                    mouseEvent: MouseEvent.MouseMove,
+                                    leftButton: MouseButtonState.Pressed,
+                                    rightButton: MouseButtonState.Released,
+                                    modifiers: new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
+                                    modifierState: ModifierKeyState.Two);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             var copyToDescription = CurrentCopies.Selected.ToDictionary(c => (Object)c, c => CurrentCopies[c].RenderDescriptions.ToList());
 
             Canvas.BeginBitmapRendering(
-                AUMX.Rendering.GenerateBitmapOption.Selection,
+                AUMX.Rendering.GenerateBitmapOption.BackgroundAndForeground,
                 copyToDescription,
                 AUMX.Rendering.BitmapGridConfiguration.Foreground3,
                 OnBitmapSetupCompleted);
