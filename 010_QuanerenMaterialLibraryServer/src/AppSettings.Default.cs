@@ -72,7 +72,7 @@ namespace Quaneren.MaterialLibrary.Server
         public static ObservableCollection<DefaultMaterialGroup> DefaultMaterialGroupsDefault => new ObservableCollection<DefaultMaterialGroup>();
 
         // Import
-        public static readonly MaterialLibraryImportOptions SelectedImportOptionDefault = MaterialLibraryImportOptions.ImportAll;
+        public static readonly MaterialLibraryImportOptions SelectedImportOptionDefault = MaterialLibraryImportOptions.OverrideInCurrentGroup;
 
         // Server Logic
         public static readonly bool TerminateServerOnLastClientDefault = true;
@@ -94,68 +94,68 @@ namespace Quaneren.MaterialLibrary.Server
         /// </summary>
         public static readonly AtomicElement<string> LibraryLocationElement = new("_libraryLocation", LibraryLocationDefault,
             new AtomicVersion<string>(1, AppSettingsXml.Constants.V0001.LibraryLocation,
-                atomicValueConverter: AtomicReader.ReadAsString,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<string>));
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         public static readonly AtomicElement<int> SaveIdleDurationElement = new("_saveIdleDuration", SaveIdleDurationDefault,
             new AtomicVersion<int>(1, AppSettingsXml.Constants.V0001.SaveIdleDuration,
-                atomicValueConverter: AtomicReader.ReadAsInteger,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<int>));
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly AtomicElement<DateTime> LastSaveTimeElement = new("_lastSaveTime", LastSaveTimeDefault,
             new AtomicVersion<DateTime>(1, AppSettingsXml.Constants.V0001.LastAutoSaveTime,
-                atomicValueConverter: AtomicReader.ReadAsDateTime,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<DateTime>));
+                valueConverter: AtomicReader.ReadAsDateTime,
+                objectConverter: AtomicBuilder.BuildAsIs<DateTime>));
 
         public static readonly AtomicElement<BackupSchedule> BackupScheduleElement = new("_backupSchedule", BackupScheduleDefault,
             new AtomicVersion<BackupSchedule>(1, AppSettingsXml.Constants.V0001.BackupSchedule,
-                atomicValueConverter: AtomicReader.ReadAsEnum<BackupSchedule>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<BackupSchedule>));
+                valueConverter: AtomicReader.ReadAsEnum<BackupSchedule>,
+                objectConverter: AtomicBuilder.BuildAsIs<BackupSchedule>));
 
         public static readonly AtomicElement<BackupDays> BackupDaysElement = new("_backupDays", BackupDaysDefault,
             new AtomicVersion<BackupDays>(1, AppSettingsXml.Constants.V0001.BackupDays,
-                atomicValueConverter: AtomicReader.ReadAsEnum<BackupDays>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<BackupDays>));
+                valueConverter: AtomicReader.ReadAsEnum<BackupDays>,
+                objectConverter: AtomicBuilder.BuildAsIs<BackupDays>));
 
         public static readonly AtomicElement<DateTime> BackupStartTimeElement = new("_backupStartTime", BackupStartTimeDefault,
             new AtomicVersion<DateTime>(1, AppSettingsXml.Constants.V0001.BackupStartTime,
-                atomicValueConverter: AtomicReader.ReadAsDateTime,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<DateTime>));
+                valueConverter: AtomicReader.ReadAsDateTime,
+                objectConverter: AtomicBuilder.BuildAsIs<DateTime>));
 
         public static readonly AtomicElement<DateTime> BackupStopTimeElement = new("_backupStopTime", BackupStopTimeDefault,
             new AtomicVersion<DateTime>(1, AppSettingsXml.Constants.V0001.BackupStopTime,
-                atomicValueConverter: AtomicReader.ReadAsDateTime,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<DateTime>));
+                valueConverter: AtomicReader.ReadAsDateTime,
+                objectConverter: AtomicBuilder.BuildAsIs<DateTime>));
 
         public static readonly AtomicElement<string> BackupLocationElement = new("_backupLocation", BackupLocationDefault,
             new AtomicVersion<string>(1, AppSettingsXml.Constants.V0001.BackupLocation,
-                atomicValueConverter: AtomicReader.ReadAsString,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<string>));
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         public static readonly AtomicElement<string> BackupSortingNameElement = new("_backupSortingName", BackupSortingNameDefault,
             new AtomicVersion<string>(1, AppSettingsXml.Constants.V0001.BackupSortingName,
-                atomicValueConverter: AtomicReader.ReadAsString,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<string>));
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         public static readonly AtomicElement<ListSortDirection> BackupSortingDirectionElement = new("_backupSortingDirection", BackupSortingDirectionDefault,
             new AtomicVersion<ListSortDirection>(1, AppSettingsXml.Constants.V0001.BackupSortingDirection,
-                atomicValueConverter: AtomicReader.ReadAsEnum<ListSortDirection>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<ListSortDirection>));
+                valueConverter: AtomicReader.ReadAsEnum<ListSortDirection>,
+                objectConverter: AtomicBuilder.BuildAsIs<ListSortDirection>));
 
         public static readonly AtomicElement<int> BackupKeepValueElement = new("_backupKeepValue", BackupKeepValueDefault,
             new AtomicVersion<int>(1, AppSettingsXml.Constants.V0001.BackupKeepValue,
-                atomicValueConverter: AtomicReader.ReadAsInteger,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<int>));
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly AtomicElement<BackupAgeOption> BackupAgeOptionElement = new("_backupAgeOption", BackupAgeOptionDefault,
             new AtomicVersion<BackupAgeOption>(1, AppSettingsXml.Constants.V0001.BackupAgeOption,
-                atomicValueConverter: AtomicReader.ReadAsEnum<BackupAgeOption>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<BackupAgeOption>));
+                valueConverter: AtomicReader.ReadAsEnum<BackupAgeOption>,
+                objectConverter: AtomicBuilder.BuildAsIs<BackupAgeOption>));
 
         public static readonly AtomicElement<BackupMaintenance> BackupMaintenanceElement = new("_backupMaintenance", BackupMaintenanceDefault,
             new AtomicVersion<BackupMaintenance>(1, AppSettingsXml.Constants.V0001.BackupMaintenance,
-                atomicValueConverter: AtomicReader.ReadAsEnum<BackupMaintenance>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<BackupMaintenance>));
+                valueConverter: AtomicReader.ReadAsEnum<BackupMaintenance>,
+                objectConverter: AtomicBuilder.BuildAsIs<BackupMaintenance>));
 
         /// <summary>
         /// Collection defaults are passed as factories, so each use gets a new empty list rather
@@ -163,33 +163,33 @@ namespace Quaneren.MaterialLibrary.Server
         /// </summary>
         public static readonly AtomicElement<List<SecurityRole>> SecurityRolesElement = new("_securityRoles", () => SecurityRolesDefault,
             new AtomicVersion<List<SecurityRole>>(1, AppSettingsXml.Constants.V0001.SecurityRoles,
-                atomicElementConverter: SecurityRoleXml.ObjectBuilder.BuildList,
-                atomicObjectConverter: SecurityRoleXml.ElementBuilder.BuildFromList));
+                elementConverter: SecurityRoleXml.ObjectBuilder.BuildList,
+                objectConverter: SecurityRoleXml.ElementBuilder.BuildFromList));
 
         public static readonly AtomicElement<List<SecurityUser>> SecurityUsersElement = new("_securityUsers", () => SecurityUsersDefault,
             new AtomicVersion<List<SecurityUser>>(1, AppSettingsXml.Constants.V0001.SecurityUsers,
-                atomicElementConverter: SecurityUserXml.ObjectBuilder.BuildList,
-                atomicObjectConverter: SecurityUserXml.ElementBuilder.BuildFromList));
+                elementConverter: SecurityUserXml.ObjectBuilder.BuildList,
+                objectConverter: SecurityUserXml.ElementBuilder.BuildFromList));
 
         public static readonly AtomicElement<List<SecurityPermission>> SecurityPermissionsElement = new("_securityPermissions", () => SecurityPermissionsDefault,
             new AtomicVersion<List<SecurityPermission>>(1, AppSettingsXml.Constants.V0001.SecurityPermissions,
-                atomicElementConverter: SecurityPermissionXml.ObjectBuilder.BuildList,
-                atomicObjectConverter: SecurityPermissionXml.ElementBuilder.BuildFromList));
+                elementConverter: SecurityPermissionXml.ObjectBuilder.BuildList,
+                objectConverter: SecurityPermissionXml.ElementBuilder.BuildFromList));
 
         public static readonly AtomicElement<SecurityRights> SecurityRulesForEveryoneElement = new("_securityRightsForEveryone", SecurityRightsForEveryoneDefault,
             new AtomicVersion<SecurityRights>(1, AppSettingsXml.Constants.V0001.SecurityRulesForEveryone,
-                atomicValueConverter: AtomicReader.ReadAsEnum<SecurityRights>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<SecurityRights>));
+                valueConverter: AtomicReader.ReadAsEnum<SecurityRights>,
+                objectConverter: AtomicBuilder.BuildAsIs<SecurityRights>));
 
         public static readonly AtomicElement<SecurityRights> SecurityRulesForUserElement = new("_securityRightsForUser", SecurityRightsForUserDefault,
             new AtomicVersion<SecurityRights>(1, AppSettingsXml.Constants.V0001.SecurityRulesForUser,
-                atomicValueConverter: AtomicReader.ReadAsEnum<SecurityRights>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<SecurityRights>));
+                valueConverter: AtomicReader.ReadAsEnum<SecurityRights>,
+                objectConverter: AtomicBuilder.BuildAsIs<SecurityRights>));
 
         public static readonly AtomicElement<string> DiscoveryDescriptionElement = new("_discoveryDescription", DiscoveryDescriptionDefault,
             new AtomicVersion<string>(1, AppSettingsXml.Constants.V0001.DiscoveryDescription,
-                atomicValueConverter: AtomicReader.ReadAsString,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<string>));
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         /// <summary>
         /// The reader builds an ObservableCollection so the loaded value matches the type of the
@@ -197,27 +197,27 @@ namespace Quaneren.MaterialLibrary.Server
         /// </summary>
         public static readonly AtomicElement<ObservableCollection<DefaultMaterialGroup>> DefaultMaterialGroupsElement = new("_defaultMaterialGroups", () => DefaultMaterialGroupsDefault,
             new AtomicVersion<ObservableCollection<DefaultMaterialGroup>>(1, AppSettingsXml.Constants.V0001.DefaultMaterialGroups,
-                atomicElementConverter: DefaultMaterialGroupXml.ObjectBuilder.BuildObservableCollection,
-                atomicObjectConverter: DefaultMaterialGroupXml.ElementBuilder.BuildFromList));
+                elementConverter: DefaultMaterialGroupXml.ObjectBuilder.BuildObservableCollection,
+                objectConverter: DefaultMaterialGroupXml.ElementBuilder.BuildFromList));
 
         public static readonly AtomicElement<MaterialLibraryImportOptions> SelectedImportOptionElement = new("_selectedImportOption", SelectedImportOptionDefault,
             new AtomicVersion<MaterialLibraryImportOptions>(1, AppSettingsXml.Constants.V0001.SelectedImportOption,
-                atomicValueConverter: AtomicReader.ReadAsEnum<MaterialLibraryImportOptions>,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<MaterialLibraryImportOptions>));
+                valueConverter: AtomicReader.ReadAsEnum<MaterialLibraryImportOptions>,
+                objectConverter: AtomicBuilder.BuildAsIs<MaterialLibraryImportOptions>));
 
         public static readonly AtomicElement<bool> TerminateServerOnLastClientElement = new("_terminateServerOnLastClient", TerminateServerOnLastClientDefault,
             new AtomicVersion<bool>(1, AppSettingsXml.Constants.V0001.TerminateServerOnLastClient,
-                atomicValueConverter: AtomicReader.ReadAsBoolean,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<bool>));
+                valueConverter: AtomicReader.ReadAsBoolean,
+                objectConverter: AtomicBuilder.BuildAsIs<bool>));
 
         public static readonly AtomicElement<bool> IsSendingTextureStripsToClientsElement = new("_isSendingTextureStripsToClients", IsSendingTextureStripsToClientsDefault,
             new AtomicVersion<bool>(1, AppSettingsXml.Constants.V0001.IsSendingTextureStripsToClients,
-                atomicValueConverter: AtomicReader.ReadAsBoolean,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<bool>));
+                valueConverter: AtomicReader.ReadAsBoolean,
+                objectConverter: AtomicBuilder.BuildAsIs<bool>));
 
         public static readonly AtomicElement<int> TextureStripQualityLevelElement = new("_textureStripQualityLevel", TextureStripQualityLevelDefault,
             new AtomicVersion<int>(1, AppSettingsXml.Constants.V0001.TextureStripQualityLevel,
-                atomicValueConverter: AtomicReader.ReadAsInteger,
-                atomicObjectConverter: AtomicBuilder.BuildAsIs<int>));
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
     }
 }

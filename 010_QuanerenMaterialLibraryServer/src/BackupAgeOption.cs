@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 
 namespace Quaneren.MaterialLibrary.Server
 {

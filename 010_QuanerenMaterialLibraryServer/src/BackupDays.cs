@@ -1,5 +1,5 @@
 using System;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 
 namespace Quaneren.MaterialLibrary.Server
 {

@@ -6,8 +6,6 @@ namespace Quaneren.MaterialLibrary.Server
 	using Core.IO;
 	using Core.Nesting.MaterialLibrary;
 	using Core.Nesting.MaterialLibrary.Data;
-	using Core.Security;
-	using Core.Security.Data;
 	using Events;
 	using GalaSoft.MvvmLight.CommandWpf;
 	using Presentation.Core;
@@ -48,7 +46,7 @@ namespace Quaneren.MaterialLibrary.Server
 				if (match != null && match.Equals(template))
 				{
 					PipeEventLog.Add(@e.Action.Pipe.PipeName, Resources.IdenticalMaterialTemplateInWorkspace,
-						icon: NamedPipeEventIcon.Information);
+						icon: NamedPipeEventIcon.Normal);
 					return;
 				}
 				api.ReadTemplatesAddedToWorkspace(e.Action.Data.WorkspaceId,
@@ -89,7 +87,7 @@ namespace Quaneren.MaterialLibrary.Server
 				// them.
 				if (!_clientApi.ContainsKey(s)) return;
 				_clientApi[s].ReloadLibrary();
-				PipeEventLog.Add(s.PipeName, "ReloadLibrary", null, NamedPipeEventDirection.Outgoing);
+				PipeEventLog.Add(s.PipeName, "ReloadLibrary", null, NamedPipeEventDirection.Transmit);
 			});
 		}
 
@@ -116,8 +114,8 @@ namespace Quaneren.MaterialLibrary.Server
 			{
 				switch (messageType)
 				{
-					case MessageType.Notification:
-					case MessageType.Information:
+					case MessageType.Normal:
+					case MessageType.Confirmation:
 						UniformMessageBox.ShowInformation(message);
 						break;
 					case MessageType.Warning:
@@ -140,7 +138,7 @@ namespace Quaneren.MaterialLibrary.Server
 				var server = this._serverCollectionManager.Servers[information.ApplicationPipeName];
 				var api = GetClientApi(server);
 				if (api == null) return null;
-				api.ReadMessage(message, Resources.Confirmation, MessageType.Notification);
+				api.ReadMessage(message, Resources.Confirmation, MessageType.Normal);
 				return api;
 			}
 			return null;
@@ -175,7 +173,7 @@ namespace Quaneren.MaterialLibrary.Server
 				var server = this._serverCollectionManager.Servers[e.ClientServerInformation.ApplicationPipeName];
 				var api = GetClientApi(server);
 				api?.ReadMessage(Resources.NoChangesMadeDuringImport,
-					Resources.Confirmation, MessageType.Notification);
+					Resources.Confirmation, MessageType.Normal);
 				return;
 			}
 
@@ -197,7 +195,7 @@ namespace Quaneren.MaterialLibrary.Server
 					var server = this._serverCollectionManager.Servers[e.ClientServerInformation.ApplicationPipeName];
 					var api = GetClientApi(server);
 					api?.ReadMessage(Resources.SuccessfullyImportedLibrary,
-						Resources.Confirmation, MessageType.Notification);
+						Resources.Confirmation, MessageType.Normal);
 				}
 			}
 
@@ -551,7 +549,7 @@ namespace Quaneren.MaterialLibrary.Server
 			{
 				var api = GetClientApi(server);
 				api?.ReadMessage(this._messageForClients, 
-					Resources.MaterialLibraryServer, MessageType.Notification);
+					Resources.MaterialLibraryServer, MessageType.Normal);
 			}
 			// Clearing the text through the property also refreshes the command's CanExecute, so
 			// sending is disabled until new text is typed.

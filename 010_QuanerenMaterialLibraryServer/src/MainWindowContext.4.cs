@@ -1,13 +1,11 @@
+using JetBrains.Annotations;
 using Quaneren.Core.IO;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.MaterialLibrary.Server.Actions;
 using Quaneren.MaterialLibrary.Server.Properties;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Extensions.Shared;
-using Quaneren.Presentation.Core.Localization;
 using Quaneren.Presentation.Core.SelectFolder;
 using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
@@ -381,7 +379,7 @@ namespace Quaneren.MaterialLibrary.Server
 		}
 
 		public Visibility BackupScheduleWeeklyVisibility => BackupSchedule == BackupSchedule.Weekly ? Visibility.Visible : Visibility.Collapsed;
-		public Visibility BackupKeepValueVisibility => AppSettings.Default.BackupMaintenance != BackupMaintenance.DoNotRemoveAnyBackups ? Visibility.Visible : Visibility.Hidden;
+		public Visibility BackupKeepValueVisibility => AppSettings.Default.BackupMaintenance != BackupMaintenance.DoNotRemove ? Visibility.Visible : Visibility.Hidden;
 		public Visibility BackupAgeOptionVisibility => AppSettings.Default.BackupMaintenance == BackupMaintenance.RemoveBasedOnAge ? Visibility.Visible : Visibility.Collapsed;
 
 		public bool IsLocationPopupOpen

@@ -30,7 +30,6 @@ namespace Quaneren.MaterialLibrary.Server
             return BackupItemCollection.Count(i => i.IsSelected) == 1;
         }
 
-        private RelayCommand _openSelectedBackupLocationCommand;
         public RelayCommand OpenSelectedBackupLocationCommand
         {
             get { return _openSelectedBackupLocationCommand ?? (_openSelectedBackupLocationCommand = new RelayCommand(OpenSelectedBackupLocation, CanOpenSelectedBackupLocation)); }
@@ -53,7 +52,6 @@ namespace Quaneren.MaterialLibrary.Server
             return BackupItemCollection.Any(i => i.IsSelected && !i.IsLocked);
         }
 
-        private RelayCommand _lockSelectedBackupsCommand;
         public RelayCommand LockSelectedBackupsCommand
         {
             get { return _lockSelectedBackupsCommand ?? (_lockSelectedBackupsCommand = new RelayCommand(LockSelectedBackups, CanLockSelectedBackups)); }
@@ -74,7 +72,6 @@ namespace Quaneren.MaterialLibrary.Server
             return BackupItemCollection.Any(i => i.IsSelected && i.IsLocked);
         }
 
-        private RelayCommand _unlockSelectedBackupsCommand;
         public RelayCommand UnlockSelectedBackupsCommand
         {
             get { return _unlockSelectedBackupsCommand ?? (_unlockSelectedBackupsCommand = new RelayCommand(UnlockSelectedBackups, CanUnlockSelectedBackups)); }
@@ -119,7 +116,6 @@ namespace Quaneren.MaterialLibrary.Server
             return BackupItemCollection.Any(i => i.IsSelected && !i.IsLocked);
         }
 
-        private RelayCommand _deleteSelectedBackupsCommand;
         public RelayCommand DeleteSelectedBackupsCommand
         {
             get { return _deleteSelectedBackupsCommand ?? (_deleteSelectedBackupsCommand = new RelayCommand(DeleteSelectedBackups, CanDeleteSelectedBackups)); }
@@ -153,7 +149,6 @@ namespace Quaneren.MaterialLibrary.Server
             return BackupItemCollection.Any(i => !i.IsLocked);
         }
 
-        private RelayCommand _deleteAllBackupsCommand;
         public RelayCommand DeleteAllBackupsCommand
         {
             get { return _deleteAllBackupsCommand ?? (_deleteAllBackupsCommand = new RelayCommand(DeleteAllBackups, CanDeleteAllBackups)); }
@@ -179,7 +174,6 @@ namespace Quaneren.MaterialLibrary.Server
 
         #region Security Users Properties
 
-        private String _detectionProgressPercentage;
         public String SecurityUsersHeader
         {
             // While detection runs, the header shows the progress text instead of the plain title.
@@ -283,7 +277,6 @@ namespace Quaneren.MaterialLibrary.Server
             AppSettings.Default.Save();
         }
 
-        private GestureCommand _addSecurityRoleCommand;
         public GestureCommand AddSecurityRoleCommand
         {
             get { return _addSecurityRoleCommand ?? (_addSecurityRoleCommand = new GestureCommand(AddSecurityRole, Key.Add)); }
@@ -350,7 +343,6 @@ namespace Quaneren.MaterialLibrary.Server
             return SecurityRoleItems.Any(i => i.IsSelected && i.IsRemovable);
         }
 
-        private GestureCommand _removeSelectedSecurityRolesCommand;
         public GestureCommand RemoveSelectedSecurityRolesCommand
         {
             get { return _removeSelectedSecurityRolesCommand ?? (_removeSelectedSecurityRolesCommand = new GestureCommand(RemoveSelectedSecurityRoles, CanRemoveSelectedSecurityRoles, Key.Delete)); }
@@ -379,7 +371,6 @@ namespace Quaneren.MaterialLibrary.Server
             return SecurityRoleItems.Any(i => i.IsRemovable);
         }
 
-        private GestureCommand _removeAllSecurityRolesCommand;
         public GestureCommand RemoveAllSecurityRolesCommand
         {
             get { return _removeAllSecurityRolesCommand ?? (_removeAllSecurityRolesCommand = new GestureCommand(RemoveAllSecurityRoles, CanRemoveAllSecurityRoles, Key.Delete, ModifierKeys.Shift)); }
@@ -410,7 +401,6 @@ namespace Quaneren.MaterialLibrary.Server
                     break;
             }
         }
-        private RelayCommand<KeyEventArgs> _securityRolesKeyDownCommand;
         public RelayCommand<KeyEventArgs> SecurityRolesKeyDownCommand
         {
             get { return _securityRolesKeyDownCommand ?? (_securityRolesKeyDownCommand = new RelayCommand<KeyEventArgs>(SecurityRolesKeyDown)); }
@@ -423,7 +413,6 @@ namespace Quaneren.MaterialLibrary.Server
             SecurityRoleItems.ForEach(i => i.IsSelected = false);
         }
 
-        private RelayCommand _securityRolesEmptySpaceClickedCommand;
         public RelayCommand SecurityRolesEmptySpaceClickedCommand
         {
             get { return _securityRolesEmptySpaceClickedCommand ?? (_securityRolesEmptySpaceClickedCommand = new RelayCommand(SecurityRolesEmptySpaceClicked)); }
@@ -491,7 +480,6 @@ namespace Quaneren.MaterialLibrary.Server
             AddSecurityUser(name);
         }
 
-        private GestureCommand _addSecurityUserCommand;
         public GestureCommand AddSecurityUserCommand
         {
             get { return _addSecurityUserCommand ?? (_addSecurityUserCommand = new GestureCommand(AddSecurityUser, Key.Add)); }
@@ -510,7 +498,6 @@ namespace Quaneren.MaterialLibrary.Server
             return SecurityUserItems.Any(i => !i.IsSelected);
         }
 
-        private GestureCommand _selectAllSecurityUsersCommand;
         public GestureCommand SelectAllSecurityUsersCommand
         {
             // Ctrl+A selects all; Ctrl+Shift+A clears the selection.
@@ -528,7 +515,6 @@ namespace Quaneren.MaterialLibrary.Server
             return SecurityUserItems.Any(i => i.IsSelected);
         }
 
-        private GestureCommand _deselectAllSecurityUsersCommand;
         public GestureCommand DeselectAllSecurityUsersCommand
         {
             get { return _deselectAllSecurityUsersCommand ?? (_deselectAllSecurityUsersCommand = new GestureCommand(DeselectAllSecurityUsers, CanDeselectAllSecurityUsers, Key.A, ModifierKeys.Shift | ModifierKeys.Control)); }

@@ -1,12 +1,7 @@
-using Quaneren.Common.UI.MaterialLibrary.Data.Actions;
-using Quaneren.Common.UI.MaterialLibrary.Data.SecurityActions;
+using Quaneren.Common.UI.MaterialLibrary;
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;
-using Quaneren.Core.Nesting.MaterialLibrary.Data.Actions;
-using Quaneren.Core.Nesting.MaterialLibrary.Data.Actions.Attributes;
-using Quaneren.Core.SheetMetalNesting;
-using Quaneren.Core.Units;
 using Quaneren.MaterialLibrary.Server.Actions;
 using Quaneren.MaterialLibrary.Server.Data;
 using Quaneren.MaterialLibrary.Server.Properties;
@@ -25,7 +20,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
 using Clipboard = System.Windows.Clipboard;
-using Constants = Quaneren.MaterialLibrary.Server.Constants;
 
 namespace Quaneren.MaterialLibrary.Server
 {
@@ -599,7 +593,7 @@ namespace Quaneren.MaterialLibrary.Server
 
                     // The reloaded library is opened read-only through the library manager's
                     // queue, not opened directly.
-                    _libraryManager.QueueAction(new OpenLibraryAction(AppSettings.Default.LibraryLocation, isWriteable: false));
+                    _libraryManager.QueueAction(new OpenLibraryAction(AppSettings.Default.LibraryLocation, isTemporary: false));
                 }
 
                 // With no name given, change notification is raised for every bound property, so

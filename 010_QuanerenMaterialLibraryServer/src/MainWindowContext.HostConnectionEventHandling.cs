@@ -24,7 +24,7 @@ namespace Quaneren.MaterialLibrary.Server
 
             if (!_workspaces.ContainsKey(fullWorkspaceId))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, fullWorkspaceId, NamedPipeEventDirection.Incoming, NamedPipeEventIcon.Default);
+                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, fullWorkspaceId, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Normal);
 
                 return;
             }
@@ -61,14 +61,14 @@ namespace Quaneren.MaterialLibrary.Server
 
             if (!_workspaces.ContainsKey(fullWorkspaceId))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, workspaceId, NamedPipeEventDirection.Incoming, NamedPipeEventIcon.Default);
+                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, workspaceId, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Normal);
 
                 return null;
             }
 
             if (!_serverCollectionManager.Servers.ContainsKey(pipeName))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceSourceNoLongerExists, workspaceId, NamedPipeEventDirection.Incoming, NamedPipeEventIcon.Default);
+                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceSourceNoLongerExists, workspaceId, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Normal);
 
                 return null;
             }
@@ -141,7 +141,7 @@ namespace Quaneren.MaterialLibrary.Server
 
             if (!_workspaces.ContainsKey(fullWorkspaceId))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, data.ToString(), NamedPipeEventDirection.Incoming, NamedPipeEventIcon.Default);
+                PipeEventLog.Add(pipe.PipeName, Resources.WorkspaceIdNoLongerExists, data.ToString(), NamedPipeEventDirection.Receive, NamedPipeEventIcon.Normal);
 
                 return;
             }
@@ -167,8 +167,8 @@ namespace Quaneren.MaterialLibrary.Server
                         pipe.PipeName,
                         string.Format(Resources.FailedWorkspaceMaterialToLibrary, materialId),
                         data.ToString(),
-                        NamedPipeEventDirection.Incoming,
-                        NamedPipeEventIcon.Default);
+                        NamedPipeEventDirection.Receive,
+                        NamedPipeEventIcon.Normal);
 
                     continue;
                 }
@@ -472,7 +472,7 @@ namespace Quaneren.MaterialLibrary.Server
                 s.WriteAsync(method);
                 s.WriteAsync(data);
 
-                PipeEventLog.Add(s.PipeName, method, data.ToString(), NamedPipeEventDirection.Outgoing, NamedPipeEventIcon.None);
+                PipeEventLog.Add(s.PipeName, method, data.ToString(), NamedPipeEventDirection.Transmit, NamedPipeEventIcon.Normal);
             });
 
             ResetSaveTimer();
@@ -573,7 +573,7 @@ namespace Quaneren.MaterialLibrary.Server
 
             if (!_serverCollectionManager.Servers.ContainsKey(pipeName))
             {
-                PipeEventLog.Add(pipeName, Resources.PipeNoLongerAvailable, null, NamedPipeEventDirection.Incoming, NamedPipeEventIcon.Warning);
+                PipeEventLog.Add(pipeName, Resources.PipeNoLongerAvailable, null, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Warning);
 
                 return;
             }

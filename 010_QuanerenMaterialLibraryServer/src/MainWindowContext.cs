@@ -99,7 +99,7 @@ namespace Quaneren.MaterialLibrary.Server
                 var errorMessage = OperationEventLog.Events.LastOrDefault(e => e.Icon == ServerOperationEventIcon.Error) ?? OperationEventLog.Events.Last(e => e.Icon == ServerOperationEventIcon.Warning);
                 switch (errorMessage.Icon)
                 {
-                    case ServerOperationEventIcon.Information:
+                    case ServerOperationEventIcon.None:
                         break;
                     case ServerOperationEventIcon.Warning:
                         UniformMessageBox.ShowWarning(errorMessage.Message + " " + Resources.CheckOperationLogForDetails);
@@ -348,11 +348,11 @@ namespace Quaneren.MaterialLibrary.Server
             // content as received data. Null or blank data is logged only as a lost association.
             if (data != null && (data as string == null || !string.IsNullOrWhiteSpace(data as string)))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.DataReceivedButPipeNotAssociated, data.ToString(), NamedPipeEventDirection.Received, NamedPipeEventIcon.Warning);
+                PipeEventLog.Add(pipe.PipeName, Resources.DataReceivedButPipeNotAssociated, data.ToString(), NamedPipeEventDirection.Receive, NamedPipeEventIcon.Warning);
             }
             else
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.PipeNoLongerAssociated, null, NamedPipeEventDirection.Information, NamedPipeEventIcon.Warning);
+                PipeEventLog.Add(pipe.PipeName, Resources.PipeNoLongerAssociated, null, NamedPipeEventDirection.None, NamedPipeEventIcon.Warning);
             }
             return null;
         }
@@ -366,7 +366,7 @@ namespace Quaneren.MaterialLibrary.Server
             // Non-string objects are never treated as blank.
             if (data == null || data as string != null && string.IsNullOrWhiteSpace(data as string))
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.ExpectedDataNotProvided, null, NamedPipeEventDirection.Received, NamedPipeEventIcon.Warning);
+                PipeEventLog.Add(pipe.PipeName, Resources.ExpectedDataNotProvided, null, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Warning);
                 return NamedPipeApiMethodResult.None;
             }
 
@@ -412,7 +412,7 @@ namespace Quaneren.MaterialLibrary.Server
                     clientApi.ReadMessage(string.Format(Resources.IncompatibleOlderVersionMessage, clientApi.Pipe.ClientServerInformation.ApplicationName), string.Empty, MessageType.Error);
                 }
 
-                PipeErrorEventLog.Add(clientApi.Pipe.PipeName, string.Format(Resources.IncompatibleClientWarningMessage, validateVersion?.Version1, validateVersion?.Version2), null, NamedPipeEventDirection.Information, NamedPipeEventIcon.Error);
+                PipeErrorEventLog.Add(clientApi.Pipe.PipeName, string.Format(Resources.IncompatibleClientWarningMessage, validateVersion?.Version1, validateVersion?.Version2), null, NamedPipeEventDirection.None, NamedPipeEventIcon.Error);
                 clientApi.Pipe.Disconnect(true);
                 return;
             }
@@ -527,7 +527,7 @@ namespace Quaneren.MaterialLibrary.Server
             var data = pipe.ReadBytesAndDeserialize<ImportLibraryData>();
             if (data == null)
             {
-                PipeEventLog.Add(pipe.PipeName, Resources.ExpectedDataNotProvided, null, NamedPipeEventDirection.Received, NamedPipeEventIcon.Warning);
+                PipeEventLog.Add(pipe.PipeName, Resources.ExpectedDataNotProvided, null, NamedPipeEventDirection.Receive, NamedPipeEventIcon.Warning);
                 return NamedPipeApiMethodResult.None;
             }
 

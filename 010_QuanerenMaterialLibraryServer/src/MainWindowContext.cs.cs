@@ -227,7 +227,7 @@ namespace Quaneren.MaterialLibrary.Server {
 				// are saved later, for example in Cleanup.
 				if (role == null) {
 					AppSettings.Default.SecurityPermissions.Remove(permission);
-					this.OperationEventLog.Add(Resources.SecurityRoleNoLongerExists, permission.ToString(), ServerOperationEventIcon.Alert);
+					this.OperationEventLog.Add(Resources.SecurityRoleNoLongerExists, permission.ToString(), ServerOperationEventIcon.Warning);
 				} else {
 					SecurityPermissionItems.Add(new SecurityPermissionItem(this, permission.UserName, role));
 				}

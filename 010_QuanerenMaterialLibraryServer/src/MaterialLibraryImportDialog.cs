@@ -38,7 +38,7 @@ namespace Quaneren.MaterialLibrary.Server
                 // The whole file is read into memory first. A missing or unreadable file fails
                 // here, before any action is queued or the window opens.
                 var bytes = System.IO.File.ReadAllBytes(fileName);
-                var action = new ImportLibraryAction(clientInformation: null, serverInformation: serverInfo, fileExtension: file.Extension, bytes: bytes,  importOption: AppSettings.Default.SelectedImportOption, progress: dialog);
+                var action = new ImportLibraryAction(null, serverInfo, file.Extension, bytes, AppSettings.Default.SelectedImportOption, dialog);
                 // The action is queued before the modal ShowDialog call, which blocks. The dialog
                 // is passed as the progress target, so the window bound to it shows the import's
                 // status.

@@ -18,7 +18,6 @@ using Quaneren.Core.Nesting.Materials.Patterns;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.MaterialLibrary.Actions;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;
-using Quaneren.Core.Nesting.MaterialLibrary.Events;
 using Quaneren.MaterialLibrary.Server.Actions;
 using Quaneren.MaterialLibrary.Server.Data;
 using Quaneren.MaterialLibrary.Server.Events;
@@ -411,10 +410,10 @@ namespace Quaneren.MaterialLibrary.Server
     {
       switch (sortBy)
       {
-        case SortBy.FriendlyName:
+        case SortBy.Name:
           return template.FriendlyName;
 
-        case SortBy.MaterialId:
+        case SortBy.UniqueId:
           return template.MaterialId;
 
         default:
@@ -472,7 +471,7 @@ namespace Quaneren.MaterialLibrary.Server
       {
         // Matching is case-insensitive and by substring. A template that matches on name is
         // settled here and skips the id test, so it is never added twice.
-        if ((data.SearchFields == SearchFields.FriendlyName || data.SearchFields == SearchFields.MaterialIdAndName) && template.FriendlyName.IndexOf(
+        if ((data.SearchFields == SearchFields.Name || data.SearchFields == SearchFields.NameOrId) && template.FriendlyName.IndexOf(
           data.SearchString, StringComparison.OrdinalIgnoreCase) >= 0)
         {
           if (PassesFilters(template, data.Filters))
@@ -483,7 +482,7 @@ namespace Quaneren.MaterialLibrary.Server
           continue;
         }
 
-        if ((data.SearchFields == SearchFields.MaterialId || data.SearchFields == SearchFields.MaterialIdAndName)
+        if ((data.SearchFields == SearchFields.UniqueId || data.SearchFields == SearchFields.NameOrId)
           && template.MaterialId.IndexOf(data.SearchString, StringComparison.OrdinalIgnoreCase) >= 0)
         {
           if (PassesFilters(template, data.Filters))
@@ -1484,7 +1483,7 @@ namespace Quaneren.MaterialLibrary.Server
         return;
       }
 
-      source.MoveTo(destination);
+      destination.ImportGroup(source);
 
       // The new path is built from the client's destination path and the source name; the moved
       // group keeps its name.
@@ -1736,13 +1735,13 @@ namespace Quaneren.MaterialLibrary.Server
       // Manual mode resolves one conflict at a time: the first template is offered to the client
       // against its library copy, and the rest travel along for later rounds. The first template
       // is expected to exist in the library, because its group path is read without a null check.
-      if (action.LibraryOption == WorkspaceLibraryOption.Manual)
+      if (action.LibraryOption == WorkspaceLibraryOption.ManuallyCompareEachConflict)
       {
         MaterialTemplate workspaceTemplate = action.Templates.First();
         MaterialGroupMember libraryMember = _libraryArchiveManager.Library.Root.GetMaterialGroupMember(workspaceTemplate.MaterialId);
         var conflictingTemplates = action.Templates.Count > 1 ? action.Templates.Skip(1).ToList() : new List<MaterialTemplate>();
 
-        var e = new RequestResolvingMaterialLibraryConflictEventArgs(
+        var conflictEventArgs = new RequestResolvingMaterialLibraryConflictEventArgs(
           action.Pipe.ClientServerInformation,
           GetGroupPath(libraryMember.Group),
           action.DestinationGroupPath,
@@ -1750,7 +1749,7 @@ namespace Quaneren.MaterialLibrary.Server
           workspaceTemplate,
           conflictingTemplates);
 
-        Dispatch(RequestResolvingMaterialLibraryConflict, e);
+        Dispatch(RequestResolvingMaterialLibraryConflict, conflictEventArgs);
 
         return;
       }
@@ -1764,17 +1763,17 @@ namespace Quaneren.MaterialLibrary.Server
 
         switch (action.LibraryOption)
         {
-          case WorkspaceLibraryOption.SkipExisting:
+          case WorkspaceLibraryOption.ReturnConflicts:
             AddWorkspaceTemplateToLibrary(
               container, workspaceTemplate, libraryMember);
             break;
 
-          case WorkspaceLibraryOption.OverrideExistingMaintainGroup:
+          case WorkspaceLibraryOption.OverrideConflictsAndMaintainGroup:
             OverrideLibraryTemplateAndMaintainGroup(
               container, workspaceTemplate, libraryMember);
             break;
 
-          case WorkspaceLibraryOption.OverrideExistingChangeGroup:
+          case WorkspaceLibraryOption.OverrideConflictsAndChangeGroup:
             OverrideLibraryTemplateAndChangeGroup(
               container, workspaceTemplate, libraryMember);
             break;
@@ -1782,7 +1781,7 @@ namespace Quaneren.MaterialLibrary.Server
           default:
             throw new ArgumentOutOfRangeException();
 
-          case WorkspaceLibraryOption.Manual:
+          case WorkspaceLibraryOption.ManuallyCompareEachConflict:
             break;
         }
       }
@@ -1964,6 +1963,52 @@ namespace Quaneren.MaterialLibrary.Server
       _libraryArchiveManager.Load(destinationFileName);
 
       return true;
+    }
+
+    // ========================================================================
+    /// <summary>
+    /// The library is saved and copied aside first; a failed or canceled import puts that copy
+    /// back, so the library is left as it was.
+    /// </summary>
+    private void ImportLibrary(ImportLibraryAction action)
+    {
+      var libraryFileName = _libraryArchiveManager.ArchiveFileName;
+      var copyFileName = GetBackupFileName(Path.GetTempPath());
+
+      _libraryArchiveManager.Save();
+      var exception = CopyFile(libraryFileName, copyFileName);
+      if (exception != null)
+      {
+        Dispatch(LibraryImportFailed, new LibraryImportFailedEventArgs(action.ClientServerInformation, exception));
+        return;
+      }
+
+      ImportResult result = BeginImportingLibrary(action);
+      if (result == null || result.Exception != null)
+      {
+        RestoreLibraryFromImportFailure(copyFileName, libraryFileName);
+        Dispatch(LibraryImportFailed, new LibraryImportFailedEventArgs(action.ClientServerInformation,
+          result?.Exception ?? new NotSupportedException(action.FileExtension)));
+        return;
+      }
+
+      try
+      {
+        File.Delete(copyFileName);
+      }
+      catch (Exception) { }
+
+      if (result.ChangeCount > 0)
+      {
+        _libraryArchiveManager.Save();
+      }
+
+      var changeEvent = new NamedPipeChangeEvent(new List<NamedPipeEventMessageComponent>
+      {
+        new NamedPipeEventMessageText(Properties.Resources.SuccessfullyImportedLibrary)
+      }, "Import");
+
+      Dispatch(LibraryImported, new LibraryImportedEventArgs(action.ClientServerInformation, result.ChangeCount, changeEvent, action.NotificationSource));
     }
 
     public event EventHandler<LibrarySavedEventArgs> LibrarySaved;
@@ -2908,11 +2953,11 @@ namespace Quaneren.MaterialLibrary.Server
     /// </summary>
     private readonly Dictionary<FilterBy, Type> _patternFilterMap = new Dictionary<FilterBy, Type>
     {
-      { FilterBy.OneColor, typeof(SolidMaterialPattern) },
-      { FilterBy.OneStripe, typeof(SingleStripeMaterialPattern) },
-      { FilterBy.TwoStripe, typeof(AlternatingStripeMaterialPattern) },
-      { FilterBy.Vertical, typeof(VerticalStripeMaterialPattern) },
-      { FilterBy.Plaid, typeof(PlaidMaterialPattern) }
+      { FilterBy.Solids, typeof(SolidMaterialPattern) },
+      { FilterBy.SingleStripes, typeof(SingleStripeMaterialPattern) },
+      { FilterBy.AlternatingStripes, typeof(AlternatingStripeMaterialPattern) },
+      { FilterBy.VerticalStripes, typeof(VerticalStripeMaterialPattern) },
+      { FilterBy.Plaids, typeof(PlaidMaterialPattern) }
     };
     #endregion
   }

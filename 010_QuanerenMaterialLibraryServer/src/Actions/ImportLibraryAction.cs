@@ -18,7 +18,7 @@ namespace Quaneren.MaterialLibrary.Server.Actions
         /// The client information is passed separately from the client API object.
         /// </summary>
         public ImportLibraryAction(MaterialLibraryClientApi clientApi, NamedPipeClientServerInformation clientServerInformation, string fileExtension, byte[] fileBytes,
-            MaterialLibraryImportOptions options, IProcessNotificationSource notificationSource)
+            MaterialLibraryImportOptions options, IProcessNotificationSource notificationSource = null)
             : base(clientApi, SecurityRights.AllowCreating | SecurityRights.AllowRemoving | SecurityRights.AllowEditing)
         {
             ClientServerInformation = clientServerInformation;

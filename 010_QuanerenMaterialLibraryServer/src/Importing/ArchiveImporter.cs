@@ -85,7 +85,7 @@ namespace Quaneren.MaterialLibrary.Server.Importing
 
 			member.Group.RemoveMaterial(member.Template);
 			if (index == -1) { member.Group.AddMaterial(template.Clone()); }
-			else { member.Group.InsertMaterial(index, template.Clone()); }
+			else { member.Group.Materials.Insert(index, template.Clone()); }
 
 			CopyTextureAndThumbnail(parameters, member.Template.MaterialId);
 
@@ -171,13 +171,13 @@ namespace Quaneren.MaterialLibrary.Server.Importing
 						case MaterialLibraryImportOptions.Skip:
 							// Do nothing
 							break;
-						case MaterialLibraryImportOptions.KeepCurrent:
+						case MaterialLibraryImportOptions.OverrideInCurrentGroup:
 							ImportMaterialToCurrentGroup(parameters,  member, template, result);
 							break;
-						case MaterialLibraryImportOptions.KeepDestination:
+						case MaterialLibraryImportOptions.OverrideAndMoveToDestinationGroup:
 							ImportMaterialToDestinationGroup(parameters, member, template, destinationMaterialGroup, result);
 							break;
-						case MaterialLibraryImportOptions.NewId:
+						case MaterialLibraryImportOptions.CloneToDestinationGroupWithNewId:
 							ImportMaterialToDestinationGroupWithNewId(parameters, member, template, destinationMaterialGroup, result);
 							break;
 						// A new option value must get a case here, otherwise every conflicting
