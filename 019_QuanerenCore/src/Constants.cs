@@ -52,6 +52,10 @@ namespace Quaneren.Core
         // Controller log files
         public const int ControllerLogFileSemaphoreTimeout = 30;
 
+        // Typographic points in an inch, for turning heights in native units (inches) into font
+        // sizes.
+        public const double POINTS_PER_INCH = 72.0;
+
         /// <summary>
         /// This is the root, shared directory for all of the Quaneren programs, read/write/accessible by
         /// all users. This folder resides on the hard drive at C:/ProgramData/Quaneren

@@ -44,6 +44,14 @@ public class ArcEntity : CurveEntity
         : this(layer, secondaryLayers, new Arc(circle), seam, dynamicEntities,
                extensionStyles, order, persistentId, partTemplateId, excludeFromPerimeter) { }
 
+    /// <summary>
+    /// An arc without dynamic entities, and without a seam unless one is given.
+    /// </summary>
+    public ArcEntity(Layer layer, ReadOnlyCollection<Layer> secondaryLayers, Arc arc, Seam seam = null,
+                     bool excludeFromPerimeter = false)
+        : this(layer, secondaryLayers, arc, seam, EmptyDynamicEntityCollection,
+               excludeFromPerimeter: excludeFromPerimeter) { }
+
     public ArcEntity(ArcEntity source)
         : base(source)
     {

@@ -40,6 +40,32 @@ namespace Quaneren.Core.Entities
         }
 
         /// <summary>
+        /// Constructs a Bezier2d entity without dynamic entities, and without a seam unless one is
+        /// given.
+        /// </summary>
+        public BezierEntity(Layer layer,
+            ReadOnlyCollection<Layer> secondaryLayers,
+            IEnumerable<Point2d> points,
+            Seam seam = null,
+            bool excludeFromPerimeter = false) :
+            this(layer, secondaryLayers, points, seam, EmptyDynamicEntityCollection, excludeFromPerimeter: excludeFromPerimeter)
+        {
+        }
+
+        /// <summary>
+        /// Constructs a Bezier2d entity without dynamic entities, and without a seam unless one is
+        /// given.
+        /// </summary>
+        public BezierEntity(Layer layer,
+            ReadOnlyCollection<Layer> secondaryLayers,
+            Bezier2d geometry,
+            Seam seam = null,
+            bool excludeFromPerimeter = false) :
+            this(layer, secondaryLayers, geometry, seam, EmptyDynamicEntityCollection, excludeFromPerimeter: excludeFromPerimeter)
+        {
+        }
+
+        /// <summary>
         /// Constructs a Bezier2d entity.
         /// </summary>
         public BezierEntity(Layer layer,

@@ -44,6 +44,40 @@ namespace Quaneren.Core.Entities
         partTemplateId,
         excludeFromPerimeter) {}
 
+    /// <summary>
+    ///   A group without dynamic entities, and without a seam unless one is given.
+    /// </summary>
+    public BezierGroupEntity(
+      Layer layer,
+      ReadOnlyCollection<Layer> secondaryLayers,
+      IEnumerable<Point2d> points,
+      Seam seam = null,
+      Boolean excludeFromPerimeter = false)
+      : this(
+        layer,
+        secondaryLayers,
+        new BezierGroup2d(points),
+        seam,
+        EmptyDynamicEntityCollection,
+        excludeFromPerimeter: excludeFromPerimeter) {}
+
+    /// <summary>
+    ///   A group without dynamic entities, and without a seam unless one is given.
+    /// </summary>
+    public BezierGroupEntity(
+      Layer layer,
+      ReadOnlyCollection<Layer> secondaryLayers,
+      BezierGroup2d bezierGroup,
+      Seam seam = null,
+      Boolean excludeFromPerimeter = false)
+      : this(
+        layer,
+        secondaryLayers,
+        bezierGroup,
+        seam,
+        EmptyDynamicEntityCollection,
+        excludeFromPerimeter: excludeFromPerimeter) {}
+
     public BezierGroupEntity(
       Layer layer,
       ReadOnlyCollection<Layer> secondaryLayers,

@@ -63,6 +63,20 @@ namespace Quaneren.Core.Entities
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="CircleEntity"/> class without dynamic
+        /// entities, and without a seam unless one is given.
+        /// </summary>
+        public CircleEntity(
+            [NotNull] Layer layer,
+            [NotNull, ItemNotNull] ReadOnlyCollection<Layer> secondaryLayers,
+            [NotNull] Circle2d circle,
+            [CanBeNull] Seam seam = null,
+            bool excludeFromPerimeter = false)
+            : this(layer, secondaryLayers, circle, seam, EmptyDynamicEntityCollection, excludeFromPerimeter: excludeFromPerimeter)
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="CircleEntity" /> class.
         /// </summary>
         /// <param name="source"></param>

@@ -56,6 +56,20 @@ namespace Quaneren.Core.Entities
 		}
 
 		/// <summary>
+		/// An ellipse without dynamic entities, and without a seam unless one is given.
+		/// </summary>
+		public EllipseEntity(
+			Layer layer,
+			ReadOnlyCollection<Layer> secondaryLayers,
+			Ellipse2d ellipse,
+			Seam seam = null,
+			bool excludeFromPerimeter = false
+			)
+			: this(layer, secondaryLayers, ellipse, seam, EmptyDynamicEntityCollection, excludeFromPerimeter: excludeFromPerimeter)
+		{
+		}
+
+		/// <summary>
 		/// Shares the source's geometry instance. Callers that need an independent shape use Clone
 		/// or Copy, which clone it.
 		/// </summary>

@@ -72,10 +72,7 @@ namespace Quaneren.Core.Entities
                         primitives.Add(new CircleEntity(Layer, ContinuousEntity.EmptySecondaryLayerCollection,
                             new Circle2d(Point2d.Zero, r, CircularDirection.Counterclockwise), null,
                             ContinuousEntity.EmptyDynamicEntityCollection));
-                        primitives.Add(new LineEntity(Layer, ContinuousEntity.EmptySecondaryLayerCollection,
-                            new Point2d(-r, 0), new Point2d(r, 0)));
-                        primitives.Add(new LineEntity(Layer, ContinuousEntity.EmptySecondaryLayerCollection,
-                            new Point2d(0, -r), new Point2d(0, r)));
+                        primitives.AddRange(CrossHairs);
                     }
 
                     if (!string.IsNullOrWhiteSpace(_label) && r > 0)
@@ -97,6 +94,39 @@ namespace Quaneren.Core.Entities
                     _primitives = primitives.AsReadOnly();
                 }
                 return _primitives;
+            }
+        }
+
+        /// <summary>
+        /// The two lines of the cross, in the point's own frame (center at the origin, no rotation),
+        /// each a radius long either side of the center; none for a zero radius.
+        /// </summary>
+        public IEnumerable<LineEntity> CrossHairs
+        {
+            get
+            {
+                double r = _radius;
+                if (r <= 0)
+                {
+                    yield break;
+                }
+                yield return new LineEntity(Layer, ContinuousEntity.EmptySecondaryLayerCollection,
+                    new Point2d(-r, 0), new Point2d(r, 0));
+                yield return new LineEntity(Layer, ContinuousEntity.EmptySecondaryLayerCollection,
+                    new Point2d(0, -r), new Point2d(0, r));
+            }
+        }
+
+        /// <summary>
+        /// Where the label starts, in the point's own frame: a radius right of the circle, with the
+        /// label (as high as the radius) centred on the cross's horizontal line.
+        /// </summary>
+        public Point2d LabelLowerLeftOrigin
+        {
+            get
+            {
+                double r = _radius;
+                return new Point2d(2 * r, -r / 2);
             }
         }
 

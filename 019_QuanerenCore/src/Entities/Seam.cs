@@ -51,6 +51,13 @@ public class Seam
         : this(layer, width, style, style)
     { }
 
+    /// <summary>
+    /// Both ends take Extend, the style of <see cref="EmptySeam"/>.
+    /// </summary>
+    public Seam(Layer layer, double width)
+        : this(layer, width, SeamStyle.Extend)
+    { }
+
     public Seam(Layer layer, double width, SeamStyle startStyle, SeamStyle endStyle)
     {
         _layer = layer;

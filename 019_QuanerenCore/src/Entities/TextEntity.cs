@@ -114,6 +114,38 @@ namespace Quaneren.Core.Entities
         public override IEnumerable<ContinuousEntity> Primitives
             => _primitives ?? (_primitives = GetPrimitives(_text, _height, Layer, _spacing).ToList().AsReadOnly());
 
+        /// <summary>
+        /// The width GetPrimitives lays the text out in: the advances of the characters, with the
+        /// spacing between them but not after the last one.
+        /// </summary>
+        public static double GetWidth(string text, double height, double spacing = 0.0)
+        {
+            var font = PlotFont.GetDefault();
+            var x = 0.0;
+            foreach (var c in text ?? string.Empty)
+            {
+                var character = font.GetCharacter(char.ToUpperInvariant(c)) ?? font.GetCharacter(' ');
+                x += ((character?.Width ?? 0.0) + spacing) * height;
+            }
+            return string.IsNullOrEmpty(text) ? 0.0 : x - spacing * height;
+        }
+
+        /// <summary>
+        /// The start of the base line: the corner left of and below the middle by half the width and
+        /// half the height, turned with the text.
+        /// </summary>
+        public Point2d LowerLeftCorner => Center + new Point2d(-GetWidth(_text, _height, _spacing) / 2, -_height / 2).Rotate(Rotation);
+
+        /// <summary>
+        /// For text whose Center was given as the start of its base line (as some file formats store
+        /// it): the same text with Center moved to its middle, so LowerLeftCorner lands on that point.
+        /// </summary>
+        public static TextEntity TranslateCenterPointFromBaselinePoint(TextEntity entity)
+        {
+            var toMiddle = new Point2d(GetWidth(entity.Text, entity.Height, entity.Spacing) / 2, entity.Height / 2).Rotate(entity.Rotation);
+            return entity.With(center: entity.Center + toMiddle);
+        }
+
         #endregion
 
         public override bool Transform(ITransform2d tm)

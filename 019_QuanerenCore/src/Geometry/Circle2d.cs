@@ -24,6 +24,12 @@ namespace Quaneren.Core.Geometry
         public Circle2d(Point2d center, double radius, CircularDirection direction)
             : this(center, new Point2d(center.X + radius, center.Y), direction) { }
 
+        /// <summary>
+        /// Counterclockwise, the direction Ellipse2d also takes when none is given.
+        /// </summary>
+        public Circle2d(Point2d center, double radius)
+            : this(center, radius, CircularDirection.Counterclockwise) { }
+
         public Circle2d(Arc2d arc) : this(arc.Center, arc.Start, arc.Direction) { }
 
         public Circle2d(Circle2d source) : this(source.Center, source.Start, source.Direction) { }
