@@ -118,7 +118,7 @@ namespace Quaneren.Core.Entities
         /// The width GetPrimitives lays the text out in: the advances of the characters, with the
         /// spacing between them but not after the last one.
         /// </summary>
-        public static double GetWidth(string text, double height, double spacing = 0.0)
+        private static double GetWidth(string text, double height, double spacing = 0.0)
         {
             var font = PlotFont.GetDefault();
             var x = 0.0;

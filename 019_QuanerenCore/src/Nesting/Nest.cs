@@ -23,9 +23,18 @@ namespace Quaneren.Core.Nesting
     public class Nest : IRectangularBoundsProvider
     {
         /// <summary>
-        /// The bite size a nest gets when none is given.
+        /// The bite size a nest gets when none is given and no Defaults are set.
         /// </summary>
         public static readonly PositiveDouble DefaultTargetBiteSize = new PositiveDouble(20.0);
+
+        /// <summary>
+        /// The host's nest settings. A nest made or loaded without a target bite size takes theirs,
+        /// or DefaultTargetBiteSize when none are set.
+        /// </summary>
+        public static INestDefaults Defaults { get; set; }
+
+        private static PositiveDouble TargetBiteSizeDefault
+            => Defaults != null && Defaults.DefaultTargetBiteSize > 0 ? new PositiveDouble(Defaults.DefaultTargetBiteSize) : DefaultTargetBiteSize;
 
         [DataMember(Name = "Material", Order = 10)]
         private MaterialInstance _material;
@@ -71,7 +80,7 @@ namespace Quaneren.Core.Nesting
             Poly2d hidePerimeter = null,
             IEnumerable<QualityZone> qualityZones = null,
             IEnumerable<PaintStroke> paints = null)
-            : this(Guid.NewGuid(), material, copies, name, biteSize ?? DefaultTargetBiteSize, ply, hidePerimeter, qualityZones, paints, false)
+            : this(Guid.NewGuid(), material, copies, name, biteSize ?? TargetBiteSizeDefault, ply, hidePerimeter, qualityZones, paints, false)
         {
         }
 
@@ -261,7 +270,7 @@ namespace Quaneren.Core.Nesting
             if (_ply < 1)
                 _ply = 1;
             if ((double)_targetBiteSize <= 0)
-                _targetBiteSize = DefaultTargetBiteSize;
+                _targetBiteSize = TargetBiteSizeDefault;
 
             if (_persistentId == Guid.Empty)
             {
