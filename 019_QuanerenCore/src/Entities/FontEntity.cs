@@ -249,6 +249,12 @@ namespace Quaneren.Core.Entities
         public FontEntity WithFontSize(double fontSize)
             => Math.Abs(fontSize - _font.Size) < float.Epsilon ? this : With(font: new Font(_font.FontFamily, (float)fontSize, _font.Style, _font.Unit));
 
+        /// <summary>
+        /// The font size is scaled so Height becomes the given height; the scale factors stay.
+        /// </summary>
+        public FontEntity WithHeight(double height)
+            => Height > 0 ? WithFontSize(_font.Size * height / Height) : this;
+
         public override Entity With(Layer layer = null, ReadOnlyCollection<Layer> secondaryLayers = null, int? order = null,
                                     Guid? persistentId = null, string partTemplateId = null)
             => With(layer, secondaryLayers, order: order, persistentId: persistentId, partTemplateId: partTemplateId);
