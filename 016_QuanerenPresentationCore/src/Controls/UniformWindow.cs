@@ -28,6 +28,11 @@ namespace Quaneren.Presentation.Core.Controls
         public UniformWindow()
         {
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Help, OnApplicationHelp));
+            // The caption buttons of the default template send these.
+            CommandBindings.Add(new CommandBinding(SystemCommands.CloseWindowCommand, (s, e) => SystemCommands.CloseWindow(this)));
+            CommandBindings.Add(new CommandBinding(SystemCommands.MinimizeWindowCommand, (s, e) => SystemCommands.MinimizeWindow(this)));
+            CommandBindings.Add(new CommandBinding(SystemCommands.MaximizeWindowCommand, (s, e) => SystemCommands.MaximizeWindow(this)));
+            CommandBindings.Add(new CommandBinding(SystemCommands.RestoreWindowCommand, (s, e) => SystemCommands.RestoreWindow(this)));
             WindowScaleManager.RegisterWindow(this);
         }
 

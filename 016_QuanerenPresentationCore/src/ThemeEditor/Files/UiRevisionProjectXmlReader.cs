@@ -177,7 +177,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
 
         private static object GetSolidColorBrush(System.Xml.Linq.XElement element, UiRevisionProjectErrorLogger errorLogger)
         {
-            var color = GetColor(element, UiRevisionProjectXmlConstants.Color, errorLogger, Colors.Transparent);
+            var color = GetColor(element, UiRevisionProjectXmlConstants.Color, errorLogger, System.Windows.Media.Colors.Transparent);
             return new SolidColorBrush(color);
         }
 
@@ -195,7 +195,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
             foreach (var gradientStopElement in gradientStopElements)
             {
                 var offset = GetDouble(gradientStopElement, UiRevisionProjectXmlConstants.Offset, errorLogger, 0);
-                var color = GetColor(gradientStopElement, UiRevisionProjectXmlConstants.Color, errorLogger, Colors.Transparent);
+                var color = GetColor(gradientStopElement, UiRevisionProjectXmlConstants.Color, errorLogger, System.Windows.Media.Colors.Transparent);
                 // Missing offset gives 0 and missing colour gives transparent, so a damaged stop
                 // still occupies a slot.
                 yield return new GradientStop(color, offset);

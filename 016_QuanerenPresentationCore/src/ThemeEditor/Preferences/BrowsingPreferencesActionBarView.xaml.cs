@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Quaneren.Presentation.Core.ThemeEditor.Preferences
@@ -8,6 +9,15 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Preferences
         {
             // Loads the XAML-defined content.
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// A true dialog result closes the window and hands the edited preferences back to
+        /// BrowsingPreferencesDialog.ShowDialog; Cancel closes it with false.
+        /// </summary>
+        private void AcceptButton_Click(object sender, RoutedEventArgs e)
+        {
+            Window.GetWindow(this).DialogResult = true;
         }
     }
 }

@@ -13,6 +13,10 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Resources
         LinearGradientBrush,
         RadialGradientBrush,
         Thickness,
-        CornerRadius
+        CornerRadius,
+        /// <summary>
+        /// Not a resource's own type: asks for the type to be worked out from the key name.
+        /// </summary>
+        AutomaticMatch
     }
 }
