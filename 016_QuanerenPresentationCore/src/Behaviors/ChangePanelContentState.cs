@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Core.Behaviors
                     goto case DockingWindowState.Document;
 
                 case DockingWindowState.AutoHide:
-                    e.State = PanelContentDockingState.AutoHide;
+                    e.State = PanelContentDockingState.Hiding;
                     goto case DockingWindowState.Document;
 
                 // For a document window State is left as the caller set it; only Side is filled

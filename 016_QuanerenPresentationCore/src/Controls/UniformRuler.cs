@@ -127,7 +127,7 @@ namespace Quaneren.Presentation.Core.Controls
                 nameof(LengthUnits),
                 typeof(LengthUnits),
                 typeof(UniformRuler),
-                new PropertyMetadata(LengthUnits.Pixels, OnLengthUnitsChanged));
+                new PropertyMetadata(LengthUnits.Inches, OnLengthUnitsChanged));
 
         /// <summary>
         /// Marks and labels depend on the unit set, so the whole canvas is rebuilt on a change.
@@ -172,8 +172,6 @@ namespace Quaneren.Presentation.Core.Controls
             {
                 switch (LengthUnits)
                 {
-                    case LengthUnits.Pixels:
-                        return 12.0;
                     case LengthUnits.Inches:
                         return 12.0;
                     case LengthUnits.Feet:
@@ -215,8 +213,6 @@ namespace Quaneren.Presentation.Core.Controls
             {
                 switch (LengthUnits)
                 {
-                    case LengthUnits.Pixels:
-                        return 6.0;
                     case LengthUnits.Inches:
                         return 6.0;
                     case LengthUnits.Feet:
@@ -256,8 +252,6 @@ namespace Quaneren.Presentation.Core.Controls
             {
                 switch (LengthUnits)
                 {
-                    case LengthUnits.Pixels:
-                        return 1.0;
                     case LengthUnits.Inches:
                         return 1.0;
                     case LengthUnits.Feet:

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Quaneren.Presentation.Core.Localization;
 
 namespace Quaneren.Presentation.Core.Converters
 {

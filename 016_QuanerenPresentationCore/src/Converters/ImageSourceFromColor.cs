@@ -4,7 +4,6 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Quaneren.Core;
-using Quaneren.Presentation.Core.Extensions;
 
 namespace Quaneren.Presentation.Core.Converters
 {

@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Core.Converters
             // Anything that is not text, null included, falls back to Distance.
             if (!(value is string unit))
             {
-                return DistanceUnits.Distance;
+                return DistanceUnits.Native;
             }
             // Matching uses the same resource strings that Convert returns, ignoring case under
             // the current culture, so a shown label converts back to its own unit. Unrecognised
@@ -115,7 +115,7 @@ namespace Quaneren.Presentation.Core.Converters
             {
                 return DistanceUnits.Percentage;
             }
-            return unit.Equals(_.NotchUnitFractional, StringComparison.CurrentCultureIgnoreCase) ? DistanceUnits.Fractional : DistanceUnits.Distance;
+            return unit.Equals(_.NotchUnitFractional, StringComparison.CurrentCultureIgnoreCase) ? DistanceUnits.Fractional : DistanceUnits.Native;
         }
 
         #endregion IValueConverter

@@ -3,13 +3,10 @@ using System;
 namespace Quaneren.Presentation.Core.GroupDescriptions
 {
     /// <summary>
-    /// A data context that asks the property groups sharing it to expand or collapse together
+    /// A data context whose property groups can be expanded or collapsed all at once.
     /// </summary>
     public interface IExpandablePropertyGroupEvents
     {
-        /// <summary>
-        /// Raised to expand or collapse every group created with this data context
-        /// </summary>
         event EventHandler<ExpandPropertyGroupsEventArgs> ExpandPropertyGroups;
     }
 }
