@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 {
     public class SelectMultipleCopies : Action
     {
-        public SelectMultipleCopies(AUMX.IEditor editor) : base(editor)
+        public SelectMultipleCopies(IEditor editor) : base(editor)
         {
         }
 
@@ -26,11 +26,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                     id: Id,
-                    mouseEvent: MouseEvent.LeftButtonDown,
-                    leftButtonState: MouseButtonState.Pressed,
-                    rightButtonState: MouseButtonState.Released,
-                    modifierKeys: new[] { Key.LeftShift, Key.RightShift },
-                    modifierKeyState: ModifierKeyState.Pressed);
+                    mouseEvent: MouseEvent.MouseDown,
+                    leftButton: MouseButtonState.Pressed,
+                    rightButton: MouseButtonState.Released,
+                    modifiers: new[] { Key.LeftShift, Key.RightShift },
+                    modifierState: ModifierKeyState.One);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Nesting.Actions
                 {
                     // Toggling lets shift-click both add and remove a copy without clearing the
                     // rest of the selection.
-                    CurrentCopies[c].ToggleSelectionState(SelectionStateRenderOption.None);
+                    CurrentCopies[c].ToggleSelectionState(SelectionStateRenderOption.Render);
                     OnSelectedChanged();
                 },
                 SelectCopiesReport.SelectCopies(new[] { SelectedCopy }),
