@@ -1,3 +1,4 @@
+using Unity;
 using Quaneren.Common.UI;
 using Quaneren.PartLibrary.Composition;
 

@@ -14,16 +14,12 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Quaneren.Core;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Entities.Parts;
 using Quaneren.Core.IO;
-using Quaneren.Core.Management;
-using Quaneren.Core.Units;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
 using Quaneren.Presentation.Core.Clipboard;
 using Quaneren.Presentation.Core.Command;
-using Quaneren.Presentation.Core.Threading;
 using Quaneren.PartLibrary.Composition;
 using Quaneren.PartLibrary.LibraryManagement;
 using Quaneren.PartLibrary.LibraryManagement.GroupDescriptions;
@@ -1290,7 +1286,7 @@ namespace Quaneren.PartLibrary
             if (IsTableEditable)
             {
                 if (!_isEditingCell)
-                    RequestEditMode(DataGridEditModeByRequestAction.Start);
+                    RequestEditMode(DataGridEditModeByRequestAction.Begin);
             }
             else
             {

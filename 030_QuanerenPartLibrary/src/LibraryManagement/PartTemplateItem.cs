@@ -214,10 +214,10 @@ namespace Quaneren.PartLibrary.LibraryManagement
                         tokens[2].AsDouble(0),              // Cost
                         tokens[3],                          // Vendor
                         tokens[4],                          // Vendor Stock Number
-                        tokens[5].AsEnum(PartUnitOfMeasure.EA), // Stocking Unit of Measure
+                        tokens[5].AsEnum(PartUnitOfMeasure.Each), // Stocking Unit of Measure
                         tokens[6].AsEnum(LengthUnits.Inches), // Measurement Units
                         ParseMeasurements(tokens[7]),       // Measurements
-                        tokens[8].AsEnum(PartElementTypeConstraint.Any), // Select Element Type(s)
+                        tokens[8].AsEnum(PartElementTypeConstraint.All), // Select Element Type(s)
                         tokens[9].AsBool(false),            // Use Seams
                         tokens[10].AsDouble(0)              // Seam Width
                     );

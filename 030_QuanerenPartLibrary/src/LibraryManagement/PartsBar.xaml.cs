@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Quaneren.Core;
 using Quaneren.Core.Entities.Parts;
-using Quaneren.Core.Messaging;
 using Quaneren.PartLibrary.Composition;
 using GalaSoft.MvvmLight.CommandWpf;
 using Quaneren.PartLibrary.LibraryManagement.GroupDescriptions;
@@ -10,9 +9,7 @@ using Quaneren.PartLibrary.Properties;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.DockingInterface;
-using Quaneren.Presentation.Core.DockingInterface.DockingWindows;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Trees;
 using Microsoft.Win32;
 using Unity;
 

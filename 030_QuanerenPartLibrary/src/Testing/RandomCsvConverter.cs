@@ -55,7 +55,7 @@ namespace Quaneren.PartLibrary.Testing
 						var partRoute = fields[9];
 						var notes = fields[10];
 
-						var template = new PartTemplate(name, description, price, partGroup, notes, units, lengthUnits, null, PartElementTypeConstraint.HeadAndConduit, false, 0.0);
+						var template = new PartTemplate(name, description, price, partGroup, notes, units, lengthUnits, null, PartElementTypeConstraint.All, false, 0.0);
 
 						var g = library.Root;
 
