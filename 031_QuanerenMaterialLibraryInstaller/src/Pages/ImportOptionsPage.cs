@@ -22,7 +22,7 @@ namespace Quaneren.MaterialLibrary.Installer.Pages
         /// The chosen value persists while the wizard runs, because the page instance is shared.
         /// ProcessingPage reads it when the import starts.
         /// </summary>
-        public MaterialLibraryImportOptions Options { get; set; } = MaterialLibraryImportOptions.OverridePerfectMatches;
+        public MaterialLibraryImportOptions Options { get; set; } = MaterialLibraryImportOptions.OverrideInCurrentGroup;
 
         public override string Title => Resources.ImportOptionsPageDescription;
 
