@@ -393,7 +393,7 @@ namespace Quaneren.Presentation.Nesting
 			Canvas.InvertZoomDirection = InvertZoomDirection;
 			// In scrollable mode zoom is limited to the horizontal axis, to match horizontal-only
 			// scrolling.
-			Canvas.ZoomOrientation = ViewMode == NestEditorViewMode.Scrollable ? Quaneren.Presentation.Core.Rendering.ZoomOrientation.Horizontal : Quaneren.Presentation.Core.Rendering.ZoomOrientation.Both;
+			Canvas.ZoomOrientation = ViewMode == NestEditorViewMode.Scrollable ? Quaneren.Presentation.Core.Rendering.ZoomOrientation.FitToHeight : Quaneren.Presentation.Core.Rendering.ZoomOrientation.Center;
 			Canvas.MaximumZoomFactor = 250;
 
 			InputEventManager.Initialize(View, Canvas, null);
@@ -416,12 +416,12 @@ namespace Quaneren.Presentation.Nesting
 			VerticalRuler.SizeConversionRequested += _partVerticalRuler_SizeConversionRequested;
 			VerticalRuler.PointConversionRequested += _partVerticalRuler_PointConversionRequested;
 			// Falls back to English units when no settings source is available.
-			VerticalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.English;
+			VerticalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.Inches;
 
 			HorizontalRuler = GetTemplatePart<UniformRuler>("PART_HorizontalRuler");
 			HorizontalRuler.SizeConversionRequested += _partHorizontalRuler_SizeConversionRequested;
 			HorizontalRuler.PointConversionRequested += _partHorizontalRuler_PointConversionRequested;
-			HorizontalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.English;
+			HorizontalRuler.LengthUnits = PresentationSettingsSource?.LengthUnits ?? LengthUnits.Inches;
 			
 
 			// Runs after both rulers are assigned, since the border and the visibility handling
