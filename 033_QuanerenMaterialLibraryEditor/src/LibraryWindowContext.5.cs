@@ -50,7 +50,6 @@ namespace Quaneren.MaterialLibrary.Editor
         }
         bool CanAddToSelectedGroup() { return SelectedGroupItem != null; }
 
-        RelayCommand _addToSelectedGroupCommand;
         /// <summary>
         /// Gets the AddToSelectedGroupCommand.
         /// </summary>
@@ -80,7 +79,6 @@ namespace Quaneren.MaterialLibrary.Editor
         /// </summary>
         bool CanRenameSelectedGroup() { return SelectedGroupItem != null && !SelectedGroupItem.IsRenaming; }
 
-        RelayCommand _renameSelectedGroupCommand;
         /// <summary>
         /// Gets the RenameSelectedGroupCommand.
         /// </summary>
@@ -116,7 +114,6 @@ namespace Quaneren.MaterialLibrary.Editor
         }
         bool CanRemoveSelectedGroup() { return SelectedGroupItem != null; }
 
-        RelayCommand _removeSelectedGroupCommand;
         /// <summary>
         /// Gets the RemoveSelectedGroupCommand.
         /// </summary>
@@ -144,7 +141,6 @@ namespace Quaneren.MaterialLibrary.Editor
         /// </summary>
         bool CanMoveSelectedGroupToRoot() { return SelectedGroupItem != null && SelectedGroupItem.CanMoveToRoot(); }
 
-        RelayCommand _moveSelectedGroupToRootCommand;
         /// <summary>
         /// Gets the MoveSelectedGroupToRootCommand.
         /// </summary>
@@ -169,7 +165,6 @@ namespace Quaneren.MaterialLibrary.Editor
         }
         bool CanAddMaterial() { return SelectedGroupItem != null; }
 
-        GestureCommand _addMaterialCommand;
         /// <summary>
         /// Gets the AddMaterialCommand.
         /// </summary>
@@ -254,7 +249,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any(i => i.IsSelected && !i.IsCutting);
         }
 
-        GestureCommand _cutMaterialsCommand;
         /// <summary>
         /// Gets the CutMaterialsCommand.
         /// </summary>
@@ -275,7 +269,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any(i => i.IsSelected);
         }
 
-        GestureCommand _copyMaterialsCommand;
         /// <summary>
         /// Gets the CopyMaterialsCommand.
         /// </summary>
@@ -331,7 +324,6 @@ namespace Quaneren.MaterialLibrary.Editor
         /// </summary>
         bool CanPasteMaterials() { return (SelectedGroupItem != null && ClipboardEx.ContainsData(MaterialCollectionClipboardFormat)); }
 
-        GestureCommand _pasteMaterialsCommand;
         /// <summary>
         /// Gets the PasteMaterialsCommand.
         /// </summary>
@@ -345,7 +337,6 @@ namespace Quaneren.MaterialLibrary.Editor
             CancelCuttingMaterials();
         }
 
-        RelayCommand _cancelCommand;
         /// <summary>
         /// Gets the CancelCommand.
         /// </summary>
@@ -379,7 +370,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any(i => !i.IsSelected);
         }
 
-        GestureCommand _selectAllMaterialsCommand;
         /// <summary>
         /// Gets the SelectAllMaterialsCommand.
         /// </summary>
@@ -409,7 +399,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any(i => i.IsSelected);
         }
 
-        GestureCommand _deselectAllMaterialsCommand;
         /// <summary>
         /// Gets the DeselectAllMaterialsCommand.
         /// </summary>
@@ -450,7 +439,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any(i => i.IsSelected);
         }
 
-        GestureCommand _removeSelectedMaterialsCommand;
         /// <summary>
         /// Gets the RemoveSelectedMaterialsCommand.
         /// </summary>
@@ -504,7 +492,6 @@ namespace Quaneren.MaterialLibrary.Editor
             return MaterialCollection.Any();
         }
 
-        GestureCommand _removeAllMaterialsCommand;
         /// <summary>
         /// Gets the RemoveAllMaterialsCommand.
         /// </summary>
@@ -560,7 +547,6 @@ namespace Quaneren.MaterialLibrary.Editor
             InvokeDrop<WorkspaceTemplateItemCollection>(e.Data, DropWorkspaceMaterialTemplateCollectionOnLibrary);
         }
 
-        RelayCommand<DragEventArgs> _dropOnMaterialsCommand;
         /// <summary>
         /// Gets the DropOnMaterialsCommand.
         /// </summary>
@@ -591,7 +577,6 @@ namespace Quaneren.MaterialLibrary.Editor
         {
             AppSettings.Default.SortOrder = order;
         }
-        RelayCommand<SortOrder> _changeSortOrderCommand;
         /// <summary>
         /// Gets the ChangeSortOrderCommand.
         /// </summary>
@@ -612,7 +597,6 @@ namespace Quaneren.MaterialLibrary.Editor
         {
             AppSettings.Default.SortBy = sortBy;
         }
-        RelayCommand<SortBy> _changeSortByCommand;
         /// <summary>
         /// Gets the ChangeSortByCommand.
         /// </summary>

@@ -487,10 +487,10 @@ namespace Quaneren.MaterialLibrary.Editor
                 case PanelContentDockingState.Docked:
                     DockPanelContent(_panelContentDockingSide);
                     break;
-                case PanelContentDockingState.Hidden:
+                case PanelContentDockingState.Hiding:
                     HidePanelContent(_panelContentDockingSide);
                     break;
-                case PanelContentDockingState.Floating:
+                case PanelContentDockingState.None:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
