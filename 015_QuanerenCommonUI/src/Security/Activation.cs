@@ -79,11 +79,11 @@ namespace Quaneren.Common.UI.Security
 
 				switch( _rights.GetUnlockStatus() )
 				{
-					case PermissionStatus.Ok:
-					case PermissionStatus.TrialPeriod:
+					case PermissionStatus.Unlocked:
 						return true;
 				}
-				return false;
+				// A trial is no load status of its own; it runs while no unlock is applied.
+				return _rights.IsInTrialPeriod;
 			}
 		}
 
@@ -229,7 +229,7 @@ namespace Quaneren.Common.UI.Security
 				sysValidation = 0;
 			}
 
-			int timeoutMs = SubscriptionSupport.CalcValidateComputerTimeoutMs( TimeoutType.LongTimeout );
+			int timeoutMs = SubscriptionSupport.CalcValidateComputerTimeoutMs( TimeoutType.RegularTimeout );
 
 			var progress = ProgressDialog.Create( owner, SecurityResources.GenerationProgress, TimeSpan.FromMilliseconds( timeoutMs ), false );
 			var context = progress.ProgressDialog;
@@ -257,7 +257,7 @@ namespace Quaneren.Common.UI.Security
 				if( sysValidation != 0 )
 					sysInfo = SystemInfo.Create( sysValidation );
 				else
-					sysInfo = SystemInfo.Create( TimeoutType.LongTimeout, context.CancellationToken.Token );
+					sysInfo = SystemInfo.Create( TimeoutType.RegularTimeout, context.CancellationToken.Token );
 
 				// When a validateSysInfo callback is given, the file is removed here. It is
 				// written again on the UI thread only after the callback accepts, and possibly
@@ -380,7 +380,7 @@ namespace Quaneren.Common.UI.Security
 				// Only an Ok load goes on to the follow-up messages. Subscription expiry takes
 				// priority over the internet warning, and both take priority over a locked
 				// plug-in. Only the first two show as warnings.
-				if( status.LoadStatus != PermissionStatus.Ok )
+				if( status.LoadStatus != PermissionStatus.Unlocked )
 					return; // Already warned the user
 
 				string message = null;
@@ -433,7 +433,7 @@ namespace Quaneren.Common.UI.Security
 				// first and marked as not unlocked.
 				if( !_rights.AreFeaturesAvailable() )
 				{
-					features.AddRange( _rights.FeaturesDisabledWhenLocked.Select( f => new UnlockableFeatureContext( f, false ) ) );
+					features.AddRange( _rights.FeaturesDisabledWhenLocked.Select( f => new UnlockableFeatureContext( f, false, false, 0, false ) ) );
 				}
 
 				foreach( var feature in _rights.AdditionalFeatures )
@@ -534,7 +534,7 @@ namespace Quaneren.Common.UI.Security
 				var unlockStatus = _rights.GetUnlock();
 				// With an Ok status the checks run in this order: expiry, then internet warning,
 				// then a non-application subscription end date.
-				if( this.UnlockStatus == PermissionStatus.Ok )
+				if( this.UnlockStatus == PermissionStatus.Unlocked )
 				{
 					if( unlockStatus.IsSubscriptionAboutToExpire )
 						return unlockStatus.GetSubscriptionExpirationDescription();
@@ -593,11 +593,11 @@ namespace Quaneren.Common.UI.Security
 				}
 
 				var status = _rights.GetUnlock();
-				if( status.LoadStatus == PermissionStatus.FipsComplianceReuseUnavailable )
+				if( status.LoadStatus == PermissionStatus.FipsEnabledDecryptionError )
 				{
 					return SecurityResources.RefreshLicenseForFipsInstructions;
 				}
-				if( status.LoadStatus == PermissionStatus.Ok && status.IsSubscriptionAboutToExpire )
+				if( status.LoadStatus == PermissionStatus.Unlocked && status.IsSubscriptionAboutToExpire )
 				{
 					return SecurityResources.ManualActivationInstructions;
 				}
@@ -613,21 +613,21 @@ namespace Quaneren.Common.UI.Security
 				// With no plug-in this passes null, and the status is that of the application.
 				switch( _rights.GetUnlockStatus( _currentPlugin ) )
 				{
-					case ApplicationUnlockedStatus.AllValid:
+					case Quaneren.Security.ApplicationUnlockedStatus.Unlocked:
 						imageName = _currentPlugin != null ? _currentPlugin.ImageName : _rights.ImageName;
 						break;
-					case ApplicationUnlockedStatus.SubscriptionAboutToExpire:
+					case Quaneren.Security.ApplicationUnlockedStatus.UnlockedWithWarning:
 						// For the application itself, an expiring subscription shows the warning
 						// icon instead of the application image.
 						imageName = _currentPlugin != null ? _currentPlugin.ImageName : "Warning";
 						break;
-					case ApplicationUnlockedStatus.TrialHasTimeLeft:
+					case Quaneren.Security.ApplicationUnlockedStatus.UnlockedInTrialPeriod:
 						imageName = "Time";
 						break;
-					case ApplicationUnlockedStatus.TrialHasTimeLeftSoon:
+					case Quaneren.Security.ApplicationUnlockedStatus.UnlockedInTrialPeriodWithWarning:
 						imageName = "TimeSoon";
 						break;
-					case ApplicationUnlockedStatus.Locked:
+					case Quaneren.Security.ApplicationUnlockedStatus.Locked:
 						imageName = "Lock";
 						break;
 					default:
@@ -660,7 +660,7 @@ namespace Quaneren.Common.UI.Security
 					return false;
 				// The FIPS check comes before the offline check, so an offline unlock in this
 				// state still offers renewal.
-				if( currentStatus.LoadStatus == PermissionStatus.FipsComplianceReuseUnavailable )
+				if( currentStatus.LoadStatus == PermissionStatus.FipsEnabledDecryptionError )
 					return true; // Show option to reload the license file that was required for FIPS Compliance mode
 				if( currentStatus.IsOfflineUnlock() )
 					return false;
@@ -803,10 +803,10 @@ namespace Quaneren.Common.UI.Security
 				var unlock = _rights.GetUnlock();
 				switch( unlock.LoadStatus )
 				{
-					case PermissionStatus.Ok:
+					case PermissionStatus.Unlocked:
 						return unlock.InternetConnectionWarning; // Assume always want to try to validate if we have this warning
-					case PermissionStatus.LimitedValidation:
-					case PermissionStatus.UnableToValidate:
+					case PermissionStatus.UnableToConnectToInternet:
+					case PermissionStatus.InvalidSystemClock:
 						return true; // Always want to try to validate these
 				}
 				return false;
@@ -834,13 +834,13 @@ namespace Quaneren.Common.UI.Security
 			}
 			// Revalidation forces a refresh with the long timeout instead of reusing the loaded
 			// unlock.
-			_rights.LoadUnlock( owner, TimeoutType.LongTimeout, forceRefresh: true, logErrors: true );
+			_rights.LoadUnlock( owner, TimeoutType.RegularTimeout, allowUpgrades: false );
 
 			// The panel refreshes before the result is reported, so it matches the new status when
 			// the message appears.
 			this.OnUnlockApplied();
 
-			if( UnlockStatus != PermissionStatus.Ok )
+			if( UnlockStatus != PermissionStatus.Unlocked )
 			{
 				UniformMessageBox.ShowError( owner, _rights.ReplaceAppTag( SecurityResources.ValidationFailed ) );
 				return;

@@ -104,7 +104,7 @@ namespace Quaneren.Common.UI.Security
                 // It would be nice to use an enum to reset the values but there would need to be many checks to differentiate between fields.
                 SubscriptionSupport.ClearAutoUnlockUpdatesAttemptedCountFromDisk(this);
                 // Passing in the owner enables DialogResult to be set on exit of the dialog instead of Close() being called.
-                SetUnlock(LoadUnlock(owner, TimeoutType.UnlockAndUpdateValidation, allowUpgrades: false));
+                SetUnlock(LoadUnlock(owner, TimeoutType.RegularTimeout, allowUpgrades: false));
             }
             catch
             {
@@ -115,7 +115,7 @@ namespace Quaneren.Common.UI.Security
 
         protected override UnlockStatus LoadInitialUnlock()
         {
-            return LoadUnlock(TimeoutType.DongleRead);
+            return LoadUnlock(TimeoutType.VeryShortTimeout);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Quaneren.Common.UI.Security
             {
                 // The progress timeout always uses UnlockAndUpdateValidation, whatever
                 // validationTimeout is passed.
-                var timeoutMs = SubscriptionSupport.CalcValidateSubscriptionTimeoutMs(TimeoutType.UnlockAndUpdateValidation);
+                var timeoutMs = SubscriptionSupport.CalcValidateSubscriptionTimeoutMs(TimeoutType.RegularTimeout);
 
                 var progressWindow = ProgressDialog.Create(owner, SecurityResources.ValidationProgress, TimeSpan.FromMilliseconds(timeoutMs));
 
@@ -175,27 +175,26 @@ namespace Quaneren.Common.UI.Security
             var shouldLoadUnlock = false;
             // Dated unlocks other than Demo are revalidated only when a warning, a renewal, expiry
             // or a missing connection needs it. Trials are always revalidated.
-            if (unlock.HasEndDate && unlock.UnlockType != PermissionType.Demo)
+            if (unlock.HasEndDate && unlock.UnlockType != UnlockStatus.TrialPeriod)
             {
                 switch (unlock.LoadStatus)
                 {
-                    case PermissionStatus.Ok:
+                    case PermissionStatus.Unlocked:
                         if (unlock.InternetConnectionWarning || unlock.DoesSubscriptionNeedRenewal)
                             shouldLoadUnlock = true;
                         break;
-                    case PermissionStatus.ExpiredTime:
-                    case PermissionStatus.ExpiredTraining:
-                    case PermissionStatus.MissingInternetConnection:
+                    case PermissionStatus.AppSubscriptionExpired:
+                    case PermissionStatus.UnableToConnectToInternet:
                         shouldLoadUnlock = true;
                         break;
                 }
             }
-            else if (unlock.LoadStatus == PermissionStatus.Trial)
+            else if (!unlock.IsUnlockApplied() && IsInTrialPeriod)
                 shouldLoadUnlock = true;
 
             // Validate with a longer timeout if there is an internet warning or the subscription needs to be updated.
             var current = shouldLoadUnlock ? 
-                LoadUnlock(owner, TimeoutType.UnlockValidation, allowUpgrades: true) : 
+                LoadUnlock(owner, TimeoutType.ShortTimeout, allowUpgrades: true) : 
                 unlock;
             var loadStatus = current.LoadStatus;
 
@@ -214,11 +213,11 @@ namespace Quaneren.Common.UI.Security
                 // Handles a Gone response once the background task finishes. The handler
                 // unsubscribes itself.
                 SubscriptionSupport.BackgroundTaskCompleted += SubscriptionSupport_AutoUnlockUpdateBackgroundTaskCompleted;
-                StartBackgroundTask(awaitLastStoreTask: true);
+                StartBackgroundTask(startTaskImmediately: true);
             }
             else
             {
-                if (loadStatus == PermissionStatus.Ok)
+                if (loadStatus == PermissionStatus.Unlocked)
                 {
                     // A healthy unlock with no warning and no renewal returns without showing
                     // anything.
@@ -227,11 +226,11 @@ namespace Quaneren.Common.UI.Security
                     if (current.DoesSubscriptionNeedRenewal)
                         SubscriptionSupport.SaveLastAutoUnlockUpdateAttemptToDisk(this, DateTime.UtcNow);
                     displayUpdateProgress = current.ShouldUnlockUpdateShowProgress;
-                    StartBackgroundTask(awaitLastStoreTask: true);
+                    StartBackgroundTask(startTaskImmediately: true);
                     if (!current.ShouldUnlockUpdateShowDialog)
                         return UnlockDialogResult.DialogNotShown;
                 }
-                else if (loadStatus == PermissionStatus.Trial)
+                else if (!current.IsUnlockApplied() && IsInTrialPeriod)
                 {
                     // A hidden dialog is still shown on the last trial day or the day after it.
                     // For example, with 1 day remaining or 1 day past the trial, it is shown.
@@ -242,23 +241,23 @@ namespace Quaneren.Common.UI.Security
                             return UnlockDialogResult.DialogNotShown;
                     }
                 }
-                else if (loadStatus is PermissionStatus.ExpiredTime or PermissionStatus.ExpiredTraining)
-                    StartBackgroundTask(awaitLastStoreTask: true);
+                else if (loadStatus is PermissionStatus.AppSubscriptionExpired)
+                    StartBackgroundTask(startTaskImmediately: true);
                 else
                 {
                     // Only an unlock with a valid id retries online, and then only for a missing
                     // connection or a first auto upgrade on NotActivated.
                     if (current.HasValidUnlockId)
                     {
-                        if (loadStatus == PermissionStatus.MissingInternetConnection)
+                        if (loadStatus == PermissionStatus.UnableToConnectToInternet)
                         {
                             displayUpdateProgress = true;
-                            StartBackgroundTask(awaitLastStoreTask: true);
+                            StartBackgroundTask(startTaskImmediately: true);
                         }
-                        else if (loadStatus == PermissionStatus.NotActivated && !SubscriptionSupport.LoadAutoUpgradeTriedFromDisk(this))
+                        else if (loadStatus == PermissionStatus.WrongProductVersion && !SubscriptionSupport.LoadAutoUpgradeTriedFromDisk(this))
                         {
                             displayUpdateProgress = true;
-                            StartBackgroundTask(awaitLastStoreTask: true);
+                            StartBackgroundTask(startTaskImmediately: true);
                         }
                     }
                 }
@@ -276,7 +275,7 @@ namespace Quaneren.Common.UI.Security
             if (!AllowProductUsageAfterTrial && !IsInTrialPeriod)
             {
                 loadStatus = GetUnlockStatus();
-                if (loadStatus != PermissionStatus.Ok)
+                if (loadStatus != PermissionStatus.Unlocked)
                 {
                     UniformMessageBox.ShowError(owner, ReplaceAppTag(SecurityResources.ErrorNoAppAfterTrialExiting));
                     // Closes the main window when no owner was given. With neither window present,
@@ -298,7 +297,7 @@ namespace Quaneren.Common.UI.Security
             {
                 var owner = SubscriptionSupport.BackgroundTaskOwner;
                 if (owner != null &&
-                    LoadUnlock(owner, TimeoutType.UnlockValidation, allowUpgrades: false).LoadStatus == PermissionStatus.Trial)
+                    !LoadUnlock(owner, TimeoutType.ShortTimeout, allowUpgrades: false).IsUnlockApplied() && IsInTrialPeriod)
                 {
                     Application.Current.Dispatcher?.Invoke(() => {
                         ShowUnlockDialog(owner, productAssembly: null, displayUpdateProgress: false);

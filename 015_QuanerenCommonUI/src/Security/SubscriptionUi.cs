@@ -42,7 +42,7 @@ namespace Quaneren.Common.UI.Security
       {
          // Every command except Activate needs an existing unlock file. When it is missing, the
          // unlock is reloaded so the in-memory state matches the disk.
-         if (command != BackgroundCommand.Activate)
+         if (command != BackgroundCommand.ActivateUnlockWithKey)
          {
             string unlockContent = rights.UnlockFilePath;
             if (string.IsNullOrEmpty(unlockContent) || !File.Exists(unlockContent))
@@ -76,9 +76,9 @@ namespace Quaneren.Common.UI.Security
          {
             Rights = rights,
             Command = command,
-            TimeoutType = PalmPrintTypes.HasLongVerification(rights.GetUnlock().SystemValidation) ? TimeoutType.LongVerification : TimeoutType.Normal
+            TimeoutType = PalmPrintTypes.HasLongVerification(rights.GetUnlock().SystemValidation) ? TimeoutType.RegularTimeout : TimeoutType.ShortTimeout
          };
-         if (command == BackgroundCommand.Activate)
+         if (command == BackgroundCommand.ActivateUnlockWithKey)
          {
             bt.ActivationKey = activationKey;
          }
@@ -150,7 +150,7 @@ namespace Quaneren.Common.UI.Security
          {
             case HttpStatusCode.OK:
             {
-               if (bt.Command == BackgroundCommand.Deactivate)
+               if (bt.Command == BackgroundCommand.DeactivateUnlock)
                {
                   UniformMessageBox.ShowInformation(owner, SecurityResources.UnlockSuccessfullyDeactivated);
                }
@@ -159,7 +159,7 @@ namespace Quaneren.Common.UI.Security
                   // The status is read after the task so that the message reflects the unlock as
                   // it now stands.
                   UnlockStatus status = bt.Rights.GetUnlock();
-                  if (status.LoadStatus != PermissionStatus.NoError)
+                  if (status.LoadStatus != PermissionStatus.Unlocked)
                   {
                      UniformMessageBox.ShowError(owner, rights.ReplaceAppTag(SecurityResources.ActivationErrorMessage));
                   }
@@ -167,20 +167,20 @@ namespace Quaneren.Common.UI.Security
                   {
                      if (!status.HasEndDate)
                      {
-                        string message = bt.Command == BackgroundCommand.Activate ? SecurityResources.UnlockSuccessfullyActivated : SecurityResources.UnlockSuccessfullyUpdated;
+                        string message = bt.Command == BackgroundCommand.ActivateUnlockWithKey ? SecurityResources.UnlockSuccessfullyActivated : SecurityResources.UnlockSuccessfullyUpdated;
                         UniformMessageBox.ShowInformation(owner, message);
                      }
                      else
                      {
                         if (status.HasSubscriptionExpired)
                         {
-                           string format = bt.Command == BackgroundCommand.Activate ? SecurityResources.SubscriptionUnlockSuccessfullyActivatedButExpired : SecurityResources.SubscriptionUnlockSuccessfullyUpdatedButExpired;
+                           string format = bt.Command == BackgroundCommand.ActivateUnlockWithKey ? SecurityResources.SubscriptionUnlockSuccessfullyActivatedButExpired : SecurityResources.SubscriptionUnlockSuccessfullyUpdatedButExpired;
                            string endDate = status.GetUnlockEndDateAsText();
                            UniformMessageBox.ShowWarning(owner, string.Format(format, endDate));
                         }
                         else
                         {
-                           string format = bt.Command == BackgroundCommand.Activate ? SecurityResources.SubscriptionUnlockSuccessfullyActivated : SecurityResources.SubscriptionUnlockSuccessfullyUpdated;
+                           string format = bt.Command == BackgroundCommand.ActivateUnlockWithKey ? SecurityResources.SubscriptionUnlockSuccessfullyActivated : SecurityResources.SubscriptionUnlockSuccessfullyUpdated;
                            string endDate = status.GetUnlockEndDateAsText();
                            UniformMessageBox.ShowInformation(owner, string.Format(format, endDate));
                         }
@@ -194,13 +194,13 @@ namespace Quaneren.Common.UI.Security
             case HttpStatusCode.NoContent:
             {
                // No unlock data in return. There are no updates or upgrades available.
-               string message = bt.Command == BackgroundCommand.Upgrade ? SecurityResources.NoUpgradeAvailable : SecurityResources.NoUpdateAvailable;
+               string message = bt.Command == BackgroundCommand.UpgradeUnlock ? SecurityResources.NoUpgradeAvailable : SecurityResources.NoUpdateAvailable;
                UniformMessageBox.ShowInformation(owner, message);
                break;
             }
 
             case HttpStatusCode.BadRequest:
-               if (bt.Command == BackgroundCommand.Activate)
+               if (bt.Command == BackgroundCommand.ActivateUnlockWithKey)
                {
                   UniformMessageBox.ShowError(owner, rights.ReplaceAppTag(SecurityResources.ActivationKeyErrorBadRequest));
                }
@@ -213,14 +213,14 @@ namespace Quaneren.Common.UI.Security
 
             case HttpStatusCode.Unauthorized:
             {
-               string message = bt.Command == BackgroundCommand.Deactivate ? SecurityResources.UnlockDoesNotSupportDeactivation : SecurityResources.UnlockDoesNotSupportRenewal;
+               string message = bt.Command == BackgroundCommand.DeactivateUnlock ? SecurityResources.UnlockDoesNotSupportDeactivation : SecurityResources.UnlockDoesNotSupportRenewal;
                UniformMessageBox.ShowError(owner, message);
                break;
             }
 
             case HttpStatusCode.Conflict:
             {
-               string message = bt.Command == BackgroundCommand.Deactivate ? SecurityResources.InternalDeactivateError : SecurityResources.InternalUpdateError;
+               string message = bt.Command == BackgroundCommand.DeactivateUnlock ? SecurityResources.InternalDeactivateError : SecurityResources.InternalUpdateError;
                UniformMessageBox.ShowError(owner, string.Format(message, statusCode));
                break;
             }
@@ -231,7 +231,7 @@ namespace Quaneren.Common.UI.Security
 
             case HttpStatusCode.InternalServerError:
             {
-               string message = bt.Command == BackgroundCommand.Activate ? SecurityResources.InternalActivationError : SecurityResources.InternalUpdateError;
+               string message = bt.Command == BackgroundCommand.ActivateUnlockWithKey ? SecurityResources.InternalActivationError : SecurityResources.InternalUpdateError;
                UniformMessageBox.ShowError(owner, string.Format(message, statusCode));
                break;
             }
@@ -319,7 +319,7 @@ namespace Quaneren.Common.UI.Security
 
       internal static void RequestUnlockWithActivationKey(Window owner, RightsManagementUIBase rights, string activationKey)
       {
-         RequestUnlockTask(rights, BackgroundCommand.Activate, owner, SecurityResources.RequestUnlockActivation,
+         RequestUnlockTask(rights, BackgroundCommand.ActivateUnlockWithKey, owner, SecurityResources.RequestUnlockActivation,
             SecurityResources.ActivationProgress, SecurityResources.UnlockActivationRequest, activationKey);
       }
 
@@ -334,16 +334,16 @@ namespace Quaneren.Common.UI.Security
          string progressTitle;
          string commandName;
 
-         if (rights.GetUnlock().LoadStatus == PermissionStatus.SoftwareNeedsUpgrade)
+         if (rights.GetUnlock().LoadStatus == PermissionStatus.WrongProductVersion)
          {
-            command = BackgroundCommand.Upgrade;
+            command = BackgroundCommand.UpgradeUnlock;
             requestTitle = SecurityResources.RequestUnlockUpgrade;
             progressTitle = SecurityResources.UpgradeProgress;
             commandName = SecurityResources.UnlockUpgradeRequest;
          }
          else
          {
-            command = BackgroundCommand.Renew;
+            command = BackgroundCommand.RenewUnlock;
             requestTitle = SecurityResources.RequestUnlockRenewal;
             progressTitle = SecurityResources.RenewalProgress;
             commandName = SecurityResources.LicenseRefreshCommandName;
@@ -393,7 +393,7 @@ namespace Quaneren.Common.UI.Security
          }
          else
          {
-            const BackgroundCommand command = BackgroundCommand.Deactivate;
+            const BackgroundCommand command = BackgroundCommand.DeactivateUnlock;
             string requestTitle = SecurityResources.RequestUnlockDeactivation;
             string progressTitle = SecurityResources.DeactivationProgress;
             string commandName = SecurityResources.UnlockDeactivationRequest;
@@ -428,7 +428,7 @@ namespace Quaneren.Common.UI.Security
       {
          var msgbuf = new StringBuilder();
 
-         bool internetAvailable = domainAcitive == SubscriptionSupport.DomainType.OnNetwork || dtsResponse == SubscriptionSupport.InternetType.InternetAccess;
+         bool internetAvailable = domainAcitive == SubscriptionSupport.DomainType.DomainActive || dtsResponse == SubscriptionSupport.InternetType.DtsValid;
          if (internetAvailable && unlockSiteReachable)
          {
             AppendMessageNoBullet(msgbuf, SecurityResources.SupportsSubscriptionUnlocks);
@@ -440,15 +440,15 @@ namespace Quaneren.Common.UI.Security
 
          switch (dtsResponse)
          {
-            case SubscriptionSupport.InternetType.NoServerExists:
+            case SubscriptionSupport.InternetType.NoDtServers:
                if (!internetAvailable)
                {
-                  AppendMessage(msgbuf, SecurityResources.NoWindowsDtsServersSpecified);
+                  AppendMessage(msgbuf, SecurityResources.NoSolbeLioServersSpecified);
                }
 
                break;
 
-            case SubscriptionSupport.InternetType.NoInternetAccess:
+            case SubscriptionSupport.InternetType.NoDtsResponses:
                if (!internetAvailable)
                {
                   AppendMessage(msgbuf, SecurityResources.NoInternetConnection);
@@ -456,7 +456,7 @@ namespace Quaneren.Common.UI.Security
 
                break;
 
-            case SubscriptionSupport.InternetType.InternetAccess:
+            case SubscriptionSupport.InternetType.DtsValid:
                if (unlockSiteReachable)
                {
                   AppendMessage(msgbuf, SecurityResources.HasInternetConnection);
@@ -467,7 +467,7 @@ namespace Quaneren.Common.UI.Security
 
          switch (domainAcitive)
          {
-            case SubscriptionSupport.DomainType.NotOnNetwork:
+            case SubscriptionSupport.DomainType.NoDomain:
                if (!internetAvailable)
                {
                   AppendMessage(msgbuf, SecurityResources.NotAMemberOfADomain);
@@ -475,7 +475,7 @@ namespace Quaneren.Common.UI.Security
 
                break;
 
-            case SubscriptionSupport.DomainType.MachineOnlyResponse:
+            case SubscriptionSupport.DomainType.DomainInactive:
                if (!internetAvailable)
                {
                   AppendMessage(msgbuf, SecurityResources.DnsFailedToRespond);
@@ -483,7 +483,7 @@ namespace Quaneren.Common.UI.Security
 
                break;
 
-            case SubscriptionSupport.DomainType.OnNetwork:
+            case SubscriptionSupport.DomainType.DomainActive:
                if (unlockSiteReachable)
                {
                   AppendMessage(msgbuf, SecurityResources.MemberOfADomain);
@@ -521,24 +521,24 @@ namespace Quaneren.Common.UI.Security
       /// </summary>
       public static void DisplaySubscriptionValidation(Window owner, byte systemValidation)
       {
-         var domainAcitive = SubscriptionSupport.DomainType.NotOnNetwork;
-         var dtsResponse = SubscriptionSupport.InternetType.NoInternetAccess;
+         var domainAcitive = SubscriptionSupport.DomainType.NoDomain;
+         var dtsResponse = SubscriptionSupport.InternetType.NoDtsResponses;
          bool unlockSiteReachable = (systemValidation & 16) != 0;
 
          if ((systemValidation & 8) != 0)
          {
-            dtsResponse = SubscriptionSupport.InternetType.InternetAccess;
+            dtsResponse = SubscriptionSupport.InternetType.DtsValid;
          }
 
          // OnNetwork needs both bits 2 and 4. Bit 2 alone gives MachineOnlyResponse, and bit 4
          // alone keeps the NotOnNetwork default.
          if ((systemValidation & 6) == 6)
          {
-            domainAcitive = SubscriptionSupport.DomainType.OnNetwork;
+            domainAcitive = SubscriptionSupport.DomainType.DomainActive;
          }
          else if ((systemValidation & 2) != 0)
          {
-            domainAcitive = SubscriptionSupport.DomainType.MachineOnlyResponse;
+            domainAcitive = SubscriptionSupport.DomainType.DomainInactive;
          }
 
          DisplaySubscriptionValidation(owner, domainAcitive, dtsResponse, unlockSiteReachable);
@@ -556,11 +556,11 @@ namespace Quaneren.Common.UI.Security
          // These defaults stay in place whenever the worker never assigns the out values, for
          // example when it is cancelled before starting.
          bool success = false;
-         var domainActive = SubscriptionSupport.DomainType.NotOnNetwork;
-         var dtsResponse = SubscriptionSupport.InternetType.NoServerExists;
+         var domainActive = SubscriptionSupport.DomainType.NoDomain;
+         var dtsResponse = SubscriptionSupport.InternetType.NoDtServers;
          bool unlockSiteReachable = false;
 
-         int timeoutMs = SubscriptionSupport.CalcValidateComputerTimeoutMs(TimeoutType.LongVerification);
+         int timeoutMs = SubscriptionSupport.CalcValidateComputerTimeoutMs(TimeoutType.RegularTimeout);
          ProgressWindow progressUi = ProgressDialog.Create(owner, SecurityResources.ValidationProgress, TimeSpan.FromMilliseconds(timeoutMs));
          ProgressDialog progressDialog = progressUi.ProgressDialog;
          // The same token is passed to StartNew and to the validation, so cancelling from the
@@ -572,7 +572,7 @@ namespace Quaneren.Common.UI.Security
             () =>
             {
                success = SubscriptionSupport.ValidateComputerConnection(
-                  TimeoutType.LongVerification,
+                  TimeoutType.RegularTimeout,
                   rights.UnlockHost,
                   out domainActive,
                   out dtsResponse,

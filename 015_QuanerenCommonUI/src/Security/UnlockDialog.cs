@@ -98,7 +98,7 @@ namespace Quaneren.Common.UI.Security
 
                // This uses the same upgrade-or-renew choice as RequestUnlockRenewal, so the titles
                // match the running command.
-               if (Rights.GetUnlockStatus() == PermissionStatus.SoftwareNeedsUpgrade)
+               if (Rights.GetUnlockStatus() == PermissionStatus.WrongProductVersion)
                {
                   requestTitle = SecurityResources.RequestUnlockUpgrade;
                   progressTitle = SecurityResources.UpgradeProgress;
