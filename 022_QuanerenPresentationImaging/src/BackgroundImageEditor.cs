@@ -8,7 +8,6 @@ using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Overlays;
-using Quaneren.Presentation.Core.Plotting;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
@@ -534,7 +533,7 @@ namespace Quaneren.Presentation.Imaging {
             foreach (var key in elements) {
                 // Every key must already be present in Elements.
                 Elements[key]
-                    .ToggleSelectionState(SelectionStateRenderOption.AffectChildren);
+                    .ToggleSelectionState(SelectionStateRenderOption.DoNotRender);
             }
 
             Canvas.Render();
@@ -742,12 +741,12 @@ namespace Quaneren.Presentation.Imaging {
             ReadOnlyCollection<Element> selectElements) {
             foreach (var element in deselectElements) {
                 Elements[element]
-                    .SetSelectionState(false, SelectionStateRenderOption.AffectChildren);
+                    .SetSelectionState(false, SelectionStateRenderOption.DoNotRender);
             }
 
             foreach (var element in selectElements) {
                 Elements[element]
-                    .SetSelectionState(true, SelectionStateRenderOption.AffectChildren);
+                    .SetSelectionState(true, SelectionStateRenderOption.DoNotRender);
             }
 
             Canvas.Render();

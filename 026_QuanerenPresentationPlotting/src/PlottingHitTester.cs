@@ -5,8 +5,6 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Hittesting;
-using Quaneren.Presentation.Core.Rendering.Statistics;
 using SharpDX;
 using SharpDX.Direct2D1;
 using System;
@@ -41,7 +39,7 @@ namespace Quaneren.Presentation.Plotting
       bool result = value.Copy.GetBounds().Contains(point.ToPoint2d());
       // A copy without a perimeter that is at least 20 pixels wide and high on screen is hit by
       // its bounding box alone.
-      if ((value.Copy.Source.PerimeterType == PerimeterType.None) && (viewRectangle.Width >= MinimumViewSize) && (viewRectangle.Height >= MinimumViewSize))
+      if ((value.Copy.Source.PerimeterType == PerimeterType.Box) && (viewRectangle.Width >= MinimumViewSize) && (viewRectangle.Height >= MinimumViewSize))
         return result;
       if (result && value.PerimeterGeometry.FillContainsPoint(point))
         return true;

@@ -13,14 +13,9 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.AutoNest;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.ProgressivePatternSelection;
 using Quaneren.Presentation.Core.Editors.States;
-using Quaneren.Presentation.Core.Editors.Visuals.Parameters;
-using Quaneren.Presentation.Core.Events;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
@@ -154,7 +149,7 @@ namespace Quaneren.Presentation.Nesting
 
             // A pattern with no material constraint fits any material; otherwise its material id
             // must equal the current template's exactly.
-            return materialConstraint.ConstraintType == MaterialConstraintType.None
+            return materialConstraint.ConstraintType == MaterialConstraintType.Loose
                 || materialConstraint.MaterialId == materialId;
         }
 
@@ -331,7 +326,7 @@ namespace Quaneren.Presentation.Nesting
             Canvas.EnableContinuousRendering(true);
             // The bitmap description arrives through the callback; until then DragOver does
             // nothing.
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.PrepareDragOver, descriptions,
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, descriptions,
                 new BitmapGridConfiguration(0, 0, size, size, false), d => _bitmapDescription = d);
         }
 

@@ -16,25 +16,15 @@ using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Imaging;
-using Quaneren.Presentation.Core.Editors.Measurement;
-using Quaneren.Presentation.Core.Editors.ViewModels;
-using Quaneren.Presentation.Core.Editors.Widgets;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Mathematics;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Core.Utilities;
 using Quaneren.Presentation.Nesting.Data;
-using Quaneren.Presentation.Nesting.ExtensionMethods;
 using Quaneren.Presentation.Nesting.Features;
-using Quaneren.Presentation.Nesting.Imaging;
 using Quaneren.Presentation.Nesting.Parameters;
-using Quaneren.Presentation.Nesting.Rendering;
-using Quaneren.Presentation.Nesting.Widgets;
-using Quaneren.Core.ExtensionMethods;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
-using Quaneren.Core.Nesting.Widgets;
 
 namespace Quaneren.Presentation.Nesting
 {
@@ -48,10 +38,10 @@ namespace Quaneren.Presentation.Nesting
 		public List<Obstruction> GetNestingObstructions(Nest currentNest, IEnumerable<Copy> obstructingCopies)
 		{
 			var obstructions = new List<Obstruction>();
-			obstructions.AddRange(obstructingCopies.Select(c => new Obstruction(c, false, 0, ObstructionType.Patterns, ObstructionCondition.IndividualMinimum)));
+			obstructions.AddRange(obstructingCopies.Select(c => new Obstruction(c, false, 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle)));
 			foreach (Flaw flaw in currentNest.Material.Flaws)
 			{
-				obstructions.Add(new Obstruction(flaw, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum));
+				obstructions.Add(new Obstruction(flaw, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle));
 			}
 
 			foreach (var zone in currentNest.QualityZones)
@@ -61,7 +51,7 @@ namespace Quaneren.Presentation.Nesting
 					// Copies are checked against this predicate one at a time. It returns true
 					// only when the copy carries a grade property whose quality is below this
 					// zone's grade quality. Copies with no grade property always get false.
-					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum, c =>
+					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle, c =>
 					{
 						var gradeProperty = c.Source.ExtendedPatternProperties.GetProperty<PatternGradeProperty>();
 						if (gradeProperty == null)
@@ -76,7 +66,7 @@ namespace Quaneren.Presentation.Nesting
 				}
 				else
 				{
-					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.Flaws, ObstructionCondition.IndividualMinimum));
+					obstructions.Add(new Obstruction(zone, false, 0, ObstructionType.MaterialFlaw, ObstructionCondition.Nestle));
 				}
 			}
 
@@ -85,7 +75,7 @@ namespace Quaneren.Presentation.Nesting
 			// becomes an edge obstacle kept at the edge spacing from the whole material.
 			foreach (var hideArea in currentNest.HidePerimeter.InvertPerimeter())
 			{
-				obstructions.Add(new Obstruction(hideArea, true, nestEdgeSpacing, ObstructionType.Edge, ObstructionCondition.WholeMaterial));
+				obstructions.Add(new Obstruction(hideArea, true, nestEdgeSpacing, ObstructionType.NestPerimeter, ObstructionCondition.Always));
 			}
 
 			return obstructions;
@@ -181,7 +171,7 @@ namespace Quaneren.Presentation.Nesting
 		/// <param name="copies">The copies to add within the nest.</param>
 		/// <param name="report">The <see cref="OperationReport">report</see> that generated the action.</param>
 		/// <param name="selectionAction">The <see cref="NewItemSelectionAction"/> to take on <paramref name="copies">copies</paramref> that are already selected.</param>
-		public void AddCopies(ReadOnlyCollection<Copy> copies, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+		public void AddCopies(ReadOnlyCollection<Copy> copies, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
 		{
 			// When nesting is not allowed, ChangesCompleted is still raised with false, so
 			// listeners waiting for completion are released without any change.
@@ -193,7 +183,7 @@ namespace Quaneren.Presentation.Nesting
 
 			// Existing selections are cleared before the nest is replaced, so only the added
 			// copies can end up selected.
-			if (selectionAction == NewItemSelectionAction.DeselectAll)
+			if (selectionAction == NewItemSelectionAction.SelectOnlyNew)
 			{
 				DeselectAllCopies();
 			}
@@ -218,7 +208,7 @@ namespace Quaneren.Presentation.Nesting
 
 			Nest currentNest = this.Project.CurrentNest;
 			Nest newNest = currentNest.With(null, currentNest.Copies.Except(copies));
-			this.ReplaceNestWithMixedChanges(currentNest, newNest, copies, report, NewItemSelectionAction.DeselectAll);
+			this.ReplaceNestWithMixedChanges(currentNest, newNest, copies, report, NewItemSelectionAction.SelectOnlyNew);
 		}
 
 		/// <summary>
@@ -255,7 +245,7 @@ namespace Quaneren.Presentation.Nesting
 				}
 			}
 
-			this.ReplaceNestsWithMixedChanges(nestsBeforeReplace, copies, report, NewItemSelectionAction.SelectNewItems);
+			this.ReplaceNestsWithMixedChanges(nestsBeforeReplace, copies, report, NewItemSelectionAction.SelectNew);
 		}
 
 		/// <summary>
@@ -305,7 +295,7 @@ namespace Quaneren.Presentation.Nesting
 			this.UndoRedoManager.PreventExecutionFrom(this);
 			// Visual lookups use the old nest because the visuals still belong to it until the
 			// rebuild is applied.
-			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.OldNest], this.Materials[data.OldNest], this.Copies[data.OldNest], data.OldCopies, data.NewCopies, data.OldNest, data.NewNest, GeometryResourceGeneration.Normal));
+			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.OldNest], this.Materials[data.OldNest], this.Copies[data.OldNest], data.OldCopies, data.NewCopies, data.OldNest, data.NewNest, GeometryResourceGeneration.New));
 		}
 
 		/// <summary>
@@ -324,7 +314,7 @@ namespace Quaneren.Presentation.Nesting
 			this.UndoRedoManager.PreventExecutionFrom(this);
 			// Here the roles are reversed: visuals are looked up by the new nest and rebuilt back
 			// to the old one.
-			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.NewNest], this.Materials[data.NewNest], this.Copies[data.NewNest], data.NewCopies, data.OldCopies, data.NewNest, data.OldNest, GeometryResourceGeneration.Normal));
+			this.Canvas.RequestChanges(new RebuildVisualsInNest(this.GetVisualBuildingDependencies(), this.Backgrounds[data.NewNest], this.Materials[data.NewNest], this.Copies[data.NewNest], data.NewCopies, data.OldCopies, data.NewNest, data.OldNest, GeometryResourceGeneration.New));
 		}
 
 		#region Nested Methods

@@ -6,6 +6,7 @@ using System.Linq;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.ExtendedProperties;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
@@ -13,6 +14,7 @@ using Quaneren.Presentation.Core;
 
 namespace Quaneren.Conversion.Cmd
 {
+	using Project = Quaneren.Core.Project;
 	public class CmdImporter
 	{
 		#region Fields ======================================================

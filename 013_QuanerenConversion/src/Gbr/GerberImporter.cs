@@ -6,6 +6,7 @@ using System.Linq;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.ExtendedProperties;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
@@ -18,6 +19,7 @@ using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Conversion.Gbr
 {
+    using Project = Quaneren.Core.Project;
     /// <summary>
     /// Converts one cutting-table command stream into patterns. Instances hold parse state across
     /// calls, so each one is meant for a single BuildPatterns run.

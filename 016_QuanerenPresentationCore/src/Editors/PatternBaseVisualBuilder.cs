@@ -1,16 +1,13 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Geometry;
 using Quaneren.Core.Entities.Text;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Entity;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Managed.Elements;
 using Quaneren.Presentation.Core.UndoRedo;
 using SharpDX;
 using SharpDX.Direct2D1;
@@ -74,7 +71,7 @@ namespace Quaneren.Presentation.Core.Editors
         public virtual float PlacementGroupFontSize => 12;
 
         protected PatternBaseVisualBuilder(IResourceLifetimeManager lifetimeManager, VisualDependencyContainer dependencyContainer, Matrix3x2 transform)
-            : base(lifetimeManager, dependencyContainer.ToolMap, transform, visibleFromConstruct: true)
+            : base(lifetimeManager, dependencyContainer.ToolMap, transform, isVisible: true)
         {
             DependencyContainer = dependencyContainer;
         }
@@ -84,7 +81,7 @@ namespace Quaneren.Presentation.Core.Editors
         /// existing resource; a description that is missing leaves its property null.
         /// </summary>
         protected PatternBaseVisualBuilder(VisualDependencyContainer dependencyContainer, VisualResource resource, Matrix3x2 transform)
-            : base(dependencyContainer.ToolMap, resource, transform, visibleFromConstruct: true)
+            : base(dependencyContainer.ToolMap, resource, transform, isVisible: true)
         {
             DependencyContainer = dependencyContainer;
 
@@ -135,7 +132,7 @@ namespace Quaneren.Presentation.Core.Editors
         }
 
         /// <summary>
-        /// A derived outline is used only when the perimeter type is Actual and at least one
+        /// A derived outline is used only when the perimeter type is Derived and at least one
         /// perimeter entity exists; every other case, including an empty perimeter, gets the dashed
         /// bounding box.
         /// </summary>
@@ -143,7 +140,7 @@ namespace Quaneren.Presentation.Core.Editors
         {
             if (perimeterResult.Perimeter.Count > 0)
             {
-                if(PerimeterType == PerimeterType.Actual)
+                if(PerimeterType == PerimeterType.Derived)
                 {
                     BuildDerivedPerimeter(perimeterResult);
 
@@ -159,8 +156,8 @@ namespace Quaneren.Presentation.Core.Editors
             // A single continuous entity becomes one geometry directly; anything else is joined
             // into a path so that several pieces render as one outline.
             SharpDX.Direct2D1.Geometry perimeter = IsSingleContinuousEntity(perimeterResult.Perimeter[0]) ?
-                GeometryBuilders.Get(perimeterResult.Perimeter[0], transform: Transform) :
-                GeometryBuilders.GetPath(perimeterResult.Perimeter, Transform);
+                Rendering.GeometryBuilders.Get(perimeterResult.Perimeter[0], null, Transform) :
+                Rendering.GeometryBuilders.GetPath(perimeterResult.Perimeter, Transform);
 
             // The fine tolerance keeps curved outlines smooth when flattened at high zoom.
             perimeter.FlatteningTolerance = 0.01f;

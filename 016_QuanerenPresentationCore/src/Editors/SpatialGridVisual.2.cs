@@ -45,9 +45,9 @@ namespace Quaneren.Presentation.Core.Editors
 		/// </summary>
 		private RenderDescription BuildRenderDescription(SharpDX.Vector2 a, SharpDX.Vector2 b)
 		{
-			var geometry = LineBuilder.Make(_canvas.Factory, a, b, 0);
+			var geometry = LineBuilder.Make(a, b, 0);
 
-			var element = new GeometryElement(_canvas.Factory, geometry, _brushIndex, BasicElementFlags.None, GeometryDrawMethod.Stroked, 1, GeometryStrokeWidthOptions.UseStrokeWidthFromView, null, null, 1, null);
+			var element = new GeometryElement(geometry, _brushIndex, BasicElementFlags.None, GeometryDrawMethod.Stroked, 1, GeometryStrokeWidthOptions.UseStrokeWidthFromView, null, 1, null);
 
 			return new RenderDescription(element, null)
 			{
@@ -64,9 +64,9 @@ namespace Quaneren.Presentation.Core.Editors
 			// Create the rows.
 			for (int row = 0; row <= _builder.Rows; ++row)
 			{
-				float y = _builder.Bounds.Min.Y + (row * _builder.CellHeight);
-				var a = new SharpDX.Vector2(_builder.Bounds.Min.X, y);
-				var b = new SharpDX.Vector2(_builder.Bounds.Min.X + _builder.Bounds.Width, y);
+				float y = (float)(_builder.Bounds.Min.Y + (row * _builder.CellHeight));
+				var a = new SharpDX.Vector2((float)_builder.Bounds.Min.X, y);
+				var b = new SharpDX.Vector2((float)(_builder.Bounds.Min.X + _builder.Bounds.Width), y);
 
 				yield return this.BuildRenderDescription(a, b);
 			}
@@ -74,9 +74,9 @@ namespace Quaneren.Presentation.Core.Editors
 			// Create the columns.
 			for (int column = 0; column <= _builder.Columns; ++column)
 			{
-				float x = _builder.Bounds.Min.X + (column * _builder.CellWidth);
-				var a = new SharpDX.Vector2(x, _builder.Bounds.Min.Y);
-				var b = new SharpDX.Vector2(x, _builder.Bounds.Min.Y + _builder.Bounds.Height);
+				float x = (float)(_builder.Bounds.Min.X + (column * _builder.CellWidth));
+				var a = new SharpDX.Vector2(x, (float)_builder.Bounds.Min.Y);
+				var b = new SharpDX.Vector2(x, (float)(_builder.Bounds.Min.Y + _builder.Bounds.Height));
 
 				yield return this.BuildRenderDescription(a, b);
 			}

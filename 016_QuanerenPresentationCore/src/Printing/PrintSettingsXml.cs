@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Core.Serialization;
 using System.Drawing.Printing;
-using Quaneren.Core.Measurement.Geometry;
 
 namespace Quaneren.Presentation.Core.Printing
 {
@@ -39,7 +38,7 @@ namespace Quaneren.Presentation.Core.Printing
       private static IEnumerable<XElement> Build0001(PrintSettings data)
       {
         // The 1 passed here must match this method's key in GetBuilders.
-        return data.BuildPropertyElements(1);
+        return AtomicBuilder.BuildPropertyElements(data, 1);
       }
     }
 
@@ -69,7 +68,7 @@ namespace Quaneren.Presentation.Core.Printing
       private static PrintSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
       {
         // Reads with version 1, matching this method's key in GetBuilders.
-        return element.BuildObject<PrintSettings>(1, errorRecord);
+        return AtomicReader.BuildObject<PrintSettings>(element, 1, errorRecord);
       }
     }
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Quaneren.Presentation.Core.Editors.History;
 using JetBrains.Annotations;
-using Action = Quaneren.Presentation.Core.Editors.History.Action;
 
 namespace Quaneren.Presentation.Imaging.Helpers
 {

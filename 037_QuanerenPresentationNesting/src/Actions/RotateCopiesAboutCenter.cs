@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Nesting.Actions
     /// </summary>
     public class RotateCopiesAboutCenter : Action
     {
-        public RotateCopiesAboutCenter(AUMX.IEditor editor) : base(editor)
+        public RotateCopiesAboutCenter(IEditor editor) : base(editor)
         {
         }
 
@@ -31,11 +31,11 @@ namespace Quaneren.Presentation.Nesting.Actions
             {
                 yield return new ModifierMouseProfile(
                                     id: Id,
-                                    mouseEvent: MouseEvent.Move,
-                                    leftButtonState: MouseButtonState.Pressed,
-                                    rightButtonState: MouseButtonState.Released,
-                                    modifierKeys: new[] { Key.LeftAlt, Key.RightAlt },
-                                    modifierKeyState: ModifierKeyState.Pressed);
+                                    mouseEvent: MouseEvent.MouseMove,
+                                    leftButton: MouseButtonState.Pressed,
+                                    rightButton: MouseButtonState.Released,
+                                    modifiers: new[] { Key.LeftAlt, Key.RightAlt },
+                                    modifierState: ModifierKeyState.One);
             }
         }
 
@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             CurrentState = new PreparingToTransformCopies(InputEventManager.ClickPoint);
 
             Canvas.BeginBitmapRendering(
-                generateBitmapOption: AUMX.Rendering.GenerateBitmapOption.Selection,
+                generateBitmapOption: AUMX.Rendering.GenerateBitmapOption.BackgroundAndForeground,
                 renderData: CurrentCopies.Selected.SelectMany(c => CurrentCopies[c].RenderDescriptions),
                 bitmapGridConfiguration: AUMX.Rendering.BitmapGridConfiguration.Foreground3,
                 callback: OnBitmapSetupCompleted);

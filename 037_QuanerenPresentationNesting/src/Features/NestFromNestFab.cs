@@ -10,14 +10,10 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Automation;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Resources;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Core.Views;
 using Quaneren.Nesting;
-using Quaneren.Nesting.Geometry;
 using Quaneren.Nesting.NestFab.Serialization;
 using GalaSoft.MvvmLight.Messaging;
 using Color = System.Drawing.Color;
@@ -89,7 +85,7 @@ namespace Quaneren.Presentation.Nesting.Features
                         {
                             angle += pattern.Constraints.InitialCopyRotation.Rotation;
                         }
-                        else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.AlongGrain)
+                        else if (pattern.Constraints.InitialCopyRotation.Type == RotationType.CurrentRotation)
                         {
                             angle += pattern.Rotation;
                         }
