@@ -3,6 +3,7 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using JetBrains.Annotations;
 using SharpDX;
+using Point = System.Windows.Point;
 
 namespace Quaneren.Presentation.Imaging.States
 {
