@@ -1,5 +1,6 @@
 using System;
 using Quaneren.Core.Geometry;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;

@@ -7,6 +7,7 @@ using Quaneren.Presentation.Core.Editors.Actions;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Plotting.Recuts;
 using System.Collections.Generic;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting
 {

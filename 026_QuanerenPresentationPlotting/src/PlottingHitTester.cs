@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 using Point = System.Windows.Point;
 
 namespace Quaneren.Presentation.Plotting

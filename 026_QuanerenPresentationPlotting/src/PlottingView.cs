@@ -26,6 +26,7 @@ using Quaneren.Presentation.Plotting.Recuts;
 using Quaneren.Presentation.Plotting.Visuals;
 using Quaneren.Plotting;
 using SharpDX;
+using Quaneren.Core.Nesting;
 
 namespace Quaneren.Presentation.Plotting
 {

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting
 {

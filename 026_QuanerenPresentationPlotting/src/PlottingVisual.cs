@@ -7,6 +7,7 @@ using Quaneren.Presentation.Core.Projection;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Plotting.Themes;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting
 {

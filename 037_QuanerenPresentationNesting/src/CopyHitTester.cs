@@ -11,6 +11,7 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using SharpDX.Direct2D1;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 
 namespace Quaneren.Presentation.Nesting
 {

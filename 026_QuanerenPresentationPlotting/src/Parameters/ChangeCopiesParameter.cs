@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting.Parameters
 {

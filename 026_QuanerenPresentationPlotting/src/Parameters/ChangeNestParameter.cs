@@ -8,6 +8,7 @@ using Quaneren.Presentation.Core.Rendering;
 using System;
 using System.Linq;
 using System.Threading;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting.Parameters
 {

@@ -6,6 +6,7 @@ using Quaneren.Presentation.Core.Rendering;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting.Parameters
 {

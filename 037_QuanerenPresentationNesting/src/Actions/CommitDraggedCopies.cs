@@ -10,6 +10,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Nesting.States;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Nesting.Actions
 {

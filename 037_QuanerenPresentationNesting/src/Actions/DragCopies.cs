@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 	/// the material bounds each move. A first move sets up bitmaps; later moves run while the state
 	/// is States.DragCopies.
 	/// </summary>
-	public class DragCopies : Presentation.Core.Action
+	public class DragCopies : Action
 	{
 		/// <summary>
 		/// Copies that never overlapped the selection when the drag began, plus any that stop

@@ -9,7 +9,7 @@ using System.Windows.Input;
 
 namespace Quaneren.Presentation.Nesting.Actions
 {
-	public class EnablePanning : Presentation.Core.Action
+	public class EnablePanning : Action
 	{
 		public EnablePanning(IEditor editor) : base(editor)
 		{

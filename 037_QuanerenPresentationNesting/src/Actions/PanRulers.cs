@@ -9,7 +9,7 @@ using System.Windows.Input;
 
 namespace Quaneren.Presentation.Nesting.Actions
 {
-	public class PanRulers : Presentation.Core.Action
+	public class PanRulers : Action
 	{
 		public PanRulers(IEditor editor) : base(editor)
 		{
