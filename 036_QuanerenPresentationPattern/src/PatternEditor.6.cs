@@ -23,6 +23,7 @@ using Quaneren.Presentation.Pattern.Tools.Editing;
 using Quaneren.Presentation.Pattern.Visuals;
 using GalaSoft.MvvmLight.CommandWpf;
 using Canvas = Quaneren.Presentation.Core.Rendering.Canvas;
+using RebuildBrushesParameter = Quaneren.Presentation.Pattern.Parameters.RebuildBrushesParameter;
 
 namespace Quaneren.Presentation.Pattern {
     public partial class PatternEditor : Control, IEditor, IPatternEditor, IResourceLifetimeManager, IGeometryCacheSource,

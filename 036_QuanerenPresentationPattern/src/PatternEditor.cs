@@ -26,6 +26,7 @@ using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Tracing;
 using Quaneren.Presentation.Pattern.Visuals;
 using GalaSoft.MvvmLight.CommandWpf;
+using RebuildBrushesParameter = Quaneren.Presentation.Pattern.Parameters.RebuildBrushesParameter;
 
 namespace Quaneren.Presentation.Pattern
 {
