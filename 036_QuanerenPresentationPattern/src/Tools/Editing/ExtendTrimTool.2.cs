@@ -13,6 +13,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
     #endregion Using Directives
 
     #region ExtendTrimSegmentTrimmingMode Enumerator
+#if EXTEND_TRIM_OTHER_MODES // another version of the enum: the tool uses ExtendTrimSegmentTrimmingMode.cs
     // ==========================================================================================
     //                                      ExtendTrimSegmentTrimmingMode Enumerator
     // ==========================================================================================
@@ -39,6 +40,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         /// </summary>
         FromIntersectionToEnd,
     }
+#endif
     #endregion ExtendTrimSegmentTrimmingMode Enumerator
 
     #region ExtendTrimToolSettings Class
