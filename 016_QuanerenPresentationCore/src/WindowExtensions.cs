@@ -58,7 +58,7 @@ namespace Quaneren.Presentation.Core
         /// A null window is a no-op, but settings must be non-null. Scaling applies only to windows
         /// already passed to WindowScaleManager.RegisterWindow.
         /// </summary>
-        public static void SetupWindow(this Window window, ISettingsBase settings, Point? defaultLocation, bool maximizeOnLoad, bool hasOwner, bool setSize, bool forceScaleLocationOnLoad)
+        public static void SetupWindow(this Window window, ISettingsBase settings, Point? defaultLocation = null, bool maximizeOnLoad = true, bool hasOwner = false, bool setSize = true, bool forceScaleLocationOnLoad = false)
         {
             if (window == null)
             {
