@@ -11,6 +11,7 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using SharpDX.Direct2D1;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 
 namespace Quaneren.Presentation.Nesting
 {
@@ -54,7 +55,7 @@ namespace Quaneren.Presentation.Nesting
 
 			// Irregular copies that are at least 5 view units in each direction use a bounding-box
 			// test, which avoids a geometry query.
-			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Irregular && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
+			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Derived && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
 			{
 				return inside;
 			}

@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Nesting
         }
 
         public void ReplaceNestWithMixedChanges(Nest oldNest, Nest newNest, ReadOnlyCollection<Copy> changedCopies,
-            OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+            OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
         {
             var data = new ReplaceMixedNestData(oldNest, newNest, changedCopies, selectionAction);
             // The undo delegate comes first and the redo delegate second; passing the public
@@ -109,7 +109,7 @@ namespace Quaneren.Presentation.Nesting
         }
 
         public void ReplaceNestsWithMixedChanges(IReadOnlyDictionary<Nest, Nest> nests, IReadOnlyCollection<Copy> changedCopies, OperationReport report, 
-            NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNewItems)
+            NewItemSelectionAction selectionAction = NewItemSelectionAction.SelectNew)
         {
             var data = new ReplaceMixedNestsData(nests, changedCopies, selectionAction);
             UndoRedoManager.DualAction(data, this.UndoReplaceNestsWithMixedChanges, this.ReplaceNestsWithMixedChanges, report);
@@ -235,8 +235,8 @@ namespace Quaneren.Presentation.Nesting
             }
             
             // if we are in orientation 0 (normal orientation), else we switch to 0 or fit in the window
-            if (Canvas.ZoomOrientation != ZoomOrientation.Normal)
-                Canvas.ZoomOrientation = ZoomOrientation.Normal;
+            if (Canvas.ZoomOrientation != ZoomOrientation.Center)
+                Canvas.ZoomOrientation = ZoomOrientation.Center;
             else
                 Canvas.ZoomAll();
         }
@@ -264,8 +264,8 @@ namespace Quaneren.Presentation.Nesting
 
             // Switching orientation is assumed to refit the view on its own; only when already
             // horizontal is ZoomAll called explicitly.
-            if (Canvas.ZoomOrientation != ZoomOrientation.Horizontal)
-                Canvas.ZoomOrientation = ZoomOrientation.Horizontal;
+            if (Canvas.ZoomOrientation != ZoomOrientation.FitToHeight)
+                Canvas.ZoomOrientation = ZoomOrientation.FitToHeight;
             else
                 Canvas.ZoomAll();
         }

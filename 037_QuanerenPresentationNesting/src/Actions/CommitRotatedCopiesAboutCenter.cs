@@ -14,6 +14,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Nesting.States;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Nesting.Actions
 {
@@ -31,10 +32,10 @@ namespace Quaneren.Presentation.Nesting.Actions
 			get
 			{
 				// Releasing Alt or the left mouse button ends a rotation.
-				yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-				yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.Down);
+				yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftAlt, Key.RightAlt }, modifierState: ModifierKeyState.One);
 			}
 		}
 

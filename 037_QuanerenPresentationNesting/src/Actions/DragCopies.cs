@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 	/// the material bounds each move. A first move sets up bitmaps; later moves run while the state
 	/// is States.DragCopies.
 	/// </summary>
-	public class DragCopies : Presentation.Core.Action
+	public class DragCopies : Action
 	{
 		/// <summary>
 		/// Copies that never overlapped the selection when the drag began, plus any that stop
@@ -61,9 +61,9 @@ namespace Quaneren.Presentation.Nesting.Actions
 				// Setup fires on a move with the left button held. The modifier profiles carry the
 				// drag on whatever the modifier key state.
 				yield return new MouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, MouseButtonState.Released);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.DoublePress);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 			// Obstructions leave out the initially overlapping copies; see _overlappingCopies.
 			_obstructions = GetNestingObstructions(CurrentNest, CurrentCopies.Unselected.Except(_overlappingCopies));
 
-			Canvas.BeginBitmapRendering(GenerateBitmapOption.DeselectedEntities, copiesToRender, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+			Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, copiesToRender, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
 		}
 
 		static Point2d SnapToStripeOffsetHorizontal(StripeMaterialPattern pattern, Copy copy, Point2d vector, double offset)
@@ -284,12 +284,12 @@ namespace Quaneren.Presentation.Nesting.Actions
 			foreach (var oc in _overlappingCopies.Except(NestHelpers.GetOverlappingCopies(copies, _overlappingCopies)).ToList())
 			{
 				_overlappingCopies.Remove(oc);
-				_obstructions.Add(new Obstruction(oc, hidePerimeter: false, expandFactor: 0, ObstructionType.Hard));
+				_obstructions.Add(new Obstruction(oc, useSpacingOverride: false, spacing: 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle));
 			}
 
 			// The dragged copies are added as obstructions too, presumably so NestCopies can keep
 			// them apart from each other.
-			var allObstructions = _obstructions.Concat(copies.Select(c => new Obstruction(c, hidePerimeter: false, expandFactor: 0, ObstructionType.Hard)));
+			var allObstructions = _obstructions.Concat(copies.Select(c => new Obstruction(c, useSpacingOverride: false, spacing: 0, ObstructionType.ExistingCopy, ObstructionCondition.Nestle)));
 			var args = new NestingArguments(copies, allObstructions, _materialBounds, CurrentNest.HidePerimeter, _interCopySpacing);
 			var point = Canvas.Viewer.GetCanvasPoint(InputEventManager.TrackedPoint.ToVector2()).ToPoint2d() + _centerOffset;
 			var point2 = copies.First().Location;
