@@ -49,7 +49,7 @@ namespace Quaneren.Presentation.Imaging.Actions
             Editor.Status = Resources.Ready;
             // Toggling the current selection deselects all of it, because every element in
             // Selected is currently selected.
-            Editor.ToggleElementSelectionState(Editor.Elements.Selected, Editor.GetOperationReport(Quaneren.Presentation.Imaging.Actions.Reports.OperationReportType.DeselectAll, Quaneren.Presentation.Imaging.Actions.ElementChanges.ChangeSelection, Editor.Elements.Selected));
+            Editor.ToggleElementSelectionState(Editor.Elements.Selected, Editor.GetOperationReport(Quaneren.Presentation.Imaging.Actions.Reports.OperationReportType.DeselectAll, Quaneren.Presentation.Imaging.ElementChanges.ChangeSelection, Editor.Elements.Selected));
         }
     }
 }

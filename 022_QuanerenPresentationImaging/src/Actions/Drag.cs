@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Imaging.Actions
             {
                 return;
             }
-            Editor.ToggleElementSelectionState(Editor.Elements.Selected, Editor.GetOperationReport(Quaneren.Presentation.Imaging.Actions.Reports.OperationReportType.DeselectAll, Quaneren.Presentation.Imaging.Actions.ElementChanges.ChangeSelection, Editor.Elements.Selected));
+            Editor.ToggleElementSelectionState(Editor.Elements.Selected, Editor.GetOperationReport(Quaneren.Presentation.Imaging.Actions.Reports.OperationReportType.DeselectAll, Quaneren.Presentation.Imaging.ElementChanges.ChangeSelection, Editor.Elements.Selected));
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Imaging.States;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Imaging.Actions
 {

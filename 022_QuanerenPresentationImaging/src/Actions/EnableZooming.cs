@@ -1,5 +1,6 @@
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Imaging.States;
+using Quaneren.Presentation.Core.Editors.States;
 
 namespace Quaneren.Presentation.Imaging.Actions
 {
