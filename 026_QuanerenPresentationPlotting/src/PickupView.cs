@@ -221,7 +221,7 @@ namespace Quaneren.Presentation.Plotting
           brush = Brushes.Common[ProjectBrush.PickupLabel];
           opacity = 1.0f;
         }
-        visual.SetVisualState(state);
+        visual.SetVisualState(state, false);
         ChangeVisualOpacity(visual, opacity);
         ChangeVisualLabelBrush(visual, isLabeling, brush);
       }

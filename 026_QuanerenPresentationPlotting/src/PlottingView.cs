@@ -27,6 +27,7 @@ using Quaneren.Presentation.Plotting.Visuals;
 using Quaneren.Plotting;
 using SharpDX;
 using Quaneren.Core.Nesting;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting
 {

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Quaneren.Presentation.Core;
+using Canvas = Quaneren.Presentation.Core.Rendering.Canvas;
 
 namespace Quaneren.Presentation.Plotting
 {

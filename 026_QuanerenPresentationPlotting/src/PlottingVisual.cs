@@ -168,16 +168,22 @@ namespace Quaneren.Presentation.Plotting
 			BuildPerimeterDescriptions(perimeterResult);
 			BuildEntityDescriptions(perimeterResult, false, -1, -1);
 			BuildCentermarkDescription(new SharpDX.Size2F(6, 6), view.Brushes.Common[ProjectBrush.Centermark], view.Brushes.Common[ProjectBrush.Background]);
-			BuildPlacementGroupDescription(() =>
-				{
-					var fillType = default(ProjectionFillColorType);
-					var path = ProjectionUtilities.PickupGroupText(Copy.Source, View.PlacementGroups, dependencyContainer.ProjectorSettings, ref fillType);
-					return path;
-				},
+			var fillType = default(ProjectionFillColorType);
+			BuildPlacementGroupDescription(ProjectionUtilities.PickupGroupText(Copy.Source, View.PlacementGroups, dependencyContainer.ProjectorSettings, ref fillType),
 				view.Brushes.Common[ProjectBrush.PlacementGroupText],
 				view.Brushes.Common[ProjectBrush.PlacementGroupFill],
 				view.Brushes.Common[ProjectBrush.PlacementGroupStroke]);
 			BuildPickupLabelDescription(copy.Number, view.Brushes.Common[ProjectBrush.PickupLabel]);
+		}
+
+		/// <summary>
+		/// A visual on an existing resource: the resource already holds the descriptions.
+		/// </summary>
+		protected PlottingVisualBuilder(PlottingViewBase view, VisualDependencyContainer dependencyContainer, Quaneren.Plotting.NumberedCopy copy, VisualResource resource)
+			: base(dependencyContainer, resource, GetTransform(copy.Copy))
+		{
+			View = view ?? throw new ArgumentNullException(nameof(view));
+			_copy = copy;
 		}
 
 		public PlottingViewBase View { get; }

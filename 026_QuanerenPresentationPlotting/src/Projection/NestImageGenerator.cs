@@ -40,6 +40,7 @@ using SMatrix3x2 = SharpDX.Matrix3x2;
 using CFileMode = System.IO.FileMode;
 using CFileAccess = System.IO.FileAccess;
 using CFileShare = System.IO.FileShare;
+using Constants = Quaneren.Plotting.Constants;
 
 namespace Quaneren.Presentation.Plotting.Projection
 {
@@ -350,8 +351,8 @@ namespace Quaneren.Presentation.Plotting.Projection
             top = (float)(_xPosition + ProjectorController.ProjectorImageInfo.TopRight.X);
             left = (float) ProjectorController.ProjectorImageInfo.TopLeft.Y;
             right = (float) ProjectorController.ProjectorImageInfo.BottomRight.Y;
-            xPpi = (float) ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Height / ProjectorController.ProjectorImageInfo.ImageLength;
-            yPpi = (float) ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Width / ProjectorController.ProjectorImageInfo.ImageHeight;
+            xPpi = (float) (ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Height / ProjectorController.ProjectorImageInfo.ImageLength);
+            yPpi = (float) (ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Width / ProjectorController.ProjectorImageInfo.ImageHeight);
          }
          else
          {
@@ -359,8 +360,8 @@ namespace Quaneren.Presentation.Plotting.Projection
             top = (float) ProjectorController.ProjectorImageInfo.TopRight.Y;
             left = (float) (_xPosition + ProjectorController.ProjectorImageInfo.TopLeft.X);
             right = (float) (_xPosition + ProjectorController.ProjectorImageInfo.BottomRight.X);
-            xPpi = (float) ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Width / ProjectorController.ProjectorImageInfo.ImageLength;
-            yPpi = (float) ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Height / ProjectorController.ProjectorImageInfo.ImageHeight;
+            xPpi = (float) (ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Width / ProjectorController.ProjectorImageInfo.ImageLength);
+            yPpi = (float) (ProjectorController.ProjectorImageInfo.ImageDisplayRectangle.Height / ProjectorController.ProjectorImageInfo.ImageHeight);
          }
 
          return new ImageInfoContainer(bottom, top, left, right, xPpi, yPpi);

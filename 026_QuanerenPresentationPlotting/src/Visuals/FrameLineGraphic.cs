@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Plotting.Visuals
 			var xPos = position;
 			var yUp = (float)bounds.Height;
 
-			var geometry = LineBuilder.Make(new SharpDX.Vector2(xPos, 0), new SharpDX.Vector2(xPos, yUp));
+			var geometry = LineBuilder.Make(new SharpDX.Vector2(xPos, 0), new SharpDX.Vector2(xPos, yUp), 0);
 
 			var lineStyle = new StrokeStyleProperties
 			{
