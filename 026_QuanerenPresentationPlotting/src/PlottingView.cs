@@ -26,6 +26,8 @@ using Quaneren.Presentation.Plotting.Recuts;
 using Quaneren.Presentation.Plotting.Visuals;
 using Quaneren.Plotting;
 using SharpDX;
+using Quaneren.Core.Nesting;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.Presentation.Plotting
 {
