@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.Common.UI.NamedPipeDiscovery
@@ -13,6 +14,14 @@ namespace Quaneren.Common.UI.NamedPipeDiscovery
         public NamedPipeDiscoverWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Connecting accepts the dialog; the caller reads the selected server.
+        /// </summary>
+        private void ConnectButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

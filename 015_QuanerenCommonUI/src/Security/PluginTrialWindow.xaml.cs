@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.Common.UI.Security
@@ -12,6 +13,14 @@ namespace Quaneren.Common.UI.Security
         public PluginTrialWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The launch command only records the choice; the window closes here.
+        /// </summary>
+        private void LaunchButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
 
     }
