@@ -273,6 +273,12 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
         public bool ImportLibrary(string fileExtension, byte[] fileBytes, MaterialLibraryImportOptions options) =>
             WriteApiMethod(new ImportLibraryData(fileExtension, fileBytes, options));
 
+        /// <summary>
+        /// Asks for an archive of the given groups; the server answers with the archive's bytes.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
+        public bool GetDiscreteArchiveFile(SendDiscreteArchiveData data) => WriteApiMethod(data);
+
         #endregion
 
         #region Workspaces
