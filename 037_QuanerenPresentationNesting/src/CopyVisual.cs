@@ -297,6 +297,17 @@ namespace Quaneren.Presentation.Nesting {
     /// <summary>
     /// Shares the source builder's editor and copy and only swaps in the nest.
     /// </summary>
+    /// <summary>
+    /// A visual on the resource of an already built visual of the same source: the resource holds
+    /// the descriptions.
+    /// </summary>
+    protected CopyVisualBuilder(NestEditor editor, VisualDependencyContainer dependencyContainer, Quaneren.Core.Nesting.Nest nest, Quaneren.Core.Nesting.Pattern.Copy copy, Core.Rendering.VisualResource resource)
+      : base(dependencyContainer, resource, GetTransform(copy)) {
+      Editor = editor ?? throw new ArgumentNullException(nameof(editor));
+      Nest = nest ?? throw new ArgumentNullException(nameof(nest));
+      Copy = copy ?? throw new ArgumentNullException(nameof(copy));
+    }
+
     protected CopyVisualBuilder(CopyVisualBuilder builder, Quaneren.Core.Nesting.Nest nest)
       : base(builder) {
       Editor = builder.Editor;

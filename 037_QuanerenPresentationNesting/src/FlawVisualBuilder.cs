@@ -82,20 +82,20 @@ namespace Quaneren.Presentation.Nesting
             // Only Rotation comes from the cast; the geometry uses Flaw.GetNestingPerimeter.
             var flaw = (RectangularFlaw)Flaw;
             var geometry = PolylineBuilder.Make(Flaw.GetNestingPerimeter());
-            int brush = Brushes.Common[Flaw_Fill];
+            int brush = Brushes.Common[MaterialFlaw];
             var fill = new RenderDescription(new GeometryElement(geometry, brush, None, Filled,
-                                                                 1, Scaled, null, 1)
+                                                                 1, UseStrokeWidthFromElementScaled, null, 1))
             {
                 AntialiasMode = Math.Abs(flaw.Rotation) > 0 ? AntialiasMode.PerPrimitive : AntialiasMode.Aliased,
-                ZOrder = Flaws
-            });
-            int outlineBrush = Brushes.Common[Flaw_WarningOutline]; 
-            var outline = new RenderDescription(new GeometryElement(geometry, outlineBrush, None, Outlined,
-                                                                    1, Scaled, null, 1)
+                ZOrder = ProjectRenderingZOrders.Flaws
+            };
+            int outlineBrush = Brushes.Common[MaterialFlawStroke]; 
+            var outline = new RenderDescription(new GeometryElement(geometry, outlineBrush, None, Stroked,
+                                                                    1, UseStrokeWidthFromElementScaled, null, 1))
             {
                 AntialiasMode = Math.Abs(flaw.Rotation) > 0 ? AntialiasMode.PerPrimitive : AntialiasMode.Aliased,
-                ZOrder = Flaws
-            });          
+                ZOrder = ProjectRenderingZOrders.Flaws
+            };          
             _renderDescriptions.Add(fill);
             _renderDescriptions.Add(outline);
         }

@@ -245,12 +245,12 @@ namespace Quaneren.Presentation.Nesting
 		public Cursor GetCursor(string name) => Editor.GetCursor(name);
 		public void SetCursor(object cursor) => Editor.SetCursor(cursor);
 		public void CaptureMouse(object cursor) => Editor.CaptureMouse(cursor);
-		public void ReleaseMouseCapture(object cursor) => Editor.ReleaseMouseCapture(cursor);
+		public void ReleaseMouseCapture(object cursor = null) => Editor.ReleaseMouseCapture(cursor);
 		/// <summary>
 		/// The generic constraint is repeated here because the forwarded call must meet the inner
 		/// editor's constraint.
 		/// </summary>
-		public void Run<T>(ProfileData data) where T : class => Editor.Run<T>(data);
+		public void Run<T>(ProfileData data = null) where T : class => Editor.Run<T>(data);
 		public T GetFeature<T>() where T : class => Editor.GetFeature<T>();
 		public void QueueVisualBuildError(string error) => Editor.QueueVisualBuildError(error);
 		public void WriteVisualBuildErrorsToLogFile(string fileName) => Editor.WriteVisualBuildErrorsToLogFile(fileName);

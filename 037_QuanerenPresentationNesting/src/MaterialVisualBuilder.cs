@@ -65,7 +65,7 @@ namespace Quaneren.Presentation.Nesting
         }
         private void BuildBounds()
         {
-            var rectangle = new RectangleElement(Bounds.ToRectangleF())
+            var rectangle = new RectangleElement(Bounds.ToRectangleF(), Matrix3x2.Identity)
             {
                 Brush = Brushes.Common[ProjectBrush.Background]
             };

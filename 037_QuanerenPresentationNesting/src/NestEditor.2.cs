@@ -459,7 +459,7 @@ namespace Quaneren.Presentation.Nesting
         /// Lookup is by exact type T. An unknown type does nothing, and a base type does not match
         /// an action installed under a derived type.
         /// </summary>
-        public void Run<T>(ProfileData data) where T : class
+        public void Run<T>(ProfileData data = null) where T : class
         {
             var actionType = typeof(T);
             if (_actions.ContainsKey(actionType))

@@ -31,6 +31,7 @@ using Quaneren.Presentation.Nesting.Features;
 using Quaneren.Presentation.Nesting.Parameters;
 using Quaneren.Presentation.Nesting.States;
 using SharpDX;
+using Quaneren.Presentation.Core.Rendering.Extensions;
 using Point = Quaneren.Core.Geometry.Point2d;
 using Rectf = SharpDX.RectangleF;
 

@@ -313,7 +313,7 @@ namespace Quaneren.Presentation.Nesting
 
             // ApplicationIdle lets the current layout render and take input before the other
             // layouts are queued.
-            Dispatcher?.BeginInvoke(new Action(() =>
+            Dispatcher?.BeginInvoke(new System.Action(() =>
             {
                 // Every layout of the project except the current one; the same token lets one
                 // cancellation stop both stages.
@@ -463,7 +463,7 @@ namespace Quaneren.Presentation.Nesting
 
             // Brushes are created on this thread, but the shared maps are extended on the
             // dispatcher thread.
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(new System.Action(() =>
             {
                 AppendToBrushMap(solid, Brushes.Custom);
                 AppendToBrushMap(striped, Brushes.StripedCustom);
@@ -484,7 +484,7 @@ namespace Quaneren.Presentation.Nesting
                 AddBrushToCanvasAndMap(group.Color, parameter.StripedMap, striped, true);
             }
 
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(new System.Action(() =>
             {
                 AppendToBrushMap(solid, Brushes.Groups);
                 AppendToBrushMap(striped, Brushes.StripedGroups);

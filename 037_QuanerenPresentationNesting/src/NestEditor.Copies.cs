@@ -359,7 +359,7 @@ namespace Quaneren.Presentation.Nesting
 
             // At least one nest must remain on a material, so the first is swapped for a new empty
             // one instead of being removed.
-            var newNest = new Nest(data.Nests[0].Material.WithFlaws(new FlawCollection()), new List<Copy>(), Resources.Default1, data.Nests[0].TargetBiteSize, 1);
+            var newNest = new Nest(data.Nests[0].Material.WithFlaws(new FlawCollection()), new List<Copy>(), Properties.Resources.Default1, data.Nests[0].TargetBiteSize, 1);
 
             Project.ReplaceNest(data.Nests[0], newNest);
 

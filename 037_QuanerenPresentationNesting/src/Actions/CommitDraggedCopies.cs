@@ -60,7 +60,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 					CurrentState = new CancelSetup();
 					break;
 
-				case DragCopies dragCopies:
+				case States.DragCopies dragCopies:
 					CurrentState = new CommittingChanges();
 					// NestedCopies maps each new copy (the key) to its original (the value), so
 					// the values are the old copies and the keys the new ones.

@@ -74,7 +74,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 		/// <summary>
 		/// Any nonzero angle counts as a rotation, with no tolerance.
 		/// </summary>
-		private static Boolean HasRotation(RotateCopiesAboutCenter state)
+		private static Boolean HasRotation(States.RotateCopiesAboutCenter state)
 		{
 			return Math.Abs(state.Angle) > 0;
 		}
@@ -95,7 +95,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 
 		public override void Execute(ProfileData data)
 		{
-			if (!(CurrentState is RotateCopiesAboutCenter state))
+			if (!(CurrentState is States.RotateCopiesAboutCenter state))
 				return;
 
 			// A single copy with no rotation is only cleaned up, so no undo entry is recorded.

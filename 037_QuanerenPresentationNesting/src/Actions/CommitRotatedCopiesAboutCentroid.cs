@@ -74,7 +74,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             newRotation = (copy.Rotation + rotationDelta).ConstrainAngle(true);
         }
 
-        private static bool HasRotation(Copy copy, RotateCopiesAboutCentroid state)
+        private static bool HasRotation(Copy copy, States.RotateCopiesAboutCentroid state)
         {
             // Copies whose previewed rotation is exactly zero are left out, so they are neither
             // replaced nor reported.
@@ -109,7 +109,7 @@ namespace Quaneren.Presentation.Nesting.Actions
         {
             // Only acts when a rotation preview is in progress; other states sharing these
             // profiles ignore the event.
-            if (!(CurrentState is RotateCopiesAboutCentroid state))
+            if (!(CurrentState is States.RotateCopiesAboutCentroid state))
                 return;
 
             // Maps each rotated original copy to its replacement, for example rotation 350 plus

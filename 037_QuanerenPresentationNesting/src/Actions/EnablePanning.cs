@@ -36,7 +36,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 			if ((CurrentState is None || CurrentState is SelectingMultipleCopies) && ViewMode != NestEditorViewMode.Scrollable)
 			{
 				Canvas.Pan(true);
-				CurrentState = new Pan(InputEventManager.ClickPoint);
+				CurrentState = new States.Pan(InputEventManager.ClickPoint);
 			}
 		}
 	}

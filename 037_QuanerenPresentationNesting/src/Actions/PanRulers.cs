@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Nesting.Actions
 		{
 			// Rulers follow only during a pan in the default view mode. Other modes leave the
 			// rulers where they are.
-			if (CurrentState is not Pan pan || ViewMode != default(NestEditorViewMode))
+			if (CurrentState is not States.Pan pan || ViewMode != default(NestEditorViewMode))
 			{
 				return;
 			}

@@ -15,6 +15,7 @@ using System.Windows.Input;
 using Quaneren.Presentation.Core.Clipboard;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.UndoRedo;
+using Quaneren.Presentation.Core;
 using Project = Quaneren.Core.Project;
 using Pattern = Quaneren.Core.Pattern;
 

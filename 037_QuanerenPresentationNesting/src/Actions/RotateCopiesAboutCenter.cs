@@ -141,7 +141,7 @@ namespace Quaneren.Presentation.Nesting.Actions
                 case States.RotateCopiesAboutCenter state: ContinueRotatingCopies(state); break;
                 // If this profile fires while a centroid rotation is running, the modifiers have
                 // changed, so that rotation is committed first.
-                case States.RotateCopiesAboutCentroid _: ((AUMX.INestEditor)Editor).Run<CommitRotatedCopiesAboutCentroid>(); break;
+                case States.RotateCopiesAboutCentroid _: ((AUMX.INestEditor)Editor).Run<CommitRotatedCopiesAboutCentroid>(null); break;
                 default: break;
             }
         }

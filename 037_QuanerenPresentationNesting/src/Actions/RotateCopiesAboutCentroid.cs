@@ -147,7 +147,7 @@ namespace Quaneren.Presentation.Nesting.Actions
                 case States.RotateCopiesAboutCentroid state: ContinueRotatingCopies(state); break;
                 // The modifier change means the centre rotation is committed before this action
                 // takes over.
-                case States.RotateCopiesAboutCenter _: ((AUMX.INestEditor)Editor).Run<CommitRotatedCopiesAboutCenter>(); break;
+                case States.RotateCopiesAboutCenter _: ((AUMX.INestEditor)Editor).Run<CommitRotatedCopiesAboutCenter>(null); break;
                 default: break;
             }
         }

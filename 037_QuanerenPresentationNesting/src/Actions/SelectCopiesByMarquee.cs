@@ -10,6 +10,7 @@ using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Nesting.States;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Nesting.Actions
 {

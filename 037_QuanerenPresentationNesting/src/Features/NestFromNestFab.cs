@@ -16,6 +16,7 @@ using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Nesting;
 using Quaneren.Nesting.NestFab.Serialization;
 using GalaSoft.MvvmLight.Messaging;
+using Quaneren.Core.Geometry;
 using Color = System.Drawing.Color;
 
 namespace Quaneren.Presentation.Nesting.Features
@@ -40,7 +41,7 @@ namespace Quaneren.Presentation.Nesting.Features
             var nestToUsed = 1;
             // NestFab placement coordinates are in inches and are converted to native length units
             // here.
-            var converter = new LengthConverter(LengthUnits.Inches);
+            var converter = new Quaneren.Core.LengthConverter(LengthUnits.Inches);
             var nestCount = project.CurrentNestNumber - 1;
 
             var nestsUsed = new List<Nest>();

@@ -9,6 +9,7 @@ using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Nesting.Properties;
+using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Presentation.Nesting.Features
 {

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Nesting.Features
         private List<Copy> GetCopiesOverlapping()
         {
             var nest = ProjectDefinition.Project.CurrentNest;
-            var obstructions = GetNestingObstructions(nest);
+            var obstructions = GetNestingObstructions(nest, new Copy[0]);
             var nestBounds = GetNestBoundsWithEdgeSpacing();
 
             return NestHelpers.GetOverlappingCopies(new NestingArguments(nest.Copies, obstructions, nestBounds, nest.HidePerimeter, 0));

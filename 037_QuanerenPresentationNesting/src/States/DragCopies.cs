@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Nesting.States
 	/// </summary>
 	public sealed class DragCopies : CancelableState, IContinuousRenderState, IMouseCapturedState
 	{
-		public DragCopies(IDictionary<Copy, BitmapDescription> bitmapDescriptions, Action cancelAction) : base(cancelAction)
+		public DragCopies(IDictionary<Copy, BitmapDescription> bitmapDescriptions, System.Action cancelAction) : base(cancelAction)
 		{
 			BitmapDescriptions = bitmapDescriptions ?? throw new ArgumentNullException(nameof(bitmapDescriptions));
 			// Every key initially maps to itself; NestedBorderGraphic reads these keys to get the

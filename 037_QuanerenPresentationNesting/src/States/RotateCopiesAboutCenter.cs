@@ -21,7 +21,7 @@ namespace Quaneren.Presentation.Nesting.States
 		/// <summary>
 		/// The view's origin, which is the center we rotate about.
 		/// </summary>
-		public RotateCopiesAboutCenter(System.Windows.Point startPoint, BitmapDescription bitmapDescription, Point2d center, Vector2 viewCenter, Action cancelAction) : base(cancelAction)
+		public RotateCopiesAboutCenter(System.Windows.Point startPoint, BitmapDescription bitmapDescription, Point2d center, Vector2 viewCenter, System.Action cancelAction) : base(cancelAction)
 		{
 			StartPoint = startPoint;
 			BitmapDescription = bitmapDescription ?? throw new ArgumentNullException(nameof(bitmapDescription));

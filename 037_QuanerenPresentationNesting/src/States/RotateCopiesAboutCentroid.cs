@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Nesting.States
 	{
 		/// <param name="startPoint">The view's origin, which is the center we rotate about.</param>
 		public RotateCopiesAboutCentroid(System.Windows.Point startPoint, IDictionary<Copy, BitmapDescription> descriptions,
-			IDictionary<Copy, Vector2> centers, Action cancelAction) : base(cancelAction)
+			IDictionary<Copy, Vector2> centers, System.Action cancelAction) : base(cancelAction)
 		{
 			StartPoint = startPoint;
 			Descriptions = descriptions ?? throw new ArgumentNullException(nameof(descriptions));

@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Nesting.Visuals {
             var height = ( float ) nestBounds.Height;
             var start = new Vector2 ( x, 0 );
             var end = new Vector2 ( x, height );
-            var lineGeometry = LineBuilder.Make ( start, end );
+            var lineGeometry = LineBuilder.Make ( start, end, 0 );
             var strokeStyleProperties = new StrokeStyleProperties {
                 DashStyle = SharpDX.Direct2D1.DashStyle.Custom,
                 StartCap = CapStyle.Square,
