@@ -110,8 +110,8 @@ namespace Quaneren.Presentation.Nesting.Actions
                 y = View.ActualHeight - CopyInfoTipView.ActualHeight;
             }
 
-            Canvas.SetLeft(CopyInfoTipView, x);
-            Canvas.SetTop(CopyInfoTipView, y);
+            System.Windows.Controls.Canvas.SetLeft(CopyInfoTipView, x);
+            System.Windows.Controls.Canvas.SetTop(CopyInfoTipView, y);
 
             // Each piece under the pointer becomes one row, so overlapping pieces are all listed
             // together.
