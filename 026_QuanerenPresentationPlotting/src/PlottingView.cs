@@ -412,7 +412,7 @@ namespace Quaneren.Presentation.Plotting
                 Brushes.Common[ProjectBrush.SpatialGridLine],
                 Brushes.Common[ProjectBrush.Background]);
 
-            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, owner: _spatialGridVisual);
+            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, collectionKey: _spatialGridVisual);
         }
 
         private void ChangeNest(ChangeNestParameter parameter)
