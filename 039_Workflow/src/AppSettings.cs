@@ -594,13 +594,13 @@ namespace Workflow
         public Axis GetAutoNestingSnappingAxes()
         {
             // This starts from the empty value of the Axis enum and adds one flag per enabled
-            // direction. With both snaps on the result is XDirection | YDirection; with both off
+            // direction. With both snaps on the result is X | Y; with both off
             // it stays empty.
             var axis = new Axis();
             if (SnapHorizontal)
-                axis |= Axis.XDirection;
+                axis |= Axis.X;
             if (SnapVertical)
-                axis |= Axis.YDirection;
+                axis |= Axis.Y;
             return axis;
         }
         #endregion // GetAutoNestingSnappingAxes

@@ -514,10 +514,10 @@ namespace Workflow
     {
       switch (data.MessageType)
       {
-        case MessageType.Info:
+        case MessageType.Normal:
           UniformMessageBox.ShowInformation(data.Message);
           break;
-        case MessageType.Question:
+        case MessageType.Confirmation:
           UniformMessageBox.ShowConfirmation(data.Message);
           break;
         case MessageType.Warning:
@@ -792,7 +792,7 @@ namespace Workflow
     }
 
     void LogMaterialLibraryEvent(string message, string data = null, 
-      NamedPipeEventDirection direction = NamedPipeEventDirection.Incoming, NamedPipeEventIcon icon = NamedPipeEventIcon.Normal)
+      NamedPipeEventDirection direction = NamedPipeEventDirection.Receive, NamedPipeEventIcon icon = NamedPipeEventIcon.Normal)
     {
       // Events are only logged while a pipe exists, because the entry records the pipe's name.
       if (MaterialLibraryClientContext.Pipe == null)

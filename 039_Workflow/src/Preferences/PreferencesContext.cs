@@ -9,7 +9,6 @@ using Quaneren.Nesting;
 using GalaSoft.MvvmLight.CommandWpf;
 using Quaneren.Presentation.Core;
 using Workflow.Composition;
-using Workflow.Data.Repository.Settings;
 using Workflow.Properties;
 using Workflow.Utilities;
 

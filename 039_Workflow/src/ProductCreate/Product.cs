@@ -14,7 +14,6 @@ using Quaneren.Core.IO;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Plotting;
 using Quaneren.Nesting;
-using Quaneren.Nesting.Exporting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using GalaSoft.MvvmLight.CommandWpf;

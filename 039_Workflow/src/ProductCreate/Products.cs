@@ -30,11 +30,10 @@ using Workflow.ProductCreate.Import;
 using Workflow.ProductCreate.Interfaces;
 using Workflow.ProductCreate.Views;
 using Workflow.Properties;
-using Workflow.Security.Rights;
+using static Workflow.Security.Rights;
 using Workflow.Utilities;
 using Workflow.View.ViewModel;
 using Path = System.IO.Path;
-using DataFileUtilities = Quaneren.Presentation.Core.DataFileUtilities;
 
 namespace Workflow.ProductCreate
 {

@@ -6,7 +6,6 @@ using Quaneren.Presentation.Core.Controls;
 using GalaSoft.MvvmLight.CommandWpf;
 using Workflow.Composition;
 using Workflow.Data.Product;
-using Workflow.Data.Product.Static;
 using Workflow.ProductCreate.Interfaces;
 
 namespace Workflow.ProductCreate

@@ -13,7 +13,6 @@ using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.MarkupExtensions;
-using Common.UI;
 using Templates.Engine.IO;
 using Workflow.Data.Product;
 using Workflow.ProductCreate.Interfaces;

@@ -14,7 +14,7 @@ namespace Workflow.Utilities
     /// </summary>
     public static class PropertyUtilities
     {
-        public static Property GetPatternProperty(WorkflowProperty property, IMaterialPattern parent)
+        public static Property GetPatternProperty(this WorkflowProperty property, IMaterialPattern parent)
         {
             switch (property)
             {

@@ -18,17 +18,17 @@ namespace Workflow.Data.Configuration
         public static readonly AtomicElement<string> NameElement = new AtomicElement<string>(
             nameof(_name),
             "",
-            1.Value(ColumnConfigurationXmlConstants.V0001.Name, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs));
+            new AtomicVersion<string>(1, ColumnConfigurationXmlConstants.V0001.Name, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs));
 
         public static readonly AtomicElement<bool> IsDefaultElement = new AtomicElement<bool>(
             nameof(_isDefault),
             false,
-            1.Value(ColumnConfigurationXmlConstants.V0001.IsDefault, AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));
+            new AtomicVersion<bool>(1, ColumnConfigurationXmlConstants.V0001.IsDefault, AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));
 
         public static readonly AtomicElement<List<ColumnItem>> ColumnItemsElement = new AtomicElement<List<ColumnItem>>(
             nameof(_columnItems),
             new List<ColumnItem>(),
-            1.Value(ColumnConfigurationXmlConstants.V0001.ColumnItems, ColumnItemXmlReader.BuildList, ColumnItemXmlBuilder.BuildList));
+            new AtomicVersion<List<ColumnItem>>(1, ColumnConfigurationXmlConstants.V0001.ColumnItems, ColumnItemXmlReader.BuildList, ColumnItemXmlBuilder.BuildList));
 
 
         private readonly string _name;

@@ -15,12 +15,12 @@ namespace Workflow.Data.Configuration
         public static readonly AtomicElement<string> ColumnNameElement = new AtomicElement<string>(
             nameof(_columnName),
             "",
-            1.Value(ColumnItemXmlConstants.V0001.ColumnName, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs));
+            new AtomicVersion<string>(1, ColumnItemXmlConstants.V0001.ColumnName, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs));
 
         public static readonly AtomicElement<ColumnType> ColumnGrouElement = new AtomicElement<ColumnType>(
             nameof(_columnGroup),
             ColumnType.NotAssigned,
-            1.Value(ColumnItemXmlConstants.V0001.ColumnGroup, AtomicReader.ReadAsEnum<ColumnType>, AtomicBuilder.BuildAsIs));
+            new AtomicVersion<ColumnType>(1, ColumnItemXmlConstants.V0001.ColumnGroup, AtomicReader.ReadAsEnum<ColumnType>, AtomicBuilder.BuildAsIs));
 
 
 

@@ -12,7 +12,7 @@ namespace Workflow.Data.Configuration
         public static readonly AtomicElement<List<FileTag>> PropertiesElement = new AtomicElement<List<FileTag>>(
             nameof(_fileTags),
             new List<FileTag>(),
-            1.Value(TagXmlConstants.V0001.OutputFileTags, FileTagXmlReader.BuildList, FileTagXmlBuilder.BuildList));
+            new AtomicVersion<List<FileTag>>(1, TagXmlConstants.V0001.OutputFileTags, FileTagXmlReader.BuildList, FileTagXmlBuilder.BuildList));
         
 
         private List<FileTag> _fileTags;

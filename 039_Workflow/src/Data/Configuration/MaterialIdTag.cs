@@ -13,7 +13,7 @@ namespace Workflow.Data.Configuration
             new AtomicElement<bool>(
                 "_enabled",
                 false,
-                AtomicVersion.Create(1, TagXmlConstants.V0001.Enabled,
+                new AtomicVersion<bool>(1, TagXmlConstants.V0001.Enabled,
                     AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Quaneren.Core.Logging;
 using Workflow.Composition;
-using Workflow.Configuration;
 using Workflow.Data.Configuration;
 using Workflow.Properties;
 using System.IO;

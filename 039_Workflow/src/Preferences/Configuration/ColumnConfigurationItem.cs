@@ -6,7 +6,6 @@ using Quaneren.Presentation.Core;
 using GalaSoft.MvvmLight.CommandWpf;
 using Workflow.Composition;
 using Workflow.Data.Configuration;
-using Workflow.Exceptions;
 using Workflow.Preferences.Configuration.Interfaces;
 using Workflow.Properties;
 
@@ -23,7 +22,7 @@ namespace Workflow.Preferences.Configuration
         private RelayCommand<MouseButtonEventArgs> _editColumnConfigurationCommand;
         private RelayCommand _removeCommand;
 
-        public ColumnConfigurationItem(IColumnConfigurationParent parent, ColumnConfiguration columnConfiguration)
+        public ColumnConfigurationItem(IColumnConfigurationParent parent, Data.Configuration.ColumnConfiguration columnConfiguration)
         {
             _parent = parent;
             Name = columnConfiguration.Name;
@@ -79,6 +78,6 @@ namespace Workflow.Preferences.Configuration
         /// Always rebuilt with false as its second argument, whatever the source configuration held
         /// there.
         /// </summary>
-        public ColumnConfiguration ToImmutable() => new ColumnConfiguration(Name, false, ColumnItems);
+        public Data.Configuration.ColumnConfiguration ToImmutable() => new Data.Configuration.ColumnConfiguration(Name, false, ColumnItems);
     }
 }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Quaneren.Core;
-using Quaneren.Core.Collections.Plotting;
 using Quaneren.Presentation.Core;
 using GalaSoft.MvvmLight.CommandWpf;
 using Image = System.Windows.Controls.Image;

@@ -1,7 +1,6 @@
 using System;
 using Quaneren.Core.Serialization;
 using Workflow.Data.Product;
-using Workflow.Data.Project;
 
 namespace Workflow.ProductCreate.Caching
 {

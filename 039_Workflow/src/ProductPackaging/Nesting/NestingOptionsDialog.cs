@@ -4,7 +4,6 @@ using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Core.UserInterface;
 
 using Quaneren.Presentation.Core.Data;
 

@@ -2,8 +2,6 @@ using Quaneren.Core;
 using Quaneren.Core.Serialization;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Workflow.ProductCreate.Tags.Editors;
-using Workflow.ProductPackaging.Properties;
 
 namespace Workflow.Data.Product.Properties
 {

@@ -1,6 +1,6 @@
 using System.Globalization;
 using System.Reflection;
-using Quaneren.Templates.Engine;
+using Templates.Engine;
 using Workflow.Data.Product.Properties;
 using Workflow.Orders.Product.Interfaces;
 using Workflow.Properties;

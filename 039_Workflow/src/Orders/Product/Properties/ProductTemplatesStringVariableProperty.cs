@@ -1,5 +1,5 @@
 using System.Reflection;
-using Quaneren.Templates.Engine;
+using Templates.Engine;
 using Workflow.Data.Product.Properties;
 using Workflow.Orders.Product.Interfaces;
 using Workflow.Properties;
