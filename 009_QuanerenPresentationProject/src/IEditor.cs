@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using Quaneren.Core;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;

@@ -244,25 +244,25 @@ namespace Quaneren.Presentation.Project
 		public void ReplacePatternsWithDiversity( ReplacePatternsData data ) => Editor.ReplacePatternsWithDiversity( data );
 		public void UndoReplacePatternsWithDiversity( ReplacePatternsData data ) => Editor.UndoReplacePatternsWithDiversity( data );
 
-		public void AddPattern( Pattern pattern, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.Default ) =>
+		public void AddPattern( Pattern pattern, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing ) =>
 			((IProjectEditor) Editor).AddPattern( pattern, report, selectionAction );
 
 		public void AddPatterns( System.Collections.ObjectModel.ReadOnlyCollection< Pattern > patterns, OperationReport report,
-			NewItemSelectionAction selectionAction = NewItemSelectionAction.Default ) =>
+			NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing ) =>
 			((IProjectEditor) Editor).AddPatterns( patterns, report, selectionAction );
 
 		public void AddPatterns( System.Collections.ObjectModel.ReadOnlyCollection< Pattern > patterns,
 			System.Collections.ObjectModel.ReadOnlyCollection< Group > groups, OperationReport report,
-			NewItemSelectionAction selectionAction = NewItemSelectionAction.Default ) =>
+			NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing ) =>
 			((IProjectEditor) Editor).AddPatterns( patterns, groups, report, selectionAction );
 
 		public void ReplacePattern( Pattern oldPattern, Pattern newPattern, OperationReport report,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.Default ) =>
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New ) =>
 			((IProjectEditor) Editor).ReplacePattern( oldPattern, newPattern, report, resourceGeneration );
 
 		public void ReplacePatterns( System.Collections.ObjectModel.ReadOnlyCollection< Pattern > oldPatterns,
 			System.Collections.ObjectModel.ReadOnlyCollection< Pattern > newPatterns, OperationReport report,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.Default ) =>
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New ) =>
 			((IProjectEditor) Editor).ReplacePatterns( oldPatterns, newPatterns, report, resourceGeneration );
 
 		public bool RemovePattern( Pattern pattern ) => ((IProjectEditor) Editor).RemovePattern( pattern );

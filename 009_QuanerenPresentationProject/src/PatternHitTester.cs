@@ -5,10 +5,10 @@ using System.Windows;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 using SharpDX;
 using SharpDX.Direct2D1;
 

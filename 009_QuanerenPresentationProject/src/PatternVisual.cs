@@ -4,13 +4,10 @@ using System.Text;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
-using Quaneren.Core.PartSets;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Extensions;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Projection;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
@@ -93,7 +90,7 @@ namespace Quaneren.Presentation.Project
         /// </summary>
         public void BrushPerimeterWithCurrentState() => PerimeterDescription.ElementAs<GeometryElement>(e =>  e.Brush = CurrentFillBrushIndex);
 
-        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.None, Nest currentNest = null)
+        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render, Nest currentNest = null)
         {
             // Setting the same state again is a no-op, so no event fires and no render happens.
             if (_isSelected == state)
@@ -117,12 +114,12 @@ namespace Quaneren.Presentation.Project
 
             switch (renderOption)
             {
-                // None renders the canvas and then still raises IsSelectedChanged;
-                // IsSelectedChangedEvent only raises the event.
-                case SelectionStateRenderOption.None:
+                // Render renders the canvas and then still raises IsSelectedChanged;
+                // DoNotRender only raises the event.
+                case SelectionStateRenderOption.Render:
                     Editor.Canvas.Render();
-                    goto case SelectionStateRenderOption.IsSelectedChangedEvent;
-                case SelectionStateRenderOption.IsSelectedChangedEvent:
+                    goto case SelectionStateRenderOption.DoNotRender;
+                case SelectionStateRenderOption.DoNotRender:
                     IsSelectedChanged?.Invoke(this, EventArgs.Empty);
                     break;
                 // Every other option is rejected only after the state and visuals have already
@@ -130,7 +127,7 @@ namespace Quaneren.Presentation.Project
                 default: throw new ArgumentOutOfRangeException(nameof(renderOption), renderOption, null);
             }
         }
-        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.None)
+        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             SetSelectionState(!_isSelected, renderOption);
         }

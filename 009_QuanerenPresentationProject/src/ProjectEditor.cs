@@ -1,7 +1,4 @@
-using Quaneren.Common.Configuration.Common;
 using Quaneren.Core;
-using Quaneren.Core.Data;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Mathematics;
@@ -10,24 +7,18 @@ using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.CallabexToolInput;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Parameters;
-using Quaneren.Presentation.Core.Errors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Attributes;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Overlays;
-using Quaneren.Presentation.Core.ProjectFileSource;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Actions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Parameters;
-using Quaneren.Presentation.Core.Styles;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Core.Utilities;
 using Quaneren.Presentation.Project.Actions;
@@ -1770,7 +1761,7 @@ namespace Quaneren.Presentation.Project
 
             _factoryCts = new CancellationTokenSource(TimeSpan.FromMinutes(5.0));
             ProjectDefinition.Project.ReplacePatternGroups(data.NewGroups, data.OldGroups, reversedPatternPair, reversedChanges);
-            var parameter = new ReplacePatternsParameter(_factoryCts.Token, GetVisualDependencyContainer(), Patterns, reversedPatternPair, ProjectDefinition.Project.GetBounds(), GeometryResourceGeneration.All);
+            var parameter = new ReplacePatternsParameter(_factoryCts.Token, GetVisualDependencyContainer(), Patterns, reversedPatternPair, ProjectDefinition.Project.GetBounds(), GeometryResourceGeneration.New);
 
             Patterns.UpdateSelectionReferences(parameter.Keys);
 
@@ -1805,7 +1796,7 @@ namespace Quaneren.Presentation.Project
             }
 
             _factoryCts = new CancellationTokenSource(TimeSpan.FromMinutes(5.0));
-            var parameter = new ReplacePatternsParameter(_factoryCts.Token, GetVisualDependencyContainer(), Patterns, data.Patterns, ProjectDefinition.Project.GetBounds(), GeometryResourceGeneration.All);
+            var parameter = new ReplacePatternsParameter(_factoryCts.Token, GetVisualDependencyContainer(), Patterns, data.Patterns, ProjectDefinition.Project.GetBounds(), GeometryResourceGeneration.New);
 
             Patterns.UpdateSelectionReferences(parameter.Keys);
 
@@ -2053,21 +2044,21 @@ namespace Quaneren.Presentation.Project
             ChangesCompleted?.Invoke(this, new ChangesCompletedEventArgs());
         }
 
-        public void AddPattern(Pattern pattern, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.None)
+        public void AddPattern(Pattern pattern, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing)
         {
             AddPatterns(new List<Pattern> { pattern }.ToReadOnly(), report, selectionAction);
         }
 
-        public void AddPatterns(ReadOnlyCollection<Pattern> patterns, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.None)
+        public void AddPatterns(ReadOnlyCollection<Pattern> patterns, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing)
         {
             AddPatterns(patterns, null, report, selectionAction);
         }
 
         /// <summary>
-        /// The SelectSingle choice clears the current selection before the add. Both SelectSingle
-        /// and SelectMultiple mark the new visuals as selected.
+        /// The SelectOnlyNew choice clears the current selection before the add. Both SelectOnlyNew
+        /// and SelectNew mark the new visuals as selected.
         /// </summary>
-        public void AddPatterns(ReadOnlyCollection<Pattern> patterns, ReadOnlyCollection<Group> groups, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.None)
+        public void AddPatterns(ReadOnlyCollection<Pattern> patterns, ReadOnlyCollection<Group> groups, OperationReport report, NewItemSelectionAction selectionAction = NewItemSelectionAction.DoNothing)
         {
             // When adding is disabled, ChangesCompleted is still raised, so listeners waiting for
             // it are released.
@@ -2080,17 +2071,17 @@ namespace Quaneren.Presentation.Project
                 return;
             }
 
-            if (selectionAction == NewItemSelectionAction.SelectSingle)
+            if (selectionAction == NewItemSelectionAction.SelectOnlyNew)
                 DeselectAllPatterns();
 
             var addPatternsAction = new AddPatternsData(patterns, groups,
-                 selectionAction == NewItemSelectionAction.SelectSingle ||
-                 selectionAction == NewItemSelectionAction.SelectMultiple);
+                 selectionAction == NewItemSelectionAction.SelectOnlyNew ||
+                 selectionAction == NewItemSelectionAction.SelectNew);
 
             UndoRedoManager.DualAction(addPatternsAction, RemovePatternsAction, AddPatternsAction, report);
         }
 
-        public void ReplacePattern(Pattern oldPattern, Pattern newPattern, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+        public void ReplacePattern(Pattern oldPattern, Pattern newPattern, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
         {
             var oldPatterns = new List<Pattern> { oldPattern }.ToReadOnly();
             var newPatterns = new List<Pattern> { newPattern }.ToReadOnly();
@@ -2098,7 +2089,7 @@ namespace Quaneren.Presentation.Project
             ReplacePatterns(oldPatterns, newPatterns, report, resourceGeneration);
         }
 
-        public void ReplacePatterns(ReadOnlyCollection<Pattern> oldPatterns, ReadOnlyCollection<Pattern> newPatterns, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+        public void ReplacePatterns(ReadOnlyCollection<Pattern> oldPatterns, ReadOnlyCollection<Pattern> newPatterns, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
         {
             // A replacement is refused only when both editing and location changes are disabled.
             if (!CanEditPatterns && !CanChangePatternLocation)

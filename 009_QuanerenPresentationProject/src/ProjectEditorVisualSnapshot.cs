@@ -1,13 +1,10 @@
 using System;
-using Quaneren.Core.Graphics;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Rendering.Heatmaps;
-using Quaneren.Presentation.Core.Rendering.Pipelines;
 using SharpDX.Direct2D1;
 
 namespace Quaneren.Presentation.Project

@@ -7,7 +7,6 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Project.States;
-using Quaneren.Presentation.Project.Tunnel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
@@ -103,7 +102,7 @@ namespace Quaneren.Presentation.Project.Actions
 			ChangesCompleted += Editor_ChangesCompleted;
 			NestEditor.ChangesCompleted += NestEditor_ChangesCompleted;
 
-			ReplacePatterns(oldPatterns, newPatterns, report, Core.Rendering.GeometryResourceGeneration.Use);
+			ReplacePatterns(oldPatterns, newPatterns, report, Core.Rendering.GeometryResourceGeneration.New);
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Quaneren.Presentation.Project.Actions
 			// The handler is subscribed before AddPatterns so that a synchronous completion is not
 			// missed.
 			ChangesCompleted += Editor_ChangesCompleted;
-			AddPatterns(clones, state.Groups, report, NewItemSelectionAction.Select);
+			AddPatterns(clones, state.Groups, report, NewItemSelectionAction.SelectOnlyNew);
 			data.IsHandled = true;
 		}
 	}

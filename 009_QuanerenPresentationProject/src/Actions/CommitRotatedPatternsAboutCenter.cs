@@ -1,3 +1,4 @@
+extern alias PresentationPattern;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Project.States;
+using RotateAbout = PresentationPattern::Quaneren.Presentation.Pattern.Tools.Actions.RotateAbout;
 
 namespace Quaneren.Presentation.Project.Actions
 {
@@ -138,7 +140,7 @@ namespace Quaneren.Presentation.Project.Actions
             NestEditor.ChangesCompleted += NestEditor_ChangesCompleted;
 
             ReplacePatterns(oldPatterns, newPatterns, report,
-                Core.Rendering.GeometryResourceGeneration.Replace);
+                Core.Rendering.GeometryResourceGeneration.New);
         }
     }
 }

@@ -136,7 +136,7 @@ namespace Quaneren.Presentation.Project.Actions
             NestEditor.ChangesCompleted += NestEditor_ChangesCompleted;
 
             ReplacePatterns(oldPatterns, newPatterns, report,
-                Core.Rendering.GeometryResourceGeneration.Replace);
+                Core.Rendering.GeometryResourceGeneration.New);
         }
     }
 }

@@ -21,7 +21,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 
-using Quaneren.Presentation.Project.Editors;
 using Quaneren.Presentation.Project.States;
 
 namespace Quaneren.Presentation.Project.Actions

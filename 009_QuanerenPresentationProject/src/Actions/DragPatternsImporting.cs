@@ -15,7 +15,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 
-using Quaneren.Presentation.Project.Editors;
 using Quaneren.Presentation.Project.States;
 
 namespace Quaneren.Presentation.Project.Actions

@@ -8,7 +8,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 
-using Quaneren.Presentation.Project.Editors;
 using Quaneren.Presentation.Project.States;
 
 namespace Quaneren.Presentation.Project.Actions

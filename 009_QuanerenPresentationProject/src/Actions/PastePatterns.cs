@@ -16,7 +16,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 
-using Quaneren.Presentation.Project.Editors;
 
 namespace Quaneren.Presentation.Project.Actions
 {

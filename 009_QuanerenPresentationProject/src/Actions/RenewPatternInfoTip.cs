@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Quaneren.Core;
-using Quaneren.Presentation.Core.Editors.Info;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

@@ -1,3 +1,4 @@
+extern alias PresentationPattern;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering;
 using JetBrains.Annotations;
 using Quaneren.Presentation.Project.States;
+using RotateAbout = PresentationPattern::Quaneren.Presentation.Pattern.Tools.Actions.RotateAbout;
 
 namespace Quaneren.Presentation.Project.Actions
 {
@@ -93,7 +95,7 @@ namespace Quaneren.Presentation.Project.Actions
             Core.UndoRedo.OperationReport operationReport;
             switch (RotateAbout)
             {
-                case RotateAbout.Center:
+                case RotateAbout.Bounds:
                     // One pivot is taken from the combined bounds of every selected pattern, so
                     // the group turns as a whole and keeps its layout.
                     var center = new RectangularBounds(Patterns.Selected.Select(p => p.GetPresentationBounds()))
@@ -104,7 +106,7 @@ namespace Quaneren.Presentation.Project.Actions
 
                     break;
 
-                case RotateAbout.Centroid:
+                case RotateAbout.Element:
                     // Each pattern turns about its own centroid, so relative positions change but
                     // each shape stays in place.
                     postPatterns = Patterns.Selected.Select(c => CommitRotatedPatternsAboutCentroid.RotatePattern(c, radians))
@@ -122,7 +124,7 @@ namespace Quaneren.Presentation.Project.Actions
             ChangesCompleted += Editor_ChangesCompleted;
             NestEditor.ChangesCompleted += NestEditor_ChangesCompleted;
 
-            ReplacePatterns(prePatterns, postPatterns, operationReport, GeometryResourceGeneration.Nest);
+            ReplacePatterns(prePatterns, postPatterns, operationReport, GeometryResourceGeneration.New);
         }
     }
 }

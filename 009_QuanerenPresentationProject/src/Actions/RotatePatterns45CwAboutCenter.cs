@@ -1,8 +1,10 @@
+extern alias PresentationPattern;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Editors;
+using RotateAbout = PresentationPattern::Quaneren.Presentation.Pattern.Tools.Actions.RotateAbout;
 using Profile = Quaneren.Presentation.Core.Inputs.Profile;
 
 namespace Quaneren.Presentation.Project.Actions {
@@ -25,6 +27,6 @@ namespace Quaneren.Presentation.Project.Actions {
         /// Negative degrees mean clockwise here.
         /// </summary>
         protected override double Degrees => -45;
-        protected override RotateAbout RotateAbout => RotateAbout.Center;
+        protected override RotateAbout RotateAbout => RotateAbout.Bounds;
     }
 }

@@ -1,8 +1,10 @@
+extern alias PresentationPattern;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Editors;
+using RotateAbout = PresentationPattern::Quaneren.Presentation.Pattern.Tools.Actions.RotateAbout;
 using Profile = Quaneren.Presentation.Core.Inputs.Profile;
 
 namespace Quaneren.Presentation.Project.Actions {
@@ -28,6 +30,6 @@ namespace Quaneren.Presentation.Project.Actions {
         /// Negative degrees mean clockwise here.
         /// </summary>
         protected override double Degrees => -90;
-        protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+        protected override RotateAbout RotateAbout => RotateAbout.Element;
     }
 }

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Diagnostics;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

@@ -9,7 +9,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Utils;
 using Quaneren.Presentation.Project.Features;
 using Quaneren.Presentation.Project.States;
 using SharpDX;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Quaneren.Core;
 using Quaneren.Core.Nesting.Pattern;
-using Quaneren.Presentation.Core.UI.Controls;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Project.Properties;
 

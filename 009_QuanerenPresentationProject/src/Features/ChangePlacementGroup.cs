@@ -1,11 +1,11 @@
 #nullable enable
 
+using System.Collections.Generic;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.SimpleNester;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.States;
-using Quaneren.Presentation.Core.Helpers;
 using Quaneren.Presentation.Project.Actions;
 
 namespace Quaneren.Presentation.Project.Features

@@ -110,7 +110,7 @@ namespace Quaneren.Presentation.Project.Features
             ReadOnlyCollection<Pattern> combinedPattern =
                 new[] {GetCombinedPattern(patterns)}.ToReadOnly();
             OperationReport report = new CombinePatternsReport(patterns);
-            ReplacePatternsData data = new ReplacePatternsData(patterns.ToReadOnly(), combinedPattern, GeometryResourceGeneration.Full);
+            ReplacePatternsData data = new ReplacePatternsData(patterns.ToReadOnly(), combinedPattern, GeometryResourceGeneration.New);
             // The sources and the combined pattern are swapped as one undoable step.
             UndoRedoManager.DualAction(data, UndoReplacePatternsWithDiversity, ReplacePatternsWithDiversity, report);
         }

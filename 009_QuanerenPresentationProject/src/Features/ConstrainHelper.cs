@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Project.Features
 
 			this.ChangesCompleted += this.RestoreEditorNoneStateAfterCommittedChangesCompleted;
 			this.NestEditor.ChangesCompleted += this.RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
-			this.ReplacePatterns(oldPatterns, newPatterns, report, Core.Rendering.GeometryResourceGeneration.Latest);
+			this.ReplacePatterns(oldPatterns, newPatterns, report, Core.Rendering.GeometryResourceGeneration.New);
 		}
 
 		/// <summary>

@@ -5,7 +5,6 @@ using Quaneren.Core;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Project.Settings;
 
 namespace Quaneren.Presentation.Project.Features
 {

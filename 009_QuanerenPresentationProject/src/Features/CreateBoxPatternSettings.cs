@@ -4,7 +4,7 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
-using CreateBoxPatternSettingsXml = Quaneren.Presentation.Project.Xml.CreateBoxPatternSettingsXml;
+using CreateBoxPatternSettingsXml = Quaneren.Presentation.Project.Features.CreateBoxPatternSettingsXml;
 
 namespace Quaneren.Presentation.Project.Features
 {

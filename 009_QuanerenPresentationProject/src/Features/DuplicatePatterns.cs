@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Project.Features
                 }
             }
 
-            AddPatterns(newPatterns.ToReadOnly(), report, NewItemSelectionAction.SelectNewItems);
+            AddPatterns(newPatterns.ToReadOnly(), report, NewItemSelectionAction.SelectOnlyNew);
         }
 
         public void Mirror(IReadOnlyList<Pattern> patterns, MirrorDirection direction)

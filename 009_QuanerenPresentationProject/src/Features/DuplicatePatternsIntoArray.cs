@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Project.Features
             DuplicatePatternsIntoArrayReport report = new DuplicatePatternsIntoArrayReport(pattern, rows, columns,
                 lineRemovalTolerance);
 
-            ReplacePattern(pattern, arrayPattern, report, GeometryResourceGeneration.Write);
+            ReplacePattern(pattern, arrayPattern, report, GeometryResourceGeneration.New);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Quaneren.Common.UI.Progress;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Nesting.Pattern;
@@ -107,7 +106,7 @@ namespace Quaneren.Presentation.Project.Features
             var report = new ExtractPatternsReport(selectedPattern);
 
             var data = new ReplacePatternsData(removePatternList, addPatternList,
-                GeometryResourceGeneration.AllResources);
+                GeometryResourceGeneration.New);
             // The original is replaced by all new patterns as one undoable action.
             UndoRedoManager.DualAction(data, UndoReplacePatternsWithDiversity,
                 ReplacePatternsWithDiversity, report);

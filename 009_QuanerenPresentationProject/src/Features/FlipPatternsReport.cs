@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Reports;
 using Quaneren.Presentation.Core.UndoRedo;
 using Properties = Quaneren.Presentation.Project.Properties;
 

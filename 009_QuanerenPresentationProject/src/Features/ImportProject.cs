@@ -1,4 +1,5 @@
 #nullable enable
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;

@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Project.Features
                 return;
 
             ReplacePattern(pattern, updatedPattern, new ModifyRegisterMarkersReport(pattern, updatedPattern),
-                GeometryResourceGeneration.AllResources);
+                GeometryResourceGeneration.New);
         }
     }
 

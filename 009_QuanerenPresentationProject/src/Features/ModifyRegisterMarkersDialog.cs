@@ -10,7 +10,6 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Configuration;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;

@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Project.Features
             ReplacePatterns(oldPatterns,
               newPatterns,
               report,
-              GeometryResourceGeneration.GeometryRequiresContentUpdate);
+              GeometryResourceGeneration.New);
         }
 
         public void SetNameOfSelectedPatterns(string name)

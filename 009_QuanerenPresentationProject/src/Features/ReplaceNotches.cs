@@ -7,7 +7,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Project.Controls.ReplaceNotches;
 using Quaneren.Presentation.Project.Properties;
 
 namespace Quaneren.Presentation.Project.Features

@@ -8,7 +8,6 @@ using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Plotting;
 
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Configuration;
 using Quaneren.Presentation.Core.Data;
 
 namespace Quaneren.Presentation.Project.Features

@@ -9,7 +9,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Log;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Project.Properties;

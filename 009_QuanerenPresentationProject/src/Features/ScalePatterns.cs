@@ -49,7 +49,7 @@ namespace Quaneren.Presentation.Project.Features
 			NestEditor.ChangesCompleted += RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
 
 			// Same, unlike the rotate operations, which pass New.
-			ReplacePatterns(oldPatterns, newPatterns, operation, GeometryResourceGeneration.Same);
+			ReplacePatterns(oldPatterns, newPatterns, operation, GeometryResourceGeneration.New);
 		}
 	}
 

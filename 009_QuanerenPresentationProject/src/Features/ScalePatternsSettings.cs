@@ -1,5 +1,4 @@
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Serialization.ValueReaders.Standard;
 using Quaneren.Presentation.Core.Data;
 
 namespace Quaneren.Presentation.Project.Features

@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Project.Features
         private void ToggleSelection(System.Collections.ObjectModel.ReadOnlyCollection<Quaneren.Core.Pattern> patterns)
         {
             foreach (var p in patterns)
-                Patterns[p].ToggleSelectionState(SelectionStateRenderOption.RenderLow);
+                Patterns[p].ToggleSelectionState(SelectionStateRenderOption.DoNotRender);
             Canvas.Render();
             OnSelectedChanged();
         }

@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Project.Features
 			var report = new TranslatePatternsReport( patternList, x, y );
 			ChangesCompleted += RestoreEditorNoneStateAfterCommittedChangesCompleted;
 			NestEditor.ChangesCompleted += RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
-			ReplacePatterns( patternList, newPatterns, report, GeometryResourceGeneration.Vector );
+			ReplacePatterns( patternList, newPatterns, report, GeometryResourceGeneration.New );
 		}
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Project.Features
 			var report = new TranslatePatternsReport( patternList, axis, value );
 			ChangesCompleted += RestoreEditorNoneStateAfterCommittedChangesCompleted;
 			NestEditor.ChangesCompleted += RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
-			ReplacePatterns( patternList, newPatternList, report, GeometryResourceGeneration.Vector );
+			ReplacePatterns( patternList, newPatternList, report, GeometryResourceGeneration.New );
 		}
 	}
 }

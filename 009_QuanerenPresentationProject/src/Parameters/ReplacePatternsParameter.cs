@@ -18,7 +18,7 @@ namespace Quaneren.Presentation.Project.Parameters
     public class ReplacePatternsParameter : Dictionary<Pattern, Pattern>
     {
         public ReplacePatternsParameter(CancellationToken cancellationToken, VisualDependencyContainer dependencyContainer, PatternVisualDictionary visuals,
-            Dictionary<Pattern, Pattern> patterns, RectangularBounds bounds, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+            Dictionary<Pattern, Pattern> patterns, RectangularBounds bounds, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
         {
             CancellationToken = cancellationToken;
             DependencyContainer = dependencyContainer;

@@ -3,14 +3,12 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Quaneren.Core;
-using Quaneren.Core.Drawing;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Resources;
 using Quaneren.Presentation.Core.Tools;
 
 namespace Quaneren.Presentation.Project.States

@@ -6,6 +6,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
+using Point = System.Windows.Point;
 
 namespace Quaneren.Presentation.Project.States
 {
