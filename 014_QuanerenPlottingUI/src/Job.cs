@@ -43,6 +43,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Quaneren.Core.CallabexDiscovery;
 using Action = System.Action;
+using State = Quaneren.Core.States.State;
 
 namespace Quaneren.Plotting.UI {
   public partial class Job : ObservableObject {
@@ -334,7 +335,7 @@ namespace Quaneren.Plotting.UI {
 
       PlotLogUtilities.CheckLastPlotLogFolderPath();
       PlotLogUtilities.RotateLogs();
-      PlotLogUtilities.WritePlotLogToFile(Quaneren.Plotting.UI.Constants.LastPlotLogPath, _plotLog);
+      PlotLogUtilities.WritePlotLogToFile(Quaneren.Plotting.Constants.LastPlotLogPath, _plotLog);
 
       PlottingView.Cleanup();
 

@@ -165,7 +165,7 @@ namespace Quaneren.Plotting.UI
             }
         }
 
-        public static readonly PlottingViewMode PlottingViewModeDefault = PlottingViewMode.AutoScroll;
+        public static readonly PlottingViewMode PlottingViewModeDefault = PlottingViewMode.Scrollable;
 
         /// <summary>
         /// Read through the enum reader, so the saved text must name a PlottingViewMode member.
@@ -213,9 +213,9 @@ namespace Quaneren.Plotting.UI
         {
             get
             {
-                // True only for Zoom. A mode that is neither Zoom nor AutoScroll leaves both this
+                // True only for Zoomable. A mode that is neither Zoomable nor Scrollable leaves both this
                 // flag and IsPlottingViewScrollable false.
-                return _plottingViewMode == PlottingViewMode.Zoom;
+                return _plottingViewMode == PlottingViewMode.Zoomable;
             }
         }
 
@@ -227,9 +227,9 @@ namespace Quaneren.Plotting.UI
         {
             get
             {
-                // True only for AutoScroll. This flag depends only on PlottingViewMode, never on
+                // True only for Scrollable. This flag depends only on PlottingViewMode, never on
                 // the separate AutoScrollPlottingView setting.
-                return _plottingViewMode == PlottingViewMode.AutoScroll;
+                return _plottingViewMode == PlottingViewMode.Scrollable;
             }
         }
 
@@ -713,7 +713,7 @@ namespace Quaneren.Plotting.UI
             RecutAllIncompleteCopiesAfterFailedPlot = RecutAllIncompleteCopiesAfterFailedPlotDefault;
             AutoScrollPlottingView = AutoscrollPlottingViewDefault;
             // Resetting the mode also raises IsPlottingViewScrollable and IsPlottingViewZoomable
-            // through the setter. With the AutoScroll default, scrollable becomes true and
+            // through the setter. With the Scrollable default, scrollable becomes true and
             // zoomable false.
             PlottingViewMode = PlottingViewModeDefault;
             ShowRemoveRecutNestWarning = ShowRemoveRecutNestWarningDefault;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 
-using Quaneren.Core.Diagnostics;
-using Quaneren.Core.Diagnostics.Tracing;
 using Quaneren.Presentation.Core.Editors;
 
 

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Plotting.Connections;
-using Quaneren.Plotting.Generic;
 using Quaneren.Plotting.Info;
 using Quaneren.Plotting.UI.Properties;
 using GalaSoft.MvvmLight.CommandWpf;

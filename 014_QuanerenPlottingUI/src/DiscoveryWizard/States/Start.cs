@@ -1,4 +1,3 @@
-using Quaneren.Common.UI.Tasks;
 using Quaneren.Plotting.UI.DiscoveryWizard;
 using Quaneren.Plotting.UI.Properties;
 using Quaneren.Presentation.Core;
