@@ -191,7 +191,7 @@ public class CombineImages
 			{ 1, 1, 1, 1 }
 		};
 
-		var imageCornersMat = new Mat( 3, 4, MatType.CV_64FC1, imageCorners );
+		var imageCornersMat = Mat.FromPixelData( 3, 4, MatType.CV_64FC1, imageCorners );
 		return imageTransform * imageCornersMat;
 	}
 
@@ -199,8 +199,8 @@ public class CombineImages
 	{
 		var minVal = new Mat();
 		var maxVal = new Mat();
-		Cv2.Reduce( imageCorners, minVal, ReduceDimension.Column, ReduceTypes.Min );
-		Cv2.Reduce( imageCorners, maxVal, ReduceDimension.Column, ReduceTypes.Max );
+		Cv2.Reduce( imageCorners, minVal, ReduceDimension.Column, ReduceTypes.Min, -1 );
+		Cv2.Reduce( imageCorners, maxVal, ReduceDimension.Column, ReduceTypes.Max, -1 );
 
 		// Row 0 of the reduced corners holds X. Floor keeps the warp origin at or left of the true
 		// minimum.
@@ -235,8 +235,8 @@ public class CombineImages
 	{
 		var minVal = new Mat();
 		var maxVal = new Mat();
-		Cv2.Reduce( imageCorners, minVal, ReduceDimension.Column, ReduceTypes.Min );
-		Cv2.Reduce( imageCorners, maxVal, ReduceDimension.Column, ReduceTypes.Max );
+		Cv2.Reduce( imageCorners, minVal, ReduceDimension.Column, ReduceTypes.Min, -1 );
+		Cv2.Reduce( imageCorners, maxVal, ReduceDimension.Column, ReduceTypes.Max, -1 );
 
 		var minY = (int)Floor( minVal.At<double>( 1 ) );
 		var maxY = (int)Floor( maxVal.At<double>( 1 ) );
@@ -287,7 +287,7 @@ public class CombineImages
 	/// </summary>
 	private static Mat AffineTransformFromCalibrationFile( string calibrationFilePath )
 	{
-		using var cfgFile = new FileStorage( calibrationFilePath, FileStorage.Mode.Read );
+		using var cfgFile = new FileStorage( calibrationFilePath, FileStorage.Modes.Read );
 
 		if ( cfgFile.IsOpened() )
 		{

@@ -729,16 +729,16 @@ namespace Quaneren.Vision.ImageProcessing
 			{
 				if (i != goodFiducialIndex)
 				{
-					circles.Add(new Circle2d(orderedEditorFiducials[i], goodFiducialRatio[i], CircularDirection.CounterClockwise));
+					circles.Add(new Circle2d(orderedEditorFiducials[i], goodFiducialRatio[i], CircularDirection.Counterclockwise));
 				}
 			}
 
 			var firstToSecond = circles[0]
-				.GetIntersectionTvals(circles[1], 0, ContinuousGeometry.IntersectionStyle.Off)
+				.GetIntersectionTvals(circles[1], 0, ContinuousGeometry.IntersectionStyle.Loose)
 				.Select(tVal => circles[0].AtT(tVal));
 			
 			var secondToThird = circles[1]
-				.GetIntersectionTvals(circles[2], 0, ContinuousGeometry.IntersectionStyle.Off)
+				.GetIntersectionTvals(circles[2], 0, ContinuousGeometry.IntersectionStyle.Loose)
 				.Select(tVal => circles[1].AtT(tVal));
 
 			var firstToSecondPoints = firstToSecond as Point2d[] ?? firstToSecond.ToArray();
@@ -769,7 +769,7 @@ namespace Quaneren.Vision.ImageProcessing
 			}
 
 			var firstToThird = circles[0]
-				.GetIntersectionTvals(circles[2], 0, ContinuousGeometry.IntersectionStyle.Off)
+				.GetIntersectionTvals(circles[2], 0, ContinuousGeometry.IntersectionStyle.Loose)
 				.Select(tVal => circles[0].AtT(tVal));
 
 			var firstToThirdPoints = firstToThird as Point2d[] ?? firstToThird.ToArray();

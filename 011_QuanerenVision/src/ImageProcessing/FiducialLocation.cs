@@ -13,6 +13,17 @@ public partial struct FiducialLocation
 	public static FiducialLocation InvalidLocation => new( Point2d.InvalidPoint, false, null );
 
 	/// <summary>
+	/// Initializes an instance of FiducialLocation; without an original location the location
+	/// itself is kept as the original.
+	/// </summary>
+	public FiducialLocation( Point2d location, bool isMasterFid = false, Point2d? originalLocation = null )
+	{
+		Location = location;
+		IsMaster = isMasterFid;
+		OriginalLocation = originalLocation ?? location;
+	}
+
+	/// <summary>
 	/// Contains the location this fiducial points to.
 	/// </summary>
 	public Point2d Location { get; }

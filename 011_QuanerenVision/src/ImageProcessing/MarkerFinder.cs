@@ -27,15 +27,16 @@ public class MarkerFinder
 		int foundMarkerCount;
 
 		using ( var imageToProcess = Cv2.ImRead( _inputFileName, ImreadModes.Color ) )
-		using ( var markerDictionary = CvAruco.GetPredefinedDictionary( PredefinedDictionaryName.Dict4X4_50 ) )
+		using ( var markerDictionary = CvAruco.GetPredefinedDictionary( PredefinedDictionaryType.Dict4X4_50 ) )
 		{
-			var arucoParameters = DetectorParameters.Create();
+			var arucoParameters = new DetectorParameters();
 			arucoParameters.CornerRefinementMethod = CornerRefineMethod.Contour;
 			// Contour refinement with a 33-pixel window gives sub-pixel corner positions.
 			arucoParameters.CornerRefinementWinSize = 33;
 			arucoParameters.CornerRefinementMinAccuracy = 5e-4;
 
-			CvAruco.DetectMarkers( imageToProcess, markerDictionary, out var foundCorners, out var foundIds, arucoParameters, out _ );
+			using var detector = new ArucoDetector( markerDictionary, arucoParameters, new RefineParameters() );
+			detector.DetectMarkers( imageToProcess, out var foundCorners, out var foundIds, out _ );
 
 			foundMarkerCount = foundIds.Length;
 			// When nothing is found, empty arrays are stored so callers never see null.

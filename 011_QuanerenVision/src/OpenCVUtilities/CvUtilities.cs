@@ -6,6 +6,7 @@ using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Vision.ImageProcessing;
 using OpenCvSharp;
+using Point2d = Quaneren.Core.Geometry.Point2d;
 using RectangularBounds = Quaneren.Core.Geometry.RectangularBounds;
 
 namespace Quaneren.Vision.OpenCVUtilities
@@ -91,7 +92,7 @@ namespace Quaneren.Vision.OpenCVUtilities
 
          try
          {
-            using ( var fileStorage = new FileStorage( calibrationFilePath, FileStorage.Mode.Read ) )
+            using ( var fileStorage = new FileStorage( calibrationFilePath, FileStorage.Modes.Read ) )
             {
                if ( fileStorage.IsOpened() )
                {
@@ -122,7 +123,7 @@ namespace Quaneren.Vision.OpenCVUtilities
          var markerFinder = new MarkerFinder( outputFileName, outputFileName );
 
          using ( var mImg = Cv2.ImRead( imageFileName ) )
-         using ( var fs = new FileStorage( calibrationFileName, FileStorage.Mode.Read ) )
+         using ( var fs = new FileStorage( calibrationFileName, FileStorage.Modes.Read ) )
          {
             if ( mImg.Empty() || !fs.IsOpened() )
                return null;

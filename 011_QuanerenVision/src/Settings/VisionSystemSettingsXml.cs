@@ -1,7 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Operators;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Serialization.ElementBuilders;
 
 using System;
 using System.Collections.Generic;

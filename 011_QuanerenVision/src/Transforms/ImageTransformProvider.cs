@@ -43,7 +43,7 @@ namespace Quaneren.Vision.Transforms
             {
                 // Image rows grow downward, so Y is negated to match the table's upward Y axis.
                 transform.Scale(1, -1);
-                return new TransformContainer(transform, TransformResultType.Transformed);
+                return new TransformContainer(transform, TransformResultType.Success);
             }
             return base.GetTransform();
         }

@@ -28,7 +28,7 @@ namespace Quaneren.Vision.Transforms
                 transform = Quaneren.Vision.OpenCVUtilities.CvUtilities.GetAffineTransformFromCalibrationFile(Quaneren.Core.CallabexDiscovery.VisionCalibrationManager.GetSingleDeviceCalibrationFileName(VisionSystemConstants.CalibrationFolder));
             else if (FileTransform != null)
                 transform = new Transform2d(FileTransform);
-            return transform != null ? new TransformContainer(transform, TransformResultType.Transformed) : base.GetTransform();
+            return transform != null ? new TransformContainer(transform, TransformResultType.Success) : base.GetTransform();
         }
 
         private static ITransform2d GetDefaultElementTransform()
