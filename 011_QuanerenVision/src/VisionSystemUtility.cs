@@ -19,10 +19,8 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.IO;
 using Quaneren.Plotting;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.UI;
 using Quaneren.Vision.ImageProcessing;
 using Quaneren.Vision.OpenCVUtilities;
-using Quaneren.Vision.Scanning;
 using Color = System.Windows.Media.Color;
 
 namespace Quaneren.Vision
@@ -381,7 +379,7 @@ namespace Quaneren.Vision
             => PerimeterFinder.FindHidePerimeter(jpgPath, pixelsPerInch, foreground.X, foreground.Y, background.X, background.Y);
 
         public IEnumerable<Point2d[]> FindContours(string imagePath, int minimumContourSize)
-            => PerimeterFinder.FindContours(imagePath, minimumContourSize);
+            => PerimeterFinder.FindContours(imagePath, minimumContourSize, false);
 
         public static void GatherVisionSystemInformation(ZipArchive zip, string callabexDeviceDataDir,
             CancellationTokenSource cts = null)
