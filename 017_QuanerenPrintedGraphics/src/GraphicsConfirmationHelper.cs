@@ -1,4 +1,5 @@
 using Quaneren.Core;
+using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
@@ -14,6 +15,7 @@ using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Linq;
 using Point = System.Windows.Point;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace Quaneren.PrintedGraphics
 {

@@ -1,5 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
+using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Vision;
@@ -68,7 +69,7 @@ namespace Quaneren.PrintedGraphics
                 .ToList();
             // When no entity sits on the master layer, the master is inferred from the point
             // layout. A negative index means none could be chosen.
-            var masterIndex = VectorPointMatcher.GetMasterSetIndex(locations, useFromPattern: true);
+            var masterIndex = VectorPointMatcher.GetMasterSetIndex(locations, enforceOrientation: true);
             if (masterIndex < 0)
             {
                 return null;

@@ -11,7 +11,7 @@ namespace Quaneren.PrintedGraphics.Settings
 	using Quaneren.Presentation.Core;
 	using Quaneren.Presentation.Core.Data;
 
-	using PrintedGraphicsSettingsXml;
+	using static PrintedGraphicsSettingsXml;
 
 	using static Quaneren.PrintedGraphics.Settings.PrintedGraphicsSettingsXml.Constants;
 
@@ -27,7 +27,7 @@ namespace Quaneren.PrintedGraphics.Settings
 		public static readonly bool					HasLocationMarkersDefault					= true;
 		public static readonly AtomicElement<bool>		HasLocationMarkersElement					;
 
-		public static readonly MaterialType			MaterialTypeDefault							= MaterialType.Paper;
+		public static readonly MaterialType			MaterialTypeDefault							= MaterialType.Flexible;
 		public static readonly AtomicElement<MaterialType>	MaterialTypeElement						;
 			
 		public static readonly bool					ShowUserNestWarningDefault					= true;
