@@ -51,6 +51,8 @@ namespace Quaneren.Presentation.Pattern
 
         private SelectionVisibilityFlags _isSelectedFlags = SelectionVisibilityFlags.AllExceptSnapPoints;
 
+        private string DebuggerDisplay => $"<EntityVisual {Entity} Selected:{_isSelected} Interactive:{IsInteractive}>";
+
         public static bool IsGeometryPointHandle( GeometryPoint geometryPoint )
         {
             return geometryPoint.Property.Equals(Elements.Bezier.BezierGeometryPointProperty.StartHandle) ||
