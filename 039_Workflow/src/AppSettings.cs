@@ -291,10 +291,10 @@ namespace Workflow
         /// The unit change is announced on this object first, then the base class runs its own
         /// handling.
         /// </summary>
-        protected override void OnLengthUnitsChanged()
+        protected override void OnLengthUnitsChanged(LengthUnits oldUnits, LengthUnits newUnits)
         {
             RaisePropertyChanged();
-            base.OnLengthUnitsChanged();
+            base.OnLengthUnitsChanged(oldUnits, newUnits);
         }
 
         #region IPresentationSettingsSource Implementation
@@ -304,6 +304,11 @@ namespace Workflow
             // The tool collection is resolved from the container on every read and is not cached
             // here.
             get { return ApplicationContainer.Default.Resolve<IToolCollectionSource>().GetToolCollection(); }
+        }
+
+        public bool InvertZoomDirection
+        {
+            get { return false; }
         }
 
         public float ZoomFactor
@@ -540,7 +545,7 @@ namespace Workflow
         {
             // The stored number is resolved through AlignmentManager on every read. Zero is passed
             // through like any other value.
-            get { return AlignmentManager.GetAlignmentLayer(_alignmentLayer); }
+            get { return ProductPackaging.Nesting.AlignmentManager.GetAlignmentLayer(_alignmentLayer); }
         }
         #endregion // CurrentAlignmentLayer
 
@@ -1781,7 +1786,7 @@ namespace Workflow
                 AlignmentLayerDefault,
                 new AtomicVersion<int>(1, AppSettingsXmlConstants.V0001.AlignmentLayer, AtomicReader.ReadAsInteger, AtomicBuilder.BuildAsIs<int>));
 
-        public static readonly AlignmentDirection AlignmentDirectionDefault = AlignmentDirection.LeftToRight;
+        public static readonly AlignmentDirection AlignmentDirectionDefault = AlignmentDirection.Horizontal;
         public static readonly AtomicElement<AlignmentDirection> AlignmentDirectionElement
             = new AtomicElement<AlignmentDirection>(
                 "_alignmentDirection",

@@ -3,6 +3,7 @@ namespace Workflow {
     using System.Windows.Input;
     using ActiproSoftware.Windows.Controls.Ribbon;
     using Quaneren.Common.UI;
+    using Unity;
 
     /// <summary>
     ///     Interaction logic for MainWindow.xaml
@@ -31,7 +32,7 @@ namespace Workflow {
 
             // Window state is saved before base.OnClosing so it reflects the window as it is just
             // before closing.
-            AppUtilities.SetWindowState(this, AppSettings.Default);
+            AppUtilities.SaveWindowState(this, AppSettings.Default);
             base.OnClosing(e);
         }
 
@@ -39,6 +40,20 @@ namespace Workflow {
             (DataContext as MainWindowContext)?.Cleanup();
 
             base.OnClosed(e);
+        }
+
+        private void ConfigurationMenuItem_Click(object sender, System.Windows.RoutedEventArgs e) {
+            new Preferences.ConfigurationWindow {
+                Owner = this,
+                DataContext = Composition.ApplicationContainer.Default.Resolve<Preferences.Configuration.ConfigContext>()
+            }.ShowDialog();
+        }
+
+        private void AboutMenuItem_Click(object sender, System.Windows.RoutedEventArgs e) {
+            new Help.HelpWindow {
+                Owner = this,
+                DataContext = Composition.ApplicationContainer.Help
+            }.ShowDialog();
         }
 
     }

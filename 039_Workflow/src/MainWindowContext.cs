@@ -145,6 +145,10 @@ namespace Workflow
 
     public object CurrentTabContext { get; private set; }
 
+    public System.Windows.Controls.Border View { get; private set; }
+
+    public bool HasFocus => View?.IsKeyboardFocusWithin == true;
+
     #endregion
 
     #region ContentRenderedCommand
@@ -184,6 +188,10 @@ namespace Workflow
         case "MainRibbon":
           ((ActiproRibbonManager) ApplicationContainer.Default.Resolve<RibbonManager>()).Ribbon =
             (Ribbon) instance;
+          break;
+        // The border around the tab content is the view this host shows.
+        case "MainView":
+          View = (System.Windows.Controls.Border) instance;
           break;
       }
     }
@@ -600,7 +608,7 @@ namespace Workflow
     {
       // Without a cached root group the library cannot be updated locally, so the user is told the
       // two are out of sync.
-      if (!ApplicationContainer.Default.IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
+      if (!((IUnityContainer)ApplicationContainer.Default).IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
       {
         UniformMessageBox.ShowWarning(Properties.Resources.WorkflowOutOfSyncWithMaterialLibrary);
         return;
@@ -642,7 +650,7 @@ namespace Workflow
 
     static void ReadMaterialsRemoved(NamedPipeBase a, MaterialsRemovedData data)
     {
-      if (!ApplicationContainer.Default.IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
+      if (!((IUnityContainer)ApplicationContainer.Default).IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
       {
         UniformMessageBox.ShowWarning(Properties.Resources.WorkflowOutOfSyncWithMaterialLibrary);
         return;
@@ -689,7 +697,7 @@ namespace Workflow
 
           // The cache is checked inside the callback, since it may have been unregistered by a
           // disconnect while the request was pending.
-          if (!ApplicationContainer.Default.IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
+          if (!((IUnityContainer)ApplicationContainer.Default).IsRegistered(typeof(MaterialGroup), ApplicationContainer.MaterialLibraryRootGroupCacheName))
           {
             UniformMessageBox.ShowWarning(Properties.Resources.WorkflowOutOfSyncWithMaterialLibrary);
             return false;

@@ -39,27 +39,27 @@ namespace Workflow.Composition
         /// </summary>
         public ApplicationContainer()
         {
-            RegisterType<DockingManager, ActiproDockingManager>(Singleton);
-            RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
+            this.RegisterType<DockingManager, ActiproDockingManager>(Singleton);
+            this.RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
 
-            RegisterType<IToolCollectionSource, ToolCollectionFileSource>(Singleton, new InjectionConstructor(Quaneren.Plotting.Constants.PlottingCommonApplicationDataPath));
-            RegisterType<ConfigFileSource>(Singleton);
-            RegisterType<OrderLog>(Singleton);
+            this.RegisterType<IToolCollectionSource, ToolCollectionFileSource>(Singleton, new InjectionConstructor(Quaneren.Plotting.Constants.PlottingCommonApplicationDataPath));
+            this.RegisterType<ConfigFileSource>(Singleton);
+            this.RegisterType<OrderLog>(Singleton);
 
-            RegisterInstance(Application.Current.Dispatcher);
+            this.RegisterInstance(Application.Current.Dispatcher);
 
-            RegisterType<MainWindow>(Singleton);
-            RegisterType<MainWindowContext>(Singleton);
-            RegisterType<Orders.Orders>(Singleton);
-            RegisterType<ConfigContext>(Singleton);
-            RegisterType<Package>(Singleton);
-            RegisterType<Products>(Singleton);
-            RegisterType<History>(Singleton);
+            this.RegisterType<MainWindow>(Singleton);
+            this.RegisterType<MainWindowContext>(Singleton);
+            this.RegisterType<Orders.Orders>(Singleton);
+            this.RegisterType<ConfigContext>(Singleton);
+            this.RegisterType<Package>(Singleton);
+            this.RegisterType<Products>(Singleton);
+            this.RegisterType<History>(Singleton);
             // Registered under a name, so it must be resolved with MaterialLibraryClientContext;
             // an unnamed resolve does not pick up these constructor arguments.
-            RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current.Dispatcher, MaterialLibraryServerApi.ServerPipeNames, MaterialLibraryServerProcessName, string.Empty));
-            RegisterType<WorkflowDebugTools>(Singleton);
-            RegisterType<global::Workflow.Help.Help>(Singleton);
+            this.RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current.Dispatcher, MaterialLibraryServerApi.ServerPipeNames, MaterialLibraryServerProcessName, string.Empty));
+            this.RegisterType<WorkflowDebugTools>(Singleton);
+            this.RegisterType<global::Workflow.Help.Help>(Singleton);
         }
 
         private static ApplicationContainer GetContainer()
@@ -159,7 +159,7 @@ namespace Workflow.Composition
         {
             _materialLibraryRootGroupCacheLifetimeManager = new ContainerControlledLifetimeManager();
 
-            RegisterInstance(
+            this.RegisterInstance(
                 MaterialLibraryRootGroupCacheName,
                 rootGroup,
                 _materialLibraryRootGroupCacheLifetimeManager
@@ -183,7 +183,7 @@ namespace Workflow.Composition
         /// </summary>
         public bool CanResolveMaterialLibraryRootGroupCache()
         {
-            return IsRegistered(typeof(MaterialGroup), MaterialLibraryRootGroupCacheName)
+            return ((IUnityContainer)this).IsRegistered(typeof(MaterialGroup), MaterialLibraryRootGroupCacheName)
                 && _materialLibraryRootGroupCacheLifetimeManager != null;
         }
     }

@@ -7,6 +7,8 @@ using Resources = Workflow.Properties.Resources;
 
 namespace Workflow.Converters
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Maps the text name of a column type to its category label. Usable straight from XAML; every
     /// use shares one instance.

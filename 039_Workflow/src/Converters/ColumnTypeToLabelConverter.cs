@@ -6,6 +6,8 @@ using Resources = Workflow.Properties.Resources;
 
 namespace Workflow.Converters
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Maps a column type value to its singular label; every XAML use shares one instance.
     /// </summary>

@@ -5,7 +5,7 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Nesting;
-using Quaneren.Nesting.AutoNest;
+using static Quaneren.Nesting.AutoNest;
 using Quaneren.Nesting.Forge;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
@@ -133,7 +133,7 @@ namespace Workflow.Debug
 			AutoNestingDialog.ShowForgeDialog( MakeNewPresentationProject(), new List<Pattern>(), new RectangularBounds(), AppSettings.Default,
 											   AppSettings.Default.GetAutoNestingSnappingAxes(), new NonnegativeDouble( 0.25, 1e-05 ),
 											   new NonnegativeDouble( 0.25, 1e-05 ), new DefaultNestSettings(), AppSettings.Default.AutonestSettings,
-											   AppSettings.Default.ForgeSettings, AppSettings.Default.LengthUnits, AutonestingResult );
+											   AppSettings.Default.ForgeSettings, AppSettings.Default.LengthUnits, AutonestingResult, () => { } );
 		}
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace Workflow.Debug
 			// The single nest uses the same roll instance that is in the material list, so the
 			// nest refers to material inside the project.
 			return new PresentationProject( new List<Pattern>(), materialList, new List<Nest> { new Nest( material, new List<Copy>(), "Default" ) },
-											Project.DefaultToolReferenceMap, Project.SavedState.Unsaved );
+											Project.DefaultToolReferenceMap, Project.SavedState.NotPersisted );
 		}
 
 		public RelayCommand ShowNestPresetsCommand => _showNestPresetsCommand ?? ( _showNestPresetsCommand = new RelayCommand( ShowNestPresets ) );

@@ -17,6 +17,8 @@ using Resources = Workflow.Properties.Resources;
 
 namespace Workflow.Environments
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [System.Reflection.Obfuscation(Exclude = true)]
     public class WorkflowEnvironment : ObservableObject
     {

@@ -15,6 +15,8 @@ using Resources = Workflow.Properties.Resources;
 
 namespace Workflow.IssueSystem
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class IssuesReportWindowContext : ObservableObject
     {

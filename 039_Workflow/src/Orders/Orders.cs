@@ -24,6 +24,8 @@ using Workflow.Properties;
 
 namespace Workflow.Orders
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// The orders tab: the open order files, their verification, and their processing into
     /// material trees for the package tab.

@@ -14,6 +14,8 @@ using Workflow.Utilities;
 
 namespace Workflow.Preferences
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// ViewModel of the Preferences window.
     /// </summary>

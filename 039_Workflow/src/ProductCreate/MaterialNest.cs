@@ -10,6 +10,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductCreate
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class MaterialNest : ObservableObject
     {

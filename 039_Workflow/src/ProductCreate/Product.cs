@@ -39,6 +39,8 @@ using ValueType = Templates.Engine.Variables.ValueType;
 
 namespace Workflow.ProductCreate
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class Product : ObservableObject, IProduct
     {
@@ -499,9 +501,9 @@ namespace Workflow.ProductCreate
                 switch (mode)
                 {
                     case FileEntryViewMode.Text:
-                        return BindImageExtension.Get("SplitView", 16, 16);
+                        return (ImageSource)BindImageExtension.Get("SplitView", 16, 16, null);
                     case FileEntryViewMode.SmallImage:
-                        return BindImageExtension.Get("TextView", 16, 16);
+                        return (ImageSource)BindImageExtension.Get("TextView", 16, 16, null);
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -961,7 +963,7 @@ namespace Workflow.ProductCreate
                             return;
                         }
                         break;
-                    case UnsavedProjectAction.Discard:
+                    case UnsavedProjectAction.DontSave:
                         break;
                     case UnsavedProjectAction.Cancel:
                         return;

@@ -37,6 +37,8 @@ using Path = System.IO.Path;
 
 namespace Workflow.ProductCreate
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class Products : PopulatingCollectionObject, IProducts, IFocusable
     {
@@ -154,7 +156,7 @@ namespace Workflow.ProductCreate
                 }
                 else
                 {
-                    Composition.ApplicationContainer.Default.Resolve<IViewHost>().GoToView("ProductsTab");
+                    Composition.ApplicationContainer.Default.Resolve<MainWindowContext>().GoToView("ProductsTab");
                 }
             }
         }

@@ -5,6 +5,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductCreate
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class UiPattern : UiFileItem
     {

@@ -13,7 +13,7 @@ using Quaneren.Core.Nesting.SimpleNester;
 using Quaneren.Core.PatternBuilding;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Slicer;
-using Quaneren.Nesting.AutoNest;
+using static Quaneren.Nesting.AutoNest;
 using Quaneren.Nesting.Forge;
 using Quaneren.Plotting;
 using Quaneren.Plotting.Plotters;
@@ -56,6 +56,8 @@ using Status = Quaneren.Nesting.Forge.CNS.Status;
 
 namespace Workflow.ProductPackaging
 {
+	using Resources = global::Workflow.Properties.Resources;
+
 	[Obfuscation(Exclude = true)]
 	public class Package : ObservableObject, IPackageMaterialTreeParent
 	{
@@ -352,7 +354,7 @@ namespace Workflow.ProductPackaging
 						applyMinimumSpacing: true,
 						horizontalMinimumSpacing: 1,
 						verticalMinimumSpacing: 1,
-						stackingOption: SimpleNesterStackOption.Horizontal,
+						stackingOption: SimpleNesterStackOption.UseCustomHeight,
 						maxStack: customStackHeight));
 					productGroupBounds = result.Bounds;
 					patterns = result.Results.Values.Select(p => p.Value).ToList();
@@ -374,7 +376,7 @@ namespace Workflow.ProductPackaging
 
 			// Find a layer we can use for labels.
 			Layer labelLayer = materialTree.ToolReferenceMap
-				.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Score)
+				.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Mark)
 				.Key;
 
 			// Falls back to the first layer when no score layer exists. First throws on an empty
@@ -618,7 +620,7 @@ namespace Workflow.ProductPackaging
 			{
 				switch (materialTree.ProductType)
 				{
-					case ProductType.Roll:
+					case ProductType.PatternBased:
 					{
 						// Create roll instance.
 						var material = new RollInstance(
@@ -646,7 +648,7 @@ namespace Workflow.ProductPackaging
 							new NestCollection(new[] { nest }),
 							groups,
 							new ReadOnlyDictionary<Layer, ToolReference>(materialTree.ToolReferenceMap),
-							Quaneren.Core.Project.SavedState.New,
+							Quaneren.Core.Project.SavedState.NotPersisted,
 							nest,
 							nest.Material.Template);
 
@@ -675,7 +677,7 @@ namespace Workflow.ProductPackaging
 
 						break;
 					}
-					case ProductType.Kit:
+					case ProductType.NestBased:
 						if (materialTree.Nests.Any())
 						{
 							// Create Pattern and Nest collections
@@ -695,8 +697,8 @@ namespace Workflow.ProductPackaging
 							foreach (Pattern p in materialTree.Patterns)
 							{
 								patternLookup.Add(p, p.With(
-									persistentId: Guid.NewGuid(),
-									extendedProperties: extendedProperties));
+									persistedId: Guid.NewGuid(),
+									extendedPatternProperties: extendedProperties));
 							}
 
 							var nests = new List<Nest>();
@@ -717,8 +719,8 @@ namespace Workflow.ProductPackaging
 										new CopyCollection(nest.Copies).Clone(),
 										copyNestName,
 										nest.TargetBiteSize,
-										bounds: null,
-										grades: null);
+										hidePerimeter: null,
+										qualityZones: null);
 
 									nests.Add(copyNest);
 									instances.Add(copyNest.Material);
@@ -817,7 +819,8 @@ namespace Workflow.ProductPackaging
 				AppSettings.Default.AutonestSettings,
 				AppSettings.Default.ForgeSettings,
 				AppSettings.Default.LengthUnits,
-				ReplaceProjectNests);
+				ReplaceProjectNests,
+				() => { });
 
 			operation.AutoNester = forge;
 
@@ -848,11 +851,11 @@ namespace Workflow.ProductPackaging
 					lock (_autoNestLock)
 						_autoNestingTasks.Dequeue();
 
-					if (status == Status.CNS_Canceled || operation.CancelToken.IsCancellationRequested)
+					if (status == Status.Canceled || operation.CancelToken.IsCancellationRequested)
 					{
 						DropMaterialTaskCanceled(operation);
 					}
-					else if (status == Status.CNS_Ok)
+					else if (status == Status.Ok)
 					{
 						operation.NestedFiles++;
 						MaterialTreeCompleted(operation, project, materialTree, fileTags);
@@ -1070,7 +1073,7 @@ namespace Workflow.ProductPackaging
 		{
 			try
 			{
-				project.AddAutoNestSettings(new ScaposSettings(enabled: true, markerCombinationMode: ScaposMarkerCombinationMode.OrderId));
+				project.AddAutoNestSettings(new ScaposSettings(enablePlacementGroups: true));
 				project.AddAutoNestSettings(AppSettings.Default.ForgeSettings);
 				ProjectFileUtility.SaveAsProject(fileName, project, ApplicationContainer.LogHelper, true,
 					ProjectUtilities.GetBitmapSource(project, new System.Windows.Size(640, 400), ApplicationContainer.Default.Resolve<IToolCollectionSource>(), new DefaultNestSettings()));

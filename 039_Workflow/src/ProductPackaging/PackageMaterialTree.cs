@@ -22,6 +22,8 @@ using Workflow.Utilities;
 
 namespace Workflow.ProductPackaging
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// A file to be packaged: one material tree, or several pattern-based trees of the same
     /// material merged into one file.

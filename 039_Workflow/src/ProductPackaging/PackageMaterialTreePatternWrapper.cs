@@ -3,6 +3,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductPackaging
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Wraps a pattern configuration so it can be shown with a display name.
     /// </summary>

@@ -51,5 +51,2605 @@ namespace Workflow.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to About.
+        /// </summary>
+        public static string About {
+            get {
+                return ResourceManager.GetString("About", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add columns.
+        /// </summary>
+        public static string AddColumns {
+            get {
+                return ResourceManager.GetString("AddColumns", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add destination.
+        /// </summary>
+        public static string AddDestination {
+            get {
+                return ResourceManager.GetString("AddDestination", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add files.
+        /// </summary>
+        public static string AddFiles {
+            get {
+                return ResourceManager.GetString("AddFiles", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add material.
+        /// </summary>
+        public static string AddMaterial {
+            get {
+                return ResourceManager.GetString("AddMaterial", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add nest preset.
+        /// </summary>
+        public static string AddNestPreset {
+            get {
+                return ResourceManager.GetString("AddNestPreset", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add package operation.
+        /// </summary>
+        public static string AddPackageOperation {
+            get {
+                return ResourceManager.GetString("AddPackageOperation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to This column already has a type. Add the column a second time with the new type?.
+        /// </summary>
+        public static string AdditionalConfigurationTypeConfirmation {
+            get {
+                return ResourceManager.GetString("AdditionalConfigurationTypeConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Alignment layer.
+        /// </summary>
+        public static string AlignmentLayer {
+            get {
+                return ResourceManager.GetString("AlignmentLayer", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to All issues have been resolved..
+        /// </summary>
+        public static string AllIssuesHaveBeenResolved {
+            get {
+                return ResourceManager.GetString("AllIssuesHaveBeenResolved", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The application must restart for the change to take effect. Restart now?.
+        /// </summary>
+        public static string ApplicationRestartRequiredMessage {
+            get {
+                return ResourceManager.GetString("ApplicationRestartRequiredMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Apply.
+        /// </summary>
+        public static string Apply {
+            get {
+                return ResourceManager.GetString("Apply", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Auto nesting.
+        /// </summary>
+        public static string AutoNesting {
+            get {
+                return ResourceManager.GetString("AutoNesting", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Closing this window in.
+        /// </summary>
+        public static string AutomaticallyClosingWindow {
+            get {
+                return ResourceManager.GetString("AutomaticallyClosingWindow", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bin ID.
+        /// </summary>
+        public static string BinId {
+            get {
+                return ResourceManager.GetString("BinId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bin id column description.
+        /// </summary>
+        public static string BinIdColumnDescription {
+            get {
+                return ResourceManager.GetString("BinIdColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Browse.
+        /// </summary>
+        public static string Browse {
+            get {
+                return ResourceManager.GetString("Browse", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product cache will now be built..
+        /// </summary>
+        public static string CacheBuildMessage {
+            get {
+                return ResourceManager.GetString("CacheBuildMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product cache could not be read and will be built again..
+        /// </summary>
+        public static string CacheCorruptedMessage {
+            get {
+                return ResourceManager.GetString("CacheCorruptedMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Changes were made to the product..
+        /// </summary>
+        public static string ChangesWereMadeToProduct {
+            get {
+                return ResourceManager.GetString("ChangesWereMadeToProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Clear.
+        /// </summary>
+        public static string Clear {
+            get {
+                return ResourceManager.GetString("Clear", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Close.
+        /// </summary>
+        public static string Close {
+            get {
+                return ResourceManager.GetString("Close", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Color.
+        /// </summary>
+        public static string Color {
+            get {
+                return ResourceManager.GetString("Color", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Column.
+        /// </summary>
+        public static string Column {
+            get {
+                return ResourceManager.GetString("Column", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Column assignment.
+        /// </summary>
+        public static string ColumnAssignment {
+            get {
+                return ResourceManager.GetString("ColumnAssignment", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Exactly one column must be the product ID..
+        /// </summary>
+        public static string ColumnConfigErrorNeedOneProductId {
+            get {
+                return ResourceManager.GetString("ColumnConfigErrorNeedOneProductId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The column configuration needs a name..
+        /// </summary>
+        public static string ColumnConfigErrorNoName {
+            get {
+                return ResourceManager.GetString("ColumnConfigErrorNoName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Every column must have a type..
+        /// </summary>
+        public static string ColumnConfigErrorNotAllAssigned {
+            get {
+                return ResourceManager.GetString("ColumnConfigErrorNotAllAssigned", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to At least three columns are needed..
+        /// </summary>
+        public static string ColumnConfigErrorNotEnoughColumns {
+            get {
+                return ResourceManager.GetString("ColumnConfigErrorNotEnoughColumns", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Column configuration.
+        /// </summary>
+        public static string ColumnConfiguration {
+            get {
+                return ResourceManager.GetString("ColumnConfiguration", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Column configurations.
+        /// </summary>
+        public static string ColumnConfigurations {
+            get {
+                return ResourceManager.GetString("ColumnConfigurations", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add a column configuration that describes the columns of your order files..
+        /// </summary>
+        public static string ColumnConfigurationsInstructions {
+            get {
+                return ResourceManager.GetString("ColumnConfigurationsInstructions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Column headers.
+        /// </summary>
+        public static string ColumnHeaders {
+            get {
+                return ResourceManager.GetString("ColumnHeaders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Comma separated values.
+        /// </summary>
+        public static string CommaSeparatedValues {
+            get {
+                return ResourceManager.GetString("CommaSeparatedValues", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to {0} is not available in this version of {app}..
+        /// </summary>
+        public static string CommandNotAvailable {
+            get {
+                return ResourceManager.GetString("CommandNotAvailable", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Configuration.
+        /// </summary>
+        public static string Configuration {
+            get {
+                return ResourceManager.GetString("Configuration", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Set the products and patterns folders and a column configuration before creating products..
+        /// </summary>
+        public static string ConfigurationIncompleteForProducts {
+            get {
+                return ResourceManager.GetString("ConfigurationIncompleteForProducts", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Copy nests.
+        /// </summary>
+        public static string CopyNests {
+            get {
+                return ResourceManager.GetString("CopyNests", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Copy patterns.
+        /// </summary>
+        public static string CopyPatterns {
+            get {
+                return ResourceManager.GetString("CopyPatterns", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Copy product.
+        /// </summary>
+        public static string CopyProduct {
+            get {
+                return ResourceManager.GetString("CopyProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product {0} could not be imported..
+        /// </summary>
+        public static string CouldNotImportProduct {
+            get {
+                return ResourceManager.GetString("CouldNotImportProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The file could not be loaded..
+        /// </summary>
+        public static string CouldNotLoadFile {
+            get {
+                return ResourceManager.GetString("CouldNotLoadFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product {0} could not be loaded..
+        /// </summary>
+        public static string CouldNotLoadProductMessage {
+            get {
+                return ResourceManager.GetString("CouldNotLoadProductMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The order {0} could not be opened..
+        /// </summary>
+        public static string CouldNotOpenOrder {
+            get {
+                return ResourceManager.GetString("CouldNotOpenOrder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Some files could not be recalled..
+        /// </summary>
+        public static string CouldNotRecallFilesError {
+            get {
+                return ResourceManager.GetString("CouldNotRecallFilesError", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product {0} could not be removed..
+        /// </summary>
+        public static string CouldNotRemoveProductMessage {
+            get {
+                return ResourceManager.GetString("CouldNotRemoveProductMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Create.
+        /// </summary>
+        public static string Create {
+            get {
+                return ResourceManager.GetString("Create", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Create column configuration.
+        /// </summary>
+        public static string CreateColumnConfig {
+            get {
+                return ResourceManager.GetString("CreateColumnConfig", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Create destination.
+        /// </summary>
+        public static string CreateDestination {
+            get {
+                return ResourceManager.GetString("CreateDestination", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Create product label pattern.
+        /// </summary>
+        public static string CreateProductLabelPattern {
+            get {
+                return ResourceManager.GetString("CreateProductLabelPattern", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Created files.
+        /// </summary>
+        public static string CreatedFiles {
+            get {
+                return ResourceManager.GetString("CreatedFiles", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Creating product cache.
+        /// </summary>
+        public static string CreatingProductCache {
+            get {
+                return ResourceManager.GetString("CreatingProductCache", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bin ID.
+        /// </summary>
+        public static string CsvBinId {
+            get {
+                return ResourceManager.GetString("CsvBinId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material.
+        /// </summary>
+        public static string CsvHeaderMaterial {
+            get {
+                return ResourceManager.GetString("CsvHeaderMaterial", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material ID.
+        /// </summary>
+        public static string CsvMaterialId {
+            get {
+                return ResourceManager.GetString("CsvMaterialId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order ID.
+        /// </summary>
+        public static string CsvOrderID {
+            get {
+                return ResourceManager.GetString("CsvOrderID", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Initial copy rotation.
+        /// </summary>
+        public static string CsvPatternInitialRotation {
+            get {
+                return ResourceManager.GetString("CsvPatternInitialRotation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pattern rotation.
+        /// </summary>
+        public static string CsvPatternRotation {
+            get {
+                return ResourceManager.GetString("CsvPatternRotation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Quantity.
+        /// </summary>
+        public static string CsvQuantity {
+            get {
+                return ResourceManager.GetString("CsvQuantity", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Text replacement.
+        /// </summary>
+        public static string CsvTextReplacement {
+            get {
+                return ResourceManager.GetString("CsvTextReplacement", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Current date.
+        /// </summary>
+        public static string CurrentDate {
+            get {
+                return ResourceManager.GetString("CurrentDate", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Current time.
+        /// </summary>
+        public static string CurrentTime {
+            get {
+                return ResourceManager.GetString("CurrentTime", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Date.
+        /// </summary>
+        public static string Date {
+            get {
+                return ResourceManager.GetString("Date", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Debug.
+        /// </summary>
+        public static string Debug {
+            get {
+                return ResourceManager.GetString("Debug", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Destination.
+        /// </summary>
+        public static string DefaultDestinationName {
+            get {
+                return ResourceManager.GetString("DefaultDestinationName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Default plotter length.
+        /// </summary>
+        public static string DefaultPlotterLength {
+            get {
+                return ResourceManager.GetString("DefaultPlotterLength", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Destination files.
+        /// </summary>
+        public static string DestinationFiles {
+            get {
+                return ResourceManager.GetString("DestinationFiles", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Give the destination a name before choosing an image..
+        /// </summary>
+        public static string DestinationNeedsNameBeforeImage {
+            get {
+                return ResourceManager.GetString("DestinationNeedsNameBeforeImage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The destination folder was not found..
+        /// </summary>
+        public static string DestinationPathNotFoundError {
+            get {
+                return ResourceManager.GetString("DestinationPathNotFoundError", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Destinations.
+        /// </summary>
+        public static string Destinations {
+            get {
+                return ResourceManager.GetString("Destinations", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Add a destination folder for the packaged files..
+        /// </summary>
+        public static string DestinationsInstructions {
+            get {
+                return ResourceManager.GetString("DestinationsInstructions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Done.
+        /// </summary>
+        public static string Done {
+            get {
+                return ResourceManager.GetString("Done", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Drop material trees here.
+        /// </summary>
+        public static string DropHere {
+            get {
+                return ResourceManager.GetString("DropHere", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Edit.
+        /// </summary>
+        public static string Edit {
+            get {
+                return ResourceManager.GetString("Edit", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Edit column assignment.
+        /// </summary>
+        public static string EditColumnAssignment {
+            get {
+                return ResourceManager.GetString("EditColumnAssignment", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Edit column configuration.
+        /// </summary>
+        public static string EditColumnConfig {
+            get {
+                return ResourceManager.GetString("EditColumnConfig", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Edit destination.
+        /// </summary>
+        public static string EditDestination {
+            get {
+                return ResourceManager.GetString("EditDestination", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The configuration {0} could not be loaded..
+        /// </summary>
+        public static string EnvironmentErrorFailedToLoad {
+            get {
+                return ResourceManager.GetString("EnvironmentErrorFailedToLoad", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The environment could not be written..
+        /// </summary>
+        public static string EnvironmentErrorFailedWriting {
+            get {
+                return ResourceManager.GetString("EnvironmentErrorFailedWriting", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The file is not a valid environment..
+        /// </summary>
+        public static string EnvironmentErrorInvalidFile {
+            get {
+                return ResourceManager.GetString("EnvironmentErrorInvalidFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No configuration file was found in {0}..
+        /// </summary>
+        public static string EnvironmentErrorNoConfigFile {
+            get {
+                return ResourceManager.GetString("EnvironmentErrorNoConfigFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The folder {0} was not found..
+        /// </summary>
+        public static string EnvironmentErrorNoFolder {
+            get {
+                return ResourceManager.GetString("EnvironmentErrorNoFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to PatternSmith could not be started..
+        /// </summary>
+        public static string ErrorLaunchingPatternSmith {
+            get {
+                return ResourceManager.GetString("ErrorLaunchingPatternSmith", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The import file could not be read..
+        /// </summary>
+        public static string ErrorParsingImportFileMessage {
+            get {
+                return ResourceManager.GetString("ErrorParsingImportFileMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The orders could not be processed..
+        /// </summary>
+        public static string ErrorProcessingOrders {
+            get {
+                return ResourceManager.GetString("ErrorProcessingOrders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The files could not be sent to the destination..
+        /// </summary>
+        public static string ErrorSendingFiles {
+            get {
+                return ResourceManager.GetString("ErrorSendingFiles", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Existing product.
+        /// </summary>
+        public static string ExistingProduct {
+            get {
+                return ResourceManager.GetString("ExistingProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Exit.
+        /// </summary>
+        public static string Exit {
+            get {
+                return ResourceManager.GetString("Exit", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Connecting to the material library failed..
+        /// </summary>
+        public static string FailedConnectingToMaterialLibrary {
+            get {
+                return ResourceManager.GetString("FailedConnectingToMaterialLibrary", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The material library connection failed..
+        /// </summary>
+        public static string FailedMaterialLibraryConnectionProcess {
+            get {
+                return ResourceManager.GetString("FailedMaterialLibraryConnectionProcess", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The project file {0} could not be written..
+        /// </summary>
+        public static string FailedToWriteProjectFile {
+            get {
+                return ResourceManager.GetString("FailedToWriteProjectFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Workflow environment.
+        /// </summary>
+        public static string FileFilterEnvironment {
+            get {
+                return ResourceManager.GetString("FileFilterEnvironment", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to File.
+        /// </summary>
+        public static string FileMenu {
+            get {
+                return ResourceManager.GetString("FileMenu", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The project file {0} was not found..
+        /// </summary>
+        public static string FileMissingIssueMessage {
+            get {
+                return ResourceManager.GetString("FileMissingIssueMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to File name.
+        /// </summary>
+        public static string FileName {
+            get {
+                return ResourceManager.GetString("FileName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to {0} is not in the patterns folder and was not added..
+        /// </summary>
+        public static string FileNotInPatternsFolderWarning {
+            get {
+                return ResourceManager.GetString("FileNotInPatternsFolderWarning", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Folder.
+        /// </summary>
+        public static string Folder {
+            get {
+                return ResourceManager.GetString("Folder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Folders.
+        /// </summary>
+        public static string Folders {
+            get {
+                return ResourceManager.GetString("Folders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Fonts were installed; {app} will restart..
+        /// </summary>
+        public static string FontsInstalledAppWillRestart {
+            get {
+                return ResourceManager.GetString("FontsInstalledAppWillRestart", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Forge auto nesting.
+        /// </summary>
+        public static string ForgeAutoNesting {
+            get {
+                return ResourceManager.GetString("ForgeAutoNesting", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to General.
+        /// </summary>
+        public static string General {
+            get {
+                return ResourceManager.GetString("General", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Group patterns by.
+        /// </summary>
+        public static string GroupPatternsBy {
+            get {
+                return ResourceManager.GetString("GroupPatternsBy", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Help manual.
+        /// </summary>
+        public static string HelpManual {
+            get {
+                return ResourceManager.GetString("HelpManual", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to History.
+        /// </summary>
+        public static string History {
+            get {
+                return ResourceManager.GetString("History", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Image.
+        /// </summary>
+        public static string Image {
+            get {
+                return ResourceManager.GetString("Image", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Images|*.png;*.jpg;*.jpeg;*.bmp;*.gif.
+        /// </summary>
+        public static string ImageFileFilter {
+            get {
+                return ResourceManager.GetString("ImageFileFilter", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Import.
+        /// </summary>
+        public static string Import {
+            get {
+                return ResourceManager.GetString("Import", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Initial copy rotation.
+        /// </summary>
+        public static string InitialCopyRotation {
+            get {
+                return ResourceManager.GetString("InitialCopyRotation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid material data from material library server.
+        /// </summary>
+        public static string InvalidMaterialDataFromMaterialLibraryServer {
+            get {
+                return ResourceManager.GetString("InvalidMaterialDataFromMaterialLibraryServer", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Issues.
+        /// </summary>
+        public static string Issues {
+            get {
+                return ResourceManager.GetString("Issues", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Language.
+        /// </summary>
+        public static string Language {
+            get {
+                return ResourceManager.GetString("Language", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Last modified.
+        /// </summary>
+        public static string LastModified {
+            get {
+                return ResourceManager.GetString("LastModified", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Length units digits.
+        /// </summary>
+        public static string LengthUnitsDigits {
+            get {
+                return ResourceManager.GetString("LengthUnitsDigits", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line.
+        /// </summary>
+        public static string Line {
+            get {
+                return ResourceManager.GetString("Line", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error could not find column config.
+        /// </summary>
+        public static string LineErrorCouldNotFindColumnConfig {
+            get {
+                return ResourceManager.GetString("LineErrorCouldNotFindColumnConfig", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error could not find file.
+        /// </summary>
+        public static string LineErrorCouldNotFindFile {
+            get {
+                return ResourceManager.GetString("LineErrorCouldNotFindFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error could not find order id.
+        /// </summary>
+        public static string LineErrorCouldNotFindOrderId {
+            get {
+                return ResourceManager.GetString("LineErrorCouldNotFindOrderId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error could not find quantity.
+        /// </summary>
+        public static string LineErrorCouldNotFindQuantity {
+            get {
+                return ResourceManager.GetString("LineErrorCouldNotFindQuantity", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error invalid product id.
+        /// </summary>
+        public static string LineErrorInvalidProductId {
+            get {
+                return ResourceManager.GetString("LineErrorInvalidProductId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error invalid product name.
+        /// </summary>
+        public static string LineErrorInvalidProductName {
+            get {
+                return ResourceManager.GetString("LineErrorInvalidProductName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error invalid product type.
+        /// </summary>
+        public static string LineErrorInvalidProductType {
+            get {
+                return ResourceManager.GetString("LineErrorInvalidProductType", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no column config name.
+        /// </summary>
+        public static string LineErrorNoColumnConfigName {
+            get {
+                return ResourceManager.GetString("LineErrorNoColumnConfigName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no file name.
+        /// </summary>
+        public static string LineErrorNoFileName {
+            get {
+                return ResourceManager.GetString("LineErrorNoFileName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no order id.
+        /// </summary>
+        public static string LineErrorNoOrderId {
+            get {
+                return ResourceManager.GetString("LineErrorNoOrderId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no product id.
+        /// </summary>
+        public static string LineErrorNoProductId {
+            get {
+                return ResourceManager.GetString("LineErrorNoProductId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no product name.
+        /// </summary>
+        public static string LineErrorNoProductName {
+            get {
+                return ResourceManager.GetString("LineErrorNoProductName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no product type.
+        /// </summary>
+        public static string LineErrorNoProductType {
+            get {
+                return ResourceManager.GetString("LineErrorNoProductType", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error no quantity.
+        /// </summary>
+        public static string LineErrorNoQuantity {
+            get {
+                return ResourceManager.GetString("LineErrorNoQuantity", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Line error not read.
+        /// </summary>
+        public static string LineErrorNotRead {
+            get {
+                return ResourceManager.GetString("LineErrorNotRead", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Long file name.
+        /// </summary>
+        public static string LongFileName {
+            get {
+                return ResourceManager.GetString("LongFileName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material ID.
+        /// </summary>
+        public static string MaterialId {
+            get {
+                return ResourceManager.GetString("MaterialId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material id column description.
+        /// </summary>
+        public static string MaterialIdColumnDescription {
+            get {
+                return ResourceManager.GetString("MaterialIdColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material library.
+        /// </summary>
+        public static string MaterialLibrary {
+            get {
+                return ResourceManager.GetString("MaterialLibrary", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material name.
+        /// </summary>
+        public static string MaterialName {
+            get {
+                return ResourceManager.GetString("MaterialName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material property.
+        /// </summary>
+        public static string MaterialProperty {
+            get {
+                return ResourceManager.GetString("MaterialProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Material trees.
+        /// </summary>
+        public static string MaterialTrees {
+            get {
+                return ResourceManager.GetString("MaterialTrees", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Materials.
+        /// </summary>
+        public static string Materials {
+            get {
+                return ResourceManager.GetString("Materials", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to At least {0} characters.
+        /// </summary>
+        public static string MinimumXCharactersHintText {
+            get {
+                return ResourceManager.GetString("MinimumXCharactersHintText", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Move all.
+        /// </summary>
+        public static string MoveAll {
+            get {
+                return ResourceManager.GetString("MoveAll", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Move orders to destination automatically.
+        /// </summary>
+        public static string MoveOrdersToDestinationAutomatically {
+            get {
+                return ResourceManager.GetString("MoveOrdersToDestinationAutomatically", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Move selected.
+        /// </summary>
+        public static string MoveSelected {
+            get {
+                return ResourceManager.GetString("MoveSelected", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Name.
+        /// </summary>
+        public static string Name {
+            get {
+                return ResourceManager.GetString("Name", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Nest based.
+        /// </summary>
+        public static string NestBased {
+            get {
+                return ResourceManager.GetString("NestBased", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Nest height.
+        /// </summary>
+        public static string NestHeight {
+            get {
+                return ResourceManager.GetString("NestHeight", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to A nest of the product was not found..
+        /// </summary>
+        public static string NestMissingIssueMessage {
+            get {
+                return ResourceManager.GetString("NestMissingIssueMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Nest nickname.
+        /// </summary>
+        public static string NestNickname {
+            get {
+                return ResourceManager.GetString("NestNickname", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Nest width.
+        /// </summary>
+        public static string NestWidth {
+            get {
+                return ResourceManager.GetString("NestWidth", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Nesting options.
+        /// </summary>
+        public static string NestingOptions {
+            get {
+                return ResourceManager.GetString("NestingOptions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to New product.
+        /// </summary>
+        public static string NewProduct {
+            get {
+                return ResourceManager.GetString("NewProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No column config selected warning.
+        /// </summary>
+        public static string NoColumnConfigSelectedWarning {
+            get {
+                return ResourceManager.GetString("NoColumnConfigSelectedWarning", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to (no name).
+        /// </summary>
+        public static string NoNameLabel {
+            get {
+                return ResourceManager.GetString("NoNameLabel", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No product name warning.
+        /// </summary>
+        public static string NoProductNameWarning {
+            get {
+                return ResourceManager.GetString("NoProductNameWarning", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No products were imported.
+        /// </summary>
+        public static string NoProductsWereImported {
+            get {
+                return ResourceManager.GetString("NoProductsWereImported", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to None.
+        /// </summary>
+        public static string None {
+            get {
+                return ResourceManager.GetString("None", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Not all columns assigned error.
+        /// </summary>
+        public static string NotAllColumnsAssignedError {
+            get {
+                return ResourceManager.GetString("NotAllColumnsAssignedError", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Not all columns valid error.
+        /// </summary>
+        public static string NotAllColumnsValidError {
+            get {
+                return ResourceManager.GetString("NotAllColumnsValidError", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Not assigned column description.
+        /// </summary>
+        public static string NotAssignedColumnDescription {
+            get {
+                return ResourceManager.GetString("NotAssignedColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Not assigned label.
+        /// </summary>
+        public static string NotAssignedLabel {
+            get {
+                return ResourceManager.GetString("NotAssignedLabel", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string OK {
+            get {
+                return ResourceManager.GetString("OK", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Only one product id column.
+        /// </summary>
+        public static string OnlyOneProductIdColumn {
+            get {
+                return ResourceManager.GetString("OnlyOneProductIdColumn", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Only show order property issues.
+        /// </summary>
+        public static string OnlyShowOrderPropertyIssues {
+            get {
+                return ResourceManager.GetString("OnlyShowOrderPropertyIssues", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Open created files automatically.
+        /// </summary>
+        public static string OpenCreatedFilesAutomatically {
+            get {
+                return ResourceManager.GetString("OpenCreatedFilesAutomatically", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Open orders.
+        /// </summary>
+        public static string OpenOrders {
+            get {
+                return ResourceManager.GetString("OpenOrders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Operations.
+        /// </summary>
+        public static string Operations {
+            get {
+                return ResourceManager.GetString("Operations", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order files.
+        /// </summary>
+        public static string OrderFiles {
+            get {
+                return ResourceManager.GetString("OrderFiles", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order ID.
+        /// </summary>
+        public static string OrderID {
+            get {
+                return ResourceManager.GetString("OrderID", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order logs.
+        /// </summary>
+        public static string OrderLogs {
+            get {
+                return ResourceManager.GetString("OrderLogs", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order numbers.
+        /// </summary>
+        public static string OrderNumbers {
+            get {
+                return ResourceManager.GetString("OrderNumbers", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Order properties.
+        /// </summary>
+        public static string OrderProperties {
+            get {
+                return ResourceManager.GetString("OrderProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Orders.
+        /// </summary>
+        public static string Orders {
+            get {
+                return ResourceManager.GetString("Orders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Orders folder.
+        /// </summary>
+        public static string OrdersFolder {
+            get {
+                return ResourceManager.GetString("OrdersFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Output file naming.
+        /// </summary>
+        public static string OutputFileNaming {
+            get {
+                return ResourceManager.GetString("OutputFileNaming", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Package.
+        /// </summary>
+        public static string Package {
+            get {
+                return ResourceManager.GetString("Package", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Package product options.
+        /// </summary>
+        public static string PackageProductOptions {
+            get {
+                return ResourceManager.GetString("PackageProductOptions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Packaging.
+        /// </summary>
+        public static string Packaging {
+            get {
+                return ResourceManager.GetString("Packaging", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Paste headers.
+        /// </summary>
+        public static string PasteHeaders {
+            get {
+                return ResourceManager.GetString("PasteHeaders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pattern based.
+        /// </summary>
+        public static string PatternBased {
+            get {
+                return ResourceManager.GetString("PatternBased", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to A pattern of the product was not found..
+        /// </summary>
+        public static string PatternMissingIssueMessage {
+            get {
+                return ResourceManager.GetString("PatternMissingIssueMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pattern name.
+        /// </summary>
+        public static string PatternName {
+            get {
+                return ResourceManager.GetString("PatternName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pattern rotation constraint.
+        /// </summary>
+        public static string PatternRotationConstraint {
+            get {
+                return ResourceManager.GetString("PatternRotationConstraint", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pattern rotation properties.
+        /// </summary>
+        public static string PatternRotationProperties {
+            get {
+                return ResourceManager.GetString("PatternRotationProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Patterns.
+        /// </summary>
+        public static string Patterns {
+            get {
+                return ResourceManager.GetString("Patterns", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Place patterns by project location.
+        /// </summary>
+        public static string PlacePatternsByProjectLocation {
+            get {
+                return ResourceManager.GetString("PlacePatternsByProjectLocation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Plotter.
+        /// </summary>
+        public static string Plotter {
+            get {
+                return ResourceManager.GetString("Plotter", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Process orders.
+        /// </summary>
+        public static string ProcessOrders {
+            get {
+                return ResourceManager.GetString("ProcessOrders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Process orders automatically.
+        /// </summary>
+        public static string ProcessOrdersAutomatically {
+            get {
+                return ResourceManager.GetString("ProcessOrdersAutomatically", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Processing orders.
+        /// </summary>
+        public static string ProcessingOrders {
+            get {
+                return ResourceManager.GetString("ProcessingOrders", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product.
+        /// </summary>
+        public static string Product {
+            get {
+                return ResourceManager.GetString("Product", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product bin.
+        /// </summary>
+        public static string ProductBin {
+            get {
+                return ResourceManager.GetString("ProductBin", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product bin property.
+        /// </summary>
+        public static string ProductBinProperty {
+            get {
+                return ResourceManager.GetString("ProductBinProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product creation.
+        /// </summary>
+        public static string ProductCreation {
+            get {
+                return ResourceManager.GetString("ProductCreation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product editing.
+        /// </summary>
+        public static string ProductEditing {
+            get {
+                return ResourceManager.GetString("ProductEditing", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product ID.
+        /// </summary>
+        public static string ProductID {
+            get {
+                return ResourceManager.GetString("ProductID", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product id column description.
+        /// </summary>
+        public static string ProductIdColumnDescription {
+            get {
+                return ResourceManager.GetString("ProductIdColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to product.
+        /// </summary>
+        public static string ProductLc {
+            get {
+                return ResourceManager.GetString("ProductLc", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product name.
+        /// </summary>
+        public static string ProductName {
+            get {
+                return ResourceManager.GetString("ProductName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No product with this ID exists..
+        /// </summary>
+        public static string ProductNotFound {
+            get {
+                return ResourceManager.GetString("ProductNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Product type.
+        /// </summary>
+        public static string ProductType {
+            get {
+                return ResourceManager.GetString("ProductType", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product will be saved to {0}..
+        /// </summary>
+        public static string ProductWillBeSavedToPath {
+            get {
+                return ResourceManager.GetString("ProductWillBeSavedToPath", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Products.
+        /// </summary>
+        public static string Products {
+            get {
+                return ResourceManager.GetString("Products", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Products folder.
+        /// </summary>
+        public static string ProductsFolder {
+            get {
+                return ResourceManager.GetString("ProductsFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to {0} products were imported..
+        /// </summary>
+        public static string ProductsWereImported {
+            get {
+                return ResourceManager.GetString("ProductsWereImported", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Project nests.
+        /// </summary>
+        public static string ProjectNests {
+            get {
+                return ResourceManager.GetString("ProjectNests", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Project patterns.
+        /// </summary>
+        public static string ProjectPatterns {
+            get {
+                return ResourceManager.GetString("ProjectPatterns", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Projects folder.
+        /// </summary>
+        public static string ProjectsFolder {
+            get {
+                return ResourceManager.GetString("ProjectsFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Properties.
+        /// </summary>
+        public static string Properties {
+            get {
+                return ResourceManager.GetString("Properties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Properties not assigned to columns warning.
+        /// </summary>
+        public static string PropertiesNotAssignedToColumnsWarning {
+            get {
+                return ResourceManager.GetString("PropertiesNotAssignedToColumnsWarning", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Property.
+        /// </summary>
+        public static string Property {
+            get {
+                return ResourceManager.GetString("Property", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Quantity.
+        /// </summary>
+        public static string Quantity {
+            get {
+                return ResourceManager.GetString("Quantity", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Read from order.
+        /// </summary>
+        public static string ReadFromOrder {
+            get {
+                return ResourceManager.GetString("ReadFromOrder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Read from order file.
+        /// </summary>
+        public static string ReadFromOrderFile {
+            get {
+                return ResourceManager.GetString("ReadFromOrderFile", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Reason.
+        /// </summary>
+        public static string Reason {
+            get {
+                return ResourceManager.GetString("Reason", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Recall.
+        /// </summary>
+        public static string Recall {
+            get {
+                return ResourceManager.GetString("Recall", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Recall all.
+        /// </summary>
+        public static string RecallAll {
+            get {
+                return ResourceManager.GetString("RecallAll", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Refresh.
+        /// </summary>
+        public static string Refresh {
+            get {
+                return ResourceManager.GetString("Refresh", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Refresh templates variables.
+        /// </summary>
+        public static string RefreshTemplatesVariables {
+            get {
+                return ResourceManager.GetString("RefreshTemplatesVariables", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove.
+        /// </summary>
+        public static string Remove {
+            get {
+                return ResourceManager.GetString("Remove", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove all.
+        /// </summary>
+        public static string RemoveAll {
+            get {
+                return ResourceManager.GetString("RemoveAll", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove all material trees confirmation.
+        /// </summary>
+        public static string RemoveAllMaterialTreesConfirmation {
+            get {
+                return ResourceManager.GetString("RemoveAllMaterialTreesConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove column config confirmation.
+        /// </summary>
+        public static string RemoveColumnConfigConfirmation {
+            get {
+                return ResourceManager.GetString("RemoveColumnConfigConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove destination confirmation.
+        /// </summary>
+        public static string RemoveDestinationConfirmation {
+            get {
+                return ResourceManager.GetString("RemoveDestinationConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove order confirmation.
+        /// </summary>
+        public static string RemoveOrderConfirmation {
+            get {
+                return ResourceManager.GetString("RemoveOrderConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove the product {0}?.
+        /// </summary>
+        public static string RemoveProductConfirmation {
+            get {
+                return ResourceManager.GetString("RemoveProductConfirmation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Remove product tag warning.
+        /// </summary>
+        public static string RemoveProductTagWarning {
+            get {
+                return ResourceManager.GetString("RemoveProductTagWarning", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Requied product properties.
+        /// </summary>
+        public static string RequiedProductProperties {
+            get {
+                return ResourceManager.GetString("RequiedProductProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Required product property.
+        /// </summary>
+        public static string RequiredProductProperty {
+            get {
+                return ResourceManager.GetString("RequiredProductProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Required property column description.
+        /// </summary>
+        public static string RequiredPropertyColumnDescription {
+            get {
+                return ResourceManager.GetString("RequiredPropertyColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Reset destination folder.
+        /// </summary>
+        public static string ResetDestinationFolder {
+            get {
+                return ResourceManager.GetString("ResetDestinationFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to product creation and packaging.
+        /// </summary>
+        public static string RightsWhatIsDisabled {
+            get {
+                return ResourceManager.GetString("RightsWhatIsDisabled", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Rotation column description.
+        /// </summary>
+        public static string RotationColumnDescription {
+            get {
+                return ResourceManager.GetString("RotationColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Rotation constraint.
+        /// </summary>
+        public static string RotationConstraint {
+            get {
+                return ResourceManager.GetString("RotationConstraint", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Rotation property.
+        /// </summary>
+        public static string RotationProperty {
+            get {
+                return ResourceManager.GetString("RotationProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Run garbage collection.
+        /// </summary>
+        public static string RunGarbageCollection {
+            get {
+                return ResourceManager.GetString("RunGarbageCollection", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Save settings.
+        /// </summary>
+        public static string SaveSettings {
+            get {
+                return ResourceManager.GetString("SaveSettings", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Search.
+        /// </summary>
+        public static string Search {
+            get {
+                return ResourceManager.GetString("Search", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Choose the column configuration for the order file:.
+        /// </summary>
+        public static string SelectColumnConfigurationForOrder {
+            get {
+                return ResourceManager.GetString("SelectColumnConfigurationForOrder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Select destination folder.
+        /// </summary>
+        public static string SelectDestinationFolder {
+            get {
+                return ResourceManager.GetString("SelectDestinationFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Select orders folder.
+        /// </summary>
+        public static string SelectOrdersFolder {
+            get {
+                return ResourceManager.GetString("SelectOrdersFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Select product folder.
+        /// </summary>
+        public static string SelectProductFolder {
+            get {
+                return ResourceManager.GetString("SelectProductFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Select projects folder.
+        /// </summary>
+        public static string SelectProjectsFolder {
+            get {
+                return ResourceManager.GetString("SelectProjectsFolder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Short file name.
+        /// </summary>
+        public static string ShortFileName {
+            get {
+                return ResourceManager.GetString("ShortFileName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show forge.
+        /// </summary>
+        public static string ShowForge {
+            get {
+                return ResourceManager.GetString("ShowForge", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show nesting options.
+        /// </summary>
+        public static string ShowNestingOptions {
+            get {
+                return ResourceManager.GetString("ShowNestingOptions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show order processing issues.
+        /// </summary>
+        public static string ShowOrderProcessingIssues {
+            get {
+                return ResourceManager.GetString("ShowOrderProcessingIssues", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show processing dialog.
+        /// </summary>
+        public static string ShowProcessingDialog {
+            get {
+                return ResourceManager.GetString("ShowProcessingDialog", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show product import dialog.
+        /// </summary>
+        public static string ShowProductImportDialog {
+            get {
+                return ResourceManager.GetString("ShowProductImportDialog", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Show theme test window.
+        /// </summary>
+        public static string ShowThemeTestWindow {
+            get {
+                return ResourceManager.GetString("ShowThemeTestWindow", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Some lines were skipped. Import the other products?.
+        /// </summary>
+        public static string SkippedProductsMessage {
+            get {
+                return ResourceManager.GetString("SkippedProductsMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Start with existing.
+        /// </summary>
+        public static string StartWithExisting {
+            get {
+                return ResourceManager.GetString("StartWithExisting", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Tags.
+        /// </summary>
+        public static string Tags {
+            get {
+                return ResourceManager.GetString("Tags", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates angle column description.
+        /// </summary>
+        public static string TemplatesAngleColumnDescription {
+            get {
+                return ResourceManager.GetString("TemplatesAngleColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates angle variable.
+        /// </summary>
+        public static string TemplatesAngleVariable {
+            get {
+                return ResourceManager.GetString("TemplatesAngleVariable", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates angle variables.
+        /// </summary>
+        public static string TemplatesAngleVariables {
+            get {
+                return ResourceManager.GetString("TemplatesAngleVariables", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates length column description.
+        /// </summary>
+        public static string TemplatesLengthColumnDescription {
+            get {
+                return ResourceManager.GetString("TemplatesLengthColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates length variable.
+        /// </summary>
+        public static string TemplatesLengthVariable {
+            get {
+                return ResourceManager.GetString("TemplatesLengthVariable", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates length variables.
+        /// </summary>
+        public static string TemplatesLengthVariables {
+            get {
+                return ResourceManager.GetString("TemplatesLengthVariables", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates text column description.
+        /// </summary>
+        public static string TemplatesTextColumnDescription {
+            get {
+                return ResourceManager.GetString("TemplatesTextColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates text variable.
+        /// </summary>
+        public static string TemplatesTextVariable {
+            get {
+                return ResourceManager.GetString("TemplatesTextVariable", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates text variables.
+        /// </summary>
+        public static string TemplatesTextVariables {
+            get {
+                return ResourceManager.GetString("TemplatesTextVariables", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Templates variable property.
+        /// </summary>
+        public static string TemplatesVariableProperty {
+            get {
+                return ResourceManager.GetString("TemplatesVariableProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Text replacement.
+        /// </summary>
+        public static string TextReplacement {
+            get {
+                return ResourceManager.GetString("TextReplacement", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Text replacement column description.
+        /// </summary>
+        public static string TextReplacementColumnDescription {
+            get {
+                return ResourceManager.GetString("TextReplacementColumnDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Text replacement properties.
+        /// </summary>
+        public static string TextReplacementProperties {
+            get {
+                return ResourceManager.GetString("TextReplacementProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Text replacement property.
+        /// </summary>
+        public static string TextReplacementProperty {
+            get {
+                return ResourceManager.GetString("TextReplacementProperty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Theme.
+        /// </summary>
+        public static string Theme {
+            get {
+                return ResourceManager.GetString("Theme", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Tool tip hide properties.
+        /// </summary>
+        public static string ToolTipHideProperties {
+            get {
+                return ResourceManager.GetString("ToolTipHideProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Tool tip image view.
+        /// </summary>
+        public static string ToolTipImageView {
+            get {
+                return ResourceManager.GetString("ToolTipImageView", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Tool tip show properties.
+        /// </summary>
+        public static string ToolTipShowProperties {
+            get {
+                return ResourceManager.GetString("ToolTipShowProperties", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Tool tip text view.
+        /// </summary>
+        public static string ToolTipTextView {
+            get {
+                return ResourceManager.GetString("ToolTipTextView", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to find issue item.
+        /// </summary>
+        public static string UnableToFindIssueItem {
+            get {
+                return ResourceManager.GetString("UnableToFindIssueItem", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The material {0} was not found..
+        /// </summary>
+        public static string UnableToFindMaterial {
+            get {
+                return ResourceManager.GetString("UnableToFindMaterial", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The nest {0} was not found in the material {1}..
+        /// </summary>
+        public static string UnableToFindNestInMaterial {
+            get {
+                return ResourceManager.GetString("UnableToFindNestInMaterial", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The pattern {0} was not found in the material {1}..
+        /// </summary>
+        public static string UnableToFindPatternInMaterial {
+            get {
+                return ResourceManager.GetString("UnableToFindPatternInMaterial", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The product {0} was not found..
+        /// </summary>
+        public static string UnableToFindProduct {
+            get {
+                return ResourceManager.GetString("UnableToFindProduct", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Unassigned.
+        /// </summary>
+        public static string Unassigned {
+            get {
+                return ResourceManager.GetString("Unassigned", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Valid.
+        /// </summary>
+        public static string Valid {
+            get {
+                return ResourceManager.GetString("Valid", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Value.
+        /// </summary>
+        public static string Value {
+            get {
+                return ResourceManager.GetString("Value", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Must be an angle from 0 to 360 degrees.
+        /// </summary>
+        public static string ValueCriteriaAngle {
+            get {
+                return ResourceManager.GetString("ValueCriteriaAngle", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Cannot be empty.
+        /// </summary>
+        public static string ValueCriteriaCantBeEmpty {
+            get {
+                return ResourceManager.GetString("ValueCriteriaCantBeEmpty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Must be a material ID of the material library.
+        /// </summary>
+        public static string ValueCriteriaMaterialId {
+            get {
+                return ResourceManager.GetString("ValueCriteriaMaterialId", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Must be a nest of the project.
+        /// </summary>
+        public static string ValueCriteriaNest {
+            get {
+                return ResourceManager.GetString("ValueCriteriaNest", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Must be a number.
+        /// </summary>
+        public static string ValueCriteriaNumber {
+            get {
+                return ResourceManager.GetString("ValueCriteriaNumber", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Must be one of the rotation values.
+        /// </summary>
+        public static string ValueCriteriaRotation {
+            get {
+                return ResourceManager.GetString("ValueCriteriaRotation", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to A variable of {0} has another type than the product's variable of the same name..
+        /// </summary>
+        public static string VariableConflictMessage {
+            get {
+                return ResourceManager.GetString("VariableConflictMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to View.
+        /// </summary>
+        public static string View {
+            get {
+                return ResourceManager.GetString("View", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Welcome.
+        /// </summary>
+        public static string Welcome {
+            get {
+                return ResourceManager.GetString("Welcome", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Choose the folders, a column configuration and a destination to start working..
+        /// </summary>
+        public static string WelcomeInstructions {
+            get {
+                return ResourceManager.GetString("WelcomeInstructions", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Workflow is out of sync with the material library..
+        /// </summary>
+        public static string WorkflowOutOfSyncWithMaterialLibrary {
+            get {
+                return ResourceManager.GetString("WorkflowOutOfSyncWithMaterialLibrary", resourceCulture);
+            }
+        }
     }
 }

@@ -24,13 +24,17 @@ namespace Workflow.Security
         public override bool SupportsTrialUsage => true;
         public override bool DisplayActivationButtonsIfUnlocked => true;
         public override bool AllowProductUsageAfterTrial => true;
-        public override byte[] ObfuscationParameters => RightsResources.ObfuscationParameters;
-        public override byte[] PublicUnlockParameters => RightsResources.PublicUnlockParameters;
+        public override byte[] Unlock4ObfuscationParameters => RightsResources.ObfuscationParameters;
+        public override byte[] Unlock4PublicUnlockParameters => RightsResources.PublicUnlockParameters;
+        public override byte[] Unlock5ObfuscationParameters => RightsResources.Unlock5ObfuscationParameters;
+        public override byte[] Unlock5PublicUnlockParameters => RightsResources.Unlock5PublicUnlockParameters;
+        public override byte[] Unlock5PublicSigningParameters => RightsResources.Unlock5PublicSigningParameters;
         public override string UnlockPath => ApplicationContainer.ApplicationPath;
-        public override string Unlock4ProductId => "Workflow";
+        public override string UnlockProductId => "Workflow";
         public override string UpdateProductId => "Workflowv3";
         public override string ApplicationName => "Workflow";
-        public override string WhatIsDisabled => Properties.Resources.RightsWhatIsDisabled;
+        public string WhatIsDisabled => Properties.Resources.RightsWhatIsDisabled;
+        public override IReadOnlyCollection<Quaneren.Security.DisableableFeature> FeaturesDisabledWhenLocked => new[] { new Quaneren.Security.DisableableFeature(WhatIsDisabled, ImageName) };
         public override string ImageName => "App";
         /// <summary>
         /// Only the auto nesting feature is listed; product creation is checked separately through

@@ -60,5 +60,26 @@ namespace Workflow.Security {
                 return ((byte[])(obj));
             }
         }
+        
+        internal static byte[] Unlock5ObfuscationParameters {
+            get {
+                object obj = ResourceManager.GetObject("Unlock5ObfuscationParameters", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] Unlock5PublicSigningParameters {
+            get {
+                object obj = ResourceManager.GetObject("Unlock5PublicSigningParameters", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] Unlock5PublicUnlockParameters {
+            get {
+                object obj = ResourceManager.GetObject("Unlock5PublicUnlockParameters", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
     }
 }

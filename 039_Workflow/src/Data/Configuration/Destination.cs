@@ -115,7 +115,7 @@ namespace Workflow.Data.Configuration
             string imagePath = System.IO.Path.Combine(ApplicationContainer.WorkflowImagePath, imageFileName);
             if (!System.IO.File.Exists(imagePath))
             {
-                return (ImageSource) BindImageExtension.Get(imageFileName, PresetImageWidth, PresetImageHeight);
+                return (ImageSource) BindImageExtension.Get(imageFileName, PresetImageWidth, PresetImageHeight, null);
             }
 
             return new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePath, UriKind.RelativeOrAbsolute));

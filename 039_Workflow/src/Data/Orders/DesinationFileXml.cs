@@ -93,7 +93,7 @@ namespace Workflow.Data.Orders
 		private static DestinationFile Build0001(XElement element,
 			AtomicErrorRecord errorRecord)
 		{
-			return AtomicReader.BuildObject(element, 1, errorRecord);
+			return AtomicReader.BuildObject<DestinationFile>(element, 1, errorRecord);
 		}
 
 		#endregion Object build method

@@ -99,17 +99,17 @@ namespace Workflow.Data.Orders
 		#endregion
 		#region Data and Constants
 		public static readonly AtomicElement<string> NameElement = new AtomicElement<string>(
-			name: "Name",
+			fieldName: "Name",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationXmlConstants.V0001.Name, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
 
 		public static readonly AtomicElement<string> PathElement = new AtomicElement<string>(
-			name: "Path",
+			fieldName: "Path",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationXmlConstants.V0001.Path, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
@@ -119,9 +119,9 @@ namespace Workflow.Data.Orders
 		/// to be read back into it.
 		/// </summary>
 		public static readonly AtomicElement<List<DestinationFile>> DestinationElement = new AtomicElement<List<DestinationFile>>(
-			name: "_destinationFiles",
+			fieldName: "_destinationFiles",
 			defaultValue: new List<DestinationFile>(),
-			versions: new List<AtomicVersion<List<DestinationFile>>>
+			versions: new AtomicVersion<List<DestinationFile>>[]
 			{
 				new AtomicVersion<List<DestinationFile>>( 1, DestinationXmlConstants.V0001.Files, DestinationFileXmlReader.BuildList, DestinationFileXmlBuilder.BuildList )
 			} );

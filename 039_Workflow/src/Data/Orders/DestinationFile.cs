@@ -93,33 +93,33 @@ namespace Workflow.Data.Orders
 		#endregion
 		#region Data and Constants
 		public static readonly AtomicElement<string> DateElement = new AtomicElement<string>(
-			name: "Date",
+			fieldName: "Date",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationFileXmlConstants.V0001.CreationTime, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
 
 		public static readonly AtomicElement<string> FileElement = new AtomicElement<string>(
-			name: "FileName",
+			fieldName: "FileName",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationFileXmlConstants.V0001.FileName, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
 
 		public static readonly AtomicElement<string> MaterialIdElement = new AtomicElement<string>(
-			name: "MaterialId",
+			fieldName: "MaterialId",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationFileXmlConstants.V0001.MaterialId, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
 
 		public static readonly AtomicElement<string> MaterialNameElement = new AtomicElement<string>(
-			name: "MaterialName",
+			fieldName: "MaterialName",
 			defaultValue: "",
-			versions: new List<AtomicVersion<string>>
+			versions: new AtomicVersion<string>[]
 			{
 				new AtomicVersion<string>( 1, DestinationFileXmlConstants.V0001.MaterialName, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs )
 			} );
@@ -129,9 +129,9 @@ namespace Workflow.Data.Orders
 		/// into it.
 		/// </summary>
 		public static readonly AtomicElement<List<DestinationProduct>> ProductsElement = new AtomicElement<List<DestinationProduct>>(
-			name: "_destinationProducts",
+			fieldName: "_destinationProducts",
 			defaultValue: new List<DestinationProduct>(),
-			versions: new List<AtomicVersion<List<DestinationProduct>>>
+			versions: new AtomicVersion<List<DestinationProduct>>[]
 			{
 				new AtomicVersion<List<DestinationProduct>>( 1, DestinationFileXmlConstants.V0001.Products, DestinationProductXmlReader.BuildList, DestinationProductXmlBuilder.BuildList )
 			} );

@@ -16,6 +16,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Orders
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Each AtomicElement below names a member by string ("ProductName", "PatternNamesString");
     /// renaming that member without changing the string breaks reading and writing this class, so

@@ -93,7 +93,7 @@ namespace Workflow.Data.Orders
 		private static DestinationProduct Build0001(XElement element,
 			AtomicErrorRecord errorRecord)
 		{
-			return AtomicReader.BuildObject(element, 1, errorRecord);
+			return AtomicReader.BuildObject<DestinationProduct>(element, 1, errorRecord);
 		}
 
 		#endregion Object build method

@@ -91,7 +91,7 @@ namespace Workflow.Data.Orders
 		private static Destination Build0001(XElement element,
 			AtomicErrorRecord errorRecord)
 		{
-			return AtomicReader.BuildObject(element, 1, errorRecord);
+			return AtomicReader.BuildObject<Destination>(element, 1, errorRecord);
 		}
 
 		#endregion Object build method

@@ -27,6 +27,9 @@ namespace Workflow.Data.Orders
 			public static readonly XName OrderIds = XName.Get( "OrderIds" );
 			public static readonly XName ProductIds = XName.Get( "ProductIds" );
 			public static readonly XName MaterialIds = XName.Get( "MaterialIds" );
+			public static readonly XName FilePath = XName.Get( "FilePath" );
+			public static readonly XName DateTime = XName.Get( "DateTime" );
+			public static readonly XName Orders = XName.Get( "Orders" );
 		}
 
 		#endregion

@@ -24,7 +24,7 @@ namespace Workflow.Data.Orders
             new AtomicVersion<string>
             (
                 1,
-                OrderProductMaterialXmlConstants.V0001.Id,
+                OrderProductMaterialXmlConstants.V0001.IdElement,
                 AtomicReader.ReadAsString,
                 AtomicBuilder.BuildAsIs
             )
@@ -73,7 +73,7 @@ namespace Workflow.Data.Orders
             new AtomicVersion<string>
             (
                 1,
-                OrderProductXmlConstants.V0001.Id,
+                OrderProductXmlConstants.V0001.IdElement,
                 AtomicReader.ReadAsString,
                 AtomicBuilder.BuildAsIs
             )
@@ -171,7 +171,7 @@ namespace Workflow.Data.Orders
             new AtomicVersion<string>
             (
                 1,
-                OrderXmlConstants.V0001.OrderID,
+                OrderXmlConstants.V0001.IdElement,
                 AtomicReader.ReadAsString,
                 AtomicBuilder.BuildAsIs
             )
@@ -184,7 +184,7 @@ namespace Workflow.Data.Orders
             new AtomicVersion<List<OrderProduct>>
             (
                 1,
-                OrderXmlConstants.V0001.Products,
+                OrderXmlConstants.V0001.ProductsElement,
                 OrderProductXmlReader.BuildList,
                 OrderProductXmlBuilder.BuildList
             )

@@ -25,6 +25,7 @@ namespace Workflow.Data.Orders
 		{
 			public static readonly XName IdElement = XName.Get( "Id" );
 			public static readonly XName MaterialMappingElement = XName.Get( "MaterialMapping" );
+			public static readonly XName Name = XName.Get( "Name" );
 		}
 
 		#endregion

@@ -24,6 +24,9 @@ namespace Workflow.Data.Orders
 		public static class V0001
 		{
 			public static readonly XName IdElement = XName.Get( "Id" );
+			public static readonly XName Name = XName.Get( "Name" );
+			public static readonly XName Quantity = XName.Get( "Quantity" );
+			public static readonly XName Materials = XName.Get( "Materials" );
 		}
 
 		#endregion

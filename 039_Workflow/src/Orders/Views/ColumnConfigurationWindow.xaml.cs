@@ -13,5 +13,10 @@ namespace Workflow.Orders.Views
             // used.
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

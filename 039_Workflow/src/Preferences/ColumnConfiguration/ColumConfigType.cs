@@ -4,6 +4,8 @@ using Workflow.Properties;
 
 namespace Workflow.Preferences.ColumnConfiguration
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Base for underlying ColumnConfiguration types.
     /// </summary>

@@ -13,5 +13,10 @@ namespace Workflow.Preferences.ColumnConfiguration
         {
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -189,7 +189,8 @@ namespace Workflow.Preferences.ColumnConfiguration
                 return (ImageSource)BindImageExtension.Get(
                     this.IsValidColumnConfiguration ? "Checkmark" : "Warning",
                     16,
-                    16);
+                    16,
+                    null);
             }
         }
 

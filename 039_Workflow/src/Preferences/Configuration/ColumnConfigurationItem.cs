@@ -11,6 +11,8 @@ using Workflow.Properties;
 
 namespace Workflow.Preferences.Configuration
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Editable row for one column layout; edits and removal are handed to the parent.
     /// </summary>

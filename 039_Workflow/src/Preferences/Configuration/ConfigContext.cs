@@ -23,6 +23,8 @@ using Workflow.Properties;
 
 namespace Workflow.Preferences.Configuration
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Kept out of renaming because the settings view binds to these members by name.
     /// </summary>

@@ -16,6 +16,8 @@ using Workflow.Preferences.Configuration.Interfaces;
 
 namespace Workflow.Preferences.Configuration
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Kept out of renaming because the view binds to these members by name.
     /// </summary>

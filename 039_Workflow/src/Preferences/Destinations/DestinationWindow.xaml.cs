@@ -18,5 +18,10 @@ namespace Workflow.Preferences.Destinations
         {
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

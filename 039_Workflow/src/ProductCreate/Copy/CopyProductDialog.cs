@@ -7,6 +7,8 @@ using Workflow.Utilities;
 
 namespace Workflow.ProductCreate.Copy
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     public class CopyProductDialog : ObservableObject
     {
         private readonly Config _currentConfig;

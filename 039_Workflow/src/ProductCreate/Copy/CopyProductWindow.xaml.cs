@@ -10,5 +10,10 @@ namespace Workflow.ProductCreate.Copy
         {
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -15,6 +15,8 @@ using Workflow.Utilities;
 
 namespace Workflow.ProductCreate.Import
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     public static class ProductImport
     {
         public const string ProductIdColumnHeader = "ProductID";

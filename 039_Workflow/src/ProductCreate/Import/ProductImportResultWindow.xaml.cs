@@ -11,5 +11,10 @@ namespace Workflow.ProductCreate.Import
         {
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

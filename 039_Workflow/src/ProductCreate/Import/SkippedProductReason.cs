@@ -3,6 +3,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductCreate.Import
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     public class SkippedProductReason
     {
         public SkippedProductReason(int lineNumber, LineErrorType type)

@@ -7,6 +7,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductCreate.Properties
 {
+	using Resources = global::Workflow.Properties.Resources;
+
 	/// <summary>
 	/// The rotation of the first copy of a pattern, in degrees.
 	/// </summary>

@@ -6,6 +6,8 @@ using Workflow.Properties;
 
 namespace Workflow.ProductCreate.Properties
 {
+	using Resources = global::Workflow.Properties.Resources;
+
 	[Obfuscation(Exclude = true)]
 	public sealed class PatternRotationProperty : PatternProperty
 	{

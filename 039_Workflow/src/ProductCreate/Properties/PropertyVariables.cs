@@ -12,6 +12,8 @@ using Workflow.Utilities;
 
 namespace Workflow.ProductCreate.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class TemplatesStringVariableProperty : TemplatesVariableProperty
     {

@@ -7,6 +7,8 @@ using Quaneren.Presentation.Core.Properties;
 
 namespace Workflow.ProductPackaging.Nesting
 {
+    using Resources = global::Quaneren.Presentation.Core.Properties.Resources;
+
     /// <summary>
     /// Holds the alignment layer and direction chosen for one material's nesting.
     /// </summary>

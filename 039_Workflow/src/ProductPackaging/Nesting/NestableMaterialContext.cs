@@ -15,6 +15,8 @@ using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Workflow.ProductPackaging.Nesting
 {
+    using Resources = global::Quaneren.Nesting.Properties.Resources;
+
     /// <summary>
     /// Editable nesting options for one material roll, seeded from the roll size and the saved
     /// alignment settings.

@@ -4,6 +4,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Base for properties that are shown under the material property nickname.
     /// </summary>

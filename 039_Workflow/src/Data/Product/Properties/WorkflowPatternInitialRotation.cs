@@ -5,6 +5,8 @@ using Workflow.Utilities;
 
 namespace Workflow.Data.Product.Properties
 {
+	using Resources = global::Workflow.Properties.Resources;
+
 	/// <summary>
 	/// Rotation property serialized with the PS8 property element names.
 	/// </summary>

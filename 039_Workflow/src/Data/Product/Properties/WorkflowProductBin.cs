@@ -3,6 +3,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Bin identifier column of the order CSV. It is required, locked, and always read from the
     /// order through WorkflowRequiredProductProperty.
@@ -16,45 +18,45 @@ namespace Workflow.Data.Product.Properties
         /// The XML element to store the <see cref="WorkflowProductBin.Column"/>.
         /// </summary>
         public static readonly AtomicElement<string> ColumnElement = new AtomicElement<string>(
-            name: "_column",
+            fieldName: "_column",
             defaultValue: "",
             versions: new AtomicVersion<string>[]
             {
                 new AtomicVersion<string>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.Column,
-                    read: AtomicReader.ReadAsString,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsString,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
         /// The XML element to store the <see cref="WorkflowProductBin.Value"/>.
         /// </summary>
         public static readonly AtomicElement<string> ValueElement = new AtomicElement<string>(
-            name: "_value",
+            fieldName: "_value",
             defaultValue: "",
             versions: new AtomicVersion<string>[]
             {
                 new AtomicVersion<string>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.Value,
-                    read: AtomicReader.ReadAsString,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsString,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
         /// The XML element to store the <see cref="WorkflowProductBin.ReadFromOrder"/>.
         /// </summary>
         public static readonly AtomicElement<bool> ReadFromOrderElement = new AtomicElement<bool>(
-            name: "_readFromOrder",
+            fieldName: "_readFromOrder",
             defaultValue: true,
             versions: new AtomicVersion<bool>[]
             {
                 new AtomicVersion<bool>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.ReadFromOrder,
-                    read: AtomicReader.ReadAsBoolean,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsBoolean,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         #endregion

@@ -43,7 +43,7 @@ namespace Workflow.Data.Product.Properties
 		private static WorkflowProductQuantity Build0001(XElement element,
 			Quaneren.Core.Serialization.AtomicErrorRecord errorRecord)
 		{
-			return Quaneren.Core.Serialization.AtomicReader.BuildObject(element, 1, errorRecord);
+			return Quaneren.Core.Serialization.AtomicReader.BuildObject<WorkflowProductQuantity>(element, 1, errorRecord);
 		}
 
 		#endregion Object build method

@@ -3,6 +3,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// A named template variable whose value comes from a CSV column. It is not locked, and its
     /// ValueType tells how the value is meant.
@@ -16,60 +18,60 @@ namespace Workflow.Data.Product.Properties
         /// The XML element to store the <see cref="WorkflowProductTemplatesVariable.Name"/>.
         /// </summary>
         public static readonly AtomicElement<string> NameElement = new AtomicElement<string>(
-            name: "_name",
+            fieldName: "_name",
             defaultValue: "",
             versions: new AtomicVersion<string>[]
             {
                 new AtomicVersion<string>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.Name,
-                    read: AtomicReader.ReadAsString,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsString,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
         /// The XML element to store the <see cref="WorkflowProductTemplatesVariable.Column"/>.
         /// </summary>
         public static readonly AtomicElement<string> ColumnElement = new AtomicElement<string>(
-            name: "_column",
+            fieldName: "_column",
             defaultValue: "",
             versions: new AtomicVersion<string>[]
             {
                 new AtomicVersion<string>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.Column,
-                    read: AtomicReader.ReadAsString,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsString,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
         /// The XML element to store the <see cref="WorkflowProductTemplatesVariable.Value"/>.
         /// </summary>
         public static readonly AtomicElement<string> ValueElement = new AtomicElement<string>(
-            name: "_value",
+            fieldName: "_value",
             defaultValue: "",
             versions: new AtomicVersion<string>[]
             {
                 new AtomicVersion<string>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.Value,
-                    read: AtomicReader.ReadAsString,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsString,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
         /// The XML element to store the <see cref="WorkflowProductTemplatesVariable.ReadFromOrder"/>.
         /// </summary>
         public static readonly AtomicElement<bool> ReadFromOrderElement = new AtomicElement<bool>(
-            name: "_readFromOrder",
+            fieldName: "_readFromOrder",
             defaultValue: true,
             versions: new AtomicVersion<bool>[]
             {
                 new AtomicVersion<bool>(
                     version: 1,
                     name: WorkflowPS8PropertyXmlConstants.V0001.ReadFromOrder,
-                    read: AtomicReader.ReadAsBoolean,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsBoolean,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         /// <summary>
@@ -81,15 +83,15 @@ namespace Workflow.Data.Product.Properties
         /// The XML element to store the <see cref="WorkflowProductTemplatesVariable.ValueType"/>.
         /// </summary>
         public static readonly AtomicElement<WorkflowTemplatesVariableType> ValueTypeElement = new AtomicElement<WorkflowTemplatesVariableType>(
-            name: "_valueType",
+            fieldName: "_valueType",
             defaultValue: ValueTypeDefault,
             versions: new AtomicVersion<WorkflowTemplatesVariableType>[]
             {
                 new AtomicVersion<WorkflowTemplatesVariableType>(
                     version: 1,
                     name: WorkflowProductTemplatesVariableXml.Constants.V0001.ValueType,
-                    read: AtomicReader.ReadAsEnum<WorkflowTemplatesVariableType>,
-                    build: AtomicBuilder.BuildAsIs)
+                    valueConverter: AtomicReader.ReadAsEnum<WorkflowTemplatesVariableType>,
+                    objectConverter: AtomicBuilder.BuildAsIs)
             });
 
         #endregion

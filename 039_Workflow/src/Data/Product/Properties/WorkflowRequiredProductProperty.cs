@@ -2,6 +2,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Base type for required property as part of the product identifier.
     /// </summary>

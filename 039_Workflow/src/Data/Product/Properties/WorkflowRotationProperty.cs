@@ -2,6 +2,8 @@ using Workflow.Properties;
 
 namespace Workflow.Data.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     /// <summary>
     /// Base type for rotation properties. Subclasses cannot unlock it, because Locked is sealed.
     /// </summary>

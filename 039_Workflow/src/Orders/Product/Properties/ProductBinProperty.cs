@@ -8,6 +8,8 @@ using Workflow.Properties;
 
 namespace Workflow.Orders.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class ProductBinProperty : Property
     {

@@ -7,6 +7,8 @@ using Workflow.Properties;
 
 namespace Workflow.Orders.Product.Properties
 {
+    using Resources = global::Workflow.Properties.Resources;
+
     [Obfuscation(Exclude = true)]
     public class ProductTemplatesLengthVariableProperty : TemplatesProperty
     {
