@@ -18,6 +18,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 
 using GalaSoft.MvvmLight.CommandWpf;
+using Window = System.Windows.Window;
 
 namespace Quaneren.Plotting.UI.PlotterProperties
 {
@@ -375,7 +376,7 @@ namespace Quaneren.Plotting.UI.PlotterProperties
 			CallabexDiscoveryWizard.ShowDeviceStatus(
 				foundWindow,
 				Plotter.MachineInfo.ProjectorIpAddress,
-				CallabexDiscoveryConstants.DiscoveryDeviceType.Projector,
+				CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexProjector,
 				null);
 		}
 

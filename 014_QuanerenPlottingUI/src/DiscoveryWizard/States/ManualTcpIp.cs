@@ -43,7 +43,7 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
 
             if (connectionInfo != null) {
                 this.Name = connectionInfo.Name;
-                if (connectionInfo.PlotterType != QuanerenPlotterType.Default)
+                if (connectionInfo.PlotterType != QuanerenPlotterType.Unknown)
                     this.Type = connectionInfo.PlotterTypeName;
 
                 var tcpEndpoint = connectionInfo.ChannelInfo as TcpIPChannelInfo;
@@ -155,7 +155,7 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
                 // An unknown port is resolved inside the ping callback, so the Callabex probe only
                 // runs for hosts that answered the ping.
                 if (tcpPort == -1) {
-                    var callabex = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(address, CallabexDiscoveryConstants.DiscoveryDeviceType.Conductix);
+                    var callabex = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(address, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController);
 
                     if (callabex != null) {
                         kinematixSerialNumber = callabex.SerialNumber;
@@ -165,7 +165,7 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
                         tcpPort = 23;
                     }
                 }
-                var task = QueryMachineInfoTask.Create(new TcpIPChannelInfo(address, tcpPort), silent: false);
+                var task = QueryMachineInfoTask.Create(new TcpIPChannelInfo(address, tcpPort), queryToolOffsets: false);
                 if (onCompleted != null) {
                     // The callback runs on a task continuation thread, not the UI thread; t.Result
                     // is read there.
@@ -314,13 +314,13 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
                         }
 
                         if (!this.HasSelectedPlotter()) {
-                            var type = QuanerenPlotterType.Default;
+                            var type = QuanerenPlotterType.Unknown;
                             // The product name is tried first; the reported PlotterType is the
-                            // fallback when the name maps to Default.
+                            // fallback when the name maps to Unknown.
                             if (!string.IsNullOrEmpty(q.QueryResult.ProductName)) {
                                 type = QuanerenPlotterTypeSupport.GetPlotterTypeFromString(q.QueryResult.ProductName);
                             }
-                            if (type == QuanerenPlotterType.Default) {
+                            if (type == QuanerenPlotterType.Unknown) {
                                 type = q.QueryResult.PlotterType;
                             }
                             this.Type = QuanerenPlotterTypeSupport.GetName(type);
@@ -373,7 +373,7 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
             // When Verify never resolved a port, the same probe as TestConnection runs here,
             // synchronously.
             if (this._port == -1) {
-                var callabex = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(this._address, CallabexDiscoveryConstants.DiscoveryDeviceType.Conductix);
+                var callabex = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexTableController>(this._address, CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexTableController);
 
                 if (callabex != null) {
                     this._port = 9023;
@@ -382,14 +382,14 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
                 }
                 else {
                     this._port = 23;
-                    quanerenController = QuanerenController.Conveyor;
+                    quanerenController = QuanerenController.NotKinematix;
                 }
             }
             else if (this._port == 9023) {
                 quanerenController = QuanerenController.Kinematix;
             }
             else {
-                quanerenController = QuanerenController.Conveyor;
+                quanerenController = QuanerenController.NotKinematix;
             }
 
             var plotterType = QuanerenPlotterTypeSupport.GetPlotterTypeFromString(this.Type);

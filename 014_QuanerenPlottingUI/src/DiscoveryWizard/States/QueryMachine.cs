@@ -230,7 +230,7 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States
 
             // A plain network type means the plotter is not yet identified, so it goes to
             // UnknownNetworkPlotter.
-            if (plotterType == QuanerenPlotterType.Network) {
+            if (plotterType == QuanerenPlotterType.Unknown) {
                 StateManager.GoToState<UnknownNetworkPlotter>();
             } else {
                 StateManager.GoToState<FinishNetwork>();
