@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.Presentation.Project.Features
@@ -11,6 +12,15 @@ namespace Quaneren.Presentation.Project.Features
         public ModifyRegisterMarkersWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// OK closes the dialog with a true result, which ShowDialog passes on as the choice to
+        /// apply the new size.
+        /// </summary>
+        private void OkButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

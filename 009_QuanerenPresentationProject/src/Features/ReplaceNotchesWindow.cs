@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.Presentation.Project.Features
@@ -10,6 +11,14 @@ namespace Quaneren.Presentation.Project.Features
         public ReplaceNotchesWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// OK closes the dialog with a true result, so ReplaceNotchesDialog reads the new notches.
+        /// </summary>
+        private void OkButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }
