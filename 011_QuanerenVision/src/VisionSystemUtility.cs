@@ -117,10 +117,10 @@ namespace Quaneren.Vision
 
             // Lighter or darker pictures fall back to a normal picture on boards without those
             // commands, after a warning rather than a failure.
-            if (pictureType != PictureType.Normal && !visionBoard.SupportsLighterAndDarkerCmds)
+            if (pictureType != PictureType.NormalPicture && !visionBoard.SupportsLighterAndDarkerCmds)
             {
                 UniformMessageBox.ShowWarning(ownerWindow, Common.UI.Properties.Resources.LighterDarkerNotSupported, MessageBoxButton.OK);
-                pictureType = PictureType.Normal;
+                pictureType = PictureType.NormalPicture;
             }        
 
             try
@@ -129,12 +129,12 @@ namespace Quaneren.Vision
                 // must be filled first, plus 5 for a light or dark picture, so at most 19.
                 var timeout = backFillColor.HasValue ? 14 : 10;
                 var activityText = Common.UI.Properties.Resources.TakingAPicture;
-                if (pictureType == PictureType.Dark)
+                if (pictureType == PictureType.DarkerPicture)
                 {
                     timeout += 5;
                     activityText = Common.UI.Properties.Resources.TakingADarkerPicture;
                 }
-                else if (pictureType == PictureType.Light)
+                else if (pictureType == PictureType.LighterPicture)
                 {
                     timeout += 5;
                     activityText = Common.UI.Properties.Resources.TakingALighterPicture;
@@ -455,7 +455,7 @@ namespace Quaneren.Vision
 
             // The discovered record is replaced by a reachable device; a null result or a cancel
             // ends with a connection error and no files are added.
-            discoveredDevice = discoveredDevice.FindCallabexDevice<CallabexUdpDevice>(cts?.Token);
+            discoveredDevice = CallabexDiscoveryHelpers.FindCallabexDevice<CallabexUdpDevice>(discoveredDevice, cts?.Token);
             if (discoveredDevice == null || (cts != null && cts.IsCancellationRequested))
             {
                 writer.WriteLine();
