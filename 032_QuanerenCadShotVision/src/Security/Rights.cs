@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Quaneren.CadShotVision.Composition;
 using Quaneren.CadShotVision.Settings;
 using Quaneren.Common.UI.Updates;
@@ -124,9 +125,17 @@ namespace Quaneren.CadShotVision.Security
         /// <summary>
         /// Indicates what will be disabled if security is not unlocked.
         /// </summary>
-        public override string WhatIsDisabled
+        public string WhatIsDisabled
         {
             get { return "file creation"; }
+        }
+
+        /// <summary>
+        /// File creation, the one feature withheld while locked, as the unlock dialog lists it.
+        /// </summary>
+        public override IReadOnlyCollection<DisableableFeature> FeaturesDisabledWhenLocked
+        {
+            get { return new[] { new DisableableFeature(WhatIsDisabled, ImageName) }; }
         }
 
         /// <summary>

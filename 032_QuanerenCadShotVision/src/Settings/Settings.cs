@@ -221,9 +221,9 @@ namespace Quaneren.CadShotVision.Settings
     /// A change of length units alters the text of many displayed values, so every binding is
     /// refreshed.
     /// </summary>
-    protected override void OnLengthUnitsChanged()
+    protected override void OnLengthUnitsChanged(LengthUnits oldUnits, LengthUnits newUnits)
     {
-      base.OnLengthUnitsChanged();
+      base.OnLengthUnitsChanged(oldUnits, newUnits);
 
       RaisePropertyChanged("");
     }
@@ -240,6 +240,14 @@ namespace Quaneren.CadShotVision.Settings
     public IEditorSettings EditorSettings => null;
     public IEditorSettings PatternEditorSettings => null;
     public IPlottingSettings PlottingSettings => null;
+    public IPrintedGraphicsSettings PrintedGraphicsSettings => null;
+
+    /// <summary>
+    /// The editor's own zoom defaults; these settings are not stored, so they never change.
+    /// </summary>
+    public float ZoomFactor => 1.5f;
+    public bool InvertZoomDirection => false;
+    public event EventHandler SettingsChanged;
 
     #endregion
 
@@ -727,7 +735,7 @@ namespace Quaneren.CadShotVision.Settings
     /// Subscriptions through the interface attach to the base class event, so both routes receive
     /// the same notifications.
     /// </summary>
-    event EventHandler IPresentationUnitSettings.LengthUnitsChanged
+    event EventHandler<LengthUnitsChangedEventArgs> IPresentationUnitSettings.LengthUnitsChanged
     {
       add => base.LengthUnitsChanged += value;
       remove => base.LengthUnitsChanged -= value;
