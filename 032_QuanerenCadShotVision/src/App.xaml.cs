@@ -23,6 +23,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.ThemeEditor;
+using Quaneren.Presentation.Core.Themes;
 using GalaSoft.MvvmLight.Threading;
 using Unity;
 using static Quaneren.CadShotVision.IO.CallabexDiscoveryUtilities;
@@ -103,7 +104,9 @@ namespace Quaneren.CadShotVision
         public static string PatternSmithPath => _patternSmithPath ??
             (_patternSmithPath = FileUtilities.FindPatternSmithExe());
 
-        public ISettingsBase Settings => CadShotVision.Settings.Settings.Default;
+        public IThemeSettings Settings => CadShotVision.Settings.Settings.Default;
+
+        public string ThemeAssemblyName => "CadShotVision";
 
         
 

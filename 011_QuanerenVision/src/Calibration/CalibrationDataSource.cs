@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Syravik.VisionSystemTransforms;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Plotting.Plotters;
 using Quaneren.Vision.Settings;
@@ -59,10 +58,10 @@ namespace Quaneren.Vision.Calibration
         public string CurrentCalibrationFilePath =>
             HasMultipleDevices
                 ? VisionCalibrationManager.GetMultiDeviceCalibrationFileName(
-                    calibrationFileFolder: CalibrationSettings.CalibrationFileFolder, 
+                    calibrationFolder: CalibrationSettings.CalibrationFileFolder, 
                     device: CurrentDevice.Device)
                 : VisionCalibrationManager.GetSingleDeviceCalibrationFileName(
-                    calibrationFileFolder: CalibrationSettings.CalibrationFileFolder);
+                    calibrationFolder: CalibrationSettings.CalibrationFileFolder);
 
         public string AppDataDir { get; }
 

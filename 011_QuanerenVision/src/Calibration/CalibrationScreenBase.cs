@@ -3,6 +3,7 @@ using System.Windows.Media;
 using Quaneren.Common.UI.WizardFramework;
 using Quaneren.Common.UI.Properties;
 using Quaneren.Core.IO;
+using Quaneren.Vision.Calibration.Screens;
 
 namespace Quaneren.Vision.Calibration
 {

@@ -13,6 +13,7 @@ using Quaneren.Core.Logging;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Vision.Settings;
+using LengthConverter = Quaneren.Core.LengthConverter;
 
 namespace Quaneren.Vision.Calibration
 {

@@ -2,7 +2,6 @@ using Quaneren.Common.UI;
 using Quaneren.Common.UI.Properties;
 using Quaneren.Common.UI.WizardFramework;
 using Quaneren.Common.UI.WizardFramework.Navigation;
-using Quaneren.Common.UI.WizardFramework.Screens;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Vision.Calibration.Screens;
 

@@ -1,11 +1,8 @@
 using Quaneren.Common.UI.About;
 using Quaneren.CadShotVision.Security;
-using Quaneren.CadShotVision.Report;
 using Quaneren.Presentation.Core;
 using Quaneren.Common.UI.Security;
 using Quaneren.Core;
-using Quaneren.Presentation.Core.DisplayData;
-using Quaneren.Presentation.Core.RibbonInterface.StatusBarInterface;
 
 namespace Quaneren.CadShotVision.Help
 {

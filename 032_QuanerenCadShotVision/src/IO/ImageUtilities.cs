@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using Quaneren.CadShotVision.Common;
 using Quaneren.CadShotVision.Settings;
 using Quaneren.Core.IO;
 using WIA;

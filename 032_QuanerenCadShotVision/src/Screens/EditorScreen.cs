@@ -18,7 +18,7 @@ using Quaneren.CadShotVision.Presentation.Perimeter;
 using Quaneren.CadShotVision.Presentation.Ribbon;
 using Quaneren.CadShotVision.Presentation.States;
 using Quaneren.CadShotVision.Properties;
-using Quaneren.CadShotVision.Security.Rights;
+using Quaneren.CadShotVision.Security;
 using Quaneren.CadShotVision.Settings;
 using Quaneren.CadShotVision.Tools.ColorPicking;
 using Quaneren.CadShotVision.Tools.Painting;

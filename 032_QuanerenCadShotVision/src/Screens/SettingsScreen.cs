@@ -4,7 +4,6 @@ using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Presentation.Core.SelectFolder;
 using Quaneren.Vision.Calibration;
 using Quaneren.CadShotVision.Composition;
-using Quaneren.CadShotVision.Data.Css;
 using Quaneren.CadShotVision.IO;
 using Quaneren.CadShotVision.Properties;
 using Quaneren.CadShotVision.Settings;

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.Extensions;
 
 namespace Quaneren.CadShotVision.Settings
 {

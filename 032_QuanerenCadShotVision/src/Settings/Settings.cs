@@ -14,6 +14,7 @@ using Quaneren.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
+using Quaneren.Presentation.Core.Themes;
 using Quaneren.CadShotVision.Composition;
 using Quaneren.CadShotVision.IO;
 using Quaneren.CadShotVision.Tools.Painting;
@@ -28,7 +29,7 @@ namespace Quaneren.CadShotVision.Settings
   /// is described by a static AtomicElement further down, next to its default.
   /// </summary>
   [AtomicInstance]
-  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings
+  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings, IThemeSettings
   {
     #region Constants
 

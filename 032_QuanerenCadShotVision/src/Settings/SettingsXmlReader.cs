@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Quaneren.Core.Serialization;
-using Quaneren.CadShotVision.ViewModel;
 
 namespace Quaneren.CadShotVision.Settings
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Syravik.VisionSystemTransforms;
 using Quaneren.Common.UI;
 using Quaneren.Common.UI.Properties;
 using Quaneren.Core;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Syravik.VisionSystemTransforms;
 using Quaneren.Common.UI.Progress;
 using Quaneren.Common.UI.Properties;
 using Quaneren.Core;
@@ -45,7 +44,7 @@ namespace Quaneren.Vision.Calibration.Screens
             {
                 var imagePath = GetTemporaryDeviceImagePath(device);
                 // A failed picture leaves the image empty, and the device stays in the list.
-                if (VisionSystemUtility.TryTakePicture(WizardWindow, device.Device, imagePath, PictureType.Main))
+                if (VisionSystemUtility.TryTakePicture(WizardWindow, device.Device, imagePath, PictureType.NormalPicture))
                     device.DeviceReorderingImageSource = ImageExtensions.LoadAsImage(imagePath).Image;
             }
         }
@@ -101,11 +100,11 @@ namespace Quaneren.Vision.Calibration.Screens
         }
 
         // ReSharper disable UnusedMember.Global
-        public ReorderingDirection DeviceReorderingDirection => DevicesStackedVertically ? ReorderingDirection.TopToBottom : ReorderingDirection.LeftToRight;
+        public ReorderingDirection DeviceReorderingDirection => DevicesStackedVertically ? ReorderingDirection.Vertical : ReorderingDirection.Horizontal;
 
         public Orientation DeviceReorderingOrientation => DevicesStackedVertically ? Orientation.Vertical : Orientation.Horizontal;
 
-        public DragAxis DeviceReorderingDragAxis => DevicesStackedVertically ? DragAxis.Y : DragAxis.X;
+        public DragAxis DeviceReorderingDragAxis => DevicesStackedVertically ? DragAxis.AllowY : DragAxis.AllowX;
         // ReSharper restore UnusedMember.Global
 
         private string GetTemporaryDeviceImagePath(CalibratingDevice device)

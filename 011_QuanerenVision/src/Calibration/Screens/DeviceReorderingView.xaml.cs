@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Quaneren.Common.UI.DragDrop;
 
 namespace Quaneren.Vision.Calibration.Screens
 {

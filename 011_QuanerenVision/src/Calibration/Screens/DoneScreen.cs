@@ -9,9 +9,8 @@ using System.Threading;
 using Quaneren.Common.UI.Progress;
 using Quaneren.Common.UI.Properties;
 using Quaneren.Common.UI.WizardFramework;
-using Quaneren.Core.Collections;
 using Quaneren.Presentation.Core.MarkupExtensions;
-using Quaneren.IO;
+using Quaneren.Plotting.Drivers;
 using Quaneren.Presentation.Core.Data;
 
 namespace Quaneren.Vision.Calibration.Screens

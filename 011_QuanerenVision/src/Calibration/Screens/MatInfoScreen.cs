@@ -1,7 +1,6 @@
 using Quaneren.Common.UI.WizardFramework;
 using Quaneren.Core;
 using Quaneren.Core.CallabexDiscovery;
-using Quaneren.Vision.Filters;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Windows;
@@ -11,9 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Quaneren.Common.UI;
-using page = Quaneren.Vision.Calibration.Pages;
 using Quaneren.Common.UI.Progress;
-using Quaneren.Common.Utility;
 using System.Threading;
 using Quaneren.Presentation.Core;
 using LengthConverter = Quaneren.Core.LengthConverter;
@@ -225,7 +222,7 @@ namespace Quaneren.Vision.Calibration.Screens
         {
             get
             {
-                return new[] { LengthUnits.Native, LengthUnits.Millimeters };
+                return new[] { LengthUnits.Inches, LengthUnits.Millimeters };
             }
         }
 
@@ -357,7 +354,7 @@ namespace Quaneren.Vision.Calibration.Screens
                 }
                 // Loading ignores errors, so a missing resource gives whatever image LoadAsImage
                 // returns on failure instead of an exception.
-                return imagePath.LoadAsImage(ignoreErrors: true).Image;
+                return imagePath.LoadAsImage().Image;
             }
         }
 

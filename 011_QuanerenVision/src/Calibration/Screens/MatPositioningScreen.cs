@@ -27,7 +27,7 @@ namespace Quaneren.Vision.Calibration.Screens
         private RelayCommand _retakeImageCommand;
         public MatPositioningScreen(CalibrationDataSource dataSource) : base(dataSource)
         {
-            TryRetakeImage(PictureType.NormalExposure);
+            TryRetakeImage(PictureType.NormalPicture);
         }
 
         public override object View
@@ -109,7 +109,7 @@ namespace Quaneren.Vision.Calibration.Screens
 
         private void TakeLighterImage()
         {
-            TryRetakeImage(PictureType.LighterExposure);
+            TryRetakeImage(PictureType.LighterPicture);
         }
         
         public RelayCommand TakeDarkerImageCommand
@@ -119,7 +119,7 @@ namespace Quaneren.Vision.Calibration.Screens
 
         private void TakeDarkerImage()
         {
-            TryRetakeImage(PictureType.DarkerExposure);
+            TryRetakeImage(PictureType.DarkerPicture);
         }
 
         public RelayCommand RetakeImageCommand
@@ -129,7 +129,7 @@ namespace Quaneren.Vision.Calibration.Screens
 
         private void TakeImage()
         {
-            TryRetakeImage(PictureType.NormalExposure);
+            TryRetakeImage(PictureType.NormalPicture);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Quaneren.Vision.Calibration.Screens
             // The image cache is bypassed because each capture is written to the same path. A
             // cached bitmap would otherwise show the old picture.
             return DataSource.CalibrationSettings.CalibrationImagePath
-                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache, ignoreErrors: true).Image;
+                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache).Image;
         }
 
     }

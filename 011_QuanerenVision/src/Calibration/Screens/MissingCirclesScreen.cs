@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using page = Quaneren.Vision.Calibration.Pages;
 using System.Windows.Controls;
 using Quaneren.Common.UI;
 using Quaneren.Core;
@@ -61,7 +60,7 @@ namespace Quaneren.Vision.Calibration.Screens
                 // The image cache is bypassed so a new error image at the same path is shown
                 // rather than a stale one.
                 return DataSource.CalibrationSettings.MissingCirclesImagePath
-                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache, ignoreErrors: true).Image;
+                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache).Image;
             }
         }
     }

@@ -1,12 +1,10 @@
 using Quaneren.Common.UI.CallabexDiscovery;
 using Quaneren.Common.UI.CallabexDiscovery.Screens;
-using Quaneren.Common.Utility;
 using Quaneren.Common.UI;
 using Quaneren.Core.CallabexDiscovery;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using page = Quaneren.Vision.Calibration.Pages;
 using Quaneren.Common.UI.WizardFramework;
 using Quaneren.Core;
 using System.Windows.Media;
