@@ -14,6 +14,7 @@ using Quaneren.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
+using Quaneren.Presentation.Core.Themes;
 using Quaneren.CadShotVision.Composition;
 using Quaneren.CadShotVision.IO;
 using Quaneren.CadShotVision.Tools.Painting;
@@ -28,7 +29,7 @@ namespace Quaneren.CadShotVision.Settings
   /// is described by a static AtomicElement further down, next to its default.
   /// </summary>
   [AtomicInstance]
-  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings
+  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings, IThemeSettings
   {
     #region Constants
 
@@ -221,9 +222,9 @@ namespace Quaneren.CadShotVision.Settings
     /// A change of length units alters the text of many displayed values, so every binding is
     /// refreshed.
     /// </summary>
-    protected override void OnLengthUnitsChanged()
+    protected override void OnLengthUnitsChanged(LengthUnits oldUnits, LengthUnits newUnits)
     {
-      base.OnLengthUnitsChanged();
+      base.OnLengthUnitsChanged(oldUnits, newUnits);
 
       RaisePropertyChanged("");
     }
@@ -240,6 +241,14 @@ namespace Quaneren.CadShotVision.Settings
     public IEditorSettings EditorSettings => null;
     public IEditorSettings PatternEditorSettings => null;
     public IPlottingSettings PlottingSettings => null;
+    public IPrintedGraphicsSettings PrintedGraphicsSettings => null;
+
+    /// <summary>
+    /// The editor's own zoom defaults; these settings are not stored, so they never change.
+    /// </summary>
+    public float ZoomFactor => 1.5f;
+    public bool InvertZoomDirection => false;
+    public event EventHandler SettingsChanged;
 
     #endregion
 
@@ -727,7 +736,7 @@ namespace Quaneren.CadShotVision.Settings
     /// Subscriptions through the interface attach to the base class event, so both routes receive
     /// the same notifications.
     /// </summary>
-    event EventHandler IPresentationUnitSettings.LengthUnitsChanged
+    event EventHandler<LengthUnitsChangedEventArgs> IPresentationUnitSettings.LengthUnitsChanged
     {
       add => base.LengthUnitsChanged += value;
       remove => base.LengthUnitsChanged -= value;
