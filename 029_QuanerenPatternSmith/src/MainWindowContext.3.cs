@@ -34,7 +34,6 @@ using Quaneren.Presentation.Core.Documents;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.FileSystem;
 using Quaneren.Presentation.Core.MarkupExtensions;
-using Quaneren.Templates.Engine.IO;
 using SavedState = Quaneren.Core.Project.SavedState;
 
 namespace Quaneren.PatternSmith

@@ -1,7 +1,6 @@
 using Quaneren.Common.UI;
 using Quaneren.Common.UI.Plugins;
 using Quaneren.Common.UI.Security;
-using Quaneren.Conversion.Feature;
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Core.Nesting.Materials;
@@ -16,18 +15,14 @@ using Quaneren.Presentation.Core.Documents;
 using Quaneren.Presentation.Core.FileSystem;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Utility;
-using Quaneren.Presentation.Nesting.Dialogs;
 using Quaneren.Presentation.Project;
 using Quaneren.Presentation.Project.Features;
 using Quaneren.PatternSmith.Composition;
-using Quaneren.PatternSmith.Layout;
 using Quaneren.PatternSmith.Plugins;
 using Quaneren.PatternSmith.ProjectEditing;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.PatternSmith.Security;
 using Quaneren.Security;
-using Quaneren.Services;
 using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using Plugin.Revolver;
@@ -37,18 +32,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Linq;
-using System.Printing;
 using System.Reflection;
 using System.Windows;
-using Quaneren.Plotting.UI.Dialogs;
 using System.Windows.Media;
 using Plugin.Templates.UI;
 using Plugin.Templates.UI.Errors;
 using Plugin.Templates.UI.Generation;
 using Templates.Engine;
-using static Quaneren.Presentation.Core.Data.SaveProjectResult;
-using PathHelper = Quaneren.Presentation.Core.Data.PathHelper;
-using SearchPath = Quaneren.Presentation.Core.Data.SearchPath;
 
 namespace Quaneren.PatternSmith
 {

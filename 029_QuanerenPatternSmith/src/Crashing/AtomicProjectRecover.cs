@@ -1,16 +1,9 @@
 using System.Threading;
 using System.Windows;
 using ActiproSoftware.Windows;
-using Quaneren.Common.Localization;
-using Quaneren.Common.UI.Controls;
-using Quaneren.Common.UI.Converters;
-using Quaneren.Common.UI.Dialogs;
 using Quaneren.Core;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Logging;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Services;
-using ResX = Quaneren.PatternSmith.Common.Localization.Resource.CrashDialogResource;
 
 namespace Quaneren.PatternSmith.Crashing
 {

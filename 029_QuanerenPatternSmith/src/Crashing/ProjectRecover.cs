@@ -30,7 +30,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Quaneren.Core.MathEx;
 using Unity;
 
 namespace Quaneren.PatternSmith.Crashing

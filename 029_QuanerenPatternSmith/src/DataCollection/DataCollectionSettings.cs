@@ -1,9 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Core.Serialization;
-using Quaneren.PatternSmith.Operations;
-using Quaneren.PatternSmith.Revolver;
-using Quaneren.PatternSmith.TestPlot;
 using Quaneren.PatternSmith.Security;
 using Quaneren.Plotting.Data;
 using Quaneren.Presentation.Core.Data;

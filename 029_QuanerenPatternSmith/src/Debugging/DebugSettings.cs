@@ -1,10 +1,8 @@
 using Quaneren.Core.Serialization;
-using Quaneren.PatternSmith.Debugging.Serialization;
 using Quaneren.Presentation.Core.Data;
 
 using System.Linq.Expressions;
 
-using DSxml = Quaneren.PatternSmith.Debugging.Serialization.DebugSettingsXml;
 
 namespace Quaneren.PatternSmith.Debugging
 {

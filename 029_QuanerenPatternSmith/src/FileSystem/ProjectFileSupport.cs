@@ -26,13 +26,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Quaneren.Conversion.Project.Image;
-using Quaneren.Core.Erosion;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.PatternSmith.PatternEditing;
 using Quaneren.PatternSmith.Plugins;
 using Quaneren.PatternSmith.ProjectEditing;
-using Quaneren.PatternSmith.Workspace;
 using Unity;
 using FontFamily = System.Drawing.FontFamily;
 

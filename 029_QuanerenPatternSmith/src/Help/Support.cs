@@ -8,7 +8,6 @@ using Quaneren.Common.UI.Help;
 using Quaneren.Common.UI.Updates;
 using Quaneren.Core;
 using Quaneren.Core.IO;
-using Quaneren.Presentation.Core.Debugger;
 using Quaneren.Presentation.Core.RibbonInterface;
 using Quaneren.Presentation.Core.Utilities;
 using GalaSoft.MvvmLight.CommandWpf;

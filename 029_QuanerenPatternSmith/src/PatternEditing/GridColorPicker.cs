@@ -1,7 +1,5 @@
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Materials;
-using Quaneren.Presentation.Pattern.Grids;
 
 namespace Quaneren.PatternSmith.PatternEditing;
 

@@ -1,6 +1,5 @@
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Controls.ExtensionMethods;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Project.Features;
 using Quaneren.PatternSmith.ProjectEditing;

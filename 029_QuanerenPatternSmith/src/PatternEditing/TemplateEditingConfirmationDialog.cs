@@ -1,15 +1,10 @@
 using Quaneren.Core;
-using Quaneren.Core.Entities.Templates;
-using Quaneren.Core.Entities.Templates.Editing;
-using Quaneren.Core.Recipes.Nesting;
-using Quaneren.Core.Recipes.Pattern;
 using Quaneren.PatternSmith.ProjectEditing;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Features;
-using Quaneren.Presentation.SelectorActions;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.Presentation.Core.Controls;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Serialization;
 
 namespace Quaneren.PatternSmith.Permissions

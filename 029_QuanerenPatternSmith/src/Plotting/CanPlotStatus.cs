@@ -1,4 +1,3 @@
-using Quaneren.Common.Localization;
 
 namespace Quaneren.PatternSmith.Plotting
 {

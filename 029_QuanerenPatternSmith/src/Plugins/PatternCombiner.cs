@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Quaneren.Core;
-using Quaneren.Presentation.ProjectData;
 
 namespace Quaneren.PatternSmith.Plugins
 {

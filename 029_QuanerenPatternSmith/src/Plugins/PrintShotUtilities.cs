@@ -14,7 +14,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.PrintedGraphics;
-using Quaneren.PrintedGraphics.ExtensionMethods;
 using Quaneren.Vision.ImageProcessing;
 using Plugin.Slicer;
 using Plugin.Slicer.Model;

@@ -4,7 +4,6 @@ using Quaneren.PatternSmith.ProjectEditing;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
-using Plugin.Templates.UI.Composition;
 using System.Collections.Concurrent;
 using Templates.Engine;
 using Templates.Engine.IO;

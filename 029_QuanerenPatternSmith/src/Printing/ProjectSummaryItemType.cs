@@ -1,5 +1,4 @@
 using Quaneren.Core;
-using Quaneren.Presentation.Core.Patterns;
 
 namespace Quaneren.PatternSmith.Printing
 {

@@ -2,7 +2,6 @@ using Quaneren.Core;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.IO;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Nesting;
 using Quaneren.Presentation.Nesting.Actions;

@@ -1,6 +1,4 @@
-using Quaneren.Common.Localization;
 using Quaneren.Presentation.Core;
-using ResX = Quaneren.PatternSmith.Common.Localization.Resource.EditorTabResource;
 
 namespace Quaneren.PatternSmith.ProjectEditing
 {

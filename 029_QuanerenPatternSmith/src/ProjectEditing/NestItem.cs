@@ -8,16 +8,10 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Serialization;
-using Quaneren.Presentation.Core.Serializable;
-using Quaneren.Presentation.Core.Serializable.Rendering;
-using Quaneren.Presentation.Core.Serializable.Rendering.Description;
-using Quaneren.Presentation.Data;
 using Quaneren.Presentation.Nesting;
 using Quaneren.Presentation.Project;
 using SharpDX;
 using Color = System.Windows.Media.Color;
-using UserSelection = Quaneren.Presentation.Core.Rendering.UserSelection;
 using RenderDescription = Quaneren.Presentation.Core.Rendering.Elements.RenderDescription;
 
 namespace Quaneren.PatternSmith.ProjectEditing

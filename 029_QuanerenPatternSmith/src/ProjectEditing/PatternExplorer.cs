@@ -10,7 +10,6 @@ using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;

@@ -13,7 +13,6 @@ using Quaneren.Nesting.Settings;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.Plotting.Plotters;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Documents;
 using Quaneren.Presentation.Core.ExtensionMethods;

@@ -1,5 +1,3 @@
-using Quaneren.Common.Localization.Attributes;
-using ResX = Quaneren.PatternSmith.Common.Localization.Resource.QuickPlotPageResource;
 
 namespace Quaneren.PatternSmith.Plotting.Recuts
 {

@@ -1,5 +1,4 @@
 using Quaneren.PatternSmith.Composition;
-using Quaneren.PatternSmith.Preferences.CurrentJob;
 using Quaneren.Presentation.Core.Controls;
 using System.Windows;
 using System.Windows.Controls;

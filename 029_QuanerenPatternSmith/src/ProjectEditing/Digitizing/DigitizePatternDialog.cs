@@ -21,7 +21,6 @@ using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.PatternSmith.Composition;
-using Quaneren.Slicer;
 using Plotling_UI_Resources = Quaneren.Plotting.UI.Properties.Resources;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Digitizing

@@ -1,7 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
-using PatternSmith.SaveFiles.PatternSettings.Xml.Model.V0001;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Duplicate
 {

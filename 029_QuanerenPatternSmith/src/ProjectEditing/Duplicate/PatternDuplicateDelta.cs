@@ -3,7 +3,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.Presentation.Project;
 using Quaneren.Presentation.Project.Features;
-using PatternSmith.SaveFiles.PatternSettings.Xml.Model.V0001;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Duplicate
 {

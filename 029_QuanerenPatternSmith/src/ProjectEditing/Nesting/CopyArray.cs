@@ -6,7 +6,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Nesting.Features;
-using Quaneren.Presentation.Nesting.Nodes;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.PatternSmith.ProjectEditing.Duplicate;

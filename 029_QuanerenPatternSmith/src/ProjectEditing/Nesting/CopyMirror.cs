@@ -2,7 +2,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Nesting.Features;
-using Quaneren.Presentation.Nesting.Nodes;
 using Quaneren.PatternSmith.ProjectEditing.Duplicate;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Nesting

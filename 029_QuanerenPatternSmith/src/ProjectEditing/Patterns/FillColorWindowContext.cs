@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Quaneren.Core;
-using Quaneren.Core.Commands;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Annotations;
-using Quaneren.Presentation.Project.Views;
 using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Patterns

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Quaneren.Core;
 using Quaneren.Core.Nesting;
-using Quaneren.Presentation.Core.CoreCandidates;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.PatternSmith.Properties;
 

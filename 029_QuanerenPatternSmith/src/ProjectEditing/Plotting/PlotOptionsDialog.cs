@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using ActiproSoftware.Windows.Extensions;
-using Unity.Interception.Utilities;
 
 using Quaneren.Core;
 using Quaneren.Core.Entities.Notches;

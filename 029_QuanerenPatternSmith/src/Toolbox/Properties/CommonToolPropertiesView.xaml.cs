@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ActiproSoftware.Windows.Controls.Docking.Controls;
-using Quaneren.Presentation.Config;
 
 namespace Quaneren.PatternSmith.Toolbox.Properties
 {

@@ -2,8 +2,6 @@ using System.Linq.Expressions;
 using Quaneren.Core;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
-using Quaneren.Plotting.Mathematics;
-using Quaneren.Presentation.Config;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Properties;
 using Resources = Quaneren.PatternSmith.Properties.Resources;

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using Quaneren.Core;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
-using Quaneren.Plotting.Mathematics;
 using Quaneren.Presentation.Core.Properties;
 using Color = System.Windows.Media.Color;
 using Point2D = System.Windows.Point;

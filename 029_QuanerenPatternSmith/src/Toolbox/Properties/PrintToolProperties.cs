@@ -3,8 +3,6 @@ using Quaneren.Core;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
-using Quaneren.Plotting.Mathematics;
-using Quaneren.Presentation.Config;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.PatternSmith.Properties;

@@ -2,7 +2,6 @@ namespace Quaneren.PatternSmith.Preferences.Options.Editor
 {
     using Quaneren.Core;
     using Quaneren.Presentation.Core.Data;
-    using Quaneren.Presentation.DesignThemes;
     using System.Windows;
 
     /// <summary>

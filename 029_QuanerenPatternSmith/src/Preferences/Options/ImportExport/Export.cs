@@ -2,7 +2,6 @@ namespace Quaneren.PatternSmith.Preferences.Options.ImportExport
 {
     using Quaneren.Presentation.Core.Data;
     using Quaneren.Presentation.Core.FileSystem;
-    using Quaneren.Presentation.DesignThemes;
 
     /// <summary>
     /// Export options page; the view binds to the shared application settings through

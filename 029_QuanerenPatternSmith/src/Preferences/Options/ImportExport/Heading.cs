@@ -1,6 +1,5 @@
 namespace Quaneren.PatternSmith.Preferences.Options.ImportExport
 {
-    using Quaneren.Presentation.DesignThemes;
 
     /// <summary>
     /// Header for the import and export section of the preferences tree.

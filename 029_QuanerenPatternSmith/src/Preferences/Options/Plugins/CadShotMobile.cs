@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Quaneren.PatternSmith.CadShotMobile.Properties;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.Presentation.Core.Actions;
 using Quaneren.Common.UI.CadShotMobile;

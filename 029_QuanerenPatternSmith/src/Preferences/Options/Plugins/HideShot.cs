@@ -2,9 +2,7 @@ using Quaneren.Common.UI.Colors;
 using Quaneren.Core;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.PatternSmith.Composition;
-using Quaneren.PatternSmith.Plugin.HideShot.Settings;
 using Quaneren.PatternSmith.Properties;
-using Quaneren.Presentation.Core.Data.Settings;
 using ApplicationResources = Quaneren.PatternSmith.Properties.Resources;
 
 namespace Quaneren.PatternSmith.Preferences.Options.Plugins

@@ -1,6 +1,4 @@
-using Quaneren.Plugin.Templates.UI.Preferences.Options;
 using Quaneren.PatternSmith.Properties;
-using Quaneren.Plugin.Templates.UI.Settings;
 using ApplicationResources = Quaneren.PatternSmith.Properties.Resources;
 
 namespace Quaneren.PatternSmith.Preferences.Options.Plugins

@@ -7,7 +7,6 @@ using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Actions;
-using Quaneren.PatternSmith.Preferences.UI;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.PatternSmith.Composition;
 using GalaSoft.MvvmLight.CommandWpf;
