@@ -89,19 +89,19 @@ namespace Quaneren.Presentation.Nesting.Features
             MirrorCopiesReport report = new MirrorCopiesReport(copies, direction);
             switch (direction)
             {
-                case MirrorDirection.ToLeft:
+                case MirrorDirection.Left:
                     transform.Scale(-1, 1);
                     Duplicate(copies, -bounds.Width, 0, transform, true, report);
                     break;
-                case MirrorDirection.ToRight:
+                case MirrorDirection.Right:
                     transform.Scale(-1, 1);
                     Duplicate(copies, bounds.Width, 0, transform, true, report);
                     break;
-                case MirrorDirection.Above:
+                case MirrorDirection.Top:
                     transform.Scale(1, -1);
                     Duplicate(copies, 0, bounds.Height, transform, true, report);
                     break;
-                case MirrorDirection.Below:
+                case MirrorDirection.Bottom:
                     transform.Scale(1, -1);
                     Duplicate(copies, 0, -bounds.Height, transform, true, report);
                     break;
