@@ -712,10 +712,10 @@ namespace Quaneren.Presentation.Plotting.Projection
          }
 
          // Get pickup text and fill color
-         ProjectionFillColorType fillType;
+         ProjectionFillColorType fillType = default;
          object brushKey;
 
-         pickupText = ProjectionUtilities.PickupGroupText(copy.Source, _placementGroups, _settings, out fillType);
+         pickupText = ProjectionUtilities.PickupGroupText(copy.Source, _placementGroups, _settings, ref fillType);
 
          WColor fillColor;
 
