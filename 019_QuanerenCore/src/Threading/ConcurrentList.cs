@@ -31,6 +31,16 @@ namespace Quaneren.Core
             lock (_lock) _items.Add(item);
         }
 
+        public void AddRange(IEnumerable<T> items)
+        {
+            lock (_lock) _items.AddRange(items);
+        }
+
+        public T Find(Predicate<T> match)
+        {
+            lock (_lock) return _items.Find(match);
+        }
+
         public void Insert(int index, T item)
         {
             lock (_lock) _items.Insert(index, item);
