@@ -20,7 +20,6 @@ using Quaneren.Presentation.Core.Rendering.Actions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Tools;
-using Quaneren.Presentation.Pattern.PatternEditor.FindTray;
 using GalaSoft.MvvmLight.Messaging;
 using Canvas = Quaneren.Presentation.Core.Rendering.Canvas;
 using Point = System.Windows.Point;
