@@ -36,6 +36,7 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly Point WindowLocationDefault = new Point();
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME // the other version's initializers; the static constructor (PatternEditorSettings.4.cs) builds the elements
 		public static readonly AtomicElement<Point> WindowLocationElement =
 			new AtomicElement<Point>(
 				name: "LocationOfWindow",
@@ -52,6 +53,9 @@ namespace Quaneren.Presentation.Pattern
 							x: Int32.Parse(coordinates[index: 0]),
 							y: Int32.Parse(coordinates[index: 1]));
 				});
+#else
+		public static readonly AtomicElement<Point> WindowLocationElement;
+#endif
 
 		/// <summary>
 		/// Size.Empty, not a zero size, stands for "no saved size". Its width and height are
@@ -59,6 +63,7 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly Size WindowSizeDefault = Size.Empty;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<Size> WindowSizeElement =
 			new AtomicElement<Size>(
 				name: "WindowSizeInPixels",
@@ -73,21 +78,29 @@ namespace Quaneren.Presentation.Pattern
 						width: Int32.Parse(size[index: 0]),
 						height: Int32.Parse(size[index: 1]));
 				});
+#else
+		public static readonly AtomicElement<Size> WindowSizeElement;
+#endif
 
 		/// <summary>
 		/// Left at false, so the window starts unmaximized until a saved value says otherwise.
 		/// </summary>
 		public static readonly bool IsWindowMaximizedDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsWindowMaximizedElement =
 			new AtomicElement<bool>(
 				name: "IsWindowMaximized",
 				defaultValueProvider: () => IsWindowMaximizedDefault);
+#else
+		public static readonly AtomicElement<bool> IsWindowMaximizedElement;
+#endif
 
 		/// <summary>
 		/// Loaded and saved as one comma-separated line. The description is quoted so that it may
 		/// contain commas.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ToolReference>
 			DefaultPlottingToolReferenceElement =
 				new AtomicElement<ToolReference>(
@@ -136,175 +149,290 @@ namespace Quaneren.Presentation.Pattern
 							machineSpeed: Int32.Parse(properties[index: 9]),
 							description: description);
 					});
+#else
+		public static readonly AtomicElement<ToolReference> DefaultPlottingToolReferenceElement;
+#endif
 
         /// <summary>
         /// The selector tool settings.
         /// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
         public static readonly AtomicElement<SelectorToolSettings> SelectorToolSettingsElement =
 			new AtomicElement<SelectorToolSettings>(
 				name: "SelectorTool",
 				defaultValueProvider: () => SelectorToolSettingsDefault);
+#else
+        public static readonly AtomicElement<SelectorToolSettings> SelectorToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<PointCreationToolSettings>
 			PointCreationToolSettingsElement =
 				new AtomicElement<PointCreationToolSettings>(
 					name: "PointCreationTool",
 					defaultValueProvider: () => PointCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<PointCreationToolSettings> PointCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ArcCreationToolSettings>
 			ArcCreationToolSettingsElement =
 				new AtomicElement<ArcCreationToolSettings>(
 					name: "ArcCreationTool",
 					defaultValueProvider: () => ArcCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ArcCreationToolSettings> ArcCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
         public static readonly AtomicElement<ArcSweepCreationToolSettings>
             ArcSweepCreationToolSettingsElement =
                 new AtomicElement<ArcSweepCreationToolSettings>(
                     name: "ArcSweepCreationTool",
                     defaultValueProvider: () => ArcSweepCreationToolSettingsDefault);
+#else
+        public static readonly AtomicElement<ArcSweepCreationToolSettings> ArcSweepCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
         public static readonly AtomicElement<BezierCreationToolSettings>
 			BezierCreationToolSettingsElement =
 				new AtomicElement<BezierCreationToolSettings>(
 					name: "BezierCreationTool",
 					defaultValueProvider: () => BezierCreationToolSettingsDefault);
+#else
+        public static readonly AtomicElement<BezierCreationToolSettings> BezierCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<CircleCreationToolSettings>
 			CircleCreationToolSettingsElement =
 				new AtomicElement<CircleCreationToolSettings>(
 					name: "CircleCreationTool",
 					defaultValueProvider: () => CircleCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<CircleCreationToolSettings> CircleCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<EllipseCreationToolSettings>
 			EllipseCreationToolSettingsElement =
 				new AtomicElement<EllipseCreationToolSettings>(
 					name: "EllipseCreationTool",
 					defaultValueProvider: () => EllipseCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<EllipseCreationToolSettings> EllipseCreationToolSettingsElement;
+#endif
 		
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<LineCreationToolSettings>
 			LineCreationToolSettingsElement =
 				new AtomicElement<LineCreationToolSettings>(
 					name: "LineCreationTool",
 					defaultValueProvider: () => LineCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<LineCreationToolSettings> LineCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<PolyCreationToolSettings>
 			PolyCreationToolSettingsElement =
 				new AtomicElement<PolyCreationToolSettings>(
 					name: "PolylineCreationTool",
 					defaultValueProvider: () => PolyCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<PolyCreationToolSettings> PolyCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<SplineCreationToolSettings>
 			SplineCreationToolSettingsElement =
 				new AtomicElement<SplineCreationToolSettings>(
 					name: "SplineCreationTool",
 					defaultValueProvider: () => SplineCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<SplineCreationToolSettings> SplineCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<RectangleCreationToolSettings>
 			RectangleCreationToolSettingsElement =
 				new AtomicElement<RectangleCreationToolSettings>(
 					name: "RectangleCreationTool",
 					defaultValueProvider: () => RectangleCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<RectangleCreationToolSettings> RectangleCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<PolygonCreationToolSettings>
 			PolygonCreationToolSettingsElement =
 				new AtomicElement<PolygonCreationToolSettings>(
 					name: "PolygonCreationTool",
 					defaultValueProvider: () => PolygonCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<PolygonCreationToolSettings> PolygonCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<TriangleCreationToolSettings>
 			TriangleCreationToolSettingsElement =
 				new AtomicElement<TriangleCreationToolSettings>(
 					name: "TriangleCreationTool",
 					defaultValueProvider: () => TriangleCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<TriangleCreationToolSettings> TriangleCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<TextCreationToolSettings>
 			TextCreationToolSettingsElement =
 				new AtomicElement<TextCreationToolSettings>(
 					name: "TextCreationTool",
 					defaultValueProvider: () => TextCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<TextCreationToolSettings> TextCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<BarcodeCreationToolSettings>
 			BarcodeCreationToolSettingsElement =
 				new AtomicElement<BarcodeCreationToolSettings>(
 					name: "BarcodeCreationTool",
 					defaultValueProvider: () => BarcodeCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<BarcodeCreationToolSettings> BarcodeCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<NotchCreationToolSettings>
 			NotchCreationToolSettingsElement =
 				new AtomicElement<NotchCreationToolSettings>(
 					name: "NotchCreationTool",
 					defaultValueProvider: () => NotchCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<NotchCreationToolSettings> NotchCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<EvenlySpacedNotchCreationToolSettings>
 			EvenlySpacedNotchCreationToolSettingsElement =
 				new AtomicElement<EvenlySpacedNotchCreationToolSettings>(
 					name: "EvenlySpacedNotchCreationTool",
 					defaultValueProvider: () => EvenlySpacedNotchCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<EvenlySpacedNotchCreationToolSettings> EvenlySpacedNotchCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<AnchorCreationToolSettings>
 			AnchorCreationToolSettingsElement =
 				new AtomicElement<AnchorCreationToolSettings>(
 					name: "AnchorCreationTool",
 					defaultValueProvider: () => AnchorCreationToolSettingsDefault);
+#else
+		public static readonly AtomicElement<AnchorCreationToolSettings> AnchorCreationToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<OriginToolSettings> OriginToolSettingsElement =
 			new AtomicElement<OriginToolSettings>(
 				name: "OriginTool",
 				defaultValueProvider: () => OriginToolSettingsDefault);
+#else
+		public static readonly AtomicElement<OriginToolSettings> OriginToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<BreakToolSettings> BreakToolSettingsElement =
 			new AtomicElement<BreakToolSettings>(
 				name: "BreakTool",
 				defaultValueProvider: () => BreakToolSettingsDefault);
+#else
+		public static readonly AtomicElement<BreakToolSettings> BreakToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<BreakAtCornersToolSettings>
 			BreakAtCornersToolSettingsElement =
 				new AtomicElement<BreakAtCornersToolSettings>(
 					name: "BreakAtCornersTool",
 					defaultValueProvider: () => BreakAtCornersToolSettingsDefault);
+#else
+		public static readonly AtomicElement<BreakAtCornersToolSettings> BreakAtCornersToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<AddRemovePointsToolSettings>
 			AddRemovePointsToolSettingsElement =
 				new AtomicElement<AddRemovePointsToolSettings>(
 					name: "AddRemovePointsTool",
 					defaultValueProvider: () => AddRemovePointsToolSettingsDefault);
+#else
+		public static readonly AtomicElement<AddRemovePointsToolSettings> AddRemovePointsToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<PointAtDistanceToolSettings>
 			PointAtDistanceSettingsElement =
 				new AtomicElement<PointAtDistanceToolSettings>(
 					name: "PointAtDistanceTool",
 					defaultValueProvider: () => PointAtDistanceSettingsDefault);
+#else
+		public static readonly AtomicElement<PointAtDistanceToolSettings> PointAtDistanceSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<AlignToolSettings> AlignToolSettingsElement =
 			new AtomicElement<AlignToolSettings>(
 				name: "AlignTool",
 				defaultValueProvider: () => AlignToolSettingsDefault);
+#else
+		public static readonly AtomicElement<AlignToolSettings> AlignToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<AlignParallelToolSettings>
 			AlignParallelToolSettingsElement =
 				new AtomicElement<AlignParallelToolSettings>(
 					name: "AlignParallelTool",
 					defaultValueProvider: () => AlignParallelToolSettingsDefault);
+#else
+		public static readonly AtomicElement<AlignParallelToolSettings> AlignParallelToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<LengthToolSettings> LengthToolSettingsElement =
 			new AtomicElement<LengthToolSettings>(
 				name: "LengthTool",
 				defaultValueProvider: () => LengthToolSettingsDefault);
+#else
+		public static readonly AtomicElement<LengthToolSettings> LengthToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ExtendTrimToolSettings>
 			ExtendTrimToolSettingsElement =
 				new AtomicElement<ExtendTrimToolSettings>(
 					name: "ExtendTrimTool",
 					defaultValueProvider: () => ExtendTrimToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ExtendTrimToolSettings> ExtendTrimToolSettingsElement;
+#endif
 
 		/// <summary>
 		/// The extend trim tool settings associated with the original extend trim tool.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<Tools.Editing.ExtendTrimLegacy.ExtendTrimToolSettings>
 			ExtendTrimLegacyToolSettingsElement =
 				new AtomicElement<Tools.Editing.ExtendTrimLegacy.ExtendTrimToolSettings>(
 					name: "ExtendTrimLegacyTool",
 					defaultValueProvider: () => ExtendTrimLegacyToolSettingsDefault);
+#else
+		public static readonly AtomicElement<Tools.Editing.ExtendTrimLegacy.ExtendTrimToolSettings> ExtendTrimLegacyToolSettingsElement;
+#endif
 
 		/// <summary>
 		/// Chooses between the two extend-trim tools. The legacy tool's settings are kept under
@@ -315,108 +443,181 @@ namespace Quaneren.Presentation.Pattern
 		/// <summary>
 		/// Whether or not to show the advanced extend trim tool with additional options.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> UseAdvancedExtendTrimToolElement =
 			new AtomicElement<bool>(
 				name: "UseAdvancedExtendTrimTool",
 				defaultValueProvider: () => UseAdvancedExtendTrimToolDefault);
+#else
+		public static readonly AtomicElement<bool> UseAdvancedExtendTrimToolElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<MirrorToolSettings> MirrorToolSettingsElement =
 			new AtomicElement<MirrorToolSettings>(
 				name: "MirrorTool",
 				defaultValueProvider: () => MirrorToolSettingsDefault);
+#else
+		public static readonly AtomicElement<MirrorToolSettings> MirrorToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<CombineEntitiesSettings>
 			CombineToolSettingsElement =
 				new AtomicElement<CombineEntitiesSettings>(
 					name: "CombineTool",
 					defaultValueProvider: () => CombineToolSettingsDefault);
+#else
+		public static readonly AtomicElement<CombineEntitiesSettings> CombineToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<MergeToolSettings> MergeToolSettingsElement =
 			new AtomicElement<MergeToolSettings>(
 				name: "MergeTool",
 				defaultValueProvider: () => MergeToolSettingsDefault);
+#else
+		public static readonly AtomicElement<MergeToolSettings> MergeToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<MoveToolSettings> MoveToolSettingsElement =
 			new AtomicElement<MoveToolSettings>(
 				name: "MoveTool",
 				defaultValueProvider: () => MoveToolSettingsDefault);
+#else
+		public static readonly AtomicElement<MoveToolSettings> MoveToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
         public static readonly AtomicElement<RotateToolSettings> RotateToolSettingsElement =
 			new AtomicElement<RotateToolSettings>(
 				name: "RotateTool",
 				defaultValueProvider: () => RotateToolSettingsDefault);
+#else
+        public static readonly AtomicElement<RotateToolSettings> RotateToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ScaleToolSettings> ScaleToolSettingsElement =
 			new AtomicElement<ScaleToolSettings>(
 				name: "ScaleTool",
 				defaultValueProvider: () => ScaleToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ScaleToolSettings> ScaleToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ThinToolSettings> ThinToolSettingsElement =
 			new AtomicElement<ThinToolSettings>(
 				name: "ThinTool",
 				defaultValueProvider: () => ThinToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ThinToolSettings> ThinToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<CircleToPointToolSettings>
 			CircleToPointToolSettingsElement =
 				new AtomicElement<CircleToPointToolSettings>(
 					name: "CircleToPointTool",
 					defaultValueProvider: () => CircleToPointToolSettingsDefault);
+#else
+		public static readonly AtomicElement<CircleToPointToolSettings> CircleToPointToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<DuplicateArrayToolSettings>
 			DuplicateArrayToolSettingsElement =
 				new AtomicElement<DuplicateArrayToolSettings>(
 					name: "DuplicateArrayTool",
 					defaultValueProvider: () => DuplicateArrayToolSettingsDefault);
+#else
+		public static readonly AtomicElement<DuplicateArrayToolSettings> DuplicateArrayToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<DuplicateDeltaToolSettings>
 			DuplicateDeltaToolSettingsElement =
 				new AtomicElement<DuplicateDeltaToolSettings>(
 					name: "DuplicateDeltaTool",
 					defaultValueProvider: () => DuplicateDeltaToolSettingsDefault);
+#else
+		public static readonly AtomicElement<DuplicateDeltaToolSettings> DuplicateDeltaToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<DuplicateOffsetToolSettings>
 			DuplicateOffsetToolSettingsElement =
 				new AtomicElement<DuplicateOffsetToolSettings>(
 					name: "DuplicateOffsetTool",
 					defaultValueProvider: () => DuplicateOffsetToolSettingsDefault);
+#else
+		public static readonly AtomicElement<DuplicateOffsetToolSettings> DuplicateOffsetToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<DuplicatePolarArrayToolSettings>
 			DuplicatePolarArrayToolSettingsElement =
 				new AtomicElement<DuplicatePolarArrayToolSettings>(
 					name: "DuplicatePolarArrayTool",
 					defaultValueProvider: () => DuplicatePolarArrayToolSettingsDefault);
+#else
+		public static readonly AtomicElement<DuplicatePolarArrayToolSettings> DuplicatePolarArrayToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ConvertToSplineToolSettings>
 			ConvertToSplineToolSettingsElement =
 				new AtomicElement<ConvertToSplineToolSettings>(
 					name: "ConvertToSplineTool",
 					defaultValueProvider: () => ConvertToSplineToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ConvertToSplineToolSettings> ConvertToSplineToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ArcFitToolSettings> ArcFitToolSettingsElement =
 			new AtomicElement<ArcFitToolSettings>(
 				name: "ArcFitTool",
 				defaultValueProvider: () => ArcFitToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ArcFitToolSettings> ArcFitToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ArcOffsetToolSettings> ArcOffsetToolSettingsElement =
 			new AtomicElement<ArcOffsetToolSettings>(
 				name: "ArcOffsetTool",
 				defaultValueProvider: () => ArcOffsetToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ArcOffsetToolSettings> ArcOffsetToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ConvertToBezierToolSettings>
 			ConvertToBezierToolSettingsElement =
 				new AtomicElement<ConvertToBezierToolSettings>(
 					name: "ConvertToBezierTool",
 					defaultValueProvider: () => ConvertToBezierToolSettingsDefault);
+#else
+		public static readonly AtomicElement<ConvertToBezierToolSettings> ConvertToBezierToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<BezierFitToolSettings> BezierFitToolSettingsElement =
 			new AtomicElement<BezierFitToolSettings>(
 				name: "BezierFitTool",
 				defaultValueProvider: () => BezierFitToolSettingsDefault);
+#else
+		public static readonly AtomicElement<BezierFitToolSettings> BezierFitToolSettingsElement;
+#endif
 
 		/// <summary>
 		/// Only Radius is saved, as the single whole value. Any other member of
 		/// ArcFilletToolSettings is left at its initializer value on load.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ArcFilletToolSettings> ArcFilletToolSettingsElement =
 			new AtomicElement<ArcFilletToolSettings>(
 				name: "ArcFilletTool",
@@ -428,11 +629,15 @@ namespace Quaneren.Presentation.Pattern
 					{
 						Radius = Double.Parse(value),
 					});
+#else
+		public static readonly AtomicElement<ArcFilletToolSettings> ArcFilletToolSettingsElement;
+#endif
 
 		/// <summary>
 		/// Only Radius is saved. Other BezierFilletToolSettings members keep their initializer
 		/// values on load.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<BezierFilletToolSettings>
 			BezierFilletToolSettingsElement =
 				new AtomicElement<BezierFilletToolSettings>(
@@ -445,39 +650,62 @@ namespace Quaneren.Presentation.Pattern
 						{
 							Radius = Double.Parse(value),
 						});
+#else
+		public static readonly AtomicElement<BezierFilletToolSettings> BezierFilletToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<AngleGuideToolSettings> AngleGuideToolSettingsElement =
 			new AtomicElement<AngleGuideToolSettings>(
 				name: "AngleGuideTool",
 				defaultValueProvider: () => AngleGuideToolSettingsDefault);
+#else
+		public static readonly AtomicElement<AngleGuideToolSettings> AngleGuideToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<DistanceGuideToolSettings>
 			DistanceGuideToolSettingsElement =
 				new AtomicElement<DistanceGuideToolSettings>(
 					name: "DistanceGuideTool",
 					defaultValueProvider: () => DistanceGuideToolSettingsDefault);
+#else
+		public static readonly AtomicElement<DistanceGuideToolSettings> DistanceGuideToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<TangentGuideToolSettings>
 			TangentGuideToolSettingsElement =
 				new AtomicElement<TangentGuideToolSettings>(
 					name: "TangentGuideTool",
 					defaultValueProvider: () => TangentGuideToolSettingsDefault);
+#else
+		public static readonly AtomicElement<TangentGuideToolSettings> TangentGuideToolSettingsElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<PlotPriorityToolSettings>
 			PlotPriorityToolSettingsElement =
 				new AtomicElement<PlotPriorityToolSettings>(
 					name: "PlotPriorityTool",
 					defaultValueProvider: () => PlotPriorityToolSettingsDefault);
+#else
+		public static readonly AtomicElement<PlotPriorityToolSettings> PlotPriorityToolSettingsElement;
+#endif
 
 		/// <summary>
 		/// Left at false.
 		/// </summary>
 		public static readonly bool IsShowingGeometryPointSelectionPreviewDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingGeometryPointSelectionPreviewElement =
 			new AtomicElement<bool>(
 				name: "IsShowingGeometryPointSelectionPreview",
 				defaultValueProvider: () => IsShowingGeometryPointSelectionPreviewDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingGeometryPointSelectionPreviewElement;
+#endif
 
 		/// <summary>
 		/// Opacity here uses a 0 to 255 scale, not 0 to 1.
@@ -491,12 +719,16 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly double BackgroundPhotoOpacityDefault = 255 / 2.0;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> BackgroundPhotoOpacityElement =
 			new AtomicElement<double>(
 				name: "BackgroundPhotoOpacity",
 				defaultValueProvider: () => BackgroundPhotoOpacityDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> BackgroundPhotoOpacityElement;
+#endif
 
 		/// <summary>
 		/// The range is 2 to 4, and the default of 2 is at its lower edge.
@@ -507,12 +739,16 @@ namespace Quaneren.Presentation.Pattern
 
 		public static readonly float ElementHighlightSizeDefault = 2;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<float> ElementHighlightSizeElement =
 			new AtomicElement<float>(
 				name: "ElementHighlightSize",
 				defaultValueProvider: () => ElementHighlightSizeDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Single.Parse);
+#else
+		public static readonly AtomicElement<float> ElementHighlightSizeElement;
+#endif
 
 		/// <summary>
 		/// These limits apply to both perimeter dash lengths below.
@@ -526,31 +762,43 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly float PerimeterStrokeDash1Default = 6;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<float> PerimeterStrokeDash1Element =
 			new AtomicElement<float>(
 				name: "PerimeterStrokeDash1",
 				defaultValueProvider: () => PerimeterStrokeDash1Default,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Single.Parse);
+#else
+		public static readonly AtomicElement<float> PerimeterStrokeDash1Element;
+#endif
 
 		public static readonly float PerimeterStrokeDash2Default = 6;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<float> PerimeterStrokeDash2Element =
 			new AtomicElement<float>(
 				name: "PerimeterStrokeDash2",
 				defaultValueProvider: () => PerimeterStrokeDash2Default,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Single.Parse);
+#else
+		public static readonly AtomicElement<float> PerimeterStrokeDash2Element;
+#endif
 		
 		/// <summary>
 		/// Left at false.
 		/// </summary>
 		public static readonly bool NewPatternRemoveEntitiesDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> NewPatternRemoveEntitiesElement =
 			new AtomicElement<bool>(
 				name: "NewPatternRemoveEntities",
 				defaultValueProvider: () => NewPatternRemoveEntitiesDefault);
+#else
+		public static readonly AtomicElement<bool> NewPatternRemoveEntitiesElement;
+#endif
 
 		/// <summary>
 		/// SeamStyle is stored through the element's default conversion, since no converter is
@@ -558,10 +806,14 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly SeamStyle SeamStyleDefault = SeamStyle.Type3Arc;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<SeamStyle> SeamStyleElement =
 			new AtomicElement<SeamStyle>(
 				name: "SeamStyle",
 				defaultValueProvider: () => SeamStyleDefault);
+#else
+		public static readonly AtomicElement<SeamStyle> SeamStyleElement;
+#endif
 
 		/// <summary>
 		/// The range is 0 to 1000 milliseconds, and the default is 50. The stored name ends in
@@ -579,12 +831,16 @@ namespace Quaneren.Presentation.Pattern
 		/// The element name must stay as written, because it is the key saved values are found
 		/// under.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> AllowedDurationCreatingIntersectionSnapPointsElement =
 			new AtomicElement<double>(
 				name: "AllowedDurationCreatingIntersectionSnapPointsIsMilliseconds",
 				defaultValueProvider: () => AllowedDurationCreatingIntersectionSnapPointsDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> AllowedDurationCreatingIntersectionSnapPointsElement;
+#endif
 
 		public static readonly bool IsCreatingSnapPointsFromElementIntersectionsDefault;
 
@@ -592,101 +848,149 @@ namespace Quaneren.Presentation.Pattern
 		/// The stored name adds "OnMouseMove" to the member name. Keep it as is to match saved
 		/// files.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsCreatingSnapPointsFromElementIntersectionsElement =
 			new AtomicElement<bool>(
 				name: "IsCreatingSnapPointsFromElementIntersectionsOnMouseMove",
 				defaultValueProvider: () =>
 					IsCreatingSnapPointsFromElementIntersectionsDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingSnapPointsFromElementIntersectionsElement;
+#endif
 
 		public static readonly bool IsCreatingSnapPointsFromGuideIntersectionsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsCreatingSnapPointsFromGuideIntersectionsElement =
 			new AtomicElement<bool>(
 				name: "IsCreatingSnapPointsFromGuideIntersections",
 				defaultValueProvider: () =>
 					IsCreatingSnapPointsFromGuideIntersectionsDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingSnapPointsFromGuideIntersectionsElement;
+#endif
 
 		public static readonly bool IsCreatingTangentSnapPointsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsCreatingTangentSnapPointsElement =
 			new AtomicElement<bool>(
 				name: "IsCreatingTangentSnapPoints",
 				defaultValueProvider: () => IsCreatingTangentSnapPointsDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingTangentSnapPointsElement;
+#endif
 
 		public static readonly bool IsCreatingTangentSnapPointsOnDistanceGuidesDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool>
 			IsCreatingTangentSnapPointsOnDistanceGuidesElement =
 				new AtomicElement<bool>(
 					name: "IsCreatingTangentSnapPointsOnDistanceGuides",
 					defaultValueProvider: () =>
 						IsCreatingTangentSnapPointsOnDistanceGuidesDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingTangentSnapPointsOnDistanceGuidesElement;
+#endif
 
 		public static readonly bool IsCreatingPerpendicularSnapPointsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool>
 			IsCreatingPerpendicularSnapPointsElement =
 				new AtomicElement<bool>(
 					name: "IsCreatingPerpendicularSnapPoints",
 					defaultValueProvider: () =>
 						IsCreatingPerpendicularSnapPointsDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingPerpendicularSnapPointsElement;
+#endif
 
 		public static readonly bool IsCreatingPerpendicularSnapPointsOnGuidesDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool>
 			IsCreatingPerpendicularSnapPointsOnGuidesElement =
 				new AtomicElement<bool>(
 					name: "IsCreatingPerpendicularSnapPointsOnGuides",
 					defaultValueProvider: () =>
 						IsCreatingPerpendicularSnapPointsOnGuidesDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingPerpendicularSnapPointsOnGuidesElement;
+#endif
 
 		/// <summary>
 		/// One of the few boolean defaults set to true. Most others are left at false.
 		/// </summary>
 		public static readonly bool IsAllowingSnappingToGuideCenterDefault = true;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsAllowingSnappingToGuideCenterElement =
 			new AtomicElement<bool>(
 				name: "IsAllowingSnappingToGuideCenter",
 				defaultValueProvider: () => IsAllowingSnappingToGuideCenterDefault);
+#else
+		public static readonly AtomicElement<bool> IsAllowingSnappingToGuideCenterElement;
+#endif
 
 		public static readonly bool IsAllowingSnappingToGuideLinesDefault = true;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsAllowingSnappingToGuideLinesElement =
 			new AtomicElement<bool>(
 				name: "IsAllowingSnappingToGuideLines",
 				defaultValueProvider: () => IsAllowingSnappingToGuideLinesDefault);
+#else
+		public static readonly AtomicElement<bool> IsAllowingSnappingToGuideLinesElement;
+#endif
 
 		/// <summary>
 		/// The grid is hidden by default, and so are its labels, snapping and backdrop below.
 		/// </summary>
 		public static readonly bool IsShowingGridDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingGridElement =
 			new AtomicElement<bool>(
 				name: "IsShowingGrid",
 				defaultValueProvider: () => IsShowingGridDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingGridElement;
+#endif
 
 		public static readonly bool IsShowingGridLabelsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingGridLabelsElement =
 			new AtomicElement<bool>(
 				name: "IsShowingGridLabels",
 				defaultValueProvider: () => IsShowingGridLabelsDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingGridLabelsElement;
+#endif
 
 		public static readonly bool IsSnappingToGridDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsSnappingToGridElement =
 			new AtomicElement<bool>(
 				name: "IsSnappingToGrid",
 				defaultValueProvider: () => IsSnappingToGridDefault);
+#else
+		public static readonly AtomicElement<bool> IsSnappingToGridElement;
+#endif
 
 		public static readonly bool IsHidingCentermarkWithGridDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsHidingCentermarkWithGridElement =
 			new AtomicElement<bool>(
 				name: "IsHidingCentermarkWithGrid",
 				defaultValueProvider: () => IsHidingCentermarkWithGridDefault);
+#else
+		public static readonly AtomicElement<bool> IsHidingCentermarkWithGridElement;
+#endif
 
 		public static readonly GridScalingFormulaType GridScalingModeDefault =
 			GridScalingFormulaType.SequentialPrime;
@@ -695,6 +999,7 @@ namespace Quaneren.Presentation.Pattern
 		/// Stored by enum name rather than number, so renaming a GridScalingFormulaType member
 		/// makes saved values throw on Enum.Parse.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<GridScalingFormulaType> GridScalingModeElement =
 			new AtomicElement<GridScalingFormulaType>(
 				name: "GridScalingMode",
@@ -702,25 +1007,36 @@ namespace Quaneren.Presentation.Pattern
 				valueToStringConverter: v => v.ToString(),
 				stringToValueConverter: v =>
 					(GridScalingFormulaType)Enum.Parse(enumType: typeof(GridScalingFormulaType), value: v));
+#else
+		public static readonly AtomicElement<GridScalingFormulaType> GridScalingModeElement;
+#endif
 
 		/// <summary>
 		/// Works together with IsGridCellSpacingMinimum below.
 		/// </summary>
 		public static readonly double GridCellSpacingDefault = 0.2;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> GridCellSpacingElement =
 			new AtomicElement<double>(
 				name: "GridCellSpacing",
 				defaultValueProvider: () => GridCellSpacingDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> GridCellSpacingElement;
+#endif
 
 		public static readonly bool IsGridCellSpacingMinimumDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsGridCellSpacingMinimumElement =
 			new AtomicElement<bool>(
 				name: "IsGridCellSpacingMinimum",
 				defaultValueProvider: () => IsGridCellSpacingMinimumDefault);
+#else
+		public static readonly AtomicElement<bool> IsGridCellSpacingMinimumElement;
+#endif
 
 		/// <summary>
 		/// Together with MaximumGridDensity this gives a 1 to 12 range. That range differs from the
@@ -768,42 +1084,62 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly int GridDensityDefault = 0;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<int> GridDensityElement =
 			new AtomicElement<int>(
 				name: "GridDensity",
 				defaultValueProvider: () => GridDensityDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Int32.Parse);
+#else
+		public static readonly AtomicElement<int> GridDensityElement;
+#endif
 
 		public static readonly bool IsUsingAlternatingColorsOnGridRowsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsUsingAlternatingColorsOnGridRowsElement =
 			new AtomicElement<bool>(
 				name: "IsUsingAlternatingColorsOnGridRows",
 				defaultValueProvider: () => IsUsingAlternatingColorsOnGridRowsDefault);
+#else
+		public static readonly AtomicElement<bool> IsUsingAlternatingColorsOnGridRowsElement;
+#endif
 
 		public static readonly bool IsUsingAlternatingColorsOnGridColumnsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool>
 			IsUsingAlternatingColorsOnGridColumnsElement =
 				new AtomicElement<bool>(
 					name: "IsUsingAlternatingColorsOnGridColumns",
 					defaultValueProvider: () =>
 						IsUsingAlternatingColorsOnGridColumnsDefault);
+#else
+		public static readonly AtomicElement<bool> IsUsingAlternatingColorsOnGridColumnsElement;
+#endif
 
 		public static readonly bool IsSwappingAlternatingColorsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsSwappingAlternatingColorsElement =
 			new AtomicElement<bool>(
 				name: "IsSwappingAlternatingColors",
 				defaultValueProvider: () => IsSwappingAlternatingColorsDefault);
+#else
+		public static readonly AtomicElement<bool> IsSwappingAlternatingColorsElement;
+#endif
 
 		public static readonly bool IsUsingGridBackdropDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsUsingGridBackdropElement =
 			new AtomicElement<bool>(
 				name: "IsUsingGridBackdrop",
 				defaultValueProvider: () => IsUsingGridBackdropDefault);
+#else
+		public static readonly AtomicElement<bool> IsUsingGridBackdropElement;
+#endif
 
 		/// <summary>
 		/// The same 0 to 255 scale as the background photo opacity.
@@ -817,19 +1153,27 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly double GridBackdropOpacityDefault = 255 / 2.0;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> GridBackdropOpacityElement =
 			new AtomicElement<double>(
 				name: "GridBackdropOpacity",
 				defaultValueProvider: () => GridBackdropOpacityDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> GridBackdropOpacityElement;
+#endif
 
 		public static readonly string GridFontFamilyNameDefault = "Arial";
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<string> GridFontFamilyNameElement =
 			new AtomicElement<string>(
 				name: "GridFontFamilyName",
 				defaultValueProvider: () => GridFontFamilyNameDefault);
+#else
+		public static readonly AtomicElement<string> GridFontFamilyNameElement;
+#endif
 
 		/// <summary>
 		/// The range is 0.2 to 40, and the default of 2 sits inside it.
@@ -849,32 +1193,44 @@ namespace Quaneren.Presentation.Pattern
 		/// culture-sensitive, unlike the ToXmlString used elsewhere. A comma-decimal culture writes
 		/// "2,5" and reads it back the same way only under that same culture.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<float> GridFontSizeElement =
 			new AtomicElement<float>(
 				name: "GridFontSize",
 				defaultValueProvider: () => GridFontSizeDefault,
 				valueToStringConverter: v => v.ToString(),
 				stringToValueConverter: v => Single.Parse(v));
+#else
+		public static readonly AtomicElement<float> GridFontSizeElement;
+#endif
 
 		/// <summary>
 		/// The provider calls GetDefaultColorPresets each time a default is needed.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<List<GridColorPresetSettings>> GridColorPresetsElement =
 			new AtomicElement<List<GridColorPresetSettings>>(
 				name: "GridColorPresets",
 				defaultValueProvider: () => GridColorPresetSettings.GetDefaultColorPresets());
+#else
+		public static readonly AtomicElement<List<GridColorPresetSettings>> GridColorPresetsElement;
+#endif
 
 		/// <summary>
 		/// An index into GridColorPresets. It assumes the preset list has at least one entry.
 		/// </summary>
 		public static readonly int SelectedGridColorPresetDefault = 0;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<int> SelectedGridColorPresetElement =
 			new AtomicElement<int>(
 				name: "SelectedGridColorPreset",
 				defaultValueProvider: () => SelectedGridColorPresetDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Int32.Parse);
+#else
+		public static readonly AtomicElement<int> SelectedGridColorPresetElement;
+#endif
 
 		/// <summary>
 		/// The range is 1 to 20, and the default of 5 sits inside it.
@@ -885,12 +1241,16 @@ namespace Quaneren.Presentation.Pattern
 
 		public static readonly double RadialSnappingDeltaDefault = 5;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> RadialSnappingDeltaElement =
 			new AtomicElement<double>(
 				name: "RadialSnappingDelta",
 				defaultValueProvider: () => RadialSnappingDeltaDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> RadialSnappingDeltaElement;
+#endif
 
 		/// <summary>
 		/// The range is 0 to 30, so the divisor may be 0. Any code dividing by it must handle that
@@ -902,19 +1262,27 @@ namespace Quaneren.Presentation.Pattern
 
 		public static readonly double RadialSnappingMultiplierDivisorDefault = 15;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> RadialSnappingMultiplierDivisorElement =
 			new AtomicElement<double>(
 				name: "RadialSnappingMultiplierDivisor",
 				defaultValueProvider: () => RadialSnappingMultiplierDivisorDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> RadialSnappingMultiplierDivisorElement;
+#endif
 
 		public static readonly bool IsRotationSnappingDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsRotationSnappingElement =
 			new AtomicElement<bool>(
 				name: "IsRotationSnapping",
 				defaultValueProvider: () => IsRotationSnappingDefault);
+#else
+		public static readonly AtomicElement<bool> IsRotationSnappingElement;
+#endif
 
 		/// <summary>
 		/// The range is 1 to 20, and the default of 5 sits inside it.
@@ -925,13 +1293,18 @@ namespace Quaneren.Presentation.Pattern
 
 		public static readonly double RotationSnappingDeltaDefault = 5;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> RotationSnappingDeltaElement =
 			new AtomicElement<double>(
 				name: "RotationSnappingDelta",
 				defaultValueProvider: () => RotationSnappingDeltaDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> RotationSnappingDeltaElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ToolReference> LastPointEntityPlottingToolReferenceElement =
 			new AtomicElement<ToolReference>(
 				name: "LastPointEntityPlottingToolReference",
@@ -978,11 +1351,15 @@ namespace Quaneren.Presentation.Pattern
 						machineSpeed: Int32.Parse(s: properties[index: 9]),
 						description: description);
 				});
+#else
+		public static readonly AtomicElement<ToolReference> LastPointEntityPlottingToolReferenceElement;
+#endif
 
 		/// <summary>
 		/// The stored name says "Contour" while the member says "Continuous". Renaming either one
 		/// changes which saved element is read.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ToolReference> LastContinuousEntityPlottingToolReferenceElement =
 			new AtomicElement<ToolReference>(
 				name: "LastContourEntityPlottingToolReference",
@@ -1022,11 +1399,15 @@ namespace Quaneren.Presentation.Pattern
 						machineSpeed: Int32.Parse(s: properties[index: 9]),
 						description: description);
 				});
+#else
+		public static readonly AtomicElement<ToolReference> LastContinuousEntityPlottingToolReferenceElement;
+#endif
 
 		/// <summary>
 		/// 'new' hides a member of the same name declared in the base type. Code that reaches this
 		/// class through that base type sees the base member, not this one.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly new AtomicElement<ToolReference> LastTextEntityPlottingToolReferenceElement =
 			new AtomicElement<ToolReference>(
 				name: "LastTextEntityPlottingToolReference",
@@ -1066,7 +1447,11 @@ namespace Quaneren.Presentation.Pattern
 						machineSpeed: Int32.Parse(s: properties[index: 9]),
 						description: description);
 				});
+#else
+		public static readonly new AtomicElement<ToolReference> LastTextEntityPlottingToolReferenceElement;
+#endif
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ToolReference>
 			LastBarcodeEntityPlottingToolReferenceElement =
 				new AtomicElement<ToolReference>(
@@ -1107,16 +1492,23 @@ namespace Quaneren.Presentation.Pattern
 							machineSpeed: Int32.Parse(s: properties[index: 9]),
 							description: description);
 					});
+#else
+		public static readonly AtomicElement<ToolReference> LastBarcodeEntityPlottingToolReferenceElement;
+#endif
 
 		/// <summary>
 		/// Must name a sortable column in the element explorer, since it is stored as free text.
 		/// </summary>
 		public static readonly string ElementExplorerSortNameDefault = "Width";
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<string> ElementExplorerSortNameElement =
 			new AtomicElement<string>(
 				name: "ElementExplorerSortName",
 				defaultValueProvider: () => ElementExplorerSortNameDefault);
+#else
+		public static readonly AtomicElement<string> ElementExplorerSortNameElement;
+#endif
 
 		/// <summary>
 		/// Paired with "Width" above, so the default order is widest first.
@@ -1124,21 +1516,29 @@ namespace Quaneren.Presentation.Pattern
 		public static readonly ListSortDirection ElementExplorerSortDirectionDefault =
 			ListSortDirection.Descending;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<ListSortDirection>
 			ElementExplorerSortDirectionElement =
 				new AtomicElement<ListSortDirection>(
 					name: "ElementExplorerSortDirection",
 					defaultValueProvider: () => ElementExplorerSortDirectionDefault);
+#else
+		public static readonly AtomicElement<ListSortDirection> ElementExplorerSortDirectionElement;
+#endif
 
 		/// <summary>
 		/// Left at false.
 		/// </summary>
 		public static readonly bool KeepElementsHighlightedWhenSelectedDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> KeepElementsHighlightedWhenSelectedElement =
 			new AtomicElement<bool>(
 				name: "KeepElementsHighlightedWhenSelected",
 				defaultValueProvider: () => KeepElementsHighlightedWhenSelectedDefault);
+#else
+		public static readonly AtomicElement<bool> KeepElementsHighlightedWhenSelectedElement;
+#endif
 
 		/// <summary>
 		/// 'new' hides a base-type member of the same name. The same holds for PointSizeElement
@@ -1146,20 +1546,28 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly new PointSize PointSizeDefault = PointSize.Large;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly new AtomicElement<PointSize> PointSizeElement =
 			new AtomicElement<PointSize>(
 				name: "PointSize",
 				defaultValueProvider: () => PointSizeDefault);
+#else
+		public static readonly new AtomicElement<PointSize> PointSizeElement;
+#endif
 
 		/// <summary>
 		/// Left at false, so the detection circle is hidden until turned on.
 		/// </summary>
 		public static readonly bool IsShowingSnapPointDetectionRadiusDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingSnapPointDetectionRadiusElement =
 			new AtomicElement<bool>(
 				name: "IsShowingSnapPointDetectionRadius",
 				defaultValueProvider: () => IsShowingSnapPointDetectionRadiusDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingSnapPointDetectionRadiusElement;
+#endif
 
 		/// <summary>
 		/// These limits, and the step below, are static but not readonly, so any code can reassign
@@ -1176,12 +1584,16 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly double SnapPointDetectionRadiusDefault = 10;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> SnapPointDetectionRadiusElement =
 			new AtomicElement<double>(
 				name: "SnapPointDetectionRadius",
 				defaultValueProvider: () => SnapPointDetectionRadiusDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> SnapPointDetectionRadiusElement;
+#endif
 
 		/// <summary>
 		/// These limits are mutable statics, like the snap point detection limits.
@@ -1195,106 +1607,154 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly double SnapDistanceDefault = .005;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<double> SnapDistanceElement =
 			new AtomicElement<double>(
 				name: "SnapDistance",
 				defaultValueProvider: () => SnapDistanceDefault,
 				valueToStringConverter: v => v.ToXmlString(),
 				stringToValueConverter: Double.Parse);
+#else
+		public static readonly AtomicElement<double> SnapDistanceElement;
+#endif
 
 		/// <summary>
 		/// Left at false.
 		/// </summary>
 		public static readonly bool IsCreatingOriginalsDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsCreatingOriginalsElement =
 			new AtomicElement<bool>(
 				name: "IsCreatingOriginals",
 				defaultValueProvider: () => IsCreatingOriginalsDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingOriginalsElement;
+#endif
 
 		public static readonly bool IsShowingSelectionCenterPointDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingSelectionCenterPointElement =
 			new AtomicElement<bool>(
 				name: "IsShowingSelectionCenterPoint",
 				defaultValueProvider: () => IsShowingSelectionCenterPointDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingSelectionCenterPointElement;
+#endif
 
 		/// <summary>
 		/// Set to true, so creation on mouse down is blocked unless a saved value turns it off.
 		/// </summary>
 		public static readonly bool IsPreventingCreateOnMouseDownDefault = true;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsPreventingCreateOnMouseDownElement =
 			new AtomicElement<bool>(
 				name: "IsPreventingCreateOnMouseDown",
 				defaultValueProvider: () => IsPreventingCreateOnMouseDownDefault);
+#else
+		public static readonly AtomicElement<bool> IsPreventingCreateOnMouseDownElement;
+#endif
 
 		/// <summary>
 		/// Left at false, so the rotate action leaves the background image as it is by default.
 		/// </summary>
 		public static readonly bool IsRotatingBackgroundImageInRotateActionDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool>
 			IsRotatingBackgroundImageInRotateActionElement =
 				new AtomicElement<bool>(
 					name: "IsRotatingBackgroundImageInRotateAction",
 					defaultValueProvider: () =>
 						IsRotatingBackgroundImageInRotateActionDefault);
+#else
+		public static readonly AtomicElement<bool> IsRotatingBackgroundImageInRotateActionElement;
+#endif
 
 		/// <summary>
 		/// Left at false, so the pattern collection does not start in the tile layout.
 		/// </summary>
 		public static readonly bool IsPatternCollectionTileLayoutDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsPatternCollectionTileLayoutElement =
 			new AtomicElement<bool>(
 				name: "IsPatternCollectionTileLayout",
 				defaultValueProvider: () => IsPatternCollectionTileLayoutDefault);
+#else
+		public static readonly AtomicElement<bool> IsPatternCollectionTileLayoutElement;
+#endif
 
 		public static readonly bool IsShowingDetailsColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingDetailsColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingDetailsColumn",
 				defaultValueProvider: () => IsShowingDetailsColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingDetailsColumnElement;
+#endif
 
 		/// <summary>
 		/// Set to true, so this column shows by default while the other columns start hidden.
 		/// </summary>
 		public static readonly bool IsShowingSeamToolColumnDefault = true;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingSeamToolColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingSeamToolColumn",
 				defaultValueProvider: () => IsShowingSeamToolColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingSeamToolColumnElement;
+#endif
 
 		public static readonly bool IsShowingSeamWidthColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingSeamWidthColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingSeamWidthColumn",
 				defaultValueProvider: () => IsShowingSeamWidthColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingSeamWidthColumnElement;
+#endif
 
 		public static readonly bool IsShowingNotchesColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingNotchesColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingNotchesColumn",
 				defaultValueProvider: () => IsShowingNotchesColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingNotchesColumnElement;
+#endif
 
 		public static readonly bool IsShowingAnchorsColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingAnchorsColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingAnchorsColumn",
 				defaultValueProvider: () => IsShowingAnchorsColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingAnchorsColumnElement;
+#endif
 
 		public static readonly bool IsShowingAlignmentColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingAlignmentColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingAlignmentColumn",
 				defaultValueProvider: () => IsShowingAlignmentColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingAlignmentColumnElement;
+#endif
 
 		/// <summary>
 		/// The blank line that follows is the only gap between a default and its element in this
@@ -1307,48 +1767,72 @@ namespace Quaneren.Presentation.Pattern
 		/// The member says "Markers" but the element name and default say "Marker". The element
 		/// name is the saved key.
 		/// </summary>
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingRegisterMarkersColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingRegisterMarkerColumn",
 				defaultValueProvider: () => IsShowingRegisterMarkerColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingRegisterMarkersColumnElement;
+#endif
 
 		public static readonly bool IsShowingGroupedColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingGroupedColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingGroupedColumn",
 				defaultValueProvider: () => IsShowingGroupedColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingGroupedColumnElement;
+#endif
 
 		public static readonly bool IsShowingPriorityColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingPriorityColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingPriorityColumn",
 				defaultValueProvider: () => IsShowingPriorityColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingPriorityColumnElement;
+#endif
 
 		public static readonly bool IsShowingPerimeterColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingPerimeterColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingPerimeterColumn",
 				defaultValueProvider: () => IsShowingPerimeterColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingPerimeterColumnElement;
+#endif
 
 		public static readonly bool IsShowingPerimeterExcludeColumnDefault;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsShowingPerimeterExcludeColumnElement =
 			new AtomicElement<bool>(
 				name: "IsShowingPerimeterExcludeColumn",
 				defaultValueProvider: () => IsShowingPerimeterExcludeColumnDefault);
+#else
+		public static readonly AtomicElement<bool> IsShowingPerimeterExcludeColumnElement;
+#endif
 
 		/// <summary>
 		/// Written out as false, although an unassigned bool would also be false.
 		/// </summary>
 		public static readonly bool IsCreatingSingleNotchesFreehandDefault = false;
 
+#if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<bool> IsCreatingSingleNotchesFreehandElement =
 			new AtomicElement<bool>(
 				name: "IsCreatingSingleNotchesFreehand",
 				defaultValueProvider: () => IsCreatingSingleNotchesFreehandDefault);
+#else
+		public static readonly AtomicElement<bool> IsCreatingSingleNotchesFreehandElement;
+#endif
 		#endregion
 	}
 }

@@ -31,13 +31,13 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// </summary>
         private static readonly Dictionary<Profile, ToolReference> ProfileTypes = new Dictionary<Profile, ToolReference>
         {
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.M, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Measure) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Bond, toolIndex: 0) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.C, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Sort) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Sort, toolIndex: 1) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.D, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.PassiveAlign) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.V, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Verify) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.R, modifierKeyStates: ModifierKeyState.Down, modifierKeys: Modifiers), new ToolReference(ProcessType.Relics) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.M, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Measure) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Bond, toolIndex: 0) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.C, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Sort) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Sort, toolIndex: 1) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.D, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.PassiveAlign) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.V, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Verify) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.R, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Relics) },
         };
 
         public AssignPlottingTool(IEditor editor) : base(editor, registerLoaded: false) { }
@@ -66,12 +66,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.D0, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
-                yield return new ModifierKeyProfile(Id, Key.D1, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
-                yield return new ModifierKeyProfile(Id, Key.D2, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
-                yield return new ModifierKeyProfile(Id, Key.D3, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
-                yield return new ModifierKeyProfile(Id, Key.D4, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
-                yield return new ModifierKeyProfile(Id, Key.D5, modifierKeyStates: ModifierKeyState.Down, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.D1, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.D2, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.D3, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.D4, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.D5, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -128,7 +128,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, modifierKeyStates: ModifierKeyState.Down, key: System.Windows.Input.Key.B, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, System.Windows.Input.Key.B, KeyState.Down, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -167,15 +167,15 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, key: System.Windows.Input.Key.Escape);
-                yield return new MouseProfile(Id, MouseEvent.ActionButtonPress,
+                yield return new KeyProfile(Id, System.Windows.Input.Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown,
                     MouseButtonState.Released, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is DragEntitiesImporting dragImport)) { return; }
+            if (!(CurrentState is States.DragEntitiesImporting dragImport)) { return; }
             // The import preview's render descriptions are disposed before bitmap rendering ends
             // and before the editor returns to idle. Escape and the mouse press only act while an
             // import drag is in progress.
@@ -193,7 +193,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new MouseProfile(Id, mouseEvent: MouseEvent.ActionButtonRelease, button: MouseButton.Left); }
+            get { yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left); }
         }
 
         public override void Execute(ProfileData data)
@@ -210,7 +210,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new KeyProfile(Id, key: System.Windows.Input.Key.Escape); }
+            get { yield return new KeyProfile(Id, System.Windows.Input.Key.Escape, KeyState.Down, false); }
         }
 
         public override void Execute(ProfileData data)
@@ -230,8 +230,13 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, key: System.Windows.Input.Key.Q, modifierKeys: new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl
-    }, modifierKeyStates: ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id,
+    System.Windows.Input.Key.Q,
+    KeyState.Down,
+    false,
+    new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl
+    },
+    ModifierKeyState.One);
             }
         }
 
@@ -252,8 +257,11 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, mouseEvent: MouseEvent.ActionButtonRelease, button: MouseButton.Left,
-                    modifierKeys: new[] { System.Windows.Input.Key.LeftShift, System.Windows.Input.Key.RightShift });
+                yield return new ModifierMouseProfile(Id,
+                    MouseEvent.MouseUp,
+                    MouseButton.Left,
+                    new[] { System.Windows.Input.Key.LeftShift, System.Windows.Input.Key.RightShift },
+                    ModifierKeyState.One);
             }
         }
 
@@ -275,7 +283,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case PreparingToDragEntities _:
                     CommitChanges();
                     break;
-                case DragEntitiesAlongAxis _:
+                case States.DragEntitiesAlongAxis _:
                     CommitChanges();
                     // Only a real axis drag consumes the release. A cancelled preparation leaves
                     // the event available to other mouse actions.
@@ -293,7 +301,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     // is cancelled and the entities stay where they were.
                     CurrentState = new CancelDraggingEntities(prepareDrag.Entities);
                     break;
-                case DragEntitiesAlongAxis drag:
+                case States.DragEntitiesAlongAxis drag:
                     // The axis guides are removed and disposed before the replacement, so they do
                     // not stay drawn after the commit.
                     Canvas.RemoveRenderDescriptions(drag.GuideRenderDescriptions, dispose: true);
@@ -346,11 +354,14 @@ namespace Quaneren.Presentation.Pattern.Actions
                 // Releasing either Alt key or the left mouse button commits the rotation, with or
                 // without Alt held. Execute returns early unless a rotation is in progress, so the
                 // extra triggers have no effect otherwise.
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up);
-                yield return new MouseProfile(Id, mouseEvent: MouseEvent.ActionButtonRelease, button: MouseButton.Left);
-                yield return new ModifierMouseProfile(Id, mouseEvent: MouseEvent.ActionButtonRelease, button: MouseButton.Left,
-                    modifierKeys: new[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.RightAlt });
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(Id,
+                    MouseEvent.MouseUp,
+                    MouseButton.Left,
+                    new[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.RightAlt },
+                    ModifierKeyState.One);
             }
         }
 
@@ -369,7 +380,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             return entity.GetTransformedEntities(xform).First();
         }
 
-        private static bool HasRotation(RotateEntitiesAboutCenter state) => Math.Abs(state.Angle) > 0.0;
+        private static bool HasRotation(States.RotateEntitiesAboutCenter state) => Math.Abs(state.Angle) > 0.0;
 
         private void CleanupState()
         {
@@ -388,7 +399,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is RotateEntitiesAboutCenter state)) { return; }
+            if (!(CurrentState is States.RotateEntitiesAboutCenter state)) { return; }
             Canvas.RemoveRenderDescriptions(state.RotationVisual.AllRenderDescriptions, dispose: true);
             // Zero angle means the user released without rotating, so hidden entity parts are made
             // visible again and the state is reset without adding anything to the undo history.

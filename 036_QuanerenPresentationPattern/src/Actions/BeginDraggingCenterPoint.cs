@@ -30,18 +30,18 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Move profiles cover every modifier combination so setup can begin however the
                 // keys are held.
-                yield return new MouseProfile(SetupId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.EitherPressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Released);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.EitherReleased);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
+                yield return new MouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.All);
 
                 // For clicking center point:
-                yield return new MouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.EitherPressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.EitherReleased);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.All);
             }
         }
 

@@ -18,9 +18,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Pressed);
+				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down, false);
 
-				yield return new KeyProfile(Id, Key.RightShift, KeyState.Pressed);
+				yield return new KeyProfile(Id, Key.RightShift, KeyState.Down, false);
 			}
 		}
 

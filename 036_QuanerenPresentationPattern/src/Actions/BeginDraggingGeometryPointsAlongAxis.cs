@@ -48,8 +48,8 @@ namespace Quaneren.Presentation.Pattern.Actions {
         /// </summary>
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new KeyProfile(Id, Key.LeftShift);
-                yield return new KeyProfile(Id, Key.RightShift);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Down, false);
             }
         }
         #endregion

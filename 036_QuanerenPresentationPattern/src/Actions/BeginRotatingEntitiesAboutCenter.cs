@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.MustBeDown);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
 			}
 		}
 

@@ -19,9 +19,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Pressed);
+				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down, false);
 
-				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Pressed);
+				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down, false);
 			}
 		}
 

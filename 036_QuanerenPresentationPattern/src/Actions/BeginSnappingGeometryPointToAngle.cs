@@ -44,31 +44,35 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.LeftMove,
+                                                      MouseEvent.MouseMove,
                                                       MouseButtonState.Pressed,
                                                       MouseButtonState.Released,
-                                                      new[] { Key.LeftCtrl, Key.LeftAlt });
+                                                      new[] { Key.LeftCtrl, Key.LeftAlt },
+                                                      ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.LeftMove,
+                                                      MouseEvent.MouseMove,
                                                       MouseButtonState.Pressed,
                                                       MouseButtonState.Released,
-                                                      new[] { Key.RightCtrl, Key.RightAlt });
+                                                      new[] { Key.RightCtrl, Key.RightAlt },
+                                                      ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.LeftDown,
+                                                      MouseEvent.MouseDown,
                                                       MouseButtonState.Pressed,
                                                       MouseButtonState.Released,
-                                                      new[] { Key.LeftCtrl, Key.LeftAlt });
+                                                      new[] { Key.LeftCtrl, Key.LeftAlt },
+                                                      ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.LeftDown,
+                                                      MouseEvent.MouseDown,
                                                       MouseButtonState.Pressed,
                                                       MouseButtonState.Released,
-                                                      new[] { Key.RightCtrl, Key.RightAlt });
+                                                      new[] { Key.RightCtrl, Key.RightAlt },
+                                                      ModifierKeyState.Two);
                 // Key releases also reach Execute, but the modifier check then fails unless both
                 // Ctrl and Alt are still held.
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Released);
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Released);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Released);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Released);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
             }
         }
 

@@ -26,8 +26,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down, false);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (CurrentState is not DragGeometryPoints dragGeometryPoints)
+            if (CurrentState is not States.DragGeometryPoints dragGeometryPoints)
                 return;
 
             // Snapping is enabled before the state is replaced, and the snap step runs at once so

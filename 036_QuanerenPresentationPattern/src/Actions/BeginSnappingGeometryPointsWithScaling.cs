@@ -26,15 +26,15 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down, false);
             }
         }
 
         public override void Execute(ProfileData data)
         {
             // Ctrl outside this drag state is ignored.
-            if (CurrentState is not DragGeometryPointsWithScaling dragGeometryPointsWithScaling)
+            if (CurrentState is not States.DragGeometryPointsWithScaling dragGeometryPointsWithScaling)
                 return;
 
             // Snapping is enabled before the state changes, so the new snap state starts with the

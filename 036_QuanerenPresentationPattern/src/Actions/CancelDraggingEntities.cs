@@ -21,11 +21,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.Pressed, false);
-                yield return new MouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
-                    MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.RightAlt });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
+                    MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.RightAlt },
+                    ModifierKeyState.One);
             }
         }
 
@@ -33,7 +34,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Returns unless entities are being dragged, so these bindings are free in other
             // states.
-            if (!(CurrentState is DragEntities dragEntities))
+            if (!(CurrentState is States.DragEntities dragEntities))
                 return;
 
             // Parts hidden during the drag are shown again before the bitmap preview ends.

@@ -23,22 +23,22 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape);
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
                 // Bare second-button press with the third button released aborts the drag.
-                yield return new MouseProfile(Id, MouseEvent.Press, MouseButtonState.Pressed,
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released);
                 // Same press with Shift held, so holding Shift while dragging does not block the
                 // cancel.
                 yield return
-                    new ModifierMouseProfile(Id, MouseEvent.Press, MouseButtonState.Pressed,
-                        MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.All);
+                    new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
+                        MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 
         public override void Execute(ProfileData data)
         {
             // Escape is bound by several actions; this one acts only while a plain drag is active.
-            if (!(CurrentState is DragGeometryPoints state)) return;
+            if (!(CurrentState is States.DragGeometryPoints state)) return;
             Cancel(state.GeometryPoints);
         }
     }

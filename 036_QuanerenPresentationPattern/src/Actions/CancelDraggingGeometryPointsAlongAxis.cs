@@ -24,8 +24,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Escape, KeyState.Pressed, false, new[] { Key.LeftShift, Key.RightShift });
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift });
+                yield return new ModifierKeyProfile(Id, Key.Escape, KeyState.Down, false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 
@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Ignored unless an axis drag is in progress, so the same keys can serve other
             // actions.
-            if (!(CurrentState is DragGeometryPointsAlongAxis drag))
+            if (!(CurrentState is States.DragGeometryPointsAlongAxis drag))
                 return;
 
             // The axis guides belong to the drag state and must be removed before the points are

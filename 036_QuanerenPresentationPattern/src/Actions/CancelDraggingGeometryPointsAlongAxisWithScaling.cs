@@ -21,10 +21,10 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new ModifierKeyProfile(Id, Key.Escape, KeyState.Pressed, false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.MustBeDown);
+				yield return new ModifierKeyProfile(Id, Key.Escape, KeyState.Down, false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllMustBeDown);
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllMustBeDown);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 			}
 		}
 

@@ -23,12 +23,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape);
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
                 // Second-button press while Alt is held, matching the modifier that drives the
                 // scaled drag.
                 yield return
-                    new ModifierMouseProfile(Id, MouseEvent.Press, MouseButtonState.Pressed,
-                        MouseButtonState.Pressed, 1, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.All);
+                    new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
+                        MouseButtonState.Pressed, 1, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }
 
@@ -36,7 +36,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Runs only during a scaled drag, so the shared Escape binding is a no-op in other
             // states.
-            if (!(CurrentState is DragGeometryPointsWithScaling state)) return;
+            if (!(CurrentState is States.DragGeometryPointsWithScaling state)) return;
             Cancel(state.GeometryPoints);
         }
     }

@@ -23,15 +23,15 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape);
-                yield return new MouseProfile(Id, MouseEvent.Press, MouseButtonState.Pressed,
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is DragNotchPoint state)) return;
+            if (!(CurrentState is States.DragNotchPoint state)) return;
 
             state.NotchPoint.CleanupPrimitiveRenderDescriptions();
 

@@ -22,11 +22,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftAlt, Key.RightAlt });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftAlt, Key.RightAlt },
+                    ModifierKeyState.One);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift }, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift }, ModifierKeyState.Two);
             }
         }
 
@@ -46,7 +47,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             switch (CurrentState)
             {
-                case RotateEntitiesAboutCenter rotateAboutCenter:
+                case States.RotateEntitiesAboutCenter rotateAboutCenter:
                     ChangeVisibilityOfEntityParts(rotateAboutCenter.Entities, EntityParts.All, true);
                     // The photo turns back only if there is one and the setting says it was
                     // rotated with the entities.
@@ -55,7 +56,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     break;
                 // The centroid rotation never touches the background photo, so only the entities
                 // are shown again.
-                case RotateEntitiesAboutCentroid rotateAboutCentroid:
+                case States.RotateEntitiesAboutCentroid rotateAboutCentroid:
                     ChangeVisibilityOfEntityParts(rotateAboutCentroid.Entities, EntityParts.All, true);
                     break;
             }

@@ -22,11 +22,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.Pressed, false);
-                yield return new MouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                             MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
-                            MouseButtonState.Pressed, 1, new[] { Key.LeftShift, Key.RightShift });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
+                            MouseButtonState.Pressed, 1, new[] { Key.LeftShift, Key.RightShift },
+                            ModifierKeyState.One);
             }
         }
 

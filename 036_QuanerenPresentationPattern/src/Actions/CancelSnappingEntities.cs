@@ -25,8 +25,9 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 
@@ -34,7 +35,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Does nothing outside SnapEntities, so a right-click with Ctrl elsewhere falls
             // through.
-            if (!(CurrentState is SnapEntities snap))
+            if (!(CurrentState is States.SnapEntities snap))
                 return;
 
             // Only font entities get their geometry points made visible again; a missing parent

@@ -29,17 +29,17 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is SnapGeometryPointToAngle snap))
+            if (!(CurrentState is States.SnapGeometryPointToAngle snap))
                 return;
 
             // The cast throws if the parent visual is not an EntityVisual.

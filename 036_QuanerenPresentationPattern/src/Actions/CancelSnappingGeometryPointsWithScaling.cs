@@ -24,20 +24,20 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // ModifierKeyState.All with one key per side means a left Alt paired with a right
                 // Ctrl does not match.
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new[]
-                    { Key.LeftAlt, Key.LeftCtrl }, ModifierKeyState.All);
+                    { Key.LeftAlt, Key.LeftCtrl }, ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new[]
-                    { Key.RightAlt, Key.RightCtrl }, ModifierKeyState.All);
+                    { Key.RightAlt, Key.RightCtrl }, ModifierKeyState.Two);
             }
         }
 
         public override void Execute(ProfileData data)
         {
             // Returns without effect unless a scaling snap is in progress.
-            if (!(CurrentState is SnapGeometryPointsWithScaling snapWithScale))
+            if (!(CurrentState is States.SnapGeometryPointsWithScaling snapWithScale))
                 return;
 
             // Snapping is turned off before Cancel so the restored points are not snapped again.

@@ -20,8 +20,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Pressed);
-                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Pressed, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Pressed);
+                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.D0, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 

@@ -36,8 +36,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 			{
 				// Both modifiers must come from the same side, mirroring the profiles of
 				// OpenGeometry.
-				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftShift }, ModifierKeyState.All);
-				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightShift }, ModifierKeyState.All);
+				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftShift }, ModifierKeyState.Two);
+				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
 			}
 		}
 

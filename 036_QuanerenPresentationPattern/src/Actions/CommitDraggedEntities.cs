@@ -59,42 +59,42 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// make every left release commit or cancel a pending entity drag.
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.LeftRelease,
+				yield return new MouseProfile(Id, MouseEvent.MouseUp,
 					MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftCtrl,
 						Key.LeftAlt,
 						Key.RightCtrl,
 						Key.RightAlt
-					}, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+					}, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftCtrl,
 						Key.LeftAlt,
 						Key.RightCtrl,
 						Key.RightAlt
-				}, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+				}, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 						new[]
 						{
 							Key.LeftShift,
 							Key.LeftAlt,
 							Key.RightShift,
 							Key.RightAlt
-						}, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+						}, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftShift,
 						Key.LeftCtrl,
 						Key.RightShift,
 						Key.RightCtrl
-					}, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
-					ModifierMouseProfile.AllModifiers, ModifierKeyState.Either);
+					}, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+					ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 				case PreparingToDragEntities preparingState:
 					CurrentState = new CancelDraggingEntities(preparingState.Entities);
 					break;
-				case DragEntities dragView:
+				case States.DragEntities dragView:
 					// The displacement is measured in screen space and converted to a canvas
 					// vector, so it follows the current zoom and pan.
 					var displacement = Canvas.Viewer
@@ -181,14 +181,14 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// Every modifier state is accepted, so the import is placed on any left release.
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.LeftRelease,
+				yield return new MouseProfile(Id, MouseEvent.MouseUp,
 					MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
-					ModifierMouseProfile.AllModifiers, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
-					ModifierMouseProfile.AllModifiers, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
-					ModifierMouseProfile.AllModifiers, ModifierKeyState.Either);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+					ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+					ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+					ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		public override void Execute(ProfileData data)
 		{
 			// Nothing is committed unless the view has keyboard focus.
-			if (!(CurrentState is DragEntitiesImporting dragState) || !View.IsKeyboardFocused)
+			if (!(CurrentState is States.DragEntitiesImporting dragState) || !View.IsKeyboardFocused)
 				return;
 
 			var bounds = new RectangularBounds(dragState.Entities);

@@ -42,10 +42,10 @@ namespace Quaneren.Presentation.Pattern.Actions
 			{
 				// The last profile accepts any modifier as optional, so a left button release
 				// commits the axis drag whichever modifiers are held.
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Any);
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Combination);
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.Combination);
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Optional);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			// Only an axis drag in progress is committed; otherwise the release is left for other
 			// actions.
-			if (!(CurrentState is DragGeometryPointsAlongAxis state))
+			if (!(CurrentState is States.DragGeometryPointsAlongAxis state))
 				return;
 
 			// Guides are removed before entities are replaced, so no guide outlives the drag.

@@ -41,9 +41,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 			{
 				// Releasing the left button with Shift, alone or with Alt on the same side,
 				// commits the scaled drag.
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Any);
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Combination);
-				yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Combination);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			// Only a scaling axis drag is committed; in any other state the button release is left
 			// for other actions.
-			if (!(CurrentState is DragGeometryPointsAlongAxisWithScaling state))
+			if (!(CurrentState is States.DragGeometryPointsAlongAxisWithScaling state))
 				return;
 
 			// Guide lines are removed before the entities are replaced, so they do not stay on the

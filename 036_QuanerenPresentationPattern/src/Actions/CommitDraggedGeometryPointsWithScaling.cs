@@ -55,14 +55,14 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// drag commits whether or not Alt is still down at release.
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.LeftRelease,
+				yield return new MouseProfile(Id, MouseEvent.MouseUp,
 					MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftAlt,
 						Key.RightAlt
-					}, ModifierKeyState.Down);
+					}, ModifierKeyState.One);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			// Only acts when the editor is in the scaling drag state; any other state ignores the
 			// release.
-			if (!(CurrentState is DragGeometryPointsWithScaling dragGeometryPointsState))
+			if (!(CurrentState is States.DragGeometryPointsWithScaling dragGeometryPointsState))
 				return;
 
 			var position = Canvas.Viewer.GetCanvasPoint(

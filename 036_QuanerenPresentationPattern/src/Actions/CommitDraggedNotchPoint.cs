@@ -54,9 +54,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// modifiers are held.
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.LeftRelease,
+				yield return new MouseProfile(Id, MouseEvent.MouseUp,
 					MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 						new[]
 						{
 							Key.LeftCtrl,
@@ -65,8 +65,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 							Key.RightCtrl,
 							Key.RightShift,
 							Key.RightAlt
-						}, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+						}, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 						new[]
 						{
 							Key.LeftCtrl,
@@ -75,8 +75,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 							Key.RightCtrl,
 							Key.RightShift,
 							Key.RightAlt
-						}, ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+						}, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 						new[]
 						{
 							Key.LeftCtrl,
@@ -85,7 +85,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 							Key.RightCtrl,
 							Key.RightShift,
 							Key.RightAlt
-						}, ModifierKeyState.Either);
+						}, ModifierKeyState.Three);
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		public override void Execute(ProfileData data)
 		{
 			// Only acts when a notch point is being dragged.
-			if (!(CurrentState is DragNotchPoint dragState))
+			if (!(CurrentState is States.DragNotchPoint dragState))
 				return;
 
 			// The release point is converted from screen to canvas coordinates before it is used
@@ -158,20 +158,20 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// modifier is down at release.
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.LeftRelease,
+				yield return new MouseProfile(Id, MouseEvent.MouseUp,
 					MouseButton.Left);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftShift,
 						Key.RightShift
-					}, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.LeftRelease, MouseButton.Left,
+					}, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
 					new[]
 					{
 						Key.LeftAlt,
 						Key.RightAlt
-					}, ModifierKeyState.Down);
+					}, ModifierKeyState.One);
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		/// <param name="data">The data.</param>
 		public override void Execute(ProfileData data)
 		{
-			if (!(CurrentState is DragGeometryPoints dragGeometryPointsState))
+			if (!(CurrentState is States.DragGeometryPoints dragGeometryPointsState))
 				return;
 
 			var position = Canvas.Viewer.GetCanvasPoint(

@@ -35,14 +35,14 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Releasing Alt or Shift also ends the rotation, so the gesture commits even if
                 // the mouse button is still held.
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Released);
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Released);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Released);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Released);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
 
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, new Key[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, new Key[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             return CommitRotatedEntitiesAboutCenter.RotateEntity(entity, bounds.Center, rotation);
         }
 
-        static Boolean HasRotation(RotateEntitiesAboutCentroid state)
+        static Boolean HasRotation(States.RotateEntitiesAboutCentroid state)
             => Math.Abs(state.Angle) > 0.0;
 
         void CleanupState()
@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // This action does nothing outside a centroid rotation, so releases in other states
             // pass through untouched.
-            if (!(CurrentState is RotateEntitiesAboutCentroid state)) return;
+            if (!(CurrentState is States.RotateEntitiesAboutCentroid state)) return;
 
             // The rotation overlay is removed before either path, so it never outlives the
             // operation.

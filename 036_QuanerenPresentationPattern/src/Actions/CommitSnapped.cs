@@ -27,13 +27,13 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Ctrl alone must match partially, while the Ctrl+Shift and Ctrl+Alt combinations
                 // below need a full match, so each chord is registered as its own profile.
-                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.Partial);
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftCtrl, KeyState.Down);
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightCtrl, KeyState.Down);
+                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftCtrl, KeyState.Down, false);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightCtrl, KeyState.Down, false);
 
-                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.LeftShift, System.Windows.Input.Key.RightCtrl, System.Windows.Input.Key.RightShift }, ModifierKeyState.Full);
-                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightAlt, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.Full);
-                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.LeftShift, System.Windows.Input.Key.RightCtrl, System.Windows.Input.Key.RightShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightAlt, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Swaps the entities touched by the snapped points for the ones rebuilt at the snap
         /// target, and records the change in one report.
         /// </summary>
-        private void CommitPointsSnapped(SnapGeometryPoints state, ProfileData data)
+        private void CommitPointsSnapped(States.SnapGeometryPoints state, ProfileData data)
         {
             // In some cases, some of the points associated to the state are not part of the IInteractivePoint collection
             // However, it is safe to apply the snapping since clicking on an interactive point ensures that the point belongs to an entity.
@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Unlike the plain snap, this path does no interactive-point guard and assumes every
         /// geometry point has a parent visual.
         /// </summary>
-        private void CommitPointsSnappedWithScaling(SnapGeometryPointsWithScaling state, ProfileData data)
+        private void CommitPointsSnappedWithScaling(States.SnapGeometryPointsWithScaling state, ProfileData data)
         {
             var initialTemporalEntities = state.GeometryPoints.Select(p => p.ParentVisual.Entity).ToReadOnly();
             // Each entity is rescaled so that its point lands on the snap target, keeping the same
@@ -78,7 +78,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Render descriptions of the snap points are removed before the guard, so the angle guides
         /// disappear even when nothing gets committed.
         /// </summary>
-        private void CommitPointSnappedToAngle(SnapGeometryPointToAngle state, ProfileData data)
+        private void CommitPointSnappedToAngle(States.SnapGeometryPointToAngle state, ProfileData data)
         {
             Canvas.RemoveRenderDescriptions(state.SnapPoints.SelectMany(p => p.RenderDescriptions), true);
             // In some cases, some of the points associated to the state are not part of the IInteractivePoint collection
@@ -110,7 +110,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Moves every selected entity, real or virtual, by the offset from the grabbed point to
         /// the snap target.
         /// </summary>
-        private void CommitSnappedEntities(ProfileData data, SnapEntities state)
+        private void CommitSnappedEntities(ProfileData data, States.SnapEntities state)
         {
             // Example: target (10,5) and grabbed point (7,1) give a displacement of (3,4).
             var displacement = this.SnapController.TargetCanvasPosition - state.InteractivePoint.Position;
@@ -131,13 +131,13 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             switch (this.CurrentState)
             {
-                case SnapGeometryPoints state:
+                case States.SnapGeometryPoints state:
                     this.CommitPointsSnapped(state, data);
                     break;
-                case SnapGeometryPointsWithScaling state:
+                case States.SnapGeometryPointsWithScaling state:
                     this.CommitPointsSnappedWithScaling(state, data);
                     break;
-                case SnapGeometryPointToAngle state:
+                case States.SnapGeometryPointToAngle state:
                     this.CommitPointSnappedToAngle(state, data);
                     break;
                 case PreparingToSnapEntities state:
@@ -145,7 +145,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     // data is not marked handled.
                     this.CurrentState = new CancelSnappingEntities(state.Entities);
                     break;
-                case SnapEntities state:
+                case States.SnapEntities state:
                     this.CommitSnappedEntities(data, state);
                     break;
             }

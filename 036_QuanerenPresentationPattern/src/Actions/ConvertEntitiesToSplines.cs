@@ -20,8 +20,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.S, KeyState.Up, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.LeftAlt });
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.S, KeyState.Up, false, new[] { System.Windows.Input.Key.RightCtrl, System.Windows.Input.Key.RightAlt });
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.S, KeyState.Up, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.S, KeyState.Up, false, new[] { System.Windows.Input.Key.RightCtrl, System.Windows.Input.Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 

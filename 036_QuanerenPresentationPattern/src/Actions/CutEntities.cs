@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.X, KeyState.Up, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.Partial);
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.X, KeyState.Up, false, new[] { System.Windows.Input.Key.LeftCtrl, System.Windows.Input.Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

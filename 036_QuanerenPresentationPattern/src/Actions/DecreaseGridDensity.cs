@@ -20,8 +20,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.OemMinus, KeyState.Pressed, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.EitherPressed);
-                yield return new ModifierKeyProfile(Id, Key.Subtract, KeyState.Pressed, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.EitherPressed);
+                yield return new ModifierKeyProfile(Id, Key.OemMinus, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.Subtract, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }
 

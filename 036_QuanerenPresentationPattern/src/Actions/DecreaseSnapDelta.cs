@@ -27,7 +27,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             }
         }
 
-        void DecreaseRotationDelta(IRotationVisualProvider provider)
+        void DecreaseRotationDelta(States.IRotationVisualProvider provider)
         {
             var settings = EditingSource.SettingsSource.PatternEditorSettings;
             // Divides the current step, e.g. 15 with divisor 3 gives 5; the change is skipped
@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             switch (CurrentState)
             {
-                case SnapGeometryPointToAngle state:
+                case States.SnapGeometryPointToAngle state:
                     {
                         var settings = EditingSource.SettingsSource.PatternEditorSettings;
                         var newDelta = settings.RadialSnappingDelta / settings.RadialSnappingMultiplierDivisor;
@@ -67,13 +67,13 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case SetupRotatingEntitiesAboutCenter state when state.RotationVisual.Parameters.IsRotationSnapping:
                     DecreaseRotationDelta(state);
                     break;
-                case RotateEntitiesAboutCenter state when state.RotationVisual.Parameters.IsRotationSnapping:
+                case States.RotateEntitiesAboutCenter state when state.RotationVisual.Parameters.IsRotationSnapping:
                     DecreaseRotationDelta(state);
                     break;
                 case SetupRotatingEntitiesAboutCentroid state when state.RotationVisual.Parameters.IsRotationSnapping:
                     DecreaseRotationDelta(state);
                     break;
-                case RotateEntitiesAboutCentroid state when state.RotationVisual.Parameters.IsRotationSnapping:
+                case States.RotateEntitiesAboutCentroid state when state.RotationVisual.Parameters.IsRotationSnapping:
                     DecreaseRotationDelta(state);
                     break;
             }

@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Escape, KeyState.Up);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Escape, KeyState.Up, false);
             }
         }
 

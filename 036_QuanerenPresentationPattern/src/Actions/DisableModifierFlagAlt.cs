@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up, false);
             }
         }
 
@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     SelectionAssistant.Detect();
                     break;
 
-                case DragGeometryPointsWithScaling dragGeometryPointsWithScaling:
+                case States.DragGeometryPointsWithScaling dragGeometryPointsWithScaling:
                 {
                     // BypassSetupConditions carries the same points and the current pointer
                     // position so the plain drag picks up where the scaling drag stopped.
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     break;
                 }
 
-                case SnapGeometryPointsWithScaling snapGeometryPointsWithScaling:
+                case States.SnapGeometryPointsWithScaling snapGeometryPointsWithScaling:
                 {
                     // Scaled snapping has to be ended before the plain drag is rebuilt, and
                     // snapping is then started again on top of it, so the snap survives the change
@@ -89,7 +89,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     break;
                 }
 
-                case DragGeometryPointsAlongAxisWithScaling dragGeometryPointsAlongAxisWithScaling:
+                case States.DragGeometryPointsAlongAxisWithScaling dragGeometryPointsAlongAxisWithScaling:
                 {
                     // Same order as for snapping: leave the axis-constrained scaling drag, rebuild
                     // the plain drag, then restart the axis constraint.

@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Up, false);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
                 // Only a snap on a center point falls back to an entity drag here; other snap
                 // states are left to their own end actions.
-                case SnapEntities snapEntities when snapEntities.InteractivePoint is CenterPoint:
+                case States.SnapEntities snapEntities when snapEntities.InteractivePoint is CenterPoint:
                 {
                     // Rendering is shut off while the snap is torn down and the drag is rebuilt,
                     // so the change-over is not drawn halfway through.

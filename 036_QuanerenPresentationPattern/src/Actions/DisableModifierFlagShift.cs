@@ -27,10 +27,10 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up);
-                yield return new ModifierKeyProfile(Id, Key.LeftShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.LeftDown);
-                yield return new ModifierKeyProfile(Id, Key.RightShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.LeftDown);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
+                yield return new ModifierKeyProfile(Id, Key.LeftShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.RightShift, KeyState.Up, false, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }
 

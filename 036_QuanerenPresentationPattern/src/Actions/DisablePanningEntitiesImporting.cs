@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false);
                 yield return new MouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Middle);
             }
         }
@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (!(this.CurrentState is PanEntitiesImporting state))
+            if (!(this.CurrentState is States.PanEntitiesImporting state))
                 return;
 
             // An intermediate state holds the drag state until the bitmaps arrive, so the drag

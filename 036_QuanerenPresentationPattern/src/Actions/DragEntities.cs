@@ -54,19 +54,19 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(SetupId, MouseEvent.LeftDown, MouseButtonState.Pressed);
+				yield return new MouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
 
 
-				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.OnlyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.None);
+				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 
 
-				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Released);
-				yield return new KeyProfile(Id, Key.RightShift, KeyState.Released);
+				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
 			}
 		}
 
@@ -174,7 +174,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 					state.BitmapDescription.Transform = Matrix3x2.Translation(displacement);
 					SelectionCenterPoint.Transform(displacement);
 					break;
-				case DragEntitiesAlongAxis state:
+				case States.DragEntitiesAlongAxis state:
 					// Leaving the axis drag removes its guides and reapplies a free displacement
 					// so the preview jumps to the pointer.
 					Canvas.RemoveRenderDescriptions(state.GuideRenderDescriptions);

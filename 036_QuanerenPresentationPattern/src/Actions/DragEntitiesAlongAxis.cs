@@ -41,15 +41,15 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 yield return new ModifierMouseProfile(
                     SetupId,
-                    MouseEvent.LeftDown,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.AnyReleased);
+                    ModifierKeyState.One);
                 // Ctrl presses re-run Execute so the constrained position is recomputed without
                 // waiting for the mouse to move.
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Down, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Down, false);
             }
         }
 

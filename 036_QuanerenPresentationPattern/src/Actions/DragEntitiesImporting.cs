@@ -37,16 +37,16 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // move
-                yield return new MouseProfile(Id, MouseEvent.MouseMove);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Down | ModifierKeyState.Up);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 
                 // drag
-                yield return new MouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeys: ModifierMouseProfile.AllModifiers, modifierKeyState: ModifierKeyState.Down | ModifierKeyState.Up);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
         #endregion

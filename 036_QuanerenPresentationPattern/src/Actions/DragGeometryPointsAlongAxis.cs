@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.Any);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     this.Id,
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift },
-                    ModifierKeyState.SpecificByType);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     this.Id,
@@ -49,7 +49,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift },
-                    ModifierKeyState.SpecificByType);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     this.Id,
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ignore);
+                    ModifierKeyState.Three);
             }
         }
 

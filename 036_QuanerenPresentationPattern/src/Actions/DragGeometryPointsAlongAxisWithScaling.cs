@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftAlt, Key.LeftShift },
-                    ModifierKeyState.SpecificByType);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     this.Id,
@@ -38,7 +38,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.RightAlt, Key.RightShift },
-                    ModifierKeyState.SpecificByType);
+                    ModifierKeyState.Two);
             }
         }
 

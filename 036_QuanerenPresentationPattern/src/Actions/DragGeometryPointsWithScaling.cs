@@ -37,17 +37,17 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Setup profiles start the drag with Alt, or with Alt and Shift from the same side
                 // of the keyboard.
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllPressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllPressed);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 
                 // Double-click profiles use Id and feed Execute while the state is already set up
                 // or bypassed.
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllPressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllPressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 
-                yield return new MouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2);
             }
         }
 

@@ -40,22 +40,42 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // initial set up
-                yield return new MouseProfile(SetupId, MouseEvent.MouseDown, previousLeftButtonState: MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, previousLeftButtonState: MouseButtonState.Pressed, modifierKeyState: ModifierKeyState.Up,
-                                                      modifierKeys: new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift });
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, previousLeftButtonState: MouseButtonState.Pressed, modifierKeyState: ModifierKeyState.Down,
-                                                      modifierKeys: new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift });
+                yield return new MouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(SetupId,
+                                                      MouseEvent.MouseDown,
+                                                      MouseButtonState.Pressed,
+                                                      MouseButtonState.Released,
+                                                      new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift },
+                                                      ModifierKeyState.One);
+                yield return new ModifierMouseProfile(SetupId,
+                                                      MouseEvent.MouseDown,
+                                                      MouseButtonState.Pressed,
+                                                      MouseButtonState.Released,
+                                                      new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift },
+                                                      ModifierKeyState.Two);
 
                 // drag
-                yield return new MouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeyState: ModifierKeyState.Up,
-                                                      modifierKeys: new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt });
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id,
+                                                      MouseEvent.MouseMove,
+                                                      MouseButtonState.Pressed,
+                                                      MouseButtonState.Released,
+                                                      new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt },
+                                                      ModifierKeyState.One);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeyState: ModifierKeyState.Down,
-                                                      modifierKeys: new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt });
+                yield return new ModifierMouseProfile(Id,
+                                                      MouseEvent.MouseMove,
+                                                      MouseButtonState.Pressed,
+                                                      MouseButtonState.Released,
+                                                      new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt },
+                                                      ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, previousLeftButtonState: MouseButtonState.Pressed, modifierKeyState: ModifierKeyState.Down | ModifierKeyState.Up,
-                                                       modifierKeys: new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt });
+                yield return new ModifierMouseProfile(Id,
+                                                       MouseEvent.MouseMove,
+                                                       MouseButtonState.Pressed,
+                                                       MouseButtonState.Released,
+                                                       new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt },
+                                                       ModifierKeyState.Three);
             }
         }
         #endregion

@@ -32,8 +32,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Down);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Down);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Down, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Down, false);
             }
         }
 
@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
                 // Only a drag whose points are all Normal or End points can switch to scaling; for
                 // any other point type the plain drag goes on.
-                case DragGeometryPoints dragGeometryPoints when dragGeometryPoints.GeometryPoints.All(p => p.PointType == GeometryPointType.Normal || p.PointType == GeometryPointType.End):
+                case States.DragGeometryPoints dragGeometryPoints when dragGeometryPoints.GeometryPoints.All(p => p.PointType == GeometryPointType.Normal || p.PointType == GeometryPointType.End):
                 {
                     SetupInteractivePoints(true);
                     // The scaling drag takes over the same points and the pointer position, so the

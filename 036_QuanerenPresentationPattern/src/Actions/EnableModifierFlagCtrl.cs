@@ -29,8 +29,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Down);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Down);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Down, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Down, false);
             }
         }
 

@@ -24,8 +24,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Down);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Down, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Down, false);
             }
         }
 

@@ -26,11 +26,11 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Space, KeyState.Down);
-                yield return new MouseProfile(Id, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.LeftDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.BothDown);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

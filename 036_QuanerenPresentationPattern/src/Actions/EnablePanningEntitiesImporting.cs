@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions {
         /// </summary>
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new KeyProfile(Id, Key.Space);
-                yield return new MouseProfile(Id, MouseEvent.MouseDown, previousRightButtonState: MouseButtonState.Pressed);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
             }
         }
         #endregion

@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         public override void Execute(ProfileData data)
         {
             // Only an axis-constrained drag is ended; Shift releases in other states are ignored.
-            if (!(CurrentState is DragEntitiesAlongAxis dragEntitiesAlongAxis)) return;
+            if (!(CurrentState is States.DragEntitiesAlongAxis dragEntitiesAlongAxis)) return;
 
             // clean up
             Canvas.RemoveRenderDescriptions(dragEntitiesAlongAxis.GuideRenderDescriptions);

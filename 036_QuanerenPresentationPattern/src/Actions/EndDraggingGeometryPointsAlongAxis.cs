@@ -20,14 +20,14 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftShift, KeyState.Down);
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightShift, KeyState.Down);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftShift, KeyState.Down, false);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightShift, KeyState.Down, false);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(this.CurrentState is DragGeometryPointsAlongAxis dragPointsAlongXYState))
+            if (!(this.CurrentState is States.DragGeometryPointsAlongAxis dragPointsAlongXYState))
                 return;
 
             // The snap is committed before the guides are cleared and the previous state is

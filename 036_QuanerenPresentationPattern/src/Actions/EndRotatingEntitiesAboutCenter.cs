@@ -33,9 +33,9 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Mouse-up ends this rotation only when Alt is already released; with Alt still
                 // held the release of Alt itself ends it.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.RightAlt }, ModifierKeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.RightAlt }, ModifierKeyState.One);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up, false);
             }
         }
 

@@ -33,14 +33,14 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // The rotation also ends when the left button comes up while the Alt and Shift
                 // pair of either side is still held.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.LeftShift }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.RightAlt, System.Windows.Input.Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.RightAlt, System.Windows.Input.Key.RightShift }, ModifierKeyState.Two);
                 // Releasing either Alt or Shift ends the rotation as well, since it needs both
                 // keys.
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftShift, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightShift, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightShift, KeyState.Up, false);
             }
         }
 

@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Needs both a center-point snap and a DragEntities previous state to return to;
             // otherwise nothing happens.
-            if (!(CurrentState is SnapEntities { InteractivePoint: CenterPoint } snapEntities) || !(snapEntities.PreviousState is DragEntities previousState)) return;
+            if (!(CurrentState is States.SnapEntities { InteractivePoint: CenterPoint } snapEntities) || !(snapEntities.PreviousState is States.DragEntities previousState)) return;
 
             // Rendering is paused so the switch from snap to drag is not drawn in between.
             Canvas.ShutoffRendering(true);

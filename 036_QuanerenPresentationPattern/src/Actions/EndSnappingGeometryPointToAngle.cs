@@ -33,10 +33,10 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // The snap state wraps a new plain drag of the point, so canceling the snap can also
             // cancel the drag beneath it.
-            CurrentState = new SnapGeometryPoints(new DragGeometryPoints(new[] { geometryPoint }, CancelDragOperation), CancelSnapOperation);
+            CurrentState = new States.SnapGeometryPoints(new States.DragGeometryPoints(new[] { geometryPoint }, CancelDragOperation), CancelSnapOperation);
         }
 
         private void TransitionToScaling(GeometryPoint geometryPoint)
@@ -88,7 +88,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             Canvas.BeginBitmapRendering();
             Canvas.EnableContinuousRendering(true);
 
-            CurrentState = new DragGeometryPointsWithScaling(new[] { geometryPoint }, CancelScalingOperation);
+            CurrentState = new States.DragGeometryPointsWithScaling(new[] { geometryPoint }, CancelScalingOperation);
             Run<DragGeometryPointsWithScaling>();
         }
 
@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         public override void Execute(ProfileData data)
         {
             // Angle snap guides and snapping are removed first, whatever key is still held.
-            if (!(CurrentState is SnapGeometryPointToAngle state)) return;
+            if (!(CurrentState is States.SnapGeometryPointToAngle state)) return;
             Canvas.RemoveRenderDescriptions(state.SnapPoints.SelectMany(p => p.RenderDescriptions));
             SnapController.Disable(true);
 

@@ -42,15 +42,15 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Released);
-				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Released);
+				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
 			}
 		}
 
 		/// <inheritdoc />
 		public override void Execute(ProfileData data)
 		{
-			if (!(CurrentState is SnapGeometryPoints snapGeometryPullState))
+			if (!(CurrentState is States.SnapGeometryPoints snapGeometryPullState))
 				return;
 
 			SnapController.Disable(overrideSnapping: true);

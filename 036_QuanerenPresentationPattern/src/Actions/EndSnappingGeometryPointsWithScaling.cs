@@ -41,8 +41,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Released);
-				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Released);
+				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			// Ctrl release fires regardless of editor state, so anything other than a snap pull of
 			// scaled points is ignored.
-			if (!(CurrentState is SnapGeometryPointsWithScaling snapGeometryPullState))
+			if (!(CurrentState is States.SnapGeometryPointsWithScaling snapGeometryPullState))
 				return;
 
 			// Snapping is switched off before the points are moved again, so the final position

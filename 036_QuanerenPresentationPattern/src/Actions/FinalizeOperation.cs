@@ -32,13 +32,13 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up);
-                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
             }
         }
 
@@ -51,14 +51,14 @@ namespace Quaneren.Presentation.Pattern.Actions
             // returns and keeps its operation.
             switch (CurrentState)
             {
-                case CancelDraggingEntities cancelDraggingEntities:
+                case States.CancelDraggingEntities cancelDraggingEntities:
                     // Entity parts hidden during a canceled drag are shown again before bitmap
                     // rendering stops.
                     ChangeVisibilityOfEntityParts(cancelDraggingEntities.Entities, EntityParts.All, true);
                     Canvas.EndBitmapRendering();
                     break;
 
-                case CancelSnappingEntities cancelSnappingEntities:
+                case States.CancelSnappingEntities cancelSnappingEntities:
                     ChangeVisibilityOfEntityParts(cancelSnappingEntities.Entities, EntityParts.All, true);
                     Canvas.EndBitmapRendering();
                     break;

@@ -29,8 +29,12 @@ namespace Quaneren.Presentation.Pattern.Actions {
         /// </summary>
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new ModifierKeyProfile(Id, Key.H, modifierKeyState: ModifierKeyState.Down,
-                                                    modifierKeys: new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id,
+                                                    Key.H,
+                                                    KeyState.Down,
+                                                    false,
+                                                    new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl },
+                                                    ModifierKeyState.Two);
             }
         }
         #endregion

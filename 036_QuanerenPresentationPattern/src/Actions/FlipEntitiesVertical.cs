@@ -28,8 +28,12 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // Triggered by V together with either Ctrl or Alt on either side.
-                yield return new ModifierKeyProfile(Id, Key.V, modifierKeyState: ModifierKeyState.Down,
-                                                      modifierKeys: new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id,
+                                                      Key.V,
+                                                      KeyState.Down,
+                                                      false,
+                                                      new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl },
+                                                      ModifierKeyState.Two);
             }
         }
         #endregion

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new KeyProfile(Id, Key.Tab, KeyState.Down); }
+            get { yield return new KeyProfile(Id, Key.Tab, KeyState.Down, false); }
         }
 
         public override void Execute(ProfileData data)

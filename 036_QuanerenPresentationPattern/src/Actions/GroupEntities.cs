@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		public override IEnumerable<Profile> Profiles
 		{
 			// Either Ctrl key triggers grouping; Ctrl + Alt + G is handled as ungrouping instead.
-			get { yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Any); }
+			get { yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One); }
 		}
 
 		/// <summary>

@@ -36,8 +36,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 			{
 				// OemPlus is the main keyboard plus key and Add is the numeric keypad plus; either
 				// Alt key is enough with ModifierKeyState.Any.
-				yield return new ModifierKeyProfile(Id, Key.OemPlus, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
-				yield return new ModifierKeyProfile(Id, Key.Add, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
+				yield return new ModifierKeyProfile(Id, Key.OemPlus, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierKeyProfile(Id, Key.Add, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
 			}
 		}
 

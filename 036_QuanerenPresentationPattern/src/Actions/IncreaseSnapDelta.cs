@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Coarsens the rotation step by the multiplier divisor, rebuilds the tick marks and
         /// re-snaps the current angle; a delta above the maximum leaves everything unchanged.
         /// </summary>
-        private void IncreaseRotationDelta(IRotationVisualProvider provider)
+        private void IncreaseRotationDelta(States.IRotationVisualProvider provider)
         {
             var settings = EditingSource.SettingsSource.PatternEditorSettings;
             // For example, a step of 15 with a divisor of 2 becomes 30.
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 switch (provider)
                 {
-                    case RotateEntitiesAboutCenter state:
+                    case States.RotateEntitiesAboutCenter state:
                     {
                         // The horizontal pointer offset in inches is converted to the nearest
                         // rotation that is a multiple of the new delta.
@@ -85,7 +85,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                                                                   new NonnegativeDouble(delta, 1e-5));
                         break;
                     }
-                    case RotateEntitiesAboutCentroid state:
+                    case States.RotateEntitiesAboutCentroid state:
                     {
                         var targetLength = state.GetDisplacement(InputEventManager.TrackedPoint).X /
                                            Canvas.DpiScale.PixelsPerInchX;
@@ -113,7 +113,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             switch (CurrentState)
             {
-                case SnapGeometryPointToAngle snapGeometryPointToAngle:
+                case States.SnapGeometryPointToAngle snapGeometryPointToAngle:
                 {
                     var settings = EditingSource.SettingsSource.PatternEditorSettings;
                     // Each wheel notch multiplies the radial step; once the result would exceed
@@ -141,7 +141,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     IncreaseRotationDelta(rotationVisual);
                     break;
                 }
-                case RotateEntitiesAboutCenter rotationVisual when
+                case States.RotateEntitiesAboutCenter rotationVisual when
                 rotationVisual.RotationVisual.Parameters.IsRotationSnapping:
                 {
                     IncreaseRotationDelta(rotationVisual);
@@ -153,7 +153,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     IncreaseRotationDelta(rotationVisual);
                     break;
                 }
-                case RotateEntitiesAboutCentroid rotationVisual when
+                case States.RotateEntitiesAboutCentroid rotationVisual when
                 rotationVisual.RotationVisual.Parameters.IsRotationSnapping:
                 {
                     IncreaseRotationDelta(rotationVisual);

@@ -26,8 +26,12 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // Triggered by A together with Ctrl or Shift on either side.
-                yield return new ModifierKeyProfile(Id, Key.A, modifierKeyState: ModifierKeyState.Down,
-                                                    modifierKeys: new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift });
+                yield return new ModifierKeyProfile(Id,
+                                                    Key.A,
+                                                    KeyState.Down,
+                                                    false,
+                                                    new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift },
+                                                    ModifierKeyState.Two);
             }
         }
         #endregion

@@ -30,10 +30,10 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 // Each arrow press moves the shapes up by one grid cell.
-                yield return new KeyProfile(Id, Key.Up, KeyState.Down);
+                yield return new KeyProfile(Id, Key.Up, KeyState.Down, false);
                 // The release profile lets a held key end its repeat run and commit the
                 // accumulated move as a single change.
-                yield return new KeyProfile(Id, Key.Up, KeyState.Released, true);
+                yield return new KeyProfile(Id, Key.Up, KeyState.Up, true);
             }
         }
 

@@ -36,8 +36,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 			get
 			{
 				// Both modifiers must come from the same side of the keyboard.
-				yield return new ModifierKeyProfile(Id, Key.O, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftShift }, ModifierKeyState.All);
-				yield return new ModifierKeyProfile(Id, Key.O, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightShift }, ModifierKeyState.All);
+				yield return new ModifierKeyProfile(Id, Key.O, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftShift }, ModifierKeyState.Two);
+				yield return new ModifierKeyProfile(Id, Key.O, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
 			}
 		}
 

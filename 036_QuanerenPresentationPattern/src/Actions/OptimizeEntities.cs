@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // This is the bare O key profile, with no modifier profile declared.
-                yield return new KeyProfile(Id, Key.O);
+                yield return new KeyProfile(Id, Key.O, KeyState.Down, false);
             }
         }
         #endregion

@@ -28,11 +28,11 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Moves with no button pressed are included, so a pan started with Space follows
                 // the pointer without a button held.
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.LeftDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.BothDown);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -31,9 +31,9 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // pan - hover
-                yield return new MouseProfile(Id, MouseEvent.MouseMove);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
                 // pan - drag
-                yield return new MouseProfile(Id, MouseEvent.MouseMove, previousRightButtonState: MouseButtonState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed);
             }
         }
         #endregion

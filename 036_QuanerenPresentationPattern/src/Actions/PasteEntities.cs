@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new ModifierKeyProfile(Id, Key.V, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.LeftDown); }
+            get { yield return new ModifierKeyProfile(Id, Key.V, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One); }
         }
 
         public override void Execute(ProfileData data)

@@ -21,10 +21,10 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Y, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.Y, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 
-                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, 
-                    ModifierKeyState.AllKeysMayBeDown);
+                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, 
+                    ModifierKeyState.Two);
             }
         }
 

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Delete, KeyState.Pressed, false);
+                yield return new KeyProfile(Id, Key.Delete, KeyState.Down, false);
             }
         }
 

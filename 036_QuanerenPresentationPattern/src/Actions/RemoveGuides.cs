@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.LeftDown); }
+            get { yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One); }
         }
 
         public override void Execute(ProfileData data)

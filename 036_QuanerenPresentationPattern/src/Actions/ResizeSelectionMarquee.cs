@@ -38,13 +38,13 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 yield return new MouseProfile(Id,
-                                              MouseEvent.Move,
+                                              MouseEvent.MouseMove,
                                               MouseButtonState.Pressed,
                                               MouseButtonState.Released);
                 // The Shift variant lets the same drag add to the existing selection when it is
                 // released.
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.Move,
+                                                      MouseEvent.MouseMove,
                                                       MouseButtonState.Pressed,
                                                       MouseButtonState.Released,
                                                       1,
@@ -52,7 +52,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                       {
                                                           Key.LeftShift, Key.RightShift
                                                       },
-                                                      ModifierKeyState.Pressed);
+                                                      ModifierKeyState.One);
             }
         }
 

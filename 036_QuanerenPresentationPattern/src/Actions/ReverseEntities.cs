@@ -22,12 +22,12 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 // Fires on pressing R while either Ctrl key is held down.
-                yield return new ModifierKeyProfile(
-                    Id,
+                yield return new ModifierKeyProfile(Id,
                     Key.R,
-                    KeyState.Press,
-                    modifierKeys: new[] { Key.LeftCtrl, Key.RightCtrl },
-                    modifierKeyState: ModifierKeyState.Down);
+                    KeyState.Down,
+                    false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 

@@ -113,7 +113,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Alt with no Shift turns about the pattern centre. ModifierKeyState.Any accepts
                 // either Alt key.
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }
 
@@ -135,8 +135,8 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Each side needs its own Alt and Shift together, so a left and right pair are
                 // listed as two profiles with ModifierKeyState.Down.
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Down);
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
             }
 		}
 
@@ -156,7 +156,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
+                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
 		}
 
@@ -176,8 +176,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Down);
-                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
             }
 		}
 
@@ -197,7 +197,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
+                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
 		}
 
@@ -217,8 +217,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Down);
-                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
             }
 		}
 
@@ -238,7 +238,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any);
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
 		}
 
@@ -258,8 +258,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Down);
-                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
             }
 		}
 

@@ -35,13 +35,13 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.LeftDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.RightDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftShift, Key.LeftAlt, Key.LeftCtrl }, ModifierKeyState.NoneDown);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightShift, Key.RightAlt, Key.RightCtrl }, ModifierKeyState.NoneDown);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.LeftShift, Key.LeftAlt, Key.LeftCtrl }, ModifierKeyState.Three);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new Key[] { Key.RightShift, Key.RightAlt, Key.RightCtrl }, ModifierKeyState.Three);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             CurrentState = new States.RotateEntitiesAboutCenter(Canvas, state.ClickPoint, state.Entities, bitmapDescription, bounds.Center, rotationCenter, rotationViewCenter, BackgroundPhotoEditor.Rotation, (RotationVisual)state.VisualGuide, CancelOperation);
         }
 
-        private void SetupRotatingEntities(SetupRotatingEntitiesAboutCenter state)
+        private void SetupRotatingEntities(States.SetupRotatingEntitiesAboutCenter state)
         {
             // This holding state has no bitmap yet; it keeps the moves from restarting setup while
             // the render runs.

@@ -36,41 +36,41 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Shift+Alt on the same side of the keyboard starts rotation; other keys may also
                 // be down.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.LeftShift,
                         Key.LeftAlt
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMayBeDown);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.RightShift,
                         Key.RightAlt
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMayBeDown);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
 
                 // With Ctrl added, all three keys must be up, so this profile cannot fire while
                 // the Shift+Alt+Ctrl combination is held.
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.LeftShift,
                         Key.LeftAlt,
                         Key.LeftCtrl
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMustBeUp);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.RightShift,
                         Key.RightAlt,
                         Key.RightCtrl
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMustBeUp);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
             }
         }
 
@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// Hides geometry, perimeter and notches and renders each entity to a bitmap, so the drag
         /// rotates cached bitmaps instead of redrawing the geometry.
         /// </summary>
-        private void SetupRotatingAboutCentroid(SetupRotatingEntitiesAboutCentroid state)
+        private void SetupRotatingAboutCentroid(States.SetupRotatingEntitiesAboutCentroid state)
         {
             CurrentState = new PreparingToRotateEntitiesAboutCentroid(null, state.ClickPoint, state.Entities, state.RotationVisual);
 

@@ -26,12 +26,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(
-                    Id,
+                yield return new ModifierKeyProfile(Id,
                     Key.A,
-                    KeyState.Press,
-                    modifierKeys: new[] { Key.LeftCtrl, Key.RightCtrl },
-                    modifierKeyState: ModifierKeyState.Down);
+                    KeyState.Down,
+                    false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             RefreshPanelContent();
         }
 
-        private void DoSelectAllWithSnapping(SnapCursor state)
+        private void DoSelectAllWithSnapping(States.SnapCursor state)
         {
             // Snapping is turned off before selecting so the change in selection does not set off
             // a snap in the middle of the action.

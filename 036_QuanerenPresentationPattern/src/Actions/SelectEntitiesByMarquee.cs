@@ -29,10 +29,10 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 yield return new MouseProfile(Id,
-                                              MouseEvent.Click,
+                                              MouseEvent.MouseUp,
                                               MouseButton.Left);
                 yield return new ModifierMouseProfile(Id,
-                                                      MouseEvent.Click,
+                                                      MouseEvent.MouseUp,
                                                       MouseButtonState.Released,
                                                       MouseButtonState.Released,
                                                       MouseButtonState.Released,
@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                       {
                                                           Key.LeftShift, Key.RightShift
                                                       },
-                                                      ModifierKeyState.Pressed);
+                                                      ModifierKeyState.One);
             }
         }
 

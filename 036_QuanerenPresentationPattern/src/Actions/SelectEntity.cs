@@ -28,13 +28,13 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 yield return new MouseProfile(Id,
-                                              MouseEvent.Down,
+                                              MouseEvent.MouseDown,
                                               MouseButtonState.Pressed,
                                               MouseButtonState.Released,
                                               MouseButtonState.Released);
 
                 yield return new MouseProfile(Id,
-                                              MouseEvent.Click,
+                                              MouseEvent.MouseUp,
                                               MouseButton.Left);
             }
         }

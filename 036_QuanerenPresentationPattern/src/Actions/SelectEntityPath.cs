@@ -31,13 +31,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(
-                    Id,
-                    MouseEvent.LeftButton,
-                    buttonState1: MouseButtonState.Pressed,
-                    buttonState2: MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id,
+                    MouseEvent.MouseDown,
+                    MouseButtonState.Pressed,
+                    MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Down);
+                    ModifierKeyState.One);
             }
         }
 

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 

@@ -21,8 +21,8 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Ctrl+Alt+1 with no other modifiers. The left and right pairs are listed
                 // separately so the two sides are not mixed.
-                yield return new ModifierKeyProfile(Id, Key.D1, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Exact);
-                yield return new ModifierKeyProfile(Id, Key.D1, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Exact);
+                yield return new ModifierKeyProfile(Id, Key.D1, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.D1, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 

@@ -21,8 +21,8 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // ModifierKeyState.Exact means Ctrl+Alt+2 with no other modifiers. Left and right
                 // pairs are separate profiles so the two sides are not mixed.
-                yield return new ModifierKeyProfile(Id, Key.D2, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Exact);
-                yield return new ModifierKeyProfile(Id, Key.D2, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Exact);
+                yield return new ModifierKeyProfile(Id, Key.D2, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.D2, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 

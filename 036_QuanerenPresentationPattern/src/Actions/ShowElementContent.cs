@@ -45,7 +45,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
       get {
         // The trailing 2 is passed as the click count, so this fires on a double press of the left
         // button rather than a single one.
-        yield return new MouseProfile(Id, MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, 2);
+        yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2);
       }
     }
 

@@ -20,11 +20,11 @@ namespace Quaneren.Presentation.Pattern.Actions
             get
             {
                 // Ctrl+F opens search.
-                yield return new ModifierKeyProfile(Id, Key.F, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id, Key.F, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 
                 // Ctrl+Alt+A also opens search; other keys may be down.
-                yield return new ModifierKeyProfile(Id, Key.A, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.RightAlt, Key.LeftAlt },
-                    ModifierKeyState.AllKeysMayBeDown);
+                yield return new ModifierKeyProfile(Id, Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.RightAlt, Key.LeftAlt },
+                    ModifierKeyState.Two);
             }
         }
 

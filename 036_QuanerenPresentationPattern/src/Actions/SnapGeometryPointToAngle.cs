@@ -21,8 +21,8 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Fires when the mouse button is released while Ctrl and Alt on the same side are
                 // held. Extra modifiers are allowed.
-                yield return new ModifierMouseProfile(Id, Core.Inputs.Profiles.Mouse.MouseEvent.Up, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(Id, Core.Inputs.Profiles.Mouse.MouseEvent.Up, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Down);
+                yield return new ModifierMouseProfile(Id, Core.Inputs.Profiles.Mouse.MouseEvent.MouseUp, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, Core.Inputs.Profiles.Mouse.MouseEvent.MouseUp, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 

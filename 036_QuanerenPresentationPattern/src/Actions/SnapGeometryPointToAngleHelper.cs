@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			snapController.Enable(new CustomInteractivePointsMode(points, SnapControllerFlags.IgnoreSnappingDistanceToleranceCheck));
 			// The callback cancels first and then finalizes; the cast assumes
 			// CancelSnappingGeometryPointToAngle leaves an OperationCanceled as the current state.
-			editor.CurrentState = new SnapGeometryPointToAngle(geometryPoint, points, () =>
+			editor.CurrentState = new States.SnapGeometryPointToAngle(geometryPoint, points, () =>
 			{
 				editor.Run<CancelSnappingGeometryPointToAngle>();
 				((OperationCanceled)editor.CurrentState).IsNotCancelingWithLeftMouseDown = false;
@@ -67,7 +67,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		/// <summary>
 		/// Change delta used when building snap points.
 		/// </summary>
-		public static void ChangeDelta(IEditor editor, SnapController snapController, SnapGeometryPointToAngle currentState, double delta)
+		public static void ChangeDelta(IEditor editor, SnapController snapController, States.SnapGeometryPointToAngle currentState, double delta)
 		{
 			// An intermediate state is set before the old snap points are removed and snapping is
 			// rebuilt with the new delta.

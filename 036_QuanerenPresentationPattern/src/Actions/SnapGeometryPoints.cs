@@ -23,10 +23,10 @@ namespace Quaneren.Presentation.Pattern.Actions {
       get {
         // Four move profiles cover Ctrl alone and Ctrl combined with Shift or Alt, so snapping
         // keeps tracking whichever modifier mix the user holds.
-        yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Any);
-        yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Alternate);
-        yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Alternate);
-        yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Relevant);
+        yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+        yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
+        yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
+        yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
       }
     }
 

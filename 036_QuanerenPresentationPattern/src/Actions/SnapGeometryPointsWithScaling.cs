@@ -23,21 +23,21 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.LeftAlt,
                         Key.LeftCtrl
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMayBeDown);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[]
                     {
                         Key.RightAlt,
                         Key.RightCtrl
                     },
-                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllKeysMayBeDown);
+                    Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
             }
         }
 

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			// Either Alt key toggles the grid; Alt with G never collides with Ctrl + G grouping
 			// because those need Ctrl.
-			get { yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any); }
+			get { yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One); }
 		}
 
 		/// <summary>

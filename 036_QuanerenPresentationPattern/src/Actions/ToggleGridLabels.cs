@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		public override IEnumerable<Profile> Profiles
 		{
 			// Either Alt key toggles whether grid labels are shown.
-			get { yield return new ModifierKeyProfile(Id, Key.L, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any); }
+			get { yield return new ModifierKeyProfile(Id, Key.L, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One); }
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		public override IEnumerable<Profile> Profiles
 		{
 			// Either Alt key flips grid snapping; the key alone does not.
-			get { yield return new ModifierKeyProfile(Id, Key.S, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Any); }
+			get { yield return new ModifierKeyProfile(Id, Key.S, KeyState.Down, false, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One); }
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
     public override IEnumerable<Profile> Profiles {
       get {
-        yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Any);
+        yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
       }
     }
 

@@ -36,8 +36,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 			{
 				// ModifierKeyState.All requires both keys of the same side, so Left Ctrl with
 				// Right Alt does not match either profile.
-				yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.All);
-				yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.All);
+				yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
+				yield return new ModifierKeyProfile(Id, Key.G, KeyState.Down, false, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
 			}
 		}
 

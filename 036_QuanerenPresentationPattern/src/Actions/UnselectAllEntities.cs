@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
             }
         }
 

@@ -25,12 +25,13 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 yield return new ModifierKeyProfile(Id,
                                                     Key.Space,
-                                                    KeyState.Pressed,
-                                                    keys: new[]
+                                                    KeyState.Down,
+                                                    false,
+                                                    new[]
                                                     {
                                                         Key.LeftCtrl, Key.RightCtrl
                                                     },
-                                                    keyState: ModifierKeyState.Pressed);
+                                                    ModifierKeyState.One);
             }
         }
 

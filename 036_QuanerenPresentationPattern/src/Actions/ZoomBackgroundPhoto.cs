@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(Id, Key.F12, KeyState.Pressed, false, new[] { Key.LeftShift, Key.RightShift });
+                yield return new ModifierKeyProfile(Id, Key.F12, KeyState.Down, false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 

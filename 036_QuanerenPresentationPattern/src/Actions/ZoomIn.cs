@@ -37,7 +37,8 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                    WheelDirection.Up);
                 yield return new KeyProfile(Id,
                                             Key.Add,
-                                            KeyState.Pressed);
+                                            KeyState.Down,
+                                            false);
             }
         }
 

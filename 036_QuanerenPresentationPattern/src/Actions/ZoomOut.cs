@@ -37,7 +37,8 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                    WheelDirection.Down);
                 yield return new KeyProfile(Id,
                                             Key.Subtract,
-                                            KeyState.Pressed);
+                                            KeyState.Down,
+                                            false);
             }
         }
 

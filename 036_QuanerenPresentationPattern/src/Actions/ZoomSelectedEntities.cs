@@ -21,7 +21,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.F12, KeyState.Pressed, false);
+                yield return new KeyProfile(Id, Key.F12, KeyState.Down, false);
             }
         }
 

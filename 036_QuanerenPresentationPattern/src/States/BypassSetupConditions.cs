@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.States
 			Point = point;
 		}
 
-		public BypassSetupConditions(State previousState, System.Type type, IEnumerable<IInteractivePoint> interactivePoints, Point point)
+		public BypassSetupConditions(State previousState, System.Type type, IEnumerable<IInteractivePoint> interactivePoints, Point point = default)
 		{
 			PreviousState = previousState;
 			Type = type;
