@@ -85,8 +85,8 @@ namespace Quaneren.Presentation.Pattern
       if (_renderDescription != null && !_renderDescription.IsDisposed)
         Canvas.RemoveRenderDescription(_renderDescription);
 
-      var pointFillBrush = Brushes.Common[PatternBrush.TransparentShapeFill];
-      var pointPenBrush = Brushes.Common[PatternBrush.Mark];
+      var pointFillBrush = Brushes.Common[PatternBrush.Transparent];
+      var pointPenBrush = Brushes.Common[PatternBrush.GeometryPoint];
       // Twice the normal handle size, floored to whole pixels.
       var pointSize = (float)Math.Floor(GeometryPointSize * 2);
       // Built at the origin; Transform moves it to its place later.

@@ -227,7 +227,7 @@ namespace Quaneren.Presentation.Pattern
                                                      // Unhighlighted width is reset to 1 with Default
                                                      // options, not restored to any earlier value.
                                                      element.StrokeWidth = state ? settings.ElementHighlightSize : 1;
-                                                     element.StrokeWidthOptions = state ? GeometryStrokeWidthOptions.Reference : GeometryStrokeWidthOptions.Default;
+                                                     element.StrokeWidthOptions = state ? GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled : GeometryStrokeWidthOptions.UseStrokeWidthFromElement;
                                                  });
         }
 

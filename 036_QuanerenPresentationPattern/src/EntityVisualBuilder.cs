@@ -262,8 +262,8 @@ namespace Quaneren.Presentation.Pattern
 
             // Master and slave fiducials use different common brushes so the two kinds can be told
             // apart on screen.
-            int brushIndex = Quaneren.Core.FiducialLayer.EntityIsMasterFiducial(entity) ? this.Editor.Brushes.Common[Core.Editors.PatternBrush.MasterFiducial] : this.Editor.Brushes.Common[Core.Editors.PatternBrush.SlaveFiducial];
-            var description = new Core.Rendering.Elements.RenderDescription(new Core.Rendering.Elements.GeometryElement(geometry, brushIndex, Core.Rendering.Elements.BasicElementFlags.None, Core.Rendering.Elements.GeometryDrawMethod.Fill), null)
+            int brushIndex = Quaneren.Core.FiducialLayer.EntityIsMasterFiducial(entity) ? this.Editor.Brushes.Common[Core.Editors.PatternBrush.MasterFiducial] : this.Editor.Brushes.Common[Core.Editors.PatternBrush.Fiducial];
+            var description = new Core.Rendering.Elements.RenderDescription(new Core.Rendering.Elements.GeometryElement(geometry, brushIndex, Core.Rendering.Elements.BasicElementFlags.None, Core.Rendering.Elements.GeometryDrawMethod.Filled), null)
             {
                 GeometryBuilderKey = Core.Editors.GeometryBuilderKeys.Fiducial, // Fiducial mark entity
                 ZOrder = quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity

@@ -13,8 +13,8 @@ namespace Quaneren.Presentation.Pattern
             // Only the builder is null-checked; its Editor must be an IPatternEditor or the casts
             // below throw.
             VisualBuilder = visualBuilder ?? throw new System.ArgumentNullException(nameof(visualBuilder));
-            GeometryPointBrush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.InteractivePointFill];
-            DisplayLineBrush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.MagnifierStroke];
+            GeometryPointBrush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.GeometryPoint];
+            DisplayLineBrush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.DisplayLine];
             BackgroundBrush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.Background];
             IsVisible = isVisible;
             ViewSpaceDisplacementSize = ((IPatternEditor)visualBuilder.Editor).InteractivePointViewSpaceDisplacementSize;

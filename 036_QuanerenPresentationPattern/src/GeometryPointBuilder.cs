@@ -141,7 +141,7 @@ namespace Quaneren.Presentation.Pattern
             bool isVisible)
         {
             return BuildGeometryPointRenderDescription(
-                BuildEllipseElement(editor, point, brush, -1, GeometryDrawMethod.Fill),
+                BuildEllipseElement(editor, point, brush, -1, GeometryDrawMethod.Filled),
                 zOrder: PatternRenderingZOrders.StartGeometryPoint,
                 isVisible: isVisible);
         }
@@ -155,7 +155,7 @@ namespace Quaneren.Presentation.Pattern
             bool isVisible)
         {
             return BuildGeometryPointRenderDescription(
-                BuildEllipseElement(editor, point, brush, backgroundBrush, GeometryDrawMethod.Outline),
+                BuildEllipseElement(editor, point, brush, backgroundBrush, GeometryDrawMethod.Stroked),
                 zOrder: PatternRenderingZOrders.EndGeometryPoint, isVisible: isVisible);
         }
 
@@ -168,7 +168,7 @@ namespace Quaneren.Presentation.Pattern
             bool isVisible, SharpDX.Vector2? viewSpaceDisplacement = null)
         {
             return BuildGeometryPointRenderDescription(
-                BuildEllipseElement(editor, point, brush, backgroundBrush, GeometryDrawMethod.Outline,
+                BuildEllipseElement(editor, point, brush, backgroundBrush, GeometryDrawMethod.Stroked,
                     viewSpaceDisplacement),
                 zOrder: PatternRenderingZOrders.GeometryPoint, isVisible: isVisible);
         }
@@ -193,7 +193,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Outline), AntialiasMode.Aliased, PatternRenderingZOrders.GeometryPoint,
+                    drawMethod: GeometryDrawMethod.Stroked), AntialiasMode.Aliased, PatternRenderingZOrders.GeometryPoint,
                 isVisible);
         }
 
@@ -215,7 +215,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Outline), AntialiasMode.Aliased, PatternRenderingZOrders.GeometryPoint,
+                    drawMethod: GeometryDrawMethod.Stroked), AntialiasMode.Aliased, PatternRenderingZOrders.GeometryPoint,
                 isVisible);
         }
 
@@ -250,9 +250,9 @@ namespace Quaneren.Presentation.Pattern
                     geometry: geometry,
                     brush: brush,
                     flags: BasicElementFlags.None,
-                    drawMethod: GeometryDrawMethod.Outline,
+                    drawMethod: GeometryDrawMethod.Stroked,
                     thickness: 1,
-                    strokeWidthOption: GeometryStrokeWidthOptions.ViewSpace, strokeStyle: strokeStyle)
+                    strokeWidthOption: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle)
             )
             {
                 RenderingGroup = PatternRenderingGroups.GeometryPoints,
@@ -272,7 +272,7 @@ namespace Quaneren.Presentation.Pattern
             bool isVisible)
         {
             return BuildGeometryPointRenderDescription(
-                BuildEllipseElement(editor, point, brush, -1, GeometryDrawMethod.Fill),
+                BuildEllipseElement(editor, point, brush, -1, GeometryDrawMethod.Filled),
                 isVisible: isVisible);
         }
 
@@ -290,7 +290,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Fill,
+                    drawMethod: GeometryDrawMethod.Filled,
                     isHitTestable: false), AntialiasMode.Aliased,
                 zOrder: PatternRenderingZOrders.PointSelection,
                 isVisible: isVisible);
@@ -308,7 +308,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Fill,
+                    drawMethod: GeometryDrawMethod.Filled,
                     isHitTestable: false), AntialiasMode.Aliased,
                 zOrder: PatternRenderingZOrders.PointSelection,
                 isVisible: isVisible);
@@ -325,7 +325,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Fill,
+                    drawMethod: GeometryDrawMethod.Filled,
                     isHitTestable: false,
                     viewSpaceDisplacement: null), AntialiasMode.PerPrimitive,
                 zOrder: PatternRenderingZOrders.PointSelection,
@@ -348,7 +348,7 @@ namespace Quaneren.Presentation.Pattern
                     editor.DefaultFontSize,
                     brush,
                     viewSpaceDisplacement: viewSpaceDisplacement,
-                    verticalAlignment: TextElementVerticalAlignment.Trailing,
+                    verticalAlignment: TextElementVerticalAlignment.Bottom,
                     horizontalAlignment: TextElementHorizontalAlignment.Center), AntialiasMode.PerPrimitive,
                 isVisible: true);
         }

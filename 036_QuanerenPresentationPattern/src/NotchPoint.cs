@@ -115,7 +115,7 @@ namespace Quaneren.Presentation.Pattern
             if (geometry == null)
                 return null;
 
-            RenderElement renderElement = new GeometryElement(geometry, ParentVisual.GetBrushIndex(entity), BasicElementFlags.None, default(GeometryDrawMethod), options: GeometryStrokeWidthOptions.Unscaled);
+            RenderElement renderElement = new GeometryElement(geometry, ParentVisual.GetBrushIndex(entity), BasicElementFlags.None, default(GeometryDrawMethod), options: GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             return new RenderDescription(renderElement)
             {
                 Flags = RenderDescriptionFlags.AutoInvalidatePropertyChanged,

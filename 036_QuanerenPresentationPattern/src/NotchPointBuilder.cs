@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Pattern
                 yield break;
 
             IEnumerable<Notch> notches = entity.DynamicEntities.OfType<Notch>();
-            int brush = visualBuilder.Editor.Brushes.Common[PatternBrush.Detail];
+            int brush = visualBuilder.Editor.Brushes.Common[PatternBrush.NotchPoint];
             int backgroundBrush = visualBuilder.Editor.Brushes.Common[PatternBrush.Background];
             foreach (Notch notch in notches)
             {
@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Pattern
         [NotNull]
         public static RenderDescription BuildSelectionRectangle(Vector2 point, float pointSize, int brush, int backgroundBrush)
         {
-            var element = new RectangleElement(new RectangleF(point.X - pointSize, point.Y - pointSize, pointSize * 2, pointSize * 2), Matrix3x2.Identity, brush, backgroundBrush, drawMethod: GeometryDrawMethod.Outline, isFilled: false);
+            var element = new RectangleElement(new RectangleF(point.X - pointSize, point.Y - pointSize, pointSize * 2, pointSize * 2), Matrix3x2.Identity, brush, backgroundBrush, drawMethod: GeometryDrawMethod.Stroked, isFilled: false);
             return GetRenderDescription(element, AntialiasMode.Aliased, true, PatternRenderingZOrders.PointSelection);
         }
 

@@ -121,7 +121,7 @@ namespace Quaneren.Presentation.Pattern
 
             foreach (Entity entity in entities)
             {
-                if (parts.HasFlag(EntityParts.PathDescriptions) &&
+                if (parts.HasFlag(EntityParts.Path) &&
                     PathVisuals.TryGetValue(entity, out var pathVisuals))
                 {
                     pathVisuals.ForEach(p =>
@@ -131,7 +131,7 @@ namespace Quaneren.Presentation.Pattern
                     }));
                 }
 
-                if (parts.HasFlag(EntityParts.PerimeterDescriptions) &&
+                if (parts.HasFlag(EntityParts.Perimeter) &&
                     PerimeterVisuals.TryGetValue(entity, out var perimeterVisuals))
                 {
                     perimeterVisuals.ForEach(p =>
@@ -141,7 +141,7 @@ namespace Quaneren.Presentation.Pattern
                         }));
                 }
 
-                if (parts.HasFlag(EntityParts.EntityDescriptions) &&
+                if (parts.HasFlag(EntityParts.DynamicEntity) &&
                     EntityVisuals.TryGetValue(entity, out var entityVisual))
                 {
                     // Entity descriptions cover both the dynamic entity elements and the notch

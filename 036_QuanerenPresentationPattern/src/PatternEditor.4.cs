@@ -63,7 +63,7 @@ namespace Quaneren.Presentation.Pattern
             else
             {
                 var primitives = EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter).Perimeter;
-                var endOnEndPrimitives = EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.CW, CycleGroups.Perimeter).Perimeter;
+                var endOnEndPrimitives = EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.Clockwise, CycleGroups.Perimeter).Perimeter;
 
                 var oldEntities = new List<Entity>().AsReadOnly();
                 var newEntities = new List<Entity>().AsReadOnly();

@@ -234,7 +234,7 @@ namespace Quaneren.Presentation.Pattern
             {
                 if (isOverlapping)
                 {
-                    element.Brush = Brushes.Common[PatternBrush.Defective];
+                    element.Brush = Brushes.Common[PatternBrush.RemoveIcon];
                 }
 
                 // Each geometry element gets its own StrokeStyle instance.

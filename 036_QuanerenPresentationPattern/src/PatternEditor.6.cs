@@ -436,7 +436,7 @@ namespace Quaneren.Presentation.Pattern {
 
             // Build new visual.
             _spatialGridVisual = new SpatialGridVisual<Entity>(Canvas, parameter.SpatialGrid,
-                Brushes.Common[PatternBrush.InactiveTransparent], Brushes.Common[PatternBrush.ActiveTransparent], null);
+                Brushes.Common[PatternBrush.Transparent], Brushes.Common[PatternBrush.Transparent], null);
 
             // Add render description.
             Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, extent: _spatialGridVisual);

@@ -39,13 +39,13 @@ namespace Quaneren.Presentation.Pattern
             ClearTemplateParts();
             Canvas?.StopRenderThread();
 
-            View = this.GetTemplatePart<Grid>(PART_View);
+            View = this.GetTemplatePart<Grid>(PatternEditorParts.View);
             View.GotKeyboardFocus += View_GotKeyboardFocus;
             View.LostKeyboardFocus += View_LostKeyboardFocus;
             View.PreviewMouseDown += View_PreviewMouseDown;
             View.Focus();
 
-            Canvas = this.GetTemplatePart<Canvas>(PART_Canvas);
+            Canvas = this.GetTemplatePart<Canvas>(PatternEditorParts.Canvas);
             Canvas.Loaded += Canvas_Loaded;
             Canvas.InitialRequested += Canvas_InitialRequested;
             Canvas.ChangesRequested += Canvas_ChangesRequested;
@@ -69,12 +69,12 @@ namespace Quaneren.Presentation.Pattern
                 Visibility = Visibility.Collapsed
             };
 
-            Overlay = this.GetTemplatePart<System.Windows.Controls.Canvas>(PART_Overlay);
+            Overlay = this.GetTemplatePart<System.Windows.Controls.Canvas>(PatternEditorParts.Overlay);
             Overlay.Children.Add(SelectionMarquee.Path);
             Overlay.Children.Add(DetectionAreaMarquee.Path);
             Overlay.Children.Add(CursorInformationView);
 
-            Origin = this.GetTemplatePart<System.Windows.Controls.Canvas>(PART_Origin);
+            Origin = this.GetTemplatePart<System.Windows.Controls.Canvas>(PatternEditorParts.Origin);
             // Origin visibility is set once here from the current IsShowingOrigin value.
             Origin.Visibility = IsShowingOrigin ? Visibility.Visible : Visibility.Collapsed;
 

@@ -180,9 +180,9 @@ namespace Quaneren.Presentation.Pattern
 		{
 			get
 			{
-				yield return SeamStyle.Digitized;
-				yield return SeamStyle.Sewing;
-				yield return SeamStyle.Pleated;
+				yield return SeamStyle.Extend;
+				yield return SeamStyle.Slant;
+				yield return SeamStyle.Square;
 			}
 		}
 
@@ -481,7 +481,7 @@ namespace Quaneren.Presentation.Pattern
 		/// The default reference points at tool index 0 of the points process type. The other
 		/// Last…Default references likewise use index 0 of their own process type.
 		/// </summary>
-		public static ToolReference LastPointEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Points, 0);
+		public static ToolReference LastPointEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Drill, 0);
 
 		public ToolReference LastPointEntityPlottingToolReference
 		{
@@ -489,7 +489,7 @@ namespace Quaneren.Presentation.Pattern
 			set => Set(() => LastPointEntityPlottingToolReference, ref this._lastPointEntityPlottingToolReference, value);
 		}
 
-		public static ToolReference LastContinuousEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.ContinuousLines, 0);
+		public static ToolReference LastContinuousEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Cut, 0);
 
 		public ToolReference LastContinuousEntityPlottingToolReference
 		{
@@ -497,7 +497,7 @@ namespace Quaneren.Presentation.Pattern
 			set => Set(() => LastContinuousEntityPlottingToolReference, ref this._lastContinuousEntityPlottingToolReference, value);
 		}
 
-		public static ToolReference LastTextEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Text, 0);
+		public static ToolReference LastTextEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Mark, 0);
 
 		public ToolReference LastTextEntityPlottingToolReference
 		{
@@ -505,7 +505,7 @@ namespace Quaneren.Presentation.Pattern
 			set => Set(() => LastTextEntityPlottingToolReference, ref this._lastTextEntityPlottingToolReference, value);
 		}
 
-		public static ToolReference LastBarcodeEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Barcodes, 0);
+		public static ToolReference LastBarcodeEntityPlottingToolReferenceDefault => new ToolReference(ProcessType.Print, 0);
 
 		public ToolReference LastBarcodeEntityPlottingToolReference
 		{

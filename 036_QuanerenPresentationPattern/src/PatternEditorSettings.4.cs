@@ -701,7 +701,7 @@ namespace Quaneren.Presentation.Pattern
 
 			// Enum preferences are read through ReadAsEnum<T>. Renaming or removing an enum member
 			// changes which stored text can be read back as that member.
-			SeamStyleDefault = SeamStyle.SingleNotch;
+			SeamStyleDefault = SeamStyle.Extend;
 
 			AtomicVersion<SeamStyle>[] seamStyleVersions = new[]
 			{

@@ -804,7 +804,7 @@ namespace Quaneren.Presentation.Pattern
 		/// SeamStyle is stored through the element's default conversion, since no converter is
 		/// given here.
 		/// </summary>
-		public static readonly SeamStyle SeamStyleDefault = SeamStyle.Type3Arc;
+		public static readonly SeamStyle SeamStyleDefault = SeamStyle.Extend;
 
 #if PATTERN_EDITOR_SETTINGS_BY_NAME
 		public static readonly AtomicElement<SeamStyle> SeamStyleElement =

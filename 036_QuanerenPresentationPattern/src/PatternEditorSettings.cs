@@ -181,7 +181,7 @@ namespace Quaneren.Presentation.Pattern
 		/// Each access builds a new instance, so callers may change the result without affecting
 		/// other users of the default.
 		/// </summary>
-		public static ToolReference DefaultPlottingToolReferenceDefault => new ToolReference(ProcessType.LaserEdge_250, 0);
+		public static ToolReference DefaultPlottingToolReferenceDefault => new ToolReference(ProcessType.Cut, 0);
 
 		#endregion
 

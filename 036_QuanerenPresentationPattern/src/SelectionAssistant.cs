@@ -17,6 +17,7 @@ namespace Quaneren.Presentation.Pattern
     using Quaneren.Presentation.Core.Rendering.Elements;
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using Quaneren.Presentation.Pattern.Tools;
+    using Quaneren.Presentation.Core.Rendering.Spatial;
 
     public class SelectionAssistant : InterfaceWrapper, ISelectionAssistantConfigurator
     {
@@ -449,12 +450,12 @@ namespace Quaneren.Presentation.Pattern
                     if (!useCustomStrokeWidth)
                     {
                         element.StrokeWidth = 1;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.BeyondScaleDepth;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                     }
                     else
                     {
                         element.StrokeWidth = elementHighlightSize;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.ScaleIndependent;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                     }
                 }
             }

@@ -569,7 +569,7 @@ namespace Quaneren.Presentation.Pattern
             // The circle around the external point with the tangent length as its radius meets the
             // entity exactly at the tangent points. It is a temporary entity that is never added
             // to the drawing.
-            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.Counterclockwise), new Seam(new Layer(), 1, SeamStyle.Backstitch), new DynamicEntityCollection().AsReadOnly());
+            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.Counterclockwise), new Seam(new Layer(), 1, SeamStyle.Extend), new DynamicEntityCollection().AsReadOnly());
             var points = entity.GetIntersectionPoints(perpenticularCircle, GeometryTolerance);
             foreach (var point in points)
             {
@@ -1067,8 +1067,8 @@ namespace Quaneren.Presentation.Pattern
         /// </summary>
         private void BuildCursorPointPreviews()
         {
-            var fillBrush = (int)Editor.Brushes.Common[PatternBrush.GrayFill];
-            var lineBrush = (int)Editor.Brushes.Common[PatternBrush.GrayPen];
+            var fillBrush = (int)Editor.Brushes.Common[PatternBrush.Disabled];
+            var lineBrush = (int)Editor.Brushes.Common[PatternBrush.Disabled];
 
             _cursorPoint1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, fillBrush, lineBrush, false);
             _cursorPoint1RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;

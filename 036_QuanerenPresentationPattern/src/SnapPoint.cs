@@ -200,7 +200,7 @@ namespace Quaneren.Presentation.Pattern
         {
             var transform = sharpdx.Matrix3x2.Translation(point);
             var transformed = new sharpdx2d.TransformedGeometry(Core.Rendering.ResourceManager.Direct2DFactory, editor.SnapPointGeometryCache, transform);
-            var geometry = new Core.Rendering.Elements.GeometryElement(transformed, brush, Core.Rendering.Elements.BasicElementFlags.IsDrawn | Core.Rendering.Elements.BasicElementFlags.UsesCanvasTransform, Core.Rendering.Elements.GeometryDrawMethod.Draw, 1f, Core.Rendering.GeometryStrokeWidthOptions.Fixed);
+            var geometry = new Core.Rendering.Elements.GeometryElement(transformed, brush, Core.Rendering.Elements.BasicElementFlags.IsDrawn | Core.Rendering.Elements.BasicElementFlags.UsesCanvasTransform, Core.Rendering.Elements.GeometryDrawMethod.Stroked, 1f, Core.Rendering.GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             return BuildSnapPointRenderDescription(geometry, sharpdx2d.AntialiasMode.Aliased);
         }
 
@@ -262,8 +262,8 @@ namespace Quaneren.Presentation.Pattern
                 // The marker is the opposite end's glyph: dragging the End point shows Start
                 // glyphs, and the other way round.
                 var renderDescription = (pointType == GeometryPointType.End
-                    ? GeometryPointBuilder.BuildStartGeometryPoint(editor, position, editor.Brushes.Common[Core.Editors.PatternBrush.ReferencePoint], true)
-                    : GeometryPointBuilder.BuildEndGeometryPoint(editor, position, editor.Brushes.Common[Core.Editors.PatternBrush.ReferencePoint], editor.Brushes.Common[Core.Editors.PatternBrush.DisplayLine], true));
+                    ? GeometryPointBuilder.BuildStartGeometryPoint(editor, position, editor.Brushes.Common[Core.Editors.PatternBrush.SnapPoint], true)
+                    : GeometryPointBuilder.BuildEndGeometryPoint(editor, position, editor.Brushes.Common[Core.Editors.PatternBrush.SnapPoint], editor.Brushes.Common[Core.Editors.PatternBrush.DisplayLine], true));
 
                 // The label is the angle in the current units, rounded to 2 places; for example
                 // π/4 in degrees gives "45°".

@@ -31,13 +31,13 @@ namespace Quaneren.Presentation.Pattern.Actions
         /// </summary>
         private static readonly Dictionary<Profile, ToolReference> ProfileTypes = new Dictionary<Profile, ToolReference>
         {
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.M, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Measure) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Bond, toolIndex: 0) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.C, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Sort) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Sort, toolIndex: 1) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.D, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.PassiveAlign) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.V, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Verify) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.R, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Relics) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.M, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Mark) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Punch, toolIndex: 0) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.C, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Cut) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Cut, toolIndex: 1) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.D, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Drill) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.V, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Notch) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.R, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Reference) },
         };
 
         public AssignPlottingTool(IEditor editor) : base(editor, registerLoaded: false) { }

@@ -10,6 +10,7 @@ using Quaneren.Presentation.Pattern.States;
 using System.Collections.Generic;
 using System.Windows.Input;
 using VectorExtensions = Quaneren.Presentation.Core.Rendering.Extensions.VectorExtensions;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

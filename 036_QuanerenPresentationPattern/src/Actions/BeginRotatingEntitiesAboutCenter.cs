@@ -95,7 +95,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			IEditorSettings settings = EditingSource.SettingsSource.PatternEditorSettings;
 
-			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(combinedBounds, Canvas, Brushes.Common[PatternBrush.RotateAction], Brushes.Common[PatternBrush.Yellow], Brushes.Common[PatternBrush.BackgroundImageGrip], Brushes.Common[PatternBrush.NormalText],
+			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(combinedBounds, Canvas, Brushes.Common[PatternBrush.DisplayLine], Brushes.Common[PatternBrush.GuidePoint], Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.MeasureText],
 				GetAngleFromCurrentState, DefaultFontFamily, DefaultFontSize, DefaultFontPadding,
 				settings.IsRotationSnapping, settings.RotationSnappingDelta, 5 / Canvas.Viewer.ScaleFactor, 5 / Canvas.Viewer.ScaleFactor));
 

@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			// The two snap sizes are 5 screen units divided by the scale factor, so they stay the
 			// same on screen at any zoom.
-			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(bounds, Canvas, Brushes.Common[PatternBrush.RotateAction], Brushes.Common[PatternBrush.Yellow], Brushes.Common[PatternBrush.BackgroundImageGrip], Brushes.Common[PatternBrush.NormalText],
+			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(bounds, Canvas, Brushes.Common[PatternBrush.DisplayLine], Brushes.Common[PatternBrush.GuidePoint], Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.MeasureText],
 				GetAngleFromCurrentState, DefaultFontFamily, DefaultFontSize, DefaultFontPadding,
 				settings.IsRotationSnapping, settings.RotationSnappingDelta, 5 / Canvas.Viewer.ScaleFactor, 5 / Canvas.Viewer.ScaleFactor));
 

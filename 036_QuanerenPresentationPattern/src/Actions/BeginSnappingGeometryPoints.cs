@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Snapping is enabled before the state is replaced, and the snap step runs at once so
             // the first position is snapped straight away.
-            SnapController.Enable(new InteractivePointMode(dragGeometryPoints.GeometryPoints, true, Control));
+            SnapController.Enable(new InteractivePointMode(dragGeometryPoints.GeometryPoints, true, Ctrl));
 
             CurrentState = new States.SnapGeometryPoints(dragGeometryPoints, Cancel);
 

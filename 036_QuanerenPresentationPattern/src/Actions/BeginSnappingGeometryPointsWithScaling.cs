@@ -39,7 +39,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Snapping is enabled before the state changes, so the new snap state starts with the
             // snap controller already active.
-            SnapController.Enable(new InteractivePointWithScalingMode(dragGeometryPointsWithScaling.GeometryPoints, Control | Alt));
+            SnapController.Enable(new InteractivePointWithScalingMode(dragGeometryPointsWithScaling.GeometryPoints, Ctrl | Alt));
 
             CurrentState = new States.SnapGeometryPointsWithScaling(dragGeometryPointsWithScaling);
 

@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			}
 
 			// Inner parts of the dragged entities are shown again.
-			ChangeVisibilityOfEntityParts(dragEntities.PreviousState.Entities, EntityParts.Inner, true);
+			ChangeVisibilityOfEntityParts(dragEntities.PreviousState.Entities, EntityParts.All, true);
 
 			// The cross guide added when the axis drag began is removed.
 			Canvas.RemoveRenderDescriptions(dragEntities.GuideRenderDescriptions, true);

@@ -6,6 +6,7 @@ using Quaneren.Presentation.Pattern.States;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

@@ -9,6 +9,7 @@ using Quaneren.Presentation.Pattern.States;
 using static Quaneren.Presentation.Core.Editors.EntityParts;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

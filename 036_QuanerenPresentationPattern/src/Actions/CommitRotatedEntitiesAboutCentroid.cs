@@ -89,7 +89,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // Return on the same point to cancel the rotation operation
             if (!HasRotation(state))
             {
-                ChangeVisibilityOfEntityParts(state.Entities, EntityParts.Desired | EntityParts.Neutral | EntityParts.PackageAndPins, true);
+                ChangeVisibilityOfEntityParts(state.Entities, EntityParts.All, true);
                 CleanupState();
                 return;
             }

@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case null:
                     break;
 
-                case Editors.States.None:
+                case Core.Editors.States.None:
                 case OperationCanceled:
                     SelectionAssistant.Detect();
                     break;

@@ -20,6 +20,7 @@ using System.Windows.Input;
 
 using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -134,7 +135,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			CurrentState = new PreparingToDragEntities(interactivePoint, startPointOverride ?? InputEventManager.ClickPoint, entities);
 			// Real entity parts are hidden while the bitmap preview stands in for them.
 			ChangeVisibilityOfEntityParts(entities, EntityParts.All, false);
-			Canvas.BeginBitmapRendering(GenerateBitmapOption.CanvasAndCache, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+			Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
 		}
 		#endregion
 

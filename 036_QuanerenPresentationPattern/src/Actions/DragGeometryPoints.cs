@@ -22,6 +22,7 @@ using System.Windows.Input;
 
 using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

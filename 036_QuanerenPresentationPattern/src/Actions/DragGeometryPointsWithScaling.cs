@@ -63,8 +63,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Setup needs a geometry point, Alt alone or Alt with Shift, and at least 4 tracked
             // input events, so a plain click does not start a resize.
-            return geometryPoint != null && (CurrentModifierFlags == ModifierFlags.AltPressed
-                    || (CurrentModifierFlags.HasFlag(ModifierFlags.AltPressed) && CurrentModifierFlags.HasFlag(ModifierFlags.ShiftPressed)))
+            return geometryPoint != null && (CurrentModifierFlags == ModifierFlags.Alt
+                    || (CurrentModifierFlags.HasFlag(ModifierFlags.Alt) && CurrentModifierFlags.HasFlag(ModifierFlags.Shift)))
                     && InputEventManager.TrackedLength >= 4;
         }
 
@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Points, labels and entity info are hidden during the drag and the entities are drawn
             // as bitmaps with manipulatable flags for live preview.
-            ChangeVisibilityOfEntityParts(entities, EntityParts.Points | EntityParts.Labels | EntityParts.EntityInformation, false);
+            ChangeVisibilityOfEntityParts(entities, EntityParts.DynamicEntity, false);
 
             Canvas.AddFlaggedRenderDescriptions(entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.Manipulatable | RenderDescriptionFlags.Adjustable);
             Canvas.BeginBitmapRendering();
@@ -116,7 +116,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             InteractiveObjectClicked = null;
 
             // With Shift held, dragging is further limited to an axis.
-            if (CurrentModifierFlags.HasFlag(ModifierFlags.ShiftPressed))
+            if (CurrentModifierFlags.HasFlag(ModifierFlags.Shift))
             {
                 Run<BeginDraggingGeometryPointsAlongAxisWithScaling>();
             }

@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case null:
                     break;
 
-                case Editors.States.None:
+                case Core.Editors.States.None:
                 {
                     // Scaling interactive points are shown as soon as Alt is held while idle,
                     // before any drag begins.

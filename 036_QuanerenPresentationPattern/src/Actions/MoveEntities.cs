@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             var entities = EntityVisuals.SelectedInteractive.Any() ? EntityVisuals.SelectedInteractive.ToReadOnly() : EntityVisuals.Interactive.ToReadOnly();
 
             Canvas.EnableContinuousRendering(true);
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.Continuous,
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground,
                                         entities.SelectMany(e => EntityVisuals[e]
                                                                 .GetRenderDescriptionsWithAdditional()),
                                         BitmapGridConfiguration.Foreground3,

@@ -83,9 +83,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Centerlines, guides and identifiers are hidden so they do not appear in the rotating
             // bitmap.
-            ChangeVisibilityOfEntityParts(state.Entities, CoreEntityParts.Centerline | CoreEntityParts.Guides | CoreEntityParts.Identifier, false);
+            ChangeVisibilityOfEntityParts(state.Entities, CoreEntityParts.All, false);
 
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.Partial, state.Entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, state.Entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
         }
 
         public override void Execute(ProfileData data)

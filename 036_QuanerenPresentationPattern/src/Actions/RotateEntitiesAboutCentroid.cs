@@ -121,12 +121,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             CurrentState = new PreparingToRotateEntitiesAboutCentroid(null, state.ClickPoint, state.Entities, state.RotationVisual);
 
-            ChangeVisibilityOfEntityParts(state.Entities, EntityParts.Geometry | EntityParts.Perimeter | EntityParts.Notches, false);
+            ChangeVisibilityOfEntityParts(state.Entities, EntityParts.All, false);
 
             var additionalBitmaps = state.Entities
                 .ToDictionary(e => (object)e, e => EntityVisuals[e].GetRenderDescriptionsWithAdditional().ToList());
 
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.WithEachRendering, additionalBitmaps, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, additionalBitmaps, BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
         }
 
         public override void Execute(Core.Inputs.ProfileData data)

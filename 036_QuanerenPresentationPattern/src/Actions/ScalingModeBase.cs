@@ -60,11 +60,10 @@ namespace Quaneren.Presentation.Pattern.Actions
                 // handles as well.
                 dictionary[entity].IsSelectedFlags = isConfigured
                     ? IsEntityTypeSupported(entity)
-                        ? SelectionVisibilityFlags.RectangleCorner | SelectionVisibilityFlags.Normal
-                        : SelectionVisibilityFlags.NotSet
-                    : SelectionVisibilityFlags.RectangleCorner | SelectionVisibilityFlags.Normal
-                                                               | SelectionVisibilityFlags.Start | SelectionVisibilityFlags.End
-                                                               | SelectionVisibilityFlags.Center;
+                        ? SelectionVisibilityFlags.OtherGeometryPoints
+                        : SelectionVisibilityFlags.None
+                    : SelectionVisibilityFlags.OtherGeometryPoints
+                                                               | SelectionVisibilityFlags.StartGeometryPoint | SelectionVisibilityFlags.EndGeometryPoint;
             }
         }
 

@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Snapping comes back on in a queued dispatch, after the selection update, in
             // right-shift point mode.
-            Canvas.QueueDispatch(() => state.SnapController.Enable(new CursorPointMode(ModifierFlags.RightShift)));
+            Canvas.QueueDispatch(() => state.SnapController.Enable(new CursorPointMode(ModifierFlags.Shift)));
         }
 
         public override void Execute(ProfileData data)

@@ -97,7 +97,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             EntityVisual visual = EntityVisuals[SelectionAssistant.ClosestEntity];
             // Pressing on an already selected entity leaves the selection alone so that a drag can
             // move the whole selection.
-            if (visual.IsSelected && data.Profile is MouseProfile {MouseEvent: MouseEvent.Down})
+            if (visual.IsSelected && data.Profile is MouseProfile {MouseEvent: MouseEvent.MouseDown})
             {
                 return;
             }
@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // Do not (re)select the closest entity when virtual selection is active and it is already virtually selected and the left button is pressed.
             if (!EntityVisuals.SelectedInteractive.Any() && EntityVisuals.VirtuallySelectedInteractive.Any() && EntityVisuals.VirtuallySelectedInteractive.Contains(SelectionAssistant.ClosestEntity))
             {
-                if (data.Profile is MouseProfile {MouseEvent: MouseEvent.Down})
+                if (data.Profile is MouseProfile {MouseEvent: MouseEvent.MouseDown})
                 {
                     return;
                 }

@@ -37,7 +37,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Only the left Shift counts, even though the profile also accepts right Shift. Clicks
             // on an interactive point are left to other actions.
-            if (!CurrentModifierFlags.HasFlag(Core.Editors.ModifierFlags.LeftShift) ||
+            if (!CurrentModifierFlags.HasFlag(Core.Editors.ModifierFlags.Shift) ||
                 SelectionAssistant.ClosestInteractivePoint != null)
             {
                 return;

@@ -60,7 +60,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
     private void CancelSetup(Pattern.States.CancelSnappingEntities state) {
       // Restores the snap parts that setup hid, disables snapping, and returns the editor to idle.
-      ChangeVisibilityOfEntityParts(state.Entities, EntityParts.FixedAndFlexibleSnap, true);
+      ChangeVisibilityOfEntityParts(state.Entities, EntityParts.All, true);
       SnapController.Disable(true);
       Idle();
     }
@@ -119,7 +119,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
         // rendering can be detected in OnBitmapSetupCompleted.
         CurrentState = new Pattern.States.PreparingToSnapEntities(interactivePoint, entities, previousState);
 
-        ChangeVisibilityOfEntityParts(entities, EntityParts.FixedAndFlexibleSnap, false);
+        ChangeVisibilityOfEntityParts(entities, EntityParts.All, false);
 
         if (interactivePoint.ParentVisual?.Entity is FontEntity) {
           interactivePoint.ParentVisual.GeometryPoints.ForEach(p => p.IsVisible = false);
@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
         SnapControllerMode snapControllerMode = interactivePoint is CenterPoint ? GetCursorPointModeForCenterPoint(previousState) : new InteractivePointWithEntityMode(interactivePoint, entities, ModifierFlags.Ctrl);
         SnapController.Enable(snapControllerMode);
 
-        Canvas.BeginBitmapRendering(GenerateBitmapOption.AllGridLinesAndError, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+        Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
       }
     }
 

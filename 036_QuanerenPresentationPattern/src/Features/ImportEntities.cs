@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Pattern.Features
 
             // The drag state is set and the drag action started only once the bitmap is ready.
             // CancelOperation lets the drag state run CancelImportingEntities.
-            Canvas.BeginBitmapRendering(GenerateBitmapOption.Auto, renderDescriptions, new BitmapGridConfiguration(0, 0, 3, 3, true), bitmapDescription =>
+            Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, renderDescriptions, new BitmapGridConfiguration(0, 0, 3, 3, true), bitmapDescription =>
             {
                 CurrentState = new States.DragEntitiesImporting(fileName, centeredEntities, bitmapDescription, CancelOperation);
 				this.Run<Actions.DragEntitiesImporting>(null);

@@ -1,6 +1,7 @@
 using System.Windows;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {

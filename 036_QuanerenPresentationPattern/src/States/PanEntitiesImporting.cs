@@ -1,6 +1,7 @@
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using System.Windows;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {

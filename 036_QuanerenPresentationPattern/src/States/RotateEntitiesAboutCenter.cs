@@ -12,6 +12,7 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using Point = System.Windows.Point;
 using Vector2 = SharpDX.Vector2;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {

@@ -11,6 +11,7 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
 using Point = System.Windows.Point;
 using Vector2 = SharpDX.Vector2;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {

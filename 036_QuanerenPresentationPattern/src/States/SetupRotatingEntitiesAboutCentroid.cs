@@ -8,6 +8,7 @@ using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {

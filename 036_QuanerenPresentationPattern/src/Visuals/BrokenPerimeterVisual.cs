@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             // found the marker falls back to black.
             Layer layer = perimeterEntity.HasSeam ? perimeterEntity.Seam.Layer : perimeterEntity.Layer;
             Tool tool = dataSource.ToolMap.TryGetValue(layer, out Tool t) ? t : null;
-            int colour = (tool != null) && Brushes.Tools.TryGetValue(tool, out int c) ? c : Brushes.Common[PatternBrush.Black];
+            int colour = (tool != null) && Brushes.Tools.TryGetValue(tool, out int c) ? c : Brushes.Common[PatternBrush.GeometryPoint];
 
             var properties = new StrokeStyleProperties
             {
@@ -134,7 +134,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             };
 
             // Half-transparent filled disc at the break point.
-            var outerCircle = new EllipseElement(new Ellipse(position, radius, radius), colour: colour, drawMethod: GeometryDrawMethod.Fill)
+            var outerCircle = new EllipseElement(new Ellipse(position, radius, radius), colour: colour, drawMethod: GeometryDrawMethod.Filled)
             {
                 Opacity = 0.5f
             };

@@ -131,7 +131,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
         protected static readonly ReadOnlyCollection<Layer> FakeSecondaryLayers =
             new ReadOnlyCollection<Layer>(new List<Layer>());
 
-        protected static readonly Seam FakeSeam = new Seam(new Layer(), 1, SeamStyle.Hide);
+        protected static readonly Seam FakeSeam = new Seam(new Layer(), 1, SeamStyle.Extend);
 
         protected static readonly ReadOnlyCollection<DynamicEntity> FakeDynamicEntities =
             new ReadOnlyCollection<DynamicEntity>(new List<DynamicEntity>());

@@ -172,7 +172,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 				(topRight - position.ToVector2()).Length(), (topLeft - position.ToVector2()).Length()
 			}.Max() * 5d;
 
-			int brush = parameter.Editor.Brushes.Common[PatternBrush.MeasuringLines];
+			int brush = parameter.Editor.Brushes.Common[PatternBrush.MeasureLine];
 			var antialiasMode = IsAngleOnAxis(parameter.Angle) ? AntialiasMode.Aliased : AntialiasMode.PerPrimitive;
 			// The angles 0, π/2, π and 3π/2 give four rays. The strict `<` stops the loop before
 			// 2π, which would repeat the first ray.
@@ -260,7 +260,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 		{
 			float targetSize = parameter.Editor.GuidePointSize / parameter.Editor.Canvas.Viewer.ScaleFactor;
 
-			int brush = parameter.Editor.Brushes.Common[PatternBrush.MeasuringLines];
+			int brush = parameter.Editor.Brushes.Common[PatternBrush.MeasureLine];
 			yield return MakeCircleRenderDescription(parameter.Position, parameter.Radius, brush);
 			yield return GetTargetRenderDescription(parameter.Position, targetSize, brush);
 		}
@@ -289,7 +289,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 			}
 
 			var geometryElement = new GeometryElement(GetTarget(), brush,
-				strokeWidthOption: GeometryStrokeWidthOptions.ExcludeGeometry) { Opacity = opacity };
+				strokeWidthOption: GeometryStrokeWidthOptions.UseMaskingStrokeWidthFromView) { Opacity = opacity };
 			return new RenderDescription(geometryElement)
 			{
 				AntialiasMode = AntialiasMode.PerPrimitive,

@@ -78,7 +78,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
                 // moved to the point. This order makes it spin about the point itself rather than
                 // about the canvas origin.
                 var geometry = new TransformedGeometry(ResourceManager.Direct2DFactory, LineBuilder.Make(start, end, 0), Matrix3x2.Rotation(-rotation) * Matrix3x2.Translation(position));
-                var element = new GeometryElement(geometry, Brush, BasicElementFlags.Scalable, GeometryDrawMethod.DoNotFill, StrokeWidth, GeometryStrokeWidthOptions.DashTimes);
+                var element = new GeometryElement(geometry, Brush, BasicElementFlags.Scaled, GeometryDrawMethod.Stroked, StrokeWidth, GeometryStrokeWidthOptions.UseStrokeWidthFromElement);
 
                 // One above the snap point z-order, so the marker draws over snap points.
                 yield return new RenderDescription(element)
@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             }
 
             // Build the first circle of the target into a render element.
-            var innerElement = new EllipseElement(new Ellipse(new Vector2(0, 0), 1, 1), Matrix3x2.Translation(position), Brush, -1, BasicElementFlags.Scalable, GeometryDrawMethod.DoNotFill, StrokeWidth, true);
+            var innerElement = new EllipseElement(new Ellipse(new Vector2(0, 0), 1, 1), Matrix3x2.Translation(position), Brush, -1, BasicElementFlags.Scaled, GeometryDrawMethod.Stroked, StrokeWidth, true);
             // The inner circle has a fixed radius of 1 and marks the exact point whatever IconSize
             // is.
             var innerDescription = new RenderDescription(innerElement)
@@ -111,7 +111,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             yield return innerDescription;
 
             // Build the second circle of the target into a render element.
-            var outerElement = new EllipseElement(new Ellipse(new Vector2(0, 0), IconSize, IconSize), Matrix3x2.Translation(position), Brush, -1, BasicElementFlags.Scalable, GeometryDrawMethod.DoNotFill, StrokeWidth, true);
+            var outerElement = new EllipseElement(new Ellipse(new Vector2(0, 0), IconSize, IconSize), Matrix3x2.Translation(position), Brush, -1, BasicElementFlags.Scaled, GeometryDrawMethod.Stroked, StrokeWidth, true);
             // The ring radius IconSize lies midway along each tick.
             var outerDescription = new RenderDescription(outerElement)
             {
