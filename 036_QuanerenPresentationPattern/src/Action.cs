@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern
             // so the caller can remove them later.
             Canvas.AddRenderDescriptions(
                 descriptions,
-                RenderDescriptionFlags.SaveHistory);
+                RenderDescriptionFlags.None);
             return descriptions;
 
         }

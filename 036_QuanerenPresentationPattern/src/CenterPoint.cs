@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Pattern
       _renderDescription = GeometryPointBuilder.BuildCenterGeometryPoint(Editor, Point2d.Zero, pointFillBrush, pointPenBrush, true, pointSize);
       // SkipTransformation keeps the marker a fixed screen size while the view zooms. Pickable
       // lets it be hovered and dragged.
-      _renderDescription.Flags = RenderDescriptionFlags.SkipTransformation | RenderDescriptionFlags.Pickable;
+      _renderDescription.Flags = RenderDescriptionFlags.None;
       // Stays hidden until Update finds at least two selected entities.
       _renderDescription.IsVisible = false;
       

@@ -299,13 +299,13 @@ namespace Quaneren.Presentation.Pattern
             if (!double.TryParse(lengthString, out var length)) return 1;
             switch (lengthUnits)
             {
-                case DistanceUnits.Miles:
+                case DistanceUnits.Native:
                     // The length is converted to native units and divided by the current arc
                     // length, giving the factor that produces that length.
                     return LengthUnitsConverter.CurrentConverter.ToNative(length) / entity.GetArcLength();
-                case DistanceUnits.Mikro:
+                case DistanceUnits.Fractional:
                     throw new NotSupportedException();
-                case DistanceUnits.Prozent:
+                case DistanceUnits.Percentage:
                     // A percentage is turned directly into a factor, for example 150 gives 1.5.
                     return length / 100d;
                 default:
@@ -317,11 +317,11 @@ namespace Quaneren.Presentation.Pattern
         {
             switch (lengthUnits)
             {
-                case DistanceUnits.Miles:
+                case DistanceUnits.Native:
                     return LengthUnitsConverter.CurrentConverter.ToNative(length) / entity.GetArcLength();
-                case DistanceUnits.Mikro:
+                case DistanceUnits.Fractional:
                     throw new NotSupportedException();
-                case DistanceUnits.Prozent:
+                case DistanceUnits.Percentage:
                     return length / 100d;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -351,15 +351,15 @@ namespace Quaneren.Presentation.Pattern
             return pInSystem.Y < 0 ? +1 : -1;
         }
 
-        public static RectangularBounds GetBoundsForRendering(Entity entity, ToolMap toolMap, out bool isPointEntity)
+        public static RectangularBounds GetBoundsForRendering(this Entity entity, ToolMap toolMap, out bool isPointEntity)
         {
             if (entity is PointEntity pointEntity)
             {
                 isPointEntity = true;
 
                 // ReSharper disable once ComplexConditionExpression
-                return string.IsNullOrWhiteSpace(pointEntity.Label) || toolMap[entity.Layer].ProcessType == ProcessType.DOTS
-                                                                    || toolMap[entity.Layer].ProcessType == ProcessType.ORIGINDOTS
+                return string.IsNullOrWhiteSpace(pointEntity.Label) || toolMap[entity.Layer].ProcessType == ProcessType.Drill
+                                                                    || toolMap[entity.Layer].ProcessType == ProcessType.Punch
                            ? pointEntity.GetPointBounds()
                            : entity.GetBounds();
             }
@@ -368,7 +368,7 @@ namespace Quaneren.Presentation.Pattern
             return entity.GetBounds();
         }
 
-        public static RectangularBounds GetBoundsForRendering(System.Collections.Generic.IEnumerable<Entity> entities, ToolMap toolMap)
+        public static RectangularBounds GetBoundsForRendering(this System.Collections.Generic.IEnumerable<Entity> entities, ToolMap toolMap)
         {
             // The discarded out value means point entities are not reported when whole collections
             // are measured.

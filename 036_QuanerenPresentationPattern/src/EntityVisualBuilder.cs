@@ -282,11 +282,11 @@ namespace Quaneren.Presentation.Pattern
         /// </summary>
         protected virtual void BuildFromEntity(EntityVisualBuildOptions buildOptions, bool isGeometryPointsVisible = false, int zOrder = -1)
         {
-            if (Core.Rendering.CompositeBuilders.IsSupported(this.Entity))
+            if (Core.Rendering.Builders.CompositeBuilders.IsSupported(this.Entity))
             {
                 // Composite builders replace the plain geometry path completely, so neither the
                 // single geometry description nor the fiducial mark is built for such entities.
-                var descriptions = Core.Rendering.CompositeBuilders.Get(this, Entity, zOrder == -1 ? quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity : zOrder).ToList();
+                var descriptions = Core.Rendering.Builders.CompositeBuilders.Get(this, Entity, zOrder == -1 ? quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity : zOrder).ToList();
                 AddRenderDescriptions(descriptions);
                 this._entityRenderDescriptions.AddRange(descriptions);
             }

@@ -16,6 +16,7 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using SharpDX.Direct2D1;
 using Vector2 = SharpDX.Vector2;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern
 {
@@ -118,7 +119,7 @@ namespace Quaneren.Presentation.Pattern
             RenderElement renderElement = new GeometryElement(geometry, ParentVisual.GetBrushIndex(entity), BasicElementFlags.None, default(GeometryDrawMethod), options: GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             return new RenderDescription(renderElement)
             {
-                Flags = RenderDescriptionFlags.AutoInvalidatePropertyChanged,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity
             };
         }
@@ -180,13 +181,13 @@ namespace Quaneren.Presentation.Pattern
         {
             switch (style)
             {
-                case Style.UShape:
+                case Style.V:
                     return primitives[0].Vertex;
-                case Style.TabWithKnockout:
+                case Style.T:
                     return primitives[0].Vertex;
-                case Style.KeyholeWithKnockout:
+                case Style.Castle:
                     return primitives[0].Vertex;
-                case Style.OneSided:
+                case Style.Slit:
                     return ((LineEntity) primitives[1]).A.Center(((LineEntity) primitives[1]).B);
                 default:
                     // Any other style throws, so new styles need a case here.

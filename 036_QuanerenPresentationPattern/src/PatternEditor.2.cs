@@ -101,7 +101,7 @@ namespace Quaneren.Presentation.Pattern
                         // Cursor fallback order is the handler-supplied release cursor, then the
                         // creation tool's default cursor, then an empty string, which SetCursor
                         // turns into a null cursor.
-                        ReleaseMouseCapture(args.ReleaseMouseCaptureCursor ?? creationTool?.DefaultCursor ?? string.Empty);
+                        ReleaseMouseCapture(args.ReleaseMouseCaptureCursor ?? (object)creationTool?.DefaultCursor ?? string.Empty);
                     }
                 }
 
@@ -216,11 +216,11 @@ namespace Quaneren.Presentation.Pattern
         {
             var line1 = new Vector2(-SnapPointSize, 0);
             var line2 = new Vector2(SnapPointSize, 0);
-            var geo1 = LineBuilder.Make(line1, line2);
+            var geo1 = LineBuilder.Make(line1, line2, 0f);
 
             var line3 = new Vector2(0, -SnapPointSize);
             var line4 = new Vector2(0, SnapPointSize);
-            var geo2 = LineBuilder.Make(line3, line4);
+            var geo2 = LineBuilder.Make(line3, line4, 0f);
 
             // ReSharper disable once DoNotCallOverridableMethodsInConstructor
             SnapPointGeometryCache?.Dispose();
@@ -464,7 +464,7 @@ namespace Quaneren.Presentation.Pattern
                     if (!PanelContent.References(EditingSource.ElementExplorer))
                     {
                         // Assign this in the interface, so type filter checkboxes sync.
-                        PanelContent = EditingSource.ElementExplorer;
+                        PanelContent = (ObservableObject)EditingSource.ElementExplorer;
                     }
 
                     break;

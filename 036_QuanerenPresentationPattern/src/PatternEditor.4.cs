@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern
             // Regroup after the entity swap so the cached grouping matches the changed entities;
             // detection state from before the swap is then reset.
             EntityGroupResult =
-                EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.PerforationArea | CycleGroups.Contour);
+                EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.Interior | CycleGroups.Continuous);
 
             SelectionAssistant.Reset();
 
@@ -150,7 +150,7 @@ namespace Quaneren.Presentation.Pattern
             EditingSource.EditablePattern = EditingSource.EditablePattern.With(perimeterOptions: newPerimeterOptions);
 
             EntityGroupResult =
-                EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.PerforationArea | CycleGroups.Contour);
+                EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter | CycleGroups.Interior | CycleGroups.Continuous);
 
             if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Box)
             {
@@ -237,7 +237,7 @@ namespace Quaneren.Presentation.Pattern
 
             // The modifier keys are read at Background priority, after the focus change has been
             // processed, so keys held while focus arrived turn on their modifier flags.
-            Dispatcher?.BeginInvoke(new Action(() =>
+            Dispatcher?.BeginInvoke(new System.Action(() =>
             {
                 if (Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt))
                     this.Run<Actions.EnableModifierFlagAlt>();

@@ -370,7 +370,7 @@ namespace Quaneren.Presentation.Pattern
 
             // Raised through the dispatcher so the first ChangesCompleted fires after this
             // initial-request handler has returned.
-            Dispatcher?.BeginInvoke(new Action(() => ChangesCompleted?.Invoke(this, new ChangesCompletedEventArgs(null, true))), DispatcherPriority.Normal);
+            Dispatcher?.BeginInvoke(new System.Action(() => ChangesCompleted?.Invoke(this, new ChangesCompletedEventArgs(null, true))), DispatcherPriority.Normal);
         }
 
         private void PatternEditor_ChangesCompleted(object sender, ChangesCompletedEventArgs e)

@@ -876,8 +876,8 @@ namespace Quaneren.Presentation.Pattern
 				)
 			};
 
-			// Grid scaling starts in the ByArea mode of GridScalingFormulaType.
-			GridScalingModeDefault = GridScalingFormulaType.ByArea;
+			// Grid scaling starts in the Exponential mode of GridScalingFormulaType.
+			GridScalingModeDefault = GridScalingFormulaType.Exponential;
 
 			AtomicVersion<GridScalingFormulaType>[] gridScalingModeVersions = new[]
 			{
@@ -1173,7 +1173,7 @@ namespace Quaneren.Presentation.Pattern
 
 			// nameof keeps the default sort column tied to Element.Name, so the name still matches
 			// the property if that property is renamed.
-			ElementExplorerSortNameDefault = nameof(Element.Name);
+			ElementExplorerSortNameDefault = nameof(Elements.ElementExplorerBaseItem.Name);
 
 			AtomicVersion<string>[] elementExplorerSortNameVersions = new[]
 			{
@@ -1749,10 +1749,10 @@ namespace Quaneren.Presentation.Pattern
 			GridFontSizeElement = new AtomicElement<float>(
 				"_gridFontSize", GridFontSizeDefault, gridFontSizeVersions);
 
-			// The default preset list comes from GridColorPresetSettings.GetDefault through a
-			// factory, so each use can get its own list instead of sharing one.
+			// The default preset list comes from GridColorPresetsDefault through a factory, so each
+			// use can get its own list instead of sharing one.
 			GridColorPresetsElement = new AtomicElement<List<GridColorPresetSettings>>(
-				"_gridColorPresets", () => GridColorPresetSettings.GetDefault(), gridColorPresetsVersions);
+				"_gridColorPresets", () => GridColorPresetsDefault, gridColorPresetsVersions);
 
 			SelectedGridColorPresetElement = new AtomicElement<int>(
 				"_selectedGridColorPreset", SelectedGridColorPresetDefault, selectedGridColorPresetVersions);
@@ -1769,20 +1769,19 @@ namespace Quaneren.Presentation.Pattern
 			RotationSnappingDeltaElement = new AtomicElement<double>(
 				"_rotationSnappingDelta", RotationSnappingDeltaDefault, rotationSnappingDeltaVersions);
 
-			// Each last-used reference defaults to a tool named after its entity type through
-			// nameof. That ties the default to the entity class name: point, line, text and
-			// barcode in turn.
+			// Each last-used reference defaults to the Last…Default reference of its entity type:
+			// point, line, text and barcode in turn.
 			LastPointEntityPlottingToolReferenceElement = new AtomicElement<ToolReference>(
-				"_lastPointEntityPlottingToolReference", () => new ToolReference(nameof(PointEntity)), lastPointEntityPlottingToolReferenceVersions);
+				"_lastPointEntityPlottingToolReference", () => LastPointEntityPlottingToolReferenceDefault, lastPointEntityPlottingToolReferenceVersions);
 
 			LastContinuousEntityPlottingToolReferenceElement = new AtomicElement<ToolReference>(
-				"_lastContinuousEntityPlottingToolReference", () => new ToolReference(nameof(LineEntity)), lastContinuousEntityPlottingToolReferenceVersions);
+				"_lastContinuousEntityPlottingToolReference", () => LastContinuousEntityPlottingToolReferenceDefault, lastContinuousEntityPlottingToolReferenceVersions);
 
 			LastTextEntityPlottingToolReferenceElement = new AtomicElement<ToolReference>(
-				"_lastTextEntityPlottingToolReference", () => new ToolReference(nameof(TextEntity)), lastTextEntityPlottingToolReferenceVersions);
+				"_lastTextEntityPlottingToolReference", () => LastTextEntityPlottingToolReferenceDefault, lastTextEntityPlottingToolReferenceVersions);
 
 			LastBarcodeEntityPlottingToolReferenceElement = new AtomicElement<ToolReference>(
-				"_lastBarcodeEntityPlottingToolReference", () => new ToolReference(nameof(BarcodeEntity)), lastBarcodeEntityPlottingToolReferenceVersions);
+				"_lastBarcodeEntityPlottingToolReference", () => LastBarcodeEntityPlottingToolReferenceDefault, lastBarcodeEntityPlottingToolReferenceVersions);
 
 			ElementExplorerSortNameElement = new AtomicElement<string>(
 				"_elementExplorerSortName", ElementExplorerSortNameDefault, elementExplorerSortNameVersions);

@@ -993,7 +993,7 @@ namespace Quaneren.Presentation.Pattern
 #endif
 
 		public static readonly GridScalingFormulaType GridScalingModeDefault =
-			GridScalingFormulaType.SequentialPrime;
+			GridScalingFormulaType.NormalizedIntervals;
 
 		/// <summary>
 		/// Stored by enum name rather than number, so renaming a GridScalingFormulaType member

@@ -1084,7 +1084,7 @@ namespace Quaneren.Presentation.Pattern
 
             // All four previews are added once per session and start hidden.
             // UpdateCursorPointPreviews only moves them and toggles their visibility.
-            Canvas.AddRenderDescriptions(AllCursorPointRenderDescriptions, RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+            Canvas.AddRenderDescriptions(AllCursorPointRenderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             var midPointRenderDescriptions = new[] { _cursorPoint1RenderDescription };
             var rectangleRenderDescriptions = new[] { _cursorPoint2RenderDescription };
@@ -1335,7 +1335,7 @@ namespace Quaneren.Presentation.Pattern
                         p.IsVisible = false;
                     });
 
-            Canvas.AddFlaggedRenderDescriptions(renderDescriptions, RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+            Canvas.AddFlaggedRenderDescriptions(renderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             InteractiveVisuals = InteractivePoints
                                  .Select(p => p.ParentVisual as EntityVisual)
@@ -1522,7 +1522,7 @@ namespace Quaneren.Presentation.Pattern
             {
                 // The excluded render descriptions keep their flags. This is used when they must
                 // stay snappable after the session.
-                Canvas.RemoveFlaggedRenderDescriptions(excludedRenderDescriptions == null ? acceptedRenderDescriptions : acceptedRenderDescriptions.Except(excludedRenderDescriptions), RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+                Canvas.RemoveFlaggedRenderDescriptions(excludedRenderDescriptions == null ? acceptedRenderDescriptions : acceptedRenderDescriptions.Except(excludedRenderDescriptions), RenderDescriptionFlags.NormalRenderInBitmapRendering);
             }
         }
 
@@ -1829,7 +1829,7 @@ namespace Quaneren.Presentation.Pattern
                         case SnapPointProperty p when p.Equals(SnapPointProperty.Midpoint):
                             return SnapMidCursor;
 
-                        case SnapPointProperty p when p.Equals(SnapPointProperty.Node):
+                        case SnapPointProperty p when p.Equals(SnapPointProperty.Point):
                             return SnapFoundCursor;
 
                         case SnapPointProperty p when p.Equals(SnapPointProperty.Guide):

@@ -200,7 +200,7 @@ namespace Quaneren.Presentation.Pattern
         {
             var transform = sharpdx.Matrix3x2.Translation(point);
             var transformed = new sharpdx2d.TransformedGeometry(Core.Rendering.ResourceManager.Direct2DFactory, editor.SnapPointGeometryCache, transform);
-            var geometry = new Core.Rendering.Elements.GeometryElement(transformed, brush, Core.Rendering.Elements.BasicElementFlags.IsDrawn | Core.Rendering.Elements.BasicElementFlags.UsesCanvasTransform, Core.Rendering.Elements.GeometryDrawMethod.Stroked, 1f, Core.Rendering.GeometryStrokeWidthOptions.UseStrokeWidthFromView);
+            var geometry = new Core.Rendering.Elements.GeometryElement(transformed, brush, Core.Rendering.Elements.BasicElementFlags.None, Core.Rendering.Elements.GeometryDrawMethod.Stroked, 1f, Core.Rendering.GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             return BuildSnapPointRenderDescription(geometry, sharpdx2d.AntialiasMode.Aliased);
         }
 

@@ -138,7 +138,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             var removedEntities = new List<Entity>();
             var addedEntities = new List<Entity>();
-            var angle = ((Core.IPatternEditor)Editor).EditingSource.SettingsSource.PatternEditorSettings.BreakAtCornersToolSettings.MinimumAngle;
+            var angle = ((Core.IPatternEditor)Editor).EditingSource.SettingsSource.PatternEditorSettings.GetSettings<Tools.Editing.BreakAtCornersToolSettings>().MinimumAngle;
             foreach (var entity in EntityVisuals.GetRealOrVirtualSelectedInteractive())
             {
                 // Unsupported entities are skipped, and an entity is replaced only when the tool
@@ -299,7 +299,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case PreparingToDragEntities prepareDrag:
                     // Releasing before the drag reached the axis state commits nothing. The move
                     // is cancelled and the entities stay where they were.
-                    CurrentState = new CancelDraggingEntities(prepareDrag.Entities);
+                    CurrentState = new States.CancelDraggingEntities(prepareDrag.Entities);
                     break;
                 case States.DragEntitiesAlongAxis drag:
                     // The axis guides are removed and disposed before the replacement, so they do

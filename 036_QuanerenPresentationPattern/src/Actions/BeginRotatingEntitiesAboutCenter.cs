@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			if (CurrentState is States.RotateEntitiesAboutCenter rotateEntitiesAboutCenter)
 			{
-				return Math.Abs(rotateEntitiesAboutCenter.Angle).ConstrainAngle(true).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
+				return ((double)Math.Abs(rotateEntitiesAboutCenter.Angle).ConstrainAngle(true)).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
 			}
 
 			return 0.ToString(AngleUnitsConverter.GetFormat()) + "°";

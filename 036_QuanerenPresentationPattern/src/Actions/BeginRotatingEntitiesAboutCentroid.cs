@@ -44,7 +44,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			if (CurrentState is States.RotateEntitiesAboutCentroid rotateEntitiesAboutCentroid)
 			{
-				return Math.Abs(rotateEntitiesAboutCentroid.Angle).ConstrainAngle(true).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
+				return ((double)Math.Abs(rotateEntitiesAboutCentroid.Angle).ConstrainAngle(true)).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
 			}
 
 			return 0.ToString(AngleUnitsConverter.GetFormat()) + "°";

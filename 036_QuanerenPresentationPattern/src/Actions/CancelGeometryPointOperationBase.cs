@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             ChangeVisibilityOfEntityParts(new[] { parentVisual.Entity }, EntityParts.All, true);
 
             //Restore all geometry point render descriptions first.
-            Canvas.RemoveFlaggedRenderDescriptions(parentVisual.EntityRenderDescriptions.Concat(parentVisual.GeometryPoints.SelectMany(p => p.RenderDescriptions)), RenderDescriptionFlags.IsTransient | RenderDescriptionFlags.PermanentlyVisible);
+            Canvas.RemoveFlaggedRenderDescriptions(parentVisual.EntityRenderDescriptions.Concat(parentVisual.GeometryPoints.SelectMany(p => p.RenderDescriptions)), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             // Read the view-space displacement before RestorePosition, since it is added back onto
             // the restored position when the translation method is invoked.

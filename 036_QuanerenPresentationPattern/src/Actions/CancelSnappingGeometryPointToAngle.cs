@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             snap.GeometryPoint.TranslationMethod?.Invoke(snap.GeometryPoint, snap.GeometryPoint.Position.ToVector2());
             // Transient render descriptions are removed after the point is moved, so the canvas
             // drops the preview left at the snapped location.
-            Canvas.RemoveFlaggedRenderDescriptions(visual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.IsTransient | RenderDescriptionFlags.PermanentlyVisible);
+            Canvas.RemoveFlaggedRenderDescriptions(visual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             //Revert geometry render descriptions back to their pervious render methods.
             foreach (RenderDescription description in visual.EntityRenderDescriptions)

@@ -121,7 +121,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 				// A release before dragging really started cancels instead of committing, so a
 				// click without movement never creates an undo entry.
 				case PreparingToDragEntities preparingState:
-					CurrentState = new CancelDraggingEntities(preparingState.Entities);
+					CurrentState = new States.CancelDraggingEntities(preparingState.Entities);
 					break;
 				case States.DragEntities dragView:
 					// The displacement is measured in screen space and converted to a canvas

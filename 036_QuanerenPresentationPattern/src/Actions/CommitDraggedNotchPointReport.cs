@@ -17,7 +17,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             var details = notchPoint.ReportDetails + string.Format(
                 "New Position: {0:F3}, {1:F3}", newPosition.X, newPosition.Y);
 
-            Details = Actions.EntityReportHelpers.BuildEntityIdentificationList(details, new[] { oldEntity, newEntity });
+            Details = EntityReportHelpers.BuildEntityIdentificationList(details, new[] { oldEntity, newEntity });
         }
 
         public override string Title

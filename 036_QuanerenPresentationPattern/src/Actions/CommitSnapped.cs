@@ -143,7 +143,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case PreparingToSnapEntities state:
                     // A snap that was only being prepared is cancelled rather than committed, and
                     // data is not marked handled.
-                    this.CurrentState = new CancelSnappingEntities(state.Entities);
+                    this.CurrentState = new States.CancelSnappingEntities(state.Entities);
                     break;
                 case States.SnapEntities state:
                     this.CommitSnappedEntities(data, state);

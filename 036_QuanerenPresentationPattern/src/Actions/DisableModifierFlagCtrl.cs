@@ -5,6 +5,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Creating;
+using Quaneren.Presentation.Core.Rendering.Extensions;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {

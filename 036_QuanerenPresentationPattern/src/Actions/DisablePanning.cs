@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 return;
 
             // Canvas.Pan is called again here to end panning, then the editor goes back to idle.
-            Canvas.Pan();
+            Canvas.Pan(false);
             this.Idle();
         }
     }

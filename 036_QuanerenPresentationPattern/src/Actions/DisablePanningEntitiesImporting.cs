@@ -59,7 +59,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // The handler is subscribed before Pan is called so the update raised by panning is
             // not missed.
             Canvas.BitmapDescriptionReferencesUpdated += this.Canvas_BitmapDescriptionReferencesUpdated;
-            Canvas.Pan();
+            Canvas.Pan(false);
         }
     }
 }

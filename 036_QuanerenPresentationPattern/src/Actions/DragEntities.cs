@@ -146,7 +146,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			switch (CurrentState)
 			{
-				case None state:
+				case Core.Editors.States.None state:
 					if (HasValidSetupConditions(data))
 					{
 						SetupDraggingEntities();

@@ -144,7 +144,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			var entities = visuals.Select(v => v.Entity);
 			ChangeVisibilityOfEntityParts(entities, EntityParts.All, false);
-			Canvas.AddFlaggedRenderDescriptions(visuals.SelectMany(v => v.GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.Initial | RenderDescriptionFlags.Final);
+			Canvas.AddFlaggedRenderDescriptions(visuals.SelectMany(v => v.GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
 			Canvas.BeginBitmapRendering();
 			CurrentState = new States.DragGeometryPoints(geometryPoints, CancelOperation);
@@ -217,7 +217,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			switch (CurrentState)
 			{
-				case None state:
+				case Core.Editors.States.None state:
 					if (!HasValidSetupConditions(data, out var geometryPoint))
 						break;
 

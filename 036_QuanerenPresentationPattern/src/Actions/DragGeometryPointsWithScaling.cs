@@ -108,7 +108,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // as bitmaps with manipulatable flags for live preview.
             ChangeVisibilityOfEntityParts(entities, EntityParts.DynamicEntity, false);
 
-            Canvas.AddFlaggedRenderDescriptions(entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.Manipulatable | RenderDescriptionFlags.Adjustable);
+            Canvas.AddFlaggedRenderDescriptions(entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.NormalRenderInBitmapRendering);
             Canvas.BeginBitmapRendering();
 
             CurrentState = new States.DragGeometryPointsWithScaling(connectedGeometryPoints, CancelOperation);

@@ -115,7 +115,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
             // After the real notch visuals are hidden, the notch point's own descriptions are
             // added for the pattern and view, and only then is bitmap rendering started.
-            Canvas.AddFlaggedRenderDescriptions(notchPoint.RenderDescriptions, RenderDescriptionFlags.Pattern | RenderDescriptionFlags.View);
+            Canvas.AddFlaggedRenderDescriptions(notchPoint.RenderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
             Canvas.BeginBitmapRendering();
 
             // From this point the state is no longer None, so later moves take the drag branch of

@@ -6,6 +6,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Creating;
+using Quaneren.Presentation.Core.Rendering.Extensions;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -64,9 +65,9 @@ namespace Quaneren.Presentation.Pattern.Actions
                     break;
                 }
 
-                // Only a drag whose points are all Normal or End points can switch to scaling; for
+                // Only a drag whose points are all Start or End points can switch to scaling; for
                 // any other point type the plain drag goes on.
-                case States.DragGeometryPoints dragGeometryPoints when dragGeometryPoints.GeometryPoints.All(p => p.PointType == GeometryPointType.Normal || p.PointType == GeometryPointType.End):
+                case States.DragGeometryPoints dragGeometryPoints when dragGeometryPoints.GeometryPoints.All(p => p.PointType == GeometryPointType.Start || p.PointType == GeometryPointType.End):
                 {
                     SetupInteractivePoints(true);
                     // The scaling drag takes over the same points and the pointer position, so the

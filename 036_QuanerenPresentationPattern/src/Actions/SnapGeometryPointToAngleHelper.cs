@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// The entity is redrawn with notch previews and notch-to-entity connector previews,
 			// while its path, perimeter, dynamic and notch visuals are hidden below so only the
 			// preview shows during snapping.
-			editor.Canvas.AddFlaggedRenderDescriptions(entityVisual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.NotchPreview | RenderDescriptionFlags.NotchToEntityConnectorPreview);
+			editor.Canvas.AddFlaggedRenderDescriptions(entityVisual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
 			// An entity may have no path or perimeter visuals; TryGetValue skips hiding in that
 			// case instead of throwing.

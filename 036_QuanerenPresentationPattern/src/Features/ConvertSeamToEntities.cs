@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Pattern.Features
             const double SpacingForConnectingSeams = 0.011;
             // Grouping covers every seam-bearing entity in the editable pattern, so seams linked
             // to a selected one within the tolerance fall into its group.
-            var groupedEntities = EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.ExecutablePaths, SpacingForConnectingSeams, entity => entity.HasSeam());
+            var groupedEntities = EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All, SpacingForConnectingSeams, entity => entity.HasSeam());
 
             // This is lazy and is evaluated again each time it is enumerated.
             var originalEntities = SelectedEntitiesWithSeams;

@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Pattern.Features
 
             // Duplicates are mapped onto this source's layers through the tool reference map that
             // came with them.
-            var entityCollection = new EntityCollection(entities.Select(e => e.DuplicateEntityWithExistingLayers(toolReferenceMap, EditingSource.ToolMap, EditingSource.ToolCollection, referenceLayer)));
+            var entityCollection = new EntityCollection(entities.Select(e => LayerUtilities.DuplicateEntityWithExistingLayers(e, toolReferenceMap, EditingSource.ToolMap, EditingSource.ToolCollection, referenceLayer)));
             var transform = new Transform2d();
             transform.Translate(delta);
             entityCollection.Transform(transform);

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.States
     /// </summary>
     public sealed class DragEntities : CancelableState, IContinuousRenderState, IMouseCapturedState
     {
-        public DragEntities(IInteractivePoint interactivePoint, Point startPoint, IEnumerable<Entity> entities, BitmapDescription bitmapDescription, Action cancelAction)
+        public DragEntities(IInteractivePoint interactivePoint, Point startPoint, IEnumerable<Entity> entities, BitmapDescription bitmapDescription, System.Action cancelAction)
             : base(cancelAction)
         {
             InteractivePoint = interactivePoint;

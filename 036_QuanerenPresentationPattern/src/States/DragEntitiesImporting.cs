@@ -12,7 +12,7 @@ namespace Quaneren.Presentation.Pattern.States
 	/// </summary>
 	public sealed class DragEntitiesImporting : CancelableState, IContinuousRenderState, IMouseCapturedState
 	{
-		public DragEntitiesImporting(string fileName, ReadOnlyCollection<Entity> entities, BitmapDescription bitmapDescription, Action cancelAction) : base(cancelAction)
+		public DragEntitiesImporting(string fileName, ReadOnlyCollection<Entity> entities, BitmapDescription bitmapDescription, System.Action cancelAction) : base(cancelAction)
 		{
 			FileName = fileName;
 			Entities = entities ?? throw new ArgumentNullException(nameof(entities));

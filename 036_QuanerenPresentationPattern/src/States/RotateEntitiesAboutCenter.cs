@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Pattern.States
         /// </summary>
         public RotateEntitiesAboutCenter(Canvas canvas, Point startPoint, ReadOnlyCollection<Entity> entities,
             BitmapDescription bitmapDescription, Point2d originalCenter, Point2d center, Vector2 viewCenter,
-            double backgroundPhotoRotation, RotationVisual rotationVisual, Action cancelAction)
+            double backgroundPhotoRotation, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             Canvas = canvas;
@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Pattern.States
         /// </summary>
         public RotateEntitiesAboutCenter(Canvas canvas, Point startPoint, ReadOnlyCollection<Entity> entities,
             IDictionary<object, BitmapDescription> bitmapDescriptions, Point2d originalCenter, Point2d center, Vector2 viewCenter,
-            double backgroundPhotoRotation, RotationVisual rotationVisual, Action cancelAction)
+            double backgroundPhotoRotation, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             Canvas = canvas;

@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.States
     {
         public RotateEntitiesAboutCentroid(Point startPoint, ReadOnlyCollection<Entity> entities,
             IDictionary<BitmapDescription, Vector2> bitmapDescriptions, Point2d center,
-            RotationVisual rotationVisual, Action cancelAction)
+            RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             StartPoint = startPoint;

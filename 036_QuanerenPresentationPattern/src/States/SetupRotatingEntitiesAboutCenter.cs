@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.States
     public class SetupRotatingEntitiesAboutCenter : CancelableState, IMouseCapturedState, IRotationVisualProvider
     {
         public SetupRotatingEntitiesAboutCenter(Point clickPoint, IEnumerable<Entity> entities, RectangularBounds bounds,
-            RotationVisual rotationVisual, Action cancelAction)
+            RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             ClickPoint = clickPoint;

@@ -18,7 +18,7 @@ namespace Quaneren.Presentation.Pattern.States
     /// </summary>
     public class SetupRotatingEntitiesAboutCentroid : CancelableState, IMouseCapturedState, IRotationVisualProvider
     {
-        public SetupRotatingEntitiesAboutCentroid(Point clickPoint, IEnumerable<Entity> entities, RotationVisual rotationVisual, Action cancelAction)
+        public SetupRotatingEntitiesAboutCentroid(Point clickPoint, IEnumerable<Entity> entities, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             ClickPoint = clickPoint;

@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Pattern.States
     /// </summary>
     public sealed class SnapCenterPoint : CancelableState, IContinuousRenderState
     {
-        public SnapCenterPoint(DragEntities state, Action cancelAction)
+        public SnapCenterPoint(DragEntities state, System.Action cancelAction)
             : base(cancelAction)
         {
             PreviousState = state ?? throw new ArgumentNullException(nameof(state));

@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.States
     public sealed class SnapEntities : CancelableState, IContinuousRenderState, IMouseCapturedState
     {
         public SnapEntities(Point startPoint, State previousState, IInteractivePoint interactivePoint,
-            IEnumerable<Entity> entities, BitmapDescription bitmapDescription, Action cancelAction)
+            IEnumerable<Entity> entities, BitmapDescription bitmapDescription, System.Action cancelAction)
             : base(cancelAction)
         {
             // A List is reused as it is rather than copied, so the caller must not change it while

@@ -15,7 +15,7 @@ namespace Quaneren.Presentation.Pattern.States
     /// </summary>
     public sealed class SnapGeometryPoints : CancelableState, IContinuousRenderState
     {
-        public SnapGeometryPoints(DragGeometryPoints state, Action cancelAction)
+        public SnapGeometryPoints(DragGeometryPoints state, System.Action cancelAction)
             : base(cancelAction)
         {
             PreviousState = state ?? throw new ArgumentNullException(nameof(state));

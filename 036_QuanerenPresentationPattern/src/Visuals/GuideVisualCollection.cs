@@ -22,6 +22,7 @@ using AntialiasMode = SharpDX.Direct2D1.AntialiasMode;
 using CapStyle = SharpDX.Direct2D1.CapStyle;
 using DashStyle = SharpDX.Direct2D1.DashStyle;
 using Point = System.Windows.Point;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Visuals
 {
@@ -108,7 +109,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 		/// </summary>
 		private static RenderDescription GetLineRenderDescription(Vector2 point1, Vector2 point2, int brush, AntialiasMode antialiasMode = AntialiasMode.Aliased, float opacity = 1.0f)
 		{
-			Geometry line = LineBuilder.Make(point1, point2);
+			Geometry line = LineBuilder.Make(point1, point2, 0f);
 
 			// create the stroke style (dash style) for the line
 			var strokeStyleProperties = new StrokeStyleProperties
@@ -124,7 +125,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 			return new RenderDescription(element)
 			{
 				AntialiasMode = antialiasMode,
-				Flags = PatternRenderingFlags.DrawingAndFilling,
+				Flags = RenderDescriptionFlags.None,
 				RenderingGroup = PatternRenderingGroups.GuidePoints,
 				ZOrder = PatternRenderingZOrders.GuidePoint
 			};
@@ -250,7 +251,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 			return new RenderDescription(element)
 			{
 				AntialiasMode = AntialiasMode.PerPrimitive,
-				Flags = PatternRenderingFlags.DrawingAndFilling,
+				Flags = RenderDescriptionFlags.None,
 				RenderingGroup = PatternRenderingGroups.GuidePoints,
 				ZOrder = PatternRenderingZOrders.GuidePoint
 			};
@@ -293,7 +294,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 			return new RenderDescription(geometryElement)
 			{
 				AntialiasMode = AntialiasMode.PerPrimitive,
-				Flags = PatternRenderingFlags.DrawingAndFilling,
+				Flags = RenderDescriptionFlags.None,
 				RenderingGroup = PatternRenderingGroups.GuidePoints,
 				ZOrder = PatternRenderingZOrders.GuidePoint
 			};
@@ -463,12 +464,12 @@ namespace Quaneren.Presentation.Pattern.Visuals
 				// if the point is at the end of the curve
 				// its just the angle of the entity at either end
 				if (point == BezierGeometryPointProperty.Start ||
-				    point == BezierGeometryPointProperty.StartControl)
+				    point == BezierGeometryPointProperty.StartHandle)
 				{
 					return entity.StartVector.Angle;
 				}
 				if (point == BezierGeometryPointProperty.End ||
-				    point == BezierGeometryPointProperty.EndControl)
+				    point == BezierGeometryPointProperty.EndHandle)
 				{
 					return entity.EndVector.Angle;
 				}
@@ -578,7 +579,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 					return entity.StartAngle;
 				if (point == ArcGeometryPointProperty.End)
 					return entity.EndAngle;
-				if (point == ArcGeometryPointProperty.Interior)
+				if (point == ArcGeometryPointProperty.Midpoint)
 					return entity.Curve.TangentAtT(.5).Angle;
 				
 			}

@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
                 yield return new RenderDescription(element)
                 {
                     AntialiasMode = AntialiasMode,
-                    Flags = RenderDescriptionFlags.Overlay | RenderDescriptionFlags.PatternPreviewElement,
+                    Flags = RenderDescriptionFlags.NormalRenderInBitmapRendering,
                     ZOrder = PatternRenderingZOrders.SnapPoint + 1
                 };
             }
@@ -104,7 +104,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             var innerDescription = new RenderDescription(innerElement)
             {
                 AntialiasMode = AntialiasMode.PerPrimitive,
-                Flags = RenderDescriptionFlags.Overlay | RenderDescriptionFlags.PatternPreviewElement,
+                Flags = RenderDescriptionFlags.NormalRenderInBitmapRendering,
                 ZOrder = PatternRenderingZOrders.SnapPoint + 1
             };
 
@@ -116,7 +116,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             var outerDescription = new RenderDescription(outerElement)
             {
                 AntialiasMode = AntialiasMode.PerPrimitive,
-                Flags = RenderDescriptionFlags.Overlay | RenderDescriptionFlags.PatternPreviewElement,
+                Flags = RenderDescriptionFlags.NormalRenderInBitmapRendering,
                 ZOrder = PatternRenderingZOrders.SnapPoint + 1
             };
 

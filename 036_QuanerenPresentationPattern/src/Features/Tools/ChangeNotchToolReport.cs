@@ -6,6 +6,7 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Properties;
+using Quaneren.Presentation.Pattern.Elements.Shared;
 
 #endregion
 
