@@ -85,15 +85,15 @@ namespace Quaneren.Presentation.Pattern
       if (_renderDescription != null && !_renderDescription.IsDisposed)
         Canvas.RemoveRenderDescription(_renderDescription);
 
-      var pointFillBrush = Brushes.Common[PatternBrush.TransparentShapeFill];
-      var pointPenBrush = Brushes.Common[PatternBrush.Mark];
+      var pointFillBrush = Brushes.Common[PatternBrush.Transparent];
+      var pointPenBrush = Brushes.Common[PatternBrush.GeometryPoint];
       // Twice the normal handle size, floored to whole pixels.
       var pointSize = (float)Math.Floor(GeometryPointSize * 2);
       // Built at the origin; Transform moves it to its place later.
       _renderDescription = GeometryPointBuilder.BuildCenterGeometryPoint(Editor, Point2d.Zero, pointFillBrush, pointPenBrush, true, pointSize);
       // SkipTransformation keeps the marker a fixed screen size while the view zooms. Pickable
       // lets it be hovered and dragged.
-      _renderDescription.Flags = RenderDescriptionFlags.SkipTransformation | RenderDescriptionFlags.Pickable;
+      _renderDescription.Flags = RenderDescriptionFlags.None;
       // Stays hidden until Update finds at least two selected entities.
       _renderDescription.IsVisible = false;
       

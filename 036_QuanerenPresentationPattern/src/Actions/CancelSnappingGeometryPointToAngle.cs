@@ -29,17 +29,17 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.LeftAlt }, ModifierKeyState.Two);
 
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.All);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is SnapGeometryPointToAngle snap))
+            if (!(CurrentState is States.SnapGeometryPointToAngle snap))
                 return;
 
             // The cast throws if the parent visual is not an EntityVisual.
@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             snap.GeometryPoint.TranslationMethod?.Invoke(snap.GeometryPoint, snap.GeometryPoint.Position.ToVector2());
             // Transient render descriptions are removed after the point is moved, so the canvas
             // drops the preview left at the snapped location.
-            Canvas.RemoveFlaggedRenderDescriptions(visual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.IsTransient | RenderDescriptionFlags.PermanentlyVisible);
+            Canvas.RemoveFlaggedRenderDescriptions(visual.GetRenderDescriptionsWithAdditional(), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             //Revert geometry render descriptions back to their pervious render methods.
             foreach (RenderDescription description in visual.EntityRenderDescriptions)

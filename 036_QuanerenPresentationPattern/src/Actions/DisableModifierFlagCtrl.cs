@@ -5,6 +5,7 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Creating;
+using Quaneren.Presentation.Core.Rendering.Extensions;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -31,8 +32,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Up);
-                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.LeftCtrl, KeyState.Up, false);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.RightCtrl, KeyState.Up, false);
             }
         }
 
@@ -55,14 +56,14 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case null:
                     break;
 
-                case Editors.States.None:
+                case Core.Editors.States.None:
                 case OperationCanceled:
                     SelectionAssistant.Detect();
                     break;
 
                 // Only a snap on a center point falls back to an entity drag here; other snap
                 // states are left to their own end actions.
-                case SnapEntities snapEntities when snapEntities.InteractivePoint is CenterPoint:
+                case States.SnapEntities snapEntities when snapEntities.InteractivePoint is CenterPoint:
                 {
                     // Rendering is shut off while the snap is torn down and the drag is rebuilt,
                     // so the change-over is not drawn halfway through.

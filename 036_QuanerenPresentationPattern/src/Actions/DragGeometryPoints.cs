@@ -22,6 +22,7 @@ using System.Windows.Input;
 
 using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -43,13 +44,13 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(SetupId, MouseEvent.LeftDown, MouseButtonState.Pressed);
-				yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.OnlyPressed);
+				yield return new MouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 
 
-				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.OnlyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.OnlyPressed);
+				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
 			}
 		}
 
@@ -143,7 +144,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			var entities = visuals.Select(v => v.Entity);
 			ChangeVisibilityOfEntityParts(entities, EntityParts.All, false);
-			Canvas.AddFlaggedRenderDescriptions(visuals.SelectMany(v => v.GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.Initial | RenderDescriptionFlags.Final);
+			Canvas.AddFlaggedRenderDescriptions(visuals.SelectMany(v => v.GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
 			Canvas.BeginBitmapRendering();
 			CurrentState = new States.DragGeometryPoints(geometryPoints, CancelOperation);
@@ -216,7 +217,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			switch (CurrentState)
 			{
-				case None state:
+				case Core.Editors.States.None state:
 					if (!HasValidSetupConditions(data, out var geometryPoint))
 						break;
 

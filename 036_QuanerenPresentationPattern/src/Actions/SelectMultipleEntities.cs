@@ -24,13 +24,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(
-                    Id,
-                    MouseEvent.LeftButton,
-                    buttonState1: MouseButtonState.Pressed,
-                    buttonState2: MouseButtonState.Released,
+                yield return new ModifierMouseProfile(Id,
+                    MouseEvent.MouseDown,
+                    MouseButtonState.Pressed,
+                    MouseButtonState.Released,
                     new[] { Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.Down);
+                    ModifierKeyState.One);
             }
         }
 
@@ -38,7 +37,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Only the left Shift counts, even though the profile also accepts right Shift. Clicks
             // on an interactive point are left to other actions.
-            if (!CurrentModifierFlags.HasFlag(Core.Editors.ModifierFlags.LeftShift) ||
+            if (!CurrentModifierFlags.HasFlag(Core.Editors.ModifierFlags.Shift) ||
                 SelectionAssistant.ClosestInteractivePoint != null)
             {
                 return;

@@ -9,6 +9,7 @@ using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {
@@ -19,7 +20,7 @@ namespace Quaneren.Presentation.Pattern.States
     public class SetupRotatingEntitiesAboutCenter : CancelableState, IMouseCapturedState, IRotationVisualProvider
     {
         public SetupRotatingEntitiesAboutCenter(Point clickPoint, IEnumerable<Entity> entities, RectangularBounds bounds,
-            RotationVisual rotationVisual, Action cancelAction)
+            RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             ClickPoint = clickPoint;
