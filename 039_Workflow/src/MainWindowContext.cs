@@ -160,13 +160,13 @@ namespace Workflow
 
     static void ContentRendered()
     {
-      // Cancel stops all later start-up steps. Update notifications run only when the unlock
-      // dialog reports Unlocked, while the config check runs for any result other than Cancel.
+      // A closed main window stops all later start-up steps. Update notifications run only when
+      // the product is unlocked, while the config check runs whenever the window stays open.
       var result = Rights.Management.DisplayUnlockDialog(ApplicationContainer.MainWindow);
-      if (result == UnlockDialogResult.Cancel)
+      if (result == UnlockDialogResult.OwnerWindowClosed)
         return;
 
-      if (result == UnlockDialogResult.Unlocked)
+      if (Rights.Management.GetUnlockStatus() == Quaneren.Security.PermissionStatus.Unlocked)
         UpdateManager.DisplayUpdateNotifications(ApplicationContainer.MainWindow, Rights.Management, 
           AppSettings.Default.UpdateQueryFrequencySetting);
 

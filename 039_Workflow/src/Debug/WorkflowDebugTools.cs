@@ -153,7 +153,7 @@ namespace Workflow.Debug
 		{
 			// Builds a minimal project: one flawless roll from the default template, with 140 as
 			// its PositiveDouble.
-			var materialTemplate = MaterialLibrary.Library.GetDefaultMaterialTemplate();
+			var materialTemplate = Quaneren.Core.Nesting.MaterialLibrary.Library.GetDefaultMaterialTemplate();
 			var material = new RollInstance( materialTemplate, new PositiveDouble( 140 ), new List<Flaw>() );
 			var templateCollection = new MaterialTemplateCollection { materialTemplate };
 			var materialCollection = new MaterialInstanceCollection { material };

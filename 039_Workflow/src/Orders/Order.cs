@@ -274,7 +274,7 @@ namespace Workflow.Orders {
         /// extension throws rather than returning null.
         /// </summary>
         private static TableData LoadOrder(string fileName) {
-            var extension = fileName.GetLcExtension();
+            var extension = FileUtilities.GetLcExtension(fileName);
             switch (extension) {
                 case ".csv":
                     return CsvReader.Read(fileName, new string[0], new string[0]);
@@ -455,10 +455,10 @@ namespace Workflow.Orders {
                 // details, and then the original exception is rethrown.
                 if (ex is AggregateException aggregateException) {
                     foreach (var exception in aggregateException.InnerExceptions) {
-                        exception.GetInnerMostException().LogException(null, InjectProcessingExceptionDetails);
+                        Logger.LogException(Logger.GetInnerMostException(exception), null, InjectProcessingExceptionDetails);
                     }
                 } else {
-                    ex.GetInnerMostException().LogException(null, InjectProcessingExceptionDetails);
+                    Logger.LogException(Logger.GetInnerMostException(ex), null, InjectProcessingExceptionDetails);
                 }
 
                 throw;
@@ -510,7 +510,7 @@ namespace Workflow.Orders {
             var filePath = Workflow.Utilities.Utilities.CreateCompletePatternPath(workflowProjectFile.RelativePath);
 
             List<Pattern> Generate() {
-                return Templates.Engine.TemplatesEngine.GenerateNewPatterns(filePath, newBasicData, toolCollection, toolMap, AppSettings.Default.DefaultPlotterLength);
+                return global::Templates.Engine.TemplatesEngine.GenerateNewPatterns(filePath, newBasicData, toolCollection, toolMap, AppSettings.Default.DefaultPlotterLength);
             }
 
             if (lockFileAccess) {
@@ -549,7 +549,7 @@ namespace Workflow.Orders {
                     // Built-in tags are matched literally and replaced with computed values. Other
                     // keys are matched as "[key]", and GetReplacementText is passed the value, so
                     // an ordinary value comes back unchanged.
-                    text = Constants.TextReplacementValues.Contains(r.Key)
+                    text = Workflow.Resources.Constants.TextReplacementValues.Contains(r.Key)
                         ? text.Replace(r.Key, GetReplacementText(r.Key))
                         : text.Replace($"[{r.Key}]", GetReplacementText(r.Value));
                 }
@@ -615,7 +615,7 @@ namespace Workflow.Orders {
                 var pattern = patternContainer.Pattern;
                 var newExtendedProperties = new List<ExtendedPatternProperty>{
                     new ProductIdProperty(material.ProductId),
-                    new ProductQuantityProperty(material.Quantity),
+                    new Quaneren.Core.ExtendedProperties.ProductQuantityProperty(material.Quantity),
                     new OrderIdProperty(material.OrderId),
                 };
 

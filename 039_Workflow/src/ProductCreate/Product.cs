@@ -1261,7 +1261,7 @@ namespace Workflow.ProductCreate
                 case ColumnType.TemplatesAngleVariableColumn:
                     return ValueType.Angle;
                 case ColumnType.TemplatesStringVariableColumn:
-                    return ValueType.String;
+                    return ValueType.Text;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(columnType), columnType, null);
             }
@@ -1275,12 +1275,12 @@ namespace Workflow.ProductCreate
                     return new TemplatesLengthVariableProperty(new ColumnItem(variable.Name, ColumnType.TemplatesLengthVariableColumn), this);
                 case ValueType.Angle:
                     return new TemplatesAngleVariableProperty(new ColumnItem(variable.Name, ColumnType.TemplatesAngleVariableColumn), this);
-                case ValueType.String:
+                case ValueType.Text:
                     return new TemplatesStringVariableProperty(new ColumnItem(variable.Name, ColumnType.TemplatesStringVariableColumn), this);
-                case ValueType.Boolean:
-                case ValueType.Number:
-                case ValueType.DateTime:
-                    // Boolean, number and date-time variables have no matching column type, so
+                case ValueType.Constant:
+                case ValueType.Measured:
+                case ValueType.Tool:
+                    // Constant, measured and tool variables have no matching column type, so
                     // they never become properties; the caller skips the null.
                     return null;
                 default:

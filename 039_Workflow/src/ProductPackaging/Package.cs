@@ -736,7 +736,8 @@ namespace Workflow.ProductPackaging
 								materialTree.Patterns,
 								materialCollection,
 								new NestCollection(nests),
-								new ReadOnlyDictionary<Layer, ToolReference>(materialTree.ToolReferenceMap));
+								new ReadOnlyDictionary<Layer, ToolReference>(materialTree.ToolReferenceMap),
+								Quaneren.Core.Project.SavedState.NotPersisted);
 							// Swaps each source pattern for its copy, which has a new persistent
 							// id and the product/order properties. This runs after the nests are
 							// built because the nests still refer to the original patterns.
@@ -1031,7 +1032,7 @@ namespace Workflow.ProductPackaging
 						// For conveyors the default can be replaced by a numeric
 						// ConveyorNestLengthOverride value. Any failure to open or parse the file
 						// keeps the default.
-						string ofile = Path.Combine(Constants.QuanerenPatternSmithDataPath, "user.settings");
+						string ofile = Path.Combine(Quaneren.Core.Constants.QuanerenPatternSmithDataPath, "user.settings");
 						if(File.Exists(ofile))
 						{
 							using(FileUtilities.OpenStreamResult openResult = FileUtilities.CallabexOpenStream(ofile, FileMode.Open, FileAccess.ReadWrite, FileShare.None, 3, 100, true))
@@ -1076,7 +1077,7 @@ namespace Workflow.ProductPackaging
 				project.AddAutoNestSettings(new ScaposSettings(enablePlacementGroups: true));
 				project.AddAutoNestSettings(AppSettings.Default.ForgeSettings);
 				ProjectFileUtility.SaveAsProject(fileName, project, ApplicationContainer.LogHelper, true,
-					ProjectUtilities.GetBitmapSource(project, new System.Windows.Size(640, 400), ApplicationContainer.Default.Resolve<IToolCollectionSource>(), new DefaultNestSettings()));
+					Quaneren.Presentation.Core.Editors.ProjectUtilities.GetBitmapSource(project, new System.Windows.Size(640, 400), ApplicationContainer.Default.Resolve<IToolCollectionSource>(), new DefaultNestSettings()));
 			}
 			catch (Exception ex)
 			{

@@ -24,8 +24,8 @@ namespace Workflow.Utilities {
                 LoadAsProjectResults results = ProjectFileUtility.LoadAsProject(path, false, toolCollection, AppSettings.Default.DefaultPlotterLength);
                 // After fonts are installed the application relaunches and closes its main window,
                 // so the caller gets null and must not continue.
-                if (results.FontResult == InstallFontResult.RestartRequired) {
-                    _ = UniformMessageBox.ShowInformation(Rights.Management.ReplaceAppTag(Resources.FontsInstalledAppWillRestart));
+                if (results.FontResult == InstallFontResult.Installed) {
+                    UniformMessageBox.ShowInformation(Rights.Management.ReplaceAppTag(Resources.FontsInstalledAppWillRestart));
                     ProcessLauncher.Open();
                     ApplicationContainer.MainWindow.Close();
                     return null;
@@ -53,7 +53,7 @@ namespace Workflow.Utilities {
             // The product folder is created if it does not exist, so callers can write the
             // returned file path directly.
             if (!Directory.Exists(productDirectory)) {
-                _ = CommonFolderAccess.CreateFolders(productDirectory);
+                CommonFolderAccess.CreateFolders(productDirectory);
             }
 
             return Path.Combine(productDirectory, productId + ".wprod");

@@ -23,7 +23,7 @@ namespace Workflow.Utilities
         /// </summary>
         static bool IsFileLocked(Exception exception)
         {
-            Debug.Assert(exception != null, "exception != null");
+            System.Diagnostics.Debug.Assert(exception != null, "exception != null");
             int errorCode = System.Runtime.InteropServices.Marshal.GetHRForException(exception) & ((1 << 16) - 1);
             return errorCode == 32 || errorCode == 33;
         }

@@ -75,6 +75,12 @@ namespace Workflow.ProductCreate.Properties
         /// </summary>
         public string ReplacementText => TextReplacementProperty.GetReplacementText(CustomReplacementTag);
 
+        /// <summary>
+        /// If false, one of the built-in options is the group's tag and no default value can be
+        /// given, as for a single <see cref="TextReplacementProperty"/>.
+        /// </summary>
+        public bool CanSelectDefaultValue => ReadFromOrder || !Values.Contains(CustomReplacementTag);
+
         /// <inheritdoc />
         public IEnumerable<string> ReplacementTags => Columns.Concat(Values);
 
