@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Project
 		public AddPlottingToolReport(Tool tool) : base()
 		{
 			// The icon is chosen from the added tool. Details hold its name and ID.
-			ImageName = ReportHelper.GetToolIcon(tool);
+			ImageName = ReportHelpers.GetToolIcon(tool);
 
 			Details = $"Tool: {tool.Name} ID: {tool.Id}";
 		}

@@ -87,9 +87,9 @@ namespace Quaneren.Presentation.Project
 			ChangeZoomLevelForImporting(patterns);
 
 			Canvas.BeginBitmapRendering(
-				GenerateBitmapOption.ExactDimensions,
+				GenerateBitmapOption.BackgroundAndForeground,
 				renderDescriptions,
-				new BitmapGridConfiguration(columnCount: 3, rowCount: 3),
+				BitmapGridConfiguration.Foreground3,
 				(bitmapDescription) =>
 				{
 					View.Focus();

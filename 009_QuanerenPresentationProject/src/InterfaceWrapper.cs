@@ -143,9 +143,9 @@ namespace Quaneren.Presentation.Project
 
 		public void CaptureMouse( object cursor ) => ((IProjectEditor) Editor).CaptureMouse( cursor );
 
-		public void ReleaseMouseCapture( object cursor ) => ((IProjectEditor) Editor).ReleaseMouseCapture( cursor );
+		public void ReleaseMouseCapture( object cursor = null ) => ((IProjectEditor) Editor).ReleaseMouseCapture( cursor );
 
-		public void Run< T >( ProfileData data ) where T : class => ((IProjectEditor) Editor).Run< T >( data );
+		public void Run< T >( ProfileData data = null ) where T : class => ((IProjectEditor) Editor).Run< T >( data );
 
 		public T GetFeature< T >() where T : class => ((IProjectEditor) Editor).GetFeature< T >();
 

@@ -50,9 +50,9 @@ namespace Quaneren.Presentation.Project
 			var viewRect = _editor.Canvas.Viewer.GetViewRectangle( visual.Pattern.GetBounds().ToRect().ToRectangleF() );
 			var isInBounds = visual.Pattern.GetPresentationBounds().Contains( point.ToPoint2d() );
 
-			// Area patterns visible at least 5 by 5 on screen hit on their presentation bounds
+			// Box-perimeter patterns visible at least 5 by 5 on screen hit on their presentation bounds
 			// alone, skipping the geometry test.
-			if(pattern.PerimeterType == PerimeterType.Area && viewRect.Width >= MinimumViewSize &&
+			if(pattern.PerimeterType == PerimeterType.Box && viewRect.Width >= MinimumViewSize &&
 			   viewRect.Height >= MinimumViewSize)
 				return isInBounds;
 

@@ -78,7 +78,7 @@ namespace Quaneren.Presentation.Project
             get
             {
                 if (_isSelected || _isVirtuallySelected)
-                    return Editor.Brushes.Common[ProjectBrush.IndicatedFill];
+                    return Editor.Brushes.Common[ProjectBrush.BoxPerimeter];
 
                 return ProjectUtilities.GetPatternFillBrushIndex(DependencyContainer.Project, Pattern, Editor.Brushes, DependencyContainer.SettingsSource.ProjectSettings.GetChildSettings<INestSettings>());
             }

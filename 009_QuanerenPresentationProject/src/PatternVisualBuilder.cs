@@ -30,18 +30,28 @@ namespace Quaneren.Presentation.Project
             Pattern = pattern ?? throw new ArgumentNullException(nameof(pattern));
         }
 
+        /// <summary>
+        /// Takes over the descriptions of an existing resource instead of building them again.
+        /// </summary>
+        protected PatternVisualBuilder(IEditor editor, VisualDependencyContainer dependencyContainer, Pattern pattern, VisualResource resource)
+            : base (dependencyContainer, resource, GetTransform(pattern))
+        {
+            Editor = editor ?? throw new ArgumentNullException(nameof(editor));
+            Pattern = pattern ?? throw new ArgumentNullException(nameof(pattern));
+        }
+
         protected virtual void BuildFromPattern()
         {
             var perimeterResult = Pattern.GetPerimeterWithNotches(false);
             BuildPerimeterDescriptions(perimeterResult);
-            BuildEntityDescriptions(perimeterResult, true, Editor.Brushes.Common[ProjectBrush.PatternEntityEdge], Editor.Brushes.Common[ProjectBrush.PatternEntityFill]);
+            BuildEntityDescriptions(perimeterResult, true, Editor.Brushes.Common[ProjectBrush.Fiducial], Editor.Brushes.Common[ProjectBrush.MasterFiducial]);
 
-            BuildCentermarkDescription(new SharpDX.Size2F((float)Editor.CentermarkSize.Width, (float)Editor.CentermarkSize.Height), Editor.Brushes.Common[ProjectBrush.AnnotationFill], Editor.Brushes.Common[ProjectBrush.AnnotationStroke]);
+            BuildCentermarkDescription(new SharpDX.Size2F((float)Editor.CentermarkSize.Width, (float)Editor.CentermarkSize.Height), Editor.Brushes.Common[ProjectBrush.Centermark], Editor.Brushes.Common[ProjectBrush.Background]);
             var bounds = Pattern.GetBounds();
             // The label's vertical offset is the icon height plus 8, i.e. -10 for this 6x2 icon
             // size.
             var iconSize = new Vector2(6, 2);
-            var labelProperties = new PatternLabelProperties(Editor.Brushes.Common[ProjectBrush.AnnotationFill], Editor.Brushes.Common[ProjectBrush.AnnotationStroke], Editor.Brushes.Common[ProjectBrush.AnnotationStencil], iconSize, TextElementHorizontalAlignment.Leading, TextElementVerticalAlignment.Top, Matrix3x2.Translation(0, -(float)(bounds.Height / 2)), new Vector2(0f, -iconSize.Y - 8f));
+            var labelProperties = new PatternLabelProperties(Editor.Brushes.Common[ProjectBrush.Centermark], Editor.Brushes.Common[ProjectBrush.Background], Editor.Brushes.Common[ProjectBrush.Transparent], iconSize, TextElementHorizontalAlignment.Left, TextElementVerticalAlignment.Top, Matrix3x2.Translation(0, -(float)(bounds.Height / 2)), new Vector2(0f, -iconSize.Y - 8f));
             BuildLabelDescription(() => Label, labelProperties);
 
             BuildFlipIcons();
@@ -49,11 +59,11 @@ namespace Quaneren.Presentation.Project
             // Filled in by reference by PickupGroupText; the value is not used afterwards here.
             var fillColorType = default(ProjectionFillColorType);
             BuildPlacementGroupDescription(ProjectionUtilities.PickupGroupText(Pattern, Editor.PlacementGroups, DependencyContainer.ProjectorSettings, ref fillColorType),
-                Editor.Brushes.Common[ProjectBrush.PlacementFill],
-                Editor.Brushes.Common[ProjectBrush.PlacementStroke],
-                Editor.Brushes.Common[ProjectBrush.PlacementStencil]);
+                Editor.Brushes.Common[ProjectBrush.PlacementGroupText],
+                Editor.Brushes.Common[ProjectBrush.PlacementGroupFill],
+                Editor.Brushes.Common[ProjectBrush.PlacementGroupStroke]);
             // -1 is passed as the pickup label's initial value.
-            BuildPickupLabelDescription(-1, Editor.Brushes.Common[ProjectBrush.PickupFill]);
+            BuildPickupLabelDescription(-1, Editor.Brushes.Common[ProjectBrush.PickupLabel]);
         }
 
         /// <summary>
@@ -90,7 +100,7 @@ namespace Quaneren.Presentation.Project
             var bitmapRectangle = new SharpDX.RectangleF(-(imageSize.Width / 2f), -(imageSize.Height / 2f), imageSize.Width, imageSize.Height);
 
             var renderDescription = new RenderDescription(
-                new BitmapElement(imageName, 1.0f, Transform, destRect: bitmapRectangle, flags: BasicElementFlags.Alphas | BasicElementFlags.Transform), null)
+                new BitmapElement(imageName, 1.0f, Transform, destinationRectangle: bitmapRectangle, flags: BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly), null)
             {
                 ZOrder = ProjectRenderingZOrders.PatternFlipIcons,
                 RenderingGroup = ProjectRenderingGroups.FlipIcons,
@@ -127,11 +137,11 @@ namespace Quaneren.Presentation.Project
 
             // Having both horizontal and vertical copies counts the same as a copy flipped on both
             // axes.
-            if (flips.Contains(Axis.Both) || (flips.Contains(Axis.Horizontal) && flips.Contains(Axis.Vertical)))
+            if (flips.Contains(Axis.X | Axis.Y) || (flips.Contains(Axis.X) && flips.Contains(Axis.Y)))
                 NamedRenderDescriptions[PatternElement.FlipHorizontalAndVertical].IsVisible = !isSelected;
-            else if (flips.Contains(Axis.Horizontal))
+            else if (flips.Contains(Axis.X))
                 NamedRenderDescriptions[PatternElement.FlipHorizontal].IsVisible = !isSelected;
-            else if (flips.Contains(Axis.Vertical))
+            else if (flips.Contains(Axis.Y))
                 NamedRenderDescriptions[PatternElement.FlipVertical].IsVisible = !isSelected;
         }
     }

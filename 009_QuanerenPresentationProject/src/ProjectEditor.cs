@@ -655,7 +655,7 @@ namespace Quaneren.Presentation.Project
                 "RendererOption",
                 typeof(RendererOption),
                 typeof(ProjectEditor),
-                new PropertyMetadata(RendererOption.Direct));
+                new PropertyMetadata(RendererOption.Surface));
 
         public RendererOption RendererOption
         {
@@ -700,7 +700,7 @@ namespace Quaneren.Presentation.Project
         public static readonly DependencyProperty CutCopyRestrictionConditionProperty = DependencyProperty.Register("CutCopyRestrictionCondition",
             typeof(CutCopyRestrictionCondition),
             typeof(ProjectEditor),
-            new PropertyMetadata(CutCopyRestrictionCondition.RemoveCut, OnCutCopyRestrictionConditionChanged));
+            new PropertyMetadata(CutCopyRestrictionCondition.Always, OnCutCopyRestrictionConditionChanged));
 
         private static void OnCutCopyRestrictionConditionChanged(DependencyObject d,
             DependencyPropertyChangedEventArgs e)
@@ -1145,9 +1145,9 @@ namespace Quaneren.Presentation.Project
 
             Canvas.AddRenderingGroups(GetRenderingGroups(parameter));
             Canvas.ClearBitmapImages();
-            Canvas.AddBitmapImage("FlipH", BindImageExtension.Get("FlipH", 32, 32) as BitmapImage);
-            Canvas.AddBitmapImage("FlipV", BindImageExtension.Get("FlipV", 32, 32) as BitmapImage);
-            Canvas.AddBitmapImage("FlipHV", BindImageExtension.Get("FlipHV", 32, 32) as BitmapImage);
+            Canvas.AddBitmapImage("FlipH", BindImageExtension.Get("FlipH", 32, 32, null) as BitmapImage);
+            Canvas.AddBitmapImage("FlipV", BindImageExtension.Get("FlipV", 32, 32, null) as BitmapImage);
+            Canvas.AddBitmapImage("FlipHV", BindImageExtension.Get("FlipHV", 32, 32, null) as BitmapImage);
 
             if (parameter.CancellationToken.IsCancellationRequested)
             {
@@ -1170,7 +1170,7 @@ namespace Quaneren.Presentation.Project
             {
                 var value = visuals.FirstOrDefault(p => p.Key == pattern.PersistentId).Value;
 
-                value?.SetSelectionState(true, selectedCopy: parameter.ProjectDefinition.Project.CurrentNest);
+                value?.SetSelectionState(true, currentNest: parameter.ProjectDefinition.Project.CurrentNest);
             }
 
             var bounds = parameter.ProjectDefinition.Project.GetBounds();
@@ -1246,7 +1246,7 @@ namespace Quaneren.Presentation.Project
 
             foreach (var pattern in parameter.Patterns)
             {
-                if (pattern.PatternFillColorStyle == PatternFillColorStyle.CustomSolid)
+                if (pattern.PatternFillColorStyle == PatternFillColorStyle.Custom)
                 {
                     AddBrushToCanvasAndMap(pattern.PatternFillColor, parameter.SolidMap, mapSolid, false);
 
@@ -1254,7 +1254,7 @@ namespace Quaneren.Presentation.Project
                         AddBrushToCanvasAndMap(pattern.PatternFillColor, parameter.StripedMap, mapStriped, true);
                 }
 
-                if (pattern.QuotaFillColorStyle == PatternFillColorStyle.CustomSolid)
+                if (pattern.QuotaFillColorStyle == PatternFillColorStyle.Custom)
                 {
                     AddBrushToCanvasAndMap(pattern.QuotaFillColor, parameter.SolidMap, mapSolid, false);
 
@@ -1335,7 +1335,7 @@ namespace Quaneren.Presentation.Project
             if (parameter.SpatialGrid == null)
                 return;
 
-            _spatialGridVisual = new SpatialGridVisual<Pattern>(Canvas, parameter.SpatialGrid, Brushes.Common[ProjectBrush.GridBackGround], Brushes.Common[ProjectBrush.GridStroke]);
+            _spatialGridVisual = new SpatialGridVisual<Pattern>(Canvas, parameter.SpatialGrid, Brushes.Common[ProjectBrush.SpatialGridLine], Brushes.Common[ProjectBrush.Background]);
 
             Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, RenderDescriptionFlags.None, _spatialGridVisual);
         }
@@ -1868,7 +1868,7 @@ namespace Quaneren.Presentation.Project
         {
             _factoryCts = new CancellationTokenSource(TimeSpan.FromMinutes(5.0));
 
-            var patterns = data.OldPatterns.GetDictionary(data.NewPatterns);
+            var patterns = DictionaryExtensions.GetDictionary(data.OldPatterns, data.NewPatterns);
 
             if (data.Changes == null)
             {
@@ -1900,7 +1900,7 @@ namespace Quaneren.Presentation.Project
         {
             _factoryCts = new CancellationTokenSource(TimeSpan.FromMinutes(5.0));
 
-            var patterns = data.NewPatterns.GetDictionary(data.OldPatterns);
+            var patterns = DictionaryExtensions.GetDictionary(data.NewPatterns, data.OldPatterns);
 
             var reversedChanges = data.Changes.ReverseChanges();
 

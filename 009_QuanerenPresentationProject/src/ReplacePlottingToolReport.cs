@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Project
 		public ReplacePlottingToolReport(Tool oldTool, Tool newTool) : base()
 		{
 			// The icon follows the new tool, not the one being replaced.
-			ImageName = ReportHelper.GetToolIcon(newTool);
+			ImageName = ReportHelpers.GetToolIcon(newTool);
 
 			// Details show the old tool on the first line and the new tool on the second.
 			Details = $"Old Tool: {oldTool.Name}, ID: {oldTool.Id}\n" + $"New Tool: {newTool.Name}, ID: {newTool.Id}";

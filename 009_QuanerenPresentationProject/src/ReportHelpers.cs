@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using Quaneren.Core;
+using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.UndoRedo;
 
 namespace Quaneren.Presentation.Project
@@ -49,6 +50,11 @@ namespace Quaneren.Presentation.Project
 		/// <summary>
 		/// Zero or a negative count gives an empty string instead of throwing.
 		/// </summary>
+		/// <summary>
+		/// The icon of a tool is the one named after its process type (Cut, Mark, Drill, ...).
+		/// </summary>
+		public static string GetToolIcon( Tool tool ) => tool.ProcessType.ToString();
+
 		public static string GetSpaces( int count ) => count <= 0 ? "" : new string( ' ', count );
 
 		public static string BuildOperationStackString( IList< Operation > operations, int spacingStart = 0 )

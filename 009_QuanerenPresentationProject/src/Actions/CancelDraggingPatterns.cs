@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Project.Actions
         /// </summary>
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is DragPatterns))
+            if (!(CurrentState is States.DragPatterns))
                 return;
 
             // Bitmap rendering, which runs during the drag, must end before leaving the state.
@@ -41,10 +41,10 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.None);
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
                 // Also fires when the other button is pressed while holding and moving, which
                 // cancels the drag.
-                yield return new MouseProfile(Id, MouseEvent.HoldMove, MouseButtonState.Pressed,
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }

@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Project.Actions
 			{
 				yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
 
-				yield return new MouseProfile(Id, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed, MouseButtonState.Released);
 			}
 		}
 
@@ -36,9 +36,9 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			// Escape and right press are shared with other actions, so this acts only during a
 			// drag import.
-			if (!(CurrentState is DragPatternsImporting)) return;
+			if (!(CurrentState is States.DragPatternsImporting)) return;
 
-			((DragPatternsImporting)CurrentState).BitmapDescription.RenderDescriptions.ForEach(d => d.DisposeUnsafe());
+			((States.DragPatternsImporting)CurrentState).BitmapDescription.RenderDescriptions.ForEach(d => d.DisposeUnsafe());
 			// The render descriptions are disposed before bitmap rendering ends; afterwards the
 			// editor returns to the idle state.
 			Canvas.EndBitmapRendering();

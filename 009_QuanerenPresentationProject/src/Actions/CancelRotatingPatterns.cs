@@ -25,15 +25,15 @@ namespace Quaneren.Presentation.Project.Actions
 			{
 				// Two profiles cover the same press with Alt held and with Alt and Shift both up,
 				// so either rotation variant can be cancelled.
-				yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new Key[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift }, ModifierKeyState.Up);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new Key[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed, MouseButtonState.Released, MouseButton.Right, 1, new Key[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift }, ModifierKeyState.Two);
 			}
 		}
 
 		public override void Execute(ProfileData data)
 		{
 			// Only the two rotation states are cancelled; any other state ignores the press.
-			if (!(CurrentState is RotatePatternsAboutCenter) && !(CurrentState is RotatePatternsAboutCentroid)) return;
+			if (!(CurrentState is States.RotatePatternsAboutCenter) && !(CurrentState is States.RotatePatternsAboutCentroid)) return;
 
 			Canvas.EndBitmapRendering();
 			// The state goes to OperationCanceled rather than None, so the following left release

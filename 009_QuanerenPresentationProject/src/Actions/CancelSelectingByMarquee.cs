@@ -44,16 +44,16 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Escape, KeyState.None);
-                yield return new MouseProfile(Id, MouseEvent.HoldMove, MouseButtonState.Pressed,
+                yield return new KeyProfile(Id, Key.Escape, KeyState.Down, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Pressed, MouseButtonState.Released);
                 // The same gesture with Shift held still cancels; Execute then chooses the
                 // multi-select state.
-                yield return new ModifierMouseProfile(Id, MouseEvent.HoldMove, MouseButtonState.Pressed,
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Pressed,
-                    ModifierKeyState.Left,
+                    1,
                     new[] { Key.LeftShift, Key.RightShift },
-                    ModifierKeyState.Down);
+                    ModifierKeyState.One);
             }
         }
 

@@ -29,11 +29,11 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
 
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Down | Core.Inputs.Profiles.Keyboard.ModifierKeyState.Up);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Project.Actions
 				CurrentState = new CancelSetup();
 				return;
 			}
-			if (!(CurrentState is DragPatterns state)) return;
+			if (!(CurrentState is States.DragPatterns state)) return;
 
 			// When locations may not change, the drag preview is discarded and capture released
 			// without edits.

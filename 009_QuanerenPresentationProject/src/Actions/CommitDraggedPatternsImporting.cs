@@ -29,13 +29,13 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
 
 				// Three modifier profiles plus the plain one make the release commit whatever
 				// modifiers are held.
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Down);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Up);
-				yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Down | Core.Inputs.Profiles.Keyboard.ModifierKeyState.Up);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left, Core.Inputs.Profiles.Mouse.ModifierMouseProfile.AllModifiers, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
 			}
 		}
 
@@ -58,9 +58,9 @@ namespace Quaneren.Presentation.Project.Actions
 		public override void Execute(ProfileData data)
 		{
 			// A drop without keyboard focus on the view leaves the import state unchanged.
-			if (!(CurrentState is DragPatternsImporting) || !View.IsKeyboardFocused) return;
+			if (!(CurrentState is States.DragPatternsImporting) || !View.IsKeyboardFocused) return;
 
-			var state = (DragPatternsImporting)CurrentState;
+			var state = (States.DragPatternsImporting)CurrentState;
 			// The state switches to CommittingChanges before the patterns are added, which blocks
 			// other actions until completion.
 			CurrentState = new CommittingChanges(state.BitmapDescription);

@@ -35,11 +35,11 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 // Releasing either Alt key or the left button ends the rotation, so the commit
                 // runs on whichever is released first.
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left,
-                    new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Up);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+                    new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Quaneren.Presentation.Project.Actions
         /// Only an exact zero counts as no rotation; any tiny nonzero angle still produces a commit
         /// and an undo entry.
         /// </summary>
-        private static bool HasRotation(RotatePatternsAboutCenter state) =>
+        private static bool HasRotation(States.RotatePatternsAboutCenter state) =>
             Math.Abs(state.Angle) > 0;
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Project.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is RotatePatternsAboutCenter state))
+            if (!(CurrentState is States.RotatePatternsAboutCenter state))
             {
                 return;
             }

@@ -32,13 +32,13 @@ namespace Quaneren.Presentation.Project.Actions
             get
             {
                 // Releasing any of the Shift or Alt keys, or the left button, ends the rotation.
-                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up);
-                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up);
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Left,
-                    new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt }, ModifierKeyState.Down);
+                yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);
+                yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left,
+                    new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Quaneren.Presentation.Project.Actions
         /// <summary>
         /// Only an exact zero angle skips the commit.
         /// </summary>
-        private static bool HasRotation(RotatePatternsAboutCentroid state) =>
+        private static bool HasRotation(States.RotatePatternsAboutCentroid state) =>
            Math.Abs(state.Angle) > 0;
 
         private void CleanupState()
@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Project.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is RotatePatternsAboutCentroid state))
+            if (!(CurrentState is States.RotatePatternsAboutCentroid state))
             {
                 return;
             }

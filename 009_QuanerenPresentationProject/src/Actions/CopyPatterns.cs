@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Project.Actions
             get
             {
                 yield return new ModifierKeyProfile(Id, Key.C, KeyState.Down, false,
-                    new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Up);
+                    new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

@@ -26,7 +26,7 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			get
 			{
-				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+				yield return new ModifierKeyProfile(Id, Key.X, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 			}
 		}
 

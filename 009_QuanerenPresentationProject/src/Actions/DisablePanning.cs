@@ -24,21 +24,21 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Space, KeyState.Up);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Up, false);
                 yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Up, false,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Up);
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
                 yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Up, false,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Down);
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
                 yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Up, false,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Up | ModifierKeyState.Down);
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Middle);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Middle,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Middle,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(Id, MouseEvent.Up, MouseButton.Middle,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Up | ModifierKeyState.Down);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

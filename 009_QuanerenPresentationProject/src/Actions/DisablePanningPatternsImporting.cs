@@ -28,8 +28,8 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Space, KeyState.Up);
-                yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Middle);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Up, false);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Quaneren.Presentation.Project.Actions
 
         public override void Execute(ProfileData data)
         {
-            if (!(CurrentState is PanPatternsImporting state))
+            if (!(CurrentState is States.PanPatternsImporting state))
             {
                 return;
             }

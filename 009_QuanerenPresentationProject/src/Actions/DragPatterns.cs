@@ -46,31 +46,31 @@ namespace Quaneren.Presentation.Project.Actions
                 // running.
                 yield return new MouseProfile(
                     SetupId,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     MouseButtonState.Released);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.LeftCtrl);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.RightCtrl);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ctrl);
+                    ModifierKeyState.Three);
             }
         }
 
@@ -135,7 +135,7 @@ namespace Quaneren.Presentation.Project.Actions
             CurrentState = new PreparingToTransformPatterns(InputEventManager.ClickPoint);
 
             Canvas.BeginBitmapRendering(
-                GenerateBitmapOption.ForceRenderAllLayers,
+                GenerateBitmapOption.BackgroundAndForeground,
                 targets.SelectMany(p => Patterns[p].RenderDescriptions),
                 BitmapGridConfiguration.Foreground3,
                 OnBitmapSetupCompleted);

@@ -41,57 +41,57 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.LeftCtrl);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.RightCtrl);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ctrl);
+                    ModifierKeyState.Three);
 
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.LeftCtrl);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.RightCtrl);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ctrl);
+                    ModifierKeyState.Three);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     2);

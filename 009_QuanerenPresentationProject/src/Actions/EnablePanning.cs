@@ -29,40 +29,40 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 // Passing false is taken to stop the held-down Space key from starting panning
                 // again and again.
-                yield return new KeyProfile(Id, Key.Space, KeyState.Pressed, false);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Down, false);
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.LeftCtrl);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.RightCtrl);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ctrl);
+                    ModifierKeyState.Three);
             }
         }
 

@@ -27,10 +27,10 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new KeyProfile(Id, Key.Space, KeyState.Pressed, false);
+                yield return new KeyProfile(Id, Key.Space, KeyState.Down, false);
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Clicked,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed);

@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+				yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
 
 				yield return new KeyProfile(Id, Key.LeftAlt, KeyState.Up, false);
 				yield return new KeyProfile(Id, Key.RightAlt, KeyState.Up, false);

@@ -31,13 +31,13 @@ namespace Quaneren.Presentation.Project.Actions
                 // has no button held.
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Released);
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed);
@@ -45,31 +45,31 @@ namespace Quaneren.Presentation.Project.Actions
                 // still followed.
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.LeftCtrl);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.RightCtrl);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed,
                     MouseButton.Middle, 1,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.Ctrl);
+                    ModifierKeyState.Three);
             }
         }
 

@@ -32,12 +32,12 @@ namespace Quaneren.Presentation.Project.Actions
                 // matches the two ways EnablePanningPatternsImporting starts panning.
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released);
                 yield return new MouseProfile(
                     Id,
-                    MouseEvent.Moved,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     MouseButtonState.Pressed);

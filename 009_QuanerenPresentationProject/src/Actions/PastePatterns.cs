@@ -38,10 +38,10 @@ namespace Quaneren.Presentation.Project.Actions
                 // once.
                 yield return new ModifierKeyProfile(Id,
                                                     Key.V,
-                                                    KeyState.Pressed,
+                                                    KeyState.Down,
                                                     false,
                                                     new Key[] { Key.LeftCtrl, Key.RightCtrl },
-                                                    ModifierKeyState.LeftCtrl);
+                                                    ModifierKeyState.One);
             }
         }
 

@@ -8,12 +8,12 @@ using Profile = Quaneren.Presentation.Core.Inputs.Profile;
 namespace Quaneren.Presentation.Project.Actions {
     public sealed class Redo : Action {
         public Redo(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.Redo);
+        public override string Id => nameof(Redo);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Ctrl+Y redoes; the second profile offers Ctrl+Shift+Z as the alternative chord.
-                yield return new ModifierKeyProfile(Id, Key.Y, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Pressed);
-                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, ModifierKeyState.PressedAlt);
+                yield return new ModifierKeyProfile(Id, Key.Y, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(Id, Key.Z, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, ModifierKeyState.Two);
             }
         }
         /// <summary>

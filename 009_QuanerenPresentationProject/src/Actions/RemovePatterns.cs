@@ -10,10 +10,10 @@ using Profile = Quaneren.Presentation.Core.Inputs.Profile;
 namespace Quaneren.Presentation.Project.Actions {
     public sealed class RemovePatterns : Action {
         public RemovePatterns(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RemovePatterns);
+        public override string Id => nameof(RemovePatterns);
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new KeyProfile(Id, Key.Delete, KeyState.Pressed, false);
+                yield return new KeyProfile(Id, Key.Delete, KeyState.Down, false);
             }
         }
         /// <summary>

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Quaneren.Core;
+using Quaneren.Presentation.Core.Editors.Info;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
@@ -20,19 +21,19 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RenewPatternInfoTip : Action {
         public RenewPatternInfoTip(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RenewPatternInfoTip);
+        public override string Id => nameof(RenewPatternInfoTip);
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new MouseProfile(Id, MouseEvent.ButtonState, MouseButton.Left);
-                yield return new MouseProfile(Id, MouseEvent.ButtonState, MouseButton.Middle);
-                yield return new MouseProfile(Id, MouseEvent.ButtonState, MouseButton.Right);
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Released, MouseButtonState.Pressed);
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.PressedAlt);
-                yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.PressedShift);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Middle);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Right);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
         /// <summary>
@@ -78,8 +79,8 @@ namespace Quaneren.Presentation.Project.Actions {
                 x = View.ActualWidth - PatternInfoTipView.ActualWidth;
             if (y + PatternInfoTipView.ActualHeight > View.ActualHeight)
                 y = View.ActualHeight - PatternInfoTipView.ActualHeight;
-            Canvas.SetLeft(PatternInfoTipView, x);
-            Canvas.SetTop(PatternInfoTipView, y);
+            System.Windows.Controls.Canvas.SetLeft(PatternInfoTipView, x);
+            System.Windows.Controls.Canvas.SetTop(PatternInfoTipView, y);
             //data
             var patterns = HitTester.Test(InputEventManager.TrackedPoint);
             var infoTipItems = patterns.Select(p => new InfoTipItem(ProjectDefinition, p, PresentationSettingsSource)).ToList();

@@ -15,11 +15,11 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class ResizeSelectionMarquee : Action {
         public ResizeSelectionMarquee(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.ResizeSelectionMarquee);
+        public override string Id => nameof(ResizeSelectionMarquee);
         public override IEnumerable<Profile> Profiles {
             get {
-                yield return new MouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(Id, MouseEvent.ButtonUp, MouseButtonState.Pressed, MouseButtonState.Released, 1, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Pressed);
+                yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, 1, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
         /// <summary>

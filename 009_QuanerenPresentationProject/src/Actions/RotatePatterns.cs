@@ -89,9 +89,9 @@ namespace Quaneren.Presentation.Project.Actions
             double radians = CallabexMath.ToRadians(Degrees);
             // The pre-rotation selection is copied so the undo record and the replacement see the
             // same set even if the selection changes.
-            IReadOnlyCollection<Quaneren.Core.Pattern> prePatterns = Patterns.Selected.ToReadOnly();
+            System.Collections.ObjectModel.ReadOnlyCollection<Quaneren.Core.Pattern> prePatterns = Patterns.Selected.ToReadOnly();
 
-            IReadOnlyCollection<Quaneren.Core.Pattern> postPatterns;
+            System.Collections.ObjectModel.ReadOnlyCollection<Quaneren.Core.Pattern> postPatterns;
             Core.UndoRedo.OperationReport operationReport;
             switch (RotateAbout)
             {

@@ -13,14 +13,14 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns45CcwAboutCenter : RotatePatterns {
         public RotatePatterns45CcwAboutCenter(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns45CcwAboutCenter);
+        public override string Id => nameof(RotatePatterns45CcwAboutCenter);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Only Alt is listed, keeping this apart from the Alt+Shift centroid variant on
                 // Down.
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Pressed, false, new[]{
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[]{
                     Key.LeftAlt, Key.RightAlt
-                }, ModifierKeyState.Pressed);
+                }, ModifierKeyState.One);
             }
         }
         /// <summary>

@@ -13,17 +13,17 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns45CcwAboutCentroid : RotatePatterns {
         public RotatePatterns45CcwAboutCentroid(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns45CcwAboutCentroid);
+        public override string Id => nameof(RotatePatterns45CcwAboutCentroid);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Two profiles, so Alt and Shift must both be on the left side or both on the
                 // right.
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Pressed, false, new[] {
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] {
                     Key.LeftAlt, Key.LeftShift
-                }, ModifierKeyState.PressedAlt);
-                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Pressed, false, new[] {
+                }, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(Id, Key.Down, KeyState.Down, false, new[] {
                     Key.RightAlt, Key.RightShift
-                }, ModifierKeyState.PressedAlt);
+                }, ModifierKeyState.Two);
             }
         }
         /// <summary>

@@ -13,14 +13,14 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns45CwAboutCenter : RotatePatterns {
         public RotatePatterns45CwAboutCenter(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns45CwAboutCenter);
+        public override string Id => nameof(RotatePatterns45CwAboutCenter);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Only Alt is listed, so this binding stays apart from the Alt+Shift centroid
                 // variant on the same key.
-                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Pressed, false, new[] {
+                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] {
                     Key.LeftAlt, Key.RightAlt
-                }, ModifierKeyState.Pressed);
+                }, ModifierKeyState.One);
             }
         }
         /// <summary>

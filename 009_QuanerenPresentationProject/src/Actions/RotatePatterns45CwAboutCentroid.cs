@@ -13,15 +13,15 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns45CwAboutCentroid : RotatePatterns {
         public RotatePatterns45CwAboutCentroid(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns45CwAboutCentroid);
+        public override string Id => nameof(RotatePatterns45CwAboutCentroid);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Either Alt together with either Shift; PressedAlt is the state that
                 // distinguishes this from the plain Alt binding.
-                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Pressed, false, new[] {
+                yield return new ModifierKeyProfile(Id, Key.Up, KeyState.Down, false, new[] {
                     Key.LeftAlt, Key.RightAlt,
                     Key.LeftShift, Key.RightShift
-                }, ModifierKeyState.PressedAlt);
+                }, ModifierKeyState.Two);
             }
         }
         /// <summary>

@@ -13,14 +13,14 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns90CcwAboutCenter : RotatePatterns {
         public RotatePatterns90CcwAboutCenter(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns90CcwAboutCenter);
+        public override string Id => nameof(RotatePatterns90CcwAboutCenter);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Only Alt is listed, keeping this apart from the Alt+Shift centroid variant on
                 // Left.
-                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Pressed, false, new[] {
+                yield return new ModifierKeyProfile(Id, Key.Left, KeyState.Down, false, new[] {
                     Key.LeftAlt, Key.RightAlt
-                }, ModifierKeyState.Pressed);
+                }, ModifierKeyState.One);
             }
         }
         /// <summary>

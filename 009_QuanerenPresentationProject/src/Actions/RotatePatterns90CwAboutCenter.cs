@@ -13,14 +13,14 @@ namespace Quaneren.Presentation.Project.Actions {
     /// </summary>
     public sealed class RotatePatterns90CwAboutCenter : RotatePatterns {
         public RotatePatterns90CwAboutCenter(IEditor editor) : base(editor) { }
-        public override string Id => nameof(IProjectEditor.RotatePatterns90CwAboutCenter);
+        public override string Id => nameof(RotatePatterns90CwAboutCenter);
         public override IEnumerable<Profile> Profiles {
             get {
                 // Only Alt is listed, keeping this apart from the Alt+Shift centroid variant on
                 // Right.
-                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Pressed, false, new[]{
+                yield return new ModifierKeyProfile(Id, Key.Right, KeyState.Down, false, new[]{
                     Key.LeftAlt, Key.RightAlt
-                }, ModifierKeyState.Pressed);
+                }, ModifierKeyState.One);
             }
         }
         /// <summary>

@@ -33,15 +33,15 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                // Alt plus a mouse button; ActiveAppend lets other modifiers be held too, unlike
-                // the centroid action, which requires its modifier set exactly.
+                // Alt dragging with the left button; One means Alt alone, so Shift+Alt is left to
+                // the centroid action.
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.MouseButton,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
-                    consumingMouseButtonState: MouseButtonState.Released,
-                    modifierKeyStates: new[] { Key.LeftAlt, Key.RightAlt },
-                    precedence: ModifierKeyState.ActiveAppend);
+                    MouseButtonState.Released,
+                    new[] { Key.LeftAlt, Key.RightAlt },
+                    ModifierKeyState.One);
             }
         }
 
@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Project.Actions
             CurrentState = new PreparingToTransformPatterns(InputEventManager.ClickPoint);
 
             Canvas.BeginBitmapRendering(
-                GenerateBitmapOption.Resource,
+                GenerateBitmapOption.BackgroundAndForeground,
                 Patterns.Selected.SelectMany(p => Patterns[p].RenderDescriptions),
                 BitmapGridConfiguration.Foreground3,
                 OnBitmapSetupCompleted);
@@ -135,7 +135,7 @@ namespace Quaneren.Presentation.Project.Actions
                 // While a centroid rotation is in progress, this input commits it instead of
                 // starting another.
                 case States.RotatePatternsAboutCentroid _:
-                    Editor.Run<CommitRotatedPatternsAboutCentroid>();
+                    Editor.Run<CommitRotatedPatternsAboutCentroid>(data);
 
                     break;
             }

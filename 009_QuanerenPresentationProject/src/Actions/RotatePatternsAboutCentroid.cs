@@ -32,15 +32,15 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                // Shift+Alt with ActiveExact precedence, so this fires only for exactly that
-                // modifier combination.
+                // Shift+Alt dragging with the left button; Two means exactly two modifiers held,
+                // so this fires only for that combination.
                 yield return new ModifierMouseProfile(
                     Id,
-                    MouseEvent.MouseButton,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
-                    consumingMouseButtonState: MouseButtonState.Released,
-                    modifierKeyStates: new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
-                    precedence: ModifierKeyState.ActiveExact);
+                    MouseButtonState.Released,
+                    new[] { Key.LeftShift, Key.LeftAlt, Key.RightShift, Key.RightAlt },
+                    ModifierKeyState.Two);
             }
         }
 
@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Project.Actions
             var patternRenderDescriptions = Patterns.Selected.ToDictionary(p => (object)p, p => Patterns[p].RenderDescriptions.ToList());
 
             Canvas.BeginBitmapRendering(
-                GenerateBitmapOption.Resource,
+                GenerateBitmapOption.BackgroundAndForeground,
                 patternRenderDescriptions,
                 BitmapGridConfiguration.Foreground3,
                 OnBitmapSetupCompleted);
@@ -126,7 +126,7 @@ namespace Quaneren.Presentation.Project.Actions
 
                 // While a centre rotation is in progress, this input commits it.
                 case States.RotatePatternsAboutCenter _:
-                    Editor.Run<CommitRotatedPatternsAboutCenter>();
+                    Editor.Run<CommitRotatedPatternsAboutCenter>(data);
 
                     break;
             }

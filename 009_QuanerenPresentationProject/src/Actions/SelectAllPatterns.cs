@@ -24,8 +24,10 @@ namespace Quaneren.Presentation.Project.Actions
                 yield return new ModifierKeyProfile(
                     Id,
                     Key.A,
-                    modifierKeyStates: new[] { Key.LeftCtrl, Key.RightCtrl },
-                    precedence: ModifierKeyState.ActiveAppend);
+                    KeyState.Down,
+                    false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 

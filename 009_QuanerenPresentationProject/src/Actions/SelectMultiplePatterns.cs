@@ -35,9 +35,11 @@ namespace Quaneren.Presentation.Project.Actions
                 yield return
                     new ModifierMouseProfile(
                         Id,
-                        MouseEvent.LeftMouseButtonDown,
-                        modifierKeyStates: new[] { Key.LeftShift, Key.RightShift },
-                        precedence: ModifierKeyState.ActiveAppend);
+                        MouseEvent.MouseDown,
+                        MouseButtonState.Pressed,
+                        MouseButtonState.Released,
+                        new[] { Key.LeftShift, Key.RightShift },
+                        ModifierKeyState.One);
             }
         }
 

@@ -26,8 +26,8 @@ namespace Quaneren.Presentation.Project.Actions
         {
             get
             {
-                yield return new MouseProfile(Id, MouseEvent.LeftMouseButtonDown);
-                yield return new MouseProfile(Id, MouseEvent.LeftMouseButtonUp, MouseButton.Left);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Quaneren.Presentation.Project.Actions
                 // On button down a click on an already selected pattern is ignored, so a drag can
                 // move the whole selection; button up then narrows the selection to this pattern.
                 if (data?.Profile is MouseProfile mouseProfile &&
-                    mouseProfile.MouseEvent == MouseEvent.LeftMouseButtonDown)
+                    mouseProfile.MouseEvent == MouseEvent.MouseDown)
                 {
                     return;
                 }

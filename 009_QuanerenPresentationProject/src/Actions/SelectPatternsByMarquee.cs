@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
+using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -36,20 +37,20 @@ namespace Quaneren.Presentation.Project.Actions
                 yield return
                     new MouseProfile(
                         Id,
-                        MouseEvent.LeftMouseButtonUp,
+                        MouseEvent.MouseUp,
                         MouseButton.Left);
 
                 yield return
                     new ModifierMouseProfile(
                         Id,
-                        MouseEvent.LeftMouseButtonUp,
+                        MouseEvent.MouseUp,
                         MouseButtonState.Released,
                         MouseButtonState.Released,
                         MouseButtonState.Released,
                         MouseButton.Left,
                         1,
                         new[] { Key.LeftShift, Key.RightShift },
-                        ModifierKeyState.ActiveAppend);
+                        ModifierKeyState.One);
             }
         }
 

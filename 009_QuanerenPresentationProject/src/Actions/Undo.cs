@@ -21,8 +21,10 @@ namespace Quaneren.Presentation.Project.Actions
                 yield return new ModifierKeyProfile(
                     Id,
                     Key.Z,
-                    modifierKeyStates: new[] { Key.LeftCtrl, Key.RightCtrl },
-                    precedence: ModifierKeyState.ActiveAppend);
+                    KeyState.Down,
+                    false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 

@@ -47,7 +47,7 @@ namespace Quaneren.Presentation.Project.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new MouseProfile(Id, MouseEvent.MouseLeftButtonUp, System.Windows.Input.MouseButton.Left); }
+            get { yield return new MouseProfile(Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left); }
         }
 
         #endregion

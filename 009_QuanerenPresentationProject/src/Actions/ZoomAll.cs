@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 // Fires on Space release while either Ctrl key is held, so Ctrl+Space fits every
                 // object in view.
-                yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Up, modifierKeys: new []{Key.LeftCtrl, Key.RightCtrl});
+                yield return new ModifierKeyProfile(Id, Key.Space, KeyState.Up, false, new []{Key.LeftCtrl, Key.RightCtrl}, ModifierKeyState.One);
             }
         }
 

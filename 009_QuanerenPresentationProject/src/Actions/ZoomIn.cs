@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 yield return new MouseWheelProfile(Id, WheelDirection.Up);
                 // The numeric keypad plus key is a keyboard alternative to the wheel.
-                yield return new KeyProfile(Id, System.Windows.Input.Key.Add, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.Add, KeyState.Up, false);
             }
         }
 

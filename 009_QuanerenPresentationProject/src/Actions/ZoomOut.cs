@@ -49,7 +49,7 @@ namespace Quaneren.Presentation.Project.Actions
             {
                 yield return new MouseWheelProfile(Id, WheelDirection.Down);
                 // The numeric keypad minus key is a keyboard alternative to the wheel.
-                yield return new KeyProfile(Id, System.Windows.Input.Key.Subtract, KeyState.Up);
+                yield return new KeyProfile(Id, System.Windows.Input.Key.Subtract, KeyState.Up, false);
             }
         }
 

@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Project.Actions
 
         public override IEnumerable<Profile> Profiles
         {
-            get { yield return new KeyProfile(Id, System.Windows.Input.Key.F12, KeyState.Up); }
+            get { yield return new KeyProfile(Id, System.Windows.Input.Key.F12, KeyState.Up, false); }
         }
 
         #endregion

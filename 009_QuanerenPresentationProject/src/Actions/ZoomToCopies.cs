@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Project.Actions
 		{
 			get
 			{
-				yield return new ModifierKeyProfile(Id, Key.F12, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+				yield return new ModifierKeyProfile(Id, Key.F12, KeyState.Down, false, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 			}
 		}
 

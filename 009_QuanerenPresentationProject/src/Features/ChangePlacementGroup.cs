@@ -1,6 +1,8 @@
 #nullable enable
 
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting.SimpleNester;
@@ -120,7 +122,7 @@ namespace Quaneren.Presentation.Project.Features
                 foreach (var pair in result.Results)
                 {
                     oldList.Add(pair.Key.Value);
-                    newList.Add(pair.Value.Value.With(location: pair.Value.Value.Location + new Point2d(startingX, 0), resetIntersections: false));
+                    newList.Add(pair.Value.Value.With(location: pair.Value.Value.Location + new Point2d(startingX, 0)));
                 }
 
                 // The gap is 15% of the first cluster's width and is reused for every cluster.

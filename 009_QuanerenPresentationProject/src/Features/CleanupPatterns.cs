@@ -13,7 +13,7 @@ namespace Quaneren.Presentation.Project.Features
 {
     public class CleanupPatterns : Feature
     {
-        private Action _retryFeatureAction;
+        private System.Action _retryFeatureAction;
         public CleanupPatterns(IEditor editor) : base(editor)
         {
         }
@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Project.Features
         /// already has an execution source. In that second case retryFeature is called once, on the
         /// next ExecutionSourcesChanged. Otherwise it returns the dialog result.
         /// </summary>
-        public bool? Optimize(AutomaticReplacementConfiguration configuration, IEnumerable<Pattern> patterns, Action retryFeature = null)
+        public bool? Optimize(AutomaticReplacementConfiguration configuration, IEnumerable<Pattern> patterns, System.Action retryFeature = null)
         {
             if (configuration.NoMethodsSelected())
             {

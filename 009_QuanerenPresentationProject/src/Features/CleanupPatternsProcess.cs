@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Project.Features
             {
             }
 
-            var (oldPatterns, newPatterns) = changes.GetSynchronizedCollections();
+            var (oldPatterns, newPatterns) = DictionaryExtensions.GetSynchronizedCollections(changes);
             // Invoke blocks this worker until OptimizeFinished has run on the UI thread.
             dispatcher?.Invoke(new FinishMethod(OptimizeFinished), token.IsCancellationRequested, oldPatterns, newPatterns);
         }

@@ -65,16 +65,16 @@ namespace Quaneren.Presentation.Project.Features
             transformToZero.Translate(-combinedBounds.Center);
             combinedEntities.Transform(transformToZero);
             Pattern samplePattern = patterns.First();
-            // Fill styles that apply to copies only fall back to the plain fill colour when the
-            // patterns came from different groups.
-            return new Pattern(combinedEntities, isSameGroup ? groupCandidate : Guid.Empty, PerimeterType.Ignore, PerimeterOptions.OnlyContinuous, Pattern.DefaultConstraints, Pattern.DefaultExtendedPatternProperties, bounds.Center + combinedBounds.Center, 0, Resources.CombinedPatternName, true,
-                samplePattern.PatternFillColorStyle == PatternFillColorStyle.FillColorCopiesOnly && isSameGroup == false ? PatternFillColorStyle.FillColor : samplePattern.PatternFillColorStyle ,samplePattern.PatternFillColor
-                ,samplePattern.QuotaFillColorStyle == PatternFillColorStyle.FillColorCopiesOnly && isSameGroup == false
-                        ? PatternFillColorStyle.QuotaFillColor
+            // Fill styles taken from the group fall back to the plain fill colour when the patterns
+            // came from different groups.
+            return new Pattern(combinedEntities, isSameGroup ? groupCandidate : Guid.Empty, PerimeterType.Box, PerimeterOptions.OnlyContinuous, Pattern.DefaultConstraints, Pattern.DefaultExtendedPatternProperties, bounds.Center + combinedBounds.Center, 0, Resources.CombinedPatternName, true,
+                samplePattern.PatternFillColorStyle == PatternFillColorStyle.Group && isSameGroup == false ? PatternFillColorStyle.Custom : samplePattern.PatternFillColorStyle ,samplePattern.PatternFillColor
+                ,samplePattern.QuotaFillColorStyle == PatternFillColorStyle.Group && isSameGroup == false
+                        ? PatternFillColorStyle.Custom
                         : samplePattern.QuotaFillColorStyle
                 ,samplePattern.QuotaFillColor,
-                samplePattern.CopyFillColorStyle == CopyFillColorStyle.QuotaFillColor && isSameGroup == false
-                        ? CopyFillColorStyle.FillColor  : samplePattern.CopyFillColorStyle
+                samplePattern.CopyFillColorStyle == CopyFillColorStyle.Group && isSameGroup == false
+                        ? CopyFillColorStyle.Custom  : samplePattern.CopyFillColorStyle
                 , samplePattern.CopyFillColor);
         }
         

@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Project.Features
                         c.InitialCopyRotation.Type == f.InitialCopyRotation.Type,
                     c => c.InitialCopyRotation.Type,
                     out var rotationType))
-                return RotationType.Any;
+                return RotationType.Invalid;
 
 
             return rotationType;

@@ -99,11 +99,11 @@ namespace Quaneren.Presentation.Project.Features
             {
                 entities.Add(new TextEntity(result.TextLayer, new List<Layer>().AsReadOnly(), Point2d.Zero, 0, result.PatternName, result.TextHeight));
             }
-            Pattern pattern = new Pattern(entities, System.Guid.Empty, PerimeterType.Internal, new PerimeterOptions(true), new PatternConstraintContainer(new QuotaConstraint(result.Quota), RotationConstraint.FullRotation, new MaterialIdConstraint(), InitialCopyRotation.DefaultCopyRotation), result.PatternName);
+            Pattern pattern = new Pattern(entities, System.Guid.Empty, PerimeterType.Derived, new PerimeterOptions(true), new PatternConstraintContainer(new QuotaConstraint(result.Quota, 1, false), RotationConstraint.FullRotation, new MaterialIdConstraint(), InitialCopyRotation.DefaultCopyRotation), result.PatternName);
             // If the label makes the derived perimeter invalid, the perimeter is ignored instead.
             if (needToCreateTextEntity && pattern.HasInvalidDerivedPerimeter(out _))
             {
-                pattern = pattern.With(perimeterType: PerimeterType.Ignore);
+                pattern = pattern.With(perimeterType: PerimeterType.Box);
             }
             return pattern;
         }
@@ -140,7 +140,7 @@ namespace Quaneren.Presentation.Project.Features
             {
                 CurrentState = new CommittingChanges();
                 var descriptions = VisualBuilder.BuildRenderDescriptions(ProjectDefinition.ToolMap, Brushes, renderingEntities, Matrix3x2.Identity).ToList().AsReadOnly();
-                BeginPatternImporting(new[] {pattern}.ToList().AsReadOnly(), constraints: null, extendedProperties: null, descriptions,
+                BeginPatternImporting(new[] {pattern}.ToList().AsReadOnly(), groups: null, toolCollection: null, descriptions,
                     (p, displacement) => new CreateBoxPatternReport(p.First(), displacement));
             }
         }

@@ -212,7 +212,7 @@ namespace Quaneren.Presentation.Project.Features
         {
           // This goes through the property rather than the field so the pattern layer follows the
           // new tool and the view is notified.
-          SelectedPatternTool = PatternTools.FirstOrDefault(t => t.ProcessType == ProcessType.Marking);
+          SelectedPatternTool = PatternTools.FirstOrDefault(t => t.ProcessType == ProcessType.Mark);
         }
       }
     }

@@ -143,7 +143,7 @@ namespace Quaneren.Presentation.Project.Features
         /// A property rather than a field, so every read builds a new default reference and no
         /// default instance is shared.
         /// </summary>
-        public static ToolReference PatternToolDefault => new ToolReference(ProcessType.Processing, 0);
+        public static ToolReference PatternToolDefault => new ToolReference(ProcessType.Cut, 0);
         public static readonly AtomicElement<ToolReference> PatternToolElement = new AtomicElement<ToolReference>("_patternTool", PatternToolDefault, new[] {
             new AtomicVersion<ToolReference>(1, CreateBoxPatternSettingsXml.Constants.V0001.PatternTool, ToolReferenceXml.ObjectBuilder.BuildObject, ToolReferenceXml.ElementBuilder.BuildElement)
         });
@@ -200,10 +200,10 @@ namespace Quaneren.Presentation.Project.Features
             set => Set(() => TextHeight, ref _textHeight, value);
         }
         /// <summary>
-        /// The default text reference uses ProcessType.Undefined, unlike the processing defaults
-        /// used for the pattern and seam tools.
+        /// The default text reference uses ProcessType.Mark, unlike the cut defaults used for the
+        /// pattern and seam tools.
         /// </summary>
-        public static ToolReference TextToolDefault => new ToolReference(ProcessType.Undefined, 0);
+        public static ToolReference TextToolDefault => new ToolReference(ProcessType.Mark, 0);
         public static readonly AtomicElement<ToolReference> TextToolElement = new AtomicElement<ToolReference>("_textTool", TextToolDefault, new[] {
             new AtomicVersion<ToolReference>(1, CreateBoxPatternSettingsXml.Constants.V0001.TextTool, ToolReferenceXml.ObjectBuilder.BuildObject, ToolReferenceXml.ElementBuilder.BuildElement)
         });
@@ -240,7 +240,7 @@ namespace Quaneren.Presentation.Project.Features
         /// Unlike PatternToolDefault this is one shared static instance, built once when the class
         /// is initialised.
         /// </summary>
-        public static readonly ToolReference SeamToolDefault = new ToolReference(ProcessType.Processing, 0);
+        public static readonly ToolReference SeamToolDefault = new ToolReference(ProcessType.Cut, 0);
         public static readonly AtomicElement<ToolReference> SeamToolElement = new AtomicElement<ToolReference>("_seamTool", SeamToolDefault, new[] {
             new AtomicVersion<ToolReference>(1, CreateBoxPatternSettingsXml.Constants.V0001.SeamTool, ToolReferenceXml.ObjectBuilder.BuildObject, ToolReferenceXml.ElementBuilder.BuildElement)
         });

@@ -26,7 +26,7 @@ namespace Quaneren.Presentation.Project.Features
 			}
 
 			// ReSharper disable once PossibleNullReferenceException
-			return type == MaterialConstraintType.Enforced;
+			return type == MaterialConstraintType.Strict;
 		}
 
 		public void SetConstraint(IReadOnlyList<Quaneren.Core.Pattern> patterns, bool enforce, bool checkCopies = true)
@@ -38,7 +38,7 @@ namespace Quaneren.Presentation.Project.Features
 				return;
 			}
 
-			var constraintType = enforce ? MaterialConstraintType.Enforced : MaterialConstraintType.None;
+			var constraintType = enforce ? MaterialConstraintType.Strict : MaterialConstraintType.Loose;
 			var ch = new ConstrainHelper(this.Editor);
 			var report = new EnforcePatternMaterialReport(patterns, enforce);
 			// Only the material constraint is replaced; the material id is carried over unchanged,

@@ -26,7 +26,7 @@ namespace Quaneren.Presentation.Project.Features
 				where theList.Contains(copy.Source)
 				let constraint = copy.Source.Constraints.MaterialId
 				where !string.IsNullOrWhiteSpace(constraint.MaterialId)
-					&& constraint.ConstraintType != MaterialConstraintType.None
+					&& constraint.ConstraintType != MaterialConstraintType.Loose
 					&& constraint.MaterialId != template.MaterialId
 				select new EnforcePatternMaterialHelperResult(template, copy);
 		}

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Quaneren.Common.UI.Progress;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Nesting.Pattern;

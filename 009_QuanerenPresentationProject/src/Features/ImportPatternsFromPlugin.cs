@@ -1,5 +1,6 @@
 #nullable enable
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
@@ -94,7 +95,7 @@ namespace Quaneren.Presentation.Project.Features
 
             // The result is lazy and rebuilds patterns on every enumeration, so callers
             // materialise it once.
-            return @enum.Select(p => p.With(location: p.Location - bounds.Center, resetIntersections: true));
+            return @enum.Select(p => p.With(location: p.Location - bounds.Center));
         }
 
         private void ImportPatterns(IEnumerable<Pattern> patterns, bool renderSeamInImport, ReportGenerationMethod reportGenerationMethod)

@@ -1,5 +1,6 @@
 #nullable enable
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
@@ -43,12 +44,13 @@ namespace Quaneren.Presentation.Project.Features
                 var centerX = bounds.Center.X - (bounds.Width / 2);
                 var centerY = bounds.Center.Y;
 
-                var patterns = project.Patterns.DuplicatePatternsWithExistingLayers(
+                var patterns = LayerUtilities.DuplicatePatternsWithExistingLayers(
+                        project.Patterns,
                         project.ToolReferences,
                         ProjectDefinition.ToolMap,
                         ProjectDefinition.ToolCollection)
                     .Values
-                    .Select(p => p.With(location: new Point2d(p.Location.X - centerX + offset, p.Location.Y - centerY), resetIntersections: false))
+                    .Select(p => p.With(location: new Point2d(p.Location.X - centerX + offset, p.Location.Y - centerY)))
                     .ToList();
 
                 foreach (var pattern in patterns)
@@ -79,7 +81,7 @@ namespace Quaneren.Presentation.Project.Features
                 return @enum;
             }
 
-            return @enum.Select(p => p.With(location: p.Location - bounds.Center, resetIntersections: true));
+            return @enum.Select(p => p.With(location: p.Location - bounds.Center));
         }
 
         private void Import(ReadOnlyCollection<Pattern> patterns, ReadOnlyCollection<Group> groups, ToolCollection toolCollection)
@@ -120,7 +122,8 @@ namespace Quaneren.Presentation.Project.Features
         {
             // Patterns are duplicated against the current project's tool layers, so the imported
             // copies refer to tools that exist in this project.
-            var readonlyPatterns = project.Patterns.DuplicatePatternsWithExistingLayers(
+            var readonlyPatterns = LayerUtilities.DuplicatePatternsWithExistingLayers(
+                    project.Patterns,
                     project.ToolReferences,
                     ProjectDefinition.ToolMap,
                     ProjectDefinition.ToolCollection)

@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Project.Features
 
             // Otherwise the circle gets the new radius and is moved to the reference layer,
             // keeping centre and direction.
-            return entity.With(layer: referenceLayer, reference: updatedCircle);
+            return entity.With(layer: referenceLayer, geometry: updatedCircle);
         }
 
         /// <summary>
@@ -74,8 +74,8 @@ namespace Quaneren.Presentation.Project.Features
                 return;
 
             var layerMap = new ToolMap(ProjectDefinition.Project.ToolReferences, PresentationSettingsSource.ToolCollection);
-            // First throws when no tool has the Fiducial process type.
-            var fiducialTool = PresentationSettingsSource.ToolCollection.First(t => t.ProcessType == ProcessType.Fiducial);
+            // First throws when no tool has the Reference process type.
+            var fiducialTool = PresentationSettingsSource.ToolCollection.First(t => t.ProcessType == ProcessType.Reference);
             var fiducialLayer = layerMap.GetLayer(fiducialTool);
 
             var updatedDiameter = ModifyRegisterMarkersDialog.ShowDialog(PresentationSettingsSource, pattern, fiducialLayer);

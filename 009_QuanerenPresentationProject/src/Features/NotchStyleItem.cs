@@ -25,13 +25,13 @@ namespace Quaneren.Presentation.Project.Features
                 // Each Style needs a case here, or reading ImageName throws.
                 switch (Style)
                 {
-                    case Style.Vee:
+                    case Style.V:
                         return @"NotchVeeFill";
-                    case Style.Tee:
+                    case Style.T:
                         return @"NotchTeeFill";
                     case Style.Slit:
                         return @"NotchSlitFill";
-                    case Style.Castellation:
+                    case Style.Castle:
                         return @"NotchCastleFill";
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -31,14 +31,14 @@ namespace Quaneren.Presentation.Project.Features
             NotchStyleItems = new[]
             {
                 new NotchStyleItem(Style.V),
-                new NotchStyleItem(Style.Square),
-                new NotchStyleItem(Style.Chevron),
-                new NotchStyleItem(Style.U)
+                new NotchStyleItem(Style.Slit),
+                new NotchStyleItem(Style.T),
+                new NotchStyleItem(Style.Castle)
             };
             SideItems = new[]
             {
-                new NotchSideItem(Side.Out),
-                new NotchSideItem(Side.In)
+                new NotchSideItem(Side.External),
+                new NotchSideItem(Side.Internal)
             };
             // Only tools whose process type appears in some entry of the compatibility map can
             // ever be offered, so the rest of the tool map is filtered out once here.
@@ -89,8 +89,8 @@ namespace Quaneren.Presentation.Project.Features
                     return;
                 SetMultipleProperties(n => n.SelectedNotchStyle, value.Style);
                 RefreshPlacementAvailability();
-                // Changing the style can disable the inside side, so each notch that holds a
-                // now-disabled side is moved to the first enabled one, which is always Out.
+                // Changing the style can disable the outside side, so each notch that holds a
+                // now-disabled side is moved to the first enabled one (Internal is always enabled).
                 DoForEach(n =>
                 {
                     if (!SideItems.First(s => s.Side == n.SelectedSide).IsEnabled)
@@ -211,18 +211,19 @@ namespace Quaneren.Presentation.Project.Features
             {
                 switch (side.Side)
                 {
-                    case Side.Out:
+                    case Side.External:
+                        // Slit and T notches can only sit inside (only V and Castle notches can
+                        // be external), so External is disabled as soon as any selected notch has
+                        // one of those styles.
+                        side.IsEnabled = 
+                            !aggregatedStyles.Contains(Style.Slit) 
+                            && !aggregatedStyles.Contains(Style.T);
+                        break;
+                    case Side.Internal:
                         side.IsEnabled = true;
                         break;
-                    case Side.In:
-                        // Square and Chevron notches can only sit outside, so In is disabled as
-                        // soon as any selected notch has one of those styles.
-                        side.IsEnabled = 
-                            !aggregatedStyles.Contains(Style.Square) 
-                            && !aggregatedStyles.Contains(Style.Chevron);
-                        break;
                     default:
-                        // Only reached if SideItems holds a side other than Out or In.
+                        // Only reached if SideItems holds a side other than External or Internal.
                         throw new ArgumentOutOfRangeException();
                 }
             }

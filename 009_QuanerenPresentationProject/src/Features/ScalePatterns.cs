@@ -6,6 +6,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Project.Properties;
 

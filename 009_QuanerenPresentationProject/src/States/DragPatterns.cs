@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Project.States
         /// <param name="bitmapDescription">
         ///     The description of the picture of the collection of selected patterns.
         /// </param>
-        public DragPatterns(Point clickPoint, BitmapDescription bitmapDescription, Action cancelAction)
+        public DragPatterns(Point clickPoint, BitmapDescription bitmapDescription, System.Action cancelAction)
             : base(cancelAction)
         {
             // World coordinates of the press. Later pointer positions are measured against it to

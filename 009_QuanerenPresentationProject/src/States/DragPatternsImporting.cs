@@ -36,7 +36,7 @@ namespace Quaneren.Presentation.Project.States
             ToolCollection toolCollection,
             BitmapDescription bitmapDescription,
             ReportGenerationMethod reportGenerationMethod,
-            Action cancelAction
+            System.Action cancelAction
             )
             : base(cancelAction)
         {

@@ -1,6 +1,7 @@
 using Quaneren.Presentation.Core;
 using System.Windows;
 using Quaneren.Presentation.Core.Editors;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Project.States
 {

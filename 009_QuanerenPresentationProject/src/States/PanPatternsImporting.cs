@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Project.States
 {

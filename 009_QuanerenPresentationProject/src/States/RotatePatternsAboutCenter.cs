@@ -6,6 +6,7 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
 using Point = System.Windows.Point;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Project.States
 {
@@ -28,7 +29,7 @@ namespace Quaneren.Presentation.Project.States
         ///     The <see cref="ProjectEditor.Canvas"/> <see cref="Point2d"/> associated with the mouse click that triggered
         ///     the 'Rotate' transform. 
         /// </param>
-        public RotatePatternsAboutCenter(Point clickPoint, BitmapDescription bitmapDescription, Point2d center, Vector2 viewCenter, Action cancelAction)
+        public RotatePatternsAboutCenter(Point clickPoint, BitmapDescription bitmapDescription, Point2d center, Vector2 viewCenter, System.Action cancelAction)
             : base(cancelAction)
         {
             // Center is in model space and ViewCenter is the same point on the canvas; the preview

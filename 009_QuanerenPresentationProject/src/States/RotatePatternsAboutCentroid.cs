@@ -7,6 +7,7 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
 using Point = System.Windows.Point;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Project.States
 {
@@ -29,7 +30,7 @@ namespace Quaneren.Presentation.Project.States
         ///     The <see cref="ProjectEditor.Canvas"/> <see cref="Point2d"/> associated with the mouse click that triggered
         ///     the 'Rotate' transform. 
         /// </param>
-        public RotatePatternsAboutCentroid(Point clickPoint, IDictionary<BitmapDescription, Vector2> bitmapDescriptions, Action cancelAction)
+        public RotatePatternsAboutCentroid(Point clickPoint, IDictionary<BitmapDescription, Vector2> bitmapDescriptions, System.Action cancelAction)
             : base(cancelAction)
         {
             // Each bitmap is paired with its own canvas pivot, so the patterns turn in place and

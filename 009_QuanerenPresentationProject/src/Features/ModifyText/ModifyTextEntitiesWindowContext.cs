@@ -147,7 +147,7 @@ namespace Quaneren.Presentation.Project.Features.ModifyText
         /// Accept is disabled.
         /// </summary>
         public ImageSource WarningIcon => CanAccept() == false
-            ? BindImageExtension.Get("Warning", 16, 16) as ImageSource
+            ? BindImageExtension.Get("Warning", 16, 16, null) as ImageSource
             : null;
 
         public string Height
