@@ -274,7 +274,7 @@ namespace Quaneren.Plotting.UI {
       }
 
       if (_priorityList.SortingOptions == null) {
-        _priorityList = _priorityList.WithSortingOptions(SortingOptionsFileSource.DefaultSortingOptions);
+        _priorityList = (PriorityListContainer)_priorityList.WithSortingOptions(SortingOptionsFileSource.DefaultSortingOptions);
       }
 
       PolarisDriver = new PolarisDriver(
@@ -444,8 +444,8 @@ namespace Quaneren.Plotting.UI {
       }
 
       foreach (var visual in PlottingView.Visuals) {
-        if (visual.Value.VisualState == PlottingVisualState.Plotted) {
-          visual.Value.VisualState = PlottingVisualState.Plotting;
+        if (visual.Value.VisualState == PlottingVisualState.Finished) {
+          visual.Value.VisualState = PlottingVisualState.Started;
         }
       }
     }
@@ -481,7 +481,7 @@ namespace Quaneren.Plotting.UI {
     }
 
     private void PolarisDriver_PatternStartReceived(object sender, EventArgs<Guid> e) {
-      var keyValuePair = ChangePatternVisualState(e.Value, PlottingVisualState.Plotting);
+      var keyValuePair = ChangePatternVisualState(e.Value, PlottingVisualState.Started);
 
       // The view auto-scrolls only in zoom mode, and only when the pattern is shown.
       if (!_settingsSource.PlottingSettings.AutoScrollPlottingView ||
@@ -494,7 +494,7 @@ namespace Quaneren.Plotting.UI {
     }
 
     private void PolarisDriver_PatternEndReceived(object sender, EventArgs<Guid> e) {
-      PlottingVisualState state = PlottingVisualState.Plotted;
+      PlottingVisualState state = PlottingVisualState.Finished;
 
       // A finished pattern stays marked as Plotting while a later frame or pass still contains it.
       if (_conveyerFrames != null) {
@@ -503,11 +503,11 @@ namespace Quaneren.Plotting.UI {
           _passIndex,
           e.Value)
         ) {
-          state = PlottingVisualState.Plotting;
+          state = PlottingVisualState.Started;
         }
       }
       else if (_currentJob.IsPatternInAnUpcomingPass(_frameIndex, _passIndex, e.Value)) {
-        state = PlottingVisualState.Plotting;
+        state = PlottingVisualState.Started;
       }
 
       ChangePatternVisualState(e.Value, state);
@@ -792,7 +792,7 @@ namespace Quaneren.Plotting.UI {
         RegisterDriverEvents();
         var result = await PolarisDriver.InitializeAsync();
 
-        if (result != InitializationResult.Success) {
+        if (result != InitializationResult.Ready) {
           UnregisterDriverEvents();
           return result;
         }
@@ -826,14 +826,14 @@ namespace Quaneren.Plotting.UI {
           UniformMessageBox.ShowError(Resources.FirmwareNoLongerSupported);
           Cancel();
           UnregisterDriverEvents();
-          return InitializationResult.ExitWithMessage;
+          return InitializationResult.LogicError;
         }
 
         if (_plotter.MachineInfo.PatternSmithUpgradeIsRequired) {
           UniformMessageBox.ShowError(Resources.PatternSmithTooOldForPlotter);
           Cancel();
           UnregisterDriverEvents();
-          return InitializationResult.ExitWithMessage;
+          return InitializationResult.LogicError;
         }
 
         if (_plotter.IsKinematix &&
@@ -843,13 +843,13 @@ namespace Quaneren.Plotting.UI {
           UniformMessageBox.ShowError(Resources.CutoffNotSupportedInFirmware);
           Cancel();
           UnregisterDriverEvents();
-          return InitializationResult.ExitWithMessage;
+          return InitializationResult.LogicError;
         }
 
         if (needsUpdate && UniformMessageBox.ShowWarning(Resources.FirmwareOutOfDateText, MessageBoxButton.YesNo) == MessageBoxResult.No) {
           Cancel();
           UnregisterDriverEvents();
-          return InitializationResult.ExitWithMessage;
+          return InitializationResult.LogicError;
         }
 
         _lowerBoundX = _plotter.MachineInfo.XRangeLow;
@@ -872,7 +872,7 @@ namespace Quaneren.Plotting.UI {
             // two NaN values as equal.
             if (minRadius.Equals(double.NaN) || overUnderCloseness.Equals(double.NaN)) {
               UnregisterDriverEvents();
-              return InitializationResult.Failed;
+              return InitializationResult.Faulted;
             }
 
             _plotter.OverUnderCutMinRadius = minRadius;
@@ -895,14 +895,16 @@ namespace Quaneren.Plotting.UI {
 
       var result = await InitializeDevice();
 
-      if (result != InitializationResult.Success) {
-        if (result == InitializationResult.ExitWithMessage) {
+      if (result != InitializationResult.Ready) {
+        // LogicError, which the driver never reports, is what InitializeDevice returns once it has
+        // already told the user why the job stops.
+        if (result == InitializationResult.LogicError) {
           return;
         }
 
         string message = result.ToString();
         switch (result) {
-          case InitializationResult.Failed:
+          case InitializationResult.Faulted:
             message = Resources.InitializationLogicError;
             break;
           case InitializationResult.InvalidState:
@@ -917,7 +919,7 @@ namespace Quaneren.Plotting.UI {
           case InitializationResult.AlreadyOnline:
             message = Resources.InitializationAlreadyOnline;
             break;
-          case InitializationResult.Disconnected:
+          case InitializationResult.ConnectionFailure:
             message = Resources.InitializationFaulted;
             break;
         }
@@ -931,7 +933,7 @@ namespace Quaneren.Plotting.UI {
       // position first.
       if (_totalRunCount > 1 &&
           !_plotOptions.StartLastTableAtLocalHome &&
-          _plotOptions.ParkPosition == MachineParkOptions.Home &&
+          _plotOptions.ParkPosition == MachineParkOptions.HomeWhenFinished &&
           UniformMessageBox.ShowWarning(
               string.Format(Resources.StartingPositionText, _totalRunCount),
               MessageBoxButton.YesNo
@@ -979,13 +981,13 @@ namespace Quaneren.Plotting.UI {
 
     private double GetMaxPlotSpeed() {
       return PolarisPlottingCommandProvider.GetMinMountpointMaxSpeed(
-        MountPointType.Mark, MountPointMap, Plotter, _project.CurrentNest.Material.Template
+        MountPointType.Marking, MountPointMap, Plotter, _project.CurrentNest.Material.Template
       );
     }
 
     private double GetMaxCutSpeed() {
       return PolarisPlottingCommandProvider.GetMinMountpointMaxSpeed(
-        MountPointType.Cut, MountPointMap, Plotter, _project.CurrentNest.Material.Template
+        MountPointType.Steering, MountPointMap, Plotter, _project.CurrentNest.Material.Template
       );
     }
 
@@ -1044,13 +1046,13 @@ namespace Quaneren.Plotting.UI {
       for (int i = 0, n = frames.Count - 1; i <= n; i++) {
         ConveyerFrame<Entity> frame = frames[i];
         NonnegativeDouble distance = frame.AdvanceDistance;
-        PolarisDriver.JobFinalizationMode finalizationMode = PolarisDriver.JobFinalizationMode.FrameNoParkAtEnd;
+        PolarisDriver.JobFinalizationMode finalizationMode = PolarisDriver.JobFinalizationMode.ConveyorFrame;
 
         if (isPrintShotFrame) {
-          finalizationMode = PolarisDriver.JobFinalizationMode.ConveyorPrintShot;
+          finalizationMode = PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame;
         }
         else if (i >= n) {
-          finalizationMode = PolarisDriver.JobFinalizationMode.FrameParkAtEnd;
+          finalizationMode = PolarisDriver.JobFinalizationMode.ConveyorTable;
         }
 
         var instructions = PolarisPlottingCommandProvider.GetCommands(
@@ -1080,7 +1082,7 @@ namespace Quaneren.Plotting.UI {
         // The head parks between conveyor frames only when the frame does not park at its end. The
         // conveyor start is then shifted by the local origin of the tool that opens the next
         // frame.
-        if (finalizationMode == PolarisDriver.JobFinalizationMode.FrameNoParkAtEnd) {
+        if (finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorFrame) {
           if (i < n) {
             var nextFrame = frames[i + 1];
             nextFrameStart = nextFrame.StartPoint;
@@ -1094,7 +1096,7 @@ namespace Quaneren.Plotting.UI {
             }
           }
         }
-        else if (finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorPrintShot &&
+        else if (finalizationMode == PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame &&
                  _plotter.MachineInfo is { HasSheetFeed: false }) {
           // This is the fixed start used for the frame after a print shot on machines without
           // sheet feed.
@@ -1149,12 +1151,12 @@ namespace Quaneren.Plotting.UI {
       //if no copies to plot, just ask plotter to park machine and end job
       if (copies == null || !copies.Any()) {
         List<string> commands = new List<string>();
-        PolarisDriver.AddEndPassCommands(commands, PolarisDriver.JobFinalizationMode.FrameParkAtEnd);
+        PolarisDriver.AddEndPassCommands(commands, PolarisDriver.JobFinalizationMode.ConveyorTable);
         return commands;
       }
 
       _project = CloneProject(_project, copies);
-      ProjectDefinition =  ProjectDefinition.With(projectFileSource: null, project: _project);
+      ProjectDefinition =  ProjectDefinition.With(source: null, project: _project);
 
       SortingResult result = ProcessTree.GetSortedTree(
         _project.CurrentNest,
@@ -1202,7 +1204,7 @@ namespace Quaneren.Plotting.UI {
       bool immediate,
       bool startJobAtLocalHome
     ) {
-      PlotResult result = PlotResult.Failed;
+      PlotResult result = PlotResult.InternalError;
 
       // determine if we exceed any plotter bounds
       var bounds = CalculateConveyorBounds(frames);
@@ -1214,7 +1216,7 @@ namespace Quaneren.Plotting.UI {
 
       //if the job is too wide for the machine, return with error
       if (bounds.Height >= _plotter.Width) {
-        return PlotResult.TooWideForMachine;
+        return PlotResult.JobOutOfBounds;
       }
 
       ReadOnlyCollection<Copy> copies = null;
@@ -1225,7 +1227,7 @@ namespace Quaneren.Plotting.UI {
 
         if (copies == null || !copies.Any()) {
           Cancel();
-          return PlotResult.Success;
+          return PlotResult.Completed;
         }
       }
 
@@ -1306,7 +1308,7 @@ namespace Quaneren.Plotting.UI {
       bool startUltrasonicAfterStarted = false;
 
       if (_plotter.IsThermalInkJetSupported) {
-        if (MountPointMap.Keys.Any(t => t.ProcessType == ProcessType.Ultrasonic)) {
+        if (MountPointMap.Keys.Any(t => t.ProcessType == ProcessType.Print)) {
           startUltrasonicAfterStarted = true;
         }
       }
@@ -1333,8 +1335,8 @@ namespace Quaneren.Plotting.UI {
       }
 
       var finalization = _jobOptions.QueryForNestedCopies
-        ? PolarisDriver.JobFinalizationMode.ConveyorPrintShot
-        : PolarisDriver.JobFinalizationMode.FrameParkAtEnd;
+        ? PolarisDriver.JobFinalizationMode.ConveyorPrintShotFrame
+        : PolarisDriver.JobFinalizationMode.ConveyorTable;
 
       if (immediate) {
         result = await PolarisDriver.ExecuteJobComponentImmediateAsync(
@@ -1342,7 +1344,7 @@ namespace Quaneren.Plotting.UI {
           prependCommandsFunc,
           startJobAtLocalHome,
           finalization,
-          doUltrasonicAfterStart: startUltrasonicAfterStarted
+          componentUsesPrinter: startUltrasonicAfterStarted
         );
       }
       else {
@@ -1351,7 +1353,7 @@ namespace Quaneren.Plotting.UI {
           prependCommandsFunc,
           startJobAtLocalHome,
           finalization,
-          doUltrasonicAfterStart: startUltrasonicAfterStarted
+          componentUsesPrinter: startUltrasonicAfterStarted
         );
       }
 
@@ -1365,15 +1367,15 @@ namespace Quaneren.Plotting.UI {
       bool immediate,
       bool startJobAtLocalHome
     ) {
-      PlotResult result = PlotResult.Failed;
+      PlotResult result = PlotResult.InternalError;
       for (var frameIndex = 0; frameIndex < frames.Count; ++frameIndex) {
         FrameNumber = frameIndex + 1;
 
         // Because FrameNumber is 1-based, comparing it with FrameCount picks out the last frame.
-        var finalization = FrameNumber < FrameCount ? PolarisDriver.JobFinalizationMode.FrameWithMoves : PolarisDriver.JobFinalizationMode.Finalize;
+        var finalization = FrameNumber < FrameCount ? PolarisDriver.JobFinalizationMode.Frame : PolarisDriver.JobFinalizationMode.Table;
         Point2d? nextFrameStart = null;
 
-        if (finalization == PolarisDriver.JobFinalizationMode.FrameWithMoves) {
+        if (finalization == PolarisDriver.JobFinalizationMode.Frame) {
           // Every frame except the last moves on to the start of the next frame. The last frame
           // finalizes the job.
           nextFrameStart = frames[frameIndex + 1].StartPoint;
@@ -1389,7 +1391,7 @@ namespace Quaneren.Plotting.UI {
           nextFrameStart
         );
 
-        if (result != PlotResult.Success) {
+        if (result != PlotResult.Completed) {
           break;
         }
 
@@ -1430,7 +1432,7 @@ namespace Quaneren.Plotting.UI {
       // The nest's Y extent must be strictly less than the machine width, while the X extent may
       // equal the machine length.
       if (passesBounds.Height >= _plotter.Width || passesBounds.Width > _plotter.Length) {
-        return PlotResult.TooWideForMachine;
+        return PlotResult.JobOutOfBounds;
       }
 
       // Each pass uses the right edge of all passes combined as the frame length, so every pass
@@ -1451,7 +1453,7 @@ namespace Quaneren.Plotting.UI {
         }
 
         var isFirstJobPass = passIndex == 0;
-        var finalizationMode = PassNumber < PassCount ? PolarisDriver.JobFinalizationMode.PassWithMoves : finalPassFinalizationMode;
+        var finalizationMode = PassNumber < PassCount ? PolarisDriver.JobFinalizationMode.Pass : finalPassFinalizationMode;
 
         //only start at local home one time
         var curPassStartAtLocalHome = startJobAtLocalHome;
@@ -1497,7 +1499,7 @@ namespace Quaneren.Plotting.UI {
 
         // When the frame length is kept for scrolling, the next pass runs right after this one.
         // Its tools must therefore already appear in this pass's mount point map.
-        if (currentPass.TablePassOptions == PassOptions.KeepFrameLengthWhenScrolling &&
+        if (currentPass.TablePassOptions == PassOptions.ContinueOnComplete &&
             PassNumber < PassCount) {
           //include the next pass in the mount point map in case it has a different tool
           var tools = currentPass.Leaves.GetReferencedTools(resolvedToolMap).ToList();
@@ -1525,7 +1527,7 @@ namespace Quaneren.Plotting.UI {
           var promptLine1 = Resources.ReferToPlotDialog;
           var promptLine2 = Resources.ForToolMountInformation;
 
-          if (finalizationMode == PolarisDriver.JobFinalizationMode.FrameWithMoves) {
+          if (finalizationMode == PolarisDriver.JobFinalizationMode.Frame) {
             promptLine1 = Resources.AlignMaterialMarkWithLaser;
             promptLine2 = string.Empty;
           }
@@ -1550,9 +1552,9 @@ namespace Quaneren.Plotting.UI {
                 PolarisPlottingCommandProvider.GetJobOptionValue(
                   _plotter.IsConveyor,
                   _plotOptions,
-                  isFirstTablePass: true,
-                  localHome: curPassStartAtLocalHome,
-                  nextTableIsAvailable: NextTableAvailable()
+                  isFirstPass: true,
+                  startJobAtLocalHome: curPassStartAtLocalHome,
+                  moreTablesAvailable: NextTableAvailable()
                 ),
                 maxStartBounds,
                 GetMaxPlotSpeed(),
@@ -1589,7 +1591,7 @@ namespace Quaneren.Plotting.UI {
         bool startUltrasonicAfterStarted = false;
 
         if (_plotter.IsThermalInkJetSupported) {
-          if (MountPointMap.Keys.Any(t => t.ProcessType == ProcessType.Ultrasonic)) {
+          if (MountPointMap.Keys.Any(t => t.ProcessType == ProcessType.Print)) {
             startUltrasonicAfterStarted = true;
           }
         }
@@ -1606,16 +1608,16 @@ namespace Quaneren.Plotting.UI {
             prependCommandsFunc,
             startJobAtLocalHome,
             finalizationMode,
-            doUltrasonicAfterStart: startUltrasonicAfterStarted
+            componentUsesPrinter: startUltrasonicAfterStarted
           );
         }
-        else if (passIndex > 0 && tablePasses[passIndex - 1].TablePassOptions == PassOptions.KeepFrameLengthWhenScrolling) {
+        else if (passIndex > 0 && tablePasses[passIndex - 1].TablePassOptions == PassOptions.ContinueOnComplete) {
           result = await PolarisDriver.ExecuteJobComponentImmediateAsync(
             commandGenerator,
             prependCommandsFunc,
             true,
             finalizationMode,
-            doUltrasonicAfterStart: startUltrasonicAfterStarted
+            componentUsesPrinter: startUltrasonicAfterStarted
           );
         }
         else {
@@ -1624,11 +1626,11 @@ namespace Quaneren.Plotting.UI {
             prependCommandsFunc,
             startJobAtLocalHome,
             finalizationMode,
-            doUltrasonicAfterStart: startUltrasonicAfterStarted
+            componentUsesPrinter: startUltrasonicAfterStarted
           );
         }
 
-        if (result != PlotResult.Success) {
+        if (result != PlotResult.Completed) {
           break;
         }
 
@@ -1655,7 +1657,7 @@ namespace Quaneren.Plotting.UI {
           // does not apply, or when the estimate throws, and the display then shows Unavailable.
           double time = -1;
           var showTimeToPlot = _settingsSource.PlottingSettings.ShowTimeToPlot &&
-                               PolarisPlottingCommandProvider.GetControllerType() == ControllerType.Kinematix &&
+                               PolarisPlottingCommandProvider.GetControllerType() == ControllerType.Quaneren &&
                                _plotter.ControllerSettings.HasExtendedToolSettings();
           var currentResult = ProcessTree.GetSortedTree(
             _project.CurrentNest,
@@ -1735,9 +1737,9 @@ namespace Quaneren.Plotting.UI {
         if (!_plotter.MachineInfo.DotMarkUnlocked) {
           // The tool map is checked first, and then whether the nest actually uses a dot marker. A
           // mapped but unused tool does not block the job.
-          if (resolvedToolMap.Values.Any(t => t.ProcessType == ProcessType.DotMark)) {
-            var perimeterPathOptions = new PerimeterPathOptions(_plotOptions.InternalNotchExecutionStyle == ExecutionStyle.ExternalExecutionMode, showInternalNotchPerimeter: true);
-            if (TimelineManager.GetToolList(_project.CurrentNest, perimeterPathOptions, resolvedToolMap).ToList().Any(t => t.ProcessType == ProcessType.DotMark)) {
+          if (resolvedToolMap.Values.Any(t => t.ProcessType == ProcessType.Inkjet)) {
+            var perimeterPathOptions = new PerimeterPathOptions(_plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Inline, false);
+            if (TimelineManager.GetToolList(_project.CurrentNest, perimeterPathOptions, resolvedToolMap).ToList().Any(t => t.ProcessType == ProcessType.Inkjet)) {
               UniformMessageBox.ShowError(Resources.RemapInkJet_DotMarkerNotEnabled);
               Cancel();
               return;
@@ -1746,9 +1748,9 @@ namespace Quaneren.Plotting.UI {
         }
 
         if (!_plotter.IsThermalInkJetSupported) {
-          if (resolvedToolMap.Values.Any(t => t.ProcessType == ProcessType.Ultrasonic)) {
-            var perimeterPathOptions = new PerimeterPathOptions(_plotOptions.InternalNotchExecutionStyle == ExecutionStyle.ExternalExecutionMode, showInternalNotchPerimeter: true);
-            if (TimelineManager.GetToolList(_project.CurrentNest, perimeterPathOptions, resolvedToolMap).ToList().Any(t => t.ProcessType == ProcessType.Ultrasonic)) {
+          if (resolvedToolMap.Values.Any(t => t.ProcessType == ProcessType.Print)) {
+            var perimeterPathOptions = new PerimeterPathOptions(_plotOptions.InternalNotchExecutionStyle == ExecutionStyle.Inline, false);
+            if (TimelineManager.GetToolList(_project.CurrentNest, perimeterPathOptions, resolvedToolMap).ToList().Any(t => t.ProcessType == ProcessType.Print)) {
               UniformMessageBox.ShowError(Resources.RemapPrintTool_ThermalInkJetNotSupported);
               Cancel();
               return;
@@ -1757,7 +1759,7 @@ namespace Quaneren.Plotting.UI {
         }
       }
 
-      lastRunResult = PlotResult.UnknownError;
+      lastRunResult = PlotResult.InternalError;
       FrameCount = 1;
       FrameNumber = 1;
       PassCount = 1;
@@ -1785,7 +1787,7 @@ namespace Quaneren.Plotting.UI {
       else if (_currentJob is FrameListItem<Entity> singleFrame) {
         lastRunResult = await ExecutePasses(
           singleFrame, resolvedToolMap, cutOffTool, immediate, startJobAtLocalHome,
-          PolarisDriver.JobFinalizationMode.Finalize
+          PolarisDriver.JobFinalizationMode.Table
         );
       }
       else if (_currentJob is TablePass<Entity>) {
@@ -1799,23 +1801,23 @@ namespace Quaneren.Plotting.UI {
 
       // These results come from a stopped or reset run and not from a plotting fault, so no error
       // is shown for them.
-      if (lastRunResult != PlotResult.Success &&
-          lastRunResult != PlotResult.DriverNeedAttention && //don't halt in 'attention' state
-          lastRunResult != PlotResult.NotInReadyState && //expect this when aborting in the middle of a job
-          lastRunResult != PlotResult.InconsistentState && //expect this when aborting in the middle of a job
+      if (lastRunResult != PlotResult.Completed &&
+          lastRunResult != PlotResult.EndFrame && //don't halt in 'attention' state
+          lastRunResult != PlotResult.Cancel && //expect this when aborting in the middle of a job
+          lastRunResult != PlotResult.Unexecuted && //expect this when aborting in the middle of a job
           lastRunResult != PlotResult.InvalidState /* The job was started and the driver was reset. */) {
         string message = string.Format(Resources.PlottingFailed, lastRunResult);
 
         if (lastRunResult == PlotResult.InternalError) {
           message = string.Format(Resources.InternalError, PolarisDriver.InternalErrorMessage);
         }
-        else if (lastRunResult == PlotResult.DriverError) {
+        else if (lastRunResult == PlotResult.PrinterError) {
           message = PolarisDriver.InternalErrorMessage;
         }
         else if (lastRunResult == PlotResult.NoPatterns) {
           message = Resources.NoPatternsToPlot;
         }
-        else if (lastRunResult == PlotResult.TooWideForMachine) {
+        else if (lastRunResult == PlotResult.JobOutOfBounds) {
           message = Resources.JobOutOfBounds;
         }
 
@@ -2223,7 +2225,7 @@ namespace Quaneren.Plotting.UI {
 
     public Visibility TimeToPlotVisibility => GetVisibility(
       _settingsSource.PlottingSettings.ShowTimeToPlot &&
-      PolarisPlottingCommandProvider.GetControllerType() == ControllerType.Kinematix
+      PolarisPlottingCommandProvider.GetControllerType() == ControllerType.Quaneren
     );
 
     public RelayCommand ShowPickupViewCommand => _showPickupViewCommand ??= new RelayCommand(ShowPickupView);

@@ -171,7 +171,7 @@ namespace Quaneren.Plotting.UI.Pickup
 			// Subscribed before Show so a close at any time after display still cleans up the
 			// views.
 			view.Closed += pickupDialog.Window_Closed;
-			AppUtilities.SetupWindow(view, pickupSettings, null, true);
+			view.SetupWindow(pickupSettings, null, true);
 			// Show returns at once without blocking; callers learn about closing through
 			// WindowClosed and end the dialog early with Cleanup.
 			view.Show();
