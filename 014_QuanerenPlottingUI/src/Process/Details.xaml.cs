@@ -2,11 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 
-using Quaneren.Core.Diagnostics;
-using Quaneren.Core.Diagnostics.Tracing;
 using Quaneren.Presentation.Core.Actions;
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Drawing;
 
 namespace Quaneren.Plotting.UI.Process
 {

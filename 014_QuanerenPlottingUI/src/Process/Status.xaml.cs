@@ -3,15 +3,11 @@ using System.Windows.Controls;
 using Quaneren.Common.UI;
 using Quaneren.Core;
 using Quaneren.Core.CallabexDiscovery;
-using Quaneren.Core.Diagnostics;
-using Quaneren.Core.Diagnostics.Tracing;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;
-using MessageBox = Quaneren.Common.UI.MessageBox;
-using MessageBoxChoice = Quaneren.Common.UI.MessageBoxChoice;
 
 namespace Quaneren.Plotting.UI.Process
 {

@@ -3,15 +3,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Quaneren.Common.UI;
 using Quaneren.Core.CallabexDiscovery;
-using Quaneren.Core.Diagnostics;
-using Quaneren.Core.Diagnostics.Tracing;
-using Quaneren.Presentation.Core.ApplicationModel;
 using Quaneren.Presentation.Core.Controls;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;
-using MessageBox = Quaneren.Common.UI.MessageBox;
-using MessageBoxChoice = Quaneren.Common.UI.MessageBoxChoice;
 
 namespace Quaneren.Plotting.UI.Process
 {
