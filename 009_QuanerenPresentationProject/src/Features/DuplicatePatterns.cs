@@ -63,21 +63,21 @@ namespace Quaneren.Presentation.Project.Features
 
             switch (direction)
             {
-                case MirrorDirection.LeftToRight:
+                case MirrorDirection.Left:
                     transform.Scale(-1, 1);
                     // The offset is twice the distance to the left edge, so the copy lands on the
                     // far side; for example edge 0 and location 10 give an offset of -20.
                     Duplicate(patterns, p => new Point2d((bounds.Min.X - p.Location.X) * 2, 0), transform, true, report);
                     break;
-                case MirrorDirection.RightToLeft:
+                case MirrorDirection.Right:
                     transform.Scale(-1, 1);
                     Duplicate(patterns, p => new Point2d((bounds.Max.X - p.Location.X) * 2, 0), transform, true, report);
                     break;
-                case MirrorDirection.TopToBottom:
+                case MirrorDirection.Top:
                     transform.Scale(1, -1);
                     Duplicate(patterns, p => new Point2d(0, (bounds.Max.Y - p.Location.Y) * 2), transform, true, report);
                     break;
-                case MirrorDirection.BottomToTop:
+                case MirrorDirection.Bottom:
                     transform.Scale(1, -1);
                     Duplicate(patterns, p => new Point2d(0, (bounds.Min.Y - p.Location.Y) * 2), transform, true, report);
                     break;
