@@ -37,13 +37,41 @@ namespace Quaneren.CadShotVision.IO
     public static IVisionSystemDevice GetDiscoveredVisionSystem(Window ownerWindow)
     {
       return CallabexDiscoveryUiUtilities.GetDiscoveredDevice(ownerWindow, 
-        CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
+        CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
     }
     
+    /// <summary>
+    /// Takes a normal picture with the discovered vision system into fileName, undistorted with the
+    /// calibration files; false (after the messages the picture code shows) when no vision system is
+    /// known or the picture fails.
+    /// </summary>
+    public static bool CaptureUndistortedImage(Window ownerWindow, string fileName, out IVisionSystemDevice device)
+    {
+      device = GetDiscoveredVisionSystem(ownerWindow);
+      return device != null && CaptureUndistortedImage(ownerWindow, fileName, device, PictureType.NormalPicture);
+    }
+
+    /// <summary>
+    /// One picture at a time; the projector shows its fill colour during the picture when the
+    /// settings ask for it and the device has a projector.
+    /// </summary>
+    public static bool CaptureUndistortedImage(Window ownerWindow, string fileName, IVisionSystemDevice device, PictureType pictureType)
+    {
+      lock (PictureLock)
+      {
+        System.Windows.Media.Color? projectorColor = null;
+        if (Settings.Settings.Default.ProjectorSettings.TurnOnProjectorWhenTakingPicture && device.HasProjector())
+          projectorColor = Settings.Settings.Default.ProjectorSettings.FillColor;
+
+        return VisionSystemUtility.TryTakeUndistortedPicture(ownerWindow, device, fileName, VisionSystemConstants.CalibrationFolder,
+          VisionSystemUtility.Default.CorrectDistortedImage, pictureType, projectorColor);
+      }
+    }
+
     public static IVisionSystemDevice PromptForVisionSystem(Window ownerWindow)
     {
       var visionSystemDevice = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow,
-          CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
+          CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision, ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
       if (visionSystemDevice == null)
       {
         return null;

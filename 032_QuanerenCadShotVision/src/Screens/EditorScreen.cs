@@ -379,7 +379,7 @@ namespace Quaneren.CadShotVision.Screens
         {
             get
             {
-                return _takeLighterImageCommand ?? (_takeLighterImageCommand = new RelayCommand(() => RetakeImage(PictureType.Brighter), CanRetakeImage));
+                return _takeLighterImageCommand ?? (_takeLighterImageCommand = new RelayCommand(() => RetakeImage(PictureType.LighterPicture), CanRetakeImage));
             }
         }
 
@@ -387,7 +387,7 @@ namespace Quaneren.CadShotVision.Screens
         {
             get
             {
-                return _takeDarkerImageCommand ?? (_takeDarkerImageCommand = new RelayCommand(() => RetakeImage(PictureType.Darker), CanRetakeImage));
+                return _takeDarkerImageCommand ?? (_takeDarkerImageCommand = new RelayCommand(() => RetakeImage(PictureType.DarkerPicture), CanRetakeImage));
             }
         }
 
@@ -395,13 +395,23 @@ namespace Quaneren.CadShotVision.Screens
         {
             get
             {
-                return _retakeImageCommand ?? (_retakeImageCommand = new RelayCommand(() => RetakeImage(PictureType.Normal), CanRetakeImage));
+                return _retakeImageCommand ?? (_retakeImageCommand = new RelayCommand(() => RetakeImage(PictureType.NormalPicture), CanRetakeImage));
             }
         }
 
         private bool CanRetakeImage()
         {
             return _device != null;
+        }
+
+        /// <summary>
+        /// Takes the picture again with the same vision system, in the given exposure, and shows it
+        /// as the new background; a failed picture leaves the background as it was.
+        /// </summary>
+        private void RetakeImage(PictureType pictureType)
+        {
+            if (CallabexDiscoveryUtilities.CaptureUndistortedImage(WizardWindow, _fileName, _device, pictureType))
+                Editor.RebuildBackgroundVisual(ImageUtilities.LoadImage(_fileName), true);
         }
 
         public RelayCommand ShowEngineSettingsCommand
@@ -1332,7 +1342,7 @@ namespace Quaneren.CadShotVision.Screens
                         }
 
                         Pattern pattern = project.Patterns[0]
-                            .With(location: new Point2d(xCoord - center.X, yCoord - center.Y), number: true);
+                            .With(location: new Point2d(xCoord - center.X, yCoord - center.Y));
                         Editor.AddPatternPerimeter(pattern);
                         _patternIndexMap.Add(pattern.PersistentId, new OriginalPatternInfo(patternNumber, pattern.GetCenter()));
                     }
