@@ -491,7 +491,7 @@ namespace Quaneren.PrintedGraphics.Editor
             //Add the found circles
             addElements.AddRange(circlePoints.Select(p => new MarkerElement(p.InchesLocation, false)));
             
-            AddElementsAction(new AddElementsHelper(addElements));
+            AddElementsAction(new AddElementsHelper(addElements, null, false));
 
             TryAddInitialMargin();
         }
@@ -566,7 +566,7 @@ namespace Quaneren.PrintedGraphics.Editor
             RebuildBackgroundVisual(helper.Image, false);
 
             //Remove all remaining elements
-            RemoveElementsAction(new AddElementsHelper(Elements.Keys.ToList()));
+            RemoveElementsAction(new AddElementsHelper(Elements.Keys.ToList(), null, false));
 
             // The retake either restarts master marker selection from found circles or restores
             // the processed sections.
@@ -632,10 +632,9 @@ namespace Quaneren.PrintedGraphics.Editor
                 // Removed markers are moved back into the filtered margin points, so a later
                 // margin change can offer them again.
                 _helper.FilteredMarginPoints.AddRange(helper.RemovedElements.Select(e => e.Location));
-                // When markers are also being added, the removed visuals are not disposed, because
-                // undo re-adds these same elements. Added elements always have their backing
-                // visuals disposed on removal.
-                RemoveElementsAction(new AddElementsHelper(helper.RemovedElements, disposeBackingVisuals: !add));
+                // Removing elements keeps their backing visuals (the editor's remove action does not
+                // dispose them), so undo can re-add these same elements.
+                RemoveElementsAction(new AddElementsHelper(helper.RemovedElements, null, false));
             }
 
             if (add)
@@ -643,7 +642,7 @@ namespace Quaneren.PrintedGraphics.Editor
                 foreach (var element in helper.AddedElements)
                     _helper.FilteredMarginPoints.Remove(element.Location);
 
-                AddElementsAction(new AddElementsHelper(helper.AddedElements, disposeBackingVisuals: true));
+                AddElementsAction(new AddElementsHelper(helper.AddedElements, null, false));
             }
         }
 
@@ -672,13 +671,13 @@ namespace Quaneren.PrintedGraphics.Editor
                 foreach (var element in helper.RemovedElements)
                     _helper.FilteredMarginPoints.Remove(element.Location);
 
-                AddElementsAction(new AddElementsHelper(helper.RemovedElements, disposeBackingVisuals: !add));
+                AddElementsAction(new AddElementsHelper(helper.RemovedElements, null, false));
             }
 
             if (add)
             {
                 _helper.FilteredMarginPoints.AddRange(helper.AddedElements.Select(e => e.Location));
-                RemoveElementsAction(new AddElementsHelper(helper.AddedElements, disposeBackingVisuals: true));
+                RemoveElementsAction(new AddElementsHelper(helper.AddedElements, null, false));
             }
         }
 
