@@ -329,7 +329,7 @@ namespace Quaneren.CadShotVision.Presentation
         public void AddPatternPerimeter(Core.Pattern pattern)
         {
             var patternElement = new PatternElement(pattern);
-            Elements.Add(patternElement, new PatternVisual(patternElement, this, RenderDescriptionLoadOption.LoadLater));
+            Elements.Add(patternElement, new PatternVisual(patternElement, this, RenderDescriptionLoadOption.BypassCanvas));
         }
 
         public void ClearPerimeterElements()

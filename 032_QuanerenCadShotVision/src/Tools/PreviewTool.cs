@@ -108,7 +108,7 @@ namespace Quaneren.CadShotVision.Tools
         {
             if (Visual == null)
             {
-                Visual = CreateVisual(point, RenderDescriptionLoadOption.Add);
+                Visual = CreateVisual(point, RenderDescriptionLoadOption.AddToCanvas);
 
                 return;
             }
@@ -116,7 +116,7 @@ namespace Quaneren.CadShotVision.Tools
             // The old descriptions are read before CreateVisual overwrites Visual.
             var oldDescriptions = Visual.RenderDescriptions;
 
-            Visual = CreateVisual(point, RenderDescriptionLoadOption.Replace);
+            Visual = CreateVisual(point, RenderDescriptionLoadOption.BypassCanvas);
 
             Canvas.ReplaceRenderDescriptions(oldDescriptions, Visual.RenderDescriptions, false);
         }

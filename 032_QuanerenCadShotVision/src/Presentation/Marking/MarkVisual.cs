@@ -22,7 +22,7 @@ namespace Quaneren.CadShotVision.Presentation.Marking
         // Radius of the crosshair
         private const double Radius = 10.0;
 
-        public MarkVisual( Mark mark, ICadShotEditor editor, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.LoadImmediately ) : base( mark, editor,
+        public MarkVisual( Mark mark, ICadShotEditor editor, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas ) : base( mark, editor,
             Matrix3x2.Identity, isVisible, loadOption )
         {
             AddRenderDescriptions( BuildMarkDescriptions( Editor, mark.Location, mark.Type ) );

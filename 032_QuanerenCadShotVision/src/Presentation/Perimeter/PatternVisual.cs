@@ -42,7 +42,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter
 
             PatternElement pattern,
             CadShotEditor editor,
-            RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.Group)
+            RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas)
             : base(pattern, editor, Matrix3x2.Translation(pattern.Location.ToVector2()), true, loadOption)
         {
             _editor = editor;
@@ -71,9 +71,9 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter
             // the canvas.
             RenderDescriptions.AddRange(_entityDescriptions.Values);
 
-            // Only the Group option pushes the outlines to the canvas here; other options leave
+            // Only the AddToCanvas option pushes the outlines to the canvas here; other options leave
             // that to the caller.
-            if (loadOption == RenderDescriptionLoadOption.Group)
+            if (loadOption == RenderDescriptionLoadOption.AddToCanvas)
             {
                 Editor.Canvas.AddRenderDescriptions(_entityDescriptions.Values);
             }

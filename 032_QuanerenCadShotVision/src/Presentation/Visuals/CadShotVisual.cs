@@ -40,7 +40,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 
 		#region Construction
 
-		protected CadShotVisual(CadShotElement element, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.Immediate)
+		protected CadShotVisual(CadShotElement element, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas)
 		  : base(element, editor, editor, null, transform, isVisible, loadOption)
 		{
 			// Kept as the typed editor and element so subclasses avoid casting the base members.
@@ -76,6 +76,12 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		#region Methods
 
 		public abstract bool InHitTestableMode(CadShotEditorMode mode);
+
+		/// <summary>
+		/// CadShot visuals take their brushes by colour from the editor's user brushes, not by
+		/// index, so no element has a brush index.
+		/// </summary>
+		public override int GetBrushIndex<T>(T element) => -1;
 
 		/// <summary>
 		/// Returns false and changes nothing when the base rejects the state. Otherwise it restyles

@@ -18,7 +18,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
     /// </summary>
     public sealed class NotchVisual : CadShotVisual
     {
-        public NotchVisual( NotchElement element, ContinuousEntity parent, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.LoadImmediately ) : base( element, editor, transform, isVisible, loadOption )
+        public NotchVisual( NotchElement element, ContinuousEntity parent, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas ) : base( element, editor, transform, isVisible, loadOption )
         {
             // The notch shape is built from the parent entity, so the same notch renders
             // differently on different outlines.

@@ -29,7 +29,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Points
             ICadShotEditor editor,
             Matrix3x2 transform,
             bool isVisible = true,
-            RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.Group) : base(element, editor, transform, isVisible, loadOption)
+            RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas) : base(element, editor, transform, isVisible, loadOption)
         {
             this.AddRenderDescriptions(BuildRenderDescriptions(element, Brushes, transform));
 
