@@ -6,6 +6,7 @@
 // 0 success, -1 read error, -2 no circles, -3 calculation error, -4 write error, -5 negative circles
 // per row or column, -6 no location markers found.
 #include <dlfcn.h>
+#include <cstdio>
 #include <string>
 
 namespace
@@ -25,6 +26,7 @@ namespace
     typedef int (*MatNew)(void**);
     typedef int (*MatDelete)(void*);
     typedef int (*MatEmpty)(void*, int*);
+    typedef int (*MatSize)(void*, Size*);
     typedef int (*ArrayNew)(void*, void**);
     typedef int (*ArrayDelete)(void*);
     typedef int (*StorageNew)(const char*, int, const char*, void**);
@@ -39,7 +41,7 @@ namespace
     struct OpenCv
     {
         ImRead imread; ImWrite imwrite;
-        MatNew matNew; MatDelete matDelete; MatEmpty matEmpty;
+        MatNew matNew; MatDelete matDelete; MatEmpty matEmpty; MatSize matSize;
         ArrayNew inputNew; ArrayDelete inputDelete; ArrayNew outputNew; ArrayDelete outputDelete;
         StorageNew storageNew; ArrayDelete storageDelete; StorageIsOpened storageIsOpened; StorageIndexer storageIndexer;
         NodeReadMat nodeReadMat; NodeReadSize nodeReadSize; NodeEmpty nodeEmpty; ArrayDelete nodeDelete;
@@ -78,6 +80,7 @@ namespace
             && Bind(library, "core_Mat_new1", cv.matNew)
             && Bind(library, "core_Mat_delete", cv.matDelete)
             && Bind(library, "core_Mat_empty", cv.matEmpty)
+            && Bind(library, "core_Mat_size", cv.matSize)
             && Bind(library, "core_InputArray_new_byMat", cv.inputNew)
             && Bind(library, "core_InputArray_delete", cv.inputDelete)
             && Bind(library, "core_OutputArray_new_byMat", cv.outputNew)
@@ -238,5 +241,47 @@ extern "C"
         if (cv.imread(calibrationImageFileName, ImreadColor, &image.ptr) != 0 || image.Empty())
             return ReadError;
         return NoCircles;
+    }
+}
+
+extern "C"
+{
+    // Outline finding is not done by this stand-in. It checks its input as the engine does (1 invalid
+    // arguments, 2 the photo cannot be read, 8 the output cannot be written) and writes the centre
+    // file (center.xml in outputFolder) with the resolution and each pattern mark in inches from the
+    // photo's lower left corner; it finds no outlines, so it writes no outputFileName_N.psxml files.
+    int FindPerimeter(const char* jpgPath, const char* outputFolder, const char* outputFileName, double pixelsPerInch,
+        int sensitivity, double notchWidth, double notchHeight, double minPointDist, double minFeatureLen,
+        double backgroundPosX, double backgroundPosY, int patternCount, double* patternCoords, int holeCount,
+        double* holeCoords)
+    {
+        const int InvalidArguments = 1;
+        const int FileReadError = 2;
+        const int FileWriteError = 8;
+        if (jpgPath == nullptr || outputFolder == nullptr || outputFileName == nullptr || pixelsPerInch <= 0
+            || patternCount < 0 || holeCount < 0 || (patternCount > 0 && patternCoords == nullptr)
+            || (holeCount > 0 && holeCoords == nullptr))
+            return InvalidArguments;
+
+        const OpenCv& cv = LoadOpenCv();
+        const int ImreadColor = 1;
+        Mat image(cv);
+        Size size = {};
+        if (!cv.loaded || cv.imread(jpgPath, ImreadColor, &image.ptr) != 0 || image.Empty() || cv.matSize(image.ptr, &size) != 0)
+            return FileReadError;
+
+        // The folder comes with a Windows separator appended.
+        std::string folder(outputFolder);
+        while (!folder.empty() && (folder.back() == '\\' || folder.back() == '/'))
+            folder.pop_back();
+        FILE* center = std::fopen((folder + "/center.xml").c_str(), "w");
+        if (center == nullptr)
+            return FileWriteError;
+        std::fprintf(center, "<center>\n  <ppi>%.17g</ppi>\n", pixelsPerInch);
+        for (int i = 0; i < patternCount; i++)
+            std::fprintf(center, "  <pattern>\n    <x>%.17g</x>\n    <y>%.17g</y>\n  </pattern>\n",
+                patternCoords[2 * i] / pixelsPerInch, (size.height - patternCoords[2 * i + 1]) / pixelsPerInch);
+        std::fprintf(center, "</center>\n");
+        return std::fclose(center) == 0 ? Success : FileWriteError;
     }
 }
