@@ -570,7 +570,7 @@ public partial class App : Application, IApp, IUniformThemeApp
 			}
 
 			// The periodic timer needs both a valid licence and data collection turned on.
-			var licenseValidated = Rights.Management.GetUnlockStatus() == PermissionStatus.Valid;
+			var licenseValidated = Rights.Management.GetUnlockStatus() == PermissionStatus.Unlocked;
 
 			if( licenseValidated && AppSettings.Default.DataCollectionSettings.EnableDataCollection )
 			{

@@ -32,6 +32,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Linq;
+using System.Printing;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media;
@@ -93,7 +94,7 @@ namespace Quaneren.PatternSmith
         {
             if (!(DocumentManager.ActiveDocument is ProjectDocument doc)) return;
 
-            if (Rights.Management.IsPluginUnlocked(Rights.Forge, showDialog: true))
+            if (Rights.Management.IsPluginUnlocked(Rights.Forge, showPluginTrialDialog: true))
             {
                 // A trial use is spent only when the nesting run reports success. Declining the
                 // license dialog or a failed run costs nothing.
@@ -106,7 +107,7 @@ namespace Quaneren.PatternSmith
 
         private bool IsForgeUnlocked()
         {
-            return Rights.Management.IsPluginUnlocked(Rights.Forge, showDialog: false);
+            return Rights.Management.IsPluginUnlocked(Rights.Forge, showPluginTrialDialog: false);
         }
 
         #endregion
@@ -240,7 +241,7 @@ namespace Quaneren.PatternSmith
                 : document.SelectedPatterns.FirstOrDefault();
 
             if (pattern == null) return;
-            if (!Rights.Management.IsPluginUnlocked(Rights.Revolver, showDialog: true)) return;
+            if (!Rights.Management.IsPluginUnlocked(Rights.Revolver, showPluginTrialDialog: true)) return;
 
             var container = new RevolverDataContainer(
                 AppSettings.Default.RevolverSettings,
@@ -298,7 +299,7 @@ namespace Quaneren.PatternSmith
 
             if (pattern == null) return;
 
-            if (!Rights.Management.IsPluginUnlocked(Rights.Slicer, showDialog: true)) return;
+            if (!Rights.Management.IsPluginUnlocked(Rights.Slicer, showPluginTrialDialog: true)) return;
 
             var container = new SlicerDataContainer(
                 AppSettings.Default.SlicerSettings,
@@ -364,7 +365,7 @@ namespace Quaneren.PatternSmith
         {
             if (!(DocumentManager.ActiveDocument is ProjectDocument tplDocument)) return;
 
-            if (!Rights.Management.IsPluginUnlocked(Rights.Templates, showDialog: true)) return;
+            if (!Rights.Management.IsPluginUnlocked(Rights.Templates, showPluginTrialDialog: true)) return;
 
             Template template;
             try

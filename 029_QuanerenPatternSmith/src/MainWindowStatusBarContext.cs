@@ -567,7 +567,7 @@ namespace Quaneren.PatternSmith
         {
             _showUnlockStatus = true;
             UnlockStatus status = Rights.Management.GetUnlock();
-            if (status.LoadStatus != PermissionStatus.Granted)
+            if (status.LoadStatus != PermissionStatus.Unlocked)
             {
                 // More than one trial day left shows the day count, and exactly one shows "ends
                 // tomorrow". Zero or fewer days, or an applied unlock that was not granted, falls

@@ -26,7 +26,7 @@ namespace Quaneren.PatternSmith.DataCollection
 			// switch, the type's bit, and current UTC time past the pause. The default pause of
 			// DateTime.MinValue never blocks. A Send* property set to true can still read back
 			// false.
-			return (Rights.Management.GetUnlockStatus() == PermissionStatus.Valid) && _enableDataCollection && ((_reportTypesToSend & dataType) != 0) && DateTime.UtcNow > PauseDataCollectionUntil;
+			return (Rights.Management.GetUnlockStatus() == PermissionStatus.Unlocked) && _enableDataCollection && ((_reportTypesToSend & dataType) != 0) && DateTime.UtcNow > PauseDataCollectionUntil;
 		}
 
 		private void SetReportTypeStatus(DataCollectionConstants.DataTypes dataType, bool enable)

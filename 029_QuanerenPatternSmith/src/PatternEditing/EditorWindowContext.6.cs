@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
-using Quaneren.Core.Extensions.IEnumerableExtensions;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.PatternSmith.Properties;

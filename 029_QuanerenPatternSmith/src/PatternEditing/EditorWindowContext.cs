@@ -43,7 +43,6 @@ using Quaneren.Presentation.Pattern.Tools.Editing;
 using Quaneren.Presentation.Pattern.Tools.Searching;
 using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
-using ScaposInterop.ScaposDataDefinitionProvider;
 using Unity;
 using Unity.Resolution;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;

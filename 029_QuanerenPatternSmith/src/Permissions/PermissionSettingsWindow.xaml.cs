@@ -10,5 +10,7 @@ namespace Quaneren.PatternSmith.Permissions
 		/// its DataContext.
 		/// </summary>
 		public PermissionSettingsWindow() => InitializeComponent();
+
+		private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e) => DialogResult = true;
 	}
 }

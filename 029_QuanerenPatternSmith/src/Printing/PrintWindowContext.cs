@@ -1,3 +1,4 @@
+using System.Windows.Xps.Packaging;
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Core.Nesting;
@@ -28,6 +29,7 @@ using SharpDX.Direct2D1;
 using Size = System.Windows.Size;
 using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
+using OrientationClr = System.Printing.PageOrientation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -18,7 +18,6 @@ using System.Xml.XPath;
 using ActiproSoftware.Windows.Controls.Docking;
 using Quaneren.Common.UI;
 using Quaneren.Core;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting;

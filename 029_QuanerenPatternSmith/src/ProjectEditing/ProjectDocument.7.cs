@@ -37,7 +37,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
     {
         private Nest GetPrintShotNest(Quaneren.PrintedGraphics.GraphicsConfirmationHelper helper, Pattern pattern, IReadOnlyList<ImageProcessing.TransformedEntityCollection> entityCollections)
         {
-            var copies = new List<Pattern.Copy>();
+            var copies = new List<Core.Nesting.Pattern.Copy>();
 
             foreach (var entityCollection in entityCollections)
             {
@@ -60,7 +60,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     patterns = PatternExtraction.ExtractPatterns(newPattern).NewPatterns;
                 }
 
-                copies.AddRange(patterns.Select(p => new Pattern.Copy(p, location + p.Location - newPattern.Location)));
+                copies.AddRange(patterns.Select(p => new Core.Nesting.Pattern.Copy(p, location + p.Location - newPattern.Location)));
             }
 
             GetPrintShotNestSize(out var width, out var length, out var biteSize);
@@ -124,7 +124,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             }
         }
 
-        private ReadOnlyCollection<Pattern.Copy> QueryForNestedCopies()
+        private ReadOnlyCollection<Core.Nesting.Pattern.Copy> QueryForNestedCopies()
         {
             // We are not in PrintShot
             if (_printshotAutomationManager == null)
@@ -260,7 +260,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             var oldPattern = GetPrintShotPattern();
             var patterns = new List<Pattern>();
-            var copies = new List<Pattern.Copy>();
+            var copies = new List<Core.Nesting.Pattern.Copy>();
 
             // xOffset starts at half the old pattern's width and grows by each collection's half
             // width plus 5 on both sides of the placement.
@@ -296,7 +296,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     var newPattern = PatternTransform(new EntityCollection(entitiesFiltered.GetTransformedEntities(transform)));
 
                     patterns.Add(newPattern);
-                    copies.Add(new Pattern.Copy(newPattern, copyCenter + offset));
+                    copies.Add(new Core.Nesting.Pattern.Copy(newPattern, copyCenter + offset));
                 }
                 else
                 {
@@ -316,7 +316,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                         && _printshotAutomationManager.PatternType.IsSingle())
                     {
                         patterns.Add(newPattern);
-                        copies.Add(new Pattern.Copy(newPattern, copyCenter));
+                        copies.Add(new Core.Nesting.Pattern.Copy(newPattern, copyCenter));
                     }
                     else
                     {
@@ -326,7 +326,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                         // Each extracted pattern keeps its offset from the combined pattern. A
                         // part at Location (40, 0) in a combined pattern at (10, 0) is placed at
                         // copyCenter + (30, 0).
-                        copies.AddRange(newPatterns.Select(p => new Pattern.Copy(p, copyCenter + p.Location - newPattern.Location)));
+                        copies.AddRange(newPatterns.Select(p => new Core.Nesting.Pattern.Copy(p, copyCenter + p.Location - newPattern.Location)));
                     }
                 }
 

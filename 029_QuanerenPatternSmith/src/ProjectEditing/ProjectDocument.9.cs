@@ -18,7 +18,6 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Project;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;

@@ -7,14 +7,12 @@ using System.Windows.Threading;
 using Quaneren.Core;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
-using Quaneren.Core.Pattern;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.PatternSmith.Plotting;
 using GalaSoft.MvvmLight.CommandWpf;
-using Quaneren.Core.Extensions;
 using Quaneren.PrintedGraphics;
 using Quaneren.Presentation.Core.Documents;
 using Quaneren.PatternSmith.Properties;
@@ -107,34 +105,16 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
         #region Utility 
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showDuplicateDeltaCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showArrayCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showMirrorCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showPatternMirrorCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showPatternDuplicateDeltaCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showPatternArrayCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showCopyMirrorCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showCopyArrayCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showCopyDuplicateDeltaCommand;
 
         #endregion Utility
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _showFillColorsDialogCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _resetPatternRotationCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand<String> _rotatePatternsCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _digitizePatternCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _createBoxPatternCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _scalePatternsCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _combineSelectedPatternsCommand;
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _extractPatternsCommand;
 
-        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _replacePatternNotchesCommand;
         private GalaSoft.MvvmLight.CommandWpf.RelayCommand _modifyPatternTextCommand;
         private GalaSoft.MvvmLight.CommandWpf.RelayCommand _modifyRegisterMarkersCommand;
         private GalaSoft.MvvmLight.CommandWpf.RelayCommand _optimizePatternsCommand;

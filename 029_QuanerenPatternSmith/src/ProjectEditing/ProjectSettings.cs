@@ -8,6 +8,7 @@ using Quaneren.PatternSmith.ProjectEditing.Nesting;
 using Quaneren.PatternSmith.ProjectEditing.Patterns;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Project.Features;
+using Quaneren.PatternSmith.ProjectEditing.Duplicate;
 
 namespace Quaneren.PatternSmith.ProjectEditing
 {

@@ -14,6 +14,7 @@ namespace Quaneren.PatternSmith.Toolbox
 	using Quaneren.Presentation.Core.Documents;
 	using Quaneren.PatternSmith.Toolbox.Properties;
 	using Quaneren.PatternSmith.ProjectEditing;
+	using Quaneren.PatternSmith.ToolPriority;
 	using Resources = Quaneren.PatternSmith.Properties.Resources;
 	/// <summary>
 	/// View model for one tool in the toolbox: it remaps, edits and removes the tool and pushes

@@ -13,6 +13,7 @@ using Quaneren.Presentation.Core.Data;
 using Microsoft.Win32;
 using MaterialLibraryEditorResources = Quaneren.MaterialLibrary.Editor.Properties.Resources;
 using MaterialLibraryEditorAppSettings = Quaneren.MaterialLibrary.Editor.AppSettings;
+using MaterialLibraryEditorApplicationContainer = Quaneren.MaterialLibrary.Editor.Composition.ApplicationContainer;
 using MaterialLibraryServerAppSettings = Quaneren.MaterialLibrary.Server.AppSettings;
 using MaterialLibraryServerApplicationContainer = Quaneren.MaterialLibrary.Server.Composition.ApplicationContainer;
 

@@ -20,5 +20,10 @@ namespace Quaneren.PatternSmith.Preferences.SettingsTransfer
 			// can only close the window through its own buttons.
 			InitializeComponent();
 		}
+
+		private void OkButton_Click(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
 	}
 }

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Quaneren.Core;
-using Quaneren.Core.Extensions;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Project;
 using Quaneren.Presentation.Project.Features;
 using Quaneren.PatternSmith.Properties;
+using Quaneren.PatternSmith.ProjectEditing.Patterns;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Duplicate
 {

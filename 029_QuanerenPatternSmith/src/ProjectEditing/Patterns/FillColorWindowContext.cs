@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
 using GalaSoft.MvvmLight.CommandWpf;
+using JetBrains.Annotations;
 
 namespace Quaneren.PatternSmith.ProjectEditing.Patterns
 {

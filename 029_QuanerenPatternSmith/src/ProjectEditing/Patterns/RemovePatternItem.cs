@@ -38,7 +38,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
             set { Set ( ( ) => Remove, ref _remove, value ); }
         }
 
-        public List<Pattern.Copy> Copies { get; }
+        public List<Core.Nesting.Pattern.Copy> Copies { get; }
 
         public Pattern Pattern { get; }
 
