@@ -4,12 +4,11 @@ using Quaneren.Common.UI.LauncherFramework;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Themes;
-using Quaneren.Presentation.Core.UniformThemeManager;
+using static Quaneren.Presentation.Core.UniformThemeManager;
 using System;
 using System.IO;
 using System.Windows;
 using Quaneren.Common.UI.Tools;
-using Quaneren.Common.UI.ServiceContracts;
 using Constants = Quaneren.Core.Constants;
 
 namespace Quaneren.PatternSmith.Launcher
@@ -110,6 +109,12 @@ public class App : Application, IUniformThemeApp
     public static string UserSettingsPath => Path.Combine(Constants.QuanerenPatternSmithDataPath, "user.settings");
 
     public string ThemeAssemblyName => "Quaneren.Presentation.Core";
+
+    [STAThread]
+    public static void Main()
+    {
+        new App().Run();
+    }
 
 }
 }
