@@ -9,9 +9,11 @@ using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.DockingInterface;
+using Quaneren.Presentation.Core.PatternEditing;
 using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.Revolver.Composition;
 using Plugin.Revolver.Editor;
+using Plugin.Revolver.Extensions;
 using Plugin.Revolver.Properties;
 using Plugin.Revolver.Settings;
 using System;
@@ -38,7 +40,7 @@ namespace Plugin.Revolver
             _pattern = pattern;
             _data = data;
             
-            Title = typeof(MainWindowContext).Assembly.GetAttribute<AssemblyTitleAttribute>().Title;
+            Title = About.GetAttribute<AssemblyTitleAttribute>(typeof(MainWindowContext).Assembly).Title;
             Editor = new RevolverEditor(data.Settings) { GorePoly = GetGoreElements(out _centerLine), ZoomFactor = _data.ZoomFactor };
             System.Windows.Data.BindingOperations.SetBinding(Editor, RevolverEditor.ZoomFactorProperty, new System.Windows.Data.Binding(nameof(RevolverEditor.ZoomFactor)) { Source = data.Settings.SettingsSource });
             System.Windows.Data.BindingOperations.SetBinding(Editor, RevolverEditor.InvertZoomDirectionProperty, new System.Windows.Data.Binding(nameof(RevolverEditor.InvertZoomDirection)) { Source = data.Settings.SettingsSource });
@@ -86,7 +88,7 @@ namespace Plugin.Revolver
         private Poly3d GetGoreElements(out Line2d centerLine)
         {
             // Exactly one line on a Guide layer must exist; it is used as the axis of revolution.
-            var reference = _pattern.Entities.OfType<LineEntity>().Where(l => _data.ToolMap[l.Layer].ProcessType == ProcessType.Guide).ToList();
+            var reference = _pattern.Entities.OfType<LineEntity>().Where(l => _data.ToolMap[l.Layer].ProcessType == ProcessType.Reference).ToList();
             if (reference.Count != 1)
                 throw new RevolverException(Resources.NoCenterReferenceLine);
 
@@ -99,7 +101,7 @@ namespace Plugin.Revolver
             if (!entityCollection.Any())
                 throw new RevolverException(Resources.NoElementToRevolve);
 
-            var graph = entityCollection.GetGroupedEntities(new PerimeterOptions(true), DirectionConstraint.Strict, CycleGroups.OuterPerimeter, 0.011);
+            var graph = entityCollection.GetGroupedEntities(new PerimeterOptions(true), DirectionConstraint.CounterClockwise, CycleGroups.Perimeter, 0.011);
             if (graph.PathsResult.Count != 1)
                 throw new RevolverException(Resources.ElementsMustBeSinglePath);
 
@@ -158,7 +160,7 @@ namespace Plugin.Revolver
             var guidePoly = new Poly3d(Editor.GorePoly);
             // Uses the first non-guide layer. When every continuous entity is a guide, it falls
             // back to the first entity's layer.
-            var layer = _pattern.Entities.ContinuousEntities.FirstOrDefault(l => _data.ToolMap[l.Layer].ProcessType != ProcessType.Guide)?.Layer ?? _pattern.Entities.ContinuousEntities.First().Layer;
+            var layer = _pattern.Entities.ContinuousEntities.FirstOrDefault(l => _data.ToolMap[l.Layer].ProcessType != ProcessType.Reference)?.Layer ?? _pattern.Entities.ContinuousEntities.First().Layer;
             
             // The gore needs at least five points, so midpoints are inserted after the first point
             // until it has them. A two-point profile gains three points this way.
@@ -253,16 +255,16 @@ namespace Plugin.Revolver
             var text = $"{_data.Settings.GoreCount} {Resources.Gores}";
             // The label goes on the guide layer when one is mapped, otherwise on the default
             // layer.
-            var font = _data.ToolMap.Keys.FirstOrDefault(l => _data.ToolMap[l].ProcessType == ProcessType.Guide) ?? Layer.DefaultLayer;
+            var font = _data.ToolMap.Keys.FirstOrDefault(l => _data.ToolMap[l].ProcessType == ProcessType.Reference) ?? Layer.DefaultLayer;
             entities.Add(new TextEntity(font, null, bounds.Center, 0, text, 1, 0));
             var transformer = new Transform2d();
             transformer.Translate(-bounds.Center);
             var gorePattern = new Pattern(entities.GetTransformedEntities(transformer))
-                .With(null, null, null, PerimeterType.Manual, null, new PatternConstraintContainer().With(new QuotaConstraint(_data.Settings.GoreCount))).WithCounterClockwisePerimeter();
+                .With(null, null, null, PerimeterType.Derived, null, new PatternConstraintContainer().With(new QuotaConstraint(_data.Settings.GoreCount, 1, false))).WithCounterClockwisePerimeter();
 
-            // A manual perimeter that cannot be derived falls back to a convex one.
+            // A derived perimeter that is invalid falls back to the bounding box.
             if (gorePattern.HasInvalidDerivedPerimeter(out var _))
-                gorePattern = gorePattern.With(null, null, null, PerimeterType.Convex, null, null);
+                gorePattern = gorePattern.With(null, null, null, PerimeterType.Box, null, null);
 
             return gorePattern;
         }
@@ -283,7 +285,7 @@ namespace Plugin.Revolver
         /// </summary>
         private static Entity GetEndCapEntity(Point2d arcStart, Point2d arcCenter, Point2d arcEnd, bool clockwise, Layer layer)
         {
-            if (arcStart.IsWithinCircle(arcEnd, rangeInInches : 0.011))
+            if (arcStart.IsWithinCircle(arcEnd, tolerance : 0.011))
                 return null;
 
             // When the cap center lies level with its ends, the cap is a straight line; otherwise

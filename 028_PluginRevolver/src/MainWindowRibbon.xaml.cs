@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
-using Quaneren.Core.Laser;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Plugin.Revolver

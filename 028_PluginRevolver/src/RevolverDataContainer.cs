@@ -1,9 +1,5 @@
 using System.Windows;
-using Quaneren.Core.DataSource;
-using Quaneren.Core.Images;
-using Quaneren.Core.Laser;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Win32;
 using Plugin.Revolver.Settings;
 
 namespace Plugin.Revolver

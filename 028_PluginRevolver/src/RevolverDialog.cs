@@ -1,19 +1,15 @@
 using System;
 using System.Windows;
 using Quaneren.Common.UI;
-using Quaneren.Common.UI.Settings.UserControls;
 using Quaneren.Core;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.IO;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Shapes;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.DockingInterface;
-using Quaneren.Presentation.Core.RenderingControls;
 using Plugin.Revolver.Composition;
 using Plugin.Revolver.Settings;
-using Polygon = Quaneren.Core.Shapes.Polygon;
 using Quaneren.Core.Logging;
 using Unity;
 

@@ -3,7 +3,6 @@ namespace Plugin.Revolver.Composition
     using System.IO;
     using Quaneren.Common.UI.Actipro;
     using Quaneren.Core;
-    using Quaneren.Core.Validation;
     using Quaneren.Presentation.Core.DockingInterface;
     using Quaneren.Presentation.Core.RibbonInterface;
     using GalaSoft.MvvmLight;
@@ -25,13 +24,13 @@ namespace Plugin.Revolver.Composition
         {
             // Each registration uses a fresh ContainerControlledLifetimeManager from Singleton, so
             // each type resolves to one shared instance per container.
-            RegisterType<DockingManager, ActiproDockingManager>(Singleton);
-            RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
+            this.RegisterType<DockingManager, ActiproDockingManager>(Singleton);
+            this.RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
 
-            RegisterType<MainWindow>(Singleton);
+            this.RegisterType<MainWindow>(Singleton);
             // Help is built with the container's RibbonManager, so it shares the same ribbon as
             // the rest of the plug-in.
-            RegisterType<Help.Help>(Singleton, new InjectionConstructor(new ResolvedParameter<RibbonManager>()));
+            this.RegisterType<Revolver.Help.Help>(Singleton, new InjectionConstructor(new ResolvedParameter<RibbonManager>()));
         }
 
         /// <summary>

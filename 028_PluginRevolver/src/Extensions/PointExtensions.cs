@@ -23,5 +23,13 @@ namespace Plugin.Revolver.Extensions
         {
             return new Vector3D(point.X, point.Y, point.Z);
         }
+
+        /// <summary>
+        /// The point halfway between the two.
+        /// </summary>
+        public static Point3d Center(this Point3d point, Point3d other)
+        {
+            return (point + other) / 2;
+        }
     }
 }

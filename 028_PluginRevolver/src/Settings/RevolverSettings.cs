@@ -12,7 +12,7 @@ namespace Plugin.Revolver.Settings
     /// Settings for the revolver plugin; each persisted value has a default, an atomic element
     /// keyed to its backing field name, and a version 1 XML name.
     /// </summary>
-    public sealed class RevolverSettings : SettingsBase, ISettingsBase
+    public sealed class RevolverSettings : SettingsBase, Quaneren.Common.UI.ISettingsBase
     {
         #region Public Members
         /// <summary>

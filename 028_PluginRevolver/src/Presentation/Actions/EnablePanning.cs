@@ -1,6 +1,7 @@
 namespace Plugin.Revolver.Presentation.Actions
 {
     using Quaneren.Presentation.Core;
+    using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
     using Quaneren.Presentation.Core.Editors.States;
     using Quaneren.Presentation.Core.Inputs;
     using Editor;
