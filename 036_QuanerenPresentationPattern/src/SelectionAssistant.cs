@@ -17,6 +17,7 @@ namespace Quaneren.Presentation.Pattern
     using Quaneren.Presentation.Core.Rendering.Elements;
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using Quaneren.Presentation.Pattern.Tools;
+    using Quaneren.Presentation.Core.Rendering.Spatial;
 
     public class SelectionAssistant : InterfaceWrapper, ISelectionAssistantConfigurator
     {
@@ -449,12 +450,12 @@ namespace Quaneren.Presentation.Pattern
                     if (!useCustomStrokeWidth)
                     {
                         element.StrokeWidth = 1;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.BeyondScaleDepth;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                     }
                     else
                     {
                         element.StrokeWidth = elementHighlightSize;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.ScaleIndependent;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                     }
                 }
             }
@@ -861,12 +862,12 @@ namespace Quaneren.Presentation.Pattern
             {
                 yield return new Core.Inputs.Profiles.Mouse.MouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
                 yield return new Core.Inputs.Profiles.Mouse.MouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.AnyPressed);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllPressed);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Looking);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.AnyPressed);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.AllPressed);
-                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Looking);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
+                yield return new Core.Inputs.Profiles.Mouse.ModifierMouseProfile("Detect", Core.Inputs.Profiles.Mouse.MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
             }
         }
         #endregion

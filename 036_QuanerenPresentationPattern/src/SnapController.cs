@@ -569,7 +569,7 @@ namespace Quaneren.Presentation.Pattern
             // The circle around the external point with the tangent length as its radius meets the
             // entity exactly at the tangent points. It is a temporary entity that is never added
             // to the drawing.
-            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.Counterclockwise), new Seam(new Layer(), 1, SeamStyle.Backstitch), new DynamicEntityCollection().AsReadOnly());
+            var perpenticularCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, l, CircularDirection.Counterclockwise), new Seam(new Layer(), 1, SeamStyle.Extend), new DynamicEntityCollection().AsReadOnly());
             var points = entity.GetIntersectionPoints(perpenticularCircle, GeometryTolerance);
             foreach (var point in points)
             {
@@ -1067,8 +1067,8 @@ namespace Quaneren.Presentation.Pattern
         /// </summary>
         private void BuildCursorPointPreviews()
         {
-            var fillBrush = (int)Editor.Brushes.Common[PatternBrush.GrayFill];
-            var lineBrush = (int)Editor.Brushes.Common[PatternBrush.GrayPen];
+            var fillBrush = (int)Editor.Brushes.Common[PatternBrush.Disabled];
+            var lineBrush = (int)Editor.Brushes.Common[PatternBrush.Disabled];
 
             _cursorPoint1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, fillBrush, lineBrush, false);
             _cursorPoint1RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
@@ -1084,7 +1084,7 @@ namespace Quaneren.Presentation.Pattern
 
             // All four previews are added once per session and start hidden.
             // UpdateCursorPointPreviews only moves them and toggles their visibility.
-            Canvas.AddRenderDescriptions(AllCursorPointRenderDescriptions, RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+            Canvas.AddRenderDescriptions(AllCursorPointRenderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             var midPointRenderDescriptions = new[] { _cursorPoint1RenderDescription };
             var rectangleRenderDescriptions = new[] { _cursorPoint2RenderDescription };
@@ -1335,7 +1335,7 @@ namespace Quaneren.Presentation.Pattern
                         p.IsVisible = false;
                     });
 
-            Canvas.AddFlaggedRenderDescriptions(renderDescriptions, RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+            Canvas.AddFlaggedRenderDescriptions(renderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
             InteractiveVisuals = InteractivePoints
                                  .Select(p => p.ParentVisual as EntityVisual)
@@ -1522,7 +1522,7 @@ namespace Quaneren.Presentation.Pattern
             {
                 // The excluded render descriptions keep their flags. This is used when they must
                 // stay snappable after the session.
-                Canvas.RemoveFlaggedRenderDescriptions(excludedRenderDescriptions == null ? acceptedRenderDescriptions : acceptedRenderDescriptions.Except(excludedRenderDescriptions), RenderDescriptionFlags.SnappableEntities | RenderDescriptionFlags.SnapPoint);
+                Canvas.RemoveFlaggedRenderDescriptions(excludedRenderDescriptions == null ? acceptedRenderDescriptions : acceptedRenderDescriptions.Except(excludedRenderDescriptions), RenderDescriptionFlags.NormalRenderInBitmapRendering);
             }
         }
 
@@ -1829,7 +1829,7 @@ namespace Quaneren.Presentation.Pattern
                         case SnapPointProperty p when p.Equals(SnapPointProperty.Midpoint):
                             return SnapMidCursor;
 
-                        case SnapPointProperty p when p.Equals(SnapPointProperty.Node):
+                        case SnapPointProperty p when p.Equals(SnapPointProperty.Point):
                             return SnapFoundCursor;
 
                         case SnapPointProperty p when p.Equals(SnapPointProperty.Guide):

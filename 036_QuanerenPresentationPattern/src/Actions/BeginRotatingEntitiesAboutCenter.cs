@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.MustBeDown);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			if (CurrentState is States.RotateEntitiesAboutCenter rotateEntitiesAboutCenter)
 			{
-				return Math.Abs(rotateEntitiesAboutCenter.Angle).ConstrainAngle(true).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
+				return ((double)Math.Abs(rotateEntitiesAboutCenter.Angle).ConstrainAngle(true)).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
 			}
 
 			return 0.ToString(AngleUnitsConverter.GetFormat()) + "°";
@@ -95,7 +95,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			IEditorSettings settings = EditingSource.SettingsSource.PatternEditorSettings;
 
-			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(combinedBounds, Canvas, Brushes.Common[PatternBrush.RotateAction], Brushes.Common[PatternBrush.Yellow], Brushes.Common[PatternBrush.BackgroundImageGrip], Brushes.Common[PatternBrush.NormalText],
+			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(combinedBounds, Canvas, Brushes.Common[PatternBrush.DisplayLine], Brushes.Common[PatternBrush.GuidePoint], Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.MeasureText],
 				GetAngleFromCurrentState, DefaultFontFamily, DefaultFontSize, DefaultFontPadding,
 				settings.IsRotationSnapping, settings.RotationSnappingDelta, 5 / Canvas.Viewer.ScaleFactor, 5 / Canvas.Viewer.ScaleFactor));
 

@@ -30,9 +30,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllMustBeDown);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
 
-				yield return new ModifierMouseProfile(Id, MouseEvent.RelativeDrag, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllMustBeDown);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 			}
 		}
 
@@ -44,7 +44,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			if (CurrentState is States.RotateEntitiesAboutCentroid rotateEntitiesAboutCentroid)
 			{
-				return Math.Abs(rotateEntitiesAboutCentroid.Angle).ConstrainAngle(true).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
+				return ((double)Math.Abs(rotateEntitiesAboutCentroid.Angle).ConstrainAngle(true)).ToDegrees().ToString(AngleUnitsConverter.GetFormat()) + "°";
 			}
 
 			return 0.ToString(AngleUnitsConverter.GetFormat()) + "°";
@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			// The two snap sizes are 5 screen units divided by the scale factor, so they stay the
 			// same on screen at any zoom.
-			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(bounds, Canvas, Brushes.Common[PatternBrush.RotateAction], Brushes.Common[PatternBrush.Yellow], Brushes.Common[PatternBrush.BackgroundImageGrip], Brushes.Common[PatternBrush.NormalText],
+			RotationVisual rotationVisual = RotationVisualBuilder.GetRotationVisual(new RotationVisualConstructionParameters(bounds, Canvas, Brushes.Common[PatternBrush.DisplayLine], Brushes.Common[PatternBrush.GuidePoint], Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.MeasureText],
 				GetAngleFromCurrentState, DefaultFontFamily, DefaultFontSize, DefaultFontPadding,
 				settings.IsRotationSnapping, settings.RotationSnappingDelta, 5 / Canvas.Viewer.ScaleFactor, 5 / Canvas.Viewer.ScaleFactor));
 

@@ -20,6 +20,7 @@ using System.Windows.Input;
 
 using Action = Quaneren.Presentation.Pattern.Action;
 using State = Quaneren.Presentation.Core.Editors.State;
+using Quaneren.Presentation.Core.Editors;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -54,19 +55,19 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new MouseProfile(SetupId, MouseEvent.LeftDown, MouseButtonState.Pressed);
+				yield return new MouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
 
 
-				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.OnlyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.AnyPressed);
-				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.None);
+				yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt, Key.RightCtrl, Key.RightAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftShift, Key.RightCtrl, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift, Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 
 
-				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Released);
-				yield return new KeyProfile(Id, Key.RightShift, KeyState.Released);
+				yield return new KeyProfile(Id, Key.LeftShift, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightShift, KeyState.Up, false);
 			}
 		}
 
@@ -134,7 +135,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			CurrentState = new PreparingToDragEntities(interactivePoint, startPointOverride ?? InputEventManager.ClickPoint, entities);
 			// Real entity parts are hidden while the bitmap preview stands in for them.
 			ChangeVisibilityOfEntityParts(entities, EntityParts.All, false);
-			Canvas.BeginBitmapRendering(GenerateBitmapOption.CanvasAndCache, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
+			Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), BitmapGridConfiguration.Foreground3, OnBitmapSetupCompleted);
 		}
 		#endregion
 
@@ -145,7 +146,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			switch (CurrentState)
 			{
-				case None state:
+				case Core.Editors.States.None state:
 					if (HasValidSetupConditions(data))
 					{
 						SetupDraggingEntities();
@@ -174,7 +175,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 					state.BitmapDescription.Transform = Matrix3x2.Translation(displacement);
 					SelectionCenterPoint.Transform(displacement);
 					break;
-				case DragEntitiesAlongAxis state:
+				case States.DragEntitiesAlongAxis state:
 					// Leaving the axis drag removes its guides and reapplies a free displacement
 					// so the preview jumps to the pointer.
 					Canvas.RemoveRenderDescriptions(state.GuideRenderDescriptions);

@@ -26,12 +26,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierKeyProfile(
-                    Id,
+                yield return new ModifierKeyProfile(Id,
                     Key.A,
-                    KeyState.Press,
-                    modifierKeys: new[] { Key.LeftCtrl, Key.RightCtrl },
-                    modifierKeyState: ModifierKeyState.Down);
+                    KeyState.Down,
+                    false,
+                    new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             RefreshPanelContent();
         }
 
-        private void DoSelectAllWithSnapping(SnapCursor state)
+        private void DoSelectAllWithSnapping(States.SnapCursor state)
         {
             // Snapping is turned off before selecting so the change in selection does not set off
             // a snap in the middle of the action.
@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Snapping comes back on in a queued dispatch, after the selection update, in
             // right-shift point mode.
-            Canvas.QueueDispatch(() => state.SnapController.Enable(new CursorPointMode(ModifierFlags.RightShift)));
+            Canvas.QueueDispatch(() => state.SnapController.Enable(new CursorPointMode(ModifierFlags.Shift)));
         }
 
         public override void Execute(ProfileData data)

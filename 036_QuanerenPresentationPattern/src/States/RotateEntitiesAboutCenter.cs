@@ -12,6 +12,7 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using Point = System.Windows.Point;
 using Vector2 = SharpDX.Vector2;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {
@@ -27,7 +28,7 @@ namespace Quaneren.Presentation.Pattern.States
         /// </summary>
         public RotateEntitiesAboutCenter(Canvas canvas, Point startPoint, ReadOnlyCollection<Entity> entities,
             BitmapDescription bitmapDescription, Point2d originalCenter, Point2d center, Vector2 viewCenter,
-            double backgroundPhotoRotation, RotationVisual rotationVisual, Action cancelAction)
+            double backgroundPhotoRotation, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             Canvas = canvas;
@@ -49,7 +50,7 @@ namespace Quaneren.Presentation.Pattern.States
         /// </summary>
         public RotateEntitiesAboutCenter(Canvas canvas, Point startPoint, ReadOnlyCollection<Entity> entities,
             IDictionary<object, BitmapDescription> bitmapDescriptions, Point2d originalCenter, Point2d center, Vector2 viewCenter,
-            double backgroundPhotoRotation, RotationVisual rotationVisual, Action cancelAction)
+            double backgroundPhotoRotation, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             Canvas = canvas;

@@ -8,6 +8,7 @@ using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {
@@ -17,7 +18,7 @@ namespace Quaneren.Presentation.Pattern.States
     /// </summary>
     public class SetupRotatingEntitiesAboutCentroid : CancelableState, IMouseCapturedState, IRotationVisualProvider
     {
-        public SetupRotatingEntitiesAboutCentroid(Point clickPoint, IEnumerable<Entity> entities, RotationVisual rotationVisual, Action cancelAction)
+        public SetupRotatingEntitiesAboutCentroid(Point clickPoint, IEnumerable<Entity> entities, RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             ClickPoint = clickPoint;
