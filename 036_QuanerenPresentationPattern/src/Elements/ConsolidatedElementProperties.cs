@@ -45,7 +45,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Here the hard coded limitation exist that consolidated layout properties can only be edited if exactly one type of plotting tool
             // is applicable for the currently selected layout elements.
-            var processTypes = ProcessTypeUtilities.AllProcessTypes.Except(new[] { ProcessType.Plot }).ToList();
+            var processTypes = ProcessTypeUtilities.AllProcessTypes.Except(new[] { ProcessType.Mark }).ToList();
             // Collects every process type that at least one selected entity does not support.
             // Removing these leaves only the types every entity supports. For example, if A
             // supports {Cut, Crease} and B supports {Cut}, Crease is removed and only Cut remains.
@@ -65,7 +65,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             // Only tools whose process type is in the shared set are offered, sorted by name for
             // the picker. Plot is excluded here as well as from processTypes.
             AvailablePlottingTools = editor.EditingSource.SettingsSource.ToolCollection
-                .Where(t => processTypes.Contains(t.ProcessType) && t.ProcessType != ProcessType.Plot)
+                .Where(t => processTypes.Contains(t.ProcessType) && t.ProcessType != ProcessType.Mark)
                 .OrderBy(t => t.Name).ToList()
                 .AsReadOnly();
 

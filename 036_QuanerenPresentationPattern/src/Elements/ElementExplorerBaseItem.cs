@@ -9,7 +9,6 @@ using System.Windows.Media.Media3D;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Anchors;
-using Quaneren.Core.Entities.Pads;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;

@@ -31,7 +31,7 @@ namespace Quaneren.Presentation.Pattern.Tools
                             // FindResource throws if the key cannot be found, instead of returning
                             // null.
                             return element.FindResource("NativeDistanceUnitsTemplate") as DataTemplate;
-                        case DistanceUnits.Percent:
+                        case DistanceUnits.Percentage:
                             return element.FindResource("PercentageDistanceUnitsTemplate") as DataTemplate;
                     }
                     // Any other DistanceUnits value, and any non-DistanceUnits item, yields null.

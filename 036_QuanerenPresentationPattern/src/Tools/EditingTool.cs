@@ -3,7 +3,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
-using Quaneren.Core.Snippets.Paths;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Actions;
 using Quaneren.Presentation.Core.Data;

@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Pattern.Tools
             get
             {
                 yield return DistanceUnits.Native;
-                yield return DistanceUnits.Percent;
+                yield return DistanceUnits.Percentage;
             }
         }
 

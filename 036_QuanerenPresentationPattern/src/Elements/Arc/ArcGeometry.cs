@@ -232,7 +232,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 			// keeping its layers, seam and dynamic entities.
 			Entity modifiedEntity = 
 				   _sweepAngle <= -2 * Math.PI || _sweepAngle >= 2 * Math.PI
-				? (Entity) new CircleEntity(Entity.Layer, Entity.SecondaryLayers, new Circle2d(Entity.Center, Entity.Radius, CircularDirection.CounterClockwise), Entity.Seam, Entity.DynamicEntities)
+				? (Entity) new CircleEntity(Entity.Layer, Entity.SecondaryLayers, new Circle2d(Entity.Center, Entity.Radius, CircularDirection.Counterclockwise), Entity.Seam, Entity.DynamicEntities)
 				: Entity.With(null, null, new Arc2d(Entity.Center, Entity.Radius, Entity.StartAngle, _sweepAngle, false));
 			// The report is built against the old arc even when the replacement is a circle.
 			ArcGeometryReport geometryReport = new ArcGeometryReport(Entity, (CurveEntity) modifiedEntity);

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Pattern.Elements.Chord;
 
 namespace Quaneren.Presentation.Pattern.Elements.Arc
 {

@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Pattern.Elements.MapPoint;
 using System.Windows.Controls;
 
 namespace Quaneren.Presentation.Pattern.Elements.Bezier

@@ -8,7 +8,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Visuals;
 using SharpDX;
 using SharpDX.Direct2D1;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Pattern.Elements.Units;
 
 namespace Quaneren.Presentation.Pattern.Elements.Font
 {

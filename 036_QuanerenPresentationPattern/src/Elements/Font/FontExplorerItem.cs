@@ -2,7 +2,6 @@ using System.Reflection;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Core.UILogic;
 
 namespace Quaneren.Presentation.Pattern.Elements.Font
 {

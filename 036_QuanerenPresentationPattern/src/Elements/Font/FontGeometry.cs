@@ -1,7 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.LayerTypes;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.UndoRedo;

@@ -5,7 +5,6 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.UILogic;
 using VectorExtensions = Quaneren.Presentation.Core.Rendering.Extensions.VectorExtensions;
 
 

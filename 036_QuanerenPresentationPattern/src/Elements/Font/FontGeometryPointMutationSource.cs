@@ -1,6 +1,5 @@
 using System;
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.UILogic;
 
 namespace Quaneren.Presentation.Pattern.Elements.Font
 {

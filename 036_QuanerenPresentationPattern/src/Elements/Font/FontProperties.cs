@@ -1,7 +1,6 @@
 using System.Reflection;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Pattern.Elements.Units;
 
 namespace Quaneren.Presentation.Pattern.Elements.Font
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.UILogic;
 
 namespace Quaneren.Presentation.Pattern.Elements.Font
 {

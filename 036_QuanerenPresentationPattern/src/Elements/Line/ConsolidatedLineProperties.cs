@@ -1,7 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.Common.Properties;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Selection.Data;
 using GalaSoft.MvvmLight.CommandWpf;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Presentation.Core.Rendering.Geometries;
 
 namespace Quaneren.Presentation.Pattern.Elements.Point
 {

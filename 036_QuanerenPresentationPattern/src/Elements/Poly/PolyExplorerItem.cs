@@ -4,7 +4,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
-using Quaneren.Presentation.Core.Entities;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Pattern.Properties;
 

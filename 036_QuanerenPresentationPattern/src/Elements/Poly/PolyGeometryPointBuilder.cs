@@ -1,7 +1,6 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Rendering.Builders;
-using Quaneren.Presentation.Core.Rendering.Data;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,11 +3,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using Quaneren.Core.Conventions;
     using Quaneren.Core.Entities;
     using Quaneren.Core.Geometry;
     using Quaneren.Core.Mathematics;
-    using Quaneren.Core.UX;
 
     /// <summary>
     /// Provides support for the consilidated geometry properties of <see cref="RectangleEntity"/>s.

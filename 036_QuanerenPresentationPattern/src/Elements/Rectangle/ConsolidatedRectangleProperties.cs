@@ -3,8 +3,6 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
     using System.Collections.Generic;
     using System.Reflection;
     using Quaneren.Core.Entities;
-    using Quaneren.Core.UX;
-    using Quaneren.Presentation.Core.ArgumentValidation;
 
     /// <summary>
     /// Defines the consolidated properties of rectangle entities.

@@ -3,7 +3,6 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Quaneren.Core.Conventions;
 
     /// <summary>
     /// Defines the rules for what points must be snapped to during mutation of <see cref="GeometryPoint"/>s of rectangle entities.

@@ -1,7 +1,6 @@
 namespace Quaneren.Presentation.Pattern.Elements.Rectangle
 {
     using System.Collections.Generic;
-    using Quaneren.Core.Conventions;
     using Quaneren.Core.Entities;
     using Quaneren.Presentation.Core.UndoRedo;
     using Quaneren.Presentation.Pattern.Properties;

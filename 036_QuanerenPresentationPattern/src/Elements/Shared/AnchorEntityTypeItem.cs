@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                         return "Points";
                     case AnchorEntityType.Circle:
                         return "Circle";
-                    case AnchorEntityType.Polyline:
+                    case AnchorEntityType.Line:
                         return "Line";
                     default:
                         throw new ArgumentOutOfRangeException();

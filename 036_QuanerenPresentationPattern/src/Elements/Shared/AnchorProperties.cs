@@ -277,7 +277,7 @@ public class AnchorProperties : ObservableObject, IContentFocusable
    private static IEnumerable<AnchorEntityTypeItem> GetAnchorEntityTypeItems()
    {
       yield return new AnchorEntityTypeItem(AnchorEntityType.Connector);
-      yield return new AnchorEntityTypeItem(AnchorEntityType.Dot);
+      yield return new AnchorEntityTypeItem(AnchorEntityType.Point);
       yield return new AnchorEntityTypeItem(AnchorEntityType.Revolution);
    }
 

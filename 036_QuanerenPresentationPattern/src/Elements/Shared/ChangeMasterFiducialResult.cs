@@ -6,7 +6,6 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
     using GalaSoft.MvvmLight.Messaging;
 
-    using ApplicationElement = Quaneren.Core.Elements.Application;
 
     /// <summary>
     /// Pairs the entity as it was before a master fiducial change with the entity after it, so both

@@ -9,7 +9,6 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
     using Quaneren.Core.Entities;
     using Quaneren.Core.Entities.Notches;
 
-    using ApplicationElement = Quaneren.Core.Elements.Application;
 
     /// <summary>
     ///     Class to determine if entities should be set as fiducial or non-fiducial based on whether or not they meet the

@@ -80,9 +80,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
 		private static readonly Dictionary<Style, string> ImageNames = new Dictionary<Style, string>
 		{
-            { Style.Vee, "NotchVeeFill" },
+            { Style.V, "NotchVeeFill" },
             { Style.Slit, "NotchSlitFill" },
-            { Style.Tee, "NotchTeeFill" },
+            { Style.T, "NotchTeeFill" },
             { Style.Castle, "NotchCastleFill" }
 		};
 
@@ -140,8 +140,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 				// percentage.
 				switch (Notch.Position.DistanceUnits)
 				{
-					case DistanceUnits.Length: return entity.GetArcLength();
-					case DistanceUnits.Point: return 1;
+					case DistanceUnits.Native: return entity.GetArcLength();
+					case DistanceUnits.Native: return 1;
 					case DistanceUnits.Percentage: return 100;
 
 					default: throw new ArgumentOutOfRangeException(nameof(DistanceUnits), Notch.Position.DistanceUnits, null);

@@ -21,11 +21,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                 // on read, so adding a style needs a new entry.
                 switch (Style)
                 {
-                    case Style.Vee:
+                    case Style.V:
                         return "NotchVeeFill";
                     case Style.Slit:
                         return "NotchSlitFill";
-                    case Style.Tee:
+                    case Style.T:
                         return "NotchTeeFill";
                     case Style.Castle:
                         return "NotchCastleFill";

@@ -712,7 +712,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             get
             {
-                yield return DistanceUnits.Length;
+                yield return DistanceUnits.Native;
                 yield return DistanceUnits.Percentage;
             }
         }
@@ -721,9 +721,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             get
             {
-                if (TestAllSelected(n => n.Position.DistanceUnits == DistanceUnits.Length))
+                if (TestAllSelected(n => n.Position.DistanceUnits == DistanceUnits.Native))
                 {
-                    return DistanceUnits.Length;
+                    return DistanceUnits.Native;
                 }
 
                 if (TestAllSelected(n => n.Position.DistanceUnits == DistanceUnits.Percentage))
@@ -754,14 +754,14 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                     // it is null and only the unit flag changes, without converting the distance.
                     if (SelectedDistanceUnits.HasValue)
                     {
-                        if (SelectedDistanceUnits.Value == DistanceUnits.Percentage && value.Value == DistanceUnits.Length)
+                        if (SelectedDistanceUnits.Value == DistanceUnits.Percentage && value.Value == DistanceUnits.Native)
                         {
                             // For example 25 percent on an edge with an arc length of 80 gives a
                             // length of 20.
                             double newDistance = ConvertPercentageToNative(n.Position.Distance);
                             return n.WithPosition(n.Position.WithDistanceUnits(value.Value).WithDistance(newDistance));
                         }
-                        else if (SelectedDistanceUnits.Value == DistanceUnits.Length && value.Value == DistanceUnits.Percentage)
+                        else if (SelectedDistanceUnits.Value == DistanceUnits.Native && value.Value == DistanceUnits.Percentage)
                         {
                             // For example a length of 20 on an edge with an arc length of 80 gives
                             // 25 percent; a zero arc length would produce infinity or NaN.
@@ -853,7 +853,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             {
                 // If the settings refer to a layer not in the tool map, the first cutting tool's
                 // layer is used; First throws when the map has no cutting tool.
-                notch = notch.WithLayer(Editor.EditingSource.ToolMap.First(p => p.Value.ProcessType == ProcessType.Cutting).Key);
+                notch = notch.WithLayer(Editor.EditingSource.ToolMap.First(p => p.Value.ProcessType == ProcessType.Cut).Key);
             }
 
             // The new notch is appended last, so it receives the highest label number.

@@ -6,7 +6,6 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
     using Quaneren.Core.Entities;
     using Quaneren.Core.Geometry;
     using Quaneren.Core.Mathematics;
-    using Quaneren.Presentation.Core.Editing;
     using Quaneren.Presentation.Core.Rendering.Builders;
     using Quaneren.Presentation.Pattern.Properties;
     using SharpDX.Direct2D1;

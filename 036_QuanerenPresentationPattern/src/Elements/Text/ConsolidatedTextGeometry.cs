@@ -115,7 +115,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
         private double GetMinimumHeight (TextEntity entity)
         {
             var tool = Editor.GetPlottingTool (entity.Layer);
-            return tool.ProcessType == ProcessType.LaserMarking ? 1 / 16d : 1 / 8d;
+            return tool.ProcessType == ProcessType.Mark ? 1 / 16d : 1 / 8d;
         }
 
         public string Height

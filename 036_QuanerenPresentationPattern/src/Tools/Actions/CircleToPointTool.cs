@@ -2,14 +2,8 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
-using Quaneren.Core.Utilities;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.EntitySettings.VisualSettings.DetectionRange;
-using Quaneren.Presentation.Core.Inputs.ToolSettings;
-using Quaneren.Presentation.Core.Inputs.ToolSettings.HelpItems;
-using Quaneren.Presentation.Core.Inputs.ToolSettings.StateSettings;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Plotting.Panes;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using System;
@@ -402,7 +396,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // The new circle keeps every secondary layer. It runs counterclockwise, carries a
             // round seam at 0 on the point layer, and starts with no dynamic entities. Order and
             // part template are copied from the point.
-            return new CircleEntity(parameters.CircleLayer, target.SecondaryLayers, new Circle2d(target.Center, parameters.OverridePointRadius ? parameters.CircleRadius : (double)target.Radius, CircularDirection.CounterClockwise), new Seam(parameters.PointLayer, 0, SeamStyle.Round), new ReadOnlyCollection<DynamicEntity>(new List<DynamicEntity>()), order: target.Order, id: null, partTemplateId: target.PartTemplateId, reverseStartPoints: false);
+            return new CircleEntity(parameters.CircleLayer, target.SecondaryLayers, new Circle2d(target.Center, parameters.OverridePointRadius ? parameters.CircleRadius : (double)target.Radius, CircularDirection.Counterclockwise), new Seam(parameters.PointLayer, 0, SeamStyle.Round), new ReadOnlyCollection<DynamicEntity>(new List<DynamicEntity>()), order: target.Order, id: null, partTemplateId: target.PartTemplateId, reverseStartPoints: false);
         }
 
         /// <summary>

@@ -1,5 +1,3 @@
-using Quaneren.Presentation.Core.Inputs.ToolSettings;
-using Quaneren.Presentation.Core.Inputs.ToolSettings.StateSettings;
 using System.Windows;
 using System.Windows.Controls;
 

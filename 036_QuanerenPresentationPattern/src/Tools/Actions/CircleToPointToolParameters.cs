@@ -1,8 +1,6 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Primitives;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Editors.Events.Commands;
 using Quaneren.Presentation.Core.Inputs;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions

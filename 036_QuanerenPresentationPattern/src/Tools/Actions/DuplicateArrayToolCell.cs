@@ -1,7 +1,5 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Layouts.Arrays;
 using Quaneren.Presentation.Core.Inputs;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions

@@ -1,29 +1,12 @@
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
 
-using Quaneren.Core.Diagnostics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Core.Plotting.Shapes;
-using Quaneren.Presentation.Core.Plotting.Shapes.Data;
 using Quaneren.Core;
 using Quaneren.Core.IO;
-using ComputerIntegratedProduction.StandardElements;
-using Quaneren.Core.Extensions;
-using Quaneren.Core.Plotting.ShapeFamilies;
-using Quaneren.Presentation.Core.Managers;
-using Quaneren.Presentation.Core.Plotting;
-using Quaneren.Core.Plotting.Shapes.Path;
-using Quaneren.Core.Plotting.Changes;
-using Quaneren.Presentation.Core.Dialogs;
-using Quaneren.Presentation.Pattern.Plotting;
-using Quaneren.Presentation.Core.Plotting.Shapes;
-using Quaneren.Presentation.Pattern.Presentation.Drawing;
-using Quaneren.Core.Plotting.ShapeFamilies.Lines;
 using Quaneren.Presentation.Pattern.Tools;
-using Quaneren.Presentation.Pattern.Managers.Selecting;
-using Quaneren.Presentation.Pattern.Plotting.Changes;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
 {

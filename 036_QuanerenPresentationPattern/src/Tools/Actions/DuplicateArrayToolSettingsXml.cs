@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Versioning;
 
 // ReSharper disable InconsistentNaming
 // ReSharper disable UnusedMember.Global

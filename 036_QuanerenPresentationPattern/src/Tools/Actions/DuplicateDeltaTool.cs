@@ -9,8 +9,6 @@ using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using System;
 using System.Collections.Generic;
-using Quaneren.Presentation.Core.History;
-using Quaneren.Presentation.Core.Interactions;
 using System.Linq;
 using System.Reflection;
 

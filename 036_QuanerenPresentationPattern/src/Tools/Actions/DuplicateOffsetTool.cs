@@ -8,12 +8,9 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Graphs;
-using Quaneren.Core.Primitives;
-using Quaneren.Core.Serialization.Xml;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Helpers.Achievements;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -21,13 +18,10 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Status.Base.Properties;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Xml;
 using QuanerenResources = Quaneren.Presentation.Core.Properties.Resources;
 using PatternResources = Quaneren.Presentation.Pattern.Properties.Resources;
-using EntityLists = Quaneren.Presentation.Core.Editors.Lists.EntityLists;
 using System.Reflection;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
@@ -416,7 +410,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 yield break;
             }
 
-            var entityGroup = new EntityCollection(localEntities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.SameDirection, CycleGroups.AllCycles);
+            var entityGroup = new EntityCollection(localEntities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.None, CycleGroups.All);
 
             // Without a perimeter of two or more entities, each entity is offset independently.
             if (entityGroup.Perimeter.Count < 2)

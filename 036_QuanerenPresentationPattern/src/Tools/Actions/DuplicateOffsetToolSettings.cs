@@ -7,7 +7,6 @@ using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core;
 using Convert = Quaneren.Core.Serialization.AtomicConvert;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Presentation.Pattern.Entities;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
 {

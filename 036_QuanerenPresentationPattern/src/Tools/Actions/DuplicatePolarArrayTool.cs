@@ -1,7 +1,6 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.Rendering;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

@@ -1,11 +1,9 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Compositions;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Graphs;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.ViewModel.Tools;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.Properties;

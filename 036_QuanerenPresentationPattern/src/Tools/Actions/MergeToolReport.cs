@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Pattern.Entities;
 using Resources = Quaneren.Presentation.Pattern.Properties.Resources;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions

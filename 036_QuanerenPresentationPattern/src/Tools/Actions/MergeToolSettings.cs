@@ -1,9 +1,7 @@
 using Quaneren.Core;
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Pattern.Xml;
 using QuanerenResources = Quaneren.Presentation.Core.Properties.Resources;
 using PatternResources = Quaneren.Presentation.Pattern.Properties.Resources;
-using EntityLists = Quaneren.Presentation.Core.Editors.Lists.EntityLists;
 using System.Reflection;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions

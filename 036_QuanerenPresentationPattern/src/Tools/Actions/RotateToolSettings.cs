@@ -2,7 +2,6 @@ using System;
 
 using Quaneren.Core.Geometry;
 
-using Quaneren.Presentation.Core.Tools.Actions;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
 {

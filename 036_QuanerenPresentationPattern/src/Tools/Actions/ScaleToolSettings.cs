@@ -1,6 +1,5 @@
 using System;
 
-using Quaneren.Presentation.Core.Tools.Actions;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
 {

@@ -1,5 +1,4 @@
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Utils;
 using Quaneren.Presentation.Core.UndoRedo;
 using System;
 

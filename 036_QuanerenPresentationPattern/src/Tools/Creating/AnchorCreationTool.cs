@@ -24,10 +24,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Quaneren.Presentation.Pattern.Tools.Guides;
-using Quaneren.Presentation.Core.Editors.Entities.Visuals;
-using Quaneren.Presentation.Core.Capabilities;
 using Quaneren.Presentation.Core.Converters;
-using Quaneren.Presentation.Core.Converters.Constraints;
 using Quaneren.Presentation.Core.Validation;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating

@@ -12,7 +12,6 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Elements;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Settings;
 using PatternResources = Quaneren.Presentation.Pattern.Properties.Resources;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating;

@@ -1,5 +1,4 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.EditingHelpers;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Tools.Editing;
 using Quaneren.Presentation.Pattern.Tools;

@@ -8,7 +8,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using Quaneren.Core.Entities;
     using Quaneren.Core.Geometry;
     using Quaneren.Core.Plotting;
-    using Quaneren.Core.Units;
     using Quaneren.Presentation.Core;
     using Quaneren.Presentation.Core.Editors;
     using Quaneren.Presentation.Core.Inputs;
@@ -17,17 +16,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using Quaneren.Presentation.Core.Rendering.Elements;
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using Quaneren.Presentation.Pattern.States;
-    using Quaneren.Presentation.Pattern.Tools.Profiling;
-    using Quaneren.Presentation.Pattern.ViewModel;
     using GalaSoft.MvvmLight.CommandWpf;
     using SharpDX.Direct2D1;
     using Math = System.Math;
     using Vector2 = SharpDX.Vector2;
     using System.Windows.Threading;
     using System.Windows.Input;
-    using Quaneren.Core.Collections;
-    using Quaneren.Core.Plotting.Injection;
-    using Quaneren.Presentation.Core.Rendering.Elements.Predefinition;
 
     public sealed class ArcSweepCreationTool : CreationTool
     {

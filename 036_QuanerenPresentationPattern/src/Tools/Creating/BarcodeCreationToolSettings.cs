@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.Patterning;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

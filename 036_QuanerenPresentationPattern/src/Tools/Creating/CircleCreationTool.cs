@@ -141,7 +141,7 @@ public sealed class CircleCreationTool : CreationTool, IKeyboardFocusState, IExp
         return new CircleEntity(
             GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer,
             new List<Layer>().AsReadOnly(),
-            new Circle2d(center, radius, CircularDirection.Unspecified),
+            new Circle2d(center, radius, CircularDirection.Counterclockwise),
             null,
             new DynamicEntityCollection().AsReadOnly());
     }

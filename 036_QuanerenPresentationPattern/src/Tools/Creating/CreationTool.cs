@@ -5,7 +5,6 @@ using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -19,7 +18,6 @@ using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.Snapping;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Visuals;
-using Quaneren.Presentation.Pattern.Vm;
 
 using System;
 using System.Collections.Generic;

@@ -17,7 +17,6 @@ using Quaneren.Presentation.Pattern.Tools.Guides;
 using GalaSoft.MvvmLight.CommandWpf;
 using DistanceUnits = Quaneren.Core.Entities.Notches.DistanceUnits;
 using SharpDX;
-using Quaneren.Presentation.Core.Units;
 using System.Reflection;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Converters;

@@ -4,7 +4,6 @@ using System.Reflection;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Units;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {
@@ -149,7 +148,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             new AtomicVersion<string>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.DistanceFromStart, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs<string>)
             );
         public static readonly DistanceUnits DistanceFromStartUnitsDefault;
-        public static readonly AtomicElement<DistanceUnits> DistanceFromStartUnitsElement = new AtomicElement<DistanceUnits>("_distanceFromStartUnits", DistanceFromStartUnitsDefault = DistanceUnits.Inches,
+        public static readonly AtomicElement<DistanceUnits> DistanceFromStartUnitsElement = new AtomicElement<DistanceUnits>("_distanceFromStartUnits", DistanceFromStartUnitsDefault = DistanceUnits.Native,
             new AtomicVersion<DistanceUnits>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.DistanceFromStartUnits, AtomicReader.ReadAsEnum<DistanceUnits>, AtomicBuilder.BuildAsIs<DistanceUnits>)
             );
         public static readonly string DistanceFromEndDefault;
@@ -157,7 +156,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             new AtomicVersion<string>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.DistanceFromEnd, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs<string>)
             );
         public static readonly DistanceUnits DistanceFromEndUnitsDefault;
-        public static readonly AtomicElement<DistanceUnits> DistanceFromEndUnitsElement = new AtomicElement<DistanceUnits>("_distanceFromEndUnits", DistanceFromEndUnitsDefault = DistanceUnits.Inches,
+        public static readonly AtomicElement<DistanceUnits> DistanceFromEndUnitsElement = new AtomicElement<DistanceUnits>("_distanceFromEndUnits", DistanceFromEndUnitsDefault = DistanceUnits.Native,
             new AtomicVersion<DistanceUnits>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.DistanceFromEndUnits, AtomicReader.ReadAsEnum<DistanceUnits>, AtomicBuilder.BuildAsIs<DistanceUnits>)
             );
         public static readonly int CountDefault;
@@ -184,7 +183,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             new AtomicVersion<string>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.Position, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs<string>)
             );
         public static readonly DistanceUnits PositionUnitsDefault;
-        public static readonly AtomicElement<DistanceUnits> PositionUnitsElement = new AtomicElement<DistanceUnits>("_positionUnits", PositionUnitsDefault = DistanceUnits.Inches,
+        public static readonly AtomicElement<DistanceUnits> PositionUnitsElement = new AtomicElement<DistanceUnits>("_positionUnits", PositionUnitsDefault = DistanceUnits.Native,
             new AtomicVersion<DistanceUnits>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.PositionUnits, AtomicReader.ReadAsEnum<DistanceUnits>, AtomicBuilder.BuildAsIs<DistanceUnits>)
             );
         public static readonly string EveryDefault;
@@ -192,7 +191,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             new AtomicVersion<string>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.Every, AtomicReader.ReadAsString, AtomicBuilder.BuildAsIs<string>)
             );
         public static readonly DistanceUnits EveryUnitsDefault;
-        public static readonly AtomicElement<DistanceUnits> EveryUnitsElement = new AtomicElement<DistanceUnits>("_everyUnits", EveryUnitsDefault = DistanceUnits.Inches,
+        public static readonly AtomicElement<DistanceUnits> EveryUnitsElement = new AtomicElement<DistanceUnits>("_everyUnits", EveryUnitsDefault = DistanceUnits.Native,
             new AtomicVersion<DistanceUnits>(1, EvenlySpacedNotchCreationToolSettingsXml.Constants.V0001.EveryUnits, AtomicReader.ReadAsEnum<DistanceUnits>, AtomicBuilder.BuildAsIs<DistanceUnits>)
             );
 

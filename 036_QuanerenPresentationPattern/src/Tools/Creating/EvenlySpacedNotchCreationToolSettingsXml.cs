@@ -1,5 +1,4 @@
 using Quaneren.Core.Serialization;
-using Quaneren.Core.UnitConversion;
 using System.Collections.Generic;
 using System.Xml.Linq;
 

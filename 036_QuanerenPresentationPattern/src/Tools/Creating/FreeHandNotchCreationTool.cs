@@ -3,31 +3,17 @@ using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Colors;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Geometry;
-using Quaneren.Presentation.Core.Glyphs;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Commands;
-using Quaneren.Presentation.Core.Inputs.Joystick;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Core.Inputs.ToggleButtons;
-using Quaneren.Presentation.Core.Interactions;
-using Quaneren.Presentation.Core.Model;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
-using Quaneren.Presentation.Core.ViewModel;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Dialogs;
-using Quaneren.Presentation.Pattern.Helpers;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Resources;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Tools.SelectorHelpers;
 using SharpDX;
 using System;
 using System.Collections;
@@ -123,7 +109,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 // Converts between absolute length and percent of the element length, e.g. 25 on
                 // an element of 200 is 12.5 percent, and 12.5 percent of 200 is back to 25.
-                var distance = Notch.Position.DistanceUnits != DistanceUnits.Unitless ? Notch.Position.Distance / _elementLength * 100 : Notch.Position.Distance / 100 * _elementLength;
+                var distance = Notch.Position.DistanceUnits != DistanceUnits.Percentage ? Notch.Position.Distance / _elementLength * 100 : Notch.Position.Distance / 100 * _elementLength;
                 Notch = Notch.WithPosition(Notch.Position.WithDistanceUnits(SelectedDistanceUnits).WithDistance(distance));
                 RebuildVisualPreview();
             }

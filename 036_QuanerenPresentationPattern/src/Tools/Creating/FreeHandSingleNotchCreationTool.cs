@@ -3,33 +3,17 @@ using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Colors;
-using Quaneren.Presentation.Core.Controls.Value;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Geometry;
-using Quaneren.Presentation.Core.Glyphs;
-using Quaneren.Presentation.Core.Helpers;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Joystick;
-using Quaneren.Presentation.Core.Inputs.ToggleButtons;
-using Quaneren.Presentation.Core.Inputs.Commands;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Core.Interactions;
-using Quaneren.Presentation.Core.Model;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
-using Quaneren.Presentation.Core.ViewModel;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Dialogs;
-using Quaneren.Presentation.Pattern.Helpers;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Resources;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Guides;
-using Quaneren.Presentation.Pattern.Tools.SelectorHelpers;
 using SharpDX;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
@@ -317,7 +301,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public string DistanceUnitsToolTip
         {
             // Unitless distances are shown as percentages, hence the percent tool tip.
-            get => SelectedDistanceUnits == DistanceUnits.Unitless ? Quaneren.Presentation.Core.Properties.Resources.Percent : ((IPresentationUnitSettings)SettingsSource).LengthUnitsToolTip;
+            get => SelectedDistanceUnits == DistanceUnits.Percentage ? Quaneren.Presentation.Core.Properties.Resources.Percent : ((IPresentationUnitSettings)SettingsSource).LengthUnitsToolTip;
         }
 
         /// <inheritdoc/>

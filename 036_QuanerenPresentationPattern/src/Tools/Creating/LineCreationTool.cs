@@ -9,7 +9,6 @@ using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Editors.Tools;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Quaneren.Presentation.Pattern.Tools.Common.Behaviors;
-using Quaneren.Presentation.Pattern.Tools.Mapping.Attributes;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

@@ -5,8 +5,6 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Pattern.Helpers;
-using Quaneren.Presentation.Pattern.Mutations;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using System;

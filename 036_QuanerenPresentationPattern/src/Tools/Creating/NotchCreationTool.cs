@@ -21,7 +21,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Actions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
 using Quaneren.Presentation.Pattern.Elements.Shared;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
@@ -160,13 +159,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             string distanceText;
             switch (notch.Position.DistanceUnits)
             {
-                case DistanceUnits.Length:
+                case DistanceUnits.Native:
                     distanceText = string.Concat(text, ' ', unitSettings.LengthUnitsLabel);
                     break;
-                case DistanceUnits.Ratio:
+                case DistanceUnits.Fractional:
                     distanceText = text;
                     break;
-                case DistanceUnits.Percent:
+                case DistanceUnits.Percentage:
                     distanceText = string.Concat(text, ' ', Resources.PercentSymbol);
                     break;
                 default: throw new ArgumentOutOfRangeException();
@@ -188,15 +187,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // Percent is computed here from an absolute distance and the bundle length rather than
             // taken from the stored position. Example: distance 5 on length 20 shows 25 %. A
             // length of zero yields a non-finite value.
-            var text = (notch.Position.DistanceUnits == DistanceUnits.Percent ? (distance / length) * 100 : distance).FormatBasedOnDistanceUnits(notch.Position.DistanceUnits);
+            var text = (notch.Position.DistanceUnits == DistanceUnits.Percentage ? (distance / length) * 100 : distance).FormatBasedOnDistanceUnits(notch.Position.DistanceUnits);
 
             switch (notch.Position.DistanceUnits)
             {
-                case DistanceUnits.Length:
+                case DistanceUnits.Native:
                     return string.Concat(text, ' ', unitSettings.LengthUnitsLabel);
-                case DistanceUnits.Ratio:
+                case DistanceUnits.Fractional:
                     return text;
-                case DistanceUnits.Percent:
+                case DistanceUnits.Percentage:
                     return string.Concat(text, ' ', Resources.PercentSymbol);
                 default: throw new ArgumentOutOfRangeException();
             }
@@ -523,8 +522,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return DistanceUnits.Length;
-                yield return DistanceUnits.Percent;
+                yield return DistanceUnits.Native;
+                yield return DistanceUnits.Percentage;
             }
         }
 
@@ -553,7 +552,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         public virtual Visibility SelectedDistanceUnitsVisibility => Visibility.Visible;
 
-        public bool IsDistanceAsPercent => SelectedDistanceUnits == DistanceUnits.Percent;
+        public bool IsDistanceAsPercent => SelectedDistanceUnits == DistanceUnits.Percentage;
         #endregion
 
         #region Plotting
@@ -733,9 +732,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             Placement.Middle => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => -(elementLength / 2.0),
-                DistanceUnits.Ratio => -0.5,
-                DistanceUnits.Percent => -50.0,
+                DistanceUnits.Native => -(elementLength / 2.0),
+                DistanceUnits.Fractional => -0.5,
+                DistanceUnits.Percentage => -50.0,
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.Start or Placement.End => 0.0,
@@ -750,16 +749,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             Placement.Middle => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => (elementLength / 2.0),
-                DistanceUnits.Ratio => 0.5,
-                DistanceUnits.Percent => 50.0,
+                DistanceUnits.Native => (elementLength / 2.0),
+                DistanceUnits.Fractional => 0.5,
+                DistanceUnits.Percentage => 50.0,
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.Start or Placement.End => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => elementLength,
-                DistanceUnits.Ratio => 1.0,
-                DistanceUnits.Percent => 100.0,
+                DistanceUnits.Native => elementLength,
+                DistanceUnits.Fractional => 1.0,
+                DistanceUnits.Percentage => 100.0,
                 _ => throw new ArgumentOutOfRangeException()
             },
             _ => throw new ArgumentOutOfRangeException()
@@ -776,16 +775,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             Placement.Start => notch.Position.Distance,
             Placement.Middle => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => (elementLength / 2.0) + notch.Position.Distance,
-                DistanceUnits.Ratio => 0.5 + notch.Position.Distance,
-                DistanceUnits.Percent => 50.0 + notch.Position.Distance,
+                DistanceUnits.Native => (elementLength / 2.0) + notch.Position.Distance,
+                DistanceUnits.Fractional => 0.5 + notch.Position.Distance,
+                DistanceUnits.Percentage => 50.0 + notch.Position.Distance,
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.End => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => elementLength - notch.Position.Distance,
-                DistanceUnits.Ratio => 1.0 - notch.Position.Distance,
-                DistanceUnits.Percent => 100.0 - notch.Position.Distance,
+                DistanceUnits.Native => elementLength - notch.Position.Distance,
+                DistanceUnits.Fractional => 1.0 - notch.Position.Distance,
+                DistanceUnits.Percentage => 100.0 - notch.Position.Distance,
                 _ => throw new ArgumentOutOfRangeException()
             },
             _ => throw new ArgumentOutOfRangeException(nameof(Placement))
@@ -799,17 +798,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             Placement.Start => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => notch.Position.Distance - (elementLength / 2.0),
-                DistanceUnits.Ratio => notch.Position.Distance - 0.5,
-                DistanceUnits.Percent => notch.Position.Distance - 50.0,
+                DistanceUnits.Native => notch.Position.Distance - (elementLength / 2.0),
+                DistanceUnits.Fractional => notch.Position.Distance - 0.5,
+                DistanceUnits.Percentage => notch.Position.Distance - 50.0,
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.Middle => notch.Position.Distance,
             Placement.End => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => (elementLength / 2.0) - notch.Position.Distance,
-                DistanceUnits.Ratio => 0.5 - notch.Position.Distance,
-                DistanceUnits.Percent => 50.0 - notch.Position.Distance,
+                DistanceUnits.Native => (elementLength / 2.0) - notch.Position.Distance,
+                DistanceUnits.Fractional => 0.5 - notch.Position.Distance,
+                DistanceUnits.Percentage => 50.0 - notch.Position.Distance,
                 _ => throw new ArgumentOutOfRangeException()
             },
             _ => throw new ArgumentOutOfRangeException(nameof(Placement))
@@ -824,16 +823,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             Placement.Start => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => elementLength - notch.Position.Distance,
-                DistanceUnits.Ratio => 1.0 - notch.Position.Distance,
-                DistanceUnits.Percent => 100.0 - notch.Position.Distance,
+                DistanceUnits.Native => elementLength - notch.Position.Distance,
+                DistanceUnits.Fractional => 1.0 - notch.Position.Distance,
+                DistanceUnits.Percentage => 100.0 - notch.Position.Distance,
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.Middle => notch.Position.DistanceUnits switch
             {
-                DistanceUnits.Length => elementLength - ((elementLength / 2.0) + notch.Position.Distance),
-                DistanceUnits.Ratio => 1.0 - (0.5 + notch.Position.Distance),
-                DistanceUnits.Percent => 100.0 - (50.0 + notch.Position.Distance),
+                DistanceUnits.Native => elementLength - ((elementLength / 2.0) + notch.Position.Distance),
+                DistanceUnits.Fractional => 1.0 - (0.5 + notch.Position.Distance),
+                DistanceUnits.Percentage => 100.0 - (50.0 + notch.Position.Distance),
                 _ => throw new ArgumentOutOfRangeException()
             },
             Placement.End => notch.Position.Distance,

@@ -97,8 +97,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static Notch NotchDefault => new Notch
         (
-            new Quaneren.Core.Layer(), Style.Regular, new PositiveDouble(0.25),
-            new NonnegativeDouble(0.25), new Position(0, Placement.Anywhere, DistanceUnits.Distance, Side.Left)
+            new Quaneren.Core.Layer(), Style.V, new PositiveDouble(0.25),
+            new NonnegativeDouble(0.25), new Position(0, Placement.Anywhere, DistanceUnits.Native, Side.Left)
         );
 
         public Notch Notch
@@ -116,10 +116,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public ReadOnlyCollection<NotchStyleItem> NotchStyleItems => _notchStyleItems ?? (_notchStyleItems =
             new List<NotchStyleItem>
             {
-                new NotchStyleItem(Style.Regular),
-                new NotchStyleItem(Style.Split),
-                new NotchStyleItem(Style.VeeInternal),
-                new NotchStyleItem(Style.VeeExternal)
+                new NotchStyleItem(Style.V),
+                new NotchStyleItem(Style.Slit),
+                new NotchStyleItem(Style.V),
+                new NotchStyleItem(Style.V)
             }.AsReadOnly());
 
         public NotchStyleItem SelectedNotchStyleItem
@@ -176,7 +176,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         item.IsEnabled = true;
                         break;
                     case Side.Right:
-                        item.IsEnabled = Notch.Style != Style.VeeInternal && Notch.Style != Style.Split;
+                        item.IsEnabled = Notch.Style != Style.V && Notch.Style != Style.Slit;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -208,16 +208,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             }
         }
 
-        public bool IsLocationAsDistance => Notch.Position.DistanceUnits == DistanceUnits.Distance;
+        public bool IsLocationAsDistance => Notch.Position.DistanceUnits == DistanceUnits.Native;
 
-        public bool IsLocationAsPercentage => Notch.Position.DistanceUnits == DistanceUnits.Percent;
+        public bool IsLocationAsPercentage => Notch.Position.DistanceUnits == DistanceUnits.Percentage;
 
         public IEnumerable<DistanceUnits> DistanceUnitsCollection
         {
             get
             {
-                yield return DistanceUnits.Distance;
-                yield return DistanceUnits.Percent;
+                yield return DistanceUnits.Native;
+                yield return DistanceUnits.Percentage;
             }
         }
 
@@ -237,7 +237,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             }
         }
 
-        public static ToolReference SelectedToolReferenceDefault => new ToolReference(ProcessType.NotchAddition, 0);        
+        public static ToolReference SelectedToolReferenceDefault => new ToolReference(ProcessType.Notch, 0);        
 
         /// <summary>
         /// No change notification is raised, so bindings will not see a new reference.

@@ -17,8 +17,6 @@ using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
-using Quaneren.Presentation.Core.Plotting;
-using Quaneren.Presentation.Core.Settings;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Editing;
 

@@ -1,6 +1,5 @@
 namespace Quaneren.Presentation.Pattern.Tools.Creating {
 	using Core;
-	using Core.Serialization.Presentation.Pattern;
 	using System;
 	using System.Reflection;
 	using System.Runtime.CompilerServices;

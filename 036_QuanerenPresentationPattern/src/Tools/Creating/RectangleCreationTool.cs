@@ -23,7 +23,6 @@ using Quaneren.Presentation.Pattern.Elements.Rectangle;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Core.Services;
 using IEditor = Quaneren.Presentation.Core.IPatternEditor;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Editors;

@@ -7,15 +7,12 @@ using System.Windows.Input;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.State;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.DialogViewModel;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
@@ -230,7 +227,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             get 
             {
                 // If we are dealing with percentages, then use the appropriate tool tip
-                if(SelectedDistanceUnits != DistanceUnits.Length)
+                if(SelectedDistanceUnits != DistanceUnits.Native)
                     return Core.Properties.Resources.Percent;
 
                 // Otherwise, if it's any other kind of measurement unit, usr the generic, base-length-unit-based tool tip (mm, cm, in, ft etc)

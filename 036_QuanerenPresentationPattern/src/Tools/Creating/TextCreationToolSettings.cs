@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Quaneren.Core;
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.Patterning;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

@@ -4,8 +4,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Events;
-using Quaneren.Presentation.Core.Events.Args;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
@@ -13,7 +11,6 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Debugging;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -25,7 +22,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Collections.Generic;
 using System.Drawing;
-using Quaneren.Presentation.Pattern.Actions.Utilities;
 using Quaneren.Presentation.Pattern.Properties;
 using System.Reflection;
 using GalaSoft.MvvmLight;
@@ -534,8 +530,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return false;
             }
 
-            var circle1 = new Circle2d(Points[0], DistanceFromStart, CircularDirection.CounterClockwise);
-            var circle2 = new Circle2d(Points[1], DistanceFromEnd, CircularDirection.CounterClockwise);
+            var circle1 = new Circle2d(Points[0], DistanceFromStart, CircularDirection.Counterclockwise);
+            var circle2 = new Circle2d(Points[1], DistanceFromEnd, CircularDirection.Counterclockwise);
 
             var tvals = circle1.GetIntersectionTvals(circle2);
 
@@ -804,8 +800,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return null;
             }
 
-            var circle1 = new Circle2d(Points[0], _distanceFromStart, CircularDirection.CounterClockwise);
-            var circle2 = new Circle2d(Points[1], _distanceFromEnd, CircularDirection.CounterClockwise);
+            var circle1 = new Circle2d(Points[0], _distanceFromStart, CircularDirection.Counterclockwise);
+            var circle2 = new Circle2d(Points[1], _distanceFromEnd, CircularDirection.Counterclockwise);
 
             var tvals = circle1.GetIntersectionTvals(circle2);
 

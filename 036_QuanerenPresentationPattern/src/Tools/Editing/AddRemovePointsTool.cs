@@ -1258,7 +1258,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 		{
 			var entitiesToCombine = new EntityCollection(geometryPoints.Select(p => p.ParentVisual.Entity));
 
-			var combinatioResults = entitiesToCombine.GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.None, CycleGroups.Open);
+			var combinatioResults = entitiesToCombine.GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.None, CycleGroups.Continuous);
 			// Two touching endpoints form one open path, so only the first path result is
 			// combined.
 			var resultingEntities = combinatioResults.PathsResult.First().ToArray();

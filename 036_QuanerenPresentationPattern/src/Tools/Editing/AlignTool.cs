@@ -16,11 +16,9 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Extensions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
-using Quaneren.Presentation.Pattern.Visuals.Visitors;
 
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {

@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       // An invalid split, for example a cut at an end within tolerance, yields null so no entity
       // is generated.
       var splitResult = sourceEntity.Split(new[] { tval }, tolerance: 0.001);
-      if (splitResult.Type == EntitySplitResult.SplitType.Invalid)
+      if (splitResult.Type == EntitySplitResult.SplitType.None)
       {
         return null;
       }

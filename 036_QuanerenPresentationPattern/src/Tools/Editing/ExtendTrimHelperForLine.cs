@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       // tolerance.
       var fraction = sourceEntity.FractionOf(visual.Point);
       var splitResult = sourceEntity.Split(new[] { fraction }, tolerance: 0.001);
-      if (splitResult.Type == EntitySplitResult.SplitType.Invalid)
+      if (splitResult.Type == EntitySplitResult.SplitType.None)
       {
         return null;
       }

@@ -63,7 +63,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       // Split applies.
       var splitResult = sourceEntity.Split(new[] { fraction });
 
-      if (splitResult.Type == EntitySplitResult.SplitType.Invalid)
+      if (splitResult.Type == EntitySplitResult.SplitType.None)
       {
         return null;
       }

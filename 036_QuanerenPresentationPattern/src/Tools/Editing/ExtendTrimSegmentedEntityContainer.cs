@@ -5,7 +5,6 @@ using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Pattern.Shapes.Pattern;
 
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {

@@ -387,11 +387,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 switch (code)
                 {
                     // Parallel lines or irrelevant intersection
-                    case IntersectionCode.Collinear:
-                    case IntersectionCode.NoIntersection:
-                    case IntersectionCode.SegmentParallel:
+                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.NotOnAorB:
+                    case IntersectionCode.InputWasParallel:
                         continue;
-                    case IntersectionCode.MissesSecondSegment: // Point lies outside actual distance between source entity and destination
+                    case IntersectionCode.OnA: // Point lies outside actual distance between source entity and destination
                         // A point that misses only the destination segment can be reached by
                         // prolonging the destination. This is allowed only on its first or last
                         // segment, because an inner segment has no free end to continue as a ray.
@@ -410,7 +410,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         }
 
                         break;
-                    case IntersectionCode.SegmentIntersection:
+                    case IntersectionCode.OnAandB:
                         // A spline that hits a circle's perimeter, within 0.001 of the radius, is
                         // not offered for trimming. The flattened spline can produce intersections
                         // that do not match the single previewed point.
@@ -431,7 +431,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     // MissesFirstSegment means the point lies beyond the source segment, so the
                     // source must grow to reach it. Poly, spline and Bezier sources offer this
                     // only when direction inverting is allowed.
-                    case IntersectionCode.MissesFirstSegment when parameters.IsExtendingAllowed && !(!parameters.IsDirectionInvertingAllowed && GetIsMultiPointEntity(entity)):
+                    case IntersectionCode.OnB when parameters.IsExtendingAllowed && !(!parameters.IsDirectionInvertingAllowed && GetIsMultiPointEntity(entity)):
                         yield return new ExtendTrimIntersectionPointVisual(
                             ExtendTrimToolBehavior.Extend,
                             entity,
@@ -445,7 +445,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     // ExtendedSegment means both segments would need prolonging. Both ray and
                     // end-segment rules apply, and the curve tangent checks below can still drop
                     // the point.
-                    case IntersectionCode.ExtendedSegment when parameters.IsExtendingToRayAllowed && CanEntityBeUsedAsRay(entityToSegments.Key) && (i == 0 || i == entityToSegments.Value.Count - 1):
+                    case IntersectionCode.NotOnAorB when parameters.IsExtendingToRayAllowed && CanEntityBeUsedAsRay(entityToSegments.Key) && (i == 0 || i == entityToSegments.Value.Count - 1):
                         {
                             // Do not allow direction inverting on curves if this is disabled
                             if (!parameters.IsDirectionInvertingAllowed)
@@ -540,7 +540,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         ExtendTrimToolBehavior.Trim,
                         sourceEntity,
                         destinationEntity,
-                        IntersectionCode.SegmentIntersection,
+                        IntersectionCode.OnAandB,
                         point,
                         GetPointRenderDescriptions(parameters, point));
                 }
@@ -573,7 +573,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         ExtendTrimToolBehavior.Trim,
                         sourceEntity,
                         destinationEntity,
-                        IntersectionCode.SegmentIntersection,
+                        IntersectionCode.OnAandB,
                         point,
                         GetNonInteractivePointRenderDescriptions(parameters, point),
                         false);
@@ -605,7 +605,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     ExtendTrimToolBehavior.Trim,
                     sourceEntity,
                     destinationEntity,
-                    IntersectionCode.MissesSecondSegment,
+                    IntersectionCode.OnA,
                     point,
                     GetNonInteractivePointRenderDescriptions(parameters, point),
                     false);
@@ -634,7 +634,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     ExtendTrimToolBehavior.Trim,
                     sourceEntity,
                     destinationEntity,
-                    IntersectionCode.MissesSecondSegment,
+                    IntersectionCode.OnA,
                     point,
                     GetNonInteractivePointRenderDescriptions(parameters, point),
                     false);
@@ -663,7 +663,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     ExtendTrimToolBehavior.Trim,
                     sourceEntity,
                     destinationEntity,
-                    IntersectionCode.MissesSecondSegment,
+                    IntersectionCode.OnA,
                     point,
                     GetNonInteractivePointRenderDescriptions(parameters, point),
                     false);
@@ -692,7 +692,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     ExtendTrimToolBehavior.Trim,
                     sourceEntity,
                     destinationEntity,
-                    IntersectionCode.MissesSecondSegment,
+                    IntersectionCode.OnA,
                     point,
                     GetNonInteractivePointRenderDescriptions(parameters, point),
                     false);
@@ -897,7 +897,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         // Get intersection
                         var point = default(Point2d);
                         var code = entitySegment.Intersection(destinationSegment, ref point);
-                        if (code != IntersectionCode.MissesSecondSegment)
+                        if (code != IntersectionCode.OnA)
                         {
                             continue;
                         }

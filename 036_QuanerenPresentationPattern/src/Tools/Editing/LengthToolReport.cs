@@ -16,7 +16,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             // A percentage length is labelled "(%)" whatever label is passed; otherwise the given
             // unit label is used.
-            var message = $"Length: {length} {(lengthUnits == DistanceUnits.Percent ? "(%)" : lengthUnitsLabel)}\n" +
+            var message = $"Length: {length} {(lengthUnits == DistanceUnits.Percentage ? "(%)" : lengthUnitsLabel)}\n" +
                           $"Staying Connected: {isStayingConnected}";
 
             Details = EntityReportHelpers.BuildEntityIdentificationList(message, entities.Keys, entities.Values);

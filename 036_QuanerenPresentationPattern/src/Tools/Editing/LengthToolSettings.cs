@@ -2,7 +2,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
     using Quaneren.Core.Entities.Notches;
     using Quaneren.Core.Serialization;
-    using Quaneren.Presentation.Core.Units;
     using System.Reflection;
     using Constants = LengthToolSettingsXml.Constants;
 
@@ -27,7 +26,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
               /*valueConverterMethod */ AtomicReader.ReadAsString,
               /*objectConverterMethod*/ AtomicBuilder.BuildAsIs));
 
-        public static readonly DistanceUnits LengthUnitsDefault = DistanceUnits.inch;
+        public static readonly DistanceUnits LengthUnitsDefault = DistanceUnits.Native;
         /// <summary>
         /// The units are saved by enum name. Renaming a DistanceUnits member changes how saved
         /// settings read back.

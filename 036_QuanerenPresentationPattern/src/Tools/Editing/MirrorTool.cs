@@ -11,7 +11,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Rendering.Visuals;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;

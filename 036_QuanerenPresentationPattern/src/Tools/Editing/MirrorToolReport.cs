@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Core.CommonUtilities;
 
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {

@@ -2,7 +2,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
     #region Using Directives
     using Quaneren.Core;
-    using Quaneren.Core.ComputedGeometry;
     using Quaneren.Core.Serialization;
     using Quaneren.Presentation.Core.Tools;
 

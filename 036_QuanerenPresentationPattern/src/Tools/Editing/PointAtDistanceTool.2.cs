@@ -23,7 +23,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using SharpDX;

@@ -1,15 +1,12 @@
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
     #region Using Directives
-    using Quaneren.Core.ComputedGeometry;
     using Quaneren.Core.Entities.Notches;
-    using Quaneren.Core.Helpers;
     using Quaneren.Core.Plotting;
     using Quaneren.Core.Serialization;
     using Quaneren.Presentation.Core.Data;
     using Quaneren.Presentation.Core.ExtensionMethods;
     using Quaneren.Presentation.Core.Tools;
-    using Quaneren.Presentation.Core.Units;
 
     using GalaSoft.MvvmLight;
 
@@ -80,7 +77,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         ///     The default <see cref="DistanceUnits"/>.
         /// </summary>
         public static readonly DistanceUnits DistanceUnitsDefault =
-            DistanceUnits.Inches;
+            DistanceUnits.Native;
 
         /// <summary>
         ///     The atomic element for <see cref="DistanceUnits"/>.
@@ -358,7 +355,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 // In Inches mode the assignment is dropped without any notice, so a bound control
                 // keeps showing the value it sent until something else refreshes it.
-                if (this._distanceUnits == DistanceUnits.Inches)
+                if (this._distanceUnits == DistanceUnits.Native)
                 {
                     return;
                 }

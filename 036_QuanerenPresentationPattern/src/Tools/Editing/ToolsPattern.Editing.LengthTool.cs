@@ -1,36 +1,23 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Boxes;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Notches;
 using Quaneren.Core.Patterns;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Dialogs;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.IO;
-using Quaneren.Presentation.Core.Sketching;
-using Quaneren.Presentation.Core.Units;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Core.Views.SketchesAndRulers;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Notches;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.Properties;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
-using Quaneren.Presentation.Pattern.Views.Dialogs;
-using Quaneren.Presentation.Pattern.Views.Dialogs.Editing;
-using Quaneren.Presentation.Pattern.Views.Dialogs.Notches;
-using Quaneren.Presentation.Pattern.Views.Editors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Quaneren.Presentation.Core.Units.Dialogs;
 
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
@@ -163,7 +150,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 		public string LengthUnitsToolTip
 		{
 			// Any units other than inches are shown with the percent tooltip.
-			get { return _lengthUnits != DistanceUnits.Inches ? Core.Properties.Resources.Percent : ((IPresentationUnitSettings)SettingsSource).LengthUnitsToolTip; }
+			get { return _lengthUnits != DistanceUnits.Native ? Core.Properties.Resources.Percent : ((IPresentationUnitSettings)SettingsSource).LengthUnitsToolTip; }
 		}
 
 		/// <summary>
@@ -314,7 +301,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			//this is the new distance between the points of the selected entity we want to keep connected
 			double newRadius = (scaledEntity.End - scaledEntity.Start).Abs();
 			//scaledEntity.Start should be the center/unmanipulated point
-			var selectedEntityCircle = new Circle2d(_isExtendingEnd ?  entity.Start : entity.End, newRadius, CircularDirection.CounterClockwise);
+			var selectedEntityCircle = new Circle2d(_isExtendingEnd ?  entity.Start : entity.End, newRadius, CircularDirection.Counterclockwise);
 
 
 			//get the curves from the entities...we only deal with arcs and lines, not curves
@@ -327,7 +314,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			// The slightly larger tolerance of 0.011 decides which end of the neighbour touches
 			// the connection point; its other end becomes the pivot centre.
 			var connectedCurveCircle = new Circle2d((connectedCurve.Start.IsWithinCircle(connectionPoint, 0.011)) ? connectedCurve.End : connectedCurve.Start ,
-				connectedRadius, CircularDirection.CounterClockwise);
+				connectedRadius, CircularDirection.Counterclockwise);
 
 			//get th etangent circles hit tvals points
 			var intersectionTvals = selectedEntityCircle.GetIntersectionTvals(connectedCurveCircle, 0.001, ContinuousGeometry.IntersectionStyle.LimitedCurve1);
@@ -471,7 +458,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			// any other unit is never accepted.
 			switch (_lengthUnits)
 			{
-				case DistanceUnits.Inches:
+				case DistanceUnits.Native:
 					return (lengthScalar >= MinimumLength && lengthScalar <= MaximumLength);
 				case DistanceUnits.Percentage:
 					return (lengthScalar >= MinimumLengthPercent && lengthScalar <= MaximumLengthPercent);

@@ -12,7 +12,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Pattern.Helpers;
 using Quaneren.Presentation.Pattern.States;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing

@@ -21,7 +21,6 @@ using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Pattern.Helpers;
 using Quaneren.Presentation.Pattern.States;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing
@@ -46,7 +45,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The perimeter grouping is cached here and rebuilt after every edit; the usability
             // filter and the HasPerimeter flags read from this snapshot.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.PerimeterAndPocketCycles);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
             // Must run after the grouping is assigned, because IsEntityTypeUsable consults it to
             // decide which entities are dimmed.
             DimUnusableEntityTypes();
@@ -332,7 +331,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The grouping is rebuilt here because the edit may have changed the perimeter;
             // dimming and the displayed properties depend on the fresh result.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.PerimeterAndPocketCycles);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
             DimUnusableEntityTypes();
 
             this.RaisePropertyChanged(() => this.CurrentStartEntityType);

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Pattern.Helpers;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 {

@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -384,7 +383,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		/// IsEntityTypeUsable.
 		/// </summary>
 		private IEnumerable<ContinuousEntity> GetEntitiesForDirectionArrows() {
-			return EditingSource.EditablePattern.PerimeterType == PerimeterType.Closed
+			return EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived
 				? EntityGroupResult.AllEntities.OfType<ContinuousEntity>() // PerimeterType.Closed
 				: EntityGroupResult.AllEntities.OfType<ContinuousEntity>().Except( EntityGroupResult.Perimeter ); // PerimeterType.Open
 		}

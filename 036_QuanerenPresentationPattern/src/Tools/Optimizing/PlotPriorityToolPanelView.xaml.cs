@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Quaneren.Presentation.Core.Layers;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Manufacturing;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
@@ -17,15 +16,10 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Visuals.Primitives;
-using Quaneren.Presentation.Core.Tools.Containing;
-using Quaneren.Presentation.Core.Tools.Editing;
-using Quaneren.Presentation.Core.Tools.Selecting;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
-using Quaneren.Presentation.Pattern.Utilities;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Resources = Quaneren.Presentation.Pattern.Properties.Resources;
 
@@ -432,7 +426,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			// source, not of the curves themselves.
 			var result = Point2d.Intersection(entity1.Start, entity1.End, entity2.Start, entity2.End, ref point, 0.001);
 
-			if (result == IntersectionCode.None || result == IntersectionCode.Overlap || result == IntersectionCode.Parallel) return 0.0;
+			if (result == IntersectionCode.InputWasPoint || result == IntersectionCode.InputWasCollinear || result == IntersectionCode.InputWasParallel) return 0.0;
 
 			var a = entity1.End - point;
 			var b = entity2.Start - point;
@@ -713,7 +707,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			}
 		}
 
-		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.T_Intersection || code == IntersectionCode.X_Intersection || code == IntersectionCode.Bridged || code == IntersectionCode.Intersection;
+		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.OnAandB || code == IntersectionCode.OnAandB || code == IntersectionCode.NotOnAorB || code == IntersectionCode.OnAandB;
 
 		/// <summary>
 		/// Used when the sources do not share a corner. The cursor position decides which end of

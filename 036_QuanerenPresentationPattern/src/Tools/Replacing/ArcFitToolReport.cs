@@ -1,4 +1,3 @@
-using Quaneren.Core.Collections;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.UndoRedo;

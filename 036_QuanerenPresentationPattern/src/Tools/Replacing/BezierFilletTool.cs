@@ -265,7 +265,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       var bezierEntity = new BezierEntity(entity.Layer, entity.SecondaryLayers, bezier, entity.Seam, entity.DynamicEntities, null, -1, null, null, false);
 
       // The result is one continuous path: entity1, then the Bezier, then entity2.
-      yield return entity1.GetContinuousPathEntity(bezierEntity, entity2, Point2d.Zero, DirectionOptimization.Forward);
+      yield return entity1.GetContinuousPathEntity(bezierEntity, entity2, Point2d.Zero, DirectionOptimization.EnforceDirection);
     }
 
     /// <summary>

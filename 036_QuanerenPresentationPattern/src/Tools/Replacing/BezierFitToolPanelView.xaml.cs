@@ -1,5 +1,3 @@
-using Quaneren.Core.Collections;
-using Quaneren.Presentation.Core.Styles.Templates;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using System.Windows;
 using System.Windows.Controls;

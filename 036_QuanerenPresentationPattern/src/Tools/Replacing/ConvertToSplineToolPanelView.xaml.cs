@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Styles.Templates;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using System.Windows.Controls;
 

@@ -41,19 +41,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
         {
             if (entity1.Start.IsWithinCircle(entity2.End, 0.011))
             {
-                return new SeamCorner(entity1, entity2, entity1.Start, JoinStyle.StartEnd);
+                return new SeamCorner(entity1, entity2, entity1.Start, JoinStyle.StartToEnd);
             }
             if (entity1.End.IsWithinCircle(entity2.Start, 0.011))
             {
-                return new SeamCorner(entity1, entity2, entity1.End, JoinStyle.EndStart);
+                return new SeamCorner(entity1, entity2, entity1.End, JoinStyle.EndToStart);
             }
             if (entity1.Start.IsWithinCircle(entity2.Start, 0.011))
             {
-                return new SeamCorner(entity1, entity2, entity1.Start, JoinStyle.StartStart);
+                return new SeamCorner(entity1, entity2, entity1.Start, JoinStyle.StartToStart);
             }
             if (entity1.End.IsWithinCircle(entity2.End, 0.011))
             {
-                return new SeamCorner(entity1, entity2, entity1.End, JoinStyle.EndEnd);
+                return new SeamCorner(entity1, entity2, entity1.End, JoinStyle.EndToEnd);
             }
             return null;
         }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;

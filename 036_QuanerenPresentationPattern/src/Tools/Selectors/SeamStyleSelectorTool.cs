@@ -11,10 +11,7 @@ using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Filters;
 using Quaneren.Presentation.Core.Rendering.Parameters;
-using Quaneren.Presentation.Core.Rendering.Styling;
-using Quaneren.Presentation.Core.Styling.Effects;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
@@ -24,10 +21,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Quaneren.Presentation.Core.Extensions;
 using CoreResources = Quaneren.Presentation.Core.Properties.Resources;
 using Mouse = System.Windows.Input.Mouse;
-using Quaneren.Presentation.Pattern.ExtensionMethods;
 
 namespace Quaneren.Presentation.Pattern.Tools.Selectors
 {
@@ -101,7 +96,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return SeamStyle.Hard;
+				yield return SeamStyle.Square;
 				yield return SeamStyle.Soft;
 				yield return SeamStyle.Notched;
 			}
@@ -337,19 +332,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			var entity2 = corner.Entity2;
 			JoinStyle joinStyle = corner.JoinStyle;
 
-			if ( joinStyle == JoinStyle.Start_to_Start )
+			if ( joinStyle == JoinStyle.StartToStart )
 			{
 				return entity1.Seam.StartStyle == style && entity2.Seam.StartStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.End_to_Start )
+			else if ( joinStyle == JoinStyle.EndToStart )
 			{
 				return entity1.Seam.EndStyle == style && entity2.Seam.StartStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.Start_to_End )
+			else if ( joinStyle == JoinStyle.StartToEnd )
 			{
 				return entity1.Seam.StartStyle == style && entity2.Seam.EndStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.End_to_End )
+			else if ( joinStyle == JoinStyle.EndToEnd )
 			{
 				return entity1.Seam.EndStyle == style && entity2.Seam.EndStyle == style;
 			}

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Quaneren.Core.Entities.Context;
 using CoreResources = Quaneren.Presentation.Core.Properties.Resources;
 
 namespace Quaneren.Presentation.Pattern.Tools.Selectors

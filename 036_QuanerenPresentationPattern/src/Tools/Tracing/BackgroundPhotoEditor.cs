@@ -54,7 +54,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
                                                                };
 
         private static readonly string ImportImageFileFilters =
-            FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.Bottom, false,
+            FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.Last, false,
                                                   extensionsByFilterName: new Dictionary<string, string[]>
                                                                           {
                                                                               {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 
 namespace Quaneren.Presentation.Pattern.Tools.Tracing

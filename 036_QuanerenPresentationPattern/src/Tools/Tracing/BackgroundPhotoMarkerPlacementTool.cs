@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Extensions;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;

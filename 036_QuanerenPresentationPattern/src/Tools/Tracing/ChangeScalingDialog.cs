@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Quaneren.Core;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Pattern.Tools.Tracing;
 
 namespace Quaneren.Presentation.Pattern.Tools.Tracing

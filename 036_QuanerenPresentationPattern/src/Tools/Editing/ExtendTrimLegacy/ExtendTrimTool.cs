@@ -20,8 +20,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Actions.EditorActions;
-using Quaneren.Presentation.Pattern.Entities;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
@@ -335,7 +333,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             {
                 // Make sure an intersection occurrs
                 var intersectionCode = destinationSegment.Intersection(sourceEntity.Geometry, ref intersectionPoint);
-                if (intersectionCode == IntersectionCode.Empty || intersectionCode == IntersectionCode.None || intersectionCode == IntersectionCode.Error)
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
                 {
                     continue;
                 }
@@ -351,19 +349,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.Overlapping:
+                    case IntersectionCode.InputWasCollinear:
 
                         results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
 
                         break;
 
-                    case IntersectionCode.Intersecting:
+                    case IntersectionCode.OnAandB:
 
                         results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Trim, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
 
                         break;
 
-                    case IntersectionCode.ParallelCollinear:
+                    case IntersectionCode.InputWasCollinear:
 
                         // This is a special case used by connected parallel lines.
                         // We need to carefully see which side is affected
@@ -389,7 +387,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                         break;
 
-                    case IntersectionCode.Coincident:
+                    case IntersectionCode.InputWasCollinear:
 
                         if (!isJunctionsEnabled)
                         {
@@ -427,7 +425,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             // before false when descending. Among those, the hit nearest the cursor wins, and a
             // non-junction beats a junction at equal distance since false sorts before true. An
             // empty list gives null.
-            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.Overlapping || r.IntersectionCode == IntersectionCode.ParallelCollinear)
+            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
                 .ThenBy(r => r.IntersectionDistance)
                 .ThenBy(r => r.IsJunction)
                 .FirstOrDefault();
@@ -475,7 +473,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             var results = sourceEntity.Geometry.Segments.SelectMany(destinationPoly.Intersect, (segment, intersectionPoint) => new {segment, intersectionPoint}).Select(a => new {a.segment, a.intersectionPoint, intersectionDistance = a.intersectionPoint.DistanceTo(trackedCanvasPoint)})
                 .Select(a =>
                 {
-                    return new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Trim, sourceEntity, sourceSideOverride ?? sourceSide, destinationEntity, IntersectionCode.ParallelCollinear, a.intersectionPoint, a.intersectionDistance);
+                    return new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Trim, sourceEntity, sourceSideOverride ?? sourceSide, destinationEntity, IntersectionCode.InputWasCollinear, a.intersectionPoint, a.intersectionDistance);
                 })
                 .ToList();
 
@@ -492,7 +490,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 // Only the end segment on the chosen side is tested against each destination
                 // segment for Extend and junction hits.
                 var intersectionCode = s.Intersection(geometry, ref intersectionPoint);
-                if (intersectionCode == IntersectionCode.Empty || intersectionCode == IntersectionCode.None || intersectionCode == IntersectionCode.Error)
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
                 {
                     return;
                 }
@@ -501,13 +499,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.Overlapping:
+                    case IntersectionCode.InputWasCollinear:
 
                         collection.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
 
                         break;
 
-                    case IntersectionCode.Coincident:
+                    case IntersectionCode.InputWasCollinear:
 
                         // IndexOf searches the whole segment list for each hit, so the cost grows
                         // with the segment count of the destination poly.
@@ -529,7 +527,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             });
 
             return results.Concat(collection)
-                .OrderByDescending(r => r.IntersectionCode == IntersectionCode.Overlapping || r.IntersectionCode == IntersectionCode.ParallelCollinear)
+                .OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
                 .ThenBy(r => r.IntersectionDistance)
                 .ThenBy(r => r.IsJunction)
                 .FirstOrDefault();
@@ -574,7 +572,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 // skipped for that segment.
                 var intersectionCode = sourceEntity.Curve.GetIntersectionPoint(destinationSegment, 0.001, ref curveIntersectionPoint);
 
-                if (intersectionCode == IntersectionCode.ParallelCollinear)
+                if (intersectionCode == IntersectionCode.InputWasCollinear)
                 {
                     var curveIntersectionDistance = curveIntersectionPoint.DistanceTo(trackedCanvasPoint);
                     results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Trim, sourceEntity, sourceSideOverride ?? sourceSide, destinationEntity, intersectionCode, curveIntersectionPoint, curveIntersectionDistance));
@@ -587,7 +585,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 intersectionCode = destinationSegment.Intersection(line, ref intersectionPoint);
 
                 // Make sure an intersection occurrs
-                if (intersectionCode == IntersectionCode.Empty || intersectionCode == IntersectionCode.None || intersectionCode == IntersectionCode.Error)
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
                 {
                     continue;
                 }
@@ -596,12 +594,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.Overlapping:
+                    case IntersectionCode.InputWasCollinear:
 
                         results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
                         break;
 
-                    case IntersectionCode.Coincident:
+                    case IntersectionCode.InputWasCollinear:
 
                         var index = destinationPoly.Segments.IndexOf(destinationSegment);
 
@@ -627,7 +625,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
             // Same ranking as the line overload, with one extra key: a Trim sorts ahead of an
             // Extend before distance is compared.
-            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.Overlapping || r.IntersectionCode == IntersectionCode.ParallelCollinear)
+            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
                 .ThenBy(r => r.Behavior == ExtendTrimToolBehavior.Extend)
 
                 .ThenBy(r => r.IntersectionDistance)
@@ -675,7 +673,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
             // Arc results reuse these codes so they sort like the other overloads: Trim as
             // parallel-collinear, Extend as coincident.
-            var intersectionCode = intersectionPoint.Behavior == ExtendTrimToolBehavior.Extend ? IntersectionCode.Coincident : IntersectionCode.ParallelCollinear;
+            var intersectionCode = intersectionPoint.Behavior == ExtendTrimToolBehavior.Extend ? IntersectionCode.InputWasCollinear : IntersectionCode.InputWasCollinear;
 
             return new ExtendTrimToolIntersectionResult(intersectionPoint.Behavior, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint.Point, intersectionPoint.Distance);
         }

@@ -201,7 +201,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
         /// </summary>
         private Entity ChooseBestSplitResult(EntitySplitResult result)
         {
-            if (result.Type == EntitySplitResult.SplitType.Null) return null;
+            if (result.Type == EntitySplitResult.SplitType.None) return null;
 
             return result.Result.FirstOrDefault(
                 e => !e.Start.IsWithinCircle(SourceSidePoint, 1e-5) && !e.End.IsWithinCircle(SourceSidePoint, 1e-5)
@@ -332,7 +332,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             var tval = entity.Curve.GetClosestTval(ClosestPointOnDestination ?? IntersectionPoint);
             var cutResult = entity.Split(new[] { tval }, 0.001);
 
-            if (cutResult.Type == EntitySplitResult.SplitType.Null) return null;
+            if (cutResult.Type == EntitySplitResult.SplitType.None) return null;
 
             // The 0.011 radius is wider than the 0.001 split tolerance, so pieces that end near
             // the source point after snapping are still excluded.
