@@ -289,7 +289,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DetermineSign), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(DetermineSign), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
         }
 
@@ -309,7 +309,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DuplicatePressed), MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(DuplicatePressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -336,12 +336,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left);
+                yield return new MouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left);
                 // Also accepts the release while modifier keys are held, so a click with Control
                 // or Shift still completes the duplicate.
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Neither);
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.LeftOnly);
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.RightOnly);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -298,19 +298,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 yield return new ModifierMouseProfile(
                     "SnapToClosestInteractivePoint",
-                    MouseEvent.Wheel,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     "SnapToClosestInteractivePoint",
-                    MouseEvent.Wheel,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 
@@ -352,26 +352,26 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 yield return new ModifierMouseProfile(
                     "ChangeCenter",
-                    MouseEvent.ButtonDown,
+                    MouseEvent.MouseDown,
                     MouseButton.Left,
                     new[] { Key.LeftShift, Key.LeftAlt },
-                    ModifierKeyState.Released);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     "ChangeCenter",
-                    MouseEvent.ButtonDown,
+                    MouseEvent.MouseDown,
                     MouseButton.Left,
                     new[] { Key.RightShift, Key.RightAlt },
-                    ModifierKeyState.Released);
+                    ModifierKeyState.Two);
 
                 // With Ctrl held, a left click also sets the center; the two profiles above cover
                 // the left-hand and right-hand Shift+Alt pairs separately.
                 yield return new ModifierMouseProfile(
                     "ChangeCenter",
-                    MouseEvent.ButtonDown,
+                    MouseEvent.MouseDown,
                     MouseButton.Left,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 

@@ -534,8 +534,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             get
             {
                 // Both profiles snap with Ctrl held, whether the left button is up or down.
-                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
-                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
+                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -560,9 +560,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             get
             {
                 // Shift+Alt on either side, or Ctrl, with a left click sets the pivot point.
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.AllDown);
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.AllDown);
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

@@ -510,7 +510,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile("SelectLengthEntityPressed", MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile("SelectLengthEntityPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -530,10 +530,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 // The release is also handled with Ctrl, Shift or both held, so modifier clicks
                 // can still choose the length entity.
-                yield return new MouseProfile("SelectLengthEntityReleased", MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Ctrl);
-                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Shift);
-                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Ctrl | ModifierKeyState.Shift);
+                yield return new MouseProfile("SelectLengthEntityReleased", MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("SelectLengthEntityReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
         #endregion

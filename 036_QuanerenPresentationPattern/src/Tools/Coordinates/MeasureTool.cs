@@ -341,26 +341,26 @@ public sealed class MeasureTool : EditingTool
             // with all of them, on both of the first two buttons, so a click starts or ends
             // measuring whatever keys are held.
             yield return new MouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.One);
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.One);
 
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Not);
+                MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Two);
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Not);
+                MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Two);
 
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released,
+                MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
                 new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.All);
             yield return new ModifierMouseProfile(nameof(StartOrEndMeasuring),
-                MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed,
+                MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed,
                 new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.All);
         }
     }
@@ -504,29 +504,29 @@ public sealed class MeasureTool : EditingTool
             // Pointer moves with the first button up or down, under every modifier combination,
             // all drive Measure.
             yield return new MouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             yield return new MouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+                MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.One);
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.One);
 
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Not);
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Two);
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
-                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Not);
+                MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
+                new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.Two);
 
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
                 new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.All);
             yield return new ModifierMouseProfile(nameof(Measure),
-                MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
+                MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
                 new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl }, ModifierKeyState.All);
         }
     }
@@ -556,14 +556,14 @@ public sealed class MeasureTool : EditingTool
     {
         get
         {
-            yield return new KeyProfile(nameof(EnablePanningWhileMeasuring), Key.Space, KeyState.AnyDown);
+            yield return new KeyProfile(nameof(EnablePanningWhileMeasuring), Key.Space, KeyState.Down);
             // A down press of the third button starts a pan, as does a left click of it while Ctrl
             // is held.
             yield return new MouseProfile(nameof(EnablePanningWhileMeasuring),
-                MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
             yield return new ModifierMouseProfile(nameof(EnablePanningWhileMeasuring),
-                MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Left, 1,
-                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Left, 1,
+                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
         }
     }
 
@@ -599,12 +599,12 @@ public sealed class MeasureTool : EditingTool
     {
         get
         {
-            yield return new KeyProfile(nameof(DisablePanningWhileMeasuring), Key.Space, KeyState.AnyUp);
+            yield return new KeyProfile(nameof(DisablePanningWhileMeasuring), Key.Space, KeyState.Up);
             yield return new MouseProfile(nameof(DisablePanningWhileMeasuring),
-                MouseEvent.Up, MouseButton.Middle);
+                MouseEvent.MouseUp, MouseButton.Middle);
             yield return new ModifierMouseProfile(nameof(DisablePanningWhileMeasuring),
-                MouseEvent.Up, MouseButton.Middle,
-                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseUp, MouseButton.Middle,
+                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
         }
     }
 
@@ -624,10 +624,10 @@ public sealed class MeasureTool : EditingTool
         get
         {
             yield return new MouseProfile(nameof(PanWhileMeasuring),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
             yield return new ModifierMouseProfile(nameof(PanWhileMeasuring),
-                MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1,
-                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.AtLeastOne);
+                MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed, MouseButton.Middle, 1,
+                new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
         }
     }
 

@@ -342,56 +342,56 @@ namespace Quaneren.Presentation.Pattern.Tools.Coordinates
         {
             get
             {
-                yield return new MouseProfile(nameof(MoveTargetLines), MouseEvent.PreviewMouseMove, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(nameof(MoveTargetLines), MouseEvent.PreviewMouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(MoveTargetLines), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(MoveTargetLines), MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Released);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Released);
+                    ModifierKeyState.Two);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Pressed | ModifierKeyState.Released);
+                    ModifierKeyState.Three);
 
                 yield return new ModifierMouseProfile(
                     nameof(MoveTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightAlt, Key.RightShift, Key.RightCtrl },
-                    ModifierKeyState.Pressed | ModifierKeyState.Released);
+                    ModifierKeyState.Three);
             }
         }
 
@@ -471,19 +471,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Coordinates
             {
                 yield return new ModifierMouseProfile(
                     nameof(SnapTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     nameof(SnapTargetLines),
-                    MouseEvent.PreviewMouseMove,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 
@@ -546,7 +546,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Coordinates
         {
             get
             {
-                yield return new MouseProfile(nameof(SetOrigin), MouseEvent.PreviewMouseUp, MouseButton.Left);
+                yield return new MouseProfile(nameof(SetOrigin), MouseEvent.MouseUp, MouseButton.Left);
             }
         }
 
@@ -565,10 +565,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Coordinates
             {
                 yield return new ModifierMouseProfile(
                     nameof(SetOriginWithSnapping), 
-                    MouseEvent.PreviewMouseUp, 
+                    MouseEvent.MouseUp, 
                     MouseButton.Left,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
-                    ModifierKeyState.Pressed);
+                    ModifierKeyState.One);
             }
         }
 

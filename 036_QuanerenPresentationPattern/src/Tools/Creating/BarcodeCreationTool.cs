@@ -573,11 +573,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		public IEnumerable<Profile> FocusPanelContentProfiles {
 			get {
 				// LMB
-				yield return new MouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left);
+				yield return new MouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left);
 				// LMB & Control
-				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 				// LMB & Shift
-				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 		}
 

@@ -370,7 +370,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			// and a release is ignored.
 			if (IsDiscreteElement)
 			{
-				if (data.Profile is MouseProfile mouseProfile && mouseProfile.MouseEvent == MouseEvent.ButtonDown)
+				if (data.Profile is MouseProfile mouseProfile && mouseProfile.MouseEvent == MouseEvent.MouseDown)
 					CreateOrContinueOnMouseDown();
 				return;
 			} 
@@ -383,7 +383,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 					return;
 				// Only a button release continues creation in this mode, so press and release
 				// count as one click.
-				if (data.Profile is MouseProfile { MouseEvent: MouseEvent.ButtonUp })
+				if (data.Profile is MouseProfile { MouseEvent: MouseEvent.MouseUp })
 				{
 					_continuationTimer.Stop();
 					ContinueCreation(LastMutationCanvasPoint);
@@ -391,7 +391,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			}
 			else
 			{
-				if (data.Profile is MouseProfile { MouseEvent: MouseEvent.ButtonDown })
+				if (data.Profile is MouseProfile { MouseEvent: MouseEvent.MouseDown })
 				{
 					var point = SnapController.Mode != null ? SnapController.TargetCanvasPosition : InputEventManager.ClickCanvasPoint.ToPoint2d();
 					EnterCreation(point);
@@ -419,29 +419,29 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseProfile("BeginOrContinueCreation", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
-				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }
-				, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }
-				, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }
-				, ModifierKeyState.IsDown);
+				yield return new MouseProfile("BeginOrContinueCreation", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }
+				, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }
+				, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }
+				, ModifierKeyState.One);
 				// Ctrl+Alt clicks are registered separately so angle snapping can begin or
 				// continue creation.
-				yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt }
-				, ModifierKeyState.IsDownAndPrevious);
-				yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightCtrl, Key.RightAlt }
-				, ModifierKeyState.IsDownAndPrevious);
+				yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.LeftAlt }
+				, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightCtrl, Key.RightAlt }
+				, ModifierKeyState.Two);
 				if (SettingsSource.PatternEditorSettings.IsPreventingCreateOnMouseDown)
 				{
-					yield return new MouseProfile("BeginOrContinueCreation", MouseEvent.ButtonUp, MouseButton.Left);
-					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDown);
-					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.IsDown);
-					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.IsDown);
-					yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.LeftAlt }
-					, ModifierKeyState.IsDownAndPrevious);
-					yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.ButtonUp, MouseButton.Left, new[] { Key.RightCtrl, Key.RightAlt }
-					, ModifierKeyState.IsDownAndPrevious);
+					yield return new MouseProfile("BeginOrContinueCreation", MouseEvent.MouseUp, MouseButton.Left);
+					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+					yield return new ModifierMouseProfile("BeginOrContinueCreation", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+					yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.LeftAlt }
+					, ModifierKeyState.Two);
+					yield return new ModifierMouseProfile("BeginOrContinueCreation_angle", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.RightCtrl, Key.RightAlt }
+					, ModifierKeyState.Two);
 				}
 			}
 		}
@@ -459,13 +459,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseProfile("EndCreation", MouseEvent.ButtonDown, MouseButtonState.Released, MouseButtonState.Pressed);
-				yield return new ModifierMouseProfile("EndCreation", MouseEvent.ButtonDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("EndCreation", MouseEvent.ButtonDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("EndCreation", MouseEvent.ButtonDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.IsDown);
+				yield return new MouseProfile("EndCreation", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
+				yield return new ModifierMouseProfile("EndCreation", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("EndCreation", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("EndCreation", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 
 				// Return, with or without Ctrl or Shift, ends creation from the keyboard.
-				yield return new ModifierKeyProfile("EndCreation", Key.Return, KeyState.IsDown, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, ModifierKeyState.IsDown);
+				yield return new ModifierKeyProfile("EndCreation", Key.Return, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 		}
 
@@ -483,30 +483,30 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-				yield return new MouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
-				yield return new MouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Pressed);
+				yield return new MouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new MouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new MouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed);
 
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDownAndPrevious);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsAnd);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
 
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDownAndPrevious);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsAnd);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
 
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Pressed,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDown);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Pressed,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsDownAndPrevious);
-				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Pressed,
-					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.IsAnd);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("UpdateCreation", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Pressed,
+					new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new KeyProfile("CancelOrDeleteCreation", Key.Delete, KeyState.IsDown);
+				yield return new KeyProfile("CancelOrDeleteCreation", Key.Delete, KeyState.Down);
 			}
 		}
 

@@ -914,12 +914,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new MouseProfile(nameof(RemoveNotches), MouseEvent.Up, MouseButton.Left);
+                yield return new MouseProfile(nameof(RemoveNotches), MouseEvent.MouseUp, MouseButton.Left);
                 // These three profiles cover modifier keys up, down and both, so removal fires
                 // whatever modifiers are held.
-                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Both);
+                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(RemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, Core.Inputs.Profiles.Keyboard.ModifierKeyState.Three);
             }
         }
 

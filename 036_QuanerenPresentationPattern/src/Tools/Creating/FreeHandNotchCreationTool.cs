@@ -187,14 +187,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 // Every mouse-move combination, with or without the left button held and with any
                 // modifier key state, updates the preview.
-                yield return new MouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Ignored);
-                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Ignored);
+                yield return new MouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
+                yield return new ModifierMouseProfile(nameof(PreviewNotch), MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
             }
         }
 
@@ -215,10 +215,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             get
             {
                 // Any left-button release, whatever modifiers are held, adds or removes notches.
-                yield return new MouseProfile(nameof(AddRemoveNotches), MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.Up, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Ignored);
+                yield return new MouseProfile(nameof(AddRemoveNotches), MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(AddRemoveNotches), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl, Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Three);
             }
         }
 

@@ -639,9 +639,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 				// Tab pressed while either Shift key is held.
 				yield return new ModifierKeyProfile(
 					"AxisDragToPolar",
-					Key.Tab, KeyState.Pressed, false,
+					Key.Tab, KeyState.Down, false,
 					new[] { Key.LeftShift, Key.RightShift },
-					ModifierKeyState.Down);
+					ModifierKeyState.One);
 			}
 		}
 

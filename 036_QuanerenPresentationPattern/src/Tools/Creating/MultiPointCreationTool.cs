@@ -556,7 +556,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			get
 			{
 				yield return new ModifierKeyProfile("AxisDragToPolar", Key.Tab, KeyState.Down,
-					false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+					false, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 		}
 

@@ -593,8 +593,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Press, true);
-                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Press);
+                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Down, true);
+                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Down);
             }
         }
 
@@ -610,7 +610,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("AddSidesReleased", Key.Prior, KeyState.Release);
+                yield return new KeyProfile("AddSidesReleased", Key.Prior, KeyState.Up);
             }
         }
 
@@ -633,8 +633,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Press, true);
-                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Press);
+                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Down, true);
+                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Down);
             }
         }
 
@@ -650,7 +650,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("RemoveSidesReleased", Key.Next, KeyState.Release);
+                yield return new KeyProfile("RemoveSidesReleased", Key.Next, KeyState.Up);
             }
         }
 

@@ -395,22 +395,22 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new MouseProfile("RemoveNotches", MouseEvent.ButtonUp, MouseButton.Left);
-                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.ButtonUp, MouseButton.Left,
+                yield return new MouseProfile("RemoveNotches", MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.MouseUp, MouseButton.Left,
                     new[] {
                         Key.LeftShift, Key.RightShift, Key.LeftCtrl,
                         Key.RightCtrl, Key.LeftAlt, Key.RightAlt,
-                    }, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.ButtonUp, MouseButton.Left,
+                    }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.MouseUp, MouseButton.Left,
                     new[] {
                         Key.LeftShift, Key.RightShift, Key.LeftCtrl,
                         Key.RightCtrl, Key.LeftAlt, Key.RightAlt
-                    }, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.ButtonUp, MouseButton.Left,
+                    }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("RemoveNotches", MouseEvent.MouseUp, MouseButton.Left,
                     new[] {
                         Key.LeftShift, Key.RightShift, Key.LeftCtrl,
                         Key.RightCtrl, Key.LeftAlt, Key.RightAlt
-                    }, ModifierKeyState.Held);
+                    }, ModifierKeyState.Three);
             }
         }
 

@@ -551,17 +551,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     {
       get
       {
-        yield return (Profile) new MouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left);
-        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
+        yield return (Profile) new MouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left);
+        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
         {
           Key.LeftCtrl,
           Key.RightCtrl
-        }, ModifierKeyState.SingleKeyPressed);
-        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
+        }, ModifierKeyState.One);
+        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
         {
           Key.LeftShift,
           Key.RightShift
-        }, ModifierKeyState.SingleKeyPressed);
+        }, ModifierKeyState.One);
       }
     }
 

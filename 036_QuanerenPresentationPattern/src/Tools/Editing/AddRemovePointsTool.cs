@@ -532,13 +532,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				yield return new MouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
 				yield return new MouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LShift);
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LCtrl);
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LAlt);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LShift);
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LCtrl);
-				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.LAlt);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("PreviewGeometryPoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -758,9 +758,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 					Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.RightCtrl, Key.RightShift, Key.RightAlt
 				};
 
-				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.LShift);
-				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.LCtrl);
-				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.LAlt);
+				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("ResizeMarquee", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, modifiers, ModifierKeyState.Three);
 			}
 		}
 
@@ -1405,9 +1405,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			get
 			{
 				yield return new MouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left);
-				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.LShift);
-				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.LCtrl);
-				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.LAlt);
+				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("AddRemoveGeometryPoint", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 

@@ -492,7 +492,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile(nameof(SelectEntityPressed), MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(SelectEntityPressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -609,10 +609,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Control);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Shift);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Control | ModifierKeyState.Shift);
+                yield return new MouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -381,7 +381,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 yield return new MouseProfile(
                     nameof(AlignToPressed),
-                    MouseEvent.ButtonStateChanged,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released);
             }
@@ -450,26 +450,26 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 yield return new MouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.PressedAlone);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.ControlKeyPressed);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.BothPressed);
+                    ModifierKeyState.Three);
             }
         }
 

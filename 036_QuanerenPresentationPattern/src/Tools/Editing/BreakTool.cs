@@ -970,10 +970,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("BreakGeometryPressed", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile("BreakGeometryPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
 
-                yield return new ModifierMouseProfile("BreakGeometryPressed", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released,
-                    new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Pressed);
+                yield return new ModifierMouseProfile("BreakGeometryPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
+                    new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 
@@ -1012,16 +1012,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("BreakGeometryReleased", MouseEvent.ButtonUp, MouseButton.Left);
+                yield return new MouseProfile("BreakGeometryReleased", MouseEvent.MouseUp, MouseButton.Left);
 
                 // Release profiles cover every modifier state, so a release is still caught after
                 // modifiers change during the drag.
-                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.ButtonUp, MouseButton.Left,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.ButtonUp, MouseButton.Left,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Released);
-                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.ButtonUp, MouseButton.Left,
-                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Toggled);
+                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.MouseUp, MouseButton.Left,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.MouseUp, MouseButton.Left,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("BreakGeometryReleased", MouseEvent.MouseUp, MouseButton.Left,
+                    ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -1844,8 +1844,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("DetectHovered", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-                yield return new ModifierMouseProfile("DetectHovered", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+                yield return new MouseProfile("DetectHovered", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new ModifierMouseProfile("DetectHovered", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -1863,8 +1863,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("DetectPressed", MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
-                yield return new ModifierMouseProfile("DetectPressed", MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+                yield return new MouseProfile("DetectPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new ModifierMouseProfile("DetectPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -1987,8 +1987,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("DetectClicked", MouseEvent.Clicked, MouseButton.Left);
-                yield return new ModifierMouseProfile("DetectClicked", MouseEvent.Clicked, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+                yield return new MouseProfile("DetectClicked", MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile("DetectClicked", MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

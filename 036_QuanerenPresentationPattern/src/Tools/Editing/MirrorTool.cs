@@ -588,7 +588,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("MirrorPressed", MouseEvent.ButtonPressed, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile("MirrorPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -658,12 +658,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left);
+                yield return new MouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left);
                 // The release is still handled while snap, precision or ortho is held, so a press
                 // is never left without its release.
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Snap);
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Precision);
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Ortho);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

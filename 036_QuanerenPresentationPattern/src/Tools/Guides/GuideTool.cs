@@ -344,13 +344,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 		{
 			get
 			{
-				yield return new MouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Either);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Left);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Right);
+				yield return new MouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Three);
 			}
 		}
 
@@ -423,11 +423,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			{
 				yield return new MouseProfile("AddOrRemoveGuides", MouseEvent.MouseUp, MouseButton.Left);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Either);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Left);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Two);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Right);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Three);
 			}
 		}
 

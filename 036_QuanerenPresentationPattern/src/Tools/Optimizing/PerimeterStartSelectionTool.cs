@@ -234,7 +234,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
             {
                 // Fires on a button-down only while the other listed button state is released.
                 yield return new MouseProfile("ChangeStartElementPressed",
-                                              MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                                              MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -287,16 +287,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
                 // Release counts with no modifier or with either or both Shift keys held; other
                 // modifier combinations do not match these profiles.
                 yield return new MouseProfile("ChangeStartElementReleased",
-                                              MouseEvent.ButtonUp, MouseButton.Left);
+                                              MouseEvent.MouseUp, MouseButton.Left);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.LeftShift);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.One);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.RightShift);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.Two);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.BothShifts);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.Three);
             }
         }
 

@@ -770,7 +770,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -778,7 +778,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -786,7 +786,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}
@@ -836,7 +836,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -844,7 +844,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -852,7 +852,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}
@@ -904,7 +904,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -912,7 +912,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -920,7 +920,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}

@@ -986,7 +986,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 		public IEnumerable<Profile> FilletPressedProfiles
 		{
-			get { yield return new MouseProfile("FilletPressed", MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released); }
+			get { yield return new MouseProfile("FilletPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released); }
 		}
 
 		private void FilletClosestEntity()
@@ -1021,10 +1021,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 		{
 			get
 			{
-				yield return new MouseProfile("FilletReleased", MouseEvent.Up, MouseButton.Left);
-				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Control);
-				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Shift);
-				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Alt);
+				yield return new MouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left);
+				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
 			}
 		}
 

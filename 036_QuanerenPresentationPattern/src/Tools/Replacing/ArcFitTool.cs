@@ -296,7 +296,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         {
             get
             {
-                yield return new MouseProfile("FitEntities", Quaneren.Presentation.Core.Inputs.Profiles.Mouse.MouseEvent.MouseButtonUp, System.Windows.Input.MouseButton.Left);
+                yield return new MouseProfile("FitEntities", Quaneren.Presentation.Core.Inputs.Profiles.Mouse.MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left);
             }
         }
 

@@ -302,7 +302,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         {
             get
             {
-                yield return new MouseProfile("OffsetArcToEntities", Quaneren.Presentation.Core.Inputs.Profiles.Mouse.MouseEvent.MouseButtonUp, System.Windows.Input.MouseButton.Left);
+                yield return new MouseProfile("OffsetArcToEntities", Quaneren.Presentation.Core.Inputs.Profiles.Mouse.MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left);
             }
         }
 

@@ -355,7 +355,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       get
       {
         // LMB
-        yield return new MouseProfile("FilletPressed", MouseEvent.PreviewMouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+        yield return new MouseProfile("FilletPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
       }
     }
 
@@ -402,15 +402,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       get
       {
         // LMB
-        yield return new MouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left);
+        yield return new MouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left);
 
         // Registered once each for pressed, released and any modifier state, so the release fires
         // whatever modifier keys are held.
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
 
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Released);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
 
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Any);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
       }
     }
 

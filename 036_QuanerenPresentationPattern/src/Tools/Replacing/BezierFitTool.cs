@@ -337,7 +337,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 		{
 			get
 			{
-				yield return new MouseProfile("FitEntities", MouseEvent.DoubleClick, System.Windows.Input.MouseButton.Left);
+				yield return new MouseProfile("FitEntities", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, MouseButtonState.Released, System.Windows.Input.MouseButton.Left, 2);
 			}
 		}
 

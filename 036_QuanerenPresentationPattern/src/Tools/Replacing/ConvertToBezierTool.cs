@@ -235,7 +235,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         {
             get
             {
-                yield return new MouseProfile("ConvertEntities", MouseEvent.Click, MouseButton.Left);
+                yield return new MouseProfile("ConvertEntities", MouseEvent.MouseUp, MouseButton.Left);
             }
         }
 

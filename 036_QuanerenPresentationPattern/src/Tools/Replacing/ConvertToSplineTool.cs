@@ -263,7 +263,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 		{
 			get
 			{
-				yield return new MouseProfile(nameof(ConvertEntities), MouseEvent.Press, MouseButton.Left);
+				yield return new MouseProfile(nameof(ConvertEntities), MouseEvent.MouseDown, MouseButton.Left);
 			}
 		}
 		#endregion

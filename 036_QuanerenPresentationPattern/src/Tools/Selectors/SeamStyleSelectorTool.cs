@@ -313,8 +313,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.Move );
-				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.Move, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove );
+				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -427,8 +427,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( SelectCorner ), MouseEvent.LeftClick, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.LeftClick, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left );
+				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -450,8 +450,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.LeftShift, KeyState.Pressed );
-				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.RightShift, KeyState.Pressed );
+				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.LeftShift, KeyState.Down );
+				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.RightShift, KeyState.Down );
 			}
 		}
 
@@ -469,8 +469,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.LeftShift, KeyState.Released );
-				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.RightShift, KeyState.Released );
+				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.LeftShift, KeyState.Up );
+				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.RightShift, KeyState.Up );
 			}
 		}
 
@@ -519,8 +519,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.LeftClick, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.LeftClick, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left );
+				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -545,7 +545,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl } );
+				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl } );
 			}
 		}
 

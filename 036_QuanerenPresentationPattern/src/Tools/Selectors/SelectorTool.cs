@@ -239,25 +239,25 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
             {
                 yield return new MouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
+                    MouseEvent.MouseUp,
                     MouseButton.Left);
 
                 // Left button down with a click count of 2, so a double press also updates the
                 // panel.
                 yield return new MouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.ButtonDown,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed, MouseButtonState.Released, MouseButtonState.Released, MouseButton.Left, 2);
 
                 yield return new ModifierMouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
-                    MouseButton.Left, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+                    MouseEvent.MouseUp,
+                    MouseButton.Left, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
-                    MouseButton.Left, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+                    MouseEvent.MouseUp,
+                    MouseButton.Left, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

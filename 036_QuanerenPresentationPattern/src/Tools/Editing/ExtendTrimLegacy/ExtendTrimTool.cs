@@ -937,10 +937,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
         {
             get
             {
-                yield return new MouseProfile(nameof(ExtendTrimPressed), MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(ExtendTrimPressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
                 // A press counts with Shift held as well as without it. The release handler then
                 // treats Shift as a cancel.
-                yield return new ModifierMouseProfile(nameof(ExtendTrimPressed), MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+                yield return new ModifierMouseProfile(nameof(ExtendTrimPressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
         }
 
@@ -1051,10 +1051,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
         {
             get
             {
-                yield return new MouseProfile(nameof(ExtendTrimReleased), MouseEvent.Up, MouseButton.Left);
-                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Down);
-                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Up);
-                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Both);
+                yield return new MouseProfile(nameof(ExtendTrimReleased), MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(ExtendTrimReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 
