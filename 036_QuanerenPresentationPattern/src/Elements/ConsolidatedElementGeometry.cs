@@ -225,7 +225,7 @@ namespace Quaneren.Presentation.Pattern.Elements
       }
 
       // Visuals are skipped when the IgnoreVisuals modifier is active.
-      Editor.Canvas.RequestChanges(new BuildGeometryPointPreviewParameter(geometryPoints, !Editor.CurrentModifierFlags.HasFlag(ModifierFlags.IgnoreVisuals)));
+      Editor.Canvas.RequestChanges(new BuildGeometryPointPreviewParameter(geometryPoints, !Editor.CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl)));
     }
 
     protected virtual void RemoveGeometryPointSelectionPreview()

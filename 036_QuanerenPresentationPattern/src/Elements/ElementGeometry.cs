@@ -249,7 +249,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // The preview is built through the canvas change request, which is handled in
             // Canvas_ChangesRequested.
-            Editor.Canvas.RequestChanges(new BuildGeometryPointPreviewParameter(geometryPoints.AsReadOnly(), !Editor.CurrentModifierFlags.HasFlag(ModifierFlags.IgnoreSnap)));
+            Editor.Canvas.RequestChanges(new BuildGeometryPointPreviewParameter(geometryPoints.AsReadOnly(), !Editor.CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl)));
         }
 
         protected virtual void RemoveGeometryPointSelectionPreview()

@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Pattern.Tools
     public class HelpTextItem : ObservableObject
     {
         //---------- Public Methods ----------
-        public HelpTextItem(string text, string toolTip, Enum property)
+        public HelpTextItem(string text, string toolTip, Enum property = null)
         {
             Text = text;
             ToolTip = toolTip;

@@ -320,7 +320,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             // In single placement mode the selection preview is hidden entirely, and it is rebuilt
             // when the flag is cleared.
-            if (Editor.CurrentModifierFlags.HasFlag(ModifierFlags.NotchPlacementSingle))
+            if (Editor.CurrentModifierFlags.HasFlag(ModifierFlags.Shift))
             {
                 RemoveNotchSelectionPreview(true);
             }

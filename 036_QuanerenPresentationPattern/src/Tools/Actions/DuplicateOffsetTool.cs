@@ -255,7 +255,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             // While Control is held the selection is being extended, so the side is not worked out
             // again until the next mouse move.
-            if (!CurrentModifierFlags.HasFlag(ModifierFlags.Control))
+            if (!CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
             {
                 DetermineSign();
             }

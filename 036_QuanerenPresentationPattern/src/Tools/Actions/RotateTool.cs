@@ -250,7 +250,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             if (IsBusy)
                 return false;
 
-            SnapController.Enable(new CursorPointMode(ModifierFlags.LeftCtrlKey));
+            SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
             RaisePropertyChanged(() => IsSnappingAboutPoint);
 
             return true;
@@ -292,9 +292,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 // If the guarded enable fails, the case does not match and control falls through
                 // to disabling snapping and the centre-change state.
-                case ModifierFlags.LeftCtrlKey when EnableSnapping():
+                case ModifierFlags.Ctrl when EnableSnapping():
                     return;
-                case ModifierFlags.LeftShiftKey | ModifierFlags.LeftAltKey when EnableChangeCenterState():
+                case ModifierFlags.Shift | ModifierFlags.Alt when EnableChangeCenterState():
                     return;
             }
             DisableSnapping();

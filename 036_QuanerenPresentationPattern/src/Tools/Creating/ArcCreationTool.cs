@@ -814,7 +814,7 @@ public sealed class ArcCreationTool : CreationTool
     protected override IEnumerable<object> GetHelpTextItems()
     {
         yield return new HelpTextItem("LMB", PatternResources.ArcCreationHelpTextForLmb);
-        yield return new HelpTextItem("Ctrl", PatternResources.ArcCreationHelpTextForCtrl, ModifierFlags.Control);
+        yield return new HelpTextItem("Ctrl", PatternResources.ArcCreationHelpTextForCtrl, ModifierFlags.Ctrl);
         yield return new HelpTextItem("Shift", PatternResources.ArcCreationHelpTextForShift, ModifierFlags.Shift);
         yield return new HelpTextItem("Tab", PatternResources.FocusPropertiesHelpText);
         yield return new HelpTextItem("Esc", PatternResources.CancelElementCreationHelpText);

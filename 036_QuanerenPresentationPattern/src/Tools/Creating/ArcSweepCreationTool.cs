@@ -781,7 +781,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return;
             }
 
-            SnapController.Enable(new Snapping.CursorPointMode(ModifierFlags.IsSnappingDisabled));
+            SnapController.Enable(new Snapping.CursorPointMode(ModifierFlags.Ctrl));
             if (IsCreating)
             {
                 UpdateCreation();
@@ -834,8 +834,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem(HardwareModifiers.LMB, Properties.Resources.ArcSweepCreationHelpTextForLmb);
-            yield return new HelpTextItem(HardwareModifiers.Ctrl, Properties.Resources.ArcSweepCreationHelpTextForCtrl, ModifierFlags.IsSnappingDisabled);
-            yield return new HelpTextItem(HardwareModifiers.Shift, Properties.Resources.ArcSweepCreationHelpTextForShift, ModifierFlags.IsAxisDragEnabled);
+            yield return new HelpTextItem(HardwareModifiers.Ctrl, Properties.Resources.ArcSweepCreationHelpTextForCtrl, ModifierFlags.Ctrl);
+            yield return new HelpTextItem(HardwareModifiers.Shift, Properties.Resources.ArcSweepCreationHelpTextForShift, ModifierFlags.Shift);
             yield return new HelpTextItem(HardwareModifiers.Tab, Properties.Resources.FocusPropertiesHelpText);
             yield return new HelpTextItem(HardwareModifiers.Esc, Properties.Resources.CancelElementCreationHelpText);
         }

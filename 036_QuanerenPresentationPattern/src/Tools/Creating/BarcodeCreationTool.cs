@@ -605,7 +605,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			if(!IsSnappingEnabled || this.SnapController.Mode != null) {
 				return;
 			}
-			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 			SetCenterPoint(this.SnapController.TargetCanvasPosition);
 			if(TangentToElement) {
 				this.AddTangentGuideLine(_height);
@@ -628,7 +628,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		protected override void EnableAxisDragging() {
 			this.LastCreatedPoint = this.InputEventManager.TrackedCanvasPoint.ToPoint2d();
 			this.AddAxisGuideVisual(this.LastCreatedPoint);
-			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 			SetCenterPoint(this.LastMutationCanvasPoint);
 			this.CurrentState = new AxisDrag();
 		}
@@ -730,7 +730,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			this.IsSnappingEnabled = false;
 			this.Canvas.QueueDispatch(() => {
 				this.IsSnappingEnabled = true;
-				this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+				this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 				SetCenterPoint(LastMutationCanvasPoint);
 			});
 		}
@@ -761,7 +761,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		}
 		protected override IEnumerable<object> GetHelpTextItems() {
 			yield return new HelpTextItem("LMB", PatternResources.BarcodeCreationToolHelpTextForLmb);
-			yield return new HelpTextItem("Ctrl", PatternResources.BarcodeCreationToolHelpTextForCtrl, ModifierFlags.Control);
+			yield return new HelpTextItem("Ctrl", PatternResources.BarcodeCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
 			yield return new HelpTextItem("Shift", PatternResources.BarcodeCreationToolHelpTextForShift, ModifierFlags.Shift);
 			yield return new HelpTextItem("Tab", PatternResources.FocusPropertiesHelpText);
 			yield return new HelpTextItem("Esc", PatternResources.CancelElementCreationHelpText);

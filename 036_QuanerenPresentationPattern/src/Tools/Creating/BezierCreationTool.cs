@@ -238,7 +238,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             yield return new HelpTextItem("LMB", Resources.BezierCreationToolHelpTextForLmb);
             yield return new HelpTextItem("RMB", Resources.BezierCreationToolHelpTextForRmb);
-            yield return new HelpTextItem("Ctrl", Resources.BezierCreationToolHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Resources.BezierCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
             yield return new HelpTextItem("Shift", Resources.BezierCreationToolHelpTextForShift, ModifierFlags.Shift);
             yield return new HelpTextItem("Tab", Resources.FocusPropertiesHelpText);
             yield return new HelpTextItem("Esc", Resources.CancelElementCreationHelpText);

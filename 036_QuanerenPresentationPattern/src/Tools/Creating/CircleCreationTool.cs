@@ -424,7 +424,7 @@ public sealed class CircleCreationTool : CreationTool, IKeyboardFocusState, IExp
     protected override IEnumerable<object> GetHelpTextItems() =>
     [
         new HelpTextItem("LMB", Pattern.Properties.Resources.CircleCreationToolHelpTextForLmb, null),
-        new HelpTextItem("Ctrl", Pattern.Properties.Resources.CircleCreationToolHelpTextForCtrl, ModifierFlags.Control),
+        new HelpTextItem("Ctrl", Pattern.Properties.Resources.CircleCreationToolHelpTextForCtrl, ModifierFlags.Ctrl),
         new HelpTextItem("Tab", Pattern.Properties.Resources.FocusPropertiesHelpText, null),
         new HelpTextItem("Esc", Pattern.Properties.Resources.CancelElementCreationHelpText, null)
     ];

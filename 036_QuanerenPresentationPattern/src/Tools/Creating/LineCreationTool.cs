@@ -661,11 +661,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		protected override IEnumerable<object> GetHelpTextItems()
 		{
 			yield return new HelpTextItem("LMB", Properties.Resources.LineCreationHelpTextForLmb);
-			yield return new HelpTextItem("Ctrl", Properties.Resources.LineCreationHelpTextForCtrl, ModifierFlags.Control);
-			yield return new HelpTextItem("Ctrl + Alt", Properties.Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Control | ModifierFlags.Alt);
+			yield return new HelpTextItem("Ctrl", Properties.Resources.LineCreationHelpTextForCtrl, ModifierFlags.Ctrl);
+			yield return new HelpTextItem("Ctrl + Alt", Properties.Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Ctrl | ModifierFlags.Alt);
 			yield return new HelpTextItem("Shift", Properties.Resources.LineCreationHelpTextForShift, ModifierFlags.Shift);
-			yield return new HelpTextItem("Wheel Up", Properties.Resources.SelectorHelpTextForMouseWheelUp, ModifierFlags.Control | ModifierFlags.Alt);
-			yield return new HelpTextItem("Wheel Down", Properties.Resources.SelectorHelpTextForMouseWheelDown, ModifierFlags.Control | ModifierFlags.Alt);
+			yield return new HelpTextItem("Wheel Up", Properties.Resources.SelectorHelpTextForMouseWheelUp, ModifierFlags.Ctrl | ModifierFlags.Alt);
+			yield return new HelpTextItem("Wheel Down", Properties.Resources.SelectorHelpTextForMouseWheelDown, ModifierFlags.Ctrl | ModifierFlags.Alt);
 			yield return new HelpTextItem("Tab", Properties.Resources.FocusPropertiesHelpText);
 			yield return new HelpTextItem("Esc", Properties.Resources.CancelElementCreationHelpText);
 		}

@@ -252,7 +252,7 @@ public sealed class PointCreationTool : CreationTool
             return;
         }
 
-        this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+        this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
         SetCenterPoint(this.SnapController.TargetCanvasPosition);
     }
 
@@ -280,7 +280,7 @@ public sealed class PointCreationTool : CreationTool
         LastCreatedPoint = InputEventManager.TrackedCanvasPoint.ToPoint2d();
         AddAxisGuideVisual(LastCreatedPoint);
 
-        this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+        this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
         SetCenterPoint(LastMutationCanvasPoint);
         this.CurrentState = new AxisDrag();
     }
@@ -371,7 +371,7 @@ public sealed class PointCreationTool : CreationTool
         Canvas.QueueDispatch(() =>
         {
             IsSnappingEnabled = true;
-            this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+            this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
             SetCenterPoint(LastMutationCanvasPoint);
         });
     }
@@ -402,7 +402,7 @@ public sealed class PointCreationTool : CreationTool
     {
         yield return new HelpTextItem("LMB", Pattern.Properties.Resources.PointCreationHelpTextForLmb);
         yield return new HelpTextItem("Ctrl", Pattern.Properties.Resources.PointCreationHelpTextForCtrl,
-                                      ModifierFlags.Control);
+                                      ModifierFlags.Ctrl);
         yield return new HelpTextItem("Shift", Pattern.Properties.Resources.PointCreationHelpTextForShift,
                                       ModifierFlags.Shift);
         yield return new HelpTextItem("Tab", Pattern.Properties.Resources.FocusPropertiesHelpText);

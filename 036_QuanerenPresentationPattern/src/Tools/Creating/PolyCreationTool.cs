@@ -160,15 +160,15 @@ public class PolyCreationTool : MultiPointCreationTool, IKeyboardFocusState, IEx
         yield return new HelpTextItem("LMB", Pattern.Properties.Resources.PolyCreationToolHelpTextForLmb);
         yield return new HelpTextItem("RMB", Pattern.Properties.Resources.PolyCreationToolHelpTextForRmb);
         yield return new HelpTextItem("Ctrl", Pattern.Properties.Resources.PolyCreationToolHelpTextForCtrl,
-                                      ModifierFlags.Control);
+                                      ModifierFlags.Ctrl);
         yield return new HelpTextItem("Ctrl + Alt", Pattern.Properties.Resources.SelectorHelpTextForCtrlShift,
-                                      ModifierFlags.Control | ModifierFlags.Alt);
+                                      ModifierFlags.Ctrl | ModifierFlags.Alt);
         yield return new HelpTextItem("Shift", Pattern.Properties.Resources.PolyCreationToolHelpTextForShift,
                                       ModifierFlags.Shift);
         yield return new HelpTextItem("Wheel Up", Pattern.Properties.Resources.SelectorHelpTextForMouseWheelUp,
-                                      ModifierFlags.Control | ModifierFlags.Alt);
+                                      ModifierFlags.Ctrl | ModifierFlags.Alt);
         yield return new HelpTextItem("Wheel Down", Pattern.Properties.Resources.SelectorHelpTextForMouseWheelDown,
-                                      ModifierFlags.Control | ModifierFlags.Alt);
+                                      ModifierFlags.Ctrl | ModifierFlags.Alt);
         yield return new HelpTextItem("Tab", Pattern.Properties.Resources.FocusPropertiesHelpText);
         yield return new HelpTextItem("Esc", Pattern.Properties.Resources.CancelElementCreationHelpText);
     }

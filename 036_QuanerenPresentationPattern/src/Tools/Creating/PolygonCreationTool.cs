@@ -402,7 +402,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         protected override void EnableSnapping()
         {
-            SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+            SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 
             if (IsCreating)
                 UpdateLengthAndVisual();
@@ -661,7 +661,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem("LMB", Properties.Resources.PolygonCreationToolHelpTextForLmb);
-            yield return new HelpTextItem("Ctrl", Properties.Resources.PolygonCreationToolHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Properties.Resources.PolygonCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
             yield return new HelpTextItem("PgUp", Properties.Resources.PolygonCreationToolHelpTextForPgUp, Key.Prior);
             yield return new HelpTextItem("PgDown", Properties.Resources.PolygonCreationToolHelpTextForPgDown, Key.Next);
             yield return new HelpTextItem("Tab", Properties.Resources.FocusPropertiesHelpText);

@@ -484,7 +484,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override IEnumerable<object> GetHelpTextItems()
         {
              yield return new HelpTextItem("LMB", Quaneren.Presentation.Pattern.Properties.Resources.RectangleCreationToolHelpTextForLmb);  
-             yield return new HelpTextItem("Ctrl", Quaneren.Presentation.Pattern.Properties.Resources.RectangleCreationToolHelpTextForCtrl, ModifierFlags.Control);
+             yield return new HelpTextItem("Ctrl", Quaneren.Presentation.Pattern.Properties.Resources.RectangleCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
              yield return new HelpTextItem("Shift", Quaneren.Presentation.Pattern.Properties.Resources.RectangleCreationToolHelpTextForShift, ModifierFlags.Shift);
              yield return new HelpTextItem("Tab", Quaneren.Presentation.Pattern.Properties.Resources.FocusPropertiesHelpText);
              yield return new HelpTextItem("Esc", Quaneren.Presentation.Pattern.Properties.Resources.CancelElementCreationHelpText);

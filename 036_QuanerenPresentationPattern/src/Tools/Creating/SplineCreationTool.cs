@@ -194,7 +194,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             yield return new HelpTextItem("LMB", Resources.SplineCreationToolHelpTextForLmb);
             yield return new HelpTextItem("RMB", Resources.SplineCreationToolHelpTextForRmb);
-            yield return new HelpTextItem("Ctrl", Resources.SplineCreationToolHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Resources.SplineCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
             yield return new HelpTextItem("Shift", Resources.SplineCreationToolHelpTextForShift, ModifierFlags.Shift);
             yield return new HelpTextItem("Tab", Resources.FocusPropertiesHelpText);
             yield return new HelpTextItem("Esc", Resources.CancelElementCreationHelpText);

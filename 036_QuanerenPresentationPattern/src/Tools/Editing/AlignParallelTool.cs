@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 case None _:
                     // Holding the space bar starts panning, so the preview is hidden until the pan
                     // ends.
-                    if (((IPatternEditor)Editor).CurrentModifierFlags.HasFlag(ModifierFlags.SpaceBar))
+                    if (Keyboard.IsKeyDown(Key.Space))
                         ClearVisualPreview();
                     else if (e.CurrentState is None)
                     {

@@ -436,7 +436,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             // modifiers turns it off.
             switch (CurrentModifierFlags)
             {
-                case ModifierFlags.Control:
+                case ModifierFlags.Ctrl:
                     IsIncludingAllPoints = true;
                     break;
 
@@ -1048,7 +1048,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem("LMB", Resources.BreakToolHelpTextForLmb);
-            yield return new HelpTextItem("Shift", Resources.BreakToolHelpTextForShift, ModifierFlags.Control);
+            yield return new HelpTextItem("Shift", Resources.BreakToolHelpTextForShift, ModifierFlags.Ctrl);
             yield return new HelpTextItem("Tab", Resources.FocusPropertiesHelpText);
             yield return new HelpTextItem("Esc", Resources.ActivateSelectorHelpText);
         }

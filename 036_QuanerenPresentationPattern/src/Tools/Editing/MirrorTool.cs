@@ -176,7 +176,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 {
                     // With the snap modifier held the preview is dropped. Otherwise detection
                     // restarts from scratch, but only when the tool is back at None.
-                    if (CurrentModifierFlags.HasFlag(ModifierFlags.Snap))
+                    if (CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
                     {
                         ClearVisualPreview();
                     }
@@ -528,7 +528,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
             // Checks for the snap flag alone, compared exactly, unlike the HasFlag test used on
             // state changes.
-            if (CurrentModifierFlags == ModifierFlags.Snap)
+            if (CurrentModifierFlags == ModifierFlags.Ctrl)
             {
                 ClearVisualPreview();
                 return;

@@ -222,7 +222,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 				{
 					// Holding Control when leaving the idle state cancels the preview instead of
 					// re-detecting.
-					if (((IPatternEditor)Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Control))
+					if (((IPatternEditor)Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
 					{
 						ClearVisualPreview();
 						return;

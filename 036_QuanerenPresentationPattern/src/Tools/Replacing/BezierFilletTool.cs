@@ -155,7 +155,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         case Quaneren.Presentation.Core.Editors.States.None _:
           // Ctrl held when leaving the idle state drops the preview. A plain return to idle starts
           // detection again from a clean state.
-          if (((IPatternEditor) Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Control))
+          if (((IPatternEditor) Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
           {
             ClearVisualPreview();
           }

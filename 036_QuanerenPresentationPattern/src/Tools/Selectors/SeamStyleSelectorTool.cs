@@ -405,7 +405,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			}
 
 			// Deselect all corners only if we're not holding down shift
-			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				_visuals.ForEach( v => v.IsSelected = false );
 			}
@@ -438,12 +438,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
 		private void EnableSelectingMultipleCorners( ProfileData data )
 		{
-			if ( CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				return;
 			}
 
-			CurrentModifierFlags |= ModifierFlags.KeepSelection;
+			CurrentModifierFlags |= ModifierFlags.Shift;
 		}
 
 		public IEnumerable<Profile> EnableSelectingMultipleCornersProfiles
@@ -457,12 +457,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
 		private void DisableSelectingMultipleCorners( ProfileData data )
 		{
-			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				return;
 			}
 
-			CurrentModifierFlags &= ~ModifierFlags.KeepSelection;
+			CurrentModifierFlags &= ~ModifierFlags.Shift;
 		}
 
 		public IEnumerable<Profile> DisableSelectingMultipleCornersProfiles
@@ -609,7 +609,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		protected override IEnumerable<object> GetHelpTextItems()
 		{
 			yield return new HelpTextItem( "LMB", PatternResources.SeamStyleSelectorToolHelpTextForLmb );
-			yield return new HelpTextItem( "Shift", PatternResources.SeamStyleSelectorToolHelpTextForShift, ModifierFlags.KeepSelection );
+			yield return new HelpTextItem( "Shift", PatternResources.SeamStyleSelectorToolHelpTextForShift, ModifierFlags.Shift );
 			yield return new HelpTextItem( "Tab", PatternResources.FocusPropertiesHelpText );
 			yield return new HelpTextItem( "Esc", PatternResources.ActivateSelectorHelpText );
 		}

@@ -312,13 +312,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
         {
             yield return new HelpTextItem("RMB", Resources.SelectorHelpTextForRMB);
             yield return new HelpTextItem("Shift", Resources.SelectorHelpTextForShift, ModifierFlags.Shift);
-            yield return new HelpTextItem("Ctrl", Resources.SelectorHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Resources.SelectorHelpTextForCtrl, ModifierFlags.Ctrl);
             // The label reads Ctrl + Alt while the resource name mentions Shift; the flags given
             // are Control and Alt.
-            yield return new HelpTextItem("Ctrl + Alt", Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Control | ModifierFlags.Alt);
+            yield return new HelpTextItem("Ctrl + Alt", Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Ctrl | ModifierFlags.Alt);
             yield return new HelpTextItem("Alt", Resources.SelectorHelpTextForAlt, ModifierFlags.Alt);
             yield return new HelpTextItem("Alt + Shift", Resources.SelectorHelpTextForAltShift, ModifierFlags.Shift | ModifierFlags.Alt);
-            yield return new HelpTextItem("Alt + Ctrl", Resources.SelectorHelpTextForAltCtrl, ModifierFlags.Control | ModifierFlags.Alt);
+            yield return new HelpTextItem("Alt + Ctrl", Resources.SelectorHelpTextForAltCtrl, ModifierFlags.Ctrl | ModifierFlags.Alt);
             yield return new HelpTextItem("Wheel Up", Resources.SelectorHelpTextForMouseWheelUp);
             yield return new HelpTextItem("Wheel Down", Resources.SelectorHelpTextForMouseWheelDown);
             yield return new HelpTextItem("Esc", Resources.SelectorHelpTextForEsc);
