@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                 var rd1 = NotchPointBuilder.BuildSelectionRectangle(p.ToVector2(), Editor.GeometryPointSelectionSize, par.NotchBrush, par.BackgroundBrush);
                 var rd2 = NotchPointBuilder.BuildLabel(Editor.Canvas, p.ToVector2(), padding, label, Editor.DefaultFontFamily, Editor.DefaultFontSize, par.LabelBrush);
 
-                Editor.Canvas.AddRenderDescriptions(new[] { rd1, rd2 }, RenderDescriptionFlags.IsTemporary);
+                Editor.Canvas.AddRenderDescriptions(new[] { rd1, rd2 }, RenderDescriptionFlags.None);
 
                 // Both the marker and the label map to the same notch, so the dictionary values
                 // hold each notch twice; removal by key still drops both render descriptions.

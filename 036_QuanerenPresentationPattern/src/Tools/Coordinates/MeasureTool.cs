@@ -223,7 +223,7 @@ public sealed class MeasureTool : EditingTool
         // Define our render description
         return new RenderDescription(element)
         {
-            Flags = RenderDescriptionFlags.Untouchable | RenderDescriptionFlags.Undeletable,
+            Flags = RenderDescriptionFlags.None,
             ZOrder = PatternRenderingZOrders.MeasureLine
         };
     }
@@ -240,7 +240,7 @@ public sealed class MeasureTool : EditingTool
         // Define our render description
         return new RenderDescription(element)
         {
-            Flags = RenderDescriptionFlags.Untouchable | RenderDescriptionFlags.Undeletable,
+            Flags = RenderDescriptionFlags.None,
             ZOrder = PatternRenderingZOrders.MeasureLine
         };
     }
@@ -540,7 +540,7 @@ public sealed class MeasureTool : EditingTool
 
         // Elements refreshed by continuous rendering are dropped before panning.
         // DisablePanningWhileMeasuring rebuilds the line from the stored points.
-        Canvas.RemoveFlaggedRenderDescriptions(RenderDescriptions, RenderDescriptionFlags.UpdatedByContinuousRendering);
+        Canvas.RemoveFlaggedRenderDescriptions(RenderDescriptions, RenderDescriptionFlags.NormalRenderInBitmapRendering);
 
         Canvas.EndBitmapRendering();
         Canvas.Pan(true);

@@ -464,39 +464,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var lineElement = new GeometryElement(LineBuilder.Make(center, radiusPoint), brushIndex);
             _lineDescription = new RenderDescription(lineElement)
             {
-                Flags = RenderDescriptionFlags.IsScaled
-                        | RenderDescriptionFlags.IsVisible,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity
             };
 
             var curveElement = new GeometryElement(CircleBuilder.Make(center.ToVector2(), 0.0195f), brushIndex);
             _curveDescription = new RenderDescription(curveElement)
             {
-                Flags = RenderDescriptionFlags.IsScaled
-                        | RenderDescriptionFlags.IsVisible,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity,
             };
 
             _centerGeometryPointRenderDescription = GeometryPointBuilder.BuildCenterGeometryPoint(Editor, center, centerBrushIndex, startBrushIndex, true);
-            _centerGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                          | RenderDescriptionFlags.IsVisible;
+            _centerGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _centerGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             _radiusGeometryPointRenderDescription = GeometryPointBuilder.BuildStartGeometryPoint(Editor, radiusPoint, centerBrushIndex, true);
-            _radiusGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                          | RenderDescriptionFlags.IsVisible;
+            _radiusGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _radiusGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             // The start and end markers stay hidden until the sweep step; ContinueCreation
             // switches them on.
             _startGeometryPointRenderDescription = GeometryPointBuilder.BuildStartGeometryPoint(Editor, Point2d.Zero, centerBrushIndex, false);
-            _startGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                         | RenderDescriptionFlags.IsVisible;
+            _startGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _startGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             _endGeometryPointRenderDescription = GeometryPointBuilder.BuildEndGeometryPoint(Editor, Point2d.Zero, centerBrushIndex, startBrushIndex, false);
-            _endGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                       | RenderDescriptionFlags.IsVisible;
+            _endGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _endGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             Canvas.AddRenderDescriptions(AllPreviewRenderDescriptions);

@@ -472,7 +472,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			renderDescriptions.ForEach(d => {
 				d.IsVisible = isVisible;
 				d.Element.Opacity = this.DiscreteEntityDimmingOpacity;
-				d.Flags = RenderDescriptionFlags.ImageProcessingCapable | RenderDescriptionFlags.RenderingCapableElementsAllowed | RenderDescriptionFlags.InteractivePointsAllowed | RenderDescriptionFlags.SelectionCapable | RenderDescriptionFlags.DisableExclusionOnCreation;
+				d.Flags = RenderDescriptionFlags.None;
 			});
 			// The first build only registers the still-empty list with the canvas and then fills
 			// it below; later builds swap the old descriptions for the new ones on the canvas

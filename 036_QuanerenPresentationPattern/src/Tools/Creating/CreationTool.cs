@@ -207,9 +207,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 					d.Element.Opacity = parameter.Opacity;
 				});
 
-			// Bitmap mode also draws the preview in the selected and seam layers, not just
-			// centrelines.
-			RenderDescriptionFlags flags = parameter.EnableBitmapMode ? RenderDescriptionFlags.Selected | RenderDescriptionFlags.Centerlines | RenderDescriptionFlags.Seams : RenderDescriptionFlags.Centerlines;
+			// Bitmap mode keeps drawing the preview normally while the canvas renders bitmaps.
+			RenderDescriptionFlags flags = parameter.EnableBitmapMode ? RenderDescriptionFlags.NormalRenderInBitmapRendering : RenderDescriptionFlags.None;
 			Canvas.AddRenderDescriptions(visual.RenderDescriptions, flags);
 
 			// The visual is assigned and bitmap rendering begins on the canvas dispatcher thread.
@@ -694,7 +693,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 				return;
 
 			_axisGuideRenderDescription = GuideVisualCollection.GetRenderDescriptions(new CrossGuideParameter(Editor, point)).ToList();
-			Canvas.AddRenderDescriptions(_axisGuideRenderDescription, RenderDescriptionFlags.Selected | RenderDescriptionFlags.Seams);
+			Canvas.AddRenderDescriptions(_axisGuideRenderDescription, RenderDescriptionFlags.None);
 		}
 
 		protected bool HasAxisGuideRenderDescriptions => _axisGuideRenderDescription?.Any() == true;
@@ -1009,7 +1008,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			_tangentGuideEntity = SelectionAssistant.ClosestEntity;
 			_tangentGuideLineDescription = new RenderDescription(element)
 			{
-				Flags = RenderDescriptionFlags.Selected | RenderDescriptionFlags.Seams,
+				Flags = RenderDescriptionFlags.None,
 				ZOrder = PatternRenderingZOrders.GuidePoint
 			};
 			Canvas.AddRenderDescription(_tangentGuideLineDescription);

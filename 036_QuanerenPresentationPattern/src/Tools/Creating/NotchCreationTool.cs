@@ -96,8 +96,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             _pointRenderDescription2 = GeometryPointBuilder.BuildLargerGeometryPointSelectionRectangle(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.Highlight], -1, false);
             // The two point markers are created once at the origin and reused. ShowPointPreview
             // moves them through MultipleRenders instead of re-adding render descriptions.
-            _pointRenderDescription1.Flags = RenderDescriptionFlags.AlwaysRenderToOrigin;
-            _pointRenderDescription2.Flags = RenderDescriptionFlags.AlwaysRenderToOrigin;
+            _pointRenderDescription1.Flags = RenderDescriptionFlags.None;
+            _pointRenderDescription2.Flags = RenderDescriptionFlags.None;
             _pointRenderDescription1.ZOrder = PatternRenderingZOrders.IntersectionPoint;
             _pointRenderDescription2.ZOrder = PatternRenderingZOrders.IntersectionPoint;
             Canvas.AddRenderDescriptions(new[] { _pointRenderDescription1, _pointRenderDescription2 });

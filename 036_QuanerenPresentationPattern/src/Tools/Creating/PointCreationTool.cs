@@ -198,7 +198,7 @@ public sealed class PointCreationTool : CreationTool
         RenderDescription rd = new(el)
         {
             IsVisible = isVisible,
-            Flags = RenderDescriptionFlags.IsForcingRedraw | RenderDescriptionFlags.TickUpdateNextRender | RenderDescriptionFlags.Protected,
+            Flags = RenderDescriptionFlags.None,
             ZOrder = PatternRenderingZOrders.Mark
         };
 

@@ -266,7 +266,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             polyGonGeometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Scale;
             _polygonDescription = new RenderDescription(polyGonGeometryElement)
             {
-                Flags = RenderDescriptionFlags.AlwaysRender | RenderDescriptionFlags.NoOptionsApplied,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity
             };
 
@@ -278,7 +278,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     GeometryPointBuilder.BuildMidGeometryPoint(Editor, point, polygonPointColorIndex, geometryPointColorIndex);
 
                 geometryPointRenderDescription.Flags =
-                    RenderDescriptionFlags.AlwaysRender | RenderDescriptionFlags.NoOptionsApplied;
+                    RenderDescriptionFlags.None;
 
                 geometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 

@@ -435,7 +435,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       {
         d.IsVisible = isVisible;
         d.Element.Opacity = (float) this.DiscreteEntityDimmingOpacity;
-        d.Flags = RenderDescriptionFlags.IsCreatingVisual | RenderDescriptionFlags.PreventSelection | RenderDescriptionFlags.PreventUserSelection;
+        d.Flags = RenderDescriptionFlags.None;
       }));
       // The first build adds the descriptions to the canvas and later builds swap them in place.
       // _previewRenderDescriptions must always hold exactly what is on the canvas, or Cleanup and

@@ -208,7 +208,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             );
 
             _startPointRenderDescription.ZOrder = PatternRenderingZOrders.Mark;
-            _startPointRenderDescription.Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier;
+            _startPointRenderDescription.Flags = RenderDescriptionFlags.None;
 
             Canvas.AddRenderDescription(_startPointRenderDescription);
         }
@@ -233,7 +233,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _equalLengthMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.GlobalSpace | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity + 1
             };
@@ -326,7 +326,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _equalAngleMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.GlobalSpace | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity - 1
             };
@@ -456,7 +456,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _rightAngleMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity - 1
             };
@@ -1463,7 +1463,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 )
             )
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.DisplayLine
             };
 
@@ -1475,7 +1475,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var element = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, point,
                 Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.Transparent]);
 
-            element.Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier;
+            element.Flags = RenderDescriptionFlags.None;
             element.ZOrder = PatternRenderingZOrders.PointSelection;
 
             return element;
@@ -1493,7 +1493,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 new GeometryElement(LineBuilder.Make(a), Brushes.Common[PatternBrush.SnappingLine], strokeWidthOptions: GeometryStrokeWidthOptions.ScreenSpace)
             )
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.DisplayLine
             };
         }

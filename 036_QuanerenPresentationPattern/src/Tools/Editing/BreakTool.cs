@@ -205,7 +205,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
             _allRenderDescriptions = new[] { _intersectionRenderDescription, _selectionRenderDescription }.Concat(_closedGeometryRenderDescriptions).ToList().AsReadOnly();
 
-            Canvas.AddRenderDescriptions(_allRenderDescriptions, RenderDescriptionFlags.ToTop);
+            Canvas.AddRenderDescriptions(_allRenderDescriptions, RenderDescriptionFlags.None);
         }
 
         /// <summary>

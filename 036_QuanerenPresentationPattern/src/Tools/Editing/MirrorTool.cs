@@ -509,7 +509,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             _mirrorLineRenderDescription = new RenderDescription(renderElement)
             {
                 AntialiasMode = AntialiasMode.PerPrimitive,
-                Flags = RenderDescriptionFlags.AutoRemoveOnPostRender | RenderDescriptionFlags.FreezeWhileViewportManipulating,
+                Flags = RenderDescriptionFlags.None,
                 RenderingGroup = PatternRenderingGroups.GuidePoints,
                 ZOrder = PatternRenderingZOrders.GuidePoint
             };

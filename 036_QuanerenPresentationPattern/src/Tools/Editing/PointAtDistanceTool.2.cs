@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       {
         _renderDescriptionMap.Add(tool, BuildPointEntityRenderDescription(tool));
       }
-      Canvas.AddRenderDescriptions(AllRenderDescriptions, RenderDescriptionFlags.RenderInMainPattern);
+      Canvas.AddRenderDescriptions(AllRenderDescriptions, RenderDescriptionFlags.None);
       RebuildVisualPreview();
     }
 

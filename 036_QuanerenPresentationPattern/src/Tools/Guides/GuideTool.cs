@@ -64,7 +64,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			{
 				_removeMarkerRenderDescription1,
 				_removeMarkerRenderDescription2 
-			}, RenderDescriptionFlags.Elements, _removeMarkerCollectionKey);
+			}, RenderDescriptionFlags.None, _removeMarkerCollectionKey);
 			ConfigureInteractiveVisuals(true);
 			// Deferred to Background priority so the first detection and preview run after the
 			// tool has finished activating and the canvas is ready.

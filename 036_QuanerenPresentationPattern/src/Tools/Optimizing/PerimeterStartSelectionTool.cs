@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 
             // All three markers share one collection key so Cleanup can remove them together.
             this.Canvas.AddRenderDescriptions(new[] { this._renderDescription1, this._renderDescription2, this._renderDescription3 },
-                                              RenderDescriptionFlags.ZOrderUpdate | RenderDescriptionFlags.Magnify | RenderDescriptionFlags.Notify,
+                                              RenderDescriptionFlags.None,
                                               this._collectionKey);
 
             // Markers are placed only when the pattern already has a start entity; otherwise they

@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				GeometryStrokeWidthOptions.TransformedView
 			);
 			_directionArrowRenderDescription = new RenderDescription( directionArrow ) {
-				Flags = RenderDescriptionFlags.AvoidReset,
+				Flags = RenderDescriptionFlags.None,
 				ZOrder = PatternRenderingZOrders.Mark
 			};
 			SetDirectionArrowTransforms();

@@ -520,10 +520,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
                                 {
                                     IsVisible = parameter.IsVisible,
                                     Flags =
-                                        RenderDescriptionFlags.Persistent |
-                                        RenderDescriptionFlags.ScreenSpace |
-                                        RenderDescriptionFlags.HitTestBypass |
-                                        RenderDescriptionFlags.RestoreWithFrameTransform
+                                        RenderDescriptionFlags.None
                                 };
 
             Editor.Canvas.AddRenderDescription(RenderDescription);
