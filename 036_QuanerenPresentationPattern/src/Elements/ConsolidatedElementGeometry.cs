@@ -103,7 +103,7 @@ namespace Quaneren.Presentation.Pattern.Elements
         return;
       }
 
-      int _brush           = Editor.Brushes.Common[PatternBrush.RenderDefault];
+      int _brush           = Editor.Brushes.Common[PatternBrush.GeometryPoint];
       int _backgroundBrush = Editor.Brushes.Common[PatternBrush.Background];
 
       foreach (GeometryPoint geometryPoint in p.GeometryPoints)

@@ -147,8 +147,8 @@ namespace Quaneren.Presentation.Pattern.Elements
                     return;
                 }
 
-                int brush = Editor.Brushes.Common[PatternBrush.Blue];
-                int backgroundBrush = Editor.Brushes.Common[PatternBrush.Canvas];
+                int brush = Editor.Brushes.Common[PatternBrush.GeometryPoint];
+                int backgroundBrush = Editor.Brushes.Common[PatternBrush.Background];
 
                 foreach (var geometryPoint in buildGeometryPointPreviewParameter.GeometryPoints)
                 {

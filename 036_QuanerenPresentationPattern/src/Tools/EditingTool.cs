@@ -696,12 +696,12 @@ namespace Quaneren.Presentation.Pattern.Tools
                     // A highlighted stroke is sized in scene distance so it scales with zoom. The
                     // normal stroke is 1 window pixel at any zoom.
                     element.StrokeWidth = StrokeHighlightSize;
-                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.SceneDistance;
+                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                 }
                 else
                 {
                     element.StrokeWidth = 1f;
-                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.WindowPixel;
+                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                 }
             }
         }

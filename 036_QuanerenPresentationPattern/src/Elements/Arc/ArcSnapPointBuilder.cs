@@ -35,7 +35,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
         {
             // The cast throws if the builder holds any entity that is not an arc.
             var entity = (ArcEntity)visualBuilder.Entity;
-            var brush = visualBuilder.Editor.Brushes.Common[PatternBrush.ChordHighlightBorder];
+            var brush = visualBuilder.Editor.Brushes.Common[PatternBrush.SnapPoint];
 
             // Each arc yields exactly one snap point.
             yield return BuildChordSnapPoint(visualBuilder, brush, entity);

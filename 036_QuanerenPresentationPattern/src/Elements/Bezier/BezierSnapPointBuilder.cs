@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Bezier
             var bezier = (BezierEntity) visualBuilder.Entity;
             // Assumes the editor is an IPatternEditor; any other editor throws
             // InvalidCastException.
-            int brush = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.MarqueeHighlight];
+            int brush = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
             // A curve gives exactly one snap point, its midpoint.
             yield return BuildMidSnapPoint(visualBuilder, brush, bezier);

@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
             var entity = (EllipseEntity)visualBuilder.Entity;
 
             // Throws if the editor is not an IPatternEditor.
-            var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPointBrush];
+            var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
             var point1 = new Point2d(entity.Center.X, entity.Center.Y + entity.B);
             var point2 = new Point2d(entity.Center.X - entity.A, entity.Center.Y);

@@ -29,7 +29,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Line
     public static IEnumerable<SnapPoint> Build(EntityVisualBuilder visualBuilder)
     {
       var entity = (LineEntity)visualBuilder.Entity;
-      var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.Midpoint];
+      var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
       yield return BuildMidSnapPoint(visualBuilder, brush, entity);
     }

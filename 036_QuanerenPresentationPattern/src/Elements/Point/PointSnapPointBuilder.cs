@@ -19,7 +19,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
         {
             var point = (PointEntity) visualBuilder.Entity;
 
-            var solid = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.Solid];
+            var solid = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
             // Each side point is placed one radius from the centre on an axis, then rotated about
             // the centre, e.g. centre (0,0), radius 2, rotation 0 gives top (0,2).

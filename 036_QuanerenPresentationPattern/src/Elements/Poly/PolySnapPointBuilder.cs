@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Poly
         public static IEnumerable<SnapPoint> Build(EntityVisualBuilder visualBuilder)
         {
             var entity = (PolyEntity) visualBuilder.Entity;
-            var brush = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.Element];
+            var brush = ((IPatternEditor) visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
             foreach (var line in entity.Geometry.Segments)
             {

@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
         public static IEnumerable<SnapPoint> Build(EntityVisualBuilder visualBuilder)
         {
             var entity = (RectangleEntity)visualBuilder.Entity;
-            var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.MidPatternLineColor];
+            var brush = ((IPatternEditor)visualBuilder.Editor).Brushes.Common[PatternBrush.SnapPoint];
 
             // The midpoint of each edge of the polygon form is one snap point.
             foreach (var line in entity.AsPoly.Geometry.Segments)

@@ -257,8 +257,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             var par = new BuildNotchPointPreviewParameter(
                 _cts.Token,
                 Editor.DefaultFontPadding,
-                Editor.Brushes.Common[PatternBrush.NotchMouseOver],
-                Editor.Brushes.Common[PatternBrush.Geometry],
+                Editor.Brushes.Common[PatternBrush.NotchPoint],
+                Editor.Brushes.Common[PatternBrush.GeometryPoint],
                 Editor.Brushes.Common[PatternBrush.Background],
                 entity,
                 availableNotches);

@@ -39,7 +39,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
         {
             // The cast throws if the builder's entity is not a spline.
             var entity = (SplineEntity) visualBuilder.Entity;
-            var brush = visualBuilder.Editor.Brushes.Common[PatternBrush.Automatic];
+            var brush = visualBuilder.Editor.Brushes.Common[PatternBrush.SnapPoint];
 
             var midPoint = BuildMidSnapPoint(visualBuilder, brush, entity);
             if (midPoint != null)

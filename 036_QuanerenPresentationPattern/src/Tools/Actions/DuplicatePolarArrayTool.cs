@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             SnapController.LimitsChanged += SnapController_LimitsChanged;
 
-            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.ActivePoint]);
+            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.GuidePoint]);
 
             ProfileManager.AddProfiles(SnapToClosestInteractivePointProfiles, SnapToClosestInteractivePoint);
             ProfileManager.AddProfiles(ChangeCenterProfiles, ChangeCenter);

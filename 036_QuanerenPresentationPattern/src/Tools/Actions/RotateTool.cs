@@ -73,7 +73,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
             _backgroundPhotoRotation = BackgroundPhotoEditor.Rotation;
 
-            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.CenterMark]);
+            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.GuidePoint]);
             // The marker is only shown when turning about a picked point.
             if (_rotateAbout == RotateAbout.Point)
                 _centerMarker.Create(new[] { new PreviewPoint(_rotateAboutPoint) });

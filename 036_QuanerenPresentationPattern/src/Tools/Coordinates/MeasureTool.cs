@@ -218,7 +218,7 @@ public sealed class MeasureTool : EditingTool
         var strokeStyle = new SharpDX.Direct2D1.StrokeStyle(ResourceManager.Direct2DFactory, blockyStrokeProperties, new[] { 10.0f, 2.0f });
 
         // Define element
-        var element = new GeometryElement(geometry, index, geometryDrawMethod: GeometryDrawMethod.Stroke, strokeWidth: 1.5f, strokeWidthOptions: GeometryStrokeWidthOptions.Adaptive, strokeStyle: strokeStyle);
+        var element = new GeometryElement(geometry, index, geometryDrawMethod: GeometryDrawMethod.Stroked, strokeWidth: 1.5f, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle);
 
         // Define our render description
         return new RenderDescription(element)
@@ -234,7 +234,7 @@ public sealed class MeasureTool : EditingTool
         int index = ((IPatternEditor)Editor).Brushes.Common[PatternBrush.MeasureText];
 
         // Define our element
-        var element = new TextElement(Canvas, Matrix3x2.Translation(canvasPoint), text, DefaultFontFamily, DefaultFontSize, index, transformFlags: BasicElementFlags.ApplyViewTransform,
+        var element = new TextElement(Canvas, Matrix3x2.Translation(canvasPoint), text, DefaultFontFamily, DefaultFontSize, index, transformFlags: BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
             horizontalAlignment: TextElementHorizontalAlignment.Center, verticalAlignment: TextElementVerticalAlignment.Center, viewSpaceDisplacement: new Vector2(0.0f, DefaultFontPadding));
 
         // Define our render description
@@ -270,7 +270,7 @@ public sealed class MeasureTool : EditingTool
         }
 
         // Change state
-        Canvas.BeginBitmapRendering(GenerateBitmapOption.BackBuffer);
+        Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground);
         CurrentState = new Measuring();
         if (SnapController.Mode == null)
         {

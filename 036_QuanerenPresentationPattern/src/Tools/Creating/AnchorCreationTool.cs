@@ -78,7 +78,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             // Clears the hover highlight so the outline does not stay marked after the tool is
             // left.
-            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.GoToDefault);
+            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
             _lastVisual = null;
             // A parameter with no anchor makes the rebuild clear the preview without drawing
             // anything new.
@@ -148,7 +148,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 AcceptCommand.RaiseCanExecuteChanged();
                 RemoveAnchorCommand.RaiseCanExecuteChanged();
                 RebuildVisualPreview();
-                _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.GoToDefault);
+                _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
                 _lastVisual = null;
                 // An empty cursor name is used when nothing is hovered.
                 if (closestEntity == null) { SetCursor(String.Empty); return; }
@@ -158,7 +158,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     ? NormalGuideTool.RemoveGuideCursorName
                     : NormalGuideTool.AddGuideCursorName);
                 EntityVisual visual = GetEntityVisual(closestEntity);
-                visual?.SetSelectionState(true, SelectionStateRenderOption.GoToDefault);
+                visual?.SetSelectionState(true, SelectionStateRenderOption.Render);
                 _lastVisual = visual;
             }
         }
@@ -233,7 +233,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         };
 
         private RenderDescription BuildTextRenderDescription(string text, int brush, Vector2 position, Vector2 viewSpaceDisplacement, TextElementHorizontalAlignment horizontalAlignment, TextElementVerticalAlignment verticalAlignment)
-            => BuildTextRenderDescription(new TextElement(Editor.Canvas, Matrix3x2.Translation(position), text, Editor.DefaultFontFamily, Editor.DefaultFontSize, brush, BasicElementFlags.DoNotScale | BasicElementFlags.ScaleByVerticalMirrorAxis)
+            => BuildTextRenderDescription(new TextElement(Editor.Canvas, Matrix3x2.Translation(position), text, Editor.DefaultFontFamily, Editor.DefaultFontSize, brush, BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly)
             {
                 HorizontalAlignment = horizontalAlignment,
                 VerticalAlignment = verticalAlignment,
@@ -406,7 +406,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         var referencePoint = entity.ClosestCurvePoint(position);
                         var distance = entity.GetNotchDistance(referencePoint);
                         var text = distance.ToString(LengthUnitsConverter.GetFormat()) + " " + parameter.UnitSettings.LengthUnitsLabel;
-                        int brush = Editor.Brushes.Common[PatternBrush.AnchorLabelsForeground];
+                        int brush = Editor.Brushes.Common[PatternBrush.MeasureText];
                         var viewSpaceDisplacement = GetViewSpaceDisplacementFromAnchorStyle(parameter.Anchor, parameter.ToolMap);
                         var (horizontalAlignment, verticalAlignment) = GetTextAlignmentFromAnchorStyle(parameter.Anchor, parameter.ToolMap);
                         if (parameter.Anchor.EntityType == AnchorEntityType.Line)

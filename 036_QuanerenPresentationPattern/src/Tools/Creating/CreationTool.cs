@@ -801,7 +801,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseWheelProfile("IncreaseSnapToAngleDelta", WheelDirection.Forward);
+				yield return new MouseWheelProfile("IncreaseSnapToAngleDelta", WheelDirection.Up);
 			}
 		}
 
@@ -818,7 +818,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseWheelProfile("DecreaseSnapToAngleDelta", WheelDirection.Backward);
+				yield return new MouseWheelProfile("DecreaseSnapToAngleDelta", WheelDirection.Down);
 			}
 		}
 
@@ -999,11 +999,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			RemoveTangentGuideLine();
 
 			var geometry = LineBuilder.Make(GetTextLayout(LastMutationCanvasPoint, textHeight).point, LastMutationCanvasPoint);
-			var screenBrush = Brushes.Common[PatternBrush.Screen];
+			var screenBrush = Brushes.Common[PatternBrush.DisplayLine];
 			var strokeStyle = new StrokeStyleProperties { DashStyle = DashStyle.Custom };
 			var strokeStyle2 = new StrokeStyle(ResourceManager.Direct2DFactory, strokeStyle, GuideVisualCollection.DashArray);
 			var element = new GeometryElement(geometry, screenBrush,
-				BasicElementFlags.DisableAntialiasing, strokeWidthOptions: GeometryStrokeWidthOptions.Scaled, strokeStyle: strokeStyle2);
+				BasicElementFlags.None, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled, strokeStyle: strokeStyle2);
 			// The entity is captured after the first layout, so later updates stay attached to it.
 			_tangentGuideEntity = SelectionAssistant.ClosestEntity;
 			_tangentGuideLineDescription = new RenderDescription(element)

@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             // Clears the hover highlight first so no entity stays drawn as selected after the tool
             // closes.
-            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Cancel);
+            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
             _lastVisual = null;
             MarqueeCursorOverride = null;
             // Undoes the cursor-driven position changes, so the notch settings match those held
@@ -196,7 +196,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override void SelectionAssistant_ClosestEntityChanged(object sender, EventArgs e)
         {
             base.SelectionAssistant_ClosestEntityChanged(sender, e);
-            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Cancel);
+            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
             _lastVisual = null;
             // Leaving all entities clears the cursor, point marker and notch preview together so
             // nothing stale stays drawn.
@@ -208,7 +208,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return;
             }
             _lastVisual = GetEntityVisual(entity);
-            _lastVisual?.SetSelectionState(true, SelectionStateRenderOption.Cancel);
+            _lastVisual?.SetSelectionState(true, SelectionStateRenderOption.Render);
         }
 
         /// <inheritdoc/>

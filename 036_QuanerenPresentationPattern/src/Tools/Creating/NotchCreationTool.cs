@@ -92,8 +92,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // notches use that tool's layer.
             Settings.Notch = Settings.Notch.WithLayer(EditingSource.ToolMap.GetLayer(_selectedTool));
 
-            _pointRenderDescription1 = GeometryPointBuilder.BuildLargerCenterGeometryPoint(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.Highlight], ((IPatternEditor)editor).Brushes.Common[PatternBrush.Annotation], false);
-            _pointRenderDescription2 = GeometryPointBuilder.BuildLargerGeometryPointSelectionRectangle(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.Highlight], -1, false);
+            _pointRenderDescription1 = GeometryPointBuilder.BuildLargerCenterGeometryPoint(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)editor).Brushes.Common[PatternBrush.Background], false);
+            _pointRenderDescription2 = GeometryPointBuilder.BuildLargerGeometryPointSelectionRectangle(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.GeometryPoint], -1, false);
             // The two point markers are created once at the origin and reused. ShowPointPreview
             // moves them through MultipleRenders instead of re-adding render descriptions.
             _pointRenderDescription1.Flags = RenderDescriptionFlags.None;
@@ -257,7 +257,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         GetNotchDistanceText(notch, parameter.UnitSettings, distance, bundle.Length) :
                         GetNotchDistanceText(notch, parameter.UnitSettings, parameter.ShowPlacementLetter);
 
-                    var label = NotchPointBuilder.BuildLabel(parameter.DpiScaleProvider, notchPoint.ToVector2(), Vector2.Zero, distanceText, parameter.FontFamily, parameter.FontSize, parameter.Brushes.Common[PatternBrush.Notch]);
+                    var label = NotchPointBuilder.BuildLabel(parameter.DpiScaleProvider, notchPoint.ToVector2(), Vector2.Zero, distanceText, parameter.FontFamily, parameter.FontSize, parameter.Brushes.Common[PatternBrush.MeasureText]);
 
                     yield return label;
 

@@ -259,11 +259,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             // Build new polygon and point render descriptions
             var colorIndex = Editor.Brushes.Tools[plottingTool];
-            var polygonPointColorIndex = Editor.Brushes.Common[PatternBrush.ContrastAlternative1];
-            var geometryPointColorIndex = Editor.Brushes.Common[PatternBrush.Primary];
+            var polygonPointColorIndex = Editor.Brushes.Common[PatternBrush.DisplayLine];
+            var geometryPointColorIndex = Editor.Brushes.Common[PatternBrush.GeometryPoint];
             var polyGonGeometryElement = new GeometryElement(PolylineBuilder.Make(points), colorIndex);
             polyGonGeometryElement.StrokeWidth = EditingSource.SettingsSource.PatternEditorSettings.ElementHighlightSize;
-            polyGonGeometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Scale;
+            polyGonGeometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
             _polygonDescription = new RenderDescription(polyGonGeometryElement)
             {
                 Flags = RenderDescriptionFlags.None,

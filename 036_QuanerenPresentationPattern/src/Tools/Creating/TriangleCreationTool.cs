@@ -229,7 +229,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         private RenderDescription BuildEqualLengthMark()
         {
-            var element = new GeometryElement(GetEqualLengthGeometry(), Brushes.Common[PatternBrush.MarkingLine]);
+            var element = new GeometryElement(GetEqualLengthGeometry(), Brushes.Common[PatternBrush.DisplayLine]);
 
             _equalLengthMarkRenderDescription = new RenderDescription(element)
             {
@@ -322,7 +322,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         private RenderDescription BuildEqualAngleMark()
         {
-            var element = new GeometryElement(ArcBuilder.Make(new Arc2d(Point2d.Zero, 1, 0, Math.PI, false)), Brushes.Common[PatternBrush.MarkingLine]);
+            var element = new GeometryElement(ArcBuilder.Make(new Arc2d(Point2d.Zero, 1, 0, Math.PI, false)), Brushes.Common[PatternBrush.DisplayLine]);
 
             _equalAngleMarkRenderDescription = new RenderDescription(element)
             {
@@ -452,7 +452,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         private RenderDescription BuildRightAngleMark()
         {
-            var element = new GeometryElement(PolylineBuilder.Make(new[] { Point2d.Zero }), Brushes.Common[PatternBrush.MarkingLine]);
+            var element = new GeometryElement(PolylineBuilder.Make(new[] { Point2d.Zero }), Brushes.Common[PatternBrush.DisplayLine]);
 
             _rightAngleMarkRenderDescription = new RenderDescription(element)
             {
@@ -1456,9 +1456,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var element = new RenderDescription(
                 new GeometryElement(
                     ArcBuilder.Make(arc),
-                    Brushes.Common[PatternBrush.SnappingLine],
+                    Brushes.Common[PatternBrush.DisplayLine],
                     BasicElementFlags.None,
-                    strokeWidthOptions: GeometryStrokeWidthOptions.ScreenSpace,
+                    strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView,
                     strokeStyle: strokeStyle
                 )
             )
@@ -1490,7 +1490,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             );
 
             return new RenderDescription(
-                new GeometryElement(LineBuilder.Make(a), Brushes.Common[PatternBrush.SnappingLine], strokeWidthOptions: GeometryStrokeWidthOptions.ScreenSpace)
+                new GeometryElement(LineBuilder.Make(a), Brushes.Common[PatternBrush.DisplayLine], strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView)
             )
             {
                 Flags = RenderDescriptionFlags.None,

@@ -114,14 +114,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
 			_isLabelVisible = Settings.IsLabelVisible;
 
-			_pointRenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, Editor.Brushes.Common[PatternBrush.Red], Editor.Brushes.Common[PatternBrush.White], false);
+			_pointRenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, Editor.Brushes.Common[PatternBrush.RemoveIcon], Editor.Brushes.Common[PatternBrush.Background], false);
 			_pointRenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
 
-			var textElement = new TextElement(Editor.Canvas, Matrix3x2.Identity, "0.000", Editor.DefaultFontFamily, Editor.DefaultFontSize, Editor.Brushes.Common[PatternBrush.DarkestShade], textAlignment : TextElementHorizontalAlignment.Center, textVerticalAlignment : TextElementVerticalAlignment.Center)
+			var textElement = new TextElement(Editor.Canvas, Matrix3x2.Identity, "0.000", Editor.DefaultFontFamily, Editor.DefaultFontSize, Editor.Brushes.Common[PatternBrush.MeasureText], textAlignment : TextElementHorizontalAlignment.Center, textVerticalAlignment : TextElementVerticalAlignment.Center)
 			{
-				BackgroundFlags = TextElementBackgroundFlags.Show | TextElementBackgroundFlags.Stroke | TextElementBackgroundFlags.Fill,
-				BackgroundFillBrush = Editor.Brushes.Common[PatternBrush.White],
-				BackgroundStrokeBrush = Editor.Brushes.Common[PatternBrush.DarkShade],
+				BackgroundFlags = TextElementBackgroundFlags.Stroked | TextElementBackgroundFlags.Filled,
+				BackgroundFillBrush = Editor.Brushes.Common[PatternBrush.Background],
+				BackgroundStrokeBrush = Editor.Brushes.Common[PatternBrush.DisplayLine],
 				BackgroundPadding = new Vector2(6f, 6f),
 				BackgroundRadius = new Vector2((float)CornerRadiusProvider.ControlCornerRadiusValue, (float)CornerRadiusProvider.ControlCornerRadiusValue)
 			};
@@ -134,13 +134,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				IsVisible = false
 			};
 
-			_removePointRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, editor.Brushes.Common[PatternBrush.Red]);
+			_removePointRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, editor.Brushes.Common[PatternBrush.RemoveIcon]);
 			_removePointRenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
 
-			var joinRenderElement1 = new EllipseElement(new SharpDX.Direct2D1.Ellipse(Vector2.Zero, JoinPreviewRadius, JoinPreviewRadius), Matrix3x2.Identity, Editor.Brushes.Common[PatternBrush.Red], Editor.Brushes.Common[PatternBrush.White], BasicElementFlags.SnapToViewPixel);
+			var joinRenderElement1 = new EllipseElement(new SharpDX.Direct2D1.Ellipse(Vector2.Zero, JoinPreviewRadius, JoinPreviewRadius), Matrix3x2.Identity, Editor.Brushes.Common[PatternBrush.RemoveIcon], Editor.Brushes.Common[PatternBrush.Background], BasicElementFlags.None);
 			_joinRenderDescription1 = new RenderDescription(joinRenderElement1) { ZOrder = PatternRenderingZOrders.IntersectionPoint, AntialiasMode = SharpDX.Direct2D1.AntialiasMode.PerPrimitive, IsVisible = false };
 
-			var joinRenderElement2 = new EllipseElement(new SharpDX.Direct2D1.Ellipse(Vector2.Zero, JoinPreviewRadius, JoinPreviewRadius), Matrix3x2.Identity, Editor.Brushes.Common[PatternBrush.Red], Editor.Brushes.Common[PatternBrush.White], BasicElementFlags.SnapToViewPixel, GeometryDrawMethod.Fill);
+			var joinRenderElement2 = new EllipseElement(new SharpDX.Direct2D1.Ellipse(Vector2.Zero, JoinPreviewRadius, JoinPreviewRadius), Matrix3x2.Identity, Editor.Brushes.Common[PatternBrush.RemoveIcon], Editor.Brushes.Common[PatternBrush.Background], BasicElementFlags.None, GeometryDrawMethod.Filled);
 			_joinRenderDescription2 = new RenderDescription(joinRenderElement2) { ZOrder = PatternRenderingZOrders.IntersectionPoint, AntialiasMode = SharpDX.Direct2D1.AntialiasMode.PerPrimitive, IsVisible = false };
 
 			Canvas.AddRenderDescriptions(AllPreviewRenderDescriptions, RenderDescriptionFlags.None);
@@ -240,7 +240,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			// than a selection.
 			foreach(var entity in EntityVisuals.SelectedInteractive.ToList())
 			{
-				EntityVisuals[entity].SetSelectionState(false, SelectionStateRenderOption.ExcludeTransient);
+				EntityVisuals[entity].SetSelectionState(false, SelectionStateRenderOption.Render);
 			}
 
 			PreviewGeometryPoint();

@@ -294,7 +294,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 // This undoes the DpiRelative highlight width set in PreviewPossibleDestination.
                 element.StrokeWidth = 1;
-                element.StrokeWidthOptions = GeometryStrokeWidthOptions.FixedDpi;
+                element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
             });
 
             _destinationRenderDescriptions.Clear();
@@ -423,7 +423,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     _destinationRenderDescriptions.AllGeometry(element =>
                     {
                         element.StrokeWidth = StrokeHighlightSize;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.DpiRelative;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                     });
                 });
 

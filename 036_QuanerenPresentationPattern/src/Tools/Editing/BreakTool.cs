@@ -168,10 +168,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             }
 
             _intersectionRenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero,
-                Editor.Brushes.Common[PatternBrush.Selection], Editor.Brushes.Common[PatternBrush.Fill]);
+                Editor.Brushes.Common[PatternBrush.GeometryPoint], Editor.Brushes.Common[PatternBrush.Background]);
 
             _selectionRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor,
-                Point2d.Zero, Editor.Brushes.Common[PatternBrush.Selection], Editor.Brushes.Common[PatternBrush.Fill]);
+                Point2d.Zero, Editor.Brushes.Common[PatternBrush.GeometryPoint], Editor.Brushes.Common[PatternBrush.Background]);
 
             float innerRadius = Editor.GeometryPointSize;
             float outerRadius = Editor.GeometryPointSize * ClosedMarkerInnerOuterRadiusMultiplier;
@@ -191,8 +191,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 Vector2 to = new Vector2((float)Math.Cos(angle) * outerRadius,
                     (float)Math.Sin(angle) * outerRadius);
 
-                GeometryElement element = new GeometryElement(LineBuilder.Make(from, to), Editor.Brushes.Common[PatternBrush.Selection],
-                    BasicElementFlags.PixelPerfect, GeometryDrawMethod.Outline, 1f, GeometryStrokeWidthOptions.PixelPerfect);
+                GeometryElement element = new GeometryElement(LineBuilder.Make(from, to), Editor.Brushes.Common[PatternBrush.GeometryPoint],
+                    BasicElementFlags.None, GeometryDrawMethod.Stroked, 1f, GeometryStrokeWidthOptions.UseStrokeWidthFromView);
 
                 crossRenderDescriptions.Add(new RenderDescription(element)
                 {
@@ -352,7 +352,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
         private void DimUnusableGeometryPoints(bool isDimmed)
         {
-            int brushId = isDimmed ? Editor.Brushes.Common[PatternBrush.Hidden] : Editor.Brushes.Common[PatternBrush.Selection];
+            int brushId = isDimmed ? Editor.Brushes.Common[PatternBrush.Disabled] : Editor.Brushes.Common[PatternBrush.GeometryPoint];
 
             foreach (ShapeElement element in EntityVisuals.Interactive.Where(entity => IsEntityTypeUsable(entity))
                 .SelectMany(entity => EntityVisuals[entity].GeometryPoints, (entity, geometryPoint) => new { entity, geometryPoint })

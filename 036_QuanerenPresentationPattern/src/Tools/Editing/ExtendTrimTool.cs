@@ -205,7 +205,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         private void DimUnusableGeometryPoints(bool isDimmed)
         {
             // Dim out unusable geometry
-            var strokeBrushIndex = Editor.Brushes.Common[isDimmed ? PatternBrush.DimmedGeometryPoint : PatternBrush.GeometryPoint];
+            var strokeBrushIndex = Editor.Brushes.Common[isDimmed ? PatternBrush.Disabled : PatternBrush.GeometryPoint];
 
             // Go over all the geometry points of the entities this tool works on
             foreach (var renderElement in EntityVisuals.Interactive
@@ -297,7 +297,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     Matrix3x2.Identity,
                     strokeBrushIndexOverride != -1 ? strokeBrushIndexOverride : parameters.StrokeBrushIndex,
                     parameters.BackgroundBrushIndex,
-                    BasicElementFlags.Fill))
+                    BasicElementFlags.None))
             { ZOrder = PatternRenderingZOrders.IntersectionPoint };
         }
 
@@ -1115,10 +1115,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 _isTrimmingAllowed,
                 _isTrimmingToRayAllowed,
                 _isDirectionInvertingAllowed,
-                Editor.Brushes.Common[PatternBrush.BestFit],
+                Editor.Brushes.Common[PatternBrush.DisplayLine],
                 Editor.Brushes.Common[PatternBrush.GeometryPoint],
                 Editor.Brushes.Common[PatternBrush.GeometryPoint],
-                Editor.Brushes.Common[PatternBrush.DimmedGeometryPoint]);
+                Editor.Brushes.Common[PatternBrush.Disabled]);
 
             // Closed shapes can only be trimmed. With trimming off they return null, which makes
             // RebuildVisuals clear all points. They also ignore a second selected entity.

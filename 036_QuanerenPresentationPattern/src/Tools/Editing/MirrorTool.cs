@@ -487,7 +487,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
             Geometry geometry = LineBuilder.Make(a, b, 0f);
 
-            int brushIndex = Brushes.Common[PatternBrush.Brushes_GuideColorCache];
+            int brushIndex = Brushes.Common[PatternBrush.GuidePoint];
 
             var strokeStyleProperties = new StrokeStyleProperties
             {
@@ -501,9 +501,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             var renderElement = new GeometryElement(geometry,
                                                     brushIndex,
                                                     BasicElementFlags.None,
-                                                    GeometryDrawMethod.Draw,
+                                                    GeometryDrawMethod.Stroked,
                                                     1f,
-                                                    GeometryStrokeWidthOptions.Pixel,
+                                                    GeometryStrokeWidthOptions.UseStrokeWidthFromView,
                                                     strokeStyle);
 
             _mirrorLineRenderDescription = new RenderDescription(renderElement)

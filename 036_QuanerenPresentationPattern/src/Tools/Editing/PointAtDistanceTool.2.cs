@@ -80,8 +80,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       _pointRotation = Settings.PointRotation;
       _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
 
-      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Mesh], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.MeshHighlighted]);
-      _point2RenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Mesh], -1, false);
+      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Background]);
+      _point2RenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], -1, false);
       _point1RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
       _point2RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint + 1;
 

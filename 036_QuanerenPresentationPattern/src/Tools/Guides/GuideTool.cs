@@ -48,16 +48,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			// Half-length of each stroke of the remove X, 1.5 times the point size. With a point
 			// size of 4 this gives strokes from (-6,6) to (6,-6) and from (-6,-6) to (6,6).
 			float num = editor.GeometryPointSize * 1.5f;
-			int handle = editor.Brushes.Common[PatternBrush.Grey07];
+			int handle = editor.Brushes.Common[PatternBrush.GuidePoint];
 			// Drawn just above point selection so the X stays on top of the selected points.
 			var zOrder = PatternRenderingZOrders.PointSelection + 1;
 			_removeMarkerRenderDescription1 = new RenderDescription(new GeometryElement(
 					LineBuilder.Make(new SharpDX.Vector2(-num, num), new SharpDX.Vector2(num, -num)), handle,
-					BasicElementFlags.Antialias, GeometryDrawMethod.Draw, 4f, GeometryStrokeWidthOptions.ViewSpace), null)
+					BasicElementFlags.None, GeometryDrawMethod.Stroked, 4f, GeometryStrokeWidthOptions.UseStrokeWidthFromView), null)
 				{ IsVisible = false, ZOrder = zOrder };
 			_removeMarkerRenderDescription2 = new RenderDescription(new GeometryElement(
 					LineBuilder.Make(new SharpDX.Vector2(-num, -num), new SharpDX.Vector2(num, num)), handle,
-					BasicElementFlags.Antialias, GeometryDrawMethod.Draw, 4f, GeometryStrokeWidthOptions.ViewSpace), null)
+					BasicElementFlags.None, GeometryDrawMethod.Stroked, 4f, GeometryStrokeWidthOptions.UseStrokeWidthFromView), null)
 				{ IsVisible = false, ZOrder = zOrder };
 			// Registered under their own key so Cleanup can remove both markers in one call.
 			Canvas.AddRenderDescriptions(new[]
@@ -102,13 +102,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 		protected void ConfigureInteractiveVisuals(bool isConfigured)
 		{
 			EntityVisuals.Interactive.ForEach(e => EntityVisuals[e].IsSelectedFlags = isConfigured
-				? SelectionVisibilityFlags.Outline | SelectionVisibilityFlags.OutlanderPoints |
-				  SelectionVisibilityFlags.SnapPoints |
-				  SelectionVisibilityFlags.ModeratePoints |
-				  SelectionVisibilityFlags.Guides
-				: SelectionVisibilityFlags.Outline | SelectionVisibilityFlags.OutlanderPoints |
-				  SelectionVisibilityFlags.SnapPoints |
-				  SelectionVisibilityFlags.ModeratePoints);
+				? SelectionVisibilityFlags.GeometryPointsExceptHandles | SelectionVisibilityFlags.SnapPoints
+				: SelectionVisibilityFlags.GeometryPointsExceptHandles | SelectionVisibilityFlags.SnapPoints);
 			Canvas.Render();
 		}
 

@@ -65,8 +65,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
                                             new Point2d(DirectionArrowSize * -0.35, DirectionArrowSize * -0.5),
                                             new Point2d(DirectionArrowSize * -0.35, DirectionArrowSize *  0.5),});
 
-            var normalElementBrush = Brushes.Common[PatternBrush.ManualStart];
-            var pointBrush = Brushes.Common[PatternBrush.BackgroundGray];
+            var normalElementBrush = Brushes.Common[PatternBrush.DisplayLine];
+            var pointBrush = Brushes.Common[PatternBrush.GeometryPoint];
 
             this._renderDescription1 = GeometryPointBuilder.BuildStartGeometryPoint(this.Editor, Point2d.Zero, normalElementBrush, false);
             // Clearing the rendering group keeps the marker drawn even though the GeometryPoints
@@ -76,10 +76,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 
             var normalElement = new GeometryElement(PolylineBuilder.Make(triangle),
                                                     normalElementBrush,
-                                                    BasicElementFlags.SupportsMagnification,
-                                                    GeometryDrawMethod.Fill,
+                                                    BasicElementFlags.None,
+                                                    GeometryDrawMethod.Filled,
                                                     1f,
-                                                    strokeWidthOptions: GeometryStrokeWidthOptions.NotScalable);
+                                                    strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             // Starts hidden; UpdateVisual sets visibility once a start entity exists.
             this._renderDescription2 = new RenderDescription(normalElement)
             {

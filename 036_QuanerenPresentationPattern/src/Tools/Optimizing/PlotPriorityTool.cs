@@ -72,11 +72,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					new Point2d( 0.35d * -DirectionArrowSize, 0.5d * -DirectionArrowSize ),
 					new Point2d( 0.35d * -DirectionArrowSize, 0.5d * DirectionArrowSize )
 				) ),
-				Brushes.Common[PatternBrush.Magenta],
-				BasicElementFlags.AntialiasEdges,
-				GeometryDrawMethod.Draw,
+				Brushes.Common[PatternBrush.MeasureLine],
+				BasicElementFlags.None,
+				GeometryDrawMethod.Stroked,
 				1.0f,
-				GeometryStrokeWidthOptions.TransformedView
+				GeometryStrokeWidthOptions.UseStrokeWidthFromView
 			);
 			_directionArrowRenderDescription = new RenderDescription( directionArrow ) {
 				Flags = RenderDescriptionFlags.None,
@@ -532,18 +532,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				priorityNumber.ToString(),
 				DefaultFontFamily,
 				DefaultFontSize,
-				Brushes.Common[PatternBrush.Magenta],
-				BasicElementFlags.AntialiasEdges
-				| BasicElementFlags.SnapToViewSpacePixels,
+				Brushes.Common[PatternBrush.MeasureText],
+				BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
 				FontWeight.Normal,
 				FontStyle.Normal,
 				TextElementHorizontalAlignment.Center,
-				TextElementVerticalAlignment.Middle
+				TextElementVerticalAlignment.Center
 			) {
 				// The background brush and padding are set, but the flags say no background is
 				// drawn.
 				BackgroundFlags = TextElementBackgroundFlags.None,
-				BackgroundFillBrush = Brushes.Common[PatternBrush.Black],
+				BackgroundFillBrush = Brushes.Common[PatternBrush.Background],
 				BackgroundPadding = new Vector2( 3.0f, 2.0f ),
 				ViewSpaceDisplacement = viewSpaceDisplacement
 			}

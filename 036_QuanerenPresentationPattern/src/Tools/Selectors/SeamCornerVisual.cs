@@ -79,8 +79,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
         private void BuildMarkerRenderDescription()
         {
             // Some shortcuts
-            int editorBrushId = Editor.Brushes.Common[PatternBrush.EditorColor];
-            int secondaryRedBrushId = Editor.Brushes.Common[PatternBrush.SecondaryRedColor];
+            int editorBrushId = Editor.Brushes.Common[PatternBrush.DisplayLine];
+            int secondaryRedBrushId = Editor.Brushes.Common[PatternBrush.RemoveIcon];
 
             // Create the ellipse description
             var ellipse = new SharpDX.Direct2D1.Ellipse(((Point2d)Corner.Position).ToVector2(), Editor.GeometryPointSize * GeometryPointSizeMultiplier, Editor.GeometryPointSize * GeometryPointSizeMultiplier);
@@ -92,8 +92,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
                 Matrix3x2.Identity,
                 editorBrushId,
                 secondaryRedBrushId,
-                BasicElementFlags.FillMask | BasicElementFlags.OutlineMask,
-                GeometryDrawMethod.DrawPath
+                BasicElementFlags.None,
+                GeometryDrawMethod.Stroked
             );
 
             // Placed one step above geometry points so the marker is not hidden by a point at the
@@ -114,7 +114,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
         private void BuildSelectionRenderDescription()
         {
             // Some shortcuts
-            int editorBrushId = Editor.Brushes.Common[PatternBrush.EditorColor];
+            int editorBrushId = Editor.Brushes.Common[PatternBrush.DisplayLine];
 
             // Create the ellipse description
             var ellipse = new SharpDX.Direct2D1.Ellipse(((Point2d)Corner.Position).ToVector2(), Editor.GeometryPointSelectionSize * GeometryPointSizeMultiplier, Editor.GeometryPointSelectionSize * GeometryPointSizeMultiplier);
@@ -126,8 +126,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
                 Matrix3x2.Identity,
                 editorBrushId,
                 -1,
-                BasicElementFlags.FillMask | BasicElementFlags.OutlineMask,
-                GeometryDrawMethod.FillPath,
+                BasicElementFlags.None,
+                GeometryDrawMethod.Filled,
                 isVisible: false
             )
             { Opacity = HoverOpacity };
