@@ -45,11 +45,11 @@ namespace Quaneren.Presentation.Pattern.Elements
             Entity = entity ?? throw new ArgumentNullException(nameof(entity));
 
             IEnumerable<ProcessType> processTypes = ProcessTypeUtilities.GetProcessTypesByEntityType(entity.GetType());
-            // Only tools whose process type fits this entity type are offered, curling marker
-            // lines are always left out, and the list is sorted by name. If nothing matches, the
+            // Only tools whose process type fits this entity type are offered, and the list is
+            // sorted by name. If nothing matches, the
             // First() call below throws.
             AvailablePlottingTools = editor.EditingSource.SettingsSource.ToolCollection
-                .Where(t => processTypes.Contains(t.ProcessType) && t.ProcessType != ProcessType.CurlingMarkerLine)
+                .Where(t => processTypes.Contains(t.ProcessType))
                 .OrderBy(t => t.Name)
                 .ToList()
                 .AsReadOnly();
@@ -63,7 +63,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             // editing source.
             if (!Editor.EditingSource.ToolMap.TryGetValue(Entity.Layer, out _selectedPlottingTool))
             {
-                _selectedPlottingTool = AvailablePlottingTools.FirstOrDefault(t => t.ProcessType == ProcessType.Continuous)
+                _selectedPlottingTool = AvailablePlottingTools.FirstOrDefault(t => t.ProcessType == ProcessType.Cut)
                     ?? AvailablePlottingTools.First();
             }
 
@@ -408,7 +408,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             // continuous tool, then the first tool.
             if (!Editor.EditingSource.ToolMap.TryGetValue(Entity.Layer, out _selectedPlottingTool))
             {
-                _selectedPlottingTool = AvailablePlottingTools.FirstOrDefault(t => t.ProcessType == ProcessType.Continuous)
+                _selectedPlottingTool = AvailablePlottingTools.FirstOrDefault(t => t.ProcessType == ProcessType.Cut)
                     ?? AvailablePlottingTools.First();
             }
 

@@ -274,13 +274,13 @@ namespace Quaneren.Presentation.Pattern.Tools
             if (_selectedPlottingTool == null)
             {
                 // A null tool, or one not found in the settings tool collection (index -1), is
-                // stored as ProcessType.None with index 0.
-                LastPlottingToolReference = new ToolReference(ProcessType.None, 0);
+                // stored as no reference.
+                LastPlottingToolReference = null;
             }
             else
             {
                 var index = EditingSource.SettingsSource.ToolCollection.GetToolIndex(_selectedPlottingTool);
-                LastPlottingToolReference = index == -1 ? new ToolReference(ProcessType.None, 0) : new ToolReference(_selectedPlottingTool.ProcessType, index);
+                LastPlottingToolReference = index == -1 ? null : new ToolReference(_selectedPlottingTool.ProcessType, index);
             }
 
             if (PlottingToolItems == null)

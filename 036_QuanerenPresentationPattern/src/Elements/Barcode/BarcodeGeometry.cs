@@ -177,7 +177,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Barcode
 
             // EaGeneral tools allow a smaller barcode. For example, an entry of 0.1 is stored as
             // 0.1 there and as 0.125 for any other tool.
-            var minimum = tool.ProcessType == ProcessType.EaGeneral ? 0.0625 : 0.125;
+            var minimum = tool.ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
 
             Set(() => Height, ref _height, Math.Max(height, minimum));
 

@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Barcode
         /// </summary>
         private double GetMinimumHeight(BarcodeEntity entity)
         {
-            return Editor.GetPlottingTool(entity.Layer).ProcessType == ProcessType.Dac16Bit ? 0.0625 : 0.125;
+            return Editor.GetPlottingTool(entity.Layer).ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
         }
 
         public string Height

@@ -142,7 +142,7 @@ public class AnchorProperties : ObservableObject, IContentFocusable
    private Anchor BuildAnchorFromSettings()
    {
       // Without a stored tool reference, a SeamLead reference with index 0 is used.
-      var reference = Settings.SelectedToolReference ?? new ToolReference(ProcessType.SeamLead, 0);
+      var reference = Settings.SelectedToolReference ?? new ToolReference(ProcessType.Mark, 0);
       var tool = Editor.EditingSource.SettingsSource.ToolCollection.GetTool(reference, null);
 
       return new Anchor(

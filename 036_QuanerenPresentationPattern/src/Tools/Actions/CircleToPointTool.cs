@@ -268,7 +268,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 // When no tool is chosen, the first available tool of the Point process type
                 // becomes the default and is cached. First throws InvalidOperationException if no
                 // such tool is available.
-                return _selectedPointTool ?? (_selectedPointTool = AvailablePointTools.First(t => t.ProcessType == PatternCore.ProcessType.Point));
+                return _selectedPointTool ?? (_selectedPointTool = AvailablePointTools.First(t => t.ProcessType == PatternCore.ProcessType.Drill));
             }
             set
             {
@@ -352,7 +352,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 // When no tool is chosen, the first available tool of the Circle process type
                 // becomes the default and is cached. First throws if there is none.
-                return _selectedCircleTool ?? (_selectedCircleTool = AvailableCircleTools.First(t => t.ProcessType == PatternCore.ProcessType.Circle));
+                return _selectedCircleTool ?? (_selectedCircleTool = AvailableCircleTools.First(t => t.ProcessType == PatternCore.ProcessType.Cut));
             }
             set
             {

@@ -251,7 +251,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 case AnchorEntityType.Point:
                     {
-                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
                         if (!isVMark) return new Vector2(DisplacementPadding, DisplacementPadding);
                         return new Vector2(0f, DisplacementPadding);
                     }
@@ -280,7 +280,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 case AnchorEntityType.Point:
                     {
-                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
                         if (!isVMark)
                             return (TextElementHorizontalAlignment.Center, TextElementVerticalAlignment.Bottom);
                         return (TextElementHorizontalAlignment.Left, TextElementVerticalAlignment.Bottom);
@@ -314,7 +314,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var halfMarkDiagonalInClientSpace = Math.Sqrt(bounds.Width * bounds.Width + bounds.Height * bounds.Height) / 2 * Canvas.Viewer.ScaleFactor;
             var halfTextDiagonal = Math.Sqrt(rectangle.Width * rectangle.Width + rectangle.Height * rectangle.Height) / 2 + DefaultFontPadding;
             var newTextPosition = bounds.Center;
-            bool isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+            bool isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
             if (anchor.EntityType == AnchorEntityType.Point && isVMark)
             {
                 // On a V-mark point the label needs twice the room before it counts as fitting
@@ -370,7 +370,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 // The guarded case must stay ahead of the plain Point case. Points not on a V-mark
                 // layer keep the placement they were given when built.
-                case AnchorEntityType.Point when toolMap[anchor.Layer].ProcessType != ProcessType.VMark:
+                case AnchorEntityType.Point when toolMap[anchor.Layer].ProcessType != ProcessType.Notch:
                     break;
                 case AnchorEntityType.Point:
                 case AnchorEntityType.Circle:
@@ -438,7 +438,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             switch (parameter.Anchor.EntityType)
             {
-                case AnchorEntityType.Point when parameter.ToolMap[parameter.Anchor.Layer].ProcessType != ProcessType.VMark:
+                case AnchorEntityType.Point when parameter.ToolMap[parameter.Anchor.Layer].ProcessType != ProcessType.Notch:
                     return;
                 case AnchorEntityType.Point:
                 case AnchorEntityType.Circle:

@@ -113,7 +113,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static ToolReference SelectedToolReferenceDefault
         {
-            get { return new ToolReference( ProcessType.Blank, 0 ); }
+            get { return new ToolReference( ProcessType.Mark, 0 ); }
         }
 
         public ToolReference SelectedToolReference

@@ -220,7 +220,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		private static double GetMinimumHeight(Tool tool) {
 			// Dispensing tools allow half the minimum height of other process types; CanAccept and
 			// OnSelectedPlottingToolChanged use the same limits.
-			return tool.ProcessType == ProcessType.Dispensing ? 0.0625 : 0.125;
+			return tool.ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
 		}
 
 		/// <summary>

@@ -934,7 +934,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			var plottingTool = GetPlottingTool(GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer);
 
 			// Height is floored at 0.0625 for Ttr plotting and at 0.125 otherwise.
-			var smallestHeight = plottingTool.ProcessType == ProcessType.Ttr ? 0.0625 : 0.125;
+			var smallestHeight = plottingTool.ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
 
 			if (desiredHeight2 < smallestHeight)
 				desiredHeight2 = smallestHeight;

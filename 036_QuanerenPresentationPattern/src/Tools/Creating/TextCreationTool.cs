@@ -179,7 +179,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         }
         // The minimum height depends on the process: 0.0625 for oxygen plasma etching, otherwise
         // 0.125. Lower values are raised to that minimum.
-        this.Set<double>((Expression<Func<double>>) (() => this.Height), ref this._height, Math.Max(value, this.GetPlottingTool(selectedPlottingLayer).ProcessType == ProcessType.OxygenPlasmaEtching ? 0.0625 : 0.125));
+        this.Set<double>((Expression<Func<double>>) (() => this.Height), ref this._height, Math.Max(value, this.GetPlottingTool(selectedPlottingLayer).ProcessType == ProcessType.Reference ? 0.0625 : 0.125));
         this.BuildPreviewVisual();
       }
     }
@@ -632,7 +632,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       // These are the same minimum heights as in the Height setter and CanAccept. A system font
       // also needs at least 0.5, which is the 36 pt floor. The current height is only raised,
       // never lowered.
-      double val2 = this.SelectedPlottingTool.ProcessType == ProcessType.OxygenPlasmaEtching ? 0.0625 : 0.125;
+      double val2 = this.SelectedPlottingTool.ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
       if (this._isUsingSystemFont)
         val2 = Math.Max(val2, 0.5);
       this.Set<double>((Expression<Func<double>>) (() => this.Height), ref this._height, Math.Max(this._height, val2));
@@ -743,7 +743,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       Layer selectedPlottingLayer = this.GetSelectedPlottingLayer();
       if (selectedPlottingLayer == (Layer) null)
         return false;
-      double num = this.GetPlottingTool(selectedPlottingLayer).ProcessType == ProcessType.OxygenPlasmaEtching ? 0.0625 : 0.125;
+      double num = this.GetPlottingTool(selectedPlottingLayer).ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
       if (this._isUsingSystemFont)
         num = Math.Max(num, 0.5);
       return !string.IsNullOrWhiteSpace(this._text) && this._height >= num;

@@ -1519,7 +1519,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
 			var tool = EditingSource.ToolMap[SelectionAssistant.ClosestEntity.Layer];
 			// First throws if no available tool has ProcessType AltEnd.
-			SelectedTool = AvailableToolItems.Any(i => i.Tool.References(tool)) ? tool : AvailableToolItems.First(t => t.Tool.ProcessType == ProcessType.AltEnd).Tool;
+			SelectedTool = AvailableToolItems.Any(i => i.Tool.References(tool)) ? tool : AvailableToolItems.First(t => t.Tool.ProcessType == ProcessType.Drill).Tool;
 			RaisePropertyChanged(() => SelectedToolItem);
 		}
 

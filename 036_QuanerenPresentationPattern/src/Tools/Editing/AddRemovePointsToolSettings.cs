@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     AtomicBuilder.BuildAsIs)
             );
 
-            // The default comes from a factory, so each use gets a new no-plot reference rather
+            // The default comes from a factory, so each use gets a new drill reference rather
             // than one shared instance.
             PointToolReferenceElement = new AtomicElement<ToolReference>("_pointToolReference", () => PointToolReferenceDefault,
                 new AtomicVersion2(1,
@@ -170,7 +170,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 // Offers only tools of these process types, sorted by name, and reads the tool
                 // collection again on each access.
-                return SettingsSource.ToolCollection.Where(t => t.ProcessType == ProcessType.NoPlot || t.ProcessType == ProcessType.Move || t.ProcessType == ProcessType.NoProcess || t.ProcessType == ProcessType.Vector || t.ProcessType == ProcessType.Raster || t.ProcessType == ProcessType.Photo).OrderBy(t => t.Name);
+                return SettingsSource.ToolCollection.Where(t => ProcessTypeUtilities.GetProcessTypesByEntityType<PointEntity>().Contains(t.ProcessType)).OrderBy(t => t.Name);
             }
         }
 
@@ -185,22 +185,21 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
             set
             {
-                // A null choice is stored as the no-process reference with index 0, not as the
-                // no-plot default. Change notice is raised for the selected tool, and not for the
-                // reference.
-                this.PointToolReference = value == null ? new ToolReference(ProcessType.NoProcess, 0) : SettingsSource.ToolCollection.GetToolReference(value);
+                // A null choice is stored as the first drill reference. Change notice is raised
+                // for the selected tool, and not for the reference.
+                this.PointToolReference = value == null ? new ToolReference(ProcessType.Drill, 0) : SettingsSource.ToolCollection.GetToolReference(value);
                 this.RaisePropertyChanged(() => this.SelectedPointTool);
             }
         }
 
         /// <summary>
-        /// Each call builds a new no-plot reference with index 0.
+        /// Each call builds a new drill reference with index 0.
         /// </summary>
         public static ToolReference PointToolReferenceDefault
         {
             get
             {
-                return new ToolReference(ProcessType.NoPlot, 0);
+                return new ToolReference(ProcessType.Drill, 0);
             }
         }
 

@@ -540,7 +540,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
       // The field is set directly, so changing selection does not trigger another preview rebuild
       // here; the base handler and ChangesCompleted handle that.
-      Tool tool = AvailableTools.FirstOrDefault(t => t.References(EditingSource.ToolMap[layers[0]])) ?? AvailableTools.First(t => t.ProcessType == ProcessType.Normal);
+      Tool tool = AvailableTools.FirstOrDefault(t => t.References(EditingSource.ToolMap[layers[0]])) ?? AvailableTools.First(t => t.ProcessType == ProcessType.Drill);
       Set(() => SelectedTool, ref _selectedTool, tool);
     }
 

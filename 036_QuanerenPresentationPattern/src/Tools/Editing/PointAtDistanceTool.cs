@@ -459,12 +459,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         /// </summary>
         public IEnumerable<Tool> AvailablePointTools =>
             SettingsSource.ToolCollection
-                .Where(t => t.ProcessType == ProcessType.Plane6 ||
-                            t.ProcessType == ProcessType.Plane8 ||
-                            t.ProcessType == ProcessType.Plane16 ||
-                            t.ProcessType == ProcessType.Ortho ||
-                            t.ProcessType == ProcessType.Segmented ||
-                            t.ProcessType == ProcessType.RelativeToWorkPosition)
+                .Where(t => ProcessTypeUtilities.GetProcessTypesByEntityType<PointEntity>().Contains(t.ProcessType))
                 .OrderBy(t => t.Name);
 
         /// <summary>
@@ -490,7 +485,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         /// </summary>
         public static ToolReference PointToolReferenceDefault =>
             new ToolReference(
-                ProcessType.Plane6,
+                ProcessType.Drill,
                 0);
 
         /// <summary>
