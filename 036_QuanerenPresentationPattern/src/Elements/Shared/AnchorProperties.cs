@@ -276,9 +276,9 @@ public class AnchorProperties : ObservableObject, IContentFocusable
 
    private static IEnumerable<AnchorEntityTypeItem> GetAnchorEntityTypeItems()
    {
-      yield return new AnchorEntityTypeItem(AnchorEntityType.Connector);
+      yield return new AnchorEntityTypeItem(AnchorEntityType.Circle);
       yield return new AnchorEntityTypeItem(AnchorEntityType.Point);
-      yield return new AnchorEntityTypeItem(AnchorEntityType.Revolution);
+      yield return new AnchorEntityTypeItem(AnchorEntityType.Line);
    }
 
    public ReadOnlyCollection<AnchorEntityTypeItem> AnchorEntityTypeItems
@@ -370,13 +370,13 @@ public class AnchorProperties : ObservableObject, IContentFocusable
    public double ElementLength => Entity.GetArcLength();
 
    /// <summary>
-   /// Gets whether the length slider is visible. (Is shown only for anchors of type <see cref="AnchorEntityType.Revolution"/>).
+   /// Gets whether the length slider is visible. (Is shown only for anchors of type <see cref="AnchorEntityType.Line"/>).
    /// </summary>
    public Visibility LengthPanelVisibility
    {
       get
       {
-         if (SelectedAnchorEntityType != AnchorEntityType.Revolution)
+         if (SelectedAnchorEntityType != AnchorEntityType.Line)
          {
             return Visibility.Collapsed;
          }
@@ -386,13 +386,13 @@ public class AnchorProperties : ObservableObject, IContentFocusable
    }
 
    /// <summary>
-   /// Gets whether the radius slider is visible. (Is hidden for anchors of type <see cref="AnchorEntityType.Revolution"/>).
+   /// Gets whether the radius slider is visible. (Is hidden for anchors of type <see cref="AnchorEntityType.Line"/>).
    /// </summary>
    public Visibility RadiusPanelVisibility
    {
       get
       {
-         if (SelectedAnchorEntityType == AnchorEntityType.Revolution)
+         if (SelectedAnchorEntityType == AnchorEntityType.Line)
          {
             return Visibility.Collapsed;
          }

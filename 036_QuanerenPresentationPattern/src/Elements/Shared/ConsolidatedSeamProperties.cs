@@ -287,12 +287,12 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
             foreach (var entity in Entities)
             {
-                // Outlines without a seam get one with width 0.25 in native units and Replace at
+                // Outlines without a seam get one with width 0.25 in native units and Extend at
                 // both ends.
                 var seam =
                     entity.HasSeam
                         ? entity.Seam.WithLayer(layer)
-                        : new Seam(layer, 0.25, SeamStyle.Replace, SeamStyle.Replace);
+                        : new Seam(layer, 0.25, SeamStyle.Extend, SeamStyle.Extend);
 
                 newEntities.Add(entity.With(Editor.EditingSource.ReferenceLayer, seam));
             }

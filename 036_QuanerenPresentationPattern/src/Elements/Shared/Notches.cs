@@ -52,7 +52,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             // Each item gets its selection and remove handlers here; Cleanup detaches them again.
             NotchItems = Entity.DynamicEntities.OfType<Notch>().Select(MakeNotchItem).ToList().AsReadOnly();
 
-            SideItems = new List<NotchSideItem> { new NotchSideItem(Side.Both), new NotchSideItem(Side.Single) }.AsReadOnly();
+            SideItems = new List<NotchSideItem> { new NotchSideItem(Side.Internal), new NotchSideItem(Side.External) }.AsReadOnly();
             var processTypes = Notch.CompatibilityMap.Values.SelectMany(l => l).Distinct().ToList();
             AvailableToolItems = Editor.EditingSource.ToolCollection.Where(t => processTypes.Contains(t.ProcessType)).Select(t => new ProcessToolItem(t, false)).ToList().AsReadOnly();
 
@@ -336,14 +336,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             {
                 switch (item.Side)
                 {
-                    case Side.Both:
+                    case Side.Internal:
+                    case Side.External:
+                        // Every notch style sits on either side.
                         item.IsEnabled = true;
-                        break;
-                    case Side.Single:
-                        // Single side placement is offered only when every selected notch has a
-                        // style other than BS or SU; ChangeNotchStyle forces those two styles back
-                        // to both sides.
-                        item.IsEnabled = TestAllSelected(n => n.Style != Style.BS && n.Style != Style.SU);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -522,10 +518,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
         private static IEnumerable<NotchStyleItem> GetNotchStyleItems()
         {
-            yield return new NotchStyleItem(Style.BU);
-            yield return new NotchStyleItem(Style.BS);
-            yield return new NotchStyleItem(Style.SU);
-            yield return new NotchStyleItem(Style.SS);
+            yield return new NotchStyleItem(Style.V);
+            yield return new NotchStyleItem(Style.Slit);
+            yield return new NotchStyleItem(Style.T);
+            yield return new NotchStyleItem(Style.Castle);
         }
 
         private ReadOnlyCollection<NotchStyleItem> _notchStyleItems;
@@ -566,26 +562,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                     return null;
                 }
 
-                // BS and SU notches only exist on both sides, so a single-side notch is switched
-                // to both sides together with the style change.
-                if (notch.Position.Side == Side.Single && (style == Style.BS || style == Style.SU))
-                {
-                    return notch.WithStyle(style.Value).WithLayer(layer).WithPosition(notch.Position.WithSide(Side.Both));
-                }
-                else
-                {
-                    return notch.WithStyle(style.Value).WithLayer(layer);
-                }
+                return notch.WithStyle(style.Value).WithLayer(layer);
             }
 
-            if (notch.Position.Side == Side.Single && (style == Style.BS || style == Style.SU))
-            {
-                return notch.WithStyle(style.Value).WithPosition(notch.Position.WithSide(Side.Both));
-            }
-            else
-            {
-                return notch.WithStyle(style.Value);
-            }
+            return notch.WithStyle(style.Value);
         }
 
         public Style? SelectedStyle
@@ -616,14 +596,14 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             get
             {
-                if (TestAllSelected(n => n.Position.Side == Side.Both))
+                if (TestAllSelected(n => n.Position.Side == Side.Internal))
                 {
-                    return Side.Both;
+                    return Side.Internal;
                 }
 
-                if (TestAllSelected(n => n.Position.Side == Side.Single))
+                if (TestAllSelected(n => n.Position.Side == Side.External))
                 {
-                    return Side.Single;
+                    return Side.External;
                 }
 
                 return null;

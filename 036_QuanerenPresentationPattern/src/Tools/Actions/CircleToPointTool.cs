@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 return false;
             }
-            else if (entity is PointEntity || (entity is CircleEntity && (!EntityGroupResult.Perimeter.Contains(entity) || EditingSource.EditablePattern.PerimeterType == PerimeterType.Open)))
+            else if (entity is PointEntity || (entity is CircleEntity && (!EntityGroupResult.Perimeter.Contains(entity) || !EntityGroupResult.PerimeterIsClosed)))
 			{
 				return true;
 			}

@@ -423,8 +423,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         return 0;
 
                     return LengthUnitsConverter.CurrentConverter.ToNative(nativeValue);
-                case DistanceUnits.Angle:
-                    throw new NotSupportedException();
                 case DistanceUnits.Percentage:
                     Double percentageValue;
                     if (!Double.TryParse(distance, NumberStyles.Any, CultureInfo.CurrentCulture, out percentageValue))
@@ -458,8 +456,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 case DistanceUnits.Native:
                     return ParseDistanceString(distance, units);
-                case DistanceUnits.Angle:
-                    throw new NotSupportedException();
                 case DistanceUnits.Percentage:
                     return ConvertPercentageToNative(ParseDistanceString(distance, units), length);
                 default:
@@ -477,8 +473,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         return 0;
 
                     return LengthUnitsConverter.CurrentConverter.ToNative(nativeValue);
-                case DistanceUnits.Angle:
-                    throw new NotImplementedException();
                 case DistanceUnits.Percentage:
                     Double percentageValue;
                     if (!Double.TryParse(everyString, NumberStyles.Any, CultureInfo.CurrentCulture, out percentageValue))
@@ -504,8 +498,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         return 0;
 
                     return ConvertNativeToPercentage(LengthUnitsConverter.CurrentConverter.ToNative(nativeValue), length);
-                case DistanceUnits.Angle:
-                    throw new NotImplementedException();
                 case DistanceUnits.Percentage:
                     Double percentageValue;
                     if (!Double.TryParse(everyString, NumberStyles.Any, CultureInfo.CurrentCulture, out percentageValue))
@@ -541,8 +533,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         yield return i;
 
                     break;
-                case DistanceUnits.Angle:
-                    yield break;
                 case DistanceUnits.Percentage:
                     if (positionNative < 0 || positionNative > 100)
                         yield break;
@@ -603,8 +593,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     }
 
                     break;
-                case DistanceUnits.Angle:
-                    yield break;
                 case DistanceUnits.Percentage:
                     // In percentage units the middle of any entity is 50%, so the position is an
                     // offset of -50..50 from it. This constant is that midpoint, not a spacing.
@@ -659,8 +647,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         yield return i;
 
                     break;
-                case DistanceUnits.Angle:
-                    yield break;
                 case DistanceUnits.Percentage:
                     if (positionNative < 0 || positionNative > 100)
                         yield break;

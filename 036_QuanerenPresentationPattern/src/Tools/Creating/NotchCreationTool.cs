@@ -110,7 +110,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public override void Cleanup()
         {
             Settings.SelectedToolReference = EditingSource.SettingsSource.ToolCollection.GetToolReference(_selectedTool);
-            Settings.Notch.WithStyle(_selectedStyle ?? Style.Fixed).WithDepth(new PositiveDouble(_depth)).WithWidth(new NonnegativeDouble(_width)).WithPosition(Settings.Notch.Position.WithSide(_selectedSide ?? Side.Top).WithDistanceUnits(_selectedDistanceUnits));
+            Settings.Notch.WithStyle(_selectedStyle ?? Style.V).WithDepth(new PositiveDouble(_depth)).WithWidth(new NonnegativeDouble(_width)).WithPosition(Settings.Notch.Position.WithSide(_selectedSide ?? Side.Internal).WithDistanceUnits(_selectedDistanceUnits));
             Canvas.RequestChanges(new RebuildNotchPreviewParameter());
             Canvas.RemoveRenderDescriptions(new[] { _pointRenderDescription1, _pointRenderDescription2 }, true);
             SetCursor(null);
@@ -346,10 +346,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static ReadOnlyCollection<NotchStyleItem> NotchStyleItems => _notchStyleItems ?? (_notchStyleItems = new List<NotchStyleItem>
         {
-            new NotchStyleItem(Style.Fixed),
-            new NotchStyleItem(Style.Beveled),
-            new NotchStyleItem(Style.Rounded),
-            new NotchStyleItem(Style.FixedVertical)
+            new NotchStyleItem(Style.V),
+            new NotchStyleItem(Style.Slit),
+            new NotchStyleItem(Style.T),
+            new NotchStyleItem(Style.Castle)
         }.AsReadOnly());
 
         public NotchStyleItem SelectedNotchStyleItem
@@ -427,15 +427,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public ReadOnlyCollection<NotchSideItem> SideItems => _sideItems ?? (_sideItems = new List<NotchSideItem>
         {
-            new NotchSideItem(Side.Top)
+            new NotchSideItem(Side.Internal)
             {
                 ApplyCommand = new RelayCommand<NotchSideItem>(ApplySide),
-                IsChecked = _selectedSide == Side.Top
+                IsChecked = _selectedSide == Side.Internal
             },
-            new NotchSideItem(Side.Bottom)
+            new NotchSideItem(Side.External)
             {
                 ApplyCommand = new RelayCommand<NotchSideItem>(ApplySide),
-                IsChecked = _selectedSide == Side.Bottom
+                IsChecked = _selectedSide == Side.External
             }
         }.AsReadOnly());
 
@@ -479,13 +479,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 switch (item.Side)
                 {
-                    case Side.Top:
+                    case Side.Internal:
+                    case Side.External:
+                        // Every notch style sits on either side.
                         item.IsEnabled = true;
-                        break;
-                    case Side.Bottom:
-                        // Top is always available. Bottom is only offered when the style is
-                        // neither Beveled nor Rounded, and this includes a null style.
-                        item.IsEnabled = _selectedStyle != Style.Beveled && _selectedStyle != Style.Rounded;
                         break;
                     default: throw new ArgumentOutOfRangeException();
                 }

@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public static Notch NotchDefault => new Notch
         (
             new Quaneren.Core.Layer(), Style.V, new PositiveDouble(0.25),
-            new NonnegativeDouble(0.25), new Position(0, Placement.Anywhere, DistanceUnits.Native, Side.Left)
+            new NonnegativeDouble(0.25), new Position(0, Placement.Start, DistanceUnits.Native, Side.Internal)
         );
 
         public Notch Notch
@@ -118,8 +118,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 new NotchStyleItem(Style.V),
                 new NotchStyleItem(Style.Slit),
-                new NotchStyleItem(Style.V),
-                new NotchStyleItem(Style.V)
+                new NotchStyleItem(Style.T),
+                new NotchStyleItem(Style.Castle)
             }.AsReadOnly());
 
         public NotchStyleItem SelectedNotchStyleItem
@@ -127,7 +127,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // Throws if the notch carries a style missing from NotchStyleItems.
             get { return NotchStyleItems.First(i => i.Style == Notch.Style); }
             // Order matters: the style changes first so the side check sees it, and an invalid
-            // side is then moved to the first enabled one. Left is always enabled, so a side is
+            // side is then moved to the first enabled one. Internal is always enabled, so a side is
             // always found.
             set
             {
@@ -144,8 +144,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public ReadOnlyCollection<NotchSideItem> SideItems => _sideItems ?? (_sideItems =
             new List<NotchSideItem>
             {
-                new NotchSideItem(Side.Left),
-                new NotchSideItem(Side.Right)
+                new NotchSideItem(Side.Internal),
+                new NotchSideItem(Side.External)
             }.AsReadOnly());
 
         private NotchSideItem _selectedSideItem;
@@ -163,8 +163,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         }
 
         /// <summary>
-        /// Split and VeeInternal notches may only sit on the left side; any other side value
-        /// throws.
+        /// Slit notches may only sit on the internal side; any other side value throws.
         /// </summary>
         protected void RefreshSideAvailability()
         {
@@ -172,11 +171,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 switch (item.Side)
                 {
-                    case Side.Left:
+                    case Side.Internal:
                         item.IsEnabled = true;
                         break;
-                    case Side.Right:
-                        item.IsEnabled = Notch.Style != Style.V && Notch.Style != Style.Slit;
+                    case Side.External:
+                        item.IsEnabled = Notch.Style != Style.Slit;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

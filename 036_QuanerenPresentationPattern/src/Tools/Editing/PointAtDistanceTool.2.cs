@@ -390,8 +390,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
           if (!double.TryParse(_distance, NumberStyles.Any, CultureInfo.CurrentCulture, out distance))
             return 0;
           return LengthUnitsConverter.CurrentConverter.ToNative(distance);
-        case DistanceUnits.Metric:
-          throw new NotSupportedException();
         case DistanceUnits.Percentage:
           double percentage;
           if (double.TryParse(_distance, out percentage))

@@ -317,7 +317,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				connectedRadius, CircularDirection.Counterclockwise);
 
 			//get th etangent circles hit tvals points
-			var intersectionTvals = selectedEntityCircle.GetIntersectionTvals(connectedCurveCircle, 0.001, ContinuousGeometry.IntersectionStyle.LimitedCurve1);
+			var intersectionTvals = selectedEntityCircle.GetIntersectionTvals(connectedCurveCircle, 0.001, ContinuousGeometry.IntersectionStyle.Strict);
 			//if these aren't connectable we want to return empty
 			if (intersectionTvals.Count == 0 || intersectionTvals.Any(double.IsNaN))
 			{

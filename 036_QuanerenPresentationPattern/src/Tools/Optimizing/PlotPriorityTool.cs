@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				case PlotPriorityToolMode.AssignPriorityBySelection:
 				case PlotPriorityToolMode.AssignPriorityByClicking: {
 					if ( EntityGroupResult.Perimeter.Contains( entity )
-					     && EditingSource.EditablePattern.PerimeterType == PerimeterType.Open ) {
+					     && !EntityGroupResult.PerimeterIsClosed ) {
 						return false;
 					}
 					break;
@@ -158,7 +158,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				case PlotPriorityToolMode.ChangingElementDirection:
 					if ( entity is DiscreteEntity
 					     || ( EntityGroupResult.Perimeter.Contains( entity )
-					          && EditingSource.EditablePattern.PerimeterType == PerimeterType.Open ) ) {
+					          && !EntityGroupResult.PerimeterIsClosed ) ) {
 						return false;
 					}
 					break;

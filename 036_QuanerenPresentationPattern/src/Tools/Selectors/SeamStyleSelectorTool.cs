@@ -97,8 +97,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			get
 			{
 				yield return SeamStyle.Square;
-				yield return SeamStyle.Soft;
-				yield return SeamStyle.Notched;
+				yield return SeamStyle.Slant;
 			}
 		}
 
