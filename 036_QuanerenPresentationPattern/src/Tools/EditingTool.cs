@@ -833,7 +833,7 @@ namespace Quaneren.Presentation.Pattern.Tools
                 {
                     if (IsAutomaticallyClosing)
                     {
-                        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Commit));
+                        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Accept, false));
                     }
                     else
                     {
@@ -986,7 +986,7 @@ namespace Quaneren.Presentation.Pattern.Tools
             // still marked handled.
             if (!PseudoClipboardEntities.Any() || !_localActions.ContainsKey(typeof(ClearPseudoClipboard)))
             {
-                CloseRequested?.Invoke(this, new CloseToolEventArgs(EditingToolClosedBy.User));
+                CloseRequested?.Invoke(this, new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
             }
 
             if (data?.EventArgs is KeyEventArgs keyEventArgs)
@@ -1008,7 +1008,7 @@ namespace Quaneren.Presentation.Pattern.Tools
         protected virtual void OnCloseRequested(CloseToolEventArgs e)
         {
             // A null argument is reported as closed by Unknown.
-            CloseRequested?.Invoke(this, e ?? new CloseToolEventArgs(EditingToolClosedBy.Unknown));
+            CloseRequested?.Invoke(this, e ?? new CloseToolEventArgs(EditingToolClosedBy.Unknown, false));
         }
 
         RelayCommand<CloseToolEventArgs> _closeCommand;

@@ -258,7 +258,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 			var description = GeometryPointBuilder.BuildMidGeometryPoint(properties.VisualBuilder.Editor, source.Entity.Middle,
 				properties.GeometryPointBrush, properties.BackgroundBrush, properties.IsVisible);
 			return new GeometryPoint(properties.VisualBuilder, ArcGeometryPointProperty.Midpoint,
-				GeometryPointType.Middle, source.Entity.Middle, Cursors.Cross, description, null,
+				GeometryPointType.Midpoint, source.Entity.Middle, Cursors.Cross, description, null,
 				TranslateMiddle, BuildFigureWithMiddle, BuildEntityWithMiddle,
 				null, source, ArcGeometryPointPriority.Middle, -1, null,
 				entity => {

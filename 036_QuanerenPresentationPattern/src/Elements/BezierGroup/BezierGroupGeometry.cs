@@ -188,11 +188,11 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
         {
             var geometryPoint = state as GeometryPoint;
             // Picking the group's final point focuses the End field; any other point, or no point,
-            // focuses Length.
+            // focuses the curve point.
             state = geometryPoint != null && geometryPoint.PointIndex ==
                 ((ContinuousEntity) Entity).ControlPoints.Count() - 1
                     ? BezierGroupGeometryPointProperty.End
-                    : BezierGroupGeometryPointProperty.Length;
+                    : BezierGroupGeometryPointProperty.CurvePoint;
             base.Focus(state);
         }
 

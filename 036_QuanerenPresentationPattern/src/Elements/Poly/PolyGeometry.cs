@@ -145,7 +145,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Poly
             // Selecting the last point focuses the start-vertex field; any other point, or no
             // point, focuses the vertex field.
             var focusState = point != null && point.PointIndex == this.Entity.Points.Count() - 1 ?
-                PolyGeometryPointProperty.StartVertex : PolyGeometryPointProperty.Vertex;
+                PolyGeometryPointProperty.Start : PolyGeometryPointProperty.Point;
             base.Focus(focusState);
         }
 

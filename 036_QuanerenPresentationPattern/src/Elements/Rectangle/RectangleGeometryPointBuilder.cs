@@ -333,7 +333,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.B,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 source.Entity.B,
                 Cursors.Cross,
                 renderDescription,
@@ -446,7 +446,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.C,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 geometryPointC,
                 Cursors.Cross,
                 renderDescription,
@@ -557,7 +557,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.D,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 geometryPointD,
                 Cursors.Cross,
                 renderDescription,

@@ -237,7 +237,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 HorizontalAlignment = horizontalAlignment,
                 VerticalAlignment = verticalAlignment,
-                FontWeight = FontWeight.Normal,
                 ViewSpaceDisplacement = viewSpaceDisplacement
             });
 

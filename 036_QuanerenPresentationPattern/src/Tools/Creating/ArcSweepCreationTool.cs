@@ -20,6 +20,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using SharpDX.Direct2D1;
     using Math = System.Math;
     using Vector2 = SharpDX.Vector2;
+    using Properties = Quaneren.Presentation.Pattern.Properties;
     using System.Windows.Threading;
     using System.Windows.Input;
 
@@ -458,8 +459,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // which skips work while any description is null.
             var radiusPoint = center + new Point2d(0.0195, 0);
             var brushIndex = ((IPatternEditor)Editor).Brushes.Tools[plottingTool];
-            var centerBrushIndex = ((IPatternEditor)Editor).Brushes.Common[GeometryPointBuilder.CenterIndicatorBrush];
-            var startBrushIndex = ((IPatternEditor)Editor).Brushes.Common[GeometryPointBuilder.StartIndicatorBrush];
+            var centerBrushIndex = ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint];
+            var startBrushIndex = ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint];
 
             var lineElement = new GeometryElement(LineBuilder.Make(center, radiusPoint), brushIndex);
             _lineDescription = new RenderDescription(lineElement)

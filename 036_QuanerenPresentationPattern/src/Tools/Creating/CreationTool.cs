@@ -970,7 +970,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			}
 
 			// Closing is always reported as by the user, whatever the incoming arguments say.
-			base.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.User));
+			base.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
 		}
 
 		protected virtual void SnapController_LimitsChanged(object sender, SnapControllerLimitsChangedEventArgs e)

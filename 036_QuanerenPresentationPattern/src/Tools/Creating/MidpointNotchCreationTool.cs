@@ -260,7 +260,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                                       : GetEntityWithNotches(detected, new[] { absoluteNotch });
             var action = existingNotch != null
                 ? NotchCreationToolAction.Replaced
-                : NotchCreationToolAction.Created;
+                : NotchCreationToolAction.Added;
 
             var report =
                 new MidpointNotchCreationToolReport(detected, absoluteNotch, action);

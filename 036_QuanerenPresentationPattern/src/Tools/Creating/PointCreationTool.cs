@@ -386,7 +386,7 @@ public sealed class PointCreationTool : CreationTool
         // Cancelling closes the whole tool instead of discarding one pending point, because a
         // point is created by a single action.
         this.IsCreating = false;
-        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.ExitApplication));
+        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
     }
 
     protected override bool CanAccept() => true;

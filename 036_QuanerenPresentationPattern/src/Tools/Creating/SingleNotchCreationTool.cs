@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             get { return SingleNotchCreationToolMode.ManualEntry; }
             set
             {
-                if (value == SingleNotchCreationToolMode.Freehand)
+                if (value == SingleNotchCreationToolMode.FreeHand)
                     ((IPatternEditor)Editor).EditingSource.EditingToolType = typeof(FreeHandSingleNotchCreationTool);
             }
         }

@@ -731,7 +731,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     public override void Cancel(ProfileData data = null)
     {
       this.IsCreating = false;
-      this.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.FlowControl));
+      this.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
     }
 
     /// <summary>

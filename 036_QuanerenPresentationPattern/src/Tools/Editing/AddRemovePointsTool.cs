@@ -289,14 +289,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				case BezierGeometryPointProperty.Start:
 				case BezierGeometryPointProperty.End:
 				case BezierGroupGeometryPointProperty.Start:
-				case BezierGroupGeometryPointProperty.BetweenCurves:
+				case BezierGroupGeometryPointProperty.CurvePoint:
 				case BezierGroupGeometryPointProperty.End:
 				case ArcGeometryPointProperty.Center:
 				case CircleGeometryPointProperty.Center:
 				case CircleGeometryPointProperty.Radius:
-				case EllipseGeometryPointProperty.Focus:
-				case EllipseGeometryPointProperty.MinorAxis:
-				case EllipseGeometryPointProperty.Radius:
+				case EllipseGeometryPointProperty.Center:
+				case EllipseGeometryPointProperty.B:
+				case EllipseGeometryPointProperty.A:
 				case RectangleGeometryPointProperty.Center:
 					return false;
 			}
@@ -374,7 +374,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				return;
 			}
 
-			if(gp.PointType == GeometryPointType.Mid)
+			if(gp.PointType == GeometryPointType.Midpoint)
 			{
 				if(!(_pointRenderDescription.Element is ShapeElement midPointElement))
 				{

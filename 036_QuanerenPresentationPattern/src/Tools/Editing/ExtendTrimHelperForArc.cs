@@ -66,17 +66,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         public static Entity GetEntity(ExtendTrimIntersectionPointVisual visual,
             bool isUsingFurthestDistance)
         {
-            // Extend and Ray both move an end point, while Trim and Divide share the common curve
-            // trimming.
+            // Extend and ExtendToRay both move an end point, while Trim and TrimToRay share the
+            // common curve trimming.
             switch (visual.Behavior)
             {
                 case ExtendTrimToolBehavior.Extend:
-                case ExtendTrimToolBehavior.Ray:
+                case ExtendTrimToolBehavior.ExtendToRay:
                 {
                     return ExtendTrimHelperForArc.GetExtendedEntity(visual, isUsingFurthestDistance);
                 }
                 case ExtendTrimToolBehavior.Trim:
-                case ExtendTrimToolBehavior.Divide:
+                case ExtendTrimToolBehavior.TrimToRay:
                 {
                     return ExtendTrimHelper.GetTrimmedCurveEntity(visual, isUsingFurthestDistance);
                 }

@@ -51,12 +51,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             switch (visual.Behavior)
             {
                 case ExtendTrimToolBehavior.Extend:
-                case ExtendTrimToolBehavior.Ray:
+                case ExtendTrimToolBehavior.ExtendToRay:
                 {
                     return ExtendTrimHelperForBezierGroup.GetExtendedEntity(visual, isUsingFurthestDistance);
                 }
                 case ExtendTrimToolBehavior.Trim:
-                case ExtendTrimToolBehavior.Divide:
+                case ExtendTrimToolBehavior.TrimToRay:
                 {
                     return ExtendTrimHelper.GetTrimmedCurveEntity(visual, isUsingFurthestDistance);
                 }

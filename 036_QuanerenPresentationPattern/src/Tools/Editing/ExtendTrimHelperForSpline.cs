@@ -17,10 +17,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             switch (visual.Behavior)
             {
                 case ExtendTrimToolBehavior.Extend:
-                case ExtendTrimToolBehavior.AutoTrim:
+                case ExtendTrimToolBehavior.ExtendToRay:
                     return GetExtendedEntity(visual, isUsingFurthestDistance);
                 case ExtendTrimToolBehavior.Trim:
-                case ExtendTrimToolBehavior.Fillet:
+                case ExtendTrimToolBehavior.TrimToRay:
                     return ExtendTrimHelper.GetTrimmedCurveEntity(visual, isUsingFurthestDistance);
                 default:
                     throw new ArgumentOutOfRangeException();

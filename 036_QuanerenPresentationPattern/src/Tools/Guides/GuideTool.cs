@@ -278,13 +278,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 				case GuideVisualProperty guideVisualProperty:
 					switch (guideVisualProperty)
 					{
-						case GuideVisualProperty.NormalGuide:
+						case GuideVisualProperty.Normal:
 							return NormalGuideTool.RemoveGuideCursorName;
-						case GuideVisualProperty.AngleGuide:
+						case GuideVisualProperty.Angle:
 							return AngleGuideTool.RemoveGuideCursor;
-						case GuideVisualProperty.TangentLineGuide:
+						case GuideVisualProperty.Tangent:
 							return TangentGuideTool.RemoveGuideCursor;
-						case GuideVisualProperty.DistanceGuide:
+						case GuideVisualProperty.Distance:
 							return DistanceGuideTool.RemoveGuideCursor;
 					}
 					break;

@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
                     nameof(_angle),
                     AngleDefault,
                     new AtomicVersion<double>(
-                        AngleGuideToolSettingsXml.Constants.V0001.Xml_Version,
+                        1,
                         AngleGuideToolSettingsXml.Constants.V0001.Angle,
                         AtomicReader.ReadAsDouble,
                         AtomicBuilder.BuildAsIs)
@@ -68,7 +68,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
                     nameof(_radius),
                     RadiusDefault,
                     new AtomicVersion<double>(
-                        DistanceGuideToolSettingsXml.Constants.V0001.Xml_Version,
+                        1,
                         DistanceGuideToolSettingsXml.Constants.V0001.Radius,
                         AtomicReader.ReadAsDouble,
                         AtomicBuilder.BuildAsIs)
@@ -107,7 +107,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
                     nameof(_offset),
                     OffsetDefault,
                     new AtomicVersion<double>(
-                        TangentGuideToolSettingsXml.Constants.V0001.Xml_Version,
+                        1,
                         TangentGuideToolSettingsXml.Constants.V0001.Offset,
                         AtomicReader.ReadAsDouble,
                         AtomicBuilder.BuildAsIs)

@@ -314,25 +314,25 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			if (start1.IsWithinCircle(start2, 0.011) && end1.IsWithinCircle(end2, 0.011))
 			{
 				commonPoint = start1;
-				return JoinStyle.Miter;
+				return JoinStyle.StartToStart;
 			}
 
 			if (start1.IsWithinCircle(end2, 0.011) && end1.IsWithinCircle(start2, 0.011))
 			{
 				commonPoint = start1;
-				return JoinStyle.MiterInverse;
+				return JoinStyle.StartToEnd;
 			}
 
 			if (end1.IsWithinCircle(start2, 0.011) && start1.IsWithinCircle(end2, 0.011))
 			{
 				commonPoint = end1;
-				return JoinStyle.Miter2;
+				return JoinStyle.EndToStart;
 			}
 
 			if (end1.IsWithinCircle(end2, 0.011) && start1.IsWithinCircle(start2, 0.011))
 			{
 				commonPoint = end1;
-				return JoinStyle.Miter2Inverse;
+				return JoinStyle.EndToEnd;
 			}
 
 			commonPoint = Point2d.Zero;
