@@ -15,11 +15,11 @@ using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows;
-using Point = Quaneren.Core.Geometry.Point2d;
 using FontStyle = System.Drawing.FontStyle;
 
 namespace Quaneren.Presentation.Pattern.Elements
 {
+    using Point = Quaneren.Core.Geometry.Point2d;
     [System.Reflection.Obfuscation(Exclude = true)]
     public class ConsolidatedTextFontGeometry : ConsolidatedElementGeometry
     {

@@ -19,10 +19,10 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Parameters;
 using Entity = Quaneren.Core.Entities.Entity;
 using EventArgs = System.EventArgs;
-using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements
 {
+    using Point = Quaneren.Core.Geometry.Point2d;
     /// <summary>
     /// Base for an element's geometry panel. It draws and clears on-canvas previews of selectable
     /// geometry points and tracks which preview it added to which point.

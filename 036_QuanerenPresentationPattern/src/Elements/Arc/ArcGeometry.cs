@@ -11,11 +11,11 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
 using GalaSoft.MvvmLight.CommandWpf;
 using SharpDX;
-using Point = Quaneren.Core.Geometry.Point2d;
 using Vector = System.Windows.Vector;
 
 namespace Quaneren.Presentation.Pattern.Elements.Arc
 {
+	using Point = Quaneren.Core.Geometry.Point2d;
 	/// <summary>
 	/// Edits the center, start and sweep angles, radius and bulge offset of one arc entity,
 	/// replacing the entity through the editor on each real change so the edit can be undone.

@@ -8,10 +8,10 @@ using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using D2D = SharpDX.Direct2D1;
-using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements.Arc
 {
+	using Point = Quaneren.Core.Geometry.Point2d;
 	/// <summary>
 	/// Provides methods for building the geometry points associated with an arc.
 	/// </summary>

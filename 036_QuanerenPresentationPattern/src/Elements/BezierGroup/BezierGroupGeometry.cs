@@ -11,10 +11,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 
-using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
 {
+    using Point = Quaneren.Core.Geometry.Point2d;
     [Obfuscation(Exclude = true)]
     public class BezierGroupGeometry : ElementGeometry
     {

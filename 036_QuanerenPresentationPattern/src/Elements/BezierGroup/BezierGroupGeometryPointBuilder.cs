@@ -10,6 +10,7 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using SharpDX.Direct2D1;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
 {

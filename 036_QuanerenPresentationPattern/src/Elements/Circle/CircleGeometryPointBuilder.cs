@@ -9,6 +9,7 @@ using SharpDX;
 using SharpDX.Direct2D1;
 using System.Collections.Generic;
 using System.Windows.Input;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Elements.Circle
 {

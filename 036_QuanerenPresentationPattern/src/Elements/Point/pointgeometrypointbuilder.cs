@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Elements.Point
 {

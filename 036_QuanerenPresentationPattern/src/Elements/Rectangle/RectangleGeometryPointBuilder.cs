@@ -10,6 +10,8 @@ using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
+using Geometry = SharpDX.Direct2D1.Geometry;
+using RectangleBuilder = Quaneren.Presentation.Core.Rendering.Builders.RectangleBuilder;
 
 namespace Quaneren.Presentation.Pattern.Elements.Rectangle
 {

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Presentation.Pattern.Elements.Shared
 {

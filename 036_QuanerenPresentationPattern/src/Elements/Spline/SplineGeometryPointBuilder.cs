@@ -10,6 +10,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
     using Quaneren.Presentation.Pattern.Properties;
     using SharpDX.Direct2D1;
     using Vector2 = SharpDX.Vector2;
+    using Geometry = SharpDX.Direct2D1.Geometry;
 
     /// <summary>
     /// Supplies builders for the geometry points of spline entities.

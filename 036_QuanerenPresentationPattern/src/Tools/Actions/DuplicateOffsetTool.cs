@@ -243,7 +243,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             base.Editor_CurrentStateChanged(sender, e);
 
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 SelectionAssistant.Detect();
             }

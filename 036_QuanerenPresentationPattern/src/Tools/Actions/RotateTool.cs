@@ -60,8 +60,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             InstallAction(new BreakAtCorners(editor));
             InstallAction(new FlipEntitiesHorizontal(editor));
             InstallAction(new FlipEntitiesVertical(editor));
-            InstallAction(new RotateEntitiesAboutCenter(editor));
-            InstallAction(new RotateEntitiesAboutCentroid(editor));
+            InstallAction(new Quaneren.Presentation.Pattern.Actions.RotateEntitiesAboutCenter(editor));
+            InstallAction(new Quaneren.Presentation.Pattern.Actions.RotateEntitiesAboutCentroid(editor));
             InstallAction(new CommitRotatedEntitiesAboutCenter(editor));
             InstallAction(new CommitRotatedEntitiesAboutCentroid(editor));
 

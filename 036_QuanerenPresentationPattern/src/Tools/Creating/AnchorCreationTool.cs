@@ -26,6 +26,7 @@ using System.Windows.Input;
 using Quaneren.Presentation.Pattern.Tools.Guides;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Validation;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

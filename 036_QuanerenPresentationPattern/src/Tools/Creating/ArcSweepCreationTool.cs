@@ -23,6 +23,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using Properties = Quaneren.Presentation.Pattern.Properties;
     using System.Windows.Threading;
     using System.Windows.Input;
+    using Layer = Quaneren.Core.Layer;
 
     public sealed class ArcSweepCreationTool : CreationTool
     {

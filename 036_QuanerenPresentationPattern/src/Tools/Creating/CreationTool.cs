@@ -537,7 +537,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
 		protected virtual void UpdateVisual(Point2d point)
 		{
-			if (MutationGeometryPoint == null || CurrentState is Pan)
+			if (MutationGeometryPoint == null || CurrentState is States.Pan)
 				return;
 
 			// Every render element of the preview is rebuilt from the mutation point, and only

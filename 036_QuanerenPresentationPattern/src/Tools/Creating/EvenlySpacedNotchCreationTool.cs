@@ -23,6 +23,7 @@ using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Core.Rendering.Extensions;
+using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

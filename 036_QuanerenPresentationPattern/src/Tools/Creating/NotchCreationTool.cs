@@ -27,6 +27,7 @@ using Quaneren.Presentation.Pattern.States;
 using GalaSoft.MvvmLight.CommandWpf;
 using SharpDX;
 using Style = Quaneren.Core.Entities.Notches.Style;
+using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {

@@ -260,7 +260,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
 			//Need to do another detection if Pan state was returned from.
 
-			if(!(e.PreviousState is Pan))
+			if(!(e.PreviousState is States.Pan))
 			{
 				return;
 			}

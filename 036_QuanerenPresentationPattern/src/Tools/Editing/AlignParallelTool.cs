@@ -157,7 +157,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         SelectionAssistant.Detect(null);
                     }
                     break;
-                case Pan _:
+                case States.Pan _:
                     SelectionAssistant.Detect(null);
                     break;
             }

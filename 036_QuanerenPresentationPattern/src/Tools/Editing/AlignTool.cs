@@ -189,7 +189,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     SelectionAssistant.Detect();
                     break;
 
-                case Pan _:
+                case States.Pan _:
                     SelectionAssistant.Detect();
                     break;
             }

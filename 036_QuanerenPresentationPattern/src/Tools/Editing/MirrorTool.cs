@@ -186,7 +186,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         SelectionAssistant.Detect();
                     } break;
                 }
-                case Pan:
+                case States.Pan:
                 {
                     SelectionAssistant.Detect();
                     break;

@@ -27,6 +27,9 @@ using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using ReverseEntities = Quaneren.Presentation.Pattern.Actions.ReverseEntities;
+using CutEntities = Quaneren.Presentation.Pattern.Actions.CutEntities;
+using CopyEntities = Quaneren.Presentation.Pattern.Actions.CopyEntities;
+using PasteEntities = Quaneren.Presentation.Pattern.Actions.PasteEntities;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 	[System.Reflection.Obfuscation(Exclude = true, StripAfterObfuscation = true)]

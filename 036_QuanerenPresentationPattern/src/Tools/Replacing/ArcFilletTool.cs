@@ -246,7 +246,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 					break;
 				}
-				case Pan _: SelectionAssistant.Detect(); break;
+				case States.Pan _: SelectionAssistant.Detect(); break;
 			}
 		}
 

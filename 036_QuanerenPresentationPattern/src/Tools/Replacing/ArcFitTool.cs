@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             base.Editor_CurrentStateChanged(sender, e);
 
             // Detection is paused while panning, so it is rerun once the pan ends.
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 this.SelectionAssistant.Detect(null);
             }

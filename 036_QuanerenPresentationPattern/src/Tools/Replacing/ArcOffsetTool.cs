@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             base.Editor_CurrentStateChanged(sender, e);
 
             // Detection is rerun once a pan ends so the hover reflects the new view.
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 this.SelectionAssistant.Detect(null);
             }

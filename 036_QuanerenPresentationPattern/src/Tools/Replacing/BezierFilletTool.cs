@@ -173,7 +173,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             this.SelectionAssistant.Detect(null);
           }
           break;
-        case Pan _:
+        case States.Pan _:
           this.SelectionAssistant.Detect(null);
           break;
       }

@@ -135,7 +135,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			// Rebuild SelectionAssistant cache (Detect calls RebuildEntityCache), because the run on the StateManager_CurrentChanged
 			// may happen before the ViewingWindow cache has been updated to the latest state.
 
-			if (e.PreviousState is Pan)
+			if (e.PreviousState is States.Pan)
 			{
 				SelectionAssistant.Detect(null);
 			}

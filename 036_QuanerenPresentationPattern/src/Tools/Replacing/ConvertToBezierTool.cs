@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         {
             base.Editor_CurrentStateChanged(sender, e);
 
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 // Detect when coming from pan state since the mouse manager has been ignoring events.
                 this.SelectionAssistant.Detect(null);

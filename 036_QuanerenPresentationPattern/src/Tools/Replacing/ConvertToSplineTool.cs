@@ -119,7 +119,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			// Detection is refreshed after panning, which moves the view without the tool
 			// reacting.
-			if (e.PreviousState is Pan)
+			if (e.PreviousState is States.Pan)
 			{
 				SelectionAssistant.Detect(null);
 			}
