@@ -515,6 +515,23 @@ namespace Quaneren.Presentation.Core.Data
 
 			return nestsForCurrentMaterial[index];
 		}
+
+		/// <summary>
+		/// Copies of the pattern placed on the nests, each counted once per ply, plus the copies
+		/// already cut where the condition counts them: always under Always, never under Never,
+		/// and under OnlyHideShotNests only while the current material is a hide.
+		/// </summary>
+		public int GetCutAndNestedCopyCount(Pattern pattern, CutCopyRestrictionCondition condition)
+		{
+			var nestedCount = Nests.Sum(nest => nest.Copies.Count(copy => ReferenceEquals(copy.Source, pattern)) * nest.Ply);
+
+			var isCountingCutCopies = condition == CutCopyRestrictionCondition.Always ||
+				(condition == CutCopyRestrictionCondition.OnlyHideShotNests && CurrentMaterialTemplate != null && CurrentMaterialTemplate.IsHideMaterial);
+
+			var cutCount = isCountingCutCopies && PatternCutCounts.TryGetValue(pattern.PersistentId, out var count) ? count : 0;
+
+			return cutCount + nestedCount;
+		}
 		#endregion
 	}
 }

@@ -14,5 +14,13 @@ namespace Quaneren.Presentation.Core.AutomaticCleanup
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// OK closes the dialog with a true result; the button's command has taken the results.
+        /// </summary>
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -79,7 +79,6 @@ namespace Quaneren.Presentation.Core.Editors
             }
             break;
           case PatternFillColorStyle.Group:
-          case PatternFillColorStyle.NestGroup:
             if (project.PatternGroups.TryGetValue(pattern.Group, out var patternGroup))
             {
               if (!isStriped)

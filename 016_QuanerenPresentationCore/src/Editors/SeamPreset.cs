@@ -84,10 +84,7 @@ namespace Quaneren.Presentation.Core.Editors
         {
             get
             {
-                yield return ProcessType.Cleave;
-                yield return ProcessType.Scribe;
-                yield return ProcessType.TwinScribe;
-                yield return ProcessType.Laser;
+                yield return ProcessType.Mark;
             }
         }
         public ReadOnlyCollection<Tool> AvailableTools { get; }

@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Core.Editors
     /// </summary>
     private static IEnumerable<SeamPresetData> GetDefaultPresets()
     {
-      var reference = new ToolReference(ProcessType.RouteFreeContactPoint, 0);
+      var reference = new ToolReference(ProcessType.Mark, 0);
 
       yield return new SeamPresetData(Properties.Resources.Seam + " 1", 0.25, reference, true);
       yield return new SeamPresetData(Properties.Resources.Seam + " 2", 0.5, reference);

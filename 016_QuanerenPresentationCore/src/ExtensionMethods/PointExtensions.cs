@@ -17,6 +17,11 @@ namespace Quaneren.Presentation.Core.ExtensionMethods
             return new Point2d(point.X, point.Y);
         }
 
+        public static Vector ToVector(this Point2d point)
+        {
+            return new Vector(point.X, point.Y);
+        }
+
         /// <summary>
         /// Passes angle and center on to Point2d.RotateAbout.
         /// </summary>

@@ -28,9 +28,6 @@ namespace Quaneren.Presentation.Core.ExtensionMethods
                 case ProcessType.Punch:
                     return Resources.ToolPunch;
 
-                case ProcessType.DotMark:
-                    return Resources.ToolDotMark;
-
                 case ProcessType.Print:
                     return Resources.ToolPrint;
 

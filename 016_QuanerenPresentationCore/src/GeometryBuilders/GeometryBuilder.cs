@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
@@ -17,6 +18,7 @@ using Quaneren.Presentation.Core.GeometryBuilders.Points;
 using Quaneren.Presentation.Core.GeometryBuilders.Polygons;
 using Quaneren.Presentation.Core.GeometryBuilders.Texts;
 using Quaneren.Presentation.Core.VisualModel;
+using RectangleBuilder = Quaneren.Presentation.Core.GeometryBuilders.Polygons.RectangleBuilder;
 
 namespace Quaneren.Presentation.Core.GeometryBuilders
 {

@@ -111,6 +111,10 @@ namespace Quaneren.Presentation.Core.Inputs
         /// when several match.
         /// </summary>
         private readonly OrderedSet<Profile> _profiles = new OrderedSet<Profile>();
+        /// <summary>
+        /// IDs of profiles that may not run until ClearLocks is called.
+        /// </summary>
+        private readonly HashSet<string> _lockedIds = new HashSet<string>();
 
         #region Events
 
@@ -232,6 +236,22 @@ namespace Quaneren.Presentation.Core.Inputs
         {
             profiles.ForEach(RemoveProfile);
         }
+
+        /// <summary>
+        /// Stops the profiles with these IDs from running until ClearLocks is called.
+        /// </summary>
+        public void Lock(params string[] ids)
+        {
+            ids.ForEach(id => _lockedIds.Add(id));
+        }
+
+        /// <summary>
+        /// Lets every locked profile run again.
+        /// </summary>
+        public void ClearLocks()
+        {
+            _lockedIds.Clear();
+        }
         #endregion
 
         #region Execution
@@ -253,12 +273,12 @@ namespace Quaneren.Presentation.Core.Inputs
         }
 
         /// <summary>
-        /// Returns null when the profile cannot execute right now. The caller treats null as "not
+        /// Returns null when the profile cannot execute right now or is locked. The caller treats null as "not
         /// handled" and goes on to the next profile.
         /// </summary>
         private ProfileData InvokeProfile(Profile profile, InputEventArgs eventArgs)
         {
-            if(!profile.CanExecute())
+            if(!profile.CanExecute() || _lockedIds.Contains(profile.ID))
             {
                 return null;
             }

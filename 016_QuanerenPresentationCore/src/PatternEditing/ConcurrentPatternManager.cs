@@ -128,7 +128,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
             OnCompleted();
         }
 
-        public bool Remove(Entity entity, Action completion)
+        public bool Remove(Entity entity, Action completion = null)
         {
             // Returns false without calling completion or raising Completed when the entity is not
             // in the pattern.
@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
             OnCompleted();
         }
 
-        public void Remove(EntityCollection entities, Action<EntityCollection> completion)
+        public void Remove(EntityCollection entities, Action<EntityCollection> completion = null)
         {
             RemoveEntitiesTask(entities, completion);
         }

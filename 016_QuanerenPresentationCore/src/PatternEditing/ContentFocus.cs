@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
             // The last focused control is restored only if it is inside this control and still
             // enabled; otherwise the DataContext is asked to focus.
             if (_lastFocusedElement != null && 
-                control.HasChildInstance(_lastFocusedElement) && 
+                control.IsAncestorOf(_lastFocusedElement) && 
                 _lastFocusedElement.IsEnabled)
             {
                 _lastFocusedElement.Focus();
@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
                 return;
             }
 
-            obj.OnPropertyChanged(typeof(ContentFocus), GetEnabled);
+            BooleanPropertyBehaviorHelper.OnPropertyChanged(obj, typeof(ContentFocus), GetEnabled);
         }
 
         /// <summary>

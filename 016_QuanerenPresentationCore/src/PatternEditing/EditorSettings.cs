@@ -313,7 +313,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
 		/// Gives one entry per category name, even when several tool settings share a category. The
 		/// list is rebuilt from AllSettings on every access.
 		/// </summary>
-		public IEnumerable<string> Categories => AllSettings.Select(s => s.Category).Distinct();
+		public IEnumerable<string> Categories => AllSettings.OfType<Tools.ToolSettingsBase>().Select(s => s.Category).Distinct();
 
 		public T GetSettings<T>() where T : class
 		{
@@ -639,6 +639,46 @@ namespace Quaneren.Presentation.Core.PatternEditing
 		public int SelectedGridColorPreset { get; set; }
 		public double RadialSnappingDelta { get; set; }
 		public double RadialSnappingMultiplierDivisor { get; set; }
+		public bool IsRotationSnapping { get; set; }
+		public double RotationSnappingDelta { get; set; }
+		public ToolReference LastPointEntityPlottingToolReference { get; set; }
+		public ToolReference LastContinuousEntityPlottingToolReference { get; set; }
+		public ToolReference LastTextEntityPlottingToolReference { get; set; }
+		public ToolReference LastBarcodeEntityPlottingToolReference { get; set; }
+		public string ElementExplorerSortName { get; set; }
+		public System.ComponentModel.ListSortDirection ElementExplorerSortDirection { get; set; }
+		public bool KeepElementsHighlightedWhenSelected { get; set; }
+		public PointSize PointSize { get; set; }
+		public bool IsShowingSnapPointDetectionRadius { get; set; }
+		public double SnapPointDetectionRadius { get; set; }
+		public double SnapDistance { get; set; }
+		public bool IsCreatingOriginals { get; set; }
+		public bool IsShowingSelectionCenterPoint { get; set; }
+		public bool IsPreventingCreateOnMouseDown { get; set; }
+		public bool UseAdvancedExtendTrimTool { get; set; }
+		public bool IsRotatingBackgroundImageInRotateAction { get; set; }
+		public bool IsPatternCollectionTileLayout { get; set; }
+		public bool IsShowingDetailsColumn { get; set; }
+		public bool IsShowingSeamToolColumn { get; set; }
+		public bool IsShowingSeamWidthColumn { get; set; }
+		public bool IsShowingNotchesColumn { get; set; }
+		public bool IsShowingAnchorsColumn { get; set; }
+		public bool IsShowingAlignmentColumn { get; set; }
+		public bool IsShowingRegisterMarkerColumn { get; set; }
+		public bool IsShowingGroupedColumn { get; set; }
+		public bool IsShowingPriorityColumn { get; set; }
+		public bool IsShowingPerimeterColumn { get; set; }
+		public bool IsShowingPerimeterExcludeColumn { get; set; }
+		public bool IsCreatingSingleNotchesFreehand { get; set; }
+
+		/// <summary>
+		/// The interface's name for RemoveElementsOnNewPattern.
+		/// </summary>
+		public bool NewPatternRemoveEntities
+		{
+			get => RemoveElementsOnNewPattern;
+			set => RemoveElementsOnNewPattern = value;
+		}
 
         /// <summary>
         /// The highlight size defaults to 3. It is read with ReadAsFloat, so the stored value keeps

@@ -351,7 +351,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       // The break handle is attached to the endpoint handle and recorded in _perimeterBreaks, so
       // ClearPerimeterBreaks can later detach it and remove its shape.
       var breakHandle = new BreakHandle(visual, handle.Point, breakShape, new Size(15.0, 15.0));
-      handle.AttachHandles(breakHandle);
+      handle.AttachHandles(new[] { breakHandle });
       _partCanvasUnderlay.Children.Add(breakShape);
       _perimeterBreaks.Add(new PerimeterBreak(visual, handle, breakHandle));
     }
@@ -361,7 +361,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 
       // Break markers are built only for a custom perimeter that is not closed, at the start of
       // its first entity and the end of its last.
-      if (PatternManager.EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom && !result.PerimeterIsClosed) {
+      if (PatternManager.EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived && !result.PerimeterIsClosed) {
         BuildPerimeterBreak(result, true);
         BuildPerimeterBreak(result, false);
       }
@@ -376,11 +376,11 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 
         // A fixed perimeter with a single entity shows a path only when that entity has a seam. A
         // custom perimeter always shows its path, drawn at double thickness.
-        if (editablePattern.Entities.Count == 1 && editablePattern.PerimeterType == PerimeterType.Fixed) {
+        if (editablePattern.Entities.Count == 1 && editablePattern.PerimeterType == PerimeterType.Box) {
           if (editablePattern.Entities[0] is ContinuousEntity continuous && continuous.HasSeam) {
             AddDetachedVisual(source, entity, 1.0);
           }
-        } else if (editablePattern.PerimeterType == PerimeterType.Custom) {
+        } else if (editablePattern.PerimeterType == PerimeterType.Derived) {
           // When the path is one entity mapped from one source, the map's key is used as the
           // source. This links the detached visual to the real pattern entity rather than to the
           // path copy.
@@ -421,19 +421,19 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 
       var pattern = EditingSource.EditablePattern;
 
-      if (pattern.PerimeterType == PerimeterType.Fixed) {
+      if (pattern.PerimeterType == PerimeterType.Box) {
         RebuildPaths();
         return;
       }
 
-      var perimeterBoundsResult = pattern.GetGroupedEntities(DirectionConstraint.Forward, CycleGroups.All);
+      var perimeterBoundsResult = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All);
       if (!perimeterBoundsResult.PerimeterIsClosed) {
         RebuildPaths();
         return;
       }
 
       var oldPerimeter = new EntityCollection(perimeterBoundsResult.Perimeter);
-      var newPerimeter = oldPerimeter.GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.Reverse, CycleGroups.Perimeter).Perimeter;
+      var newPerimeter = oldPerimeter.GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.Clockwise, CycleGroups.Perimeter).Perimeter;
 
       // rotate to align the the first element
       var alignIndex = newPerimeter.IndexOf(newPerimeter.FirstOrDefault(entity => entity.PersistentId == oldPerimeter[0].PersistentId));
@@ -474,7 +474,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       var entities = pattern.Entities;
       entities.RemoveRange(oldPerimeter);
       entities = entities.Concat(newPerimeter).ToEntityCollection();
-      EditingSource.EditablePattern = pattern.With(Entities: entities);
+      EditingSource.EditablePattern = pattern.With(entities: entities);
 
       RebuildPaths();
       OnSelectedChanged();
@@ -491,13 +491,13 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       _pathVisuals.Clear();
 
       var pattern = EditingSource.EditablePattern;
-      if (pattern.PerimeterType == PerimeterType.Fixed && _visuals.Interactable.FirstOrDefault(v => v.Entity.HasSeam()) == null) {
+      if (pattern.PerimeterType == PerimeterType.Box && _visuals.Interactable.FirstOrDefault(v => v.Entity.HasSeam()) == null) {
         EntityGroupResultCache = null;
         ClearPerimeterBreaks();
         return;
       }
 
-      EntityGroupResultCache = pattern.GetGroupedEntities(DirectionConstraint.Forward, CycleGroups.All);
+      EntityGroupResultCache = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All);
       BuildPerimeterVisuals(EntityGroupResultCache);
       BuildPathVisuals(EntityGroupResultCache);
     }
@@ -833,12 +833,12 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     public void UpdateVisuals(bool enableCulling = true) {
       foreach (var visual in _visuals) {
         if (enableCulling && IsCullingVisual(visual)) {
-          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom)
+          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived)
             visual.Hide();
           continue;
         }
 
-        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom && visual.Path.Visibility == Visibility.Collapsed)
+        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived && visual.Path.Visibility == Visibility.Collapsed)
           visual.Show();
 
         UpdateVisualDisplay(visual);
@@ -846,12 +846,12 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 
       foreach (var visual in _previewVisuals) {
         if (enableCulling && IsCullingVisual(visual)) {
-          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom)
+          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived)
             visual.Hide();
           continue;
         }
 
-        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom && visual.Path.Visibility == Visibility.Collapsed)
+        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived && visual.Path.Visibility == Visibility.Collapsed)
           visual.Show();
 
         UpdateVisualDisplay(visual);
@@ -860,12 +860,12 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       // Path visuals have no handles or images, so only their stroke thickness is refreshed.
       foreach (var visual in _pathVisuals) {
         if (enableCulling && IsCullingVisual(visual)) {
-          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom)
+          if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived)
             visual.Hide();
           continue;
         }
 
-        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Custom && visual.Path.Visibility ==
+        if (EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived && visual.Path.Visibility ==
             Visibility.Collapsed) {
           visual.Show();
         }
@@ -1292,7 +1292,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     private void ExecuteMouseMoveProfiles(ProfileManager manager, MouseEventArgs e) {
       manager.Execute<MouseProfile>(e,
         "MouseMove",
-        profile => profile.MouseEvent == MouseEvent.Moving &&
+        profile => profile.MouseEvent == MouseEvent.MouseMove &&
                    profile.LeftButton == MouseButtonState.Released &&
                    profile.RightButton == MouseButtonState.Released);
     }
@@ -1306,7 +1306,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     private void ExecuteLeftMouseMoveProfiles(ProfileManager manager, MouseEventArgs e) {
       manager.Execute<MouseProfile>(e,
         "LeftMouseMove",
-        profile => profile.MouseEvent == MouseEvent.Moving &&
+        profile => profile.MouseEvent == MouseEvent.MouseMove &&
                    profile.LeftButton == MouseButtonState.Pressed &&
                    profile.RightButton == MouseButtonState.Released);
     }
@@ -1321,7 +1321,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     private void ExecuteRightMouseMoveProfiles(ProfileManager manager, MouseEventArgs e) {
       manager.Execute<MouseProfile>(e,
         "RightMouseMove",
-        profile => profile.MouseEvent == MouseEvent.Moving &&
+        profile => profile.MouseEvent == MouseEvent.MouseMove &&
                    profile.LeftButton == MouseButtonState.Released &&
                    profile.RightButton == MouseButtonState.Pressed);
     }
@@ -1336,7 +1336,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     private void ExecuteBothMouseMoveProfiles(ProfileManager manager, MouseEventArgs e) {
       manager.Execute<MouseProfile>(e,
         "BothMouseMove",
-        profile => profile.MouseEvent == MouseEvent.Moving &&
+        profile => profile.MouseEvent == MouseEvent.MouseMove &&
                    profile.LeftButton == MouseButtonState.Pressed &&
                    profile.RightButton == MouseButtonState.Pressed);
     }
@@ -1351,7 +1351,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     private void ExecuteMiddleMouseMoveProfiles(ProfileManager manager, MouseEventArgs e) {
       manager.Execute<MouseProfile>(e,
         "MiddleMouseMove",
-        profile => profile.MouseEvent == MouseEvent.Moving &&
+        profile => profile.MouseEvent == MouseEvent.MouseMove &&
                    profile.LeftButton == MouseButtonState.Released &&
                    profile.RightButton == MouseButtonState.Released &&
                    profile.MiddleButton == MouseButtonState.Pressed);
@@ -1781,7 +1781,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
     /// entity itself moves to the reference layer.
     /// </summary>
     private void AddPart(EntityVisual visual, PartTemplate template) {
-      var entity = visual.Entity.With(uniqueId: template.UniqueId);
+      var entity = visual.Entity.With(partTemplateId: template.UniqueId);
       var continuousEntity = entity as ContinuousEntity;
       switch (template.ElementTypeConstraint) {
         case PartElementTypeConstraint.None:
@@ -1797,7 +1797,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
         case PartElementTypeConstraint.All:
           if (template.IsSeamEnabled && continuousEntity != null) {
             var seamLayer = continuousEntity.HasSeam ? continuousEntity.Seam.Layer : entity.Layer;
-            entity = continuousEntity.With(seam: new Seam(seamLayer, template.SeamWidth, SeamStyle.Miter)).With(EditingSource.ReferenceLayer);
+            entity = continuousEntity.With(seam: new Seam(seamLayer, template.SeamWidth, SeamStyle.Slant)).With(EditingSource.ReferenceLayer);
           }
 
           EditingSource.EditablePattern.Entities.ReplaceEntity(visual.Entity, entity);
@@ -2082,7 +2082,8 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       });
       var bounds = poly.GetBounds();
 
-      var pen = new Pen(Brushes.Black, 1.0).SafelyFrozen();
+      var pen = new Pen(Brushes.Black, 1.0);
+      pen.Freeze();
       foreach (var visual in visuals.ToArray()) {
         if (cannotSelectVisual != null && cannotSelectVisual(visual))
           continue;
@@ -2248,10 +2249,10 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       switch (_panelContentDockingState) {
         case PanelContentDockingState.None:
           break;
-        case PanelContentDockingState.Visible:
+        case PanelContentDockingState.Docked:
           DockPanelContent(_panelContentDockingSide);
           break;
-        case PanelContentDockingState.Hidden:
+        case PanelContentDockingState.Hiding:
           HidePanelContent(_panelContentDockingSide);
           break;
         default:
@@ -2310,7 +2311,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       _clickedPoint = _lastTrackedPosition;
     }
 
-    public void LockProfiles(IEnumerable<string> ids) {
+    public void LockProfiles(params string[] ids) {
       string[] arrayIds = ids.ToArray();
 
       _profileManager.Lock(arrayIds);
@@ -2540,7 +2541,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
       get {
         yield return new MouseWheelProfile(FactorZoomInId, WheelDirection.Up);
         yield return new MouseWheelProfile(FactorZoomOutId, WheelDirection.Down);
-        yield return new MouseProfile(DeltaZoomId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Pressed);
+        yield return new MouseProfile(DeltaZoomId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Pressed);
         yield return new ModifierKeyProfile(ZoomAllId, Key.Space, KeyState.Down, false, new[] {
           Key.LeftCtrl, Key.RightCtrl
         }, ModifierKeyState.One);
@@ -2548,8 +2549,8 @@ namespace Quaneren.Presentation.Core.PatternEditing {
         yield return new MouseProfile(EnablePanningId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
         yield return new KeyProfile(DisablePanningId, Key.Space, KeyState.Up, false);
         yield return new MouseProfile(DisablePanningId, MouseEvent.MouseUp, MouseButton.Middle);
-        yield return new MouseProfile(PanId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
-        yield return new MouseProfile(PanId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+        yield return new MouseProfile(PanId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+        yield return new MouseProfile(PanId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
         yield return new ModifierKeyProfile(UndoId, Key.Z, KeyState.Down, false, new[] {
           Key.LeftCtrl, Key.RightCtrl
         }, ModifierKeyState.One);

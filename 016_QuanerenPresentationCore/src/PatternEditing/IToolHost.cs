@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Entities.Parts;
@@ -25,7 +26,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 	[Obfuscation(Exclude = true)]
 	public interface IToolHost : IView, IBuildableView, IZoomableView, IFocusableView, IPanelContentHost {
 		//Visuals
-		EntityVisual AddVisual(Entity entity, bool isSelected, bool isInteractable);
+		EntityVisual AddVisual(Entity entity, bool isSelected = true, bool isInteractable = true);
 		/// <summary>
 		/// Returns false when the visual could not be removed, for example when it is not present.
 		/// </summary>
@@ -69,7 +70,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 		/// Previews are shown without being added to the regular visual collection and must be
 		/// removed with RemovePreview.
 		/// </summary>
-		EntityVisual AddPreview(Entity entity, bool isSelected);
+		EntityVisual AddPreview(Entity entity, bool isSelected = true);
 		void RemovePreview(EntityVisual visual);
 
 		/// <summary>
@@ -96,7 +97,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 		/// Overload without a point tests at the host's current position; boundingVisuals limits
 		/// which visuals are tested.
 		/// </summary>
-		EntityVisual HitTestVisual(IList<EntityVisual> boundingVisuals);
+		EntityVisual HitTestVisual(IList<EntityVisual> boundingVisuals = null);
 		EntityVisual HitTestVisual(Point point, IList<EntityVisual> boundingVisuals);
 		IEnumerable<GeometryHandle> HitTestGeometryHandles(Point point, IList<EntityVisual> boundingVisuals);
 		/// <summary>
@@ -126,8 +127,8 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 		void SelectAllExcept(IEnumerable<EntityVisual> excluded, Action<EntityVisual> predicate);
 		void InvertSelection();
 		void DeselectAll();
-		void DeselectAllExcept(EntityVisual visual, Action<EntityVisual> predicate);
-		void DeselectAllExcept(IEnumerable<EntityVisual> excluded, Action<EntityVisual> predicate);
+		void DeselectAllExcept(EntityVisual visual, Action<EntityVisual> predicate = null);
+		void DeselectAllExcept(IEnumerable<EntityVisual> excluded, Action<EntityVisual> predicate = null);
 
 		/// <summary>
 		/// Raised when the selection changes; OnSelectedChanged lets callers raise it after making
@@ -157,7 +158,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
 		Cursor GetCursor(string filePath);
 
 		//Profile
-		void LockProfiles(IEnumerable<string> ids);
+		void LockProfiles(params string[] ids);
 		void ClearLockedProfiles();
 
 		void OnSelectedChanged();

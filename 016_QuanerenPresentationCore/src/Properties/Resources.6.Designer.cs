@@ -232,7 +232,15 @@ namespace Quaneren.Presentation.Core.Properties
 
         public static string SetLengthLabel => ResourceManager.GetString("SetLengthLabel", resourceCulture);
 
+        public static string SetLengthTool => ResourceManager.GetString("SetLengthTool", resourceCulture);
+
+        public static string SetLengthToolDescription => ResourceManager.GetString("SetLengthToolDescription", resourceCulture);
+
         public static string SetLengthUndoHeader => ResourceManager.GetString("SetLengthUndoHeader", resourceCulture);
+
+        public static string SetOriginTool => ResourceManager.GetString("SetOriginTool", resourceCulture);
+
+        public static string SetOriginToolDescription => ResourceManager.GetString("SetOriginToolDescription", resourceCulture);
 
         public static string Settings => ResourceManager.GetString("Settings", resourceCulture);
 
@@ -479,6 +487,10 @@ namespace Quaneren.Presentation.Core.Properties
         public static string ThinPointsHeader => ResourceManager.GetString("ThinPointsHeader", resourceCulture);
 
         public static string ThinPointsInstructionLabel => ResourceManager.GetString("ThinPointsInstructionLabel", resourceCulture);
+
+        public static string ThinPointsLabel => ResourceManager.GetString("ThinPointsLabel", resourceCulture);
+
+        public static string ThinPointsTool => ResourceManager.GetString("ThinPointsTool", resourceCulture);
 
         public static string ThinPointsToolDescription => ResourceManager.GetString("ThinPointsToolDescription", resourceCulture);
     }

@@ -321,6 +321,15 @@ namespace Quaneren.Presentation.Core.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Aligns the selected elements horizontally..
+        /// </summary>
+        public static string AlignHorizontalToolDescription {
+            get {
+                return ResourceManager.GetString("AlignHorizontalToolDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Alignment.
         /// </summary>
         public static string Alignment {

@@ -7,6 +7,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.ExtensionMethods;

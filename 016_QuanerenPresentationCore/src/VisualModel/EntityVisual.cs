@@ -12,7 +12,6 @@ using System.Windows.Shapes;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Exceptions;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.GeometryBuilders;
 using Quaneren.Presentation.Core.GeometryBuilders.Conics;
@@ -286,7 +285,7 @@ namespace Quaneren.Presentation.Core.VisualModel
             ShowAttachedHandles();
         }
 
-        public void HideHandles(bool isBindToSelectionState)
+        public void HideHandles(bool isBindToSelectionState = false)
         {
             if (CanvasForHandles == null)
                 return;

@@ -35,7 +35,7 @@ namespace Quaneren.Presentation.Core.VisualModel
         private ReadOnlyCollection<GeometryHandle> _attachedHandles;
         private readonly EntityVisual _visual;
 
-        public GeometryHandle(EntityVisual visual, Enum property, GeometryPointType pointType, int pointIndex, Point2d point, Shape shape, Shape cursorShape, Shape displayLine, Action<GeometryHandle, Point2d> visualMutator, Func<Point2d, Entity> entityCreator, bool canSnap, bool canBreak)
+        public GeometryHandle(EntityVisual visual, Enum property, GeometryPointType pointType, int pointIndex, Point2d point, Shape shape, Shape cursorShape, Shape displayLine = null, Action<GeometryHandle, Point2d> visualMutator = null, Func<Point2d, Entity> entityCreator = null, bool canSnap = true, bool canBreak = false)
         {
             // Collection lookups compare on Property, so every handle must have one.
             if (property == null)

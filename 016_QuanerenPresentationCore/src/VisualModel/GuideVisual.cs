@@ -83,7 +83,7 @@ namespace Quaneren.Presentation.Core.VisualModel
         /// </summary>
         protected static readonly Layer DudLayer = new Layer();
         protected static readonly ReadOnlyCollection<Layer> DudSecondaryLayers = new ReadOnlyCollection<Layer>(new List<Layer>());
-        protected static readonly Seam DudSeam = new Seam(new Layer(), 1.0, SeamStyle.None);
+        protected static readonly Seam DudSeam = new Seam(new Layer(), 1.0, SeamStyle.Extend);
         protected static readonly DynamicEntity[] DudDynamicEntities = new DynamicEntity[0];
 
         public static readonly Size DefaultSize = new Size(6, 6);

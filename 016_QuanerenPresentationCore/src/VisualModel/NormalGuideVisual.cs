@@ -6,7 +6,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.PatternEditing;
 using Quaneren.Presentation.Core.VisualModel.Handles;
-using DashStyle = Quaneren.Core.Entities.DashStyle;
 
 namespace Quaneren.Presentation.Core.VisualModel
 {

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
+using Quaneren.Presentation.Core.PatternEditing;
 
 namespace Quaneren.Presentation.Core.AutomaticCleanup.Configurations
 {

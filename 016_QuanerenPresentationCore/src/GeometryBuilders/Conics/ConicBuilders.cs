@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
@@ -76,7 +77,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Conics
 			// The entity's clockwise direction maps to WPF's counterclockwise sweep. This reversal
 			// is needed because the canvas y axis points down, which flips the direction in which
 			// the entity's angles turn.
-			SweepDirection direction = (_entity.Direction == CircularDirection.ClockwiseDirection) ?
+			SweepDirection direction = (_entity.Direction == CircularDirection.Clockwise) ?
 				SweepDirection.Counterclockwise :
 				SweepDirection.Clockwise;
 

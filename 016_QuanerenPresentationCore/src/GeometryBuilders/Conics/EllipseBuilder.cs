@@ -1,9 +1,9 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Enums;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.VisualModel;
 using System.Collections.Generic;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 using PathGeometry = System.Windows.Media.PathGeometry;
 using PathSegment = System.Windows.Media.PathSegment;

@@ -101,7 +101,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Conics
                 .RotateAbout(_entity.Center, _entity.Rotation);
 
 #pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
-            return new GeometryHandleBuilder.AlwaysVisibleHandle (Visual, EllipseHandleProperty.A, GeometryPointType.Point, -1, point,
+            return new GeometryHandle(Visual, EllipseHandleProperty.A, GeometryPointType.Point, -1, point,
                 MakeEllipseShape(GeometryHandle.DefaultSize, point, _host, "EndHandleFillBrush", "EndHandleStrokeBrush"),
                 MakeEllipseCursorShape(point, Cursors.SizeWE), null,
                 MutatePointA, CreateEntityWithA);
@@ -153,7 +153,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Conics
                 .RotateAbout(_entity.Center, _entity.Rotation);
 
 #pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
-            return new GeometryHandleBuilder.AlwaysVisibleHandle(Visual, EllipseHandleProperty.B, GeometryPointType.Point, -1, point,
+            return new GeometryHandle(Visual, EllipseHandleProperty.B, GeometryPointType.Point, -1, point,
                 MakeEllipseShape(GeometryHandle.DefaultSize, point, _host, "EndHandleFillBrush", "EndHandleStrokeBrush"),
                 MakeEllipseCursorShape(point, Cursors.SizeNS), null,
                 MutatePointB, CreateEntityWithB);

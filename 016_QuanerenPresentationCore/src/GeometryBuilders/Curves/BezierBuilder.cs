@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;

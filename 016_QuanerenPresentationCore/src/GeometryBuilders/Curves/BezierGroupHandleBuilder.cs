@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.GeometryBuilders;
+using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.PatternEditing;
 using Quaneren.Presentation.Core.VisualModel;
 using Quaneren.Presentation.Core.VisualModel.Handles;
@@ -94,9 +95,9 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 _entity.Start, _host,
                 "StartHandleFillBrush", "StartHandleStrokeBrush"),
                 MakeRectangleCursorShape(_entity.Start, Cursors.Cross),
-                mutate: MutateStart,
-                createEntity: CreateEntityAtStart,
-                isSnappable: true);
+                visualMutator: MutateStart,
+                entityCreator: CreateEntityAtStart,
+                canSnap: true);
 
             return handle;
         }
@@ -150,8 +151,8 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 MakeEllipseCursorShape(controlPoints[1], Cursors.Cross),
                 MakeDisplayLineShape(controlPoints[0], controlPoints[1], _host,
                 "DisplayLineStrokeBrush"),
-               mutate: MutateStartHandle,
-               createEntity: CreateEntityAtStartHandle);
+               visualMutator: MutateStartHandle,
+               entityCreator: CreateEntityAtStartHandle);
 
             return handle;
         }
@@ -356,9 +357,9 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 control1Shape,
                 MakeEllipseCursorShape(control1Point, Cursors.Cross),
                 displayLine1,
-                mutate: (h, p) => MutateControlPoint(
+                visualMutator: (h, p) => MutateControlPoint(
                     index, controlIndex1, controlIndex2, p),
-                createEntity: p => CreateEntityFromControlPoint(
+                entityCreator: p => CreateEntityFromControlPoint(
                     index, controlIndex1, controlIndex2, p));
 
             // The positional trailing arguments are passed as true, true.
@@ -387,9 +388,9 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 control2Shape,
                 MakeEllipseCursorShape(control2Point, Cursors.Cross),
                 displayLine2,
-                mutate: (h, p) => MutateControlPoint(
+                visualMutator: (h, p) => MutateControlPoint(
                     index, controlIndex2, controlIndex1, p),
-                createEntity: p => CreateEntityFromControlPoint(
+                entityCreator: p => CreateEntityFromControlPoint(
                     index, controlIndex2, controlIndex1, p));
         }
 
@@ -445,8 +446,8 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 shape,
                 MakeEllipseCursorShape(control2Point, Cursors.Cross),
                 displayLine,
-                mutate: MutateEndHandle,
-                createEntity: CreateEntityAtEndHandle);
+                visualMutator: MutateEndHandle,
+                entityCreator: CreateEntityAtEndHandle);
 
             return handle;
         }
@@ -502,9 +503,9 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                 MakeEllipseShape(GeometryHandle.DefaultSize,
                 _entity.End, _host, "EndHandleFillBrush", "EndHandleStrokeBrush"),
                 MakeEllipseCursorShape(_entity.End, Cursors.Cross),
-                mutate: MutateEnd,
-                createEntity: CreateEntityAtEnd,
-                isSnappable: true);
+                visualMutator: MutateEnd,
+                entityCreator: CreateEntityAtEnd,
+                canSnap: true);
 
             return handle;
         }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
 using System.Windows.Shapes;
 
 namespace Quaneren.Presentation.Core.GeometryBuilders.Lines

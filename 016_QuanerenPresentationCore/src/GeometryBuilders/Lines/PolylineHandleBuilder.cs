@@ -147,10 +147,10 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Lines
             // A closed shape gets no separate end handle because its last point repeats the first;
             // the loop stops before lastIndex for that reason.
             int lastIndex = _entity.Geometry.Count - 1;
-            yield return _entity.IsClosed ? BuildPointHandle(0, _entity.Geometry.FromIndex(0), false) : BuildStartHandle();
+            yield return _entity.IsClosed ? BuildPointHandle(0, _entity.Geometry[0], false) : BuildStartHandle();
             for (int i = 1; i < lastIndex; i++)
             {
-                yield return BuildPointHandle(i, _entity.Geometry.FromIndex(i), true);
+                yield return BuildPointHandle(i, _entity.Geometry[i], true);
             }
             if (!_entity.IsClosed)
             {

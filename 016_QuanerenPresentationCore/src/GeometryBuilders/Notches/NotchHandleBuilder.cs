@@ -126,10 +126,10 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Notches
         {
             switch (placement)
             {
-                case Placement.LeftToRight:
+                case Placement.Start:
                     switch (units)
                     {
-                        case DistanceUnits.Inches:
+                        case DistanceUnits.Native:
                             return ConstrainDistance(distance, 0, length);
                         case DistanceUnits.Fractional:
                             return ConstrainDistance(ConvertToFractional(length, distance), 0, 1);
@@ -139,12 +139,12 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Notches
 
                     break;
 
-                case Placement.CenterToCenter:
+                case Placement.Middle:
                     var center = length / 2;
 
                     switch (units)
                     {
-                        case DistanceUnits.Inches:
+                        case DistanceUnits.Native:
                             return ConstrainDistance(distance - center, -center, center);
                         case DistanceUnits.Fractional:
                             return ConstrainDistance(ConvertToFractional(length, distance - center), -0.5, 0.5);
@@ -154,10 +154,10 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Notches
 
                     break;
 
-                case Placement.RightToLeft:
+                case Placement.End:
                     switch (units)
                     {
-                        case DistanceUnits.Inches:
+                        case DistanceUnits.Native:
                             return ConstrainDistance(length - distance, 0, length);
                         case DistanceUnits.Fractional:
                             return ConstrainDistance(ConvertToFractional(length, length - distance), 0, 1);

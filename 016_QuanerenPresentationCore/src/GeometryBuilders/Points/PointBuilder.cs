@@ -67,13 +67,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Points
                 //check toolmap, see if we have a tool
                 if (ToolMapSource.ToolMap != null && ToolMapSource.ToolMap.ContainsKey(_entity.Layer))
                 {
-                    var tool = ToolMapSource.ToolMap[_entity.Layer];
-
-                    if (tool.ProcessType != ProcessType.Polyline
-                        && tool.ProcessType != ProcessType.Hatch)
-                    {
-                        ret.Children.Add(new PathGeometry(GetPrimitiveFigures(takable, ToolMapSource)));
-                    }
+                    ret.Children.Add(new PathGeometry(GetPrimitiveFigures(takable, ToolMapSource)));
                 }
                 else
                 {
@@ -85,18 +79,6 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Points
                 ret.Children.Add(new PathGeometry(GetPrimitiveFigures(_entity.AbsolutePrimitives, ToolMapSource)));
             }
 
-            // The circle is added only when a tool is mapped for the layer. It is added even when
-            // there are two or fewer primitives.
-            if (ToolMapSource.ToolMap != null && ToolMapSource.ToolMap.ContainsKey(_entity.Layer))
-			{
-                var tool = ToolMapSource.ToolMap[_entity.Layer];
-
-                if (tool.ProcessType == ProcessType.Polyline
-                    || tool.ProcessType == ProcessType.Hatch)
-                {
-                    ret.Children.Add(new EllipseGeometry(ToPoint(_entity.Center), _entity.Radius, _entity.Radius));
-                }
-            }
 			return ret;
 		}
 

@@ -8,7 +8,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.PatternEditing;
-using Quaneren.Presentation.Core.ViewModel.ToolParameters;
 using Quaneren.Presentation.Core.VisualModel;
 
 namespace Quaneren.Presentation.Core.GeometryBuilders.Polygons
@@ -52,7 +51,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Polygons
             // For counter-clockwise rectangles the first quadrant (0 to half pi) keeps the
             // rotation; each further quarter turn adds a quarter turn. A quarter or three-quarter
             // turn also swaps width and height.
-            if (_entity.Direction == CircularDirection.CounterClockwise)
+            if (_entity.Direction == CircularDirection.Counterclockwise)
             {
                 if (angle >= 0.5 * Math.PI && angle < Math.PI)
                 {

@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 		/// angle defaults to 0.0. printWithText selects whether the barcode is printed together
 		/// with its text.
 		/// </summary>
-		public BarcodeSource(Core.Layer layer, string text, Point2d center, double height, bool printWithText, double angle = 0.0)
+		public BarcodeSource(Quaneren.Core.Layer layer, string text, Point2d center, double height, bool printWithText, double angle = 0.0)
 			: base(null)
 		{
 			Layer = layer;
@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 			PrintWithText = printWithText;
 		}
 
-		public Core.Layer Layer { get; private set; }
+		public Quaneren.Core.Layer Layer { get; private set; }
 		public string Text { get; private set; }
 		public Point2d Center { get; private set; }
 		public double Height { get; private set; }

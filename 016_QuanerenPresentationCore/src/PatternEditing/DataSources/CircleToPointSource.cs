@@ -13,7 +13,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 		/// <summary>
 		/// The center becomes the inherited point, stored together with the layer.
 		/// </summary>
-		public CircleToPointSource(EntityVisual visual, Core.Layer layer, Point2d center, NonnegativeDouble radius)
+		public CircleToPointSource(EntityVisual visual, Quaneren.Core.Layer layer, Point2d center, NonnegativeDouble radius)
 			: base(visual, layer, center)
 		{
 			Radius = radius;

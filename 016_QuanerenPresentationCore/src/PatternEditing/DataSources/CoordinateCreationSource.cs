@@ -13,7 +13,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	    /// <summary>
 	    /// The mode defaults to absolute. The points are kept by reference, not copied.
 	    /// </summary>
-	    public CoordinateCreationSource(EntityVisual visual, Core.Layer layer, ReadOnlyCollection<Point2d> points, CoordinateMode mode = CoordinateMode.Absolute)
+	    public CoordinateCreationSource(EntityVisual visual, Quaneren.Core.Layer layer, ReadOnlyCollection<Point2d> points, CoordinateMode mode = CoordinateMode.Absolute)
 		    : base(visual, layer)
 	    {
 		    Mode = mode;

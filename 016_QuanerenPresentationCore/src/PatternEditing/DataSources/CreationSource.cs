@@ -7,12 +7,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	/// </summary>
 	public abstract class CreationSource : VisualSource
 	{
-        protected CreationSource(EntityVisual visual, Core.Layer layer)
+        protected CreationSource(EntityVisual visual, Quaneren.Core.Layer layer)
 			: base(visual)
 		{
             Layer = layer;
 		}
 
-        public Core.Layer Layer { get; private set; }
+        public Quaneren.Core.Layer Layer { get; private set; }
 	}
 }

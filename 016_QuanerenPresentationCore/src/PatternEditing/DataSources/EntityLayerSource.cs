@@ -8,12 +8,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	/// </summary>
 	public class EntityLayerSource : EntitySource
 	{
-        public EntityLayerSource(EntityVisual visual, Entity entity, Core.Layer layer)
+        public EntityLayerSource(EntityVisual visual, Entity entity, Quaneren.Core.Layer layer)
 			: base(visual, entity)
 		{
 			Layer = layer;
 		}
 
-        public Core.Layer Layer { get; private set; }
+        public Quaneren.Core.Layer Layer { get; private set; }
 	}
 }

@@ -7,12 +7,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	/// </summary>
 	public class LayerHostSource : HostSource
 	{
-		public LayerHostSource(EntityVisual visual, IToolHost host, Core.Layer layer)
+		public LayerHostSource(EntityVisual visual, IToolHost host, Quaneren.Core.Layer layer)
 			: base(visual, host)
 		{
 			Layer = layer;
 		}
 
-		public Core.Layer Layer { get; private set; }
+		public Quaneren.Core.Layer Layer { get; private set; }
 	}
 }

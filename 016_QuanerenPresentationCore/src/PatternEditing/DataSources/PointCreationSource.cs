@@ -10,7 +10,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	/// </summary>
 	public class PointCreationSource : CreationSource
 	{
-		public PointCreationSource(EntityVisual visual, Core.Layer layer, string designator, Point2d center, NonnegativeDouble radius, double rotation)
+		public PointCreationSource(EntityVisual visual, Quaneren.Core.Layer layer, string designator, Point2d center, NonnegativeDouble radius, double rotation)
 			: base(visual, layer)
 		{
 			Designator = designator;

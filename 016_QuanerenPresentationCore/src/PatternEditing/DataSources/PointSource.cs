@@ -17,13 +17,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 			Point = point;
 		}
 
-		public PointSource(EntityVisual visual, Core.Layer layer, Point2d point)
+		public PointSource(EntityVisual visual, Quaneren.Core.Layer layer, Point2d point)
 			: this(visual, point)
 		{
 			Layer = layer;
 		}
 
-		public Core.Layer Layer { get; private set; }
+		public Quaneren.Core.Layer Layer { get; private set; }
 		public Point2d Point { get; private set; }
 	}
 }

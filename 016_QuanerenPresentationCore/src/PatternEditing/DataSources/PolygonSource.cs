@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 		/// lengthMode tells whether length is read as a side, a radius or another measure. This
 		/// class does not check numberOfSides.
 		/// </summary>
-		public PolygonSource(Core.Layer layer, Point2d center, int numberOfSides, double length, PolygonLengthMode lengthMode)
+		public PolygonSource(Quaneren.Core.Layer layer, Point2d center, int numberOfSides, double length, PolygonLengthMode lengthMode)
             : base(null, layer)
 		{
 			Center = center;

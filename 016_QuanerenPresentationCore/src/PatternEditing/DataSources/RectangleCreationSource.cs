@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 	/// </summary>
 	public class RectangleCreationSource : CreationSource
 	{
-		public RectangleCreationSource(EntityVisual visual, Core.Layer layer, Point2d start, double width, double height, double rotation)
+		public RectangleCreationSource(EntityVisual visual, Quaneren.Core.Layer layer, Point2d start, double width, double height, double rotation)
 		: base(visual, layer)
 		{
 			Start = start;

@@ -10,7 +10,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 		/// <summary>
 		/// Unlike BarcodeSource, angle is required here and there is no print flag.
 		/// </summary>
-		public TextSource(Core.Layer layer, string text, Point2d center, double height, double angle)
+		public TextSource(Quaneren.Core.Layer layer, string text, Point2d center, double height, double angle)
 			: base(null)
 		{
 			Layer = layer;
@@ -20,7 +20,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.DataSources
 			Angle = angle;
 		}
 
-		public Core.Layer Layer { get; private set; }
+		public Quaneren.Core.Layer Layer { get; private set; }
 		public string Text { get; private set; }
 		public Point2d Center { get; private set; }
 		public double Height { get; private set; }

@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Part
         {
             get
             {
-                return (EditorSettings)_editingSource.SettingsSource.EditorSettings;
+                return (EditorSettings)_editingSource.SettingsSource.PatternEditorSettings;
             }
         }
 
@@ -91,7 +91,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Part
         /// </summary>
         private void BuildRecentHistory()
         {
-            var settings = (EditorSettings)_editingSource.SettingsSource.EditorSettings;
+            var settings = (EditorSettings)_editingSource.SettingsSource.PatternEditorSettings;
             // Empty or whitespace settings leave the list empty.
             if (string.IsNullOrWhiteSpace(settings.RecentPartsHistory)) return;
             var parts = settings.RecentPartsHistory.Split(new[] { '\n' });
@@ -194,7 +194,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Part
 
         public ObservableCollection<PartBrowserSearchHistoryPreset> SearchHistory
         {
-            get { return ((EditorSettings)_editingSource.SettingsSource.EditorSettings).SearchPartsHistory; }
+            get { return ((EditorSettings)_editingSource.SettingsSource.PatternEditorSettings).SearchPartsHistory; }
         }
 
         private PartBrowserSearchHistoryPreset _selectedSearchHistoryPreset;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Quaneren.Core.Serialization;
-using Quaneren.Data.Serialization;
-using Quaneren.Presentation.Core.Data.Serialization;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Part
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Quaneren.Core;
+using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Arc;

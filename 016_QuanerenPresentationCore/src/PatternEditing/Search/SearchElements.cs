@@ -97,7 +97,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Search
             _processTools = BuildProcessTools().ToList().AsReadOnly();
             _entityTypes = BuildEntityTypes().ToList().AsReadOnly();
 
-            var settings = _host.EditingSource.SettingsSource.EditorSettings.GetSettings<SelectorSettings>();
+            var settings = _host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<SelectorSettings>();
             if (settings != null)
                 settings.DisableUnsearchableEntityTypesChanged += Settings_DisableUnsearchableEntityTypesChanged;
 
@@ -111,7 +111,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Search
 
         private bool GetEnabledOverride()
         {
-            var settings = _host.EditingSource.SettingsSource.EditorSettings.GetSettings<SelectorSettings>();
+            var settings = _host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<SelectorSettings>();
             // Returns true only when settings exist and unsearchable types are not to be disabled.
             // Missing settings count as no override, so choices are enabled by their matches.
             return settings != null && !settings.DisableUnsearchableEntityTypes;
@@ -134,8 +134,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Search
             // The 0.011 value is passed through as given. Changing it changes which entities end
             // up in the perimeter, path and discrete groups.
             return _host.EditingSource.EditablePattern.Entities.GetGroupedEntities(PerimeterOptions.Everything,
-                                                                                   DirectionConstraint.Forward,
-                                                                                   CycleGroups.Combined,
+                                                                                   DirectionConstraint.None,
+                                                                                   CycleGroups.All,
                                                                                    0.011,
                                                                                    null);
         }
@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Search
             RefreshEntities();
             // An empty property name tells bindings that every property changed, so the derived
             // flags such as HasPrimaryLayer are read again.
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
         }
 
         private void ProcessToolItem_IsCheckedChanged(object sender, EventArgs e)

@@ -166,7 +166,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools
             {
                 // Degrees get a fixed symbol label; every other unit uses the label supplied by
                 // the settings source.
-                return Host.EditingSource.SettingsSource.AngleUnits == AngleUnits.Degree ? "(°)" : Host.EditingSource.SettingsSource.AngleUnitsLabel;
+                return Host.EditingSource.SettingsSource.AngleUnits == AngleUnits.Degrees ? "(°)" : Host.EditingSource.SettingsSource.AngleUnitsLabel;
             }
         }
 
@@ -296,7 +296,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools
         {
             // An empty property name notifies bindings that all properties changed, so every
             // unit-dependent label refreshes.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools
 		/// <summary>
 		/// Carries the requested winding direction to the close handler.
 		/// </summary>
-		public CloseToolEventArgs(bool makeCounterClockwise)
+		public CloseToolEventArgs(bool makeCounterClockwise = false)
 		{
 			this.MakeCounterClockwise = makeCounterClockwise;
 		}

@@ -154,7 +154,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools
 		{
 			if (this._isHoverPreviewEnabled && id == HoverPreviewId)
 			{
-				yield return new MouseProfile(HoverPreviewId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new MouseProfile(HoverPreviewId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
 			}
 		}
 

@@ -52,13 +52,13 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
             // A point with no primitives draws nothing; callers must handle null.
             if (entity.AbsolutePrimitives.ToList().Count == 0) return null;
 
-            // Layers without a tool, and tools other than Drill or Route, fall back to the labeled
+            // Layers without a tool, and tools other than Drill, fall back to the labeled
             // form.
             if (!toolMap.ContainsKey(entity.Layer)) return MakeLabeledPoint(entity, toolMap);
 
             Tool tool = toolMap[entity.Layer];
 
-            if (tool.ProcessType != ProcessType.Drill && tool.ProcessType != ProcessType.Route)
+            if (tool.ProcessType != ProcessType.Drill)
                 return MakeLabeledPoint(entity, toolMap);
 
             return MakeDrillPoint(entity);

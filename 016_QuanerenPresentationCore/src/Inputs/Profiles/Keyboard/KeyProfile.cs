@@ -27,7 +27,7 @@ namespace Quaneren.Presentation.Core.Inputs.Profiles.Keyboard
         /// <param name="key">The <see cref="Key" />.</param>
         /// <param name="state">The <see cref="KeyState" />.</param>
         /// <param name="repeat">The repeat <see cref="bool" />.</param>
-        public KeyProfile(string id, Key key, KeyState state, bool repeat) : base(id)
+        public KeyProfile(string id, Key key, KeyState state, bool repeat = false) : base(id)
         {
             Key = key;
             State = state;

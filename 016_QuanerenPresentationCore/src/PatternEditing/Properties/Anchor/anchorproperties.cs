@@ -7,7 +7,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
     using System.Runtime.CompilerServices;
     using System.Windows.Data;
     using System.Windows.Input;
-    using Annotations;
     using Quaneren.Core;
     using Quaneren.Core.Entities;
     using Quaneren.Core.Entities.Anchors;
@@ -80,7 +79,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
 
             // Get the settings that correspond to the anchor tool.
             // These are used to initialize the properties where necessary.
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             // Get the anchor (if it exists).
             var anchor = element.DynamicEntities.FirstOrDefault(d => d is Anchor) as Anchor;
@@ -193,7 +192,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
         {
             // An empty property name tells WPF bindings that every property changed, so all
             // lengths redisplay in the new units.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
         public double ElementLength
         {
@@ -205,13 +204,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
         }
 
         /// <summary>
-        /// Falls back to the OpticalArc tool's layer when no tool is selected, so an Anchor can
+        /// Falls back to the Mark tool's layer when no tool is selected, so an Anchor can
         /// always be given a layer.
         /// </summary>
         private Layer GetLayer()
         {
             var tool = Host.EditingSource.SettingsSource.ToolCollection.GetTool(
-                new ToolReference(ProcessType.OpticalArc)); // Use any random tool as the default tool.
+                new ToolReference(ProcessType.Mark)); // Use any random tool as the default tool.
             if (this.SelectedToolReference != null)
                 tool = Host.EditingSource.SettingsSource.ToolCollection.GetTool(this.SelectedToolReference);
             return Host.EditingSource.ToolMap.GetLayer(tool);
@@ -224,7 +223,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
             {
                 Set(() => AnchorModified, ref _anchorModified, value);
                 // CanModify depends on this flag, so its binding must be refreshed too.
-                RaisePropertyChanged("CanModify");
+                RaisePropertyChanged(() => CanModify);
             }
         }
 
@@ -300,7 +299,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
             // state must be the VisualSource passed to PatternManager.Replace; the old visual is
             // swapped for the new entity.
             var original = (VisualSource)state;
-            Host.ReplaceVisual(original.Visual, entity);
+            Host.ReplaceVisual(original.Visual, entity, true);
         }
 
 
@@ -507,12 +506,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
         {
             // Length anchors use Length; every other type uses Radius, so exactly one of the two
             // is enabled.
-            get { return AnchorEntity == AnchorEntityType.Length; }
+            get { return AnchorEntity == AnchorEntityType.Line; }
         }
 
         public bool EnableRadius
         {
-            get { return AnchorEntity != AnchorEntityType.Length; }
+            get { return AnchorEntity != AnchorEntityType.Line; }
         }
 
         public double Length

@@ -8,12 +8,10 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
-using Quaneren.Presentation.Core.Localization;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Alignment;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
 using Quaneren.Presentation.Core.VisualModel;
-using Quaneren.Presentation.Core.Windows;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using Resources = Quaneren.Presentation.Core.Properties.Resources;
 
@@ -196,7 +194,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // Record the current state.
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<SimpleValueSource<bool>>(Visual.Entity, source, MakeEntityWithOrderState,
+            Host.PatternManager.Replace(Visual.Entity, source, MakeEntityWithOrderState,
                 this.AddToHost);
 
             // Stop recording undo/redo-able events.
@@ -221,7 +219,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // We do not allow order number 0.
             if (orderNumber < 1)
             {
-                UniformMessageBox.ShowError(Resources.InvalidOrderNumber, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidOrderNumber, MessageBoxButton.OK);
                 return;
             }
 
@@ -230,7 +228,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // Record the current state.
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<SimpleValueSource<int>>(Visual.Entity, source, MakeEntityWithOrderNumber,
+            Host.PatternManager.Replace(Visual.Entity, source, MakeEntityWithOrderNumber,
                 this.AddToHost);
 
             // Stop recording undo/redo-able events.
@@ -322,10 +320,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
 
             foreach (EntityVisual targetEntityVisual in targetEntityVisuals.ToArray())
             {
-                Host.PatternManager.Replace<LayerHostSource>(targetEntityVisual.Entity, new LayerHostSource(targetEntityVisual, Host, layer), AlignmentUtilities.ClearAlignmentLayer, AddToHostDoNotSelect);
+                Host.PatternManager.Replace(targetEntityVisual.Entity, new LayerHostSource(targetEntityVisual, Host, layer), AlignmentUtilities.ClearAlignmentLayer, AddToHostDoNotSelect);
             }
 
-            Host.PatternManager.Replace<LayerHostSource>(Visual.Entity, source, AlignmentUtilities.AddAlignmentLayer,
+            Host.PatternManager.Replace(Visual.Entity, source, AlignmentUtilities.AddAlignmentLayer,
                 AddToHost);
 
             // Stop recording undo/redo-able events.
@@ -356,7 +354,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // Record the current state.
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<LayerHostSource>(Visual.Entity, new LayerHostSource(Visual, Host, null), AlignmentUtilities.ClearAlignmentLayer,
+            Host.PatternManager.Replace(Visual.Entity, new LayerHostSource(Visual, Host, null), AlignmentUtilities.ClearAlignmentLayer,
                 AddToHost);
 
             // Stop recording undo/redo-able events.
@@ -374,12 +372,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
                 var newEntity = (PolyEntity)poly.Clone();
                 if (source.Value)
                 {
-                    newEntity.Close();
+                    var geometry = newEntity.Geometry.Clone();
+                    geometry.Close();
+                    newEntity = newEntity.With(geometry: geometry);
                 }
                 else
                 {
                     //Change the entity to open, but do not remove the original end point until a new end point is added.
-                    return poly.With(null, new Poly2d(poly.Points.Take((poly.Geometry.Count - 1))));
+                    return poly.With(geometry: new Poly2d(poly.Points.Take((poly.Geometry.Count - 1))));
                 }
 
                 return newEntity;
@@ -414,7 +414,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // even if the view allows it.
             if (!(this.Visual.Entity is PolyEntity) && !(this.Visual.Entity is SplineEntity))
             {
-                UniformMessageBox.ShowWarning("Element must be a polyline or spline to change this state.", "", MessageBoxButton.OK, 600);
+                UniformMessageBox.ShowWarning("Element must be a polyline or spline to change this state.", MessageBoxButton.OK);
 
                 return;
             }
@@ -424,7 +424,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // Record the current state.
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<SimpleValueSource<bool>>(Visual.Entity, source, MakeEntityWithContinuousState,
+            Host.PatternManager.Replace(Visual.Entity, source, MakeEntityWithContinuousState,
                 AddToHost);
 
             // Stop recording undo/redo-able events.
@@ -477,7 +477,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
             // Record the current state.
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<SimpleValueSource<bool>>(Visual.Entity, source, MakeEntityWithExcludeFromPerimeterState, AddToHost);
+            Host.PatternManager.Replace(Visual.Entity, source, MakeEntityWithExcludeFromPerimeterState, AddToHost);
 
             // Stop recording undo/redo-able events.
             Host.UndoRedo.Stop("Changed exclude from perimeter state.");
@@ -519,7 +519,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Attributes
 
             Host.UndoRedo.Record();
 
-            Host.PatternManager.Replace<SimpleValueSource<bool>>(
+            Host.PatternManager.Replace(
                 this.Visual.Entity, source, MakeEntityWithFiducialState, this.AddToHost);
 
             Host.UndoRedo.Stop("Changed register mark state.");

@@ -5,15 +5,14 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Quaneren.Core;
+using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Parts;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.MarkupExtensions;
-using Quaneren.Presentation.Core.PatternEditing.PartFrames;
 using Quaneren.Presentation.Core.PatternEditing.Tools;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
 using Quaneren.Presentation.Core.VisualModel;
-using Quaneren.Presentation.Core.Windows;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements
 {
@@ -189,7 +188,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements
             // Elements that show errors never open their properties window.
             if (this.ErrorsVisibility == Visibility.Visible)
             {
-                UniformMessageBox.ShowError("Can not show the properties of this element which contains invalid data.\nPlease remove the element.", "", MessageBoxButton.OK);
+                UniformMessageBox.ShowError("Can not show the properties of this element which contains invalid data.\nPlease remove the element.", MessageBoxButton.OK);
 
                 return;
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Quaneren.Core;
+using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.PatternEditing.Properties.Anchor;
 using Quaneren.Presentation.Core.PatternEditing.Properties.Attributes;
@@ -168,7 +169,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements
                 var e = this.Visual.Entity as ContinuousEntity;
                 // Created lazily and only for continuous entities; other types get null, which
                 // collapses the section.
-                return e == null ? null : _notches ?? (_notches = new AllProperties(this.Host, this.Visual));
+                return e == null ? null : _notches ?? (_notches = new AllProperties(this.Host, this.Visual, null));
             }
         }
 

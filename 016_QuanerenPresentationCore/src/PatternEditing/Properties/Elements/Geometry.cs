@@ -101,7 +101,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements
         {
             // An empty property name tells bindings that every property changed, so all lengths
             // redisplay in the new units.
-            this.RaisePropertyChanged("");
+            this.RaisePropertyChanged();
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements
         {
             // The negative half-size margin centres the ellipse on the position that the render
             // transform moves it to.
-            return new Ellipse
+            return new System.Windows.Shapes.Ellipse
             {
                 Width = size.Width,
                 Height = size.Height,

@@ -28,6 +28,7 @@ using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 
 using Elements = Quaneren.Presentation.Core.PatternEditing.Properties.Elements;
 using Style = Quaneren.Core.Entities.Notches.Style;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using LengthConverter = Quaneren.Core.LengthConverter;
 
 using ExtensionMethods = Quaneren.Presentation.Core.ExtensionMethods;
@@ -95,7 +96,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         private void SettingsSourceOnLengthUnitsChanged(object sender, EventArgs eventArgs)
         {
             // A unit change can affect every displayed value, so all bindings are refreshed.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
 
         private static Entity RemoveNotch(object state)
@@ -259,7 +260,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             _availableTools = null;
 
             // An empty name tells WPF bindings that every property changed.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
 
             BuildSelectedNotchPreviews();
         }
@@ -317,9 +318,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             	// elsewhere is not reflected until that runs.
             	if (_availableTools == null)
                 {
-                    _availableTools = _host.EditingSource.ToolMap.Values.Where(tool => IsVee && ToolSettings.CompatibilityMap[Style.Vee].Contains(tool.ProcessType)
+                    _availableTools = _host.EditingSource.ToolMap.Values.Where(tool => IsVee && ToolSettings.CompatibilityMap[Style.V].Contains(tool.ProcessType)
                                                                                      || IsSlit && ToolSettings.CompatibilityMap[Style.Slit].Contains(tool.ProcessType)
-                                                                                     || IsTee && ToolSettings.CompatibilityMap[Style.Tee].Contains(tool.ProcessType)
+                                                                                     || IsTee && ToolSettings.CompatibilityMap[Style.T].Contains(tool.ProcessType)
                                                                                      || IsCastle && ToolSettings.CompatibilityMap[Style.Castle].Contains(tool.ProcessType)).ToList().AsReadOnly();
                 }
 
@@ -356,7 +357,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             switch (position.DistanceUnits)
             {
-                case DistanceUnits.Length:
+                case DistanceUnits.Native:
                     return position.Distance;
                 case DistanceUnits.Fractional:
                     return position.Distance * length;
@@ -371,7 +372,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             switch (position.DistanceUnits)
             {
-                case DistanceUnits.Length:
+                case DistanceUnits.Native:
                     // This divides by length, so a zero-length element gives infinity or NaN.
                     return position.Distance / length * 100.0;
                 case DistanceUnits.Fractional:
@@ -391,7 +392,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             switch (targetUnit)
             {
-                case DistanceUnits.Length:
+                case DistanceUnits.Native:
                     return GetDistanceAsNative(position, length);
 
                 case DistanceUnits.Fractional:
@@ -468,7 +469,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             {
                 // Changing side also resets the execution style. Exterior means Inline and
                 // Interior means Discrete, so any earlier execution style choice is dropped.
-                var executionStyle = s == Side.Exterior ? ExecutionStyle.Inline : ExecutionStyle.Discrete;
+                var executionStyle = s == Side.External ? ExecutionStyle.Inline : ExecutionStyle.Discrete;
                 return new Notch(n.Layer, n.Style, n.Depth, n.Width, new Position(n.Position.Distance, n.Position.Placement, n.Position.DistanceUnits, s, -1), executionStyle);
             });
         }
@@ -549,7 +550,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Position.DistanceUnits == DistanceUnits.Length);
+                return IsTrue(n => n.Position.DistanceUnits == DistanceUnits.Native);
             }
             set
             {
@@ -560,7 +561,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                     return;
                 }
 
-                InvokeReplace(ReplaceDistanceUnit, DistanceUnits.Length);
+                InvokeReplace(ReplaceDistanceUnit, DistanceUnits.Native);
             }
         }
 
@@ -585,7 +586,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                yield return DistanceUnits.Length;
+                yield return DistanceUnits.Native;
                 yield return DistanceUnits.Percentage;
             }
         }
@@ -596,7 +597,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             {
                 // Fractional notches read as Percentage. A mixed or empty selection reads as
                 // Length.
-                return IsLocationAsPercentage ? DistanceUnits.Percentage : DistanceUnits.Length;
+                return IsLocationAsPercentage ? DistanceUnits.Percentage : DistanceUnits.Native;
             }
             set
             {
@@ -617,7 +618,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Position.Side == Side.Interior);
+                return IsTrue(n => n.Position.Side == Side.Internal);
             }
             set
             {
@@ -626,7 +627,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                     return;
                 }
 
-                InvokeReplace(ReplaceSide, Side.Interior);
+                InvokeReplace(ReplaceSide, Side.Internal);
             }
         }
 
@@ -634,7 +635,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Position.Side == Side.Exterior);
+                return IsTrue(n => n.Position.Side == Side.External);
             }
             set
             {
@@ -643,7 +644,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                     return;
                 }
 
-                InvokeReplace(ReplaceSide, Side.Exterior);
+                InvokeReplace(ReplaceSide, Side.External);
             }
         }
 
@@ -651,7 +652,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Style != Style.Tee && n.Style != Style.Slit);
+                return IsTrue(n => n.Style != Style.T && n.Style != Style.Slit);
             }
         }
 
@@ -660,11 +661,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             get
             {
                 // Exterior is only offered when every selected notch is neither Tee nor Slit.
-                yield return Side.Interior;
+                yield return Side.Internal;
 
                 if (IsExternalEnabled)
                 {
-                    yield return Side.Exterior;
+                    yield return Side.External;
                 }
             }
         }
@@ -674,11 +675,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             get
             {
                 // A mixed or empty selection reads as Exterior.
-                return IsInternal ? Side.Interior : Side.Exterior;
+                return IsInternal ? Side.Internal : Side.External;
             }
             set
             {
-                if (value == Side.Interior)
+                if (value == Side.Internal)
                 {
                     IsInternal = true;
                 }
@@ -729,7 +730,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Style == Style.Vee);
+                return IsTrue(n => n.Style == Style.V);
             }
             set
             {
@@ -738,7 +739,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                     return;
                 }
 
-                InvokeReplace(ReplaceStyle, Style.Vee);
+                InvokeReplace(ReplaceStyle, Style.V);
             }
         }
 
@@ -746,7 +747,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Style == Style.Tee);
+                return IsTrue(n => n.Style == Style.T);
             }
             set
             {
@@ -755,7 +756,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                     return;
                 }
 
-                InvokeReplace(ReplaceStyle, Style.Tee);
+                InvokeReplace(ReplaceStyle, Style.T);
             }
         }
 
@@ -764,7 +765,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             get
             {
                 // Tee needs every selected notch to be Interior and a common tool.
-                return IsTrue(n => n.Position.Side == Side.Interior) && SelectedTool != null;
+                return IsTrue(n => n.Position.Side == Side.Internal) && SelectedTool != null;
             }
         }
 
@@ -789,7 +790,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         {
             get
             {
-                return IsTrue(n => n.Position.Side == Side.Interior);
+                return IsTrue(n => n.Position.Side == Side.Internal);
             }
         }
 
@@ -859,15 +860,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
             var element = (ContinuousEntity)source.Visual.Entity;
             var entities = element.DynamicEntities.ToList();
-            var notch = new Notch(source.Layer, Style.Vee, new PositiveDouble(0.2), new NonnegativeDouble(0.2, 1e-05), new Position(0, Placement.Start, DistanceUnits.Length, Side.Interior, -1), ExecutionStyle.Discrete);
+            var notch = new Notch(source.Layer, Style.V, new PositiveDouble(0.2), new NonnegativeDouble(0.2, 1e-05), new Position(0, Placement.Start, DistanceUnits.Native, Side.Internal, -1), ExecutionStyle.Discrete);
             entities.Add(notch);
 
             return element.With(null, null, entities.AsReadOnly());
         }
 
         /// <summary>
-        /// The default layer is chosen in this order: the first Cut tool, then the first ScoreMark
-        /// tool, then any marking process, and finally the reference layer.
+        /// The default layer is chosen in this order: the first Cut tool, then any marking
+        /// process, and finally the reference layer.
         /// </summary>
         private Layer GetDefaultLayer()
         {
@@ -877,11 +878,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             // FirstOrDefault on a dictionary-like map gives a default pair whose Key is null when
             // there is no match, which is what the null checks test.
             var pair = toolMap.FirstOrDefault(p => p.Value.ProcessType == processType);
-            if (pair.Key != null)
-                return pair.Key;
-
-            processType = ProcessType.ScoreMark;
-            pair = toolMap.FirstOrDefault(p => p.Value.ProcessType == processType);
             if (pair.Key != null)
                 return pair.Key;
 
@@ -1145,7 +1141,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             switch (_repeatingDistanceAs)
             {
                 case DistanceAs.Length:
-                    return DistanceUnits.Length;
+                    return DistanceUnits.Native;
                 case DistanceAs.Percentage:
                     return DistanceUnits.Percentage;
                 default:
@@ -1155,7 +1151,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
         private Notch MakeDefaultRepeatingNotch(Layer layer, double distance)
         {
-            return new Notch(layer, Style.Vee, new PositiveDouble(0.2), new NonnegativeDouble(0.2, 1e-05), new Position(distance, GetRepeatingPlacement(), GetRepeatingUnit(), Side.Interior, -1), ExecutionStyle.Discrete);
+            return new Notch(layer, Style.V, new PositiveDouble(0.2), new NonnegativeDouble(0.2, 1e-05), new Position(distance, GetRepeatingPlacement(), GetRepeatingUnit(), Side.Internal, -1), ExecutionStyle.Discrete);
         }
 
         private IEnumerable<double> GetRepeatingDistancesFromStart()
@@ -1375,7 +1371,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         private void RemoveAll()
         {
             // Anything other than Yes cancels with no undo record.
-            if (UniformMessageBox.ShowConfirmation(Quaneren.Presentation.Core.Properties.Resources.RemoveAllNotchesConfirmation, Quaneren.Presentation.Core.Properties.Resources.RemoveAllConfirmationHeader, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (UniformMessageBox.ShowConfirmation(Quaneren.Presentation.Core.Properties.Resources.RemoveAllNotchesConfirmation, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
             {
                 return;
             }

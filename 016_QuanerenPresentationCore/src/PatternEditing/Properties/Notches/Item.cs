@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using Quaneren.Core;
+using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
-using Quaneren.Presentation.Core.PatternEditing.Hosts;
 using Quaneren.Presentation.Core.VisualModel;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -44,7 +45,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         private void SettingsSourceOnLengthUnitsChanged(object sender, EventArgs eventArgs)
         {
             // An empty name refreshes every binding, so lengths redisplay in the new units.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
 
         private readonly AllProperties _manager;
@@ -54,9 +55,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
         private static readonly Dictionary<Style, string> ImageNames = new Dictionary<Style, string>()
         {
-            { Style.Vee, "NotchVeeFill" },
+            { Style.V, "NotchVeeFill" },
             { Style.Slit, "NotchSlitFill" },
-            { Style.Tee, "NotchTeeFill" },
+            { Style.T, "NotchTeeFill" },
             { Style.Castle, "NotchCastleFill" },
         };
 
@@ -166,7 +167,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             }
         }
 
-        public bool IsNotchDistanceUnitsPercent { get { return _notch.Position.DistanceUnits == DistanceUnits.Percent; } }
+        public bool IsNotchDistanceUnitsPercent { get { return _notch.Position.DistanceUnits == DistanceUnits.Percentage; } }
 
         /// <summary>
         /// Length of the element in the notch's own units: for example, 250 absolute, 1 relative or
@@ -178,11 +179,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             {
                 switch (_notch.Position.DistanceUnits)
                 {
-                    case DistanceUnits.Absolute:
+                    case DistanceUnits.Native:
                         return _elementLength;
-                    case DistanceUnits.Relative:
+                    case DistanceUnits.Fractional:
                         return 1;
-                    case DistanceUnits.Percent:
+                    case DistanceUnits.Percentage:
                         return 100.0;
                     default:
                         throw new NotSupportedException("Distance units not supported.");
@@ -401,12 +402,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
                 // round-off from converting it.
                 var distance = IsPlacementStart ? _notch.Position.Distance : GetDistanceFrom(Placement.Start);
 
-                return _notch.Position.DistanceUnits == DistanceUnits.Percent ? distance : distance;
+                return _notch.Position.DistanceUnits == DistanceUnits.Percentage ? distance : distance;
             }
 
             set
             {
-                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percent ? value : value;
+                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percentage ? value : value;
 
                 ReplaceNotch(Placement.Start, distance);
             }
@@ -418,12 +419,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             {
                 var distance = IsPlacementMiddle ? _notch.Position.Distance : GetDistanceFrom(Placement.Middle);
 
-                return _notch.Position.DistanceUnits == DistanceUnits.Percent ? distance : distance;
+                return _notch.Position.DistanceUnits == DistanceUnits.Percentage ? distance : distance;
             }
 
             set
             {
-                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percent ? value : value;
+                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percentage ? value : value;
 
                 ReplaceNotch(Placement.Middle, distance);
             }
@@ -435,12 +436,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
             {
                 var distance = IsPlacementEnd ? _notch.Position.Distance : GetDistanceFrom(Placement.End);
 
-                return _notch.Position.DistanceUnits == DistanceUnits.Percent ? distance : distance;
+                return _notch.Position.DistanceUnits == DistanceUnits.Percentage ? distance : distance;
             }
 
             set
             {
-                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percent ? value : value;
+                var distance = _notch.Position.DistanceUnits == DistanceUnits.Percentage ? value : value;
 
                 ReplaceNotch(Placement.End, distance);
             }

@@ -9,14 +9,9 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Parts;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Messages;
-using Quaneren.Presentation.Core.ModelFacades;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
-using Quaneren.Presentation.Core.PatternEditing.Properties.Shared;
 using Quaneren.Presentation.Core.VisualModel;
 using GalaSoft.MvvmLight.CommandWpf;
-using Quaneren.Presentation.Core.PatternEditing.Utilities;
-using ValidationResult = Quaneren.Core.Validating.ValidationResult;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Properties.Part
 {
@@ -56,7 +51,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Part
         {
             // An empty property name tells bindings that every property may have changed, so
             // values shown in length units redraw.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
 
         public override void Cleanup()
@@ -117,7 +112,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Part
 
         private void RemovePart()
         {
-            var selection = UniformMessageBox.ShowConfirmation("Are you sure you wish to remove this part from the element?", null,
+            var selection = UniformMessageBox.ShowConfirmation("Are you sure you wish to remove this part from the element?",
                 MessageBoxButton.YesNo);
 
             if (selection != MessageBoxResult.Yes)

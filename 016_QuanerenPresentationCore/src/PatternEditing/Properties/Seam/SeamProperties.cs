@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
         {
             // An empty property name tells WPF bindings that every property changed, so all
             // lengths are redrawn in the new units.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
 
         /// <summary>
@@ -115,11 +115,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
 
             var newSeam = wrapper.HasSeam ? wrapper.Seam.WithWidth(source.Value) : new Quaneren.Core.Entities.Seam(_host.ToolMap.GetLayer(SelectedTool), source.Value, SelectedStartStyle, SelectedEndStyle);
 
-            // When the entity's own layer is a trim process, it is moved to the reference layer
-            // and its extension styles are cleared before the seam is set.
-            if (_host.GetProcessTool(wrapper.Layer).ProcessType == ProcessType.Trim)
-                wrapper = wrapper.With(_host.EditingSource.ReferenceLayer, extensionStyles: (ContinuousEntity.ExtensionStyleContainer)null);
-
             return wrapper.With(seam: newSeam);
         }
 
@@ -129,7 +124,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
             // and nothing is recorded.
             if (width < 0.005)
             {
-                UniformMessageBox.ShowError(Resources.InvalidSeam, Resources.InvalidDataCaption, OK);
+                UniformMessageBox.ShowError(Resources.InvalidSeam, OK);
                 return;
             }
 
@@ -151,8 +146,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
         {
             get
             {
-                yield return SeamStyle.Perpendicular;
-                yield return SeamStyle.Angled;
+                yield return SeamStyle.Square;
+                yield return SeamStyle.Slant;
             }
         }
 
@@ -162,7 +157,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
 
             var wrapper = (ContinuousEntity)source.Visual.Entity;
             // A new seam gets zero width, the entity's own layer and a perpendicular end.
-            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithStartStyle(source.Value) : new Quaneren.Core.Entities.Seam(wrapper.Layer, 0, source.Value, SeamStyle.Perpendicular);
+            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithStartStyle(source.Value) : new Quaneren.Core.Entities.Seam(wrapper.Layer, 0, source.Value, SeamStyle.Square);
 
             return wrapper.With(seam: newSeam);
         }
@@ -187,7 +182,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
             var source = (SimpleValueSource<SeamStyle>)state;
             var wrapper = (ContinuousEntity)source.Visual.Entity;
             // A new seam gets zero width, the entity's own layer and a perpendicular start.
-            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithEndStyle(source.Value) : new Quaneren.Core.Entities.Seam(wrapper.Layer, 0, SeamStyle.Perpendicular, source.Value);
+            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithEndStyle(source.Value) : new Quaneren.Core.Entities.Seam(wrapper.Layer, 0, SeamStyle.Square, source.Value);
             return wrapper.With(seam: newSeam);
         }
 
@@ -218,13 +213,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
                 _availableTools.Filter = i =>
                 {
                     var tool = (Tool)i;
-                    // Only these process types can cut a seam allowance; other tools are hidden
+                    // Only cutting tools can cut a seam allowance; other tools are hidden
                     // from the list.
-                    return tool.ProcessType == ProcessType.Etch ||
-                           tool.ProcessType == ProcessType.Feed ||
-                           tool.ProcessType == ProcessType.Trim ||
-                           tool.ProcessType == ProcessType.FlyingEtch ||
-                           tool.ProcessType == ProcessType.DynamicCut;
+                    return tool.ProcessType == ProcessType.Cut;
                 };
                 return _availableTools;
             }
@@ -235,7 +226,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Seam
             var source = (SimpleValueSource<Quaneren.Core.Layer>)state;
             var wrapper = (ContinuousEntity)source.Visual.Entity;
             // A new seam gets zero width and perpendicular start and end.
-            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithLayer(source.Value) : new Quaneren.Core.Entities.Seam(source.Value, 0, SeamStyle.Perpendicular, SeamStyle.Perpendicular);
+            var newSeam = wrapper.HasSeam ? wrapper.Seam.WithLayer(source.Value) : new Quaneren.Core.Entities.Seam(source.Value, 0, SeamStyle.Square, SeamStyle.Square);
             return wrapper.With(seam: newSeam);
         }
 

@@ -2,7 +2,6 @@
 
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
-using Quaneren.Core.Geometry.Extensions;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
@@ -123,7 +122,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions
 
 			// Deferred to the dispatcher so selection listeners run after the visuals are updated.
 			host.Dispatcher.BeginInvoke( new Action( host.OnSelectedChanged ) );
-			UniformMessageBox.ShowInformation( string.Format( "Joined {0} elements.", total ), "" );
+			UniformMessageBox.ShowInformation( string.Format( "Joined {0} elements.", total ));
 			return null;
 		}
 

@@ -27,7 +27,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions
                 return false;
             }
 
-            return host.EditingSource.EditablePattern.PerimeterType != Quaneren.Core.PerimeterType.ClosedPerimeter ||
+            return host.EditingSource.EditablePattern.PerimeterType != Quaneren.Core.PerimeterType.Derived ||
                 (host.EntityGroupResultCache != null && (!(host.EntityGroupResultCache.PerimeterIsClosed &&
                 host.EntityGroupResultCache.Perimeter.Contains(continuousEntity))));
         }
@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions
                 host.PatternManager.Replace(source.Visual.Entity, source, ReverseEntity, AddReverseEntityToHost);
             }
 
-            host.UndoRedo.Stop(Properties.Resources.ReverseElementsUndoHeader);
+            host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.ReverseElementsUndoHeader);
         }
 
         public override object Execute(IToolHost host)
@@ -104,12 +104,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions
 
         public override string Name
         {
-            get { return Properties.Resources.ReverseTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.ReverseTool; }
         }
 
         public override string Description
         {
-            get { return Properties.Resources.ReverseToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.ReverseToolDescription; }
         }
 
         #endregion Properties

@@ -93,8 +93,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes
 				case PolyEntity polyEntity:
 					// Works on a clone, so the entity being replaced stays untouched for undo.
 					PolyEntity closedPoly = (PolyEntity)polyEntity.Clone();
-					closedPoly.Close();
-					return closedPoly;
+					var closedGeometry = closedPoly.Geometry.Clone();
+					closedGeometry.Close();
+					return closedPoly.With(geometry: closedGeometry);
 				case SplineEntity splineEntity:
 					// Closing a spline repeats the first control point at the end; for example
 					// three points A, B, C become A, B, C, A. Open drops that last point again.

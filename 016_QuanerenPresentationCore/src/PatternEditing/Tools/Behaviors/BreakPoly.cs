@@ -181,7 +181,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             }
 
             // Stop undo
-            this.Host.UndoRedo.Stop(Properties.Resources.BreakUndoHeader);
+            this.Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.BreakUndoHeader);
 
             // Reselect
             this.Host.Dispatcher.BeginInvoke(new Action(this.Host.OnSelectedChanged));

@@ -86,12 +86,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
 
         private void Plot(ProfileData data)
         {
-            Execute(ProcessType.Plot, 0);
+            Execute(ProcessType.Mark, 0);
         }
 
         private void Ref(ProfileData data)
         {
-            Execute(ProcessType.Ref, 0);
+            Execute(ProcessType.Reference, 0);
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             var map = Host.ToolMap;
             var collection = new ToolCollection(map.Tools());
             var toolRef = new ToolReference(process, index);
-            var tool = collection.GetAtIndex(toolRef);
+            var tool = collection.GetTool(toolRef);
             return tool == null ? null : map.GetLayer(tool);
         }
 
@@ -113,7 +113,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
         /// </summary>
         protected static bool IsValid(EntityVisual visual, ProcessType process)
         {
-            return process == ProcessType.Ref || process == ProcessType.Plot || visual.Entity is ContinuousEntity;
+            return process == ProcessType.Reference || process == ProcessType.Mark || visual.Entity is ContinuousEntity;
         }
 
         private IEnumerable<EntityVisual> GetVisuals(ProcessType process)

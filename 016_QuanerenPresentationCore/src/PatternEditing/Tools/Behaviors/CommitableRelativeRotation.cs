@@ -119,7 +119,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                     this.AddToHost);
             }
 
-            Host.UndoRedo.Stop(Properties.Resources.RotatedElementsUndoHeader);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.RotatedElementsUndoHeader);
 
             Host.RebuildPaths();
 

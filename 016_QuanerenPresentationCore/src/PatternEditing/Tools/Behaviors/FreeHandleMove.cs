@@ -1,8 +1,5 @@
 using Quaneren.Core.Entities.Notches;
-using Quaneren.Presentation.Core.Capability;
-using Quaneren.Presentation.Core.Factories;
 using Quaneren.Core;
-using Quaneren.Core.Util;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 using Quaneren.Presentation.Core.Inputs;
@@ -17,7 +14,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.GeometryBuilders;
-using Quaneren.Presentation.Core.Undo;
 using Point = System.Windows.Point;
 using Vector = System.Windows.Vector;
 
@@ -40,11 +36,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
         {
             switch (notch.Position.DistanceUnits)
             {
-                case DistanceUnits.Micron:
+                case DistanceUnits.Native:
                     return " in";
-                case DistanceUnits.Unit:
+                case DistanceUnits.Fractional:
                     return " [0, 1]";
-                case DistanceUnits.Percent:
+                case DistanceUnits.Percentage:
                     return "%";
                 default: throw new ArgumentOutOfRangeException();
             }
@@ -110,7 +106,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             if (id == FreeHandleMutateId)
             {
                 // Fires on mouse moves while the button is pressed.
-                yield return new MouseProfile(FreeHandleMutateId, MouseEvent.Moving, MouseButtonState.Pressed,
+                yield return new MouseProfile(FreeHandleMutateId, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Released);
 
             }

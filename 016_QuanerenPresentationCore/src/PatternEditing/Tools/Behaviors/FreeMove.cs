@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
         public override IEnumerable<Profile> GetProfiles(string id)
         {
             if (id == MutateId)
-                yield return new MouseProfile(MutateId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(MutateId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
     }
 }

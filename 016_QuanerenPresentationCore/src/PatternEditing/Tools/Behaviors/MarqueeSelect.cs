@@ -219,12 +219,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
         {
             if (id == ResizeId)
             {
-                yield return new MouseProfile(ResizeId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(ResizeId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
             }
 
             if (id == ResizeAddId)
             {
-                yield return new ModifierMouseProfile(ResizeAddId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released, new [] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(ResizeAddId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new [] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
             }
 
             if (id == SelectId)

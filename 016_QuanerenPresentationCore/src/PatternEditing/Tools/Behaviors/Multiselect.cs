@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Capability;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;

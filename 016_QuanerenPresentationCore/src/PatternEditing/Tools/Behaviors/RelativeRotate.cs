@@ -144,7 +144,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                 yield return
                     new ModifierMouseProfile(
                         FreeRotateId,
-                        MouseEvent.Moving,
+                        MouseEvent.MouseMove,
                         MouseButtonState.Pressed,
                         MouseButtonState.Released,
                         new[] {Key.LeftShift, Key.LeftAlt},
@@ -153,7 +153,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                 yield return
                     new ModifierMouseProfile(
                         FreeRotateId,
-                        MouseEvent.Moving,
+                        MouseEvent.MouseMove,
                         MouseButtonState.Pressed,
                         MouseButtonState.Released,
                         new[] {Key.RightShift, Key.RightAlt},

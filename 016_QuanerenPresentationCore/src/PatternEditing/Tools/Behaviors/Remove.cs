@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Capability;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using System.Collections.Generic;

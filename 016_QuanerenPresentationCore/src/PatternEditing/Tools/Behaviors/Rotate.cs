@@ -141,7 +141,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             }
             if (id == FreeRotateId)
             {
-                yield return new ModifierMouseProfile(FreeRotateId, MouseEvent.Moving, MouseButtonState.Pressed,
+                yield return new ModifierMouseProfile(FreeRotateId, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Released, new [] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
             }
         }

@@ -7,6 +7,7 @@ using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Actions;
 using Quaneren.Presentation.Core.VisualModel;

@@ -47,7 +47,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
         public override IEnumerable<Profile> GetProfiles(string id)
         {
             if (id == MutateId)
-                yield return new ModifierMouseProfile(MutateId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(MutateId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
 
             foreach (ContinuousEntity interactable1 in interactables)
             {
-                if (host.EditingSource.SettingsSource.EditorSettings.SnapToIntersections)
+                if (host.EditingSource.SettingsSource.PatternEditorSettings.IsCreatingSnapPointsFromElementIntersections)
                 {
                     ContinuousEntity entity1 = interactable1;
                     foreach (ContinuousEntity interactable2 in remainingInteractables.Where(e => !ReferenceEquals(entity1, e)))
@@ -183,7 +183,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
 
                 // This is a throwaway circle built with an empty layer and an empty seam. It is
                 // used only for the intersection test and is never added to the pattern.
-                CircleEntity innerCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, innerRadius), new Seam(new Layer(), 1, SeamStyle.None), new DynamicEntityCollection().AsReadOnly());
+                CircleEntity innerCircle = new CircleEntity(new Layer(), new List<Layer>().AsReadOnly(), new Circle2d(center, innerRadius), new Seam(new Layer(), 1, SeamStyle.Extend), new DynamicEntityCollection().AsReadOnly());
                 IEnumerable<Point2d> intersectionPoints = entity.GetIntersectionPoints(innerCircle, 0.001);
 
                 foreach (Point2d intersection in intersectionPoints) {

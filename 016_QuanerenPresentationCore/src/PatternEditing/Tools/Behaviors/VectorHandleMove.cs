@@ -79,7 +79,7 @@ public class VectorHandleMove : CommitableHandleDisplacement
         {
             yield return new ModifierMouseProfile(
                 VectorHandleMutateId,
-                MouseEvent.Moving,
+                MouseEvent.MouseMove,
                 MouseButtonState.Pressed,
                 MouseButtonState.Released,
                 new[] { Key.LeftShift, Key.RightShift },

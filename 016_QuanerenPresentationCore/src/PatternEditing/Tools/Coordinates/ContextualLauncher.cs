@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using Quaneren.Core;
+using IContextWithBindImage = Quaneren.Core.IContextWithBindImage;
 using Quaneren.Core.Entities;
 using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 using Quaneren.Presentation.Core.MarkupExtensions;

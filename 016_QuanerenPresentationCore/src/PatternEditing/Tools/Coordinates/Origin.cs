@@ -444,14 +444,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Coordinates
 
             if (id == PreviewId)
             {
-                yield return new MouseProfile(PreviewId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(PreviewId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
 
             if (id == PreviewSnapId)
             {
                 // ModifierKeyState.One requires one of the listed Ctrl keys to be held, which
                 // separates snapped previews and clicks from the plain ones.
-                yield return new ModifierMouseProfile(PreviewSnapId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released,
+                yield return new ModifierMouseProfile(PreviewSnapId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
 

@@ -705,8 +705,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation {
 			}
 
 			if (id == MutateId) {
-				yield return new MouseProfile(MutateId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
-				yield return new MouseProfile(MutateId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new MouseProfile(MutateId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new MouseProfile(MutateId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 			}
 
 			if (id == DeselectId) {
@@ -724,11 +724,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation {
 			}
 
 			if (id == PositionTrackingId) {
-				yield return new MouseProfile(PositionTrackingId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new MouseProfile(PositionTrackingId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
 			}
 
 			if (id == SnapHandleId) {
-				yield return new ModifierMouseProfile(SnapHandleId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(SnapHandleId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 			}
 
 			if (id == SnapCreateId) {
@@ -736,7 +736,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation {
 			}
 
 			if (id == ConstrainedMutateId) {
-				yield return new ModifierMouseProfile(ConstrainedMutateId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile(ConstrainedMutateId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 
 			if (id == ConstrainedClickId) {

@@ -25,7 +25,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
   using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
   using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
   using System;
-  using Quaneren.Presentation.Core.PatternEditing.History;
 
   /// <summary>
   /// A tool definition for user's ability to break a selected entity.
@@ -706,8 +705,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
 
     private static bool HasValidPointType(GeometryHandle handle)
     {
-      return handle.PointType != GeometryPointType.Undefined
-        && handle.PointType != GeometryPointType.End
+      return handle.PointType != GeometryPointType.End
         && handle.PointType != GeometryPointType.Center;
     }
 
@@ -1035,7 +1033,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
     {
       if (id == LiveTrackId)
       {
-        yield return new MouseProfile(LiveTrackId, MouseEvent.Moving,
+        yield return new MouseProfile(LiveTrackId, MouseEvent.MouseMove,
           MouseButtonState.Released, MouseButtonState.Released);
       }
       else if (id == SelectId)
@@ -1047,7 +1045,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
       {
         // Ctrl-drag resizes the marquee; releasing either Ctrl key cancels it, and the left button
         // up with Ctrl commits it.
-        yield return new ModifierMouseProfile(MarqueeResizeId, MouseEvent.Moving,
+        yield return new ModifierMouseProfile(MarqueeResizeId, MouseEvent.MouseMove,
           MouseButtonState.Pressed, MouseButtonState.Released,
           new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
       }

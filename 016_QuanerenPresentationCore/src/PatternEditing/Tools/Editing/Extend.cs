@@ -102,15 +102,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
 
         private static bool TestIntersection(IntersectionCode code)
         {
-            return code == IntersectionCode.Inside
-                   || code == IntersectionCode.Inside2
-                   || code == IntersectionCode.Partial
-                   || code == IntersectionCode.Outside;
+            return code == IntersectionCode.OnAandB
+                   || code == IntersectionCode.OnAandB
+                   || code == IntersectionCode.OnA
+                   || code == IntersectionCode.NotOnAorB;
         }
 
         private static bool IntersectionOnSelectedOnly(IntersectionCode code)
         {
-            return code == IntersectionCode.Inside;
+            return code == IntersectionCode.OnAandB;
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
 
                 if (entity is ArcEntity arc)
                 {
-                    ContinuousEntity preview = ArcTo.GetExtendedArc(arc, intersectingEntity, closestPoint);
+                    ContinuousEntity preview = ArcTo.GetExtendedArc(arc, intersectingEntity, closestPoint, ArcOutput.Full);
                     if (null != preview)
                         yield return new KeyValuePair<ContinuousEntity, Point2d>(SetupPreviewEntity(preview),
                             preview.End);
@@ -468,7 +468,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             var visualEntity = (ArcEntity) source.Visual.Entity;
             var intersectingEntity = (ContinuousEntity) source.Entity;
 
-            return ArcTo.GetExtendedArc(visualEntity, intersectingEntity, source.Point, ArcOutput.Simple);
+            return ArcTo.GetExtendedArc(visualEntity, intersectingEntity, source.Point, ArcOutput.Full);
         }
 
         /// <summary>
@@ -830,7 +830,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             // step.
             Host.UndoRedo.Record(PreviewVisuals);
             ExtendVisuals(selected, clickedVisual, Host.CanvasManager.GetPosition(clickedPosition));
-            Host.UndoRedo.Stop(Properties.Resources.ExtendUndoHeader);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.ExtendUndoHeader);
 
             // The preview is cleared later on the dispatcher, after the replacements have been
             // applied.
@@ -901,7 +901,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             {
                 yield return new ModifierMouseProfile(
                     HoverPreviewId,
-                    MouseEvent.Moving,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },
@@ -920,9 +920,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             return base.GetAction(id);
         }
 
-        public override string Name => Properties.Resources.ExtendTool;
+        public override string Name => Quaneren.Presentation.Core.Properties.Resources.ExtendTool;
 
-        public override string Description => Properties.Resources.ExtendToolDescription;
+        public override string Description => Quaneren.Presentation.Core.Properties.Resources.ExtendToolDescription;
 
         public override IEnumerable<string> ActionIds
         {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
+using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
@@ -76,9 +77,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
                 // between the first and second corners, constrained by ConstrainAngle. Height,
                 // width and direction are kept from the source rectangle.
                 return new RectangleEntity(rectangle.Layer, rectangle.SecondaryLayers,
-                    rectangle.Seam, rectangle.DynamicEntities, geometry.FromIndex(0),
+                    rectangle.Seam, rectangle.DynamicEntities, geometry[0],
                     rectangle.Height, rectangle.Width,
-                    (geometry.FromIndex(1) - geometry.FromIndex(0)).Angle.ConstrainAngle(true), rectangle.Direction);
+                    (geometry[1] - geometry[0]).Angle.ConstrainAngle(true), rectangle.Direction);
             }
 
             result.Transform(transform2d);
@@ -197,7 +198,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             visual.IsSelected = true;
             // Selecting a visual also selects its group, and everything outside that group is
             // deselected.
-            Host.DeselectAllExcept(Behaviors.Select.SelectGroup(Host, visual));
+            Host.DeselectAllExcept(Tools.Behaviors.Select.SelectGroup(Host, visual));
             HoverPreview(data);
         }
 

@@ -158,7 +158,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides
         {
             if (id == TrackId)
             {
-                yield return new MouseProfile(TrackId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(TrackId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
 
             if (id == AddRemoveId)

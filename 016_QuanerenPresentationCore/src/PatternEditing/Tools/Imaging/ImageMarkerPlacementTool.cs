@@ -145,7 +145,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Imaging
 				// Both a press and a move with the button held start or continue the drag, so each
 				// pointer move repositions the marker.
 				yield return new MouseProfile(ImageMarkerPlacementTool.DoDragId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
-				yield return new MouseProfile(ImageMarkerPlacementTool.DoDragId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+				yield return new MouseProfile(ImageMarkerPlacementTool.DoDragId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 			}
 
 			if (id == ImageMarkerPlacementTool.EndDragId)

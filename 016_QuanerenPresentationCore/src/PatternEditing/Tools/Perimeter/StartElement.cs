@@ -70,7 +70,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Perimeter
         {
             // Only the outer counter-clockwise perimeter is offered, grouped with a tolerance of
             // 0.011.
-            var groupResult = Host.EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.CounterClockwise, CycleGroups.Outer, 0.011, null);
+            var groupResult = Host.EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.CounterClockwise, CycleGroups.Perimeter, 0.011, null);
             // Perimeter entities with no visual on the host are dropped, as are closed shapes,
             // which have no distinct start.
             _perimeterVisuals = groupResult.Perimeter.Select(
@@ -320,7 +320,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Perimeter
             {
                 // Tracking runs on mouse moves with both buttons released.
                 yield return
-                    new MouseProfile(PositionTrackingId, MouseEvent.Moving, MouseButtonState.Released,
+                    new MouseProfile(PositionTrackingId, MouseEvent.MouseMove, MouseButtonState.Released,
                                      MouseButtonState.Released);
             }
             if (id == SelectId)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
-using Quaneren.Presentation.Core.PatternEditing.ToolSettings;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using PreviewManager = Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling.PreviewManager;

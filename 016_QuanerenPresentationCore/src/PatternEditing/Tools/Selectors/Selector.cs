@@ -7,7 +7,6 @@ using System.Reflection;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.Properties;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
-using Quaneren.Presentation.Core.PatternEditing.ToolSettings;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using System.Windows.Controls;
@@ -141,7 +140,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors
           /// </summary>
           private object GetOverviewPanelContent()
         {
-            SelectorSettings settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<SelectorSettings>();
+            SelectorSettings settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<SelectorSettings>();
             if (settings == null)
             {
                 return null;

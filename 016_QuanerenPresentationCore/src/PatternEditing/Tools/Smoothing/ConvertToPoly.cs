@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.Interactions;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.PatternEditing.Tools;
 using Quaneren.Presentation.Core.Properties;
@@ -88,6 +87,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Smoothing
             SplineToPoly(host);
 
             return null;
+        }
+
+        public override System.Collections.Generic.IEnumerable<EntityVisual> Preview(IToolHost host)
+        {
+            throw new System.NotSupportedException();
         }
 
         public override string Name

@@ -4,7 +4,6 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Data;
-using Quaneren.Presentation.Core.Interactions;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.PatternEditing.Tools;
 using Quaneren.Presentation.Core.Properties;
@@ -101,6 +100,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Smoothing
             PolyToSpline(host);
 
             return null;
+        }
+
+        public override System.Collections.Generic.IEnumerable<EntityVisual> Preview(IToolHost host)
+        {
+            throw new System.NotSupportedException();
         }
 
         public override string Name

@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Arc
     /// <summary>
     /// Gets arc geometry.
     /// </summary>
-    public override Quaneren.Presentation.Core.PatternEditing.Properties.Geometry Geometry
+    public override Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Geometry Geometry
     {
       // Lazy creation means ArcGeometry reads Host and Visual only when first asked, after the
       // base constructor has set them.

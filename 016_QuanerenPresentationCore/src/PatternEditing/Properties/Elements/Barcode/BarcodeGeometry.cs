@@ -6,11 +6,8 @@ using System.Windows;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Parts;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Validating;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
-using Quaneren.Presentation.Core.PatternEditing.Properties.Shared;
-using Quaneren.Presentation.Core.PatternEditing.Utilities;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using Quaneren.Presentation.Core.Converters;
@@ -91,7 +88,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode
             // Blank or whitespace text is rejected with a message and no undo step is recorded.
             if (string.IsNullOrWhiteSpace(text))
             {
-                UniformMessageBox.ShowError(Resources.InvalidText, Resources.InvalidDataCaption);
+                UniformMessageBox.ShowError(Resources.InvalidText);
                 return;
             }
             
@@ -111,8 +108,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode
         }
 
         /// <summary>
-        /// Two lines, for example "Min Height: 0.50 in" and "Max Height: 4.00 in", using the
-        /// current unit label and format.
+        /// For example "Min Height: 0.13 in", using the current unit label and format.
         /// </summary>
         public string HeightRestriction
         {
@@ -121,11 +117,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode
                 var lengthUnits = Host.EditingSource.SettingsSource.LengthUnitsLabel;
                 var text = new System.Text.StringBuilder();
                 text.Append("Min Height: ");
-                text.Append(BarcodeEntity.MinimumHeight.ToString(LengthUnitsConverter.GetFormat()));
-                text.Append(" ");
-                text.AppendLine(lengthUnits);
-                text.Append("Max Height: ");
-                text.Append(BarcodeEntity.MaximumHeight.ToString(LengthUnitsConverter.GetFormat()));
+                text.Append(Quaneren.Core.Vals.MinPlottingTextHeight.ToString(LengthUnitsConverter.GetFormat()));
                 text.Append(" ");
                 text.Append(lengthUnits);
                 
@@ -152,9 +144,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode
         public double Height
         {
             get { return _height; }
-            // Clamps into the entity's allowed range first, so 0 becomes MinimumHeight and a huge
-            // value becomes MaximumHeight.
-            set { ChangeHeight(Math.Min(Math.Max(value, BarcodeEntity.MinimumHeight), BarcodeEntity.MaximumHeight)); }
+            // Clamps to the smallest plottable height first, so 0 becomes MinPlottingTextHeight.
+            set { ChangeHeight(Math.Max(value, Quaneren.Core.Vals.MinPlottingTextHeight)); }
         }
         public bool PrintWithText
         {

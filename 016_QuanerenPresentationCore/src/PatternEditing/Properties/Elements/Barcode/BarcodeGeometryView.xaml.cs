@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Quaneren.Presentation.Core.Behaviors;
-using Quaneren.Presentation.Core.Messages;
 using Quaneren.Presentation.Core.Properties;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode

@@ -1,13 +1,10 @@
 using System.Reflection;
 using Quaneren.Core.Entities.Parts;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Messages;
-using Quaneren.Presentation.Core.PatternEditing.Properties.Shared;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using Quaneren.Presentation.Core.Converters;
 using GalaSoft.MvvmLight.CommandWpf;
-using Quaneren.Presentation.Core.PatternEditing.Utilities;
 using Quaneren.Presentation.Core.Behaviors;
 using Quaneren.Core.Entities;
 

@@ -2,8 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using Quaneren.Presentation.Core.Behaviors;
-using Quaneren.Presentation.Core.Messages;
-using Quaneren.Presentation.Core.PatternEditing.Properties.Shared;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Barcode
 {

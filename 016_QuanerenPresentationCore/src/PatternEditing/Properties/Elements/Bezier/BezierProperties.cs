@@ -1,7 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
-using Quaneren.Presentation.Core.Pages.Base;
-using Quaneren.Presentation.Core.Pages.Value;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.Pages.Base;
 using Quaneren.Presentation.Core.Properties;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.BezierGroup

@@ -128,7 +128,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.BezierGr
             }
 
             // An empty property name tells bindings that every property changed.
-            RaisePropertyChanged("");
+            RaisePropertyChanged();
         }
 
         protected override void SettingsSource_LengthUnitsChanged(object sender, EventArgs e)

@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Circle {
 			var pointSource = (PointSource)state;
 
 			// Arcs keep their radius, start angle and sweep. Only the centre moves.
-			if(pointSource.Visual.Entity is ArcEntity arc) return arc.WithGeometry(new Arc2d(pointSource.Point, arc.Radius, arc.StartAngle, arc.SweepAngle, isAbsolute: false));
+			if(pointSource.Visual.Entity is ArcEntity arc) return arc.WithGeometry(new Arc2d(pointSource.Point, arc.Radius, arc.StartAngle, arc.SweepAngle, ignoreConstraints: false));
 
 			var circle = pointSource.Visual.Entity as CircleEntity;
 
@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Circle {
 					return new CircleEntity(arc.Layer, arc.SecondaryLayers, new Circle2d(arc.Center, arc.Radius,CircularDirection.Clockwise), arc.Seam, arc.DynamicEntities, null, -1, null, null, false);
 
 				// The arc stays an arc: the start is kept and only the sweep changes.
-				return arc.WithGeometry(new Arc2d(arc.Center, arc.Radius, arc.StartAngle, sweepSource.Value, isAbsolute: false));
+				return arc.WithGeometry(new Arc2d(arc.Center, arc.Radius, arc.StartAngle, sweepSource.Value, ignoreConstraints: false));
 			}
 
 			var circle = sweepSource.Visual.Entity as CircleEntity;
@@ -89,7 +89,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Circle {
 			if(circle == null) return null;
 
 			if (sweepSource.Value > -2 * Math.PI && sweepSource.Value < 2 * Math.PI && Math.Abs(sweepSource.Value) > double.Epsilon)
-				return new ArcEntity(circle.Layer, circle.SecondaryLayers, new Arc2d(circle.Center, circle.Radius, 0, sweepSource.Value, isAbsolute: false), circle.Seam, circle.DynamicEntities, null, -1, null, null, false);
+				return new ArcEntity(circle.Layer, circle.SecondaryLayers, new Arc2d(circle.Center, circle.Radius, 0, sweepSource.Value, ignoreConstraints: false), circle.Seam, circle.DynamicEntities, null, -1, null, null, false);
 
 			// A full or zero sweep on a circle leaves it as a circle, but it still goes through
 			// the replace as a copy.
@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Circle {
 			var radiusSource = (SimpleValueSource<double>)state;
 
 			// Arcs keep their start and sweep; only the radius changes.
-			if (radiusSource.Visual.Entity is ArcEntity arc) return arc.WithGeometry(new Arc2d(arc.Center, radiusSource.Value, arc.StartAngle, arc.SweepAngle, isAbsolute: false));
+			if (radiusSource.Visual.Entity is ArcEntity arc) return arc.WithGeometry(new Arc2d(arc.Center, radiusSource.Value, arc.StartAngle, arc.SweepAngle, ignoreConstraints: false));
 
 			var circle = radiusSource.Visual.Entity as CircleEntity;
 
@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Circle {
 		}
 
 		void ChangeRadius(double radius) {
-			if (radius <= 0) UniformMessageBox.ShowError(Resources.InvalidRadius, Resources.InvalidDataCaption, System.Windows.MessageBoxButton.OK);
+			if (radius <= 0) UniformMessageBox.ShowError(Resources.InvalidRadius, System.Windows.MessageBoxButton.OK);
 
 			var radiusSource = new SimpleValueSource<double>(Visual, radius);
 

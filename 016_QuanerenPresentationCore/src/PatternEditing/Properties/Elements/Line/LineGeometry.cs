@@ -72,7 +72,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Line
         {
             var valueStr = Host.EditingSource.SettingsSource.LengthConverter.FromNative(0.01).ToString(LengthUnitsConverter.GetFormat());
 
-            UniformMessageBox.ShowError(string.Format("A line length less than {0} {1} is not allowed.", valueStr, Host.EditingSource.SettingsSource.LengthUnitsLabel), "", MessageBoxButton.OK);
+            UniformMessageBox.ShowError(string.Format("A line length less than {0} {1} is not allowed.", valueStr, Host.EditingSource.SettingsSource.LengthUnitsLabel), MessageBoxButton.OK);
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Polyline
 
             // An empty property name tells WPF that every property has changed, so one event
             // refreshes all the bound fields.
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
         }
 
         protected override void SettingsSource_LengthUnitsChanged(object sender, EventArgs e)

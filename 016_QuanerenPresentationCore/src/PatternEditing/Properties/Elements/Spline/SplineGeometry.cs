@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Spline
 
       // An empty property name tells bindings that every property changed, which refreshes all
       // fields at once.
-      RaisePropertyChanged("");
+      RaisePropertyChanged();
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Spline
     }
     private void ShowLengthWarning() {
       var minLengthString = Host.EditingSource.SettingsSource.LengthConverter.FromNative(0.01).ToString(LengthUnitsConverter.GetFormat());
-      UniformMessageBox.ShowError(string.Format("A segment length less than {0} {1} is not allowed.", minLengthString, (Host.EditingSource.SettingsSource as IPresentationUnitSettings).LengthUnitsLabel), "", System.Windows.MessageBoxButton.OK);
+      UniformMessageBox.ShowError(string.Format("A segment length less than {0} {1} is not allowed.", minLengthString, (Host.EditingSource.SettingsSource as IPresentationUnitSettings).LengthUnitsLabel), System.Windows.MessageBoxButton.OK);
     }
     /// <summary>
     /// Replaces one control point, given a zero-based index in state.

@@ -7,6 +7,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Text
   using Core;
   using Quaneren.Core.Entities;
   using Quaneren.Core.Geometry;
+  using Geometry = Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Geometry;
   using Quaneren.Core.Mathematics;
 
   using PatternEditing.DataSources;
@@ -58,7 +59,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Text
       // is created.
       if (string.IsNullOrWhiteSpace(text))
       {
-        UniformMessageBox.ShowError(Resources.InvalidText, Resources.InvalidDataCaption, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(Resources.InvalidText, MessageBoxButton.OK);
 
         return;
       }
@@ -85,7 +86,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Text
 
       var entity = (TextEntity)source.Visual.Entity;
 
-      return entity.With(text: source.Value);
+      return entity.With(textString: source.Value);
     }
 
     /// <summary>

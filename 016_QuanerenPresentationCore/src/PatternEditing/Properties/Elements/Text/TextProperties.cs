@@ -45,7 +45,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Text
     /// <summary>
     /// Gets text geometry.
     /// </summary>
-    public override Quaneren.Presentation.Core.PatternEditing.Properties.Geometry Geometry
+    public override Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Geometry Geometry
     {
       // Lazy creation defers the cast to TextEntity inside TextGeometry until the geometry is
       // first shown.

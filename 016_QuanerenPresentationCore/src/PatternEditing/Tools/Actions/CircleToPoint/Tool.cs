@@ -49,7 +49,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.CircleToPoint
             InitializeBehavior(new MarqueeSelect(host, visualInstance, handleInstance, OnSelectedChanged));
             InitializeBehavior(new DeselectAll(host, () => OnCloseRequested(new CloseToolEventArgs(false))));
 
-            ToolSettings s = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings s = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             // Without stored settings the tool list stays null, and PointTool and SelectedTool
             // stay unset.
@@ -203,7 +203,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.CircleToPoint
 
         public override void Cleanup()
         {
-            ToolSettings s = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings s = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (s != null)
             {

@@ -84,15 +84,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.CircleToPoint
       // The stored reference is resolved against the new source's tool collection to restore the
       // selection.
       if (_pointTool != null)
-        SelectedTool = SettingsSource.ToolCollection.GetAtIndex(_pointTool);
+        SelectedTool = SettingsSource.ToolCollection.GetTool(_pointTool);
     }
 
     /// <summary>
-    /// Only point, intersect, circle arc, find center and circle tangent tools can produce points.
+    /// Only drill tools can produce points.
     /// This throws if read while SettingsSource is null.
     /// </summary>
-    public IEnumerable<Quaneren.Core.Plotting.Tool> PointTools => SettingsSource.ToolCollection.Where(t => t.ProcessType == ProcessType.Point || t.ProcessType == ProcessType.Intersect ||
-                                                                                    t.ProcessType == ProcessType.CircleArc || t.ProcessType == ProcessType.FindCenter || t.ProcessType == ProcessType.CircleTangent
+    public IEnumerable<Quaneren.Core.Plotting.Tool> PointTools => SettingsSource.ToolCollection.Where(t => t.ProcessType == ProcessType.Drill
       );
 
     private Quaneren.Core.Plotting.Tool _selectedTool;
@@ -128,7 +127,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.CircleToPoint
       set { Set(() => RadiusUpdate, ref _radiusUpdate, value); }
     }
     //----------------------------------------------------------
-    public static ToolReference PointToolDefault => new ToolReference(ProcessType.FindCenter, 0);
+    public static ToolReference PointToolDefault => new ToolReference(ProcessType.Drill, 0);
     private ToolReference _pointTool = PointToolDefault;
 
     public ToolReference PointTool

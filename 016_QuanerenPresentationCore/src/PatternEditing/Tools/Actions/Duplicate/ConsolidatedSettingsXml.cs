@@ -4,8 +4,6 @@ using System.Linq.Expressions;
 using Quaneren.Core.Serialization;
 using System.Xml.Linq;
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.Calibrating;
-using Quaneren.Presentation.Core.PatternEditing.Library.Patterns;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate
 {

@@ -3,7 +3,6 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Extensions;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;

@@ -7,11 +7,9 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Clipboard;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Navigation.Panning;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using Quaneren.Presentation.Core.VisualModel.Handles;
@@ -376,15 +374,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Measure
             if (id == ChangeMeasurePointId)
             {
                 // Moves with and without the button held both update the end point.
-                yield return new MouseProfile(ChangeMeasurePointId, MouseEvent.Moving,
+                yield return new MouseProfile(ChangeMeasurePointId, MouseEvent.MouseMove,
                     MouseButtonState.Released, MouseButtonState.Released);
-                yield return new MouseProfile(ChangeMeasurePointId, MouseEvent.Moving,
+                yield return new MouseProfile(ChangeMeasurePointId, MouseEvent.MouseMove,
                     MouseButtonState.Pressed, MouseButtonState.Released);
             }
 
             if (id == ChangeMeasurePointWithSnappingId)
             {
-                yield return new ModifierMouseProfile(ChangeMeasurePointWithSnappingId, MouseEvent.Moving,
+                yield return new ModifierMouseProfile(ChangeMeasurePointWithSnappingId, MouseEvent.MouseMove,
                     MouseButtonState.Released, MouseButtonState.Released,
                     new[] {Key.LeftCtrl, Key.RightCtrl}, ModifierKeyState.One);
             }

@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge
             // Tolerance starts at its lower bound, 0.01, when nothing is stored.
             _tolerance = _minimumTolerance;
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             // With no stored settings the defaults above stand and smoothing stays off.
             if (settings == null)
@@ -127,7 +127,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge
                 // A new distance can change which paths join, so the preview is rebuilt at once.
                 Preview();
 
-                RaisePropertyChanged(nameof(CanMerge));
+                RaisePropertyChanged(() => CanMerge);
             }
         }
 
@@ -190,7 +190,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings != null)
             {
@@ -271,7 +271,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge
 
             var entityCollection = new EntityCollection(Host.Visuals.SelectedInteractable.Where(IsContinuous).ToList().Select(v => v.Entity));
 
-            var pathResult = entityCollection.ContinuousEntities.GetPaths(_mergeDistance);
+            var pathResult = entityCollection.ContinuousEntities.GetPathsForMerging(_mergeDistance);
             // With no joinable paths the originals are left visible and no preview is drawn.
             if (pathResult.Count == 0)
             {
@@ -296,7 +296,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge
         protected override void Accept()
         {
             var pathResults = new EntityCollection(Host.Visuals.SelectedInteractable.Where(IsContinuous).ToList().Select(v => v.Entity))
-                .ContinuousEntities.GetPaths(_mergeDistance);
+                .ContinuousEntities.GetPathsForMerging(_mergeDistance);
             if (pathResults.Count == 0)
             {
                 return;

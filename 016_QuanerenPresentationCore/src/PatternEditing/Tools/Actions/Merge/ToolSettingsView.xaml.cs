@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Quaneren.Presentation.Core.Commands;
 using Quaneren.Presentation.Core.Properties;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Merge

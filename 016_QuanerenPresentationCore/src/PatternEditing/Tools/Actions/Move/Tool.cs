@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.History;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
@@ -49,7 +48,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Move
             // Deselecting everything closes the tool.
             InitializeBehavior(new DeselectAll(host, () => OnCloseRequested(new CloseToolEventArgs())));
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
                 return;
 
@@ -75,7 +74,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Move
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.OffsetUpdate)

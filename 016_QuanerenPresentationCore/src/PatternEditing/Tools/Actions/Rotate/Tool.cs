@@ -52,7 +52,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Rotate
 
             // Remembered settings may be absent; then the angle starts at zero and rotation is
             // about the common centre.
-            ToolSettings s = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings s = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (s is null) return;
 
@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Rotate
 
         public override void Cleanup()
         {
-            ToolSettings s = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings s = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (s != null)
             {

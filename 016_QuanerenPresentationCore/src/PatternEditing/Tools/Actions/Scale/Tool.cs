@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Mutations;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Scale;
 using Quaneren.Presentation.Core.Properties;
@@ -40,7 +38,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Scale
             InitializeBehavior(new Behaviors.DeselectAll(host, () => OnCloseRequested(new CloseToolEventArgs(false))));
 
             // Without saved settings both factors stay at their default of 1.5.
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
                 return;
 
@@ -76,7 +74,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Scale
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.FactorsUpdate)

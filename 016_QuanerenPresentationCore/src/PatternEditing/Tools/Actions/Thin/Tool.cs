@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Mutations;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Properties;
@@ -40,7 +39,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Thin
             InitializeBehavior(new Behaviors.MarqueeSelect(host, visualInstance, handleInstance, OnSelectedChanged));
             InitializeBehavior(new Behaviors.DeselectAll(host, () => OnCloseRequested(new CloseToolEventArgs(false))));
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
                 return;
 
@@ -78,7 +77,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Thin
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.MaximumErrorUpdate)

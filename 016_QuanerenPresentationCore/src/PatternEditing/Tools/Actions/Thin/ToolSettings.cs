@@ -33,9 +33,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Thin
         private double _maximumError = MaximumErrorDefault;
         private bool _maximumErrorUpdate = MaximumErrorUpdateDefault;
 
-        public override string Title => Properties.Resources.ThinPointsLabel;
+        public override string Title => Quaneren.Presentation.Core.Properties.Resources.ThinPointsLabel;
         public override Type ToolType => typeof(Tool);
-        public override string Category => Properties.Resources.Actions;
+        public override string Category => Quaneren.Presentation.Core.Properties.Resources.Actions;
 
         public double MinimumMaximumError => MinimumErrorNative;
         public double MaximumMaximumError => MaximumErrorNative;

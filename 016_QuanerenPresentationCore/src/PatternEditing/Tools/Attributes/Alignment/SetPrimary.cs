@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Alignment
                 EntityVisual visual = host.Visuals.SelectedInteractable.First();
                 // Disabled when the single selection already holds the secondary layer, since
                 // setting it again would change nothing.
-                if (!visual.Entity.IsAlignableEntity() || visual.Entity.HasAlignmentLayer(AlignmentLayer.DefaultAlignmentLayer((int)Priority.Secondary)))
+                if (!visual.Entity.IsAlignableEntity() || visual.Entity.HasAlignmentLayer(AlignmentLayer.DefaultAlignmentLayer(AlignmentLayer.Secondary)))
                 {
                     can = false;
                 }
@@ -53,7 +53,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Alignment
         {
             if (host.Visuals.SelectedInteractable.Count() != 1) return null;
 
-            AlignmentLayer layer = AlignmentLayer.DefaultAlignmentLayer((int)Priority.Secondary);
+            AlignmentLayer layer = AlignmentLayer.DefaultAlignmentLayer(AlignmentLayer.Secondary);
 
             EntityVisual alignmentVisual = host.Visuals.SelectedInteractable.First();
             LayerHostSource source = new LayerHostSource(alignmentVisual, host, layer);
@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Alignment
                 EntityVisual visual = host.Visuals.SelectedInteractable.First();
                 // Disabled when the single selection already holds the primary layer, since
                 // setting it again would change nothing.
-                if (!visual.Entity.IsAlignableEntity() || visual.Entity.HasAlignmentLayer(AlignmentLayer.DefaultAlignmentLayer((int)Priority.Primary)))
+                if (!visual.Entity.IsAlignableEntity() || visual.Entity.HasAlignmentLayer(AlignmentLayer.DefaultAlignmentLayer(AlignmentLayer.Primary)))
                 {
                     can = false;
                 }
@@ -144,7 +144,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Alignment
             // CanExecute.
             if (host.Visuals.SelectedInteractable.Count() != 1) return null;
 
-            AlignmentLayer layer = AlignmentLayer.DefaultAlignmentLayer((int)Priority.Primary);
+            AlignmentLayer layer = AlignmentLayer.DefaultAlignmentLayer(AlignmentLayer.Primary);
 
             EntityVisual alignmentVisual = host.Visuals.SelectedInteractable.First();
             LayerHostSource source = new LayerHostSource(alignmentVisual, host, layer);

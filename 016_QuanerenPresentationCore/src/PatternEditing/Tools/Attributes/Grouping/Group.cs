@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Grouping
 			host.UndoRedo.Record();
 
 			foreach (LayerHostSource source in sources)
-				host.PatternManager.Replace(source.Visual.Entity, source, Group.MakeEntity, Group.AddToHost);
+				host.PatternManager.Replace(source.Visual.Entity, source, Group.MakeEntity, AddToHost);
 
 			host.UndoRedo.Stop(Resources.GroupToolUndoHeader);
 

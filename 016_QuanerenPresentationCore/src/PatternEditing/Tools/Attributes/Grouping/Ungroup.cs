@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Grouping
 			host.UndoRedo.Record();
 
 			foreach (LayerHostSource source in sources)
-				host.PatternManager.Replace(source.Visual.Entity, source, Ungroup.MakeEntity, Ungroup.AddToHost);
+				host.PatternManager.Replace(source.Visual.Entity, source, Ungroup.MakeEntity, AddToHost);
 
 			host.UndoRedo.Stop(Resources.UngroupToolUndoHeader);
 

@@ -21,11 +21,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
         }
 
         /// <summary>
-        /// Only free points and end points are movable by this tool; other point types are ignored.
+        /// Only start points and end points are movable by this tool; other point types are ignored.
         /// </summary>
         private static bool IsEndPoint(GeometryHandle handle)
         {
-            return handle.PointType == GeometryPointType.Free
+            return handle.PointType == GeometryPointType.Start
                 || handle.PointType == GeometryPointType.End;
         }
 
@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
         public override IEnumerable<Profile> GetProfiles(string id)
         {
             if (id == FreeHandleMoveMutateId)
-                yield return new MouseProfile(FreeHandleMoveMutateId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(FreeHandleMoveMutateId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
     }
 }

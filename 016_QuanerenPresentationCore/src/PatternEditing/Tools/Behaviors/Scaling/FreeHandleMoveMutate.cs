@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;

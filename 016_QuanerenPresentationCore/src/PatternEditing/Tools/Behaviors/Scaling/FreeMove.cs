@@ -27,7 +27,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
         public override IEnumerable<Profile> GetProfiles(string id)
         {
             if (id == FreeMoveMutateId)
-                yield return new MouseProfile(FreeMoveMutateId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(FreeMoveMutateId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
     }
 }

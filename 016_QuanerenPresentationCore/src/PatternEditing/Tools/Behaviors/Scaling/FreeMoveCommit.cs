@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.Properties;

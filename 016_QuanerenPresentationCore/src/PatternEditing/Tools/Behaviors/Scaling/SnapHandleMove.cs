@@ -69,7 +69,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
       {
         yield return new ModifierMouseProfile(
           FreeHandleMoveMutate.FreeHandleMoveMutateId,
-          MouseEvent.Moving,
+          MouseEvent.MouseMove,
           MouseButtonState.Pressed,
           MouseButtonState.Released,
           new[] { Key.LeftCtrl, Key.RightCtrl },

@@ -66,7 +66,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 			// Behaviors
 			InitializeBehavior(new DeselectAll(host, OnDeselectAll));
 
-			_toolSettings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+			_toolSettings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
 			// Validate selection
 			var selected = Host.Visuals.SelectedInteractable.LastOrDefault();
@@ -165,7 +165,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 		public override object View => _view ?? (_view = new ToolPanelView { DataContext = this });
 
 		/// <inheritdoc />
-		public override string ImageName => nameof(Images.Anchor);
+		public override string ImageName => "Anchor";
 
 		/// <summary>
 		/// Gets or sets the length of the element for proper placement.
@@ -181,8 +181,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 		/// </summary>
 		private Layer GetLayer()
 		{
-			// Stitching tool 0 is the fallback when no tool reference is chosen yet.
-			var tool = Host.EditingSource.SettingsSource.ToolCollection.GetTool(new ToolReference(ProcessType.Stitching, 0));
+			// Mark tool 0 is the fallback when no tool reference is chosen yet.
+			var tool = Host.EditingSource.SettingsSource.ToolCollection.GetTool(new ToolReference(ProcessType.Mark, 0));
 
 			if (SelectedToolReference != null) 
 				tool = Host.EditingSource.SettingsSource.ToolCollection.GetTool(SelectedToolReference);
@@ -302,12 +302,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 		/// <summary>
 		/// Gets whether length is enabled.
 		/// </summary>
-		public bool EnableLength => AnchorEntity == AnchorEntityType.ShortLongLine;
+		public bool EnableLength => AnchorEntity == AnchorEntityType.Line;
 
 		/// <summary>
 		/// Gets whether radius is enabled.
 		/// </summary>
-		public bool EnableRadius => AnchorEntity != AnchorEntityType.ShortLongLine;
+		public bool EnableRadius => AnchorEntity != AnchorEntityType.Line;
 
 		/// <summary>
 		/// Gets or sets the length of the anchor.
@@ -492,7 +492,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 
 			// Create anchor
 			var anchor = new Anchor(GetLayer(), AnchorEntity, Count, new PositiveDouble(Radius), new PositiveDouble(Length),
-								   new NonnegativeDouble(DistanceFromStart, Constants.MathPrecision), new NonnegativeDouble(DistanceFromEnd, Constants.MathPrecision));
+								   new NonnegativeDouble(DistanceFromStart), new NonnegativeDouble(DistanceFromEnd));
 
 			// Anchor entity with new object
 			var source = new AnchorSource(selected, Host, entity, anchor);
@@ -508,7 +508,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 		/// <inheritdoc />
 		public override void Cleanup()
 		{
-			var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+			var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 			if (settings != null)
 			{
 				// Each value is written back only if its Update flag is on, so the user decides
@@ -563,7 +563,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 				return;
 
 			var anchor = new Anchor(GetLayer(), AnchorEntity, Count, new PositiveDouble(Radius), new PositiveDouble(Length),
-								   new NonnegativeDouble(DistanceFromStart, Constants.MathPrecision), new NonnegativeDouble(DistanceFromEnd, Constants.MathPrecision));
+								   new NonnegativeDouble(DistanceFromStart), new NonnegativeDouble(DistanceFromEnd));
 
 			// Any null primitives returned are skipped.
 			foreach (var primitive in Anchor.GetAnchorPrimitives(entity, anchor))
@@ -586,7 +586,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 
 			// Create anchor
 			var anchor = new Anchor(GetLayer(), AnchorEntity, Count, new PositiveDouble(Radius), new PositiveDouble(Length),
-									   new NonnegativeDouble(DistanceFromStart, Constants.MathPrecision), new NonnegativeDouble(DistanceFromEnd, Constants.MathPrecision));
+									   new NonnegativeDouble(DistanceFromStart), new NonnegativeDouble(DistanceFromEnd));
 
 			// Anchor entity with new object
 			Host.UndoRedo.Record();
@@ -624,7 +624,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 
 			// Create anchor
 			var anchor = new Anchor(GetLayer(), AnchorEntity, Count, new PositiveDouble(Radius), new PositiveDouble(Length),
-									   new NonnegativeDouble(DistanceFromStart, Constants.MathPrecision), new NonnegativeDouble(DistanceFromEnd, Constants.MathPrecision));
+									   new NonnegativeDouble(DistanceFromStart), new NonnegativeDouble(DistanceFromEnd));
 
 			// Anchor entity with new object
 			Host.UndoRedo.Record();

@@ -7,11 +7,8 @@ using Quaneren.Core.Serialization;
 using Xml = Quaneren.Core.Serialization.AtomicReader;
 using XmlObject = Quaneren.Core.Serialization.AtomicBuilder;
 using System.Windows.Data;
-using Quaneren.Core.Extensions;
-using Quaneren.Presentation.Core.PatternEditing.Tools.MeasurementPoint;
 using System.Reflection;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Core.Plotting.Anchors;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 {
@@ -70,39 +67,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 				_compatiabilityMap = new Dictionary<AnchorEntityType, List<ProcessType>>
 				{
 					{
-						AnchorEntityType.Anchor,
+						AnchorEntityType.Point,
 						new List<ProcessType>
 						{
-							ProcessType.Line,
-							ProcessType.Arc,
-							ProcessType.Circle,
-							ProcessType.Query,
-							ProcessType.Spline,
-							ProcessType.Co5Probe
-						}
-					},
-					{
-						AnchorEntityType.BeginTraverse,
-						new List<ProcessType>
-						{
-							ProcessType.EdgeFind,
-							ProcessType.Line,
-							ProcessType.Arc,
-							ProcessType.Spline,
-							ProcessType.Topo,
-							ProcessType.Co5Probe
-						}
-					},
-					{
-						AnchorEntityType.CalculatedElement,
-						new List<ProcessType>
-						{
-							ProcessType.EdgeFind,
-							ProcessType.Line,
-							ProcessType.Arc,
-							ProcessType.Spline,
-							ProcessType.Topo,
-							ProcessType.Co5Probe
 						}
 					}
 				};
@@ -139,7 +106,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 		{
 			// A new instance on every read, so callers never share or mutate a common default
 			// reference.
-			get { return new ToolReference(ProcessType.Line, 0); }
+			get { return new ToolReference(ProcessType.Mark, 0); }
 		}
 
 		/// <summary>
@@ -180,7 +147,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 
 		#region Anchor Entity Member
 
-		public static readonly AnchorEntityType AnchorEntityDefault = AnchorEntityType.Anchor;
+		public static readonly AnchorEntityType AnchorEntityDefault = AnchorEntityType.Point;
 
 		private AnchorEntityType _anchorEntity = AnchorEntityDefault;
 

@@ -38,15 +38,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
     {
       // The settings object is shared with the host editor, so every change the tool makes to the
       // notch is also seen by the editor.
-      _settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+      _settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
      
       // Force the position away from an impossible transition type
-      if ( _settings.Notch.ExecutionStyle == ExecutionStyle.Extend &&  _settings.Notch.Position.Side == Side.Left )
+      if ( _settings.Notch.ExecutionStyle == ExecutionStyle.Inline &&  _settings.Notch.Position.Side == Side.Internal )
       {
-        // An Extend execution style cannot be combined with a left-side position, so the style
-        // falls back to Normal and the left side is kept.
-        _settings.Notch = _settings.Notch.WithExecutionStyle( ExecutionStyle.Normal );
+        // An Inline execution style cannot be combined with an internal-side position, so the style
+        // falls back to Discrete and the internal side is kept.
+        _settings.Notch = _settings.Notch.WithExecutionStyle( ExecutionStyle.Discrete );
       }
 
 
@@ -180,21 +180,21 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
     /// </exception>
     public static Double ConvertToStartDistance( Placement placement, Double length, Double distance, DistanceUnits units )
     {
-      // Inches and Percentage are treated as a fraction of the whole length (0 to 1) and as
-      // percent (0 to 100), so length is used only for Centimeters. Example: a 40 cm element, 5 cm
+      // Fractional and Percentage are treated as a fraction of the whole length (0 to 1) and as
+      // percent (0 to 100), so length is used only for Native. Example: a 40 cm element, 5 cm
       // from the middle, gives 20 + 5 = 25 from the start.
       switch ( placement )
       {
-        case Placement.FromStart:
+        case Placement.Start:
           return distance;
 
 
-        case Placement.FromMiddle:
+        case Placement.Middle:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return length / 2 + distance;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 0.50 + distance;
             case DistanceUnits.Percentage:
               return 50 + distance;
@@ -204,14 +204,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
           break;
 
 
-        case Placement.FromEnd:
+        case Placement.End:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               // Example: 40 cm long, 10 from the end, gives 30 from the start; in percent, 10 from
               // the end gives 90.
               return length - distance;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 1.00 - distance;
             case DistanceUnits.Percentage:
               return 100 - distance;
@@ -258,12 +258,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
       // from the start gives -30. Positions before the middle are negative.
       switch ( placement )
       {
-        case Placement.FromStart:
+        case Placement.Start:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return distance - length / 2;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return distance - 0.50;
             case DistanceUnits.Percentage:
               return distance - 50;
@@ -271,18 +271,18 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
           break;
 
 
-        case Placement.FromMiddle:
+        case Placement.Middle:
           return distance;
 
 
-        case Placement.FromEnd:
+        case Placement.End:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               // Measuring from the end runs the other way from the middle: 40 cm long, 5 from the
               // end, gives 20 - 5 = 15.
               return length / 2 - distance;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 0.50 - distance;
             case DistanceUnits.Percentage:
               return 50 - distance;
@@ -327,12 +327,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
       // whole. Example: 40 cm long, 5 from the middle, gives 40 - 25 = 15 from the end.
       switch ( placement )
       {
-        case Placement.FromStart:
+        case Placement.Start:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return length - distance;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 1.00 - distance;
             case DistanceUnits.Percentage:
               return 100 - distance;
@@ -340,12 +340,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
           break;
 
 
-        case Placement.FromMiddle:
+        case Placement.Middle:
           switch ( units )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return length - (length / 2 + distance);
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 1.00 - (0.50 + distance);
             case DistanceUnits.Percentage:
               return 100 - (50 + distance);
@@ -353,7 +353,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
           break;
 
 
-        case Placement.FromEnd:
+        case Placement.End:
           return distance;
       }
       throw new ArgumentOutOfRangeException( "placement" );

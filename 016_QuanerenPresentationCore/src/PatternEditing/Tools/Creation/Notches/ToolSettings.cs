@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Quaneren.Core;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
@@ -168,20 +169,20 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 				_compatiabilityMap = new Dictionary<Style, List<ProcessType>>
 				{
 					{
-						Style.Vee,
-						new List<ProcessType> { ProcessType.Custom, ProcessType.CenteredLine, ProcessType.Line, ProcessType.Ellipse, ProcessType.Rectangle }
+						Style.V,
+						new List<ProcessType> { ProcessType.Notch }
 					},
 					{
 						Style.Slit,
-						new List<ProcessType> { ProcessType.Custom, ProcessType.CenteredLine, ProcessType.Line, ProcessType.Ellipse }
+						new List<ProcessType> { ProcessType.Notch }
 					},
 					{
-						Style.Tee,
-						new List<ProcessType> { ProcessType.CenteredLine, ProcessType.Line }
+						Style.T,
+						new List<ProcessType> { ProcessType.Notch }
 					},
 					{
 						Style.Castle,
-						new List<ProcessType> { ProcessType.CenteredLine, ProcessType.Ellipse, ProcessType.Line, ProcessType.Rectangle, ProcessType.Custom }
+						new List<ProcessType> { ProcessType.Notch }
 					},
 				};
 
@@ -217,17 +218,17 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 		public static Notch NotchDefault =>
 			new Notch(
 				new Layer(),
-				Style.Vee,
+				Style.V,
 				new PositiveDouble(0.2),
 				new NonnegativeDouble(0.2, 1e-05),
 				new Position(
 					0d,
 					default(Placement),
-					DistanceUnits.Distance,
+					DistanceUnits.Native,
 					Side.Internal,
 					-1d
 				),
-				ExecutionStyle.Hard
+				ExecutionStyle.Discrete
 			);
 		public Notch Notch
 		{
@@ -238,19 +239,19 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 				// An empty property name tells WPF bindings that every property may have changed,
 				// so all the derived flags (IsVee, IsInternal, Depth, Unit and so on) refresh
 				// after any change to the notch.
-				RaisePropertyChanged("");
+				RaisePropertyChanged();
 			}
 		}
 
 
 		public bool IsVee
 		{
-			get => Notch.Style == Style.Vee;
+			get => Notch.Style == Style.V;
 			set
 			{
 				if (value)
 				{
-					Notch = Notch.WithStyle(Style.Vee);
+					Notch = Notch.WithStyle(Style.V);
 				}
 
 				RaisePropertyChanged(() => IsExternalEnabled);
@@ -260,20 +261,20 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 
 		public bool IsTee
 		{
-			get => Notch.Style == Style.Tee;
+			get => Notch.Style == Style.T;
 			set
 			{
 				if (value == true)
 				{
-					Notch = Notch.WithStyle(Style.Tee);
+					Notch = Notch.WithStyle(Style.T);
 
 					// Tee allows only line processes, so a selected tool outside that set is
 					// swapped for the first compatible tool in collection order. First throws if
 					// the collection has none; IsTeeEnabled is meant to keep the option off in
 					// that case.
-					if (!CompatibilityMap[Style.Tee].Contains(SelectedTool.ProcessType)) 
+					if (!CompatibilityMap[Style.T].Contains(SelectedTool.ProcessType)) 
 					{
-						SelectedTool = SettingsSource.ToolCollection.First(t => CompatibilityMap[Style.Tee].Contains(t.ProcessType));
+						SelectedTool = SettingsSource.ToolCollection.First(t => CompatibilityMap[Style.T].Contains(t.ProcessType));
 					}
 				}
 
@@ -286,11 +287,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 		{
 			get
 			{
-				// Tee is offered only for Hard execution, which IsInternal sets and IsExternal
-				// replaces with Fast.
-				if (SelectedTool != null && Notch.ExecutionStyle == ExecutionStyle.Hard)
+				// Tee is offered only for Discrete execution, which IsInternal sets and IsExternal
+				// replaces with Inline.
+				if (SelectedTool != null && Notch.ExecutionStyle == ExecutionStyle.Discrete)
 				{
-					return SettingsSource.ToolCollection.Any(t => CompatibilityMap[Style.Tee].Contains(t.ProcessType));
+					return SettingsSource.ToolCollection.Any(t => CompatibilityMap[Style.T].Contains(t.ProcessType));
 				}
 
 				return false;
@@ -314,7 +315,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 
 		public bool IsSlitEnabled
 		{
-			get => Notch.ExecutionStyle == ExecutionStyle.Hard;
+			get => Notch.ExecutionStyle == ExecutionStyle.Discrete;
 		}
 
 		public bool IsCastle
@@ -351,8 +352,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 			{
 				if (value)
 				{
-					// Choosing the internal side also forces Hard execution, and choosing external
-					// below forces Fast, so side and execution style always change together here.
+					// Choosing the internal side also forces Discrete execution, and choosing external
+					// below forces Inline, so side and execution style always change together here.
 					// The final position argument is reset to -1 on every side change.
 					Notch
 						= new Notch(
@@ -367,7 +368,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 								Side.Internal,
 								-1d
 							),
-							ExecutionStyle.Hard
+							ExecutionStyle.Discrete
 						);
 				}
 				else
@@ -402,7 +403,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 								Side.External,
 								-1d
 							),
-							ExecutionStyle.Fast
+							ExecutionStyle.Inline
 						);
 				}
 				else
@@ -503,12 +504,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 
 		public bool IsLocationAsDistance
 		{
-			get => Notch.Position.DistanceUnits == DistanceUnits.Distance;
+			get => Notch.Position.DistanceUnits == DistanceUnits.Native;
 			set
 			{
 				if (value)
 				{
-					Notch = Notch.WithPosition(Notch.Position.WithDistanceUnits(DistanceUnits.Distance));
+					Notch = Notch.WithPosition(Notch.Position.WithDistanceUnits(DistanceUnits.Native));
 				}
 				RaisePropertyChanged(() => IsLocationAsDistance);
 				RaisePropertyChanged(() => Unit);
@@ -533,7 +534,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 		{
 			get
 			{
-				yield return DistanceUnits.Distance;
+				yield return DistanceUnits.Native;
 				yield return DistanceUnits.Percentage;
 			}
 		}
@@ -543,13 +544,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 			get =>
 				IsLocationAsPercentage
 					? DistanceUnits.Percentage
-					: DistanceUnits.Distance;
+					: DistanceUnits.Native;
 			set
 			{
 				// Selecting the units that are already active returns early, so
 				// SelectedDistanceUnitsChanged fires only on a real change.
 				if (IsLocationAsPercentage && value == DistanceUnits.Percentage
-					|| IsLocationAsDistance && value == DistanceUnits.Distance)
+					|| IsLocationAsDistance && value == DistanceUnits.Native)
 				{
 					return;
 				}
@@ -586,12 +587,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 			{
 				switch (Notch.Position.DistanceUnits)
 				{
-					case DistanceUnits.Distance:
+					case DistanceUnits.Native:
 						return UnitsLabels.UnitsLabelFromUnits(((IUnitSettings)SettingsSource).LengthUnits);
 
 					// Relative cannot be chosen through this class, but a loaded notch may still
 					// carry it, so it gets its own label.
-					case DistanceUnits.Relative:
+					case DistanceUnits.Fractional:
 						return "(0,1)";
 
 					case DistanceUnits.Percentage:
@@ -688,11 +689,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
 		}
 
 		/// <summary>
-		/// A new reference is built on each read. It points to the first Custom tool; SelectedTool
+		/// A new reference is built on each read. It points to the first Notch tool; SelectedTool
 		/// replaces it when no such tool exists.
 		/// </summary>
 		public static ToolReference SelectedToolReferenceDefault =>
-			new ToolReference(ProcessType.Custom, 0);
+			new ToolReference(ProcessType.Notch, 0);
 
 		public ToolReference SelectedToolReference
 		{

@@ -28,8 +28,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
 
         private ToolPanelView _view;
 
-        public override string Name => Properties.Resources.PointCreationTool;
-        public override string Description => Properties.Resources.PointCreationToolDescription;
+        public override string Name => Quaneren.Presentation.Core.Properties.Resources.PointCreationTool;
+        public override string Description => Quaneren.Presentation.Core.Properties.Resources.PointCreationToolDescription;
         public override Type ElementType => typeof(PointEntity);
 
         public double DefaultRadius => 1;
@@ -70,9 +70,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
             : base(host, branch)
         {
             // The cross cursor is set only when no snapping scheme will supply its own cursor.
-            if (SnappingScheme == ToolSnappingScheme.None) Host.SetViewCursor(Cursors.Cross);
+            if (SnappingScheme == SnappingScheme.None) Host.SetViewCursor(Cursors.Cross);
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             // Without stored settings the fields keep their built-in starting values.
             if (settings == null) return;
 
@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
 
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 // Each value is written back only when its Update flag allows it, then everything
@@ -160,7 +160,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
             // Recording before the add and stopping after it makes the new point one undo step.
             Host.UndoRedo.Record(new EntityVisual[] { Visual });
             Host.PatternManager.Add(source, MakeEntity, AddToHost, true);
-            Host.UndoRedo.Stop(Properties.Resources.CreatedPointElement);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.CreatedPointElement);
         }
 
         public override void Focus()
@@ -193,7 +193,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
                     e.Handled = true;
                     break;
                 case Key.Escape:
-                    Cancel();
+                    Cancel(null);
                     e.Handled = true;
                     break;
             }
@@ -205,7 +205,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
             // Closing during a creation only cancels it; the tool stays open.
             if (IsCreating)
             {
-                Cancel();
+                Cancel(null);
                 return;
             }
             base.OnCloseRequested(e);

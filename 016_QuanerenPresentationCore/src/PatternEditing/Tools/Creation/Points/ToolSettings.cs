@@ -95,12 +95,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Points
         /// <summary>
         /// Title and category come from resources so they follow the UI language.
         /// </summary>
-        public override string Title => Properties.Resources.Point;
+        public override string Title => Quaneren.Presentation.Core.Properties.Resources.Point;
         /// <summary>
         /// Links these settings to the point tool that reads and writes them.
         /// </summary>
         public override Type ToolType => typeof(Tool);
-        public override string Category => Properties.Resources.CreateGroupLabel;
+        public override string Category => Quaneren.Presentation.Core.Properties.Resources.CreateGroupLabel;
 
         private string _designator = DesignatorDefault;
         public string Designator

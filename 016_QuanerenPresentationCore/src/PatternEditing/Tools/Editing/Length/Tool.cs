@@ -47,7 +47,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
             this.IsExtendEnd = true;
             this.CurrentLength = this.GetSelectedElementsLength();
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
             {
                 // With no stored settings the new length equals the current one, e.g. 100% of 12.5
@@ -70,12 +70,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
 
         public override string Name
         {
-            get { return Properties.Resources.SetLengthTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.SetLengthTool; }
         }
 
         public override string Description
         {
-            get { return Properties.Resources.SetLengthToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.SetLengthToolDescription; }
         }
 
         public override object View
@@ -94,7 +94,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
         {
             // Each group of preferences is written back only when its matching Update flag is set;
             // Save runs only when settings exist.
-            var settings = this.Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = this.Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.LengthPercentUpdate)
@@ -394,7 +394,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
 
             this.Host.PatternManager.Replace(this, MakeScaledEntities, this.ReplaceInHost);
 
-            this.Host.UndoRedo.Stop(Properties.Resources.SetLengthUndoHeader);
+            this.Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.SetLengthUndoHeader);
 
             // Queued on the dispatcher so the selection refresh runs after this call returns.
             this.Host.Dispatcher.BeginInvoke((Action)this.Host.OnSelectedChanged);

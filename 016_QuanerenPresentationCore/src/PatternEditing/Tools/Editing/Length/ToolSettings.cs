@@ -1,11 +1,7 @@
 using System.Reflection;
 using Quaneren.Core.Serialization;
 using System;
-using Quaneren.Core.Geometry2D;
-using Quaneren.Core.Geometry2D.Utils;
-using Quaneren.Core.LongOperations;
 using Quaneren.Core;
-using Quaneren.Presentation.Core.Data.Patterns;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
 {
@@ -17,12 +13,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
     public class ToolSettings : ToolSettingsBase
     {
         #region Identification
-        public override string Title => Properties.Resources.SetLengthLabel;
+        public override string Title => Quaneren.Presentation.Core.Properties.Resources.SetLengthLabel;
         public override Type ToolType => typeof(Tool);
         #endregion
 
         #region Category
-        public override string Category => Properties.Resources.Editing;
+        public override string Category => Quaneren.Presentation.Core.Properties.Resources.Editing;
         #endregion
 
         #region LengthPercent

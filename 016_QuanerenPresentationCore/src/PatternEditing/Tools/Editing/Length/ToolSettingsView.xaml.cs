@@ -1,6 +1,4 @@
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.Data.Patterns;
-using Quaneren.Presentation.Core.SketchPattern.Tools;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -2,7 +2,6 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Extensions;
 using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -85,7 +84,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
         {
             var newPoly = poly.Clone();
             newPoly.Insert(segment + 1, point);
-            return entity.With(poly: new Poly2d(newPoly));
+            return entity.With(geometry: new Poly2d(newPoly));
         }
 
         /// <summary>
@@ -106,7 +105,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
         /// </summary>
         private static Entity GetReplacementEntity(BezierEntity entity, Point2d point)
         {
-            return new BezierGroupEntity(entity.Layer, entity.SecondaryLayers, entity.Geometry.WithClosestCurvePoint(point), entity.Seam, entity.DynamicEntities);
+            return new BezierGroupEntity(entity.Layer, entity.SecondaryLayers, new BezierGroup2d(entity.Geometry).WithClosestCurvePoint(point), entity.Seam, entity.DynamicEntities);
         }
 
         private static Entity GetReplacementEntity(BezierGroupEntity entity, Point2d point)
@@ -251,7 +250,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
                 // Record and Stop wrap the replace in one undo step, labelled as a removed point.
                 Host.UndoRedo.Record();
                 Host.PatternManager.Replace(_visualInstance.Visual.Entity, source, RemovePoints, AddToHost);
-                Host.UndoRedo.Stop(Properties.Resources.RemovedPointUndoHeader);
+                Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.RemovedPointUndoHeader);
                 // Selection-changed is queued on the dispatcher, so it runs after the pattern
                 // manager has swapped the visual instead of in the middle of this click.
                 Host.Dispatcher.BeginInvoke(new Action(Host.OnSelectedChanged));
@@ -278,7 +277,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
 
                 // Create/add entity containing point
                 Host.PatternManager.Add(source, MakeEntityWithPoint, AddToHost, true);
-                Host.UndoRedo.Stop(Properties.Resources.PointAddedDescription);
+                Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.PointAddedDescription);
                 Host.Dispatcher.BeginInvoke(new Action(Host.OnSelectedChanged));
             }
         }
@@ -453,7 +452,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
                 return;
             _visualInstance.Visual.IsSelected = true;
             // Selects the clicked visual's group and drops the selection everywhere else.
-            Host.DeselectAllExcept(Behaviors.Select.SelectGroup(Host, _visualInstance.Visual));
+            Host.DeselectAllExcept(Tools.Behaviors.Select.SelectGroup(Host, _visualInstance.Visual));
         }
 
         private void Deselect(ProfileData data)
@@ -751,7 +750,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
             }
 
             Host.PatternManager.Add(new MultiVisualSource(visuals), MakeLineFromTwo, AddToHost, true);
-            Host.UndoRedo.Stop(Properties.Resources.RemovedPointUndoHeader);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.RemovedPointUndoHeader);
             return true;
         }
 
@@ -796,7 +795,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
             foreach (var candidate in candidates)
                 RemovePoints(candidate, rectangle);
 
-            Host.UndoRedo.Stop(Properties.Resources.RemovedPointUndoHeader);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.RemovedPointUndoHeader);
         }
 
         public override IEnumerable<string> ActionIds
@@ -835,14 +834,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
             if (id == AddRemoveId)
                 yield return new MouseProfile(AddRemoveId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             if (id == LiveTrackId)
-                yield return new MouseProfile(LiveTrackId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(LiveTrackId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             if (id == SelectId)
                 yield return new MouseProfile(SelectId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             // Fires on mouse down with the button states the other way round from Select.
             if (id == DeselectId)
                 yield return new MouseProfile(DeselectId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
             if (id == MarqueeResizeId)
-                yield return new MouseProfile(MarqueeResizeId, MouseEvent.Moving, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(MarqueeResizeId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
             // Fires on left button release, which ends a marquee drag.
             if (id == MarqueeSelectId)
                 yield return new MouseProfile(MarqueeSelectId, MouseEvent.MouseUp, MouseButton.Left);
@@ -867,8 +866,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
             base.Cleanup();
         }
 
-        public override string Name => Properties.Resources.AddRemovePointsTool;
-        public override string Description => Properties.Resources.AddRemovePointsToolDescription;
+        public override string Name => Quaneren.Presentation.Core.Properties.Resources.AddRemovePointsTool;
+        public override string Description => Quaneren.Presentation.Core.Properties.Resources.AddRemovePointsToolDescription;
         public bool IsLive { get; set; }
     }
 }

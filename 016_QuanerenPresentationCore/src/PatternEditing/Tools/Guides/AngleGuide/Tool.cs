@@ -59,7 +59,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.AngleGuide
 
       ConfigureHandles(true);
 
-      var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+      var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
       if (settings != null)
       {
@@ -74,12 +74,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.AngleGuide
     /// <summary>
     /// Gets the name of the tool
     /// </summary>
-    public override string Name => Properties.Resources.AngleGuideTool;
+    public override string Name => Quaneren.Presentation.Core.Properties.Resources.AngleGuideTool;
 
     /// <summary>
     /// Gets the description of the tool
     /// </summary>
-    public override string Description => Properties.Resources.AngleGuideToolDescription;
+    public override string Description => Quaneren.Presentation.Core.Properties.Resources.AngleGuideToolDescription;
 
     /// <summary>
     /// Gets the view for this tool to display in the UI
@@ -103,7 +103,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.AngleGuide
       var settings = Host
         .EditingSource
         .SettingsSource
-        .EditorSettings
+        .PatternEditorSettings
         .GetSettings<ToolSettings>();
 
       if (settings != null)
@@ -278,7 +278,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.AngleGuide
       if (id == TrackId)
       {
         yield return new MouseProfile(TrackId,
-                                      MouseEvent.Moving,
+                                      MouseEvent.MouseMove,
                                       MouseButtonState.Released,
                                       MouseButtonState.Released);
       }

@@ -61,7 +61,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.DistanceGuide
       ConfigureHandles(true);
 
       // When no settings object is returned, the tool keeps its built-in radius.
-      var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+      var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
       if (settings != null)
       {
@@ -75,12 +75,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.DistanceGuide
     /// <summary>
     /// Gets the name of the tool
     /// </summary>
-    public override string Name => Properties.Resources.DistanceGuideTool;
+    public override string Name => Quaneren.Presentation.Core.Properties.Resources.DistanceGuideTool;
 
     /// <summary>
     /// Gets the description of the tool
     /// </summary>
-    public override string Description => Properties.Resources.DistanceGuideToolDescription;
+    public override string Description => Quaneren.Presentation.Core.Properties.Resources.DistanceGuideToolDescription;
 
     /// <summary>
     /// Gets the view for this tool to display in the UI
@@ -106,7 +106,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.DistanceGuide
       var settings = Host
         .EditingSource
         .SettingsSource
-        .EditorSettings
+        .PatternEditorSettings
         .GetSettings<ToolSettings>();
 
       if (settings != null)
@@ -284,7 +284,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.DistanceGuide
       if (id == TrackId)
       {
         yield return new MouseProfile(TrackId,
-                                      MouseEvent.Moving,
+                                      MouseEvent.MouseMove,
                                       MouseButtonState.Released,
                                       MouseButtonState.Released);
       }

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
             ConfigureHandles(true);
 
             // The starting offset comes from the saved settings; with no settings it stays 0.
-            ToolSettings toolSettings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings toolSettings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (toolSettings != null)
             {
@@ -41,8 +41,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
             }
         }
 
-        public override string Name { get { return Properties.Resources.TangentGuideTool; } }
-        public override string Description { get { return Properties.Resources.TangentGuideToolDescription; } }
+        public override string Name { get { return Quaneren.Presentation.Core.Properties.Resources.TangentGuideTool; } }
+        public override string Description { get { return Quaneren.Presentation.Core.Properties.Resources.TangentGuideToolDescription; } }
         /// <summary>
         /// The panel is created once, on first use, and bound to this tool.
         /// </summary>
@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
         /// </summary>
         public override void Cleanup()
         {
-            ToolSettings toolSettings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings toolSettings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (toolSettings != null)
             {
@@ -195,7 +195,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
         {
             if (id == TrackId)
             {
-                yield return new MouseProfile(TrackId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(TrackId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
 
             if (id == AddRemoveId)

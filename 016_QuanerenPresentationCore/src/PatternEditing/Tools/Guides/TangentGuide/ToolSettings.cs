@@ -40,7 +40,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
         /// written.
         /// </summary>
         public static readonly AtomicElement<double> OffsetElement =
-            new AtomicElement<double>(name: nameof(_offset),
+            new AtomicElement<double>(fieldName: nameof(_offset),
                 defaultValue: OffsetDefault,
                 versions: new AtomicVersion<double>(1, ToolSettingsXmlConstants.V0001.Offset, 
                     AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
@@ -51,7 +51,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
         /// As with OffsetElement, renaming _offsetUpdate changes the stored name.
         /// </summary>
         public static readonly AtomicElement<bool> OffsetUpdateElement =
-            new AtomicElement<bool>(name: nameof(_offsetUpdate),
+            new AtomicElement<bool>(fieldName: nameof(_offsetUpdate),
                 defaultValue: OffsetUpdateDefault,
                 versions: new AtomicVersion<bool>(1, ToolSettingsXmlConstants.V0001.OffsetUpdate,
                     AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));

@@ -1,9 +1,7 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Functional.Profiles;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Validation;
 using Quaneren.Presentation.Core.VisualModel;
 using System;
 using System.Collections.Generic;

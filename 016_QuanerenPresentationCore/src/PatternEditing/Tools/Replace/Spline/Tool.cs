@@ -1,5 +1,4 @@
 using Quaneren.Core.Entities;
-using Quaneren.Core.Functional.Profiles;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Thin;
@@ -28,7 +27,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Spline
     {
       // Use a previously saved tolerance setting, if there is one, instead of the field default.
       ToolSettings settings =
-        host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+        host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
       if (settings != null)
       {
@@ -73,7 +72,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Spline
     public override void Cleanup()
     {
       ToolSettings settings =
-        Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+        Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
       if (settings != null)
       {

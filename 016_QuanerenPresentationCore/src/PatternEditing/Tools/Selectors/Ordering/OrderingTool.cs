@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Ordering
 			_stickyViews.Clear();
 
 			// Entities on the reference layer get no label, so they can never be renumbered here.
-			var grouping = Host.EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Discrete | CycleGroups.Path);
+			var grouping = Host.EditingSource.EditablePattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Discreet | CycleGroups.Continuous);
 
 			var entities = grouping.PathsResult.SelectMany(c => c).Cast<Entity>().Concat(grouping.DiscreteEntities).Where(e => !e.Layer.References(Host.EditingSource.ReferenceLayer));
 
@@ -289,7 +289,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Ordering
 		{
 			if (id == PositionTrackingId)
 			{
-				yield return new MouseProfile(PositionTrackingId, MouseEvent.Moving, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
+				yield return new MouseProfile(PositionTrackingId, MouseEvent.MouseMove, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
 			}
 
 			if (id == SelectId)
@@ -326,7 +326,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Ordering
 		{
 			if (e.Key == System.Windows.Input.Key.Escape)
 			{
-				Cancel();
+				Cancel(null);
 				e.Handled = true;
 			}
 		}

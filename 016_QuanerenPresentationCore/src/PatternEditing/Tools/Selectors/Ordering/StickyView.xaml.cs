@@ -1,15 +1,11 @@
 using System;
-using Quaneren.Presentation.Core.PatternEditing.Renderers;
 using Quaneren.Presentation.Core.Themes;
 using Quaneren.Presentation.Core.VisualModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Quaneren.Core.Common.PatternEditing;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
-using Quaneren.Presentation.Core.MVVM;
 using System.Windows.Media.Effects;
-using Quaneren.Presentation.Core.Common.Utility;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Ordering
 {

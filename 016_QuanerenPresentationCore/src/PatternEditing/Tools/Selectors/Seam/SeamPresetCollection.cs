@@ -73,15 +73,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
 
 		public SeamStyle EndStyle => (SeamStyle) SelectedEndStyleIndex;
 
-		private static bool IsCuttingProcessType(KeyValuePair<Layer, Tool> pair) => pair.Value.ProcessType == ProcessType.Cutting;
-		private static bool IsMarkingProcessType(KeyValuePair<Layer, Tool> pair) => ProcessTypeUtilities.IsMarkingProcess(pair.Value.ProcessType);
-		private static bool IsReferenceTool(KeyValuePair<Layer, Tool> pair) => pair.Value.ProcessType == ProcessType.ReferenceTool;
+		private static bool IsCuttingProcessType(KeyValuePair<Layer, Quaneren.Core.Plotting.Tool> pair) => pair.Value.ProcessType == ProcessType.Cut;
+		private static bool IsMarkingProcessType(KeyValuePair<Layer, Quaneren.Core.Plotting.Tool> pair) => ProcessTypeUtilities.IsMarkingProcess(pair.Value.ProcessType);
+		private static bool IsReferenceTool(KeyValuePair<Layer, Quaneren.Core.Plotting.Tool> pair) => pair.Value.ProcessType == ProcessType.Reference;
 		
 
-		private static KeyValuePair<Layer, Tool> ToPresentationLayerTool(KeyValuePair<Layer, Tool> pair) => new KeyValuePair<Layer, Tool>(pair.Key, pair.Value);
+		private static KeyValuePair<Layer, Quaneren.Core.Plotting.Tool> ToPresentationLayerTool(KeyValuePair<Layer, Quaneren.Core.Plotting.Tool> pair) => new KeyValuePair<Layer, Quaneren.Core.Plotting.Tool>(pair.Key, pair.Value);
 		
 
-		private IEnumerable<KeyValuePair<Layer, Tool>> GetFilteredLayerTools()
+		private IEnumerable<KeyValuePair<Layer, Quaneren.Core.Plotting.Tool>> GetFilteredLayerTools()
 		{
 			if (ToolMap == null)
 			{
@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
 				.Select(ToPresentationLayerTool);
 		}
 		
-		public IEnumerable<KeyValuePair<Layer, Tool>> AvailableTools => GetFilteredLayerTools();
+		public IEnumerable<KeyValuePair<Layer, Quaneren.Core.Plotting.Tool>> AvailableTools => GetFilteredLayerTools();
 		
 		public int SelectedToolIndex
 		{
@@ -126,7 +126,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
 		public Layer Layer { get; set; }
 
 		[DataMember]
-		public Tool Tool { get; set; }
+		public Quaneren.Core.Plotting.Tool Tool { get; set; }
 
 		public IPresentationSettingsSource SettingsSource
 		{

@@ -394,7 +394,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
 
         private void UseReturn([NotNull] ProfileData data)
         {
-            SetSeamStyle(SeamStyle.Tee);
+            SetSeamStyle(SeamStyle.Return);
         }
 
         public override Action<ProfileData> GetAction(string id)
@@ -443,7 +443,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
         {
             if (id == LiveTrackingId)
             {
-                yield return new MouseProfile(LiveTrackingId, MouseEvent.Moving, MouseButtonState.Released,
+                yield return new MouseProfile(LiveTrackingId, MouseEvent.MouseMove, MouseButtonState.Released,
                     MouseButtonState.Released);
             }
             if (id == SelectId)
@@ -463,7 +463,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
             }
             if (id == ResizeMarqueeId)
             {
-                yield return new MouseProfile(ResizeMarqueeId, MouseEvent.Moving, MouseButtonState.Pressed,
+                yield return new MouseProfile(ResizeMarqueeId, MouseEvent.MouseMove, MouseButtonState.Pressed,
                     MouseButtonState.Released);
             }
             if (id == SelectMarqueeId)
@@ -529,13 +529,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
             var continuous2 = (ContinuousEntity) corner.Visual2.Entity;
             switch (corner.JoinStyle)
             {
-                case JoinStyle.Uniform:
+                case JoinStyle.StartToStart:
                     return continuous1.Seam.StartStyle == style && continuous2.Seam.StartStyle == style;
-                case JoinStyle.Surface:
+                case JoinStyle.EndToStart:
                     return continuous1.Seam.EndStyle == style && continuous2.Seam.StartStyle == style;
-                case JoinStyle.Inverse:
+                case JoinStyle.StartToEnd:
                     return continuous1.Seam.StartStyle == style && continuous2.Seam.EndStyle == style;
-                case JoinStyle.Reverse:
+                case JoinStyle.EndToEnd:
                     return continuous1.Seam.EndStyle == style && continuous2.Seam.EndStyle == style;
             }
             return false;
@@ -683,12 +683,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
 
         public bool IsReturnChecked
         {
-            get { return HasSeamStyle(SeamStyle.Tee); }
+            get { return HasSeamStyle(SeamStyle.Return); }
             set
             {
                 if (value)
                 {
-                    SetSeamStyle(SeamStyle.Tee);
+                    SetSeamStyle(SeamStyle.Return);
                 }
             }
         }
@@ -764,8 +764,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
                 tempEntities.Add(entity.With(null, seam2).With(layer, null));
             }
             EntityGroupResult groupResult = new EntityCollection(tempEntities).GetGroupedEntities(
-                PerimeterOptions.Everything, DirectionConstraint.Required, CycleGroups.LegacySupport);
-            groupResult.DoContinuousPathAction(DirectionOptimization.Horizontal, updated.Add);
+                PerimeterOptions.Everything, DirectionConstraint.CounterClockwise, CycleGroups.All);
+            groupResult.DoContinuousPathAction(DirectionOptimization.EnforceDirection, updated.Add);
 
             return updated;
         }
@@ -809,7 +809,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Selectors.Seam
             // Grouping runs on the whole editable pattern, so each seam is converted in the
             // context of its neighbouring entities.
             EntityGroupResult groupResult = host.PatternManager.EditingSource.EditablePattern.GetGroupedEntities(
-                    DirectionConstraint.Required, CycleGroups.Separated);
+                    DirectionConstraint.CounterClockwise, CycleGroups.All);
             var dictionary = new Dictionary<HostSource, EntityCollection>();
 
             foreach (HostSource s in array)

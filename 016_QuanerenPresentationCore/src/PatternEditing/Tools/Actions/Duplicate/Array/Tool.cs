@@ -58,7 +58,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Arra
 
             // Only counts and flags are restored here; spacing and scale depend on the current
             // selection, so SetDefaultSpacingAndScale fills them afterwards.
-            ToolSettings settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings != null)
             {
@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Arra
         {
             // Each value is written back only when its matching Update flag is set, so a user can
             // choose which settings are remembered between sessions.
-            ToolSettings settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings != null)
             {
@@ -154,7 +154,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Arra
         /// </summary>
         private void SetDefaultSpacingAndScale()
         {
-            ToolSettings settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            ToolSettings settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             // With no selection, the fields keep whatever values they already held unless the
             // stored settings replace them below.

@@ -209,14 +209,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Arra
 
         #region public override
 
-        public override string Title => Properties.Resources.DuplicateArray;
+        public override string Title => Quaneren.Presentation.Core.Properties.Resources.DuplicateArray;
         /// <summary>
         /// This links the settings to the Tool type in the same namespace, not to any other class
         /// with that name.
         /// </summary>
         public override Type ToolType => typeof(Tool);
 
-        public override string Category => Properties.Resources.Actions;
+        public override string Category => Quaneren.Presentation.Core.Properties.Resources.Actions;
 
         #endregion
 

@@ -45,9 +45,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Copy
             _currentLocation = Point2d.Zero;
         }
 
-        public override string Name => Properties.Resources.CopyAndPlaceTool;
+        public override string Name => Quaneren.Presentation.Core.Properties.Resources.CopyAndPlaceTool;
 
-        public override string Description => Properties.Resources.CopyAndPlaceToolDescription;
+        public override string Description => Quaneren.Presentation.Core.Properties.Resources.CopyAndPlaceToolDescription;
 
         public override object View => _view ?? (_view = new ToolPanelView { DataContext = this });
 

@@ -33,7 +33,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Delt
             // Deselecting everything closes the tool with false, the same flag that Cancel passes.
             InitializeBehavior(new DeselectAll(host, () => OnCloseRequested(new CloseToolEventArgs(false))));
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             // When there are no stored settings, the field initialisers apply: offsets of 1.0 and
             // a copy count of 0. A count of 0 makes preview and accept produce no copies.
             if (settings is null)
@@ -62,7 +62,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Delt
 
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             // Offsets and count are written back only when their Update flags allow it. The
             // settings are saved whenever they exist.
             if (settings != null)

@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
-using Quaneren.Core.Collections;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Translation;
 using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
@@ -14,7 +11,6 @@ using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
 using Quaneren.Presentation.Core.VisualModel;
 using GalaSoft.MvvmLight.CommandWpf;
 
-using InputPointerInfo = Quaneren.Presentation.Core.PatternEditing.Tools.Hosts.PointerInfo;
 using Point = System.Windows.Point;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offset
@@ -47,7 +43,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
             }));
 
             // Without settings the stored offset is skipped and the field keeps its initial value.
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
             {
                 return;
@@ -58,12 +54,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
 
         public override string Name
         {
-            get { return Properties.Resources.DuplicateOffsetTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.DuplicateOffsetTool; }
         }
 
         public override string Description
         {
-            get { return Properties.Resources.DuplicateOffsetToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.DuplicateOffsetToolDescription; }
         }
 
         public override object View
@@ -82,7 +78,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.OffsetUpdate)
@@ -143,7 +139,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
             var spline = result as SplineEntity;
             if (spline == null)
             {
-                return result.With(null, new Seam(result.Layer, offset, SeamStyle.Circular), null, null, null).GetSeamEntity();
+                return result.With(null, new Seam(result.Layer, offset), null, null, null).GetSeamEntity();
             }
 
             return spline.WithGeometry(new Spline2d(spline.Geometry.Expand(offset, true), spline.IsClosed ));
@@ -218,7 +214,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
                 Host.PatternManager.Add(duplicate, MakeDuplicateEntity, AddToHost, true);
             }
 
-            Host.UndoRedo.Stop(Properties.Resources.DuplicateOffsetUndoHeader);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.DuplicateOffsetUndoHeader);
 
             // Deferred through the dispatcher so the selection refresh and closing run after the
             // pattern manager's additions.

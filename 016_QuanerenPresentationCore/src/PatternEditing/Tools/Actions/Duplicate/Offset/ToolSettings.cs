@@ -31,7 +31,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
 
         public override string Title
         {
-            get { return Properties.Resources.DuplicateOffsetLabel; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.DuplicateOffsetLabel; }
         }
 
         public override System.Type ToolType
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
 
         public override string Category
         {
-            get { return Properties.Resources.Actions; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.Actions; }
         }
 
         private double _offset = OffsetDefault;

@@ -14,14 +14,11 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Graphs;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Inputs.Extensions;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Core.PatternEditing.Commands;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.OffsetTrim.Offsets;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Extensions;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -59,7 +56,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
                 if (_isValid != value)
                 {
                     _isValid = value;
-                    RaisePropertyChanged(nameof(IsValid));
+                    RaisePropertyChanged(() => IsValid);
                 }
             }
         }
@@ -125,7 +122,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
             CustomOffset = "";
             _offsetsChanged = false;
             
-            var editorSettings = host.EditingSource.SettingsSource.EditorSettings;
+            var editorSettings = host.EditingSource.SettingsSource.PatternEditorSettings;
             _settings = editorSettings.GetSettings<ToolSettings>();
 
             // With no stored settings the constructor stops here, leaving _offsets null and no
@@ -237,7 +234,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
 
         public override object View => _view ?? (_view = new ToolPanelView { DataContext = this });
 
-        public override string ImageName => nameof(ImagePath.Scale);
+        public override string ImageName => "Scale";
 
         /// <summary>
         /// Writes back the selected index and extend/trim flag only when their Update flags allow
@@ -247,7 +244,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
         {
             Host.ForceFocusOnMouseMove = false;
 
-            var editorSettings = Host.EditingSource.SettingsSource.EditorSettings;
+            var editorSettings = Host.EditingSource.SettingsSource.PatternEditorSettings;
             var settings = editorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
@@ -538,7 +535,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
         {
             var entities = new EntityCollection();
             var dataContext = (OffsetPresetSource)state;
-            var seam = new Seam(dataContext.ReferenceLayer, dataContext.Offset, SeamStyle.None, SeamStyle.None);
+            var seam = new Seam(dataContext.ReferenceLayer, dataContext.Offset, SeamStyle.Extend, SeamStyle.Extend);
             // Counts as closed only when the selection is exactly one closed curve; in that case
             // extend/trim is skipped and a plain offset is used.
             var closed = dataContext.Entities.ContinuousEntities.Count() == 1 && dataContext.Entities.ContinuousEntities.First().IsClosed;
@@ -558,7 +555,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
                 var bank = new EntityCollection(traceEntities);
                 // Groups the curves into a perimeter and open paths using a 0.011 join tolerance;
                 // each is offset as a whole.
-                var group = bank.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.Auto, CycleGroups.Candidates, 0.011);
+                var group = bank.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.None, CycleGroups.All, 0.011);
                 var result = new EntityCollection();
                 if (group.Perimeter.Any())
                 {
@@ -629,7 +626,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
         {
             if (id == MouseMovePreviewId)
             {
-                yield return new MouseProfile(MouseMovePreviewId, MouseEvent.Moving, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(MouseMovePreviewId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
 
             if (id == DebugId)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Serialization;
 using System.Xml.Linq;
 

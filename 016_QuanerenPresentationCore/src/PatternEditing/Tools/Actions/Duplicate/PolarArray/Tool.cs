@@ -52,7 +52,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Pola
         /// </summary>
         public Tool(IToolHost host, Branch branch) : base(host, branch)
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings is null)
                 return;
 
@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Pola
             if (!(_centerMarker is null))
                 Host.RemoveStickyOverlay(_centerMarker);
 
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (!(settings is null))
             {
@@ -183,7 +183,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Pola
             {
                 yield return new ModifierMouseProfile(
                     PreviewSnapId,
-                    MouseEvent.Moving,
+                    MouseEvent.MouseMove,
                     MouseButtonState.Released,
                     MouseButtonState.Released,
                     new[] { Key.LeftCtrl, Key.RightCtrl },

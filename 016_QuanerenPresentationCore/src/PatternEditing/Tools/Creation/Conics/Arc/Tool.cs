@@ -65,12 +65,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
 
         public override string Name
         {
-            get { return Properties.Resources.ArcCreationTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.ArcCreationTool; }
         }
 
         public override string Description
         {
-            get { return Properties.Resources.ArcCreationToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.ArcCreationToolDescription; }
         }
 
         public override Type ElementType
@@ -96,13 +96,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
         {
             if (!x.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidXAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidXAxis, MessageBoxButton.OK);
                 return null;
             }
 
             if (!y.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidYAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidYAxis, MessageBoxButton.OK);
                 return null;
             }
 
@@ -378,7 +378,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
             // indices 0, 2, 1 to get start, middle, end.
             _points.Add(midPoint);
 
-            var source = GetSource(_points[0], _points[2], _points[1]);
+            var source = GetSource(new[] { _points[0], _points[2], _points[1] });
 
             // Record, Add and Stop are grouped into one undo step, labelled as a created arc
             // element.
@@ -1022,7 +1022,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
             }
 
 
-            var source = GetSource(start.Value, mid.Value, end.Value);
+            var source = GetSource(new[] { start.Value, mid.Value, end.Value });
             Visual = Host.ReplaceVisual(Visual, MakeEntity(source), true);
             
         }

@@ -45,12 +45,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
 
         public override string Name
         {
-            get { return Properties.Resources.CircleCreationTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.CircleCreationTool; }
         }
 
         public override string Description
         {
-            get { return Properties.Resources.CircleCreationToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.CircleCreationToolDescription; }
         }
 
         public override Type ElementType
@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
             {
                 return _radius.Value;
             }
-            UniformMessageBox.ShowError( Properties.Resources.InvalidRadius, Properties.Resources.InvalidDataCaption, MessageBoxButton.OK );
+            UniformMessageBox.ShowError( Quaneren.Presentation.Core.Properties.Resources.InvalidRadius, MessageBoxButton.OK );
             return null;
         }
 
@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
             var src = (DataSources.CoordinateCreationSource)state;
             // The radius is the distance between the two source points, and the direction is
             // always counterclockwise.
-            var circle = new Circle2d( src.Points[0], (src.Points[0] - src.Points[1]).Abs(), CircularDirection.CCW );
+            var circle = new Circle2d( src.Points[0], (src.Points[0] - src.Points[1]).Abs(), CircularDirection.Counterclockwise );
             return new CircleEntity( src.Layer, new List<Layer>().AsReadOnly(), circle, null, new DynamicEntityCollection().AsReadOnly(), null, -1, null, null, false );
         }
 
@@ -185,7 +185,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
             // Record and Stop enclose the Add call, so the new circle can be undone as one step.
             Host.UndoRedo.Record( new[] { Visual } );
             Host.PatternManager.Add( source, MakeEntity, AddToHost, true );
-            Host.UndoRedo.Stop( Properties.Resources.CreatedCircleElement );
+            Host.UndoRedo.Stop( Quaneren.Presentation.Core.Properties.Resources.CreatedCircleElement );
             Visual = null;
             RaisePropertyChanged( () => IsRadiusEnabled );
         }
@@ -489,7 +489,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
             {
                 // The radius can be typed only while creating, with snapping off and something
                 // selected.
-                return SnappingScheme == SnappingScheme.Off && Host.Visuals.SelectedInteractable.Any() && IsCreating;
+                return SnappingScheme == SnappingScheme.None && Host.Visuals.SelectedInteractable.Any() && IsCreating;
             }
         }
 

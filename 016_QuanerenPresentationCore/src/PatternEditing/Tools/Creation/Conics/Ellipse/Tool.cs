@@ -96,12 +96,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 			// so only one message is shown per attempt.
 			if (!_radiusA.HasValue || _radiusA.Value <= 0)
 			{
-				UniformMessageBox.ShowError(Resources.InvalidAAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+				UniformMessageBox.ShowError(Resources.InvalidAAxis, MessageBoxButton.OK);
 				return null;
 			}
 			if (!_radiusB.HasValue || _radiusB.Value <= 0)
 			{
-				UniformMessageBox.ShowError(Resources.InvalidBAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+				UniformMessageBox.ShowError(Resources.InvalidBAxis, MessageBoxButton.OK);
 				return null;
 			}
 
@@ -157,7 +157,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 			var source = (CoordinateCreationSource)state;
 			// Each axis length is the distance from the center handle to its own handle, so a
 			// handle dragged off-axis still gives a positive length.
-			var ellipse = new Ellipse2d(source.Points[0], source.Points[0].DistanceTo(source.Points[1]), source.Points[0].DistanceTo(source.Points[2]), 0, CircularDirection.CounterClockwise);
+			var ellipse = new Ellipse2d(source.Points[0], source.Points[0].DistanceTo(source.Points[1]), source.Points[0].DistanceTo(source.Points[2]), 0, CircularDirection.Counterclockwise);
 			return new EllipseEntity(source.Layer, new List<Layer>().AsReadOnly(), ellipse, null, new DynamicEntityCollection().AsReadOnly(), null);
 		}
 
@@ -202,7 +202,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 				var source = GetSource(GetEllipsePoints());
 				// Recording the visual before adding and stopping afterwards groups the addition
 				// into a single undo entry.
-				Host.UndoRedo.Record(Visual);
+				Host.UndoRedo.Record(new[] { Visual });
 				Host.PatternManager.Add(source, MakeEntity, AddToHost);
 				Host.UndoRedo.Stop(Resources.CreatedEllipseElement);
 
@@ -581,7 +581,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 		{
 			// The axis fields are editable only while creating with snapping on and something
 			// selected.
-			get { return SnappingScheme == SnappingScheme.Enabled && Host.Visuals.SelectedInteractable.Any() && IsCreating; }
+			get { return SnappingScheme != SnappingScheme.None && Host.Visuals.SelectedInteractable.Any() && IsCreating; }
 		}
 
 		#endregion

@@ -549,11 +549,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Bezier
 		/// </summary>
 		private Point2d? GetPoint() {
 			if (!_x.HasValue) {
-				UniformMessageBox.ShowError(Properties.Resources.InvalidXAxis, Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+				UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidXAxis, MessageBoxButton.OK);
 				return null;
 			}
 			if (!_y.HasValue) {
-				UniformMessageBox.ShowError(Properties.Resources.InvalidYAxis, Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+				UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidYAxis, MessageBoxButton.OK);
 				return null;
 			}
 			return new Point2d(_x.Value, _y.Value);

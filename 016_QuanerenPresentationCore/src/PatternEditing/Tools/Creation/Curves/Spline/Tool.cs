@@ -1,19 +1,14 @@
 using Quaneren.Core;
-using Quaneren.Core.Data.SupportData;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.GeometryBuilders.Curves;
 using Quaneren.Presentation.Core.GeometryBuilders.Lines;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Layers;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Bezier;
 using Quaneren.Presentation.Core.PatternEditing;
-using Quaneren.Presentation.Core.PatternEditing.Data.DisplayData;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
-using Quaneren.Presentation.Core.PatternEditing.ViewModels;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using System;
@@ -189,7 +184,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Spline
             }
 
             // Record and Stop bracket the pattern add so the whole curve is undone in one step.
-            Host.UndoRedo.Record(Visual);
+            Host.UndoRedo.Record(new[] { Visual });
             Host.PatternManager.Add(GetSource(_points), MakeEntity, AddToHost, true);
             Host.UndoRedo.Stop(Resources.CreatedSplineElement);
 
@@ -440,12 +435,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Spline
         {
             if (_x == null)
             {
-                UniformMessageBox.ShowError(Resources.InvalidXAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidXAxis, MessageBoxButton.OK);
                 return null;
             }
             if (_y == null)
             {
-                UniformMessageBox.ShowError(Resources.InvalidYAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidYAxis, MessageBoxButton.OK);
                 return null;
             }
             return new Point2d(_x.Value, _y.Value);

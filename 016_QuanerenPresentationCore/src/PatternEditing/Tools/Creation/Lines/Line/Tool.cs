@@ -407,13 +407,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Line
         {
             if(!_startX.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidXAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidXAxis, MessageBoxButton.OK);
                 return null;
             }
 
             if(!_startY.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidYAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidYAxis, MessageBoxButton.OK);
                 return null;
             }
 
@@ -433,13 +433,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Line
 
             if (!_endX.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidXAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidXAxis, MessageBoxButton.OK);
                 return null;
             }
 
             if (!_endY.HasValue)
             {
-                UniformMessageBox.ShowError(Resources.InvalidYAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Resources.InvalidYAxis, MessageBoxButton.OK);
                 return null;
             }
 

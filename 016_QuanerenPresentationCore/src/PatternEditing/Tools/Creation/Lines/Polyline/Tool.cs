@@ -145,7 +145,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Polylin
     /// </summary>
     protected override void ContinueCreation(Point point, Point2d canvasPoint) {
       bool tooClose =
-        SnappingScheme is Quaneren.Core.Presentation.SnappingScheme.None
+        SnappingScheme is Quaneren.Presentation.Core.PatternEditing.Tools.SnappingScheme.None
           ? (point - _lastClickPoint).Length <= GeometryHandle.DefaultSize.Width
           : _points.Last().IsWithinCircle(LastCanvasSnapPoint, .011);
 
@@ -387,13 +387,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Polylin
   #region Private Methods
     private Point2d? GetPoint() {
       if (false == _x.HasValue) {
-        UniformMessageBox.ShowError(Resources.InvalidXAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(Resources.InvalidXAxis, MessageBoxButton.OK);
 
         return default;
       }
 
       if (false == _y.HasValue) {
-        UniformMessageBox.ShowError(Resources.InvalidYAxis, Resources.InvalidDataCaption, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(Resources.InvalidYAxis, MessageBoxButton.OK);
 
         return default;
       }

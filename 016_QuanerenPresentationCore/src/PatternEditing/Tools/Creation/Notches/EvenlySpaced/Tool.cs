@@ -10,6 +10,7 @@ using System.Windows.Shapes;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Presentation.Core.GeometryBuilders;
 using Quaneren.Presentation.Core.GeometryBuilders.Notches;
 using Quaneren.Presentation.Core.Inputs;
@@ -55,7 +56,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
                 RaisePropertyChanged(() => ElementLength);
             }
 
-            var toolSettings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var toolSettings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (toolSettings != null)
             {
                 if (_elementLength > 0)
@@ -121,9 +122,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
         {
             var hotspot = elementLength / 3;
             if (distance < hotspot)
-                return Placement.AtStart;
+                return Placement.Start;
 
-            return distance > hotspot * 2 ? Placement.AtEnd : Placement.Between;
+            return distance > hotspot * 2 ? Placement.End : Placement.Middle;
         }
 
         private double GetPercentValueAsDistance(double value)
@@ -140,11 +141,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
         {
             switch (Notch.Position.DistanceUnits)
             {
-                case DistanceUnits.NativeUnits:
+                case DistanceUnits.Native:
                     return distance;
-                case DistanceUnits.HotspotPercent:
+                case DistanceUnits.Fractional:
                     return _elementLength * distance;
-                case DistanceUnits.PercentOfElement:
+                case DistanceUnits.Percentage:
                     return GetPercentValueAsDistance(distance);
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -159,7 +160,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
             var start = GetElementDistance(_distanceFromStart);
             var end = GetElementDistance(_distanceFromEnd);
 
-            var distances = ContinuousEntity.GetEvenlySpacedDistances(entity, NotchCount, start, end);
+            var distances = ContinuousEntity.GetEvenlySpacedDistances(entity.IsClosed, entity.GetArcLength(), NotchCount, start, end);
             foreach (var d in distances)
             {
                 var placement = GetPlacement(_elementLength, d);
@@ -179,7 +180,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
             var list = new List<Shape>();
             foreach (var notch in notches)
             {
-                var shape = GeometryBuilder.BuildDynamicEntity(entity, notch, Host);
+                var shape = GeometryBuilder.BuildDynamicEntity(entity, notch, (IToolMapSource)Host);
 
                 var multiplyBinding = Host.CanvasManager.MakeZoomThicknessBinding();
 
@@ -271,7 +272,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
             if (visual == null)
                 return;
 
-            var source = new NotchCollectionSource<Double>(visual, Host, GenerateNotches((ContinuousEntity) visual.Entity));
+            var source = new NotchCollectionSource<Double>(visual, Host, GenerateNotches((ContinuousEntity) visual.Entity), default(Double), Settings.SelectedTool, Host.EditingSource.SettingsSource.ToolCollection, Host.EditingSource.ToolMap);
 
             Host.UndoRedo.Record();
 
@@ -292,7 +293,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
 
         #region Properties
 
-        public bool IsDistanceAsPercent => Settings.SelectedDistanceUnits == DistanceUnits.PercentOfElement;
+        public bool IsDistanceAsPercent => Settings.SelectedDistanceUnits == DistanceUnits.Percentage;
 
         public double ElementLength
         {
@@ -382,7 +383,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
 
         public override void Cleanup()
         {
-            var toolSettings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var toolSettings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (toolSettings != null)
             {
                 if (toolSettings.DistanceFromStartUpdate)

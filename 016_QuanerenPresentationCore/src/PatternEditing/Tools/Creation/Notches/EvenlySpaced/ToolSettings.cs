@@ -46,9 +46,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
 
 		#region PublicProperties
 
-		public override string Title => Properties.Resources.EvenlySpacedNotches;
+		public override string Title => Quaneren.Presentation.Core.Properties.Resources.EvenlySpacedNotches;
         public override Type ToolType => typeof(Tool);
-        public override string Category => Properties.Resources.CreateGroupLabel;
+        public override string Category => Quaneren.Presentation.Core.Properties.Resources.CreateGroupLabel;
 
         public double DistanceFromStart { get => _distanceFromStart; set => Set(() => DistanceFromStart, ref _distanceFromStart, value); }
         public bool DistanceFromStartUpdate { get => _distanceFromStartUpdate; set => Set(() => DistanceFromStartUpdate, ref _distanceFromStartUpdate, value); }
@@ -72,47 +72,47 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
 		static ToolSettings() // All Setting Elements have their Defaults and XmlStatic Initialized Here
 		{
             DistanceFromStartDefault = 0.0;
-            DistanceFromStartElement = new AtomicElement<double>(name: "_distanceFromStart",
+            DistanceFromStartElement = new AtomicElement<double>(fieldName: "_distanceFromStart",
                                                             defaultValue: DistanceFromStartDefault,
                                                             new AtomicVersion<double>[]
                                                             {
                                                                 new AtomicVersion<double>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.DistanceFromStart,
-                                                                                                    converter: AtomicReader.ReadAsDouble,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.DistanceFromStart,
+                                                                                                    valueConverter: AtomicReader.ReadAsDouble,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            }); 
 
             DistanceFromStartUpdateDefault = true;
-            DistanceFromStartUpdateElement = new AtomicElement<bool>(name: "_distanceFromStartUpdate",
+            DistanceFromStartUpdateElement = new AtomicElement<bool>(fieldName: "_distanceFromStartUpdate",
                                                             defaultValue: DistanceFromStartUpdateDefault,
                                                             new AtomicVersion<bool>[]
                                                             {
                                                                 new AtomicVersion<bool>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.DistanceFromStartUpdate,
-                                                                                                    converter: AtomicReader.ReadAsBoolean,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.DistanceFromStartUpdate,
+                                                                                                    valueConverter: AtomicReader.ReadAsBoolean,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            }); 
             
             
             DistanceFromEndDefault = 0.0;
-            DistanceFromEndElement = new AtomicElement<double>(name: "_distanceFromEnd",
+            DistanceFromEndElement = new AtomicElement<double>(fieldName: "_distanceFromEnd",
                                                             defaultValue: DistanceFromEndDefault,
                                                             new AtomicVersion<double>[]
                                                             {
                                                                 new AtomicVersion<double>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.DistanceFromEnd,
-                                                                                                    converter: AtomicReader.ReadAsDouble,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.DistanceFromEnd,
+                                                                                                    valueConverter: AtomicReader.ReadAsDouble,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            }); 
                             
             DistanceFromEndUpdateDefault = true;
-            DistanceFromEndUpdateElement = new AtomicElement<bool>(name: "_distanceFromEndUpdate",
+            DistanceFromEndUpdateElement = new AtomicElement<bool>(fieldName: "_distanceFromEndUpdate",
                                                             defaultValue: DistanceFromEndUpdateDefault,
                                                             new AtomicVersion<bool>[]
                                                             {
                                                                 new AtomicVersion<bool>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.DistanceFromEndUpdate,
-                                                                                                    converter: AtomicReader.ReadAsBoolean,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.DistanceFromEndUpdate,
+                                                                                                    valueConverter: AtomicReader.ReadAsBoolean,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            }); 
 
@@ -120,26 +120,26 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
             // Two notches by default, at 0 from the start and 0 from the end, which places them at
             // the element's two ends.
             CountDefault = 2;
-            CountElement = new AtomicElement<int>(name: "_count",
+            CountElement = new AtomicElement<int>(fieldName: "_count",
                                                             defaultValue: CountDefault,
                                                             new AtomicVersion<int>[]
                                                             {
                                                                 new AtomicVersion<int>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.Count,
-                                                                                                    converter: AtomicReader.ReadAsInteger,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.Count,
+                                                                                                    valueConverter: AtomicReader.ReadAsInteger,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            }); 
 
                     
             // All Update flags default to true.
             CountUpdateDefault = true;
-            CountUpdateElement = new AtomicElement<bool>(name: "_countUpdate",
+            CountUpdateElement = new AtomicElement<bool>(fieldName: "_countUpdate",
                                                             defaultValue: CountUpdateDefault,
                                                             new AtomicVersion<bool>[]
                                                             {
                                                                 new AtomicVersion<bool>(version: 1,
-                                                                                                    label: ToolSettingsXmlConstants.V0001.CountUpdate,
-                                                                                                    converter: AtomicReader.ReadAsBoolean,
+                                                                                                    name: ToolSettingsXmlConstants.V0001.CountUpdate,
+                                                                                                    valueConverter: AtomicReader.ReadAsBoolean,
                                                                                                     objectConverter: AtomicBuilder.BuildAsIs)
                                                            });                   
 

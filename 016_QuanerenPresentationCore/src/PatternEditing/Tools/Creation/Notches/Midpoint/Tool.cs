@@ -1,6 +1,7 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
+using Position = Quaneren.Core.Entities.Notches.Position;
 using Quaneren.Presentation.Core.GeometryBuilders;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -144,7 +145,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Midpo
         /// </summary>
         private static bool IsMidpointNotch(Notch notch)
         {
-            return notch.Position.Placement == Placement.Relative &&
+            return notch.Position.Placement == Placement.Middle &&
                    Math.Abs(notch.Position.Distance) < 0.001;
         }
 
@@ -186,7 +187,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Midpo
                 return;
 
             // Relative distance 0 means the midpoint, matching IsMidpointNotch.
-            SetNotchPosition(new Position(0.0, Placement.Relative, DistanceUnits.RelativeWidth, Side.Both, -1.0));
+            SetNotchPosition(new Position(0.0, Placement.Middle, DistanceUnits.Fractional, Notch.Position.Side, -1.0));
             BuildPreview(entity);
         }
 
@@ -234,7 +235,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Midpo
             var visual = Host.Visuals.SelectedInteractable.FirstOrDefault();
             if (!(visual is null) && visual.HitTest(Host.CanvasManager, point, Host.HitTestTolerance * 2.0) == VisualHitTestResult.Success)
             {
-                SetNotchPosition(new Position(0.0, Placement.Relative, DistanceUnits.RelativeWidth, Side.Both, -1.0));
+                SetNotchPosition(new Position(0.0, Placement.Middle, DistanceUnits.Fractional, Notch.Position.Side, -1.0));
                 Accept();
             }
             else
@@ -267,7 +268,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Midpo
             var layer = Host.EditingSource.ToolMap.GetLayer(Settings.SelectedTool);
             // Placement is forced to Relative so that the stored distance 0 is read as the
             // midpoint.
-            var notch = Notch.WithLayer(layer).WithPosition(Notch.Position.WithPlacement(Placement.Relative));
+            var notch = Notch.WithLayer(layer).WithPosition(Notch.Position.WithPlacement(Placement.Middle));
             var dataSource = new NotchDistanceSource(visual, new[] { 0.0 }, notch);
 
             Host.UndoRedo.Record();
@@ -314,19 +315,19 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Midpo
             if (id == PositionTrackingId)
             {
                 yield return new MouseProfile(
-                    id: PositionTrackingId,
-                    whichMouse: MouseEvent.Moving,
-                    withLeftButton: MouseButtonState.Released,
-                    withRightButton: MouseButtonState.Released);
+                    PositionTrackingId,
+                    MouseEvent.MouseMove,
+                    MouseButtonState.Released,
+                    MouseButtonState.Released);
             }
 
             if (id == AddId)
             {
                 yield return new MouseProfile(
-                    id: AddId,
-                    whichMouse: MouseEvent.MouseDown,
-                    withLeftButton: MouseButtonState.Pressed,
-                    withRightButton: MouseButtonState.Released);
+                    AddId,
+                    MouseEvent.MouseDown,
+                    MouseButtonState.Pressed,
+                    MouseButtonState.Released);
             }
 
             foreach (var profile in base.GetProfiles(id))

@@ -10,12 +10,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
   using Quaneren.Core;
   using Quaneren.Core.Entities;
   using Quaneren.Core.Entities.Notches;
+  using Position = Quaneren.Core.Entities.Notches.Position;
   using Quaneren.Core.Mathematics;
   using Quaneren.Presentation.Core.GeometryBuilders;
   using Quaneren.Presentation.Core.GeometryBuilders.Notches;
   using Quaneren.Presentation.Core.Inputs;
   using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
   using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
+  using Quaneren.Presentation.Core.PatternEditing.DataSources;
   using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
   using Quaneren.Presentation.Core.Properties;
   using Quaneren.Presentation.Core.VisualModel;
@@ -550,13 +552,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     {
       get
       {
-        // Inches and Percentage are relative scales whose whole length is 1 or 100; only
-        // Centimeters uses the real length.
+        // Fractional and Percentage are relative scales whose whole length is 1 or 100; only
+        // Native uses the real length.
         switch ( Notch.Position.DistanceUnits )
         {
-          case DistanceUnits.Centimeters:
+          case DistanceUnits.Native:
             return _elementLength;
-          case DistanceUnits.Inches:
+          case DistanceUnits.Fractional:
             return 1;
           case DistanceUnits.Percentage:
             return 100;
@@ -573,7 +575,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     /// </summary>
     public Boolean IsFromStart
     {
-      get { return Notch.Position.Placement == Placement.FromStart; }
+      get { return Notch.Position.Placement == Placement.Start; }
       set
       {
         if ( value )
@@ -586,7 +588,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
             ConvertToStartDistance( Notch.Position.Placement, _elementLength, Distance, Notch.Position.DistanceUnits ),
 
             // Indication of the distance markup
-            Placement.FromStart,
+            Placement.Start,
 
 
             // Whether the given distance uses percentages or centimeters
@@ -615,7 +617,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     /// </summary>
     public Boolean IsFromMiddle
     {
-      get { return Notch.Position.Placement == Placement.FromMiddle; }
+      get { return Notch.Position.Placement == Placement.Middle; }
       set
       {
         if ( value )
@@ -626,7 +628,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
             ConvertToMiddletDistance( Notch.Position.Placement, _elementLength, Distance, Notch.Position.DistanceUnits ),
 
             // Indication of the distance markup
-            Placement.FromMiddle,
+            Placement.Middle,
 
 
             // Whether the given distance uses percentages or centimeters
@@ -656,7 +658,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     /// </summary>
     public Boolean IsFromEnd
     {
-      get { return Notch.Position.Placement == Placement.FromEnd; }
+      get { return Notch.Position.Placement == Placement.End; }
       set
       {
         if ( value )
@@ -667,7 +669,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
             ConvertToEndDistance( Notch.Position.Placement, _elementLength, Distance, Notch.Position.DistanceUnits ),
 
             // Indication of the distance markup
-            Placement.FromEnd,
+            Placement.End,
 
 
             // Whether the given distance uses percentages or centimeters
@@ -698,14 +700,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     {
       switch ( Notch.Position.Placement )
       {
-        case Placement.FromMiddle:
+        case Placement.Middle:
           switch ( Notch.Position.DistanceUnits )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               // From the middle, a distance may run half the length to either side, so the lower
               // bound is negative.
               return -_elementLength / 2;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return -0.50;
             case DistanceUnits.Percentage:
               return -50;
@@ -713,8 +715,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
           break;
 
 
-        case Placement.FromStart:
-        case Placement.FromEnd:
+        case Placement.Start:
+        case Placement.End:
           return 0;
 
       }
@@ -729,12 +731,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     {
       switch ( Notch.Position.Placement )
       {
-        case Placement.FromMiddle:
+        case Placement.Middle:
           switch ( Notch.Position.DistanceUnits )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return _elementLength / 2;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 0.5;
             case DistanceUnits.Percentage:
               return 50;
@@ -742,13 +744,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
           break;
 
 
-        case Placement.FromStart:
-        case Placement.FromEnd:
+        case Placement.Start:
+        case Placement.End:
           switch ( Notch.Position.DistanceUnits )
           {
-            case DistanceUnits.Centimeters:
+            case DistanceUnits.Native:
               return _elementLength;
-            case DistanceUnits.Inches:
+            case DistanceUnits.Fractional:
               return 1;
             case DistanceUnits.Percentage:
               return 100;
@@ -829,13 +831,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Singl
     {
       if ( id == PositionTrackingId )
       {
-        yield return new MouseProfile( PositionTrackingId, MouseEvent.Moving );
+        yield return new MouseProfile( PositionTrackingId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released );
       }
 
       if ( id == AddId )
       {
         // A notch is added on the press, not the release, of the mouse button.
-        yield return new MouseProfile( AddId, MouseEvent.MouseDown, MouseButtonState.Pressed );
+        yield return new MouseProfile( AddId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released );
       }
 
 

@@ -31,7 +31,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
         public Tool( IToolHost host, Branch branch )
             : base( host, branch ) {
             // initialize fields and their dependent properties from the save file
-            var initialSettings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var initialSettings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (initialSettings != null) {
                 _sides = initialSettings.Sides;
                 _length = initialSettings.Length;
@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
         public override void Cleanup() {
             // Each value is written back only when its matching Update flag is set; with no stored
             // settings nothing is saved.
-            var toolSettings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var toolSettings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (toolSettings != null) {
                 if (toolSettings.SidesUpdate) {
                     toolSettings.Sides = _sides;

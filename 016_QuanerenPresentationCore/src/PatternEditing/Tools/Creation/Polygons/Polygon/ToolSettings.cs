@@ -1,23 +1,11 @@
 using System;
-using Quaneren.Core.Data.Metrology.Operations.Data;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
-using Quaneren.Presentation.Core.PatternEditing.Events.ElementManipulator.Advanced;
-using Quaneren.Presentation.Core.PatternEditing.Events.ElementManipulator.Simple;
-using Quaneren.Presentation.Core.PatternEditing.Events.ToolManipulator.Commands;
-using Quaneren.Presentation.Core.Common.Logging.Base;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Common.Serialization.Base;
 using GalaSoft.MvvmLight.CommandWpf;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Base.Localization.Converters;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Base.Common;
 using Quaneren.Presentation.Core.Properties;
 using System.Linq.Expressions;
-using Quaneren.Presentation.Core.Common.Binding;
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.Common.Serialization;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Polygon.Translation;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Messaging;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Polygon
 {

@@ -1,4 +1,5 @@
 using Quaneren.Core.Entities;
+using Layer = Quaneren.Core.Layer;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.GeometryBuilders.Polygons;
@@ -47,7 +48,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
         {
             // Seeds width, height and rotation from the saved settings; with none, the field
             // defaults of 1, 1 and 0 stay.
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings == null)
                 return;
@@ -64,13 +65,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
         /// <inheritdoc />
         public override string Name
         {
-            get { return Properties.Resources.RectangleCreationTool; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.RectangleCreationTool; }
         }
 
         /// <inheritdoc />
         public override string Description
         {
-            get { return Properties.Resources.RectangleCreationToolDescription; }
+            get { return Quaneren.Presentation.Core.Properties.Resources.RectangleCreationToolDescription; }
         }
 
         /// <inheritdoc />
@@ -90,7 +91,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
         {
             // Writes the current size and rotation back only for values whose update flag is on,
             // then saves, before the base cleanup runs.
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings != null)
             {
@@ -285,7 +286,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
             // undo step.
             Host.UndoRedo.Record(new[] { Visual });
             Host.PatternManager.Add(source, MakeEntity, AddToHost, true);
-            Host.UndoRedo.Stop(Properties.Resources.CreatedRectangleElement);
+            Host.UndoRedo.Stop(Quaneren.Presentation.Core.Properties.Resources.CreatedRectangleElement);
             Visual = null;
         }
 

@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
 
 		public override string Title
 		{
-			get { return Properties.Resources.Rectangle; }
+			get { return Quaneren.Presentation.Core.Properties.Resources.Rectangle; }
 		}
 
 		public override Type ToolType
@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Rect
 
 		public override string Category
 		{
-			get { return Properties.Resources.CreateGroupLabel; }
+			get { return Quaneren.Presentation.Core.Properties.Resources.CreateGroupLabel; }
 		}
 
 		/// <summary>

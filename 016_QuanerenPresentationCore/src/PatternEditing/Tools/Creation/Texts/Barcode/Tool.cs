@@ -30,7 +30,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
     public Tool(IToolHost host, Branch branch) : base(host, branch)
     {
       // A missing settings object leaves the field defaults: empty text, height 0.5 and angle 0.
-      var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+      var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
       if (settings == null)
         return;
 
@@ -71,10 +71,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
         // Values outside the entity limits are clamped rather than rejected, so CanAccept's height
         // check only fails for a height set straight through the field.
         var height = value;
-        if (height > BarcodeEntity.MaximumHeight)
-          height = BarcodeEntity.MaximumHeight;
-        else if (height < BarcodeEntity.MinimumHeight)
-          height = BarcodeEntity.MinimumHeight;
+        if (height < Quaneren.Core.Vals.MinPlottingTextHeight)
+          height = Quaneren.Core.Vals.MinPlottingTextHeight;
 
         Set(() => Height, ref _height, height);
         MakePreview();
@@ -93,11 +91,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
         restrictionStringBuilder.Append("Min Height: ");
         // Limits are stored in native units and converted to the user's display units for the
         // label.
-        restrictionStringBuilder.Append(LengthConverter.FromNative(BarcodeEntity.MinimumHeight).ToString(Converters.LengthUnitsConverter.GetFormat()));
-        restrictionStringBuilder.Append(" ");
-        restrictionStringBuilder.AppendLine(lengthUnits);
-        restrictionStringBuilder.Append("Max Height: ");
-        restrictionStringBuilder.Append(LengthConverter.FromNative(BarcodeEntity.MaximumHeight).ToString(Converters.LengthUnitsConverter.GetFormat()));
+        restrictionStringBuilder.Append(LengthConverter.FromNative(Quaneren.Core.Vals.MinPlottingTextHeight).ToString(Converters.LengthUnitsConverter.GetFormat()));
         restrictionStringBuilder.Append(" ");
         restrictionStringBuilder.Append(lengthUnits);
 
@@ -203,7 +197,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
 
     protected override bool CanAccept()
     {
-      if (_height < BarcodeEntity.MinimumHeight || _height > BarcodeEntity.MaximumHeight)
+      if (_height < Quaneren.Core.Vals.MinPlottingTextHeight)
         return false;
 
       // An empty text or a tool not yet in creation mode cannot be accepted.
@@ -255,7 +249,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
     {
       var layer = GetLayer();
       var noRefs = new System.Collections.Generic.List<Layer>().AsReadOnly();
-      var seam = new Seam(layer, 0.0, SeamStyle.None);
+      var seam = new Seam(layer, 0.0, SeamStyle.Extend);
       var emptyCollection = new DynamicEntityCollection().AsReadOnly();
       // A square of side height centred on the origin, so that rotation happens about the barcode
       // centre.
@@ -323,7 +317,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
       RaisePropertyChanged(() => Angle);
 
       MakePreview();
-      DisableSnappingMode();
+      DisableSnappingMode(null);
 
       // Allows text input without mouse click
       _view.TextTextBox.Focus();
@@ -338,7 +332,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
 
       // Hit test for an entity near the new text
       if (!LastCreatedPoint.IsWithinCircle(LastCanvasSnapPoint, 0.001) ||
-          SnappingScheme == CreationSnappingScheme.None)
+          SnappingScheme == SnappingScheme.None)
         return null;
 
       visual = GetVisualFromSnapPoint(LastCanvasSnapPoint);
@@ -374,7 +368,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
     public override void Cleanup()
     {
       // Each value is written back only if its Update flag is set, then the settings are saved.
-      var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+      var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
       if (settings != null)
       {
         if (settings.TextUpdate)
@@ -395,7 +389,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
     {
       if (string.IsNullOrWhiteSpace(Text))
       {
-        UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidText, Quaneren.Presentation.Core.Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidText, MessageBoxButton.OK);
         return null;
       }
 
@@ -405,7 +399,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
       // These fixed bounds are separate from BarcodeEntity's limits.
       if (_height < 0.01 || _height > 0.5)
       {
-        UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidTextHeight, Quaneren.Presentation.Core.Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidTextHeight, MessageBoxButton.OK);
         return null;
       }
 
@@ -457,7 +451,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
           break;
 
         case Key.Escape:
-          Cancel();
+          Cancel(null);
           e.Handled = true;
           break;
       }

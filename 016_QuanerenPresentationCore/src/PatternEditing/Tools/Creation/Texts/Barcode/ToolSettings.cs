@@ -84,10 +84,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
       set
       {
         var val = value;
-        // Clamped to the entity limits, so a stored height is always within range when written
+        // Clamped to the smallest plottable height, so a stored height is always within range when written
         // through this setter.
-        val = Math.Min(val, BarcodeEntity.MaximumHeight);
-        val = Math.Max(val, BarcodeEntity.MinimumHeight);
+        val = Math.Max(val, Quaneren.Core.Vals.MinPlottingTextHeight);
         Set(() => Height, ref _height, val);
       }
     }

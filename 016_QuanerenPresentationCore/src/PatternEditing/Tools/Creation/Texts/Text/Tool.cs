@@ -9,11 +9,9 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Serialization;
-using Quaneren.Core.Utilities;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.VisualModel;
-using Quaneren.Presentation.Core.Visuals.Entities;
 using GalaSoft.MvvmLight.Command;
 using Point2d = Quaneren.Core.Geometry.Point2d;
 
@@ -41,7 +39,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
         /// </summary>
         public Tool(IToolHost host, Branch branch) : base(host, branch)
         {
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings == null)
                 return;
             _text = settings.Text;
@@ -67,7 +65,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
         /// </summary>
         public override void Cleanup()
         {
-            var configuration = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var configuration = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (configuration != null)
             {
                 if (configuration.TextUpdate)
@@ -166,7 +164,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
 
         private static Point2d? GetTangentAtPoint(LineEntity entity) => entity.StartVector;
 
-        private static Point2d? GetTangentAtPoint(PolyEntity entity, Point2d point) => entity.TangentAtPoint(point);
+        private static Point2d? GetTangentAtPoint(PolyEntity entity, Point2d point) => entity.Geometry.GetSegment(entity.Geometry.ClosestSegment(point)).V.Unit();
 
         private static Point2d? GetTangentAtPoint(CircleEntity entity, Point2d point)
         {
@@ -392,14 +390,14 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
         {
             if (string.IsNullOrWhiteSpace(Text))
             {
-                UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidText, Quaneren.Presentation.Core.Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidText, MessageBoxButton.OK);
                 return null;
             }
             // Heights below 0.01 are rejected here, a stricter limit than the preview, which only
             // skips heights of zero or less.
             if (_height < 0.01)
             {
-                UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidTextHeight, Quaneren.Presentation.Core.Properties.Resources.InvalidDataCaption, MessageBoxButton.OK);
+                UniformMessageBox.ShowError(Quaneren.Presentation.Core.Properties.Resources.InvalidTextHeight, MessageBoxButton.OK);
                 return null;
             }
             return new TextSource(GetLayer(), Text, LastCreatedPoint, _height, _angle);

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.Forms.Templates.Base.Nested;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
 {

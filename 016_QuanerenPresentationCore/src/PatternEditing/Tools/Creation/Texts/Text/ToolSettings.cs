@@ -3,18 +3,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using Quaneren.Core.Enums;
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.CustomEventArgs;
-using Quaneren.Presentation.Core.Enums.MeasurementEngine;
-using Quaneren.Presentation.Core.Extensions.Controls;
-using Quaneren.Presentation.Core.Measurement.Services;
-using Quaneren.Presentation.Core.Messaging;
-using Quaneren.Presentation.Core.PatternEditing.Models.Settings.Canvas;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Base.Enums;
-using Quaneren.Presentation.Core.Extensions;
-using Quaneren.Presentation.Core.Extensions.MVVM.Commands;
-using MvvmCommandMessage = Quaneren.Presentation.Core.MVVM.Messages.CommandMessage;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
 {
@@ -68,7 +57,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
         /// <summary>
         /// This property provides UI Title for user controls.
         /// </summary>
-        public override string Title => Properties.Resources.TextLabel;
+        public override string Title => Quaneren.Presentation.Core.Properties.Resources.TextLabel;
 
         /// <summary>
         /// This property gets type of the tool.

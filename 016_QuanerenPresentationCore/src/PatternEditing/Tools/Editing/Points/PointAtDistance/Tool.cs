@@ -46,7 +46,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
             InitializeBehavior(new DeselectAll(host));
             InitializeBehavior(new Remove(host));
 
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 _percentage = settings.DistancePercent;
@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
 
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 // A percentage of 0 or 100 and above is never saved, so the next session always
@@ -444,7 +444,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
 
         private static Entity GetReplacementEntity(BezierEntity entity, IEnumerable<Point2d> poly)
         {
-            var bezier = entity.Geometry.WithClosestCurvePoints(poly);
+            var bezier = new BezierGroup2d(entity.Geometry).WithClosestCurvePoints(poly);
             return new BezierGroupEntity(
                 entity.Layer,
                 entity.SecondaryLayers,
@@ -495,7 +495,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
 
         private void AddPointToHost(object state, Entity entity)
         {
-            Host.AddVisual(entity, undoable: true, memoize: true);
+            Host.AddVisual(entity, true, true);
         }
 
         private static IEnumerable<PointSource> GetRepeatingConicPointSources(EntityVisual visual, Layer layer, IEnumerable<Point2d> points)
@@ -520,13 +520,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
 
         private Layer GetPointEntityLayer(Layer layer)
         {
-            // note: not caching this as the map could theoretically change during while the tool is open.
-            var processingLayer = Host.EditingSource.ToolMap.FirstOrDefault(p => p.Value.ProcessType == ProcessType.Processing || p.Value.ProcessType == ProcessType.SimulatedRendering);
-            if (processingLayer.Key != null)
-            {
-                return processingLayer.Key;
-            }
-
             // A layer with no tool mapping falls back to the reference layer.
             if (!Host.EditingSource.ToolMap.ContainsKey(layer))
             {
@@ -535,19 +528,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAt
 
             switch (Host.EditingSource.ToolMap[layer].ProcessType)
             {
-                case ProcessType.DistanceFromSubstrate:
-                case ProcessType.PathSpeed:
-                    return layer;
-
-                case ProcessType.Null:
-                case ProcessType.Marking:
-                case ProcessType.Relatch:
-                case ProcessType.HotwirePower:
+                case ProcessType.Mark:
                     return Host.EditingSource.ReferenceLayer;
-
-                case ProcessType.Processing:
-                case ProcessType.SimulatedRendering:
-                    return layer;
 
                 default:
                     return Host.EditingSource.ReferenceLayer;

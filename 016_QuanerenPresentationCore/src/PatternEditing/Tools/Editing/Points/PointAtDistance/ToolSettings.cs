@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.PatternEditing.Rule;
 using Quaneren.Presentation.Core.PatternEditing.Tools;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points.PointAtDistance;
 using Quaneren.Presentation.Core.Properties;

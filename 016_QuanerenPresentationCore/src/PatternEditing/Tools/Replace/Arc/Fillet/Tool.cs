@@ -40,21 +40,20 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 
 		public Tool(IToolHost host, Branch branch) : base(
 			host: host,
-			branch: branch,
-			isRemovable: true)
+			branch: branch)
 		{
 			var handleInstance = new HandleInstance(Host.StickyInterval);
 			this._visualInstance = new VisualInstance(Host.StickyInterval);
 
-			this.InitializeBehavior(new CommitAction(host: host, perform: Commit));
+			this.InitializeBehavior(new CommitAction(host: host, action: Commit));
 			this.InitializeBehavior(new SelectAll(host: host));
-			this.InitializeBehavior(new Multiselect(host: host, visualInstance: this._visualInstance, newOnClear: this.OnMultiSelect));
-			this.InitializeBehavior(new SelectLinked(host: host, visualInstance: this._visualInstance, newOnClear: this.OnMultiSelect));
+			this.InitializeBehavior(new Multiselect(host: host, visualInstance: this._visualInstance, onSelectedAction: this.OnMultiSelect));
+			this.InitializeBehavior(new SelectLinked(host: host, visualInstance: this._visualInstance, onSelectedAction: this.OnMultiSelect));
 			this.InitializeBehavior(new DeselectAll(host: host));
 			this.InitializeBehavior(new MarqueeSelect(host: host, visualInstance: this._visualInstance, handleInstance: handleInstance));
 			this.InitializeBehavior(new Remove(host: host));
 
-			var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+			var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 			if (settings != null)
 			{
 				this._radius = settings.Radius;
@@ -84,7 +83,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 
 		public override void Cleanup()
 		{
-			var settings = this.Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+			var settings = this.Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 			if (settings != null)
 			{
 				// Each value is written back only when its update flag is set, and settings are
@@ -195,7 +194,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 			Point2d point;
 			// Separate ends use the click point to pick which corner to fillet; ends that already
 			// meet use the shared point found by GetJoinStyle as the corner.
-			var entities = Point2d.GetJoinStyle(out point, ce1.Start, ce1.End, ce2.Start, ce2.End) == JoinStyle.Separate
+			var entities = Point2d.GetJoinStyle(out point, ce1.Start, ce1.End, ce2.Start, ce2.End) == JoinStyle.None
 							   ? ReviseArcDirection(EntityProcessor.MakeFillet(source.ClickPoint, source.Radius, ce1, ce2))
 							   : ReviseArcDirection(EntityProcessor.FilletJoined(source.Radius, ce1, ce2, point));
 
@@ -218,7 +217,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 
 			var clickPoint = this.Host.CanvasManager.GetPosition(this._lastHoveredPosition);
 			return new ArcFilletSource(
-				arcEntityVisual: visual,
+				visual: visual,
 				clickPoint: clickPoint,
 				radius: radius,
 				entities: entities);
@@ -397,7 +396,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 			{
 				this.Host.AddVisual(entity: entity,
 									isInteractable: true,
-									select: true);
+									isSelected: true);
 			}
 		}
 
@@ -430,9 +429,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 			// Removal and addition are recorded together between Record and Stop, so one undo step
 			// brings back both originals and removes the arc.
 			this.Host.UndoRedo.Record();
-			this.Host.PatternManager.Remove(entities: selected, remove: this.RemoveVisuals);
-			this.Host.PatternManager.Add(source, @fromstate: GetEntityCollection, add: this.AddToHost2);
-			this.Host.UndoRedo.Stop(name: Resources.ArcReplaceUndoHeader);
+			this.Host.PatternManager.Remove(entities: selected, completion: this.RemoveVisuals);
+			this.Host.PatternManager.Add(source, creation: GetEntityCollection, completion: this.AddToHost2);
+			this.Host.UndoRedo.Stop(header: Resources.ArcReplaceUndoHeader);
 			// Selection change is raised after the dispatcher runs, once the added visuals are in
 			// place.
 			this.Host.Dispatcher.BeginInvoke(new Action(this.Host.OnSelectedChanged));
@@ -460,7 +459,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 			}
 
 			this._visualInstance.Visual.IsSelected = true;
-			this.Host.DeselectAllExcept(Behaviors.Select.SelectGroup(this.Host, this._visualInstance.Visual), null);
+			this.Host.DeselectAllExcept(Tools.Behaviors.Select.SelectGroup(this.Host, this._visualInstance.Visual), null);
 		}
 
 		protected override bool CanAccept()
@@ -472,10 +471,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 		{
 			if (id == SelectId)
 			{
-				yield return new Profiles.Mouse.MouseProfile(id: SelectId,
-															 @event: Profiles.Mouse.MouseEvent.MouseDown,
-															 left: System.Windows.Input.MouseButtonState.Pressed,
-															 right: System.Windows.Input.MouseButtonState.Released);
+				yield return new Inputs.Profiles.Mouse.MouseProfile(SelectId,
+															 Inputs.Profiles.Mouse.MouseEvent.MouseDown,
+															 System.Windows.Input.MouseButtonState.Pressed,
+															 System.Windows.Input.MouseButtonState.Released);
 			}
 
 			foreach (var profile in base.GetProfiles(id))
@@ -541,9 +540,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 
 		protected override void OnCloseRequested(CloseToolEventArgs e)
 		{
-			// Every close request is passed on as a manual close, whatever the incoming arguments
-			// say.
-			base.OnCloseRequested(new CloseToolEventArgs(isManualClose: true));
+			// Every close request is passed on without a winding change, whatever the incoming
+			// arguments say.
+			base.OnCloseRequested(new CloseToolEventArgs(makeCounterClockwise: false));
 		}
 	}
 }

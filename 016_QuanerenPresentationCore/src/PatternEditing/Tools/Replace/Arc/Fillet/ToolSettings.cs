@@ -1,5 +1,4 @@
 using Quaneren.Core.Serialization;
-using Quaneren.Presentation.Core.Inputs.Profiles.Transformation;
 using Quaneren.Presentation.Core.Properties;
 using System;
 using System.Reflection;

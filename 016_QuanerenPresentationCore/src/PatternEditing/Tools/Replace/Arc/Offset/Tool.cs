@@ -12,7 +12,6 @@ using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using System.Windows.Input;
-using Quaneren.Presentation.Core.DXF;
 
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Offset
 {
@@ -35,7 +34,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Offset
         public Tool(IToolHost host, Branch branch)
             : base(host, branch, true)
         {
-            var settings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (settings != null)
                 _offset = settings.Offset;
@@ -79,7 +78,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Offset
         /// </summary>
         public override void Cleanup()
         {
-            var settings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var settings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
             if (settings != null)
             {
                 if (settings.OffsetUpdate)

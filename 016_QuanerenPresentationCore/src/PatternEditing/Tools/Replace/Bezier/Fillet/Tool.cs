@@ -8,7 +8,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.PatternEditing.DataSources;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Attributes;
 using Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors;
-using Quaneren.Presentation.Core.PatternEditing.Tools.Select;
 using Quaneren.Presentation.Core.Properties;
 using Quaneren.Presentation.Core.VisualModel;
 using System;
@@ -148,7 +147,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fillet
 
             // The fillet is joined with both neighbours into one path entity, so the preview and
             // the replacement cover all three.
-            return entity2.GetContinuousPathEntity(filletEntity, entity3, Point2d.Zero, DirectionOptimization.Direction);
+            return Quaneren.Core.Graphs.Extensions.GetContinuousPathEntity(entity2, filletEntity, entity3, Point2d.Zero, DirectionOptimization.EnforceDirection);
         }
 
         protected override void HoverPreview(ProfileData data)
@@ -298,7 +297,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fillet
 
         private static Quaneren.Core.Layer GetGroupLayer(EntityVisual visual)
         {
-            return visual.Entity.SecondaryLayers.FirstOrDefault(l => l is Grouping.Layer);
+            return visual.Entity.SecondaryLayers.FirstOrDefault(l => l is Attributes.Grouping.Layer);
         }
 
         /// <summary>
@@ -323,7 +322,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fillet
             _visualInstance.Visual.IsSelected = true;
 
             // Deselect everything else
-            Host.DeselectAllExcept(Behaviors.Select.SelectGroup(Host, _visualInstance.Visual));
+            Host.DeselectAllExcept(Tools.Behaviors.Select.SelectGroup(Host, _visualInstance.Visual));
         }
 
         public override Action<ProfileData> GetAction(string id)

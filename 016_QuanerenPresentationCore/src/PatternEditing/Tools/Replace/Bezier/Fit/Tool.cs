@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fit
         public Tool(IToolHost host, Branch branch) : base(host, branch)
         {
             // Settings may be absent; the tolerance then stays at its field default of 0.01.
-            var toolSettings = host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var toolSettings = host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (toolSettings != null)
             {
@@ -58,7 +58,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fit
         {
             // The tolerance is written back only when the stored update flag is set, but settings
             // are saved whenever they exist.
-            var toolSettings = Host.EditingSource.SettingsSource.EditorSettings.GetSettings<ToolSettings>();
+            var toolSettings = Host.EditingSource.SettingsSource.PatternEditorSettings.GetSettings<ToolSettings>();
 
             if (toolSettings != null)
             {
