@@ -969,7 +969,8 @@ namespace Quaneren.Presentation.Core.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Automatic Cleanup Configuration.
+        ///   Looks up a localized string similar to the built-in automatic cleanup configurations
+        ///   (XML of AutomaticReplacemantConfigurations, read by AutomaticReplacementConfigurationsSettings).
         /// </summary>
         public static string AutomaticCleanupConfig {
             get {
