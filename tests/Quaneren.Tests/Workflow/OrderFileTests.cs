@@ -1,0 +1,70 @@
+// Compiled once 039's data classes leave NotYetBuilt: they wait, through the application
+// container that registers the package, main window and debug tools, on 034's AutoNest, 013's
+// ProjectFileUtility, 016's ProjectUtilities and UniformPatternImage, 025's TemplatesEngine and
+// two ActiproSoftware stand-in types. Remove this #if then.
+#if WORKFLOW_DATA_BUILT
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Workflow.Data.Configuration;
+using Workflow.Orders;
+using Xunit;
+
+namespace Quaneren.Tests.Workflow
+{
+    public class OrderFileTests
+    {
+        /// <summary>
+        /// A configuration holding these column layouts. Config's constructors fall back to the
+        /// default product folder of the application container, which holds a WPF window and can't
+        /// load under Mono, so the layouts are set on an uninitialized instance.
+        /// </summary>
+        private static Config ConfigWith(params ColumnConfiguration[] columnConfigurations)
+        {
+            var config = (Config)FormatterServices.GetUninitializedObject(typeof(Config));
+            typeof(Config).GetField("_columnConfigurations", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(config, new List<ColumnConfiguration>(columnConfigurations));
+            return config;
+        }
+
+        /// <summary>
+        /// The order file's headers pick the column configuration that knows them all; a file
+        /// missing one of that configuration's required columns is refused as a whole (not
+        /// cancelled, no order).
+        /// </summary>
+        [Fact]
+        public void OrderCsvIsReadAgainstTheColumnConfigurationItsHeadersMatch()
+        {
+            var web = new ColumnConfiguration("Web", false, new[]
+            {
+                new ColumnItem("Code", ColumnType.ProductIdColumn),
+                new ColumnItem("Amount", ColumnType.RequiredProductPropertyColumn),
+            });
+            var shop = new ColumnConfiguration("Shop", true, new[]
+            {
+                new ColumnItem("Id", ColumnType.ProductIdColumn),
+                new ColumnItem("Qty", ColumnType.RequiredProductPropertyColumn),
+                new ColumnItem("Colour", ColumnType.TextReplacementColumn),
+            });
+
+            var fileName = Path.Combine(Path.GetTempPath(), "order-" + Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                File.WriteAllText(fileName, "Id,Colour\r\nTENT-1,red\r\nTENT-2,blue\r\n");
+
+                var result = Order.OpenOrder(null, fileName, ConfigWith(web, shop), out var columnConfiguration);
+
+                Assert.Same(shop, columnConfiguration);
+                Assert.False(result.Canceled);
+                Assert.Null(result.Order);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+    }
+}
+#endif
