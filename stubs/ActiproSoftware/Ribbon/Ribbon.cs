@@ -28,6 +28,10 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
             DependencyProperty.Register(nameof(QuickAccessToolBarLocation), typeof(QuickAccessToolBarLocation), typeof(Ribbon),
                                         new PropertyMetadata(QuickAccessToolBarLocation.AboveRibbon));
 
+        public static readonly RoutedEvent SelectedTabChangedEvent =
+            EventManager.RegisterRoutedEvent(nameof(SelectedTabChanged), RoutingStrategy.Bubble,
+                                             typeof(TabPropertyChangedRoutedEventHandler), typeof(Ribbon));
+
         static Ribbon()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Ribbon), new FrameworkPropertyMetadata(typeof(Ribbon)));
@@ -61,6 +65,26 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
         /// Groups of tabs shown after the ribbon's own tabs.
         /// </summary>
         public ObservableCollection<ContextualTabGroup> ContextualTabGroups { get; }
+
+        /// <summary>
+        /// Raised when another tab (or none) becomes the selected one.
+        /// </summary>
+        public event TabPropertyChangedRoutedEventHandler SelectedTabChanged
+        {
+            add => AddHandler(SelectedTabChangedEvent, value);
+            remove => RemoveHandler(SelectedTabChangedEvent, value);
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            var oldTab = e.RemovedItems.OfType<Tab>().FirstOrDefault();
+            var newTab = SelectedTab;
+            if (oldTab != newTab)
+            {
+                RaiseEvent(new TabPropertyChangedRoutedEventArgs(SelectedTabChangedEvent, oldTab, newTab));
+            }
+        }
 
         public Tab SelectedTab
         {
