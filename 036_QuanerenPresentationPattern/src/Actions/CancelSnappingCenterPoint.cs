@@ -6,6 +6,7 @@ using Quaneren.Presentation.Pattern.States;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -29,8 +30,9 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 

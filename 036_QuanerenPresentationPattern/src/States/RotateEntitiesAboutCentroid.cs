@@ -11,6 +11,7 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using SharpDX;
 using Point = System.Windows.Point;
 using Vector2 = SharpDX.Vector2;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 
 namespace Quaneren.Presentation.Pattern.States
 {
@@ -23,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.States
     {
         public RotateEntitiesAboutCentroid(Point startPoint, ReadOnlyCollection<Entity> entities,
             IDictionary<BitmapDescription, Vector2> bitmapDescriptions, Point2d center,
-            RotationVisual rotationVisual, Action cancelAction)
+            RotationVisual rotationVisual, System.Action cancelAction)
             : base(cancelAction)
         {
             StartPoint = startPoint;
