@@ -251,8 +251,8 @@ namespace Quaneren.Presentation.Pattern
                     brush: brush,
                     flags: BasicElementFlags.None,
                     drawMethod: GeometryDrawMethod.Stroked,
-                    thickness: 1,
-                    strokeWidthOption: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle)
+                    strokeWidth: 1,
+                    strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle)
             )
             {
                 RenderingGroup = PatternRenderingGroups.GeometryPoints,
@@ -290,8 +290,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Filled,
-                    isHitTestable: false), AntialiasMode.Aliased,
+                    drawMethod: GeometryDrawMethod.Filled), AntialiasMode.Aliased,
                 zOrder: PatternRenderingZOrders.PointSelection,
                 isVisible: isVisible);
         }
@@ -308,8 +307,7 @@ namespace Quaneren.Presentation.Pattern
                     SharpDX.Matrix3x2.Translation(point.ToVector2()),
                     brush: brush,
                     backgroundBrush: backgroundBrush,
-                    drawMethod: GeometryDrawMethod.Filled,
-                    isHitTestable: false), AntialiasMode.Aliased,
+                    drawMethod: GeometryDrawMethod.Filled), AntialiasMode.Aliased,
                 zOrder: PatternRenderingZOrders.PointSelection,
                 isVisible: isVisible);
         }
@@ -326,7 +324,6 @@ namespace Quaneren.Presentation.Pattern
                     brush: brush,
                     backgroundBrush: backgroundBrush,
                     drawMethod: GeometryDrawMethod.Filled,
-                    isHitTestable: false,
                     viewSpaceDisplacement: null), AntialiasMode.PerPrimitive,
                 zOrder: PatternRenderingZOrders.PointSelection,
                 isVisible: isVisible);

@@ -433,7 +433,7 @@ namespace Quaneren.Presentation.Pattern
             ((IPatternEditor)Editor).ReleaseMouseCapture(cursor);
         }
 
-        public void Run<T>(ProfileData data)
+        public void Run<T>(ProfileData data = null)
             where T : class
         {
             ((IPatternEditor)Editor).Run<T>(data);

@@ -116,7 +116,7 @@ namespace Quaneren.Presentation.Pattern
             if (geometry == null)
                 return null;
 
-            RenderElement renderElement = new GeometryElement(geometry, ParentVisual.GetBrushIndex(entity), BasicElementFlags.None, default(GeometryDrawMethod), options: GeometryStrokeWidthOptions.UseStrokeWidthFromView);
+            RenderElement renderElement = new GeometryElement(geometry, ParentVisual.GetBrushIndex(entity), BasicElementFlags.None, default(GeometryDrawMethod), strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView);
             return new RenderDescription(renderElement)
             {
                 Flags = RenderDescriptionFlags.None,

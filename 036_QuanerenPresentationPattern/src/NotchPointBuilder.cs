@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Pattern
         [NotNull]
         public static RenderDescription BuildSelectionRectangle(Vector2 point, float pointSize, int brush, int backgroundBrush)
         {
-            var element = new RectangleElement(new RectangleF(point.X - pointSize, point.Y - pointSize, pointSize * 2, pointSize * 2), Matrix3x2.Identity, brush, backgroundBrush, drawMethod: GeometryDrawMethod.Stroked, isFilled: false);
+            var element = new RectangleElement(new RectangleF(point.X - pointSize, point.Y - pointSize, pointSize * 2, pointSize * 2), Matrix3x2.Identity, brush, backgroundBrush, drawMethod: GeometryDrawMethod.Stroked);
             return GetRenderDescription(element, AntialiasMode.Aliased, true, PatternRenderingZOrders.PointSelection);
         }
 
@@ -91,7 +91,7 @@ namespace Quaneren.Presentation.Pattern
                 fontFamily,
                 fontSize,
                 brush,
-                defaultOffset: viewSpaceDisplacement);
+                viewSpaceDisplacement: viewSpaceDisplacement);
             return GetRenderDescription(element, isVisible: true);
         }
     }

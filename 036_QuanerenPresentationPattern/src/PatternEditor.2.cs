@@ -600,7 +600,7 @@ namespace Quaneren.Presentation.Pattern
 
         #region Methods - Action Handling
 
-        public void Run<T>(ProfileData data) where T : class
+        public void Run<T>(ProfileData data = null) where T : class
         {
             var type = typeof(T);
 

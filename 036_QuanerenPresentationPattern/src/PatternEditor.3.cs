@@ -277,7 +277,7 @@ namespace Quaneren.Presentation.Pattern
                 
                 // Accepted entities keep their order and come first. Re-identified entities are
                 // appended after them.
-                fixedEntities = allowedEntities.Concat(disallowedEntities.Select(e => e.With(id: Guid.NewGuid()))).ToList().AsReadOnly();
+                fixedEntities = allowedEntities.Concat(disallowedEntities.Select(e => e.With(persistentId: Guid.NewGuid()))).ToList().AsReadOnly();
                 return true;
             }
 

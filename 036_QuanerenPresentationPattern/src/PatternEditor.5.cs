@@ -180,7 +180,7 @@ namespace Quaneren.Presentation.Pattern
                         return;
                     }
 
-                    var path = collection.GetPathEntities();
+                    var path = collection.GetPathEntities(new PerimeterPathOptions());
                     foreach (var entity in path.Path)
                     {
                         // Finds the source entity whose path pieces include this one. Pieces with
@@ -266,7 +266,7 @@ namespace Quaneren.Presentation.Pattern
             }
 
             ParallelOptions parallelOptions = new ParallelOptions { CancellationToken = dataSource.CancellationToken };
-            var path = dataSource.EntityGroupResult.Perimeter.GetPathEntities();
+            var path = dataSource.EntityGroupResult.Perimeter.GetPathEntities(new PerimeterPathOptions());
             ConcurrentBag<EntityVisual> visuals = new ConcurrentBag<EntityVisual>();
             try
             {
@@ -387,7 +387,7 @@ namespace Quaneren.Presentation.Pattern
             // visuals.
             if (Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt))
             {
-                ScalingModeBase.SetupInteractivePoints(EntityVisuals);
+                ScalingModeBase.SetupInteractivePoints(EntityVisuals, true);
             }
 
             // Queued on the canvas so selection detection runs after the current dispatch.

@@ -439,7 +439,7 @@ namespace Quaneren.Presentation.Pattern {
                 Brushes.Common[PatternBrush.Transparent], Brushes.Common[PatternBrush.Transparent], null);
 
             // Add render description.
-            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, extent: _spatialGridVisual);
+            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, collectionKey: _spatialGridVisual);
         }
 
         /// <summary>

@@ -229,13 +229,13 @@ namespace Quaneren.Presentation.Pattern
         public EntityVisualDataSource GetVisualDataSource(CancellationToken? cancellationToken = null)
         {
             return new EntityVisualDataSource(
-                editablePattern: EditingSource.EditablePattern,
+                pattern: EditingSource.EditablePattern,
                 toolCollection: EditingSource.ToolCollection,
                 toolMap: EditingSource.ToolMap,
                 referenceLayer: EditingSource.ReferenceLayer,
                 entityGroupResult: EntityGroupResult,
                 entitySelectionStates: EntitySelectionStates,
-                presentationSettingsSource: EditingSource.SettingsSource,
+                settingsSource: EditingSource.SettingsSource,
                 cancellationToken: cancellationToken ?? CancellationToken.None);
         }
 
@@ -269,9 +269,9 @@ namespace Quaneren.Presentation.Pattern
                 // change.
                 var parameter = new RebuildVisualsParameter(
                     dataSource: GetVisualDataSource(_visualBuildingCts.Token),
-                    entityVisuals: EntityVisuals,
-                    pathVisuals: PathVisuals,
-                    perimeterVisuals: PerimeterVisuals,
+                    entities: EntityVisuals,
+                    paths: PathVisuals,
+                    perimeter: PerimeterVisuals,
                     zoomAll: zoomAll);
                 EntityVisuals.Clear();
                 PathVisuals.Clear();

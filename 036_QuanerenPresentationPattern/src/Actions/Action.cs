@@ -32,9 +32,9 @@ namespace Quaneren.Presentation.Pattern.Actions
         private static readonly Dictionary<Profile, ToolReference> ProfileTypes = new Dictionary<Profile, ToolReference>
         {
             { new ModifierKeyProfile(Cid, System.Windows.Input.Key.M, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Mark) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Punch, toolIndex: 0) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.B, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Punch, index: 0) },
             { new ModifierKeyProfile(Cid, System.Windows.Input.Key.C, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Cut) },
-            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Cut, toolIndex: 1) },
+            { new ModifierKeyProfile(Cid, System.Windows.Input.Key.A, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Cut, index: 1) },
             { new ModifierKeyProfile(Cid, System.Windows.Input.Key.D, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Drill) },
             { new ModifierKeyProfile(Cid, System.Windows.Input.Key.V, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Notch) },
             { new ModifierKeyProfile(Cid, System.Windows.Input.Key.R, KeyState.Down, false, Modifiers, ModifierKeyState.One), new ToolReference(ProcessType.Reference) },
@@ -153,7 +153,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             }
             // Because of this early return, no undo operation is pushed when no entity was broken.
             if (!removedEntities.Any() || !addedEntities.Any()) { return; }
-            ReplaceEntities(removedEntities.AsReadOnly(), addedEntities.AsReadOnly(), new BreakAtCornersReport(removedEntities, addedEntities), enableSeam: false);
+            ReplaceEntities(removedEntities.AsReadOnly(), addedEntities.AsReadOnly(), new BreakAtCornersReport(removedEntities, addedEntities), checkDuplicateIds: false);
         }
     }
 
@@ -304,7 +304,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 case States.DragEntitiesAlongAxis drag:
                     // The axis guides are removed and disposed before the replacement, so they do
                     // not stay drawn after the commit.
-                    Canvas.RemoveRenderDescriptions(drag.GuideRenderDescriptions, dispose: true);
+                    Canvas.RemoveRenderDescriptions(drag.GuideRenderDescriptions, isDisposing: true);
                     var prevPoint = drag.PreviousState.StartPoint.ToPoint();
                     var newPoint = InputEventManager.TrackedPoint.ToPoint();
                     // The tracked cursor is snapped to the axis allowed from the drag's start
@@ -314,7 +314,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     var displacement = Canvas.Viewer.GetCanvasVector(constrained.ToVector2() - prevPoint.ToVector2()).ToPoint2d();
                     var transformedEntities = drag.PreviousState.Entities.Select(entity => TransformEntity(entity, displacement)).ToReadOnly();
                     var report = new CommitDraggedEntitiesAlongAxisReport(drag.PreviousState.Entities, displacement);
-                    ReplaceEntities(originalEntities: drag.PreviousState.Entities, newEntities: transformedEntities, report: report, enableSeam: false);
+                    ReplaceEntities(oldEntities: drag.PreviousState.Entities, newEntities: transformedEntities, report: report, checkDuplicateIds: false);
                     break;
             }
         }
@@ -388,7 +388,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // If the left button is still down, the state becomes OperationCanceled so that the
             // ongoing press does not begin a new interaction. If the button is up, the editor goes
             // back to no state.
-            CurrentState = Mouse.LeftButton != MouseButtonState.Pressed ? new Core.Editors.States.None() : (State)new OperationCanceled(enableUpdatesWithNoSeams: false);
+            CurrentState = Mouse.LeftButton != MouseButtonState.Pressed ? new Core.Editors.States.None() : (State)new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
             // Selection detection runs only when the editor returned to no state. It is queued on
             // the canvas dispatcher so it runs after this input event has finished.
             if (!(CurrentState is OperationCanceled))
@@ -400,12 +400,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         public override void Execute(ProfileData data)
         {
             if (!(CurrentState is States.RotateEntitiesAboutCenter state)) { return; }
-            Canvas.RemoveRenderDescriptions(state.RotationVisual.AllRenderDescriptions, dispose: true);
+            Canvas.RemoveRenderDescriptions(state.RotationVisual.AllRenderDescriptions, isDisposing: true);
             // Zero angle means the user released without rotating, so hidden entity parts are made
             // visible again and the state is reset without adding anything to the undo history.
             if (!HasRotation(state)) // no movement, so don't push an undo operation
             {
-                ChangeVisibilityOfEntityParts(state.Entities, EntityParts.All, isInteractiveVisible: true);
+                ChangeVisibilityOfEntityParts(state.Entities, EntityParts.All, isVisible: true);
                 CleanupState();
             }
             else
@@ -421,7 +421,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 // replaying either one more than once gives the same result.
                 var redoAction = rotateBackgroundPhoto ? new System.Action(() => BackgroundPhotoEditor.RotateImage(-state.Angle + state.BackgroundPhotoRotation, false)) : null;
                 var report = new CommitRotatedEntitiesAboutCenterReport(originals, state.Center, state.Angle, undoAction, redoAction);
-                ReplaceEntities(originals, replacements, report, enableSeam: false);
+                ReplaceEntities(originals, replacements, report, checkDuplicateIds: false);
                 // The event is marked handled only when a rotation was committed, so a release
                 // with no rotation can still reach other actions. Data can be null when this is
                 // called directly rather than from an input event.

@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public BeginDraggingGeometryPointsAlongAxis(IEditor editor) : base(editor, isOpExclusive: false) {
+        public BeginDraggingGeometryPointsAlongAxis(IEditor editor) : base(editor, registerLoaded: false) {
             ((IPatternEditor)Editor).Canvas.Viewer.ViewChanged += Viewer_ViewChanged;
         }
         #endregion
@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
             // Snapping is limited to the dragged points, includes points that are not yet
             // finalized, and uses only the Shift modifier.
-            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, isFinalizedOnly: false, modifierFlags: ModifierFlags.Shift));
+            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, updateInteractivePoints: false, allowedModifierKeys: ModifierFlags.Shift));
             // The cross guide is centred on the first dragged point, so at least one point is
             // required; First throws on an empty set.
             CurrentState = new States.DragGeometryPointsAlongAxis(earlierState, 
@@ -97,7 +97,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
             // The work is queued on the canvas. The old guide is removed first, so only one guide
             // remains.
             Canvas.QueueDispatch(() => {
-                Canvas.RemoveRenderDescriptions(dragState.GuideRenderDescriptions, includeInListOfAppendedRenderDescriptions: true);
+                Canvas.RemoveRenderDescriptions(dragState.GuideRenderDescriptions, isDisposing: true);
                 dragState.GuideRenderDescriptions = AddCrossGuide(dragState.PreviousState.GeometryPoints.First().Position).ToList().AsReadOnly();
             });
         }

@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
         /// The view-changed subscription made here must be removed in Cleanup, or this action stays
         /// reachable from the viewer.
         /// </summary>
-        public BeginDraggingGeometryPointsAlongAxisWithScaling(IEditor editor) : base(editor, isOpExclusive: false) {
+        public BeginDraggingGeometryPointsAlongAxisWithScaling(IEditor editor) : base(editor, registerLoaded: false) {
             ((IPatternEditor)Editor).Canvas.Viewer.ViewChanged += Viewer_ViewChanged;
         }
         #endregion
@@ -86,7 +86,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
             // Snapping is limited to the dragged points, includes points that are not yet
             // finalized, and uses the Shift and Control modifiers.
-            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, isFinalizedOnly: false, modifierFlags: ModifierFlags.Shift | ModifierFlags.Ctrl));
+            SnapController.Enable(new InteractivePointMode(earlierState.GeometryPoints, updateInteractivePoints: false, allowedModifierKeys: ModifierFlags.Shift | ModifierFlags.Ctrl));
             // The cross guide is centred on the first dragged point, so at least one point is
             // required; First throws on an empty set.
             CurrentState = new States.DragGeometryPointsAlongAxisWithScaling(earlierState, 
@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
             // The work is queued on the canvas. The old guide is removed before the new one is
             // added, so only one guide is shown.
             Canvas.QueueDispatch(() => {
-                Canvas.RemoveRenderDescriptions(dragState.GuideRenderDescriptions, includeInListOfAppendedRenderDescriptions: true);
+                Canvas.RemoveRenderDescriptions(dragState.GuideRenderDescriptions, isDisposing: true);
 
                 dragState.GuideRenderDescriptions = AddCrossGuide(dragState.PreviousState.GeometryPoints.First().Position).ToList().AsReadOnly();
             });

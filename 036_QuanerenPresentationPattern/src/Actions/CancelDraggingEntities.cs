@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             Canvas.EndBitmapRendering();
 
             // No action counts as performed, so the drag is treated as never happening.
-            CurrentState = new OperationCanceled(performedAction: false);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }

@@ -42,8 +42,8 @@ namespace Quaneren.Presentation.Pattern.Actions
             SelectionMarquee.Hide();
             // Mouse capture taken for the marquee has to be released, or the canvas keeps
             // receiving all mouse input.
-            ReleaseMouseCapture();
-            CurrentState = new OperationCanceled(performedAction: false);
+            ReleaseMouseCapture(string.Empty);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                 return;
 
             _snapController.Disable(true);
-            CurrentState = new OperationCanceled(performedAction: false);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             
             // Entity positions are not reverted here; only the snap is switched off and the state
             // reset.
-            CurrentState = new OperationCanceled(performedAction: false);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }

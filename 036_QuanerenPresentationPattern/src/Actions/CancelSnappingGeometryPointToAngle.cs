@@ -86,7 +86,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             Canvas.RemoveRenderDescriptions(snap.SnapPoints.SelectMany(p => p.RenderDescriptions), true);
             
             // Unlike the other cancels, this one reports an action as performed.
-            CurrentState = new OperationCanceled(performedAction: true);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: true);
             // The cursor is set after the state change so the point's own cursor is the one left
             // showing.
             SetCursor(snap.GeometryPoint.Cursor);

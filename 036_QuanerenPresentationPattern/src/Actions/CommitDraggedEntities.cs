@@ -228,7 +228,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// The state changes before AddEntities so that the add runs while the editor is
 			// committing changes.
 			CurrentState = new CommittingChanges(dragState.BitmapDescription);
-			AddEntities(newEntities, report, sampleIntensitiesReport: false, blockCancellationWhileSampling: true);
+			AddEntities(newEntities, report, checkDuplicateIds: false, selectionState: true);
 			if (data != null)
 				data.IsHandled = true;
 		}

@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			var newEntities = state.GetEntities(position).ToReadOnly();
 
 			var report = new CommitDraggedGeometryPointsReport(oldEntities, newEntities, state.GeometryPoints, position);
-			ReplaceEntities(oldEntities, newEntities, report, parentAware: false);
+			ReplaceEntities(oldEntities, newEntities, report, checkDuplicateIds: false);
 			// Unlike the scaling variant, data is not checked for null here, so a null value
 			// throws.
 			data.IsHandled = true;

@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			var newEntities = state.GeometryPoints.Select(p => DragGeometryPointsWithScaling.GetScaledEntity(p, position)).ToReadOnly();
 
 			var report = new CommitDraggedGeometryPointsWithScalingReport(oldEntities, newEntities, state.GeometryPoints, position);
-			ReplaceEntities(oldEntities, newEntities, report, parentAware: false);
+			ReplaceEntities(oldEntities, newEntities, report, checkDuplicateIds: false);
 
 			// data may be null here, in which case handled marking is skipped.
 			if (data != null)

@@ -21,7 +21,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
     public sealed class DragEntitiesImporting : Action {
 
         #region Constructors
-        public DragEntitiesImporting(IEditor editor) : base(editor, isOpExclusive: false) {
+        public DragEntitiesImporting(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

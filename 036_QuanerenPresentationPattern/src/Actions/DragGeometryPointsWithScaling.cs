@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             var radius = Math.Max((position - entity.Center).Abs(), 0.0195);
 
             var circle = new Circle2d(entity.Center, radius, entity.Direction);
-            return entity.With(circle: circle);
+            return entity.With(geometry: circle);
         }
 
         private static Entity GetScaledEllipseAtA(EllipseEntity entity, Point2d position)
@@ -144,7 +144,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             var y = Math.Max(x * ratio, 0.0195);
 
             var ellipse = new Ellipse2d(entity.Center, x, y, entity.Rotation, entity.Direction);
-            return entity.With(ellipse: ellipse);
+            return entity.With(geometry: ellipse);
         }
 
         private static Entity GetScaledEllipseAtB(EllipseEntity entity, Point2d position)
@@ -155,7 +155,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             var x = Math.Max(y * ratio, 0.0195);
             
             var ellipse = new Ellipse2d(entity.Center, x, y, entity.Rotation, entity.Direction);
-            return entity.With(ellipse: ellipse);
+            return entity.With(geometry: ellipse);
         }
 
         private static Entity GetScaledEllipse(GeometryPoint geometryPoint, Point2d position)

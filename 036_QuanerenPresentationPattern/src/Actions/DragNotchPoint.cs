@@ -25,7 +25,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public DragNotchPoint(IEditor editor) : base(editor, isOpExclusive: false) {
+        public DragNotchPoint(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

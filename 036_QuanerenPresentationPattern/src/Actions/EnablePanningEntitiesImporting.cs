@@ -18,7 +18,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public EnablePanningEntitiesImporting(IEditor editor) : base(editor, isOpExclusive: false) {
+        public EnablePanningEntitiesImporting(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // The snap is committed before the guides are cleared and the previous state is
             // restored, and the plain drag then continues at once.
-            this.SnapController.Disable(commit: true);
+            this.SnapController.Disable(isRemovingFlags: true);
             Canvas.RemoveRenderDescriptions(dragPointsAlongXYState.GuideRenderDescriptions, true);
             this.CurrentState = dragPointsAlongXYState.PreviousState;
             this.Run<DragGeometryPoints>();

@@ -32,7 +32,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // The snap is committed first, then the axis guides are cleared, and the previous drag
             // state is restored before the scaling interactive points are reset.
-            this.SnapController.Disable(commit: true);
+            this.SnapController.Disable(isRemovingFlags: true);
             Canvas.RemoveRenderDescriptions(dragPointsAlongXYState.GuideRenderDescriptions, true);
             this.CurrentState = dragPointsAlongXYState.PreviousState;
             ScalingModeBase.SetupInteractivePoints(this.EntityVisuals, true);

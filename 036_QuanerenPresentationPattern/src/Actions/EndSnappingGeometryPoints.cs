@@ -53,7 +53,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 			if (!(CurrentState is States.SnapGeometryPoints snapGeometryPullState))
 				return;
 
-			SnapController.Disable(overrideSnapping: true);
+			SnapController.Disable(isRemovingFlags: true);
 			SetCursor(snapGeometryPullState.GeometryPoints.First().Cursor);
 
 			// Moving the points while the state is still the snap state means font entities that

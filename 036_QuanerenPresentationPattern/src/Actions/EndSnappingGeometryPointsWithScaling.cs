@@ -56,7 +56,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 			// Snapping is switched off before the points are moved again, so the final position
 			// follows the pointer rather than a snap target.
-			SnapController.Disable(overrideSnapping: true);
+			SnapController.Disable(isRemovingFlags: true);
 			SetCursor(snapGeometryPullState.GeometryPoints.First().Cursor);
 
             // The points jump to the current pointer position in canvas coordinates before the

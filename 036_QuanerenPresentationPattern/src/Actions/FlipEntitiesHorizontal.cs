@@ -16,7 +16,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public FlipEntitiesHorizontal(IEditor editor) : base(editor, isOpExclusive: false) {
+        public FlipEntitiesHorizontal(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public InvertEntitySelection(IEditor editor) : base(editor, isOpExclusive: false) {
+        public InvertEntitySelection(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

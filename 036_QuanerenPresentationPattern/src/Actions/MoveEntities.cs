@@ -191,7 +191,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                                                                  })
                                                                  : null);
                 ChangesCompleted += Editor_ChangesCompleted;
-                ReplaceEntities(EntityVisuals.SelectedInteractive.Any() ? EntityVisuals.SelectedInteractive.ToReadOnly() : EntityVisuals.Interactive.ToReadOnly(), entities, report, raiseChangesMade:false, cacheEquivalency: true);
+                ReplaceEntities(EntityVisuals.SelectedInteractive.Any() ? EntityVisuals.SelectedInteractive.ToReadOnly() : EntityVisuals.Interactive.ToReadOnly(), entities, report, checkDuplicateIds: false, selectionState: true);
             }
         }
     }

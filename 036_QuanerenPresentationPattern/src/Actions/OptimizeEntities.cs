@@ -14,7 +14,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public OptimizeEntities(IEditor editor) : base(editor, isOpExclusive: false) {
+        public OptimizeEntities(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

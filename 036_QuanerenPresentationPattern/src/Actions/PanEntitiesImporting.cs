@@ -17,7 +17,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public PanEntitiesImporting(IEditor editor) : base(editor, isOpExclusive: false) {
+        public PanEntitiesImporting(IEditor editor) : base(editor, registerLoaded: false) {
         }
         #endregion
 

@@ -53,10 +53,10 @@ namespace Quaneren.Presentation.Pattern.Actions
 			// CancelSnappingGeometryPointToAngle leaves an OperationCanceled as the current state.
 			editor.CurrentState = new States.SnapGeometryPointToAngle(geometryPoint, points, () =>
 			{
-				editor.Run<CancelSnappingGeometryPointToAngle>();
+				editor.Run<CancelSnappingGeometryPointToAngle>(null);
 				((OperationCanceled)editor.CurrentState).IsNotCancelingWithLeftMouseDown = false;
 
-				editor.Run<FinalizeOperation>();
+				editor.Run<FinalizeOperation>(null);
 			});
 
 			// Clearing the click handler keeps a pending interactive-object click from acting

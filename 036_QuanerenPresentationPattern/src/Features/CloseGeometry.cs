@@ -53,8 +53,8 @@ namespace Quaneren.Presentation.Pattern.Features
                         // are reused as they are. Otherwise the start point is appended, so the
                         // closed spline returns to it.
                         Spline2d closedGeometry = spline.Start.IsWithinCircle(spline.End, 0.011)
-                            ? new Spline2d(spline.Geometry.ControlPoints, closed: true)
-                            : new Spline2d(spline.Geometry.ControlPoints.Concat(new[] { spline.Start }), closed: true);
+                            ? new Spline2d(spline.Geometry.ControlPoints, isClosed: true)
+                            : new Spline2d(spline.Geometry.ControlPoints.Concat(new[] { spline.Start }), isClosed: true);
                         return spline.With(geometry: closedGeometry);
                     }
                 default:

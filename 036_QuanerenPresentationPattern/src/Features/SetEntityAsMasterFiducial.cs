@@ -68,7 +68,7 @@ namespace Quaneren.Presentation.Pattern.Features
 					// Master comes first in both lists, so each new entity lines up with the one
 					// it replaces. One ReplaceEntities call and one report cover both changes.
 					var oldEntities = new List<Entity> {master, selectedEntity};
-					var newEntities = new List<Entity> {FiducialLayer.SetEntityAsFiducial(master), FiducialLayer.SetEntityAsFiducial(selectedEntity, true, true)};
+					var newEntities = new List<Entity> {FiducialLayer.SetEntityAsFiducial(master, true), FiducialLayer.SetEntityAsFiducial(selectedEntity, true, true)};
 
 					ReplaceEntities(oldEntities.AsReadOnly(), newEntities.AsReadOnly(), new SetEntityAsFiducialReport(oldEntities, newEntities, true));
 

@@ -69,7 +69,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             // Skips the canvas call when no markers exist.
             if (_geometryPointMarkers.Values.Any())
             {
-                Canvas.RemoveRenderDescriptions(_geometryPointMarkers.Values.SelectMany(p => p), disposeElements: true);
+                Canvas.RemoveRenderDescriptions(_geometryPointMarkers.Values.SelectMany(p => p), isDisposing: true);
             }
 
             // Markers are detached from their geometry points as well as the canvas, then
@@ -134,7 +134,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
             };
 
             // Half-transparent filled disc at the break point.
-            var outerCircle = new EllipseElement(new Ellipse(position, radius, radius), colour: colour, drawMethod: GeometryDrawMethod.Filled)
+            var outerCircle = new EllipseElement(new Ellipse(position, radius, radius), Matrix3x2.Identity, brush: colour, drawMethod: GeometryDrawMethod.Filled)
             {
                 Opacity = 0.5f
             };
@@ -146,7 +146,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 
             // Dashed ring one unit wider than the disc; its stroke style is what ChangeStrokeStyle
             // swaps.
-            var innerCircle = new EllipseElement(new Ellipse(position, radius + 1, radius + 1), colour: colour)
+            var innerCircle = new EllipseElement(new Ellipse(position, radius + 1, radius + 1), Matrix3x2.Identity, brush: colour)
             {
                 Opacity = 0.5f,
                 StrokeStyle = new StrokeStyle(ResourceManager.Direct2DFactory, properties, new[] { 1f, 1f })

@@ -290,7 +290,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 			}
 
 			var geometryElement = new GeometryElement(GetTarget(), brush,
-				strokeWidthOption: GeometryStrokeWidthOptions.UseMaskingStrokeWidthFromView) { Opacity = opacity };
+				strokeWidthOptions: GeometryStrokeWidthOptions.UseMaskingStrokeWidthFromView) { Opacity = opacity };
 			return new RenderDescription(geometryElement)
 			{
 				AntialiasMode = AntialiasMode.PerPrimitive,
@@ -477,7 +477,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 
 			// get a position
 			double tVal = interactivePoint.HasPositionTValue ? interactivePoint.PositionTValue : 0.5;
-			var split = entity.Split(new[] { tVal }).Result;
+			var split = entity.Split(new[] { tVal }, 0.001).Result;
 			return split.First().EndVector.Angle;
 		}
 
