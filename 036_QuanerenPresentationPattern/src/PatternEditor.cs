@@ -239,7 +239,9 @@ namespace Quaneren.Presentation.Pattern
                 cancellationToken: cancellationToken ?? CancellationToken.None);
         }
 
-        public void RebuildVisuals(bool zoomAll = false)
+        void IPatternEditor.RebuildVisuals(bool zoomAll) => RebuildVisuals(zoomAll);
+
+        public void RebuildVisuals(bool zoomAll = false, bool overrideUndoRedoCleanupCheck = false)
         {
             // Visual building runs only with a render target and a grouping result, and only while
             // IsBuildingVisuals is true; otherwise the call does nothing and leaves the current
@@ -253,8 +255,8 @@ namespace Quaneren.Presentation.Pattern
             }
             // While an undo or redo task is running the state is UndoingChanges, and the
             // completion handler calls RebuildVisuals itself once the task finishes, so building
-            // here would only be discarded.
-            if (CurrentState is UndoingChanges)
+            // here would only be discarded, unless the caller overrides this check.
+            if (!overrideUndoRedoCleanupCheck && CurrentState is UndoingChanges)
             {
                 return;
             }
