@@ -428,7 +428,7 @@ namespace Quaneren.Presentation.Pattern
             ((IPatternEditor)Editor).CaptureMouse(cursor);
         }
 
-        public void ReleaseMouseCapture(object cursor)
+        public void ReleaseMouseCapture(object cursor = null)
         {
             ((IPatternEditor)Editor).ReleaseMouseCapture(cursor);
         }

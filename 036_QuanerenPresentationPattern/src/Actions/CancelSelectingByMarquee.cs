@@ -42,7 +42,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             SelectionMarquee.Hide();
             // Mouse capture taken for the marquee has to be released, or the canvas keeps
             // receiving all mouse input.
-            ReleaseMouseCapture(string.Empty);
+            ReleaseMouseCapture();
             CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
