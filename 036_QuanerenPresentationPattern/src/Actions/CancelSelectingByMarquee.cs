@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             // Mouse capture taken for the marquee has to be released, or the canvas keeps
             // receiving all mouse input.
             ReleaseMouseCapture();
-            CurrentState = new OperationCanceled(performedAction: false);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }
