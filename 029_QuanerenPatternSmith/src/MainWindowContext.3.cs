@@ -1,3 +1,4 @@
+using Templates.Engine.IO;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -323,10 +323,10 @@ namespace Quaneren.PatternSmith
         {
 			switch(data.MessageType)
             {
-				case MessageType.Info:
+				case MessageType.Normal:
 					UniformMessageBox.ShowInformation(data.Message);
 					break;
-				case MessageType.Confirm:
+				case MessageType.Confirmation:
 					UniformMessageBox.ShowConfirmation(data.Message);
 					break;
 				case MessageType.Warning:

@@ -63,7 +63,7 @@ namespace Quaneren.PatternSmith
                 case ProcessType.Drill:
                     return Resources.ToolNameDrill;
 
-                case ProcessType.Dots:
+                case ProcessType.Inkjet:
                     return Resources.ToolNameDotMark;
 
                 case ProcessType.Print:
@@ -99,7 +99,7 @@ namespace Quaneren.PatternSmith
                 case ProcessType.Drill:
                     return new DrillTool(name);
 
-                case ProcessType.Dots:
+                case ProcessType.Inkjet:
                     return new InkjetTool(name);
 
                 case ProcessType.Print:
@@ -252,7 +252,7 @@ namespace Quaneren.PatternSmith
 
                 switch (fileType)
                 {
-                    case SupportedFileType.ProjectSafmar:
+                    case SupportedFileType.PsAutoSave:
                         AutoSave.ReadAutoSavePatternEditorData(source);
                         break;
 
@@ -261,7 +261,7 @@ namespace Quaneren.PatternSmith
                         break;
                 }
 
-                if (project.RequestNestLengthAdaptation != NestLengthAdaptation.None)
+                if (project.RequestNestLengthAdaptation != NestLengthAdaptation.Disabled)
                 {
                     AdaptProjectNestLengthsToSelectedPlotter(project);
                 }
@@ -269,9 +269,9 @@ namespace Quaneren.PatternSmith
                 // With AdaptAndSave, the flag is cleared after the lengths are adapted, so that
                 // the adapted lengths are saved and the adaptation is not asked for again. Other
                 // modes keep the flag.
-                if (project.RequestNestLengthAdaptation == NestLengthAdaptation.AdaptAndSave)
+                if (project.RequestNestLengthAdaptation == NestLengthAdaptation.Once)
                 {
-                    project.RequestNestLengthAdaptation = NestLengthAdaptation.None;
+                    project.RequestNestLengthAdaptation = NestLengthAdaptation.Disabled;
                 }
 
                 source.Project = project;
@@ -466,7 +466,7 @@ namespace Quaneren.PatternSmith
         {
             if (e.PreviousMode == EditingMode.PrintedGraphics)
             {
-                if (e.CurrentMode == EditingMode.PatternEditing)
+                if (e.CurrentMode == EditingMode.ProjectEditing)
                 {
                     // Snap back to Plotting after leaving Printed Graphics mode so the Print Tool tab doesn't stay open
                     var manager = (ActiproRibbonManager)ApplicationContainer.Default.Resolve<RibbonManager>(ApplicationContainer.ProjectEditingName);
@@ -478,7 +478,7 @@ namespace Quaneren.PatternSmith
             }
             else if (e.PreviousMode == EditingMode.UsingExternalEditor)
             {
-                if (e.CurrentMode == EditingMode.PatternEditing)
+                if (e.CurrentMode == EditingMode.ProjectEditing)
                 {
                     ApplicationContainer.MainWindow.Activate();
 

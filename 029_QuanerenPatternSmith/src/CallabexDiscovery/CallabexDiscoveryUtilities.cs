@@ -50,14 +50,14 @@ namespace Quaneren.PatternSmith.CallabexDiscovery
         public static IVisionSystemDevice GetDiscoveredVisionSystem(Window ownerWindow)
         {
             return CallabexDiscoveryUiUtilities.GetDiscoveredDevice(ownerWindow,
-                                                       CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem,
+                                                       CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision,
                                                        ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
         }
 
         public static IVisionSystemDevice PromptForVisionSystem(Window ownerWindow)
         {
             var visionSystem = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow,
-                                                            CallabexDiscoveryConstants.DiscoveryDeviceType.VisionSystem,
+                                                            CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision,
                                                             ApplicationContainer.ApplicationDataPath,
                                                             connectedDevice: null,
                                                             canIgnoreDevice: true) as IVisionSystemDevice;

@@ -2,6 +2,7 @@ using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Data;
 
 using System.Linq.Expressions;
+using DSxml = Quaneren.PatternSmith.Debugging.DebugSettingsXml;
 
 
 namespace Quaneren.PatternSmith.Debugging

@@ -216,7 +216,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             }
 
             // only create 1 PlottingToolItem per tool, and filter out items with invalid process types
-            PlottingToolItems = ToolMap.OrderBy(p => p.Value.Name).Where(p => p.Value.ProcessType != ProcessType.None).Select(p => new PlottingToolItem(this, p.Key, p.Value)).ToList().AsReadOnly();
+            PlottingToolItems = ToolMap.OrderBy(p => p.Value.Name).Where(p => p.Value != null).Select(p => new PlottingToolItem(this, p.Key, p.Value)).ToList().AsReadOnly();
 
             // Clear out the cache data and build it up again. Needs to be calculated after the whole pattern has been read in.
             // Required to clear out the cached counts since the entities list may be the same even after an edit.)

@@ -357,7 +357,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                     }
                 }
             }
-            EditablePattern = EditablePattern.With(perimeterType: PerimeterType.Automatic);
+            EditablePattern = EditablePattern.With(perimeterType: PerimeterType.Derived);
             return true;
         }
 
@@ -368,7 +368,7 @@ namespace Quaneren.PatternSmith.PatternEditing
         bool IsTextEntityTooSmall(DiscreteEntity entity)
         {
             if (ToolMap == null || ToolMap.TryGetValue(entity.Layer, out Tool tool) &&
-                tool.ProcessType == ProcessType.Photo)
+                tool.ProcessType == ProcessType.Print)
             {
                 return false;
             }

@@ -34,7 +34,6 @@ namespace Quaneren.PatternSmith.PatternEditing
     using Quaneren.Presentation.Pattern.Actions;
     using Quaneren.Presentation.Pattern.Elements;
     using Quaneren.Presentation.Pattern.Features;
-    using Quaneren.Presentation.Pattern.Properties;
     using Quaneren.Presentation.Pattern.Tools;
     using Quaneren.Presentation.Pattern.Tools.Replacing;
     using Quaneren.Presentation.Pattern.Tools.Selectors;

@@ -762,7 +762,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             if (pattern is null)
             {
-                outgoing = new Pattern(entities, Guid.NewGuid(), PerimeterType.Linear, PerimeterOptions.Everything, new PatternConstraintContainer(), null, null, null);
+                outgoing = new Pattern(entities, Guid.NewGuid(), PerimeterType.Box, PerimeterOptions.Everything, new PatternConstraintContainer(), null, null, null);
             }
             else
             {

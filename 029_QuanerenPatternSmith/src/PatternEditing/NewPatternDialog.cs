@@ -41,7 +41,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 // Groups the selection into perimeter and hole cycles with a tolerance of 0.011,
                 // solely to find out whether the selection forms a closed perimeter.
                 EntityGroupResult result = new EntityCollection(editor.EntityVisuals.SelectedInteractive)
-                    .GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.None, CycleGroups.PerimeterAndHoles, 0.011);
+                    .GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.None, CycleGroups.Continuous, 0.011);
 
                 // A closed perimeter both enables the perimeter option and checks it by default.
                 // An open selection leaves the option disabled and unchecked.

@@ -63,7 +63,7 @@ namespace Quaneren.PatternSmith.Plugins
 		{
 			var applicableTools = toolCollection.Where(function).ToList();
 
-			var laserTool = applicableTools.FirstOrDefault(t => t.ProcessType == ProcessType.Laser);
+			var laserTool = applicableTools.FirstOrDefault(t => t.ProcessType == ProcessType.Reference);
 
 			// The laser tool is preferred, and the index is its position within the filtered list.
 			// With no laser tool the index falls back to 0.
@@ -115,8 +115,8 @@ namespace Quaneren.PatternSmith.Plugins
 				slices.Add(new Slice(originalBounds.Min.X + (i + 1) * distanceBetweenSlices, false));
 			}
 
-			var sliceLineIndex = GetReferenceToolIndex(projectDefinition.ToolCollection, t => t.ProcessType == ProcessType.Laser || t.ProcessType == ProcessType.NotApplicable);
-			var seamReferenceIndex = GetReferenceToolIndex(projectDefinition.ToolCollection, t => t.ProcessType == ProcessType.Laser || t.ProcessType == ProcessType.NotApplicable || t.ProcessType == ProcessType.Crack);
+			var sliceLineIndex = GetReferenceToolIndex(projectDefinition.ToolCollection, t => t.ProcessType == ProcessType.Reference);
+			var seamReferenceIndex = GetReferenceToolIndex(projectDefinition.ToolCollection, t => t.ProcessType == ProcessType.Reference);
 
 			var sliceData = new SlicerDataContainer(
 				new SlicerSettings
@@ -225,7 +225,7 @@ namespace Quaneren.PatternSmith.Plugins
 						slicedPattern
 						.With(
 							entities: new EntityCollection(slicedPattern.Entities.Concat(entitiesToAdd)),
-							perimeterType: PerimeterType.MinimumBounding,
+							perimeterType: PerimeterType.Box,
 							location: newLocation),
 						new Point2d(x: newPatternLocation, y: 0),
 						slicedPatternWidth));
@@ -288,7 +288,7 @@ namespace Quaneren.PatternSmith.Plugins
 					var translatedForCombining = fiducialPattern.ExtractedPattern.Pattern.Location + patternWithAllEntitiesBounds.Center - fiducialPattern.OriginalBounds.Center;
 					var patternWithEntities = fiducialPattern.ExtractedPattern.Pattern.With(
 						entities: framePatternFiducialsAndEntities,
-						perimeterType: PerimeterType.MinimumBounding,
+						perimeterType: PerimeterType.Box,
 						location: translatedForCombining)
 						.CenterEntities();
 

@@ -1,3 +1,4 @@
+using Quaneren.PatternSmith.Composition;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.PatternSmith.ProjectEditing;

@@ -33,13 +33,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             // property or group, Brush stays null.
             switch (visual.Pattern.PatternFillColorStyle)
             {
-                case PatternFillColorStyle.Quota:
-                    Brush = visual.Pattern.QuotaFillColor.Brush;
-                    break;
-                case PatternFillColorStyle.QuotaNum:
-                    Brush = visual.Pattern.QuotaFillColor.Brush;
-                    break;
-                case PatternFillColorStyle.Swatch:
+                case PatternFillColorStyle.Custom:
                     Brush = visual.Pattern.PatternFillColor.Brush;
                     break;
                 case PatternFillColorStyle.Grade:

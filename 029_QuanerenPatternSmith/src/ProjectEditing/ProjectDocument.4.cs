@@ -145,9 +145,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
             // The two flags map onto three values: false/any gives None, true/false gives
             // PhysicalSize, true/true gives Syncing. CopyExtents is never produced here.
             if (!_adaptNestLengthToPlotter)
-                adaptation = NestLengthAdaptation.None;
+                adaptation = NestLengthAdaptation.Disabled;
             else
-                adaptation = _adaptNestLengthWhenPlotterChanges ? NestLengthAdaptation.Syncing : NestLengthAdaptation.PhysicalSize;
+                adaptation = _adaptNestLengthWhenPlotterChanges ? NestLengthAdaptation.ForeverAndDynamic : NestLengthAdaptation.Once;
 
             Project.RequestNestLengthAdaptation = adaptation;
             // mark the project as dirty so the changed setting gets saved
@@ -162,18 +162,18 @@ namespace Quaneren.PatternSmith.ProjectEditing
         {
             switch (ProjectDefinition.Project.RequestNestLengthAdaptation)
             {
-                case NestLengthAdaptation.None:
+                case NestLengthAdaptation.Disabled:
                     _adaptNestLengthToPlotter = false;
                     _adaptNestLengthWhenPlotterChanges = false;
                     break;
                 // CopyExtents has no separate flag in the grid, so it reads back as PhysicalSize;
                 // saving from the grid without changes would store PhysicalSize instead.
-                case NestLengthAdaptation.CopyExtents:
-                case NestLengthAdaptation.PhysicalSize:
+                case NestLengthAdaptation.Forever:
+                case NestLengthAdaptation.Once:
                     _adaptNestLengthToPlotter = true;
                     _adaptNestLengthWhenPlotterChanges = false;
                     break;
-                case NestLengthAdaptation.Syncing:
+                case NestLengthAdaptation.ForeverAndDynamic:
                     _adaptNestLengthToPlotter = true;
                     _adaptNestLengthWhenPlotterChanges = true;
                     break;
@@ -197,7 +197,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
         /// Both bounds checks need pattern editing mode and at least one copy on the current nest;
         /// a null nest is rejected before Copies is read.
         /// </summary>
-        private bool CanShowOverlapsOrOutOfBounds() => EditingMode == EditingMode.Pattern && Project.CurrentNest != null && Project.CurrentNest.Copies.Count > 0;
+        private bool CanShowOverlapsOrOutOfBounds() => EditingMode == EditingMode.ProjectEditing && Project.CurrentNest != null && Project.CurrentNest.Copies.Count > 0;
 
         private void ShowOverlaps() => NestEditor.GetFeature<ShowCopiesOverlapping>().Show();
 
@@ -222,7 +222,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             NestEditor.Canvas.Render();
         }
 
-        private bool CanClearBoundsChecking() => EditingMode == EditingMode.Pattern && NestEditor.IsCheckingBounds;
+        private bool CanClearBoundsChecking() => EditingMode == EditingMode.ProjectEditing && NestEditor.IsCheckingBounds;
 
         /// <summary>
         /// Keeps the Clear button enabled state in step with the editor's IsCheckingBounds flag.
@@ -242,7 +242,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 itemsToConfirm.RemoveAll(i => i.HasCopies);
                 if (!itemsToConfirm.Any())
                 {
-                    UniformMessageBox.ShowInformation(Properties.Resources.CantRemoveNestedPatternsWhilePlottingMessage);
+                    UniformMessageBox.ShowInformation(PatternSmith.Properties.Resources.CantRemoveNestedPatternsWhilePlottingMessage);
                     return (new List<Core.Pattern>(), new List<CopyContainer>());
                 }
             }
@@ -289,7 +289,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 }
             }
             if (showWarning && !res.Any())
-                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.NoNestablePatternsWarning, MessageBoxButton.OK, null);
+                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, PatternSmith.Properties.Resources.NoNestablePatternsWarning, MessageBoxButton.OK, null);
 
             return res;
         }
@@ -305,7 +305,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             {
                 // Only patterns constrained to a different material id are held back;
                 // unconstrained patterns always pass.
-                if (pattern.Constraints.MaterialId.ConstraintType == Core.Nesting.Pattern.MaterialConstraintType.ConstrainedToMaterialId &&
+                if (pattern.Constraints.MaterialId.ConstraintType == Core.Nesting.Pattern.MaterialConstraintType.Strict &&
                     pattern.Constraints.MaterialId.MaterialId != materialId)
                 {
                     countConstrained++;
@@ -315,7 +315,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             }
             if (countConstrained > 0 && showDialog)
             {
-                var response = UniformMessageBox.ShowConfirmation(ApplicationContainer.MainWindow, string.Format(Properties.Resources.PatternsConstrainedToMaterialQuestion, countConstrained), MessageBoxButton.YesNo, null);
+                var response = UniformMessageBox.ShowConfirmation(ApplicationContainer.MainWindow, string.Format(PatternSmith.Properties.Resources.PatternsConstrainedToMaterialQuestion, countConstrained), MessageBoxButton.YesNo, null);
                 // Answering No cancels the whole run, not just the constrained patterns, so
                 // callers receive an empty list.
                 if (response == MessageBoxResult.No)
@@ -336,9 +336,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
         {
             var result = Axis.None;
             if (NestEditor.SnapCopiesToMaterialPatternHorizontal)
-                result |= Axis.Horizontal;
+                result |= Axis.X;
             if (NestEditor.SnapCopiesToMaterialPatternVertical)
-                result |= Axis.Vertical;
+                result |= Axis.Y;
             return result;
         }
 

@@ -889,10 +889,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
 					}
 
 					return $"#{this.CurrentMaterialTemplate.Color.Color.GetHexCode()}";
-				case PatternFillColorStyle.Pattern:
+				case PatternFillColorStyle.Custom:
 					return $"#{pattern.PatternFillColor.Color.GetHexCode()}";
-				case PatternFillColorStyle.Placement:
-				// Placement and Group styles both use the colour of the pattern's group. A pattern
+				// The Group style uses the colour of the pattern's group. A pattern
 				// whose Group is not in PatternGroups gets transparent.
 				case PatternFillColorStyle.Group:
 					if (!this.Project.PatternGroups.TryGetValue(pattern.Group, out var group))

@@ -52,12 +52,12 @@ namespace Quaneren.PatternSmith.ProjectEditing
             {
                 case PatternFillColorStyle.None:
                     return TransparentHexCode;
-                case PatternFillColorStyle.MaterialColor:
+                case PatternFillColorStyle.Material:
                     return CurrentMaterialTemplate != null ? "#" + CurrentMaterialTemplate.Color.Color.GetHexCode() : TransparentHexCode;
-                case PatternFillColorStyle.Normal:
+                case PatternFillColorStyle.None:
                     return "#" + pattern.QuotaFillColor.Color.GetHexCode();
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.LatestGroup:
+                case PatternFillColorStyle.Group:
                     // Group and LatestGroup resolve identically here, both from the pattern's
                     // Group key.
                     return Project.PatternGroups.TryGetValue(pattern.Group, out var group)
@@ -80,10 +80,10 @@ namespace Quaneren.PatternSmith.ProjectEditing
             {
                 case CopyFillColorStyle.None:
                     return TransparentHexCode;
-                case CopyFillColorStyle.Normal:
+                case CopyFillColorStyle.None:
                     return "#" + pattern.CopyFillColor.Color.GetHexCode();
                 case CopyFillColorStyle.Group:
-                case CopyFillColorStyle.LatestGroup:
+                case CopyFillColorStyle.Group:
                     return Project.PatternGroups.TryGetValue(pattern.Group, out var group)
                         ? "#" + group.Color.Color.GetHexCode()
                         : TransparentHexCode;

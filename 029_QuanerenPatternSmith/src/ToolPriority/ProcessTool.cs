@@ -43,7 +43,7 @@ namespace Quaneren.PatternSmith.ToolPriority
             get
             {
                 // The mount point is appended only for multi-mount types with a real constraint.
-                if (ProcessTypeUtilities.SupportsMultiMountPoints(CoreTool.ProcessType) && CoreTool.ToolMountConstraint != ToolMountConstraint.NoConstraint)
+                if (ProcessTypeUtilities.SupportsMultiMountPoints(CoreTool.ProcessType) && CoreTool.ToolMountConstraint != ToolMountConstraint.Any)
                     return $"{CoreTool.Name}  [{ToolMountConstraintUtilities.MountPointString(CoreTool.ToolMountConstraint)}]";
 
                 return CoreTool.Name;

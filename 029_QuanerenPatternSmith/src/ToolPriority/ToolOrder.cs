@@ -158,27 +158,7 @@ namespace Quaneren.PatternSmith.ToolPriority
             // GetToolReferencePriorityList.
             yield return
                 new ProcessGroup("Markers", "Markers", "markers_32.png", _toolCollectionSource, _priorityListSource,
-                    ProcessType.FiducialMark);
-
-            yield return
-                new ProcessGroup("Conical", "Conicals", "conical_32.png", _toolCollectionSource, _priorityListSource,
-                    ProcessType.Conical);
-
-            yield return
-                new ProcessGroup("Radius", "Radii", "radius_32.png", _toolCollectionSource, _priorityListSource,
-                    ProcessType.Radius);
-
-            yield return new ProcessGroup("Taper Hole", "Taper Holes", "taperhole_32.png", _toolCollectionSource,
-                _priorityListSource, ProcessType.HeadCalibration, ProcessType.TaperHole);
-
-            yield return new ProcessGroup("Lines", "Lines", "line_32.png", _toolCollectionSource, _priorityListSource,
-                ProcessType.Line);
-
-            yield return new ProcessGroup("Positioning", "Positioning", "positioning_32.png", _toolCollectionSource,
-                _priorityListSource, ProcessType.Positioning);
-
-            yield return new ProcessGroup("Contours", "Contours", "contours_32.png", _toolCollectionSource,
-                _priorityListSource, ProcessType.Profile);
+                    ProcessType.Reference);
         }
 
         /// <summary>

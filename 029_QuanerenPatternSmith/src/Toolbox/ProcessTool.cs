@@ -108,18 +108,18 @@ namespace Quaneren.PatternSmith.Toolbox
 		/// </summary>
 		private IEnumerable<Tool> GetMarkRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Print || t.ProcessType == ProcessType.Mask) && !t.References(_tool) &&
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Print) && !t.References(_tool) &&
 				!t.IsRemapped);
 
 		/// <summary>
 		/// A Print tool may only be remapped to another print tool or to a mask tool.
 		/// </summary>
 		private IEnumerable<Tool> GetPrintRemappableTools() => CollectionSource.GetToolCollection()
-			.Where(t => (t.ProcessType == ProcessType.Print || t.ProcessType == ProcessType.Mask) && !t.References(_tool) && !t.IsRemapped);
+			.Where(t => (t.ProcessType == ProcessType.Print) && !t.References(_tool) && !t.IsRemapped);
 		
 		private IEnumerable<Tool> GetInkjetRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Print || t.ProcessType == ProcessType.Mask) && !t.References(_tool) &&
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Print) && !t.References(_tool) &&
 				!t.IsRemapped);
 
 		/// <summary>
@@ -127,28 +127,25 @@ namespace Quaneren.PatternSmith.Toolbox
 		/// </summary>
 		private IEnumerable<Tool> GetCutRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Cut || t.ProcessType == ProcessType.Mask) && !t.References(_tool) &&
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Cut) && !t.References(_tool) &&
 				!t.IsRemapped);
 
 		private IEnumerable<Tool> GetDrillRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Drill || t.ProcessType == ProcessType.PinPunch ||
-				 t.ProcessType == ProcessType.Mask) && !t.References(_tool) && !t.IsRemapped);
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Drill || t.ProcessType == ProcessType.Punch) && !t.References(_tool) && !t.IsRemapped);
 
 		private IEnumerable<Tool> GetNotchRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Cut || t.ProcessType == ProcessType.Notch ||
-				 t.ProcessType == ProcessType.Mask) && !t.References(_tool) && !t.IsRemapped);
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Cut || t.ProcessType == ProcessType.Notch) && !t.References(_tool) && !t.IsRemapped);
 
 		private IEnumerable<Tool> GetCreaseRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Crease || t.ProcessType == ProcessType.Mask) && !t.References(_tool) &&
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Crease) && !t.References(_tool) &&
 				!t.IsRemapped);
 
 		private IEnumerable<Tool> GetPunchRemappableTools() => CollectionSource.GetToolCollection()
 			.Where(t =>
-				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Drill || t.ProcessType == ProcessType.PinPunch ||
-				 t.ProcessType == ProcessType.Mask) && !t.References(_tool) && !t.IsRemapped);
+				(t.ProcessType == ProcessType.Mark || t.ProcessType == ProcessType.Inkjet || t.ProcessType == ProcessType.Drill || t.ProcessType == ProcessType.Punch) && !t.References(_tool) && !t.IsRemapped);
 
 		/// <summary>
 		/// Mask tools, and any process type not listed here, throw, so the popup must never be
@@ -172,7 +169,7 @@ namespace Quaneren.PatternSmith.Toolbox
 					return GetNotchRemappableTools();
 				case ProcessType.Crease:
 					return GetCreaseRemappableTools();
-				case ProcessType.PinPunch:
+				case ProcessType.Punch:
 					return GetPunchRemappableTools();
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -337,7 +334,7 @@ namespace Quaneren.PatternSmith.Toolbox
 					{ProcessType.Cut, 2},
 					{ProcessType.Notch, 1},
 					{ProcessType.Drill, 1},
-					{ProcessType.PinPunch, 1}
+					{ProcessType.Punch, 1}
 				});
 				return _removeVisibility.Value;
 			}

@@ -189,7 +189,7 @@ namespace Quaneren.PatternSmith.Preferences.SettingsTransfer
 		/// </summary>
 		static ImportExportWindowContext()
 		{
-			Filter = Core.IO.FileUtilities.GetFileExtensionFilters(Core.IO.FileUtilities.AllFilesFilterPlacement.AtTheEnd, false, new Dictionary<string, string[]>
+			Filter = Core.IO.FileUtilities.GetFileExtensionFilters(Core.IO.FileUtilities.AllFilesFilterPlacement.Last, false, new Dictionary<string, string[]>
 								{
 									{Quaneren.Presentation.Core.Properties.Resources.Settings, new [] { PatternSmithSettingsExtension }},
 								});

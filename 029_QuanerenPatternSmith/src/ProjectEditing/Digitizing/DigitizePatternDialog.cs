@@ -151,7 +151,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Digitizing
                 {
                     SelectedPatternTool
                         = Tools.FirstOrDefault(
-                            t => t.ProcessType == ProcessType.Through);
+                            t => t.ProcessType == ProcessType.Cut);
                 }
                 else
                 {
@@ -412,7 +412,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Digitizing
                 {
                     pattern = pattern.With(
                         perimeterType:
-                        PerimeterType.Tool,
+                        PerimeterType.Box,
                         toolReference: null,
                         perimeterOptions: null,
                         constraints: null,

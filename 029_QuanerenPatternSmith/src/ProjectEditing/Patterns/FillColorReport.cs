@@ -18,9 +18,9 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
 			Details = ReportHelpers.BuildPatternIdentificationList(string.Empty, oldPatterns, newPatterns);
 		}
 
-		public override string Title => GetTitle(Properties.Resources.ChangePatternFillColors, Properties.Resources.ChangePatternsFillColors);
+		public override string Title => GetTitle(PatternSmith.Properties.Resources.ChangePatternFillColors, PatternSmith.Properties.Resources.ChangePatternsFillColors);
 
-		public override string Description => Properties.Resources.ChangePatternFillColorsDescription;
+		public override string Description => PatternSmith.Properties.Resources.ChangePatternFillColorsDescription;
 
 		public override string ImageName => "ColorWheel";
 

@@ -162,7 +162,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
 		private void ResetColorPresets()
 		{
 			// Only an explicit No cancels; any other result goes on with the reset.
-			if (UniformMessageBox.ShowConfirmation(Properties.Resources.ResetDefaultColorPresetsConfirmation, MessageBoxButton.YesNo) ==
+			if (UniformMessageBox.ShowConfirmation(PatternSmith.Properties.Resources.ResetDefaultColorPresetsConfirmation, MessageBoxButton.YesNo) ==
 				MessageBoxResult.No)
 				return;
 
@@ -237,7 +237,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
 				case FillColorUseOption.Custom:
 					return PatternFillColorStyle.Custom;
 				case FillColorUseOption.CurrentMaterial:
-					return PatternFillColorStyle.CurrentMaterial;
+					return PatternFillColorStyle.Material;
 				case FillColorUseOption.Grade:
 					return PatternFillColorStyle.Grade;
 				case FillColorUseOption.Group:

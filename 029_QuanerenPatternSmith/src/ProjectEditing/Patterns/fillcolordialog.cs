@@ -19,14 +19,14 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
             {
                 case PatternFillColorStyle.None:
                     return CopyFillColorStyle.None;
-                case PatternFillColorStyle.CurrentMaterial:
+                case PatternFillColorStyle.Material:
                     return CopyFillColorStyle.None;
                 case PatternFillColorStyle.Custom:
                     return CopyFillColorStyle.Custom;
                 case PatternFillColorStyle.Grade:
                     return CopyFillColorStyle.Grade;
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.QuantitativeGroup:
+                case PatternFillColorStyle.Group:
                     return CopyFillColorStyle.Group;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -44,14 +44,14 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
             {
                 case PatternFillColorStyle.None:
                     return FillColorUseOption.None;
-                case PatternFillColorStyle.CurrentMaterial:
+                case PatternFillColorStyle.Material:
                     return FillColorUseOption.CurrentMaterial;
                 case PatternFillColorStyle.Custom:
                     return FillColorUseOption.Custom;
                 case PatternFillColorStyle.Grade:
                     return FillColorUseOption.Grade;
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.QuantitativeGroup:
+                case PatternFillColorStyle.Group:
                     return FillColorUseOption.Group;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(colorStyle), colorStyle, null);
@@ -72,7 +72,6 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
                 case CopyFillColorStyle.Grade:
                     return FillColorUseOption.Grade;
                 case CopyFillColorStyle.Group:
-                case CopyFillColorStyle.Shape:
                     return FillColorUseOption.Group;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(colorStyle), colorStyle, null);

@@ -77,7 +77,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 		{
 			SettingsSource = parameters.SettingsSource;
 
-			AvailableCutoffTools = parameters.SourcesService.ToolCollectionSource.GetToolCollection(t => t.ProcessType == ProcessType.WaterJet);
+			AvailableCutoffTools = parameters.SourcesService.ToolCollectionSource.GetToolCollection(t => t.ProcessType == ProcessType.Cut);
 			_sortingOptionsSource = parameters.SourcesService.SortingOptionsSource;
 			_plottingOptionsSource = parameters.SourcesService.PlottingOptionsSource;
             _priorityListSource = parameters.SourcesService.PriorityListSource;
@@ -93,16 +93,16 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 
 			_doNotAdvanceConveyer = po.DoNotAdvanceConveyer;
 
-			// Marking orders other than AsDefined and ByToolStripeName are kept only when marking
+			// Marking orders other than Normal are kept only when marking
 			// first is allowed. Otherwise a stored order the current machine cannot run falls back
-			// to AsDefined.
-			if(CanMarkFirst || so.MarkingOrder == MarkSortOrder.AsDefined || so.MarkingOrder == MarkSortOrder.ByToolStripeName)
+			// to Normal.
+			if(CanMarkFirst || so.MarkingOrder == MarkSortOrder.Normal)
 			{
 				MarkingOrder = so.MarkingOrder;
 			}
 			else
 			{
-				MarkingOrder = MarkSortOrder.AsDefined;
+				MarkingOrder = MarkSortOrder.Normal;
 			}
 
 			ColumnWidth = so.ColumnWidth;
@@ -182,7 +182,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 			_window.Close();
 			// Factory defaults: column width 20.0, no element optimization, nearest pick to
 			// machine first, marks in defined order, horizontal and vertical sorting off.
-			SortingOptions defaultSortingOptions = new SortingOptions(20.0, ElementOptimization.Disabled, CycleOptimization.TakeNearestPickToMachine, MarkSortOrder.AsDefined, false);
+			SortingOptions defaultSortingOptions = new SortingOptions(20.0, ElementOptimization.EnforceDirection, CycleOptimization.Optimize, MarkSortOrder.Normal, false);
 			_parameters.SourcesService.SortingOptionsSource.Update(defaultSortingOptions);
 			_parameters.SourcesService.PlottingOptionsSource.Update(new PlotOptions());
 			_parameters.SettingsSource.PlottingSettings.Reset();
@@ -278,9 +278,9 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 
 				// Turning conveyor advance back on can make the current marking order invalid, so
 				// it is forced back to AsDefined, just as in the constructor.
-				if(!CanMarkFirst && MarkingOrder != MarkSortOrder.AsDefined && MarkingOrder != MarkSortOrder.ByToolStripeName)
+				if(!CanMarkFirst && MarkingOrder != MarkSortOrder.Normal)
 				{
-					MarkingOrder = MarkSortOrder.AsDefined;
+					MarkingOrder = MarkSortOrder.Normal;
 				}
 
 				// For the same reason, framing is switched off when it is no longer allowed.
@@ -359,7 +359,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 			}
 		}
 
-		public bool EnableDistanceBeyondNest => ParkPosition == MachineParkOptions.DistanceBeyondNest;
+		public bool EnableDistanceBeyondNest => ParkPosition == MachineParkOptions.ParkBeyondNest;
 
 		public double DistanceBeyondNest
 		{

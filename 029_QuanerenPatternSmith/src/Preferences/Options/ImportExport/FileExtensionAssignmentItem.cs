@@ -40,11 +40,11 @@ namespace Quaneren.PatternSmith.Preferences.Options.ImportExport
         {
             switch (group)
             {
-                case FileExtensionOptimizationGroup.Amd:
+                case FileExtensionOptimizationGroup.Quaneren:
                     return Resources.QuanerenFiles;
-                case FileExtensionOptimizationGroup.Amv:
+                case FileExtensionOptimizationGroup.LegacyQuaneren:
                     return Resources.LegacyQuanerenFiles;
-                case FileExtensionOptimizationGroup.ThirdParty:
+                case FileExtensionOptimizationGroup.Other:
                     return Resources.ThirdPartyFiles;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(group), group, null);
@@ -60,17 +60,17 @@ namespace Quaneren.PatternSmith.Preferences.Options.ImportExport
         {
             if (groupName.Equals(Resources.QuanerenFiles))
             {
-                return FileExtensionOptimizationGroup.Amd;
+                return FileExtensionOptimizationGroup.Quaneren;
             }
 
             if (groupName.Equals(Resources.LegacyQuanerenFiles))
             {
-                return FileExtensionOptimizationGroup.Amv;
+                return FileExtensionOptimizationGroup.LegacyQuaneren;
             }
 
             if (groupName.Equals(Resources.ThirdPartyFiles))
             {
-                return FileExtensionOptimizationGroup.ThirdParty;
+                return FileExtensionOptimizationGroup.Other;
             }
 
             throw new ArgumentOutOfRangeException(nameof(groupName), groupName, null);

@@ -78,10 +78,10 @@ namespace Quaneren.PatternSmith.Preferences.Options.ImportExport
 
             switch (group)
             {
-                case FileExtensionOptimizationGroup.Amd:
-                case FileExtensionOptimizationGroup.Amv:
+                case FileExtensionOptimizationGroup.Quaneren:
+                case FileExtensionOptimizationGroup.LegacyQuaneren:
                     return "ps8";
-                case FileExtensionOptimizationGroup.ThirdParty:
+                case FileExtensionOptimizationGroup.Other:
                     return "File";
                 default:
                     throw new System.ArgumentOutOfRangeException();

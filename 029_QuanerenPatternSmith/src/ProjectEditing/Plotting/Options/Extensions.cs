@@ -12,13 +12,13 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
     {
       switch (enumVal)
       {
-        case HorizontalVerticalSortingOrder.Drilling:
+        case HorizontalVerticalSortingOrder.Discrete:
           return Resources.TextDrillingPunching;
-        case HorizontalVerticalSortingOrder.AllOtherElements:
+        case HorizontalVerticalSortingOrder.Other:
           return Resources.AllOtherElements;
-        case HorizontalVerticalSortingOrder.HorizontalLines:
+        case HorizontalVerticalSortingOrder.Horizontal:
           return Resources.HorizontalLines;
-        case HorizontalVerticalSortingOrder.VerticalLines:
+        case HorizontalVerticalSortingOrder.Vertical:
           return Resources.VerticalLines;
         // Values not listed here get an empty name rather than an exception.
         default:

@@ -48,7 +48,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
     /// </summary>
     public static string GetTextLabel(LabelElement element)
     {
-      return element.TextSource == ValueSource.NotSet
+      return element.TextSource == ValueSource.None
         ? element.Header
         : $"{element.Header}: {element.TextSource.GetEnumDescription()}";
     }
@@ -195,20 +195,22 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
     }
 
     /// <summary>
-    /// Only the four known sizes are drawn; any other value throws.
+    /// Only the five known sizes are drawn; any other value throws.
     /// </summary>
     private static double GetFontSize(LabelText text)
     {
       switch(text.FontSize)
       {
-        case LabelTextSize.Size20:
-          return 20;
-        case LabelTextSize.Size22:
-          return 22;
-        case LabelTextSize.Size30:
-          return 30;
-        case LabelTextSize.Size40:
-          return 40;
+        case LabelTextSize.FontSize10:
+          return 10;
+        case LabelTextSize.FontSize12:
+          return 12;
+        case LabelTextSize.FontSize14:
+          return 14;
+        case LabelTextSize.FontSize18:
+          return 18;
+        case LabelTextSize.FontSize24:
+          return 24;
         default:
           throw new ArgumentOutOfRangeException(nameof(text), text.FontSize, $"Font size {text.FontSize} not supported.");
       }
@@ -230,7 +232,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
         return;
       }
 
-      var metricConverter = new LengthConverter(LengthUnits.Millimeter);
+      var metricConverter = new LengthConverter(LengthUnits.Millimeters);
       Label = $"{metricConverter.FromNative(size.Width):F0}x{metricConverter.FromNative(size.Height):F0}" +
               $" {Quaneren.Presentation.Core.Properties.Resources.MillimetersLabel}";
     }
