@@ -9,11 +9,11 @@ using Quaneren.Core.Imaging;
 using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Slicer;
-using Quaneren.Core.Utilities;
 using Quaneren.Presentation.Core;
 using Plugin.Slicer.Composition;
 using Plugin.Slicer.Model;
 using Plugin.Slicer.Properties;
+using Unity;
 using Unity.Lifetime;
 using System;
 using System.Collections.Generic;
@@ -36,13 +36,13 @@ namespace Plugin.Slicer {
         public static Pattern GetPatternValidForSlicing(Pattern pattern, ReadOnlyDictionary<Quaneren.Core.Layer, ToolReference> toolReferences) {
 
             // Conjecture is that if the perimeter type is not closed we are good to go
-            if (pattern.PerimeterType == PerimeterType.None) {
+            if (pattern.PerimeterType == PerimeterType.Box) {
                 // A pattern with no perimeter type is passed through unchecked.
                 return pattern;
             }
 
             // Measure perimeter
-            var perimeterResult = pattern.GetGroupedEntities(DirectionConstraint.Forward, CycleGroups.MeasurePerimeter, 0.011);
+            var perimeterResult = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.Perimeter, 0.011);
             var perimeter       = perimeterResult.Perimeter;
             if (!perimeterResult.PerimeterIsClosed) {
                 UniformMessageBox.ShowInformation(Resources.CantSlicePatternNoPerimeter);
@@ -52,8 +52,8 @@ namespace Plugin.Slicer {
             // If we found an entity that doesn't have tool data that indicates it's a perimeter entity, give the user the chance to 
             // fix that, or proceed with things as they are.  Note that we're only checking the visible layer, so when a seam is present
             // the seam's first or second layer must have the perimeter set.
-            bool foundNonPerimeterEntity = perimeter.Any((e) => e.HasSeam && (!toolReferences.ContainsKey(e.Seam.Layer) || toolReferences[e.Seam.Layer].ProcessType != ProcessType.Perimeter) ||
-                                                               !e.HasSeam && (!toolReferences.ContainsKey(e.Layer)     || toolReferences[e.Layer].ProcessType     != ProcessType.Perimeter)   );
+            bool foundNonPerimeterEntity = perimeter.Any((e) => e.HasSeam && (!toolReferences.ContainsKey(e.Seam.Layer) || toolReferences[e.Seam.Layer].ProcessType != ProcessType.Cut) ||
+                                                               !e.HasSeam && (!toolReferences.ContainsKey(e.Layer)     || toolReferences[e.Layer].ProcessType     != ProcessType.Cut)   );
 
             if (foundNonPerimeterEntity) {
 
@@ -70,13 +70,13 @@ namespace Plugin.Slicer {
                 Quaneren.Core.Layer perimeterLayer;
                 // Reuses the layer of the first entity already on a perimeter tool, so the whole
                 // perimeter ends up on one layer.
-                var firstPerimeterEntityFound = perimeter.FirstOrDefault((e) => e.HasSeam && toolReferences.ContainsKey(e.Seam.Layer) && toolReferences[e.Seam.Layer].ProcessType == ProcessType.Perimeter ||
-                                                                               !e.HasSeam && toolReferences.ContainsKey(e.Layer)     && toolReferences[e.Layer].ProcessType     == ProcessType.Perimeter );
+                var firstPerimeterEntityFound = perimeter.FirstOrDefault((e) => e.HasSeam && toolReferences.ContainsKey(e.Seam.Layer) && toolReferences[e.Seam.Layer].ProcessType == ProcessType.Cut ||
+                                                                               !e.HasSeam && toolReferences.ContainsKey(e.Layer)     && toolReferences[e.Layer].ProcessType     == ProcessType.Cut );
                 // If we didn't find a perimeter entity, just apply it to the first one we can.  We know it's close because the perimeter measured as closed, so
                 // we can apply it anywhere.
                 if (firstPerimeterEntityFound == null) {
                     // Throws if no tool reference has the perimeter process type.
-                    perimeterLayer = toolReferences.First((t) => t.Value.ProcessType == ProcessType.Perimeter).Key;
+                    perimeterLayer = toolReferences.First((t) => t.Value.ProcessType == ProcessType.Cut).Key;
                 }
                 // We found a perimeter, so use that layer
                 else {
@@ -97,7 +97,7 @@ namespace Plugin.Slicer {
         private static Pattern PatternWithSeamsAsEntities(Pattern pattern) {
 
             // Get pattern perimeter
-            var perimeterResult = pattern.GetGroupedEntities(DirectionConstraint.Forward, CycleGroups.MeasureAllGroups, 0.011);
+            var perimeterResult = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All, 0.011);
 
             // Now get all of the entities that have seams
             var seams = pattern.Entities.ContinuousEntities.Where((e) => e.HasSeam);
@@ -139,13 +139,17 @@ namespace Plugin.Slicer {
 
             // The context needs the window reference before the window is set up and shown.
             dialogContext.SlicerWindow = dialog;
+            // The ribbon and the slice view are handed to the context, which keeps the view and
+            // binds the ribbon manager to the ribbon.
+            dialogContext.InterfaceWithView("SlicerWindowRibbon", dialog.Ribbon);
+            dialogContext.InterfaceWithView("SlicerViewToViewModel", dialog.Dock.Workspace.SlicerView);
 
             dialog.SetupWindow(dataContainer.Settings);
 
             // Registered as container-controlled singletons so commands resolving these types get
             // this dialog and context.
-            ApplicationContainer.Default.RegisterInstance(typeof(SlicerWindow),        "", dialog,        new ContainerControlledLifetimeManager());
-            ApplicationContainer.Default.RegisterInstance(typeof(SlicerWindowContext), "", dialogContext, new ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(SlicerWindow),        null, dialog,        new ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(SlicerWindowContext), null, dialogContext, new ContainerControlledLifetimeManager());
             ApplicationContainer.Default.CurrentWindow = dialog;
 
             if (contentRenderedHandler != null) {

@@ -36,7 +36,7 @@ namespace Plugin.Slicer {
             var context = DataContext as SlicerWindowContext;
             if (context != null) {
 
-                this.SaveWindowState(context.Settings);
+                AppUtilities.SaveWindowState(this, context.Settings);
 
                 // Cleanup releases the context's event handlers once its state has been saved.
                 context?.Cleanup();

@@ -102,7 +102,7 @@ namespace Plugin.Slicer
         {
             try
             {
-                byte[] resourceLayout = Resources.DockLayout;
+                byte[] resourceLayout = Properties.Resources.DockLayout;
                 string layoutXml = Encoding.UTF8.GetString(resourceLayout);
 
                 _layoutSerializer.LoadFromString(layoutXml, MainDockSite);

@@ -3,8 +3,6 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Help;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
-using Plugin.Slicer.UICommands;
-using Plugin.Slicer.Utilities;
 using System.Windows;
 
 namespace Plugin.Slicer {

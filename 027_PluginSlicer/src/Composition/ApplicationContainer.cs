@@ -36,11 +36,11 @@ namespace Plugin.Slicer.Composition
 		{
 			// Each registration gets its own lifetime manager from Singleton, so each type
 			// resolves to one shared instance per container.
-			RegisterType<DockingManager, ActiproDockingManager>(Singleton);
-			RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
+			this.RegisterType<DockingManager, ActiproDockingManager>(Singleton);
+			this.RegisterType<RibbonManager, ActiproRibbonManager>(Singleton);
 			// Help is built with the RibbonManager resolved from this container, so it shares the
 			// singleton registered just above.
-			RegisterType<Help.Help>(Singleton, new InjectionConstructor(new ResolvedParameter<RibbonManager>()));
+			this.RegisterType<Slicer.Help.Help>(Singleton, new InjectionConstructor(new ResolvedParameter<RibbonManager>()));
 		}
 
 		/// <summary>
@@ -103,13 +103,13 @@ namespace Plugin.Slicer.Composition
 			{
 				// Resolving before any window has been assigned goes through Unity's resolution of
 				// Window instead of returning null.
-				return (Window)Resolve(typeof(Window), "CurrentWindow");
+				return (Window)((IUnityContainer)this).Resolve(typeof(Window), "CurrentWindow");
 			}
 			set
 			{
 				// Re-registering under the same name replaces the previous window, so only the
 				// most recent assignment is returned.
-				RegisterInstance(typeof(Window), "CurrentWindow", value);
+				this.RegisterInstance(typeof(Window), "CurrentWindow", value);
 			}
 		}
 

@@ -341,7 +341,7 @@ namespace Plugin.Slicer.Model
                 // none.
                 if (checkEntity != null)
                 {
-                  var originEntity = checkEntity.AddAlignmentLayer();
+                  var originEntity = checkEntity.AddAlignmentLayer(AlignmentLayer.Primary);
                   island.Remove(checkEntity);
                   island.Add(originEntity);
                 }
@@ -365,9 +365,8 @@ namespace Plugin.Slicer.Model
                 // invalid, it falls back to a box perimeter so the pattern can still be used.
                 if (_pattern.PerimeterType == PerimeterType.Derived)
                 {
-                  var fixedEntityPattern = slicedPattern.PatternWithClockwisePerimeter();
-                  var invalidGroups = new EntityGroupResult();
-                  if (fixedEntityPattern.HasInvalidDerivedPerimeter(ref invalidGroups))
+                  var fixedEntityPattern = SlicerUtilities.PatternWithClockwisePerimeter(slicedPattern);
+                  if (fixedEntityPattern.HasInvalidDerivedPerimeter(out var invalidGroups))
                     fixedEntityPattern = fixedEntityPattern.With(perimeterType: PerimeterType.Box);
                   perPatternEntities.Add(fixedEntityPattern);
                 }
@@ -876,11 +875,11 @@ namespace Plugin.Slicer.Model
 
     public List<Slice> Slices => _slices;
 
-    public IEnumerable<Tool> AvailableSeamTools => _toolCollection.Where(tool => tool.ProcessType == ProcessType.Nothing || 
+    public IEnumerable<Tool> AvailableSeamTools => _toolCollection.Where(tool => tool.ProcessType == ProcessType.Reference || 
                                                                                  tool.ProcessType == ProcessType.Cut
-                                                                                 || tool.ProcessType == ProcessType.Nibble);
-    public IEnumerable<Tool> AvailableLabelTools => _toolCollection.Where(tool => tool.ProcessType == ProcessType.Nothing || 
-                                                                                  tool.ProcessType == ProcessType.Nibble);
+                                                                                 || tool.ProcessType == ProcessType.Mark);
+    public IEnumerable<Tool> AvailableLabelTools => _toolCollection.Where(tool => tool.ProcessType == ProcessType.Reference || 
+                                                                                  tool.ProcessType == ProcessType.Mark);
     /// <summary>
     /// This is null when no layer is named "Reference".
     /// </summary>

@@ -11,8 +11,6 @@ using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Slicer;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Pattern.Converters;
-using Quaneren.Presentation.Pattern.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using Plugin.Slicer.Settings;
 using slicing = Quaneren.Core.Slicer;
@@ -65,7 +63,7 @@ namespace Plugin.Slicer.Model
 			        var start = sliceDirection == AlignmentDirection.Vertical ? intersectionsSorted[i] : intersectionsSorted[i + 1];
 			        var end = sliceDirection == AlignmentDirection.Vertical ? intersectionsSorted[i + 1] : intersectionsSorted[i];
 
-			        var sliceLine = new LineEntity(sliceLineLayer, new List<Layer>().AsReadOnly(), start, end, new Seam(seamLayer, seamWidth, SeamStyle.End), new DynamicEntityCollection().AsReadOnly());
+			        var sliceLine = new LineEntity(sliceLineLayer, new List<Layer>().AsReadOnly(), start, end, new Seam(seamLayer, seamWidth, SeamStyle.Square), new DynamicEntityCollection().AsReadOnly());
 
 			        yield return sliceLine;
 			    }
@@ -271,20 +269,20 @@ namespace Plugin.Slicer.Model
 			        if (!brokenEntities.Contains(entity) || !entity.HasSeam)
 			            continue;
 
-			        if (entity.Seam.StartStyle == SeamStyle.End && entity.Seam.EndStyle == SeamStyle.End)
+			        if (entity.Seam.StartStyle == SeamStyle.Square && entity.Seam.EndStyle == SeamStyle.Square)
 			            continue;
 
 			        var changed = false;
 
-			        if (entity.Seam.StartStyle != SeamStyle.End && EntityStartConnectsToEntities(entity, allSlices))
+			        if (entity.Seam.StartStyle != SeamStyle.Square && EntityStartConnectsToEntities(entity, allSlices))
 			        {
-			            entity = entity.With(seam: entity.Seam.WithStartStyle(SeamStyle.End));
+			            entity = entity.With(seam: entity.Seam.WithStartStyle(SeamStyle.Square));
 			            changed = true;
 			        }
 
-			        if (entity.Seam.EndStyle != SeamStyle.End && EntityEndConnectsToEntities(entity, allSlices))
+			        if (entity.Seam.EndStyle != SeamStyle.Square && EntityEndConnectsToEntities(entity, allSlices))
 			        {
-			            entity = entity.With(seam: entity.Seam.WithEndStyle(SeamStyle.End));
+			            entity = entity.With(seam: entity.Seam.WithEndStyle(SeamStyle.Square));
 					    changed = true;
 			        }
 
@@ -324,7 +322,7 @@ namespace Plugin.Slicer.Model
 		        return;
 
 		    var type = thisToolReference.ProcessType;
-			var groups = pattern.GetGroupedEntities(DirectionConstraint.Disallow, CycleGroups.Unlimited);
+			var groups = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All);
 			var perimeter = groups.Perimeter;
 			foreach (var entity in perimeter)
 			{
@@ -359,15 +357,12 @@ namespace Plugin.Slicer.Model
 		/// </summary>
 		public static Pattern PatternWithClockwisePerimeter(Pattern pattern)
 		{
-			if (pattern.PerimeterType == PerimeterType.Clockwise)
-				return pattern;
-
-			var groups = pattern.GetGroupedEntities(DirectionConstraint.Disallow, CycleGroups.Unlimited);
+			var groups = pattern.GetGroupedEntities(DirectionConstraint.None, CycleGroups.All);
 			if (!groups.PerimeterIsClosed)
 				return pattern;
 
 			var perimeter = new EntityCollection(groups.Perimeter);
-			var perimeterGroups = perimeter.GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.Allow, CycleGroups.Unlimited);
+			var perimeterGroups = perimeter.GetGroupedEntities(pattern.PerimeterOptions, DirectionConstraint.Clockwise, CycleGroups.All);
 			var cw = perimeterGroups.Perimeter;
 			var perimeterIndex = cw.IndexOf((ContinuousEntity)perimeter[0]);
 			// Rotates the directed cycle to start at the entity matching perimeter[0], so that

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Quaneren.Core;
-using Quaneren.Core.Extensions;
-using Quaneren.Core.Informational;
 using Quaneren.Core.Serialization;
 using Plugin.Slicer.Model;
 using System.Xml.Linq;

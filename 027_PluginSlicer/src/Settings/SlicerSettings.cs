@@ -29,117 +29,117 @@ namespace Plugin.Slicer.Settings
             nameof(_materialWidth), MaterialWidthDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.MaterialWidth,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.MaterialWidth,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly double MinimumSliceDefault = 10.0;
         public static readonly AtomicElement<double> MinimumSliceElement = new AtomicElement<double>(
             nameof(_minimumSlice), MinimumSliceDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.MinimumSlice,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.MinimumSlice,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly double DefaultSliceDefault = 60.0;
         public static readonly AtomicElement<double> DefaultSliceElement = new AtomicElement<double>(
             nameof(_defaultSlice), DefaultSliceDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.DefaultSlice,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.DefaultSlice,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly int SliceLineToolDefault = 0;
         public static readonly AtomicElement<int> SliceLineToolElement = new AtomicElement<int>(
             nameof(_sliceLineTool), SliceLineToolDefault,
             new AtomicVersion<int>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.SliceLineTool,
-                reader: AtomicReader.ReadAsInteger,
-                builder: AtomicBuilder.BuildAsIs<int>));
+                name: SlicerSettingsXml.Constants.V0001.SliceLineTool,
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly double MinimumLabelHeightDefault = 0.3;
         public static readonly AtomicElement<double> MinimumLabelHeightElement = new AtomicElement<double>(
             nameof(_minimumLabelHeight), MinimumLabelHeightDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.MinimumLabelHeight,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.MinimumLabelHeight,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly double LeftSeamDefault = 1.0;
         public static readonly AtomicElement<double> LeftSeamElement = new AtomicElement<double>(
             nameof(_leftSeam), LeftSeamDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LeftSeam,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.LeftSeam,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly double RightSeamDefault = 1.0;
         public static readonly AtomicElement<double> RightSeamElement = new AtomicElement<double>(
             nameof(_rightSeam), RightSeamDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.RightSeam,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.RightSeam,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly int LeftSeamToolDefault = 0;
         public static readonly AtomicElement<int> LeftSeamToolElement = new AtomicElement<int>(
             nameof(_leftSeamTool), LeftSeamToolDefault,
             new AtomicVersion<int>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LeftSeamTool,
-                reader: AtomicReader.ReadAsInteger,
-                builder: AtomicBuilder.BuildAsIs<int>));
+                name: SlicerSettingsXml.Constants.V0001.LeftSeamTool,
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly int RightSeamToolDefault = 0;
         public static readonly AtomicElement<int> RightSeamToolElement = new AtomicElement<int>(
             nameof(_rightSeamTool), RightSeamToolDefault,
             new AtomicVersion<int>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.RightSeamTool,
-                reader: AtomicReader.ReadAsInteger,
-                builder: AtomicBuilder.BuildAsIs<int>));
+                name: SlicerSettingsXml.Constants.V0001.RightSeamTool,
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly string LeftLabelDefault = "";
         public static readonly AtomicElement<string> LeftLabelElement = new AtomicElement<string>(
             nameof(_leftLabel), LeftLabelDefault,
             new AtomicVersion<string>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LeftLabel,
-                reader: AtomicReader.ReadAsString,
-                builder: AtomicBuilder.BuildAsIs<string>));
+                name: SlicerSettingsXml.Constants.V0001.LeftLabel,
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         public static readonly string RightLabelDefault = "";
         public static readonly AtomicElement<string> RightLabelElement = new AtomicElement<string>(
             nameof(_rightLabel), RightLabelDefault,
             new AtomicVersion<string>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.RightLabel,
-                reader: AtomicReader.ReadAsString,
-                builder: AtomicBuilder.BuildAsIs<string>));
+                name: SlicerSettingsXml.Constants.V0001.RightLabel,
+                valueConverter: AtomicReader.ReadAsString,
+                objectConverter: AtomicBuilder.BuildAsIs<string>));
 
         public static readonly int LeftLabelToolDefault = 0;
         public static readonly AtomicElement<int> LeftLabelToolElement = new AtomicElement<int>(
             nameof(_leftLabelTool), LeftLabelToolDefault,
             new AtomicVersion<int>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LeftLabelTool,
-                reader: AtomicReader.ReadAsInteger,
-                builder: AtomicBuilder.BuildAsIs<int>));
+                name: SlicerSettingsXml.Constants.V0001.LeftLabelTool,
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         public static readonly int RightLabelToolDefault = 0;
         public static readonly AtomicElement<int> RightLabelToolElement = new AtomicElement<int>(
             nameof(_rightLabelTool), RightLabelToolDefault,
             new AtomicVersion<int>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.RightLabelTool,
-                reader: AtomicReader.ReadAsInteger,
-                builder: AtomicBuilder.BuildAsIs<int>));
+                name: SlicerSettingsXml.Constants.V0001.RightLabelTool,
+                valueConverter: AtomicReader.ReadAsInteger,
+                objectConverter: AtomicBuilder.BuildAsIs<int>));
 
         /// <summary>
         /// No AtomicElement is declared for this flag, and its auto-property raises no
@@ -152,54 +152,54 @@ namespace Plugin.Slicer.Settings
             nameof(_addPatternNameToLeftLabel), AddPatternNameToLeftLabelDefault,
             new AtomicVersion<bool>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.AddPatternNameToLeftLabel,
-                reader: AtomicReader.ReadAsBoolean,
-                builder: AtomicBuilder.BuildAsIs<bool>));
+                name: SlicerSettingsXml.Constants.V0001.AddPatternNameToLeftLabel,
+                valueConverter: AtomicReader.ReadAsBoolean,
+                objectConverter: AtomicBuilder.BuildAsIs<bool>));
 
         public static readonly bool AddPatternNameToRightLabelDefault = false;
         public static readonly AtomicElement<bool> AddPatternNameToRightLabelElement = new AtomicElement<bool>(
             nameof(_addPatternNameToRightLabel), AddPatternNameToRightLabelDefault,
             new AtomicVersion<bool>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.AddPatternNameToRightLabel,
-                reader: AtomicReader.ReadAsBoolean,
-                builder: AtomicBuilder.BuildAsIs<bool>));
+                name: SlicerSettingsXml.Constants.V0001.AddPatternNameToRightLabel,
+                valueConverter: AtomicReader.ReadAsBoolean,
+                objectConverter: AtomicBuilder.BuildAsIs<bool>));
 
         public static readonly LabelPlacement LeftLabelPlacementDefault = LabelPlacement.TopPlacement;
         public static readonly AtomicElement<LabelPlacement> LeftLabelPlacementElement = new AtomicElement<LabelPlacement>(
             nameof(_leftLabelPlacement), LeftLabelPlacementDefault,
             new AtomicVersion<LabelPlacement>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LeftLabelPlacement,
-                reader: AtomicReader.ReadAsEnum<LabelPlacement>,
-                builder: AtomicBuilder.BuildAsIs<LabelPlacement>));
+                name: SlicerSettingsXml.Constants.V0001.LeftLabelPlacement,
+                valueConverter: AtomicReader.ReadAsEnum<LabelPlacement>,
+                objectConverter: AtomicBuilder.BuildAsIs<LabelPlacement>));
 
         public static readonly LabelPlacement RightLabelPlacementDefault = LabelPlacement.TopPlacement;
         public static readonly AtomicElement<LabelPlacement> RightLabelPlacementElement = new AtomicElement<LabelPlacement>(
             nameof(_rightLabelPlacement), RightLabelPlacementDefault,
             new AtomicVersion<LabelPlacement>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.RightLabelPlacement,
-                reader: AtomicReader.ReadAsEnum<LabelPlacement>,
-                builder: AtomicBuilder.BuildAsIs<LabelPlacement>));
+                name: SlicerSettingsXml.Constants.V0001.RightLabelPlacement,
+                valueConverter: AtomicReader.ReadAsEnum<LabelPlacement>,
+                objectConverter: AtomicBuilder.BuildAsIs<LabelPlacement>));
 
         public static readonly double PatternNameSizeDefault = 2.0;
         public static readonly AtomicElement<double> PatternNameSizeElement = new AtomicElement<double>(
             nameof(_patternNameSize), PatternNameSizeDefault,
             new AtomicVersion<double>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.PatternNameSize,
-                reader: AtomicReader.ReadAsDouble,
-                builder: AtomicBuilder.BuildAsIs<double>));
+                name: SlicerSettingsXml.Constants.V0001.PatternNameSize,
+                valueConverter: AtomicReader.ReadAsDouble,
+                objectConverter: AtomicBuilder.BuildAsIs<double>));
 
         public static readonly bool PatternNamesEnabledDefault = false;
         public static readonly AtomicElement<bool> PatternNamesEnabledElement = new AtomicElement<bool>(
             nameof(_patternNamesEnabled), PatternNamesEnabledDefault,
             new AtomicVersion<bool>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.PatternNamesEnabled,
-                reader: AtomicReader.ReadAsBoolean,
-                builder: AtomicBuilder.BuildAsIs<bool>));
+                name: SlicerSettingsXml.Constants.V0001.PatternNamesEnabled,
+                valueConverter: AtomicReader.ReadAsBoolean,
+                objectConverter: AtomicBuilder.BuildAsIs<bool>));
 
         /// <summary>
         /// Enum settings are read with ReadAsEnum, so renaming or removing an enum member affects
@@ -210,18 +210,18 @@ namespace Plugin.Slicer.Settings
             nameof(_lastSliceMethod), LastSliceMethodDefault,
             new AtomicVersion<SliceMethod>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.LastSliceMethod,
-                reader: AtomicReader.ReadAsEnum<SliceMethod>,
-                builder: AtomicBuilder.BuildAsIs<SliceMethod>));
+                name: SlicerSettingsXml.Constants.V0001.LastSliceMethod,
+                valueConverter: AtomicReader.ReadAsEnum<SliceMethod>,
+                objectConverter: AtomicBuilder.BuildAsIs<SliceMethod>));
 
-        public static readonly AlignmentDirection SliceDirectionDefault = AlignmentDirection.Left;
+        public static readonly AlignmentDirection SliceDirectionDefault = AlignmentDirection.Vertical;
         public static readonly AtomicElement<AlignmentDirection> SliceDirectionElement = new AtomicElement<AlignmentDirection>(
             nameof(_sliceDirection), SliceDirectionDefault,
             new AtomicVersion<AlignmentDirection>(
                 version: 1,
-                elementName: SlicerSettingsXml.Constants.V0001.SliceDirection,
-                reader: AtomicReader.ReadAsEnum<AlignmentDirection>,
-                builder: AtomicBuilder.BuildAsIs<AlignmentDirection>));
+                name: SlicerSettingsXml.Constants.V0001.SliceDirection,
+                valueConverter: AtomicReader.ReadAsEnum<AlignmentDirection>,
+                objectConverter: AtomicBuilder.BuildAsIs<AlignmentDirection>));
 
         private IPresentationSettingsSource _settingsSource;
         /// <summary>
@@ -248,7 +248,7 @@ namespace Plugin.Slicer.Settings
         {
             // Only Top is handled specially; every other AlignmentDirection value takes the else
             // branch.
-            if (_sliceDirection == AlignmentDirection.Top)
+            if (_sliceDirection == AlignmentDirection.Horizontal)
             {
                 if (LeftLabelPlacement == LabelPlacement.BottomPlacement)
                     LeftLabelPlacement = LabelPlacement.LeftPlacement;
@@ -291,9 +291,9 @@ namespace Plugin.Slicer.Settings
             // Seam tools allow three process types, including TemplateMarking. Label tools allow
             // only two.
             return SettingsSource.ToolCollection.Where(
-                t => t.ProcessType == ProcessType.DesignPattern ||
-                     t.ProcessType == ProcessType.TemplateMarking ||
-                     t.ProcessType == ProcessType.NotchDrill).ToList();
+                t => t.ProcessType == ProcessType.Reference ||
+                     t.ProcessType == ProcessType.Cut ||
+                     t.ProcessType == ProcessType.Mark).ToList();
         }
 
         /// <summary>
@@ -305,8 +305,8 @@ namespace Plugin.Slicer.Settings
         private IReadOnlyCollection<Tool> GetAvailableLabelTools()
         {
             return SettingsSource.ToolCollection.
-                Where(t => t.ProcessType == ProcessType.DesignPattern ||
-                           t.ProcessType == ProcessType.NotchDrill).ToList();
+                Where(t => t.ProcessType == ProcessType.Reference ||
+                           t.ProcessType == ProcessType.Mark).ToList();
         }
 
         public IReadOnlyCollection<Tool> AvailableLabelTools => _availableLabelTools ?? (_availableLabelTools = GetAvailableLabelTools());
@@ -556,12 +556,12 @@ namespace Plugin.Slicer.Settings
             System.Enum.GetValues(typeof(AlignmentDirection)).Cast<AlignmentDirection>();
         // Properies to keep the labels in sync with the slice direction.
         public string LeftLabelHeading =>
-            SliceDirection == AlignmentDirection.Left ? Properties.Resources.LeftLabel : Properties.Resources.BottomLabel;
+            SliceDirection == AlignmentDirection.Vertical ? Properties.Resources.LeftLabel : Properties.Resources.BottomLabel;
         /// <summary>
         /// Any direction other than Left uses the Bottom and Top wording.
         /// </summary>
         public string RightLabelHeading =>
-            SliceDirection == AlignmentDirection.Left ? Properties.Resources.RightLabel : Properties.Resources.TopLabel;
+            SliceDirection == AlignmentDirection.Vertical ? Properties.Resources.RightLabel : Properties.Resources.TopLabel;
 
         private string[] _verticalPlacementTitles;
         private string[] _horizontalPlacementTitles;
@@ -570,7 +570,7 @@ namespace Plugin.Slicer.Settings
         /// For non-Left directions the order is Right, Center, Left; for Left it is Top, Center,
         /// Bottom. Item order in the dropdown follows these arrays.
         /// </summary>
-        public IEnumerable<string> LabelPlacementItemsText => SliceDirection != AlignmentDirection.Left ? _horizontalPlacementTitles ?? (_horizontalPlacementTitles =
+        public IEnumerable<string> LabelPlacementItemsText => SliceDirection != AlignmentDirection.Vertical ? _horizontalPlacementTitles ?? (_horizontalPlacementTitles =
             new[]{Properties.Resources.PlacementRight ,Properties.Resources.PlacementCenter,Properties.Resources.PlacementLeft})
             : _verticalPlacementTitles ?? (_verticalPlacementTitles = new[]
            {Properties.Resources.PlacementTop, Properties.Resources.PlacementCenter, Properties.Resources.PlacementBottom});
@@ -578,8 +578,8 @@ namespace Plugin.Slicer.Settings
         /// Seam captions follow the same rule as the label headings: Left and Right wording only
         /// for direction Left, Bottom and Top otherwise.
         /// </summary>
-        public string LeftSeamLabel => SliceDirection == AlignmentDirection.Left ? Properties.Resources.LeftSeam : Properties.Resources.BottomSeam;
-        public string RightSeamLabel => SliceDirection == AlignmentDirection.Left ? Properties.Resources.RightSeam : Properties.Resources.TopSeam;
+        public string LeftSeamLabel => SliceDirection == AlignmentDirection.Vertical ? Properties.Resources.LeftSeam : Properties.Resources.BottomSeam;
+        public string RightSeamLabel => SliceDirection == AlignmentDirection.Vertical ? Properties.Resources.RightSeam : Properties.Resources.TopSeam;
 
         public void CopyFrom<T>(T dataSource)
         {

@@ -1,4 +1,3 @@
-using Quaneren.Presentation.Core.Models.DrawingModels.Annotations;
 using System.Windows;
 // ReSharper disable UnusedMember.Global
 
