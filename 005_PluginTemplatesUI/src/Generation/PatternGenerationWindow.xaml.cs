@@ -1,6 +1,5 @@
 using System.Windows;
 using Quaneren.Presentation.Core.Controls;
-using Quaneren.Presentation.Core.DragDrop;
 
 namespace Plugin.Templates.UI.Generation {
     /// <summary>

@@ -4,7 +4,6 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Rendering;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Themes;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Quaneren.Core;

@@ -4,7 +4,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.Properties;
-using Plugin.Templates.UI.Utilities;
 using System;
 using System.Windows;
 using Templates.Engine.Controls;

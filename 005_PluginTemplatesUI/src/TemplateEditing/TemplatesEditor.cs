@@ -49,7 +49,6 @@ using global::Templates.Engine.Settings;
 using global::Templates.Engine.Utilities;
 using global::Templates.Engine.Variables;
 using GalaSoft.MvvmLight;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Presentation;
 using Plugin.Templates.UI.Presentation.Actions;
 using Plugin.Templates.UI.Presentation.Actions.Reports;

@@ -10,7 +10,6 @@ namespace Plugin.Templates.UI.Presentation.Actions
 	using TemplateEditing;
 	using Presentation.Parameters;
 	using States;
-	using ControlChangeType = TemplateEditing.ControlChangeType;
 
 	/// <summary>
 	/// Commits the dragged control, transforming it into a bound control.

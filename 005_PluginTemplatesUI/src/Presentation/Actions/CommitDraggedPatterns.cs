@@ -6,7 +6,6 @@ using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Presentation.Actions.Reports;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.TemplateEditing;

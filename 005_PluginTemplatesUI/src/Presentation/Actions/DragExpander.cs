@@ -10,7 +10,6 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Presentation.Actions.Reports;
 using Plugin.Templates.UI.Presentation.Editor;
 using Plugin.Templates.UI.Presentation.States;

@@ -10,7 +10,6 @@ using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Presentation.Actions.Reports;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.Presentation.Visuals;

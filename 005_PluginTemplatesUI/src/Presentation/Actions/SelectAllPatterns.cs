@@ -2,7 +2,6 @@ using System.Linq;
 using Quaneren.Presentation.Core.Editors.Actions;
 using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.Inputs;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Presentation.Actions.Reports;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.TemplateEditing;

@@ -3,7 +3,7 @@ namespace Plugin.Templates.UI.Presentation.Parameters
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
 	using Quaneren.Presentation.Core.Rendering;
-	using Globalization;
+	using System.Globalization;
 	using global::Templates.Engine;
 	using global::Templates.Engine.Controls;
 	using global::Templates.Engine.Variables;

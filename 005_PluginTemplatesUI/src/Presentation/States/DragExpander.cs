@@ -3,7 +3,7 @@ namespace Plugin.Templates.UI.Presentation.States
 	using System;
 	using Quaneren.Presentation.Core.Editors;
 	using Quaneren.Presentation.Core.Rendering.Elements;
-	using Globalization;
+	using System.Globalization;
 	using SharpDX;
 	using global::Templates.Engine.Controls.Expanders;
 

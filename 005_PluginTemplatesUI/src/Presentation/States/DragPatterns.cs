@@ -5,7 +5,7 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Editors;
 	using Quaneren.Presentation.Core.Rendering.Extensions;
 	using Quaneren.Presentation.Core.Rendering.Elements;
-	using Globalization;
+	using System.Globalization;
 	using SharpDX;
 
 	/// <summary>

@@ -6,7 +6,7 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Editors;
 	using Quaneren.Presentation.Core.Rendering.Extensions;
 	using Quaneren.Presentation.Core.Rendering.Elements;
-	using Globalization;
+	using System.Globalization;
 	using SharpDX;
 	using global::Templates.Engine.Controls;
 

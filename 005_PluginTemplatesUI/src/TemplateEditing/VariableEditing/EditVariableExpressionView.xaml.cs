@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Plugin.Templates.UI.Extensions;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.Settings;
 using Templates.Engine;

@@ -20,13 +20,11 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.Presentation.Actions;
-using Plugin.Templates.UI.Presentation.Documents.Pages;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
 using Point = System.Windows.Point;
-using Rectangle = Quaneren.Core.Geometry.Rectangle;
 using Rect = System.Windows.Rect;
 
 namespace Plugin.Templates.UI.Tools.Groups

@@ -17,7 +17,6 @@ using Plugin.Templates.UI.Presentation.Editor;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Tools.Actions;
 using Templates.Engine;
 using Templates.Engine.Utilities;
 using Point = Quaneren.Core.Geometry.Point2d;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Input;
 using System.Windows.Media;
 using Quaneren.Core;
-using Quaneren.Core.GraphicsEngine.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;

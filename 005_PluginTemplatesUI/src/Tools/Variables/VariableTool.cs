@@ -14,7 +14,6 @@ using System.Windows.Input;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.Properties;
-using Quaneren.Core.Services.Accessors;
 using Plugin.Templates.UI.Composition;
 using ValueType = Templates.Engine.Variables.ValueType;
 

@@ -3,11 +3,9 @@ using Quaneren.Core.Geometry;
 using Quaneren.Core.Patterns;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Plugin.Templates.UI.Presentation.Dependencies;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Tools.Creation.UndoRedo;
 using Plugin.Templates.UI.Tools.Properties;
 using Plugin.Templates.UI.Tools.Properties.Adjusters;
 using Templates.Engine;
@@ -16,7 +14,6 @@ using Templates.Engine.Controls.Adjusters;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Quaneren.Presentation.Core.Input.Tools.Interaction;
 using Quaneren.Presentation.Core.ExtensionMethods;
 
 namespace Plugin.Templates.UI.Tools.Creation.Adjusters

@@ -1,11 +1,9 @@
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Input.Tools.Interaction;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Tools.Creation.UndoRedo;
 using Plugin.Templates.UI.Tools.Properties;
 using Plugin.Templates.UI.Tools.Properties.Constraints.Directional;
 using Templates.Engine.Controls;

@@ -3,7 +3,6 @@ using Quaneren.Core;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors.Visuals;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Plugin.Templates.UI.Presentation.Visuals;

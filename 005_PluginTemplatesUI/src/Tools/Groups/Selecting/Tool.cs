@@ -9,7 +9,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.Templates.UI.Properties;
-using Plugin.Templates.UI.Presentation.Documents.Pages;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;

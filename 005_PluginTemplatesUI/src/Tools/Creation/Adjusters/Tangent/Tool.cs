@@ -13,7 +13,6 @@ using Templates.Engine.Controls.Adjusters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Presentation.Core.Input.Tools.Interaction;
 
 namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tangent
 {

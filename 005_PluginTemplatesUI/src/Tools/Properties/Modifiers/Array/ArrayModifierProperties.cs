@@ -11,14 +11,6 @@ using Plugin.Templates.UI.TemplateEditing;
 using Plugin.Templates.UI.Tools.Variables;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Modifiers;
-using Templates.Engine.Edit;
-using Ellipse = Templates.Engine.Controls.Ellipse;
-using Group = Templates.Engine.Controls.Group;
-using Line = Templates.Engine.Controls.Line;
-using Message = Templates.Engine.Controls.Message;
-using Polygon = Templates.Engine.Controls.Polygon;
-using Rectangle = Templates.Engine.Controls.Rectangle;
-using Text = Templates.Engine.Controls.Text;
 
 namespace Plugin.Templates.UI.Tools.Properties.Modifiers.Array
 {

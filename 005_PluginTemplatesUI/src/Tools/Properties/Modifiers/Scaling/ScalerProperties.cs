@@ -9,17 +9,8 @@ using Quaneren.Presentation.Core.Converters;
 using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.Templates.UI.TemplateEditing;
 using Plugin.Templates.UI.Tools.Variables;
-using Plugin.Templates.UI.Tools.Variables.Patterns;
 using Templates.Engine.Controls;
-using Templates.Engine.Edit;
 using Templates.Engine.Variables;
-using Ellipse = Templates.Engine.Controls.Ellipse;
-using Group = Templates.Engine.Controls.Group;
-using Line = Templates.Engine.Controls.Line;
-using Message = Templates.Engine.Controls.Message;
-using Polygon = Templates.Engine.Controls.Polygon;
-using Rectangle = Templates.Engine.Controls.Rectangle;
-using Text = Templates.Engine.Controls.Text;
 using Variable = Templates.Engine.Variables.Variable;
 
 namespace Plugin.Templates.UI.Tools.Properties.Modifiers.Scaling
