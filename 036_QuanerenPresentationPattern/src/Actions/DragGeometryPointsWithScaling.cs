@@ -37,17 +37,17 @@ namespace Quaneren.Presentation.Pattern.Actions
             {
                 // Setup profiles start the drag with Alt, or with Alt and Shift from the same side
                 // of the keyboard.
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllPressed);
-                yield return new ModifierMouseProfile(SetupId, MouseEvent.LeftButtonState, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllPressed);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(SetupId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 
                 // Double-click profiles use Id and feed Execute while the state is already set up
                 // or bypassed.
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.Pressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.AllPressed);
-                yield return new ModifierMouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.AllPressed);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.LeftAlt, Key.RightAlt }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.LeftAlt, Key.LeftShift }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2, new[] { Key.RightAlt, Key.RightShift }, ModifierKeyState.Two);
 
-                yield return new MouseProfile(Id, MouseEvent.LeftButtonDoubleClick, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, 2);
             }
         }
 
@@ -63,8 +63,8 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Setup needs a geometry point, Alt alone or Alt with Shift, and at least 4 tracked
             // input events, so a plain click does not start a resize.
-            return geometryPoint != null && (CurrentModifierFlags == ModifierFlags.AltPressed
-                    || (CurrentModifierFlags.HasFlag(ModifierFlags.AltPressed) && CurrentModifierFlags.HasFlag(ModifierFlags.ShiftPressed)))
+            return geometryPoint != null && (CurrentModifierFlags == ModifierFlags.Alt
+                    || (CurrentModifierFlags.HasFlag(ModifierFlags.Alt) && CurrentModifierFlags.HasFlag(ModifierFlags.Shift)))
                     && InputEventManager.TrackedLength >= 4;
         }
 
@@ -106,9 +106,9 @@ namespace Quaneren.Presentation.Pattern.Actions
 
             // Points, labels and entity info are hidden during the drag and the entities are drawn
             // as bitmaps with manipulatable flags for live preview.
-            ChangeVisibilityOfEntityParts(entities, EntityParts.Points | EntityParts.Labels | EntityParts.EntityInformation, false);
+            ChangeVisibilityOfEntityParts(entities, EntityParts.DynamicEntity, false);
 
-            Canvas.AddFlaggedRenderDescriptions(entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.Manipulatable | RenderDescriptionFlags.Adjustable);
+            Canvas.AddFlaggedRenderDescriptions(entities.SelectMany(e => EntityVisuals[e].GetRenderDescriptionsWithAdditional()), RenderDescriptionFlags.NormalRenderInBitmapRendering);
             Canvas.BeginBitmapRendering();
 
             CurrentState = new States.DragGeometryPointsWithScaling(connectedGeometryPoints, CancelOperation);
@@ -116,7 +116,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             InteractiveObjectClicked = null;
 
             // With Shift held, dragging is further limited to an axis.
-            if (CurrentModifierFlags.HasFlag(ModifierFlags.ShiftPressed))
+            if (CurrentModifierFlags.HasFlag(ModifierFlags.Shift))
             {
                 Run<BeginDraggingGeometryPointsAlongAxisWithScaling>();
             }
