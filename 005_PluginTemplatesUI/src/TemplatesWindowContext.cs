@@ -50,6 +50,7 @@ using Quaneren.Presentation.Core.DockingInterface;
 using Quaneren.Presentation.Core.RibbonInterface;
 using Templates.Engine.Groups;
 using Templates.Engine.Variables.Expressions;
+using Quaneren.Presentation.Core.PatternEditing;
 
 namespace Plugin.Templates.UI
 {

@@ -49,10 +49,10 @@ namespace Plugin.Templates.UI.TemplateEditing
 
             switch (type)
             {
-                case ControlPositionerType.HorizontalOffset:
+                case ControlPositionerType.Horizontal:
                     return (currentMousePoint.X - mouseStartPoint.X) / zoom + oldOffset;
 
-                case ControlPositionerType.VerticalOffset:
+                case ControlPositionerType.Vertical:
                     // Screen Y grows downward, so the subtraction is reversed to make an upward
                     // drag positive.
                     return (mouseStartPoint.Y - currentMousePoint.Y) / zoom + oldOffset;
@@ -66,7 +66,7 @@ namespace Plugin.Templates.UI.TemplateEditing
                     return distanceFromCenter;
                 }
 
-                case ControlPositionerType.Corner:
+                case ControlPositionerType.Distance:
                 {
                     // A vertical control line moves horizontally, so it reuses the
                     // horizontal-offset formula.
@@ -135,9 +135,9 @@ namespace Plugin.Templates.UI.TemplateEditing
         {
             if (control is Templates.Engine.Controls.Constraints.DirectionalConstraint)
             {
-                return (control.ControlType != ControlPositionerType.HorizontalOffset)
-                           ? ControlPositionerType.HorizontalOffset
-                           : ControlPositionerType.VerticalOffset;
+                return (control.ControlType != ControlPositionerType.Horizontal)
+                           ? ControlPositionerType.Horizontal
+                           : ControlPositionerType.Vertical;
             }
 
             return control.ControlType;

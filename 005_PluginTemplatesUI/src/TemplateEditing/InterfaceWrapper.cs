@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Overlays;

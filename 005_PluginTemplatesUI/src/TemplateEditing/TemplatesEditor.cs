@@ -554,7 +554,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				}
 			});
 
-			if (control.ControlType == ControlPositionerType.MeasuredLength)
+			if (control.ControlType == ControlPositionerType.Measure)
 				AddMeasuredLengthControl(SelectedPattern, newPattern, control, report);
 			else
 				ReplacePattern(SelectedPattern, newPattern, report);
@@ -570,7 +570,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				newPattern.RemoveControl(control);
 
 				Variable variable;
-				if (control.ControlType == ControlPositionerType.MeasuredLength &&
+				if (control.ControlType == ControlPositionerType.Measure &&
 				    TemplateDefinition.Template.GlobalVariables.TryGetVariableByName(control.VariableName, out variable))
 					variables.Add(variable);
 			}
@@ -601,7 +601,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				// below treat this as a measured-length removal.
 				var adjuster =
 					newPattern.Controls.Adjusters.FirstOrDefault(
-						a => a.ControlType == ControlPositionerType.MeasuredLength && a.ElementId == enhancer.ConnectingPointId);
+						a => a.ControlType == ControlPositionerType.Measure && a.ElementId == enhancer.ConnectingPointId);
 				if (adjuster != null)
 				{
 					control = adjuster;
@@ -616,7 +616,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 
 			var report = new RemoveControlReport(control);
 
-			if (control.ControlType != ControlPositionerType.MeasuredLength)
+			if (control.ControlType != ControlPositionerType.Measure)
 			{
 				ReplacePattern(SelectedPattern, newPattern, report);
 				return;
@@ -684,7 +684,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 					() => { SelectControl(Patterns[newPattern].ControlVisuals.FromControl(newControl)); });
 			}
 
-			if (newControl.ControlType == ControlPositionerType.MeasuredLength)
+			if (newControl.ControlType == ControlPositionerType.Measure)
 			{
 				Variable variable;
 				TemplateDefinition.Template.GlobalVariables.TryGetVariableByName(oldControl.VariableName, out variable);
@@ -712,7 +712,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				TemplateDefinition.Template.GlobalVariables.ReplaceName(oldHelper.Variables[i], newHelper.Variables[i].Name);
 			}
 
-			ReplacePatterns(oldHelper.OldPatterns, newHelper.NewPatterns, GeometryResourceGeneration.NotRecycled);
+			ReplacePatterns(oldHelper.OldPatterns, newHelper.NewPatterns, GeometryResourceGeneration.New);
 			OnVariableCollectionChanged(VariableCollectionChangeType.Complex);
 			OnControlCollectionChanged();
 		}
@@ -724,7 +724,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				TemplateDefinition.Template.GlobalVariables.Add(var);
 			}
 
-			ReplacePatterns(helper.OldPatterns, helper.NewPatterns, GeometryResourceGeneration.NotRecycled);
+			ReplacePatterns(helper.OldPatterns, helper.NewPatterns, GeometryResourceGeneration.New);
 			OnVariableCollectionChanged(VariableCollectionChangeType.Complex);
 			OnControlCollectionChanged();
 		}
@@ -737,7 +737,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			}
 
 			// Maps new patterns back to old, the reverse of AddMeasuredLengthControlAction.
-			ReplacePatterns(helper.NewPatterns, helper.OldPatterns, GeometryResourceGeneration.NotRecycled);
+			ReplacePatterns(helper.NewPatterns, helper.OldPatterns, GeometryResourceGeneration.New);
 			OnVariableCollectionChanged(VariableCollectionChangeType.Complex);
 			OnControlCollectionChanged();
 		}
@@ -1138,7 +1138,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				if (selectionExists && !pair.Value.IsSelected)
 				{
 					var measuredLenAdjusters = pair.Key.Controls.Adjusters
-						.Where(a => a.ControlType == ControlPositionerType.MeasuredLength).ToList();
+						.Where(a => a.ControlType == ControlPositionerType.Measure).ToList();
 					if (measuredLenAdjusters.Any())
 					{
 						if (!pair.Value.VariablesApplied)
@@ -1160,7 +1160,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 					else
 					{
 						var measuredLenAdjusters = pair.Key.Controls.Adjusters
-							.Where(a => a.ControlType == ControlPositionerType.MeasuredLength).ToList();
+							.Where(a => a.ControlType == ControlPositionerType.Measure).ToList();
 						if (measuredLenAdjusters.Any())
 						{
 							AddInitialMeasuredLengths(measuredLenAdjusters, pair.Key, MeasuredLengths);
@@ -1313,7 +1313,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 		private void ToggleSelection(ReadOnlyCollection<TemplatePattern> patterns)
 		{
 			foreach (var pattern in patterns)
-				Patterns[pattern].ToggleSelectionState(SelectionStateRenderOption.NoRender);
+				Patterns[pattern].ToggleSelectionState(SelectionStateRenderOption.DoNotRender);
 
 			// The control selection is cleared when no single pattern is selected or when the
 			// selected control belongs to another pattern.
@@ -1329,10 +1329,10 @@ namespace Plugin.Templates.UI.TemplateEditing
 			ReadOnlyCollection<TemplatePattern> selectPatterns)
 		{
 			foreach (var pattern in deselectPatterns)
-				Patterns[pattern].SetSelectionState(false, SelectionStateRenderOption.NoRender);
+				Patterns[pattern].SetSelectionState(false, SelectionStateRenderOption.DoNotRender);
 
 			foreach (var pattern in selectPatterns)
-				Patterns[pattern].SetSelectionState(true, SelectionStateRenderOption.NoRender);
+				Patterns[pattern].SetSelectionState(true, SelectionStateRenderOption.DoNotRender);
 
 			// Any explicit selection change clears the control selection.
 			SelectControl(null, true);
@@ -1422,7 +1422,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 		public void SelectGroup(GroupVisual group)
 		{
 			StopSelectingGroup();
-			group.SetVisualState(VisualAvailabilityState.Selected, SelectionStateRenderOption.Render);
+			group.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.Render);
 			PanelTool = new GroupProperties(this, group);
 		}
 
@@ -1522,7 +1522,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			if (SelectedControl != null)
 			{
 				changed = true;
-				SelectedControl.SetVisualState(VisualAvailabilityState.Inactive, SelectionStateRenderOption.NoRender);
+				SelectedControl.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
 			}
 
 			SelectedControl = control;
@@ -1530,7 +1530,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			if (SelectedControl != null)
 			{
 				changed = true;
-				SelectedControl.SetVisualState(VisualAvailabilityState.Selected, SelectionStateRenderOption.NoRender);
+				SelectedControl.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.DoNotRender);
 			}
 
 			OnSelectedControlChanged(control);
@@ -1763,7 +1763,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			{
 				var helper = new TemplatePatternVisualHelper(scaleFactor, _settings.ShowSeams, false, false,
 					!templateDefinition.Template.IsPatternHidden(pattern));
-				yield return Task.Factory.StartNew(() => BuildVisual(this, templateDefinition, GeometryResourceGeneration.NotRecycled, pattern, null, helper, false), _factoryCts.Token);
+				yield return Task.Factory.StartNew(() => BuildVisual(this, templateDefinition, GeometryResourceGeneration.New, pattern, null, helper, false), _factoryCts.Token);
 			}
 		}
 
@@ -1774,7 +1774,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			// Original-entity overlays carry over only when preserving them.
 			var originalVisuals = (preserveOriginalEntities && oldVisual != null) ? oldVisual.OriginalEntityVisuals : null;
 
-			if (resourceGeneration != GeometryResourceGeneration.Recycled || oldVisual == null)
+			if (resourceGeneration != GeometryResourceGeneration.Recycle || oldVisual == null)
 				return new TemplatePatternVisual(editor, editor, templateDefinition, pattern, originalVisuals, helper);
 
 			return new TemplatePatternVisual(editor, templateDefinition, pattern, oldVisual, originalVisuals, helper);
@@ -1951,14 +1951,14 @@ namespace Plugin.Templates.UI.TemplateEditing
 		{
 			TemplateDefinition.Template.ExposeInteriorPoints = helper.Expose;
 			ReplacePatterns(helper.PatternChanges.Keys.ToReadOnlyCollection(),
-				helper.PatternChanges.Values.ToReadOnlyCollection(), GeometryResourceGeneration.NotRecycled);
+				helper.PatternChanges.Values.ToReadOnlyCollection(), GeometryResourceGeneration.New);
 		}
 
 		private void UndoExposeInteriorPointsAction(ExposeInteriorPointsHelper helper)
 		{
 			TemplateDefinition.Template.ExposeInteriorPoints = !helper.Expose;
 			ReplacePatterns(helper.PatternChanges.Values.ToReadOnlyCollection(),
-				helper.PatternChanges.Keys.ToReadOnlyCollection(), GeometryResourceGeneration.NotRecycled);
+				helper.PatternChanges.Keys.ToReadOnlyCollection(), GeometryResourceGeneration.New);
 		}
 
 		#endregion
@@ -2004,7 +2004,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				}
 
 				// This deselection bypasses the undo manager and makes no undo entry.
-				visual.SetSelectionState(false, SelectionStateRenderOption.NoRender);
+				visual.SetSelectionState(false, SelectionStateRenderOption.DoNotRender);
 
 
 				if (!Patterns.Selected.Any())
@@ -2043,7 +2043,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			void AddControlVisuals(TemplatePatternVisual pattern)
 			{
 				ProblemVisuals.AddRange(pattern.ControlVisuals.GetAllVisuals()
-					.Select(i => new ProblemVisual(i, VisualAvailabilityState.Active)));
+					.Select(i => new ProblemVisual(i, VisualAvailabilityState.Disabled)));
 			}
 
 			var renderOnExit = false;
@@ -2074,7 +2074,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 						AddControlVisuals(pair.Value);
 
 						ProblemVisuals.Add(new ProblemVisual(pair.Value.TemplatePointVisuals[foundPoint],
-							VisualAvailabilityState.Selected));
+							VisualAvailabilityState.Active));
 
 						break;
 					}
@@ -2093,12 +2093,12 @@ namespace Plugin.Templates.UI.TemplateEditing
 						// Every other entity of the pattern is dimmed so the failing one stands
 						// out.
 						foreach (var kv in pair.Value.EntityVisuals.Where(e => e.Key != entity))
-							ProblemVisuals.Add(new ProblemVisual(kv.Value, VisualAvailabilityState.Active));
+							ProblemVisuals.Add(new ProblemVisual(kv.Value, VisualAvailabilityState.Disabled));
 
 						patterns.Add(pair.Key);
 						AddControlVisuals(pair.Value);
 						ProblemVisuals.Add(new ProblemVisual(pair.Value.EntityVisuals[entity],
-							VisualAvailabilityState.Selected));
+							VisualAvailabilityState.Active));
 						break;
 					}
 				}
@@ -2121,7 +2121,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 						foreach (var point in templatePoints)
 						{
 							var visual = pair.Value.TemplatePointVisuals.First(p => p.Key.Id == point.Id).Value;
-							ProblemVisuals.Add(new ProblemVisual(visual, VisualAvailabilityState.Selected));
+							ProblemVisuals.Add(new ProblemVisual(visual, VisualAvailabilityState.Active));
 						}
 
 						break;
@@ -2148,7 +2148,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 							start = true;
 
 							ProblemVisuals.Add(new ProblemVisual(pair.Value.TemplatePointVisuals[foundPoint],
-								VisualAvailabilityState.Selected));
+								VisualAvailabilityState.Active));
 
 							if (end) break;
 						}
@@ -2164,7 +2164,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 							end = true;
 
 							ProblemVisuals.Add(new ProblemVisual(pair.Value.TemplatePointVisuals[foundPoint],
-								VisualAvailabilityState.Selected));
+								VisualAvailabilityState.Active));
 
 							if (start) break;
 						}
@@ -2307,7 +2307,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			Dictionary<Guid, TemplatePattern> newPatterns, bool reverting)
 		{
 			var parameter = new ToggleEngineParameter(TemplateDefinition, Patterns, oldPatterns, newPatterns, Canvas,
-				reverting, GeometryResourceGeneration.NotRecycled);
+				reverting, GeometryResourceGeneration.New);
 
 			TemplateDefinition.Template.ReplacePatterns(parameter);
 			UndoRedoManager.PreventExecutionFrom(this);
@@ -2317,26 +2317,26 @@ namespace Plugin.Templates.UI.TemplateEditing
 		public void ReplacePatternsWithRecycling(ReadOnlyCollection<TemplatePattern> oldPatterns,
 			ReadOnlyCollection<TemplatePattern> newPatterns)
 		{
-			ReplacePatterns(oldPatterns, newPatterns, GeometryResourceGeneration.Recycled);
+			ReplacePatterns(oldPatterns, newPatterns, GeometryResourceGeneration.Recycle);
 		}
 
 		public void ReplacePatternsWithNoRecycling(ReadOnlyCollection<TemplatePattern> oldPatterns,
 			ReadOnlyCollection<TemplatePattern> newPatterns)
 		{
-			ReplacePatterns(oldPatterns, newPatterns, GeometryResourceGeneration.NotRecycled);
+			ReplacePatterns(oldPatterns, newPatterns, GeometryResourceGeneration.New);
 		}
 
 		public void ReplacePatterns(ReadOnlyCollection<TemplatePattern> oldPatterns,
 			ReadOnlyCollection<TemplatePattern> newPatterns,
 			OperationReport report,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.NotRecycled)
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
 		{
 			switch (resourceGeneration)
 			{
-				case GeometryResourceGeneration.NotRecycled:
+				case GeometryResourceGeneration.New:
 					UndoRedoManager.SingleAction(oldPatterns, newPatterns, ReplacePatternsWithNoRecycling, report);
 					break;
-				case GeometryResourceGeneration.Recycled:
+				case GeometryResourceGeneration.Recycle:
 					UndoRedoManager.SingleAction(oldPatterns, newPatterns, ReplacePatternsWithRecycling, report);
 					break;
 				default:
@@ -2344,7 +2344,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			}
 		}
 
-		public void ReplacePattern(TemplatePattern oldPattern, TemplatePattern newPattern, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.NotRecycled)
+		public void ReplacePattern(TemplatePattern oldPattern, TemplatePattern newPattern, OperationReport report, GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
 		{
 			var oldCollection = new[] { oldPattern }.ToReadOnlyCollection();
 			var newCollection = new[] { newPattern }.ToReadOnlyCollection();
@@ -2566,7 +2566,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				UndoRedoManager.PreventExecutionFrom(this);
 				var patterns = visuals.Keys.ToReadOnlyCollection();
 				Canvas.RequestChanges(new ReplacePatternsParameter(TemplateDefinition, visuals, patterns, patterns,
-					Canvas, GeometryResourceGeneration.NotRecycled));
+					Canvas, GeometryResourceGeneration.New));
 			}
 
 			OnVariableCollectionChanged(VariableCollectionChangeType.Both);
@@ -2596,7 +2596,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 
 			// Undo maps the edited clones back to the originals.
 			ReplacePatterns(helper.PatternChanges.Values.ToReadOnlyCollection(),
-				helper.PatternChanges.Keys.ToReadOnlyCollection(), GeometryResourceGeneration.NotRecycled);
+				helper.PatternChanges.Keys.ToReadOnlyCollection(), GeometryResourceGeneration.New);
 			OnVariableCollectionChanged(VariableCollectionChangeType.Both);
 		}
 
@@ -2615,7 +2615,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			}
 
 			ReplacePatterns(helper.PatternChanges.Keys.ToReadOnlyCollection(),
-				helper.PatternChanges.Values.ToReadOnlyCollection(), GeometryResourceGeneration.NotRecycled);
+				helper.PatternChanges.Values.ToReadOnlyCollection(), GeometryResourceGeneration.New);
 			OnVariableCollectionChanged(VariableCollectionChangeType.Both);
 		}
 

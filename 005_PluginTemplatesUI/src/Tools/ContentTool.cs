@@ -1,6 +1,7 @@
 using System;
 using Quaneren.Presentation.Core;
 using Quaneren.Core;
+using Quaneren.Presentation.Core.PatternEditing;
 
 namespace Plugin.Templates.UI.Tools
 {

@@ -112,7 +112,7 @@ namespace Plugin.Templates.UI.Tools
 
       // Enabling makes the handles Available; disabling leaves them in the Modify state rather
       // than hiding them.
-      SelectedPattern.ControlVisuals.ForEach(v => v.SetVisualState(enable ? VisualAvailabilityState.Available : VisualAvailabilityState.Modify));
+      SelectedPattern.ControlVisuals.ForEach(v => v.SetVisualState(enable ? VisualAvailabilityState.Normal : VisualAvailabilityState.Disabled));
     }
     /// <inheritdoc/>
     public override void Cleanup()

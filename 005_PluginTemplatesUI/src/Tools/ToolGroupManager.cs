@@ -130,7 +130,7 @@ namespace Plugin.Templates.UI.Tools
             var patterns = _editor.Patterns.Selected.First();
             // The first selected pattern may hold only one Scaler modifier; once it has one, the
             // scaler tool stays disabled.
-            return !patterns.Controls.Modifiers.Exists(m => m.ControlType == global::Templates.Engine.Controls.ControlPositionerType.Scaler);
+            return !patterns.Controls.Modifiers.Exists(m => m.ControlType == global::Templates.Engine.Controls.ControlPositionerType.Scale);
         }
 
         /// <summary>

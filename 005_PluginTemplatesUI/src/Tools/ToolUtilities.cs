@@ -73,7 +73,7 @@ namespace Plugin.Templates.UI.Tools
 				}
 
 				var visualSet = new ControlCreationVisualSet(pointVisualPair.Value.Editor, line1, line2, pointVisualPair.Value);
-				visualSet.SetVisualState(VisualAvailabilityState.Valid, SelectionStateRenderOption.StandardRendering);
+				visualSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.DoNotRender);
 				// Keyed by point id; Add throws on a duplicate id, so the pattern's point visuals
 				// must have distinct ids.
 				visualDictionary.Add(pointVisualPair.Key.Id, visualSet);

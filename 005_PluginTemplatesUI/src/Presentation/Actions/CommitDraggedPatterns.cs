@@ -41,7 +41,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
             var selected = Patterns.Selected.ToReadOnlyCollection();
             var resulting = Patterns.Selected.Select(p => p.With(null, p.Location + displacement, false, false)).ToReadOnlyCollection();
             var report = new CommitDraggedPatternsReport(selected, displacement);
-            ReplacePatterns(selected, resulting, report, GeometryResourceGeneration.Standard);
+            ReplacePatterns(selected, resulting, report, GeometryResourceGeneration.New);
 
             // Bitmap rendering started when the drag began must end before the state is reset.
             Canvas.EndBitmapRendering();

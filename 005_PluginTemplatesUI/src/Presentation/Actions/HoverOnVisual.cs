@@ -109,12 +109,12 @@ namespace Plugin.Templates.UI.Presentation.Actions
             var result = false;
             foreach (var c in controls)
             {
-                if (c.State != Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Hover)
+                if (c.State != Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Enabled)
                 {
                     continue;
                 }
                 result = true;
-                c.SetVisualState(Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Normal);
+                c.SetVisualState(Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Normal);
             }
             return result;
         }
@@ -126,12 +126,12 @@ namespace Plugin.Templates.UI.Presentation.Actions
             {
                 // Normal visuals are highlighted, and so are selected ones unless they are the
                 // currently selected control.
-                if (c.State != Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Normal && (c.State != Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Selected || SelectedControl == c))
+                if (c.State != Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Normal && (c.State != Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Active || SelectedControl == c))
                 {
                     continue;
                 }
                 result = true;
-                c.SetVisualState(Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Hover);
+                c.SetVisualState(Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Enabled);
             }
             return result;
         }

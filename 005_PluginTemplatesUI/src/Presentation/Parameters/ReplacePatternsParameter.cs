@@ -24,7 +24,7 @@ namespace Plugin.Templates.UI.Presentation.Parameters
 			TemplatePatternVisualDictionary visuals,
 			Dictionary<TemplatePattern, TemplatePattern> patterns, 
 			Canvas canvas,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
 		{
 			_templateDefinition = templateDefinition;
 			_visuals = visuals.ToReadOnly();
@@ -45,7 +45,7 @@ namespace Plugin.Templates.UI.Presentation.Parameters
 			ReadOnlyCollection<TemplatePattern> oldPatterns,
 			ReadOnlyCollection<TemplatePattern> newPatterns,
 			Canvas canvas,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
 		{
 			_templateDefinition = templateDefinition;
 			_visuals = visuals.ToReadOnly();

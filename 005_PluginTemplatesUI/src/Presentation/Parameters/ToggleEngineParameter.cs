@@ -21,7 +21,7 @@ namespace Plugin.Templates.UI.Presentation.Parameters
 			Dictionary<Guid, TemplatePattern> newPatterns,
 			Canvas canvas,
 			bool reverting,
-			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.None)
+			GeometryResourceGeneration resourceGeneration = GeometryResourceGeneration.New)
 		{
 			TemplateDefinition = templateDefinition;
 			Visuals = visuals.ToReadOnly();

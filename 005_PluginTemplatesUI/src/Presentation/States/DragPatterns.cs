@@ -7,6 +7,7 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Rendering.Elements;
 	using System.Globalization;
 	using SharpDX;
+	using Point = System.Windows.Point;
 
 	/// <summary>
 	/// State for dragging the selected patterns as a bitmap preview.

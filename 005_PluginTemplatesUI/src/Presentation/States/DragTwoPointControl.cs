@@ -8,6 +8,7 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Rendering.Elements;
 	using System.Globalization;
 	using SharpDX;
+	using Point = System.Windows.Point;
 	using global::Templates.Engine.Controls;
 
 	/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;
@@ -38,7 +39,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             IResourceLifetimeManager lifetimeManager,
             Matrix3x2 transform,
             RenderDescriptions renderDescriptions,
-            VisualAvailabilityState state = VisualAvailabilityState.None,
+            VisualAvailabilityState state = VisualAvailabilityState.Normal,
             bool isHitTestable = true) : base(lifetimeManager, toolMap, transform, true)
         {
             Editor = editor;
@@ -97,7 +98,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 }
                 else
                 {
-                    brushKind = extender.ControlType == ControlPositionerType.Corner ? TemplateBrush.ConstrainingDirectionExtender : TemplateBrush.DirectionExtender;
+                    brushKind = extender.ControlType == ControlPositionerType.Distance ? TemplateBrush.ConstrainingDirectionExtender : TemplateBrush.DirectionExtender;
                 }
             }
             else if (control is AngleConstraint)
@@ -139,7 +140,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         /// Returns false and does nothing, including rendering, when the state is unchanged.
         /// Returns true after the state is applied.
         /// </summary>
-        public bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.RenderImmediately)
+        public bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             if (State == state) return false;
 
@@ -150,12 +151,12 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 switch (description.Element)
                 {
                     case GeometryElement geometry:
-                        geometry.Brush = GetBrushIndex(Control, state == VisualAvailabilityState.Inactive);
+                        geometry.Brush = GetBrushIndex(Control, state == VisualAvailabilityState.Disabled);
 
                         switch (state)
                         {
-                            case VisualAvailabilityState.None:
-                            case VisualAvailabilityState.Inactive:
+                            case VisualAvailabilityState.Normal:
+                            case VisualAvailabilityState.Disabled:
                                 // None and Inactive draw with pixel width. Active (4) and
                                 // Available (3) use a constant width, so the active control stands
                                 // out more.
@@ -165,7 +166,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                 geometry.StrokeWidth = ActiveControlStrokeThickness;
                                 geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ConstantWidth;
                                 break;
-                            case VisualAvailabilityState.Available:
+                            case VisualAvailabilityState.Enabled:
                                 geometry.StrokeWidth = AvailableControlStrokeThickness;
                                 geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ConstantWidth;
                                 break;
@@ -176,7 +177,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                         break;
                     // Text only takes the brush. Stroke width applies to geometry alone.
                     case TextElement text:
-                        text.Brush = GetBrushIndex(Control, state == VisualAvailabilityState.Inactive);
+                        text.Brush = GetBrushIndex(Control, state == VisualAvailabilityState.Disabled);
                         break;
                 }
             }
@@ -184,7 +185,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // DoNotRender lets a caller change many visuals and render the canvas once afterwards.
             switch (renderOption)
             {
-                case SelectionStateRenderOption.RenderImmediately:
+                case SelectionStateRenderOption.Render:
                     Editor.Canvas.Render();
                     break;
                 case SelectionStateRenderOption.DoNotRender:

@@ -45,6 +45,9 @@ using Size = System.Windows.Size;
 using Plugin.Templates.UI.Presentation.Editor;
 using ValueType = Templates.Engine.Variables.ValueType;
 using VerticalAlignment = System.Windows.VerticalAlignment;
+using AdjusterVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Adjusters.Adjuster, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
+using EnhancerVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Variables.VariableCollection, Templates.Engine.Controls.Enhancers.Enhancer, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
+using ModifierVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Modifiers.Modifier, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
 
 namespace Plugin.Templates.UI.Presentation.Visuals
 {
@@ -465,7 +468,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             if (showFilletLabel)
             {
                 var labelPos = GetNoOffsetCenter(finalFillet.Center, splitLine.B,
-                                                 ControlPositionerType.DirectDistance);
+                                                 ControlPositionerType.Distance);
                 filletControlSizeRenderDescription.Add(BuildControlLabelDescription(container, scaleFactor,
                                                                                     filletLabelString, labelPos,
                                                                                     brush, transform, out var labelBounds));
@@ -475,7 +478,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 filletControlSizeRenderDescription.AddRange(
                     GetPointsInBrokenPoly(container, new Poly2d(finalFillet.Center, splitLine.B),
                                           textBounds: labelBounds, center: labelPos,
-                                          type: ControlPositionerType.DirectDistance, offset: 0)
+                                          type: ControlPositionerType.Distance, offset: 0)
                         .Select(poly2d => new TransformedGeometry(ResourceManager.Direct2DFactory,
                                                                   PolylineBuilder.Make(
                                                                       poly2d),
@@ -855,7 +858,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // them.
             if (CanShowLabel(container, labelString))
             {
-                var labelPos = GetNoOffsetCenter(center, edge, ControlPositionerType.DirectDistance);
+                var labelPos = GetNoOffsetCenter(center, edge, ControlPositionerType.Distance);
                 renderDescriptions.Add(BuildControlLabelDescription(container, scaleFactor, labelString,
                                                                     labelPos, brush, transform, out var bounds));
                 renderDescriptions.AddRange(BuildAdjusterRenderDescriptions(container, center, edge, transform, brush,
@@ -1004,7 +1007,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 var labelPoint = GetNoOffsetCenter(start, end);
 
                 renderDescriptions.AddRange(GetPointsInBrokenPoly(container, entityTangent, textBounds, labelPoint,
-                                                                  ControlPositionerType.DirectDistance, 0)
+                                                                  ControlPositionerType.Distance, 0)
                                                 .Select(poly2d => new TransformedGeometry(ResourceManager
                                                                                               .Direct2DFactory,
                                                                                           PolylineBuilder.Make(
@@ -1178,18 +1181,16 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
         /// <summary>
         /// Returns the point halfway between start and end for the given positioner type. The
-        /// direct and weighted types use the true midpoint along the segment. Horizontal keeps
+        /// distance type uses the true midpoint along the segment. Horizontal keeps
         /// start.Y, and Vertical keeps start.X, so the label stays on the axis the control
         /// measures.
         /// </summary>
         private static Point2d GetNoOffsetCenter(Point2d start, Point2d end,
-                                                 ControlPositionerType type = ControlPositionerType.DirectDistance)
+                                                 ControlPositionerType type = ControlPositionerType.Distance)
         {
             switch (type)
             {
-                case ControlPositionerType.DirectDistance:
-                case ControlPositionerType.WeightedX:
-                case ControlPositionerType.WeightedY:
+                case ControlPositionerType.Distance:
                     var line = new Line2d(start, start.DistanceTo(end) / 2,
                                           (end - start).Angle);
 
@@ -1281,7 +1282,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         {
             var controlPosition = default(Point2d);
 
-            var controlPoints = type == ControlPositionerType.DirectDistance
+            var controlPoints = type == ControlPositionerType.Distance
                                     ? GetTwoPointDistanceControlPoints(start, end, offset,
                                                                        out controlPosition)
                                     : EngineUtilities.GetTwoPointControlPoints(
@@ -1322,7 +1323,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                     controlPosition.Y),
                     ControlPositionerType.Vertical => new Point2d(controlPosition.X,
                                                                   start.Y + (end.Y - start.Y) / 2),
-                    ControlPositionerType.DirectDistance => new Line2d(controlPosition,
+                    ControlPositionerType.Distance => new Line2d(controlPosition,
                                                                        start.DistanceTo(end) / 2,
                                                                        (end - start).Angle).B,
                     _ => throw new ArgumentOutOfRangeException(nameof(type))
@@ -1405,7 +1406,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // An exactly vertical or horizontal leg is rerouted to the axis cases. The
             // direct-distance math below divides by the tangent, which is infinite or zero on
             // those legs.
-            if (type == ControlPositionerType.DirectDistance)
+            if (type == ControlPositionerType.Distance)
             {
                 var slope = PointExtensions.SlopeBetween(poly[firstIndex], poly[secondIndex]);
 
@@ -1507,7 +1508,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     }
 
                     break;
-                case ControlPositionerType.DirectDistance:
+                case ControlPositionerType.Distance:
 
                     // Slope is taken from the offset leg's angle. sliceXOffset is the horizontal
                     // run over which that leg rises by half the label height. For example, a half

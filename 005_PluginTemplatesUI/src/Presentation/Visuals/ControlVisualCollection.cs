@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using SharpDX;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;
@@ -200,7 +201,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     generationContainer, extender, pattern, scaleFactor, transform,
                     ControlVisualBuilder.GetControlLabel(generationContainer.Settings, extender), brushIndex);
                 _twoPointControls.Add(extender, new ControlVisual(editor, toolMap,
-                                                                  pattern, extender, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                                  pattern, extender, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 // Visibility is applied after the visual is stored, so it is looked up again by
                 // key; the same pattern repeats for every kind below.
                 _twoPointControls[extender].SetVisibility(isVisible);
@@ -211,7 +212,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 RenderDescriptions renderDescriptions = ControlVisualBuilder.
                     BuildDirectionalConstraintRenderDescriptions(transform, directionalConstraint, pattern, brushes[TemplateBrush.DirectionalConstraint]);
                 _twoPointControls.Add(directionalConstraint, new ControlVisual(editor, toolMap,
-                                                                               pattern, directionalConstraint, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                                               pattern, directionalConstraint, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _twoPointControls[directionalConstraint].SetVisibility(isVisible);
             }
 
@@ -220,7 +221,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 RenderDescriptions renderDescriptions = ControlVisualBuilder.
                     BuildAngleConstraintRenderDescriptions(generationContainer, transform, angleConstraint, pattern, scaleFactor, brushes[TemplateBrush.AngleConstraint]);
                 _twoPointControls.Add(angleConstraint, new ControlVisual(editor, toolMap,
-                                                                         pattern, angleConstraint, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                                         pattern, angleConstraint, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _twoPointControls[angleConstraint].SetVisibility(isVisible);
             }
         }
@@ -239,7 +240,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     ControlVisualBuilder.AdjusterVisualBuilders[adjuster.GetType()];
                 RenderDescriptions renderDescriptions = renderer(generationContainer, adjuster, pattern, transform, brushes[TemplateBrush.Adjuster], scaleFactor);
                 _adjusters.Add(adjuster, new ControlVisual(editor, toolMap,
-                                                           pattern, adjuster, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                           pattern, adjuster, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _adjusters[adjuster].SetVisibility(isVisible);
             }
         }
@@ -259,7 +260,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     ControlVisualBuilder.EnhancerVisualBuilders[enhancer.GetType()];
                 RenderDescriptions renderDescriptions = renderer(generationContainer, variables, enhancer, pattern, transform, brushes[TemplateBrush.Enhancer], scaleFactor);
                 _enhancers.Add(enhancer, new ControlVisual(editor, toolMap,
-                                                           pattern, enhancer, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                           pattern, enhancer, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _enhancers[enhancer].SetVisibility(isVisible);
             }
         }
@@ -275,7 +276,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 RenderDescriptions renderDescriptions = ControlVisualBuilder
                     .BuildExpanderRenderDescriptions(generationContainer, expander, pattern, transform, scaleFactor, brushes[TemplateBrush.Expander]);
                 _expanders.Add(expander, new ControlVisual(editor, toolMap,
-                                                           pattern, expander, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                           pattern, expander, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _expanders[expander].SetVisibility(isVisible);
             }
         }
@@ -293,7 +294,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     ControlVisualBuilder.ModifierVisualBuilders[modifier.GetType()];
                 RenderDescriptions renderDescriptions = renderer(generationContainer, modifier, pattern, transform, brushes[TemplateBrush.Modifier], scaleFactor);
                 _modifiers.Add(modifier, new ControlVisual(editor, toolMap,
-                                                           pattern, modifier, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Disabled, isHitTestable));
+                                                           pattern, modifier, lifetimeManager, transform, renderDescriptions, VisualAvailabilityState.Normal, isHitTestable));
                 _modifiers[modifier].SetVisibility(isVisible);
             }
         }

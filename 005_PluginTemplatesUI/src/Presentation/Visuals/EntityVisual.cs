@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using SharpDX;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;
@@ -96,7 +97,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         }
 
 
-        public bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Force)
+        public bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             // Returns false and skips rendering when the state is unchanged, so repeated calls do
             // not redraw the canvas.
@@ -110,22 +111,22 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 if (element == null) continue;
                 // Only the Active state uses the disabled-tool brush set; every other state uses
                 // the normal tool brushes.
-                element.Brush = this.GetToolBrushIndex(this.Entity, state == VisualAvailabilityState.Active);
+                element.Brush = this.GetToolBrushIndex(this.Entity, state == VisualAvailabilityState.Disabled);
 
                 switch (state)
                 {
+                    case VisualAvailabilityState.Normal:
                     case VisualAvailabilityState.Disabled:
-                    case VisualAvailabilityState.Active:
                         // Disabled and Active keep a fixed pixel stroke and leave the stroke width
                         // unchanged. Selected and Available set their own widths, 3 and 1.5, and
                         // let them scale automatically.
                         element.StrokeWidthOptions = GeometryStrokeWidthOptions.Pixel;
                         break;
-                    case VisualAvailabilityState.Selected:
+                    case VisualAvailabilityState.Active:
                         element.StrokeWidth = ActiveEntityStrokeThickness;
                         element.StrokeWidthOptions = GeometryStrokeWidthOptions.Auto;
                         break;
-                    case VisualAvailabilityState.Available:
+                    case VisualAvailabilityState.Enabled:
                         // Make available entity stroke thin
                         element.StrokeWidth = AvailableEntityStrokeThickness;
                         element.StrokeWidthOptions = GeometryStrokeWidthOptions.Auto;
@@ -139,10 +140,10 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // batch many state changes into a single render.
             switch (renderOption)
             {
-                case SelectionStateRenderOption.Force:
+                case SelectionStateRenderOption.Render:
                     this.Editor.Canvas.Render();
                     break;
-                case SelectionStateRenderOption.Default:
+                case SelectionStateRenderOption.DoNotRender:
                     return true;
                 default:
                     throw new ArgumentOutOfRangeException("renderOption", renderOption, null);

@@ -20,7 +20,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Entities = entities;
         }
 
-        public bool SetVisualState( VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.None )
+        public bool SetVisualState( VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.DoNotRender )
         {
             // The insertion point is set as well as the entities, since State reads its value from
             // the insertion point.

@@ -25,7 +25,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         {
             // Only the parent's opacity is applied, leaving the item's own selection rendering
             // unchanged.
-            _visual.SetVisualState( showProblem ? _problemState : _originalState, SelectionStateRenderOption.OnlyApplyParentOpacity );
+            _visual.SetVisualState( showProblem ? _problemState : _originalState, SelectionStateRenderOption.DoNotRender );
             // Highlighted items cannot be hit-tested, so they cannot be picked while the problem
             // is shown.
             _visual.IsHitTestable = !showProblem;

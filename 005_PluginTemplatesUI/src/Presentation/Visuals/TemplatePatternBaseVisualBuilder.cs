@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Quaneren.Core.Entities.Extensions;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;

@@ -5,6 +5,7 @@ using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.ExtensionMethods;
@@ -141,7 +142,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         /// <summary>
         /// Setting the current state again does nothing: no render and no event.
         /// </summary>
-        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.AllowRender)
+        public void SetSelectionState(bool state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             if (_isSelected == state) return;
 
@@ -150,13 +151,13 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             switch (renderOption)
             {
-                case SelectionStateRenderOption.AllowRender:
+                case SelectionStateRenderOption.Render:
                     // This render happens before the event is raised, so handlers see an already
                     // redrawn canvas.
                     this.Editor.Canvas.Render();
                     OnIsSelectedChanged();
                     break;
-                case SelectionStateRenderOption.SuppressRender:
+                case SelectionStateRenderOption.DoNotRender:
                     OnIsSelectedChanged();
                     break;
                 default:
@@ -173,7 +174,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             SetVisualVisibility(TemplatePointVisuals.Values, state);
         }
 
-        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.AllowRender)
+        public void ToggleSelectionState(SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
         {
             SetSelectionState(!_isSelected, renderOption);
         }

@@ -1,5 +1,6 @@
 using System;
 using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;
@@ -24,7 +25,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         private const string PerimeterKey = "Perimeter";
 
         public TemplatePointVisual(IEditor editor, ToolMap toolMap, TemplatePoint point, IResourceLifetimeManager lifetimeManager,
-            Matrix3x2 transform, VisualAvailabilityState state = VisualAvailabilityState.Disabled)
+            Matrix3x2 transform, VisualAvailabilityState state = VisualAvailabilityState.Normal)
             : base(lifetimeManager, toolMap, transform, isHitTestable: true)
         {
             Editor = editor;
@@ -36,7 +37,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         }
 
         public TemplatePointVisual(IEditor editor, ToolMap toolMap, TemplatePoint point, TemplatePointVisual resource, Matrix3x2 transform,
-            VisualAvailabilityState state = VisualAvailabilityState.Disabled)
+            VisualAvailabilityState state = VisualAvailabilityState.Normal)
             : base(toolMap, resource, transform, isHitTestable: true)
         {
             Editor = editor;
@@ -130,8 +131,8 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 // shows.
                 switch (_state)
                 {
+                    case VisualAvailabilityState.Normal:
                     case VisualAvailabilityState.Disabled:
-                    case VisualAvailabilityState.Transparent:
                         return Editor.Brushes.Common[TemplateBrush.Transparent];
                     case VisualAvailabilityState.Enabled:
                     case VisualAvailabilityState.Active:
@@ -151,9 +152,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 // outline and is set apart by its empty fill.
                 switch (_state)
                 {
-                    case VisualAvailabilityState.Transparent:
-                        return GetBrushIndex(Point, true);
                     case VisualAvailabilityState.Disabled:
+                        return GetBrushIndex(Point, true);
+                    case VisualAvailabilityState.Normal:
                     case VisualAvailabilityState.Enabled:
                     case VisualAvailabilityState.Active:
                         return GetBrushIndex(Point, false);
@@ -206,8 +207,8 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             fillElement.Brush = CurrentFillBrushIndex;
             switch (state)
             {
+                case VisualAvailabilityState.Normal:
                 case VisualAvailabilityState.Disabled:
-                case VisualAvailabilityState.Transparent:
                 case VisualAvailabilityState.Enabled:
                     // Turning the override off is enough to drop the thick outline; StrokeWidth is
                     // left at the active value until the next switch to Active.
@@ -227,7 +228,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 case SelectionStateRenderOption.Render:
                     Editor.Canvas.Render();
                     break;
-                case SelectionStateRenderOption.NoAction:
+                case SelectionStateRenderOption.DoNotRender:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(renderOption), renderOption, null);

@@ -15,6 +15,9 @@ using Templates.Engine;
 using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
 using Templates.Engine.Variables.Expressions;
+using Quaneren.Presentation.Core.PatternEditing;
+using ValueType = Templates.Engine.Variables.ValueType;
+using LengthConverter = Quaneren.Core.LengthConverter;
 
 
 namespace Plugin.Templates.UI.TemplateEditing.VariableEditing

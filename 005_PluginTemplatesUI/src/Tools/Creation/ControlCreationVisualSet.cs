@@ -32,15 +32,15 @@ namespace Plugin.Templates.UI.Tools.Creation
         {
             // Each part is set without refresh so at most one render happens below, after all
             // three change.
-            AdjacentVisual1.SetVisualState(state, SelectionStateRenderOption.NoRefresh);
-            AdjacentVisual2.SetVisualState(state, SelectionStateRenderOption.NoRefresh);
-            Point.SetVisualState(state, SelectionStateRenderOption.NoRefresh);
+            AdjacentVisual1.SetVisualState(state, SelectionStateRenderOption.DoNotRender);
+            AdjacentVisual2.SetVisualState(state, SelectionStateRenderOption.DoNotRender);
+            Point.SetVisualState(state, SelectionStateRenderOption.DoNotRender);
             switch (renderOption)
             {
-                case SelectionStateRenderOption.Refresh:
+                case SelectionStateRenderOption.Render:
                     _editor.Canvas.Render();
                     break;
-                case SelectionStateRenderOption.NoRefresh:
+                case SelectionStateRenderOption.DoNotRender:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(renderOption), renderOption, null);

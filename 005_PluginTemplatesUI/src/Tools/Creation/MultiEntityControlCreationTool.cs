@@ -32,14 +32,14 @@ namespace Plugin.Templates.UI.Tools.Creation
             {
                 // Sets from validVisuals start as Unavailable here, without refresh; one render
                 // follows at the end.
-                validVisual.SetVisualState(VisualAvailabilityState.Unavailable, SelectionStateRenderOption.NoRefresh);
+                validVisual.SetVisualState(VisualAvailabilityState.Disabled, SelectionStateRenderOption.DoNotRender);
             }
 
             // Entities that touch no eligible point are greyed out so only usable geometry stands
             // out.
             foreach (var notAdjacentEntityVisual in SelectedPattern.EntityVisuals.Values.Where(e => !_validVisuals.Values.Any(v => v.AdjacentVisual1 == e || v.AdjacentVisual2 == e)))
             {
-                notAdjacentEntityVisual.SetVisualState(VisualAvailabilityState.Unavailable, SelectionStateRenderOption.NoRefresh);
+                notAdjacentEntityVisual.SetVisualState(VisualAvailabilityState.Disabled, SelectionStateRenderOption.DoNotRender);
             }
 
             Canvas.Render();
@@ -69,7 +69,7 @@ namespace Plugin.Templates.UI.Tools.Creation
             // Nothing hit: the previous active set drops back to Valid and nothing is active.
             if (ActiveSet != null)
             {
-                ActiveSet.SetVisualState(VisualAvailabilityState.Valid, SelectionStateRenderOption.Refresh);
+                ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
                 ActiveSet = null;
             }
 
@@ -112,10 +112,10 @@ namespace Plugin.Templates.UI.Tools.Creation
         {
             // The old set goes back to Valid before the new one becomes Active, then a single
             // render shows both.
-            ActiveSet?.SetVisualState(VisualAvailabilityState.Valid, SelectionStateRenderOption.NoRefresh);
+            ActiveSet?.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.DoNotRender);
 
             ActiveSet = visual;
-            ActiveSet.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.NoRefresh);
+            ActiveSet.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.DoNotRender);
             Canvas.Render();
         }
 
@@ -125,17 +125,17 @@ namespace Plugin.Templates.UI.Tools.Creation
             // tool.
             foreach (var pointVisual in SelectedPattern.TemplatePointVisuals.Values)
             {
-                if (pointVisual.State != VisualAvailabilityState.None)
+                if (pointVisual.State != VisualAvailabilityState.Normal)
                 {
-                    pointVisual.SetVisualState(VisualAvailabilityState.None, SelectionStateRenderOption.NoRefresh);
+                    pointVisual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
                 }
             }
 
             foreach (var entityVisual in SelectedPattern.EntityVisuals.Values)
             {
-                if (entityVisual.State != VisualAvailabilityState.None)
+                if (entityVisual.State != VisualAvailabilityState.Normal)
                 {
-                    entityVisual.SetVisualState(VisualAvailabilityState.None, SelectionStateRenderOption.NoRefresh);
+                    entityVisual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
                 }
             }
 

@@ -21,6 +21,7 @@ using SharpDX;
 using Templates.Engine;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Extenders;
+using Plugin.Templates.UI.Tools.Properties.Editing;
 
 namespace Plugin.Templates.UI.Tools.Creation
 {
@@ -204,7 +205,7 @@ namespace Plugin.Templates.UI.Tools.Creation
             // chosen as End. ChangeStateVisuals(None) removes this map so the point can be picked
             // again.
             TemplatePointSelector.EnabledMap[State][Start.Id] = false;
-            SelectedPattern.TemplatePointVisuals[Start].SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DescriptionsOnly);
+            SelectedPattern.TemplatePointVisuals[Start].SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
           }
           else if (EntitySelector.ActiveEntity != null)
           {
@@ -360,10 +361,10 @@ namespace Plugin.Templates.UI.Tools.Creation
       Point2d offsetLocation;
       switch (GetOffsetType())
       {
-        case ControlPositionerType.CoincidentY:
+        case ControlPositionerType.Vertical:
           offsetLocation = new Point2d(Start.X, Start.Y > End.Y ? Start.Y : End.Y);
           return GetViewerPoint((offsetLocation + SelectedPattern.Pattern.Location).ToVector2());
-        case ControlPositionerType.CoincidentX:
+        case ControlPositionerType.Horizontal:
           offsetLocation = new Point2d(Start.X > End.X ? Start.X : End.X, Start.Y);
           return GetViewerPoint((offsetLocation + SelectedPattern.Pattern.Location).ToVector2());
         default:
@@ -375,10 +376,10 @@ namespace Plugin.Templates.UI.Tools.Creation
     {
       switch (GetOffsetType())
       {
-        case ControlPositionerType.CoincidentY:
+        case ControlPositionerType.Vertical:
           SetViewCursor(Cursors.SizeNS);
           return;
-        case ControlPositionerType.CoincidentX:
+        case ControlPositionerType.Horizontal:
           SetViewCursor(Cursors.SizeWE);
           return;
         default:
@@ -395,17 +396,17 @@ namespace Plugin.Templates.UI.Tools.Creation
       // the tool closes.
       foreach (var visual in SelectedPattern.TemplatePointVisuals.Values)
       {
-        if (visual.State != VisualAvailabilityState.Invisible)
+        if (visual.State != VisualAvailabilityState.Normal)
         {
-          visual.SetVisualState(VisualAvailabilityState.Invisible, SelectionStateRenderOption.DescriptionsOnly);
+          visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
         }
       }
 
       foreach (var visual in SelectedPattern.EntityVisuals.Values)
       {
-        if (visual.State != VisualAvailabilityState.Invisible)
+        if (visual.State != VisualAvailabilityState.Normal)
         {
-          visual.SetVisualState(VisualAvailabilityState.Invisible, SelectionStateRenderOption.DescriptionsOnly);
+          visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
         }
       }
 

@@ -179,12 +179,12 @@ namespace Plugin.Templates.UI.Tools.Groups
             {
                 // A deselected entity goes back to Available; selected ones are marked Unavailable
                 // so they render distinct.
-                entity.SetVisualState(VisualAvailabilityState.Available, SelectionStateRenderOption.Override);
+                entity.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
                 _selectedEntities.Remove(entity);
             }
             else
             {
-                entity.SetVisualState(VisualAvailabilityState.Unavailable, SelectionStateRenderOption.Override);
+                entity.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.Render);
                 _selectedEntities.Add(entity);
             }
             RaisePropertyChanged(() => EntityCount);

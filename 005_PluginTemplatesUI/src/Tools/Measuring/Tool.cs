@@ -480,7 +480,7 @@ namespace Plugin.Templates.UI.Tools.Measuring
 		{
 			// Restores all template point visuals to the Invalid state this tool changed on entry.
 			foreach (var visualPair in SelectedPattern.TemplatePointVisuals)
-				if (visualPair.Value.State != VisualAvailabilityState.Invalid) visualPair.Value.SetVisualState(VisualAvailabilityState.Invalid);
+				if (visualPair.Value.State != VisualAvailabilityState.Normal) visualPair.Value.SetVisualState(VisualAvailabilityState.Normal);
 
 			RemoveMeasuringVisual(true);
 

@@ -8,6 +8,7 @@ using Templates.Engine;
 using Templates.Engine.Controls;
 using Plugin.Templates.UI.TemplateEditing;
 using Plugin.Templates.UI.Tools.Variables;
+using Plugin.Templates.UI.Tools.Properties.Editing;
 
 namespace Plugin.Templates.UI.Tools.Properties
 {
@@ -140,7 +141,7 @@ namespace Plugin.Templates.UI.Tools.Properties
             var temp = _startId;
             _startId = _endId;
             _endId = temp;
-            if (ControlType == ControlPositionerType.SimpleDistance)
+            if (ControlType == ControlPositionerType.Distance)
                 _offset = -_offset;
             ControlPropertyChanged();
         }

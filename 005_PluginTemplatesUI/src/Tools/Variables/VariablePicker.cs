@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Quaneren.Presentation.Core;
+using Quaneren.Presentation.Core.PatternEditing;
 
 namespace Plugin.Templates.UI.Tools.Variables
 {

@@ -55,7 +55,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			if (ActiveSet != null)
 			{
 				// The old set is not flushed here; the caller is expected to render afterward.
-				ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.NoFlush);
+				ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.DoNotRender);
 				ActiveSet = null;
 			}
 			return false;
@@ -64,7 +64,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 		private void ActivateSet(ControlCreationVisualSet visual)
 		{
 			if (ActiveSet != null)
-				ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Flush);
+				ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
 			
 			ActiveSet = visual;
 			ActiveSet.SetVisualState(VisualAvailabilityState.Active);
@@ -78,10 +78,10 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			var dirtyFlag = false;
 			foreach (var v in _visuals)
 			{
-				if (v.Value.State != VisualAvailabilityState.Disabled)
+				if (v.Value.State != VisualAvailabilityState.Normal)
 				{
 					dirtyFlag = true;
-					v.Value.SetVisualState(VisualAvailabilityState.Disabled, SelectionStateRenderOption.Flush);
+					v.Value.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
 				}
 			}
 			return base.Cleanup() || dirtyFlag;

@@ -52,7 +52,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			if (ActiveGroup != null)
 			{
 				// No flush; the caller renders.
-				ActiveGroup.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.NoFlush);
+				ActiveGroup.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.DoNotRender);
 				ActiveGroup = null;
 			}
 			return false;
@@ -61,7 +61,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 		private void ActivateGroup(GroupVisual visual)
 		{
 			if (ActiveGroup != null)
-				ActiveGroup.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Flush);
+				ActiveGroup.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
 
 			ActiveGroup = visual;
 			ActiveGroup.SetVisualState(VisualAvailabilityState.Active);
@@ -75,10 +75,10 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			var dirtyFlag = false;
 			foreach (var v in _visuals)
 			{
-				if (v.Value.State != VisualAvailabilityState.Disabled)
+				if (v.Value.State != VisualAvailabilityState.Normal)
 				{
 					dirtyFlag = true;
-					v.Value.SetVisualState(VisualAvailabilityState.Disabled, SelectionStateRenderOption.Flush);
+					v.Value.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
 				}
 			}
 			return base.Cleanup() || dirtyFlag;

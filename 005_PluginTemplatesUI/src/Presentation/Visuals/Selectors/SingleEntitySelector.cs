@@ -47,7 +47,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			{
 				// Clicking the entity that is already selected keeps it selected and still reports
 				// a hit.
-				if (entity.State == VisualAvailabilityState.Selected)
+				if (entity.State == VisualAvailabilityState.Active)
 				{
 					return true;
 				}
@@ -94,11 +94,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			// triggers a redraw.
 			if (ActiveEntity is not null && _visualDeactivationFunc(ActiveEntity.Entity))
 			{
-				ActiveEntity.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Suppress);
+				ActiveEntity.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
 			}
 
 			ActiveEntity = visual;
-			ActiveEntity.SetVisualState(VisualAvailabilityState.Selected);
+			ActiveEntity.SetVisualState(VisualAvailabilityState.Active);
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 			// Leaving every point drops the highlight without a flush; the caller renders.
 			if (ActivePoint != null)
 			{
-				ActivePoint.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.NoFlush);
+				ActivePoint.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.DoNotRender);
 				ActivePoint = null;
 			}
 			return false;
@@ -85,7 +85,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 		{
 			// The old point is flushed at once; the new one uses the default render option.
 			if (ActivePoint != null)
-				ActivePoint.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Flush);
+				ActivePoint.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
 
 			ActivePoint = visual;
 			ActivePoint.SetVisualState(VisualAvailabilityState.Active);

@@ -62,7 +62,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints
             return Presentation.Visuals.ControlVisualBuilder.BuildDirectionalConstraintRenderDescriptions(
                  PatternLocationTransform,
                  Properties.NativeOffset,
-                 ControlType == ControlPositionerType.VerticalDistancePositioner,
+                 ControlType == ControlPositionerType.Vertical,
                  Start,
                  End,
                  Brush);

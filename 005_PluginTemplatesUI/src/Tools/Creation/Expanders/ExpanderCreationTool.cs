@@ -88,7 +88,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Expanders
 		/// Vertical and horizontal expanders reuse the extender positioner types to mark their
 		/// axis.
 		/// </summary>
-		private bool IsVertical => ControlType == ControlPositionerType.VerticalExtender;
+		private bool IsVertical => ControlType == ControlPositionerType.Vertical;
 
 		protected sealed override double GetControlValue()
 		{
@@ -178,8 +178,8 @@ namespace Plugin.Templates.UI.Tools.Creation.Expanders
 			foreach (var visual in SelectedPattern.TemplatePointVisuals)
 			{
 				visual.Value.SetVisualState(Expander.IsPointAffected(visual.Key, dimension, Properties.Direction, Properties.Fraction) ?
-					VisualAvailabilityState.ValidAlternate :
-					VisualAvailabilityState.Valid, SelectionStateRenderOption.RenderImmediately);
+					VisualAvailabilityState.Active :
+					VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
 			}
 
 			if (render)
@@ -208,7 +208,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Expanders
 
 				foreach (var visual in SelectedPattern.TemplatePointVisuals)
 				{
-					visual.Value.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.RenderImmediately);
+					visual.Value.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
 				}
 			}
 		}

@@ -75,8 +75,8 @@ namespace Plugin.Templates.UI.Tools.Groups.Properties
         public override void Cleanup()
         {
             // Restores the group's normal look, since the panel highlights it while open.
-            _visual.SetVisualState(Quaneren.Presentation.Core.Editors.Visuals.VisualAvailabilityState.Normal,
-                Quaneren.Presentation.Core.Editors.SelectionStateRenderOption.Default);
+            _visual.SetVisualState(Quaneren.Presentation.Core.Editors.VisualAvailabilityState.Normal,
+                Quaneren.Presentation.Core.Editors.SelectionStateRenderOption.DoNotRender);
             base.Cleanup();
         }
 

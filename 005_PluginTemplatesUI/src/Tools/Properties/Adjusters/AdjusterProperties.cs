@@ -43,9 +43,9 @@ namespace Plugin.Templates.UI.Tools.Properties.Adjusters
                         return "AdjustersTangent";
                     case ControlPositionerType.Radius:
                         return "AdjustersRadius";
-                    case ControlPositionerType.AdjustmentPoint:
+                    case ControlPositionerType.Point:
                         return "AdjustersAdjustmentPoint";
-                    case ControlPositionerType.MeasureLength:
+                    case ControlPositionerType.Measure:
                         return "AdjustersMeasureLength";
                     case ControlPositionerType.Tool:
                         return "AdjustersTool";

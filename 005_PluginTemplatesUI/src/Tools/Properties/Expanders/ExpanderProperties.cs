@@ -121,9 +121,9 @@ namespace Plugin.Templates.UI.Tools.Properties.Expanders
             {
                 switch (ControlType)
                 {
-                    case ControlPositionerType.SimpleHorizontal:
+                    case ControlPositionerType.Horizontal:
                         return "ExpandersHorizontal";
-                    case ControlPositionerType.SimpleVertical:
+                    case ControlPositionerType.Vertical:
                         return "ExpandersVertical";
                     default:
                         throw new ArgumentOutOfRangeException();

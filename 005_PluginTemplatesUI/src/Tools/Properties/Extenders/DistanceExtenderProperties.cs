@@ -8,6 +8,7 @@ using Templates.Engine.Controls.Extenders;
 using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
 using Templates.Engine.Variables.Expressions;
+using Plugin.Templates.UI.Tools.Properties.Editing;
 using ValueType = Templates.Engine.Variables.ValueType;
 
 namespace Plugin.Templates.UI.Tools.Properties.Extenders
@@ -46,10 +47,10 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
 
         public override bool IsEndPointValid(TemplatePoint point, TemplatePoint start, bool enforceType = true)
         {
-            if (point.Positioners.AnyPositionersOfTypeStartingAt(ControlPositionerType.SimpleDistance,
+            if (point.Positioners.AnyPositionersOfTypeStartingAt(ControlPositionerType.Distance,
                 start.Id))
                 return false;
-            if (start.Positioners.AnyPositionersOfTypeStartingAt(ControlPositionerType.SimpleDistance,
+            if (start.Positioners.AnyPositionersOfTypeStartingAt(ControlPositionerType.Distance,
                 point.Id))
                 return false;
             // Type is never enforced for distance extenders, whatever the caller passes.
@@ -101,11 +102,11 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
             {
                 switch (ControlType)
                 {
-                    case ControlPositionerType.SimpleDistance:
+                    case ControlPositionerType.Distance:
                         return "ExtendersDistance";
-                    case ControlPositionerType.SimpleVertical:
+                    case ControlPositionerType.Vertical:
                         return "ExtendersVertical";
-                    case ControlPositionerType.SimpleHorizontal:
+                    case ControlPositionerType.Horizontal:
                         return "ExtendersHorizontal";
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -169,7 +170,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
             if (!measuredVars.Any())
                 return true;
             return SelectedPattern.Pattern.Controls.Adjusters
-                .Where(a => a.ControlType == ControlPositionerType.AdjusterConstraint)
+                .Where(a => a.ControlType == ControlPositionerType.Measure)
                 .All(adjuster => !measuredVars.Contains(adjuster.VariableName));
         }
     }

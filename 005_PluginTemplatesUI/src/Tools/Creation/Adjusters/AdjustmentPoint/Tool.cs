@@ -74,8 +74,8 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.AdjustmentPoint
             }
 
             //entity cannot be 'positioned under' an existing adjuster.
-            if (existingAdjusters.Exists(a => a.ControlType != ControlPositionerType.ToolAdjuster &&
-                a.ControlType != ControlPositionerType.MeasuredLengthAdjuster &&
+            if (existingAdjusters.Exists(a => a.ControlType != ControlPositionerType.Tool &&
+                a.ControlType != ControlPositionerType.Measure &&
                 a.ElementId == entity.PersistentId))
             {
                 return false;

@@ -54,7 +54,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.MeasuredLength
 
         public override Type ElementType => typeof(MeasuredLengthAdjuster);
 
-        protected override ControlPositionerType ControlType => ControlPositionerType.MeasuredLengthAdjuster;
+        protected override ControlPositionerType ControlType => ControlPositionerType.Measure;
 
         public override object View => _view ?? (_view = new ToolPanelView { DataContext = this });
 
@@ -146,7 +146,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.MeasuredLength
 
             //entity cannot be positioned under an existing measured length adjuster
             if (existingAdjusters.Any(a =>
-                a.ControlType == ControlPositionerType.MeasuredLengthAdjuster &&
+                a.ControlType == ControlPositionerType.Measure &&
                 a.ElementId == entity.PersistentId))
             {
                 return false;
@@ -170,7 +170,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.MeasuredLength
 
             //point cannot be 'positioned under' an existing adjuster.
             return !SelectedPattern.Pattern.Controls.Adjusters.Any(a =>
-                a.ControlType == ControlPositionerType.MeasuredLengthAdjuster &&
+                a.ControlType == ControlPositionerType.Measure &&
                 a.ElementId == point.Id);
         }
 

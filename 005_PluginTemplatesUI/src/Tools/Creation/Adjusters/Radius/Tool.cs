@@ -62,8 +62,8 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
             var count = 0;
             foreach (var control in existingAdjusters.Where(a => a.ElementId == entity.PersistentId))
             {
-                if (control.ControlType == ControlPositionerType.BalanceSymmetry ||
-                    control.ControlType == ControlPositionerType.MirroringSymmetry) continue;
+                if (control.ControlType == ControlPositionerType.Tool ||
+                    control.ControlType == ControlPositionerType.Measure) continue;
 
                 if (isEllipse && control.ControlType == ControlPositionerType.Radius)
                 {

@@ -86,10 +86,10 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tangent
                     var asArc = entity as ArcEntity;
                     if (asArc == null) return false;
                     if (SelectedPattern.Pattern.Groups.GroupContainsEntity(entity.PersistentId)) return false;
-                    // Symmetry adjusters do not block an arc. Any other adjuster already on the
-                    // arc does.
-                    if (existingAdjusters.Exists(a => a.ControlType != ControlPositionerType.BalanceSymmetry &&
-                                                      a.ControlType != ControlPositionerType.MirroringSymmetry &&
+                    // Tool and measured-length adjusters do not block an arc. Any other adjuster
+                    // already on the arc does.
+                    if (existingAdjusters.Exists(a => a.ControlType != ControlPositionerType.Tool &&
+                                                      a.ControlType != ControlPositionerType.Measure &&
                                                       a.ElementId == entity.PersistentId)) return false;
 
                     var start = SelectedPattern.Pattern.TemplatePoints.Find(p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.StartPoint));

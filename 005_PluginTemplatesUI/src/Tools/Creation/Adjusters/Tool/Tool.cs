@@ -45,7 +45,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
 
         public override Type ElementType => typeof(ToolAdjuster);
 
-        protected override ControlPositionerType ControlType => ControlPositionerType.ToolAdjuster;
+        protected override ControlPositionerType ControlType => ControlPositionerType.Tool;
 
         public override object View
         {
@@ -83,7 +83,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
 
             //entity cannot be positioned under an existing group adjuster
             if (entityGroup != null && existingAdjusters.Any(a =>
-                    a.ControlType == ControlPositionerType.ToolAdjuster &&
+                    a.ControlType == ControlPositionerType.Tool &&
                     a.ElementId == entityGroup.InsertionPointId))
             {
                 return false;
@@ -91,7 +91,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
 
             //entity cannot be 'positioned under' an existing adjuster.
             return !existingAdjusters.Any(a =>
-                a.ControlType == ControlPositionerType.ToolAdjuster &&
+                a.ControlType == ControlPositionerType.Tool &&
                 a.ElementId == entity.PersistentId);
         }
 
@@ -107,7 +107,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
             }
 
             if (SelectedPattern.Pattern.Controls.Adjusters.Any(a =>
-                    a.ControlType == ControlPositionerType.ToolAdjuster &&
+                    a.ControlType == ControlPositionerType.Tool &&
                     a.ElementId == point.Id))
             {
                 return false;

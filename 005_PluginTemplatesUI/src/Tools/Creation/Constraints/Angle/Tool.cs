@@ -56,7 +56,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Angle
         }
 
         public override Type ElementType { get { return typeof(AngleConstraint); } }
-        protected override ControlPositionerType ControlType { get { return ControlPositionerType.AngleConstraint; } }
+        protected override ControlPositionerType ControlType { get { return ControlPositionerType.Angle; } }
         protected override Cursor SubsequentStateCursor { get { return Cursors.SizeAll; } }
 
         private double Offset

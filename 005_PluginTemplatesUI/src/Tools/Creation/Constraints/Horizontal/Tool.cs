@@ -13,7 +13,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Horizontal
         /// <summary>
         /// The horizontal distance is measured along X.
         /// </summary>
-        protected override ControlPositionerType ControlType { get { return ControlPositionerType.HorizontalDistancePositioner; } }
+        protected override ControlPositionerType ControlType { get { return ControlPositionerType.Horizontal; } }
 
         /// <summary>
         /// The offset is perpendicular to the measured axis, so a horizontal distance preview is
@@ -21,7 +21,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Horizontal
         /// </summary>
         protected override ControlPositionerType GetOffsetType()
         {
-            return ControlPositionerType.VerticalDistancePositioner;
+            return ControlPositionerType.Vertical;
         }
 
         public override string Name { get { return Resources.CreateVerticalConstraint; } }

@@ -13,7 +13,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Vertical
         /// <summary>
         /// The vertical distance is measured along Y.
         /// </summary>
-        protected override ControlPositionerType ControlType { get { return ControlPositionerType.VerticalDistancePositioner; } }
+        protected override ControlPositionerType ControlType { get { return ControlPositionerType.Vertical; } }
 
         /// <summary>
         /// The offset is perpendicular to the measured axis, so a vertical distance preview is
@@ -21,7 +21,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Vertical
         /// </summary>
         protected override ControlPositionerType GetOffsetType()
         {
-            return ControlPositionerType.HorizontalDistancePositioner;
+            return ControlPositionerType.Horizontal;
         }
 
         public override string Name { get { return Resources.CreateHorizontalConstraint; } }

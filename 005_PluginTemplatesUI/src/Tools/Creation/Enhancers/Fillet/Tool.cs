@@ -36,7 +36,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Enhancers.Fillet
 
 		public override Type ElementType => typeof(ArcFilletEnhancer);
 
-		protected override ControlPositionerType ControlType => ControlPositionerType.ArcFilletEnhancer;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Fillet;
 
 		protected override Cursor SubsequentStateCursor => null;
 
@@ -84,7 +84,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Enhancers.Fillet
 		protected override bool IsPointValid(TemplatePoint point)
 		{
 			// Only corners joining exactly two points qualify, and at most one fillet per corner.
-			return point.ConnectedPoints.Count == 2 && !SelectedPattern.Pattern.Controls.Enhancers.Any(a => a.ControlType == ControlPositionerType.ArcFilletEnhancer &&
+			return point.ConnectedPoints.Count == 2 && !SelectedPattern.Pattern.Controls.Enhancers.Any(a => a.ControlType == ControlPositionerType.Fillet &&
 					((ArcFilletEnhancer)a).ConnectingPointId == point.Id);
 		}
 

@@ -13,7 +13,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Expanders.Horizontal
 		{
 		}
 		public override string Name => UI.Properties.Resources.CreateHorizontalExpander;
-		protected override ControlPositionerType ControlType => ControlPositionerType.HorizontalExtender;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Horizontal;
 		protected override ControlDirection PositiveDirection => ControlDirection.Right;
 		protected override ControlDirection NegativeDirection => ControlDirection.Left;
 	}

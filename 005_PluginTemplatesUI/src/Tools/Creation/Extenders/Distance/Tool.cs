@@ -15,7 +15,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Extenders.Distance
 		public Tool(IEditor editor) : base(editor)
 		{
 		}
-		protected override ControlPositionerType ControlType => ControlPositionerType.DistanceExtender;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Distance;
 
 		private int? _brush;
 		/// <summary>

@@ -12,7 +12,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Extenders.Horizontal
 		public Tool(IEditor editor) : base(editor)
 		{
 		}
-		protected override ControlPositionerType ControlType => ControlPositionerType.HorizontalExtender;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Horizontal;
 		public override string Name => UI.Properties.Resources.CreateHorizontalExtender;
 	}
 }

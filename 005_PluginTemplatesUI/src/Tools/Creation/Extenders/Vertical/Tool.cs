@@ -12,7 +12,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Extenders.Vertical
 		public Tool(IEditor editor) : base(editor)
 		{
 		}
-		protected override ControlPositionerType ControlType => ControlPositionerType.VerticalExtender;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Vertical;
 		public override string Name => UI.Properties.Resources.CreateVerticalExtender;
     }
 }

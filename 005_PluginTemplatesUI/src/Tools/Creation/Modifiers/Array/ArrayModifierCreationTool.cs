@@ -38,7 +38,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 
 			// The angle can only be edited while the anchor is picked and the angle is pending;
 			// edits redraw the preview.
-			this.Properties = new ArrayModifierProperties(editor, null, ControlPositionerType.ArrayModifier)
+			this.Properties = new ArrayModifierProperties(editor, null, ControlPositionerType.Duplicate)
 			{
 				AngleChangedAction = ModifyVisual,
 				CanChangeAngleFunction = () => State == ToolState.Initial
@@ -63,7 +63,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 
 		protected override ControlProperties ControlProperties => Properties;
 		public override Type ElementType => typeof(Modifier);
-		protected override ControlPositionerType ControlType => ControlPositionerType.ArrayModifier;
+		protected override ControlPositionerType ControlType => ControlPositionerType.Duplicate;
 		protected override Cursor InitialStateCursor => Cursors.Cross;
 
 		/// <summary>
@@ -260,14 +260,14 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 			{
 				if (visual.State != VisualAvailabilityState.Normal)
 				{
-					visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.RenderImmediately);
+					visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
 				}
 			}
 			foreach (var visual in SelectedPattern.EntityVisuals.Values)
 			{
 				if (visual.State != VisualAvailabilityState.Normal)
 				{
-					visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.RenderImmediately);
+					visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Render);
 				}
 			}
 			base.Cleanup();

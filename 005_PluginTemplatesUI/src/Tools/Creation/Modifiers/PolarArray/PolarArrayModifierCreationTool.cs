@@ -40,7 +40,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
     {
       SetViewCursor(InitialStateCursor);
       SetStatusText(Resources.SelectTemplatePointStatus);
-      Properties = new PolarArrayModifierProperties(editor, null, ControlPositionerType.PolarArrayModifier);
+      Properties = new PolarArrayModifierProperties(editor, null, ControlPositionerType.Duplicate);
       EntitySelector = new SingleEntitySelector(editor, IsEntityValid, entity => true);
       EntitySelector.ToggleVisualStates(State, false);
       // Point visuals start enabled and entity visuals start hidden, the same setup as the
@@ -59,7 +59,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
 
     public override Type ElementType => typeof(TemplateModifier);
 
-    protected override ControlPositionerType ControlType => ControlPositionerType.PolarArrayModifier;
+    protected override ControlPositionerType ControlType => ControlPositionerType.Duplicate;
 
     protected override Cursor InitialStateCursor => Cursors.Cross;
 
@@ -130,7 +130,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
           TemplatePointSelector.ToggleVisualStates(State, false);
           // Disables the chosen point for the centre pick, so the centre always differs from it.
           TemplatePointSelector.EnabledMap[State][_point.Id] = false;
-          SelectedPattern.TemplatePointVisuals[_point].SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DescriptionsOnly);
+          SelectedPattern.TemplatePointVisuals[_point].SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
           // Clears and hides entity highlights, because in Initial the centre has to be a template
           // point.
           EntitySelector.ActiveEntity = null;
@@ -212,17 +212,17 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
     {
       foreach (var visual in SelectedPattern.TemplatePointVisuals.Values)
       {
-        if (visual.State != VisualAvailabilityState.Invisible)
+        if (visual.State != VisualAvailabilityState.Normal)
         {
-          visual.SetVisualState(VisualAvailabilityState.Invisible, SelectionStateRenderOption.DescriptionsOnly);
+          visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
         }
       }
 
       foreach (var visual in SelectedPattern.EntityVisuals.Values)
       {
-        if (visual.State != VisualAvailabilityState.Invisible)
+        if (visual.State != VisualAvailabilityState.Normal)
         {
-          visual.SetVisualState(VisualAvailabilityState.Invisible, SelectionStateRenderOption.DescriptionsOnly);
+          visual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
         }
       }
 

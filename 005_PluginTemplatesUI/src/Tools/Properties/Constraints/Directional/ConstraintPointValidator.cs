@@ -4,6 +4,7 @@ using Quaneren.Core.Entities;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
 using Templates.Engine.Controls;
+using Plugin.Templates.UI.Tools.Properties.Editing;
 
 namespace Plugin.Templates.UI.Tools.Properties.Constraints.Directional
 {

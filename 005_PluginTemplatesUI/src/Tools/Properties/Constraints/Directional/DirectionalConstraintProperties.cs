@@ -27,9 +27,9 @@ namespace Plugin.Templates.UI.Tools.Properties.Constraints.Directional
                 {
                     // A horizontal constraint holds vertical position and shows the "hold
                     // vertical" icon; vertical is the reverse. The crossed names are intended.
-                    case ControlPositionerType.SimpleHorizontal:
+                    case ControlPositionerType.Horizontal:
                         return "ConstraintsHoldVertical";
-                    case ControlPositionerType.SimpleVertical:
+                    case ControlPositionerType.Vertical:
                         return "ConstraintsHoldHorizontal";
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Plugin.Templates.UI.Tools.Groups
+{
+	/// <summary>
+	/// Interaction logic for ToolPanelView.xaml
+	/// </summary>
+	public partial class ToolPanelView : UserControl
+	{
+		public ToolPanelView()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Plugin.Templates.UI.Tools.Properties.Constraints.Directional
+{
+	/// <summary>
+	/// Interaction logic for PropertiesView.xaml
+	/// </summary>
+	public partial class PropertiesView : UserControl
+	{
+		public PropertiesView()
+		{
+			InitializeComponent();
+		}
+	}
+}
