@@ -13,7 +13,6 @@ using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Security;
 using Plugin.Templates.UI.Composition;
 using Plugin.Templates.UI.Generation;
-using Plugin.Templates.UI.Preferences;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Properties;
@@ -22,11 +21,9 @@ using Plugin.Templates.UI.TemplateEditing;
 using Plugin.Templates.UI.TemplateEditing.Errors;
 using Plugin.Templates.UI.TemplateEditing.Patterns;
 using Plugin.Templates.UI.TemplateEditing.VariableEditing;
-using Plugin.Templates.UI.Themes;
 using Plugin.Templates.UI.Tools;
 using Plugin.Templates.UI.Tools.Variables;
 using Plugin.Templates.UI.Tools.Variables.Importing;
-using Plugin.Templates.UI.ViewInterfaces;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Collections.Generic;
@@ -53,6 +50,7 @@ using Quaneren.Presentation.Core.DockingInterface;
 using Quaneren.Presentation.Core.RibbonInterface;
 using Templates.Engine.Groups;
 using Templates.Engine.Variables.Expressions;
+using Quaneren.Presentation.Core.PatternEditing;
 
 namespace Plugin.Templates.UI
 {
