@@ -115,7 +115,7 @@ namespace Quaneren.MaterialLibrary.Server.Importing
 				name,
 				HSLColor.FromMediaColor(bgColor),
 				0,
-				MaterialUnit.Pixels,
+				MaterialUnit.LinearYards,
 				PowerLevelSettings.Default,
 				false);
 		}

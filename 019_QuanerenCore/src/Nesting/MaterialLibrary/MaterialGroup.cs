@@ -331,18 +331,19 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 
         /// <summary>
         /// Puts the new material in the old one's place; when the old one is not in this group the
-        /// new one is added at the end.
+        /// new one is added at the end. Returns true when it was replaced in place.
         /// </summary>
-        public void ReplaceMaterial(MaterialTemplate oldTemplate, MaterialTemplate newTemplate)
+        public bool ReplaceMaterial(MaterialTemplate oldTemplate, MaterialTemplate newTemplate)
         {
             var index = Materials.IndexOf(oldTemplate);
             if (index == -1)
             {
                 Materials.Add(newTemplate);
-                return;
+                return false;
             }
 
             Materials[index] = newTemplate;
+            return true;
         }
 
         #endregion

@@ -37,6 +37,14 @@ namespace Quaneren.Core.Nesting.MaterialLibrary.Data
       return new SelectWorkspaceData(name, WorkspaceId);
     }
 
+    /// <summary>
+    /// True when this selection is the given application's workspace.
+    /// </summary>
+    public bool References(NamedPipeClientServerInformation information, string workspaceId)
+    {
+      return ApplicationName == information.ApplicationName && WorkspaceId == workspaceId;
+    }
+
     public override string ToString()
     {
       return base.ToString() + "\nApplicationName: " + ApplicationName + "\nWorkspaceId: " + WorkspaceId;
