@@ -96,7 +96,7 @@ namespace Quaneren.PartLibrary
             }
 
             // Try to read the version number as an integer
-            var version = versionAttribute.Value.ReadAsInteger(() => CurrentVersion, errorList);
+            var version = AtomicReader.ReadAsInteger(versionAttribute.Value, () => CurrentVersion, errorList);
             // When the version text is not an integer, CurrentVersion is used in its place, so a
             // file with a corrupt version is still read with the version 1 layout.
             var settings = AppSettingsXmlReader.BuildObject(document.Root, version, errorList);

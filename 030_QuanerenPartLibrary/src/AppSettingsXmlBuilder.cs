@@ -60,7 +60,7 @@ namespace Quaneren.PartLibrary
 
             // The argument 1 must match the version number given to each AtomicVersion in
             // AppSettings, or those properties are left out.
-            return data.BuildPropertyElements(1);
+            return AtomicBuilder.BuildPropertyElements(data, 1);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Quaneren.PartLibrary
         {
             // Fills the properties whose AtomicVersion is numbered 1; any problems are added to
             // errorRecord.
-            return element.BuildObject<AppSettings>(1, errorRecord);
+            return AtomicReader.BuildObject<AppSettings>(element, 1, errorRecord);
         }
     }
 }

@@ -1,5 +1,6 @@
 using Unity;
 using Quaneren.Common.UI;
+using Quaneren.Presentation.Core;
 using Quaneren.PartLibrary.Composition;
 
 namespace Quaneren.PartLibrary
@@ -25,8 +26,8 @@ namespace Quaneren.PartLibrary
 
             // The named registrations let other code resolve this window and context through the
             // container while the window is open.
-            ApplicationContainer.Default.RegisterInstance(typeof(LibraryWindow), "PartLibraryWindow", window, new Unity.Lifetime.ContainerControlledLifetimeManager());
-            ApplicationContainer.Default.RegisterInstance(typeof(LibraryWindowContext), "PartLibraryContext", context, new Unity.Lifetime.ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(LibraryWindow), "PartLibraryWindow", window, new Unity.Lifetime.ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(LibraryWindowContext), "PartLibraryContext", context, new Unity.Lifetime.ContainerControlledLifetimeManager());
             ApplicationContainer.Default.RegisterCurrentWindow(window);
 
             // Returns at once without waiting for the window to close; the caller gets a context
@@ -46,8 +47,8 @@ namespace Quaneren.PartLibrary
 
             window.SetupWindow(AppSettings.Default);
 
-            ApplicationContainer.Default.RegisterInstance(typeof(LibraryWindow), "PartLibraryWindow", window, new Unity.Lifetime.ContainerControlledLifetimeManager());
-            ApplicationContainer.Default.RegisterInstance(typeof(LibraryWindowContext), "PartLibraryContext", context, new Unity.Lifetime.ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(LibraryWindow), "PartLibraryWindow", window, new Unity.Lifetime.ContainerControlledLifetimeManager());
+            ((IUnityContainer)ApplicationContainer.Default).RegisterInstance(typeof(LibraryWindowContext), "PartLibraryContext", context, new Unity.Lifetime.ContainerControlledLifetimeManager());
             ApplicationContainer.Default.RegisterCurrentWindow(window);
 
             // A null dialog result, which happens when the window closes without setting one, is

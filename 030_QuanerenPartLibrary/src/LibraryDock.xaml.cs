@@ -69,7 +69,7 @@ namespace Quaneren.PartLibrary
 		public void SaveLayout()
 		{
 			// This uses the serializer that LoadLayout creates, so LoadLayout must have run first.
-			using var result = FileUtilities.CallabexOpenStream(ApplicationContainer.DockingFile, FileMode.Create, FileAccess.Write, FileShare.None, ignoreAccessDenied: false);
+			using var result = FileUtilities.CallabexOpenStream(ApplicationContainer.DockingFile, FileMode.Create, FileAccess.Write, FileShare.None);
 			if (result.Success)
 			{
 				_layoutSerializer.SaveToStream(result.Stream, MainDockSite);

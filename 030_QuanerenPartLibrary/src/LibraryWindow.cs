@@ -35,7 +35,7 @@ namespace Quaneren.PartLibrary
 
             // Window state goes into the settings object before Save writes the file; doing these
             // in the other order would lose the final size and position.
-            this.SaveWindowState(AppSettings.Default);
+            this.SetWindowState(AppSettings.Default);
             AppSettings.Default.Save();
             (DataContext as LibraryWindowContext)?.Cleanup();
         }

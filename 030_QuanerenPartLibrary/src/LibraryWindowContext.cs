@@ -26,6 +26,7 @@ using Quaneren.PartLibrary.LibraryManagement.GroupDescriptions;
 using Quaneren.PartLibrary.Help;
 using Quaneren.PartLibrary.Testing;
 using GalaSoft.MvvmLight.Command;
+using Unity;
 
 namespace Quaneren.PartLibrary
 {
@@ -498,7 +499,7 @@ namespace Quaneren.PartLibrary
             try
             {
                 // Move the library file and change preferences to point to new location.
-                if (!oldLocation.MoveFile(newLocation, true))
+                if (!FileUtilities.MoveFile(oldLocation, newLocation, true))
                     throw new Exception("Failed to move: " + oldLocation);
 
                 LibraryPreferences.Default.ChangeLibraryLocation(newLocation);
@@ -520,7 +521,7 @@ namespace Quaneren.PartLibrary
 
         #region Help Command
 
-        public Help.Help Help => _help ?? (_help = new Help.Help());
+        public Help.Help Help => _help ?? (_help = ApplicationContainer.Default.Resolve<Help.Help>(ApplicationContainer.MainWindowRegistrationName));
 
         #endregion
 
@@ -1220,7 +1221,7 @@ namespace Quaneren.PartLibrary
         {
             if (!CanAddNewPart()) return;
             // Every new part starts with the part number "0001".
-            var part = new PartTemplate("0001");
+            var part = new PartTemplate("0001", string.Empty, 0.0, string.Empty, string.Empty, PartUnitOfMeasure.Each, LibraryPreferences.Default.LengthUnits);
             // The new item is marked selected before it is added. DeselectAll only touches items
             // already in the collection, so afterwards the new part is the only selected one.
             var item = new PartTemplateItem(this, SelectedGroup, part){IsSelected = true};
@@ -1426,7 +1427,7 @@ namespace Quaneren.PartLibrary
             PartCollection.DeselectAll();
             // The flag is set only for the duration of AddRange, so that only the pasted items
             // take focus. It is reset to null so later additions behave normally.
-            PartCollection.FlagState = DataGridFocusAndEditOnNewItemFlags.FocusOnNewItem;
+            PartCollection.FlagState = DataGridFocusAndEditOnNewItemFlags.DoNotEditOnCollectionChange;
             PartCollection.AddRange(SelectedGroup, items);
             PartCollection.FlagState = null;
             PartCollectionView.Refresh();
