@@ -19,7 +19,6 @@ using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Guides;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -27,7 +26,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.States;
 using Quaneren.Presentation.Pattern.Snapping;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
@@ -474,7 +472,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			renderDescriptions.ForEach(d => {
 				d.IsVisible = isVisible;
 				d.Element.Opacity = this.DiscreteEntityDimmingOpacity;
-				d.Flags = RenderDescriptionFlags.ImageProcessingCapable | RenderDescriptionFlags.RenderingCapableElementsAllowed | RenderDescriptionFlags.InteractivePointsAllowed | RenderDescriptionFlags.SelectionCapable | RenderDescriptionFlags.DisableExclusionOnCreation;
+				d.Flags = RenderDescriptionFlags.None;
 			});
 			// The first build only registers the still-empty list with the canvas and then fills
 			// it below; later builds swap the old descriptions for the new ones on the canvas
@@ -575,11 +573,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		public IEnumerable<Profile> FocusPanelContentProfiles {
 			get {
 				// LMB
-				yield return new MouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left);
+				yield return new MouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left);
 				// LMB & Control
-				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 				// LMB & Shift
-				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.ButtonDown, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+				yield return new ModifierMouseProfile("FocusPanelContent", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 			}
 		}
 
@@ -607,7 +605,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			if(!IsSnappingEnabled || this.SnapController.Mode != null) {
 				return;
 			}
-			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 			SetCenterPoint(this.SnapController.TargetCanvasPosition);
 			if(TangentToElement) {
 				this.AddTangentGuideLine(_height);
@@ -630,7 +628,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		protected override void EnableAxisDragging() {
 			this.LastCreatedPoint = this.InputEventManager.TrackedCanvasPoint.ToPoint2d();
 			this.AddAxisGuideVisual(this.LastCreatedPoint);
-			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+			this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 			SetCenterPoint(this.LastMutationCanvasPoint);
 			this.CurrentState = new AxisDrag();
 		}
@@ -732,7 +730,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			this.IsSnappingEnabled = false;
 			this.Canvas.QueueDispatch(() => {
 				this.IsSnappingEnabled = true;
-				this.SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+				this.SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 				SetCenterPoint(LastMutationCanvasPoint);
 			});
 		}
@@ -763,7 +761,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		}
 		protected override IEnumerable<object> GetHelpTextItems() {
 			yield return new HelpTextItem("LMB", PatternResources.BarcodeCreationToolHelpTextForLmb);
-			yield return new HelpTextItem("Ctrl", PatternResources.BarcodeCreationToolHelpTextForCtrl, ModifierFlags.Control);
+			yield return new HelpTextItem("Ctrl", PatternResources.BarcodeCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
 			yield return new HelpTextItem("Shift", PatternResources.BarcodeCreationToolHelpTextForShift, ModifierFlags.Shift);
 			yield return new HelpTextItem("Tab", PatternResources.FocusPropertiesHelpText);
 			yield return new HelpTextItem("Esc", PatternResources.CancelElementCreationHelpText);

@@ -4,8 +4,6 @@ using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Events;
-using Quaneren.Presentation.Core.Events.Args;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
@@ -13,7 +11,6 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Debugging;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -25,7 +22,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Collections.Generic;
 using System.Drawing;
-using Quaneren.Presentation.Pattern.Actions.Utilities;
 using Quaneren.Presentation.Pattern.Properties;
 using System.Reflection;
 using GalaSoft.MvvmLight;
@@ -212,7 +208,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             );
 
             _startPointRenderDescription.ZOrder = PatternRenderingZOrders.Mark;
-            _startPointRenderDescription.Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier;
+            _startPointRenderDescription.Flags = RenderDescriptionFlags.None;
 
             Canvas.AddRenderDescription(_startPointRenderDescription);
         }
@@ -237,7 +233,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _equalLengthMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.GlobalSpace | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity + 1
             };
@@ -330,7 +326,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _equalAngleMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.GlobalSpace | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity - 1
             };
@@ -460,7 +456,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
             _rightAngleMarkRenderDescription = new RenderDescription(element)
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 IsVisible = false,
                 ZOrder = PatternRenderingZOrders.Entity - 1
             };
@@ -534,8 +530,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return false;
             }
 
-            var circle1 = new Circle2d(Points[0], DistanceFromStart, CircularDirection.CounterClockwise);
-            var circle2 = new Circle2d(Points[1], DistanceFromEnd, CircularDirection.CounterClockwise);
+            var circle1 = new Circle2d(Points[0], DistanceFromStart, CircularDirection.Counterclockwise);
+            var circle2 = new Circle2d(Points[1], DistanceFromEnd, CircularDirection.Counterclockwise);
 
             var tvals = circle1.GetIntersectionTvals(circle2);
 
@@ -804,8 +800,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return null;
             }
 
-            var circle1 = new Circle2d(Points[0], _distanceFromStart, CircularDirection.CounterClockwise);
-            var circle2 = new Circle2d(Points[1], _distanceFromEnd, CircularDirection.CounterClockwise);
+            var circle1 = new Circle2d(Points[0], _distanceFromStart, CircularDirection.Counterclockwise);
+            var circle2 = new Circle2d(Points[1], _distanceFromEnd, CircularDirection.Counterclockwise);
 
             var tvals = circle1.GetIntersectionTvals(circle2);
 
@@ -1467,7 +1463,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 )
             )
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.DisplayLine
             };
 
@@ -1479,7 +1475,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var element = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, point,
                 Brushes.Common[PatternBrush.GeometryPoint], Brushes.Common[PatternBrush.Transparent]);
 
-            element.Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier;
+            element.Flags = RenderDescriptionFlags.None;
             element.ZOrder = PatternRenderingZOrders.PointSelection;
 
             return element;
@@ -1497,7 +1493,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 new GeometryElement(LineBuilder.Make(a), Brushes.Common[PatternBrush.SnappingLine], strokeWidthOptions: GeometryStrokeWidthOptions.ScreenSpace)
             )
             {
-                Flags = RenderDescriptionFlags.TemporaryElement | RenderDescriptionFlags.NotModifier,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.DisplayLine
             };
         }

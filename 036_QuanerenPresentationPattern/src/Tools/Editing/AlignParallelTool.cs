@@ -12,7 +12,6 @@ using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
-using Quaneren.Presentation.Core.Inputs.Profiles.Touch;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Parameters;
@@ -150,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 case None _:
                     // Holding the space bar starts panning, so the preview is hidden until the pan
                     // ends.
-                    if (((IPatternEditor)Editor).CurrentModifierFlags.HasFlag(ModifierFlags.SpaceBar))
+                    if (Keyboard.IsKeyDown(Key.Space))
                         ClearVisualPreview();
                     else if (e.CurrentState is None)
                     {
@@ -493,7 +492,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile(nameof(SelectEntityPressed), MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(SelectEntityPressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -610,10 +609,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Control);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Shift);
-                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Control | ModifierKeyState.Shift);
+                yield return new MouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(SelectEntityReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

@@ -16,11 +16,9 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Extensions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
-using Quaneren.Presentation.Pattern.Visuals.Visitors;
 
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
@@ -383,7 +381,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 yield return new MouseProfile(
                     nameof(AlignToPressed),
-                    MouseEvent.ButtonStateChanged,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed,
                     MouseButtonState.Released);
             }
@@ -452,26 +450,26 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 yield return new MouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.PressedAlone);
+                    ModifierKeyState.One);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.ControlKeyPressed);
+                    ModifierKeyState.Two);
                 yield return new ModifierMouseProfile(
                     nameof(AlignToReleased),
-                    MouseEvent.ButtonReleased,
+                    MouseEvent.MouseUp,
                     MouseButton.Left,
                     ModifierMouseProfile.AllModifiers,
-                    ModifierKeyState.BothPressed);
+                    ModifierKeyState.Three);
             }
         }
 

@@ -23,7 +23,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Units;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using SharpDX;
@@ -91,7 +90,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       {
         _renderDescriptionMap.Add(tool, BuildPointEntityRenderDescription(tool));
       }
-      Canvas.AddRenderDescriptions(AllRenderDescriptions, RenderDescriptionFlags.RenderInMainPattern);
+      Canvas.AddRenderDescriptions(AllRenderDescriptions, RenderDescriptionFlags.None);
       RebuildVisualPreview();
     }
 

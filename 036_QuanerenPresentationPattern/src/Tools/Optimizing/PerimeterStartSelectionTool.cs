@@ -21,7 +21,6 @@ using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.UndoRedo;
-using Quaneren.Presentation.Pattern.Helpers;
 using Quaneren.Presentation.Pattern.States;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing
@@ -46,7 +45,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The perimeter grouping is cached here and rebuilt after every edit; the usability
             // filter and the HasPerimeter flags read from this snapshot.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.PerimeterAndPocketCycles);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
             // Must run after the grouping is assigned, because IsEntityTypeUsable consults it to
             // decide which entities are dimmed.
             DimUnusableEntityTypes();
@@ -94,7 +93,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 
             // All three markers share one collection key so Cleanup can remove them together.
             this.Canvas.AddRenderDescriptions(new[] { this._renderDescription1, this._renderDescription2, this._renderDescription3 },
-                                              RenderDescriptionFlags.ZOrderUpdate | RenderDescriptionFlags.Magnify | RenderDescriptionFlags.Notify,
+                                              RenderDescriptionFlags.None,
                                               this._collectionKey);
 
             // Markers are placed only when the pattern already has a start entity; otherwise they
@@ -235,7 +234,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
             {
                 // Fires on a button-down only while the other listed button state is released.
                 yield return new MouseProfile("ChangeStartElementPressed",
-                                              MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
+                                              MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -288,16 +287,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
                 // Release counts with no modifier or with either or both Shift keys held; other
                 // modifier combinations do not match these profiles.
                 yield return new MouseProfile("ChangeStartElementReleased",
-                                              MouseEvent.ButtonUp, MouseButton.Left);
+                                              MouseEvent.MouseUp, MouseButton.Left);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.LeftShift);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.One);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.RightShift);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.Two);
                 yield return new ModifierMouseProfile("ChangeStartElementReleased",
-                                                      MouseEvent.ButtonUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
-                                                      ModifierKeyState.BothShifts);
+                                                      MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers,
+                                                      ModifierKeyState.Three);
             }
         }
 
@@ -332,7 +331,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The grouping is rebuilt here because the edit may have changed the perimeter;
             // dimming and the displayed properties depend on the fresh result.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.PerimeterAndPocketCycles);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
             DimUnusableEntityTypes();
 
             this.RaisePropertyChanged(() => this.CurrentStartEntityType);

@@ -9,7 +9,6 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -80,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				GeometryStrokeWidthOptions.TransformedView
 			);
 			_directionArrowRenderDescription = new RenderDescription( directionArrow ) {
-				Flags = RenderDescriptionFlags.AvoidReset,
+				Flags = RenderDescriptionFlags.None,
 				ZOrder = PatternRenderingZOrders.Mark
 			};
 			SetDirectionArrowTransforms();
@@ -384,7 +383,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		/// IsEntityTypeUsable.
 		/// </summary>
 		private IEnumerable<ContinuousEntity> GetEntitiesForDirectionArrows() {
-			return EditingSource.EditablePattern.PerimeterType == PerimeterType.Closed
+			return EditingSource.EditablePattern.PerimeterType == PerimeterType.Derived
 				? EntityGroupResult.AllEntities.OfType<ContinuousEntity>() // PerimeterType.Closed
 				: EntityGroupResult.AllEntities.OfType<ContinuousEntity>().Except( EntityGroupResult.Perimeter ); // PerimeterType.Open
 		}
@@ -771,7 +770,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -779,7 +778,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -787,7 +786,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}
@@ -837,7 +836,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -845,7 +844,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -853,7 +852,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}
@@ -905,7 +904,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Shift
+					modifierValues: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
@@ -913,7 +912,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Ctrl
+					modifierValues: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
@@ -921,7 +920,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					mouseEvent: MouseEvent.MouseUp,
 					button: MouseButton.Left,
 					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Alt
+					modifierValues: ModifierKeyState.Three
 				);
 			}
 		}
