@@ -296,7 +296,7 @@ namespace Quaneren.Conversion.Project
       }
       catch (Exception ex)
       {
-        ArchiveUtility.ReportSaveException(fileName, logHelper.LogFileName, ex);
+        ArchiveUtility.ReportSaveException(fileName, logHelper.LogFileName, ex, false);
         saved = false;
       }
       return saved;
@@ -487,7 +487,7 @@ namespace Quaneren.Conversion.Project
       {
         Pattern firstPattern = project.Patterns.First(p => p.PersistentId == id);
         foreach (Pattern pattern in project.Patterns.Where(p => p.PersistentId == id && !ReferenceEquals(p, firstPattern)).ToList())
-          project.ReplacePattern(pattern, pattern.With(persistentId: Guid.NewGuid()));
+          project.ReplacePattern(pattern, pattern.With(persistedId: Guid.NewGuid()));
       }
     }
 
@@ -669,38 +669,6 @@ namespace Quaneren.Conversion.Project
       project.ReplacePatterns(dictionary);
     }
 
-    public static void FixInvalidNotchExecutionStyle(PresentationProject project)
-    {
-      // Outside notches must run in Reverse and inside notches in Forward; any other pairing is
-      // flipped to the allowed style.
-      Func<Notch, bool> hasInvalidExecutionStyle = notch => notch.Position.Side == Side.Outside && notch.ExecutionStyle == ExecutionStyle.Forward || notch.Position.Side == Side.Inside && notch.ExecutionStyle == ExecutionStyle.Reverse;
-      Dictionary<Pattern, Pattern> dictionary = new Dictionary<Pattern, Pattern>();
-      foreach (Pattern pattern in project.Patterns)
-      {
-        List<ContinuousEntity> list = pattern.Entities.Where(entity => entity is ContinuousEntity continuousEntity && continuousEntity.DynamicEntities.Any(de => de is Notch notch && hasInvalidExecutionStyle(notch))).Cast<ContinuousEntity>().ToList();
-        if (list.Any())
-        {
-          EntityCollection entities = new EntityCollection(pattern.Entities.Except<Entity>(list));
-          foreach (ContinuousEntity continuousEntity in list)
-          {
-            List<DynamicEntity> dynamicEntityList = new List<DynamicEntity>();
-            foreach (DynamicEntity dynamicEntity in continuousEntity.DynamicEntities)
-            {
-              if (dynamicEntity is Notch n && hasInvalidExecutionStyle(n))
-                dynamicEntityList.Add(n.WithExecutionStyle(n.Position.Side == Side.Outside ? ExecutionStyle.Reverse : ExecutionStyle.Forward));
-              else
-                dynamicEntityList.Add(dynamicEntity);
-            }
-            entities.Add(continuousEntity.With(dynamicEntities: dynamicEntityList.AsReadOnly()));
-          }
-          dictionary[pattern] = pattern.With(entities: entities);
-        }
-      }
-      if (!dictionary.Any())
-        return;
-      project.ReplacePatterns(dictionary);
-    }
-
     /// <summary>
     /// Moves each pattern's geometry so its bounds centre at the origin and shifts Location by the
     /// same amount, so the pattern does not move in project space. Centres within 0.011 of the
@@ -858,7 +826,7 @@ namespace Quaneren.Conversion.Project
       int num = 0;
       string withoutExtension = System.IO.Path.GetFileNameWithoutExtension(fileName);
       foreach (Pattern pattern in project.Patterns.Where<Pattern>(p => string.IsNullOrEmpty(p.Name)).ToList<Pattern>())
-        project.ReplacePattern(pattern, pattern.With(name: withoutExtension + " " + (++num).ToString(), doNotRecenter: true));
+        project.ReplacePattern(pattern, pattern.With(name: withoutExtension + " " + (++num).ToString()));
     }
 
     /// <summary>
@@ -870,11 +838,11 @@ namespace Quaneren.Conversion.Project
     public static void FixIncompatibleProcessTypesInProject(PresentationProject project, ToolCollection toolCollection)
     {
       ToolMap toolMap = new ToolMap(project.ToolReferences, toolCollection);
-      Quaneren.Core.Plotting.Tool extendedNotchTool = toolMap.Values.First(t => t.ProcessType == ProcessType.ExtendedNotch);
+      Quaneren.Core.Plotting.Tool extendedNotchTool = toolMap.Values.First(t => t.ProcessType == ProcessType.Notch);
       Layer extendedNotchLayer = toolMap.GetLayer(extendedNotchTool);
-      Quaneren.Core.Plotting.Tool cutAlgorithmTool = toolMap.Values.First(t => t.ProcessType == ProcessType.CutAlgorithm);
+      Quaneren.Core.Plotting.Tool cutAlgorithmTool = toolMap.Values.First(t => t.ProcessType == ProcessType.Cut);
       Layer cutAlgorithmLayer = toolMap.GetLayer(cutAlgorithmTool);
-      Quaneren.Core.Plotting.Tool markLineTool = toolMap.Values.First(t => t.ProcessType == ProcessType.MarkLine);
+      Quaneren.Core.Plotting.Tool markLineTool = toolMap.Values.First(t => t.ProcessType == ProcessType.Mark);
       Layer markLineLayer = toolMap.GetLayer(markLineTool);
       foreach (Pattern pattern in project.Patterns)
       {
@@ -991,7 +959,6 @@ namespace Quaneren.Conversion.Project
       ProjectFileUtility.CheckForInvalidFiducialEntities(project);
       ProjectFileUtility.CheckForLegacySecondaryLayers(project);
       ProjectFileUtility.BreakAtInvalidBezierHandles(project);
-      ProjectFileUtility.FixInvalidNotchExecutionStyle(project);
       ProjectFileUtility.RecenterPatterns(project);
       ProjectFileUtility.CorrectMaterialEdgeSpacing(project);
       ProjectFileUtility.ValidateAndCorrectMaterials(project);
