@@ -16,10 +16,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using FontStyle = System.Drawing.FontStyle;
+using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements
 {
-    using Point = Quaneren.Core.Geometry.Point2d;
     [System.Reflection.Obfuscation(Exclude = true)]
     public class ConsolidatedTextFontGeometry : ConsolidatedElementGeometry
     {
@@ -116,7 +116,7 @@ namespace Quaneren.Presentation.Pattern.Elements
         /// <summary>
         /// Used only to fill the report; for other entity types the report records Point.Zero.
         /// </summary>
-        private static Point GetCenter(Entity entity)
+        private static Point2d GetCenter(Entity entity)
         {
             switch (entity)
             {
@@ -507,7 +507,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 
                 // Only the chosen axis changes. For example, a scale of (2, 3) with X set to 1.5
                 // becomes (1.5, 3).
-                var point = reportType == TextGeometryReportType.ScaleFactorX ? new Point(valueD, item.ScaleFactor.Y) : new Point(item.ScaleFactor.X, valueD);
+                var point = reportType == TextGeometryReportType.ScaleFactorX ? new Point2d(valueD, item.ScaleFactor.Y) : new Point2d(item.ScaleFactor.X, valueD);
                 original.Add(item);
                 modefied.Add(item.With(scaleFactor: point));
             }
@@ -555,7 +555,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             if (!entities.Any())
                 return;
 
-            var newEntities = entities.Select(e => e.With(scaleFactor: new Point(1d, 1d))).ToList();
+            var newEntities = entities.Select(e => e.With(scaleFactor: new Point2d(1d, 1d))).ToList();
             var report = new TextGeometryReport(entities, newEntities, TextGeometryReportType.ScaleFactor);
             Editor.ReplaceEntities(entities.ToReadOnly(), newEntities.ToReadOnly(), report);
         }

@@ -421,7 +421,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             angleValue = AngleUnitsConverter.CurrentConverter.ToNative(angleValue).RestrainRadians(useZeroForTau);
             // After normalising, only a result of a full turn or more is rejected. Whether
             // normalising can yield exactly Tau depends on useZeroForTau.
-            if (doNotAllowAngleEqualToTau && Math.Abs(angleValue) >= MathHelper.Tau)
+            if (doNotAllowAngleEqualToTau && Math.Abs(angleValue) >= CallabexMath.TwoPi)
             {
                 return false;
             }
@@ -476,7 +476,7 @@ namespace Quaneren.Presentation.Pattern.Elements
             {
                 // Both bounds are exclusive, so exactly one full turn in either direction is
                 // refused.
-                if ((angleDeltaValue <= -MathHelper.Tau) || (angleDeltaValue >= MathHelper.Tau))
+                if ((angleDeltaValue <= -CallabexMath.TwoPi) || (angleDeltaValue >= CallabexMath.TwoPi))
                 {
                     return false;
                 }

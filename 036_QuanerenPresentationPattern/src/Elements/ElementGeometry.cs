@@ -19,10 +19,10 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Parameters;
 using Entity = Quaneren.Core.Entities.Entity;
 using EventArgs = System.EventArgs;
+using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements
 {
-    using Point = Quaneren.Core.Geometry.Point2d;
     /// <summary>
     /// Base for an element's geometry panel. It draws and clears on-canvas previews of selectable
     /// geometry points and tracks which preview it added to which point.
@@ -156,7 +156,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                     // The label offset is perpendicular to the tangent at the point (tangent plus
                     // pi/2), scaled by the editor's font padding. For a tangent of 0 the label is
                     // moved straight up the Y axis by the padding.
-                    var offset = (new Point(1, 0).Rotate(firstHandleTangent + CallabexMath.HalfPI) * Editor.DefaultFontPadding).ToVector2();
+                    var offset = (new Point2d(1, 0).Rotate(firstHandleTangent + CallabexMath.HalfPI) * Editor.DefaultFontPadding).ToVector2();
                     // Unnamed points are labelled by their one-based index, so index 0 shows as
                     // "1".
                     string text = geometryPoint.PointLabel ?? $"{geometryPoint.PointIndex + 1}";

@@ -9,8 +9,6 @@ using System.Reflection;
 using System.Linq.Expressions;
 
 using static Quaneren.Core.Mathematics.DoubleExtensions;
-using static Quaneren.Core.Geometry.PointExtensions;
-using static Quaneren.Presentation.Core.Commands.BadDataConditionReport;
 
 namespace Quaneren.Presentation.Pattern.Elements.Bezier
 {

@@ -120,7 +120,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
              * (an arc with 0 sweep is not a valid arc) - whether an arc can have 0 sweep is determined in the ArcEntity constructor.
              */
 
-            var clonedEntity = _sweepAngle > -MathematicalExtensions.TwoPi && _sweepAngle < MathematicalExtensions.TwoPi && Math.Abs(_sweepAngle) > double.Epsilon ?
+            var clonedEntity = _sweepAngle > -CallabexMath.TwoPi && _sweepAngle < CallabexMath.TwoPi && Math.Abs(_sweepAngle) > double.Epsilon ?
                     (Entity) new ArcEntity(Entity.Layer, Entity.SecondaryLayers, new Arc2d(Entity.Center, Entity.Radius, 0.0, sweepAngle), Entity.Seam, Entity.DynamicEntities) :
                     Entity.Clone();
 

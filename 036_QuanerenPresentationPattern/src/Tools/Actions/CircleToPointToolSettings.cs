@@ -163,7 +163,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                return new ToolReference(Core.Plotting.ProcessType.AxisClamp, 0);
+                return new ToolReference(Quaneren.Core.Plotting.ProcessType.Drill, 0);
             }
         }
         public ToolReference PointToolReference
@@ -186,17 +186,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
         /// <summary>
         /// Only tools of these process types are offered for points. The default process,
-        /// AxisClamp, must stay in this list so the default can appear in PointTools.
+        /// Drill, must stay in this list so the default can appear in PointTools.
         /// </summary>
-        public static IEnumerable<Core.Plotting.ProcessType> PointProcessTypes
+        public static IEnumerable<Quaneren.Core.Plotting.ProcessType> PointProcessTypes
         {
             get
             {
-                yield return Core.Plotting.ProcessType.ResistClamp;
-                yield return Core.Plotting.ProcessType.Drill;
-                yield return Core.Plotting.ProcessType.AxisClamp;
-                yield return Core.Plotting.ProcessType.EdgeClamp;
-                yield return Core.Plotting.ProcessType.DataMark;
+                yield return Quaneren.Core.Plotting.ProcessType.Drill;
                 yield break;
             }
         }
@@ -301,7 +297,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                return new ToolReference(Core.Plotting.ProcessType.Router, 0);
+                return new ToolReference(Quaneren.Core.Plotting.ProcessType.Cut, 0);
             }
         }
         public ToolReference CircleToolReference
@@ -323,18 +319,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             });
 
         /// <summary>
-        /// Only tools of these process types are offered for circles. Router, the default process,
+        /// Only tools of these process types are offered for circles. Cut, the default process,
         /// must stay in the list.
         /// </summary>
-        public static IEnumerable<Core.Plotting.ProcessType> CircleProcessTypes
+        public static IEnumerable<Quaneren.Core.Plotting.ProcessType> CircleProcessTypes
         {
             get
             {
-                yield return Core.Plotting.ProcessType.ResistClamp;
-                yield return Core.Plotting.ProcessType.Drill;
-                yield return Core.Plotting.ProcessType.Router;
-                yield return Core.Plotting.ProcessType.Plating;
-                yield return Core.Plotting.ProcessType.DataMark;
+                yield return Quaneren.Core.Plotting.ProcessType.Drill;
+                yield return Quaneren.Core.Plotting.ProcessType.Cut;
                 yield break;
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using Quaneren.Core.Serialization;
-using Convert = Quaneren.Core.Serialization.AtomicConvert;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
 {
@@ -41,7 +40,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// The element is keyed by the field name, so renaming _deltaX changes how the value is
 		/// found when saved settings are read.
 		/// </summary>
-		public static readonly AtomicElement<double> DeltaXElement = new AtomicElement<double>(nameof(_deltaX), DeltaXDefault, Convert.Version(DuplicateDeltaToolSettingsXml.Constants.V0001.DeltaX, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		public static readonly AtomicElement<double> DeltaXElement = new AtomicElement<double>(nameof(_deltaX), DeltaXDefault, new AtomicVersion<double>(1, DuplicateDeltaToolSettingsXml.Constants.V0001.DeltaX, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		public double DeltaY
 		{
@@ -49,7 +48,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 			set => Set(() => DeltaY, ref _deltaY, value);
 		}
 		public static readonly double DeltaYDefault = 1.0;
-		public static readonly AtomicElement<double> DeltaYElement = new AtomicElement<double>(nameof(_deltaY), DeltaYDefault, Convert.Version(DuplicateDeltaToolSettingsXml.Constants.V0001.DeltaY, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		public static readonly AtomicElement<double> DeltaYElement = new AtomicElement<double>(nameof(_deltaY), DeltaYDefault, new AtomicVersion<double>(1, DuplicateDeltaToolSettingsXml.Constants.V0001.DeltaY, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		/// <summary>
 		/// No clamping here, unlike the polar array count, so zero or negative counts pass through
@@ -65,7 +64,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// Read as an integer through the V0001 key; a missing value falls back to CopyCountDefault
 		/// of 1.
 		/// </summary>
-		public static readonly AtomicElement<int> CopyCountElement = new AtomicElement<int>(nameof(_copyCount), CopyCountDefault, Convert.Version(DuplicateDeltaToolSettingsXml.Constants.V0001.CopyCount, AtomicReader.ReadAsInteger, AtomicBuilder.BuildAsIs));
+		public static readonly AtomicElement<int> CopyCountElement = new AtomicElement<int>(nameof(_copyCount), CopyCountDefault, new AtomicVersion<int>(1, DuplicateDeltaToolSettingsXml.Constants.V0001.CopyCount, AtomicReader.ReadAsInteger, AtomicBuilder.BuildAsIs));
 
 		#endregion
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core;
-using Convert = Quaneren.Core.Serialization.AtomicConvert;
 using Quaneren.Presentation.Core.Properties;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
@@ -58,7 +57,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// The default is a factory, so each instance that falls back to defaults gets a new list
 		/// and edits to one list never leak into another.
 		/// </summary>
-		static public readonly AtomicElement<List<DuplicateOffsetPreset>> OffsetsElement = new AtomicElement<List<DuplicateOffsetPreset>>(nameof(_offsets), () => OffsetPresetsDefault.ToList(), Convert.Version(DuplicateOffsetToolSettingsXml.Constants.V0001.Offsets, DuplicateOffsetPresetXml.ObjectBuilder.BuildList, DuplicateOffsetPresetXml.ElementBuilder.BuildFromList));
+		static public readonly AtomicElement<List<DuplicateOffsetPreset>> OffsetsElement = new AtomicElement<List<DuplicateOffsetPreset>>(nameof(_offsets), () => OffsetPresetsDefault.ToList(), new AtomicVersion<List<DuplicateOffsetPreset>>(1, DuplicateOffsetToolSettingsXml.Constants.V0001.Offsets, DuplicateOffsetPresetXml.ObjectBuilder.BuildList, DuplicateOffsetPresetXml.ElementBuilder.BuildFromList));
 
 		public double OffsetValue
 		{
@@ -70,7 +69,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// first preset still sees 0.25 at the time the list is built.
 		/// </summary>
 		static public readonly double OffsetValueDefault = 0.25;
-		static public readonly AtomicElement<double> OffsetValueElement = new AtomicElement<double>(nameof(_offsetValue), OffsetValueDefault, Convert.Version(DuplicateOffsetToolSettingsXml.Constants.V0001.OffsetValue, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<double> OffsetValueElement = new AtomicElement<double>(nameof(_offsetValue), OffsetValueDefault, new AtomicVersion<double>(1, DuplicateOffsetToolSettingsXml.Constants.V0001.OffsetValue, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		public bool ExtendTrim
 		{
@@ -78,7 +77,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 			set => Set(() => ExtendTrim, ref _extendTrim, value);
 		}
 		static public readonly bool ExtendTrimDefault = false;
-		static public readonly AtomicElement<bool> ExtendTrimElement = new AtomicElement<bool>(nameof(_extendTrim), ExtendTrimDefault, Convert.Version(DuplicateOffsetToolSettingsXml.Constants.V0001.ExtendTrim, AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<bool> ExtendTrimElement = new AtomicElement<bool>(nameof(_extendTrim), ExtendTrimDefault, new AtomicVersion<bool>(1, DuplicateOffsetToolSettingsXml.Constants.V0001.ExtendTrim, AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs));
 		#endregion
 
 		#region Fields

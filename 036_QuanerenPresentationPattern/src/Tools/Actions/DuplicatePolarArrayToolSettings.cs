@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using Quaneren.Core.Serialization;
-using Convert = Quaneren.Core.Serialization.AtomicConvert;
 using static System.Math;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
@@ -39,7 +38,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// PI / 4 radians, that is 45 degrees.
 		/// </summary>
 		static public readonly double AngleToFillDefault = PI / 4;
-		static public readonly AtomicElement<double> AngleToFillElement = new AtomicElement<double>(nameof(_angleToFill), AngleToFillDefault, Convert.Version(DuplicatePolarArrayToolSettingsXml.Constants.V0001.AngleToFill, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<double> AngleToFillElement = new AtomicElement<double>(nameof(_angleToFill), AngleToFillDefault, new AtomicVersion<double>(1, DuplicatePolarArrayToolSettingsXml.Constants.V0001.AngleToFill, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		static public readonly int MinimumCount = 2;
 		/// <summary>
@@ -57,7 +56,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// The default equals the minimum, so a fresh array makes two copies.
 		/// </summary>
 		static public readonly int CountDefault = MinimumCount;
-		static public readonly AtomicElement<int> CountElement = new AtomicElement<int>(nameof(_count), CountDefault, Convert.Version(DuplicatePolarArrayToolSettingsXml.Constants.V0001.Count, AtomicReader.ReadAsInteger, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<int> CountElement = new AtomicElement<int>(nameof(_count), CountDefault, new AtomicVersion<int>(1, DuplicatePolarArrayToolSettingsXml.Constants.V0001.Count, AtomicReader.ReadAsInteger, AtomicBuilder.BuildAsIs));
 
 		public double CenterX
 		{
@@ -68,7 +67,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 		/// The default center is the origin.
 		/// </summary>
 		static public readonly double CenterXDefault = 0.0;
-		static public readonly AtomicElement<double> CenterXElement = new AtomicElement<double>(nameof(_centerX), CenterXDefault, Convert.Version(DuplicatePolarArrayToolSettingsXml.Constants.V0001.CenterX, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<double> CenterXElement = new AtomicElement<double>(nameof(_centerX), CenterXDefault, new AtomicVersion<double>(1, DuplicatePolarArrayToolSettingsXml.Constants.V0001.CenterX, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		public double CenterY
 		{
@@ -76,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 			set => Set(() => CenterY, ref _centerY, value);
 		}
 		static public readonly double CenterYDefault = 0.0;
-		static public readonly AtomicElement<double> CenterYElement = new AtomicElement<double>(nameof(_centerY), CenterYDefault, Convert.Version(DuplicatePolarArrayToolSettingsXml.Constants.V0001.CenterY, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
+		static public readonly AtomicElement<double> CenterYElement = new AtomicElement<double>(nameof(_centerY), CenterYDefault, new AtomicVersion<double>(1, DuplicatePolarArrayToolSettingsXml.Constants.V0001.CenterY, AtomicReader.ReadAsDouble, AtomicBuilder.BuildAsIs));
 
 		#endregion
 

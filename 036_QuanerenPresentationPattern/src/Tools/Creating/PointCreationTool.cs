@@ -128,9 +128,8 @@ public sealed class PointCreationTool : CreationTool
         get => this._radius;
         set
         {
-            // The radius never falls below the entity minimum, so a typed zero or negative value
-            // is raised to that minimum.
-            Set(() => this.Radius, ref this._radius, MathExtensions.Max(value, PointEntity.MinimumRadius));
+            // The radius never falls below zero, so a typed negative value is raised to zero.
+            Set(() => this.Radius, ref this._radius, Math.Max(value, 0));
             BuildPreviewVisual(true);
         }
     }

@@ -147,7 +147,7 @@ public class PolyCreationTool : MultiPointCreationTool, IKeyboardFocusState, IEx
         _ => throw new ArgumentOutOfRangeException(nameof(coordinateMode), coordinateMode, null)
     };
 
-    protected override (Enum firstProperty, Enum secondProperty) GetPropertiesFromCoordinateMode(CoordinateMode coordinateMode) => coordinateMode switch
+    protected override (Enum, Enum) GetPropertiesFromCoordinateMode(CoordinateMode coordinateMode) => coordinateMode switch
     {
         CoordinateMode.Absolute => (PolyCreationToolFocusProperty.X, PolyCreationToolFocusProperty.Y),
         CoordinateMode.Delta => (PolyCreationToolFocusProperty.DeltaX, PolyCreationToolFocusProperty.DeltaY),

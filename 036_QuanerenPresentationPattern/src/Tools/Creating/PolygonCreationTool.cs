@@ -32,6 +32,7 @@ using Quaneren.Presentation.Core.Rendering.Extensions;
 #region Snapping
 
 using Quaneren.Presentation.Pattern.Snapping;
+using Quaneren.Core.Mathematics;
 
 #endregion // Snapping
 
@@ -190,14 +191,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         private static double GetRadiusFromLengthMode(int numberOfSides, double length, PolygonCreationToolLengthMode lengthMode)
         {
             // The central angle per side, e.g. 90° for 4 sides. numberOfSides must not be zero.
-            var angle = MathExtra.TwoPi / numberOfSides;
+            var angle = CallabexMath.TwoPi / numberOfSides;
             switch (lengthMode)
             {
                 case PolygonCreationToolLengthMode.SideLength:
                     // sin((π−a)/2) / sin(a) equals 1 / (2·sin(a/2)), the circumradius for a side
                     // length. Hexagon: a = 60°, so R equals the side. Square with side 10: 10·sin
                     // 45° / sin 90° ≈ 7.07.
-                    return length * Math.Sin((MathExtra.Pi - angle) / 2.0) / Math.Sin(angle);
+                    return length * Math.Sin((Math.PI - angle) / 2.0) / Math.Sin(angle);
                 case PolygonCreationToolLengthMode.CenterToSide:
                     // The length is the apothem. The corner sits half a side off the apothem's
                     // foot, at (L, L·tan(a/2)), so its distance is L / cos(a/2). Square with L =
@@ -222,7 +223,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // vertices drop the last point.
             for (var sideIndex = 0; sideIndex <= _sides; sideIndex++)
             {
-                var angle = (double) sideIndex / _sides * MathExtra.TwoPi;
+                var angle = (double) sideIndex / _sides * CallabexMath.TwoPi;
                 points.Add(new Point2d(Math.Cos(angle) * radius, Math.Sin(angle) * radius));
             }
 
@@ -230,7 +231,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // straight up. Even counts are turned by the direction of the closing edge. For a
             // square that edge runs from (0,-r) to (r,0), which is 45°, so the sides end up
             // horizontal and vertical.
-            var rotationAngle = _sides % 2 != 0 ? MathExtra.HalfPi : (points.Last() - points[points.Count - 2]).Angle;
+            var rotationAngle = _sides % 2 != 0 ? CallabexMath.HalfPI : (points.Last() - points[points.Count - 2]).Angle;
             var transform = new Transform2d();
             transform.Rotate(rotationAngle);
             // Rotation is applied before translation so the polygon turns about its own center.

@@ -27,7 +27,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		}
 
 		public static readonly int SidesDefault;
-		public static readonly Core.Serialization.AtomicElement<int> SidesElement;
+		public static readonly Quaneren.Core.Serialization.AtomicElement<int> SidesElement;
 		/// <summary>
 		/// Instance initializers run only after the static constructor has finished, so a new
 		/// instance starts with 8 sides, length 1, CenterToSide and no line elements.
@@ -35,15 +35,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 		private int _sides = SidesDefault;
 
 		public static readonly double LengthDefault;
-		public static readonly Core.Serialization.AtomicElement<double> LengthElement;
+		public static readonly Quaneren.Core.Serialization.AtomicElement<double> LengthElement;
 		private double _length = LengthDefault;
 
 		public static readonly PolygonCreationToolLengthMode LengthModeDefault;
-		public static readonly Core.Serialization.AtomicElement<PolygonCreationToolLengthMode> LengthModeElement;
+		public static readonly Quaneren.Core.Serialization.AtomicElement<PolygonCreationToolLengthMode> LengthModeElement;
 		private PolygonCreationToolLengthMode _lengthMode = LengthModeDefault;
 
 		public static readonly bool IsCreatingLineElementsDefault;
-		public static readonly Core.Serialization.AtomicElement<bool> IsCreatingLineElementsElement;
+		public static readonly Quaneren.Core.Serialization.AtomicElement<bool> IsCreatingLineElementsElement;
 		private bool _isCreatingLineElements = IsCreatingLineElementsDefault;
 
 		/// <summary>
@@ -54,51 +54,51 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			SidesDefault = 8;
 			// nameof ties this name to the field, so renaming _sides also changes the name given
 			// to the element.
-			SidesElement = new Core.Serialization.AtomicElement<int>(
+			SidesElement = new Quaneren.Core.Serialization.AtomicElement<int>(
 				nameof( _sides ),
 				SidesDefault,
 
-				new Core.Serialization.AtomicVersion<int>(
+				new Quaneren.Core.Serialization.AtomicVersion<int>(
 					1,
 					PolygonCreationToolSettingsXml.Constants.V0001.Sides,
-					Core.Serialization.AtomicReader.ReadAsInteger,
-					Core.Serialization.AtomicBuilder.BuildAsIs
+					Quaneren.Core.Serialization.AtomicReader.ReadAsInteger,
+					Quaneren.Core.Serialization.AtomicBuilder.BuildAsIs
 				)
 			);
 			LengthDefault = 1d;
-			LengthElement = new Core.Serialization.AtomicElement<double>(
+			LengthElement = new Quaneren.Core.Serialization.AtomicElement<double>(
 				nameof( _length ),
 				LengthDefault,
 
-				new Core.Serialization.AtomicVersion<double>(
+				new Quaneren.Core.Serialization.AtomicVersion<double>(
 					1,
 					PolygonCreationToolSettingsXml.Constants.V0001.Length,
-					Core.Serialization.AtomicReader.ReadAsDouble,
-					Core.Serialization.AtomicBuilder.BuildAsIs
+					Quaneren.Core.Serialization.AtomicReader.ReadAsDouble,
+					Quaneren.Core.Serialization.AtomicBuilder.BuildAsIs
 				)
 			);
 			LengthModeDefault = PolygonCreationToolLengthMode.CenterToSide;
-			LengthModeElement = new Core.Serialization.AtomicElement<PolygonCreationToolLengthMode>(
+			LengthModeElement = new Quaneren.Core.Serialization.AtomicElement<PolygonCreationToolLengthMode>(
 				nameof( _lengthMode ),
 				LengthModeDefault,
 
-				new Core.Serialization.AtomicVersion<PolygonCreationToolLengthMode>(
+				new Quaneren.Core.Serialization.AtomicVersion<PolygonCreationToolLengthMode>(
 					1,
 					PolygonCreationToolSettingsXml.Constants.V0001.LengthMode,
-					Core.Serialization.AtomicReader.ReadAsEnum<PolygonCreationToolLengthMode>,
-					Core.Serialization.AtomicBuilder.BuildAsIs
+					Quaneren.Core.Serialization.AtomicReader.ReadAsEnum<PolygonCreationToolLengthMode>,
+					Quaneren.Core.Serialization.AtomicBuilder.BuildAsIs
 				)
 			);
 			IsCreatingLineElementsDefault = false;
-			IsCreatingLineElementsElement = new Core.Serialization.AtomicElement<bool>(
+			IsCreatingLineElementsElement = new Quaneren.Core.Serialization.AtomicElement<bool>(
 				nameof( _isCreatingLineElements ),
 				IsCreatingLineElementsDefault,
 
-				new Core.Serialization.AtomicVersion<bool>(
+				new Quaneren.Core.Serialization.AtomicVersion<bool>(
 					1,
 					PolygonCreationToolSettingsXml.Constants.V0001.IsCreatingLineElements,
-					Core.Serialization.AtomicReader.ReadAsBoolean,
-					Core.Serialization.AtomicBuilder.BuildAsIs
+					Quaneren.Core.Serialization.AtomicReader.ReadAsBoolean,
+					Quaneren.Core.Serialization.AtomicBuilder.BuildAsIs
 				)
 			);
 		}

@@ -30,6 +30,7 @@ using ReverseEntities = Quaneren.Presentation.Pattern.Actions.ReverseEntities;
 using CutEntities = Quaneren.Presentation.Pattern.Actions.CutEntities;
 using CopyEntities = Quaneren.Presentation.Pattern.Actions.CopyEntities;
 using PasteEntities = Quaneren.Presentation.Pattern.Actions.PasteEntities;
+using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 	[System.Reflection.Obfuscation(Exclude = true, StripAfterObfuscation = true)]
@@ -498,20 +499,20 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		/// Offsets a label by DefaultFontPadding, measured perpendicular to the tangent, so the
 		/// text sits beside the line rather than on it.
 		/// </summary>
-		private Vector2 GetViewSpaceDisplacement( double tangentAngle ) => ( new Point2d( 1.0d, 0.0d ).Rotate( tangentAngle + MathHelpers.HalfPi ) * DefaultFontPadding ).ToVector2();
+		private Vector2 GetViewSpaceDisplacement( double tangentAngle ) => ( new Point2d( 1.0d, 0.0d ).Rotate( tangentAngle + CallabexMath.HalfPI ) * DefaultFontPadding ).ToVector2();
 
 		private (Point2d Position, Vector2? ViewSpaceDisplacement) GetPriorityNumberPosition( Entity entity ) {
 			switch ( entity ) {
 				case CircleEntity circle:
 					// Closed shapes and discrete shapes place the label at the left edge of the
 					// shape's center line, offset as for a vertical tangent.
-					return ( circle.Center - new Point2d( circle.Radius, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( circle.Center - new Point2d( circle.Radius, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case EllipseEntity ellipse:
-					return ( ellipse.Center - new Point2d( ellipse.A, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( ellipse.Center - new Point2d( ellipse.A, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case RectangleEntity rectangle:
-					return ( rectangle.GetBounds().Center - new Point2d( rectangle.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( rectangle.GetBounds().Center - new Point2d( rectangle.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case ContinuousEntity continuous: {
 					var position = continuous.GetPointAtDistance( continuous.GetArcLength() / 2.0d, 0.005d );
@@ -520,7 +521,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				}
 
 				case DiscreteEntity discrete:
-					return ( discrete.GetBounds().Center - new Point2d( discrete.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( discrete.GetBounds().Center - new Point2d( discrete.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				default:
 					// For any other type, the label goes at the bounds center with no offset.

@@ -249,6 +249,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             ConvertEntities(data);
         }
 
+        protected override bool CanAccept() => (IsIdle || CurrentState is MarqueeSelecting) && (SelectionAssistant.ClosestEntity != null || _marqueeEntities != null && _marqueeEntities.Any());
+
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem("LMB", PatternProperties.ConvertToBezierToolHelpTextForLmb);
