@@ -211,11 +211,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Update the items on the viewmodel
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
         }
 
         /// <summary>Sets a point across all entities.</summary>
@@ -269,11 +269,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Replace the entities with their updated versions
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
         }
 
         /// <summary>Sets a length across all entities.</summary>
@@ -341,11 +341,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Update the items on the viewmodel
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
         }
 
         /// <summary>Sets a delta across all entities.</summary>
@@ -398,11 +398,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Replace the entities with their updated versions
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
         }
 
         /// <summary>Sets an angle across all entities.</summary>
@@ -451,11 +451,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Update the items on the viewmodel
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
             // True means an undoable replacement was submitted.
             return true;
         }
@@ -509,11 +509,11 @@ namespace Quaneren.Presentation.Pattern.Elements
             
             // Update the items on the viewmodel
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
             return true;
         }
 
@@ -538,11 +538,11 @@ namespace Quaneren.Presentation.Pattern.Elements
 
             // Update the items on the viewmodel
             editor.ReplaceEntities(
-                originalEntities: originalEntities.AsReadOnly(),
-                updatedEntities: updatedEntities.AsReadOnly(),
+                oldEntities: originalEntities.AsReadOnly(),
+                newEntities: updatedEntities.AsReadOnly(),
                 report: reportFunction(originalEntities, updatedEntities),
-                raiseModelChangedEvent: false,
-                isUndoable: true);
+                checkDuplicateIds: false,
+                selectionState: true);
         }
     }
 }

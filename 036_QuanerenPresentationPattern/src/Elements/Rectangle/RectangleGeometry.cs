@@ -72,7 +72,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
 
             // pushReport adds the replacement to undo history; Refresh is expected to resync the
             // fields once the new entity arrives.
-            Editor.ReplaceEntity(Entity, newEntity, report, pushReport: true);
+            Editor.ReplaceEntity(Entity, newEntity, report);
         }
 
         public double StartX
@@ -105,7 +105,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             var newEntity = Entity.With(default(Layer), default(ReadOnlyCollection<Layer>), default(Seam), default(ReadOnlyCollection<DynamicEntity>), default(Point2d?), new PositiveDouble(_width)); 
             var report = new RectangleGeometryReport(Entity, newEntity);
 
-            Editor.ReplaceEntity(Entity, newEntity, report, pushReport: true);
+            Editor.ReplaceEntity(Entity, newEntity, report);
         }
 
         public double Width
@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             var newEntity = Entity.With(default(Layer), default(ReadOnlyCollection<Layer>), default(Seam), default(ReadOnlyCollection<DynamicEntity>), dimensionY: new PositiveDouble(_height)); 
             var report = new RectangleGeometryReport(Entity, newEntity);
 
-            Editor.ReplaceEntity(Entity, newEntity, report, pushReport: true);
+            Editor.ReplaceEntity(Entity, newEntity, report);
         }
 
         public double Height
@@ -155,7 +155,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             var newEntity = Entity.With(default(Layer), default(ReadOnlyCollection<Layer>), default(Seam), default(ReadOnlyCollection<DynamicEntity>), rotation: _rotation);
             var report = new RectangleGeometryReport(Entity, newEntity);
 
-            Editor.ReplaceEntity(Entity, newEntity, report, pushReport: true);
+            Editor.ReplaceEntity(Entity, newEntity, report);
         }
 
         public double Rotation

@@ -78,7 +78,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             /// </summary>
             private static CombineEntitiesSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<CombineEntitiesSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<CombineEntitiesSettings>(element, version: 1, record: errorRecord);
             }
         }
     }

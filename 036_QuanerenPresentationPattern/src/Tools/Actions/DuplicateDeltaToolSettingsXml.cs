@@ -83,7 +83,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             private static DuplicateDeltaToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<DuplicateDeltaToolSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<DuplicateDeltaToolSettings>(element, version: 1, record: errorRecord);
             }
         }
     }

@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             private static DuplicateOffsetPreset Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<DuplicateOffsetPreset>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<DuplicateOffsetPreset>(element, version: 1, record: errorRecord);
             }
         }
     }

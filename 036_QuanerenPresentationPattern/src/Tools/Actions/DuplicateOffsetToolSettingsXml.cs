@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             private static DuplicateOffsetToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<DuplicateOffsetToolSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<DuplicateOffsetToolSettings>(element, version: 1, record: errorRecord);
             }
         }
     }

@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             private static DuplicatePolarArrayToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<DuplicatePolarArrayToolSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<DuplicatePolarArrayToolSettings>(element, version: 1, record: errorRecord);
             }
         }
 

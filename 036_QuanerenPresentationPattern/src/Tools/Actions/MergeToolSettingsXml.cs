@@ -77,7 +77,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             /// </summary>
             private static MergeToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<MergeToolSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<MergeToolSettings>(element, version: 1, record: errorRecord);
             }
         }
     }

@@ -73,7 +73,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             /// </summary>
             private static MoveToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject<MoveToolSettings>(element, version: 1, errorRecord: errorRecord);
+                return AtomicReader.BuildObject<MoveToolSettings>(element, version: 1, record: errorRecord);
             }
         }
     }

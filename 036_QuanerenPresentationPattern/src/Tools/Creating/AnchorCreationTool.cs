@@ -179,7 +179,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new MouseProfile(name: @"AddRemoveAnchors", flags: MouseEvent.MouseUp, button: MouseButton.Left);
+                yield return new MouseProfile(id: @"AddRemoveAnchors", mouseEvent: MouseEvent.MouseUp, changedButton: MouseButton.Left);
             }
         }
 

@@ -343,7 +343,7 @@ public sealed class ArcCreationTool : CreationTool
                 OperationReport report = entity is LineEntity line
                     ? new LineCreationToolReport(line)
                     : new ArcCreationToolReport((ArcEntity)entity);
-                AddEntity(entity, report, isAutomaticallyClosing: IsAutomaticallyClosing);
+                AddEntity(entity, report, selectionState: IsAutomaticallyClosing);
             }
         }
 

@@ -182,7 +182,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 // The entity is committed through an undoable report, and the preview is cleared
                 // before the base exit.
                 var report = GetOperationReport(_lastEntity);
-                AddEntity(_lastEntity, report, autoClosing: IsAutomaticallyClosing);
+                AddEntity(_lastEntity, report, selectionState: IsAutomaticallyClosing);
                 _lastEntity = null;
             }
             base.ExitCreation(point);

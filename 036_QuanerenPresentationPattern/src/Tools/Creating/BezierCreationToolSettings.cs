@@ -15,12 +15,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static readonly AtomicElement<CoordinateMode> CoordinateModeElement =
             new AtomicElement<CoordinateMode>(
-                xmlElementName: "_coordinateMode",
+                fieldName: "_coordinateMode",
                 defaultValue: CoordinateModeDefault,
                 new AtomicVersion<CoordinateMode>(
                     version: 1,
-                    xmlElementName: BezierCreationToolSettingsXml.Constants.V0001.CoordinateMode,
-                    converter: AtomicReader.ReadAsEnum<CoordinateMode>,
+                    name: BezierCreationToolSettingsXml.Constants.V0001.CoordinateMode,
+                    valueConverter: AtomicReader.ReadAsEnum<CoordinateMode>,
                     AtomicBuilder.BuildAsIs<CoordinateMode>));
 
         /// <summary>
@@ -35,12 +35,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static readonly AtomicElement<bool> IsEndingCreationOnClosedElementElement =
             new AtomicElement<bool>(
-                xmlElementName: "_isEndingCreationOnClosedElement",
+                fieldName: "_isEndingCreationOnClosedElement",
                 defaultValue: IsEndingCreationOnClosedElementDefault,
                 new AtomicVersion<bool>(
                     version: 1,
-                    xmlElementName: BezierCreationToolSettingsXml.Constants.V0001.IsEndingCreationOnClosedElement,
-                    converter: AtomicReader.ReadAsBoolean,
+                    name: BezierCreationToolSettingsXml.Constants.V0001.IsEndingCreationOnClosedElement,
+                    valueConverter: AtomicReader.ReadAsBoolean,
                     AtomicBuilder.BuildAsIs<bool>));
 
 

@@ -35,8 +35,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                                                                 new AtomicVersion<CoordinateMode>(
                                                                                            version: 1,
                                                                                            name: SplineCreationToolSettingsXml.Constants.V0001.CoordinateMode,
-                                                                                           readValue: AtomicReader.ReadAsEnum<CoordinateMode>,
-                                                                                           translateObjectValue: AtomicBuilder.BuildAsIs<CoordinateMode>)
+                                                                                           valueConverter: AtomicReader.ReadAsEnum<CoordinateMode>,
+                                                                                           objectConverter: AtomicBuilder.BuildAsIs<CoordinateMode>)
                                                             });
         public CoordinateMode CoordinateMode
         {
@@ -70,8 +70,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                                                                 new AtomicVersion<bool>(
                                                                                            version: 1,
                                                                                            name: SplineCreationToolSettingsXml.Constants.V0001.IsEndingCreationOnClosedElement,
-                                                                                           readValue: AtomicReader.ReadAsBoolean,
-                                                                                           translateObjectValue: AtomicBuilder.BuildAsIs<bool>)
+                                                                                           valueConverter: AtomicReader.ReadAsBoolean,
+                                                                                           objectConverter: AtomicBuilder.BuildAsIs<bool>)
                                                             });
         public bool IsEndingCreationOnClosedElement
         {

@@ -273,7 +273,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			var entity = BuildEntity(new[] { FirstCreatedPoint, point }.ToList());
 
 			var report = new LineCreationToolReport((LineEntity)entity);
-			AddEntity(entity, report, automaticallyClosing: IsAutomaticallyClosing);
+			AddEntity(entity, report, selectionState: IsAutomaticallyClosing);
 			base.ExitCreation(point);
 
 			// The next line starts where the pointer is now, ready for the next click.

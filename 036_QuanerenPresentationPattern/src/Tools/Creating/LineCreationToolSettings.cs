@@ -16,12 +16,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static readonly AtomicElement<CoordinateMode> CoordinateModeElement =
             new AtomicElement<CoordinateMode>(
-                xmlElementName: "_coordinateMode",
+                fieldName: "_coordinateMode",
                 defaultValue: CoordinateModeDefault,
                 new AtomicVersion<CoordinateMode>(
                     version: 1,
-                    xmlElementName: LineCreationToolSettingsXml.Constants.V0001.CoordinateMode,
-                    converter: AtomicReader.ReadAsEnum<CoordinateMode>,
+                    name: LineCreationToolSettingsXml.Constants.V0001.CoordinateMode,
+                    valueConverter: AtomicReader.ReadAsEnum<CoordinateMode>,
                     AtomicBuilder.BuildAsIs<CoordinateMode>));
 
         private CoordinateMode _coordinateMode = CoordinateModeDefault;

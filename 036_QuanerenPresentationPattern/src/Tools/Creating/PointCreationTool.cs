@@ -354,7 +354,7 @@ public sealed class PointCreationTool : CreationTool
         Entity e = BuildEntity([point]);
         PointCreationToolReport r = new((PointEntity)e);
 
-        AddEntity(e, r, IsAutomaticallyClosing: IsAutomaticallyClosing);
+        AddEntity(e, r, selectionState: IsAutomaticallyClosing);
 
         // Snapping is only restarted if it was active and the tool stays open.
         if (IsAutomaticallyClosing || this.SnapController.Mode is null)

@@ -97,7 +97,7 @@ public class PolyCreationTool : MultiPointCreationTool, IKeyboardFocusState, IEx
             {
                 OperationReport r = e is LineEntity le ? new LineCreationToolReport(le) : new PolyCreationToolReport((PolyEntity)e);
 
-                AddEntity(e, r, IsAutomaticallyClosing: IsAutomaticallyClosing);
+                AddEntity(e, r, selectionState: IsAutomaticallyClosing);
             }
             else
             {
@@ -107,7 +107,7 @@ public class PolyCreationTool : MultiPointCreationTool, IKeyboardFocusState, IEx
                         {
                             OperationReport r = new LineCreationToolReport(l);
 
-                            AddEntity(l, r, IsAutomaticallyClosing: IsAutomaticallyClosing);
+                            AddEntity(l, r, selectionState: IsAutomaticallyClosing);
 
                             break;
                         }
@@ -118,7 +118,7 @@ public class PolyCreationTool : MultiPointCreationTool, IKeyboardFocusState, IEx
                             var es = new ReadOnlyCollection<Entity>(BuildLineEntities(e).ToList());
                             OperationReport r = new PolyCreationToolReport(es, p);
 
-                            AddEntities(es, r, IsAutomaticallyClosing: IsAutomaticallyClosing);
+                            AddEntities(es, r, selectionState: IsAutomaticallyClosing);
 
                             break;
                         }

@@ -20,12 +20,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static readonly AtomicElement<CoordinateMode> CoordinateModeElement =
             new AtomicElement<CoordinateMode>(
-                xmlElementName: "_coordinateMode",
+                fieldName: "_coordinateMode",
                 defaultValue: CoordinateModeDefault,
                 new AtomicVersion<CoordinateMode>(
                     version: 1,
-                    xmlElementName: PolyCreationToolSettingsXml.Constants.V0001.CoordinateMode,
-                    converter: AtomicReader.ReadAsEnum<CoordinateMode>,
+                    name: PolyCreationToolSettingsXml.Constants.V0001.CoordinateMode,
+                    valueConverter: AtomicReader.ReadAsEnum<CoordinateMode>,
                     AtomicBuilder.BuildAsIs<CoordinateMode>));
 
         /// <summary>
@@ -35,12 +35,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         public static readonly AtomicElement<bool> IsCreatingLineElementsElement =
             new AtomicElement<bool>(
-                xmlElementName: "_isCreatingLineElements",
+                fieldName: "_isCreatingLineElements",
                 defaultValue: IsCreatingLineElementsDefault,
                 new AtomicVersion<bool>(
                     version: 1,
-                    xmlElementName: PolyCreationToolSettingsXml.Constants.V0001.IsCreatingLineElements,
-                    converter: AtomicReader.ReadAsBoolean,
+                    name: PolyCreationToolSettingsXml.Constants.V0001.IsCreatingLineElements,
+                    valueConverter: AtomicReader.ReadAsBoolean,
                     AtomicBuilder.BuildAsIs<bool>));
 
         /// <summary>
@@ -50,12 +50,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         public static readonly AtomicElement<bool> IsEndingCreationOnClosedElementElement =
             new AtomicElement<bool>(
-                xmlElementName: "_isEndingCreationOnClosedElement",
+                fieldName: "_isEndingCreationOnClosedElement",
                 defaultValue: IsEndingCreationOnClosedElementDefault,
                 new AtomicVersion<bool>(
                     version: 1,
-                    xmlElementName: PolyCreationToolSettingsXml.Constants.V0001.IsEndingCreationOnClosedElement,
-                    converter: AtomicReader.ReadAsBoolean,
+                    name: PolyCreationToolSettingsXml.Constants.V0001.IsEndingCreationOnClosedElement,
+                    valueConverter: AtomicReader.ReadAsBoolean,
                     AtomicBuilder.BuildAsIs<bool>));
 
         private CoordinateMode _coordinateMode = CoordinateModeDefault;

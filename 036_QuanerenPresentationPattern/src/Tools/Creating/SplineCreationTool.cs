@@ -138,7 +138,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 var entity = Points.Count < MinimumRequiredPoints ? BuildLineOrPolyEntity(Points) : BuildSplineEntity(Points);
                 var report = GetOperationReport(entity);
-                AddEntity(entity, report, autoClosing: IsAutomaticallyClosing);
+                AddEntity(entity, report, selectionState: IsAutomaticallyClosing);
             }
             base.ExitCreation(point);
         }

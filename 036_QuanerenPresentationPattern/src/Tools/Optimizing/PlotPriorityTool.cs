@@ -762,34 +762,34 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> AddPriorityNumberReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left
+					changedButton: MouseButton.Left
 				);
 
 				// Variants with modifier keys held are included so that a click still registers.
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}
@@ -829,33 +829,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> RemovePriorityNumberReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Right
+					changedButton: MouseButton.Right
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}
@@ -897,33 +897,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> ReverseElementDirectionReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left
+					changedButton: MouseButton.Left
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}

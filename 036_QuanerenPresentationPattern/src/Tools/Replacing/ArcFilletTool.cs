@@ -1000,7 +1000,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			var report = new ArcFilletToolReport(existingEntities, entities, Radius, UseCustomRadius);
 
-			ReplaceEntities(existingEntities, entities, report, isAutomaticallyClosing: IsAutomaticallyClosing);
+			ReplaceEntities(existingEntities, entities, report, selectionState: IsAutomaticallyClosing);
 
 			// The originals are kept as relic entities after being replaced.
 			AddRelicEntities(existingEntities);

@@ -286,7 +286,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             }
 
             var report = new ArcFitToolReport(sourceEntities, replacingEntities);
-            this.ReplaceEntities(sourceEntities, replacingEntities, report, isAutomaticallyClosing: this.IsAutomaticallyClosing);
+            this.ReplaceEntities(sourceEntities, replacingEntities, report, selectionState: this.IsAutomaticallyClosing);
 
             // The replaced originals are kept as relics after the replacement.
             this.AddRelicEntities(sourceEntities);

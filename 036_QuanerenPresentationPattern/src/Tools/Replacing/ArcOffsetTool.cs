@@ -293,7 +293,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
             // The offset is recorded in the report alongside the source and replacing entities.
             var report = new ArcOffsetToolReport(sourceEntities, replacingEntities, this._offset);
-            this.ReplaceEntities(sourceEntities, replacingEntities, report, isAutomaticallyClosing: this.IsAutomaticallyClosing);
+            this.ReplaceEntities(sourceEntities, replacingEntities, report, selectionState: this.IsAutomaticallyClosing);
 
             this.AddRelicEntities(sourceEntities);
         }

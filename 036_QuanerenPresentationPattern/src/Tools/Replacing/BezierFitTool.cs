@@ -326,7 +326,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			if (!originalEntities.Any() || !replaceEntities.Any()) return;
 
 			var report = new BezierFitToolReport(originalEntities, replaceEntities, _tolerance);
-			ReplaceEntities(originalEntities, replaceEntities, report, isExpectingEndpointModification: false, IsAutomaticallyClosing);
+			ReplaceEntities(originalEntities, replaceEntities, report, checkDuplicateIds: false, selectionState: IsAutomaticallyClosing);
 
 			// If any Relic Entities were present, re-apply them to the newly fitted entities
 			var relicEntities = originalEntities.Where(e => e is not LineEntity).ToList();
