@@ -265,7 +265,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 					var vector = ((ArcEntity) entity).Geometry.TangentAtT(0.5);
 					double angle = vector.Angle;
 					return angle;
-				}, isVisible:true);
+				});
 		}
 
 		//==========================================================================================

@@ -104,12 +104,12 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 GeometryPointType.Center,
                 source.Entity.Center,
                 Cursors.SizeAll,
-                render: render,
+                renderDescription: render,
                 translationMethod: TranslateCenter,
                 buildFigureMethod: BuildFigureWithCenter,
                 buildEntityMethod: BuildEntityWithCenter,
-                source: source,
-                priorityOrder: EllipseGeometryPointPriority.Center);
+                mutationSource: source,
+                priority: EllipseGeometryPointPriority.Center);
         }
 
         #endregion
@@ -189,12 +189,12 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 GeometryPointType.Point,
                 handle,
                 Cursors.SizeWE,
-                render: render,
+                renderDescription: render,
                 translationMethod: TranslateA,
                 buildFigureMethod: BuildFigureWithA,
                 buildEntityMethod: BuildEntityWithA,
-                source: source,
-                priorityOrder: EllipseGeometryPointPriority.A);
+                mutationSource: source,
+                priority: EllipseGeometryPointPriority.A);
         }
 
         #endregion
@@ -270,12 +270,12 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 GeometryPointType.Point,
                 handle,
                 Cursors.SizeNS,
-                render: render,
+                renderDescription: render,
                 translationMethod: TranslateB,
                 buildFigureMethod: BuildFigureWithB,
                 buildEntityMethod: BuildEntityWithB,
-                source: source,
-                priorityOrder: EllipseGeometryPointPriority.B);
+                mutationSource: source,
+                priority: EllipseGeometryPointPriority.B);
         }
 
         #endregion

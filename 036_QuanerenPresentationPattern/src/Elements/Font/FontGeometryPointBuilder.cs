@@ -247,8 +247,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 properties.IsVisible,
                 gpOffset);
 
-            // zOrder -1 and Corner priority together decide which handle is picked when handles
-            // overlap.
+            // The Corner priority decides which handle is picked when handles overlap.
             return new GeometryPoint(properties.VisualBuilder,
                 FontGeometryPointProperty.LowerLeft,
                 GeometryPointType.Point,
@@ -262,9 +261,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 null,
                 source,
                 priority: FontGeometryPointPriority.Corner,
-                zOrder: -1,
-                isVisible: true,
-                edgeOffset: gpOffset);
+                viewSpaceDisplacement: gpOffset);
         }
         #endregion
         #region Lower Right
@@ -316,9 +313,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 null,
                 source,
                 priority: FontGeometryPointPriority.Corner,
-                zOrder: -1,
-                isVisible: true,
-                edgeOffset: gpOffset);
+                viewSpaceDisplacement: gpOffset);
         }
         #endregion
         #region Upper Right
@@ -371,9 +366,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 null,
                 source,
                 priority: FontGeometryPointPriority.Corner,
-                zOrder: -1,
-                isVisible: true,
-                edgeOffset: gpOffset);
+                viewSpaceDisplacement: gpOffset);
         }
         #endregion
         #region Upper Left
@@ -425,9 +418,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 null,
                 source,
                 priority: FontGeometryPointPriority.Corner,
-                zOrder: -1,
-                isVisible: true,
-                edgeOffset: gpOffset);
+                viewSpaceDisplacement: gpOffset);
         }
         #endregion
         #region Center
@@ -485,9 +476,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 new GeometryPointBuildEntityMethod(BuildEntityWithCenter),
                 null,
                 source,
-                priority: FontGeometryPointPriority.Center,
-                zOrder: -1,
-                isVisible: true);
+                priority: FontGeometryPointPriority.Center);
         }
         #endregion
         /// <summary>

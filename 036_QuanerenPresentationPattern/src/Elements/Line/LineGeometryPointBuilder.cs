@@ -70,10 +70,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Line
                                                 source.Entity.A, 
                                                 Cursors.Cross, 
                                                 render,
-                                                translateMethod:   Translate,
+                                                translationMethod:   Translate,
                                                 buildFigureMethod: BuildFigureWithA,
                                                 buildEntityMethod: BuildEntityWithA,
-                                                source:            source,
+                                                mutationSource:            source,
                                                 priority:          LineGeometryPointPriority.A);
             return geoPoint;
         }
@@ -115,10 +115,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Line
                                                source.Entity.B, 
                                                Cursors.Cross, 
                                                render,
-                                               translateMethod:   Translate,
+                                               translationMethod:   Translate,
                                                buildFigureMethod: BuildFigureWithB,
                                                buildEntityMethod: BuildEntityWithB,
-                                               source:            source,
+                                               mutationSource:            source,
                                                priority:          LineGeometryPointPriority.B);
             return geoPoint;
         }

@@ -142,10 +142,10 @@ public static class PolyGeometryPointBuilder
             translationMethod: Translate,
             buildFigureMethod: BuildFigureWithPoint,
             buildEntityMethod: BuildEntityWithPoint,
-            sourceTemplate: new PolyGeometryPointMutationSource(entity, 0),
+            mutationSource: new PolyGeometryPointMutationSource(entity, 0),
             priority: PolyGeometryPointPriority.Start,
             pointIndex: 0,
-            snaplineResolver: e => EntityHelpers.GetTangentAngle(e, 0));
+            tangentAngleFunction: e => EntityHelpers.GetTangentAngle(e, 0));
     }
 
     private static GeometryPoint BuildPoint(GeometryPointBuildProperties properties, PolyEntity entity, int pointIndex)
@@ -163,10 +163,10 @@ public static class PolyGeometryPointBuilder
             translationMethod: Translate,
             buildFigureMethod: BuildFigureWithPoint,
             buildEntityMethod: BuildEntityWithPoint,
-            sourceTemplate: new PolyGeometryPointMutationSource(entity, pointIndex),
+            mutationSource: new PolyGeometryPointMutationSource(entity, pointIndex),
             priority: PolyGeometryPointPriority.Point,
             pointIndex: pointIndex,
-            snaplineResolver: e => EntityHelpers.GetTangentAngle(e, pointIndex));
+            tangentAngleFunction: e => EntityHelpers.GetTangentAngle(e, pointIndex));
     }
 
     private static GeometryPoint BuildEnd(GeometryPointBuildProperties properties, PolyEntity entity)
@@ -190,10 +190,10 @@ public static class PolyGeometryPointBuilder
             translationMethod: Translate,
             buildFigureMethod: BuildFigureWithPoint,
             buildEntityMethod: BuildEntityWithPoint,
-            sourceTemplate: new PolyGeometryPointMutationSource(entity, geometryPointCount),
+            mutationSource: new PolyGeometryPointMutationSource(entity, geometryPointCount),
             priority: PolyGeometryPointPriority.End,
             pointIndex: geometryPointCount,
-            snaplineResolver: e => EntityHelpers.GetTangentAngle(e, geometryPointCount));
+            tangentAngleFunction: e => EntityHelpers.GetTangentAngle(e, geometryPointCount));
     }
 
     /// <summary>

@@ -161,11 +161,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 center,
                 Cursors.SizeAll,
                 renderDescription,
-                parent: null,
+                displayLineRenderDescription: null,
                 translationMethod: TranslateCenter,
                 buildFigureMethod: BuildFigureWithCenter,
                 buildEntityMethod: BuildEntityWithCenter,
-                source: source,
+                mutationSource: source,
                 priority: RectangleGeometryPointPriority.Center);
         }
 
@@ -260,13 +260,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 source.Entity.A,
                 Cursors.Cross,
                 renderDescription,
-                parent: null,
+                displayLineRenderDescription: null,
                 translationMethod: TranslateA,
                 buildFigureMethod: BuildFigureWithA,
                 buildEntityMethod: BuildEntityWithA,
-                source: source,
+                mutationSource: source,
                 priority: RectangleGeometryPointPriority.A,
-                rotation: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
+                tangentAngleFunction: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
         }
 
         #endregion
@@ -339,13 +339,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 source.Entity.B,
                 Cursors.Cross,
                 renderDescription,
-                parent: null,
+                displayLineRenderDescription: null,
                 translationMethod: TranslateB,
                 buildFigureMethod: BuildFigureWithB,
                 buildEntityMethod: BuildEntityWithB,
-                source: source,
+                mutationSource: source,
                 priority: RectangleGeometryPointPriority.B,
-                rotation: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
+                tangentAngleFunction: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
         }
 
         #endregion
@@ -452,13 +452,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 geometryPointC,
                 Cursors.Cross,
                 renderDescription,
-                parent: null,
+                displayLineRenderDescription: null,
                 translationMethod: TranslateC,
                 buildFigureMethod: BuildFigureWithC,
                 buildEntityMethod: BuildEntityWithC,
-                source: source,
+                mutationSource: source,
                 priority: RectangleGeometryPointPriority.B,
-                rotation: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
+                tangentAngleFunction: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
         }
 
         #endregion
@@ -563,13 +563,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 geometryPointD,
                 Cursors.Cross,
                 renderDescription,
-                parent: null,
+                displayLineRenderDescription: null,
                 translationMethod: TranslateD,
                 buildFigureMethod: BuildFigureWithD,
                 buildEntityMethod: BuildEntityWithD,
-                source: source,
+                mutationSource: source,
                 priority: RectangleGeometryPointPriority.B,
-                rotation: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
+                tangentAngleFunction: (e) =>((RectangleEntity) e).Rotation - Math.PI/4);
         }
 
         #endregion

@@ -119,10 +119,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
                 translationMethod: Translate,
                 buildFigureMethod: BuildFigureWith,
                 buildEntityMethod: BuildEntityWith,
-                source: new SplineGeometryPointMutationSource(entity, 0),
+                mutationSource: new SplineGeometryPointMutationSource(entity, 0),
                 priority: SplineGeometryPointPriority.Start,
-                index: 0,
-                getAngleMethod: e => ((SplineEntity)e).Geometry.TangentAtStart().Angle.ConstrainAngle());
+                pointIndex: 0,
+                tangentAngleFunction: e => ((SplineEntity)e).Geometry.TangentAtStart().Angle.ConstrainAngle());
         }
 
         /// <summary>
@@ -149,10 +149,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
                 translationMethod: Translate,
                 buildFigureMethod: BuildFigureWith,
                 buildEntityMethod: BuildEntityWith,
-                source: new SplineGeometryPointMutationSource(entity, pointIndex),
+                mutationSource: new SplineGeometryPointMutationSource(entity, pointIndex),
                 priority: SplineGeometryPointPriority.Point,
-                index: pointIndex,
-                getAngleMethod: newEntity =>
+                pointIndex: pointIndex,
+                tangentAngleFunction: newEntity =>
                 {
                     var spline = (SplineEntity)newEntity;
                     // The angle comes from the point on the new curve closest to the original
@@ -188,10 +188,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
                  translationMethod: Translate,
                  buildFigureMethod: BuildFigureWith,
                  buildEntityMethod: BuildEntityWith,
-                 source: new SplineGeometryPointMutationSource(entity, index),
+                 mutationSource: new SplineGeometryPointMutationSource(entity, index),
                  priority: SplineGeometryPointPriority.End,
-                 index: index,
-                 getAngleMethod: n => ((SplineEntity)n).Geometry.TangentAtEnd().Angle.ConstrainAngle());
+                 pointIndex: index,
+                 tangentAngleFunction: n => ((SplineEntity)n).Geometry.TangentAtEnd().Angle.ConstrainAngle());
         }
 
         #endregion // Build

@@ -63,8 +63,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
                 translationMethod: TranslateCenter,
                 buildFigureMethod: BuildFigureWithCenter,
                 buildEntityMethod: BuildEntityWithCenter,
-                source: source,
-                layoutRank: -1);
+                mutationSource: source);
 
             return point;
         }
