@@ -510,11 +510,11 @@ namespace Quaneren.PatternSmith
                             return;
 
                         const string message = "Cleanup configuration \"{0}\" failed to load for the following project files:\n\n{1}";
-                        var configurationNames = context.configurationsSettings.GetConfigurationNames();
+                        var configurationNames = context.configurationsSettings.Configurations.Select(c => c.Name);
 
                         var buffer = context.failedToOptimize.Aggregate(new StringBuilder(), (curr, next) => curr.AppendLine(next));
                         var formattedMessage = string.Format(message, string.Join(", ", configurationNames), buffer);
-                        UniformMessageBox.ShowInformation(formattedMessage, MessageBoxButton.OK);
+                        UniformMessageBox.ShowInformation(formattedMessage);
                     };
 
                 foreach (var fileName in fileNames)

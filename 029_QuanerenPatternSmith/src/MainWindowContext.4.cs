@@ -11,6 +11,7 @@ using ActiproSoftware.Windows.Controls.Ribbon;
 using Quaneren.Common.UI.CadShotVision;
 using Quaneren.Common.UI.MaterialLibrary;
 using Quaneren.Common.UI.Security;
+using Quaneren.Common.UI.Updates;
 using Quaneren.Core;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Core.IO;
@@ -275,15 +276,15 @@ namespace Quaneren.PatternSmith
             UnlockDialogResult unlockResult = Rights.Management.DisplayUnlockDialog(ApplicationContainer.MainWindow);
             // ExitApplication only skips the editor window setup here; this method does not close
             // the window itself.
-            if (unlockResult == UnlockDialogResult.ExitApplication)
+            if (unlockResult == UnlockDialogResult.OwnerWindowClosed)
             {
                 // If license check fails - nothing more to do.
                 return;
             }
 
-            if (unlockResult == UnlockDialogResult.Update)
+            if (unlockResult == UnlockDialogResult.DialogNotShown)
             {
-                Rights.Management.DisplayUpdateNotifications(ApplicationContainer.MainWindow);
+                UpdateManager.DisplayUpdateNotifications(ApplicationContainer.MainWindow, Rights.Management, AppSettings.Default.UpdateQueryFrequencySetting);
             }
 
             // Finally, set up the editor window using the values saved in the user settings.

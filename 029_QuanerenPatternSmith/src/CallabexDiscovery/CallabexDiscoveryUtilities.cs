@@ -54,6 +54,30 @@ namespace Quaneren.PatternSmith.CallabexDiscovery
                                                        ApplicationContainer.ApplicationDataPath) as IVisionSystemDevice;
         }
 
+        /// <summary>
+        /// Takes a picture of the table with the discovered vision system (asking for one when
+        /// none is known) and writes it, corrected by the calibration, to fileName. With
+        /// useExistingImage the image already at fileName stands in for the camera. Pictures are
+        /// taken one at a time (see BlockUntilDoneTakingPicture).
+        /// </summary>
+        public static bool CaptureUndistortedImage(Window ownerWindow, string fileName, out IVisionSystemDevice device, bool useExistingImage = false)
+        {
+            lock (PictureLock)
+            {
+                if (useExistingImage)
+                {
+                    device = null;
+                    return System.IO.File.Exists(fileName);
+                }
+
+                device = GetDiscoveredVisionSystem(ownerWindow) ?? PromptForVisionSystem(ownerWindow);
+                if (device == null)
+                    return false;
+
+                return VisionSystemUtility.TryTakeUndistortedPicture(ownerWindow, device, fileName, VisionSystemConstants.CalibrationFolder, null, PictureType.NormalPicture);
+            }
+        }
+
         public static IVisionSystemDevice PromptForVisionSystem(Window ownerWindow)
         {
             var visionSystem = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow,

@@ -295,7 +295,7 @@ namespace Quaneren.PatternSmith.FileSystem
             var fileNames = HideShotUtilities.GetCachedImages(document).Select(f => f.Name).ToList();
             // move document's cached images (generated on the fly when user adds/edits elements or changes settings)
             if (fileNames.Any())
-                HideShotUtilities.MoveCachedImagesToArchive(document, newArchive);
+                HideShotUtilities.MoveCachedImagesToArchive(document, newArchive, true);
             // copy images originally loaded with document into this new document
             if (!string.IsNullOrWhiteSpace(oldFileName) && HideShotUtilities.HasHideShotImages(oldFileName))
                 HideShotUtilities.TransferImages(oldFileName, document, newArchive, fileNames);

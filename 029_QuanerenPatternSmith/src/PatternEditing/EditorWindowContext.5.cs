@@ -480,9 +480,9 @@ namespace Quaneren.PatternSmith.PatternEditing
                 // SettingsSource.LengthUnits is set to.
                 return new GridProperties(GetGridScalingFormulaFromSettings(), false, LengthUnits.Inches,
                     AppSettings.Default.LengthUnitsDigitCount[LengthUnits.Inches], 
-                    new GridLineProperties(GridLineOptions.HorizontalAndVertical, SelectedGridColorPreset.LineColor,
+                    new GridLineProperties(GridLineOptions.Both, SelectedGridColorPreset.LineColor,
                         1.0f, null, PatternRenderingZOrders.GridLine),
-                    new GridLineProperties(GridLineOptions.HorizontalAndVertical, SelectedGridColorPreset.OriginColor,
+                    new GridLineProperties(GridLineOptions.Both, SelectedGridColorPreset.OriginColor,
                         1.0f, null, PatternRenderingZOrders.GridOrigin),
                     IsShowingGridLabels
                         ? GridLabels.Columns | GridLabels.Rows

@@ -336,9 +336,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
         {
             var result = Axis.None;
             if (NestEditor.SnapCopiesToMaterialPatternHorizontal)
-                result |= Axis.X;
-            if (NestEditor.SnapCopiesToMaterialPatternVertical)
                 result |= Axis.Y;
+            if (NestEditor.SnapCopiesToMaterialPatternVertical)
+                result |= Axis.X;
             return result;
         }
 
@@ -399,7 +399,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 return;
             var applyNestingFeature = NestEditor.GetFeature<NestFromNestFab>();
             // Results are merged with the copies already on the nest rather than replacing them.
-            applyNestingFeature.Apply(result, AutoNestOption.CombineWithCurrent);
+            applyNestingFeature.Apply(result, AutoNestOption.NestFromCurrent);
             RaisePropertyChanged(() => NestItems);
         }
 

@@ -54,12 +54,10 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     return TransparentHexCode;
                 case PatternFillColorStyle.Material:
                     return CurrentMaterialTemplate != null ? "#" + CurrentMaterialTemplate.Color.Color.GetHexCode() : TransparentHexCode;
-                case PatternFillColorStyle.None:
+                case PatternFillColorStyle.Custom:
                     return "#" + pattern.QuotaFillColor.Color.GetHexCode();
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.Group:
-                    // Group and LatestGroup resolve identically here, both from the pattern's
-                    // Group key.
+                    // Group resolves from the pattern's Group key.
                     return Project.PatternGroups.TryGetValue(pattern.Group, out var group)
                         ? "#" + group.Color.Color.GetHexCode()
                         : TransparentHexCode;
@@ -80,9 +78,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
             {
                 case CopyFillColorStyle.None:
                     return TransparentHexCode;
-                case CopyFillColorStyle.None:
+                case CopyFillColorStyle.Custom:
                     return "#" + pattern.CopyFillColor.Color.GetHexCode();
-                case CopyFillColorStyle.Group:
                 case CopyFillColorStyle.Group:
                     return Project.PatternGroups.TryGetValue(pattern.Group, out var group)
                         ? "#" + group.Color.Color.GetHexCode()

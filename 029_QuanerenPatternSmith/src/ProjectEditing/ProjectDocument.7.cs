@@ -45,8 +45,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
                 var location = entityCollection.Entities.GetBounds().Center;
 
-                var newPattern = pattern.With(newGuid: Guid.NewGuid(),
-                    entityCollection: entityCollection.Entities,
+                var newPattern = pattern.With(persistedId: Guid.NewGuid(),
+                    entities: entityCollection.Entities,
                     name: pattern.Name + " " + PrintedGraphics.Properties.Resources.ModifiedSuffix).CenterEntities(false, false);
 
                 IEnumerable<Pattern> patterns;
@@ -71,7 +71,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
         private void ShowPrintShotErrorMessages(string message)
         {
-            Job?.PolarisDriver?.DisplayPrintShotError(message);
+            if (Job?.PolarisDriver != null)
+                Quaneren.Plotting.DisplayPrintShotErrorTask.Create(PlotterManager.Plotter.ConnectionInfo, message);
             UniformMessageBox.ShowWarning(message, MessageBoxButton.OK);
         }
 
@@ -183,7 +184,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             // The nest must end short of the area the camera covers; a nest as long as or longer
             // than that length is rejected.
-            if (nest.GetNestedLength() >= PlotterManager.Plotter.GetPrintShotTableLength())
+            if (nest.GetNestedLength() >= PrintShotUtilities.GetPrintShotTableLength(PlotterManager.Plotter))
             {
                 RegisterEventForPlotJobRestart(PatternSmith.Properties.Resources.PrintShotPatternTooFarToTheRight);
                 return null;
@@ -250,9 +251,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             // The single-image placement is used only when all four conditions hold: one large
             // single pattern, a conveyor, the setting turned on and continuous material.
-            var changeToSingleJob = _printshotAutomationManager != null && _printshotAutomationManager.PatternType == PatternTypeForPrintShot.Single
+            var changeToSingleJob = _printshotAutomationManager != null && _printshotAutomationManager.PatternType == PatternTypeForPrintShot.LargeSingle
                                     && IsConveyor && AppSettings.Default.PrintedGraphicsSettings.PlaceLargeSinglePatternUsingSingleImage
-                                    && AppSettings.Default.PrintedGraphicsSettings.MaterialType == MaterialType.Continuous;
+                                    && AppSettings.Default.PrintedGraphicsSettings.MaterialType == MaterialType.Flexible;
 
             // Adding patterns and a nest below marks the project as changed; the saved state is
             // put back afterwards so the automatic edits do not count as unsaved work.
@@ -306,7 +307,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     // be placed at copyCenter. For example, bounds centred at (300, 120) are
                     // shifted by (-300, -120).
                     transform.Translate(-copyCenter);
-                    entityCollection.TransformEntities(transform, includeCachedImages:true);
+                    entityCollection.TransformEntities(transform);
 
                     halfWidth = bounds.Width / 2;
                     xOffset += halfWidth + 5;
@@ -345,7 +346,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
             var material = ((RollInstance)ProjectDefinition.Project.CurrentNest.Material).WithLength(new PositiveDouble(length));
             var nest = new Nest(material: material, copies: copies, name: PrintShotNestName, new PositiveDouble(biteSize));
 
-            if (nest.GetNestedLength() >= PlotterManager.Plotter.GetPrintShotTableLength())
+            if (nest.GetNestedLength() >= PrintShotUtilities.GetPrintShotTableLength(PlotterManager.Plotter))
             {
                 e.Cancel = true;
                 UniformMessageBox.ShowWarning(PatternSmith.Properties.Resources.PrintShotPatternTooFarToTheRight, MessageBoxButton.OK);
@@ -383,7 +384,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     }
                     else
                     {
-                        Job.PlottingView.DrawPatterns();
+                        Job.PlottingView.ChangeNest(nest);
                     }
                 }
             };
@@ -616,7 +617,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     throw new ArgumentOutOfRangeException();
             }
 
-            var icon = FileIcons.GetPageIconFileImageName(FileName, "New");
+            var icon = FileIcons.GetPageIconFileImageName(FileName, "New", false);
             // The reload question depends on whether the project has unsaved changes.
             var reloadQuestion = Project.PersistenceState == Quaneren.Core.Project.SavedState.NotPersisted;
 

@@ -135,13 +135,5 @@ namespace Quaneren.PatternSmith.Security
                     return -1;
             }
         }
-
-        /// <summary>
-        /// Shows the update notices of this product, at the frequency chosen in the settings.
-        /// </summary>
-        public bool DisplayUpdateNotifications(Window owner)
-        {
-            return UpdateManager.DisplayUpdateNotifications(owner, this, AppSettings.Default.UpdateQueryFrequencySetting);
-        }
     }
 }
