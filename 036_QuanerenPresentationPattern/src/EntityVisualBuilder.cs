@@ -262,8 +262,8 @@ namespace Quaneren.Presentation.Pattern
 
             // Master and slave fiducials use different common brushes so the two kinds can be told
             // apart on screen.
-            int brushIndex = Quaneren.Core.FiducialLayer.EntityIsMasterFiducial(entity) ? this.Editor.Brushes.Common[Core.Editors.PatternBrush.MasterFiducial] : this.Editor.Brushes.Common[Core.Editors.PatternBrush.SlaveFiducial];
-            var description = new Core.Rendering.Elements.RenderDescription(new Core.Rendering.Elements.GeometryElement(geometry, brushIndex, Core.Rendering.Elements.BasicElementFlags.None, Core.Rendering.Elements.GeometryDrawMethod.Fill), null)
+            int brushIndex = Quaneren.Core.FiducialLayer.EntityIsMasterFiducial(entity) ? this.Editor.Brushes.Common[Core.Editors.PatternBrush.MasterFiducial] : this.Editor.Brushes.Common[Core.Editors.PatternBrush.Fiducial];
+            var description = new Core.Rendering.Elements.RenderDescription(new Core.Rendering.Elements.GeometryElement(geometry, brushIndex, Core.Rendering.Elements.BasicElementFlags.None, Core.Rendering.Elements.GeometryDrawMethod.Filled), null)
             {
                 GeometryBuilderKey = Core.Editors.GeometryBuilderKeys.Fiducial, // Fiducial mark entity
                 ZOrder = quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity
@@ -282,11 +282,11 @@ namespace Quaneren.Presentation.Pattern
         /// </summary>
         protected virtual void BuildFromEntity(EntityVisualBuildOptions buildOptions, bool isGeometryPointsVisible = false, int zOrder = -1)
         {
-            if (Core.Rendering.CompositeBuilders.IsSupported(this.Entity))
+            if (Core.Rendering.Builders.CompositeBuilders.IsSupported(this.Entity))
             {
                 // Composite builders replace the plain geometry path completely, so neither the
                 // single geometry description nor the fiducial mark is built for such entities.
-                var descriptions = Core.Rendering.CompositeBuilders.Get(this, Entity, zOrder == -1 ? quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity : zOrder).ToList();
+                var descriptions = Core.Rendering.Builders.CompositeBuilders.Get(this, Entity, zOrder == -1 ? quanerenPPatternRenderingZOrders.PatternRenderingZOrders.Entity : zOrder).ToList();
                 AddRenderDescriptions(descriptions);
                 this._entityRenderDescriptions.AddRange(descriptions);
             }

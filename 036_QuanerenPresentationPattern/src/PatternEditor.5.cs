@@ -180,7 +180,7 @@ namespace Quaneren.Presentation.Pattern
                         return;
                     }
 
-                    var path = collection.GetPathEntities();
+                    var path = collection.GetPathEntities(new PerimeterPathOptions());
                     foreach (var entity in path.Path)
                     {
                         // Finds the source entity whose path pieces include this one. Pieces with
@@ -234,7 +234,7 @@ namespace Quaneren.Presentation.Pattern
             {
                 if (isOverlapping)
                 {
-                    element.Brush = Brushes.Common[PatternBrush.Defective];
+                    element.Brush = Brushes.Common[PatternBrush.RemoveIcon];
                 }
 
                 // Each geometry element gets its own StrokeStyle instance.
@@ -266,7 +266,7 @@ namespace Quaneren.Presentation.Pattern
             }
 
             ParallelOptions parallelOptions = new ParallelOptions { CancellationToken = dataSource.CancellationToken };
-            var path = dataSource.EntityGroupResult.Perimeter.GetPathEntities();
+            var path = dataSource.EntityGroupResult.Perimeter.GetPathEntities(new PerimeterPathOptions());
             ConcurrentBag<EntityVisual> visuals = new ConcurrentBag<EntityVisual>();
             try
             {
@@ -370,7 +370,7 @@ namespace Quaneren.Presentation.Pattern
 
             // Raised through the dispatcher so the first ChangesCompleted fires after this
             // initial-request handler has returned.
-            Dispatcher?.BeginInvoke(new Action(() => ChangesCompleted?.Invoke(this, new ChangesCompletedEventArgs(null, true))), DispatcherPriority.Normal);
+            Dispatcher?.BeginInvoke(new System.Action(() => ChangesCompleted?.Invoke(this, new ChangesCompletedEventArgs(null, true))), DispatcherPriority.Normal);
         }
 
         private void PatternEditor_ChangesCompleted(object sender, ChangesCompletedEventArgs e)
@@ -387,7 +387,7 @@ namespace Quaneren.Presentation.Pattern
             // visuals.
             if (Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt))
             {
-                ScalingModeBase.SetupInteractivePoints(EntityVisuals);
+                ScalingModeBase.SetupInteractivePoints(EntityVisuals, true);
             }
 
             // Queued on the canvas so selection detection runs after the current dispatch.

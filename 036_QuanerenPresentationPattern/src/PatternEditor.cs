@@ -229,17 +229,19 @@ namespace Quaneren.Presentation.Pattern
         public EntityVisualDataSource GetVisualDataSource(CancellationToken? cancellationToken = null)
         {
             return new EntityVisualDataSource(
-                editablePattern: EditingSource.EditablePattern,
+                pattern: EditingSource.EditablePattern,
                 toolCollection: EditingSource.ToolCollection,
                 toolMap: EditingSource.ToolMap,
                 referenceLayer: EditingSource.ReferenceLayer,
                 entityGroupResult: EntityGroupResult,
                 entitySelectionStates: EntitySelectionStates,
-                presentationSettingsSource: EditingSource.SettingsSource,
+                settingsSource: EditingSource.SettingsSource,
                 cancellationToken: cancellationToken ?? CancellationToken.None);
         }
 
-        public void RebuildVisuals(bool zoomAll = false)
+        void IPatternEditor.RebuildVisuals(bool zoomAll) => RebuildVisuals(zoomAll);
+
+        public void RebuildVisuals(bool zoomAll = false, bool overrideUndoRedoCleanupCheck = false)
         {
             // Visual building runs only with a render target and a grouping result, and only while
             // IsBuildingVisuals is true; otherwise the call does nothing and leaves the current
@@ -253,8 +255,8 @@ namespace Quaneren.Presentation.Pattern
             }
             // While an undo or redo task is running the state is UndoingChanges, and the
             // completion handler calls RebuildVisuals itself once the task finishes, so building
-            // here would only be discarded.
-            if (CurrentState is UndoingChanges)
+            // here would only be discarded, unless the caller overrides this check.
+            if (!overrideUndoRedoCleanupCheck && CurrentState is UndoingChanges)
             {
                 return;
             }
@@ -269,9 +271,9 @@ namespace Quaneren.Presentation.Pattern
                 // change.
                 var parameter = new RebuildVisualsParameter(
                     dataSource: GetVisualDataSource(_visualBuildingCts.Token),
-                    entityVisuals: EntityVisuals,
-                    pathVisuals: PathVisuals,
-                    perimeterVisuals: PerimeterVisuals,
+                    entities: EntityVisuals,
+                    paths: PathVisuals,
+                    perimeter: PerimeterVisuals,
                     zoomAll: zoomAll);
                 EntityVisuals.Clear();
                 PathVisuals.Clear();
@@ -470,12 +472,12 @@ namespace Quaneren.Presentation.Pattern
             {
                 typeof (Measuring),
                 typeof(SnapCursor),
-                typeof(DragGeometryPoints),
-                typeof(DragGeometryPointsAlongAxis),
-                typeof(DragGeometryPointsWithScaling),
-                typeof(DragGeometryPointsAlongAxisWithScaling),
-                typeof(SnapGeometryPoints),
-                typeof(SnapGeometryPointsWithScaling),
+                typeof(States.DragGeometryPoints),
+                typeof(States.DragGeometryPointsAlongAxis),
+                typeof(States.DragGeometryPointsWithScaling),
+                typeof(States.DragGeometryPointsAlongAxisWithScaling),
+                typeof(States.SnapGeometryPoints),
+                typeof(States.SnapGeometryPointsWithScaling),
             };
             // Both dictionaries are keyed by concrete type, so each action or feature type can
             // appear only once; a duplicate would make ToDictionary throw.
@@ -497,7 +499,7 @@ namespace Quaneren.Presentation.Pattern
                     new ZoomSelectedEntities(this),
                     new EnablePanning(this),
                     new DisablePanning(this),
-                    new Pan(this),
+                    new Actions.Pan(this),
                     new FocusContent(this),
                     new Undo(this),
                     new Redo(this),
@@ -525,25 +527,25 @@ namespace Quaneren.Presentation.Pattern
             Features = new ReadOnlyDictionary<Type, Feature>(
                 new Feature[]
                 {
-                    new OpenGeometry(this),
-                    new CloseGeometry(this),
+                    new Pattern.Features.OpenGeometry(this),
+                    new Pattern.Features.CloseGeometry(this),
                     new ConvertToPoly(this),
                     new ConvertToSpline(this),
-                    new CombineEntities(this),
-                    new GroupEntities(this),
-                    new UngroupEntities(this),
-                    new SetEntityAsPrimaryAlignment(this),
-                    new SetEntityAsSecondaryAlignment(this),
-                    new ClearEntityAlignment(this),
+                    new Pattern.Features.CombineEntities(this),
+                    new Pattern.Features.GroupEntities(this),
+                    new Pattern.Features.UngroupEntities(this),
+                    new Pattern.Features.SetEntityAsPrimaryAlignment(this),
+                    new Pattern.Features.SetEntityAsSecondaryAlignment(this),
+                    new Pattern.Features.ClearEntityAlignment(this),
                     new ApplySeamPresetToEntities(this),
-                    new ConvertSeamToEntities(this),
+                    new Pattern.Features.ConvertSeamToEntities(this),
                     new RemoveSeamFromEntities(this),
-                    new ReverseEntities(this),
+                    new Pattern.Features.ReverseEntities(this),
                     new FlipHorizontal(this),
                     new FlipVertical(this),
-                    new CutEntities(this),
-                    new CopyEntities(this),
-                    new PasteEntities(this),
+                    new Pattern.Features.CutEntities(this),
+                    new Pattern.Features.CopyEntities(this),
+                    new Pattern.Features.PasteEntities(this),
                     new ImportEntities(this),
                     new SetEntityAsFiducial(this),
                     new SetEntityAsMasterFiducial(this),

@@ -9,6 +9,7 @@ using Quaneren.Presentation.Pattern.States;
 using static Quaneren.Presentation.Core.Editors.EntityParts;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -25,8 +26,9 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new ModifierMouseProfile(Id, MouseEvent.KeyDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
-                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl });
+                yield return new ModifierMouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Pressed,
+                    MouseButtonState.Released, MouseButton.Right, 1, new[] { Key.LeftCtrl, Key.RightCtrl },
+                    ModifierKeyState.One);
             }
         }
 
@@ -34,7 +36,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             // Does nothing outside SnapEntities, so a right-click with Ctrl elsewhere falls
             // through.
-            if (!(CurrentState is SnapEntities snap))
+            if (!(CurrentState is States.SnapEntities snap))
                 return;
 
             // Only font entities get their geometry points made visible again; a missing parent
@@ -46,7 +48,7 @@ namespace Quaneren.Presentation.Pattern.Actions
             
             // Entity positions are not reverted here; only the snap is switched off and the state
             // reset.
-            CurrentState = new OperationCanceled(performedAction: false);
+            CurrentState = new OperationCanceled(isNotCancelingWithLeftMouseDown: false);
         }
     }
 }

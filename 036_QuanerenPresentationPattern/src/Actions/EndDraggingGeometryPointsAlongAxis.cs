@@ -20,19 +20,19 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftShift, KeyState.Down);
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightShift, KeyState.Down);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.LeftShift, KeyState.Down, false);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.RightShift, KeyState.Down, false);
             }
         }
 
         public override void Execute(ProfileData data)
         {
-            if (!(this.CurrentState is DragGeometryPointsAlongAxis dragPointsAlongXYState))
+            if (!(this.CurrentState is States.DragGeometryPointsAlongAxis dragPointsAlongXYState))
                 return;
 
             // The snap is committed before the guides are cleared and the previous state is
             // restored, and the plain drag then continues at once.
-            this.SnapController.Disable(commit: true);
+            this.SnapController.Disable(isRemovingFlags: true);
             Canvas.RemoveRenderDescriptions(dragPointsAlongXYState.GuideRenderDescriptions, true);
             this.CurrentState = dragPointsAlongXYState.PreviousState;
             this.Run<DragGeometryPoints>();

@@ -42,18 +42,18 @@ namespace Quaneren.Presentation.Pattern.Actions
 		{
 			get
 			{
-				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Released);
-				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Released);
+				yield return new KeyProfile(Id, Key.LeftCtrl, KeyState.Up, false);
+				yield return new KeyProfile(Id, Key.RightCtrl, KeyState.Up, false);
 			}
 		}
 
 		/// <inheritdoc />
 		public override void Execute(ProfileData data)
 		{
-			if (!(CurrentState is SnapGeometryPoints snapGeometryPullState))
+			if (!(CurrentState is States.SnapGeometryPoints snapGeometryPullState))
 				return;
 
-			SnapController.Disable(overrideSnapping: true);
+			SnapController.Disable(isRemovingFlags: true);
 			SetCursor(snapGeometryPullState.GeometryPoints.First().Cursor);
 
 			// Moving the points while the state is still the snap state means font entities that

@@ -16,7 +16,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
         #region Constructors
 
-        public FlipEntitiesVertical(IEditor editor) : base(editor, isOpExclusive: false) {
+        public FlipEntitiesVertical(IEditor editor) : base(editor, registerLoaded: false) {
 
         }
         #endregion
@@ -28,8 +28,12 @@ namespace Quaneren.Presentation.Pattern.Actions {
         public override IEnumerable<Profile> Profiles {
             get {
                 // Triggered by V together with either Ctrl or Alt on either side.
-                yield return new ModifierKeyProfile(Id, Key.V, modifierKeyState: ModifierKeyState.Down,
-                                                      modifierKeys: new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl });
+                yield return new ModifierKeyProfile(Id,
+                                                      Key.V,
+                                                      KeyState.Down,
+                                                      false,
+                                                      new[] { Key.LeftAlt, Key.LeftCtrl, Key.RightAlt, Key.RightCtrl },
+                                                      ModifierKeyState.Two);
             }
         }
         #endregion

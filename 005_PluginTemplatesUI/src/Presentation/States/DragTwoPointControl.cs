@@ -6,8 +6,9 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Editors;
 	using Quaneren.Presentation.Core.Rendering.Extensions;
 	using Quaneren.Presentation.Core.Rendering.Elements;
-	using Globalization;
+	using System.Globalization;
 	using SharpDX;
+	using Point = System.Windows.Point;
 	using global::Templates.Engine.Controls;
 
 	/// <summary>

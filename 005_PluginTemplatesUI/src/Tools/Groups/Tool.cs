@@ -20,13 +20,11 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.Presentation.Actions;
-using Plugin.Templates.UI.Presentation.Documents.Pages;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
 using Point = System.Windows.Point;
-using Rectangle = Quaneren.Core.Geometry.Rectangle;
 using Rect = System.Windows.Rect;
 
 namespace Plugin.Templates.UI.Tools.Groups
@@ -181,12 +179,12 @@ namespace Plugin.Templates.UI.Tools.Groups
             {
                 // A deselected entity goes back to Available; selected ones are marked Unavailable
                 // so they render distinct.
-                entity.SetVisualState(VisualAvailabilityState.Available, SelectionStateRenderOption.Override);
+                entity.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
                 _selectedEntities.Remove(entity);
             }
             else
             {
-                entity.SetVisualState(VisualAvailabilityState.Unavailable, SelectionStateRenderOption.Override);
+                entity.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.Render);
                 _selectedEntities.Add(entity);
             }
             RaisePropertyChanged(() => EntityCount);

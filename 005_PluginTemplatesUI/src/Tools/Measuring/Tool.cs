@@ -17,7 +17,6 @@ using Plugin.Templates.UI.Presentation.Editor;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Tools.Actions;
 using Templates.Engine;
 using Templates.Engine.Utilities;
 using Point = Quaneren.Core.Geometry.Point2d;
@@ -481,7 +480,7 @@ namespace Plugin.Templates.UI.Tools.Measuring
 		{
 			// Restores all template point visuals to the Invalid state this tool changed on entry.
 			foreach (var visualPair in SelectedPattern.TemplatePointVisuals)
-				if (visualPair.Value.State != VisualAvailabilityState.Invalid) visualPair.Value.SetVisualState(VisualAvailabilityState.Invalid);
+				if (visualPair.Value.State != VisualAvailabilityState.Normal) visualPair.Value.SetVisualState(VisualAvailabilityState.Normal);
 
 			RemoveMeasuringVisual(true);
 

@@ -8,7 +8,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using Quaneren.Core.Entities;
     using Quaneren.Core.Geometry;
     using Quaneren.Core.Plotting;
-    using Quaneren.Core.Units;
     using Quaneren.Presentation.Core;
     using Quaneren.Presentation.Core.Editors;
     using Quaneren.Presentation.Core.Inputs;
@@ -17,17 +16,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     using Quaneren.Presentation.Core.Rendering.Elements;
     using Quaneren.Presentation.Core.Rendering.Extensions;
     using Quaneren.Presentation.Pattern.States;
-    using Quaneren.Presentation.Pattern.Tools.Profiling;
-    using Quaneren.Presentation.Pattern.ViewModel;
     using GalaSoft.MvvmLight.CommandWpf;
     using SharpDX.Direct2D1;
     using Math = System.Math;
     using Vector2 = SharpDX.Vector2;
     using System.Windows.Threading;
     using System.Windows.Input;
-    using Quaneren.Core.Collections;
-    using Quaneren.Core.Plotting.Injection;
-    using Quaneren.Presentation.Core.Rendering.Elements.Predefinition;
 
     public sealed class ArcSweepCreationTool : CreationTool
     {
@@ -470,39 +464,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var lineElement = new GeometryElement(LineBuilder.Make(center, radiusPoint), brushIndex);
             _lineDescription = new RenderDescription(lineElement)
             {
-                Flags = RenderDescriptionFlags.IsScaled
-                        | RenderDescriptionFlags.IsVisible,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity
             };
 
             var curveElement = new GeometryElement(CircleBuilder.Make(center.ToVector2(), 0.0195f), brushIndex);
             _curveDescription = new RenderDescription(curveElement)
             {
-                Flags = RenderDescriptionFlags.IsScaled
-                        | RenderDescriptionFlags.IsVisible,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity,
             };
 
             _centerGeometryPointRenderDescription = GeometryPointBuilder.BuildCenterGeometryPoint(Editor, center, centerBrushIndex, startBrushIndex, true);
-            _centerGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                          | RenderDescriptionFlags.IsVisible;
+            _centerGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _centerGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             _radiusGeometryPointRenderDescription = GeometryPointBuilder.BuildStartGeometryPoint(Editor, radiusPoint, centerBrushIndex, true);
-            _radiusGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                          | RenderDescriptionFlags.IsVisible;
+            _radiusGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _radiusGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             // The start and end markers stay hidden until the sweep step; ContinueCreation
             // switches them on.
             _startGeometryPointRenderDescription = GeometryPointBuilder.BuildStartGeometryPoint(Editor, Point2d.Zero, centerBrushIndex, false);
-            _startGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                         | RenderDescriptionFlags.IsVisible;
+            _startGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _startGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             _endGeometryPointRenderDescription = GeometryPointBuilder.BuildEndGeometryPoint(Editor, Point2d.Zero, centerBrushIndex, startBrushIndex, false);
-            _endGeometryPointRenderDescription.Flags = RenderDescriptionFlags.IsScaled
-                                                       | RenderDescriptionFlags.IsVisible;
+            _endGeometryPointRenderDescription.Flags = RenderDescriptionFlags.None;
             _endGeometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
             Canvas.AddRenderDescriptions(AllPreviewRenderDescriptions);
@@ -787,7 +775,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 return;
             }
 
-            SnapController.Enable(new Snapping.CursorPointMode(ModifierFlags.IsSnappingDisabled));
+            SnapController.Enable(new Snapping.CursorPointMode(ModifierFlags.Ctrl));
             if (IsCreating)
             {
                 UpdateCreation();
@@ -840,8 +828,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem(HardwareModifiers.LMB, Properties.Resources.ArcSweepCreationHelpTextForLmb);
-            yield return new HelpTextItem(HardwareModifiers.Ctrl, Properties.Resources.ArcSweepCreationHelpTextForCtrl, ModifierFlags.IsSnappingDisabled);
-            yield return new HelpTextItem(HardwareModifiers.Shift, Properties.Resources.ArcSweepCreationHelpTextForShift, ModifierFlags.IsAxisDragEnabled);
+            yield return new HelpTextItem(HardwareModifiers.Ctrl, Properties.Resources.ArcSweepCreationHelpTextForCtrl, ModifierFlags.Ctrl);
+            yield return new HelpTextItem(HardwareModifiers.Shift, Properties.Resources.ArcSweepCreationHelpTextForShift, ModifierFlags.Shift);
             yield return new HelpTextItem(HardwareModifiers.Tab, Properties.Resources.FocusPropertiesHelpText);
             yield return new HelpTextItem(HardwareModifiers.Esc, Properties.Resources.CancelElementCreationHelpText);
         }

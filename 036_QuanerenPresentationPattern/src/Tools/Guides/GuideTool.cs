@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Extensions;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
@@ -16,7 +15,6 @@ using Quaneren.Presentation.Core.Rendering.Actions;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Resources;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Visuals;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -66,7 +64,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			{
 				_removeMarkerRenderDescription1,
 				_removeMarkerRenderDescription2 
-			}, RenderDescriptionFlags.Elements, _removeMarkerCollectionKey);
+			}, RenderDescriptionFlags.None, _removeMarkerCollectionKey);
 			ConfigureInteractiveVisuals(true);
 			// Deferred to Background priority so the first detection and preview run after the
 			// tool has finished activating and the canvas is ready.
@@ -346,13 +344,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 		{
 			get
 			{
-				yield return new MouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Either);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Left);
-				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Right);
+				yield return new MouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Two);
+				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released,
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Three);
 			}
 		}
 
@@ -425,11 +423,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			{
 				yield return new MouseProfile("AddOrRemoveGuides", MouseEvent.MouseUp, MouseButton.Left);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Either);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Left);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Two);
 				yield return new ModifierMouseProfile("DetectAndPreview", MouseEvent.MouseUp, MouseButton.Left,
-					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Right);
+					new[] { Key.LeftAlt, Key.RightAlt, Key.LeftShift, Key.RightShift, Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Three);
 			}
 		}
 

@@ -13,7 +13,6 @@ using Templates.Engine.Controls.Adjusters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quaneren.Presentation.Core.Input.Tools.Interaction;
 using Quaneren.Presentation.Core.ExtensionMethods;
 
 namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
@@ -63,8 +62,8 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
             var count = 0;
             foreach (var control in existingAdjusters.Where(a => a.ElementId == entity.PersistentId))
             {
-                if (control.ControlType == ControlPositionerType.BalanceSymmetry ||
-                    control.ControlType == ControlPositionerType.MirroringSymmetry) continue;
+                if (control.ControlType == ControlPositionerType.Tool ||
+                    control.ControlType == ControlPositionerType.Measure) continue;
 
                 if (isEllipse && control.ControlType == ControlPositionerType.Radius)
                 {
