@@ -51,6 +51,7 @@ using Quaneren.Presentation.Core.RibbonInterface;
 using Templates.Engine.Groups;
 using Templates.Engine.Variables.Expressions;
 using Quaneren.Presentation.Core.PatternEditing;
+using Plugin.Templates.UI.Themes;
 
 namespace Plugin.Templates.UI
 {
@@ -124,13 +125,13 @@ namespace Plugin.Templates.UI
          {
             {FormulaElementType.Number, GetResourceBrush(window, AssetResourceKeys.FormulaNumberBrush, Brushes.Black)},
             {FormulaElementType.Symbol, GetResourceBrush(window, AssetResourceKeys.FormulaSymbolBrush, Brushes.Black)},
-            {FormulaElementType.VariableGlobal, GetResourceBrush(window, AssetResourceKeys.FormulaVariableBrush, Brushes.Black)},
-            {FormulaElementType.VariableBasic, GetResourceBrush(window, AssetResourceKeys.FormulaVariableBrush, Brushes.Black)},
-            {FormulaElementType.OpeningParenthesis, GetResourceBrush(window, AssetResourceKeys.FormulaParenthesisBrush, Brushes.Black)},
-            {FormulaElementType.ClosingParenthesis, GetResourceBrush(window, AssetResourceKeys.FormulaParenthesisBrush, Brushes.Black)},
+            {FormulaElementType.Variable, GetResourceBrush(window, AssetResourceKeys.FormulaVariableBrush, Brushes.Black)},
+            {FormulaElementType.Constant, GetResourceBrush(window, AssetResourceKeys.FormulaVariableBrush, Brushes.Black)},
+            {FormulaElementType.OpenParenthesis, GetResourceBrush(window, AssetResourceKeys.FormulaParenthesisBrush, Brushes.Black)},
+            {FormulaElementType.CloseParenthesis, GetResourceBrush(window, AssetResourceKeys.FormulaParenthesisBrush, Brushes.Black)},
             {FormulaElementType.Text, GetResourceBrush(window, AssetResourceKeys.FormulaTextBrush, new SolidColorBrush(Color.FromArgb(0xFF, 0xA3, 0x15, 0x15)))},
             {FormulaElementType.Function, GetResourceBrush(window, AssetResourceKeys.FormulaFunctionBrush, new SolidColorBrush(Color.FromArgb(0xFF, 43, 145, 175)))},
-            {FormulaElementType.Cast, GetResourceBrush(window, AssetResourceKeys.FormulaCastBrush, new SolidColorBrush(Color.FromArgb(0xFF, 43, 145, 175)))}
+            {FormulaElementType.UnitCast, GetResourceBrush(window, AssetResourceKeys.FormulaCastBrush, new SolidColorBrush(Color.FromArgb(0xFF, 43, 145, 175)))}
          };
 
          VariableEditor = new VariableEditor(TemplateDefinition, _settings);

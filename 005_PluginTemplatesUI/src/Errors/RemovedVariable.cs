@@ -38,13 +38,13 @@ namespace Plugin.Templates.UI.Errors {
                     return VariableEditor.GetVariableNameError(Name, result.NameValidity, out bool _);
                 case VariableRemovedReason.TypeConflict:
                     return Resources.TypeConflict;
-                case VariableRemovedReason.MeasuresNothing:
+                case VariableRemovedReason.NoPatternElementToMeasure:
                     return Resources.NoPatternElementToMeasure;
                 case VariableRemovedReason.AffectedByRemovedVariable:
                     return Resources.AffectedByRemovedVariable;
                 case VariableRemovedReason.NoTextElement:
                     return Resources.NoTextElement;
-                case VariableRemovedReason.NoToolFound:
+                case VariableRemovedReason.NoTool:
                     return Resources.NoToolFound;
             }
 

@@ -144,8 +144,8 @@ namespace Plugin.Templates.UI.Generation {
                         patterns[p] = patterns[p].With(location: new Point2d(patterns[p].Location.X + xOffset, patterns[p].Location.Y));
 
                     if (group != null)
-                        patterns[p] = patterns[p].With(groupId: group.Id, fillMode: PatternFillColorStyle.Always, borderMode: PatternFillColorStyle.Always,
-                            copyColor: CopyFillColorStyle.Special, copyColorIsEnabled: true);
+                        patterns[p] = patterns[p].With(group: group.Id, patternFillColorStyle: PatternFillColorStyle.Group, quotaFillColorStyle: PatternFillColorStyle.Group,
+                            copyFillColorStyle: CopyFillColorStyle.Group);
                 }
 
                 // Bounds are measured when a label is needed or another set follows. The last
@@ -169,9 +169,9 @@ namespace Plugin.Templates.UI.Generation {
                                 properties.Add(variable.Name, variable.Expression);
                         }
 
-                        // The label is drawn on the first text tool's layer, falling back to the
+                        // The label is drawn on the first mark tool's layer, falling back to the
                         // first entity's layer. Its text height is 5% of the set's height.
-                        var labelPatternBuilder = new PropertyListPatternBuilder(new PropertyListPatternBuilderOptions(ToolMap.GetLayer(ToolMap.Tools().FirstOrDefault(t => t.ProcessType == ProcessType.Text)) ?? patterns[0].Entities[0].Layer, bounds.Height * 0.05, 0.4));
+                        var labelPatternBuilder = new PropertyListPatternBuilder(new PropertyListPatternBuilderOptions(ToolMap.GetLayer(ToolMap.Tools().FirstOrDefault(t => t.ProcessType == ProcessType.Mark)) ?? patterns[0].Entities[0].Layer, bounds.Height * 0.05, 0.4));
                         var labelPattern = labelPatternBuilder.BuildPattern(properties);
 
                         var labelBounds = labelPattern.GetBounds();

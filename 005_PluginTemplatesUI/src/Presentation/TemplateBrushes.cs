@@ -7,6 +7,7 @@ using Plugin.Templates.UI.TemplateEditing;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Quaneren.Core;
+using Plugin.Templates.UI.Themes;
 
 namespace Plugin.Templates.UI.Presentation
 {

@@ -131,9 +131,9 @@ namespace Plugin.Templates.UI.Settings
             new AtomicVersion<bool>(1, TemplatesSettingsXml.Constants.V0001.ShowSeams, AtomicReader.ReadAsBoolean, AtomicBuilder.BuildAsIs)
         );
 		/// <summary>
-		/// Distance is the label format used until a saved preference is loaded.
+		/// Value is the label format used until a saved preference is loaded.
 		/// </summary>
-		public static readonly ControlLabelFormat ControlLabelFormatDefault = ControlLabelFormat.Distance;
+		public static readonly ControlLabelFormat ControlLabelFormatDefault = ControlLabelFormat.Value;
         /// <summary>
         /// The format is read with ReadAsEnum, so the stored value must map to a ControlLabelFormat
         /// member. Renaming enum members can affect how saved entries are read back.

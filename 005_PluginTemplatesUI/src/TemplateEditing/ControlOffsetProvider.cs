@@ -133,7 +133,7 @@ namespace Plugin.Templates.UI.TemplateEditing
         /// </summary>
         internal static ControlPositionerType GetOffsetType(Control control)
         {
-            if (control is Templates.Engine.Controls.Constraints.DirectionalConstraint)
+            if (control is global::Templates.Engine.Controls.Constraints.DirectionalConstraint)
             {
                 return (control.ControlType != ControlPositionerType.Horizontal)
                            ? ControlPositionerType.Horizontal

@@ -81,6 +81,7 @@ using Plugin.Templates.UI.Tools.Variables.Importing;
 using Plugin.Templates.UI.TemplateEditing.Helpers;
 using Plugin.Templates.UI.TemplateEditing.VariableEditing;
 using SharpDX;
+using Plugin.Templates.UI.Extensions;
 using Action = System.Action;
 using Control = global::Templates.Engine.Controls.Control;
 using Expander = global::Templates.Engine.Controls.Expanders.Expander;
@@ -151,7 +152,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				new ZoomSelected(this),
 				new EnablePanning(this),
 				new DisablePanning(this),
-				new Pan(this),
+				new Presentation.Actions.Pan(this),
 				new EnableSelectingMultiplePatterns(this),
 				new DisableSelectingMultiplePatterns(this),
 				new SelectPattern(this),
@@ -159,7 +160,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 				new RemoveControl(this),
 				new DeselectAllPatterns(this),
 				new UnselectAllPatterns(this),
-				new SelectMultiplePatterns(this),
+				new Presentation.Actions.SelectMultiplePatterns(this),
 				new SelectAllPatterns(this),
 				new ResizePatternSelectionMarquee(this),
 				new SelectPatternsByMarquee(this),
@@ -169,9 +170,9 @@ namespace Plugin.Templates.UI.TemplateEditing
 				new CommitDraggedPatterns(this),
 				new HoverOnVisual(this),
 				new RenewPatternInfoTip(this),
-				new DragTwoPointControl(this),
-				new DragExpander(this),
-				new DragPatterns(this),
+				new Presentation.Actions.DragTwoPointControl(this),
+				new Presentation.Actions.DragExpander(this),
+				new Presentation.Actions.DragPatterns(this),
 				new Undo(this),
 				new Redo(this),
 				new EditControlParameter(this),
@@ -749,7 +750,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			// after the control, built from the adjuster's element id, and has the Radius value
 			// type.
 			var helper = new MeasuredLengthControlHelper(oldPattern, newPattern,
-				new Variable(control.VariableName, ((Adjuster) control).ElementId.ToString(), null, global::Templates.Engine.Variables.ValueType.Radius));
+				new Variable(control.VariableName, ((Adjuster) control).ElementId.ToString(), null, global::Templates.Engine.Variables.ValueType.Measured));
 
 			UndoRedoManager.DualAction(helper, RemoveMeasuredLengthControlAction, AddMeasuredLengthControlAction, report);
 		}

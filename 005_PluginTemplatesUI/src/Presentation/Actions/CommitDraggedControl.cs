@@ -42,7 +42,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
 		public override IEnumerable<Profile> GetProfiles()
 		{
 			// Commits on left button release, the end of a control drag.
-			yield return new MouseProfile(Id, MouseEvent.Up, MouseButton.Left);
+			yield return new MouseProfile(Id, MouseEvent.MouseUp, MouseButton.Left);
 		}
 
 		#endregion
@@ -63,13 +63,13 @@ namespace Plugin.Templates.UI.Presentation.Actions
 
 			// Only drag states commit; any other state returns early and keeps mouse capture and
 			// cursor.
-			if (CurrentState is DragTwoPointControl twoPointState)
+			if (CurrentState is States.DragTwoPointControl twoPointState)
 			{
 				HandleTwoPointControlDrag(twoPointState);
 			}
-			else if (CurrentState is DragExpander)
+			else if (CurrentState is States.DragExpander)
 			{
-				HandleExpanderDrag((DragExpander)CurrentState);
+				HandleExpanderDrag((States.DragExpander)CurrentState);
 			}
 			else
 			{
@@ -83,26 +83,26 @@ namespace Plugin.Templates.UI.Presentation.Actions
 			CurrentState = new None();
 		}
 
-		private void HandleExpanderDrag(DragExpander state)
+		private void HandleExpanderDrag(States.DragExpander state)
 		{
 			// The drag preview is removed without a redraw; the replacement that follows brings
 			// its own.
-			Canvas.RemoveRenderDescriptions(state.RenderDescriptions, refreshImmediately: false);
+			Canvas.RemoveRenderDescriptions(state.RenderDescriptions);
 
 			// The new expander keeps everything but the fraction reached by the drag.
 			var expander = state.Expander.With(fraction: state.Fraction);
 
-			ReplaceControl(state.Expander, expander, ControlChangeType.Value);
+			ReplaceControl(state.Expander, expander, ControlChangeType.Value, GeometryResourceGeneration.New);
 		}
 
-		private void HandleTwoPointControlDrag(DragTwoPointControl state)
+		private void HandleTwoPointControlDrag(States.DragTwoPointControl state)
 		{
-			Canvas.RemoveRenderDescriptions(state.RenderDescriptions, refreshImmediately: false);
+			Canvas.RemoveRenderDescriptions(state.RenderDescriptions);
 
 			// Only the offset changes; the endpoints come from the original control.
 			var control = state.Control.With(offset: state.Offset);
 
-			ReplaceControl(state.Control, control, ControlChangeType.Offset);
+			ReplaceControl(state.Control, control, ControlChangeType.Offset, GeometryResourceGeneration.New);
 		}
 
 		#endregion

@@ -19,6 +19,7 @@ using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Expanders;
 using Templates.Engine.Utilities;
+using Plugin.Templates.UI.Extensions;
 
 namespace Plugin.Templates.UI.Presentation.Actions
 {
@@ -43,7 +44,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
         public override IEnumerable<Profile> GetProfiles()
         {
             // Runs on mouse move with the left button pressed and the right button released.
-            yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
 
         /// <summary>

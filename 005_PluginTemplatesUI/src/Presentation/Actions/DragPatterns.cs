@@ -76,7 +76,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
             var renderDescriptions = Patterns.Selected.SelectMany(p => Patterns[p].AllRenderDescriptions).ToList();
             // The drag state is only set in the callback, once the bitmap exists; until then moves
             // do nothing.
-            Editor.Canvas.BeginBitmapRendering(GenerateBitmapOption.Vector, renderDescriptions, BitmapGridConfiguration.Foreground3, 
+            Editor.Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, renderDescriptions, BitmapGridConfiguration.Foreground3, 
                 bd =>
                 {
                     CurrentState = new States.DragPatterns(InputEventManager.ClickPoint, bd);

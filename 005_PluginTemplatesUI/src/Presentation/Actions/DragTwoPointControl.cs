@@ -16,6 +16,7 @@ using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine.Controls;
+using Plugin.Templates.UI.Extensions;
 
 namespace Plugin.Templates.UI.Presentation.Actions
 {
@@ -39,7 +40,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
 
         public override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile(Id, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(Id, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
 
         /// <summary>

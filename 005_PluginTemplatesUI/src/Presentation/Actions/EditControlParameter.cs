@@ -41,8 +41,8 @@ namespace Plugin.Templates.UI.Presentation.Actions
 		{
 			// Both button state orders are mapped so a double click triggers whichever of the two
 			// button states is reported.
-			yield return new MouseProfile(Id, MouseEvent.Click, MouseButtonState.Pressed, MouseButtonState.Released, clickCount: 2);
-			yield return new MouseProfile(Id, MouseEvent.Click, MouseButtonState.Released, MouseButtonState.Pressed, clickCount: 2);
+			yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, clickCount: 2);
+			yield return new MouseProfile(Id, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed, clickCount: 2);
 		}
 
 		#endregion

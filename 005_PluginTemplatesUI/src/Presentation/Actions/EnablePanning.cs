@@ -1,6 +1,7 @@
 using System.Windows;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors.States;
+using CursorsPlus = Quaneren.Presentation.Core.CursorsPlus;
 using Quaneren.Presentation.Core.Inputs;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.TemplateEditing;

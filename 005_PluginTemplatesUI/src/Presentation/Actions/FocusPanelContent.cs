@@ -38,7 +38,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
 		public override IEnumerable<Profile> GetProfiles()
 		{
 			// Tab is taken over to move focus into the panel instead of normal focus travel.
-			yield return new KeyProfile(Id, Key.Tab, KeyState.Down);
+			yield return new KeyProfile(Id, Key.Tab, KeyState.Down, false);
 		}
 
 		#endregion

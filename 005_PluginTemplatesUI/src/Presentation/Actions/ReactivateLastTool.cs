@@ -39,7 +39,7 @@ namespace Plugin.Templates.UI.Presentation.Actions
 		/// <returns>A set of <see cref="Profile" /> instances that this action provides default mappings for.</returns>
 		public override IEnumerable<Profile> GetProfiles()
 		{
-			yield return new KeyProfile(Id, Key.Return, KeyState.Down);
+			yield return new KeyProfile(Id, Key.Return, KeyState.Down, false);
 		}
 
 		#endregion

@@ -76,8 +76,8 @@ namespace Plugin.Templates.UI.Presentation.Actions
                 py = View.ActualHeight - PatternInfoTipView.ActualHeight;
             }
 
-            Canvas.SetLeft(PatternInfoTipView, px);
-            Canvas.SetTop(PatternInfoTipView, py);
+            System.Windows.Controls.Canvas.SetLeft(PatternInfoTipView, px);
+            System.Windows.Controls.Canvas.SetTop(PatternInfoTipView, py);
 
             if (!(CurrentState is Hovering))
             {

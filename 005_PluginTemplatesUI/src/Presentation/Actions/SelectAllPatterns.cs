@@ -6,6 +6,7 @@ using Plugin.Templates.UI.Presentation.Actions.Reports;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
+using Plugin.Templates.UI.Extensions;
 
 namespace Plugin.Templates.UI.Presentation.Actions
 {

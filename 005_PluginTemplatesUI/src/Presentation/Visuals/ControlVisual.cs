@@ -160,15 +160,15 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                 // None and Inactive draw with pixel width. Active (4) and
                                 // Available (3) use a constant width, so the active control stands
                                 // out more.
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.PixelWidth;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                                 break;
                             case VisualAvailabilityState.Active:
                                 geometry.StrokeWidth = ActiveControlStrokeThickness;
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ConstantWidth;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                                 break;
                             case VisualAvailabilityState.Enabled:
                                 geometry.StrokeWidth = AvailableControlStrokeThickness;
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ConstantWidth;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                                 break;
                             default:
                                 throw new ArgumentOutOfRangeException(nameof(state), state, null);

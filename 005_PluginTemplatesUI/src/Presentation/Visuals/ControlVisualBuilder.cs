@@ -45,6 +45,8 @@ using Size = System.Windows.Size;
 using Plugin.Templates.UI.Presentation.Editor;
 using ValueType = Templates.Engine.Variables.ValueType;
 using VerticalAlignment = System.Windows.VerticalAlignment;
+using Group = Templates.Engine.Groups.Group;
+using PointExtensions = Templates.Engine.Extensions.PointExtensions;
 using AdjusterVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Adjusters.Adjuster, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
 using EnhancerVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Variables.VariableCollection, Templates.Engine.Controls.Enhancers.Enhancer, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
 using ModifierVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Modifiers.Modifier, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
@@ -306,13 +308,13 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             var iconElement = new BitmapElement(defaultImage, 1f, transform, null, null, iconBounds,
                                                 SharpDX.Direct2D1.BitmapInterpolationMode.Linear,
-                                                BasicElementFlags.FixedSize);
+                                                BasicElementFlags.Scaled);
 
             var renderDescriptions = new RenderDescriptions();
             renderDescriptions.Add(new RenderDescription(iconElement,
                                                          new AlternateElement(new BypassElement(),
                                                                               ScalerIconCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan))
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -390,7 +392,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Point2d projectionIntersection = default;
 
             if (lineOneProjection.Intersection(lineTwoProjection,
-                                               ref projectionIntersection) != IntersectionCode.AreIntersecting)
+                                               ref projectionIntersection) != IntersectionCode.OnAandB)
             {
                 throw new InvalidOperationException("Cannot create a fillet arc from two non-intersecting lines.");
             }
@@ -411,7 +413,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             // A fillet with a value of zero or less always labels with the variable name, whatever
             // the configured format.
-            var filletLabel = enhancer.Value > 0 ? container.Settings.ControlLabelFormat : ControlLabelFormat.None;
+            var filletLabel = enhancer.Value > 0 ? container.Settings.ControlLabelFormat : ControlLabelFormat.VariableName;
             var filletLabelString = GetControlLabel(container.Settings, enhancer, filletLabel);
             var showFilletLabel = CanShowLabel(container, filletLabelString);
 
@@ -451,7 +453,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                         under the label and arrow */
                                     new AlternateElement(new BypassElement(),
                                                          ControlLabelCullScaleFactor,
-                                                         LogicComparison.Less),
+                                                         LogicComparison.LessThan),
                                                                    }
                                                                    : null)
                                         {
@@ -487,7 +489,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                         .Select(element => new RenderDescription(element,
                                                                  new AlternateElement(new BypassElement(),
                                                                                       ControlLabelCullScaleFactor,
-                                                                                      LogicComparison.Greater))
+                                                                                      LogicComparison.GreaterThan))
                                            {
                                                ZOrder =
                                                    TemplateRenderingZOrders
@@ -513,7 +515,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             }
 
             // Tool labels always use the variable name, never the value.
-            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.None);
+            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.VariableName);
 
             var showLabel = CanShowLabel(container, labelString);
 
@@ -629,8 +631,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                               0),
                                                           15f),
                                                   transform), brush,
-                                              BasicElementFlags
-                                                  .FixedSize,
+                                              BasicElementFlags.Scaled,
                                               strokeStyle: new StrokeStyle(
                                                   ResourceManager
                                                       .Direct2DFactory,
@@ -654,7 +655,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     "Measured Length Adjuster's targeted entity must exist in the pattern.");
             }
 
-            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.None);
+            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.VariableName);
 
             if (CanShowLabel(container, labelString))
             {
@@ -758,7 +759,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                  transform), brush),
                                                          new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan))
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -775,7 +776,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                  transform), brush),
                                                          new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan))
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -838,8 +839,8 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     center = ellipse.Center;
                     edge = adjuster.Placement switch
                     {
-                        AdjusterPlacement.Left => new Point2d(center.X + ellipse.A, center.Y),
-                        AdjusterPlacement.Top => new Point2d(center.X, center.Y + ellipse.B),
+                        AdjusterPlacement.Primary => new Point2d(center.X + ellipse.A, center.Y),
+                        AdjusterPlacement.Secondary => new Point2d(center.X, center.Y + ellipse.B),
                         _ => throw new ArgumentOutOfRangeException()
                     };
 
@@ -908,7 +909,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                       asTangent.NeighboringEntityId));
 
             var linkedPointIsArcStart = linkedPoint.EntityMaps.GetRelationship(adjacentEntity.PersistentId) ==
-                                        EntityPointRelationship.Start;
+                                        EntityPointRelationship.StartPoint;
             // The end vector is used when the point is where the neighbor starts, and the negated
             // start vector otherwise. This is meant to keep the arrow on the far side of the point
             // from the neighbor.
@@ -919,7 +920,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                      transform, brush);
 
             var pointTangent = linkedPoint.EntityMaps.GetRelationship(arcEntity.PersistentId) ==
-                               EntityPointRelationship.Start
+                               EntityPointRelationship.StartPoint
                                    ? -arcEntity.EndVector
                                    : arcEntity.StartVector;
             var arcTangent = linkedPoint.Point + pointTangent * 2;
@@ -948,15 +949,14 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                        (lineToTangent.Rotate(0, -1).Unit() * ArrowBaseRatio)
                                                                        .ToVector2()),
                                                                    transform), brush,
-                                                               BasicElementFlags.FixedSize |
-                                                               BasicElementFlags.DirtyGeometryOnScaleChange,
-                                                               widthOption: GeometryStrokeWidthOptions.Adjustable,
+                                                               BasicElementFlags.Scaled,
+                                                               widthOption: GeometryStrokeWidthOptions.UseStrokeWidthFromView,
                                                                scaling: container.Settings.ControlArrowSize,
                                                                localTransform:
                                                                Matrix3x2.Translation(arcTangent.ToVector2())),
                                        new AlternateElement(new BypassElement(),
                                                             ControlArrowCullScaleFactor,
-                                                            LogicComparison.Greater)) { ZOrder = TemplateRenderingZOrders.Control });
+                                                            LogicComparison.GreaterThan)) { ZOrder = TemplateRenderingZOrders.Control });
 
             return renderDescriptions;
         }
@@ -991,7 +991,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                   under the label and arrow */
                                                                  new AlternateElement(new BypassElement(),
                                                                                       ControlLabelCullScaleFactor,
-                                                                                      LogicComparison.Less),
+                                                                                      LogicComparison.LessThan),
                                                              }
                                                              : null)
                                    {
@@ -1019,7 +1019,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan))
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1092,7 +1092,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              {
                                                                  // Hide when scale is too small
                                 new AlternateElement(new BypassElement(), ControlLabelCullScaleFactor,
-                                                     LogicComparison.Less),
+                                                     LogicComparison.LessThan),
                                                              }
                                                              : null)
             {
@@ -1136,7 +1136,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan))
                                                                    {
                                                                        ZOrder
                                                                            = TemplateRenderingZOrders
@@ -1305,7 +1305,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              {
                                                                  // Hide when scale is too small
                                     new AlternateElement(new BypassElement(), ControlLabelCullScaleFactor,
-                                                         LogicComparison.Less),
+                                                         LogicComparison.LessThan),
                                                              }
                                                              : null)
             {
@@ -1347,7 +1347,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan))
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1753,20 +1753,18 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                      PolylineBuilder.Make(
                                                                          arrowPoly),
                                                                      transform), brush,
-                                             BasicElementFlags.FixedSize |
-                                             BasicElementFlags
-                                                 .DirtyGeometryOnScaleChange,
-                                             GeometryDrawMethod.Fill,
+                                             BasicElementFlags.Scaled,
+                                             GeometryDrawMethod.Filled,
                                              widthOption:
                                              GeometryStrokeWidthOptions
-                                                 .Adjustable,
+                                                 .UseStrokeWidthFromView,
                                              scaling: container.Settings.ControlArrowSize,
                                              localTransform: Matrix3x2
                                                  .Translation(origin
                                                                   .ToVector2())), new AlternateElement(
                                              new BypassElement(),
                                              ControlArrowCullScaleFactor,
-                                             LogicComparison.Greater))
+                                             LogicComparison.GreaterThan))
             {
                 ZOrder = TemplateRenderingZOrders.Control
             };
@@ -1951,8 +1949,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         {
             var textElement = new TextElement(transform: transform, text: label, fontFamilyName: ControlLabelFont,
                                               fontSize: container.Settings.ControlLabelSize, brush: brush
-                                              , flags: BasicElementFlags.FixedSize |
-                                                       BasicElementFlags.DirtyGeometryOnScaleChange);
+                                              , flags: BasicElementFlags.Scaled);
             // The text is scaled once so that ScaledLayoutRectangle has a height to align with. It
             // is scaled again after the local transform is set, so the bounds read below match the
             // final position.
@@ -1982,7 +1979,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             textBounds.Inflate(textMargin / scaleFactor, textMargin / scaleFactor);
             return new RenderDescription(textElement, new AlternateElement(new BypassElement(),
                                                                               ControlLabelCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan))
                    {
                        // The label is still created when control info is hidden, but it is marked
                        // not visible. Callers only reach this after CanShowLabel, which already
@@ -2001,7 +1998,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         }
 
         /// <summary>
-        /// Builds a control label. The None format returns the variable name as it stands, and an
+        /// Builds a control label. The VariableName format returns the variable name as it stands, and an
         /// empty name means no label. A control whose type has no value type gets an empty label.
         /// Numbers use the length format and angles three decimals.
         /// </summary>
@@ -2009,7 +2006,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         {
             var labelFormat = format ?? settings.ControlLabelFormat;
 
-            if (labelFormat == ControlLabelFormat.None)
+            if (labelFormat == ControlLabelFormat.VariableName)
             {
                 return control.VariableName;
             }
@@ -2022,14 +2019,14 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var doubleValue = EngineUtilities.ConvertValue(control.Value, valueType,
                                                            settings.LengthConverter);
 
-            var value = valueType == ValueType.Number
+            var value = valueType == ValueType.Length
                             ? doubleValue.ToString(LengthUnitsConverter.GetFormat(null))
                             : doubleValue.ToString("F3");
 
             var asString = labelFormat switch
             {
-                ControlLabelFormat.ValueOnly => value,
-                ControlLabelFormat.NameAndValue => $"{control.VariableName} {value}",
+                ControlLabelFormat.Value => value,
+                ControlLabelFormat.Both => $"{control.VariableName} {value}",
                 _ => throw new ArgumentOutOfRangeException(nameof(labelFormat), labelFormat, null)
             };
 
@@ -2050,9 +2047,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         /// </summary>
         private static string GetUnitsLabelFromValue(ValueType type, LengthConverter converter) => type switch
         {
-            ValueType.Number => UnitsLabels.UnitsLabelFromUnits(converter.Units),
+            ValueType.Length => UnitsLabels.UnitsLabelFromUnits(converter.Units),
             ValueType.Angle => UnitsLabels.UnitsLabelFromUnits(AngleUnits.Radians),
-            ValueType.True or ValueType.False or ValueType.DynamicNumber or ValueType.Message => string.Empty,
+            ValueType.Constant or ValueType.Tool or ValueType.Measured or ValueType.Text => string.Empty,
             _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
         };
 

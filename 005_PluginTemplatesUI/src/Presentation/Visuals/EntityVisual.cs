@@ -120,16 +120,16 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                         // Disabled and Active keep a fixed pixel stroke and leave the stroke width
                         // unchanged. Selected and Available set their own widths, 3 and 1.5, and
                         // let them scale automatically.
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.Pixel;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                         break;
                     case VisualAvailabilityState.Active:
                         element.StrokeWidth = ActiveEntityStrokeThickness;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.Auto;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                         break;
                     case VisualAvailabilityState.Enabled:
                         // Make available entity stroke thin
                         element.StrokeWidth = AvailableEntityStrokeThickness;
-                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.Auto;
+                        element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("state", state, null);

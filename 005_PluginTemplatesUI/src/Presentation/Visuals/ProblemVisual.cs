@@ -28,7 +28,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             _visual.SetVisualState( showProblem ? _problemState : _originalState, SelectionStateRenderOption.DoNotRender );
             // Highlighted items cannot be hit-tested, so they cannot be picked while the problem
             // is shown.
-            _visual.IsHitTestable = !showProblem;
+            ((IHitTestableVisual)_visual).IsHitTestable = !showProblem;
         }
     }
 }

@@ -93,11 +93,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // 17..23.
             var box = new RectangleF((float)point.X - 3f, (float)point.Y - 3f, 6f, 6f);
             FillDescription = new RenderDescription(
-                new RectangleElement(box, Transform, CurrentFillBrushIndex, geometryDrawMethod: GeometryDrawMethod.Fill),
+                new RectangleElement(box, Transform, CurrentFillBrushIndex, geometryDrawMethod: GeometryDrawMethod.Filled),
                 //LODs
                 new AlternateElement(new BypassElement(),
                     threshold: TemplatePointCullFactor,
-                    comparison: LogicComparison.LessThanEqualTo))
+                    comparison: LogicComparison.LessThanOrEqual))
             {
                 // Aliased drawing keeps the small square's edges sharp.
                 AntialiasMode = AntialiasMode.Aliased,
@@ -105,12 +105,12 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 IsVisible = false,
             };
             PerimeterDescription = new RenderDescription(
-                new RectangleElement(box, Transform, CurrentPerimeterBrushIndex, geometryDrawMethod: GeometryDrawMethod.Outline, strokeWidth: State == VisualAvailabilityState.Active ?
+                new RectangleElement(box, Transform, CurrentPerimeterBrushIndex, geometryDrawMethod: GeometryDrawMethod.Stroked, strokeWidth: State == VisualAvailabilityState.Active ?
                     ActiveTemplatePointStrokeThickness : 1f, useStrokeWidthOverride: State == VisualAvailabilityState.Active),
                 //LODs
                 new AlternateElement(new BypassElement(),
                     threshold: TemplatePointCullFactor,
-                    comparison: LogicComparison.LessThanEqualTo))
+                    comparison: LogicComparison.LessThanOrEqual))
             {
                 AntialiasMode = AntialiasMode.Aliased,
                 ZOrder = TemplateRenderingZOrders.TemplatePoint,

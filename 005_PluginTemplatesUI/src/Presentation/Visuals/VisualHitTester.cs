@@ -15,6 +15,7 @@ using Plugin.Templates.UI.TemplateEditing;
 using SharpDX;
 using Templates.Engine;
 using Templates.Engine.Utilities;
+using Quaneren.Presentation.Core.Rendering.Spatial;
 
 namespace Plugin.Templates.UI.Presentation.Visuals
 {

@@ -6,6 +6,7 @@ using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.Settings;
 using Templates.Engine;
 using Templates.Engine.Variables;
+using Plugin.Templates.UI.Extensions;
 
 namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
 {
@@ -137,7 +138,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         /// <summary>
         /// Option variables never get suggestions, whatever the settings say.
         /// </summary>
-        private bool CanAutoSuggest => Settings.EnableAutoSuggestion && VariableType != ValueType.Option;
+        private bool CanAutoSuggest => Settings.EnableAutoSuggestion && VariableType != ValueType.Text;
 
         private void SuggestionBoxOnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
@@ -388,7 +389,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
             var suggestions = new System.Collections.Generic.List<Suggestion>();
             if (Settings.SuggestFunctions)
             {
-                suggestions.AddRange(Constants.Functions.Where(f => f.StartsWith(_search, System.StringComparison.OrdinalIgnoreCase)).Select(f => new Suggestion(f, Resources.FunctionDescription, true)));
+                suggestions.AddRange(Constants.Functions.Where(f => f.StartsWith(_search, System.StringComparison.OrdinalIgnoreCase)).Select(f => new Suggestion(f, Properties.Resources.FunctionDescription, true)));
             }
 
             if (Settings.SuggestVariables)
@@ -396,7 +397,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
                 // Entries for which Variable.CheckDependency reports true against the edited name
                 // are left out. Option-typed basic data is never offered.
                 suggestions.AddRange(Variables.Where(v => v.Name.StartsWith(_search, System.StringComparison.OrdinalIgnoreCase) && !Variable.CheckDependency(VariableName, v)).Select(v => new Suggestion(v.Name, v.Expression, false)));
-                suggestions.AddRange(BasicData.Where(v => v.Type != ValueType.Option && v.Name.StartsWith(_search, System.StringComparison.OrdinalIgnoreCase) && !Variable.CheckDependency(VariableName, v)).Select(v => new Suggestion(v.Name, v.Expression, false)));
+                suggestions.AddRange(BasicData.Where(v => v.Type != ValueType.Text && v.Name.StartsWith(_search, System.StringComparison.OrdinalIgnoreCase) && !Variable.CheckDependency(VariableName, v)).Select(v => new Suggestion(v.Name, v.Expression, false)));
             }
             if (!suggestions.Any())
             {

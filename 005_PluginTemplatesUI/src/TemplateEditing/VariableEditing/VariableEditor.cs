@@ -16,6 +16,7 @@ using Templates.Engine.Utilities;
 using Templates.Engine.Variables;
 using Templates.Engine.Variables.Expressions;
 using Quaneren.Presentation.Core.PatternEditing;
+using Constants = Templates.Engine.Constants;
 using ValueType = Templates.Engine.Variables.ValueType;
 using LengthConverter = Quaneren.Core.LengthConverter;
 
@@ -71,13 +72,12 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
       _variables = definition.Template.GlobalVariables;
       _combinedVars = VariableCollection.GetCombinedVariables( _basicData, _variables );
 
-      // Only edge and part detect tools can be picked as the true or false tool of a tool
-      // variable.
+      // Any tool of the template's tool collection can be picked as the true or false tool of a
+      // tool variable.
       AvailableTools =
         definition
           .ToolCollection
-          .Where( t => t.ProcessType == ProcessType.EdgeNearest || t.ProcessType == ProcessType.FirstEdge ||
-                       t.ProcessType == ProcessType.PartDetect ).ToList()
+          .ToList()
           .AsReadOnly();
       TextEntityNames = GetTextEntityNames( definition );
     }
@@ -377,40 +377,40 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         case ExpressionValidityResultType.Valid:
           ExpressionError = false;
           break;
-        case ExpressionValidityResultType.VariableInExpressionIsSameNameAsVariable:
+        case ExpressionValidityResultType.RecursiveReference:
           SetError( Resources.InvalidExpressionRecursiveReference, false );
           break;
-        case ExpressionValidityResultType.VariableUsesOneOfItsOwningExpressions:
+        case ExpressionValidityResultType.CircularReference:
           SetError( Resources.InvalidExpressionCircularReference, false );
           break;
-        case ExpressionValidityResultType.FunctionReturnTypeIsWrongType:
+        case ExpressionValidityResultType.VariableAndFunctionReturnTypeMismatch:
           SetError( string.Format( Resources.InvalidExpressionFunctionReturnMismatch, result.Args ), false );
           break;
-        case ExpressionValidityResultType.UsesVariableOfWrongType:
+        case ExpressionValidityResultType.VariableTypeMismatch:
           SetError( string.Format( Resources.InvalidExpressionVariableTypeMismatch, result.Args ), false );
           break;
-        case ExpressionValidityResultType.FunctionArgumentTypeMismatch:
+        case ExpressionValidityResultType.FunctionReturnAndArgumentTypeMismatch:
           SetError( string.Format( Resources.InvalidExpressionFunctionMismatch, result.Args ), false );
           break;
-        case ExpressionValidityResultType.FunctionVariableArgumentTypeMismatch:
+        case ExpressionValidityResultType.FunctionArgumentAndVariableTypeMismatch:
           SetError( string.Format( Resources.InvalidExpressionVariableFunctionArgumentMismatch, result.Args ), false );
           break;
-        case ExpressionValidityResultType.VariableIdentifierNotFound:
+        case ExpressionValidityResultType.VariableNotFound:
           SetError( string.Format( Resources.InvalidExpressionVarNotFound, result.Args ), false );
           break;
-        case ExpressionValidityResultType.FunctionUsesTextVariables:
+        case ExpressionValidityResultType.TextVariableFound:
           SetError( string.Format( Resources.InvalidExpressionNoTextVarsAllowed, result.Args ), false );
           break;
-        case ExpressionValidityResultType.UnknownError:
+        case ExpressionValidityResultType.SyntaxError:
           SetError( Resources.InvalidExpressionEvaluationError, false );
           break;
-        case ExpressionValidityResultType.NonFiniteValue:
+        case ExpressionValidityResultType.NotFiniteResult:
           SetError( Resources.InvalidExpressionNonFiniteResult, false );
           break;
-        case ExpressionValidityResultType.FunctionIsDifferentCastType:
+        case ExpressionValidityResultType.FunctionArgumentInvalidCast:
           SetError( string.Format( Resources.InvalidExpressionFunctionCast, result.Args ), false );
           break;
-        case ExpressionValidityResultType.VariableIsDifferentCastType:
+        case ExpressionValidityResultType.VariableInvalidCast:
           SetError( string.Format( Resources.InvalidExpressionVariableCast, result.Args ), false );
           break;
         default:
@@ -460,10 +460,10 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         return result;
       } catch ( NotFiniteNumberException )
       {
-        return new ExpressionValidityResult( ExpressionValidityResultType.NonFiniteValue );
+        return new ExpressionValidityResult( ExpressionValidityResultType.NotFiniteResult );
       } catch
       {
-        return new ExpressionValidityResult( ExpressionValidityResultType.UnknownError );
+        return new ExpressionValidityResult( ExpressionValidityResultType.SyntaxError );
       }
     }
     private void SetError( string error, bool isName )
@@ -536,15 +536,15 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         case VariableNameValidityResult.Valid:
           valid = true;
           return string.Empty;
-        case VariableNameValidityResult.NameFirstCharIsNumber:
+        case VariableNameValidityResult.NumericFirstChar:
           return Resources.InvalidNameNumericFirstChar;
-        case VariableNameValidityResult.NameHasInvalidChars:
+        case VariableNameValidityResult.InvalidCharacter:
           return Resources.InvalidNameInvalidChar;
-        case VariableNameValidityResult.NameIsReservedWord:
+        case VariableNameValidityResult.ReservedWord:
           return string.Format( Resources.InvalidNameWordTaken, name );
-        case VariableNameValidityResult.NameIsUsed:
+        case VariableNameValidityResult.NameExists:
           return string.Format( Resources.InvalidNameAlreadyUsed, name );
-        case VariableNameValidityResult.EmptyName:
+        case VariableNameValidityResult.Empty:
           return Resources.InvalidNameEmpty;
         default:
           throw new ArgumentOutOfRangeException();

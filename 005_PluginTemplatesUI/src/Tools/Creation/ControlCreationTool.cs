@@ -132,11 +132,11 @@ namespace Plugin.Templates.UI.Tools.Creation
         protected override IEnumerable<Profile> GetProfiles()
         {
             // Left button press is a click; move counts only with both buttons released.
-            yield return new MouseProfile(MouseClickId, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-            yield return new KeyProfile(BackId, Key.Escape);
+            yield return new MouseProfile(MouseClickId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+            yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
             // A right button press shares the Escape id, so it steps back like the key does.
-            yield return new MouseProfile(BackId, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(BackId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
         }
 
         protected override Action<ProfileData> GetAction(string id)

@@ -145,9 +145,9 @@ namespace Plugin.Templates.UI.Tools.Creation
           }
 
           var startPoint = SelectedPattern.Pattern.TemplatePoints.Values.FirstOrDefault(
-            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.StartOrNone));
+            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.StartPoint));
           var endPoint = SelectedPattern.Pattern.TemplatePoints.Values.FirstOrDefault(
-            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.End));
+            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.EndPoint));
           if (startPoint == null || endPoint == null)
           {
             return false;
@@ -213,9 +213,9 @@ namespace Plugin.Templates.UI.Tools.Creation
             // First() cannot throw here, because IsEntityValid only activated entities with both
             // start and end points mapped.
             Start = SelectedPattern.Pattern.TemplatePoints.Values.First(
-              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.StartOrNone));
+              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.StartPoint));
             End = SelectedPattern.Pattern.TemplatePoints.Values.First(
-              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.End));
+              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.EndPoint));
 
             Properties.DirectSetOffset(0); // always start the offset at 0
             // The offset baseline has to be taken after the offset is reset to zero and after

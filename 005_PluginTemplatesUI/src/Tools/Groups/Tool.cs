@@ -348,19 +348,19 @@ namespace Plugin.Templates.UI.Tools.Groups
 
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile(MouseClickId, MouseEvent.LeftDown, MouseButtonState.Pressed,
+            yield return new MouseProfile(MouseClickId, MouseEvent.MouseDown, MouseButtonState.Pressed,
                 MouseButtonState.Released);
 
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released,
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released,
                 MouseButtonState.Released);
 
             yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
 
-            yield return new MouseProfile(BackId, MouseEvent.LeftDown, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(BackId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
 
-            yield return new MouseProfile(MouseUpId, MouseEvent.LeftUp, MouseButton.Left);
+            yield return new MouseProfile(MouseUpId, MouseEvent.MouseUp, MouseButton.Left);
 
-            yield return new MouseProfile(MouseMoveDownId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(MouseMoveDownId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
         }
 
         protected override Action<ProfileData> GetAction(string id)
@@ -388,7 +388,7 @@ namespace Plugin.Templates.UI.Tools.Groups
             // already some entity's insertion point.
             if (!_selectedEntities.Any(e => point.EntityMaps.HasRelationship(e.Entity.PersistentId)))
             {
-                return !point.EntityMaps.Any(m => m.Relationship == EntityPointRelationship.Insertion);
+                return !point.EntityMaps.Any(m => m.Relationship == EntityPointRelationship.InsertionPoint);
             }
             return true;
         }

@@ -19,6 +19,7 @@ using Plugin.Templates.UI.Presentation.Visuals.Selectors;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
 using Templates.Engine.Utilities;
+using Quaneren.Presentation.Core.Editors;
 using Point = Quaneren.Core.Geometry.Point2d;
 using ResourceStrings = Plugin.Templates.UI.Properties.Resources;
 
@@ -79,7 +80,7 @@ namespace Plugin.Templates.UI.Tools.Measuring
 			// ContinuousEntity to get an arc length.
 			_entitySelector = new SingleEntitySelector(editor, (entity, state) => entity is ContinuousEntity, entity => true);
 			_angleSetSelector = new AngleSetSelector(editor, (point, state) => ToolUtilities.IsPointValidForAngle(point, SelectedPattern.Pattern));
-			_templatePointSelector.ToggleVisualStates(_state);
+			_templatePointSelector.ToggleVisualStates(_state, true);
 			// The entity selector starts with every visual in the None state until entity mode is
 			// entered.
 			_entitySelector.ToggleVisualStates(ToolState.None, true);
@@ -421,13 +422,13 @@ namespace Plugin.Templates.UI.Tools.Measuring
 
 		protected override IEnumerable<Quaneren.Presentation.Core.Inputs.Profile> GetProfiles()
 		{
-			yield return new MouseProfile(MouseClickId, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+			yield return new MouseProfile(MouseClickId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
 			// Moves are handled whether or not the left button is held.
-			yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
-			yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
-			yield return new KeyProfile(EscapeId, Key.Escape, KeyState.Down);
+			yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
+			yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
+			yield return new KeyProfile(EscapeId, Key.Escape, KeyState.Down, false);
 			// A right-button press acts the same as Escape.
-			yield return new MouseProfile(ResetId, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed);
+			yield return new MouseProfile(ResetId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
 		}
 
 		protected override Action<ProfileData> GetAction(string id)

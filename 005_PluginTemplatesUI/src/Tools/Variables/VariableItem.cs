@@ -139,7 +139,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 		{
 			get
 			{
-				return Variable.Type == ValueType.String;
+				return Variable.Type == ValueType.Text;
 			}
 		}
 
@@ -158,11 +158,11 @@ namespace Plugin.Templates.UI.Tools.Variables
 					return _expression;
 				switch (Variable.Type)
 				{
-					case ValueType.MeasuredLength:
+					case ValueType.Measured:
 						return _expression = Resources.MeasuredExpression;
 					case ValueType.Length:
 					case ValueType.Angle:
-					case ValueType.String:
+					case ValueType.Text:
 					case ValueType.Tool:
 						return _expression = Variable.Expression;
 					default:
@@ -196,7 +196,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 						return "";
 				// A measured length is held in native units and converted to the user's current
 				// length units for display.
-				if (Variable.Type == ValueType.MeasuredLength)
+				if (Variable.Type == ValueType.Measured)
 					return LengthUnitsConverter.CurrentConverter.FromNative(_value.Value).ToString(LengthUnitsConverter.GetFormat());
 				return _value.Value.ToString(LengthUnitsConverter.GetFormat(new LengthConverter(Variable.Units)));
 			}
@@ -208,7 +208,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 			{
 				// Measured lengths always follow the settings' units; _units only applies to other
 				// types.
-				if (Variable.Type == ValueType.MeasuredLength)
+				if (Variable.Type == ValueType.Measured)
 					return _tool.Editor.Settings.SettingsSource.LengthUnits;
 				return _units;
 			}
@@ -245,7 +245,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 				{
 					case ValueType.Length:
 					case ValueType.Angle:
-					case ValueType.MeasuredLength:
+					case ValueType.Measured:
 					case ValueType.Tool:
 						var builder = new StringBuilder();
 						// The count minus one leaves out the variable itself, which
@@ -255,7 +255,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 						var controlCount = (from p in _tool.Editor.TemplateDefinition.Template.TemplatePatterns from c in p.Controls.ControlsThatUseVariable(Variable.Name) select c).Count();
 						builder.Append(controlCount == 1 ? Resources.UsedBy1ControlToolTip : string.Format(Resources.UsedByNControlsToolTip, controlCount));
 						return builder.ToString();
-					case ValueType.String:
+					case ValueType.Text:
 						// A text element counts when its text names the variable through a
 						// variable reference, case-insensitively, or when its text equals the name
 						// exactly.
@@ -291,14 +291,14 @@ namespace Plugin.Templates.UI.Tools.Variables
 			get {
 				if (_showValueOverride && Variable.InvolvesMeasuredLength)
 					return true;
-				return Variable.Type != ValueType.MeasuredLength
-					&& Variable.Type != ValueType.String
+				return Variable.Type != ValueType.Measured
+					&& Variable.Type != ValueType.Text
 					&& Variable.HasValue; }
 		}
 
 		public bool CanEdit
 		{
-			get { return Variable.Type != ValueType.MeasuredLength 
+			get { return Variable.Type != ValueType.Measured 
 					  && !Variable.IsBasic()
 					  && !_tool.OtherVariableBeingEdited(this); }
 		}
@@ -307,7 +307,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 		{
 			get
 			{
-				return Variable.Type != ValueType.MeasuredLength;
+				return Variable.Type != ValueType.Measured;
 			}
 		}
 
@@ -435,7 +435,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 		{
 			// The reference counts of text variables depend on text elements and not on variables
 			// or controls, so they are left as they are.
-			if (Variable.Type != ValueType.String)
+			if (Variable.Type != ValueType.Text)
 				RaisePropertyChanged(() => ReferenceText);
 
 			bool update;
@@ -462,7 +462,7 @@ namespace Plugin.Templates.UI.Tools.Variables
 
 		void Editor_ControlCollectionChanged(object sender, EventArgs e)
 		{
-			if (Variable.Type != ValueType.String)
+			if (Variable.Type != ValueType.Text)
 				RaisePropertyChanged(() => ReferenceText);
 		}
 

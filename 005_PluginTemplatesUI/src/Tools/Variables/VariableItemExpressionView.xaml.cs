@@ -71,25 +71,25 @@ namespace Plugin.Templates.UI.Tools.Variables
 			// Measured expressions are taken to have at least two characters: an opening bracket,
 			// the interior and a closing bracket, each with its own brush; a shorter string would
 			// throw.
-			if (VariableType == ValueType.MeasuredLength)
+			if (VariableType == ValueType.Measured)
 			{
-				ExpressionBox.Inlines.Add(new Run(Expression[0].ToString()) { Foreground = Brushes[FormulaElementType.MeasuredLengthBracket] });
-				ExpressionBox.Inlines.Add(new Run(Expression.Substring(1, Expression.Length - 2)) { Foreground = Brushes[FormulaElementType.MeasuredLengthInterior] });
-				ExpressionBox.Inlines.Add(new Run(Expression[Expression.Length - 1].ToString()) { Foreground = Brushes[FormulaElementType.MeasuredLengthClosingBracket] });
+				ExpressionBox.Inlines.Add(new Run(Expression[0].ToString()) { Foreground = Brushes[FormulaElementType.OpenParenthesis] });
+				ExpressionBox.Inlines.Add(new Run(Expression.Substring(1, Expression.Length - 2)) { Foreground = Brushes[FormulaElementType.Variable] });
+				ExpressionBox.Inlines.Add(new Run(Expression[Expression.Length - 1].ToString()) { Foreground = Brushes[FormulaElementType.CloseParenthesis] });
 				return;
 			}
-			if (VariableType == ValueType.String)
+			if (VariableType == ValueType.Text)
 			{
 				// Text values are shown in quotes, all in the string brush.
-				ExpressionBox.Inlines.Add(new Run("\"") { Foreground = Brushes[FormulaElementType.String] });
-				ExpressionBox.Inlines.Add(new Run(Expression) { Foreground = Brushes[FormulaElementType.String] });
-				ExpressionBox.Inlines.Add(new Run("\"") { Foreground = Brushes[FormulaElementType.String] });
+				ExpressionBox.Inlines.Add(new Run("\"") { Foreground = Brushes[FormulaElementType.Text] });
+				ExpressionBox.Inlines.Add(new Run(Expression) { Foreground = Brushes[FormulaElementType.Text] });
+				ExpressionBox.Inlines.Add(new Run("\"") { Foreground = Brushes[FormulaElementType.Text] });
 				return;
 			}
 
 			foreach (var r in FormulaInterpreter.BreakAlgebraicFormula(Expression))
 			{
-				if (r.Key == FormulaElementType.Function)
+				if (r.Key == FormulaElementType.Number)
 				{
 					var value = r.Value;
 					var idx = r.Value.IndexOf('.');

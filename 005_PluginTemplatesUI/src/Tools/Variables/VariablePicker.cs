@@ -46,7 +46,7 @@ namespace Plugin.Templates.UI.Tools.Variables
                 // Without measured lengths, only variables that are not measured lengths and have
                 // a value are listed.
                 var validVariableSelector = new Func<global::Templates.Engine.Variables.Variable, bool>(
-                    v => v.Type != global::Templates.Engine.Variables.ValueType.MeasuredLength && v.HasValue &&
+                    v => v.Type != global::Templates.Engine.Variables.ValueType.Measured && v.HasValue &&
                         (string.IsNullOrWhiteSpace(_search) || v.Name.ToLower().Contains(_search)));
 
                 if (string.IsNullOrWhiteSpace(_search))
@@ -124,8 +124,8 @@ namespace Plugin.Templates.UI.Tools.Variables
             // Aliases are always excluded; tool-only mode keeps only NonMeasurable variables,
             // otherwise those are dropped.
             var filter = new Func<global::Templates.Engine.Variables.Variable, bool>(v =>
-                v.Type != global::Templates.Engine.Variables.ValueType.Alias &&
-                (onlyAllowTools ? v.Type == global::Templates.Engine.Variables.ValueType.NonMeasurable : v.Type != global::Templates.Engine.Variables.ValueType.NonMeasurable));
+                v.Type != global::Templates.Engine.Variables.ValueType.Text &&
+                (onlyAllowTools ? v.Type == global::Templates.Engine.Variables.ValueType.Tool : v.Type != global::Templates.Engine.Variables.ValueType.Tool));
             // The query is deferred, so it is evaluated again on each read of SearchedVariables.
             _variables = global::Templates.Engine.Variables.VariableCollection.GetCombinedVariables(_editor.TemplateDefinition.Template.BasicData, _editor.TemplateDefinition.Template.GlobalVariables).Where(filter);
             if (_variableFilterFunction != null)

@@ -201,7 +201,7 @@ namespace Plugin.Templates.UI.Tools.Variables
         {
             // A new variable starts with empty name and expression as Input type, in the editor's
             // length units.
-            OnVariableEditRequested(new global::Templates.Engine.Variables.Variable("", "", false, ValueType.Input, Editor.Settings.LengthUnits));
+            OnVariableEditRequested(new global::Templates.Engine.Variables.Variable("", "", false, ValueType.Length, Editor.Settings.LengthUnits));
         }
 
         public RelayCommand SortAlphabeticallyCommand => _sortAlphabeticallyCommand ?? (_sortAlphabeticallyCommand = new RelayCommand(SortAlphabetically));
@@ -277,7 +277,7 @@ namespace Plugin.Templates.UI.Tools.Variables
         {
             // Only an explicit No cancels; any other answer goes on to remove everything.
             if (UniformMessageBox.ShowConfirmation(ApplicationContainer.TemplatesWindow,
-                    string.Format(Properties.Resources.RemoveAllVariablesConfirmation, GetLcVariablesString())) == System.Windows.MessageBoxResult.No)
+                    string.Format(UI.Properties.Resources.RemoveAllVariablesConfirmation, GetLcVariablesString())) == System.Windows.MessageBoxResult.No)
             {
                 return;
             }
@@ -333,10 +333,10 @@ namespace Plugin.Templates.UI.Tools.Variables
         {
             if (IsBasic)
             {
-                return Properties.Resources.VariablesLc;
+                return UI.Properties.Resources.VariablesLc;
             }
 
-            return Properties.Resources.ParametersLc;
+            return UI.Properties.Resources.ParametersLc;
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals.Selectors
 				ActiveSet.SetVisualState(VisualAvailabilityState.Enabled, SelectionStateRenderOption.Render);
 			
 			ActiveSet = visual;
-			ActiveSet.SetVisualState(VisualAvailabilityState.Active);
+			ActiveSet.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.Render);
 		}
 
 		/// <summary>

@@ -31,7 +31,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters
             // Validity is checked against the selected pattern's current adjusters every time the
             // selector evaluates an entity.
             SingleEntitySelector = new SingleEntitySelector(editor, (e, s) => IsEntityValid(e, SelectedPattern.Pattern.Controls.Adjusters), e => true);
-            SingleEntitySelector.ToggleVisualStates(State);
+            SingleEntitySelector.ToggleVisualStates(State, true);
         }
 
         protected SingleEntitySelector SingleEntitySelector { get; }

@@ -75,17 +75,17 @@ namespace Plugin.Templates.UI.Tools.Groups.Selecting
 
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile(MouseClickId, MouseEvent.LeftDown, MouseButtonState.Pressed,
+            yield return new MouseProfile(MouseClickId, MouseEvent.MouseDown, MouseButtonState.Pressed,
                 MouseButtonState.Released);
 
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released,
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released,
                 MouseButtonState.Released);
 
             yield return new KeyProfile(CancelId, Key.Escape, KeyState.Down, false);
 
             // A left press while the right button is held cancels selection, sharing the Escape
             // handler.
-            yield return new MouseProfile(CancelId, MouseEvent.LeftDown, MouseButtonState.Released,
+            yield return new MouseProfile(CancelId, MouseEvent.MouseDown, MouseButtonState.Released,
                 MouseButtonState.Pressed);
         }
 

@@ -153,7 +153,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
         private bool IsMeasuredVariableValid(Variable variable)
         {
             var measuredVars = new System.Collections.Generic.List<string>();
-            if (variable.Type == ValueType.MeasuredValue)
+            if (variable.Type == ValueType.Measured)
                 measuredVars.Add(variable.Name);
             else if (variable.ExpressionUsesMeasuredLength)
             {
@@ -162,9 +162,9 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
                 // variables in the combined basic and global set.
                 measuredVars.AddRange(FormulaInterpreter
                     .BreakAlgebraicFormula(variable.Expression)
-                    .Where(t => t.Key == FormulaElementType.VariableName &&
+                    .Where(t => t.Key == FormulaElementType.Variable &&
                                 TemplateVariables.TryGetVariableByName(t.Value, out Variable v) &&
-                                v.Type == ValueType.MeasuredValue)
+                                v.Type == ValueType.Measured)
                     .Select(t => t.Value));
             }
             if (!measuredVars.Any())

@@ -56,7 +56,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.AdjustmentPoint
         {
             // This requires ActiveEntity to be non-null, because it dereferences
             // ActiveEntity.Entity directly.
-            return ControlValueProvider.GetAdjusterValue(ActiveEntity.Entity, ControlType, AdjusterPlacement.AtPoint);
+            return ControlValueProvider.GetAdjusterValue(ActiveEntity.Entity, ControlType, AdjusterPlacement.Primary);
         }
 
         protected override bool IsEntityValid(Entity entity, List<Adjuster> existingAdjusters)

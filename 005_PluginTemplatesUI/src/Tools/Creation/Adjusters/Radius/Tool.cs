@@ -87,17 +87,17 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
         private AdjusterPlacement GetPlacement()
         {
             var entity = SelectedPattern.Pattern.Entities.First(e => e.PersistentId == EntityId);
-            if (!(entity is EllipseEntity)) return AdjusterPlacement.CenterOut;
+            if (!(entity is EllipseEntity)) return AdjusterPlacement.Primary;
 
             var adjusters = SelectedPattern.Pattern.Controls.Adjusters.Where(a => a.ElementId == EntityId && a.ControlType == ControlPositionerType.Radius).ToList();
             if (adjusters.Count == 1)
             {
-                if (adjusters[0].Placement != AdjusterPlacement.CenterOut) return AdjusterPlacement.CenterOut;
+                if (adjusters[0].Placement != AdjusterPlacement.Primary) return AdjusterPlacement.Primary;
 
-                return AdjusterPlacement.ClockWise;
+                return AdjusterPlacement.Secondary;
             }
 
-            return AdjusterPlacement.CenterOut;
+            return AdjusterPlacement.Primary;
         }
     }
 }

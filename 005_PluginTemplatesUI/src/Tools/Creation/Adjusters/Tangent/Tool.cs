@@ -57,7 +57,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tangent
                     EntityId = ActiveEntity.Entity.PersistentId;
                     State = ToolState.Initial;
                     SetStatusText(Resources.SelectTangentNeighborStatus);
-                    SingleEntitySelector.ToggleVisualStates(State);
+                    SingleEntitySelector.ToggleVisualStates(State, true);
                     break;
                 case ToolState.Initial:
                     _neighboringEntity = ActiveEntity.Entity.PersistentId;

@@ -14,7 +14,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Expanders.Vertical
 		}
 		public override string Name => UI.Properties.Resources.CreateVerticalExpander;
 		protected override ControlPositionerType ControlType => ControlPositionerType.Vertical;
-		protected override ControlDirection PositiveDirection => ControlDirection.Top;
-		protected override ControlDirection NegativeDirection => ControlDirection.Bottom;
+		protected override ControlDirection PositiveDirection => ControlDirection.Up;
+		protected override ControlDirection NegativeDirection => ControlDirection.Down;
 	}
 }

@@ -26,7 +26,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Extenders.Distance
 		public override Control GetControl()
 		{
 			// Always uses both directions, whatever the points' layout.
-			return new Extender(Start.Id, End.Id, ControlType, ControlDirection.Both, Properties.VariableName, Properties.NativeValue, Properties.NativeOffset, true);
+			return new Extender(Start.Id, End.Id, ControlType, ControlDirection.Undetermined, Properties.VariableName, Properties.NativeValue, Properties.NativeOffset, true);
 		}
 
 		protected override System.Type PointValidatorType => typeof(DistanceExtenderPointValidator);

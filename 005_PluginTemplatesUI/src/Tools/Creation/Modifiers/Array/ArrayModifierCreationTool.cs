@@ -47,7 +47,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 			// Entity and point pickers differ per state; see IsEntityValid and
 			// IsValidInsertionPoint.
 			EntitySelector = new SingleEntitySelector(editor, IsEntityValid, e => true);
-			EntitySelector.ToggleVisualStates(State);
+			EntitySelector.ToggleVisualStates(State, true);
 
 			TemplatePointSelector = new TemplatePointSelector(editor, IsValidInsertionPoint);
 			TemplatePointSelector.ToggleVisualStates(State, true);
@@ -114,7 +114,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 				// it, so the mouse-down lookup always finds one.
 				case ToolState.None:
 					return SelectedPattern.Pattern.TemplatePoints.Values.FirstOrDefault(p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId,
-							EntityPointRelationship.OnEntity)) != null;
+							EntityPointRelationship.InsertionPoint)) != null;
 				// Once anchored, only continuous entities qualify because their start-to-end
 				// direction gives the angle.
 				case ToolState.Initial:
@@ -136,7 +136,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 				else if (EntitySelector.ActiveEntity != null)
 				{
 					_point = SelectedPattern.Pattern.TemplatePoints.Values.First(p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId,
-						EntityPointRelationship.OnEntity));
+						EntityPointRelationship.InsertionPoint));
 				}
 				else
 				{
@@ -281,12 +281,12 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.Array
 					// Going back to picking drops the anchored-state enable rule for points.
 					TemplatePointSelector.EnabledMap.Remove(ToolState.Initial);
 					SetStatusText(UI.Properties.Resources.SelectTemplatePointStatus);
-					TemplatePointSelector.ToggleVisualStates(newState);
+					TemplatePointSelector.ToggleVisualStates(newState, true);
 					break;
 
 				case ToolState.Initial:
 					SetStatusText(UI.Properties.Resources.SetControlAngleStatus);
-					TemplatePointSelector.ToggleVisualStates(newState);
+					TemplatePointSelector.ToggleVisualStates(newState, true);
 					break;
 
 				case ToolState.Subsequent:

@@ -97,7 +97,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
         // relationship. The click handler then uses that point.
         case ToolState.None:
           return SelectedPattern.Pattern.TemplatePoints.Values.FirstOrDefault(
-            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.Circle)) != null;
+            p => p.EntityMaps.HasMapToEntityAt(entity.PersistentId, EntityPointRelationship.InsertionPoint)) != null;
         default:
           return false;
       }
@@ -117,7 +117,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Modifiers.PolarArray
             // First() is safe here, because IsEntityValid only activated entities that have such a
             // point.
             _point = SelectedPattern.Pattern.TemplatePoints.Values.First(
-              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.Circle));
+              p => p.EntityMaps.HasMapToEntityAt(EntitySelector.ActiveEntity.Entity.PersistentId, EntityPointRelationship.InsertionPoint));
           }
           else
           {

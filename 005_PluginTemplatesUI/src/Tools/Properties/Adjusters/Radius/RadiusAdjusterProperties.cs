@@ -25,8 +25,8 @@ namespace Plugin.Templates.UI.Tools.Properties.Adjusters.Radius
         /// </summary>
         private readonly IDictionary<string, AdjusterPlacement> _radiusPlacements = new Dictionary<string, AdjusterPlacement>
         {
-            { Resources.AAxis, AdjusterPlacement.AAxis },
-            { Resources.BAxisLabel, AdjusterPlacement.BAxis }
+            { Resources.AAxis, AdjusterPlacement.Primary },
+            { Resources.BAxisLabel, AdjusterPlacement.Secondary }
         };
 
         #endregion
