@@ -428,12 +428,12 @@ namespace Quaneren.Presentation.Pattern
             ((IPatternEditor)Editor).CaptureMouse(cursor);
         }
 
-        public void ReleaseMouseCapture(object cursor)
+        public void ReleaseMouseCapture(object cursor = null)
         {
             ((IPatternEditor)Editor).ReleaseMouseCapture(cursor);
         }
 
-        public void Run<T>(ProfileData data)
+        public void Run<T>(ProfileData data = null)
             where T : class
         {
             ((IPatternEditor)Editor).Run<T>(data);

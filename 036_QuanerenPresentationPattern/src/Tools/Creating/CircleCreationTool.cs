@@ -141,7 +141,7 @@ public sealed class CircleCreationTool : CreationTool, IKeyboardFocusState, IExp
         return new CircleEntity(
             GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer,
             new List<Layer>().AsReadOnly(),
-            new Circle2d(center, radius, CircularDirection.Unspecified),
+            new Circle2d(center, radius, CircularDirection.Counterclockwise),
             null,
             new DynamicEntityCollection().AsReadOnly());
     }
@@ -424,7 +424,7 @@ public sealed class CircleCreationTool : CreationTool, IKeyboardFocusState, IExp
     protected override IEnumerable<object> GetHelpTextItems() =>
     [
         new HelpTextItem("LMB", Pattern.Properties.Resources.CircleCreationToolHelpTextForLmb, null),
-        new HelpTextItem("Ctrl", Pattern.Properties.Resources.CircleCreationToolHelpTextForCtrl, ModifierFlags.Control),
+        new HelpTextItem("Ctrl", Pattern.Properties.Resources.CircleCreationToolHelpTextForCtrl, ModifierFlags.Ctrl),
         new HelpTextItem("Tab", Pattern.Properties.Resources.FocusPropertiesHelpText, null),
         new HelpTextItem("Esc", Pattern.Properties.Resources.CancelElementCreationHelpText, null)
     ];

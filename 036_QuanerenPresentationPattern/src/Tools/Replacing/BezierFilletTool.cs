@@ -155,7 +155,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         case Quaneren.Presentation.Core.Editors.States.None _:
           // Ctrl held when leaving the idle state drops the preview. A plain return to idle starts
           // detection again from a clean state.
-          if (((IPatternEditor) Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Control))
+          if (((IPatternEditor) Editor).CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
           {
             ClearVisualPreview();
           }
@@ -265,7 +265,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       var bezierEntity = new BezierEntity(entity.Layer, entity.SecondaryLayers, bezier, entity.Seam, entity.DynamicEntities, null, -1, null, null, false);
 
       // The result is one continuous path: entity1, then the Bezier, then entity2.
-      yield return entity1.GetContinuousPathEntity(bezierEntity, entity2, Point2d.Zero, DirectionOptimization.Forward);
+      yield return entity1.GetContinuousPathEntity(bezierEntity, entity2, Point2d.Zero, DirectionOptimization.EnforceDirection);
     }
 
     /// <summary>
@@ -355,7 +355,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       get
       {
         // LMB
-        yield return new MouseProfile("FilletPressed", MouseEvent.PreviewMouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+        yield return new MouseProfile("FilletPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
       }
     }
 
@@ -402,15 +402,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       get
       {
         // LMB
-        yield return new MouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left);
+        yield return new MouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left);
 
         // Registered once each for pressed, released and any modifier state, so the release fires
         // whatever modifier keys are held.
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Pressed);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
 
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Released);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
 
-        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.PreviewMouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Any);
+        yield return new ModifierMouseProfile("FilletReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
       }
     }
 

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Quaneren.Core.Entities.Context;
 using CoreResources = Quaneren.Presentation.Core.Properties.Resources;
 
 namespace Quaneren.Presentation.Pattern.Tools.Selectors
@@ -240,25 +239,25 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
             {
                 yield return new MouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
+                    MouseEvent.MouseUp,
                     MouseButton.Left);
 
                 // Left button down with a click count of 2, so a double press also updates the
                 // panel.
                 yield return new MouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.ButtonDown,
+                    MouseEvent.MouseDown,
                     MouseButtonState.Pressed, MouseButtonState.Released, MouseButtonState.Released, MouseButton.Left, 2);
 
                 yield return new ModifierMouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
-                    MouseButton.Left, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.Down);
+                    MouseEvent.MouseUp,
+                    MouseButton.Left, new Key[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
 
                 yield return new ModifierMouseProfile(
                     nameof(ShowPanelContentOnClicked),
-                    MouseEvent.Click,
-                    MouseButton.Left, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Down);
+                    MouseEvent.MouseUp,
+                    MouseButton.Left, new Key[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -313,13 +312,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
         {
             yield return new HelpTextItem("RMB", Resources.SelectorHelpTextForRMB);
             yield return new HelpTextItem("Shift", Resources.SelectorHelpTextForShift, ModifierFlags.Shift);
-            yield return new HelpTextItem("Ctrl", Resources.SelectorHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Resources.SelectorHelpTextForCtrl, ModifierFlags.Ctrl);
             // The label reads Ctrl + Alt while the resource name mentions Shift; the flags given
             // are Control and Alt.
-            yield return new HelpTextItem("Ctrl + Alt", Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Control | ModifierFlags.Alt);
+            yield return new HelpTextItem("Ctrl + Alt", Resources.SelectorHelpTextForCtrlShift, ModifierFlags.Ctrl | ModifierFlags.Alt);
             yield return new HelpTextItem("Alt", Resources.SelectorHelpTextForAlt, ModifierFlags.Alt);
             yield return new HelpTextItem("Alt + Shift", Resources.SelectorHelpTextForAltShift, ModifierFlags.Shift | ModifierFlags.Alt);
-            yield return new HelpTextItem("Alt + Ctrl", Resources.SelectorHelpTextForAltCtrl, ModifierFlags.Control | ModifierFlags.Alt);
+            yield return new HelpTextItem("Alt + Ctrl", Resources.SelectorHelpTextForAltCtrl, ModifierFlags.Ctrl | ModifierFlags.Alt);
             yield return new HelpTextItem("Wheel Up", Resources.SelectorHelpTextForMouseWheelUp);
             yield return new HelpTextItem("Wheel Down", Resources.SelectorHelpTextForMouseWheelDown);
             yield return new HelpTextItem("Esc", Resources.SelectorHelpTextForEsc);
