@@ -13,6 +13,7 @@ using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Security;
 using Plugin.Templates.UI.Composition;
 using Plugin.Templates.UI.Generation;
+using Plugin.Templates.UI.Preferences;
 using Plugin.Templates.UI.Presentation.States;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Properties;
@@ -1181,7 +1182,7 @@ namespace Plugin.Templates.UI
             }
             else
             {
-               args = new TemplatesClosedEventArgs(TemplateDefinition.Template.TemplatePatterns);
+               args = new TemplatesClosedEventArgs(TemplateDefinition.Template.TemplatePatterns, false);
             }
 
             eventHandler(this, args);

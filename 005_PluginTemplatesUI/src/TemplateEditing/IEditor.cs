@@ -28,7 +28,7 @@ namespace Plugin.Templates.UI.TemplateEditing
     /// The templates editor as its tools, actions, visuals and views use it; TemplatesEditor
     /// implements it and InterfaceWrapper forwards every member to the editor it wraps.
     /// </summary>
-    public interface IEditor
+    public interface IEditor : IResourceLifetimeManager
     {
         InputEventManager InputEventManager { get; }
         MeasuredLengthManager MeasuredLengths { get; }

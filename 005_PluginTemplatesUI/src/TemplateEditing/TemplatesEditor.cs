@@ -750,7 +750,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			// after the control, built from the adjuster's element id, and has the Radius value
 			// type.
 			var helper = new MeasuredLengthControlHelper(oldPattern, newPattern,
-				new Variable(control.VariableName, ((Adjuster) control).ElementId.ToString(), null, global::Templates.Engine.Variables.ValueType.Measured));
+				new Variable(control.VariableName, ((Adjuster) control).ElementId.ToString(), null, global::Templates.Engine.Variables.ValueType.Measured, Settings.LengthUnits, false));
 
 			UndoRedoManager.DualAction(helper, RemoveMeasuredLengthControlAction, AddMeasuredLengthControlAction, report);
 		}
@@ -1793,7 +1793,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			_spatialGridVisual = new SpatialGridVisual<IHitTestableVisual>(_partCanvas, parameter.SpatialGrid,
 				Brushes.Common[TemplateBrush.SpatialGridLine], Brushes.Common[TemplateBrush.Background],
 				null);
-			Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, tag: _spatialGridVisual);
+			Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, collectionKey: _spatialGridVisual);
 		}
 
 		private void RemoveSpatialGridVisual()

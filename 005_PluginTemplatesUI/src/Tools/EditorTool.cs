@@ -108,7 +108,7 @@ namespace Plugin.Templates.UI.Tools
     {
       // The editor-level control state is switched first, then each control visual of the selected
       // pattern is set to match; both use the current SelectedPattern index.
-      Editor.SetControlState(enable, Editor.SelectedPattern);
+      Editor.SetControlState(enable, new[] { Editor.SelectedPattern });
 
       // Enabling makes the handles Available; disabling leaves them in the Modify state rather
       // than hiding them.

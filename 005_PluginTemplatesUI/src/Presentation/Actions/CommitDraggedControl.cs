@@ -1,6 +1,7 @@
 namespace Plugin.Templates.UI.Presentation.Actions
 {
 	using Quaneren.Presentation.Core.Editors.States;
+	using Quaneren.Presentation.Core.Rendering;
 	using Quaneren.Presentation.Core.Inputs;
 	using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 	using System.Collections.Generic;

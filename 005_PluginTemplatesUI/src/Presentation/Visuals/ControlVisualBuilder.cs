@@ -295,14 +295,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var defaultImageResource =
                 ((BitmapImage)BindImageExtension.Get("ScaledPattern",
                                                      16,
-                                                     16)).ToDrawingBitmap();
+                                                     16, null)).ToDrawingBitmap();
             // Rotate180FlipX amounts to a vertical flip. The rendering transform is taken to flip
             // Y, and this turns the image upright again.
             defaultImageResource.RotateFlip(RotateFlipType.Rotate180FlipX);
-            var defaultImage = new SharpDX.WIC.Bitmap(ResourceManager.ImagingFactory,
-                                                      defaultImageResource,
-                                                      BitmapAlphaChannelOption
-                                                          .UsePremultipliedAlpha);
+            var defaultImage = defaultImageResource.ToWicBitmap();
 
             var iconBounds = new SharpDX.RectangleF(-12, -12, 24, 24);
 
@@ -312,9 +309,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             var renderDescriptions = new RenderDescriptions();
             renderDescriptions.Add(new RenderDescription(iconElement,
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               ScalerIconCullScaleFactor,
-                                                                              LogicComparison.GreaterThan))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -392,7 +389,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Point2d projectionIntersection = default;
 
             if (lineOneProjection.Intersection(lineTwoProjection,
-                                               ref projectionIntersection) != IntersectionCode.OnAandB)
+                                               out projectionIntersection) != IntersectionCode.OnAandB)
             {
                 throw new InvalidOperationException("Cannot create a fillet arc from two non-intersecting lines.");
             }
@@ -444,7 +441,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                                finalFillet.Center
                                                                                                           .ToVector2(),
                                                                                                splitLine.B
-                                                                                                        .ToVector2()),
+                                                                                                        .ToVector2(), 0f),
                                                                                            transform), brush),
                                                                showFilletLabel
                                                                    ? new AlternateElement[]
@@ -487,9 +484,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                   transform))
                         .Select(geometry => new GeometryElement(geometry, brush))
                         .Select(element => new RenderDescription(element,
-                                                                 new AlternateElement(new BypassElement(),
+                                                                 new[] { new AlternateElement(new BypassElement(),
                                                                                       ControlLabelCullScaleFactor,
-                                                                                      LogicComparison.GreaterThan))
+                                                                                      LogicComparison.GreaterThan) })
                                            {
                                                ZOrder =
                                                    TemplateRenderingZOrders
@@ -641,7 +638,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                           DashStyle
                                                               .Dash
                                                   }),
-                                              localTransform: Matrix3x2.Translation(center.ToVector2())))
+                                              relativeTransform: Matrix3x2.Translation(center.ToVector2())))
                     {
                         ZOrder =
                             TemplateRenderingZOrders
@@ -757,9 +754,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                          center.ToVector2(),
                                                                          0.25f),
                                                                  transform), brush),
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.GreaterThan))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -774,9 +771,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                       0.25)
                                                                                      .ToVector2(), 0),
                                                                                  transform), brush),
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.GreaterThan))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -931,7 +928,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              new TransformedGeometry(ResourceManager.Direct2DFactory,
                                                                                      LineBuilder.Make(
                                                                                          linkedPoint.Point.ToVector2(),
-                                                                                         arcTangent.ToVector2()),
+                                                                                         arcTangent.ToVector2(), 0f),
                                                                                      transform), brush))
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
@@ -947,16 +944,16 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                        (lineToTangent.Rotate(0, 1).Unit() * ArrowBaseRatio)
                                                                        .ToVector2(),
                                                                        (lineToTangent.Rotate(0, -1).Unit() * ArrowBaseRatio)
-                                                                       .ToVector2()),
+                                                                       .ToVector2(), 0f),
                                                                    transform), brush,
                                                                BasicElementFlags.Scaled,
-                                                               widthOption: GeometryStrokeWidthOptions.UseStrokeWidthFromView,
-                                                               scaling: container.Settings.ControlArrowSize,
-                                                               localTransform:
+                                                               strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView,
+                                                               baseScaleFactor: container.Settings.ControlArrowSize,
+                                                               relativeTransform:
                                                                Matrix3x2.Translation(arcTangent.ToVector2())),
-                                       new AlternateElement(new BypassElement(),
+                                       new[] { new AlternateElement(new BypassElement(),
                                                             ControlArrowCullScaleFactor,
-                                                            LogicComparison.GreaterThan)) { ZOrder = TemplateRenderingZOrders.Control });
+                                                            LogicComparison.GreaterThan) }) { ZOrder = TemplateRenderingZOrders.Control });
 
             return renderDescriptions;
         }
@@ -982,7 +979,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             renderDescriptions.Add(new RenderDescription(new GeometryElement(new TransformedGeometry
                                                                                  (ResourceManager.Direct2DFactory,
                                                                                   LineBuilder.Make(start.ToVector2(),
-                                                                                      end.ToVector2()),
+                                                                                      end.ToVector2(), 0f),
                                                                                   transform), brush),
                                                          hasLabel
                                                              ? new AlternateElement[]
@@ -1015,11 +1012,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                           transform))
                                                 .Select(geometry => new GeometryElement(geometry, brush))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .GreaterThan))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1076,7 +1073,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             renderDescriptions.Add(new RenderDescription(new GeometryElement(new TransformedGeometry
                                                                                  (ResourceManager.Direct2DFactory,
                                                                                   LineBuilder.Make(start.ToVector2(),
-                                                                                      end.ToVector2()),
+                                                                                      end.ToVector2(), 0f),
                                                                                   transform), brush)
                                                          {
                                                              StrokeStyle = new StrokeStyle(ResourceManager
@@ -1117,7 +1114,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                             .Direct2DFactory,
                                                                                         LineBuilder.Make(
                                                                                             line.A.ToVector2(),
-                                                                                            line.B.ToVector2()),
+                                                                                            line.B.ToVector2(), 0f),
                                                                                         transform))
                                                 .Select(transformed => new GeometryElement(transformed,
                                                                                            brush, strokeStyle:
@@ -1132,11 +1129,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                                            .Dash
                                                                                                })))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .GreaterThan))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder
                                                                            = TemplateRenderingZOrders
@@ -1287,7 +1284,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                        out controlPosition)
                                     : EngineUtilities.GetTwoPointControlPoints(
                                         start, end, offset, type == ControlPositionerType.Vertical,
-                                        ref controlPosition);
+                                        out controlPosition);
 
             var renderDescriptions = new RenderDescriptions
             {
@@ -1343,11 +1340,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                           transform))
                                                 .Select(geometry => new GeometryElement(geometry, brush))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .GreaterThan))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1523,7 +1520,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     if (Math.Abs(sliceXOffset) > halfTextWidth)
                     {
                         sliceXOffset = sliceXOffset > 0 ? halfTextWidth : -halfTextWidth;
-                        halfTextHeight = sliceXOffset * slope;
+                        halfTextHeight = (float)(sliceXOffset * slope);
                     }
 
                     // If the gap would reach past the leg's first point, the leg is too short to
@@ -1680,7 +1677,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var controlPoints = EngineUtilities.GetTwoPointControlPoints(start, end,
                                                                          offset,
                                                                          !isVertical,
-                                                                         ref controlPosition)
+                                                                         out controlPosition)
                                                .Points.Select(p => p.ToVector2())
                                                .ToArray();
 
@@ -1689,7 +1686,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             {
                 new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                               ResourceManager.Direct2DFactory,
-                                                              LineBuilder.Make(controlPoints[1], controlPoints[2]),
+                                                              LineBuilder.Make(controlPoints[1], controlPoints[2], 0f),
                                                               transform), brush, strokeStyle: new StrokeStyle(
                                                               ResourceManager
                                                                   .Direct2DFactory,
@@ -1705,12 +1702,12 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                   new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                                                 ResourceManager.Direct2DFactory,
                                                                                 LineBuilder.Make(controlPoints[0],
-                                                                                                 controlPoints[1]),
+                                                                                                 controlPoints[1], 0f),
                                                                                 transform), brush)) { ZOrder = TemplateRenderingZOrders.Control },
                                   new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                                                 ResourceManager.Direct2DFactory,
                                                                                 LineBuilder.Make(controlPoints[2],
-                                                                                                 controlPoints[3]),
+                                                                                                 controlPoints[3], 0f),
                                                                                 transform), brush)) { ZOrder = TemplateRenderingZOrders.Control },
             });
         }
@@ -1755,16 +1752,16 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                      transform), brush,
                                              BasicElementFlags.Scaled,
                                              GeometryDrawMethod.Filled,
-                                             widthOption:
+                                             strokeWidthOptions:
                                              GeometryStrokeWidthOptions
                                                  .UseStrokeWidthFromView,
-                                             scaling: container.Settings.ControlArrowSize,
-                                             localTransform: Matrix3x2
+                                             baseScaleFactor: container.Settings.ControlArrowSize,
+                                             relativeTransform: Matrix3x2
                                                  .Translation(origin
-                                                                  .ToVector2())), new AlternateElement(
+                                                                  .ToVector2())), new[] { new AlternateElement(
                                              new BypassElement(),
                                              ControlArrowCullScaleFactor,
-                                             LogicComparison.GreaterThan))
+                                             LogicComparison.GreaterThan) })
             {
                 ZOrder = TemplateRenderingZOrders.Control
             };
@@ -1846,7 +1843,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 new RenderDescription(new GeometryElement(new TransformedGeometry
                                                               (ResourceManager.Direct2DFactory,
                                                                LineBuilder.Make(middle.ToVector2(),
-                                                                                point1.ToVector2()),
+                                                                                point1.ToVector2(), 0f),
                                                                transform), brush,
                                                           strokeStyle: new StrokeStyle(ResourceManager.Direct2DFactory,
                                                                                        new StrokeStyleProperties
@@ -1856,7 +1853,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 new RenderDescription(new GeometryElement(new TransformedGeometry
                                                               (ResourceManager.Direct2DFactory,
                                                                LineBuilder.Make(middle.ToVector2(),
-                                                                                point2.ToVector2()),
+                                                                                point2.ToVector2(), 0f),
                                                                transform), brush,
                                                           strokeStyle: new StrokeStyle(ResourceManager.Direct2DFactory,
                                                                                        new StrokeStyleProperties
@@ -1947,7 +1944,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Matrix3x2 transform, out SharpDX.RectangleF textBounds,
             VerticalAlignment alignment = VerticalAlignment.Center, float textMargin = 10)
         {
-            var textElement = new TextElement(transform: transform, text: label, fontFamilyName: ControlLabelFont,
+            var textElement = new TextElement(dpiScaleProvider: null, transform: transform, text: label, fontName: ControlLabelFont,
                                               fontSize: container.Settings.ControlLabelSize, brush: brush
                                               , flags: BasicElementFlags.Scaled);
             // The text is scaled once so that ScaledLayoutRectangle has a height to align with. It
@@ -1977,9 +1974,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // scale factor 2 grows each side by 5, so the gap keeps the same on-screen size at any
             // zoom.
             textBounds.Inflate(textMargin / scaleFactor, textMargin / scaleFactor);
-            return new RenderDescription(textElement, new AlternateElement(new BypassElement(),
+            return new RenderDescription(textElement, new[] { new AlternateElement(new BypassElement(),
                                                                               ControlLabelCullScaleFactor,
-                                                                              LogicComparison.GreaterThan))
+                                                                              LogicComparison.GreaterThan) })
                    {
                        // The label is still created when control info is hidden, but it is marked
                        // not visible. Callers only reach this after CanShowLabel, which already

@@ -5,6 +5,7 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Visuals;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
+using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Plugin.Templates.UI.Presentation.Editor;
 using Plugin.Templates.UI.TemplateEditing;

@@ -252,7 +252,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             BuildPerimeterDescriptions(perimeter);
             BuildEntityDescriptions(editor, perimeter, pattern, showSeams);
-            BuildCentermarkDescription(new Size2F(6f, 6f), editor.Brushes.Common[TemplateBrush.Centermark]);
+            BuildCentermarkDescription(new Size2F(6f, 6f), editor.Brushes.Common[TemplateBrush.Centermark], -1);
             BuildTemplatePoints(editor, lifetimeManager, templateDefinition.ToolMap, pattern.TemplatePoints);
 
             TemplateDefinition templateDef = templateDefinition;

@@ -26,7 +26,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
         public TemplatePointVisual(IEditor editor, ToolMap toolMap, TemplatePoint point, IResourceLifetimeManager lifetimeManager,
             Matrix3x2 transform, VisualAvailabilityState state = VisualAvailabilityState.Normal)
-            : base(lifetimeManager, toolMap, transform, isHitTestable: true)
+            : base(lifetimeManager, toolMap, transform)
         {
             Editor = editor;
             Point = point;
@@ -38,7 +38,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
         public TemplatePointVisual(IEditor editor, ToolMap toolMap, TemplatePoint point, TemplatePointVisual resource, Matrix3x2 transform,
             VisualAvailabilityState state = VisualAvailabilityState.Normal)
-            : base(toolMap, resource, transform, isHitTestable: true)
+            : base(toolMap, resource, transform)
         {
             Editor = editor;
             Point = point;
@@ -93,11 +93,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // 17..23.
             var box = new RectangleF((float)point.X - 3f, (float)point.Y - 3f, 6f, 6f);
             FillDescription = new RenderDescription(
-                new RectangleElement(box, Transform, CurrentFillBrushIndex, geometryDrawMethod: GeometryDrawMethod.Filled),
+                new RectangleElement(box, Transform, CurrentFillBrushIndex, drawMethod: GeometryDrawMethod.Filled),
                 //LODs
-                new AlternateElement(new BypassElement(),
-                    threshold: TemplatePointCullFactor,
-                    comparison: LogicComparison.LessThanOrEqual))
+                new[] { new AlternateElement(new BypassElement(),
+                    scaleFactorLevel: TemplatePointCullFactor,
+                    scaleFactorComparison: LogicComparison.LessThanOrEqual) })
             {
                 // Aliased drawing keeps the small square's edges sharp.
                 AntialiasMode = AntialiasMode.Aliased,
@@ -105,12 +105,12 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 IsVisible = false,
             };
             PerimeterDescription = new RenderDescription(
-                new RectangleElement(box, Transform, CurrentPerimeterBrushIndex, geometryDrawMethod: GeometryDrawMethod.Stroked, strokeWidth: State == VisualAvailabilityState.Active ?
+                new RectangleElement(box, Transform, CurrentPerimeterBrushIndex, drawMethod: GeometryDrawMethod.Stroked, strokeWidth: State == VisualAvailabilityState.Active ?
                     ActiveTemplatePointStrokeThickness : 1f, useStrokeWidthOverride: State == VisualAvailabilityState.Active),
                 //LODs
-                new AlternateElement(new BypassElement(),
-                    threshold: TemplatePointCullFactor,
-                    comparison: LogicComparison.LessThanOrEqual))
+                new[] { new AlternateElement(new BypassElement(),
+                    scaleFactorLevel: TemplatePointCullFactor,
+                    scaleFactorComparison: LogicComparison.LessThanOrEqual) })
             {
                 AntialiasMode = AntialiasMode.Aliased,
                 ZOrder = TemplateRenderingZOrders.TemplatePoint,

@@ -75,7 +75,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // Implement a special hit test for lines, since the Geometry.FillContainsPoint()
             // method will always return FALSE for such an action. If the pattern
             // is nothing more than a line, perform an alternative test
-            RectangleF geometryBounds = visual.PerimeterGeometry.GetBounds();
+            RectangleF geometryBounds = ToRectangleF(visual.PerimeterGeometry.GetBounds());
             // A zero width or zero height means the perimeter is a straight line with no fill
             // area.
             if (Math.Abs(geometryBounds.Width) < 0.001
@@ -83,7 +83,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             {
                 // Widening by DefaultHitTestEpsilon gives the line a 3-unit band the cursor can
                 // land in.
-                return visual.PerimeterGeometry.GetWidenedBounds(DefaultHitTestEpsilon).Contains(point);
+                return ToRectangleF(visual.PerimeterGeometry.GetWidenedBounds(DefaultHitTestEpsilon)).Contains(point);
             }
 
             return visual.PerimeterGeometry.FillContainsPoint(point);
@@ -118,7 +118,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // with a flattening tolerance of 0.25 the tolerance is 11*0.25/2 = 1.375.
             float tolerance = StrokeWidthToleranceMultiplier*element.Geometry.FlatteningTolerance/scaleFactor;
 
-            return element.Geometry.StrokeContainsPoint(point, strokeWidth, element.StrokeStyle, tolerance: tolerance);
+            return element.Geometry.StrokeContainsPoint(point, strokeWidth, element.StrokeStyle, Matrix3x2.Identity, tolerance);
         }
 
 
@@ -298,6 +298,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 }
             }
             return cell;
+        }
+
+        private static RectangleF ToRectangleF(SharpDX.Mathematics.Interop.RawRectangleF r)
+        {
+            return new RectangleF(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top);
         }
     }
 }

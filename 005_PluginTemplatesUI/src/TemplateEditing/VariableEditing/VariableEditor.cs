@@ -441,7 +441,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
       try
       {
         var result = FormulaInterpreter.CheckExpressionValidity( expression, name, type, _combinedVars,
-                                                                 ref usesMeasuredLength );
+                                                                 out usesMeasuredLength );
         // An expression that uses a measured length cannot be evaluated in the editor, so the
         // value is cleared rather than left stale.
         if ( usesMeasuredLength )

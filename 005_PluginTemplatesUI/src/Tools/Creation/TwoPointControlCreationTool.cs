@@ -310,7 +310,7 @@ namespace Plugin.Templates.UI.Tools.Creation
           // pattern-local positions of the endpoints.
           Properties.SetOffset(ControlOffsetProvider.GetOffset(
               Canvas.Viewer, GetOffsetType(), trackedPoint.ToPoint(), _controlOffsetStart,
-              Start.Point + SelectedPattern.Pattern.Location, End.Point + SelectedPattern.Pattern.Location, Start.Point, End.Point));
+              Start.Point + SelectedPattern.Pattern.Location, End.Point + SelectedPattern.Pattern.Location, Start.Point, End.Point, 0d));
           break;
       }
     }

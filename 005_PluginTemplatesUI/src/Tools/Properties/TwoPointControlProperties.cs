@@ -46,7 +46,7 @@ namespace Plugin.Templates.UI.Tools.Properties
         }
         #endregion
         #region Properties
-        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, useXValueType: false));
+        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, allowMeasuredLengths: false));
         /// <summary>Indicates whether or not the offset can be changed.</summary>
         public bool CanChangeOffset => CanChangeOffsetFunction == null || CanChangeOffsetFunction();
         /// <summary>Function that can be set to indicate whether or not there area any restrictions on changing the offset.</summary>

@@ -52,9 +52,24 @@ namespace Plugin.Templates.UI.Tools.Creation.Extenders
         protected override Type PointValidatorType => typeof(ExtenderPointValidator);
 
         /// <summary>
-        /// The initial value is measured between the chosen points along the extender's axis.
+        /// The initial value is measured between the chosen points along the extender's axis, and
+        /// straight from start to end for a distance extender, as the engine measures it (its
+        /// ControlValueProvider is internal to Templates.Engine).
         /// </summary>
-        protected sealed override double GetControlValue() => ControlValueProvider.GetExtenderValue(Start, End, ControlType);
+        protected sealed override double GetControlValue()
+        {
+            switch (ControlType)
+            {
+                case ControlPositionerType.Horizontal:
+                    return Math.Abs(End.X - Start.X);
+                case ControlPositionerType.Vertical:
+                    return Math.Abs(End.Y - Start.Y);
+                case ControlPositionerType.Distance:
+                    return Start.DistanceTo(End);
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(ControlType), ControlType, null);
+            }
+        }
 
         protected override void RequestFocus(object state)
         {

@@ -20,7 +20,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Enhancers
         { }
         #endregion
         #region Properties
-        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this));
+        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, false));
         #endregion
         public override string ImageName
         {

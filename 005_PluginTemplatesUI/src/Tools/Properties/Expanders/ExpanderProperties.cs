@@ -41,7 +41,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Expanders
         }
         #endregion
         #region Properties
-        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, useXValueType: false));
+        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, allowMeasuredLengths: false));
         /// <summary>Indicates whether the positive value is checked.</summary>
         public bool PositiveValueChecked
         {

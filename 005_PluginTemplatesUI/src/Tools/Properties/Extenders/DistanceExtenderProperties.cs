@@ -85,7 +85,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
                 Editor,
                 this,
                 Control == null || Control.CanUseMeasuredLengthVariable,
-                validateVariable: IsMeasuredVariableValid));
+                variableFilterFunction: IsMeasuredVariableValid));
 
         public bool IsControlUndeterminedPathExtender { get; }
         public override object PropertiesView => _propertiesView ?? (
@@ -130,9 +130,9 @@ namespace Plugin.Templates.UI.Tools.Properties.Extenders
                 _startId,
                 _endId,
                 NativeOffset,
-                t: null,
-                d: _direction,
-                constrain_length_to_available_space: null);
+                controlType: null,
+                direction: _direction,
+                orientationDetermined: null);
         }
         #endregion
 

@@ -56,7 +56,9 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.AdjustmentPoint
         {
             // This requires ActiveEntity to be non-null, because it dereferences
             // ActiveEntity.Entity directly.
-            return ControlValueProvider.GetAdjusterValue(ActiveEntity.Entity, ControlType, AdjusterPlacement.Primary);
+            // A point adjuster measures the length of its entity, as the engine does (its
+            // ControlValueProvider is internal to Templates.Engine).
+            return ((ContinuousEntity)ActiveEntity.Entity).GetArcLength();
         }
 
         protected override bool IsEntityValid(Entity entity, List<Adjuster> existingAdjusters)

@@ -40,7 +40,19 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
 
         protected override double GetControlValue()
         {
-            return ControlValueProvider.GetAdjusterValue(ActiveEntity.Entity, ControlType, GetPlacement());
+            // The radius, or for an ellipse the axis the placement names, as the engine measures it
+            // (its ControlValueProvider is internal to Templates.Engine).
+            switch (ActiveEntity.Entity)
+            {
+                case ArcEntity arc:
+                    return arc.Radius;
+                case CircleEntity circle:
+                    return circle.Radius;
+                case EllipseEntity ellipse:
+                    return GetPlacement() == AdjusterPlacement.Primary ? ellipse.A : ellipse.B;
+                default:
+                    throw new ArgumentException("Radius adjusters measure only arcs, circles and ellipses.");
+            }
         }
 
         public override string Name { get { return Resources.SetRadius; } }

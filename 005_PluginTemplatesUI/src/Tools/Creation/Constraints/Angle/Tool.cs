@@ -95,8 +95,11 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Angle
         protected override double GetControlValue()
         {
             var point = ActiveSet.Point.Point;
-            return ControlValueProvider.GetAngleConstraintValue(SelectedPattern.Pattern.TemplatePoints[point.ConnectedPoints[0]],
-                point, SelectedPattern.Pattern.TemplatePoints[point.ConnectedPoints[1]]);
+            // The angle at the point between its two neighbours, in degrees, as the engine measures
+            // it (its ControlValueProvider is internal to Templates.Engine).
+            return Quaneren.Core.Mathematics.CallabexMath.ToDegrees(global::Templates.Engine.Utilities.EngineUtilities.FindAngleBetweenPoints(
+                SelectedPattern.Pattern.TemplatePoints[point.ConnectedPoints[0]],
+                point, SelectedPattern.Pattern.TemplatePoints[point.ConnectedPoints[1]]));
         }
 
         /// <summary>

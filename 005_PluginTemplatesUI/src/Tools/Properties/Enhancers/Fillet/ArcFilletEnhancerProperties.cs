@@ -24,7 +24,7 @@ namespace Plugin.Templates.UI.Tools.Properties.Enhancers.Fillet
         /// <summary>
         /// A variable is valid only when its evaluated value fits the fillet's geometry.
         /// </summary>
-        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, validateVariable: v => ValidateVariableValue(v.Name)));
+        public override VariablePicker VariablePicker => _picker ?? (_picker = new VariablePicker(Editor, this, false, variableFilterFunction: v => ValidateVariableValue(v.Name)));
         public ControlCreationVisualSet ActiveSet { get; set; }
         #endregion
         public override bool ValidateControlValue(double value)
