@@ -45,6 +45,8 @@ using Size = System.Windows.Size;
 using Plugin.Templates.UI.Presentation.Editor;
 using ValueType = Templates.Engine.Variables.ValueType;
 using VerticalAlignment = System.Windows.VerticalAlignment;
+using Group = Templates.Engine.Groups.Group;
+using PointExtensions = Templates.Engine.Extensions.PointExtensions;
 using AdjusterVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Adjusters.Adjuster, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
 using EnhancerVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Variables.VariableCollection, Templates.Engine.Controls.Enhancers.Enhancer, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
 using ModifierVisualBuilder = System.Func<Plugin.Templates.UI.Presentation.Visuals.ControlVisualGenerationContainer, Templates.Engine.Controls.Modifiers.Modifier, Templates.Engine.TemplatePattern, SharpDX.Matrix3x2, int, float, Quaneren.Presentation.Core.Rendering.Elements.RenderDescriptions>;
@@ -293,26 +295,23 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var defaultImageResource =
                 ((BitmapImage)BindImageExtension.Get("ScaledPattern",
                                                      16,
-                                                     16)).ToDrawingBitmap();
+                                                     16, null)).ToDrawingBitmap();
             // Rotate180FlipX amounts to a vertical flip. The rendering transform is taken to flip
             // Y, and this turns the image upright again.
             defaultImageResource.RotateFlip(RotateFlipType.Rotate180FlipX);
-            var defaultImage = new SharpDX.WIC.Bitmap(ResourceManager.ImagingFactory,
-                                                      defaultImageResource,
-                                                      BitmapAlphaChannelOption
-                                                          .UsePremultipliedAlpha);
+            var defaultImage = defaultImageResource.ToWicBitmap();
 
             var iconBounds = new SharpDX.RectangleF(-12, -12, 24, 24);
 
             var iconElement = new BitmapElement(defaultImage, 1f, transform, null, null, iconBounds,
                                                 SharpDX.Direct2D1.BitmapInterpolationMode.Linear,
-                                                BasicElementFlags.FixedSize);
+                                                BasicElementFlags.Scaled);
 
             var renderDescriptions = new RenderDescriptions();
             renderDescriptions.Add(new RenderDescription(iconElement,
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               ScalerIconCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -390,7 +389,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Point2d projectionIntersection = default;
 
             if (lineOneProjection.Intersection(lineTwoProjection,
-                                               ref projectionIntersection) != IntersectionCode.AreIntersecting)
+                                               out projectionIntersection) != IntersectionCode.OnAandB)
             {
                 throw new InvalidOperationException("Cannot create a fillet arc from two non-intersecting lines.");
             }
@@ -411,7 +410,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
 
             // A fillet with a value of zero or less always labels with the variable name, whatever
             // the configured format.
-            var filletLabel = enhancer.Value > 0 ? container.Settings.ControlLabelFormat : ControlLabelFormat.None;
+            var filletLabel = enhancer.Value > 0 ? container.Settings.ControlLabelFormat : ControlLabelFormat.VariableName;
             var filletLabelString = GetControlLabel(container.Settings, enhancer, filletLabel);
             var showFilletLabel = CanShowLabel(container, filletLabelString);
 
@@ -442,7 +441,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                                finalFillet.Center
                                                                                                           .ToVector2(),
                                                                                                splitLine.B
-                                                                                                        .ToVector2()),
+                                                                                                        .ToVector2(), 0f),
                                                                                            transform), brush),
                                                                showFilletLabel
                                                                    ? new AlternateElement[]
@@ -451,7 +450,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                         under the label and arrow */
                                     new AlternateElement(new BypassElement(),
                                                          ControlLabelCullScaleFactor,
-                                                         LogicComparison.Less),
+                                                         LogicComparison.LessThan),
                                                                    }
                                                                    : null)
                                         {
@@ -485,9 +484,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                   transform))
                         .Select(geometry => new GeometryElement(geometry, brush))
                         .Select(element => new RenderDescription(element,
-                                                                 new AlternateElement(new BypassElement(),
+                                                                 new[] { new AlternateElement(new BypassElement(),
                                                                                       ControlLabelCullScaleFactor,
-                                                                                      LogicComparison.Greater))
+                                                                                      LogicComparison.GreaterThan) })
                                            {
                                                ZOrder =
                                                    TemplateRenderingZOrders
@@ -513,7 +512,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             }
 
             // Tool labels always use the variable name, never the value.
-            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.None);
+            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.VariableName);
 
             var showLabel = CanShowLabel(container, labelString);
 
@@ -629,8 +628,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                               0),
                                                           15f),
                                                   transform), brush,
-                                              BasicElementFlags
-                                                  .FixedSize,
+                                              BasicElementFlags.Scaled,
                                               strokeStyle: new StrokeStyle(
                                                   ResourceManager
                                                       .Direct2DFactory,
@@ -640,7 +638,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                           DashStyle
                                                               .Dash
                                                   }),
-                                              localTransform: Matrix3x2.Translation(center.ToVector2())))
+                                              relativeTransform: Matrix3x2.Translation(center.ToVector2())))
                     {
                         ZOrder =
                             TemplateRenderingZOrders
@@ -654,7 +652,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     "Measured Length Adjuster's targeted entity must exist in the pattern.");
             }
 
-            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.None);
+            var labelString = GetControlLabel(container.Settings, adjuster, ControlLabelFormat.VariableName);
 
             if (CanShowLabel(container, labelString))
             {
@@ -756,9 +754,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                          center.ToVector2(),
                                                                          0.25f),
                                                                  transform), brush),
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -773,9 +771,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                       0.25)
                                                                                      .ToVector2(), 0),
                                                                                  transform), brush),
-                                                         new AlternateElement(new BypassElement(),
+                                                         new[] { new AlternateElement(new BypassElement(),
                                                                               PointAdjusterDetailCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan) })
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
                                    });
@@ -838,8 +836,8 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     center = ellipse.Center;
                     edge = adjuster.Placement switch
                     {
-                        AdjusterPlacement.Left => new Point2d(center.X + ellipse.A, center.Y),
-                        AdjusterPlacement.Top => new Point2d(center.X, center.Y + ellipse.B),
+                        AdjusterPlacement.Primary => new Point2d(center.X + ellipse.A, center.Y),
+                        AdjusterPlacement.Secondary => new Point2d(center.X, center.Y + ellipse.B),
                         _ => throw new ArgumentOutOfRangeException()
                     };
 
@@ -908,7 +906,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                       asTangent.NeighboringEntityId));
 
             var linkedPointIsArcStart = linkedPoint.EntityMaps.GetRelationship(adjacentEntity.PersistentId) ==
-                                        EntityPointRelationship.Start;
+                                        EntityPointRelationship.StartPoint;
             // The end vector is used when the point is where the neighbor starts, and the negated
             // start vector otherwise. This is meant to keep the arrow on the far side of the point
             // from the neighbor.
@@ -919,7 +917,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                      transform, brush);
 
             var pointTangent = linkedPoint.EntityMaps.GetRelationship(arcEntity.PersistentId) ==
-                               EntityPointRelationship.Start
+                               EntityPointRelationship.StartPoint
                                    ? -arcEntity.EndVector
                                    : arcEntity.StartVector;
             var arcTangent = linkedPoint.Point + pointTangent * 2;
@@ -930,7 +928,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              new TransformedGeometry(ResourceManager.Direct2DFactory,
                                                                                      LineBuilder.Make(
                                                                                          linkedPoint.Point.ToVector2(),
-                                                                                         arcTangent.ToVector2()),
+                                                                                         arcTangent.ToVector2(), 0f),
                                                                                      transform), brush))
                                    {
                                        ZOrder = TemplateRenderingZOrders.Control
@@ -946,17 +944,16 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                        (lineToTangent.Rotate(0, 1).Unit() * ArrowBaseRatio)
                                                                        .ToVector2(),
                                                                        (lineToTangent.Rotate(0, -1).Unit() * ArrowBaseRatio)
-                                                                       .ToVector2()),
+                                                                       .ToVector2(), 0f),
                                                                    transform), brush,
-                                                               BasicElementFlags.FixedSize |
-                                                               BasicElementFlags.DirtyGeometryOnScaleChange,
-                                                               widthOption: GeometryStrokeWidthOptions.Adjustable,
-                                                               scaling: container.Settings.ControlArrowSize,
-                                                               localTransform:
+                                                               BasicElementFlags.Scaled,
+                                                               strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView,
+                                                               baseScaleFactor: container.Settings.ControlArrowSize,
+                                                               relativeTransform:
                                                                Matrix3x2.Translation(arcTangent.ToVector2())),
-                                       new AlternateElement(new BypassElement(),
+                                       new[] { new AlternateElement(new BypassElement(),
                                                             ControlArrowCullScaleFactor,
-                                                            LogicComparison.Greater)) { ZOrder = TemplateRenderingZOrders.Control });
+                                                            LogicComparison.GreaterThan) }) { ZOrder = TemplateRenderingZOrders.Control });
 
             return renderDescriptions;
         }
@@ -982,7 +979,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             renderDescriptions.Add(new RenderDescription(new GeometryElement(new TransformedGeometry
                                                                                  (ResourceManager.Direct2DFactory,
                                                                                   LineBuilder.Make(start.ToVector2(),
-                                                                                      end.ToVector2()),
+                                                                                      end.ToVector2(), 0f),
                                                                                   transform), brush),
                                                          hasLabel
                                                              ? new AlternateElement[]
@@ -991,7 +988,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                   under the label and arrow */
                                                                  new AlternateElement(new BypassElement(),
                                                                                       ControlLabelCullScaleFactor,
-                                                                                      LogicComparison.Less),
+                                                                                      LogicComparison.LessThan),
                                                              }
                                                              : null)
                                    {
@@ -1015,11 +1012,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                           transform))
                                                 .Select(geometry => new GeometryElement(geometry, brush))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1076,7 +1073,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             renderDescriptions.Add(new RenderDescription(new GeometryElement(new TransformedGeometry
                                                                                  (ResourceManager.Direct2DFactory,
                                                                                   LineBuilder.Make(start.ToVector2(),
-                                                                                      end.ToVector2()),
+                                                                                      end.ToVector2(), 0f),
                                                                                   transform), brush)
                                                          {
                                                              StrokeStyle = new StrokeStyle(ResourceManager
@@ -1092,7 +1089,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              {
                                                                  // Hide when scale is too small
                                 new AlternateElement(new BypassElement(), ControlLabelCullScaleFactor,
-                                                     LogicComparison.Less),
+                                                     LogicComparison.LessThan),
                                                              }
                                                              : null)
             {
@@ -1117,7 +1114,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                             .Direct2DFactory,
                                                                                         LineBuilder.Make(
                                                                                             line.A.ToVector2(),
-                                                                                            line.B.ToVector2()),
+                                                                                            line.B.ToVector2(), 0f),
                                                                                         transform))
                                                 .Select(transformed => new GeometryElement(transformed,
                                                                                            brush, strokeStyle:
@@ -1132,11 +1129,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                                            .Dash
                                                                                                })))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder
                                                                            = TemplateRenderingZOrders
@@ -1287,7 +1284,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                        out controlPosition)
                                     : EngineUtilities.GetTwoPointControlPoints(
                                         start, end, offset, type == ControlPositionerType.Vertical,
-                                        ref controlPosition);
+                                        out controlPosition);
 
             var renderDescriptions = new RenderDescriptions
             {
@@ -1305,7 +1302,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                              {
                                                                  // Hide when scale is too small
                                     new AlternateElement(new BypassElement(), ControlLabelCullScaleFactor,
-                                                         LogicComparison.Less),
+                                                         LogicComparison.LessThan),
                                                              }
                                                              : null)
             {
@@ -1343,11 +1340,11 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                                           transform))
                                                 .Select(geometry => new GeometryElement(geometry, brush))
                                                 .Select(element => new RenderDescription(element,
-                                                                                         new AlternateElement(
+                                                                                         new[] { new AlternateElement(
                                                                                              new BypassElement(),
                                                                                              ControlLabelCullScaleFactor,
                                                                                              LogicComparison
-                                                                                                 .Greater))
+                                                                                                 .GreaterThan) })
                                                                    {
                                                                        ZOrder =
                                                                            TemplateRenderingZOrders
@@ -1523,7 +1520,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                     if (Math.Abs(sliceXOffset) > halfTextWidth)
                     {
                         sliceXOffset = sliceXOffset > 0 ? halfTextWidth : -halfTextWidth;
-                        halfTextHeight = sliceXOffset * slope;
+                        halfTextHeight = (float)(sliceXOffset * slope);
                     }
 
                     // If the gap would reach past the leg's first point, the leg is too short to
@@ -1680,7 +1677,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var controlPoints = EngineUtilities.GetTwoPointControlPoints(start, end,
                                                                          offset,
                                                                          !isVertical,
-                                                                         ref controlPosition)
+                                                                         out controlPosition)
                                                .Points.Select(p => p.ToVector2())
                                                .ToArray();
 
@@ -1689,7 +1686,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             {
                 new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                               ResourceManager.Direct2DFactory,
-                                                              LineBuilder.Make(controlPoints[1], controlPoints[2]),
+                                                              LineBuilder.Make(controlPoints[1], controlPoints[2], 0f),
                                                               transform), brush, strokeStyle: new StrokeStyle(
                                                               ResourceManager
                                                                   .Direct2DFactory,
@@ -1705,12 +1702,12 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                   new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                                                 ResourceManager.Direct2DFactory,
                                                                                 LineBuilder.Make(controlPoints[0],
-                                                                                                 controlPoints[1]),
+                                                                                                 controlPoints[1], 0f),
                                                                                 transform), brush)) { ZOrder = TemplateRenderingZOrders.Control },
                                   new RenderDescription(new GeometryElement(new TransformedGeometry(
                                                                                 ResourceManager.Direct2DFactory,
                                                                                 LineBuilder.Make(controlPoints[2],
-                                                                                                 controlPoints[3]),
+                                                                                                 controlPoints[3], 0f),
                                                                                 transform), brush)) { ZOrder = TemplateRenderingZOrders.Control },
             });
         }
@@ -1753,20 +1750,18 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                                                                      PolylineBuilder.Make(
                                                                          arrowPoly),
                                                                      transform), brush,
-                                             BasicElementFlags.FixedSize |
-                                             BasicElementFlags
-                                                 .DirtyGeometryOnScaleChange,
-                                             GeometryDrawMethod.Fill,
-                                             widthOption:
+                                             BasicElementFlags.Scaled,
+                                             GeometryDrawMethod.Filled,
+                                             strokeWidthOptions:
                                              GeometryStrokeWidthOptions
-                                                 .Adjustable,
-                                             scaling: container.Settings.ControlArrowSize,
-                                             localTransform: Matrix3x2
+                                                 .UseStrokeWidthFromView,
+                                             baseScaleFactor: container.Settings.ControlArrowSize,
+                                             relativeTransform: Matrix3x2
                                                  .Translation(origin
-                                                                  .ToVector2())), new AlternateElement(
+                                                                  .ToVector2())), new[] { new AlternateElement(
                                              new BypassElement(),
                                              ControlArrowCullScaleFactor,
-                                             LogicComparison.Greater))
+                                             LogicComparison.GreaterThan) })
             {
                 ZOrder = TemplateRenderingZOrders.Control
             };
@@ -1848,7 +1843,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 new RenderDescription(new GeometryElement(new TransformedGeometry
                                                               (ResourceManager.Direct2DFactory,
                                                                LineBuilder.Make(middle.ToVector2(),
-                                                                                point1.ToVector2()),
+                                                                                point1.ToVector2(), 0f),
                                                                transform), brush,
                                                           strokeStyle: new StrokeStyle(ResourceManager.Direct2DFactory,
                                                                                        new StrokeStyleProperties
@@ -1858,7 +1853,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
                 new RenderDescription(new GeometryElement(new TransformedGeometry
                                                               (ResourceManager.Direct2DFactory,
                                                                LineBuilder.Make(middle.ToVector2(),
-                                                                                point2.ToVector2()),
+                                                                                point2.ToVector2(), 0f),
                                                                transform), brush,
                                                           strokeStyle: new StrokeStyle(ResourceManager.Direct2DFactory,
                                                                                        new StrokeStyleProperties
@@ -1949,10 +1944,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             Matrix3x2 transform, out SharpDX.RectangleF textBounds,
             VerticalAlignment alignment = VerticalAlignment.Center, float textMargin = 10)
         {
-            var textElement = new TextElement(transform: transform, text: label, fontFamilyName: ControlLabelFont,
+            var textElement = new TextElement(dpiScaleProvider: null, transform: transform, text: label, fontName: ControlLabelFont,
                                               fontSize: container.Settings.ControlLabelSize, brush: brush
-                                              , flags: BasicElementFlags.FixedSize |
-                                                       BasicElementFlags.DirtyGeometryOnScaleChange);
+                                              , flags: BasicElementFlags.Scaled);
             // The text is scaled once so that ScaledLayoutRectangle has a height to align with. It
             // is scaled again after the local transform is set, so the bounds read below match the
             // final position.
@@ -1980,9 +1974,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             // scale factor 2 grows each side by 5, so the gap keeps the same on-screen size at any
             // zoom.
             textBounds.Inflate(textMargin / scaleFactor, textMargin / scaleFactor);
-            return new RenderDescription(textElement, new AlternateElement(new BypassElement(),
+            return new RenderDescription(textElement, new[] { new AlternateElement(new BypassElement(),
                                                                               ControlLabelCullScaleFactor,
-                                                                              LogicComparison.Greater))
+                                                                              LogicComparison.GreaterThan) })
                    {
                        // The label is still created when control info is hidden, but it is marked
                        // not visible. Callers only reach this after CanShowLabel, which already
@@ -2001,7 +1995,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         }
 
         /// <summary>
-        /// Builds a control label. The None format returns the variable name as it stands, and an
+        /// Builds a control label. The VariableName format returns the variable name as it stands, and an
         /// empty name means no label. A control whose type has no value type gets an empty label.
         /// Numbers use the length format and angles three decimals.
         /// </summary>
@@ -2009,7 +2003,7 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         {
             var labelFormat = format ?? settings.ControlLabelFormat;
 
-            if (labelFormat == ControlLabelFormat.None)
+            if (labelFormat == ControlLabelFormat.VariableName)
             {
                 return control.VariableName;
             }
@@ -2022,14 +2016,14 @@ namespace Plugin.Templates.UI.Presentation.Visuals
             var doubleValue = EngineUtilities.ConvertValue(control.Value, valueType,
                                                            settings.LengthConverter);
 
-            var value = valueType == ValueType.Number
+            var value = valueType == ValueType.Length
                             ? doubleValue.ToString(LengthUnitsConverter.GetFormat(null))
                             : doubleValue.ToString("F3");
 
             var asString = labelFormat switch
             {
-                ControlLabelFormat.ValueOnly => value,
-                ControlLabelFormat.NameAndValue => $"{control.VariableName} {value}",
+                ControlLabelFormat.Value => value,
+                ControlLabelFormat.Both => $"{control.VariableName} {value}",
                 _ => throw new ArgumentOutOfRangeException(nameof(labelFormat), labelFormat, null)
             };
 
@@ -2050,9 +2044,9 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         /// </summary>
         private static string GetUnitsLabelFromValue(ValueType type, LengthConverter converter) => type switch
         {
-            ValueType.Number => UnitsLabels.UnitsLabelFromUnits(converter.Units),
+            ValueType.Length => UnitsLabels.UnitsLabelFromUnits(converter.Units),
             ValueType.Angle => UnitsLabels.UnitsLabelFromUnits(AngleUnits.Radians),
-            ValueType.True or ValueType.False or ValueType.DynamicNumber or ValueType.Message => string.Empty,
+            ValueType.Constant or ValueType.Tool or ValueType.Measured or ValueType.Text => string.Empty,
             _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
         };
 
