@@ -133,7 +133,7 @@ namespace Quaneren.MaterialLibrary.Editor {
 
         public IThemeSettings Settings => AppSettings.Default;
 
-        public string ThemeAssemblyName => "Quaneren.Common.UI";
+        public string ThemeAssemblyName => "Quaneren.Presentation.Core";
     }
 
     public partial class App {

@@ -11,9 +11,6 @@ using Quaneren.Common.UI.About;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Serialization;
 using Quaneren.MaterialLibrary.Editor.Composition;
-using Quaneren.MaterialLibrary.Editor.UI.Controls.MaterialGridControl;
-using Quaneren.MaterialLibrary.Editor.UI.Controls.MaterialSearchControl;
-using Quaneren.MaterialLibrary.Editor.UI.DockedPanel;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Data;
@@ -332,7 +329,7 @@ namespace Quaneren.MaterialLibrary.Editor
         }
 
         // Remember what option should be used for import
-        public static readonly MaterialLibraryImportOptions SelectedImportOptionDefault = MaterialLibraryImportOptions.Add;
+        public static readonly MaterialLibraryImportOptions SelectedImportOptionDefault = MaterialLibraryImportOptions.CloneToDestinationGroupWithNewId;
         public static readonly AtomicElement<MaterialLibraryImportOptions> SelectedImportOptionElement = new AtomicElement<MaterialLibraryImportOptions>(nameof(_selectedImportOption), SelectedImportOptionDefault,
             new AtomicVersion<MaterialLibraryImportOptions>(1, AppSettingsXml.Constants.V0001.SelectedImportOption, AtomicReader.ReadAsEnum<MaterialLibraryImportOptions>, AtomicBuilder.BuildAsIs));
 

@@ -12,7 +12,6 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;
 using Quaneren.Core.Nesting.Materials;
-using Quaneren.MaterialLibrary.Core;
 using Quaneren.MaterialLibrary.Editor.Grouping;
 using Quaneren.MaterialLibrary.Editor.LibraryManagement;
 using Quaneren.MaterialLibrary.Editor.WorkspaceManagement;
@@ -35,7 +34,7 @@ namespace Quaneren.MaterialLibrary.Editor
         {
             switch (data.MessageType)
             {
-                case MessageType.Information:
+                case MessageType.Normal:
                     UniformMessageBox.ShowInformation(data.Message);
                     break;
                 case MessageType.Confirmation:

@@ -7,17 +7,10 @@ using System.Windows;
 using Quaneren.Core;
 using Quaneren.Core.IO;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;
-using Quaneren.MaterialLibrary.Editor.CellLibraryImporting;
-using Quaneren.MaterialLibrary.Editor.CellTemplateLibraryImporting;
-using Quaneren.MaterialLibrary.Editor.Constraints;
-using Quaneren.MaterialLibrary.Editor.Conversion;
-using Quaneren.MaterialLibrary.Editor.DockingLayout;
 using Quaneren.MaterialLibrary.Editor.Exporting;
-using Quaneren.MaterialLibrary.Editor.ExtensionMethods;
 using Quaneren.MaterialLibrary.Editor.Importing;
 using Quaneren.MaterialLibrary.Editor.LibraryManagement;
 using Quaneren.MaterialLibrary.Editor.Properties;
-using Quaneren.MaterialLibrary.Editor.Validation;
 using Quaneren.MaterialLibrary.Editor.WorkspaceManagement;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
@@ -79,7 +72,7 @@ namespace Quaneren.MaterialLibrary.Editor
 			}
 
 			// The template is fetched again whether the texture was removed or replaced.
-			GetMaterialTemplates(data.MaterialId);
+			GetMaterialTemplates(data.MaterialId, template.TextureImageTimestamp);
 		}
 
 		#endregion

@@ -10,20 +10,13 @@
   using Quaneren.Core.IO;
   using Quaneren.Core.Nesting.MaterialLibrary;
   using Quaneren.Core.Nesting.MaterialLibrary.Data;
-  using Quaneren.Core.Nesting.Workspace;
-  using Quaneren.Core.Resources;
-  using Quaneren.MaterialLibrary.Editor.CAD;
   using Quaneren.MaterialLibrary.Editor.Grouping;
   using Quaneren.MaterialLibrary.Editor.LibraryManagement;
   using Quaneren.MaterialLibrary.Editor.Replacement;
   using Quaneren.Presentation.Core;
   using Quaneren.Presentation.Core.Behaviors;
   using Quaneren.Presentation.Core.Data;
-  using Quaneren.Presentation.Core.Framework;
-  using Quaneren.Presentation.Core.Framework.Sorting;
-  using Quaneren.Presentation.Infrastructure;
   using GalaSoft.MvvmLight.CommandWpf;
-  using CloseParts = Quaneren.MaterialLibrary.Editor.LibraryManagement.CloseParts;
 
   namespace Quaneren.MaterialLibrary.Editor
   {
@@ -48,13 +41,13 @@
               switch (option)
               {
                   case ResolveLibraryConflictOption.OverrideAndMaintainGroup:
-                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.AddSelectedMaterialsAndUseLibraryGroup);
+                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.OverrideConflictsAndMaintainGroup);
                       break;
                   case ResolveLibraryConflictOption.OverrideAndChangeGroup:
-                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.AddSelectedMaterialsAndUseWorkspaceGroup);
+                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.OverrideConflictsAndChangeGroup);
                       break;
                   case ResolveLibraryConflictOption.ManuallyCompare:
-                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.RequestManualResolutionPerMaterial);
+                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), materialIds, WorkspaceLibraryOption.ManuallyCompareEachConflict);
                       break;
                   default:
                       throw new ArgumentOutOfRangeException();
@@ -145,12 +138,12 @@
                           break;
                       }
 
-                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, data.DestinationGroupPath, data.RemainingMaterialIds, WorkspaceLibraryOption.RequestManualResolutionPerMaterial);
+                      ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, data.DestinationGroupPath, data.RemainingMaterialIds, WorkspaceLibraryOption.ManuallyCompareEachConflict);
                       break;
                   case MaterialComparisonKeepOption.KeepWorkspaceMaterial:
                       // MoveToDestination keeps the workspace group. Any other choice keeps the
                       // material in its library group.
-                      var option = result.ReplaceOption == MaterialComparisonReplaceOption.MoveToDestination ? WorkspaceLibraryOption.AddSelectedMaterialsAndUseWorkspaceGroup : WorkspaceLibraryOption.AddSelectedMaterialsAndUseLibraryGroup;
+                      var option = result.ReplaceOption == MaterialComparisonReplaceOption.Destination ? WorkspaceLibraryOption.OverrideConflictsAndChangeGroup : WorkspaceLibraryOption.OverrideConflictsAndMaintainGroup;
 
                       if (result.IsRepeating)
                       {
@@ -169,7 +162,7 @@
 
                           // After the current material is applied, the rest are requested again
                           // for manual resolution, which leads to the next comparison dialog.
-                          ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, data.DestinationGroupPath, data.RemainingMaterialIds, WorkspaceLibraryOption.RequestManualResolutionPerMaterial);
+                          ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, data.DestinationGroupPath, data.RemainingMaterialIds, WorkspaceLibraryOption.ManuallyCompareEachConflict);
                       }
 
                       break;

@@ -1,4 +1,3 @@
-using Quaneren.Core.MessagingProtocol.Progress;
 using System.ComponentModel;
 using System;
 using System.Linq;
@@ -18,13 +17,10 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Quaneren.MaterialLibrary.Editor.Grouping;
 using Quaneren.MaterialLibrary.Editor.LibraryManagement;
 using Quaneren.MaterialLibrary.Editor.WorkspaceManagement;
-using Quaneren.Core.MessagingProtocol;
 using Quaneren.Presentation.Core.Clipboard;
 using System.Collections.Generic;
-using Quaneren.Core.Messaging;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.Materials;
-using Quaneren.Common.UI.ExtensionMethods;
 using Quaneren.Presentation.Core.Behaviors;
 
 namespace Quaneren.MaterialLibrary.Editor
@@ -214,7 +210,7 @@ namespace Quaneren.MaterialLibrary.Editor
 
             if (templates.Count == 0) { return; }
 
-            var text = templates.GetSerializedMaterialCollectionText();
+            var text = Library.GetSerializedMaterialCollectionText(templates);
             if (string.IsNullOrWhiteSpace(text)) { return; }
 
             ClipboardEx.SetData(MaterialCollectionClipboardFormat, text);
@@ -529,13 +525,13 @@ namespace Quaneren.MaterialLibrary.Editor
             if (SelectedWorkspaceApplicationItem == null) { return; }
 
             // The template is added to the currently selected group.
-            ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), new[] {item.Template.MaterialId}, WorkspaceLibraryOption.None);
+            ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), new[] {item.Template.MaterialId}, WorkspaceLibraryOption.ReturnConflicts);
         }
         private void DropWorkspaceMaterialTemplateCollectionOnLibrary(WorkspaceTemplateItemCollection collection)
         {
             if (SelectedWorkspaceApplicationItem == null) { return; }
 
-            ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), collection.Select(i => i.MaterialId), WorkspaceLibraryOption.None);
+            ServerApi?.AddWorkspaceMaterialsToLibrary(SelectedWorkspaceApplicationItem.ApplicationPipeName, SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId, GetMaterialGroupPath(SelectedGroupItem), collection.Select(i => i.MaterialId), WorkspaceLibraryOption.ReturnConflicts);
         }
 
         void DropOnMaterials(DragEventArgs e)
@@ -643,13 +639,13 @@ namespace Quaneren.MaterialLibrary.Editor
         /// </summary>
         public bool IsFilteringSolids
         {
-            get { return AppSettings.Default.Filters.HasFlag(FilterBy.Solid); }
-            set { AddRemoveFilter(value, FilterBy.Solid, () => IsFilteringSolids); }
+            get { return AppSettings.Default.Filters.HasFlag(FilterBy.Solids); }
+            set { AddRemoveFilter(value, FilterBy.Solids, () => IsFilteringSolids); }
         }
         public bool IsFilteringSingleStripes
         {
-            get { return AppSettings.Default.Filters.HasFlag(FilterBy.SingleStripe); }
-            set { AddRemoveFilter(value, FilterBy.SingleStripe, () => IsFilteringSingleStripes); }
+            get { return AppSettings.Default.Filters.HasFlag(FilterBy.SingleStripes); }
+            set { AddRemoveFilter(value, FilterBy.SingleStripes, () => IsFilteringSingleStripes); }
         }
         public bool IsFilteringAlternatingStripes
         {

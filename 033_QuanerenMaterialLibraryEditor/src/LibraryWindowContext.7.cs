@@ -18,7 +18,6 @@ using Quaneren.Presentation.Core.Controls;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.DockingInterface;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Nesting;
 using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using System;
@@ -44,8 +43,8 @@ namespace Quaneren.MaterialLibrary.Editor
         private void EmptySpaceClicked()
         {
             ConfirmAnyMaterialChanges();
-            MaterialCollection.ForEach(i => i.ChangeSelectionState(selected: false));
-            WorkspaceMaterialCollection.ForEach(i => i.ChangeSelectionState(selected: false));
+            MaterialCollection.ForEach(i => i.ChangeSelectionState(state: false));
+            WorkspaceMaterialCollection.ForEach(i => i.ChangeSelectionState(state: false));
             ConsolidationContext.ClearItems();
             // The count is computed from the two collections, so it needs an explicit notification
             // after items change state.

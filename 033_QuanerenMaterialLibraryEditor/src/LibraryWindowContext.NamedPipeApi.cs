@@ -9,7 +9,6 @@ using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.MaterialLibrary.Editor.WorkspaceManagement;
 using System.Linq;
 using System.Windows;
-using static Quaneren.MaterialLibrary.Editor.MaterialLibraryManager;
 
 namespace Quaneren.MaterialLibrary.Editor
 {

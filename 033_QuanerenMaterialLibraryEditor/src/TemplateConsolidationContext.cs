@@ -9,6 +9,7 @@ using Quaneren.MaterialLibrary.Editor.LibraryManagement;
 using Quaneren.MaterialLibrary.Editor.MaterialManagement;
 using Quaneren.MaterialLibrary.Editor.MaterialManagement.Patterns;
 using Quaneren.MaterialLibrary.Editor.WorkspaceManagement;
+using Quaneren.MaterialLibrary.Server;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Behaviors;
 using Quaneren.Presentation.Core.Clipboard;
@@ -27,7 +28,7 @@ using System.Windows.Threading;
 
 namespace Quaneren.MaterialLibrary.Editor
 {
-    public class TemplateConsolidationContext : MultiItemContext<TemplateItemBase>, ITemplateItem, IServiceProvider
+    public partial class TemplateConsolidationContext : MultiItemContext<TemplateItemBase>, ITemplateItem, IServiceProvider
     {
         #region Fields
 
@@ -591,7 +592,7 @@ namespace Quaneren.MaterialLibrary.Editor
 
         public MaterialUnit Unit
         {
-            get => GetAggregatedProperty(i => i.Unit, MaterialUnit.Inch, MaterialUnit.Inch);
+            get => GetAggregatedProperty(i => i.Unit, MaterialUnit.LinearYards, MaterialUnit.LinearYards);
             set => SetMultipleProperties(i => i.Unit, value);
         }
 

@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.MaterialLibrary.Editor.Replacement
@@ -10,6 +11,11 @@ public partial class ResolveLibraryConflictsWindow : UniformWindow
 public ResolveLibraryConflictsWindow()
 { 
 InitializeComponent();
+}
+
+private void ContinueButton_OnClick(object sender, RoutedEventArgs e)
+{
+DialogResult = true;
 }
 }
 }
