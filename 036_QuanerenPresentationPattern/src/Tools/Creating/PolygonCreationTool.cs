@@ -17,8 +17,6 @@ using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
-using Quaneren.Presentation.Core.Plotting;
-using Quaneren.Presentation.Core.Settings;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Editing;
 
@@ -268,7 +266,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             polyGonGeometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Scale;
             _polygonDescription = new RenderDescription(polyGonGeometryElement)
             {
-                Flags = RenderDescriptionFlags.AlwaysRender | RenderDescriptionFlags.NoOptionsApplied,
+                Flags = RenderDescriptionFlags.None,
                 ZOrder = PatternRenderingZOrders.Entity
             };
 
@@ -280,7 +278,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     GeometryPointBuilder.BuildMidGeometryPoint(Editor, point, polygonPointColorIndex, geometryPointColorIndex);
 
                 geometryPointRenderDescription.Flags =
-                    RenderDescriptionFlags.AlwaysRender | RenderDescriptionFlags.NoOptionsApplied;
+                    RenderDescriptionFlags.None;
 
                 geometryPointRenderDescription.ZOrder = PatternRenderingZOrders.GeometryPoint;
 
@@ -404,7 +402,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         protected override void EnableSnapping()
         {
-            SnapController.Enable(new CursorPointMode(ModifierFlags.Control));
+            SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
 
             if (IsCreating)
                 UpdateLengthAndVisual();
@@ -595,8 +593,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Press, true);
-                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Press);
+                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Down, true);
+                yield return new KeyProfile("AddSides", Key.Prior, KeyState.Down);
             }
         }
 
@@ -612,7 +610,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("AddSidesReleased", Key.Prior, KeyState.Release);
+                yield return new KeyProfile("AddSidesReleased", Key.Prior, KeyState.Up);
             }
         }
 
@@ -635,8 +633,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Press, true);
-                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Press);
+                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Down, true);
+                yield return new KeyProfile("RemoveSides", Key.Next, KeyState.Down);
             }
         }
 
@@ -652,7 +650,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new KeyProfile("RemoveSidesReleased", Key.Next, KeyState.Release);
+                yield return new KeyProfile("RemoveSidesReleased", Key.Next, KeyState.Up);
             }
         }
 
@@ -663,7 +661,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override IEnumerable<object> GetHelpTextItems()
         {
             yield return new HelpTextItem("LMB", Properties.Resources.PolygonCreationToolHelpTextForLmb);
-            yield return new HelpTextItem("Ctrl", Properties.Resources.PolygonCreationToolHelpTextForCtrl, ModifierFlags.Control);
+            yield return new HelpTextItem("Ctrl", Properties.Resources.PolygonCreationToolHelpTextForCtrl, ModifierFlags.Ctrl);
             yield return new HelpTextItem("PgUp", Properties.Resources.PolygonCreationToolHelpTextForPgUp, Key.Prior);
             yield return new HelpTextItem("PgDown", Properties.Resources.PolygonCreationToolHelpTextForPgDown, Key.Next);
             yield return new HelpTextItem("Tab", Properties.Resources.FocusPropertiesHelpText);

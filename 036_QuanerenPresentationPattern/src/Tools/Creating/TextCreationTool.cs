@@ -435,7 +435,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       {
         d.IsVisible = isVisible;
         d.Element.Opacity = (float) this.DiscreteEntityDimmingOpacity;
-        d.Flags = RenderDescriptionFlags.IsCreatingVisual | RenderDescriptionFlags.PreventSelection | RenderDescriptionFlags.PreventUserSelection;
+        d.Flags = RenderDescriptionFlags.None;
       }));
       // The first build adds the descriptions to the canvas and later builds swap them in place.
       // _previewRenderDescriptions must always hold exactly what is on the canvas, or Cleanup and
@@ -551,17 +551,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
     {
       get
       {
-        yield return (Profile) new MouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left);
-        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
+        yield return (Profile) new MouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left);
+        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
         {
           Key.LeftCtrl,
           Key.RightCtrl
-        }, ModifierKeyState.SingleKeyPressed);
-        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.ButtonDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
+        }, ModifierKeyState.One);
+        yield return (Profile) new ModifierMouseProfile(nameof (FocusPanelContent), MouseEvent.MouseDown, MouseButton.Left, (IEnumerable<Key>) new Key[2]
         {
           Key.LeftShift,
           Key.RightShift
-        }, ModifierKeyState.SingleKeyPressed);
+        }, ModifierKeyState.One);
       }
     }
 

@@ -11,7 +11,6 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Rendering.Visuals;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
@@ -177,7 +176,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 {
                     // With the snap modifier held the preview is dropped. Otherwise detection
                     // restarts from scratch, but only when the tool is back at None.
-                    if (CurrentModifierFlags.HasFlag(ModifierFlags.Snap))
+                    if (CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
                     {
                         ClearVisualPreview();
                     }
@@ -510,7 +509,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             _mirrorLineRenderDescription = new RenderDescription(renderElement)
             {
                 AntialiasMode = AntialiasMode.PerPrimitive,
-                Flags = RenderDescriptionFlags.AutoRemoveOnPostRender | RenderDescriptionFlags.FreezeWhileViewportManipulating,
+                Flags = RenderDescriptionFlags.None,
                 RenderingGroup = PatternRenderingGroups.GuidePoints,
                 ZOrder = PatternRenderingZOrders.GuidePoint
             };
@@ -529,7 +528,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
             // Checks for the snap flag alone, compared exactly, unlike the HasFlag test used on
             // state changes.
-            if (CurrentModifierFlags == ModifierFlags.Snap)
+            if (CurrentModifierFlags == ModifierFlags.Ctrl)
             {
                 ClearVisualPreview();
                 return;
@@ -589,7 +588,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("MirrorPressed", MouseEvent.ButtonPressed, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile("MirrorPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -659,12 +658,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             get
             {
-                yield return new MouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left);
+                yield return new MouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left);
                 // The release is still handled while snap, precision or ortho is held, so a press
                 // is never left without its release.
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Snap);
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Precision);
-                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.ButtonReleased, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Ortho);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("MirrorReleased", MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 

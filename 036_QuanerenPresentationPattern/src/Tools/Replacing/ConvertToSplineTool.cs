@@ -1,8 +1,5 @@
 using Quaneren.Core;
 using Quaneren.Core.Entities;
-using Quaneren.Core.KinematicChain;
-using Quaneren.Core.KinematicChain.Endpoints.Toolpoints;
-using Quaneren.Core.Math;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
@@ -11,10 +8,8 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Actions;
-using Quaneren.Presentation.Pattern.Layers.OverlayLayers;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Tools.Base;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using System;
 using System.Collections.Generic;
@@ -268,7 +263,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 		{
 			get
 			{
-				yield return new MouseProfile(nameof(ConvertEntities), MouseEvent.Press, MouseButton.Left);
+				yield return new MouseProfile(nameof(ConvertEntities), MouseEvent.MouseDown, MouseButton.Left);
 			}
 		}
 		#endregion
