@@ -274,13 +274,13 @@ namespace Quaneren.Presentation.Pattern.Tools
             if (_selectedPlottingTool == null)
             {
                 // A null tool, or one not found in the settings tool collection (index -1), is
-                // stored as ProcessType.None with index 0.
-                LastPlottingToolReference = new ToolReference(ProcessType.None, 0);
+                // stored as no reference.
+                LastPlottingToolReference = null;
             }
             else
             {
                 var index = EditingSource.SettingsSource.ToolCollection.GetToolIndex(_selectedPlottingTool);
-                LastPlottingToolReference = index == -1 ? new ToolReference(ProcessType.None, 0) : new ToolReference(_selectedPlottingTool.ProcessType, index);
+                LastPlottingToolReference = index == -1 ? null : new ToolReference(_selectedPlottingTool.ProcessType, index);
             }
 
             if (PlottingToolItems == null)
@@ -696,12 +696,12 @@ namespace Quaneren.Presentation.Pattern.Tools
                     // A highlighted stroke is sized in scene distance so it scales with zoom. The
                     // normal stroke is 1 window pixel at any zoom.
                     element.StrokeWidth = StrokeHighlightSize;
-                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.SceneDistance;
+                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                 }
                 else
                 {
                     element.StrokeWidth = 1f;
-                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.WindowPixel;
+                    element.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
                 }
             }
         }
@@ -833,7 +833,7 @@ namespace Quaneren.Presentation.Pattern.Tools
                 {
                     if (IsAutomaticallyClosing)
                     {
-                        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Commit));
+                        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Accept, false));
                     }
                     else
                     {
@@ -986,7 +986,7 @@ namespace Quaneren.Presentation.Pattern.Tools
             // still marked handled.
             if (!PseudoClipboardEntities.Any() || !_localActions.ContainsKey(typeof(ClearPseudoClipboard)))
             {
-                CloseRequested?.Invoke(this, new CloseToolEventArgs(EditingToolClosedBy.User));
+                CloseRequested?.Invoke(this, new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
             }
 
             if (data?.EventArgs is KeyEventArgs keyEventArgs)
@@ -1008,7 +1008,7 @@ namespace Quaneren.Presentation.Pattern.Tools
         protected virtual void OnCloseRequested(CloseToolEventArgs e)
         {
             // A null argument is reported as closed by Unknown.
-            CloseRequested?.Invoke(this, e ?? new CloseToolEventArgs(EditingToolClosedBy.Unknown));
+            CloseRequested?.Invoke(this, e ?? new CloseToolEventArgs(EditingToolClosedBy.Unknown, false));
         }
 
         RelayCommand<CloseToolEventArgs> _closeCommand;

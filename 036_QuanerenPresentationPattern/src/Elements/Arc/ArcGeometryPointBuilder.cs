@@ -8,10 +8,10 @@ using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using SharpDX;
 using D2D = SharpDX.Direct2D1;
-using Point = Quaneren.Core.Geometry.Point2d;
 
 namespace Quaneren.Presentation.Pattern.Elements.Arc
 {
+	using Point = Quaneren.Core.Geometry.Point2d;
 	/// <summary>
 	/// Provides methods for building the geometry points associated with an arc.
 	/// </summary>
@@ -258,7 +258,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 			var description = GeometryPointBuilder.BuildMidGeometryPoint(properties.VisualBuilder.Editor, source.Entity.Middle,
 				properties.GeometryPointBrush, properties.BackgroundBrush, properties.IsVisible);
 			return new GeometryPoint(properties.VisualBuilder, ArcGeometryPointProperty.Midpoint,
-				GeometryPointType.Middle, source.Entity.Middle, Cursors.Cross, description, null,
+				GeometryPointType.Midpoint, source.Entity.Middle, Cursors.Cross, description, null,
 				TranslateMiddle, BuildFigureWithMiddle, BuildEntityWithMiddle,
 				null, source, ArcGeometryPointPriority.Middle, -1, null,
 				entity => {

@@ -27,6 +27,7 @@ using Quaneren.Presentation.Pattern.States;
 using GalaSoft.MvvmLight.CommandWpf;
 using SharpDX;
 using Style = Quaneren.Core.Entities.Notches.Style;
+using Position = Quaneren.Core.Entities.Notches.Position;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {
@@ -92,8 +93,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             // notches use that tool's layer.
             Settings.Notch = Settings.Notch.WithLayer(EditingSource.ToolMap.GetLayer(_selectedTool));
 
-            _pointRenderDescription1 = GeometryPointBuilder.BuildLargerCenterGeometryPoint(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.Highlight], ((IPatternEditor)editor).Brushes.Common[PatternBrush.Annotation], false);
-            _pointRenderDescription2 = GeometryPointBuilder.BuildLargerGeometryPointSelectionRectangle(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.Highlight], -1, false);
+            _pointRenderDescription1 = GeometryPointBuilder.BuildLargerCenterGeometryPoint(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)editor).Brushes.Common[PatternBrush.Background], false);
+            _pointRenderDescription2 = GeometryPointBuilder.BuildLargerGeometryPointSelectionRectangle(this, Point2d.Zero, ((IPatternEditor)editor).Brushes.Common[PatternBrush.GeometryPoint], -1, false);
             // The two point markers are created once at the origin and reused. ShowPointPreview
             // moves them through MultipleRenders instead of re-adding render descriptions.
             _pointRenderDescription1.Flags = RenderDescriptionFlags.None;
@@ -110,7 +111,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         public override void Cleanup()
         {
             Settings.SelectedToolReference = EditingSource.SettingsSource.ToolCollection.GetToolReference(_selectedTool);
-            Settings.Notch.WithStyle(_selectedStyle ?? Style.Fixed).WithDepth(new PositiveDouble(_depth)).WithWidth(new NonnegativeDouble(_width)).WithPosition(Settings.Notch.Position.WithSide(_selectedSide ?? Side.Top).WithDistanceUnits(_selectedDistanceUnits));
+            Settings.Notch.WithStyle(_selectedStyle ?? Style.V).WithDepth(new PositiveDouble(_depth)).WithWidth(new NonnegativeDouble(_width)).WithPosition(Settings.Notch.Position.WithSide(_selectedSide ?? Side.Internal).WithDistanceUnits(_selectedDistanceUnits));
             Canvas.RequestChanges(new RebuildNotchPreviewParameter());
             Canvas.RemoveRenderDescriptions(new[] { _pointRenderDescription1, _pointRenderDescription2 }, true);
             SetCursor(null);
@@ -257,7 +258,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         GetNotchDistanceText(notch, parameter.UnitSettings, distance, bundle.Length) :
                         GetNotchDistanceText(notch, parameter.UnitSettings, parameter.ShowPlacementLetter);
 
-                    var label = NotchPointBuilder.BuildLabel(parameter.DpiScaleProvider, notchPoint.ToVector2(), Vector2.Zero, distanceText, parameter.FontFamily, parameter.FontSize, parameter.Brushes.Common[PatternBrush.Notch]);
+                    var label = NotchPointBuilder.BuildLabel(parameter.DpiScaleProvider, notchPoint.ToVector2(), Vector2.Zero, distanceText, parameter.FontFamily, parameter.FontSize, parameter.Brushes.Common[PatternBrush.MeasureText]);
 
                     yield return label;
 
@@ -346,10 +347,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public static ReadOnlyCollection<NotchStyleItem> NotchStyleItems => _notchStyleItems ?? (_notchStyleItems = new List<NotchStyleItem>
         {
-            new NotchStyleItem(Style.Fixed),
-            new NotchStyleItem(Style.Beveled),
-            new NotchStyleItem(Style.Rounded),
-            new NotchStyleItem(Style.FixedVertical)
+            new NotchStyleItem(Style.V),
+            new NotchStyleItem(Style.Slit),
+            new NotchStyleItem(Style.T),
+            new NotchStyleItem(Style.Castle)
         }.AsReadOnly());
 
         public NotchStyleItem SelectedNotchStyleItem
@@ -427,15 +428,15 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         /// </summary>
         public ReadOnlyCollection<NotchSideItem> SideItems => _sideItems ?? (_sideItems = new List<NotchSideItem>
         {
-            new NotchSideItem(Side.Top)
+            new NotchSideItem(Side.Internal)
             {
                 ApplyCommand = new RelayCommand<NotchSideItem>(ApplySide),
-                IsChecked = _selectedSide == Side.Top
+                IsChecked = _selectedSide == Side.Internal
             },
-            new NotchSideItem(Side.Bottom)
+            new NotchSideItem(Side.External)
             {
                 ApplyCommand = new RelayCommand<NotchSideItem>(ApplySide),
-                IsChecked = _selectedSide == Side.Bottom
+                IsChecked = _selectedSide == Side.External
             }
         }.AsReadOnly());
 
@@ -479,13 +480,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 switch (item.Side)
                 {
-                    case Side.Top:
+                    case Side.Internal:
+                    case Side.External:
+                        // Every notch style sits on either side.
                         item.IsEnabled = true;
-                        break;
-                    case Side.Bottom:
-                        // Top is always available. Bottom is only offered when the style is
-                        // neither Beveled nor Rounded, and this includes a null style.
-                        item.IsEnabled = _selectedStyle != Style.Beveled && _selectedStyle != Style.Rounded;
                         break;
                     default: throw new ArgumentOutOfRangeException();
                 }

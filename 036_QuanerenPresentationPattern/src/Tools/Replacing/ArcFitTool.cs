@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             base.Editor_CurrentStateChanged(sender, e);
 
             // Detection is paused while panning, so it is rerun once the pan ends.
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 this.SelectionAssistant.Detect(null);
             }
@@ -286,7 +286,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             }
 
             var report = new ArcFitToolReport(sourceEntities, replacingEntities);
-            this.ReplaceEntities(sourceEntities, replacingEntities, report, isAutomaticallyClosing: this.IsAutomaticallyClosing);
+            this.ReplaceEntities(sourceEntities, replacingEntities, report, selectionState: this.IsAutomaticallyClosing);
 
             // The replaced originals are kept as relics after the replacement.
             this.AddRelicEntities(sourceEntities);

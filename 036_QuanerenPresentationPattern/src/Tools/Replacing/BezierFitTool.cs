@@ -135,7 +135,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			// Rebuild SelectionAssistant cache (Detect calls RebuildEntityCache), because the run on the StateManager_CurrentChanged
 			// may happen before the ViewingWindow cache has been updated to the latest state.
 
-			if (e.PreviousState is Pan)
+			if (e.PreviousState is States.Pan)
 			{
 				SelectionAssistant.Detect(null);
 			}
@@ -326,7 +326,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			if (!originalEntities.Any() || !replaceEntities.Any()) return;
 
 			var report = new BezierFitToolReport(originalEntities, replaceEntities, _tolerance);
-			ReplaceEntities(originalEntities, replaceEntities, report, isExpectingEndpointModification: false, IsAutomaticallyClosing);
+			ReplaceEntities(originalEntities, replaceEntities, report, checkDuplicateIds: false, selectionState: IsAutomaticallyClosing);
 
 			// If any Relic Entities were present, re-apply them to the newly fitted entities
 			var relicEntities = originalEntities.Where(e => e is not LineEntity).ToList();
