@@ -46,19 +46,13 @@ public class ExportLayers
 
         switch (toolReference.ProcessType)
         {
-            case ProcessType.Plot:
-            case ProcessType.AdhesiveTape:
-            case ProcessType.PlotAlt:
+            case ProcessType.Mark:
                 return "plot";
-            case ProcessType.Outer:
-                // An Outer tool with a nonzero index is treated as a secondary cut; only index 0
+            case ProcessType.Cut:
+                // A cut tool with a nonzero index is treated as a secondary cut; only index 0
                 // is the primary cut.
                 return toolReference.Index != 0 ? "cut2" : "cut";
-            case ProcessType.Inner:
-            case ProcessType.WesterCut:
-            case ProcessType.WiseCut:
-                return "cut2";
-            case ProcessType.WesterMark:
+            case ProcessType.Crease:
                 return "crease";
             default:
                 return "ref";
@@ -77,21 +71,13 @@ public class ExportLayers
 
         switch (toolReference.ProcessType)
         {
-            case ProcessType.Plot:
-            case ProcessType.AdhesiveTape:
-            case ProcessType.PlotAlt:
+            case ProcessType.Mark:
                 return "0";
-            case ProcessType.Outer:
-                // Same Outer rule as the string mapping: index 0 gives "1", any other index gives
+            case ProcessType.Cut:
+                // Same cut rule as the string mapping: index 0 gives "1", any other index gives
                 // "3".
                 return toolReference.Index != 0 ? "3" : "1";
-            case ProcessType.Inner:
-            case ProcessType.WesterCut:
-                return "1";
-            // WiseCut gives "3", matching the "cut2" it gets in the name mapping.
-            case ProcessType.WiseCut:
-                return "3";
-            case ProcessType.WesterMark:
+            case ProcessType.Crease:
                 return "4";
             default:
                 return "2";
@@ -112,20 +98,11 @@ public class ExportLayers
 
         switch (toolReference.ProcessType)
         {
-            case ProcessType.Plot:
-            case ProcessType.AdhesiveTape:
-            case ProcessType.PlotAlt:
+            case ProcessType.Mark:
                 return 0;
-            case ProcessType.Outer:
-                // Inner and WesterCut give 2 here, while the string mapping above gives "1" for
-                // them, so the two integer forms do not agree for these types.
+            case ProcessType.Cut:
                 return toolReference.Index != 0 ? 3 : 1;
-            case ProcessType.Inner:
-            case ProcessType.WesterCut:
-                return 2;
-            case ProcessType.WiseCut:
-                return 3;
-            case ProcessType.WesterMark:
+            case ProcessType.Crease:
                 return 4;
             default:
                 return 2;

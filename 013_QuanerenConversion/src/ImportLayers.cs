@@ -37,7 +37,7 @@ namespace Quaneren.Conversion
             // hold the print or crease layer.
             if (HasPrinter())
             {
-                _toolReferenceMap.Add(Core.Project.DefaultPrintLayer, new ToolReference(ProcessType.PrintPlot, 0)); 
+                _toolReferenceMap.Add(Core.Project.DefaultPrintLayer, new ToolReference(ProcessType.Print, 0)); 
             }
 
             // The crease layer is mapped only when crease tool 0 exists, so crease geometry on a
@@ -62,7 +62,7 @@ namespace Quaneren.Conversion
 
         public bool HasPrinter()
         {
-            return _toolCollection.HasTool(new ToolReference(ProcessType.PrintPlot, 0));
+            return _toolCollection.HasTool(new ToolReference(ProcessType.Print, 0));
         }
 
         public Layer GetLayer(Tool tool)
@@ -133,17 +133,11 @@ namespace Quaneren.Conversion
         {
             if (parentEntity == null)
             {
-                // Parentless notches are placed by style. Tangent goes to plot, Radial to cut, and
-                // every other style to the notch layer.
+                // Parentless notches are placed by style; every style goes to the notch layer.
                 switch (notchStyle)
                 {
-                    case Style.Line:
-                    case Style.Hybrid:
+                    case Style.Slit:
                         return Core.Project.DefaultNotchLayer;
-                    case Style.Tangent:
-                        return Core.Project.DefaultPlotLayer;
-                    case Style.Radial:
-                        return Core.Project.DefaultCutLayer;
                     default:
                         return Core.Project.DefaultNotchLayer;
                 }
@@ -253,9 +247,9 @@ namespace Quaneren.Conversion
         {
             Layer layer = GetLayerFromPsxmlString(plotLayer);
 
-            // Only Cross anchors on cut are moved to drill. Cut2 and all other anchor types keep
+            // Only point anchors on cut are moved to drill. Cut2 and all other anchor types keep
             // their layer.
-            return entityType == AnchorEntityType.Cross && layer == Core.Project.DefaultCutLayer ? Core.Project.DefaultDrillLayer : layer;
+            return entityType == AnchorEntityType.Point && layer == Core.Project.DefaultCutLayer ? Core.Project.DefaultDrillLayer : layer;
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Quaneren.Conversion.Cmd
         private ToolReferenceMap _toolMap;
         private readonly HashSet<Notch> _notchesProcessed = new HashSet<Notch>();
         /// <summary>
-        /// The list order is the output order: marking-type processes first, then tapping and
-        /// cutting, then slots and notches. This order is applied separately to each entity
+        /// The list order is the output order: marking-type processes first, then cutting, then
+        /// notches. This order is applied separately to each entity
         /// collection.
         /// </summary>
         private readonly List<HashSet<ProcessType>> _processGroups;
@@ -34,9 +34,9 @@ namespace Quaneren.Conversion.Cmd
         {
             _converter = new EntityToCmdConversionFunctions();
             _cmdExportOptions = options;
-            var group1 = new HashSet<ProcessType> { ProcessType.Mark, ProcessType.Drill, ProcessType.Text, ProcessType.Scribe };
-            var group2 = new HashSet<ProcessType> { ProcessType.Tap, ProcessType.Cut };
-            var group3 = new HashSet<ProcessType> { ProcessType.Slot };
+            var group1 = new HashSet<ProcessType> { ProcessType.Mark, ProcessType.Drill };
+            var group2 = new HashSet<ProcessType> { ProcessType.Cut };
+            var group3 = new HashSet<ProcessType>();
             if (options.CutNotchesInline)
                 group3.Add(ProcessType.Notch);
             else

@@ -388,11 +388,9 @@ namespace Quaneren.Conversion.Cmd
             var outputPattern = new Pattern(entities);
 
             outputPattern = outputPattern.With(
-                addMissingLayers: true,
-                center: bounds.Center,
-                headline: _headline + "-" + _panelNumber,
-                id: Guid.NewGuid(),
-                parentId: null);
+                location: bounds.Center,
+                name: _headline + "-" + _panelNumber,
+                persistedId: Guid.NewGuid());
 
             _patterns.Add(outputPattern.WithCounterClockwisePerimeter());
             // Starts a fresh collection, so the next panel never shares entities with this
@@ -424,15 +422,15 @@ namespace Quaneren.Conversion.Cmd
 				var distance = entity.GetNotchDistance(pt.Center);
 				var notch = new Notch(
 					Project.DefaultNotchLayer,
-                    Quaneren.Core.Entities.Notches.Style.Ellipse,
+                    Quaneren.Core.Entities.Notches.Style.Slit,
 					initialNotchRadius,
                     NonnegativeDouble.Zero,
                     new Position(
 						distance,
-						Placement.OnEntity,
-						DistanceUnits.Arc,
-						Side.Inside),
-					ExecutionStyle.OneStep);
+						Placement.Start,
+						DistanceUnits.Native,
+						Side.Internal),
+					ExecutionStyle.Inline);
 
 
 				// We can only append notches to continuous entities. Since we are
@@ -618,7 +616,7 @@ namespace Quaneren.Conversion.Cmd
 			// The label point is set at the bounds centre moved by half the width and height, the
 			// same rule used for unrotated TEXT.
 			var centerPt = b.Center + new Point2d(b.Width / 2, b.Height / 2);
-			_entities.Add(textEntity.With(labelPoint: centerPt));
+			_entities.Add(textEntity.With(center: centerPt));
 		}
 
 		private void CmdCutn(List<string> commandString, CmdImportOptions options)
@@ -681,13 +679,13 @@ namespace Quaneren.Conversion.Cmd
 					var centerPt = object.Equals(textAngle, 0d)
 						? b.Center + new Point2d(b.Width / 2, b.Height / 2)
 						: Importer.FindCenterOfRotatedText(point,
-							height: b.Height, 
-							width: b.Width, 
-							radians: CallabexMath.ToRadians(textAngle), 
+							boundsHeight: b.Height, 
+							boundsWidth: b.Width, 
+							angle: CallabexMath.ToRadians(textAngle), 
 							LengthUnits.Inches);
 
 					// With text labelPoint, all 4 corners of the text should be in this range
-					_entities.Add(textEntity.With(labelPoint: centerPt, rotationInRadians: CallabexMath.ToRadians(textAngle)));
+					_entities.Add(textEntity.With(center: centerPt, rotation: CallabexMath.ToRadians(textAngle)));
 				}
 			}
 			catch (ArgumentOutOfRangeException)
@@ -913,7 +911,7 @@ namespace Quaneren.Conversion.Cmd
 				var circle = new Circle2d(
 					point1, 
 					Math.Abs(lead), 
-					(lead < 0) ? CircularDirection.Ccw : CircularDirection.Cw);
+					(lead < 0) ? CircularDirection.Counterclockwise : CircularDirection.Clockwise);
 				newEntity = new CircleEntity(
 					parameters.layer, 
 					Project.DefaultSecondaryLayers,

@@ -102,22 +102,16 @@ namespace Quaneren.Conversion.Cmd
             
             switch (toolMap[entity.Layer].ProcessType)
             {
-                case ProcessType.Marking:
-                case ProcessType.OffsetMarking:
-                case ProcessType.HandMarking:
-                case ProcessType.Indicated:
+                case ProcessType.Mark:
                     return "   <PENME>";
-                case ProcessType.Cutting:
+                case ProcessType.Cut:
                     // The cutting tool at index 1 gets its own tag; every other cutting tool
                     // shares the CUTME tag.
                     return toolMap[entity.Layer].Index == 1 ? "   <CUT2 >" : "   <CUTME>";
-                case ProcessType.Drilling:
+                case ProcessType.Drill:
                     return "   <DRILL>";
-                case ProcessType.Punching:
-                case ProcessType.DotPunch:
+                case ProcessType.Punch:
                     return "   <PUNCH>";
-                case ProcessType.Routing:
-                    throw new NotImplementedException();
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -261,7 +255,7 @@ namespace Quaneren.Conversion.Cmd
             if (options.CmdVersion == CmdFileVersion.Version3 && options.UseDefaultVersion3TextHeight &&
                 options.Version3TextHeight > 0)
             {
-                b = b.With(version3Height: options.Version3TextHeight);
+                b = b.With(height: options.Version3TextHeight);
             }
 
             Point2d lowerLeft = t.Transform(b.LowerLeftText);
@@ -369,7 +363,7 @@ namespace Quaneren.Conversion.Cmd
                 notchString.Append("<SEGP>    ");
                 notchString.AppendLine(PointToString(t.Transform(np.Vertex)));
 
-                if (toolMap[entity.Layer].ProcessType == ProcessType.Punching || toolMap[entity.Layer].ProcessType == ProcessType.DotPunch)
+                if (toolMap[entity.Layer].ProcessType == ProcessType.Punch)
                     notchString.Append("   <CUTME>");
                 else notchString.Append(LayerName(entity, toolMap));
                 
@@ -408,7 +402,7 @@ namespace Quaneren.Conversion.Cmd
             // A point on a drilling layer is written as a single drill hit. Any other process
             // draws its crosshairs and label, placed by the point's own rotation and center first
             // and then by the export transform.
-            if (toolMap[entity.Layer].ProcessType == ProcessType.Drilling)
+            if (toolMap[entity.Layer].ProcessType == ProcessType.Drill)
             {
                 pointString.Append("<DRIL>    ");
                 pointString.AppendLine(PointToString(t.Transform(pe.Center)));
@@ -497,7 +491,7 @@ namespace Quaneren.Conversion.Cmd
 
             if (options.CmdVersion == CmdFileVersion.Version3 && options.UseDefaultVersion3TextHeight && options.Version3TextHeight > 0)
             {
-                te = te.With(version3Height: options.Version3TextHeight);
+                te = te.With(height: options.Version3TextHeight);
             }
 
             return CreateCmdTextCommand(te.Text, te.Height, t.Transform(te.LowerLeftCorner),te.Rotation + rotation, options);

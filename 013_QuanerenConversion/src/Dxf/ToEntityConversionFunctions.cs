@@ -120,7 +120,7 @@ namespace Quaneren.Conversion.Dxf
                 return;
             }
 
-            var circle2d = new Circle2d(Utilities.ToPoint(circle.Center, units), Utilities.ToNative(circle.Radius, units), CircularDirection.Anticlockwise);
+            var circle2d = new Circle2d(Utilities.ToPoint(circle.Center, units), Utilities.ToNative(circle.Radius, units), CircularDirection.Counterclockwise);
             // Circles whose diameter is below 0.01 after unit conversion are dropped.
             if (circle2d.Radius * 2 < 0.01)
             {
@@ -1020,7 +1020,7 @@ namespace Quaneren.Conversion.Dxf
                             continue;
                         }
 
-                        entities.Add(curve.GetEntity(layer, Project.DefaultSecondaryLayers));
+                        entities.Add(curve.GetEntity(layer, Project.DefaultSecondaryLayers, null, null));
                     }
                 }
             }
@@ -1085,7 +1085,7 @@ namespace Quaneren.Conversion.Dxf
                     var spline = new Spline2d(new List<Bezier2d>
                     {
                         new Bezier2d(controlPoints.ToArray())
-                    });
+                    }, dxfSpline.Closed);
                     if (!dxfSpline.Transform.Equals(Matrix4D.Identity))
                     {
                         var transform2d = Utilities.Transform2dFromTransform4d(dxfSpline.Transform);

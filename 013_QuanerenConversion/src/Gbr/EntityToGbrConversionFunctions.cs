@@ -23,7 +23,7 @@ namespace Quaneren.Conversion.Gbr
         // ReSharper disable once InconsistentNaming
         private const double MaxDistanceForNoPenLift = 0.005;
         private Point2d _currentPosition;
-        private ProcessType _toolCurrentlyDown;
+        private ProcessType? _toolCurrentlyDown;
         #endregion
 
         #region Constructors
@@ -64,7 +64,7 @@ namespace Quaneren.Conversion.Gbr
         {
             // Resets the tool and position state for each table; without it a lift or a skipped
             // down command could carry over from the previous table.
-            _toolCurrentlyDown = ProcessType.None;
+            _toolCurrentlyDown = null;
             _currentPosition = Point2d.Zero;
             // The tool is raised (D2 and M15) before any geometry, matching the reset state above.
             return "H1*" + DataFormat(gerberOptions) + "M70*D2*M15*";
@@ -91,7 +91,7 @@ namespace Quaneren.Conversion.Gbr
         }
 
         /// <summary>
-        /// Punch, Ignore, Registration and None emit nothing and leave the stored state as is.
+        /// Punch and Reference emit nothing and leave the stored state as is.
         /// </summary>
         private string DeviceDown(ProcessType tool)
         {
@@ -99,29 +99,26 @@ namespace Quaneren.Conversion.Gbr
             switch (tool)
             {
                 case ProcessType.Cut:
-                case ProcessType.Score:
                 case ProcessType.Crease:
                     if (_toolCurrentlyDown == ProcessType.Cut)
                         break;
-                    // Score and Crease share the knife state with Cut. Switching among them emits
+                    // Crease shares the knife state with Cut. Switching among them emits
                     // no new D1 and, in MoveTo, forces a lift because the tool differs from the
                     // stored Cut.
                     _toolCurrentlyDown = ProcessType.Cut; 
                     s = $"{"D1"}{"*"}";
                     break;
-                case ProcessType.Pen:
-                case ProcessType.Ink:
-                    // Ink is stored as Pen, so a second Ink stroke compares as Pen and skips a
-                    // repeated M14.
-                    if(_toolCurrentlyDown == ProcessType.Pen)
+                case ProcessType.Mark:
+                case ProcessType.Inkjet:
+                    // Inkjet is stored as Mark, so a second Inkjet stroke compares as Mark and
+                    // skips a repeated M14.
+                    if(_toolCurrentlyDown == ProcessType.Mark)
                         break;
-                    _toolCurrentlyDown = ProcessType.Pen;
+                    _toolCurrentlyDown = ProcessType.Mark;
                     s = $"{"M14"}{"*"}";
                     break;
                 case ProcessType.Punch:
-                case ProcessType.Ignore:
-                case ProcessType.Registration:
-                case ProcessType.None:
+                case ProcessType.Reference:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(tool), tool, null);
@@ -134,18 +131,16 @@ namespace Quaneren.Conversion.Gbr
             switch (_toolCurrentlyDown)
             {
                 case ProcessType.Cut:
-                case ProcessType.Score:
                 case ProcessType.Crease:
                     s = $"{"D2"}{"*"}";
                     break;                
-                case ProcessType.Pen:
-                case ProcessType.Ink:
+                case ProcessType.Mark:
+                case ProcessType.Inkjet:
                     s = $"{"M15"}{"*"}";
                     break;
                 case ProcessType.Punch:
-                case ProcessType.Ignore:
-                case ProcessType.Registration:
-                case ProcessType.None:
+                case ProcessType.Reference:
+                case null:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException($"", _toolCurrentlyDown, null);
@@ -153,7 +148,7 @@ namespace Quaneren.Conversion.Gbr
 
             // After any lift, nothing counts as down, so the next DeviceDown always emits its
             // command again.
-            _toolCurrentlyDown = ProcessType.None;
+            _toolCurrentlyDown = null;
             return s;
         }
 
@@ -195,7 +190,7 @@ namespace Quaneren.Conversion.Gbr
                 case ProcessType.Punch:
                     // macro does not need * at the end of the identifier
                     break;
-                case ProcessType.Registration:
+                case ProcessType.Reference:
                     // registration mark macro does not need * at the end of the identifier
                     break;                
                 default:
@@ -344,7 +339,7 @@ namespace Quaneren.Conversion.Gbr
                 sb.Append(MoveTo(transform.Transform(pnt.Center), ProcessType.Punch, options));
                 sb.Append("M43*");
             }
-            else if (toolMap[entity.Layer].ProcessType == ProcessType.Registration) {
+            else if (toolMap[entity.Layer].ProcessType == ProcessType.Reference) {
                 // special macro for the registration marks
                 var transform = new Transform2d();
                 transform.Rotate(rotation);

@@ -72,16 +72,12 @@ namespace Quaneren.Conversion.Gbr
             switch (toolReference.ProcessType)
             {
                 case ProcessType.Mark:
-                case ProcessType.Mark1:
-                case ProcessType.Mark2:
                     return _options.IncludeMarkTool;
                 case ProcessType.Cut:
-                case ProcessType.ChouCut:
                     return _options.IncludeCutTool;
                 case ProcessType.Drill:
-                    return _options.IncludeDrillTool;
-                case ProcessType.AuxiliaryDrill:
-                    return _options.IncludeAuxiliaryDrillTool;
+                    // The second drill tool is the auxiliary drill.
+                    return toolReference.Index == 0 ? _options.IncludeDrillTool : _options.IncludeAuxiliaryDrillTool;
                 default:
                     return false;
             }

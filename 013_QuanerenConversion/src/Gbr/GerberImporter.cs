@@ -718,10 +718,10 @@ namespace Quaneren.Conversion.Gbr
 
                         var notchData = new NotchData
                         {
-                            Type = Style.Crush,
+                            Type = Style.Slit,
                             Width = new NonnegativeDouble(0, 0.00001),
                             Depth = new PositiveDouble(length1),
-                            NotchPlacement = new Position(0, Placement.Left, DistanceUnits.Absolute, Side.Inside, -1)
+                            NotchPlacement = new Position(0, Placement.Start, DistanceUnits.Native, Side.Internal, -1)
                         };
 
                         _parseCurrentPoly.Notches.Add(notchData);
@@ -756,10 +756,10 @@ namespace Quaneren.Conversion.Gbr
 
                         var notchData = new NotchData
                         {
-                            Type = Style.Crush,
+                            Type = Style.Slit,
                             Width = new NonnegativeDouble(0, 0.00001),
                             Depth = new PositiveDouble(length1),
-                            NotchPlacement = new Position(0, Placement.Right, DistanceUnits.Absolute, Side.Inside, -1)
+                            NotchPlacement = new Position(0, Placement.End, DistanceUnits.Native, Side.Internal, -1)
                         };
 
                         _parseCurrentPoly.Notches.Add(notchData);
@@ -813,21 +813,10 @@ namespace Quaneren.Conversion.Gbr
 
             var material = new Pattern(collection).With(
 
-                contourPoly: default,
-                extendedPropertyCollection: default,
-                perimeterConstraints: default,
+                perimeterType: PerimeterType.Derived,
 
-                perimeterType: PerimeterType.EntitiesPlus,
-
-                perimeterOptions: default,
-                point: entRectBounds.Center,
-                patternConstraints: default,
-                tag: parsePattern.PatternName,
-                perimeterResult: default,
-                boundsOfContourPoly: default,
-                ident: default,
-                backgroundPhoto: default,
-                perimeterMoved: null
+                location: entRectBounds.Center,
+                name: parsePattern.PatternName
             );
 
             return material;
@@ -854,7 +843,7 @@ namespace Quaneren.Conversion.Gbr
             (
                 default(Quaneren.Core.Layer),
                 default,
-                origin: (parseText.Origin + new Point(tempBounds.Width / 2, tempBounds.Height / 2)),
+                center: (parseText.Origin + new Point(tempBounds.Width / 2, tempBounds.Height / 2)),
                 rotation: rotationAngle,
                 default,
                 default,
@@ -887,7 +876,7 @@ namespace Quaneren.Conversion.Gbr
             foreach (var notchData in parsePoly.Notches)
             {
                 list.Add(
-                    new Notch(parsePoly.Layer, notchData.Type, notchData.Depth, notchData.Width, notchData.NotchPlacement, ExecutionStyle.InClosingOrder)
+                    new Notch(parsePoly.Layer, notchData.Type, notchData.Depth, notchData.Width, notchData.NotchPlacement)
                 );
             }
 

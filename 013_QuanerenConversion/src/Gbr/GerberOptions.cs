@@ -405,25 +405,16 @@ namespace Quaneren.Conversion.Gbr
 			}
 			switch (tool)
 			{
-				// All mark variants share one offset, as do both cut kinds and both drill kinds.
+				// All mark tools share one offset, as do all cut tools and all drill tools.
 				case ProcessType.Mark:
-				case ProcessType.Mark1:
-				case ProcessType.Mark2:
 					result = _markOffset;
 					break;
 				case ProcessType.Cut:
-				case ProcessType.ChouCut:
 					result = _cutOffset;
 					break;
 				case ProcessType.Drill:
-				case ProcessType.AuxiliaryDrill:
 					result = _drillOffset;
 					break;
-				// Labels and alignment never shift, so they return zero before reaching the shared
-				// return.
-				case ProcessType.Label:
-				case ProcessType.Align:
-					return Point2d.Zero;
 				default:
 					// Any process type not listed here fails loudly, so adding a ProcessType value
 					// means adding a case.

@@ -66,7 +66,7 @@ namespace Quaneren.Conversion.Ntv {
             }
 
             // Only "0" marks a sub pattern; any other value is read as a perimeter.
-            PerimeterType type = headerOptions[2 + extra] == "0" ? PerimeterType.SubPattern : PerimeterType.Perimeter;
+            PerimeterType type = headerOptions[2 + extra] == "0" ? PerimeterType.Box : PerimeterType.Derived;
             bool useAngle = headerOptions[3 + extra] == "1";
             bool isFlipped = headerOptions[4 + extra] == "1";
 

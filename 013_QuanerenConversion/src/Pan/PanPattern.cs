@@ -30,7 +30,7 @@ namespace Quaneren.Conversion.Pan
         {
             _panEntities = new List<PanEntity>();
             _name = name;
-            _perimeterType = PerimeterType.Unknown;
+            _perimeterType = PerimeterType.Box;
             _location = Point2d.Zero;
             _entityCollection = new EntityCollection();
             _fillColor = null;
@@ -47,7 +47,7 @@ namespace Quaneren.Conversion.Pan
         {
             var entities = new EntityCollection(_panEntities.Select(pe => pe._entity));
             var groupedEntities = entities.GetGroupedEntities(PerimeterOptions.OnlyContinuous,
-                DirectionConstraint.SameDirectionConstraint, CycleGroups.Perimeter);
+                DirectionConstraint.None, CycleGroups.Perimeter);
 
             ReassignReversedEntities(groupedEntities.Perimeter);
         }
@@ -61,7 +61,7 @@ namespace Quaneren.Conversion.Pan
             var namedEntities = _panEntities.Where(p => !string.IsNullOrWhiteSpace(p._name)).Select(pe => pe._entity);
             var unorderedCollection = new EntityCollection(namedEntities);
             var entityGroup = unorderedCollection.GetGroupedEntities(
-                PerimeterOptions.OnlyContinuous, DirectionConstraint.SameDirectionConstraint,
+                PerimeterOptions.OnlyContinuous, DirectionConstraint.None,
                 CycleGroups.Perimeter);
             var unorderedPerimeter = entityGroup.Perimeter.ToList();
             if (unorderedPerimeter.Count > 1)

@@ -22,7 +22,7 @@ namespace Quaneren.Conversion.Pan
             }
             var panFileShortName = System.IO.Path.GetFileName(panFileName);
             // XML filter entry with the all files entry placed at the end.
-            var filter = FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.End, false,
+            var filter = FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.Last, false,
                 new Dictionary<string, string[]> {{ CoreResources.XmlFiles, new string[] { ".xml" } } });
             var dlg = new OpenFileDialog
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Quaneren.Core;
 using Quaneren.Core.Geometry;
 
 namespace Quaneren.Conversion.Pat
@@ -104,7 +105,7 @@ namespace Quaneren.Conversion.Pat
                 // degenerate poly.
                 if (poly.Count == 0)
                     poly.Add(point);
-                else if (point.DistanceTo(poly[poly.Count - 1]) >= Constants.Epsilon)
+                else if (point.DistanceTo(poly[poly.Count - 1]) >= Vals.PerfectMatch)
                     poly.Add(point);
             }
 
@@ -127,7 +128,7 @@ namespace Quaneren.Conversion.Pat
                 Point2d point = new Point2d(x, y);
                 if(poly.Count==0)
                     poly.Add(point);
-                else if (point.DistanceTo(poly[poly.Count - 1]) >= Constants.Epsilon)
+                else if (point.DistanceTo(poly[poly.Count - 1]) >= Vals.PerfectMatch)
                     poly.Add(point);
             }
 

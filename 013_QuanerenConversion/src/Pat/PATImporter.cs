@@ -148,7 +148,7 @@ namespace Quaneren.Conversion.Pat
                 Pattern pattern = LoadPattern();
                 // Patterns are stored in file order, and copies refer to them by index into this
                 // list, so the patterns must be complete before any material is read.
-                Patterns.Add(pattern.With(name: nameFunction(pattern, patternIndex), isPrimary: true));
+                Patterns.Add(pattern.With(name: nameFunction(pattern, patternIndex)));
             }
 
             // 'materials read from bottom to top and nests are also read from bottom to top
@@ -231,9 +231,10 @@ namespace Quaneren.Conversion.Pat
             double originX = Archive.ReadPSXMLDouble();
             double originY = Archive.ReadPSXMLDouble();
             Archive.ReadUInt16(); // 'origin type
+            // Cut line (non-zero) and contour cut both give a perimeter derived from the entities.
             PerimeterType perimeterType = Archive.ReadUInt16() != 0
-                ? PerimeterType.CutLine
-                : PerimeterType.ContourCut;
+                ? PerimeterType.Derived
+                : PerimeterType.Derived;
             Archive.ReadUInt16();
             bool insidePerimeter = Archive.ReadUInt16() != 0;
             bool isReference = Archive.ReadUInt16() != 0;
@@ -259,7 +260,7 @@ namespace Quaneren.Conversion.Pat
             BitConverter.GetBytes(id1).CopyTo(bytes, 0);
             new Guid(bytes);
 
-            var patternConstraints = new PatternConstraintContainer().With(quotaConstraint: new QuotaConstraint(minimum, maximum, isPrimary));
+            var patternConstraints = new PatternConstraintContainer().With(quota: new QuotaConstraint(minimum, maximum, isPrimary));
             var includedProcessLayers = new List<Layer>();
             var includedProcessTypes = new List<ProcessType>();
             // Reference and inside-perimeter flags decide which layers and process types the
@@ -267,18 +268,17 @@ namespace Quaneren.Conversion.Pat
             if (isReference)
             {
                 includedProcessLayers.Add(Project.DefaultReferenceLayer);
-                includedProcessTypes.Add(ProcessType.ReferenceLayer);
+                includedProcessTypes.Add(ProcessType.Reference);
             }
 
             if (insidePerimeter)
             {
                 includedProcessLayers.Add(Project.DefaultPlotLayer);
-                includedProcessTypes.Add(ProcessType.PlotLayer);
-                includedProcessTypes.Add(ProcessType.DrillLayer);
-                includedProcessTypes.Add(ProcessType.RotaryDrillLayer);
+                includedProcessTypes.Add(ProcessType.Mark);
+                includedProcessTypes.Add(ProcessType.Drill);
             }
 
-            var perimeterOptions = new PerimeterOptions(enabled: true, includedProcessLayers, includedProcessTypes);
+            var perimeterOptions = new PerimeterOptions(continuousEntityCheck: true, includedProcessLayers, includedProcessTypes);
 
             // Only pattern version 8 carries this extra string, string array and int.
             if (versionNumber == 8)
@@ -307,7 +307,7 @@ namespace Quaneren.Conversion.Pat
             LoadRevisionInfo();
 
             // Read any revision etc
-            var pat = new Pattern(entities: entities.Where(x => x is not null), Guid.Empty, perimeterType: perimeterType, perimeterOptions: perimeterOptions, constraintContainer: patternConstraints, extendedProperties: Pattern.DefaultExtendedPatternProperties, centerpoint: new Point2d(originX, originY), rotation: rotation, sourceName: name, notoolmarks, fillColorStyle: PatternFillColorStyle.AsParent, fillColor: HSLColor.White, patternColorStyle: GetPatterFillColorStyle(codeColor), patternColor: GetHSLColor(fillColor), copyColorStyle: GetCopyFillColorStyle(hatchColor), copyColor: GetHSLColor(plotColor));
+            var pat = new Pattern(entities: new EntityCollection(entities.Where(x => x is not null)), Guid.Empty, perimeterType: perimeterType, perimeterOptions: perimeterOptions, constraints: patternConstraints, extendedPatternProperties: Pattern.DefaultExtendedPatternProperties, location: new Point2d(originX, originY), rotation: rotation, name: name, notoolmarks, patternFillColorStyle: PatternFillColorStyle.None, patternFillColor: HSLColor.White, quotaFillColorStyle: GetPatterFillColorStyle(codeColor), quotaFillColor: GetHSLColor(fillColor), copyFillColorStyle: GetCopyFillColorStyle(hatchColor), copyFillColor: GetHSLColor(plotColor));
 
             return pat.WithCounterClockwisePerimeter();
         }
@@ -336,21 +336,21 @@ namespace Quaneren.Conversion.Pat
             double width = Archive.ReadPSXMLDouble();
             Archive.ReadPSXMLDouble();
             uint colorValue = Archive.ReadUInt32();
-            // Order of constructor arguments matters: maxSpeed2 is passed as the roll width, and
-            // the width read from the file goes to the solid pattern.
+            // Order of constructor arguments matters: maxSpeed2 is passed as the cut speed, and the
+            // width read from the file goes to the solid pattern.
             var material = new RollTemplate(
                 materialType + "Id",
                 new NonnegativeDouble(0.125d),
-                vacuumWidth: new NonnegativeDouble(0),
-                rollWidth: new PositiveDouble(maxSpeed2),
+                edgeSpacing: new NonnegativeDouble(0),
+                maxCutSpeed: new PositiveDouble(maxSpeed2),
                 maxPlotSpeed: new PositiveDouble(maxSpeed1),
                 pattern: new SolidMaterialPattern(width),
-                name: materialType,
+                friendlyName: materialType,
                 color: GetHSLColor(colorValue),
-                vacuumSlotAngle: 0,
-                unit: MaterialUnit.English,
-                powerLevels: PowerLevelSettings.Default,
-                hasMarkingPatterns: false);
+                cost: 0,
+                unit: MaterialUnit.LinearYards,
+                powerLevelSettings: PowerLevelSettings.Default,
+                isHideMaterial: false);
             // The stored index is one-based; subtracting one means a stored 0 becomes -1 and
             // matches no table.
             int nestedIndex = Archive.ReadInt32() - 1; // 'Get the index of the nest to open
@@ -482,7 +482,7 @@ namespace Quaneren.Conversion.Pat
                             throw new System.IO.FileFormatException("DeltaY cannot be less than or equal to 0.");
 
                         material = (RollTemplate)material
-                            .WithPattern(new PlaidMaterialPattern(width, patternDeltaX, patternDeltaY, patternOffsetX, patternOffsetY: patternOffsetY));
+                            .WithPattern(new PlaidMaterialPattern(width, horizontalOffset: patternOffsetX, horizontalRepeatWidth: patternDeltaX, verticalOffset: patternOffsetY, verticalRepeatWidth: patternDeltaY));
                         UpdateToNewMaterialTemplate(oldRoll, material);
                         break;
                     }
@@ -513,7 +513,7 @@ namespace Quaneren.Conversion.Pat
                 // First() throws if no nest refers to the instance; every instance is added
                 // together with its nest in LoadMaterial.
                 Nest oldNest = Nests.First(n => n.Material == oldMaterialInstance);
-                Nest newNest = oldNest.With(material: newMaterialInstance);
+                Nest newNest = oldNest.With(materialInstance: newMaterialInstance);
                 Nests.Remove(oldNest);
                 Nests.Add(newNest);
                 if (oldNest == CurrentNest)
@@ -581,12 +581,12 @@ namespace Quaneren.Conversion.Pat
             Axis flipOrientations = Axis.None;
             if (flippedX)
             {
-                flipOrientations |= Axis.VerticalX;
+                flipOrientations |= Axis.X;
             }
 
             if (flippedY)
             {
-                flipOrientations |= Axis.HorizontalY;
+                flipOrientations |= Axis.Y;
             }
 
             if (pattern is null)
@@ -648,7 +648,7 @@ namespace Quaneren.Conversion.Pat
             // point.
             ReadOnlyCollection<DynamicEntity> dynamicEntities = new ReadOnlyCollection<DynamicEntity>(LoadDynamicEntities().ToList()); // 'points to seam width
             double seamWidth = seamFlag ? Archive.ReadPSXMLDouble() : 0.0; // 'Seam Width
-            Seam seam = new Seam(Project.DefaultReferenceLayer, 0.0d, SeamStyle.None, SeamStyle.None);
+            Seam seam = new Seam(Project.DefaultReferenceLayer, 0.0d, SeamStyle.Extend, SeamStyle.Extend);
             if (seamFlag)
             {
                 SeamFlags seamFlags = (SeamFlags)Archive.ReadUInt16();
@@ -802,7 +802,7 @@ namespace Quaneren.Conversion.Pat
                         var position = new Position(
                             notch.Position.Distance / entityLength * 100,
                             notch.Position.Placement,
-                            DistanceUnits.Percent,
+                            DistanceUnits.Percentage,
                             clockwiseCircle ? Position.OtherSide(notch.Position.Side) : notch.Position.Side);
                         newDynamicEntities.Add(notch.WithPosition(position));
                     }
@@ -849,7 +849,7 @@ namespace Quaneren.Conversion.Pat
             if (Math.Abs(Math.Abs(arcAngle) - (2 * Math.PI)) < 0.0001)
             {
                 startAngle = VectorToAngle(deltax, deltay, arcAngle < 0.0);
-                var circle = new Circle2d(new Point2d(startx, starty), radius, arcAngle < 0.0 ? CircularDirection.Clockwise : CircularDirection.CounterClockwise);
+                var circle = new Circle2d(new Point2d(startx, starty), radius, arcAngle < 0.0 ? CircularDirection.Clockwise : CircularDirection.Counterclockwise);
                 return new CircleEntity(entityLayer, Project.DefaultSecondaryLayers, circle, seam);
             }
             else
@@ -941,7 +941,7 @@ namespace Quaneren.Conversion.Pat
             double radius2 = Math.Abs(Archive.ReadPSXMLDouble());
             double tilt = Archive.ReadPSXMLDouble();
             int isClockwise = Archive.ReadInt32();
-            var ellipse = new Ellipse2d(new Point2d(startx, starty), radius1, radius2, tilt, isClockwise != 0 ? CircularDirection.Clockwise : CircularDirection.CounterClockwise);
+            var ellipse = new Ellipse2d(new Point2d(startx, starty), radius1, radius2, tilt, isClockwise != 0 ? CircularDirection.Clockwise : CircularDirection.Counterclockwise);
             return new EllipseEntity(entityLayer, Project.DefaultSecondaryLayers, ellipse, seam);
         }
 
@@ -1199,7 +1199,7 @@ namespace Quaneren.Conversion.Pat
             Point2d point4 = point1 + offsetToPoint3;
             Point2d[] points = new Point2d[5] { point1, point2, point3, point4, point1 };
             var poly = new Poly2d();
-            poly.AddRange(points);
+            poly.Append(points);
             return new PolyEntity(entityLayer, Project.DefaultSecondaryLayers, poly, seam);
         }
 
@@ -1327,13 +1327,13 @@ namespace Quaneren.Conversion.Pat
                             Style notchStyle = GetNotchType(gradeOptions);
                             // Simple notches carry no gap, so any gap read from the file is
                             // discarded.
-                            if (notchStyle == Style.SimpleNotches)
+                            if (notchStyle == Style.Slit)
                             {
                                 gap = 0.0;
                             }
 
                             Layer notchLayer = GetNotchPlotType(color);
-                            var notchPosition = new Position(location, GetNotchPlacementType(attachment), DistanceUnits.Inch, sideLeftRight ? Side.Right : Side.Left);
+                            var notchPosition = new Position(location, GetNotchPlacementType(attachment), DistanceUnits.Native, sideLeftRight ? Side.External : Side.Internal);
                             var theNotch = new Notch(notchLayer, notchStyle, new PositiveDouble(depth), new NonnegativeDouble(gap), notchPosition);
                             // This instance is recorded so ProcessEntities can find it by
                             // reference later and convert its distance to a percentage.
@@ -1384,9 +1384,10 @@ namespace Quaneren.Conversion.Pat
                                         anchorType = AnchorEntityType.Line;
                                         anchorHeight = 0.25;
                                         break;
+                                    // Rectangle anchors have no anchor type in Core; the
+                                        // record is consumed and no anchor is produced.
                                     case 1U:
-                                        anchorType = AnchorEntityType.Rectangle;
-                                        break;
+                                        continue;
                                     case 2U:
                                         anchorType = AnchorEntityType.Circle;
                                         break;
@@ -1396,12 +1397,12 @@ namespace Quaneren.Conversion.Pat
 
                                 var theAnchor = new Anchor(
                                     layer: _importLayers.GetAnchorLayer((int)anchorColor, anchorType),
-                                    anchorEntityType: anchorType,
+                                    entityType: anchorType,
                                     anchorCount: anchorCount,
-                                    height: new PositiveDouble(anchorHeight),
-                                    width: new PositiveDouble(anchorWidth),
-                                    offsetLeft: anchorOffsetLeft,
-                                    offsetRight: anchorOffsetRight);
+                                    radius: new PositiveDouble(anchorWidth),
+                                    length: new PositiveDouble(anchorHeight),
+                                    distanceFromStart: anchorOffsetLeft,
+                                    distanceFromEnd: anchorOffsetRight);
                                 yield return theAnchor;
                             }
 
@@ -1421,15 +1422,11 @@ namespace Quaneren.Conversion.Pat
             switch (notchType)
             {
                 case 1U:
-                    return Style.Pointed;
+                    return Style.V;
                 case 2U:
-                    return Style.SimpleNotches;
-                case 3U:
-                    return Style.Grade;
-                case 4U:
-                    return Style.Grid70;
+                    return Style.Slit;
                 default:
-                    return Style.Pointed;
+                    return Style.V;
             }
         }
 
@@ -1448,7 +1445,7 @@ namespace Quaneren.Conversion.Pat
                         //   |
                         //   ¯ _ _ _    |
                         //        4     ¯            ¯        ¯
-                        return Placement.Edge;
+                        return Placement.Start;
                     }
 
                 case 2:
@@ -1462,7 +1459,7 @@ namespace Quaneren.Conversion.Pat
                         //   |      B      |      |
                         //   ¯____________ ¯ _______ _ _      _     |
                         //        4                                  4
-                        return Placement.Backset;
+                        return Placement.End;
                     }
 
                 default:
@@ -1476,7 +1473,7 @@ namespace Quaneren.Conversion.Pat
                         //   |              |      |         |
                         //   ¯¯ ¯¯¯¯ ¯ ¯¯¯¯¯¯  ¯      ¯ ¯ ¯¯¯¯¯¯ ¯¯
                         //        4                         4
-                        return Placement.Forward;
+                        return Placement.Start;
                     }
             }
         }
@@ -1542,23 +1539,13 @@ namespace Quaneren.Conversion.Pat
         {
             if (value == 0)
             {
-                return SeamStyle.None;
+                return SeamStyle.Extend;
             }
-            else if (value == 1)
+            // Connects, closure, met and strapping have no corner style in Core; those seams keep
+            // the plain extend style.
+            else if (value >= 1 && value <= 4)
             {
-                return SeamStyle.Connects;
-            }
-            else if (value == 2)
-            {
-                return SeamStyle.Closure;
-            }
-            else if (value == 3)
-            {
-                return SeamStyle.Met;
-            }
-            else if (value == 4)
-            {
-                return SeamStyle.Strapping;
+                return SeamStyle.Extend;
             }
 
             throw new PatParseException("Invalid seam value.");
@@ -1675,7 +1662,7 @@ namespace Quaneren.Conversion.Pat
             {
                 case 0:
                     {
-                        return PatternFillColorStyle.AsParent;
+                        return PatternFillColorStyle.None;
                     }
 
                 case 1:
@@ -1686,7 +1673,7 @@ namespace Quaneren.Conversion.Pat
                 case 2:
                 case 3:
                     {
-                        return PatternFillColorStyle.Fill;
+                        return PatternFillColorStyle.Custom;
                     }
 
                 default:
@@ -1702,18 +1689,18 @@ namespace Quaneren.Conversion.Pat
             {
                 case 0:
                     {
-                        return CopyFillColorStyle.AsParent;
+                        return CopyFillColorStyle.None;
                     }
 
                 case 1:
                     {
-                        return CopyFillColorStyle.Fill;
+                        return CopyFillColorStyle.Custom;
                     }
 
                 case 2:
                 case 3:
                     {
-                        return CopyFillColorStyle.Fill;
+                        return CopyFillColorStyle.Custom;
                     }
 
                 default:

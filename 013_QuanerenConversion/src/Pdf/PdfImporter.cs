@@ -118,7 +118,7 @@ namespace Quaneren.Conversion.Pdf
                     bounds = secondPattern.GetBoxPerimeterBounds();
                     var secondOffsetX = offsetX + bounds.Width / 2 + 1;
                     // Only X changes; each pattern keeps its own Y.
-                    var newPattern = secondPattern.With(newLocation: new Point2d(secondOffsetX, secondPattern.Location.Y));
+                    var newPattern = secondPattern.With(location: new Point2d(secondOffsetX, secondPattern.Location.Y));
                     patterns[i] = newPattern;
 
                     offsetX += bounds.Width + 2;
@@ -272,7 +272,7 @@ namespace Quaneren.Conversion.Pdf
             var name = Path.GetFileNameWithoutExtension(_fileName);
             var pattern = new Core.Pattern(patternEntities, Guid.Empty, default(Core.PerimeterType),
                 new Core.PerimeterOptions(true), new PatternConstraintContainer(), new ExtendedPropertyCollection(),
-                location: bounds.Center, name: name);
+                location: bounds.Center, rotation: 0.0, name: name, isSelected: false);
 
             return pattern;
         }

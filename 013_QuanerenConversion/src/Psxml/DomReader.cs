@@ -408,9 +408,9 @@ namespace Quaneren.Conversion.Psxml
             get { return _mapNotchStyle ?? (_mapNotchStyle = new SortedList<String, Notches.Style>
             {
                 {"v", Notches.Style.V},
-                {"s", Notches.Style.S},
+                {"s", Notches.Style.Slit},
                 {"t", Notches.Style.T},
-                {"c", Notches.Style.C}
+                {"c", Notches.Style.Castle}
             }); }
         }
         private Notches.Style? ParseNotchStyle(String str)
@@ -448,9 +448,9 @@ namespace Quaneren.Conversion.Psxml
             {
                 return _anchorEntityTypes ?? (_anchorEntityTypes = new SortedList<String, AnchorEntityType>
             {
-                {"0", AnchorEntityType.Any},
-                {"1", AnchorEntityType.Panel},
-                {"2", AnchorEntityType.Shape}
+                {"0", AnchorEntityType.Point},
+                {"1", AnchorEntityType.Circle},
+                {"2", AnchorEntityType.Line}
             });
             }
         }

@@ -260,7 +260,7 @@ namespace Quaneren.Conversion.Psxml
 				// The unit is always inch and the index is 0.
 				var materialTemplate = new RollTemplate(name, new NonnegativeDouble(copySpacingDefault, 1e-05), new NonnegativeDouble(edgeSpacingDefault, 1e-05),
 					new PositiveDouble(cutSpeedDefault), new PositiveDouble(plotSpeedDefault), materialPattern, GetFriendlyName(rootGroup, name), values1, 0, 
-					MaterialUnit.Inch, PowerLevelSettings.Default, false);
+					MaterialUnit.LinearYards, PowerLevelSettings.Default, false);
 				materialTemplate = GetMaterialTemplate(materialTemplate, 1, rootGroup, materialTemplateSelector);
 
 				// Ids are kept unique within this file. A later material whose id is already taken

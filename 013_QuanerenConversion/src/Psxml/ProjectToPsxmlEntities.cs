@@ -111,7 +111,7 @@ namespace Quaneren.Conversion.Psxml
                 new double[] {ellipseEnt.A, ellipseEnt.B, ellipseEnt.Rotation},
                 new double[] {1, 1, 0}, new string[] {"a", "b", "t"});
             // reverse is true only for counter-clockwise ellipses.
-            _domWriter.AddBoolAttribute(psxmlEnt, "reverse", (ellipseEnt.Geometry.Direction == CircularDirection.Ccw));
+            _domWriter.AddBoolAttribute(psxmlEnt, "reverse", (ellipseEnt.Geometry.Direction == CircularDirection.Counterclockwise));
         }
 
         private void ConvertLineEntityToPsxml(XmlElement parent, Entity ent)
@@ -162,9 +162,8 @@ namespace Quaneren.Conversion.Psxml
             var psxmlEnt = _domWriter.AddPsxmlTag(parent, "point");
             // The indexer throws if the point's layer has no tool reference in the export map.
             var toolRef = _domWriter.ExportLayers.ToolReferenceMap[pointEnt.Layer];
-            // Hole, MilliHole and Cut tools all mark the point as a drill hole.
-            var isHole = (toolRef.ProcessType == ProcessType.Hole ||
-                          toolRef.ProcessType == ProcessType.MilliHole ||
+            // Drill and Cut tools both mark the point as a drill hole.
+            var isHole = (toolRef.ProcessType == ProcessType.Drill ||
                           toolRef.ProcessType == ProcessType.Cut);
             _domWriter.AddBoolAttribute(psxmlEnt, "IsDrillHole", isHole);
             BuildDomEntTag(psxmlEnt, pointEnt);
@@ -266,7 +265,7 @@ namespace Quaneren.Conversion.Psxml
             _scalarWriter.AddDataTags(psxmlEnt,
                 new double[]
                 {
-                  textEnt.Height, textEnt.Rotation, textEnt.CharacterRotation
+                  textEnt.Height, textEnt.Rotation, textEnt.Spacing
                 },
                 new double[] {.25, 0, 0}, new string[] {"h", "t","c"});
         }
@@ -351,8 +350,7 @@ namespace Quaneren.Conversion.Psxml
             // The indexer throws if the seam layer has no tool reference in the export map.
             var seamToolRef = _domWriter.ExportLayers.ToolReferenceMap[ent.Seam.Layer];
             //Cut2 determination
-            if ((seamToolRef.ProcessType == ProcessType.Cut2) ||
-                ((seamToolRef.ProcessType == ProcessType.Cut) && (seamToolRef.Index == 1)))
+            if ((seamToolRef.ProcessType == ProcessType.Cut) && (seamToolRef.Index == 1))
             {
                 _domWriter.AddIntAttribute(seamSubElement, "pt_cut2", 1);
             }
@@ -380,13 +378,13 @@ namespace Quaneren.Conversion.Psxml
             }
         }
         /// <summary>
-        /// Unknown anchor types fall back to "0", the same code as Arc.
+        /// Unknown anchor types fall back to "0", the same code as Point.
         /// </summary>
         private string GetPsxmlAnchorEntityTypeValue(AnchorEntityType entityType)
         {
             switch (entityType)
             {
-                case AnchorEntityType.Arc: return "0";
+                case AnchorEntityType.Point: return "0";
                 case AnchorEntityType.Circle: return "1";
                 case AnchorEntityType.Line: return "2";
                 default: return "0";
@@ -409,30 +407,30 @@ namespace Quaneren.Conversion.Psxml
                 _domWriter.AddAttribute(notchSubelement, "style", item.Style.ToString().ToLower()[0].ToString(CultureInfo.InvariantCulture));
                 _domWriter.AddPlotTypeAttribute(notchSubelement, "pt", item.Layer);
                 double distance = item.Position.Distance;
-                if (item.Position.DistanceUnits == DistanceUnits.Inches)
+                if (item.Position.DistanceUnits == DistanceUnits.Fractional)
                 {
                     distance = ent.GetArcLength() * distance;
                 }
-                if (item.Position.DistanceUnits == DistanceUnits.Percent)
+                if (item.Position.DistanceUnits == DistanceUnits.Percentage)
                 {
                     // A percent position becomes an absolute distance along the entity, e.g. 25
                     // percent of an arc length of 40 gives 10. The "percent" flag is still written
                     // below, so the value written and the flag travel together.
                     distance = distance * ent.GetArcLength() / 100.0;
                 }
-                // Exact placement is left out of the output; only Before (1) and After (2) write
-                // the attribute.
-                if (item.Position.Placement != Placement.Exact)
+                // Start placement is left out of the output; only Middle (1) and End (2) write the
+                // attribute.
+                if (item.Position.Placement != Placement.Start)
                 {
                     _domWriter.AddIntAttribute(notchSubelement, "placement", GetPsxmlNotchEnumValue(item.Position.Placement));
                 }
-                if (item.Position.DistanceUnits == DistanceUnits.Percent)
+                if (item.Position.DistanceUnits == DistanceUnits.Percentage)
                 {
                     _domWriter.AddBoolAttribute(notchSubelement, "percent", true);
                 }
-                // The "internal" flag is written only when the side is not Inside, and then always
+                // The "internal" flag is written only when the side is not Internal, and then always
                 // as false.
-                if (item.Position.Side != Side.Inside)
+                if (item.Position.Side != Side.Internal)
                 {
                     _domWriter.AddBoolAttribute(notchSubelement, "internal", false);
                 }
@@ -445,17 +443,17 @@ namespace Quaneren.Conversion.Psxml
         }
 
         /// <summary>
-        /// Before maps to 1 and After to 2. Exact and any unknown value give 0.
+        /// Middle maps to 1 and End to 2. Start and any unknown value give 0.
         /// </summary>
         private int GetPsxmlNotchEnumValue(Placement placement)
         {
             switch (placement)
             {
-                case Placement.Exact:
+                case Placement.Start:
                     return 0;
-                case Placement.After:
+                case Placement.End:
                     return 2;
-                case Placement.Before:
+                case Placement.Middle:
                     return 1;
                 default:
                     return 0;

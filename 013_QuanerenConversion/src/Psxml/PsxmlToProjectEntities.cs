@@ -136,7 +136,7 @@ namespace Quaneren.Conversion.Psxml
                 entity.GetArcLength(), importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
 
             entities.Add(entity);
@@ -168,14 +168,14 @@ namespace Quaneren.Conversion.Psxml
             var seam = BuildPsxmlSeam(eleOptions);
             var excludeFromPerimeter = _domReader.GetExcludeFromPerimeter(eleOptions);
             var entity = new EllipseEntity(plotType, new List<Layer>().AsReadOnly(),
-                new Ellipse2d(psxmlPoints[0], xAxisRadius, yAxisRadius, angle, reverse ? CircularDirection.CounterClockwise : CircularDirection.Clockwise), seam, excludeFromPerimeter: excludeFromPerimeter);
+                new Ellipse2d(psxmlPoints[0], xAxisRadius, yAxisRadius, angle, reverse ? CircularDirection.Counterclockwise : CircularDirection.Clockwise), seam, excludeFromPerimeter: excludeFromPerimeter);
             var dynamics = new DynamicEntityCollection(BuildPsxmlNotches(
                 eleOptions,
                 entity.GetArcLength(),
                 importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
 
             // This length check runs after the notches are attached; a degenerate ellipse is still
@@ -224,7 +224,7 @@ namespace Quaneren.Conversion.Psxml
                 importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
 
             entities.Add(entity);
@@ -241,7 +241,7 @@ namespace Quaneren.Conversion.Psxml
             }
 
             // The sweep defaults to a full turn, so an arc with no "swt" becomes a circle.
-            var attribs = new[] { 0.0, 0.0, Constants.RADIANS_360_DEGREES };
+            var attribs = new[] { 0.0, 0.0, Vals.Tau };
             var names = new[] { "r", "stt", "swt" };
             _scalarReader.GetNamedOrDefaultChildren(ele, ref attribs, names);
 
@@ -274,7 +274,7 @@ namespace Quaneren.Conversion.Psxml
             var sweepThetaAbs = Math.Abs(sweepTheta);
             // A sweep of almost zero, or within 0.001 of a full turn, becomes a circle. A sweep of
             // 0 therefore means a full circle here, not an empty arc.
-            if (sweepThetaAbs < 0.001 || Math.Abs(sweepThetaAbs - Constants.RADIANS_360_DEGREES) < 0.001)
+            if (sweepThetaAbs < 0.001 || Math.Abs(sweepThetaAbs - Vals.Tau) < 0.001)
             {
                 entity = new CircleEntity(plotType, secondaryLayers?.AsReadOnly(),
                     new Circle2d(new Arc2d(psxmlPoints[0], radius, startTheta, sweepTheta, false)), seam, excludeFromPerimeter: excludeFromPerimeter);
@@ -287,7 +287,7 @@ namespace Quaneren.Conversion.Psxml
                 importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
 
             if (entity.GetArcLength() < 0.011)
@@ -379,7 +379,7 @@ namespace Quaneren.Conversion.Psxml
                 entity.GetArcLength(), importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
             entities.Add(entity);
         }
@@ -587,7 +587,7 @@ namespace Quaneren.Conversion.Psxml
                 BuildPsxmlNotches(eleOptions, entity.GetArcLength(), importLayers));
             if (dynamics.Any())
             {
-                entity = entity.With(dynamics: dynamics.AsReadOnly());
+                entity = entity.With(dynamicEntities: dynamics.AsReadOnly());
             }
             // Reversing happens after the notches are attached, so the notches travel with the
             // reversed entity.
@@ -606,8 +606,8 @@ namespace Quaneren.Conversion.Psxml
                 return Seam.EmptySeam.Clone();
             }
 
-            var startSeamStyle = _domReader.GetSeamStyleAttribute(eleSeam, "ss_start", SeamStyle.K);
-            var endSeamStyle = _domReader.GetSeamStyleAttribute(eleSeam, "ss_end", SeamStyle.K);
+            var startSeamStyle = _domReader.GetSeamStyleAttribute(eleSeam, "ss_start", SeamStyle.Extend);
+            var endSeamStyle = _domReader.GetSeamStyleAttribute(eleSeam, "ss_end", SeamStyle.Extend);
             Layer cutLayer;
 
             // If "pt_cut2" is present, it overrides "pt": any non-zero value selects the second
@@ -754,10 +754,10 @@ namespace Quaneren.Conversion.Psxml
                             // With "percent" set, an absolute distance is turned into a percentage
                             // of the entity length: 2.5 on a 10-long entity becomes 25.
                             var position = new Position(percent ? distance / entityArcLength * 100 : distance, placement,
-                                percent ? DistanceUnits.Percent : DistanceUnits.Absolute,
-                                isInternal ? Side.Inside : Side.Outside, entityArcLength);
+                                percent ? DistanceUnits.Percentage : DistanceUnits.Native,
+                                isInternal ? Side.Internal : Side.External, entityArcLength);
                             var notch = new Notch(layer, style, new PositiveDouble(depth), new NonnegativeDouble(width, 1e-05), position,
-                                isInternal ? ExecutionStyle.Internal : ExecutionStyle.External);
+                                isInternal ? ExecutionStyle.Discrete : ExecutionStyle.Inline);
                             dynamics.Add(notch);
                         }
 

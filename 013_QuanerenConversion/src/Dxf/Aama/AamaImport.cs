@@ -159,7 +159,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                 }
             }
             //Order entities
-            EntityGroupResult groupResult = returnValue.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.NoConstraint, CycleGroups.PerimeterAndInnerPaths, 0.011, null);
+            EntityGroupResult groupResult = returnValue.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.None, CycleGroups.Continuous, 0.011, null);
             EntityCollection partCollection = new EntityCollection(groupResult.Perimeter.Concat<Entity>(groupResult.PathsResult.SelectMany((c) => c).Concat<Entity>(groupResult.DiscreteEntities.Cast<Entity>())));
             // Cut and no-cut point notches are attached in two passes. Each pass replaces the
             // entity it changes, so the second pass builds on the notches already added.
@@ -212,7 +212,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                     Point2d notch = Utilities.ToPoint(notchEntity.Position, units);
                     double offSet = Utilities.ToNative(notchEntity.Position.Z, units);
                     // A zero or negative Z still gives a notch; the width falls back to 0.1 in
-                    // native units, so the side below is always A.
+                    // native units, so the side below is always External.
                     if(offSet <= 0.0) 
                         offSet = 0.1;
                     // Only outlines within 0.02 of the point get the notch; points farther away
@@ -224,7 +224,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                             int segmentIndex = poly.ClosestSegment(notch);
                             Line2d segment = poly.GetSegment(segmentIndex);
                             Point2d perp = segment.Perpendicular(notch);
-                            Side side = (offSet > 0.0 ? Side.A : Side.B);
+                            Side side = (offSet > 0.0 ? Side.External : Side.Internal);
                             offSet = System.Math.Abs(offSet);
                             Point2d start = segment.A;
                             double entityDistance = 0.0;
@@ -243,10 +243,10 @@ namespace Quaneren.Conversion.Dxf.Aama {
                             // The point's thickness sets the notch depth when it is positive;
                             // otherwise the depth equals the width.
                             NonnegativeDouble notchDepth = new NonnegativeDouble(thickness > 0 ? thickness : offSet);
-                            Notch notchOut = new Notch(importLayers.GetNotchLayer(notchStyle, contEnt), notchStyle, notchWidth, notchDepth, new Position(entityDistance, Placement.Absolute, DistanceUnits.Inch, Side.A));
+                            Notch notchOut = new Notch(importLayers.GetNotchLayer(notchStyle, contEnt), notchStyle, notchWidth, notchDepth, new Position(entityDistance, Placement.Start, DistanceUnits.Native, Side.External));
                             var dynamicEntities = new DynamicEntityCollection(contEnt.DynamicEntities);
-                            if(side == Side.B)
-                                dynamicEntities.Add(notchOut.WithExecutionStyle(ExecutionStyle.AlwaysOnSegment).WithPosition(notchOut.Position.WithSide(Side.B)));
+                            if(side == Side.Internal)
+                                dynamicEntities.Add(notchOut.WithExecutionStyle(ExecutionStyle.Discrete).WithPosition(notchOut.Position.WithSide(Side.Internal)));
                             else
                                 dynamicEntities.Add(notchOut);
                             entities[index] = contEnt.With(null, null, dynamicEntities.AsReadOnly());
@@ -283,7 +283,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
             // When two consecutive lines touch, they form one double notch, so the loop jumps past
             // the second line as well.
             for(int x = 0; x < notches.Count; x = (notchIsCut ? x + 2 : x + 1)) {
-                var notchStyle = Style.Single;
+                var notchStyle = Style.Slit;
                 notchIsCut = false;
                 double notchSecondLegLength = 0.0;
                 LineEntity notchLine = _conversionFunctions.ConvertToLineEntity(notches[x], units);
@@ -292,7 +292,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                     // Lines closer than 0.001 count as touching; the length of the second line
                     // becomes the notch depth.
                     if(System.Math.Abs(notchLine.Geometry.DistanceTo(notch2)) - 0.001 < 0) {
-                        notchStyle = Style.DoubleCutoutAndNotch;
+                        notchStyle = Style.T;
                         notchSecondLegLength = notch2.Length;
                         notchIsCut = true;
                     }
@@ -322,7 +322,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                                 entityDistance += poly[x2].DistanceTo(poly[x2 + 1]);
                             entityDistance += start.DistanceTo(smallPoint);
                             PositiveDouble notchWidth = new PositiveDouble(wormholeWidth);
-                            Notch notchOut = new Notch(importLayers.GetNotchLayer(notchStyle, contEnt), notchStyle, notchWidth, length, new Position(entityDistance, Placement.Absolute, DistanceUnits.Inch, Side.A));
+                            Notch notchOut = new Notch(importLayers.GetNotchLayer(notchStyle, contEnt), notchStyle, notchWidth, length, new Position(entityDistance, Placement.Start, DistanceUnits.Native, Side.External));
                             var dynamicEntities = new DynamicEntityCollection(contEnt.DynamicEntities);
                             dynamicEntities.Add(notchOut);
                             entities[identifier] = contEnt.With(null, null, dynamicEntities.AsReadOnly());
@@ -358,7 +358,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
             var bounds = collection.GetBounds();
             Transform2d transform = new Transform2d();
             // Moves the piece so that the centre of its bounds sits at the origin. The original
-            // centre is kept as the box perimeter offset.
+            // centre is kept as the local origin (where the old origin now lies).
             transform.Translate(-bounds.Center);
             var ents = new List<Entity>();
             foreach(var entity in collection.Select((entity) => entity.Clone())) {
@@ -366,8 +366,8 @@ namespace Quaneren.Conversion.Dxf.Aama {
                 ents.Add(entity);
             }
             if(boxPerimeter)
-                return new Pattern(ents).With(savedFileName: null, entityCollection: null, perimeterType: PerimeterType.Box, offsetBoxPerimeterPoint: bounds.Center).WithCounterClockwisePerimeter();
-            return new Pattern(ents).With(savedFileName: null, entityCollection: null, perimeterType: PerimeterType.Entities, offsetBoxPerimeterPoint: bounds.Center).WithCounterClockwisePerimeter();
+                return new Pattern(ents).With(entities: null, perimeterType: PerimeterType.Box, localOrigin: -bounds.Center).WithCounterClockwisePerimeter();
+            return new Pattern(ents).With(entities: null, perimeterType: PerimeterType.Derived, localOrigin: -bounds.Center).WithCounterClockwisePerimeter();
         }
         #endregion
     }

@@ -146,14 +146,14 @@ namespace Quaneren.Conversion.Dxf.Dxf
             var bounds = collection.GetBounds();
 
             var transform = new Transform2d();
-            // Geometry is moved so the centre of its bounds sits at the origin, and the old centre
-            // is kept as the reference point so the original position can be restored.
+            // Geometry is moved so the centre of its bounds sits at the origin, and the old origin's
+            // new place is kept as the local origin so the original position can be restored.
             transform.Translate(-bounds.Center);
 
             var pattern = new Pattern(
                     collection.GetTransformedEntities(transform))
                 .With(
-                    referenceToOriginPoint: bounds.Center);
+                    localOrigin: -bounds.Center);
 
             // A pattern with cut lines forced left to right is returned as it is, without its
             // perimeter type being changed or its orientation being forced.
@@ -165,7 +165,7 @@ namespace Quaneren.Conversion.Dxf.Dxf
             if (!options.IsBoxPerimeter && pattern.Entities.Count < 500 && pattern.ImportedPatternHasValidPerimeter())
             {
                 pattern = pattern.With(
-                    perimeterType: PerimeterType.CustomStandard);
+                    perimeterType: PerimeterType.Derived);
             }
 
             var counterClockwisePattern = pattern.WithCounterClockwisePerimeter();

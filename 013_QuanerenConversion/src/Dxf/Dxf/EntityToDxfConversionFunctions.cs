@@ -85,24 +85,23 @@ namespace Quaneren.Conversion.Dxf.Dxf
     private void InitLayerMap(bool lectraFormat)
     {
       _layerMap = new Dictionary<ProcessType, List<DxfLayerProperties>>();
-      // The cutter format uses numbered layer names and has no Scribe entry, so Scribe entities
+      // The cutter format uses numbered layer names and has no Crease entry, so Crease entities
       // only get a layer in the normal format.
       if (lectraFormat)
       {
         // Cut Layer 1
-        _layerMap[ProcessType.CutOne] = new List<DxfLayerProperties>
+        _layerMap[ProcessType.Cut] = new List<DxfLayerProperties>
         {
           new DxfLayerProperties("1", EntityColors.Red),
           new DxfLayerProperties("11", EntityColors.Purple)
         };
-        // Plot, Draw and Print share this one list instance, so changing it changes all three.
-        _layerMap[ProcessType.Plot] = new List<DxfLayerProperties>
+        // Mark and Print share this one list instance, so changing it changes both.
+        _layerMap[ProcessType.Mark] = new List<DxfLayerProperties>
         {
           new DxfLayerProperties("8", EntityColors.Green)
          };
-        // Same list reference as Plot, not a copy.
-        _layerMap[ProcessType.Draw] = _layerMap[ProcessType.Plot];
-        _layerMap[ProcessType.Print] = _layerMap[ProcessType.Plot];
+        // Same list reference as Mark, not a copy.
+        _layerMap[ProcessType.Print] = _layerMap[ProcessType.Mark];
         _layerMap[ProcessType.Drill] = new List<DxfLayerProperties>
         {
           new DxfLayerProperties("13", EntityColors.Brown)
@@ -124,17 +123,16 @@ namespace Quaneren.Conversion.Dxf.Dxf
         // layers.
         return;
       }
-      _layerMap[ProcessType.CutOne] = new List<DxfLayerProperties>
+      _layerMap[ProcessType.Cut] = new List<DxfLayerProperties>
       {
         new DxfLayerProperties("CUT1", EntityColors.Red),
         new DxfLayerProperties("CUT2", EntityColors.Purple)
       };
-      _layerMap[ProcessType.Plot] = new List<DxfLayerProperties>
+      _layerMap[ProcessType.Mark] = new List<DxfLayerProperties>
       {
         new DxfLayerProperties("PLOT", EntityColors.Green)
       };
-      // In the normal format only Draw shares Plot's list; Print gets its own layer.
-      _layerMap[ProcessType.Draw] = _layerMap[ProcessType.Plot];
+      // In the normal format Print gets its own layer.
       _layerMap[ProcessType.Print] = new List<DxfLayerProperties>
       {
         new DxfLayerProperties("PRINT", EntityColors.LightGreen)
@@ -153,7 +151,7 @@ namespace Quaneren.Conversion.Dxf.Dxf
         new DxfLayerProperties("NOTCH", EntityColors.Indigo)
       };
 
-      _layerMap[ProcessType.Scribe] = new List<DxfLayerProperties>
+      _layerMap[ProcessType.Crease] = new List<DxfLayerProperties>
       {
         new DxfLayerProperties("CREASE", EntityColors.GreenYellow)
       };
@@ -186,7 +184,7 @@ namespace Quaneren.Conversion.Dxf.Dxf
       double endAngle = startAngle + sweepAngle;
       // A counterclockwise arc with a negative sweep is flipped so the DXF arc runs from the
       // smaller angle to the larger. Example: start 90 and sweep -30 gives start 60 and end 90.
-      if (arcEntity.Direction == CircularDirection.CounterClockwise && sweepAngle < 0)
+      if (arcEntity.Direction == CircularDirection.Counterclockwise && sweepAngle < 0)
       {
         startAngle += sweepAngle;
         endAngle = arcEntity.StartAngle;

@@ -75,8 +75,8 @@ namespace Quaneren.Conversion.Pdf.Dialog
 
             if (selectedTool == null)
             {
-                selectedTool = toolCollection.FirstOrDefault(t => t.ProcessType == ProcessType.PolishMark)
-                               ?? toolCollection.FirstOrDefault(t => t.ProcessType == ProcessType.DispenseMark)
+                selectedTool = toolCollection.FirstOrDefault(t => t.ProcessType == ProcessType.Reference)
+                               ?? toolCollection.FirstOrDefault(t => t.ProcessType == ProcessType.Mark)
                                ?? throw new InvalidOperationException("Tool collection has no Reference or Mark tool.");
             }
 
