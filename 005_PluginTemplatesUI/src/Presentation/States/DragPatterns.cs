@@ -5,8 +5,9 @@ namespace Plugin.Templates.UI.Presentation.States
 	using Quaneren.Presentation.Core.Editors;
 	using Quaneren.Presentation.Core.Rendering.Extensions;
 	using Quaneren.Presentation.Core.Rendering.Elements;
-	using Globalization;
+	using System.Globalization;
 	using SharpDX;
+	using Point = System.Windows.Point;
 
 	/// <summary>
 	/// State for dragging the selected patterns as a bitmap preview.

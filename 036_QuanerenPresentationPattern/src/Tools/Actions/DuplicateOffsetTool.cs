@@ -8,12 +8,9 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Cycles;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Graphs;
-using Quaneren.Core.Primitives;
-using Quaneren.Core.Serialization.Xml;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using Quaneren.Presentation.Core.Helpers.Achievements;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -21,13 +18,10 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
-using Quaneren.Presentation.Pattern.Status.Base.Properties;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Xml;
 using QuanerenResources = Quaneren.Presentation.Core.Properties.Resources;
 using PatternResources = Quaneren.Presentation.Pattern.Properties.Resources;
-using EntityLists = Quaneren.Presentation.Core.Editors.Lists.EntityLists;
 using System.Reflection;
 
 namespace Quaneren.Presentation.Pattern.Tools.Actions
@@ -261,7 +255,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             // While Control is held the selection is being extended, so the side is not worked out
             // again until the next mouse move.
-            if (!CurrentModifierFlags.HasFlag(ModifierFlags.Control))
+            if (!CurrentModifierFlags.HasFlag(ModifierFlags.Ctrl))
             {
                 DetermineSign();
             }
@@ -295,7 +289,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DetermineSign), MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(DetermineSign), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             }
         }
 
@@ -315,7 +309,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DuplicatePressed), MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
+                yield return new MouseProfile(nameof(DuplicatePressed), MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
             }
         }
 
@@ -342,12 +336,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             get
             {
-                yield return new MouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left);
+                yield return new MouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left);
                 // Also accepts the release while modifier keys are held, so a click with Control
                 // or Shift still completes the duplicate.
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Neither);
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.LeftOnly);
-                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.Up, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.RightOnly);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile(nameof(DuplicateReleased), MouseEvent.MouseUp, MouseButton.Left, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
             }
         }
 
@@ -416,7 +410,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 yield break;
             }
 
-            var entityGroup = new EntityCollection(localEntities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.SameDirection, CycleGroups.AllCycles);
+            var entityGroup = new EntityCollection(localEntities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.None, CycleGroups.All);
 
             // Without a perimeter of two or more entities, each entity is offset independently.
             if (entityGroup.Perimeter.Count < 2)

@@ -13,12 +13,10 @@ using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Visuals;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.Snapping;
 using Quaneren.Presentation.Pattern.States;
-using Quaneren.Presentation.Pattern.Tools.Actions.Reporting;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Quaneren.Presentation.Pattern.Tools.Tracing;
 using Quaneren.Presentation.Pattern.Visuals;
@@ -252,7 +250,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             if (IsBusy)
                 return false;
 
-            SnapController.Enable(new CursorPointMode(ModifierFlags.LeftCtrlKey));
+            SnapController.Enable(new CursorPointMode(ModifierFlags.Ctrl));
             RaisePropertyChanged(() => IsSnappingAboutPoint);
 
             return true;
@@ -294,9 +292,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 // If the guarded enable fails, the case does not match and control falls through
                 // to disabling snapping and the centre-change state.
-                case ModifierFlags.LeftCtrlKey when EnableSnapping():
+                case ModifierFlags.Ctrl when EnableSnapping():
                     return;
-                case ModifierFlags.LeftShiftKey | ModifierFlags.LeftAltKey when EnableChangeCenterState():
+                case ModifierFlags.Shift | ModifierFlags.Alt when EnableChangeCenterState():
                     return;
             }
             DisableSnapping();
@@ -536,8 +534,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             get
             {
                 // Both profiles snap with Ctrl held, whether the left button is up or down.
-                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
-                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
+                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
+                yield return new ModifierMouseProfile("SnapToClosestInteractivePoint", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
@@ -562,9 +560,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             get
             {
                 // Shift+Alt on either side, or Ctrl, with a left click sets the pivot point.
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.AllDown);
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.AllDown);
-                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.LeftPressed, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.Some);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftShift, Key.LeftAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.RightShift, Key.RightAlt }, ModifierKeyState.Two);
+                yield return new ModifierMouseProfile("ChangeCenter", MouseEvent.MouseDown, MouseButton.Left, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 

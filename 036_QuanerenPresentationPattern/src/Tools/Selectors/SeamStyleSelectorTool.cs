@@ -11,10 +11,7 @@ using Quaneren.Presentation.Core.Overlays;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Core.Rendering.Filters;
 using Quaneren.Presentation.Core.Rendering.Parameters;
-using Quaneren.Presentation.Core.Rendering.Styling;
-using Quaneren.Presentation.Core.Styling.Effects;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
@@ -24,10 +21,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Quaneren.Presentation.Core.Extensions;
 using CoreResources = Quaneren.Presentation.Core.Properties.Resources;
 using Mouse = System.Windows.Input.Mouse;
-using Quaneren.Presentation.Pattern.ExtensionMethods;
 
 namespace Quaneren.Presentation.Pattern.Tools.Selectors
 {
@@ -101,7 +96,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return SeamStyle.Hard;
+				yield return SeamStyle.Square;
 				yield return SeamStyle.Soft;
 				yield return SeamStyle.Notched;
 			}
@@ -318,8 +313,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.Move );
-				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.Move, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove );
+				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -337,19 +332,19 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			var entity2 = corner.Entity2;
 			JoinStyle joinStyle = corner.JoinStyle;
 
-			if ( joinStyle == JoinStyle.Start_to_Start )
+			if ( joinStyle == JoinStyle.StartToStart )
 			{
 				return entity1.Seam.StartStyle == style && entity2.Seam.StartStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.End_to_Start )
+			else if ( joinStyle == JoinStyle.EndToStart )
 			{
 				return entity1.Seam.EndStyle == style && entity2.Seam.StartStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.Start_to_End )
+			else if ( joinStyle == JoinStyle.StartToEnd )
 			{
 				return entity1.Seam.StartStyle == style && entity2.Seam.EndStyle == style;
 			}
-			else if ( joinStyle == JoinStyle.End_to_End )
+			else if ( joinStyle == JoinStyle.EndToEnd )
 			{
 				return entity1.Seam.EndStyle == style && entity2.Seam.EndStyle == style;
 			}
@@ -410,7 +405,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			}
 
 			// Deselect all corners only if we're not holding down shift
-			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				_visuals.ForEach( v => v.IsSelected = false );
 			}
@@ -432,8 +427,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( SelectCorner ), MouseEvent.LeftClick, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.LeftClick, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left );
+				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -443,39 +438,39 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
 		private void EnableSelectingMultipleCorners( ProfileData data )
 		{
-			if ( CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				return;
 			}
 
-			CurrentModifierFlags |= ModifierFlags.KeepSelection;
+			CurrentModifierFlags |= ModifierFlags.Shift;
 		}
 
 		public IEnumerable<Profile> EnableSelectingMultipleCornersProfiles
 		{
 			get
 			{
-				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.LeftShift, KeyState.Pressed );
-				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.RightShift, KeyState.Pressed );
+				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.LeftShift, KeyState.Down );
+				yield return new KeyProfile( nameof( EnableSelectingMultipleCorners ), Key.RightShift, KeyState.Down );
 			}
 		}
 
 		private void DisableSelectingMultipleCorners( ProfileData data )
 		{
-			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.KeepSelection ) )
+			if ( !CurrentModifierFlags.HasFlag( ModifierFlags.Shift ) )
 			{
 				return;
 			}
 
-			CurrentModifierFlags &= ~ModifierFlags.KeepSelection;
+			CurrentModifierFlags &= ~ModifierFlags.Shift;
 		}
 
 		public IEnumerable<Profile> DisableSelectingMultipleCornersProfiles
 		{
 			get
 			{
-				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.LeftShift, KeyState.Released );
-				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.RightShift, KeyState.Released );
+				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.LeftShift, KeyState.Up );
+				yield return new KeyProfile( nameof( DisableSelectingMultipleCorners ), Key.RightShift, KeyState.Up );
 			}
 		}
 
@@ -524,8 +519,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.LeftClick, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.LeftClick, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left );
+				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
 			}
 		}
 
@@ -550,7 +545,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Pressed, false, new[] { Key.LeftCtrl, Key.RightCtrl } );
+				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl } );
 			}
 		}
 
@@ -614,7 +609,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		protected override IEnumerable<object> GetHelpTextItems()
 		{
 			yield return new HelpTextItem( "LMB", PatternResources.SeamStyleSelectorToolHelpTextForLmb );
-			yield return new HelpTextItem( "Shift", PatternResources.SeamStyleSelectorToolHelpTextForShift, ModifierFlags.KeepSelection );
+			yield return new HelpTextItem( "Shift", PatternResources.SeamStyleSelectorToolHelpTextForShift, ModifierFlags.Shift );
 			yield return new HelpTextItem( "Tab", PatternResources.FocusPropertiesHelpText );
 			yield return new HelpTextItem( "Esc", PatternResources.ActivateSelectorHelpText );
 		}

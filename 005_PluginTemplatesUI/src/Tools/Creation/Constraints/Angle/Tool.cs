@@ -2,19 +2,16 @@ using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
-using Quaneren.Presentation.Core.Input.Tools.Interaction;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Plugin.Templates.UI.Presentation.Visuals;
 using Plugin.Templates.UI.Properties;
 using Plugin.Templates.UI.TemplateEditing;
-using Plugin.Templates.UI.Tools.Creation.UndoRedo;
 using Plugin.Templates.UI.Tools.Properties;
 using Plugin.Templates.UI.Tools.Properties.Constraints.Angle;
 using Templates.Engine;
 using Templates.Engine.Controls;
 using Templates.Engine.Controls.Constraints;
-using Templates.Engine.Controls.Constraints.Builders;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -59,7 +56,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Angle
         }
 
         public override Type ElementType { get { return typeof(AngleConstraint); } }
-        protected override ControlPositionerType ControlType { get { return ControlPositionerType.AngleConstraint; } }
+        protected override ControlPositionerType ControlType { get { return ControlPositionerType.Angle; } }
         protected override Cursor SubsequentStateCursor { get { return Cursors.SizeAll; } }
 
         private double Offset
