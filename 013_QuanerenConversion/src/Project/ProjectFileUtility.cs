@@ -31,7 +31,7 @@ using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
-using GroupingLayer = Quaneren.Core.Layer;
+using GroupingLayer = Quaneren.Presentation.Core.PatternEditing.Tools.Attributes.Grouping.Layer;
 
 namespace Quaneren.Conversion.Project
 {
