@@ -150,7 +150,18 @@ namespace Quaneren.Conversion.PostScript
             };
 
             Assembly assembly = Assembly.GetExecutingAssembly();
-            foreach (Type type in assembly.GetTypes())
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                // Types that cannot be loaded here (the assembly's WPF dialogs, where WPF is
+                // missing) are skipped; the operators are among those that load.
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
+            foreach (Type type in types)
             {
                 // Every type in this assembly with a BuiltInOperatorAttribute is registered under
                 // its key. A duplicate key makes Dictionary.Add throw, which stops construction.

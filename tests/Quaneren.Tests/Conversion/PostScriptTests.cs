@@ -2,16 +2,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Quaneren.Conversion.PostScript;
+using Quaneren.Conversion.PostScript.Graphics;
 using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Conversion.PostScript.Procedures;
+using Quaneren.Core.Geometry;
 using Xunit;
 
 namespace Quaneren.Tests.Conversion
 {
     /// <summary>
-    /// The PostScript scanner. The interpreter itself (PostScriptContext) finds its operators by
-    /// reflecting over every type of the assembly, which fails under Mono because the assembly
-    /// holds WPF dialogs, so paths are followed here up to the objects the scanner hands on.
+    /// The PostScript scanner and interpreter. The importer's graphics (Core4Graphics) builds Core
+    /// entities, which cannot be created under Mono, so the interpreter draws here into graphics
+    /// that note the device-space path calls it receives.
     /// </summary>
     public class PostScriptTests
     {
@@ -48,6 +50,55 @@ namespace Quaneren.Tests.Conversion
 
             var e = Assert.Throws<PostScriptParseException>(() => scanner.GetNextObject());
             Assert.Equal("EOF!", e.Message);
+        }
+
+        [Fact]
+        public void PathsAreDrawnThroughTheMatrixAsPostScriptComposesIt()
+        {
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>());
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "/box { newpath 0 0 moveto 72 0 rlineto 0 36 rlineto -72 0 rlineto closepath stroke } def\n" +
+                "gsave 10 20 translate 2 2 scale box grestore 1 1 moveto 3 4 lineto\n" +
+                "gsave [1 0 0 -1 0 100] concat 90 rotate 10 0 moveto grestore"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[]
+            {
+                "newpath", "moveto 10,20", "lineto 154,20", "lineto 154,92", "lineto 10,92", "closepath", "stroke",
+                "moveto 1,1", "lineto 3,4", "moveto 0,90"
+            }, graphics.Calls);
+        }
+
+        /// <summary>
+        /// Device space is user space here; each call is noted with its points.
+        /// </summary>
+        private class PathGraphics : PostScriptGraphics
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            public override PostScriptMatrix DefaultMatrix => new PostScriptMatrix();
+
+            public override PostScriptGraphicsState CurrentState
+            {
+                get => new PostScriptGraphicsState(CurrentMatrix);
+                set => CurrentMatrix.Set(value.Transform);
+            }
+
+            public override void Reset() => CurrentMatrix = null;
+            public override void MoveToD(Point2d pt) => Note("moveto", CurrentPoint = pt);
+            public override void LineToD(Point2d pt) => Note("lineto", CurrentPoint = pt);
+            public override void CurveToD(Point2d pt1, Point2d pt2, Point2d pt3) => Note("curveto", CurrentPoint = pt3);
+            public override void ArcD(Point2d pt, double r, double ts, double te) => Note("arc", pt);
+            public override void EllipseArcD(Point2d pt, Point2d pts, Point2d pte) => Note("ellipse", pt);
+            public override void ArcNd(Point2d pt, double r, double ts, double te) => Note("arcn", pt);
+            public override void EllipseArcNd(Point2d pt, Point2d pts, Point2d pte) => Note("ellipsen", pt);
+            public override void NewPath() => Calls.Add("newpath");
+            public override void ClosePath() => Calls.Add("closepath");
+            public override void Stroke() => Calls.Add("stroke");
+
+            private void Note(string name, Point2d pt) => Calls.Add(name + " " + System.Math.Round(pt.X, 6) + "," + System.Math.Round(pt.Y, 6));
         }
 
         private static string Describe(PostScriptObject obj)

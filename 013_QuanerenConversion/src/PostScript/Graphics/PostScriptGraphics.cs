@@ -154,22 +154,27 @@ namespace Quaneren.Conversion.PostScript.Graphics
         }
 
         /// <summary>
-        /// Only the offset is transformed; it is then added to the current point, which is already
-        /// in device space.
+        /// Only the offset is transformed (without the matrix's translation); it is then added to
+        /// the current point, which is already in device space.
         /// </summary>
         public virtual void RMoveTo(Point2d pt)
         {
-            MoveToD(Transform(pt) + CurrentPoint);
+            MoveToD(TransformOffset(pt) + CurrentPoint);
         }
 
         public virtual void RLineTo(Point2d pt)
         {
-            LineToD(Transform(pt) + CurrentPoint);
+            LineToD(TransformOffset(pt) + CurrentPoint);
         }
 
         public virtual void RCurveTo(Point2d pt1, Point2d pt2, Point2d pt3)
         {
-            CurveToD(Transform(pt1) + CurrentPoint, Transform(pt2) + CurrentPoint, Transform(pt3) + CurrentPoint);
+            CurveToD(TransformOffset(pt1) + CurrentPoint, TransformOffset(pt2) + CurrentPoint, TransformOffset(pt3) + CurrentPoint);
+        }
+
+        private Point2d TransformOffset(Point2d offset)
+        {
+            return Transform(offset) - Transform(Point2d.Zero);
         }
 
         /// <summary>
@@ -213,7 +218,7 @@ namespace Quaneren.Conversion.PostScript.Graphics
             // The extra matrix is combined with the current one after the path is built, so it
             // affects painting only and not the traced coordinates.
             CurrentMatrix.Transform.PushMatrix(m.Transform.Data);
-            CurrentMatrix.Transform.PreMultiply();
+            CurrentMatrix.Transform.PostMultiply();
             Fill();
             CurrentState = oldState;
         }
@@ -223,7 +228,7 @@ namespace Quaneren.Conversion.PostScript.Graphics
             PostScriptGraphicsState oldState = CurrentState;
             Rect(pt, w, h);
             CurrentMatrix.Transform.PushMatrix(m.Transform.Data);
-            CurrentMatrix.Transform.PreMultiply();
+            CurrentMatrix.Transform.PostMultiply();
             Stroke();
             CurrentState = oldState;
         }

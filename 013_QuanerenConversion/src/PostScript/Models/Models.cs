@@ -22,19 +22,17 @@ namespace Quaneren.Conversion.PostScript.Models
         public PostScriptMatrix() : base() { }
         /// <summary>
         /// Expects at least six values in PostScript order [a b c d tx ty]; a shorter array throws
-        /// IndexOutOfRangeException. The translation pair lands in row 2, so points are treated as
-        /// row vectors.
+        /// IndexOutOfRangeException. Transform2d maps column vectors, so PostScript's row-vector
+        /// matrix is stored transposed: the translation pair lands in column 2.
         /// </summary>
         public PostScriptMatrix(double[] d)
         {
-            this.Transform.Data[0, 0] = d[0];
-            this.Transform.Data[0, 1] = d[1];
-
-            this.Transform.Data[1, 0] = d[2];
-            this.Transform.Data[1, 1] = d[3];
-
-            this.Transform.Data[2, 0] = d[4];
-            this.Transform.Data[2, 1] = d[5];
+            this.Transform.Data = new[,]
+            {
+                { d[0], d[2], d[4] },
+                { d[1], d[3], d[5] },
+                { 0, 0, 1.0 }
+            };
         }
 
         public override string GetPostScriptTypeName
@@ -122,13 +120,13 @@ namespace Quaneren.Conversion.PostScript.Models
                 switch (index)
                 {
                     case 0: return PostScriptNumber.FromValue(this.Transform.Data[0, 0]);
-                    case 1: return PostScriptNumber.FromValue(this.Transform.Data[0, 1]);
+                    case 1: return PostScriptNumber.FromValue(this.Transform.Data[1, 0]);
 
-                    case 2: return PostScriptNumber.FromValue(this.Transform.Data[1, 0]);
+                    case 2: return PostScriptNumber.FromValue(this.Transform.Data[0, 1]);
                     case 3: return PostScriptNumber.FromValue(this.Transform.Data[1, 1]);
 
-                    case 4: return PostScriptNumber.FromValue(this.Transform.Data[2, 0]);
-                    case 5: return PostScriptNumber.FromValue(this.Transform.Data[2, 1]);
+                    case 4: return PostScriptNumber.FromValue(this.Transform.Data[0, 2]);
+                    case 5: return PostScriptNumber.FromValue(this.Transform.Data[1, 2]);
 
                     default: throw new PostScriptParseException(string.Format(CultureInfo.InvariantCulture, "Matrix index {0} out of range.", index));
                 }
@@ -141,19 +139,22 @@ namespace Quaneren.Conversion.PostScript.Models
                 if (num == null)
                     throw new PostScriptParseException(string.Format(CultureInfo.InvariantCulture, "Number expected in matrix asignment\n\tGot {0}.", value));
 
+                // Data hands out a copy, so the changed copy is assigned back.
+                double[,] data = this.Transform.Data;
                 switch (index)
                 {
-                    case 0: this.Transform.Data[0, 0] = num.DoubleValue; break;
-                    case 1: this.Transform.Data[0, 1] = num.DoubleValue; break;
+                    case 0: data[0, 0] = num.DoubleValue; break;
+                    case 1: data[1, 0] = num.DoubleValue; break;
 
-                    case 2: this.Transform.Data[1, 0] = num.DoubleValue; break;
-                    case 3: this.Transform.Data[1, 1] = num.DoubleValue; break;
+                    case 2: data[0, 1] = num.DoubleValue; break;
+                    case 3: data[1, 1] = num.DoubleValue; break;
 
-                    case 4: this.Transform.Data[2, 0] = num.DoubleValue; break;
-                    case 5: this.Transform.Data[2, 1] = num.DoubleValue; break;
+                    case 4: data[0, 2] = num.DoubleValue; break;
+                    case 5: data[1, 2] = num.DoubleValue; break;
 
                     default: throw new PostScriptParseException(string.Format(CultureInfo.InvariantCulture, "Matrix index {0} out of range.", index));
                 }
+                this.Transform.Data = data;
             }
         }
         public override int Length

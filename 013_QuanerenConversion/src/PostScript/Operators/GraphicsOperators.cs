@@ -161,7 +161,9 @@ namespace Quaneren.Conversion.PostScript.Operators
             double x = postScriptContext.PopDouble();
             // ty is on top, so y is popped before x.
             Point2d point = new Point2d( x, y );
-            matrix.Transform.Translate( point );
+            // The step goes before the matrix (in user space), as PostScript composes.
+            matrix.Transform.PushTranslate( point );
+            matrix.Transform.PostMultiply();
 
             // Only the matrix form returns a result; the current-matrix form pushes nothing.
             if ( bResult )
@@ -182,7 +184,8 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             // Scale has only the current-matrix form; PopPoint supplies both factors.
-            postScriptContext.CurrentGraphics.CurrentMatrix.Transform.Scale( postScriptContext.PopPoint() );
+            postScriptContext.CurrentGraphics.CurrentMatrix.Transform.PushScale( postScriptContext.PopPoint() );
+            postScriptContext.CurrentGraphics.CurrentMatrix.Transform.PostMultiply();
         }
     }
 
@@ -217,9 +220,10 @@ namespace Quaneren.Conversion.PostScript.Operators
             }
 
             double rad = postScriptContext.PopDouble();
-            // The operand is converted with rad * 180 / pi before Rotate is called, e.g. 1.5708
-            // becomes about 90.
-            matrix.Transform.Rotate( rad * 180.0 / System.Math.PI );
+            // The operand is in degrees and is converted with deg * pi / 180 before the rotation
+            // is applied, e.g. 90 becomes about 1.5708.
+            matrix.Transform.PushRotate( rad * System.Math.PI / 180.0 );
+            matrix.Transform.PostMultiply();
 
             if ( bResult )
             {
@@ -241,10 +245,10 @@ namespace Quaneren.Conversion.PostScript.Operators
             PostScriptMatrix matrix1 = postScriptContext.PopMatrix();
             PostScriptMatrix matrix2 = postScriptContext.CurrentGraphics.CurrentMatrix;
 
-            // Pushing the operand onto the transform's stack and premultiplying applies it before
+            // Pushing the operand onto the transform's stack and postmultiplying applies it before
             // the existing current matrix.
             matrix2.Transform.PushMatrix( matrix1.Transform.Data );
-            matrix2.Transform.PreMultiply();
+            matrix2.Transform.PostMultiply();
         }
     }
 
@@ -263,10 +267,10 @@ namespace Quaneren.Conversion.PostScript.Operators
             PostScriptMatrix matrix3 = postScriptContext.PopMatrix();
 
             // Both operand matrices are pushed onto the first popped matrix, which is then
-            // premultiplied and returned.
+            // postmultiplied and returned.
             matrix1.Transform.PushMatrix( matrix2.Transform.Data );
             matrix1.Transform.PushMatrix( matrix3.Transform.Data );
-            matrix1.Transform.PreMultiply();
+            matrix1.Transform.PostMultiply();
 
             postScriptContext.Push( matrix1 );
         }

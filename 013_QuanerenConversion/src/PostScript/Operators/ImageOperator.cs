@@ -265,7 +265,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             if(pathTransformMatrix != null)
             {
                 postScriptContext.CurrentGraphics.CurrentMatrix.Transform.PushMatrix(pathTransformMatrix.Transform.Data);
-                postScriptContext.CurrentGraphics.CurrentMatrix.Transform.PreMultiply();
+                postScriptContext.CurrentGraphics.CurrentMatrix.Transform.PostMultiply();
                 //set matrix to the stored matrix before stroking
                 //this should impact the stroke withe the path matrix
             }

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Quaneren.Conversion;
+using Quaneren.Core;
+using WW.Cad.IO;
+using WW.Cad.Model;
+using WW.Cad.Model.Entities;
+using WW.Cad.Model.Tables;
+using WW.Math;
+using Xunit;
+using DxfUtilities = Quaneren.Conversion.Dxf.Utilities;
+
+namespace Quaneren.Tests.Conversion
+{
+    /// <summary>
+    /// DXF files as the importer and exporter meet them: written and read through the WW.Cad
+    /// stand-in, and turned into native points and transforms by the importer's own helpers. The
+    /// entity conversion itself builds Core entities, which cannot be created under Mono.
+    /// </summary>
+    public class DxfTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dxf-" + Guid.NewGuid().ToString("N"));
+
+        public DxfTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ExportedModelReadsBackIntoNativePoints()
+        {
+            // Built the way DxfExport builds a pattern: a block of entities and an insert of it.
+            var model = new DxfModel(DxfVersion.Dxf27);
+            model.Header.InsUnits = DrawingUnits.Millimeters;
+            var block = new DxfBlock("PATTERN1");
+            block.Entities.Add(new DxfLine(new Point2D(0, 0), new Point2D(254, 0)) { Layer = new DxfLayer("CUT1") });
+            model.Blocks.Add(block);
+            model.Entities.Add(new DxfInsert(block, new Point3D(new Point2D(25.4, 50.8), 0)) { Rotation = 90 });
+            string path = Path.Combine(_folder, "export.dxf");
+            DxfWriter.Write(path, model, false);
+
+            DxfModel read;
+            using (var stream = File.OpenRead(path))
+                read = new DxfReader(stream) { ThrowExceptionOnInvalidGroupCode = false }.Read();
+
+            var insert = read.Entities.OfType<DxfInsert>().Single();
+            var line = (DxfLine)insert.Block.Entities.Single();
+            Assert.Equal("PATTERN1", insert.Block.Name);
+            Assert.Equal("CUT1", line.Layer.Name);
+            Assert.Equal(90, insert.Rotation, 6);
+            Assert.Equal(new[] { 1.0, 2.0 }, Native(DxfUtilities.ToPoint(insert.InsertionPoint, LengthUnits.Millimeters)));
+            Assert.Equal(new[] { 10.0, 0.0 }, Native(DxfUtilities.ToPoint(line.End, LengthUnits.Millimeters)));
+        }
+
+        [Fact]
+        public void ArcWithReversedExtrusionMirrorsAboutTheYAxis()
+        {
+            // An arc drawn from its object coordinate system with extrusion (0, 0, -1): centre
+            // (10, 5) there is (-10, 5) in the world.
+            string path = Write("arc.dxf",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "ARC", "8", "0", "10", "10", "20", "5", "30", "0", "40", "2", "50", "0", "51", "90",
+                "210", "0", "220", "0", "230", "-1",
+                "0", "ENDSEC", "0", "EOF");
+
+            DxfArc arc;
+            using (var stream = File.OpenRead(path))
+                arc = new DxfReader(stream).Read().Entities.OfType<DxfArc>().Single();
+
+            var transform = DxfUtilities.Transform2dFromTransform4d(arc.Transform);
+            var center = transform.Transform(DxfUtilities.ToPoint(arc.Center, LengthUnits.Inches));
+            Assert.Equal(-10, center.X, 9);
+            Assert.Equal(5, center.Y, 9);
+        }
+
+        [Fact]
+        public void AamaFileIsToldFromAPlainDxfByItsUnitsAndAuthorTexts()
+        {
+            string aama = Write("aama.dxf",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "TEXT", "8", "1", "10", "0", "20", "0", "40", "1", "1", "AUTHOR: Quaneren",
+                "0", "TEXT", "8", "1", "10", "0", "20", "1", "40", "1", "1", "UNITS: ENGLISH",
+                "0", "ENDSEC", "0", "EOF");
+            string plain = Write("plain.dxf",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "TEXT", "8", "1", "10", "0", "20", "1", "40", "1", "1", "UNITS: ENGLISH",
+                "0", "ENDSEC", "0", "EOF");
+
+            Assert.True(Importer.IsAamaFile(aama));
+            Assert.False(Importer.IsAamaFile(plain));
+        }
+
+        private string Write(string name, params string[] lines)
+        {
+            string path = Path.Combine(_folder, name);
+            File.WriteAllText(path, string.Join("\n", lines) + "\n", Encoding.ASCII);
+            return path;
+        }
+
+        private static double[] Native(Quaneren.Core.Geometry.Point2d point)
+        {
+            return new[] { Math.Round(point.X, 9), Math.Round(point.Y, 9) };
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Quaneren.Conversion.Pat;
+using Xunit;
+
+namespace Quaneren.Tests.Conversion
+{
+    /// <summary>
+    /// The MFC archive reader behind the PAT importer (and the material library's Core 3
+    /// converter): counted strings, class tags with their cache, and point lists. The patterns
+    /// themselves hold layers, which cannot be created under Mono.
+    /// </summary>
+    public class PatArchiveTests
+    {
+        [Fact]
+        public void ArchiveReadsStringsClassTagsAndPolys()
+        {
+            var archive = new CArchive(new MemoryStream(Bytes(w =>
+            {
+                w.Write((byte)5); w.Write(Encoding.ASCII.GetBytes("Front"));
+                w.Write((byte)255); w.Write((ushort)0xFFFE); w.Write((byte)2); w.Write(Encoding.Unicode.GetBytes("Ab"));
+                w.Write((ushort)0xFFFF); w.Write((ushort)1); w.Write((ushort)6); w.Write(Encoding.ASCII.GetBytes("CPatrn"));
+                w.Write((ushort)0x8001);
+                w.Write((ushort)3); w.Write(0f); w.Write(0f); w.Write(0f); w.Write(0f); w.Write(2f); w.Write(0.5f);
+            })));
+
+            Assert.Equal("Front", archive.ReadCString());
+            Assert.Equal("Ab", archive.ReadCString());
+            Assert.Equal("CPatrn", archive.ReadObjectType());
+            Assert.Equal("CPatrn", archive.ReadObjectType());
+            var poly = archive.ReadPoly32();
+            Assert.Equal(new[] { 0.0, 0.0, 2.0, 0.5 }, poly.SelectMany(p => new[] { p.X, p.Y }));
+        }
+
+        [Fact]
+        public void ClassTagOutsideTheCacheIsAParseError()
+        {
+            var archive = new CArchive(new MemoryStream(Bytes(w => w.Write((ushort)0x8002))));
+
+            Assert.Throws<PatParseException>(() => archive.ReadObjectType());
+        }
+
+        private static byte[] Bytes(System.Action<BinaryWriter> write)
+        {
+            var stream = new MemoryStream();
+            using (var writer = new BinaryWriter(stream))
+                write(writer);
+            return stream.ToArray();
+        }
+    }
+}
