@@ -76,6 +76,17 @@ namespace Quaneren.PartLibrary
 			}
 		}
 
+		/// <summary>
+		/// The tree's selection is the context's selected group.
+		/// </summary>
+		private void GroupsTreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+		{
+			if (DataContext is LibraryWindowContext context && e.NewValue is Quaneren.Core.Entities.Parts.PartGroup group && !ReferenceEquals(context.SelectedGroup, group))
+			{
+				context.SelectedGroup = group;
+			}
+		}
+
 		private void LibraryDock_OnLoaded(object sender, RoutedEventArgs e)
 		{
 			if (DesignerProperties.GetIsInDesignMode(this))
