@@ -147,8 +147,8 @@ namespace Quaneren.Presentation.Pattern.Elements
                     return;
                 }
 
-                int brush = Editor.Brushes.Common[PatternBrush.Blue];
-                int backgroundBrush = Editor.Brushes.Common[PatternBrush.Canvas];
+                int brush = Editor.Brushes.Common[PatternBrush.GeometryPoint];
+                int backgroundBrush = Editor.Brushes.Common[PatternBrush.Background];
 
                 foreach (var geometryPoint in buildGeometryPointPreviewParameter.GeometryPoints)
                 {
@@ -156,7 +156,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                     // The label offset is perpendicular to the tangent at the point (tangent plus
                     // pi/2), scaled by the editor's font padding. For a tangent of 0 the label is
                     // moved straight up the Y axis by the padding.
-                    var offset = (new Point(1, 0).Rotate(firstHandleTangent + CallabexMath.HalfPI) * Editor.DefaultFontPadding).ToVector2();
+                    var offset = (new Point2d(1, 0).Rotate(firstHandleTangent + CallabexMath.HalfPI) * Editor.DefaultFontPadding).ToVector2();
                     // Unnamed points are labelled by their one-based index, so index 0 shows as
                     // "1".
                     string text = geometryPoint.PointLabel ?? $"{geometryPoint.PointIndex + 1}";

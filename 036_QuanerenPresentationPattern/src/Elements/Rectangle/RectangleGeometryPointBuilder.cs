@@ -10,6 +10,8 @@ using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
+using Geometry = SharpDX.Direct2D1.Geometry;
+using RectangleBuilder = Quaneren.Presentation.Core.Rendering.Builders.RectangleBuilder;
 
 namespace Quaneren.Presentation.Pattern.Elements.Rectangle
 {
@@ -333,7 +335,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.B,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 source.Entity.B,
                 Cursors.Cross,
                 renderDescription,
@@ -446,7 +448,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.C,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 geometryPointC,
                 Cursors.Cross,
                 renderDescription,
@@ -557,7 +559,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             return new GeometryPoint(
                 properties.VisualBuilder,
                 RectangleGeometryPointProperty.D,
-                GeometryPointType.Internal,
+                GeometryPointType.Point,
                 geometryPointD,
                 Cursors.Cross,
                 renderDescription,

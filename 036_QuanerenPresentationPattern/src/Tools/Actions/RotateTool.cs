@@ -60,8 +60,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             InstallAction(new BreakAtCorners(editor));
             InstallAction(new FlipEntitiesHorizontal(editor));
             InstallAction(new FlipEntitiesVertical(editor));
-            InstallAction(new RotateEntitiesAboutCenter(editor));
-            InstallAction(new RotateEntitiesAboutCentroid(editor));
+            InstallAction(new Quaneren.Presentation.Pattern.Actions.RotateEntitiesAboutCenter(editor));
+            InstallAction(new Quaneren.Presentation.Pattern.Actions.RotateEntitiesAboutCentroid(editor));
             InstallAction(new CommitRotatedEntitiesAboutCenter(editor));
             InstallAction(new CommitRotatedEntitiesAboutCentroid(editor));
 
@@ -73,7 +73,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
             _backgroundPhotoRotation = BackgroundPhotoEditor.Rotation;
 
-            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.CenterMark]);
+            _centerMarker = new TargetVisual(Canvas, CenterMarkerSize, CenterMarkerStrokeWidth, Brushes.Common[PatternBrush.GuidePoint]);
             // The marker is only shown when turning about a picked point.
             if (_rotateAbout == RotateAbout.Point)
                 _centerMarker.Create(new[] { new PreviewPoint(_rotateAboutPoint) });

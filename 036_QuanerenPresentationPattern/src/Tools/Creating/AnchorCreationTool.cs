@@ -26,6 +26,7 @@ using System.Windows.Input;
 using Quaneren.Presentation.Pattern.Tools.Guides;
 using Quaneren.Presentation.Core.Converters;
 using Quaneren.Presentation.Core.Validation;
+using Geometry = SharpDX.Direct2D1.Geometry;
 
 namespace Quaneren.Presentation.Pattern.Tools.Creating
 {
@@ -78,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             // Clears the hover highlight so the outline does not stay marked after the tool is
             // left.
-            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.GoToDefault);
+            _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
             _lastVisual = null;
             // A parameter with no anchor makes the rebuild clear the preview without drawing
             // anything new.
@@ -148,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 AcceptCommand.RaiseCanExecuteChanged();
                 RemoveAnchorCommand.RaiseCanExecuteChanged();
                 RebuildVisualPreview();
-                _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.GoToDefault);
+                _lastVisual?.SetSelectionState(false, SelectionStateRenderOption.Render);
                 _lastVisual = null;
                 // An empty cursor name is used when nothing is hovered.
                 if (closestEntity == null) { SetCursor(String.Empty); return; }
@@ -158,7 +159,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     ? NormalGuideTool.RemoveGuideCursorName
                     : NormalGuideTool.AddGuideCursorName);
                 EntityVisual visual = GetEntityVisual(closestEntity);
-                visual?.SetSelectionState(true, SelectionStateRenderOption.GoToDefault);
+                visual?.SetSelectionState(true, SelectionStateRenderOption.Render);
                 _lastVisual = visual;
             }
         }
@@ -178,7 +179,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             get
             {
-                yield return new MouseProfile(name: @"AddRemoveAnchors", flags: MouseEvent.MouseUp, button: MouseButton.Left);
+                yield return new MouseProfile(id: @"AddRemoveAnchors", mouseEvent: MouseEvent.MouseUp, changedButton: MouseButton.Left);
             }
         }
 
@@ -233,11 +234,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         };
 
         private RenderDescription BuildTextRenderDescription(string text, int brush, Vector2 position, Vector2 viewSpaceDisplacement, TextElementHorizontalAlignment horizontalAlignment, TextElementVerticalAlignment verticalAlignment)
-            => BuildTextRenderDescription(new TextElement(Editor.Canvas, Matrix3x2.Translation(position), text, Editor.DefaultFontFamily, Editor.DefaultFontSize, brush, BasicElementFlags.DoNotScale | BasicElementFlags.ScaleByVerticalMirrorAxis)
+            => BuildTextRenderDescription(new TextElement(Editor.Canvas, Matrix3x2.Translation(position), text, Editor.DefaultFontFamily, Editor.DefaultFontSize, brush, BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly)
             {
                 HorizontalAlignment = horizontalAlignment,
                 VerticalAlignment = verticalAlignment,
-                FontWeight = FontWeight.Normal,
                 ViewSpaceDisplacement = viewSpaceDisplacement
             });
 
@@ -251,7 +251,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 case AnchorEntityType.Point:
                     {
-                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
                         if (!isVMark) return new Vector2(DisplacementPadding, DisplacementPadding);
                         return new Vector2(0f, DisplacementPadding);
                     }
@@ -280,7 +280,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 case AnchorEntityType.Point:
                     {
-                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+                        var isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
                         if (!isVMark)
                             return (TextElementHorizontalAlignment.Center, TextElementVerticalAlignment.Bottom);
                         return (TextElementHorizontalAlignment.Left, TextElementVerticalAlignment.Bottom);
@@ -314,7 +314,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var halfMarkDiagonalInClientSpace = Math.Sqrt(bounds.Width * bounds.Width + bounds.Height * bounds.Height) / 2 * Canvas.Viewer.ScaleFactor;
             var halfTextDiagonal = Math.Sqrt(rectangle.Width * rectangle.Width + rectangle.Height * rectangle.Height) / 2 + DefaultFontPadding;
             var newTextPosition = bounds.Center;
-            bool isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.VMark;
+            bool isVMark = toolMap[anchor.Layer].ProcessType == ProcessType.Notch;
             if (anchor.EntityType == AnchorEntityType.Point && isVMark)
             {
                 // On a V-mark point the label needs twice the room before it counts as fitting
@@ -370,7 +370,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 // The guarded case must stay ahead of the plain Point case. Points not on a V-mark
                 // layer keep the placement they were given when built.
-                case AnchorEntityType.Point when toolMap[anchor.Layer].ProcessType != ProcessType.VMark:
+                case AnchorEntityType.Point when toolMap[anchor.Layer].ProcessType != ProcessType.Notch:
                     break;
                 case AnchorEntityType.Point:
                 case AnchorEntityType.Circle:
@@ -406,7 +406,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                         var referencePoint = entity.ClosestCurvePoint(position);
                         var distance = entity.GetNotchDistance(referencePoint);
                         var text = distance.ToString(LengthUnitsConverter.GetFormat()) + " " + parameter.UnitSettings.LengthUnitsLabel;
-                        int brush = Editor.Brushes.Common[PatternBrush.AnchorLabelsForeground];
+                        int brush = Editor.Brushes.Common[PatternBrush.MeasureText];
                         var viewSpaceDisplacement = GetViewSpaceDisplacementFromAnchorStyle(parameter.Anchor, parameter.ToolMap);
                         var (horizontalAlignment, verticalAlignment) = GetTextAlignmentFromAnchorStyle(parameter.Anchor, parameter.ToolMap);
                         if (parameter.Anchor.EntityType == AnchorEntityType.Line)
@@ -438,7 +438,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             switch (parameter.Anchor.EntityType)
             {
-                case AnchorEntityType.Point when parameter.ToolMap[parameter.Anchor.Layer].ProcessType != ProcessType.VMark:
+                case AnchorEntityType.Point when parameter.ToolMap[parameter.Anchor.Layer].ProcessType != ProcessType.Notch:
                     return;
                 case AnchorEntityType.Point:
                 case AnchorEntityType.Circle:

@@ -537,7 +537,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
 		protected virtual void UpdateVisual(Point2d point)
 		{
-			if (MutationGeometryPoint == null || CurrentState is Pan)
+			if (MutationGeometryPoint == null || CurrentState is States.Pan)
 				return;
 
 			// Every render element of the preview is rebuilt from the mutation point, and only
@@ -801,7 +801,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseWheelProfile("IncreaseSnapToAngleDelta", WheelDirection.Forward);
+				yield return new MouseWheelProfile("IncreaseSnapToAngleDelta", WheelDirection.Up);
 			}
 		}
 
@@ -818,7 +818,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		{
 			get
 			{
-				yield return new MouseWheelProfile("DecreaseSnapToAngleDelta", WheelDirection.Backward);
+				yield return new MouseWheelProfile("DecreaseSnapToAngleDelta", WheelDirection.Down);
 			}
 		}
 
@@ -934,7 +934,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			var plottingTool = GetPlottingTool(GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer);
 
 			// Height is floored at 0.0625 for Ttr plotting and at 0.125 otherwise.
-			var smallestHeight = plottingTool.ProcessType == ProcessType.Ttr ? 0.0625 : 0.125;
+			var smallestHeight = plottingTool.ProcessType == ProcessType.Reference ? 0.0625 : 0.125;
 
 			if (desiredHeight2 < smallestHeight)
 				desiredHeight2 = smallestHeight;
@@ -970,7 +970,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			}
 
 			// Closing is always reported as by the user, whatever the incoming arguments say.
-			base.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.User));
+			base.OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
 		}
 
 		protected virtual void SnapController_LimitsChanged(object sender, SnapControllerLimitsChangedEventArgs e)
@@ -999,11 +999,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			RemoveTangentGuideLine();
 
 			var geometry = LineBuilder.Make(GetTextLayout(LastMutationCanvasPoint, textHeight).point, LastMutationCanvasPoint);
-			var screenBrush = Brushes.Common[PatternBrush.Screen];
+			var screenBrush = Brushes.Common[PatternBrush.DisplayLine];
 			var strokeStyle = new StrokeStyleProperties { DashStyle = DashStyle.Custom };
 			var strokeStyle2 = new StrokeStyle(ResourceManager.Direct2DFactory, strokeStyle, GuideVisualCollection.DashArray);
 			var element = new GeometryElement(geometry, screenBrush,
-				BasicElementFlags.DisableAntialiasing, strokeWidthOptions: GeometryStrokeWidthOptions.Scaled, strokeStyle: strokeStyle2);
+				BasicElementFlags.None, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled, strokeStyle: strokeStyle2);
 			// The entity is captured after the first layout, so later updates stay attached to it.
 			_tangentGuideEntity = SelectionAssistant.ClosestEntity;
 			_tangentGuideLineDescription = new RenderDescription(element)

@@ -128,9 +128,8 @@ public sealed class PointCreationTool : CreationTool
         get => this._radius;
         set
         {
-            // The radius never falls below the entity minimum, so a typed zero or negative value
-            // is raised to that minimum.
-            Set(() => this.Radius, ref this._radius, MathExtensions.Max(value, PointEntity.MinimumRadius));
+            // The radius never falls below zero, so a typed negative value is raised to zero.
+            Set(() => this.Radius, ref this._radius, Math.Max(value, 0));
             BuildPreviewVisual(true);
         }
     }
@@ -355,7 +354,7 @@ public sealed class PointCreationTool : CreationTool
         Entity e = BuildEntity([point]);
         PointCreationToolReport r = new((PointEntity)e);
 
-        AddEntity(e, r, IsAutomaticallyClosing: IsAutomaticallyClosing);
+        AddEntity(e, r, selectionState: IsAutomaticallyClosing);
 
         // Snapping is only restarted if it was active and the tool stays open.
         if (IsAutomaticallyClosing || this.SnapController.Mode is null)
@@ -386,7 +385,7 @@ public sealed class PointCreationTool : CreationTool
         // Cancelling closes the whole tool instead of discarding one pending point, because a
         // point is created by a single action.
         this.IsCreating = false;
-        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.ExitApplication));
+        OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Cancel, false));
     }
 
     protected override bool CanAccept() => true;

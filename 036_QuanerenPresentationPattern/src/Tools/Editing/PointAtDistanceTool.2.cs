@@ -80,8 +80,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       _pointRotation = Settings.PointRotation;
       _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
 
-      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Mesh], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.MeshHighlighted]);
-      _point2RenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Mesh], -1, false);
+      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Background]);
+      _point2RenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], -1, false);
       _point1RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
       _point2RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint + 1;
 
@@ -390,8 +390,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
           if (!double.TryParse(_distance, NumberStyles.Any, CultureInfo.CurrentCulture, out distance))
             return 0;
           return LengthUnitsConverter.CurrentConverter.ToNative(distance);
-        case DistanceUnits.Metric:
-          throw new NotSupportedException();
         case DistanceUnits.Percentage:
           double percentage;
           if (double.TryParse(_distance, out percentage))
@@ -540,7 +538,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
       // The field is set directly, so changing selection does not trigger another preview rebuild
       // here; the base handler and ChangesCompleted handle that.
-      Tool tool = AvailableTools.FirstOrDefault(t => t.References(EditingSource.ToolMap[layers[0]])) ?? AvailableTools.First(t => t.ProcessType == ProcessType.Normal);
+      Tool tool = AvailableTools.FirstOrDefault(t => t.References(EditingSource.ToolMap[layers[0]])) ?? AvailableTools.First(t => t.ProcessType == ProcessType.Drill);
       Set(() => SelectedTool, ref _selectedTool, tool);
     }
 

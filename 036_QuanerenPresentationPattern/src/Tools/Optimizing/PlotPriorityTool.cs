@@ -27,6 +27,10 @@ using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Parameters;
 using Quaneren.Presentation.Pattern.States;
 using ReverseEntities = Quaneren.Presentation.Pattern.Actions.ReverseEntities;
+using CutEntities = Quaneren.Presentation.Pattern.Actions.CutEntities;
+using CopyEntities = Quaneren.Presentation.Pattern.Actions.CopyEntities;
+using PasteEntities = Quaneren.Presentation.Pattern.Actions.PasteEntities;
+using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 	[System.Reflection.Obfuscation(Exclude = true, StripAfterObfuscation = true)]
@@ -72,11 +76,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 					new Point2d( 0.35d * -DirectionArrowSize, 0.5d * -DirectionArrowSize ),
 					new Point2d( 0.35d * -DirectionArrowSize, 0.5d * DirectionArrowSize )
 				) ),
-				Brushes.Common[PatternBrush.Magenta],
-				BasicElementFlags.AntialiasEdges,
-				GeometryDrawMethod.Draw,
+				Brushes.Common[PatternBrush.MeasureLine],
+				BasicElementFlags.None,
+				GeometryDrawMethod.Stroked,
 				1.0f,
-				GeometryStrokeWidthOptions.TransformedView
+				GeometryStrokeWidthOptions.UseStrokeWidthFromView
 			);
 			_directionArrowRenderDescription = new RenderDescription( directionArrow ) {
 				Flags = RenderDescriptionFlags.None,
@@ -149,7 +153,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				case PlotPriorityToolMode.AssignPriorityBySelection:
 				case PlotPriorityToolMode.AssignPriorityByClicking: {
 					if ( EntityGroupResult.Perimeter.Contains( entity )
-					     && EditingSource.EditablePattern.PerimeterType == PerimeterType.Open ) {
+					     && !EntityGroupResult.PerimeterIsClosed ) {
 						return false;
 					}
 					break;
@@ -158,7 +162,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				case PlotPriorityToolMode.ChangingElementDirection:
 					if ( entity is DiscreteEntity
 					     || ( EntityGroupResult.Perimeter.Contains( entity )
-					          && EditingSource.EditablePattern.PerimeterType == PerimeterType.Open ) ) {
+					          && !EntityGroupResult.PerimeterIsClosed ) ) {
 						return false;
 					}
 					break;
@@ -495,20 +499,20 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		/// Offsets a label by DefaultFontPadding, measured perpendicular to the tangent, so the
 		/// text sits beside the line rather than on it.
 		/// </summary>
-		private Vector2 GetViewSpaceDisplacement( double tangentAngle ) => ( new Point2d( 1.0d, 0.0d ).Rotate( tangentAngle + MathHelpers.HalfPi ) * DefaultFontPadding ).ToVector2();
+		private Vector2 GetViewSpaceDisplacement( double tangentAngle ) => ( new Point2d( 1.0d, 0.0d ).Rotate( tangentAngle + CallabexMath.HalfPI ) * DefaultFontPadding ).ToVector2();
 
 		private (Point2d Position, Vector2? ViewSpaceDisplacement) GetPriorityNumberPosition( Entity entity ) {
 			switch ( entity ) {
 				case CircleEntity circle:
 					// Closed shapes and discrete shapes place the label at the left edge of the
 					// shape's center line, offset as for a vertical tangent.
-					return ( circle.Center - new Point2d( circle.Radius, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( circle.Center - new Point2d( circle.Radius, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case EllipseEntity ellipse:
-					return ( ellipse.Center - new Point2d( ellipse.A, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( ellipse.Center - new Point2d( ellipse.A, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case RectangleEntity rectangle:
-					return ( rectangle.GetBounds().Center - new Point2d( rectangle.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( rectangle.GetBounds().Center - new Point2d( rectangle.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				case ContinuousEntity continuous: {
 					var position = continuous.GetPointAtDistance( continuous.GetArcLength() / 2.0d, 0.005d );
@@ -517,7 +521,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				}
 
 				case DiscreteEntity discrete:
-					return ( discrete.GetBounds().Center - new Point2d( discrete.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( MathHelpers.HalfPi ) );
+					return ( discrete.GetBounds().Center - new Point2d( discrete.GetBounds().Width / 2.0d, 0.0d ), GetViewSpaceDisplacement( CallabexMath.HalfPI ) );
 
 				default:
 					// For any other type, the label goes at the bounds center with no offset.
@@ -532,18 +536,17 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				priorityNumber.ToString(),
 				DefaultFontFamily,
 				DefaultFontSize,
-				Brushes.Common[PatternBrush.Magenta],
-				BasicElementFlags.AntialiasEdges
-				| BasicElementFlags.SnapToViewSpacePixels,
+				Brushes.Common[PatternBrush.MeasureText],
+				BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
 				FontWeight.Normal,
 				FontStyle.Normal,
 				TextElementHorizontalAlignment.Center,
-				TextElementVerticalAlignment.Middle
+				TextElementVerticalAlignment.Center
 			) {
 				// The background brush and padding are set, but the flags say no background is
 				// drawn.
 				BackgroundFlags = TextElementBackgroundFlags.None,
-				BackgroundFillBrush = Brushes.Common[PatternBrush.Black],
+				BackgroundFillBrush = Brushes.Common[PatternBrush.Background],
 				BackgroundPadding = new Vector2( 3.0f, 2.0f ),
 				ViewSpaceDisplacement = viewSpaceDisplacement
 			}
@@ -759,34 +762,34 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> AddPriorityNumberReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left
+					changedButton: MouseButton.Left
 				);
 
 				// Variants with modifier keys held are included so that a click still registers.
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(AddPriorityNumberReleased),
+					id: nameof(AddPriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}
@@ -826,33 +829,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> RemovePriorityNumberReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Right
+					changedButton: MouseButton.Right
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(RemovePriorityNumberReleased),
+					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}
@@ -894,33 +897,33 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 		public IEnumerable<Profile> ReverseElementDirectionReleasedProfiles {
 			get {
 				yield return new MouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left
+					changedButton: MouseButton.Left
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.One
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.One
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Two
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Two
 				);
 
 				yield return new ModifierMouseProfile(
-					actionName: nameof(ReverseElementDirectionReleased),
+					id: nameof(ReverseElementDirectionReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					button: MouseButton.Left,
-					exactModifiers: ModifierMouseProfile.AllModifiers,
-					modifierValues: ModifierKeyState.Three
+					changedButton: MouseButton.Left,
+					modifiers: ModifierMouseProfile.AllModifiers,
+					modifierState: ModifierKeyState.Three
 				);
 			}
 		}

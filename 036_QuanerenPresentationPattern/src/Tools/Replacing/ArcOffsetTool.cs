@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             base.Editor_CurrentStateChanged(sender, e);
 
             // Detection is rerun once a pan ends so the hover reflects the new view.
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 this.SelectionAssistant.Detect(null);
             }
@@ -293,7 +293,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
             // The offset is recorded in the report alongside the source and replacing entities.
             var report = new ArcOffsetToolReport(sourceEntities, replacingEntities, this._offset);
-            this.ReplaceEntities(sourceEntities, replacingEntities, report, isAutomaticallyClosing: this.IsAutomaticallyClosing);
+            this.ReplaceEntities(sourceEntities, replacingEntities, report, selectionState: this.IsAutomaticallyClosing);
 
             this.AddRelicEntities(sourceEntities);
         }

@@ -117,7 +117,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
         {
             base.Editor_CurrentStateChanged(sender, e);
 
-            if (e.PreviousState is Pan)
+            if (e.PreviousState is States.Pan)
             {
                 // Detect when coming from pan state since the mouse manager has been ignoring events.
                 this.SelectionAssistant.Detect(null);
@@ -248,6 +248,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             // The accept command and a left click share the same conversion path.
             ConvertEntities(data);
         }
+
+        protected override bool CanAccept() => (IsIdle || CurrentState is MarqueeSelecting) && (SelectionAssistant.ClosestEntity != null || _marqueeEntities != null && _marqueeEntities.Any());
 
         protected override IEnumerable<object> GetHelpTextItems()
         {

@@ -40,7 +40,19 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
 
         protected override double GetControlValue()
         {
-            return ControlValueProvider.GetAdjusterValue(ActiveEntity.Entity, ControlType, GetPlacement());
+            // The radius, or for an ellipse the axis the placement names, as the engine measures it
+            // (its ControlValueProvider is internal to Templates.Engine).
+            switch (ActiveEntity.Entity)
+            {
+                case ArcEntity arc:
+                    return arc.Radius;
+                case CircleEntity circle:
+                    return circle.Radius;
+                case EllipseEntity ellipse:
+                    return GetPlacement() == AdjusterPlacement.Primary ? ellipse.A : ellipse.B;
+                default:
+                    throw new ArgumentException("Radius adjusters measure only arcs, circles and ellipses.");
+            }
         }
 
         public override string Name { get { return Resources.SetRadius; } }
@@ -87,17 +99,17 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Radius
         private AdjusterPlacement GetPlacement()
         {
             var entity = SelectedPattern.Pattern.Entities.First(e => e.PersistentId == EntityId);
-            if (!(entity is EllipseEntity)) return AdjusterPlacement.CenterOut;
+            if (!(entity is EllipseEntity)) return AdjusterPlacement.Primary;
 
             var adjusters = SelectedPattern.Pattern.Controls.Adjusters.Where(a => a.ElementId == EntityId && a.ControlType == ControlPositionerType.Radius).ToList();
             if (adjusters.Count == 1)
             {
-                if (adjusters[0].Placement != AdjusterPlacement.CenterOut) return AdjusterPlacement.CenterOut;
+                if (adjusters[0].Placement != AdjusterPlacement.Primary) return AdjusterPlacement.Primary;
 
-                return AdjusterPlacement.ClockWise;
+                return AdjusterPlacement.Secondary;
             }
 
-            return AdjusterPlacement.CenterOut;
+            return AdjusterPlacement.Primary;
         }
     }
 }
