@@ -532,6 +532,24 @@ namespace Quaneren.Presentation.Core.Data
 
 			return cutCount + nestedCount;
 		}
+
+		/// <summary>
+		/// Copies of the pattern already cut, counted where the condition counts them against the
+		/// given nests of the current material: always under Always, never under Never, and under
+		/// OnlyHideShotNests only when one of the nests has a hide perimeter.
+		/// </summary>
+		public int GetCutCopyCountOnCurrentMaterialNests(Pattern pattern, IReadOnlyList<Nest> nests, CutCopyRestrictionCondition condition)
+		{
+			return GetCutCopyCountOnCurrentMaterialNests(pattern, nests.Any(nest => nest.HidePerimeter != null), condition);
+		}
+
+		public int GetCutCopyCountOnCurrentMaterialNests(Pattern pattern, bool hasHidePerimeter, CutCopyRestrictionCondition condition)
+		{
+			var isCountingCutCopies = condition == CutCopyRestrictionCondition.Always ||
+				(condition == CutCopyRestrictionCondition.OnlyHideShotNests && hasHidePerimeter);
+
+			return isCountingCutCopies && PatternCutCounts.TryGetValue(pattern.PersistentId, out var count) ? count : 0;
+		}
 		#endregion
 	}
 }
