@@ -8,6 +8,22 @@ namespace Quaneren.Presentation.Core.ExtensionMethods
     public static class EnumerableExtensions
     {
         /// <summary>
+        /// The elements that are not null, in order.
+        /// </summary>
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> source) where T : class
+        {
+            return source.Where(element => element != null);
+        }
+
+        /// <summary>
+        /// A sequence holding just this item.
+        /// </summary>
+        public static IEnumerable<T> Yield<T>(this T item)
+        {
+            yield return item;
+        }
+
+        /// <summary>
         /// Runs action on each element in order and returns how many were visited. An empty source
         /// gives 0.
         /// </summary>

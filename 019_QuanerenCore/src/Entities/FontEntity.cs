@@ -226,6 +226,66 @@ namespace Quaneren.Core.Entities
         public BarcodeEntity ToBarcodeEntity(Layer layer, Guid? persistentId = null)
             => new BarcodeEntity(layer, SecondaryLayers, Center, Rotation, Text, Height, false, Order, persistentId ?? PersistentId, PartTemplateId);
 
+        /// <summary>
+        /// One font text per character (blanks left out), each with its own new id, centred where
+        /// that character's outlines stand in this text.
+        /// </summary>
+        public IEnumerable<Entity> ToCharacterEntities()
+        {
+            var result = new List<Entity>();
+            if (string.IsNullOrEmpty(_text) || _font == null)
+            {
+                return result;
+            }
+
+            // The outlines of each character are the figures the path gains when that character
+            // is added to the text before it (the layout keeps the earlier characters in place).
+            var figureBounds = new List<RectangleF>();
+            RectangleF textBounds;
+            using (var path = new GraphicsPath())
+            {
+                path.AddString(_text, _font.FontFamily, (int)_font.Style, _font.SizeInPoints, new PointF(0, 0), StringFormat.GenericTypographic);
+                textBounds = path.GetBounds();
+            }
+
+            var figuresBefore = 0;
+            for (var i = 0; i < _text.Length; i++)
+            {
+                using (var path = new GraphicsPath())
+                {
+                    path.AddString(_text.Substring(0, i + 1), _font.FontFamily, (int)_font.Style, _font.SizeInPoints, new PointF(0, 0), StringFormat.GenericTypographic);
+                    var figures = new List<RectangleF>();
+                    using (var iterator = new GraphicsPathIterator(path))
+                    using (var figure = new GraphicsPath())
+                    {
+                        while (iterator.NextSubpath(figure, out _) > 0)
+                        {
+                            figures.Add(figure.GetBounds());
+                        }
+                    }
+
+                    var own = figures.Skip(figuresBefore).ToList();
+                    figuresBefore = figures.Count;
+                    if (char.IsWhiteSpace(_text[i]) || own.Count == 0)
+                    {
+                        continue;
+                    }
+
+                    var left = own.Min(b => b.Left);
+                    var right = own.Max(b => b.Right);
+                    var top = own.Min(b => b.Top);
+                    var bottom = own.Max(b => b.Bottom);
+                    // In points from the middle of the whole text, y up as in GetPrimitives.
+                    var offset = new Point2d((left + right) / 2.0 - (textBounds.Left + textBounds.Right) / 2.0,
+                                             -((top + bottom) / 2.0 - (textBounds.Top + textBounds.Bottom) / 2.0));
+                    var scaled = new Point2d(offset.X * _scaleFactor.X * _absoluteScale.X / PointsPerInch,
+                                             offset.Y * _scaleFactor.Y * _absoluteScale.Y / PointsPerInch);
+                    result.Add(With(center: Center + scaled.Rotate(Rotation), text: _text[i].ToString(), persistentId: Guid.NewGuid()));
+                }
+            }
+            return result;
+        }
+
         #endregion
 
         #region Clone and With
@@ -254,6 +314,12 @@ namespace Quaneren.Core.Entities
         /// </summary>
         public FontEntity WithHeight(double height)
             => Height > 0 ? WithFontSize(_font.Size * height / Height) : this;
+
+        /// <summary>
+        /// The horizontal scale factor is scaled so Width becomes the given width; the height stays.
+        /// </summary>
+        public FontEntity WithWidth(double width)
+            => Width > 0 ? With(scaleFactor: new Point2d(_scaleFactor.X * width / Width, _scaleFactor.Y)) : this;
 
         public override Entity With(Layer layer = null, ReadOnlyCollection<Layer> secondaryLayers = null, int? order = null,
                                     Guid? persistentId = null, string partTemplateId = null)

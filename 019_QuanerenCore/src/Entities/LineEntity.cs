@@ -186,6 +186,26 @@ namespace Quaneren.Core.Entities
         }
 
         /// <summary>
+        /// The fraction of the line (0 at A, 1 at B) where the point lies.
+        /// </summary>
+        public double FractionOf(Point2d point) => _geometry.FractionOf(point);
+
+        /// <summary>
+        /// Splits at the given fractions of the line (0 at A, 1 at B); a fraction whose point lies
+        /// within the tolerance of an end only touches that end.
+        /// </summary>
+        public EntitySplitResult Split(double[] fractions, double tolerance)
+        {
+            var splitType = EntitySplitResult.GetSplitType(fractions, fraction =>
+            {
+                var point = _geometry.PointAtFraction(fraction);
+                return point.IsWithinCircle(Start, tolerance) || point.IsWithinCircle(End, tolerance);
+            });
+            var pieces = new LineCurve2d(_geometry).Split(fractions);
+            return GetSplitEntities(pieces, splitType);
+        }
+
+        /// <summary>
         /// Splits at the fractions of the line where the given points lie; the split type tells
         /// whether a point only touches an end.
         /// </summary>

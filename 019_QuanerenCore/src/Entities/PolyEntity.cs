@@ -218,6 +218,28 @@ namespace Quaneren.Core.Entities
         }
 
         /// <summary>
+        /// Splits at the given fractions of the whole length (0 at the start, 1 at the end);
+        /// fractions at or beyond the ends are left out.
+        /// </summary>
+        public EntitySplitResult Split(double[] fractions)
+        {
+            var inside = fractions.Where(f => f > 0 && f < 1).OrderBy(f => f).ToArray();
+            if (!inside.Any() || _geometry.GetArcLength() <= 0)
+            {
+                return new EntitySplitResult(EntitySplitResult.SplitType.None, new List<ContinuousEntity> { this });
+            }
+            return GetSplitEntities(_geometry.Split(inside), EntitySplitResult.SplitType.Normal);
+        }
+
+        /// <summary>
+        /// Splits at every inner point, so each segment becomes its own polyline.
+        /// </summary>
+        public EntitySplitResult SplitIntoSegments()
+        {
+            return Split(Enumerable.Range(1, Math.Max(0, _geometry.Count - 2)).ToArray());
+        }
+
+        /// <summary>
         /// The pieces of this polyline after breaking it at every bend of at least the given angle
         /// in degrees; empty when there is no such bend.
         /// </summary>

@@ -246,6 +246,15 @@ namespace Quaneren.Core.Entities
 
         public override Entity Clone() => MakeClonedEntity(PersistentId);
 
+        /// <summary>
+        /// The pieces of a split of this spline, less the spline pieces shorter than 0.0195 (the
+        /// smallest element length), which a split at or next to an end leaves behind; other
+        /// entities pass through, as BezierGroupEntity's does for its kind.
+        /// </summary>
+        public IEnumerable<Entity> OptimizeSplitResultsForTolerance(IEnumerable<Entity> splitResults)
+            => splitResults.Where(e => !(e is SplineEntity spline) || spline.GetArcLength() >= 0.0195).ToList();
+
+
         protected override Entity MakeClonedEntity(Guid persistentId)
             => With(geometry: new Spline2d(_geometry), persistentId: persistentId, seam: Seam?.Clone());
 

@@ -166,6 +166,28 @@ namespace Quaneren.Core.Entities
 
         #region Conversions
 
+        /// <summary>
+        /// One text per character (blanks left out), each with its own new id, centred where that
+        /// character stands in this text, so the characters keep their places.
+        /// </summary>
+        public IEnumerable<Entity> ToCharacterEntities()
+        {
+            var font = PlotFont.GetDefault();
+            var result = new List<Entity>();
+            var x = -GetWidth(_text, _height, _spacing) / 2;
+            foreach (var c in _text ?? string.Empty)
+            {
+                var character = font.GetCharacter(char.ToUpperInvariant(c)) ?? font.GetCharacter(' ');
+                var advance = (character?.Width ?? 0.0) * _height;
+                if (!char.IsWhiteSpace(c))
+                {
+                    result.Add(With(center: Center + new Point2d(x + advance / 2, 0).Rotate(Rotation), textString: c.ToString(), persistentId: Guid.NewGuid()));
+                }
+                x += advance + _spacing * _height;
+            }
+            return result;
+        }
+
         public BarcodeEntity ToBarcodeEntity(Layer layer, Guid? persistentId = null)
             => new BarcodeEntity(layer, SecondaryLayers, Center, Rotation, Text, Height, false, Order, persistentId ?? PersistentId, PartTemplateId);
 

@@ -101,7 +101,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 			{
 				case PointEntity pointEntity: return pointEntity.With(label: value);
 				case BarcodeEntity barcodeEntity: return barcodeEntity.With(text: value);
-				case TextEntity textEntity: return textEntity.With(text: value);
+				case TextEntity textEntity: return textEntity.With(textString: value);
 				case FontEntity fontEntity: return fontEntity.WithText(value);
 				default: throw new ArgumentOutOfRangeException(nameof(entity));
 			}

@@ -194,7 +194,7 @@ namespace Quaneren.Presentation.Pattern.Elements
           // Create new render description copy that has the selection element for visual feedback,
           // i.e. select geometry point (use the new brush color at the same position).
           return geometryPoint.PointType.Equals(GeometryPointType.End)
-            ? GeometryPointBuilder.BuildGeometryPointSelectionRectangle(Editor, position, backgroundBrush)
+            ? GeometryPointBuilder.BuildGeometryPointSelectionRectangle(Editor, position, backgroundBrush, -1)
             : GeometryPointBuilder.BuildGeometryPointSelectionRectangle(Editor, position, brush, backgroundBrush);
 
         case EllipseElement _:

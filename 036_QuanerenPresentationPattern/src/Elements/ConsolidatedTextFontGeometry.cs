@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                 case FontEntity font:
                     return font.WithText(value);
                 case TextEntity text:
-                    return text.With(value: value);
+                    return text.With(textString: value);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(entity));
             }
@@ -125,7 +125,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                 case FontEntity font:
                     return font.Center;
                 default:
-                    return Point.Zero;
+                    return Point2d.Zero;
             }
         }
 
@@ -229,7 +229,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                     return font.WithHeight(value.AsDouble());
                 case TextEntity text:
                     // Only the height is supplied; the text argument is null.
-                    return text.With(value: null, height: value.AsDouble());
+                    return text.With(textString: null, height: value.AsDouble());
                 default:
                     throw new ArgumentOutOfRangeException(nameof(entity));
             }
@@ -364,7 +364,7 @@ namespace Quaneren.Presentation.Pattern.Elements
                     return;
                 }
 
-                IEditor edi = Editor;
+                IEditor edi = (IEditor) Editor;
                 // The edit is abandoned if any selected entity is no longer in the editable
                 // pattern, for example when the selection has gone stale.
                 if (!Entities.All(e => edi.EditingSource.EditablePattern.Entities.Contains(e)))

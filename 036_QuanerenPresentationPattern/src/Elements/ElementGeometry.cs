@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 
                 foreach (var geometryPoint in buildGeometryPointPreviewParameter.GeometryPoints)
                 {
-                    var firstHandleTangent = geometryPoint.ParentVisual.Entity.GetTangentAngle(geometryPoint.PointIndex);
+                    var firstHandleTangent = EntityHelpers.GetTangentAngle(geometryPoint.ParentVisual.Entity, geometryPoint.PointIndex);
                     // The label offset is perpendicular to the tangent at the point (tangent plus
                     // pi/2), scaled by the editor's font padding. For a tangent of 0 the label is
                     // moved straight up the Y axis by the padding.

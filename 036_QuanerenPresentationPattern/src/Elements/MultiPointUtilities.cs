@@ -8,7 +8,7 @@ namespace Quaneren.Presentation.Pattern.Elements
     public static class MultiPointUtilities
     {
         /// <summary>Constrains a point to minimum length.</summary>
-        public static Point2d? GetPointConstrainedToMinimumLength(List<Point2d> points, int pointIndex, Point2d point)
+        public static Point2d? GetPointConstrainedToMinimumLength(this List<Point2d> points, int pointIndex, Point2d point)
         {
             // Interior vertices have two neighbours to respect; endpoints have one. The list must
             // hold at least two points.

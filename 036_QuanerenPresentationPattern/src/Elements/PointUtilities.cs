@@ -7,7 +7,7 @@ namespace Quaneren.Presentation.Pattern.Elements
     public static class PointUtilities
     {
         /// <summary>Constrains a point to minimum length when it gets too close to another point.</summary>
-        public static Point2d GetPointConstrainedToMinimumLength(Point2d point1, Point2d point2)
+        public static Point2d GetPointConstrainedToMinimumLength(this Point2d point1, Point2d point2)
         {
             // Check if the point-point distance is not large enough
             var diff = point1 - point2;

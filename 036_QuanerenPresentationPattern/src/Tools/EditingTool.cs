@@ -532,7 +532,7 @@ namespace Quaneren.Presentation.Pattern.Tools
         /// </summary>
         protected void GetAvailablePlottingTools(Type entityType, ToolReference lastToolReference)
         {
-            var processTypes = entityType.GetProcessTypesByEntityType().ToList();
+            var processTypes = ProcessTypeUtilities.GetProcessTypesByEntityType(entityType).ToList();
 
             AvailablePlottingTools = EditingSource.ToolCollection.Where(t => processTypes.Contains(t.ProcessType)).OrderBy(t => t.ProcessType).ToList().AsReadOnly();
 
@@ -824,12 +824,12 @@ namespace Quaneren.Presentation.Pattern.Tools
 
         protected virtual void Editor_CurrentStateChanged(object sender, StateEventArgs e)
         {
-            if (e.CurrentState is States.None)
+            if (e.CurrentState is Quaneren.Presentation.Core.Editors.States.None)
             {
                 // Only the change from CommittingChanges back to None counts as a finished commit.
                 // It closes the tool when automatic closing is on, and refreshes the preview
                 // otherwise.
-                if (e.PreviousState is States.CommittingChanges)
+                if (e.PreviousState is Quaneren.Presentation.Core.Editors.States.CommittingChanges)
                 {
                     if (IsAutomaticallyClosing)
                     {

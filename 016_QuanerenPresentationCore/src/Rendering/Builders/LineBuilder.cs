@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
             sink.AddLine(line.B.ToVector2());
         }
 
-        public static Geometry Make(Vector2 a, Vector2 b, float rotation)
+        public static Geometry Make(Vector2 a, Vector2 b, float rotation = 0)
         {
             PathGeometry p = new PathGeometry(ResourceManager.Direct2DFactory);
             using (GeometrySink sink = p.Open())
@@ -41,7 +41,7 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
             return Math.Abs(rotation) < float.Epsilon ? p : new TransformedGeometry(ResourceManager.Direct2DFactory, p, Matrix3x2.Rotation(rotation,(a+b)*0.5f));;
         }
 
-        public static Geometry Make(Point2d a, Point2d b, float rotation)
+        public static Geometry Make(Point2d a, Point2d b, float rotation = 0)
         {
             return Make(a.ToVector2(), b.ToVector2(), rotation);
         }

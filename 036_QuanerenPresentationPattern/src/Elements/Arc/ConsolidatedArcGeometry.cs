@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
             set
             {
                 ConsolidationHelper.SetPoint(Editor, Entities, value, null, e => e.Center,
-                        (e, p) => e.With(arc: new Arc2d(p, e.Radius, e.StartAngle, e.SweepAngle)),
+                        (e, p) => e.With(geometry: new Arc2d(p, e.Radius, e.StartAngle, e.SweepAngle)),
                         (o, n) => new ArcGeometryReport(o, n));
             }
         }
@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
             set
             {
                 ConsolidationHelper.SetPoint(Editor, Entities, null, value, e => e.Center,
-                        (e, p) => e.With(arc: new Arc2d(p, e.Radius, e.StartAngle, e.SweepAngle)),
+                        (e, p) => e.With(geometry: new Arc2d(p, e.Radius, e.StartAngle, e.SweepAngle)),
                         (o, n) => new ArcGeometryReport(o, n));
             }
         }
@@ -109,7 +109,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
                 // The magnitude of the angle is constrained while its sign is kept, so a negative
                 // start angle stays negative.
                 ConsolidationHelper.SetAngle(Editor, Entities, value, IsEqual, e => e.StartAngle,
-                        (e, r) => e.With(arc: new Arc2d(e.Center, e.Radius, (r * r.Sign()).ConstrainAngle(true) * r.Sign(), e.SweepAngle)),
+                        (e, r) => e.With(geometry: new Arc2d(e.Center, e.Radius, (r * r.Sign()).ConstrainAngle(true) * r.Sign(), e.SweepAngle)),
                         (o, n) => new ArcGeometryReport(o, n));
             }
         }
@@ -130,7 +130,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
                             // seam and dynamic entities.
                             return (a <= -2 * Math.PI || a >= 2 * Math.PI)
                                 ? ((Entity)new CircleEntity(e.Layer, e.SecondaryLayers, new Circle2d(e.Center, e.Radius), e.Seam, e.DynamicEntities))
-                                : e.With(arc: new Arc2d(e.Center, e.Radius, e.StartAngle, a));
+                                : e.With(geometry: new Arc2d(e.Center, e.Radius, e.StartAngle, a));
                         },
                         (o, n) => new ArcGeometryReport(o, n));
             }
@@ -147,7 +147,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
                 // Every radius is given the same 0.0195 floor, the same native minimum that the
                 // explorer's invalid-arc message reports.
                 ConsolidationHelper.SetLength(Editor, Entities, value, e => 0.0195, null, IsEqual, e => e.Radius,
-                                (e, r) => e.With(arc: new Arc2d(e.Center, r, e.StartAngle, e.SweepAngle)),
+                                (e, r) => e.With(geometry: new Arc2d(e.Center, r, e.StartAngle, e.SweepAngle)),
                                 (o, n) => new ArcGeometryReport(o, n));
             }
         }

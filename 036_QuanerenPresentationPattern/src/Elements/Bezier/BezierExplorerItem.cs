@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Bezier
             {
                 // The limit is kept in native units and converted to the user's length units only
                 // for display.
-                double minLength = LengthUnitsConverter.FromNative(0.0195);
+                string minLength = LengthUnitsConverter.FromNative(0.0195);
                 return string.Format(Resources.InvalidBezierErrorMessage, minLength,
                     Editor.EditingSource.SettingsSource.LengthUnitsLabel);
             }

@@ -190,7 +190,7 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
             // Picking the group's final point focuses the End field; any other point, or no point,
             // focuses the curve point.
             state = geometryPoint != null && geometryPoint.PointIndex ==
-                ((ContinuousEntity) Entity).ControlPoints.Count() - 1
+                Entity.ControlPoints.Count() - 1
                     ? BezierGroupGeometryPointProperty.End
                     : BezierGroupGeometryPointProperty.CurvePoint;
             base.Focus(state);
@@ -198,7 +198,7 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
 
         protected override IEnumerable<GeometryPoint> GetGeometryPointsForSelectionPreview()
         {
-            if (!Editor.EntityVisuals.TryGetValue(Entity, out EntityVisual visual))
+            if (!((IEditor) Editor).EntityVisuals.TryGetValue(Entity, out EntityVisual visual))
             {
                 yield break;
             }

@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
             Set(() => CenterY, ref _centerY, y);
 
             // The new entity keeps the radius and direction and moves only the centre.
-            var entity = Entity.With(new Circle2d(valueCenter, Entity.Radius, Entity.Direction));
+            var entity = Entity.With(geometry: new Circle2d(valueCenter, Entity.Radius, Entity.Direction));
 
             var report = new CircleGeometryReport(Entity, (CurveEntity)entity);
 
@@ -146,7 +146,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
             // Handles issues around floating point errors.
             Set(() => Radius, ref _radius, Math.Max(radius, 0.0195));
 
-            var entity = Entity.With(new Circle2d(Entity.Center, _radius, Entity.Direction));
+            var entity = Entity.With(geometry: new Circle2d(Entity.Center, _radius, Entity.Direction));
 
             var report = new CircleGeometryReport(Entity, (CurveEntity)entity);
 

@@ -79,7 +79,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
         private static Entity BuildEntityWithCenter(GeometryPointMutationSource source, Point2d point)
         {
             var circleSource = (CircleGeometryPointMutationSource)source;
-            return circleSource.Entity.With(new Circle2d(point, circleSource.Entity.Radius, circleSource.Entity.Direction));
+            return circleSource.Entity.With(geometry: new Circle2d(point, circleSource.Entity.Radius, circleSource.Entity.Direction));
         }
 
         private static GeometryPoint BuildCenter(GeometryPointBuildProperties properties, CircleGeometryPointMutationSource source)
@@ -170,7 +170,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
         {
             var circleSource = (CircleGeometryPointMutationSource)source;
             var radius = GetRadius(circleSource.Entity, point);
-            return circleSource.Entity.With(new Circle2d(circleSource.Entity.Center, radius, circleSource.Entity.Direction));
+            return circleSource.Entity.With(geometry: new Circle2d(circleSource.Entity.Center, radius, circleSource.Entity.Direction));
         }
 
         private static GeometryPoint BuildRadius(GeometryPointBuildProperties properties, CircleGeometryPointMutationSource source)

@@ -49,11 +49,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 ConsolidationHelper.SetPoint(
                     editor: Editor,
                     entities: Entities,
-                    x: value,
-                    y: null,
-                    getPointFromEntity: e => e.Center,
-                    getEntityWithNewLocation: (e, p) => e.With(geometry: new Ellipse2d(center: p, a: e.A, b: e.B, rotation: e.Rotation, e.Direction)),
-                    formatter: (o, n) => new EllipseGeometryReport(o, n));
+                    xStr: value,
+                    yStr: null,
+                    pointFunction: e => e.Center,
+                    withFunction: (e, p) => e.With(geometry: new Ellipse2d(center: p, a: e.A, b: e.B, rotation: e.Rotation, e.Direction)),
+                    reportFunction: (o, n) => new EllipseGeometryReport(o, n));
             }
         }
 
@@ -69,11 +69,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 ConsolidationHelper.SetPoint(
                     editor: Editor,
                     entities: Entities,
-                    x: null,
-                    y: value,
-                    getPointFromEntity: e => e.Center,
-                    getEntityWithNewLocation: (e, p) => e.With(geometry: new Ellipse2d(center: p, a: e.A, b: e.B, rotation: e.Rotation, e.Direction)),
-                    formatter: (o, n) => new EllipseGeometryReport(o, n));
+                    xStr: null,
+                    yStr: value,
+                    pointFunction: e => e.Center,
+                    withFunction: (e, p) => e.With(geometry: new Ellipse2d(center: p, a: e.A, b: e.B, rotation: e.Rotation, e.Direction)),
+                    reportFunction: (o, n) => new EllipseGeometryReport(o, n));
             }
         }
 
@@ -88,13 +88,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 ConsolidationHelper.SetLength(
                     editor: Editor,
                     entities: Entities,
-                    format: value,
-                    digitChangeDelta: null,
-                    incrementMultiplierResetTimeout: null,
-                    equalityComparer: IsEqual,
-                    getMeasurement: e => e.A,
-                    getEntityWithNewMeasurement: (e, a) => e.With(geometry: new Ellipse2d(center: e.Center, a: Math.Max(Math.Abs(a), 0.0195), b: e.B, rotation: e.Rotation, e.Direction)),
-                    formatter: (o, n) => new EllipseGeometryReport(o, n));
+                    lengthStr: value,
+                    minimumFunction: null,
+                    maximumFunction: null,
+                    lengthCompareFunction: IsEqual,
+                    propertyFunction: e => e.A,
+                    withFunction: (e, a) => e.With(geometry: new Ellipse2d(center: e.Center, a: Math.Max(Math.Abs(a), 0.0195), b: e.B, rotation: e.Rotation, e.Direction)),
+                    reportFunction: (o, n) => new EllipseGeometryReport(o, n));
             }
         }
 
@@ -109,13 +109,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 ConsolidationHelper.SetLength(
                     editor: Editor,
                     entities: Entities,
-                    format: value,
-                    digitChangeDelta: null,
-                    incrementMultiplierResetTimeout: null,
-                    equalityComparer: IsEqual,
-                    getMeasurement: e => e.B,
-                    getEntityWithNewMeasurement: (e, b) => e.With(geometry: new Ellipse2d(center: e.Center, a: e.A, b: Math.Max(Math.Abs(b), 0.0195), e.Rotation, e.Direction)),
-                    formatter: (o, n) => new EllipseGeometryReport(o, n));
+                    lengthStr: value,
+                    minimumFunction: null,
+                    maximumFunction: null,
+                    lengthCompareFunction: IsEqual,
+                    propertyFunction: e => e.B,
+                    withFunction: (e, b) => e.With(geometry: new Ellipse2d(center: e.Center, a: e.A, b: Math.Max(Math.Abs(b), 0.0195), e.Rotation, e.Direction)),
+                    reportFunction: (o, n) => new EllipseGeometryReport(o, n));
             }
         }
 
@@ -133,11 +133,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Ellipse
                 ConsolidationHelper.SetAngle(
                     editor: Editor,
                     entities: Entities,
-                    format: value,
-                    equalityComparer: IsEqual,
-                    getAngle: e => e.Rotation,
-                    getEntityWithNewAngle: (e, r) => e.With(geometry: new Ellipse2d(center: e.Center, a: e.A, b: e.B, rotation: r, e.Direction)),
-                    formatter: (o, n) => new EllipseGeometryReport(o, n));
+                    angleStr: value,
+                    angleCompareFunction: IsEqual,
+                    propertyFunction: e => e.Rotation,
+                    withFunction: (e, r) => e.With(geometry: new Ellipse2d(center: e.Center, a: e.A, b: e.B, rotation: r, e.Direction)),
+                    reportFunction: (o, n) => new EllipseGeometryReport(o, n));
             }
         }
     }

@@ -214,7 +214,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
 			{
 				// The ellipsis comes first so a selection with differing families has an entry to
 				// show; choosing it changes nothing.
-				yield return this.Ellipsis;
+				yield return Ellipsis;
 
 				foreach (var fontFamilyName in Editor.FontFamilyNames)
 					yield return fontFamilyName;
@@ -230,7 +230,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
 				// Skips the change while the first selected element has no visual in the editor;
 				// also ignores the ellipsis entry, which stands for a mixed selection and is not a
 				// real family.
-				if(!Editor.EntityVisuals.ContainsKey(Entities.First())) return;
+				if(!((IEditor) Editor).EntityVisuals.ContainsKey(Entities.First())) return;
 				ConsolidationHelper.SetText(
 					Editor,
 					Entities,
@@ -425,7 +425,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
 			ConsolidationHelper.SetValue(
 				Editor,
 				Entities,
-				e => e.ToBarcodeEntity(TextGeometry.GetSupportedLayer<BarcodeEntity>(Editor.EditingSource, e), null, true),
+				e => e.ToBarcodeEntity(TextGeometry.GetSupportedLayer<BarcodeEntity>(Editor.EditingSource, e), null),
 				(o, n) => new TextGeometryReport(o, n, null, TextGeometryReportType.ConvertToBarcode));
 		}
 

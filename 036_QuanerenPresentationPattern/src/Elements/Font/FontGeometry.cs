@@ -336,7 +336,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
         private void ChangeFontFamilyName(string name)
         {
             // Changes are ignored while the entity has no visual in the editor.
-            if (!Editor.EntityVisuals.ContainsKey(Entity))
+            if (!((IEditor) Editor).EntityVisuals.ContainsKey(Entity))
             {
                 return;
             }

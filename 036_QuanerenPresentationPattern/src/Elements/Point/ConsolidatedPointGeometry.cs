@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
             {
                 // With no label range pair given, the shared text is computed by the helper from
                 // all selected labels.
-                return ConsolidationHelper.GetText((IReadOnlyCollection<PointEntity>) Entities, (Func<PointEntity, string>) (e => e.Label), (ValueTuple<string, string>?) null);
+                return ConsolidationHelper.GetText(Entities, (Func<PointEntity, string>) (e => e.Label));
             }
             set
             {
@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
         {
             get
             {
-                return ConsolidationHelper.GetLength((IReadOnlyCollection<PointEntity>)Entities, (Func<PointEntity, double>)(e => e.Center.X), new ValueTuple<string, string>?());
+                return ConsolidationHelper.GetLength(Entities, (Func<PointEntity, double>)(e => e.Center.X));
             }
             set
             {
@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
         {
             get
             {
-                return ConsolidationHelper.GetLength((IReadOnlyCollection<PointEntity>)Entities, (Func<PointEntity, double>)(e => e.Center.Y), new ValueTuple<string, string>?());
+                return ConsolidationHelper.GetLength(Entities, (Func<PointEntity, double>)(e => e.Center.Y));
             }
             set
             {
@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
         {
             get
             {
-                return ConsolidationHelper.GetLength((IReadOnlyCollection<PointEntity>)Entities, (Func<PointEntity, double>)(e => e.Radius), new ValueTuple<string, string>?());
+                return ConsolidationHelper.GetLength(Entities, (Func<PointEntity, double>)(e => e.Radius));
             }
             set
             {
@@ -98,7 +98,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
         {
             get
             {
-                return ConsolidationHelper.GetAngle((IReadOnlyCollection<PointEntity>)Entities, (Func<PointEntity, double>)(e => e.Rotation), new ValueTuple<string, string>?());
+                return ConsolidationHelper.GetAngle(Entities, (Func<PointEntity, double>)(e => e.Rotation));
             }
             set
             {

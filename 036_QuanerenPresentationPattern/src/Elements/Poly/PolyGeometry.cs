@@ -152,7 +152,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Poly
         protected override IEnumerable<GeometryPoint> GetGeometryPointsForSelectionPreview()
         {
             EntityVisual entityVisual;
-            if (!this.Editor.EntityVisuals.TryGetValue(this.Entity, out entityVisual))
+            if (!((IEditor) this.Editor).EntityVisuals.TryGetValue(this.Entity, out entityVisual))
             {
                 yield break;
             }

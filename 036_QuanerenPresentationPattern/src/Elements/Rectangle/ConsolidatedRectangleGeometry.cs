@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 null,
                 IsEqual,
                 e => e.Width,
-                (e, l) => e.With(x: new PositiveDouble(l)),
+                (e, l) => e.With(width: new PositiveDouble(l)),
                 (o, n) => new RectangleGeometryReport(o, n));
         }
 
@@ -102,7 +102,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
                 null,
                 IsEqual,
                 e => e.Height,
-                (e, l) => e.With(y: new PositiveDouble(l)),
+                (e, l) => e.With(height: new PositiveDouble(l)),
                 (o, n) => new RectangleGeometryReport(o, n));
         }
 

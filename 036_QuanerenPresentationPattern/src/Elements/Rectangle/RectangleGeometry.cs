@@ -125,9 +125,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Rectangle
             // Same floor as width, so a height of -5 becomes 0.0195.
             Set(() => Height, ref _height, Math.Max(height, 0.0195));
 
-            // Only dimensionY is named, so the other optional arguments keep the entity's current
+            // Only height is named, so the other optional arguments keep the entity's current
             // values.
-            var newEntity = Entity.With(default(Layer), default(ReadOnlyCollection<Layer>), default(Seam), default(ReadOnlyCollection<DynamicEntity>), dimensionY: new PositiveDouble(_height)); 
+            var newEntity = Entity.With(default(Layer), default(ReadOnlyCollection<Layer>), default(Seam), default(ReadOnlyCollection<DynamicEntity>), height: new PositiveDouble(_height)); 
             var report = new RectangleGeometryReport(Entity, newEntity);
 
             Editor.ReplaceEntity(Entity, newEntity, report);

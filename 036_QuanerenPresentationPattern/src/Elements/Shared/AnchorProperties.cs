@@ -188,7 +188,7 @@ public class AnchorProperties : ObservableObject, IContentFocusable
       // All existing anchors are stripped first, so the entity never carries more than one anchor
       // added by this panel, even if it held duplicates before.
       var dynamicEntities = entity.DynamicEntities
-         .Where(e => e is not Anchor)
+         .Where(e => e is not Quaneren.Core.Entities.Anchors.Anchor)
          .ToList();
 
       if (isEnabled)
@@ -243,13 +243,13 @@ public class AnchorProperties : ObservableObject, IContentFocusable
       // Old anchor removed and the new one appended, so the anchor ends up last in the dynamic
       // entities list.
       var dynamicEntities = entity.DynamicEntities
-         .Where(e => e is not Anchor)
+         .Where(e => e is not Quaneren.Core.Entities.Anchors.Anchor)
          .Concat(new[] { anchor })
          .ToList();
 
       var replacement = entity.With(dynamicEntities: dynamicEntities.AsReadOnly());
 
-      Editor.ReplaceEntity(entity, replacement, new AnchorChangeReport(entity, anchor), true);
+      Editor.ReplaceEntity(entity, replacement, new Features.Anchors.AnchorChangeReport(entity, anchor), true);
 
       // Stored only after the replace call, so a later panel or a re-enable starts from these
       // values.
@@ -486,7 +486,7 @@ public class AnchorProperties : ObservableObject, IContentFocusable
          Set(() => Count, ref _count, value);
          // Count below 1 reaches the anchor as 1, while the field keeps the entered value, e.g. 0
          // shows as 0 but the anchor gets 1.
-         ReplaceEntityWithNewAnchor(Anchor.With(count: Math.Max(1, _count)));
+         ReplaceEntityWithNewAnchor(Anchor.With(anchorCount: Math.Max(1, _count)));
       }
    }
 
@@ -496,7 +496,7 @@ public class AnchorProperties : ObservableObject, IContentFocusable
       var typed = (ContinuousEntity)entity;
 
       var dynamicEntities = typed.DynamicEntities
-         .Where(d => d is not Anchor)
+         .Where(d => d is not Quaneren.Core.Entities.Anchors.Anchor)
          .ToList()
          .AsReadOnly();
 

@@ -181,7 +181,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             }
             var newEntity = this.Entity.With(order: safeValue);
 
-            this.Editor.ReplaceEntity(this.Entity,newEntity,new PlotPriorityChangeReport(this.Entity,safeValue), true);
+            this.Editor.ReplaceEntity(this.Entity,newEntity,new Features.Plotting.PlotPriorityChangeReport(this.Entity,safeValue), true);
         }
 
         public string PlotPriorityNumber {

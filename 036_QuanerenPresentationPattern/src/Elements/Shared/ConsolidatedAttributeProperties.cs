@@ -169,7 +169,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                 return;
             }
 
-            this.Editor.ReplaceEntities(sourceEntities.AsReadOnly(), targetEntities.AsReadOnly(), new PlotPriorityChangeReport(sourceEntities, targetEntities, order), false, true);
+            this.Editor.ReplaceEntities(sourceEntities.AsReadOnly(), targetEntities.AsReadOnly(), new Features.Plotting.PlotPriorityChangeReport(sourceEntities, targetEntities, order), false, true);
         }
 
         public bool? IsPlotPriorityEnabled

@@ -70,8 +70,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                     Editor.EditingSource.ToolMap,
                     Entities.First().Layer,
                     Editor.EditingSource.SettingsSource,
-                    applyToolSetting: null,
-                    applyPreset: ApplyPreset)
+                    changeActivePresetAction: null,
+                    applyAction: ApplyPreset)
                 {
                     SelectedTool = p.SelectedTool
                 })

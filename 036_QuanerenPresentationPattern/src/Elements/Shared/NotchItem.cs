@@ -121,7 +121,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 			var newNotch = Notch.WithPosition(position);
 			var newEntity = MakeEntityWithNotch(oldNotch, Notch.WithPosition(position));
 
-			Editor.ReplaceEntity(entity, newEntity, new ChangeNotchPlacementReport(entity, newNotch));
+			Editor.ReplaceEntity(entity, newEntity, new Features.Notches.ChangeNotchPlacementReport(entity, newNotch));
 		}
 
 		public Placement SelectedPlacement
@@ -142,7 +142,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 				switch (Notch.Position.DistanceUnits)
 				{
 					case DistanceUnits.Native: return entity.GetArcLength();
-					case DistanceUnits.Native: return 1;
+					case DistanceUnits.Fractional: return 1;
 					case DistanceUnits.Percentage: return 100;
 
 					default: throw new ArgumentOutOfRangeException(nameof(DistanceUnits), Notch.Position.DistanceUnits, null);
@@ -230,7 +230,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 			var newNotch = Notch.WithPosition(position);
 			var newEntity = MakeEntityWithNotch(oldNotch, Notch.WithPosition(position));
 
-			Editor.ReplaceEntity(entity, newEntity, new ChangeNotchDistanceReport(entity, newNotch));
+			Editor.ReplaceEntity(entity, newEntity, new Features.Notches.ChangeNotchDistanceReport(entity, newNotch));
 		}
 
 		private double _distance;

@@ -214,7 +214,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
             // Restoring the selection is deferred to background priority so the list bound to the
             // new NotchItems is built before items are marked selected.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 if (previousSelectedIndices.Any())
                 {
@@ -806,7 +806,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
                     return;
                 }
 
-                ChangeSelectedNotches(n => n.WithLayer(layer), c => new ChangeNotchToolReport(entity, c.OfType<Notch>()));
+                ChangeSelectedNotches(n => n.WithLayer(layer), c => new Features.Tools.ChangeNotchToolReport(entity, c.OfType<Notch>()));
             }
         }
 
@@ -839,7 +839,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             // The new notch is appended last, so it receives the highest label number.
             var dynamicEntities = entity.DynamicEntities.Concat(new[] { notch }).ToList().AsReadOnly();
             var newEntity = entity.With(dynamicEntities: dynamicEntities);
-            Editor.ReplaceEntity(entity, newEntity, new AddNotchReport(entity, notch));
+            Editor.ReplaceEntity(entity, newEntity, new Features.Tools.AddNotchReport(entity, notch));
         }
 
         private RelayCommand _addNotchCommand;

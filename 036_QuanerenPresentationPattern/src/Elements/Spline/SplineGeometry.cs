@@ -150,7 +150,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
 
         protected override IEnumerable<GeometryPoint> GetGeometryPointsForSelectionPreview()
         {
-            if (!Editor.EntityVisuals.TryGetValue(Entity, out var visual)) yield break;
+            if (!((IEditor) Editor).EntityVisuals.TryGetValue(Entity, out var visual)) yield break;
 
             var point1 = visual.GeometryPoints.FirstOrDefault(p => p.PointIndex == PrimaryPointNumber - 1);
             if (point1 != null)

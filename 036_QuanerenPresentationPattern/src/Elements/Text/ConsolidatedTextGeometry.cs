@@ -57,7 +57,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
                     Entities,
                     value,
                     e => e.Text,
-                    e => e.With (text: value),
+                    e => e.With (textString: value),
                     (o, n) => new TextGeometryReport (o, n, value, TextGeometryReportType.Text)
                 );
             }
@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
                 null,
                 e => e.Center,
                 (e, p) => e.With (center: p),
-                (o, n) => new TextGeometryReport (o, n, n[0].Center, TextGeometryReportType.Center)
+                (o, n) => new TextGeometryReport (o, n, ((TextEntity) n[0]).Center, TextGeometryReportType.Center)
             );
         }
 
@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
                 value,
                 e => e.Center,
                 (e, p) => e.With (center: p),
-                (o, n) => new TextGeometryReport (o, n, n[0].Center, TextGeometryReportType.Center)
+                (o, n) => new TextGeometryReport (o, n, ((TextEntity) n[0]).Center, TextGeometryReportType.Center)
             );
         }
 
@@ -282,7 +282,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
             (
                 Editor,
                 Entities,
-                e => e.ToBarcodeEntity (TextGeometry.GetSupportedLayer<BarcodeEntity> (Editor.EditingSource, e), null, true),
+                e => e.ToBarcodeEntity (TextGeometry.GetSupportedLayer<BarcodeEntity> (Editor.EditingSource, e), null),
                 (o, n) => new TextGeometryReport (o, n, null, TextGeometryReportType.ConvertToBarcode)
             );
         }

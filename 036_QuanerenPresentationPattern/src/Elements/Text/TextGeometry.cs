@@ -107,7 +107,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
             // the new wording.
             Set(() => Text, ref _text, text);
 
-            var resultEntity = Entity.With(text: _text);
+            var resultEntity = Entity.With(textString: _text);
             var richReport = new TextGeometryReport(Entity, Entity.Text, resultEntity, resultEntity.Text, TextGeometryReportType.Text);
 
             Editor.ReplaceEntity(Entity, resultEntity, richReport);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Quaneren.Core.Entities;
+using Quaneren.Core.Geometry;
+using Quaneren.Core.Mathematics;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Properties;
 
@@ -579,6 +581,35 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
                 default:
                     throw new ArgumentOutOfRangeException(nameof(reportType), reportType, null);
             }
+        }
+
+
+        /// <summary>
+        /// The value's text, cut to at most <paramref name="maxLength"/> characters with "..." after it
+        /// when longer.
+        /// </summary>
+        private static String GetLimitedString(Object value, Int32 maxLength)
+        {
+            var text = value?.ToString() ?? String.Empty;
+            return text.Length <= maxLength ? text : text.Substring(0, maxLength) + "...";
+        }
+
+        private String AsPoint2d(Object value)
+        {
+            return value is Point2d point ? $"({point.X:F3}, {point.Y:F3})" : value?.ToString();
+        }
+
+        private String AsDoubleLength(Object value)
+        {
+            return value is Double length ? length.ToString("F3") : value?.ToString();
+        }
+
+        /// <summary>
+        /// Angles are kept in radians and shown in degrees.
+        /// </summary>
+        private String AsDoubleAngle(Object value)
+        {
+            return value is Double angle ? $"{angle.ToDegrees():F1}\u00B0" : value?.ToString();
         }
 
         #endregion

@@ -2,6 +2,7 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
+using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Properties;
@@ -380,7 +381,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // passed through ConstrainAngle, and the radius is wrapped as a NonnegativeDouble with
             // a 1e-05 tolerance. Order and part template are kept, so the point replaces the
             // circle in place.
-            return new PointEntity(parameters.PointLayer, target.SecondaryLayers.Where(l => !(l is FiducialLayer)).ToList().AsReadOnly(), target.Center, parameters.PointRotation.ConstrainAngle(true), new NonnegativeDouble(parameters.OverrideCircleRadius ? parameters.PointRadius : target.Radius, 1e-05), order: target.Order, id: null, partTemplateId: target.PartTemplateId);
+            return new PointEntity(parameters.PointLayer, target.SecondaryLayers.Where(l => !(l is FiducialLayer)).ToList().AsReadOnly(), target.Center, parameters.PointRotation.ConstrainAngle(true), new NonnegativeDouble(parameters.OverrideCircleRadius ? parameters.PointRadius : target.Radius, 1e-05), order: target.Order, persistentId: null, partTemplateId: target.PartTemplateId);
         }
 
         /// <summary>
@@ -396,7 +397,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // The new circle keeps every secondary layer. It runs counterclockwise, carries a
             // round seam at 0 on the point layer, and starts with no dynamic entities. Order and
             // part template are copied from the point.
-            return new CircleEntity(parameters.CircleLayer, target.SecondaryLayers, new Circle2d(target.Center, parameters.OverridePointRadius ? parameters.CircleRadius : (double)target.Radius, CircularDirection.Counterclockwise), new Seam(parameters.PointLayer, 0, SeamStyle.Round), new ReadOnlyCollection<DynamicEntity>(new List<DynamicEntity>()), order: target.Order, id: null, partTemplateId: target.PartTemplateId, reverseStartPoints: false);
+            return new CircleEntity(parameters.CircleLayer, target.SecondaryLayers, new Circle2d(target.Center, parameters.OverridePointRadius ? parameters.CircleRadius : (double)target.Radius, CircularDirection.Counterclockwise), new Seam(parameters.PointLayer, 0), new ReadOnlyCollection<DynamicEntity>(new List<DynamicEntity>()), order: target.Order, persistentId: null, partTemplateId: target.PartTemplateId);
         }
 
         /// <summary>

@@ -691,7 +691,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 // When the tool stays open after a commit, spacing and scale are re-derived so the
                 // next array matches whatever is now selected.
-                case States.None _ when e.PreviousState is States.CommittingChanges && !IsAutomaticallyClosing:
+                case Quaneren.Presentation.Core.Editors.States.None _ when e.PreviousState is Quaneren.Presentation.Core.Editors.States.CommittingChanges && !IsAutomaticallyClosing:
                     ResetSpacingAndScaling();
                     break;
             }

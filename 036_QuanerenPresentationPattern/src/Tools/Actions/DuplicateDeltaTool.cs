@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
 		public DuplicateDeltaTool(IEditor editor) : base(editor, "https://docs.example/patternsmith-11/pattern-editor/design-tab/action-tools/duplicate?section=duplicate-delta",
 			EditingToolFlags.ChangePanelContent | EditingToolFlags.ChangePanelContentToThis | EditingToolFlags.AllowEntitySelection,
-			SelectionAssistantFlags.All, SelectionVisibilityFlags.GeometryPointsExceptHandles)
+			int.MaxValue, SelectionVisibilityFlags.GeometryPointsExceptHandles)
 		{
 			Settings = GetSettings<DuplicateDeltaToolSettings>(true);
 

@@ -124,7 +124,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             set
             {
-                SetAndUpdateUI(() => SelectedOffsetPreset, ref _selectedOffsetPreset, value);
+                Set(() => SelectedOffsetPreset, ref _selectedOffsetPreset, value);
                 RebuildVisualPreview();
                 // Gives focus back to the view so keyboard shortcuts keep working after a choice
                 // in the panel.
@@ -188,7 +188,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             set
             {
-                SetAndUpdateUI(() => ExtendTrim, ref _extendTrim, value);
+                Set(() => ExtendTrim, ref _extendTrim, value);
                 RebuildVisualPreview();
             }
         }
@@ -271,7 +271,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 return;
             }
 
-            var sign = entity.GetSign(InputEventManager.TrackedCanvasPoint.ToPoint2d());
+            var sign = EntityHelpers.GetSign(entity, InputEventManager.TrackedCanvasPoint.ToPoint2d());
 
             // Returns early when the side is unchanged, so the preview is rebuilt only when the
             // pointer crosses to the other side.

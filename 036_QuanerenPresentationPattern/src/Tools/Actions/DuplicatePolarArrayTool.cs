@@ -76,7 +76,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             _isShowingPreview = Settings.IsShowingPreview;
             _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
 
-            _centerMarker.Create(new PreviewPoint(new Point2d(_centerX, _centerY)));
+            _centerMarker.Create(new[] { new PreviewPoint(new Point2d(_centerX, _centerY)) });
 
             RebuildVisualPreview();
         }
@@ -131,7 +131,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
                 AcceptCommand.RaiseCanExecuteChanged();
 
-                _centerMarker.Create(new PreviewPoint(new Point2d(value, _centerY)));
+                _centerMarker.Create(new[] { new PreviewPoint(new Point2d(value, _centerY)) });
 
                 RebuildVisualPreview();
             }
@@ -147,7 +147,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
                 AcceptCommand.RaiseCanExecuteChanged();
 
-                _centerMarker.Create(new PreviewPoint(new Point2d(_centerX, value)));
+                _centerMarker.Create(new[] { new PreviewPoint(new Point2d(_centerX, value)) });
 
                 RebuildVisualPreview();
             }
@@ -335,7 +335,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             Set(() => CenterX, ref _centerX, point.X);
             Set(() => CenterY, ref _centerY, point.Y);
 
-            _centerMarker.Create(new PreviewPoint(point));
+            _centerMarker.Create(new[] { new PreviewPoint(point) });
 
             RebuildVisualPreview();
 

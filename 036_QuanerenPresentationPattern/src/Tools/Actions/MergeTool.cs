@@ -247,7 +247,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 var trimmedPath = new EntityCollection(path)
                     .ContinuousEntities
-                    .GetContinuousPath()
+                    .GetContinuousPath(DirectionOptimization.AllowReversal)
                     .ToList()
                     .GetTrimmedOrExtendedEntities(mergeDistance);
 
@@ -309,7 +309,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                     // skipped rather than looked up.
                     if (EntityVisuals.ContainsKey(entity))
                         ChangeEntityVisibility(EntityVisuals[entity],
-                            isVisible: false, notifyChange: false);
+                            isVisible: false);
                 }
             }
 

@@ -35,7 +35,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
 		public override string Description => Resources.MergeElementsUndoDescription;
 
-		public override string ImageName => nameof(DrawingActionTool.Merge);
+		public override string ImageName => "Merge";
 
 		public override string Details { get; }
 

@@ -255,8 +255,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // both are null when the photo stays put.
             var report = new MoveToolReport(
                 entities, generatedEntities, offset,
-                movingBackgroundPhoto ? () => BackgroundPhotoEditor.DisplaceImage(-offset) : (Action) null,
-                movingBackgroundPhoto ? () => BackgroundPhotoEditor.DisplaceImage(offset) : (Action) null);
+                movingBackgroundPhoto ? () => BackgroundPhotoEditor.DisplaceImage(-offset) : (System.Action) null,
+                movingBackgroundPhoto ? () => BackgroundPhotoEditor.DisplaceImage(offset) : (System.Action) null);
 
             ReplaceEntities(entities, generatedEntities, report);
         }

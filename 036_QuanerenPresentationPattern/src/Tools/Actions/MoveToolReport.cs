@@ -13,7 +13,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
     public class MoveToolReport : OperationReport
     {
         public MoveToolReport(IReadOnlyCollection<Entity> oldEntities, IReadOnlyCollection<Entity> newEntities,
-            Point2d offset, Action undoAction, Action redoAction) : base(undoAction, redoAction)
+            Point2d offset, System.Action undoAction, System.Action redoAction) : base(undoAction, redoAction)
         {
             SetItems(oldEntities);
 

@@ -310,7 +310,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
             // Snap targets depend on the view, so the mode is enabled again after the view change,
             // queued on the canvas dispatcher.
-            Canvas.QueueDispatch(new Action(() => SnapController.Enable(mode)));
+            Canvas.QueueDispatch(new System.Action(() => SnapController.Enable(mode)));
         }
 
         private Point2d GetCenter(ReadOnlyCollection<Entity> entities)

@@ -13,7 +13,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
     public class RotateToolReport : OperationReport
     {
         public RotateToolReport(ReadOnlyCollection<Entity> oldEntities, ReadOnlyCollection<Entity> newEntities,
-            double rotation, bool isRotatingCenterBounds, Action undoAction, Action redoAction) : base(undoAction, redoAction)
+            double rotation, bool isRotatingCenterBounds, System.Action undoAction, System.Action redoAction) : base(undoAction, redoAction)
         {
             // Items are the elements as they were before rotation.
             SetItems(oldEntities);

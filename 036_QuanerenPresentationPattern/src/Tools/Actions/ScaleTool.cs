@@ -205,7 +205,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         /// The length field is usable with a single selected element or with a chosen length entity
         /// among several.
         /// </summary>
-        public bool IsNewElementLengthEnabled => this.GetSelectedEntities().Count() == 1 || _lengthEntity is not null;
+        public bool IsNewElementLengthEnabled => this.GetSelectedEntities<Entity>().Count() == 1 || _lengthEntity is not null;
 
         /// <summary>
         /// Gets the element from which to obtain its length.
@@ -220,7 +220,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 return lengthEntity;
             }
 
-            var selectedEntities = this.GetSelectedEntities().ToList();
+            var selectedEntities = this.GetSelectedEntities<Entity>().ToList();
             return selectedEntities.Count != 1 || selectedEntities[0] is not Quaneren.Core.Entities.ContinuousEntity entity ? null : entity;
         }
 
@@ -355,7 +355,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 return;
             }
 
-            var selectedEntities = this.GetSelectedEntities().ToList();
+            var selectedEntities = this.GetSelectedEntities<Entity>().ToList();
 
             // The hover hint is shown only when several entities are selected, since otherwise
             // there is nothing to choose between.
@@ -427,7 +427,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                 return;
             }
 
-            var selectedEntities = this.GetSelectedEntities().ToList();
+            var selectedEntities = this.GetSelectedEntities<Entity>().ToList();
 
             // With a single selection, that element already supplies the length, so a click
             // chooses nothing.
@@ -665,7 +665,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // zero.
             if (IsShowingPreview && CanAccept())
             {
-                GeneratedEntityCache = GetScaledEntities(this.GetSelectedEntities()).ToReadOnly();
+                GeneratedEntityCache = GetScaledEntities(this.GetSelectedEntities<Entity>()).ToReadOnly();
                 Canvas.RequestChanges(new RebuildVisualPreviewParameter(GetVisualDataSource(), GeneratedEntityCache, PreviewBuildOptions, true));
             }
             else
@@ -700,7 +700,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             if (!CanAccept()) { return; }
 
-            var selectedEntities = this.GetSelectedEntities().ToReadOnly();
+            var selectedEntities = this.GetSelectedEntities<Entity>().ToReadOnly();
             // Accept reuses the preview result when there is one, so the applied shapes match what
             // was shown.
             var scaledEntities = GeneratedEntityCache ?? GetScaledEntities(selectedEntities).ToReadOnly();
@@ -715,7 +715,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         /// <inheritdoc/>
         protected override bool CanAccept()
         {
-            if (IsBusy || !this.GetSelectedEntities().Any()) { return false; }
+            if (IsBusy || !this.GetSelectedEntities<Entity>().Any()) { return false; }
 
             var xIsEqual = (Math.Abs(_factorX) <= 0.001);
             var xIsDefault = Math.Abs(_factorX - 1) < 0.001;

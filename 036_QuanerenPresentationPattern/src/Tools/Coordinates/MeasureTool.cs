@@ -39,7 +39,7 @@ public sealed class MeasureTool : EditingTool
     private Vector2 _canvasPointA;
     private Vector2 _canvasPointB;
 
-    public MeasureTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/toolbar/measuring/", EditingToolFlags.ChangePanelContent | EditingToolFlags.ChangePanelContentToThis | EditingToolFlags.DeselectAllEntities, snapControllerLoad: int.MaxValue, selectionVisibilityFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
+    public MeasureTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/toolbar/measuring/", EditingToolFlags.ChangePanelContent | EditingToolFlags.ChangePanelContentToThis | EditingToolFlags.DeselectAllEntities, maximumSelectedCount: int.MaxValue, selectionFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
     {
         // Register for limit events
         SnapController.LimitsChanged += SnapController_LimitsChanged;
@@ -218,7 +218,7 @@ public sealed class MeasureTool : EditingTool
         var strokeStyle = new SharpDX.Direct2D1.StrokeStyle(ResourceManager.Direct2DFactory, blockyStrokeProperties, new[] { 10.0f, 2.0f });
 
         // Define element
-        var element = new GeometryElement(geometry, index, geometryDrawMethod: GeometryDrawMethod.Stroked, strokeWidth: 1.5f, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle);
+        var element = new GeometryElement(geometry, index, drawMethod: GeometryDrawMethod.Stroked, strokeWidth: 1.5f, strokeWidthOptions: GeometryStrokeWidthOptions.UseStrokeWidthFromView, strokeStyle: strokeStyle);
 
         // Define our render description
         return new RenderDescription(element)
@@ -234,7 +234,7 @@ public sealed class MeasureTool : EditingTool
         int index = ((IPatternEditor)Editor).Brushes.Common[PatternBrush.MeasureText];
 
         // Define our element
-        var element = new TextElement(Canvas, Matrix3x2.Translation(canvasPoint), text, DefaultFontFamily, DefaultFontSize, index, transformFlags: BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
+        var element = new TextElement(Canvas, Matrix3x2.Translation(canvasPoint), text, DefaultFontFamily, DefaultFontSize, index, flags: BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
             horizontalAlignment: TextElementHorizontalAlignment.Center, verticalAlignment: TextElementVerticalAlignment.Center, viewSpaceDisplacement: new Vector2(0.0f, DefaultFontPadding));
 
         // Define our render description

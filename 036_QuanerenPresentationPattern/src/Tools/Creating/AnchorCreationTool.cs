@@ -39,8 +39,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             EditingToolFlags.ChangePanelContentToThis |
             EditingToolFlags.DeselectAllEntities |
             EditingToolFlags.DimUnusableEntityTypes,
-            toolHintTextVisibilityAdaptPadding: int.MaxValue,
-            selectionVisibilityFlags: SelectionVisibilityFlags.GeometryPointsExceptHandles)
+            maximumSelectedCount: int.MaxValue,
+            selectionFlags: SelectionVisibilityFlags.GeometryPointsExceptHandles)
         {
             Settings = GetSettings<AnchorCreationToolSettings>(true);
             SelectionAssistant.ClosestEntityChanged += SelectionAssistant_ClosestEntityChanged;
@@ -495,7 +495,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             // Runs later on the dispatcher so detection sees the editor after the state change has
             // been applied.
-            Canvas.Dispatcher.BeginInvoke((Action)(() => SelectionAssistant.Detect()));
+            Canvas.Dispatcher.BeginInvoke((System.Action)(() => SelectionAssistant.Detect()));
         }
 
         /// <summary>

@@ -192,11 +192,11 @@ public sealed class ArcCreationTool : CreationTool
                 case ArcCreationToolStep.End:
                     // The preview can be a line or an arc depending on bulge, so the end handle is
                     // looked up under either property.
-                    return Visual.GetGeometryPoint(Line.LineGeometryPointProperty.B)
-                           ?? Visual.GetGeometryPoint(Arc.ArcGeometryPointProperty.End);
+                    return Visual.GetGeometryPoint(Elements.Line.LineGeometryPointProperty.B)
+                           ?? Visual.GetGeometryPoint(Elements.Arc.ArcGeometryPointProperty.End);
 
                 case ArcCreationToolStep.Middle:
-                    return Visual.GetGeometryPoint(Arc.ArcGeometryPointProperty.Midpoint);
+                    return Visual.GetGeometryPoint(Elements.Arc.ArcGeometryPointProperty.Midpoint);
 
                 default:
                     throw new ArgumentOutOfRangeException();

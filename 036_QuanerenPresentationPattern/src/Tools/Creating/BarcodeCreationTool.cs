@@ -13,6 +13,7 @@ using SharpDX;
 using Drawing = System.Drawing;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
+using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Imaging;
 using Quaneren.Core.Mathematics;
@@ -386,7 +387,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 				this.BarcodeImage = null;
 				return;
 			}
-			this.BarcodeImage = BarcodeImageUtility.GenerateQrCodeBitmap(_text);
+			this.BarcodeImage = BarcodeImageUtility.GenerateQrCodeBitmap(_text, true);
 		}
 
 		private Entity BuildPolyEntity(Point2d center, double size, Layer layer) {
@@ -406,7 +407,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			var polyTransformResult = new Poly2d(points).Transform(transform);
 			// This square outline stands in for the barcode when the text is empty, so the cursor
 			// still shows the mark's footprint.
-			return new PolyEntity(layer, new List<Layer>().AsReadOnly(), polyTransformResult.Result, null, new DynamicEntityCollection().AsReadOnly(), null);
+			return new PolyEntity(layer, new List<Layer>().AsReadOnly(), (Poly2d) polyTransformResult.Result, null, new DynamicEntityCollection().AsReadOnly(), null);
 
 		}
 
@@ -450,7 +451,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 					yield break;
 				}
 				case BarcodeEntity barcodeEntity: {
-					var descriptions = BarcodeBuilder.Make(barcodeEntity, this.EditingSource.ToolMap, transform, Brushes.Tools[tool], PatternRenderingZOrders.Mark, isTransparentModeEnabled: true, isDimmed: false);
+					var descriptions = BarcodeBuilder.Make(barcodeEntity, this.EditingSource.ToolMap, transform, Brushes.Tools[tool], PatternRenderingZOrders.Mark);
 					foreach(var description in descriptions) {
 						yield return description;
 					}
@@ -471,7 +472,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			// Replace render descriptions in view.
 			renderDescriptions.ForEach(d => {
 				d.IsVisible = isVisible;
-				d.Element.Opacity = this.DiscreteEntityDimmingOpacity;
+				d.Element.Opacity = DiscreteEntityDimmingOpacity;
 				d.Flags = RenderDescriptionFlags.None;
 			});
 			// The first build only registers the still-empty list with the canvas and then fills

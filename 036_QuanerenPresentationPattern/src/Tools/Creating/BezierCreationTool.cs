@@ -72,7 +72,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             {
                 if (Points.Count >= MinimumRequiredPoints)
                 {
-                    return Visual?.GetGeometryPoint(BezierGroup.BezierGroupGeometryPointProperty.End);
+                    return Visual?.GetGeometryPoint(Elements.BezierGroup.BezierGroupGeometryPointProperty.End);
                 }
                 return Visual?.GeometryPoints.Last();
             }

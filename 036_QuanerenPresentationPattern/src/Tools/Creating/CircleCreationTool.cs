@@ -129,7 +129,7 @@ public sealed class CircleCreationTool : CreationTool, IKeyboardFocusState, IExp
     }
 
     protected override GeometryPoint? MutationGeometryPoint =>
-        Visual?.GetGeometryPoint(Circle.CircleGeometryPointProperty.Radius);
+        Visual?.GetGeometryPoint(Elements.Circle.CircleGeometryPointProperty.Radius);
 
     protected override Entity BuildEntity(IList<Point2d> points)
     {

@@ -615,7 +615,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 				// Focus goes back to the panel content at idle priority, after the cancel has been
 				// processed.
 				if (!View.IsKeyboardFocused)
-					Application.Current.Dispatcher.BeginInvoke(new Action(FocusPanelContent), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
+					Application.Current.Dispatcher.BeginInvoke(new System.Action(FocusPanelContent), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
 				return;
 			}
 
@@ -637,7 +637,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 				SelectionAssistant.ClosestInteractivePoint = MutationGeometryPoint;
 				// The mutation point alone is the snapping target, and the cursor is then moved to
 				// where it snapped.
-				SnapController.Enable(new InteractivePointMode(new[] { MutationGeometryPoint }, stopAtTerminalPoint: true));
+				SnapController.Enable(new InteractivePointMode(new[] { MutationGeometryPoint }));
 				UpdateVisual(SnapController.TargetCanvasPosition);
 				return;
 			}

@@ -159,7 +159,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             (
                 GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer,
                 new List<Layer>().AsReadOnly(),
-                new Ellipse2d(points[0], points[0].DistanceTo(points[1]), points[0].DistanceTo(points[2])),
+                new Ellipse2d(points[0], points[0].DistanceTo(points[1]), points[0].DistanceTo(points[2]), 0),
                 null,
                 ((List<DynamicEntity>) new DynamicEntityCollection()).AsReadOnly()
             );
@@ -264,7 +264,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             (
                 center,
                 (float)radiusX,
-                (float)radiusY
+                (float)radiusY,
+                0
             );
             
             Canvas.Render();

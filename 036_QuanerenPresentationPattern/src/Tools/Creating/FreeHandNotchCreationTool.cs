@@ -136,7 +136,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         protected override void Editor_CurrentStateChanged(object sender, StateEventArgs e)
         {
             base.Editor_CurrentStateChanged(sender, e);
-            ((DispatcherObject)Canvas).Dispatcher.BeginInvoke(new Action(() =>
+            ((DispatcherObject)Canvas).Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 SelectionAssistant.Detect();
             }), Array.Empty<object>());

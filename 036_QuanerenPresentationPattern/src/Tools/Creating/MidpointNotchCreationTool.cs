@@ -193,11 +193,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var parameter = entity != null && existingNotch == null
                 ? new RebuildNotchPreviewParameter
                 (
-                    Canvas, Brushes, new NotchBundle(
+                    Canvas, Brushes, new[] { new NotchBundle(
                         entity, new[]
                         {
                             GetNotchWithMiddlePlacement(Notch)
-                        }), EditingSource.ToolMap, EditingSource.SettingsSource,
+                        }) }, EditingSource.ToolMap, EditingSource.SettingsSource,
                     DefaultFontFamily, DefaultFontSize, DefaultFontPadding
                 )
                 : new RebuildNotchPreviewParameter();

@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			get => _coordinateMode;
 			set
 			{
-				Set(ref _coordinateMode, value);
+				Set(() => CoordinateMode, ref _coordinateMode, value);
 				RaisePropertyChanged(() => IsAbsoluteEnabled);
 				RaisePropertyChanged(() => IsDeltaEnabled);
 				RaisePropertyChanged(() => IsPolarEnabled);
@@ -205,7 +205,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 		public bool IsEndingCreationOnClosedElement
 		{
 			get => _isEndingCreationOnClosedElement;
-			set => Set(ref _isEndingCreationOnClosedElement, value);
+			set => Set(() => IsEndingCreationOnClosedElement, ref _isEndingCreationOnClosedElement, value);
 		}
 
 		/// <summary>

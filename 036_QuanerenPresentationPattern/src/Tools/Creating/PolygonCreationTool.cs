@@ -176,7 +176,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
                 // The Length notification is queued at idle priority instead of being raised
                 // inside the mutation.
-                Canvas.Dispatcher.BeginInvoke(new Action(() => { RaisePropertyChanged(() => Length); }),
+                Canvas.Dispatcher.BeginInvoke(new System.Action(() => { RaisePropertyChanged(() => Length); }),
                     DispatcherPriority.ApplicationIdle);
             }
             else
@@ -276,7 +276,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             foreach (var point in points.Take(points.Count - 1))
             {
                 var geometryPointRenderDescription =
-                    GeometryPointBuilder.BuildMidGeometryPoint(Editor, point, polygonPointColorIndex, geometryPointColorIndex);
+                    GeometryPointBuilder.BuildMidGeometryPoint(Editor, point, polygonPointColorIndex, geometryPointColorIndex, true);
 
                 geometryPointRenderDescription.Flags =
                     RenderDescriptionFlags.None;
@@ -395,7 +395,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             _length = Math.Max((LastMutationCanvasPoint - FirstCreatedPoint).Abs(), 0.0195);
 
-            Canvas.Dispatcher.BeginInvoke(new Action(() => { RaisePropertyChanged(() => Length); }),
+            Canvas.Dispatcher.BeginInvoke(new System.Action(() => { RaisePropertyChanged(() => Length); }),
                 DispatcherPriority.ApplicationIdle);
 
             UpdateVisual(LastMutationCanvasPoint);

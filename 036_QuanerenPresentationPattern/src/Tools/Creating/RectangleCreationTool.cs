@@ -133,11 +133,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             return new RectangleEntity(
                 layer: layer,
                 secondaryLayers: new List<Layer>().AsReadOnly(),
-                seam: new Seam(layer),
+                seam: new Seam(layer, 0),
                 dynamicEntities: new DynamicEntityCollection().AsReadOnly(),
-                origin: (IsCreating) ? new Point2d(_startX, _startY) : LastClickedCanvasPoint,
-                length: new PositiveDouble(rectLayout.Item1),
-                width: new PositiveDouble(rectLayout.Item2),
+                a: (IsCreating) ? new Point2d(_startX, _startY) : LastClickedCanvasPoint,
+                width: new PositiveDouble(rectLayout.Item1),
+                height: new PositiveDouble(rectLayout.Item2),
                 rotation: rectLayout.Item3);
            
             

@@ -266,7 +266,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             //Create Preview
             ShowPointPreview(closestPoint != null
                     ? new[] { Matrix3x2.Translation(closestPoint.Position.ToVector2()) }.ToList()
-                    : null, applyPointScale: true);
+                    : null);
         }
 
         /// <summary>
@@ -299,8 +299,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     DefaultFontFamily,
                     DefaultFontSize,
                     DefaultFontPadding,
-                    _isLabelsVisible,
-                    applyPointScale: true);
+                    _isLabelsVisible);
             Canvas.RequestChanges(parameter);
         }
 

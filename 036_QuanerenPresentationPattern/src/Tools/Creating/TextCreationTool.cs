@@ -434,7 +434,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       list.ForEach((System.Action<RenderDescription>) (d =>
       {
         d.IsVisible = isVisible;
-        d.Element.Opacity = (float) this.DiscreteEntityDimmingOpacity;
+        d.Element.Opacity = (float) DiscreteEntityDimmingOpacity;
         d.Flags = RenderDescriptionFlags.None;
       }));
       // The first build adds the descriptions to the canvas and later builds swap them in place.
@@ -610,7 +610,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       this.AddAxisGuideVisual(this.LastCreatedPoint);
       this.SnapController.Enable((SnapControllerMode) new CursorPointMode(ModifierFlags.Ctrl));
       this.SetCenterPoint(this.LastMutationCanvasPoint);
-      this.CurrentState = (ToolState) new AxisDrag();
+      this.CurrentState = new AxisDrag();
     }
 
     protected override void DisableAxisDragging()
@@ -673,7 +673,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         return;
       // A held Shift after a creation returns straight to axis dragging for the next text.
       if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
-        this.CurrentState = (ToolState) new AxisDrag();
+        this.CurrentState = new AxisDrag();
     }
 
     protected override void EnterCreation(Point2d point, bool isCreatingVisualPreview = true)
@@ -700,13 +700,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         ReadOnlyCollection<Entity> readOnly = this.BuildEntities().ToList<Entity>().AsReadOnly();
         TextCreationToolReport report = new TextCreationToolReport((IReadOnlyCollection<Entity>) readOnly);
         // Undo is recorded per creation only when the tool closes on its own.
-        this.AddEntities(readOnly, (CreatingReport) report, addUndo: this.IsAutomaticallyClosing);
+        this.AddEntities(readOnly, report, addUndo: this.IsAutomaticallyClosing);
       }
       else
       {
         Entity entity = this.BuildEntities().First<Entity>();
         TextCreationToolReport report = new TextCreationToolReport(entity);
-        this.AddEntity(entity, (CreatingReport) report, addUndo: this.IsAutomaticallyClosing);
+        this.AddEntity(entity, report, addUndo: this.IsAutomaticallyClosing);
       }
       if (this._isClearingTextOnCreation)
         this.Set<string>((Expression<Func<string>>) (() => this.Text), ref this._text, string.Empty);

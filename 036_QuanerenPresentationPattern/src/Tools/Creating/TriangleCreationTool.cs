@@ -533,7 +533,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var circle1 = new Circle2d(Points[0], DistanceFromStart, CircularDirection.Counterclockwise);
             var circle2 = new Circle2d(Points[1], DistanceFromEnd, CircularDirection.Counterclockwise);
 
-            var tvals = circle1.GetIntersectionTvals(circle2);
+            var tvals = circle1.GetIntersectionTvals(circle2, .001);
 
             if (tvals.Count >= 2)
             {
@@ -803,7 +803,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var circle1 = new Circle2d(Points[0], _distanceFromStart, CircularDirection.Counterclockwise);
             var circle2 = new Circle2d(Points[1], _distanceFromEnd, CircularDirection.Counterclockwise);
 
-            var tvals = circle1.GetIntersectionTvals(circle2);
+            var tvals = circle1.GetIntersectionTvals(circle2, .001);
 
             // No intersection means the side lengths break the triangle inequality, for example
             // base 10 with sides 3 and 4.

@@ -10,6 +10,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         BaseSideLength,
 
         DistanceFromStart,
+
+        DistanceFromEnd,
         
         Flip
     }

@@ -35,6 +35,7 @@ using Quaneren.Presentation.Pattern.Elements.Ellipse;
 using Quaneren.Presentation.Pattern.Elements.Rectangle;
 using Quaneren.Presentation.Pattern.Elements.Shared;
 using Quaneren.Presentation.Pattern.Properties;
+using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Pattern.States;
 using Quaneren.Presentation.Pattern.Tools.Guides;
 using Quaneren.Presentation.Pattern.Tools.Replacing;
@@ -117,7 +118,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			_pointRenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, Editor.Brushes.Common[PatternBrush.RemoveIcon], Editor.Brushes.Common[PatternBrush.Background], false);
 			_pointRenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
 
-			var textElement = new TextElement(Editor.Canvas, Matrix3x2.Identity, "0.000", Editor.DefaultFontFamily, Editor.DefaultFontSize, Editor.Brushes.Common[PatternBrush.MeasureText], textAlignment : TextElementHorizontalAlignment.Center, textVerticalAlignment : TextElementVerticalAlignment.Center)
+			var textElement = new TextElement(Editor.Canvas, Matrix3x2.Identity, "0.000", Editor.DefaultFontFamily, Editor.DefaultFontSize, Editor.Brushes.Common[PatternBrush.MeasureText], horizontalAlignment : TextElementHorizontalAlignment.Center, verticalAlignment : TextElementVerticalAlignment.Center)
 			{
 				BackgroundFlags = TextElementBackgroundFlags.Stroked | TextElementBackgroundFlags.Filled,
 				BackgroundFillBrush = Editor.Brushes.Common[PatternBrush.Background],
@@ -134,7 +135,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				IsVisible = false
 			};
 
-			_removePointRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, editor.Brushes.Common[PatternBrush.RemoveIcon]);
+			_removePointRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, editor.Brushes.Common[PatternBrush.RemoveIcon], -1);
 			_removePointRenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
 
 			var joinRenderElement1 = new EllipseElement(new SharpDX.Direct2D1.Ellipse(Vector2.Zero, JoinPreviewRadius, JoinPreviewRadius), Matrix3x2.Identity, Editor.Brushes.Common[PatternBrush.RemoveIcon], Editor.Brushes.Common[PatternBrush.Background], BasicElementFlags.None);
@@ -268,7 +269,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			// Coming back from Pan, rendering keeps running and the preview is refreshed at
 			// Background priority, after the pan's view update has been handled.
 			e.IsRemainingInContinuousRendering = true;
-			Canvas.Dispatcher.BeginInvoke(new Action(() => PreviewGeometryPoint()), DispatcherPriority.Background);
+			Canvas.Dispatcher.BeginInvoke(new System.Action(() => PreviewGeometryPoint()), DispatcherPriority.Background);
 		}
 
 		#region Preview
@@ -628,7 +629,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			SelectionMarquee.Show(InputEventManager.ClickPoint);
 
 			CurrentState = new MarqueeSelecting(InputEventManager.ClickPoint);
-			CaptureMouse();
+			CaptureMouse(Cursors.Cross);
 		}
 
 		/// <summary>
@@ -834,7 +835,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				// Removing the midpoint splits the arc at parameter 0.5 into two arcs.
 				if(parameters[0].Property.Equals(ArcGeometryPointProperty.Midpoint))
 				{
-					foreach(var result in entity.Split(0.5).Result)
+					foreach(var result in entity.Split(new[] { 0.5 }, 0.001).Result)
 					{
 						yield return result;
 					}
@@ -1183,7 +1184,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
 			// Adding any point to a single Bezier turns it into a Bezier group, folding each point
 			// in one after another.
-			var bg = entity.Geometry.WithClosestCurvePoint(list[0]);
+			var bg = new BezierGroup2d(entity.Geometry).WithClosestCurvePoint(list[0]);
 			if(list.Count > 1)
 			{
 				bg = list.Skip(1).Aggregate(bg, (current, point) => current.WithClosestCurvePoint(point));
@@ -1202,7 +1203,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 				return null;
 			}
 
-			var bg = entity.Geometry.WithClosestCurvePoint(list[0]);
+			var bg = new BezierGroup2d(entity.Geometry).WithClosestCurvePoint(list[0]);
 			if(list.Count > 1)
 			{
 				bg = list.Skip(1).Aggregate(bg, (current, point) => current.WithClosestCurvePoint(point));
@@ -1249,7 +1250,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
 		private void AddPointEntity(Entity referenceEntity, Point2d point)
 		{
-			var entity = new PointEntity(EditingSource.ToolMap.GetLayer(_selectedTool), referenceEntity.SecondaryLayers, point, PointRotation, new NonnegativeDouble(PointRadius), PointLabel, persistentId: null, alternateData: null);
+			var entity = new PointEntity(EditingSource.ToolMap.GetLayer(_selectedTool), referenceEntity.SecondaryLayers, point, PointRotation, new NonnegativeDouble(PointRadius), PointLabel, persistentId: null);
 			var report = new AddRemovePointsToolReport(referenceEntity, entity);
 			AddEntity(entity, report);
 		}
@@ -1263,7 +1264,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			// combined.
 			var resultingEntities = combinatioResults.PathsResult.First().ToArray();
 
-			var combinedEntity = resultingEntities.Combine(ConvertToSplineToolSettings.MaximumTolerance);
+			var combinedEntity = CombineEntitiesTool.Combine(resultingEntities, ConvertToSplineToolSettings.MaximumTolerance);
 
 			if(IsCombineThinningEnabled)
 			{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
+using Quaneren.Core.Entities;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Serialization;
 using Quaneren.Core.Tools;

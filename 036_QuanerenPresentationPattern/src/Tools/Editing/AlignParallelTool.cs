@@ -352,7 +352,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             if (!enumeratedEntities.Any())
                 yield break;
 
-            var editedGeometryBounds = enumeratedEntities.GetBounds();
+            var editedGeometryBounds = new RectangularBounds(enumeratedEntities);
 
             var theta = GetTheta(sourceEntity, destinationEntity);
             // Angles within 0.001 of each other count as already parallel, so nothing is yielded;
@@ -530,7 +530,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             // The return to None is queued at background priority, so it happens after the current
             // input event finishes. This avoids changing state while the release handler is still
             // running.
-            Canvas.Dispatcher?.BeginInvoke(new Action(() => { CurrentState = new None(); }), DispatcherPriority.Background);
+            Canvas.Dispatcher?.BeginInvoke(new System.Action(() => { CurrentState = new None(); }), DispatcherPriority.Background);
             RaiseRequirementProperties();
         }
 
@@ -577,14 +577,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                         BackgroundPhotoEditor.RotateImage(undoPhotoRotation, true);
                         _backgroundPhotoRotation = undoPhotoRotation;
                     }
-                    : (Action?)null,
+                    : (System.Action?)null,
                 isImageEdited
                     ? () =>
                     {
                         BackgroundPhotoEditor.RotateImage(undoPhotoRotation - theta, true);
                         _backgroundPhotoRotation = undoPhotoRotation - theta;
                     }
-                    : (Action?)null);
+                    : (System.Action?)null);
 
             // The report carries both entity sets and the photo actions, so a single undo restores
             // the shapes and the photo together.

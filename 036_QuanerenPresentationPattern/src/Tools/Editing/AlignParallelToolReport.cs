@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         /// <summary>
         /// Keeps the given undo and redo actions, unlike the point tool entries.
         /// </summary>
-        public AlignParallelToolReport(IReadOnlyCollection<Entity> oldEntities, IReadOnlyCollection<Entity> newEntities, Entity sourceEntity, Entity destinationEntity, Action undoAction, Action redoAction)
+        public AlignParallelToolReport(IReadOnlyCollection<Entity> oldEntities, IReadOnlyCollection<Entity> newEntities, Entity sourceEntity, Entity destinationEntity, System.Action undoAction, System.Action redoAction)
             : base(undoAction, redoAction)
         {
             // Registers the old entities as the affected items, which GetTitle may use to choose

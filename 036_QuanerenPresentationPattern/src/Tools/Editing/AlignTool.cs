@@ -360,9 +360,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 new RebuildVisualPreviewParameter(
                     GetVisualDataSource(),
                     GetAlignedEntities(SelectionAssistant.ClosestEntity!),
-                    PreviewBuildOptions,
-                    isShowingBackFacingEntities: true,
-                    isShowingSecondarySurface: true));
+                    PreviewBuildOptions));
         }
 
         private void AlignToPressed(ProfileData data)

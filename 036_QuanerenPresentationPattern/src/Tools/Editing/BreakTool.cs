@@ -168,7 +168,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             }
 
             _intersectionRenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero,
-                Editor.Brushes.Common[PatternBrush.GeometryPoint], Editor.Brushes.Common[PatternBrush.Background]);
+                Editor.Brushes.Common[PatternBrush.GeometryPoint], Editor.Brushes.Common[PatternBrush.Background], false);
 
             _selectionRenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor,
                 Point2d.Zero, Editor.Brushes.Common[PatternBrush.GeometryPoint], Editor.Brushes.Common[PatternBrush.Background]);

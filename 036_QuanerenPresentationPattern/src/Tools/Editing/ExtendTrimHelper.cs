@@ -129,7 +129,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
           var finalDistanceFromStart = anchor.DistanceFromStart + lengthDifference - (spacesToAdd * spacing);
 
           anchors.Add(anchor.With(
-            count: finalCount,
+            anchorCount: finalCount,
             distanceFromStart: new NonnegativeDouble(finalDistanceFromStart)));
           break;
 
@@ -140,7 +140,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
           var finalDistanceFromEnd = newLength - (anchor.DistanceFromStart + ((finalCount - 1) * spacing));
 
           anchors.Add(anchor.With(
-            count: finalCount,
+            anchorCount: finalCount,
             distanceFromEnd: new NonnegativeDouble(finalDistanceFromEnd)));
           break;
 

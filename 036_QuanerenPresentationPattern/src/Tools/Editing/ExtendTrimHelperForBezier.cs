@@ -35,13 +35,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         : visual.DestinationEntity.ClosestCurvePoint(visual.Point);
 
       var generatedEntity = sourceEntity.With(
-        points: new Bezier2d(points));
+        geometry: new Bezier2d(points));
 
       // Anchor markers are recomputed only when the source has one, since their spacing depends on
       // the new arc length.
       if (sourceEntity.DynamicEntities.Any(e => e is Anchor))
       {
-        generatedEntity = generatedEntity.With(anchors: ExtendTrimHelper.ExtendAnchor(sourceEntity, closestSide, generatedEntity));
+        generatedEntity = generatedEntity.With(dynamicEntities: ExtendTrimHelper.ExtendAnchor(sourceEntity, closestSide, generatedEntity));
       }
 
       return generatedEntity;

@@ -47,7 +47,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       // Anchor markers are rebuilt only if present, using the length of the resulting line.
       if (sourceEntity.DynamicEntities.Any(e => e is Anchor))
       {
-        generatedEntity = generatedEntity.With(anchors: ExtendTrimHelper.ExtendAnchor(sourceEntity, closestSide, generatedEntity));
+        generatedEntity = generatedEntity.With(dynamicEntities: ExtendTrimHelper.ExtendAnchor(sourceEntity, closestSide, generatedEntity));
       }
 
       return generatedEntity;

@@ -50,7 +50,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 : visual.DestinationEntity.ClosestCurvePoint(visual.Point);
 
             var newSplineEntity = splineEntity.With(
-                curve: new Spline2d(controlPoints, splineEntity.IsClosed));
+                geometry: new Spline2d(controlPoints, splineEntity.IsClosed));
 
             // Anchors are rebuilt against the new curve only when at least one exists, so splines
             // without anchors keep their dynamic entities untouched.

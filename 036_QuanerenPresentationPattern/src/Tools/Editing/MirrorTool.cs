@@ -204,7 +204,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             // after the selection has settled. Otherwise detection is reset and run at once.
             if (CurrentState is MarqueeSelecting)
             {
-                Canvas.Dispatcher?.BeginInvoke(new Action(() =>
+                Canvas.Dispatcher?.BeginInvoke(new System.Action(() =>
                 {
                     SelectionAssistant.Detect();
                 }), DispatcherPriority.Background);

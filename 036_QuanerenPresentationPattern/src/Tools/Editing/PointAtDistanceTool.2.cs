@@ -80,7 +80,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
       _pointRotation = Settings.PointRotation;
       _isAutomaticallyClosing = Settings.IsAutomaticallyClosing;
 
-      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Background]);
+      _point1RenderDescription = GeometryPointBuilder.BuildMidGeometryPoint(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], ((IPatternEditor)Editor).Brushes.Common[PatternBrush.Background], false);
       _point2RenderDescription = GeometryPointBuilder.BuildGeometryPointSelectionEllipse(Editor, Point2d.Zero, ((IPatternEditor)Editor).Brushes.Common[PatternBrush.GeometryPoint], -1, false);
       _point1RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint;
       _point2RenderDescription.ZOrder = PatternRenderingZOrders.IntersectionPoint + 1;

@@ -1,6 +1,7 @@
 namespace Quaneren.Presentation.Pattern.Tools.Editing
 {
     #region Using Directives
+    using Quaneren.Core.Entities;
     using Quaneren.Core.Entities.Notches;
     using Quaneren.Core.Plotting;
     using Quaneren.Core.Serialization;

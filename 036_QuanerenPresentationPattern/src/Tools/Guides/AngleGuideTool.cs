@@ -131,7 +131,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 
             // Magnitudes below 0.001 snap to exactly 0. Other values are normalised by
             // ConstrainAngle, so saved angles stay in its range.
-            set => SetField(ref _angle, System.Math.Abs(value) < 0.001f ? 0 : value.ConstrainAngle());
+            set => Set(() => Angle, ref _angle, System.Math.Abs(value) < 0.001f ? 0 : value.ConstrainAngle());
         }
 
         public override Visibility AngleGuideToolVisibility => Visibility.Collapsed;

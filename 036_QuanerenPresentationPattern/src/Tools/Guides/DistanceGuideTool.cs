@@ -127,7 +127,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
             get => _radius;
 
             // Magnitudes below 0.001 snap to 0. Negative values are passed through unchanged.
-            set => SetField(ref _radius, System.Math.Abs(value) < 0.001f ? 0 : value);
+            set => Set(() => Radius, ref _radius, System.Math.Abs(value) < 0.001f ? 0 : value);
         }
 
         public override Visibility DistanceGuideToolVisibility => Visibility.Collapsed;

@@ -68,7 +68,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 			ConfigureInteractiveVisuals(true);
 			// Deferred to Background priority so the first detection and preview run after the
 			// tool has finished activating and the canvas is ready.
-			Canvas.Dispatcher.BeginInvoke(new Action(() =>
+			Canvas.Dispatcher.BeginInvoke(new System.Action(() =>
 			{
 				SelectionAssistant.Detect();
 				DetectAndPreview();

@@ -44,7 +44,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
         {
             get => _angle;
 
-            set => SetField(ref _angle, value);
+            set => Set(() => Angle, ref _angle, value);
         }
     }
 
@@ -83,7 +83,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
         {
             get => _radius;
 
-            set => SetField(ref _radius, value);
+            set => Set(() => Radius, ref _radius, value);
         }
     }
 
@@ -122,7 +122,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
         {
             get => _offset;
 
-            set => SetField(ref _offset, value);
+            set => Set(() => Offset, ref _offset, value);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
 
             // Magnitudes below 0.001 snap to 0. The sign is kept, so the offset can lie on either
             // side.
-            set => SetField(ref _offset, System.Math.Abs(value) < 0.001f ? 0 : value);
+            set => Set(() => Offset, ref _offset, System.Math.Abs(value) < 0.001f ? 0 : value);
         }
         public override Visibility TangentGuideToolVisibility => Visibility.Collapsed;
 

@@ -133,7 +133,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
         protected override void SelectionMarquee_Resizing(object sender, Quaneren.Presentation.Core.Overlays.MarqueeResizeEventArgs e)
         {
-            this._marqueeEntities = this.GetEntitiesInMarqueeRect(e.Bounds, Quaneren.Presentation.Pattern.EditingSource.EditablePattern.Entities.Where(this.IsEntityTypeUsable))
+            this._marqueeEntities = this.GetEntitiesInMarqueeRect(e.Bounds, this.EditingSource.EditablePattern.Entities.Where(this.IsEntityTypeUsable))
                                         .OfType<Quaneren.Core.Entities.ContinuousEntity>().ToList().AsReadOnly();
             this.RebuildVisualPreview();
         }

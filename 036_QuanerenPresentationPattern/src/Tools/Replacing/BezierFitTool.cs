@@ -263,8 +263,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 				if (GeneratedEntityCache != null)
 				{
-					Canvas.RequestChanges(new RebuildVisualPreviewParameter(GetVisualDataSource(), GeneratedEntityCache, PreviewBuildOptions,
-																			 centerItemsInView: true, addNewEntities: true));
+					Canvas.RequestChanges(new RebuildVisualPreviewParameter(GetVisualDataSource(), GeneratedEntityCache, PreviewBuildOptions));
 
 					return;
 				}
@@ -337,7 +336,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 		{
 			get
 			{
-				yield return new MouseProfile("FitEntities", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released, MouseButtonState.Released, System.Windows.Input.MouseButton.Left, 2);
+				yield return new MouseProfile("FitEntities", MouseEvent.MouseDown, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButton.Left, 2);
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
     public sealed class SelectorTool : EditingTool
     {
         public SelectorTool(IEditor editor)
-            : base(editor, toolFlags: EditingToolFlags.AllowEntitySelection, toolPanelMinimumPriority: int.MaxValue, selectionVisibilityFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
+            : base(editor, helpUrl: null, flags: EditingToolFlags.AllowEntitySelection, maximumSelectedCount: int.MaxValue, selectionFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
         {
             // Unsubscribed in Cleanup; the warning visibility follows the snap point limit state.
             SnapController.LimitsChanged += SnapController_LimitsChanged;

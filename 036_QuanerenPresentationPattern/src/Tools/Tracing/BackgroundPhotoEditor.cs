@@ -348,7 +348,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
                 e.Key == Key.PageUp ||
                 e.Key == Key.PageDown)
             {
-                Application.Current.Dispatcher.BeginInvoke(new Action(CommitRotation), DispatcherPriority.Background);
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(CommitRotation), DispatcherPriority.Background);
             }
         }
 
@@ -363,7 +363,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
         private void SliderPreviewMouseUp(MouseButtonEventArgs e)
         {
             if (Math.Abs(_rotation - BackgroundPhoto.ImageRotation) >= SmallRotationChange)
-                Application.Current.Dispatcher.BeginInvoke(new Action(CommitRotation), DispatcherPriority.Background);
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(CommitRotation), DispatcherPriority.Background);
         }
 
         public RelayCommand<MouseButtonEventArgs> SliderPreviewMouseUpCommand

@@ -34,7 +34,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 
 		#region Constructor
 
-		public BackgroundPhotoMarkerPlacementTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/background-photo?section=current-scaling", EditingToolFlags.AutomaticallyClosing, selectionVisibilityFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
+		public BackgroundPhotoMarkerPlacementTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/background-photo?section=current-scaling", EditingToolFlags.AutomaticallyClosing, selectionFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
 		{
 			// Undo and redo stay blocked until the tool is either accepted or cleaned up. Both
 			// paths must permit execution again.
@@ -136,7 +136,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 
 			// Deferred so that the markers move after the view has applied its new transform.
 			// Otherwise they would be placed with stale coordinates.
-			Canvas.Dispatcher.BeginInvoke(new Action(() =>
+			Canvas.Dispatcher.BeginInvoke(new System.Action(() =>
 			{
 				if (_activeMarker == _markerA)
 				{

@@ -1026,7 +1026,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             if (results.Count == 0)
             {
                 // Dispatcher is needed as states cannot change in reaction to data binding.
-                Canvas.Dispatcher?.BeginInvoke(new Action(Idle));
+                Canvas.Dispatcher?.BeginInvoke(new System.Action(Idle));
                 return;
             }
 
