@@ -135,7 +135,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
                     }
                 }
 
-                return ImageExtensions.LoadAsImage(uri, null, null, null, true).Image;
+                return Quaneren.Core.ImageExtensions.LoadAsImage(uri, null, null, null, true).Image;
             }
             catch (Exception)
             {

@@ -1744,7 +1744,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 
 			ImageSource oldImageSource = _selectedIconSize.Cache.ThemeSources[_selectedIconTheme.ThemeName]!;
 			ImageSource? newImageSource =
-				ImageExtensions.LoadAsImage(e.ReplacementFileName).Image;
+				Quaneren.Core.ImageExtensions.LoadAsImage(e.ReplacementFileName).Image;
 			if (newImageSource == null)
 			{
 				return;
