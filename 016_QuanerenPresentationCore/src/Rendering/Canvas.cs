@@ -1705,6 +1705,19 @@ namespace Quaneren.Presentation.Core.Rendering
             Render();
         }
 
+        /// <summary>
+        /// As above, with one bitmap description per key: each key's descriptions are drawn into
+        /// their own bitmap description and the callback gets them by key (on the UI thread).
+        /// </summary>
+        public void BeginBitmapRendering(GenerateBitmapOption generateBitmapOption,
+            IDictionary<object, List<RenderDescription>> renderData, BitmapGridConfiguration bitmapGridConfiguration,
+            Action<IDictionary<object, BitmapDescription>> callback)
+        {
+            Enqueue(new BeginBitmapRendering(new BitmapRenderingConfiguration(generateBitmapOption,
+                new BitmapDescriptionProvider(renderData, callback), bitmapGridConfiguration ?? BitmapGridConfiguration.Default)));
+            Render();
+        }
+
         public void EndBitmapRendering()
         {
             Enqueue(new EndBitmapRendering(Viewer.View));
