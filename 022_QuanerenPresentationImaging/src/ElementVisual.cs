@@ -90,6 +90,12 @@ namespace Quaneren.Presentation.Imaging
         /// Gets type of <see cref="ElementPerimeterType"/>.
         /// </summary>
         public abstract ElementPerimeterType PerimeterType { get; }
+
+        /// <summary>
+        /// Elements are not entities, so they get -1, meaning no brush index; the descriptions of
+        /// an element visual carry their own brushes.
+        /// </summary>
+        public override int GetBrushIndex<T>(T element) => -1;
         /// <summary>
         /// Gets the associated <see cref="Canvas"/>.
         /// </summary>

@@ -20,7 +20,6 @@ using Quaneren.Presentation.Core.Rendering.Parameters;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Imaging;
 using Quaneren.Presentation.Imaging.Actions.Reports;
-using Quaneren.Presentation.Imaging.Editors;
 using Quaneren.Presentation.Imaging.Extensions;
 using Quaneren.Presentation.Imaging.Helpers;
 using Quaneren.Presentation.Imaging.States;
@@ -45,6 +44,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using Color = System.Windows.Media.Color;
 
 namespace Plugin.HideShot.Editor
 {
@@ -255,7 +255,7 @@ namespace Plugin.HideShot.Editor
 
             switch (CurrentState)
             {
-                case Painting painting:
+                case States.Painting painting:
                     FinishPainting(painting);
                     break;
                 case Grading grading:
@@ -270,7 +270,7 @@ namespace Plugin.HideShot.Editor
             }
         }
 
-        private void FinishPainting(Painting state)
+        private void FinishPainting(States.Painting state)
         {
             PaintLayer layer = SavePaintToImage(state.Tool);
             PaintVisual visual = new PaintVisual(layer, this, this);
@@ -278,7 +278,7 @@ namespace Plugin.HideShot.Editor
             Action<AddPaintHelper> undoAction = RemovePaint;
             Action<AddPaintHelper> redoAction = AddPaint;
 
-            UndoRedoManager.DualAction(helper, undoAction, redoAction, GetOperationReport(OperationReportType.Changed, null, new Element[0]),
+            UndoRedoManager.DualAction(helper, undoAction, redoAction, GetOperationReport(OperationReportType.Add, null, new Element[0]),
                                        CleanupAddPaintLayer);
             // Resetting after the undo entry is recorded clears the stroke for the next one.
             state.Tool.Reset();
@@ -307,7 +307,7 @@ namespace Plugin.HideShot.Editor
                     // together by the difference operation.
                     foreach (IGrouping<Grade, QualityZoneElement> zones in intersecting.GroupBy(z => z.Grade))
                     {
-                        (List<QualityZoneElement> nz, List<QualityZoneElement> rz) = ClipZones(zones.ToList(), new List<QualityZoneElement> {zone}, ClipType.ctDifference, zones.Key);
+                        (List<QualityZoneElement> nz, List<QualityZoneElement> rz) = ClipZones(zones.ToList(), new List<QualityZoneElement> {zone}, ClipType.Difference, zones.Key);
                         newZones.AddRange(nz);
                         replacedZones.AddRange(rz);
                     }
@@ -316,7 +316,7 @@ namespace Plugin.HideShot.Editor
                     // so the pieces left after erasing keep their grade.
                     UndoRedoManager.SingleAction<ReadOnlyCollection<QualityZoneElement>>(newZones.AsReadOnly(), replacedZones.AsReadOnly(),
                                                      ReplaceQualityZoneAction,
-                                                     GetOperationReport(OperationReportType.Changed, null, new Element[0]));
+                                                     GetOperationReport(OperationReportType.Add, null, new Element[0]));
                 }
             }
 
@@ -343,8 +343,8 @@ namespace Plugin.HideShot.Editor
                     // then unioned with the overlapping zones of the same grade so they merge into
                     // one shape.
                     List<QualityZoneElement> clippingZones = ClipZones(new List<QualityZoneElement>{zone}, intersecting.Where(z => z.Grade.Id != zone.Grade.Id).ToList(),
-                                                                       ClipType.ctDifference, zone.Grade).Item2;
-                    (newZones, replacedZones) = ClipZones(intersecting.Where(z => z.Grade.Id == zone.Grade.Id).ToList(), clippingZones, ClipType.ctUnion,
+                                                                       ClipType.Difference, zone.Grade).Item2;
+                    (newZones, replacedZones) = ClipZones(intersecting.Where(z => z.Grade.Id == zone.Grade.Id).ToList(), clippingZones, ClipType.Union,
                                                           zone.Grade);
                 }
                 else
@@ -367,7 +367,7 @@ namespace Plugin.HideShot.Editor
                 }
 
                 UndoRedoManager.SingleAction<ReadOnlyCollection<QualityZoneElement>>(newZones.AsReadOnly(), replacedZones.AsReadOnly(),
-                                                 ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Changed, null, new Element[0]));
+                                                 ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Add, null, new Element[0]));
             }
 
             state.Tool.Reset();
@@ -410,9 +410,9 @@ namespace Plugin.HideShot.Editor
 
             foreach (QualityZoneElement zone in zones)
             {
-                _clipper.AddPath(new PolygonPath(zone.Perimeter), PolyType.ptSubject, true);
-                _clipper.AddPath(perimeterPoints, PolyType.ptClip, true);
-                if (_clipper.Execute(ClipType.ctIntersection, PolyFillType.pftNonZero, PolyFillType.pftNonZero, out PolyTree resultPaths)
+                _clipper.AddPath(new PolygonPath(zone.Perimeter), PolyType.Subject, true);
+                _clipper.AddPath(perimeterPoints, PolyType.Clip, true);
+                if (_clipper.Execute(ClipType.Intersection, PolyFillType.NonZero, PolyFillType.NonZero, out PolyTree resultPaths)
                     && resultPaths.AllPolys.Any())
                 {
                     updated.AddRange(resultPaths.AllPolys
@@ -442,9 +442,9 @@ namespace Plugin.HideShot.Editor
             List<QualityZoneElement> newZones = new List<QualityZoneElement>();
             List<QualityZoneElement> replacedZones = new List<QualityZoneElement>();
             
-            _clipper.AddPaths(new PolygonPaths(zones.Select(z => z.Perimeter)), PolyType.ptSubject, true);
-            _clipper.AddPaths(new PolygonPaths(clippingZones.Select(z => z.Perimeter)), PolyType.ptClip, true);
-            if (_clipper.Execute(clipType, PolyFillType.pftNonZero, PolyFillType.pftNonZero, out PolyTree resultPaths))
+            _clipper.AddPaths(new PolygonPaths(zones.Select(z => z.Perimeter)), PolyType.Subject, true);
+            _clipper.AddPaths(new PolygonPaths(clippingZones.Select(z => z.Perimeter)), PolyType.Clip, true);
+            if (_clipper.Execute(clipType, PolyFillType.NonZero, PolyFillType.NonZero, out PolyTree resultPaths))
             {
                 newZones.AddRange(zones);
                 replacedZones.AddRange(resultPaths.AllPolys
@@ -473,10 +473,10 @@ namespace Plugin.HideShot.Editor
             if (perimeterElement == null)
                 return newZones;
 
-            _clipper.AddPaths(new PolygonPaths(Zones.Select(z => z.Perimeter)), PolyType.ptClip, true);
-            _clipper.AddPath(new PolygonPath(perimeterElement.Points.Select(p => p + perimeterElement.Location)), PolyType.ptSubject, true);
+            _clipper.AddPaths(new PolygonPaths(Zones.Select(z => z.Perimeter)), PolyType.Clip, true);
+            _clipper.AddPath(new PolygonPath(perimeterElement.Points.Select(p => p + perimeterElement.Location)), PolyType.Subject, true);
             
-            if (_clipper.Execute(ClipType.ctDifference, PolyFillType.pftNonZero, PolyFillType.pftNonZero, out PolyTree resultPaths)
+            if (_clipper.Execute(ClipType.Difference, PolyFillType.NonZero, PolyFillType.NonZero, out PolyTree resultPaths)
                 && resultPaths.AllPolys.Any())
             {    
                 newZones.AddRange(resultPaths.AllPolys
@@ -496,7 +496,7 @@ namespace Plugin.HideShot.Editor
         public void RemoveAllQualityZones()
         {
             ReadOnlyCollection<QualityZoneElement> qualityZones = Zones.ToList().AsReadOnly();
-            UndoRedoManager.SingleAction(qualityZones, new ReadOnlyCollection<QualityZoneElement>(new List<QualityZoneElement>()), ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Deleted, null, qualityZones));
+            UndoRedoManager.SingleAction(qualityZones, new ReadOnlyCollection<QualityZoneElement>(new List<QualityZoneElement>()), ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Remove, null, qualityZones));
         }
 
         public void RemoveAllPaintLayers()
@@ -508,7 +508,7 @@ namespace Plugin.HideShot.Editor
             Action<AddPaintHelper> action = AddPaint;
             Action<AddPaintHelper> action2 = RemovePaint;
 
-            UndoRedoManager.DualAction(helper, action, action2, GetOperationReport(OperationReportType.Deleted, null, new Element[0]), CleanupRemovePaintLayer);
+            UndoRedoManager.DualAction(helper, action, action2, GetOperationReport(OperationReportType.Remove, null, new Element[0]), CleanupRemovePaintLayer);
         }
 
         /// <summary>
@@ -518,7 +518,7 @@ namespace Plugin.HideShot.Editor
         {
             UndoRedoManager.SingleAction<ReadOnlyCollection<QualityZoneElement>>(
                 new List<QualityZoneElement>().AsReadOnly(), zones.AsReadOnly(), ReplaceQualityZoneAction,
-                GetOperationReport(OperationReportType.Changed, null, new Element[0]));
+                GetOperationReport(OperationReportType.Add, null, new Element[0]));
         }
 
         /// <summary>
@@ -694,7 +694,7 @@ namespace Plugin.HideShot.Editor
             if (!CanEnterTool()) return;
             TryCleanupToolState();
             PaintTool tool = new PaintTool(this, settings);
-            CurrentState = new Painting(tool);
+            CurrentState = new States.Painting(tool);
             FocusView();
         }
 
@@ -859,7 +859,7 @@ namespace Plugin.HideShot.Editor
                 List<QualityZoneElement> clippedQZs = ClipZonesToPerimeter(ele, qzes);
 
                 if (clippedQZs.Any())
-                    UndoRedoManager.SingleAction(qzes, clippedQZs.AsReadOnly(), ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Changed, null, new Element[0]));
+                    UndoRedoManager.SingleAction(qzes, clippedQZs.AsReadOnly(), ReplaceQualityZoneAction, GetOperationReport(OperationReportType.Add, null, new Element[0]));
             }
 
             if (removedDescriptions.Any() || addedDescriptions.Any())

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Canvas = System.Windows.Controls.Canvas;
 
 namespace Plugin.HideShot.Editor
 {

@@ -30,7 +30,8 @@ namespace Plugin.HideShot.Perimeter
 
         /// <summary>
         /// The perimeter uses plain image coordinates, unlike the centre-relative zones. Any
-        /// TransformResultType other than Pixel or Inch throws ArgumentOutOfRangeException, raised
+        /// TransformResultType other than Success (a calibrated camera transform, which takes pixels
+        /// with Y up) or Default (the plain pixels-per-inch scale) throws ArgumentOutOfRangeException, raised
         /// as the list is built.
         /// </summary>
         public static IReadOnlyList<Point2d> TransformPerimeterToTableLocation(IReadOnlyList<Point2d> perimeter,
@@ -41,15 +42,15 @@ namespace Plugin.HideShot.Perimeter
                              {
                                  switch (affineTransform.Result)
                                  {
-                                     case TransformResultType.Pixel:
-                                         // Pixel results count Y downward from the image top, so Y
+                                     case TransformResultType.Success:
+                                         // Calibrated (Success) results: pixel rows count Y downward from the image top, so Y
                                          // is flipped against the image height before
                                          // transforming; on a 300-pixel-high image, y 20 becomes
                                          // 280.
                                          return affineTransform.Transform.Transform(new Point2d(p.X,
                                                                                                 image.Height - p.Y));
-                                     case TransformResultType.Inch:
-                                         // Inch results need no flip, so perimeter points go
+                                     case TransformResultType.Default:
+                                         // The Default scale needs no flip, so perimeter points go
                                          // straight through the transform.
                                          return affineTransform.Transform.Transform(p);
                                      default:
@@ -73,12 +74,12 @@ namespace Plugin.HideShot.Perimeter
                                  var transformed = tm.Transform(p);
                                  switch (affineTransform.Result)
                                  {
-                                     case TransformResultType.Pixel:
+                                     case TransformResultType.Success:
                                          // Flips Y back after the inverse, so a perimeter sent to
                                          // the table and back returns to its original pixel
                                          // position.
                                          return new Point2d(transformed.X, image.Height - transformed.Y);
-                                     case TransformResultType.Inch:
+                                     case TransformResultType.Default:
                                          return transformed;
                                      default:
                                          throw new ArgumentOutOfRangeException();
@@ -97,7 +98,7 @@ namespace Plugin.HideShot.Perimeter
                                                                {
                                                                    switch (affineTransform.Result)
                                                                    {
-                                                                       case TransformResultType.Pixel:
+                                                                       case TransformResultType.Success:
                                                                            // Zones are stored relative to the image centre: a
                                                                            // zone point (0, 0) on a 400 x 300 image becomes
                                                                            // pixel (200, 150) before the Y flip and the table
@@ -109,8 +110,8 @@ namespace Plugin.HideShot.Perimeter
                                                                                                   image.Height -
                                                                                                   p.Y -
                                                                                                   image.Height * 0.5));
-                                                                       case TransformResultType.Inch:
-                                                                           // Inch results use no Y flip but still carry the
+                                                                       case TransformResultType.Default:
+                                                                           // The Default scale uses no Y flip but still carry the
                                                                            // centre offset, because zone points are
                                                                            // centre-relative in either mode.
                                                                            return affineTransform.Transform
@@ -146,7 +147,7 @@ namespace Plugin.HideShot.Perimeter
                                                                    var transformed = tm.Transform(p);
                                                                    switch (affineTransform.Result)
                                                                    {
-                                                                       case TransformResultType.Pixel:
+                                                                       case TransformResultType.Success:
                                                                            // Mirrors the table conversion: undo the centre
                                                                            // offset and the Y flip so zones return to
                                                                            // centre-relative image coordinates.
@@ -156,7 +157,7 @@ namespace Plugin.HideShot.Perimeter
                                                                                image.Height -
                                                                                transformed.Y -
                                                                                image.Height * 0.5);
-                                                                       case TransformResultType.Inch:
+                                                                       case TransformResultType.Default:
                                                                            return new Point2d(
                                                                                transformed.X -
                                                                                image.Width * 0.5,

@@ -5,7 +5,8 @@ using Quaneren.Core.Serialization;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Data;
 using GalaSoft.MvvmLight;
-using HideShotSettingsXml;
+using static Plugin.HideShot.Settings.HideShotSettingsXml;
+using Constants = Plugin.HideShot.Settings.HideShotSettingsXml.Constants;
 using System;
 using System.Windows;
 
@@ -39,7 +40,7 @@ namespace Plugin.HideShot.Settings
             BackgroundLocationDefault,
             new AtomicVersion<Point2d>(1, Constants.V0001.BackgroundLocation, AtomicReader.ReadAsPoint2d, AtomicBuilder.BuildAsIs));
 
-        public static readonly BrushType PaintToolBrushTypeDefault = BrushType.Ellipse;
+        public static readonly BrushType PaintToolBrushTypeDefault = BrushType.Circle;
         /// <summary>
         /// The default is passed here as a factory rather than a value. Both forms appear across
         /// these elements and give the same default.

@@ -1,5 +1,5 @@
 using Quaneren.Core;
-using Quaneren.Core.Extensions;
+using static Quaneren.Core.Extensions;
 using Quaneren.Core.Serialization;
 using Plugin.HideShot.Editor.Tools.Painting;
 using System.Collections.Generic;

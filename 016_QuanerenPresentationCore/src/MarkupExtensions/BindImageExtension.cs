@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using ImageExtensions = Quaneren.Core.ImageExtensions;
 
 namespace Quaneren.Presentation.Core.MarkupExtensions
 {

@@ -16,6 +16,7 @@ using System.Windows.Shapes;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Clipboard;
 using Quaneren.Presentation.Core.ExtensionMethods;
+using ImageExtensions = Quaneren.Core.ImageExtensions;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.ThemeEditor.Brushes;
 using Quaneren.Presentation.Core.ThemeEditor.Files;

@@ -35,7 +35,7 @@ namespace Plugin.HideShot.Editor.Actions
             var visibleDescriptions = Editor.Elements.Selected.SelectMany(
                 p => Editor.Elements[p].RenderDescriptions).ToList();
             Editor.Canvas.BeginBitmapRendering(
-                GenerateBitmapOption.CreateForegroundBitmap, visibleDescriptions,
+                GenerateBitmapOption.BackgroundAndForeground, visibleDescriptions,
                 BitmapGridConfiguration.Foreground3,
                 d =>
                 {

@@ -18,6 +18,7 @@ using Quaneren.Presentation.Imaging.Tools;
 using Plugin.HideShot.Editor.Tools.Painting;
 using Plugin.HideShot.Properties;
 using Plugin.HideShot.Settings;
+using Color = System.Windows.Media.Color;
 
 namespace Plugin.HideShot.Editor.Tools
 {
@@ -108,10 +109,10 @@ namespace Plugin.HideShot.Editor.Tools
             {
                 Fill = Brushes.Transparent,
                 Stroke = new SolidColorBrush(SelectedPaintColor),
-                StrokeLineJoin = BrushType == BrushType.Round ? PenLineJoin.Round : PenLineJoin.Miter,
+                StrokeLineJoin = BrushType == BrushType.Circle ? PenLineJoin.Round : PenLineJoin.Miter,
                 StrokeThickness = StrokeWidth,
-                StrokeEndLineCap = BrushType == BrushType.Round ? PenLineCap.Round : PenLineCap.Square,
-                StrokeStartLineCap = BrushType == BrushType.Round ? PenLineCap.Round : PenLineCap.Square,
+                StrokeEndLineCap = BrushType == BrushType.Circle ? PenLineCap.Round : PenLineCap.Square,
+                StrokeStartLineCap = BrushType == BrushType.Circle ? PenLineCap.Round : PenLineCap.Square,
                 Data = _geometry
             };
             _hideEditor.PaintSurface.Children.Add(_path);
@@ -180,24 +181,24 @@ namespace Plugin.HideShot.Editor.Tools
 
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile("MouseDown", MouseEvent.ButtonDown, MouseButtonState.Pressed, MouseButtonState.Released);
-            yield return new MouseProfile("MouseUp", MouseEvent.ButtonUp, MouseButtonState.Released, MouseButtonState.Released);
-            yield return new MouseProfile("MouseMove", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+            yield return new MouseProfile("MouseDown", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile("MouseUp", MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Released);
+            yield return new MouseProfile("MouseMove", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             // Same id as the previous profile, so this variant of move also only updates the
             // cursor.
-            yield return new MouseProfile("MouseMove", MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-            yield return new MouseProfile("MouseDownMove", MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile("MouseMove", MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile("MouseDownMove", MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
             yield return new KeyProfile("Escape", Key.Escape, KeyState.Down);
             // A second-button click also cancels.
-            yield return new MouseProfile("Escape", MouseEvent.ButtonDown, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile("Escape", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
 
-            foreach (var p in StandardActionInputs.GetProfiles(StandardAction.ZoomAll))
+            foreach (var p in StandardActionInputs.GetProfiles("ZoomAll"))
                 yield return p;
-            foreach (var p in StandardActionInputs.GetProfiles(StandardAction.ZoomIn))
+            foreach (var p in StandardActionInputs.GetProfiles("ZoomIn"))
                 yield return p;
-            foreach (var p in StandardActionInputs.GetProfiles(StandardAction.ZoomOut))
+            foreach (var p in StandardActionInputs.GetProfiles("ZoomOut"))
                 yield return p;
-            foreach (var p in StandardActionInputs.GetProfiles(StandardAction.ZoomSelected))
+            foreach (var p in StandardActionInputs.GetProfiles("ZoomSelected"))
                 yield return p;
         }
 
@@ -215,10 +216,10 @@ namespace Plugin.HideShot.Editor.Tools
                     return HandleMouseUp;
                 case "MouseDownMove":
                     return d => HandleMouseDownMove(d);
-                case StandardAction.ZoomAll:
-                case StandardAction.ZoomIn:
-                case StandardAction.ZoomOut:
-                case StandardAction.ZoomSelected:
+                case "ZoomAll":
+                case "ZoomIn":
+                case "ZoomOut":
+                case "ZoomSelected":
                     return HandleZoomLevelChanged;
                 default:
                     // Every id from GetProfiles must have a case here, or dispatch throws.

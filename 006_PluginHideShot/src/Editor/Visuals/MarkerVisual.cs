@@ -32,7 +32,7 @@ namespace Plugin.HideShot.Editor.Visuals
         private const double Radius = 10.0;
 
         /// <summary>
-        /// Stroke widths for the Available and Active states; Active is thicker so the current
+        /// Stroke widths for the Normal and Active (or Selected) states; Active is thicker so the current
         /// marker stands out.
         /// </summary>
         private const float AvailableStrokeThickness = 2.5f;
@@ -69,10 +69,10 @@ namespace Plugin.HideShot.Editor.Visuals
 
             IsSelected = visual.IsSelected;
 
-            // setting SelectionStateRenderOption.Preserve will cause the visual to
+            // setting SelectionStateRenderOption.DoNotRender will cause the visual to
             //   update, but no explicit Canvas.Render() is required because we'll
             //   hide it right away anyway
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.Preserve);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             // The new visual takes the old visual's visibility so a replacement appears or stays
             // hidden exactly as before.
             SetVisibility(visual.IsVisible);
@@ -102,10 +102,10 @@ namespace Plugin.HideShot.Editor.Visuals
                         LineBuilder.Make(horizontalLine),
                         transform),
                     brush,
-                    BasicElementFlags.Visible | BasicElementFlags.Hittable,
-                    GeometryDrawMethod.Stroke,
+                    BasicElementFlags.None,
+                    GeometryDrawMethod.Stroked,
                     1,
-                    GeometryStrokeWidthOptions.ZoomInvariant))
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
             {
                 ZOrder = HidePerimeterRenderingZOrders.Markers
             };
@@ -117,10 +117,10 @@ namespace Plugin.HideShot.Editor.Visuals
                         LineBuilder.Make(verticalLine),
                         transform),
                     brush,
-                    BasicElementFlags.Visible | BasicElementFlags.Hittable,
-                    GeometryDrawMethod.Stroke,
+                    BasicElementFlags.None,
+                    GeometryDrawMethod.Stroked,
                     1,
-                    GeometryStrokeWidthOptions.ZoomInvariant))
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
             {
                 ZOrder = HidePerimeterRenderingZOrders.Markers
             };
@@ -135,8 +135,8 @@ namespace Plugin.HideShot.Editor.Visuals
                         transform,
                         brush,
                         -1,
-                        BasicElementFlags.Visible | BasicElementFlags.Hittable,
-                        GeometryDrawMethod.Stroke,
+                        BasicElementFlags.None,
+                        GeometryDrawMethod.Stroked,
                         1,
                         false))
                 {
@@ -151,8 +151,8 @@ namespace Plugin.HideShot.Editor.Visuals
                         transform,
                         brush,
                         -1,
-                        BasicElementFlags.Visible | BasicElementFlags.Hittable,
-                        GeometryDrawMethod.Stroke,
+                        BasicElementFlags.None,
+                        GeometryDrawMethod.Stroked,
                         1,
                         false))
                 {
@@ -162,7 +162,7 @@ namespace Plugin.HideShot.Editor.Visuals
         }
 
         /// <inheritdoc />
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Select;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
 
         /// <inheritdoc />
         public override RectangularBounds GetHitTestableBounds()
@@ -195,31 +195,33 @@ namespace Plugin.HideShot.Editor.Visuals
                     case GeometryElement geometry:
                         switch (state)
                         {
-                            case VisualAvailabilityState.OutOfRange:
+                            case VisualAvailabilityState.Disabled:
                                 description.IsVisible = true;
-                                // Out of range resets the cross to a thin zoom-invariant line of
+                                // Disabled (out of range) resets the cross to a thin zoom-invariant line of
                                 // width 1.
                                 geometry.StrokeWidth = 1.0f;
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ZoomInvariant;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                                 break;
 
                             case VisualAvailabilityState.Hidden:
                                 description.IsVisible = false;
                                 // Hidden leaves the stroke width as it was and only hides the
                                 // cross and switches its width mode.
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ZoomDependent;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElement;
                                 break;
 
                             case VisualAvailabilityState.Active:
+                            case VisualAvailabilityState.Selected:
                                 description.IsVisible = true;
                                 geometry.StrokeWidth = ActiveStrokeThickness;
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ZoomInvariant;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                                 break;
 
-                            case VisualAvailabilityState.Available:
+                            case VisualAvailabilityState.Normal:
+                            case VisualAvailabilityState.Enabled:
                                 description.IsVisible = true;
                                 geometry.StrokeWidth = AvailableStrokeThickness;
-                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ZoomInvariant;
+                                geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                                 break;
 
                             default:
@@ -236,7 +238,7 @@ namespace Plugin.HideShot.Editor.Visuals
 
                         switch (state)
                         {
-                            case VisualAvailabilityState.OutOfRange:
+                            case VisualAvailabilityState.Disabled:
                                 description.IsVisible = true;
                                 // Without the override the shape falls back to the width of 1 it
                                 // was created with.
@@ -249,12 +251,14 @@ namespace Plugin.HideShot.Editor.Visuals
                                 break;
 
                             case VisualAvailabilityState.Active:
+                            case VisualAvailabilityState.Selected:
                                 description.IsVisible = true;
                                 shape.StrokeWidth = ActiveStrokeThickness;
                                 shape.UseStrokeWidthOverride = true;
                                 break;
 
-                            case VisualAvailabilityState.Available:
+                            case VisualAvailabilityState.Normal:
+                            case VisualAvailabilityState.Enabled:
                                 description.IsVisible = true;
                                 shape.StrokeWidth = AvailableStrokeThickness;
                                 shape.UseStrokeWidthOverride = true;
@@ -267,7 +271,7 @@ namespace Plugin.HideShot.Editor.Visuals
                 }
             }
 
-            // Preserve skips the redraw so callers can batch changes and render once; any other
+            // DoNotRender skips the redraw so callers can batch changes and render once; any other
             // option throws.
             switch (renderOption)
             {
@@ -275,7 +279,7 @@ namespace Plugin.HideShot.Editor.Visuals
                     Canvas.Render();
                     break;
 
-                case SelectionStateRenderOption.Preserve:
+                case SelectionStateRenderOption.DoNotRender:
                     break;
 
                 default:

@@ -7,6 +7,7 @@ using Quaneren.Core.Imaging;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
@@ -36,7 +37,7 @@ namespace Plugin.HideShot.Editor.Visuals
 
             switch (layer.BrushType)
             {
-                case BrushType.Brush:
+                case BrushType.Circle:
                 {
                     // A round brush with two or more points needs no extra cap, because the round
                     // line caps already cover both ends; a single point gets a filled circle
@@ -49,7 +50,7 @@ namespace Plugin.HideShot.Editor.Visuals
 
                     break;
                 }
-                case BrushType.Marker:
+                case BrushType.Square:
                 {
                     // First throws on an empty point list, so a marker-type layer must hold at
                     // least one point.
@@ -83,7 +84,7 @@ namespace Plugin.HideShot.Editor.Visuals
                                 Matrix3x2.Identity),
                             Editor.Brushes.User[layer.Color],
                             BasicElementFlags.None,
-                            GeometryDrawMethod.Stroke,
+                            GeometryDrawMethod.Stroked,
                             (float)width,
                             strokeStyle: new StrokeStyle(ResourceManager.Direct2DFactory, GetStrokeStyle(layer.BrushType))))
                     {
@@ -117,9 +118,9 @@ namespace Plugin.HideShot.Editor.Visuals
                         Matrix3x2.Identity),
                     Editor.Brushes.User[layer.Color],
                     BasicElementFlags.None,
-                    GeometryDrawMethod.Fill,
+                    GeometryDrawMethod.Filled,
                     1,
-                    GeometryStrokeWidthOptions.ZoomDependent))
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
             {
                 ZOrder = HidePerimeterRenderingZOrders.Paint
             };
@@ -138,9 +139,9 @@ namespace Plugin.HideShot.Editor.Visuals
                         Matrix3x2.Identity),
                     Editor.Brushes.User[layer.Color],
                     BasicElementFlags.None,
-                    GeometryDrawMethod.Fill,
+                    GeometryDrawMethod.Filled,
                     1,
-                    GeometryStrokeWidthOptions.ZoomDependent))
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
             {
                 ZOrder = HidePerimeterRenderingZOrders.Paint
             };
@@ -158,7 +159,7 @@ namespace Plugin.HideShot.Editor.Visuals
         {
             switch (type)
             {
-                case BrushType.Brush:
+                case BrushType.Circle:
                 {
                     var props = new StrokeStyleProperties();
                     props.EndCap = props.StartCap = CapStyle.Round;
@@ -166,7 +167,7 @@ namespace Plugin.HideShot.Editor.Visuals
                     return props;
                 }
 
-                case BrushType.Marker:
+                case BrushType.Square:
                 {
                     var props = new StrokeStyleProperties();
                     props.EndCap = props.StartCap = CapStyle.Flat;
@@ -180,7 +181,7 @@ namespace Plugin.HideShot.Editor.Visuals
         }
 
         /// <inheritdoc />
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Image;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
 
     }
 }

@@ -29,10 +29,10 @@ namespace Plugin.HideShot.Editor.Visuals
             AddRenderDescription(
                 BuildPerimeterDescription(editor, element.Location, element.Points));
 
-            // setting SelectionStateRenderOption.Preserve will cause the visual to
+            // setting SelectionStateRenderOption.DoNotRender will cause the visual to
             //   update, but no explicit Canvas.Render() is required because we'll
             //   hide it right away anyway
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.Preserve);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             // Unlike the marker visual, this copies neither selection nor visibility from the old
             // visual, only refreshes the old one's state.
             IsHitTestable = false;
@@ -69,14 +69,14 @@ namespace Plugin.HideShot.Editor.Visuals
                     geometry,
                     brush,
                     BasicElementFlags.None,
-                    GeometryDrawMethod.Stroke,
+                    GeometryDrawMethod.Stroked,
                     1,
-                    GeometryStrokeWidthOptions.ZoomDependent))
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
             {
                 ZOrder = HidePerimeterRenderingZOrders.Perimeter
             };
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Image;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
     }
 }

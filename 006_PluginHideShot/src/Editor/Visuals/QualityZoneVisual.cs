@@ -28,12 +28,12 @@ namespace Plugin.HideShot.Editor.Visuals
             AddRenderDescriptions(BuildPerimeterDescriptions(editor, element));
             // Makes the other visual stop drawing its selected state, so the zone overlay is not
             // covered by selection highlighting.
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.IgnoreSelected);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
 
             IsHitTestable = false;
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Path;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Complex;
 
         /// <summary>
         /// One polyline feeds two passes: a translucent fill with a fixed 1-unit width, then a
@@ -47,8 +47,8 @@ namespace Plugin.HideShot.Editor.Visuals
                     geometry,
                     editor.Brushes.User[zone.Grade.Color.MakeTranslucentColor()],
                     BasicElementFlags.None,
-                    GeometryDrawMethod.Fill,
-                    1, GeometryStrokeWidthOptions.Fixed))
+                    GeometryDrawMethod.Filled,
+                    1, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
             {
                 ZOrder = HidePerimeterRenderingZOrders.QualityZones
             };
@@ -60,8 +60,8 @@ namespace Plugin.HideShot.Editor.Visuals
                     geometry,
                     editor.Brushes.User[zone.Grade.Color.Color],
                     BasicElementFlags.None,
-                    GeometryDrawMethod.Stroke,
-                    2, GeometryStrokeWidthOptions.Proportional))
+                    GeometryDrawMethod.Stroked,
+                    2, GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
             {
                 ZOrder = HidePerimeterRenderingZOrders.QualityZones
             };

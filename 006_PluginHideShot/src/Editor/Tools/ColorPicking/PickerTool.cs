@@ -191,9 +191,9 @@ namespace Plugin.HideShot.Editor.Tools.ColorPicking
 
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile("MouseDown", MouseEvent.LeftDown, 
+            yield return new MouseProfile("MouseDown", MouseEvent.MouseDown, 
                 MouseButtonState.Pressed, MouseButtonState.Released);
-            yield return new MouseProfile("MouseUp", MouseEvent.LeftUp, 
+            yield return new MouseProfile("MouseUp", MouseEvent.MouseUp, 
                 MouseButtonState.Released, MouseButtonState.Released);
             yield return new MouseProfile("MouseMove", MouseEvent.MouseMove, 
                 MouseButtonState.Released, MouseButtonState.Released);
@@ -205,7 +205,7 @@ namespace Plugin.HideShot.Editor.Tools.ColorPicking
                 MouseButtonState.Pressed, MouseButtonState.Released);
             yield return new KeyProfile("Escape", Key.Escape, KeyState.Down, false);
             // A left press while the right button is held cancels, the same as Escape.
-            yield return new MouseProfile("Escape", MouseEvent.LeftDown, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile("Escape", MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
         }
 
         protected override Action<ProfileData> GetAction(string id)

@@ -69,7 +69,7 @@ namespace Plugin.HideShot.Editor.Tools.Painting
             Shape shape;
             switch (brushType)
             {
-                case Quaneren.Core.Imaging.BrushType.Round:
+                case Quaneren.Core.Imaging.BrushType.Circle:
                     shape = new Ellipse
                     {
                         Fill = Brushes.Transparent,
