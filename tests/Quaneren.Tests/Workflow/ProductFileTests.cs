@@ -1,8 +1,3 @@
-// Compiled once 039's data classes leave NotYetBuilt: they wait, through the application
-// container that registers the package, main window and debug tools, on 034's AutoNest, 013's
-// ProjectFileUtility, 016's ProjectUtilities and UniformPatternImage, 025's TemplatesEngine and
-// two ActiproSoftware stand-in types. Remove this #if then.
-#if WORKFLOW_DATA_BUILT
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,4 +78,3 @@ namespace Quaneren.Tests.Workflow
         }
     }
 }
-#endif
