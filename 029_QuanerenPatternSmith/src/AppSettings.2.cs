@@ -3,7 +3,10 @@ using Plugin.HideShot.Settings;
 using Plugin.Revolver.Settings;
 using Plugin.Slicer.Settings;
 using Plugin.Templates.UI.Settings;
+using System.Collections.Generic;
 using Quaneren.Conversion.Cmd;
+using Quaneren.Conversion.Dxf;
+using Quaneren.Conversion.Pdf;
 using Quaneren.Conversion.Dxf.Dxf;
 using Quaneren.Conversion.ExportNest;
 using Quaneren.Conversion.Gbr;
@@ -117,6 +120,41 @@ namespace Quaneren.PatternSmith
             set => Set(() => DxfExportOptions, ref _dxfExportOptions, value);
         }
 
+        private DxfLoadOptions _dxfLoadOptions = new DxfLoadOptions();
+
+        public DxfLoadOptions DxfLoadOptions
+        {
+            get => _dxfLoadOptions ?? (_dxfLoadOptions = new DxfLoadOptions());
+            set => Set(() => DxfLoadOptions, ref _dxfLoadOptions, value);
+        }
+
+        private List<DxfLayerToolReference> _dxfLayerToolReferences = new List<DxfLayerToolReference>();
+
+        /// <summary>
+        /// The tools assigned to custom DXF layer names in the DXF load options.
+        /// </summary>
+        public List<DxfLayerToolReference> DxfLayerToolReferences
+        {
+            get => _dxfLayerToolReferences ?? (_dxfLayerToolReferences = new List<DxfLayerToolReference>());
+            set => Set(() => DxfLayerToolReferences, ref _dxfLayerToolReferences, value);
+        }
+
+        private CmdImportOptions _cmdImportOptions = new CmdImportOptions();
+
+        public CmdImportOptions CmdImportOptions
+        {
+            get => _cmdImportOptions ?? (_cmdImportOptions = new CmdImportOptions());
+            set => Set(() => CmdImportOptions, ref _cmdImportOptions, value);
+        }
+
+        private PdfImportOptions _pdfImportOptions = new PdfImportOptions();
+
+        public PdfImportOptions PdfImportOptions
+        {
+            get => _pdfImportOptions ?? (_pdfImportOptions = new PdfImportOptions());
+            set => Set(() => PdfImportOptions, ref _pdfImportOptions, value);
+        }
+
         private GerberOptions _gerberOptions = new GerberOptions();
 
         public GerberOptions GerberOptions
@@ -181,6 +219,18 @@ namespace Quaneren.PatternSmith
 
         public static readonly AtomicElement<DxfExportOptions> DxfExportOptionsElement = new AtomicElement<DxfExportOptions>(nameof(_dxfExportOptions), () => new DxfExportOptions(),
             new AtomicVersion<DxfExportOptions>(1, AppSettingsXml.Constants.V0001.DxfExportOptions, DxfExportOptionsXmlReader.BuildObject, DxfExportOptionsXmlBuilder.BuildElement));
+
+        public static readonly AtomicElement<DxfLoadOptions> DxfLoadOptionsElement = new AtomicElement<DxfLoadOptions>(nameof(_dxfLoadOptions), () => new DxfLoadOptions(),
+            new AtomicVersion<DxfLoadOptions>(1, AppSettingsXml.Constants.V0001.DxfLoadOptions, DxfLoadOptionsXml.ObjectBuilder.BuildObject, DxfLoadOptionsXml.ElementBuilder.BuildElement));
+
+        public static readonly AtomicElement<List<DxfLayerToolReference>> DxfLayerToolReferencesElement = new AtomicElement<List<DxfLayerToolReference>>(nameof(_dxfLayerToolReferences), () => new List<DxfLayerToolReference>(),
+            new AtomicVersion<List<DxfLayerToolReference>>(1, AppSettingsXml.Constants.V0001.DxfLayerToolReferences, DxfLayerToolReferenceXml.ObjectBuilder.BuildList, DxfLayerToolReferenceXml.ElementBuilder.BuildFromList));
+
+        public static readonly AtomicElement<CmdImportOptions> CmdImportOptionsElement = new AtomicElement<CmdImportOptions>(nameof(_cmdImportOptions), () => new CmdImportOptions(),
+            new AtomicVersion<CmdImportOptions>(1, AppSettingsXml.Constants.V0001.CmdImportOptions, CmdImportOptionsXmlReader.BuildObject, CmdImportOptionsXmlBuilder.BuildElement));
+
+        public static readonly AtomicElement<PdfImportOptions> PdfImportOptionsElement = new AtomicElement<PdfImportOptions>(nameof(_pdfImportOptions), () => new PdfImportOptions(),
+            new AtomicVersion<PdfImportOptions>(1, AppSettingsXml.Constants.V0001.PdfImportOptions, PdfImportOptionsXmlReader.BuildObject, PdfImportOptionsXmlBuilder.BuildElement));
 
         public static readonly AtomicElement<GerberOptions> GerberOptionsElement = new AtomicElement<GerberOptions>(nameof(_gerberOptions), () => new GerberOptions(),
             new AtomicVersion<GerberOptions>(1, AppSettingsXml.Constants.V0001.GerberOptions, GerberOptionsXmlReader.BuildObject, GerberOptionsXmlBuilder.BuildElement));

@@ -29,6 +29,7 @@ namespace Quaneren.PatternSmith
                 public static readonly XName AutoSaveLastPurgeDate = XName.Get("AutoSaveLastPurgeDate");
                 public static readonly XName AutoSaveOldestToKeep = XName.Get("AutoSaveOldestToKeep");
                 public static readonly XName CmdExportOptions = XName.Get("CmdExportOptions");
+                public static readonly XName CmdImportOptions = XName.Get("CmdImportOptions");
                 public static readonly XName DataCollectionSettings = XName.Get("DataCollectionSettings");
                 public static readonly XName DebugSettings = XName.Get("DebugSettings");
                 public static readonly XName DefaultOpenInitialDirectory = XName.Get("DefaultOpenInitialDirectory");
@@ -54,6 +55,9 @@ namespace Quaneren.PatternSmith
                 public static readonly XName OpenCadShotFileFilter = XName.Get("OpenCadShotFileFilter");
                 public static readonly XName OpenFileFilter = XName.Get("OpenFileFilter");
                 public static readonly XName PatternEditorSettings = XName.Get("PatternEditorSettings");
+                public static readonly XName DxfLayerToolReferences = XName.Get("DxfLayerToolReferences");
+                public static readonly XName DxfLoadOptions = XName.Get("DxfLoadOptions");
+                public static readonly XName PdfImportOptions = XName.Get("PdfImportOptions");
                 public static readonly XName PermissionSettings = XName.Get("PermissionSettings");
                 public static readonly XName PlottingSettings = XName.Get("PlottingSettings");
                 public static readonly XName PrintSettings = XName.Get("PrintSettings");

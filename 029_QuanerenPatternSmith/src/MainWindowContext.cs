@@ -560,11 +560,11 @@ namespace Quaneren.PatternSmith
                     {
                         try
                         {
-                            handler.Invoke(document);
+                            handler.Execute();
                         }
                         catch (Exception e)
                         {
-                            LogHelper.Error("Error on completed project editor loading: ", e.ToString());
+                            Logger.LogNonVolatileErrors(LogHelper.LogFileName, "Error on completed project editor loading: ", e.ToString());
                         }
                     }
 

@@ -34,7 +34,6 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 ScalePatternsSettings.SettingsSource = value;
                 BoxPatternSettings.SettingsSource = value;
                 NestSettings.SettingsSource = value;
-                ForgeSettings.SettingsSource = value;
                 AutonestSettings.SettingsSource = value;
                 DigitizePatternSettings.SettingsSource = value;
             }
@@ -85,8 +84,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<PatternDuplicateDeltaSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.PatternDuplicateDeltaSettings,
-                    x => PatternDuplicateDeltaSettingsXml.ObjectBuilder.BuildObject(x),
-                    x => PatternDuplicateDeltaSettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => PatternDuplicateDeltaSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => PatternDuplicateDeltaSettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -116,8 +115,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<PatternArraySettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.PatternArraySettings,
-                    x => PatternArraySettingsXml.ObjectBuilder.BuildObject(x),
-                    x => PatternArraySettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => PatternArraySettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => PatternArraySettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -144,8 +143,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
             new AtomicVersion<ScalePatternsSettings>(
                 1,
                 ProjectSettingsXml.Constants.V0001.ScalePatternsSettings,
-                x => ScalePatternsSettingsXml.ObjectBuilder.BuildObject(x),
-                x => ScalePatternsSettingsXml.ElementBuilder.BuildElement(x)
+                (element, version, defaultValueFunction, record) => ScalePatternsSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                (name, data, version) => ScalePatternsSettingsXml.ElementBuilder.BuildElement(name, data, version)
             )
         );
 
@@ -174,8 +173,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<CreateBoxPatternSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.BoxPatternSettings,
-                    x => CreateBoxPatternSettingsXml.ObjectBuilder.BuildObject(x),
-                    x => CreateBoxPatternSettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => CreateBoxPatternSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => CreateBoxPatternSettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -210,8 +209,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<DigitizePatternSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.DigitizePatternSettings,
-                    x => DigitizePatternSettingsXml.ObjectBuilder.BuildObject(x),
-                    x => DigitizePatternSettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => DigitizePatternSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => DigitizePatternSettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -262,8 +261,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<NestSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.NestSettings,
-                    x => NestSettingsXml.ObjectBuilder.BuildObject(x),
-                    x => NestSettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => NestSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => NestSettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -288,8 +287,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<ForgeSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.ForgeSettings,
-                    x => ForgeSettingsXml.ObjectBuilder.BuildObject(x),
-                    x => ForgeSettingsXml.ElementBuilder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => ForgeSettingsXml.ObjectBuilder.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => ForgeSettingsXml.ElementBuilder.BuildElement(name, data, version)
                 )
             );
 
@@ -318,8 +317,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new AtomicVersion<AutonestSettings>(
                     1,
                     ProjectSettingsXml.Constants.V0001.AutonestSettings,
-                    x => AutonestSettingsXml.Reader.BuildObject(x),
-                    x => AutonestSettingsXml.Builder.BuildElement(x)
+                    (element, version, defaultValueFunction, record) => AutonestSettingsXml.Reader.BuildObject(element, version, defaultValueFunction, record),
+                    (name, data, version) => AutonestSettingsXml.Builder.BuildElement(name, data, version)
                 )
             );
 

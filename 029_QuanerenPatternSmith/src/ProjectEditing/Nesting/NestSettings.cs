@@ -24,15 +24,14 @@ namespace Quaneren.PatternSmith.ProjectEditing.Nesting
             // either is renamed.
             CopyDuplicateDeltaSettingsElement = new AtomicElement<CopyDuplicateDeltaSettings>
                 (
-                    member: "_copyDuplicateDeltaSettings",
+                    fieldName: "_copyDuplicateDeltaSettings",
                     defaultValue: CopyDuplicateDeltaSettingsDefault,
-                    atomicVersion:
                     new AtomicVersion<CopyDuplicateDeltaSettings>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.CopyDuplicateDeltaSettings,
-                        objectConverter: CopyDuplicateDeltaSettingsXml.ObjectBuilder.BuildObject,
-                        elementConverter: CopyDuplicateDeltaSettingsXml.ElementBuilder.BuildElement
+                        elementConverter: CopyDuplicateDeltaSettingsXml.ObjectBuilder.BuildObject,
+                        objectConverter: CopyDuplicateDeltaSettingsXml.ElementBuilder.BuildElement
                     )
                 );
 
@@ -40,15 +39,14 @@ namespace Quaneren.PatternSmith.ProjectEditing.Nesting
             // NestSettings hold separate objects.
             CopyArraySettingsElement = new AtomicElement<CopyArraySettings>
                 (
-                    member: "_copyArraySettings",
+                    fieldName: "_copyArraySettings",
                     defaultValue: CopyArraySettingsDefault,
-                    atomicVersion:
                     new AtomicVersion<CopyArraySettings>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.CopyArraySettings,
-                        objectConverter: CopyArraySettingsXml.ObjectBuilder.BuildObject,
-                        elementConverter: CopyArraySettingsXml.ElementBuilder.BuildElement
+                        elementConverter: CopyArraySettingsXml.ObjectBuilder.BuildObject,
+                        objectConverter: CopyArraySettingsXml.ElementBuilder.BuildElement
                     )
                 );
 
@@ -57,60 +55,56 @@ namespace Quaneren.PatternSmith.ProjectEditing.Nesting
             NestingLengthDefault = 140;
             NestingLengthElement = new AtomicElement<double>
                 (
-                    member: "_nestingLength",
+                    fieldName: "_nestingLength",
                     defaultValue: NestingLengthDefault,
-                    atomicVersion:
                     new AtomicVersion<double>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.NestingLength,
-                        objectConverter: AtomicReader.ReadAsDouble,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsDouble,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
             ShowHorizontalNestedLineDefault = true;
             ShowHorizontalNestedLineElement = new AtomicElement<bool>
                 (
-                    member: "_showHorizontalNestedLine",
+                    fieldName: "_showHorizontalNestedLine",
                     defaultValue: ShowHorizontalNestedLineDefault,
-                    atomicVersion:
                     new AtomicVersion<bool>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.ShowHorizontalNestedLine,
-                        objectConverter: AtomicReader.ReadAsBoolean,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsBoolean,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
             ShowVerticalNestedLineDefault = true;
             ShowVerticalNestedLineElement = new AtomicElement<bool>
                 (
-                    member: "_showVerticalNestedLine",
+                    fieldName: "_showVerticalNestedLine",
                     defaultValue: ShowVerticalNestedLineDefault,
-                    atomicVersion:
                     new AtomicVersion<bool>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.ShowVerticalNestedLine,
-                        objectConverter: AtomicReader.ReadAsBoolean,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsBoolean,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
             DefaultTargetBiteSizeDefault = 20.0d;
             DefaultTargetBiteSizeElement = new AtomicElement<double>
                 (
-                    member: "_defaultTargetBiteSize",
+                    fieldName: "_defaultTargetBiteSize",
                     defaultValue: DefaultTargetBiteSizeDefault,
-                    atomicVersion:
                     new AtomicVersion<double>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.DefaultTargetBiteSize,
-                        objectConverter: AtomicReader.ReadAsDouble,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsDouble,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
@@ -119,47 +113,44 @@ namespace Quaneren.PatternSmith.ProjectEditing.Nesting
             ConveyorNestLengthOverrideDefault = 140.0d;
             ConveyorNestLengthOverrideElement = new AtomicElement<double>
                 (
-                    member: "_conveyorNestLengthOverride",
+                    fieldName: "_conveyorNestLengthOverride",
                     defaultValue: ConveyorNestLengthOverrideDefault,
-                    atomicVersion:
                     new AtomicVersion<double>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.ConveyorNestLengthOverride,
-                        objectConverter: AtomicReader.ReadAsDouble,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsDouble,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
             EnableSpecialPlacementDefault = true;
             EnableSpecialPlacementElement = new AtomicElement<bool>
                 (
-                    member: "_enableSpecialPlacement",
+                    fieldName: "_enableSpecialPlacement",
                     defaultValue: EnableSpecialPlacementDefault,
-                    atomicVersion:
                     new AtomicVersion<bool>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.EnableSpecialPlacement,
-                        objectConverter: AtomicReader.ReadAsBoolean,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsBoolean,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
 
             // Stored through its enum reader, so renaming or removing enum members affects how
             // saved values are read.
-            CutCopyRestrictionConditionDefault = CutCopyRestrictionCondition.RaiseAlarms;
+            CutCopyRestrictionConditionDefault = CutCopyRestrictionCondition.Always;
             CutCopyRestrictionConditionElement = new AtomicElement<CutCopyRestrictionCondition>
                 (
-                    member: "_cutCopyRestrictionCondition",
+                    fieldName: "_cutCopyRestrictionCondition",
                     defaultValue: CutCopyRestrictionConditionDefault,
-                    atomicVersion:
                     new AtomicVersion<CutCopyRestrictionCondition>
                     (
                         version: 1,
                         name: NestSettingsXml.Constants.V0001.CutCopyRestrictionCondition,
-                        objectConverter: AtomicReader.ReadAsEnum<CutCopyRestrictionCondition>,
-                        elementConverter: AtomicBuilder.BuildAsIs
+                        valueConverter: AtomicReader.ReadAsEnum<CutCopyRestrictionCondition>,
+                        objectConverter: AtomicBuilder.BuildAsIs
                     )
                 );
         }
