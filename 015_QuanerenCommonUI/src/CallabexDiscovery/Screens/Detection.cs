@@ -29,6 +29,11 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
         {
             _allowDhcpUse = allowDhcpUse;
             Devices = new CallabexNetworkSearchResults<DetectedDeviceContext>(d => new DetectedDeviceContext(d, WizardWindow), c => c.Device);
+            SelectedDevices.CollectionChanged += (sender, args) =>
+            {
+                RaisePropertyChanged(() => NavigateForwardEnabled);
+                ForwardCommand.RaiseCanExecuteChanged();
+            };
         }
 
         public override object View => _view ?? (_view = new DetectionView { DataContext = this });
@@ -54,6 +59,12 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
             }
         }
 
+        /// <summary>
+        /// Every device chosen in the list; screens that allow several (CanMultiSelect) read this
+        /// rather than SelectedDevice. The view keeps it in step with the list's selection.
+        /// </summary>
+        public ObservableCollection<DetectedDeviceContext> SelectedDevices { get; } = new ObservableCollection<DetectedDeviceContext>();
+
         public bool IsDetecting
         {
             get => _isDetecting;
@@ -78,6 +89,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
             _cancellationToken = cancellationToken;
 
             SelectedDevice = null;
+            SelectedDevices.Clear();
             Devices.Clear();
             IsDetecting = true;
 
@@ -120,9 +132,17 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 
         public override void OnScreenHidden()
         {
+            CancelSearch();
+            base.OnScreenHidden();
+        }
+
+        /// <summary>
+        /// Stops a running search; devices found so far stay listed.
+        /// </summary>
+        protected void CancelSearch()
+        {
             _cancellationToken?.Cancel();
             IsDetecting = false;
-            base.OnScreenHidden();
         }
 
         /// <summary>
