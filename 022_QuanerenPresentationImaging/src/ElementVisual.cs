@@ -209,12 +209,6 @@ namespace Quaneren.Presentation.Imaging
         }
 
         /// <summary>
-        /// Element visuals take their brushes from the editor's <see cref="EditorBrushes"/> as they
-        /// build their descriptions; no element maps to a tool brush, so the index is -1.
-        /// </summary>
-        public override int GetBrushIndex<T>(T element) => -1;
-
-        /// <summary>
         /// Gets the hit testable <see cref="RectangularBounds"/>.
         /// </summary>
         public virtual RectangularBounds GetHitTestableBounds() => Bounds.ToRectangularBounds();
