@@ -13,8 +13,6 @@ using System.Windows.Threading;
 using SharpDX.Direct2D1;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.ExtensionMethods;
-using Quaneren.Core.ImageProcessing;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Imaging;
@@ -29,10 +27,8 @@ using Quaneren.Presentation.Core.Rendering.Parameters;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Imaging;
 using Quaneren.Presentation.Imaging.Actions.Reports;
-using Quaneren.Presentation.Imaging.Elements;
 using Quaneren.Presentation.Imaging.Helpers;
 using Quaneren.Presentation.Imaging.States;
-using Quaneren.Presentation.Imaging.Visuals;
 using Quaneren.Vision.ImageProcessing;
 using Quaneren.PrintedGraphics.Editor.Elements;
 using Quaneren.PrintedGraphics.Editor.Graphics;
@@ -51,6 +47,8 @@ using Image = System.Windows.Controls.Image;
 using Key = System.Windows.Input.Key;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using Bitmap = System.Drawing.Bitmap;
+using Separator = Quaneren.PrintedGraphics.Editor.Elements.Separator;
 
 namespace Quaneren.PrintedGraphics.Editor
 {
@@ -68,7 +66,7 @@ namespace Quaneren.PrintedGraphics.Editor
             { typeof(AddMasterMarkerTool), typeof(AddMasterMarker) }
         };
 
-        public override Manager UndoRedoManager { get; set; } = new Manager(new PrimeReport(Resources.PrintShot, Resources.PrintedGraphicsReportDescription, "PrintShot", ""));
+        public override Manager UndoRedoManager { get; set; } = new Manager(new PrimeReport(Properties.Resources.PrintShot, Properties.Resources.PrintedGraphicsReportDescription, "PrintShot", ""));
 
         private SpatialGridVisual<IHitTestableVisual> _spatialGridVisual;
 
@@ -323,13 +321,13 @@ namespace Quaneren.PrintedGraphics.Editor
                     if (elementChanges == PrintShotChanges.AddApproximateMarkers) return new AddApproximateMarkersReport();
                     if (elementChanges == PrintShotChanges.AddMargin) return new AddMarginReport();
                     throw new ArgumentOutOfRangeException(nameof(elementChanges), elementChanges, null);
-                case OperationReportType.Commit:
+                case OperationReportType.CommitDraggedElements:
                     if (elementChanges == PrintShotChanges.MoveSeparators) return new CommitDraggedSeparatorsReport(separators[0]);
                     if (elementChanges == PrintShotChanges.MoveMarkers) return new CommitDraggedMarkersReport(markers);
                     throw new ArgumentOutOfRangeException(nameof(elementChanges), elementChanges, null);
-                case OperationReportType.Deselect:
+                case OperationReportType.DeselectAll:
                     return new DeselectAllReport();
-                case OperationReportType.Drag:
+                case OperationReportType.MoveIncrement:
                     // A drag is reported as a separator move if any separator is involved.
                     // Otherwise it is reported as a marker move.
                     return separators.Any() ? (OperationReport)new MoveSeparatorIncrementReport(separators) : new MoveMarkersIncrementReport(markers);
@@ -447,13 +445,13 @@ namespace Quaneren.PrintedGraphics.Editor
             {
                 switch (fiducialError.ErrorType)
                 {
-                    case FiducialErrorType.MissingFiducial:
+                    case FiducialErrorType.UnMappedDesign:
                         if (addMissingMarkers)
                             yield return new MarkerElement(fiducialError.Location, false);
                         else
                             yield return new ErrorElement(fiducialError);
                         break;
-                    case FiducialErrorType.FalsePositiveFiducial:
+                    case FiducialErrorType.UnMappedEditor:
                         if (!removeFalsePositives)
                         {
                             yield return new ErrorElement(fiducialError);
@@ -461,7 +459,7 @@ namespace Quaneren.PrintedGraphics.Editor
                                 yield return new MarkerElement(fiducialError.Location, false);
                         }
                         break;
-                    case FiducialErrorType.None:
+                    case FiducialErrorType.MisMapped:
                         break;
                     default:
                         // An error type not listed here throws, so a new type needs a case.
@@ -525,7 +523,7 @@ namespace Quaneren.PrintedGraphics.Editor
             var addElements = new List<MarkerElement>();
 
             foreach (var imageSection in _helper.CurrentSections)
-                addElements.AddRange(imageSection.LastProcessingResult.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.MissingFiducial).Select(e => new MarkerElement(e.Location, false)));
+                addElements.AddRange(imageSection.LastProcessingResult.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.UnMappedDesign).Select(e => new MarkerElement(e.Location, false)));
 
             // With no missing fiducials nothing is recorded, so no empty undo step appears.
             if (!addElements.Any())
@@ -541,7 +539,7 @@ namespace Quaneren.PrintedGraphics.Editor
             var removeElements = new List<MarkerElement>();
 
             foreach (var imageSection in _helper.CurrentSections)
-                removeElements.AddRange(imageSection.LastProcessingResult.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.FalsePositiveFiducial)
+                removeElements.AddRange(imageSection.LastProcessingResult.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.UnMappedEditor)
                     .Select(error => Markers.FirstOrDefault(m => m.Location.IsWithinCircle(error.Location, 0.011)))
                     .Where(marker => marker != null));
 
@@ -615,7 +613,7 @@ namespace Quaneren.PrintedGraphics.Editor
 
             //Add the line rendering
             if (helper.PreviousDescriptions != null)
-                Canvas.ReplaceRenderDescriptions(helper.PreviousDescriptions, descriptions, removeReplaced: false);
+                Canvas.ReplaceRenderDescriptions(helper.PreviousDescriptions, descriptions, isDisposing: false);
             else
                 Canvas.AddRenderDescriptions(descriptions);
 
@@ -656,9 +654,9 @@ namespace Quaneren.PrintedGraphics.Editor
 
             //Remove the line rendering
             if (helper.PreviousDescriptions != null)
-                Canvas.ReplaceRenderDescriptions(_marginDescriptions, helper.PreviousDescriptions, removeReplaced: false);
+                Canvas.ReplaceRenderDescriptions(_marginDescriptions, helper.PreviousDescriptions, isDisposing: false);
             else
-                Canvas.RemoveRenderDescriptions(_marginDescriptions, disposeVisual: false);
+                Canvas.RemoveRenderDescriptions(_marginDescriptions, isDisposing: false);
 
             helper.CurrentDescriptions = _marginDescriptions;
             _marginDescriptions = helper.PreviousDescriptions;
@@ -780,7 +778,7 @@ namespace Quaneren.PrintedGraphics.Editor
             // markers and drop false positives, or when no section reported a missing or
             // false-positive fiducial. Otherwise the markers now on screen, including any added
             // from errors at start, are reprocessed, so the outlines match what the operator sees.
-            if ((!_helper.Settings.AddMissingMarkersOnStart && _helper.Settings.RemoveFalsePositivesOnStart) || !_helper.CurrentSections.SelectMany(s => s.LastProcessingResult.FiducialErrors).Any(e => e.ErrorType == FiducialErrorType.MissingFiducial || e.ErrorType == FiducialErrorType.FalsePositiveFiducial))
+            if ((!_helper.Settings.AddMissingMarkersOnStart && _helper.Settings.RemoveFalsePositivesOnStart) || !_helper.CurrentSections.SelectMany(s => s.LastProcessingResult.FiducialErrors).Any(e => e.ErrorType == FiducialErrorType.UnMappedDesign || e.ErrorType == FiducialErrorType.UnMappedEditor))
             {
                 fiducialResults = _helper.CurrentSections.Select(s => s.LastProcessingResult);
             }
@@ -848,7 +846,7 @@ namespace Quaneren.PrintedGraphics.Editor
                         result.Section.CanvasBoundsContain(m.Location) && result.ValidEditorFiducials.All(f => f.Location != m.Location)));
 
                     //Add the auto-generated markers within this section
-                    regenerateFiducials.AddRange(result.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.MissingFiducial).Select(e => new FiducialLocation(e.Location, false, null)));
+                    regenerateFiducials.AddRange(result.FiducialErrors.Where(e => e.ErrorType == FiducialErrorType.UnMappedDesign).Select(e => new FiducialLocation(e.Location, false, null)));
                 }
 
                 //Add the found fiducials
@@ -895,7 +893,7 @@ namespace Quaneren.PrintedGraphics.Editor
             }
 
             if (newDescriptions.Any() || removeDescriptions.Any())
-                Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, removeReplaced: false);
+                Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, isDisposing: false);
 
             UpdateAlignmentVisual();
             // The base handler is called directly, with null, rather than through the override.
@@ -956,7 +954,7 @@ namespace Quaneren.PrintedGraphics.Editor
             }
 
             if (newDescriptions.Any() || removeDescriptions.Any())
-                Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, removeReplaced: false);
+                Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, isDisposing: false);
 
             UpdateAlignmentVisual();
             // Same as in the master path: the base notification is called directly so the change
@@ -1025,7 +1023,7 @@ namespace Quaneren.PrintedGraphics.Editor
                 return;
 
             _spatialGridVisual = new SpatialGridVisual<IHitTestableVisual>(Canvas, parameter.SpatialGrid, Brushes.Common[EditorBrush.SpatialGridLine], Brushes.Common[EditorBrush.Background]);
-            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, tag: _spatialGridVisual);
+            Canvas.AddRenderDescriptions(_spatialGridVisual.RenderDescriptions, collectionKey: _spatialGridVisual);
         }
 
         private void RemoveSpatialGridVisual()
@@ -1070,10 +1068,10 @@ namespace Quaneren.PrintedGraphics.Editor
             _alignmentMaxStopGraphic.Build(min, height, false);
 
             _alignmentMinArrowGraphic = new AlignmentArrowArrayGraphic(this);
-            _alignmentMinArrowGraphic.Build(min, yVal, height, AlignmentArrowDirection.Right, 4, true);
+            _alignmentMinArrowGraphic.Build(min, yVal, height, AlignmentArrowDirection.Right, 4, true, false);
 
             _alignmentMaxArrowGraphic = new AlignmentArrowArrayGraphic(this);
-            _alignmentMaxArrowGraphic.Build(min + width, yVal, height, AlignmentArrowDirection.Left, 4, true);
+            _alignmentMaxArrowGraphic.Build(min + width, yVal, height, AlignmentArrowDirection.Left, 4, true, false);
         }
         
         private bool HasAlignmentBarVisual => _alignmentBarGraphic != null && _alignmentMinStopGraphic != null && _alignmentMaxStopGraphic != null && _alignmentMinArrowGraphic != null && _alignmentMaxArrowGraphic != null;

@@ -29,7 +29,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
         {
             // This reuses the input bindings of the general commit-drag action under this action's
             // id, so it responds to the same gesture.
-            return StandardActionInputs.GetProfilesWithNewId(nameof(CommitDragged), Id);
+            return StandardActionInputs.GetProfilesWithNewId("CommitDragged", Id);
         }
 
         /// <inheritdoc />
@@ -37,7 +37,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
         {
             // This returns null when the editor is not dragging markers, so the base class sees no
             // drag to commit.
-            return Editor.CurrentState as DragMarkers;
+            return Editor.CurrentState as States.DragMarkers;
         }
 
         /// <inheritdoc />

@@ -29,7 +29,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
         public override IEnumerable<Profile> GetProfiles()
         {
             // This reuses the commit-drag gesture bindings under this action's id.
-            return StandardActionInputs.GetProfilesWithNewId(nameof(CommitDragged), Id);
+            return StandardActionInputs.GetProfilesWithNewId("CommitDragged", Id);
         }
 
         /// <inheritdoc />

@@ -58,7 +58,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
       // rather than redrawing each marker.
       List<RenderDescription> descriptions = selectedElements.SelectMany(p => Editor.Elements[p].RenderDescriptions).ToList();
 
-      Editor.Canvas.BeginBitmapRendering(GenerateBitmapOption.CacheAsSingleBitmap, descriptions, BitmapGridConfiguration.Foreground3,
+      Editor.Canvas.BeginBitmapRendering(GenerateBitmapOption.BackgroundAndForeground, descriptions, BitmapGridConfiguration.Foreground3,
                                          d =>
                                          {
                                            // The state is set in the callback, once the bitmap

@@ -65,7 +65,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
             // drag moves one image instead of redrawing each separator.
             var descriptions = selected.SelectMany(s => Editor.Elements[s].RenderDescriptions).ToList();
             Editor.Canvas.BeginBitmapRendering(
-                GenerateBitmapOption.GenerateBitmap,
+                GenerateBitmapOption.BackgroundAndForeground,
                 descriptions,
                 BitmapGridConfiguration.Foreground3,
                 d =>

@@ -33,7 +33,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
       if (markers.Count == 0)
         return;
 
-      Editor.ToggleElementSelectionState(markers, Editor.GetOperationReport(OperationReportType.StartDelayed, ElementChanges.ChangeSelection, markers));
+      Editor.ToggleElementSelectionState(markers, Editor.GetOperationReport(OperationReportType.SelectAll, ElementChanges.ChangeSelection, markers));
     }
   }
 }

@@ -37,7 +37,7 @@ namespace Quaneren.PrintedGraphics.Editor.Actions
 
       // Only MarkerElement instances inside the marquee are selected.
       Editor.SelectElements(selectionRect, visualsAreSelectable, typeof(MarkerElement));
-      Editor.CurrentState = visualsAreSelectable ? (State)new SelectMultipleElements() : (State)new None();
+      Editor.CurrentState = visualsAreSelectable ? (State)new Quaneren.Presentation.Imaging.States.SelectMultipleElements() : (State)new None();
       Editor.View.ReleaseMouseCapture();
     }
   }

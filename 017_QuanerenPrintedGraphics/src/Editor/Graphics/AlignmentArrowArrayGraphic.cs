@@ -89,7 +89,7 @@ namespace Quaneren.PrintedGraphics.Editor.Graphics
 
                 var renderDescription = new RenderDescription(
                     new GeometryElement(new TransformedGeometry(ResourceManager.Direct2DFactory, arrowGeometry, transform), _editor.Brushes.Common[GraphicsBrush.AlignmentBarArrow],
-                        BasicElementFlags.Fillable, GeometryDrawMethod.Fill, 1.0f, GeometryStrokeWidthOptions.Unscaled))
+                        BasicElementFlags.None, GeometryDrawMethod.Filled, 1.0f, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled))
                 {
                     IsVisible = isVisible,
                     ZOrder = GraphicsRenderingZOrders.AlignmentBar

@@ -42,7 +42,7 @@ namespace Quaneren.PrintedGraphics.Editor.Graphics
 
             var bounds = new RectangleF(x, y, width, height);
             var element = new GeometryElement(new RectangleGeometry(ResourceManager.Direct2DFactory, bounds),
-                brush, BasicElementFlags.None, GeometryDrawMethod.Fill, 1.0f, GeometryStrokeWidthOptions.Unscaled);
+                brush, BasicElementFlags.None, GeometryDrawMethod.Filled, 1.0f, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled);
             _renderDescription = new RenderDescription(element)
             {
                 IsVisible = isVisible,

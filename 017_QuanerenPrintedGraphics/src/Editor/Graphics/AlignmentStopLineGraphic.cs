@@ -33,9 +33,9 @@ namespace Quaneren.PrintedGraphics.Editor.Graphics
         {
             // For example, a height of 20 runs from y = -10 to 10.
             float y = -height / 2.0f;
-            var geometry = LineBuilder.Make(new Point2d(x, y), new Point2d(x, y + height));
+            var geometry = LineBuilder.Make(new Point2d(x, y), new Point2d(x, y + height), 0f);
             var element = new GeometryElement(geometry, _editor.Brushes.Common[GraphicsBrush.AlignmentBarStopLine],
-                BasicElementFlags.None, GeometryDrawMethod.Draw, 1.0f, GeometryStrokeWidthOptions.Unscaled);
+                BasicElementFlags.None, GeometryDrawMethod.Stroked, 1.0f, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled);
             _renderDescription = new RenderDescription(element)
             {
                 IsVisible = isVisible,

@@ -8,6 +8,7 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Imaging;
 using Point2d = Quaneren.Core.Geometry.Point2d;
 using RectangleF = SharpDX.RectangleF;
+using Point = System.Windows.Point;
 
 namespace Quaneren.PrintedGraphics.Editor.Graphics
 {
@@ -49,7 +50,7 @@ namespace Quaneren.PrintedGraphics.Editor.Graphics
       {
          int marginBrushId = editor.Brushes.Common[GraphicsBrush.MarginBackground];
 
-         return new RenderDescription(new RectangleElement(GetRectangleF(bottomLeft, topRight), Matrix3x2.Identity, marginBrushId, -1) { DrawMethod = GeometryDrawMethod.Fill }, null) { ZOrder = GraphicsRenderingZOrders.Margin };
+         return new RenderDescription(new RectangleElement(GetRectangleF(bottomLeft, topRight), Matrix3x2.Identity, marginBrushId, -1) { DrawMethod = GeometryDrawMethod.Filled }, null) { ZOrder = GraphicsRenderingZOrders.Margin };
       }
 
       /// <summary>

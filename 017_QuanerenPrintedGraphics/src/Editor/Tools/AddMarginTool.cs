@@ -31,9 +31,9 @@ namespace Quaneren.PrintedGraphics.Editor.Tools
 
       protected override IEnumerable<Profile> GetProfiles()
       {
-         yield return new MouseProfile("MouseDown", MouseEvent.DownSingle, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
-         yield return new MouseProfile("MouseDownMove", MouseEvent.Move, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
-         yield return new MouseProfile("MouseUp", MouseEvent.UpSingle, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
+         yield return new MouseProfile("MouseDown", MouseEvent.MouseDown, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
+         yield return new MouseProfile("MouseDownMove", MouseEvent.MouseMove, System.Windows.Input.MouseButtonState.Pressed, System.Windows.Input.MouseButtonState.Released);
+         yield return new MouseProfile("MouseUp", MouseEvent.MouseUp, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Released);
 
          foreach (Profile profile in GetBackProfiles())
          {

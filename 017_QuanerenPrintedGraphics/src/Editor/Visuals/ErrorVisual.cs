@@ -33,7 +33,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
             // It's OK to do this here because the new AddRenderDescriptions doesn't trigger an
             // editor.Canvas.Render() call
             IsSelected = visual.IsSelected;
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.SkipRender);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             SetVisibility(visual.IsVisible);
 
             IsHitTestable = false;
@@ -56,7 +56,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
 
             switch (error.ErrorType)
             {
-                case FiducialErrorType.Missed:
+                case FiducialErrorType.UnMappedDesign:
                     // The radius is four fiducial diameters, which is eight diameters halved; a
                     // diameter of 2 gives a radius of 8, so the circle outlines a wide area around
                     // the expected mark.
@@ -70,7 +70,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                                 CircleBuilder.Make(Point2d.Zero.ToVector2(), bestGuessRadius), transform),
                             editor.Brushes.Common[GraphicsBrush.MissedFiducialErrorBackground], 
                             BasicElementFlags.None,
-                            GeometryDrawMethod.Fill)
+                            GeometryDrawMethod.Filled)
                         )
                     {
                         ZOrder = GraphicsRenderingZOrders.Errors
@@ -80,15 +80,15 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                         new TransformedGeometry(ResourceManager.Direct2DFactory,
                             CircleBuilder.Make(Point2d.Zero.ToVector2(), bestGuessRadius), transform),
                         editor.Brushes.Common[GraphicsBrush.MissedFiducialError], BasicElementFlags.None,
-                        GeometryDrawMethod.Draw,
-                        2f, GeometryStrokeWidthOptions.AffectedByZoom,
+                        GeometryDrawMethod.Stroked,
+                        2f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement,
                         new StrokeStyle(ResourceManager.Direct2DFactory,
                             new StrokeStyleProperties() { DashStyle = DashStyle.Dash })))
                     {
                         ZOrder = GraphicsRenderingZOrders.Errors
                     };
                     break;
-                case FiducialErrorType.FalsePositive:
+                case FiducialErrorType.UnMappedEditor:
                     // A fixed radius of 10 with centred rendering and limited level of detail,
                     // unlike the missed case, which scales with the fiducial size.
                     yield return new RenderDescription(
@@ -96,16 +96,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                             new TransformedGeometry(ResourceManager.Direct2DFactory,
                                 CircleBuilder.Make(Point2d.Zero.ToVector2(), 10f), transform),
                             editor.Brushes.Common[GraphicsBrush.FalsePositiveError],
-                            BasicElementFlags.RenderCentered | BasicElementFlags.ApplyLimitedLOD, 
-                            GeometryDrawMethod.DrawAndFill, 1f, 
-                            GeometryStrokeWidthOptions.AffectedByZoom))
+                            BasicElementFlags.None, 
+                            GeometryDrawMethod.FilledAndStroked, 1f, 
+                            GeometryStrokeWidthOptions.UseStrokeWidthFromElement))
                     {
                         ZOrder = GraphicsRenderingZOrders.Errors
                     };
                     break;
                 // Mismapped errors have no visual here, so callers must filter them out before
                 // building an ErrorVisual.
-                case FiducialErrorType.Mismapped:
+                case FiducialErrorType.MisMapped:
                     throw new ArgumentOutOfRangeException(nameof(error), "Error type cannot be mismapped.");
                 default:
                     throw new ArgumentOutOfRangeException(nameof(error), $"Error type not recognized: {error.ErrorType}.");
@@ -116,7 +116,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
 
         #region Overrides
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Imprecise;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
+
+
+        /// <summary>
+
+        /// Brushes are taken from the editor's brush table by name, so no element has an index of its own.
+
+        /// </summary>
+
+        public override int GetBrushIndex<T>(T element) => -1;
         public override RectangularBounds GetHitTestableBounds() => new RectangularBounds();
 
         #endregion

@@ -81,8 +81,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
             // The arms run from -10 to Radius, so they stay inside the ring only while Radius
             // equals 10.
             yield return new RenderDescription(
-                new GeometryElement(backgroundHGeometry, backgroundBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw, BackgroundStrokeWidth,
-                    GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(backgroundHGeometry, backgroundBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked, BackgroundStrokeWidth,
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerBackground };
 
@@ -92,8 +92,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 LineBuilder.Make(new Line2d(new Point2d(-10, 0), new Point2d(Radius, 0))),
                 transform);
             yield return new RenderDescription(
-                new GeometryElement(foregroundHGeometry, foregroundBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw, ForegroundStrokeWidth,
-                    GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(foregroundHGeometry, foregroundBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked, ForegroundStrokeWidth,
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerForeground };
 
@@ -103,8 +103,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 LineBuilder.Make(new Line2d(new Point2d(0, -10), new Point2d(0, Radius))),
                 transform);
             yield return new RenderDescription(
-                new GeometryElement(backgroundVGeometry, backgroundBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw,
-                    BackgroundStrokeWidth, GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(backgroundVGeometry, backgroundBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked,
+                    BackgroundStrokeWidth, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerBackground };
 
@@ -114,8 +114,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 LineBuilder.Make(new Line2d(new Point2d(0, -10), new Point2d(0, Radius))),
                 transform);
             yield return new RenderDescription(
-                new GeometryElement(foregroundVGeometry, foregroundBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw,
-                    ForegroundStrokeWidth, GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(foregroundVGeometry, foregroundBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked,
+                    ForegroundStrokeWidth, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerForeground };
 
@@ -125,8 +125,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 CircleBuilder.Make(Point2d.Zero.ToVector2(), (float)Radius),
                 transform);
             yield return new RenderDescription(
-                new GeometryElement(backgroundCircleGeometry, backgroundBorderBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw, BackgroundStrokeWidth,
-                    GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(backgroundCircleGeometry, backgroundBorderBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked, BackgroundStrokeWidth,
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerBackground };
 
@@ -136,8 +136,8 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 CircleBuilder.Make(Point2d.Zero.ToVector2(), (float)Radius),
                 transform);
             yield return new RenderDescription(
-                new GeometryElement(foregroundCircleGeometry, foregroundBrush, BasicElementFlags.Fillable | BasicElementFlags.HitTestable, GeometryDrawMethod.Draw, ForegroundStrokeWidth,
-                    GeometryStrokeWidthOptions.DPIScaled),
+                new GeometryElement(foregroundCircleGeometry, foregroundBrush, BasicElementFlags.None, GeometryDrawMethod.Stroked, ForegroundStrokeWidth,
+                    GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             { ZOrder = GraphicsRenderingZOrders.MarkerForeground };
         }
@@ -178,7 +178,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
         /// </summary>
         private const float ForegroundActiveStrokeThickness = ForegroundStrokeWidth * 3.5f;
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangular;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
+
+
+        /// <summary>
+
+        /// Brushes are taken from the editor's brush table by name, so no element has an index of its own.
+
+        /// </summary>
+
+        public override int GetBrushIndex<T>(T element) => -1;
 
         /// <summary>
         ///     Gets the rectangular region that can be used for hit testing.
@@ -224,34 +233,34 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                     switch (state)
                     {
 
-                        case VisualAvailabilityState.AvailableVisible:
+                        case VisualAvailabilityState.Normal:
                             description.IsVisible = true;
                             // Background and foreground are told apart only by ZOrder, so both
                             // must keep the z-orders set in BuildMarkDescriptions.
                             geometryElement.StrokeWidth = (description.ZOrder == GraphicsRenderingZOrders.MarkerBackground)
                                 ? BackgroundStrokeWidth
                                 : ForegroundStrokeWidth;
-                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.DPIScaled;
+                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                             break;
 
-                        case VisualAvailabilityState.NotAvailableHidden:
+                        case VisualAvailabilityState.Hidden:
                             // A hidden marker keeps its last stroke width, and only the scaling
                             // option changes.
                             description.IsVisible = false;
-                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Unscaled;
+                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                             break;
 
-                        case VisualAvailabilityState.ActiveVisible:
+                        case VisualAvailabilityState.Active:
                             description.IsVisible = true;
                             // Active strokes are 5.5 for the background and 1 * 3.5 = 3.5 for the
                             // foreground, the widest of all states.
                             geometryElement.StrokeWidth = (description.ZOrder == GraphicsRenderingZOrders.MarkerBackground)
                                 ? BackgroundActiveStrokeThickness
                                 : ForegroundActiveStrokeThickness;
-                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.DPIScaled;
+                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                             break;
 
-                        case VisualAvailabilityState.AvailableButInvisible:
+                        case VisualAvailabilityState.Selected:
                             // Despite its name, this state stays visible and draws thicker
                             // strokes. The background gets 3 * 1.5 = 4.5 and the foreground 1 *
                             // 2.5 = 2.5.
@@ -259,7 +268,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                             geometryElement.StrokeWidth = (description.ZOrder == GraphicsRenderingZOrders.MarkerBackground)
                                 ? BackgroundAvailableStrokeThickness
                                 : ForegroundAvailableStrokeThickness;
-                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.DPIScaled;
+                            geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                             break;
 
                         // An unhandled state throws, and only after the base state has already

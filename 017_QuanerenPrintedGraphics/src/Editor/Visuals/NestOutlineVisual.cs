@@ -33,7 +33,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
             // It's OK to do this here because the new AddRenderDescriptions doesn't trigger an
             // editor.Canvas.Render() call
             IsSelected = visual.IsSelected;
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.SkipRender);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             SetVisibility(visual.IsVisible);
 
             IsHitTestable = false;
@@ -88,7 +88,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
 
         #region Overrides
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Global;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
+
+
+        /// <summary>
+
+        /// Brushes are taken from the editor's brush table by name, so no element has an index of its own.
+
+        /// </summary>
+
+        public override int GetBrushIndex<T>(T element) => -1;
         /// <summary>
         /// Empty bounds keep the outline from being hovered or clicked, alongside IsHitTestable
         /// being false.

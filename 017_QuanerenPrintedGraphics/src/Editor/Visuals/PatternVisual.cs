@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Quaneren.Core.Entities;
 using Quaneren.PrintedGraphics.Editor.Elements;
+using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
@@ -57,13 +58,22 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
         {
             return new RenderDescription(
                 new GeometryElement(GeometryBuilders.Get(entity, new Core.Plotting.ToolMap(), transform), editor.Brushes.Common[GraphicsBrush.Perimeter],
-                BasicElementFlags.None, GeometryDrawMethod.Draw, 1.0f, GeometryStrokeWidthOptions.Unscaled),
+                BasicElementFlags.None, GeometryDrawMethod.Stroked, 1.0f, GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled),
                 null)
             {ZOrder = GraphicsRenderingZOrders.Perimeter};
 
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Continuous;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Complex;
+
+
+        /// <summary>
+
+        /// Brushes are taken from the editor's brush table by name, so no element has an index of its own.
+
+        /// </summary>
+
+        public override int GetBrushIndex<T>(T element) => -1;
 
     }
 

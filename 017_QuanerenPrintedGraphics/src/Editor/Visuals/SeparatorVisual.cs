@@ -44,7 +44,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
             // It's OK to do this here because the new AddRenderDescriptions doesn't trigger an
             // editor.Canvas.Render() call
             IsSelected = visual.IsSelected;
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.SkipRender);
+            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             SetVisibility(visual.IsVisible);
         }
 
@@ -52,7 +52,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
 
         #region Overrides
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Global;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
+
+
+        /// <summary>
+
+        /// Brushes are taken from the editor's brush table by name, so no element has an index of its own.
+
+        /// </summary>
+
+        public override int GetBrushIndex<T>(T element) => -1;
         public override Cursor HoverCursor
             => ElementAs<Separator>().IsVertical ? Cursors.SizeWE : Cursors.SizeNS;
 
@@ -87,16 +96,16 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                                 geometry,
                                 editor.Brushes.Common[GraphicsBrush.SeparatorBackground], 
                                 BasicElementFlags.None,
-                                GeometryDrawMethod.Draw, 
+                                GeometryDrawMethod.Stroked, 
                                 NormalStrokeThickness, 
-                                GeometryStrokeWidthOptions.ConstantWidth);
+                                GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled);
             var forground = new GeometryElement(
                                 geometry, 
                                 editor.Brushes.Common[GraphicsBrush.SeparatorForeground], 
                                 BasicElementFlags.None,
-                                GeometryDrawMethod.Draw, 
+                                GeometryDrawMethod.Stroked, 
                                 NormalStrokeThickness, 
-                                GeometryStrokeWidthOptions.ConstantWidth, dash);
+                                GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled, dash);
 
             return new [] {
                     new RenderDescription(background) {ZOrder = GraphicsRenderingZOrders.Separators},
@@ -132,23 +141,23 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                     case VisualAvailabilityState.Normal:
                         description.IsVisible = true;
                         geometry.StrokeWidth = NormalStrokeThickness;
-                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.AffectedByZoom;
+                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElement;
                         break;
-                    case VisualAvailabilityState.Unavailable:
+                    case VisualAvailabilityState.Hidden:
                         description.IsVisible = false;
                         // The width is left unchanged here because the line is hidden; the next
                         // visible state sets its own width.
-                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.ConstantWidth;
+                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
                         break;
                     case VisualAvailabilityState.Active:
                         description.IsVisible = true;
                         geometry.StrokeWidth = ActiveStrokeThickness;
-                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.AffectedByZoom;
+                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElement;
                         break;
-                    case VisualAvailabilityState.Available:
+                    case VisualAvailabilityState.Selected:
                         description.IsVisible = true;
                         geometry.StrokeWidth = AvailableStrokeThickness;
-                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.AffectedByZoom;
+                        geometry.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElement;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(state), state, null);
@@ -161,7 +170,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 case SelectionStateRenderOption.Render:
                     Canvas.Render();
                     break;
-                case SelectionStateRenderOption.SkipRender:
+                case SelectionStateRenderOption.DoNotRender:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(renderOption), renderOption, null);
