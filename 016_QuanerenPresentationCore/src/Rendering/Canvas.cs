@@ -1705,6 +1705,19 @@ namespace Quaneren.Presentation.Core.Rendering
             Render();
         }
 
+        /// <summary>
+        /// As above, one bitmap per key: the callback gets the bitmap description built for each
+        /// key whose descriptions are not all excluded.
+        /// </summary>
+        public void BeginBitmapRendering(GenerateBitmapOption generateBitmapOption,
+            IDictionary<object, List<RenderDescription>> renderData, BitmapGridConfiguration bitmapGridConfiguration,
+            Action<IDictionary<object, BitmapDescription>> callback)
+        {
+            Enqueue(new BeginBitmapRendering(new BitmapRenderingConfiguration(generateBitmapOption,
+                new BitmapDescriptionProvider(renderData, callback), bitmapGridConfiguration ?? BitmapGridConfiguration.Default)));
+            Render();
+        }
+
         public void EndBitmapRendering()
         {
             Enqueue(new EndBitmapRendering(Viewer.View));

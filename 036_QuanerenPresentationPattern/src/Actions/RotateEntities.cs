@@ -12,6 +12,7 @@ using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Pattern.Properties;
 using Key = System.Windows.Input.Key;
+using RotateAbout = Quaneren.Presentation.Pattern.Tools.Actions.RotateAbout;
 
 namespace Quaneren.Presentation.Pattern.Actions
 {
@@ -28,7 +29,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             switch (RotateAbout)
             {
-                case RotateAbout.Center:
+                case RotateAbout.Bounds:
                     // Read the photo rotation before anything changes, so undo can restore this
                     // exact value and redo can apply it minus the step.
                     var photoRotation = BackgroundPhotoEditor.Rotation;
@@ -55,7 +56,7 @@ namespace Quaneren.Presentation.Pattern.Actions
                     return (entities, report);
                 // Each shape turns about its own centroid, so no shared pivot is passed and the
                 // background photo is left untouched.
-                case RotateAbout.Centroid:
+                case RotateAbout.Element:
                     entities = oldEntities.Select(c => CommitRotatedEntitiesAboutCentroid.RotateEntity(c, radians)).ToReadOnly();
                     report = new CommitRotatedEntitiesAboutCentroidReport(oldEntities, Degrees);
 
@@ -119,7 +120,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
         protected override double Degrees => 45;
 
-        protected override RotateAbout RotateAbout => RotateAbout.Center;
+        protected override RotateAbout RotateAbout => RotateAbout.Bounds;
     }
 
     public sealed class RotateEntities45CcwAboutCentroid : RotateEntities
@@ -142,7 +143,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Element;
 	}
 
     public sealed class RotateEntities45CwAboutCenter : RotateEntities
@@ -162,7 +163,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Center;
+		protected override RotateAbout RotateAbout => RotateAbout.Bounds;
 	}
 
     public sealed class RotateEntities45CwAboutCentroid : RotateEntities
@@ -183,7 +184,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -45;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Element;
 	}
 
     public sealed class RotateEntities90CcwAboutCenter : RotateEntities
@@ -203,7 +204,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Center;
+		protected override RotateAbout RotateAbout => RotateAbout.Bounds;
 	}
 
     public sealed class RotateEntities90CcwAboutCentroid : RotateEntities
@@ -224,7 +225,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => 90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Element;
 	}
 
     public sealed class RotateEntities90CwAboutCenter : RotateEntities
@@ -244,7 +245,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Center;
+		protected override RotateAbout RotateAbout => RotateAbout.Bounds;
 	}
 
     public sealed class RotateEntities90CwAboutCentroid : RotateEntities
@@ -265,6 +266,6 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		protected override double Degrees => -90;
 
-		protected override RotateAbout RotateAbout => RotateAbout.Centroid;
+		protected override RotateAbout RotateAbout => RotateAbout.Element;
 	}
 }

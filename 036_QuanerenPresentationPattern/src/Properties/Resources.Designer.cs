@@ -3012,6 +3012,15 @@ namespace Quaneren.Presentation.Pattern.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Image files.
+        /// </summary>
+        public static string ImageFilesFilterName {
+            get {
+                return ResourceManager.GetString("ImageFilesFilterName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Import elements..
         /// </summary>
         public static string ImportElementsUndoDescription {
@@ -4308,6 +4317,15 @@ namespace Quaneren.Presentation.Pattern.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Remove the preset "{0}"?.
+        /// </summary>
+        public static string RemovePresetWithNameConfirmation {
+            get {
+                return ResourceManager.GetString("RemovePresetWithNameConfirmation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Remove seams..
         /// </summary>
         public static string RemoveSeamsUndoDescription {
@@ -4403,6 +4421,15 @@ namespace Quaneren.Presentation.Pattern.Properties {
         public static string ResetAllPresetsConfirmation {
             get {
                 return ResourceManager.GetString("ResetAllPresetsConfirmation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reset the background photo scale factor..
+        /// </summary>
+        public static string ResetBackgroundPhotoScaleFactorUndoDescription {
+            get {
+                return ResourceManager.GetString("ResetBackgroundPhotoScaleFactorUndoDescription", resourceCulture);
             }
         }
         
