@@ -423,7 +423,7 @@ namespace Quaneren.Presentation.Pattern
             ((IPatternEditor)Editor).SetCursor(cursor);
         }
 
-        public void CaptureMouse(object cursor)
+        public void CaptureMouse(object cursor = null)
         {
             ((IPatternEditor)Editor).CaptureMouse(cursor);
         }
