@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using ImageExtensions = Quaneren.Core.ImageExtensions;
 
 namespace Quaneren.Presentation.Core.MarkupExtensions
 {
@@ -136,7 +135,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
                     }
                 }
 
-                return ImageExtensions.LoadAsImage(uri, null, null, null, true).Image;
+                return Quaneren.Core.ImageExtensions.LoadAsImage(uri, null, null, null, true).Image;
             }
             catch (Exception)
             {

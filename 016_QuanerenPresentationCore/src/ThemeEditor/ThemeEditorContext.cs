@@ -16,7 +16,6 @@ using System.Windows.Shapes;
 using Quaneren.Core;
 using Quaneren.Presentation.Core.Clipboard;
 using Quaneren.Presentation.Core.ExtensionMethods;
-using ImageExtensions = Quaneren.Core.ImageExtensions;
 using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Core.ThemeEditor.Brushes;
 using Quaneren.Presentation.Core.ThemeEditor.Files;
@@ -1745,7 +1744,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 
 			ImageSource oldImageSource = _selectedIconSize.Cache.ThemeSources[_selectedIconTheme.ThemeName]!;
 			ImageSource? newImageSource =
-				ImageExtensions.LoadAsImage(e.ReplacementFileName).Image;
+				Quaneren.Core.ImageExtensions.LoadAsImage(e.ReplacementFileName).Image;
 			if (newImageSource == null)
 			{
 				return;
