@@ -45,7 +45,7 @@ namespace Plugin.HideShot.Perimeter
                 };
             }
 
-            Closed += (s, e) => context.Editor.Cleanup();
+            Closed += (s, e) => context.Cleanup();
         }
     }
 }

@@ -71,13 +71,32 @@ namespace Plugin.HideShot.Perimeter
             Editor.Completed += Editor_Completed;
             Editor.ElementCollectionChanged += Editor_ElementCollectionChanged;
             Editor.StatusChanged += (s, e) => RaisePropertyChanged(() => Status);
-            Settings.PaintBrushSizeChanged += (s, e) => RaisePropertyChanged(() => PaintBrushSize);
-            Settings.PaintToolBrushTypeChanged += (s, e) =>
-            {
-                RaisePropertyChanged(() => IsSquareBrush);
-                RaisePropertyChanged(() => IsCircleBrush);
-            };
-            Settings.SelectedGradeChanged += (s, e) => RaisePropertyChanged(() => SelectedGrade);
+            Settings.PaintBrushSizeChanged += Settings_PaintBrushSizeChanged;
+            Settings.PaintToolBrushTypeChanged += Settings_PaintToolBrushTypeChanged;
+            Settings.SelectedGradeChanged += Settings_SelectedGradeChanged;
+        }
+
+        private void Settings_PaintBrushSizeChanged(object sender, EventArgs e) => RaisePropertyChanged(() => PaintBrushSize);
+
+        private void Settings_PaintToolBrushTypeChanged(object sender, EventArgs e)
+        {
+            RaisePropertyChanged(() => IsSquareBrush);
+            RaisePropertyChanged(() => IsCircleBrush);
+        }
+
+        private void Settings_SelectedGradeChanged(object sender, EventArgs e) => RaisePropertyChanged(() => SelectedGrade);
+
+        /// <summary>
+        /// The settings outlive the window: their handlers are detached and the editor released.
+        /// </summary>
+        public void Cleanup()
+        {
+            Settings.PaintBrushSizeChanged -= Settings_PaintBrushSizeChanged;
+            Settings.PaintToolBrushTypeChanged -= Settings_PaintToolBrushTypeChanged;
+            Settings.SelectedGradeChanged -= Settings_SelectedGradeChanged;
+            Editor.Completed -= Editor_Completed;
+            Editor.ElementCollectionChanged -= Editor_ElementCollectionChanged;
+            Editor.Cleanup();
         }
 
         #region Properties
