@@ -35,7 +35,7 @@ namespace Quaneren.PatternSmith
     /// </summary>
     [AtomicInstance]
     [Obfuscation(Exclude = true)] // this is read by reflection
-    public partial class AppSettings : UiSettingsBase, IThemeSettings, IUpdateQuerySettings, IAutoSaveSettings
+    public partial class AppSettings : UiSettingsBase, IThemeSettings, IUpdateQuerySettings, IAutoSaveSettings, IRenderingSettings
     {
         #region Constructors
 

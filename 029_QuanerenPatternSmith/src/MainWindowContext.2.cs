@@ -661,7 +661,7 @@ namespace Quaneren.PatternSmith
 
             ActivateProjectDocument(document);
             var canPlotStatus = document.CanPlot();
-            if (canPlotStatus == CanPlotStatus.CanPlot)
+            if (canPlotStatus == CanPlotStatus.Available)
             {
                 if (closeAfterPlotting)
                 {

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using Quaneren.Presentation.Core;
+using Quaneren.Core.CallabexDiscovery;
+using Quaneren.Security;
+using Quaneren.Plotting;
+using Quaneren.Plotting.UI;
+using Quaneren.PatternSmith.Composition;
+using Quaneren.PatternSmith.ProjectEditing;
+using Quaneren.PatternSmith.Security;
+using Quaneren.Presentation.Core.Data;
+using Quaneren.Presentation.Core.Documents;
+using Resources = Quaneren.PatternSmith.Properties.Resources;
+
+namespace Quaneren.PatternSmith.Plotting
+{
+    /// <summary>
+    /// Builds the 014 plotting job for a project document's current table, hands it to the
+    /// document (whose job view then replaces the nest editor) and starts it. When the job is
+    /// cancelled or finished it is taken from the document again and JobCancelCompleted tells the
+    /// listeners.
+    /// </summary>
+    public class PlotJobManager
+    {
+        private readonly PlotterManager _plotterManager;
+        private readonly DataSourcesService _sourcesService;
+        private readonly DocumentManager _documentManager;
+
+        public PlotJobManager(PlotterManager plotterManager, DataSourcesService sourcesService, DocumentManager documentManager)
+        {
+            _plotterManager = plotterManager ?? throw new ArgumentNullException(nameof(plotterManager));
+            _sourcesService = sourcesService ?? throw new ArgumentNullException(nameof(sourcesService));
+            _documentManager = documentManager ?? throw new ArgumentNullException(nameof(documentManager));
+        }
+
+        /// <summary>
+        /// Raised once a job's cancel has completed and the job has left its document.
+        /// </summary>
+        public event EventHandler<PlotJobCancelCompletedEventArgs> JobCancelCompleted;
+
+        /// <summary>
+        /// Only one job runs at a time: a job in any open document makes the plotter in use.
+        /// </summary>
+        public CanPlotStatus CanPlot(ProjectDocument document)
+        {
+            var plotter = _plotterManager.Plotter;
+            if (plotter == null)
+                return CanPlotStatus.NotSelected;
+            if (!plotter.IsSupported())
+                return CanPlotStatus.NotSupported;
+            if (plotter.ConnectionInfo == null)
+                return CanPlotStatus.NeedsToBeRediscovered;
+            if (_documentManager.Documents.OfType<ProjectDocument>().Any(d => d.HasJob))
+                return CanPlotStatus.InUse;
+            if (document?.Project?.CurrentNest == null || document.Project.CurrentNest.Copies.Count == 0)
+                return CanPlotStatus.AvailableButCantPlot;
+            return CanPlotStatus.Available;
+        }
+
+        public static void ShowCantPlotMessage(CanPlotStatus status)
+        {
+            switch (status)
+            {
+                case CanPlotStatus.Available:
+                    return;
+                case CanPlotStatus.NotSelected:
+                case CanPlotStatus.NeedsToBeRediscovered:
+                    UniformMessageBox.ShowWarning(Resources.NoPlotterMessage);
+                    return;
+                case CanPlotStatus.NotSupported:
+                    UniformMessageBox.ShowWarning(Quaneren.Plotting.UI.Properties.Resources.OnlyPolarisDriverSupported);
+                    return;
+                default:
+                    UniformMessageBox.ShowWarning(Resources.NoPlottingDataToSendStatus);
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// Plots the current table of the document on the selected plotter.
+        /// </summary>
+        public void PlotCurrentTable(ProjectDocument document)
+        {
+            StartJob(document, null);
+        }
+
+        /// <summary>
+        /// Plots the current table like PlotCurrentTable and, when the job ends, writes its plot
+        /// log to logFileName.
+        /// </summary>
+        public void PlotDocumentToFile(ProjectDocument document, string logFileName)
+        {
+            StartJob(document, logFileName);
+        }
+
+        private void StartJob(ProjectDocument document, string logFileName)
+        {
+            var status = CanPlot(document);
+            if (status != CanPlotStatus.Available)
+            {
+                ShowCantPlotMessage(status);
+                return;
+            }
+
+            var plotter = _plotterManager.Plotter;
+            var settings = AppSettings.Default;
+            var labelPrinting = new LabelPrintingPlottingDataSource(plotter, settings.PlottingSettings,
+                Rights.Management.GetUnlockStatus() == PermissionStatus.Unlocked);
+            var projector = string.IsNullOrEmpty(plotter.MachineInfo?.ProjectorIpAddress)
+                ? null
+                : ProjectorManager.GetActiveProjectorFromIpAddress(plotter.MachineInfo.ProjectorIpAddress);
+            var options = new JobOptions(
+                forceAbsoluteCoords: false,
+                checkOverlapsAndOutOfBoundsIssues: true,
+                queryForCopies: false,
+                maxPlotterAccelerationPercent: 100);
+
+            Quaneren.Plotting.UI.Job job;
+            try
+            {
+                job = new Quaneren.Plotting.UI.Job(_plotterManager, plotter, _plotterManager.VersionList, document, document.Project, _sourcesService,
+                    labelPrinting, settings, settings.ProjectorSettings, settings, document.ProjectEditor, options, projector);
+            }
+            catch (NullReferenceException)
+            {
+                UniformMessageBox.ShowWarning(Resources.NoPlotterMessage);
+                return;
+            }
+
+            // An unsupported plotter leaves the job without a driver; it is never handed on.
+            if (job.PolarisDriver == null)
+                return;
+
+            void OnCanceled(object sender, JobCancelEventArgs e)
+            {
+                job.Canceled -= OnCanceled;
+                if (logFileName != null)
+                    File.WriteAllLines(logFileName, job.PlotLog);
+                document.Job = null;
+                job.Cleanup();
+                JobCancelCompleted?.Invoke(this, new PlotJobCancelCompletedEventArgs(document, e));
+            }
+
+            job.Canceled += OnCanceled;
+            document.Job = job;
+            job.Start(true);
+        }
+    }
+}
