@@ -266,7 +266,7 @@ public partial class App : Application, IApp, IUniformThemeApp
 	{
 		// The current window is minimised and removed from the taskbar while the diagnostics file
 		// is being built.
-		ApplicationContainer.Default.CurrentWindow.WindowState = WindowState.Minimized;
+		ApplicationContainer.Default.CurrentWindow.WindowState = System.Windows.WindowState.Minimized;
 		ApplicationContainer.Default.CurrentWindow.ShowInTaskbar = false;
 
 		PatternSmithDiagnostics diagnostics = new PatternSmithDiagnostics();

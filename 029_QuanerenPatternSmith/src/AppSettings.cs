@@ -135,7 +135,7 @@ namespace Quaneren.PatternSmith
         {
             AtomicReflectionUtilities.CopyFrom(settings, this);
             AssignSettingsSources();
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Quaneren.PatternSmith
 
         protected override void OnLengthUnitsChanged(LengthUnits oldUnits, LengthUnits newUnits)
         {
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
             base.OnLengthUnitsChanged(oldUnits, newUnits);
         }
 

@@ -77,7 +77,7 @@ namespace Quaneren.PatternSmith
 
             // Material data is fetched from the server first for non-archive files; if the request
             // is started, loading resumes in ContinueOpeningFile and this call returns early.
-            if (materialData == null && !fileName.IsProjectArchive())
+            if (materialData == null && !FileUtilities.IsProjectArchive(fileName))
             {
                 if (MaterialLibraryServerApi?.GetRootMaterialGroupAndDefaultMaterialTemplates(
                         this, ContinueOpeningFile, fileName) == true)
@@ -90,7 +90,7 @@ namespace Quaneren.PatternSmith
 
             // Project archives are always loaded without server material data, even when some was
             // passed in.
-            var loadingSource = fileName.IsProjectArchive()
+            var loadingSource = FileUtilities.IsProjectArchive(fileName)
                 ? new LoadingSource(fileName, null, cancel)
                 : new LoadingSource(fileName, materialData, cancel);
 
@@ -628,10 +628,10 @@ namespace Quaneren.PatternSmith
                 optimized.TryAdd(p, pattern);
             });
 
-            var (originals, replacements) = optimized.GetSynchronizedCollections();
+            var (originals, replacements) = Presentation.Core.ExtensionMethods.DictionaryExtensions.GetSynchronizedCollections(optimized);
 
             var operationReport = new CleanupPatternsReport(originals, replacements);
-            document.ProjectEditor.ReplacePatterns(originals, replacements, operationReport, GeometryResourceGeneration.KeepCurrent);
+            document.ProjectEditor.ReplacePatterns(originals, replacements, operationReport, GeometryResourceGeneration.Recycle);
         }
 
         static void Document_AllLoadingFinished(object sender, EventArgs e)

@@ -111,7 +111,7 @@ namespace Quaneren.PatternSmith
             }
             catch (Exception e)
             {
-                ArchiveUtility.ReportSaveException(fileName, LogHelper.LogFileName, e);
+                ArchiveUtility.ReportSaveException(fileName, LogHelper.LogFileName, e, true);
             }
         }
 
@@ -188,7 +188,7 @@ namespace Quaneren.PatternSmith
             }
             catch (Exception e)
             {
-                ArchiveUtility.ReportSaveException(fileName, LogHelper.LogFileName, e);
+                ArchiveUtility.ReportSaveException(fileName, LogHelper.LogFileName, e, true);
             }
         }
 
@@ -382,7 +382,7 @@ namespace Quaneren.PatternSmith
                 }
             }
 
-            ArchiveUtility.ReportLoadException(source.FileName, LogHelper.LogFileName, e);
+            ArchiveUtility.ReportLoadException(source.FileName, LogHelper.LogFileName, e, true);
         }
 
         private void FinishProjectImport(ImportingSource source)

@@ -496,10 +496,10 @@ namespace Quaneren.PatternSmith
         {
             string arguments = MaterialLibraryCommandLineHelper.CreateCommandLineArguments(
                 themeName: UniformThemeManager.GetCurrentTheme().Name,
-                uiCulture: AppSettings.Default.UiCulture,
+                culture: AppSettings.Default.UiCulture,
                 lengthUnits: AppSettings.Default.LengthUnits,
                 lengthUnitsDigitCount: AppSettings.Default.LengthUnitsDigitCount,
-                connectionName: AppSettings.Default.MaterialLibraryServerName,
+                serverName: AppSettings.Default.MaterialLibraryServerName,
                 toolTipInitialShowDelay: AppSettings.Default.ToolTipInitialShowDelay);
 
             try

@@ -249,7 +249,7 @@ namespace Quaneren.PatternSmith
                 document.ProjectDefinition.ToolMap);
 
             ApplicationContainer.Default.Resolve<UniformSplashBannerController>().Show(
-                BindImageExtension.Get("Revolver", 48, 48) as ImageSource,
+                BindImageExtension.Get("Revolver", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Revolver,
                 new Action(() =>
@@ -313,7 +313,7 @@ namespace Quaneren.PatternSmith
             if (finalPattern == null) return;
 
             ApplicationContainer.Default.Resolve<UniformSplashBannerController>().Show(
-                BindImageExtension.Get("Slicer", 48, 48) as ImageSource,
+                BindImageExtension.Get("Slicer", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Slicer,
                 new Action(() =>
@@ -405,7 +405,7 @@ namespace Quaneren.PatternSmith
             _templatesContainer.Cancelled += TemplatesContainer_Cancelled;
 
             ApplicationContainer.Default.Resolve<UniformSplashBannerController>().Show(
-                BindImageExtension.Get("Templates", 48, 48) as ImageSource,
+                BindImageExtension.Get("Templates", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Templates,
                 new Action(() =>

@@ -340,36 +340,7 @@ namespace Quaneren.PatternSmith
                     // so every other pattern property is unchanged.
                     var bkgPhotoCache = pattern.BackgroundPhoto.With(null, null, null, null, Point2d.Zero, null, null);
 
-                    var newPattern = pattern.With(anchorId: null,
-                                                    entities: null,
-                                                    graphicalExportKey: null,
-                                                    perimeterType: null,
-                                                    perimeterSettings: null,
-                                                    constraints: null,
-                                                    extendedProperties: null,
-                                                    anchorPoint: null,
-                                                    angle: null,
-                                                    name: null,
-                                                    fillOpen: null,
-                                                    isVisible: null,
-                                                    fillColorStyle: null,
-                                                    fillPaintColor: null,
-                                                    fillPaintColorUseDefaultColor: null,
-                                                    sweepColorStyle: null,
-                                                    sweepPaintColor: null,
-                                                    sweepPaintColorUseDefaultColor: null,
-                                                    copyFillColorStyle: null,
-                                                    copyPaintColor: null,
-                                                    copyImageColorUseDefaultColor: null,
-                                                    perimeterCache: null,
-                                                    perimeterGeometry: null,
-                                                    bounds: null,
-                                                    schematic: null,
-                                                    backgroundPhoto: bkgPhotoCache,
-                                                    originOffset: null,
-                                                    mirrorOffset: null,
-                                                    slices: null,
-                                                    virtualBase: false);
+                    var newPattern = pattern.With(backgroundPhoto: bkgPhotoCache);
 
                     project.ReplacePattern(pattern, newPattern);
                 }
@@ -530,7 +501,7 @@ namespace Quaneren.PatternSmith
             {
                 // Print-shot files with fiducial marks open on the Plotting tab. This cast and
                 // lookup assume that the ribbon manager and that tab exist.
-                if (document.Project.Patterns.Any(p => p.Entities.GetFiducialEntities().Any()))
+                if (document.Project.Patterns.Any(p => FiducialLayer.GetFiducialEntities(p.Entities).Any()))
                 {
                     var manager = (ActiproRibbonManager)ApplicationContainer.Default.Resolve<RibbonManager>(ApplicationContainer.ProjectEditingName);
                     manager.Ribbon.SelectedTab = manager.Ribbon.Tabs.First(t => t.Name == "PlottingTab");
@@ -626,7 +597,7 @@ namespace Quaneren.PatternSmith
                 }
             }
 
-            ArchiveUtility.ReportLoadException(source.FileName, LogHelper.LogFileName, e);
+            ArchiveUtility.ReportLoadException(source.FileName, LogHelper.LogFileName, e, false);
         }
 
         private void ActivateProjectDocument(ProjectDocument document)

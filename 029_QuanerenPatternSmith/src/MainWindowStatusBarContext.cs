@@ -23,6 +23,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media;
+using Unity;
 
 namespace Quaneren.PatternSmith
 {
@@ -627,7 +628,7 @@ namespace Quaneren.PatternSmith
                 {
                     return null;
                 }
-                return BindImageExtension.Get(_unlockImageName, 16, 16);
+                return (ImageSource)BindImageExtension.Get(_unlockImageName, 16, 16, null);
             }
         }
 

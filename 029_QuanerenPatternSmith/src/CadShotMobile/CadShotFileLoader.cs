@@ -62,7 +62,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
           patterns.Add(PrepareProjectPattern(pair.Key.Patterns[0], centerXml, lastPixelsPerInch, new Size(width, height), cadShotFileNameBitmap, pair.Value, newLocation, newBounds, out newLocation, out newBounds, out lastPixelsPerInch));
         }
 
-        return new PresentationProject(patterns, firstProject.Materials, firstProject.Nests, firstProject.ToolReferences);
+        return new PresentationProject(patterns, firstProject.Materials, firstProject.Nests, firstProject.ToolReferences, Core.Project.SavedState.NotPersisted);
       }
       catch {
         return null;
@@ -96,7 +96,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
 
       try {
         foreach (var entry in entries) {
-          if (entry.FullName.HasExtension(".psxml")) {
+          if (FileUtilities.HasExtension(entry.FullName, ".psxml")) {
             var project = Importer.ImportPsxml(entry.Open(), materialLength, importLayers, rootGroup);
             if (project != null)
               projects.Add(project, GetPatternNumber(entry.FullName) - 1);
@@ -240,13 +240,13 @@ namespace Quaneren.PatternSmith.CadShotMobile
     /// deskewed.jpg.
     /// </summary>
     public static bool LoadCadShotImage(string filePath, out BackgroundPhoto backgroundPhoto) {
-      if (filePath.HasJpgExtension()) {
+      if (FileUtilities.HasJpgExtension(filePath)) {
         backgroundPhoto = new BackgroundPhoto(filePath, true, 1, 1, new Point2d(0, 0));
         return true;
       }
 
       backgroundPhoto = null;
-      if (!filePath.HasZipHeader()) {
+      if (!FileUtilities.HasZipHeader(filePath)) {
         UniformMessageBox.ShowError(Resources.InvalidCadShotImageFileFormat);
         return false;
       }
@@ -284,7 +284,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
             }
           }
         }
-        backgroundPhoto = new BackgroundPhoto(cadShotFileNameBitmap, preserveOriginalImageInMemory: true);
+        backgroundPhoto = new BackgroundPhoto(cadShotFileNameBitmap);
         return true;
       }
       catch {

@@ -442,7 +442,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
 
         private void RemoveAll()
         {
-            if (UniformMessageBox.ShowConfirmation(child: ApplicationContainer.MainWindow,
+            if (UniformMessageBox.ShowConfirmation(owner: ApplicationContainer.MainWindow,
                                                    messageBoxText: Quaneren.PatternSmith.Properties.Resources.RemoveAllCadShotItemsConfirmation,
                                                    button: System.Windows.MessageBoxButton.YesNo) !=
                                                    System.Windows.MessageBoxResult.Yes)
@@ -460,7 +460,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
 
         private void RemoveAllButCurrent(RecentItem itemToKeep)
         {
-            if (UniformMessageBox.ShowConfirmation(child: ApplicationContainer.MainWindow,
+            if (UniformMessageBox.ShowConfirmation(owner: ApplicationContainer.MainWindow,
                                                    messageBoxText: string.Format(Quaneren.PatternSmith.Properties.Resources.RemoveAllButThisCadShotItemConfirmation, itemToKeep.Name),
                                                    button: System.Windows.MessageBoxButton.YesNo) !=
                                                   System.Windows.MessageBoxResult.Yes)
@@ -492,7 +492,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
 
         private void Remove(RecentItem item)
         {
-            if (UniformMessageBox.ShowConfirmation(child: ApplicationContainer.MainWindow,
+            if (UniformMessageBox.ShowConfirmation(owner: ApplicationContainer.MainWindow,
                                                    messageBoxText: string.Format(Quaneren.PatternSmith.Properties.Resources.RemoveCadShotItemConfirmation, item.Name),
                                                    button: System.Windows.MessageBoxButton.YesNo) !=
                                                   System.Windows.MessageBoxResult.Yes)

@@ -32,7 +32,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
     {
       try
       {
-        if (fileName.HasJpgExtension())
+        if (FileUtilities.HasJpgExtension(fileName))
         {
           // OnLoad caching reads the pixel size before the stream is closed. The same stream is
           // then rewound for the resized decode.
@@ -41,7 +41,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
           return LoadResizedImageFromStream(imgResult.Stream, imageDecoder.Frames[0].PixelWidth, imageDecoder.Frames[0].PixelHeight);
         }
 
-        if (fileName.HasExtension(".cadshotimage"))
+        if (FileUtilities.HasExtension(fileName, ".cadshotimage"))
         {
           using var fileResult = FileUtilities.CallabexOpenStream(fileName, FileMode.Open, FileAccess.Read, FileShare.None, 3, 100, true);
 
@@ -90,7 +90,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
     static int GetCadShotFilePsxmlCount(string fileName)
     {
       // Only .cadshot archives hold patterns, so images report 0.
-      if (!fileName.HasExtension(".cadshot")) return 0;
+      if (!FileUtilities.HasExtension(fileName, ".cadshot")) return 0;
 
       try
       {
@@ -98,7 +98,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
 
         using var inputArchive = new ZipArchive(fileResult.Stream);
         // This counts by entry Name, so .psxml files in subfolders are included.
-        return inputArchive.Entries.Count(e => e.Name.HasExtension(".psxml"));
+        return inputArchive.Entries.Count(e => FileUtilities.HasExtension(e.Name, ".psxml"));
       }
       catch {
         return 0;

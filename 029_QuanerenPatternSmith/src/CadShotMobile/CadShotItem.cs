@@ -11,7 +11,7 @@ namespace Quaneren.PatternSmith.CadShotMobile
         /// <summary>
         /// The item's kind key depends on isImage, so images and captures are shown differently.
         /// </summary>
-        public CadShotItem(bool isImage, string name, string description) : base(isImage ? "ImageFile" : "CadShotFile", name, description)
+        public CadShotItem(bool isImage, string name, string description) : base(isImage ? "ImageFile" : "CadShotFile", name, description, false)
         {
             this.IsImage = isImage;
         }

@@ -83,8 +83,7 @@ namespace Quaneren.PatternSmith.CallabexDiscovery
             var visionSystem = CallabexDiscoveryUiUtilities.PromptForDevice(ownerWindow,
                                                             CallabexDiscoveryConstants.DiscoveryDeviceType.CallabexVision,
                                                             ApplicationContainer.ApplicationDataPath,
-                                                            connectedDevice: null,
-                                                            canIgnoreDevice: true) as IVisionSystemDevice;
+                                                            startingDevice: null) as IVisionSystemDevice;
 
             // The user cancelled or skipped the device.
             if (null == visionSystem) return null;
@@ -99,7 +98,7 @@ namespace Quaneren.PatternSmith.CallabexDiscovery
                     // If the projector is not on, we force our user to turn it on when switching to the vision system.
                     var projectorController = CallabexProjectorsUtilities.StartupSavedProjector(ownerWindow,
                                                                                            ApplicationContainer.
-                                                                                               ApplicationDataPath);
+                                                                                               ApplicationDataPath, true);
                     // If the active projector is a new projector, we want to swap the devices.
                     if (CallabexDiscoveryInfo.DevicesNeedsSaving(visionSystem, projectorController))
                     {

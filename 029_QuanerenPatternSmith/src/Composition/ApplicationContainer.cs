@@ -156,6 +156,7 @@ namespace Quaneren.PatternSmith.Composition
         public static string InternalLogsPath => Quaneren.Core.Constants.QuanerenPatternSmithModuleDataPath("Logs");
         public static string RecoveryPath => Quaneren.Core.Constants.QuanerenPatternSmithModuleDataPath(RecoveryFolderName);
         public static string CadShotMobilePreviewPath => Quaneren.Core.Constants.QuanerenPatternSmithModuleDataPath("CadShotMobile");
+        public static string TempPath => Quaneren.Core.Constants.QuanerenPatternSmithModuleDataPath("Temp");
         public string PreviewsPath => Quaneren.Core.Constants.QuanerenPatternSmithModuleDataPath("Previews");
         public static string ProjectRecoveryTable => Path.Combine(RecoveryPath, "projects.table");
         public static string RecoveryPatternEntitiesFileName => Path.Combine(RecoveryPath, "recovery.entities");

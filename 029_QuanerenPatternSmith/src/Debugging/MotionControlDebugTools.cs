@@ -170,7 +170,7 @@ namespace Quaneren.PatternSmith.Debugging
                         // If this returns true with a non-null result, the repaired entity
                         // replaces the group. If it returns true with null, the group is removed.
                         // If it returns false, the original group stays unchanged.
-                        if (bge.TryRepairEntity(ref repaired))
+                        if (bge.TryRepairEntity(out repaired))
                         {
                             if (repaired != null)
                                 converted[i] = repaired;

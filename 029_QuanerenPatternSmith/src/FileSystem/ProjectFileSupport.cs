@@ -240,7 +240,7 @@ namespace Quaneren.PatternSmith.FileSystem
 
                 // Outside recovery the error is reported, and the method returns false instead of
                 // throwing.
-                ArchiveUtility.ReportSaveException(projectFileName, LogHelper.LogFileName, exception);
+                ArchiveUtility.ReportSaveException(projectFileName, LogHelper.LogFileName, exception, false);
             }
             finally
             {

@@ -138,7 +138,7 @@ namespace Quaneren.PatternSmith.Help
 
                   // The name is made unique against entries already in the archive, so two open
                   // projects with the same file name both get stored.
-                  string projectFileName = GetUniqueProjectName(archive, project.FileNameOnly).AppendExtension(".project");
+                  string projectFileName = FileUtilities.AppendExtension(GetUniqueProjectName(archive, project.FileNameOnly), ".project");
                   ZipArchiveEntry archiveEntry = archive.CreateEntry(Path.Combine(CurrentProjectsFolderName, projectFileName));
                   try
                   {

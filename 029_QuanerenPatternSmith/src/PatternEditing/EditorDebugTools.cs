@@ -52,7 +52,7 @@ namespace Quaneren.PatternSmith.PatternEditing
         public string PersistentId
         {
             get { return this._persistentId; }
-            set { Set(nameof(this.PersistentId), ref this._persistentId, value); }
+            set { Set(() => this.PersistentId, ref this._persistentId, value); }
         }
 
         /// <summary>

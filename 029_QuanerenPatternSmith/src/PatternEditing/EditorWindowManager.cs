@@ -102,7 +102,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             // Editor setup runs inside the splash banner callback. The last callback re-activates
             // the editor, for example when the banner is clicked while the editor is already open.
-            this._splashBannerController.Show(Presentation.Core.MarkupExtensions.BindImageExtension.Get("Editor", 48, 48) as ImageSource,
+            this._splashBannerController.Show(Presentation.Core.MarkupExtensions.BindImageExtension.Get("Editor", 48, 48, null) as ImageSource,
                                          Properties.Resources.EnteringWithSpacedEllipsis,
                                          Properties.Resources.PatternEditor,
                                          () =>
@@ -218,7 +218,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 this._locationForNewPattern = Point2d.Zero;
             }
 
-            CurrentDocument.ProjectEditor.AddPattern(pattern, new AddPatternReport(pattern), NewItemSelectionAction.Select);
+            CurrentDocument.ProjectEditor.AddPattern(pattern, new AddPatternReport(pattern), NewItemSelectionAction.SelectNew);
 
             // ZoomAll is queued at Background priority so that it runs after the newly added
             // pattern has been laid out and rendered.

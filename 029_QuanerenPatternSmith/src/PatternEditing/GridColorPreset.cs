@@ -321,7 +321,7 @@ public class GridColorPreset : ObservableObject
 
     private GridColorPresetFlags GetColorPresetFlags()
     {
-        GridColorPresetFlags flags = GridColorPresetFlags.None;
+        GridColorPresetFlags flags = GridColorPresetFlags.Default;
         if (_isLinkingFontColorSelections)
             flags |= GridColorPresetFlags.LinkFontColorSelections;
         if (_isLockingAllColorSelections)

@@ -363,13 +363,13 @@ namespace Quaneren.PatternSmith.Plotting
 
             if (shutdown)
             {
-                CallabexProjectorsUtilities.ShutdownProjector(ApplicationContainer.MainWindow, oldPlotter.MachineInfo.ProjectorIpAddress);
+                CallabexProjectorsUtilities.ShutdownProjector(ApplicationContainer.MainWindow, oldPlotter.MachineInfo.ProjectorIpAddress, true);
             }
             
 
             if (startup)
             {
-                CallabexProjectorsUtilities.StartupProjector(ApplicationContainer.MainWindow, newPlotter.MachineInfo.ProjectorIpAddress);
+                CallabexProjectorsUtilities.StartupProjector(ApplicationContainer.MainWindow, newPlotter.MachineInfo.ProjectorIpAddress, true);
             }
         }
 

@@ -26,7 +26,7 @@ namespace Quaneren.PatternSmith.Plugins
                 return new List<FileInfo>();
             // Cached files whose name matches no nest in this project are left out, so images from
             // other projects sharing the folder are ignored.
-            return dir.GetFiles().Where(f => f.Name.HasJpgExtension() && source.Project.Nests.Any(n => n.PersistentId.ToString() == Path.GetFileNameWithoutExtension(f.Name)))
+            return dir.GetFiles().Where(f => FileUtilities.HasJpgExtension(f.Name) && source.Project.Nests.Any(n => n.PersistentId.ToString() == Path.GetFileNameWithoutExtension(f.Name)))
                                  .ToList();
         }
 
@@ -35,9 +35,9 @@ namespace Quaneren.PatternSmith.Plugins
         {
             // Deletes every jpg in the folder regardless of project; throws if the folder does not
             // exist, unlike GetCachedImages.
-            foreach (string file in Directory.EnumerateFiles(HideShotConstants.PlugInDataPath).Where(f => f.HasJpgExtension()))
+            foreach (string file in Directory.EnumerateFiles(HideShotConstants.PlugInDataPath).Where(f => FileUtilities.HasJpgExtension(f)))
             {
-                file.DeleteFile();
+                FileUtilities.DeleteFile(file);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Quaneren.PatternSmith.Plugins
         {
             // The zip header check lets non-archive project files return false without trying to
             // open them as zips.
-            if (!File.Exists(fileName) || !fileName.HasZipHeader()) 
+            if (!File.Exists(fileName) || !FileUtilities.HasZipHeader(fileName)) 
                 return false;
             try
             {
@@ -91,7 +91,7 @@ namespace Quaneren.PatternSmith.Plugins
                     // opened with no sharing.
                     if (deleteCachedFiles)
                     {
-                        image.FullName.DeleteFile();
+                        FileUtilities.DeleteFile(image.FullName);
                     }
                 }
             }

@@ -128,7 +128,7 @@ namespace Quaneren.PatternSmith.Plugins
 					RightSeam = 0,
 					LeftSeamTool = seamReferenceIndex,
 					LeftSeam = 0,
-					LastSliceMethod = SliceMethod.Distance,
+					LastSliceMethod = SliceMethod.Default,
 				},
 				new PluginDialogSettings(
 					AppSettings.Default.UiCulture,
@@ -212,13 +212,13 @@ namespace Quaneren.PatternSmith.Plugins
 					// Fiducial X is made relative to the slice centre (left edge plus half the
 					// width). Y is left unchanged.
 					var newCenter = new Point2d(c.X - newPatternLocation, c.Y);
-					entitiesToAdd.Add(fiducialEntity.With(circle: new Circle2d(newCenter, fiducialEntity.Radius, fiducialEntity.Direction)));
+					entitiesToAdd.Add(fiducialEntity.With(geometry: new Circle2d(newCenter, fiducialEntity.Radius, fiducialEntity.Direction)));
 					fiducials.RemoveAt(j);
 				}
 
 				// The piece is placed to the right of the source pattern plus a gap of 10, so the
 				// pieces do not lie on top of it.
-				var newLocation = slicedPattern.Location.With(x: slicedPattern.Location.X + pattern.GetBounds().Width + 10);
+				var newLocation = new Point2d(slicedPattern.Location.X + pattern.GetBounds().Width + 10, slicedPattern.Location.Y);
 
 				newPatterns.Add(
 					new AutomatablePattern(
@@ -227,7 +227,7 @@ namespace Quaneren.PatternSmith.Plugins
 							entities: new EntityCollection(slicedPattern.Entities.Concat(entitiesToAdd)),
 							perimeterType: PerimeterType.Box,
 							location: newLocation),
-						new Point2d(x: newPatternLocation, y: 0),
+						new Point2d(newPatternLocation, 0),
 						slicedPatternWidth));
 			}
 

@@ -51,7 +51,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 {
                     // Renders copies and flaws using the nest editor's canvas brushes, framed to
                     // the nest's bounds.
-                    generator.AlternateElementMode = AlternateElementMode.VisualInstead;
+                    generator.AlternateElementMode = AlternateElementMode.Enabled;
                     generator.IgnoreFillOutlines = true;
                     var copies = Document.NestEditor.Copies[Nest];
                     var flaws = Document.NestEditor.Flaws[Nest];

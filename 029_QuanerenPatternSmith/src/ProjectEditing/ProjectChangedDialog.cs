@@ -23,7 +23,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
     public bool HasUnsavedChanges { get; }
 
-		public ImageSource Icon => BindImageExtension.Get(_iconName, 16, 16);
+		public ImageSource Icon => (ImageSource)BindImageExtension.Get(_iconName, 16, 16, null);
 
 		public string ReloadTitle => HasUnsavedChanges ? Resources.ReloadWithoutSaving : Resources.Reload;
 

@@ -53,7 +53,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Duplicate
 		{
 			// The report is built from the selection before duplication, so it records the source
 			// patterns and offsets.
-			var report = new DuplicatePatternsReport(Document.ProjectEditor.Patterns.Selected, _deltaX, _deltaY);
+			var report = new DuplicatePatternsReport(Document.ProjectEditor.Patterns.Selected, _deltaX, _deltaY, false);
 			Document.ProjectEditor.GetFeature<DuplicatePatterns>()
 				.Duplicate(Document.ProjectEditor.Patterns.Selected, p => new Point2d(_deltaX, _deltaY), new Transform2d(), report: report
 			);

@@ -26,7 +26,6 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
                 case PatternFillColorStyle.Grade:
                     return CopyFillColorStyle.Grade;
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.Group:
                     return CopyFillColorStyle.Group;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -51,7 +51,6 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
                 case PatternFillColorStyle.Grade:
                     return FillColorUseOption.Grade;
                 case PatternFillColorStyle.Group:
-                case PatternFillColorStyle.Group:
                     return FillColorUseOption.Group;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(colorStyle), colorStyle, null);

@@ -149,7 +149,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
 			// it out of the list. Edits stay off the stored settings until Apply replaces the
 			// whole list.
 			CustomData = new ObservableCollection<CustomDataTemplate>(SettingsSource.PlottingSettings.CustomData.Select(d => d.Clone()));
-			CustomData.ForEach(d => d.RemoveRequested += CustomDataTemplate_RemoveRequested);
+			CustomData.ToList().ForEach(d => d.RemoveRequested += CustomDataTemplate_RemoveRequested);
 			HideOverlapAndEdgeSpacing = po.HideOverlapAndEdgeSpacing;
 			StartBlowerOnJobStart = po.StartBlowerOnJobStart;
 			StopBlowerOnJobComplete = po.StopBlowerOnJobComplete;

@@ -23,7 +23,7 @@ namespace Quaneren.PatternSmith.Preferences.Options.Editor
                 // it.
                 SettingsSource.PatternEditorSettings.GridScalingMode = value
                     ? GridScalingFormulaType.Exponential
-                    : GridScalingFormulaType.NormalizedInterval;
+                    : GridScalingFormulaType.NormalizedIntervals;
                 RaisePropertyChanged(() => IsExponentialScaling);
                 RaisePropertyChanged(() => IsNormalizedIntervalScaling);
             }
@@ -31,11 +31,11 @@ namespace Quaneren.PatternSmith.Preferences.Options.Editor
 
         public bool IsNormalizedIntervalScaling
         {
-            get => SettingsSource.PatternEditorSettings.GridScalingMode == GridScalingFormulaType.NormalizedInterval;
+            get => SettingsSource.PatternEditorSettings.GridScalingMode == GridScalingFormulaType.NormalizedIntervals;
             set
             {
                 SettingsSource.PatternEditorSettings.GridScalingMode = value
-                    ? GridScalingFormulaType.NormalizedInterval
+                    ? GridScalingFormulaType.NormalizedIntervals
                     : GridScalingFormulaType.Exponential;
                 RaisePropertyChanged(() => IsExponentialScaling);
                 RaisePropertyChanged(() => IsNormalizedIntervalScaling);

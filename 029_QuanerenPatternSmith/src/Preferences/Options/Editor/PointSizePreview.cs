@@ -81,7 +81,7 @@ namespace Quaneren.PatternSmith.Preferences.Options.Editor
 
             switch (pointSize)
             {
-                case PointSize.Normal:
+                case PointSize.Small:
                     GeometryPointSize = 7d;
                     break;
                 case PointSize.Medium:
