@@ -968,7 +968,7 @@ namespace Quaneren.Presentation.Pattern.Tools
         {
             get
             {
-                yield return new KeyProfile("Accept", Key.Enter);
+                yield return new KeyProfile("Accept", Key.Enter, KeyState.Down);
             }
         }
 
@@ -999,7 +999,7 @@ namespace Quaneren.Presentation.Pattern.Tools
         {
             get
             {
-                yield return new KeyProfile("Cancel", Key.Escape);
+                yield return new KeyProfile("Cancel", Key.Escape, KeyState.Down);
             }
         }
 

@@ -1,6 +1,7 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Graphs;
+using Quaneren.Core.Plotting.Sorting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;

@@ -699,14 +699,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
       {
         ReadOnlyCollection<Entity> readOnly = this.BuildEntities().ToList<Entity>().AsReadOnly();
         TextCreationToolReport report = new TextCreationToolReport((IReadOnlyCollection<Entity>) readOnly);
-        // Undo is recorded per creation only when the tool closes on its own.
-        this.AddEntities(readOnly, report, addUndo: this.IsAutomaticallyClosing);
+        this.AddEntities(readOnly, report);
       }
       else
       {
         Entity entity = this.BuildEntities().First<Entity>();
         TextCreationToolReport report = new TextCreationToolReport(entity);
-        this.AddEntity(entity, report, addUndo: this.IsAutomaticallyClosing);
+        this.AddEntity(entity, report);
       }
       if (this._isClearingTextOnCreation)
         this.Set<string>((Expression<Func<string>>) (() => this.Text), ref this._text, string.Empty);

@@ -1275,7 +1275,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 			var originalEntities = entitiesToCombine.ToReadOnly();
 			var entities = combinedEntity.Yield().ToReadOnly();
 			var report = new AddRemovePointsToolReport(resultingEntities, combinedEntity, geometryPoints);
-			ReplaceEntities(originalEntities, entities, report, parallelizeFindingReplacements : true);
+			ReplaceEntities(originalEntities, entities, report);
 
 			// The join markers are hidden directly, since the state went idle before the
 			// replacement.

@@ -358,7 +358,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 // Get intersection
                 var point = default(Point2d);
-                var code = sourceSegment.Intersection(entityToSegments.Value[i], ref point);
+                var code = sourceSegment.Intersection(entityToSegments.Value[i], out point);
 
                 // Filter if the point is on the vertices of the source entity
                 if (point.IsWithinCircle(entity.Start, 0.001) ||
@@ -388,7 +388,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                 {
                     // Parallel lines or irrelevant intersection
                     case IntersectionCode.InputWasCollinear:
-                    case IntersectionCode.NotOnAorB:
                     case IntersectionCode.InputWasParallel:
                         continue;
                     case IntersectionCode.OnA: // Point lies outside actual distance between source entity and destination
@@ -560,7 +559,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             {
                 // The arc's full circle is intersected. Points outside the arc's span are still
                 // offered unless filtered elsewhere.
-                foreach (var point in circleGeometry.EnumerateClosedSegmentIntersections(new Poly2d(Poly2d.Unsegments(segments), false), 0.001))
+                foreach (var point in new Poly2d(Poly2d.Unsegments(segments), false).Intersect(circleGeometry, 0.001))
                 {
                     // Filter if the point is on the vertices of the source entity
                     if (point.IsWithinCircle(sourceEntity.Start, 0.0195) ||
@@ -896,7 +895,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
                     {
                         // Get intersection
                         var point = default(Point2d);
-                        var code = entitySegment.Intersection(destinationSegment, ref point);
+                        var code = entitySegment.Intersection(destinationSegment, out point);
                         if (code != IntersectionCode.OnA)
                         {
                             continue;

@@ -45,7 +45,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The perimeter grouping is cached here and rebuilt after every edit; the usability
             // filter and the HasPerimeter flags read from this snapshot.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(groupsToCreate: CycleGroups.Continuous);
             // Must run after the grouping is assigned, because IsEntityTypeUsable consults it to
             // decide which entities are dimmed.
             DimUnusableEntityTypes();
@@ -187,7 +187,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
                 this._renderDescription1.Element.MultipleRenders = new [] { Matrix3x2.Translation(this.CurrentStartEntity.Start.ToVector2()) }.ToList();
                 // The rotation is applied before the translation, so the arrow turns about its own
                 // origin and is then moved onto the curve.
-                this._renderDescription2.Element.MultipleRenders = new[] {Matrix3x2.Rotation((float)this.CurrentStartEntity.GetTangentAngle(localPosition))*Matrix3x2.Translation(localPosition.ToVector2()) }.ToList();
+                this._renderDescription2.Element.MultipleRenders = new[] {Matrix3x2.Rotation((float)EntityHelpers.GetTangentAngle(this.CurrentStartEntity, localPosition))*Matrix3x2.Translation(localPosition.ToVector2()) }.ToList();
                 this._renderDescription3.Element.MultipleRenders = new [] { Matrix3x2.Translation(this.CurrentStartEntity.End.ToVector2())  }.ToList();
             }
             else
@@ -331,7 +331,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
         {
             // The grouping is rebuilt here because the edit may have changed the perimeter;
             // dimming and the displayed properties depend on the fresh result.
-            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(cycleGroups: CycleGroups.Continuous);
+            this._perimeterGroupResult = EditingSource.EditablePattern.GetGroupedEntities(groupsToCreate: CycleGroups.Continuous);
             DimUnusableEntityTypes();
 
             this.RaisePropertyChanged(() => this.CurrentStartEntityType);

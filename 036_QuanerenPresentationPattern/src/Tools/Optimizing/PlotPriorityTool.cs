@@ -212,14 +212,14 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 
 				case PlotPriorityToolMode.AssignPriorityBySelection:
 					SelectionAssistant.InstallDefaultSelectionActions( this );
-					InstallAction<CutEntities>( new CutEntities( Editor, false ) );
-					InstallAction<CopyEntities>( new CopyEntities( Editor, false ) );
-					InstallAction<PasteEntities>( new PasteEntities( Editor, false ) );
-					InstallAction<ClearPseudoClipboard>( new ClearPseudoClipboard( Editor, false ) );
-					InstallAction<RemoveEntities>( new RemoveEntities( Editor ) );
-					InstallAction<ReverseEntities>( new ReverseEntities( Editor, false ) );
-					InstallAction<BreakAtCorners>( new BreakAtCorners( Editor ) );
-					InstallAction<FinalizeOperation>( new FinalizeOperation( Editor ) );
+					InstallAction( new CutEntities( Editor, false ) );
+					InstallAction( new CopyEntities( Editor, false ) );
+					InstallAction( new PasteEntities( Editor, false ) );
+					InstallAction( new ClearPseudoClipboard( Editor, false ) );
+					InstallAction( new RemoveEntities( Editor ) );
+					InstallAction( new ReverseEntities( Editor, false ) );
+					InstallAction( new BreakAtCorners( Editor ) );
+					InstallAction( new FinalizeOperation( Editor ) );
 
 					// Highlighting was switched off and the selection-state check bypassed while
 					// clicking. Both are restored here.
@@ -634,7 +634,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 			// Every selected element gets the same number, and then the counter advances once. For
 			// example, selecting three elements with a counter of 4 gives all three a 4, and the
 			// counter becomes 5.
-			var newEntities = oldEntities.Select( e => e.With( priority: _priorityNumber ) ).ToList().AsReadOnly();
+			var newEntities = oldEntities.Select( e => e.With( order: _priorityNumber ) ).ToList().AsReadOnly();
 			var report = new PlotPriorityToolReport( oldEntities, newEntities );
 			// The change is made by replacing entities with a report, which is what makes it
 			// undoable.
@@ -659,7 +659,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 			var oldEntities = EntityVisuals.SelectedInteractive.ToList().AsReadOnly();
 			// -1 marks an element as having no priority, because only orders above 0 are labeled
 			// or counted.
-			var newEntities = oldEntities.Select( e => e.With( priority: -1 ) ).ToList().AsReadOnly();
+			var newEntities = oldEntities.Select( e => e.With( order: -1 ) ).ToList().AsReadOnly();
 			var report = new PlotPriorityToolReport( oldEntities );
 			ReplaceEntities( oldEntities, newEntities, report, false, true );
 		}
@@ -712,7 +712,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 
 			// Undoable code:
 			var oldEntities = EntityVisuals.Interactive.ToList().AsReadOnly();
-			var newEntities = oldEntities.Select( e => e.With( priority: -1 ) ).ToList().AsReadOnly();
+			var newEntities = oldEntities.Select( e => e.With( order: -1 ) ).ToList().AsReadOnly();
 			var report = new PlotPriorityToolReport( oldEntities );
 			ReplaceEntities( oldEntities, newEntities, report, false, true );
 		}
@@ -754,7 +754,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 			if ( SelectionAssistant.ClosestEntity == null ) return;
 
 			// Undoable code:
-			var newEntity = SelectionAssistant.ClosestEntity.With( priority: PriorityNumber++ );
+			var newEntity = SelectionAssistant.ClosestEntity.With( order: PriorityNumber++ );
 			var report = new PlotPriorityToolReport( new[] { SelectionAssistant.ClosestEntity }, new[] { newEntity } );
 			ReplaceEntity( SelectionAssistant.ClosestEntity, newEntity, report, true );
 		}
@@ -821,7 +821,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 			if ( SelectionAssistant.ClosestEntity == null ) return;
 
 			// Undoable code:
-			var newEntity = SelectionAssistant.ClosestEntity.With( priority: -1 );
+			var newEntity = SelectionAssistant.ClosestEntity.With( order: -1 );
 			var report = new PlotPriorityToolReport( new[] { newEntity } );
 			ReplaceEntity( SelectionAssistant.ClosestEntity, newEntity, report, true );
 		}

@@ -424,7 +424,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			// The corner is taken as the intersection of the chords from start to end of each
 			// source, not of the curves themselves.
-			var result = Point2d.Intersection(entity1.Start, entity1.End, entity2.Start, entity2.End, ref point, 0.001);
+			var result = Point2d.Intersection(entity1.Start, entity1.End, entity2.Start, entity2.End, out point, 0.001);
 
 			if (result == IntersectionCode.InputWasPoint || result == IntersectionCode.InputWasCollinear || result == IntersectionCode.InputWasParallel) return 0.0;
 
@@ -766,7 +766,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			var intersectionPoint = Point2d.Zero;
 
-			var code = line2.Intersection(line1, ref intersectionPoint);
+			var code = line2.Intersection(line1, out intersectionPoint);
 
 			Point2d center;
 

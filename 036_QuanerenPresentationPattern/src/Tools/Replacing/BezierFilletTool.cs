@@ -265,7 +265,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
       var bezierEntity = new BezierEntity(entity.Layer, entity.SecondaryLayers, bezier, entity.Seam, entity.DynamicEntities, null, -1, null, null, false);
 
       // The result is one continuous path: entity1, then the Bezier, then entity2.
-      yield return entity1.GetContinuousPathEntity(bezierEntity, entity2, Point2d.Zero, DirectionOptimization.EnforceDirection);
+      yield return Quaneren.Core.Graphs.Extensions.GetContinuousPathEntity(entity1, bezierEntity, entity2, Point2d.Zero, DirectionOptimization.EnforceDirection);
     }
 
     /// <summary>
@@ -381,7 +381,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
       ReplaceEntity(entity, entities[0], report, IsAutomaticallyClosing);
       // The replaced entity is kept as a relic.
-      AddRelicEntities(entity);
+      AddRelicEntities(new[] { entity });
     }
 
     private void FilletReleased(ProfileData data)

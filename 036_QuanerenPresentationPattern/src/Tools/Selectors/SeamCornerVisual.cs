@@ -127,8 +127,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
                 editorBrushId,
                 -1,
                 BasicElementFlags.None,
-                GeometryDrawMethod.Filled,
-                isVisible: false
+                GeometryDrawMethod.Filled
             )
             { Opacity = HoverOpacity };
 

@@ -60,7 +60,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			ProfileManager.AddProfiles( SelectCornersByMarqueeProfiles, SelectCornersByMarquee );
 			ProfileManager.AddProfiles( SelectAllCornersProfiles, SelectAllCorners );
 
-			InstallAction( new ResizeSelectionMarquee( editor, resizable: true, constrainedProportions: true ) );
+			InstallAction( new ResizeSelectionMarquee( editor ) );
 
 			ContextMenuOpeningMode = ContextMenuOpeningMode.Disabled;
 
@@ -260,7 +260,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
 		private SeamCornerVisual GetClosestUnselectedSeamCornerVisual()
 		{
-			Point2d position = InputEventManager.TrackedPoint.ToVector2().To( Canvas.Viewer.GetCanvasPoint ).ToPoint2d();
+			Point2d position = Canvas.Viewer.GetCanvasPoint( InputEventManager.TrackedPoint.ToVector2() ).ToPoint2d();
 
 			// Hit radius is 1.5 point sizes in screen units converted to canvas units; with size 8
 			// and scale factor 2 it is 6 canvas units, so it shrinks as the view zooms in.
@@ -312,8 +312,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove );
-				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new MouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released );
+				yield return new ModifierMouseProfile( nameof( DetectCorner ), MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One );
 			}
 		}
 
@@ -427,7 +427,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			get
 			{
 				yield return new MouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new ModifierMouseProfile( nameof( SelectCorner ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One );
 			}
 		}
 
@@ -497,7 +497,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
 				// The box is in view coordinates, so corner positions are converted from canvas to
 				// view points before testing.
-				Point point = visual.Corner.Position.ToVector2().To( Canvas.Viewer.GetViewPoint ).ToPoint();
+				Point point = Canvas.Viewer.GetViewPoint( visual.Corner.Position.ToVector2() ).ToPoint();
 				bool pointInside = rect.Contains( point );
 
 				visual.IsSelected = pointInside;
@@ -519,7 +519,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			get
 			{
 				yield return new MouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left );
-				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift } );
+				yield return new ModifierMouseProfile( nameof( SelectCornersByMarquee ), MouseEvent.MouseUp, MouseButton.Left, new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One );
 			}
 		}
 
@@ -544,7 +544,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		{
 			get
 			{
-				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl } );
+				yield return new ModifierKeyProfile( nameof( SelectAllCorners ), Key.A, KeyState.Down, false, new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One );
 			}
 		}
 
@@ -559,7 +559,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 			var visuals = _visuals.Where( v => !v.IsSelected );
 			foreach ( var visual in visuals )
 			{
-				Point point = visual.Corner.Position.ToVector2().To( Canvas.Viewer.GetViewPoint ).ToPoint();
+				Point point = Canvas.Viewer.GetViewPoint( visual.Corner.Position.ToVector2() ).ToPoint();
 				visual.SelectionRenderDescription.IsVisible = e.Bounds.Contains( point );
 			}
 

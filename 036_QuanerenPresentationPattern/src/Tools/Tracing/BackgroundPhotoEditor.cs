@@ -503,8 +503,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
             // them.
             if (drawingBitmap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
                 drawingBitmap = drawingBitmap.ToRgb();
-            var background = new SharpDX.WIC.Bitmap(ResourceManager.ImagingFactory, drawingBitmap,
-                                                    SharpDX.WIC.BitmapAlphaChannelOption.UsePremultipliedAlpha);
+            // Premultiplied alpha, as the pixels are copied in Format32bppPBGRA.
+            var background = drawingBitmap.ToWicBitmap();
             var bounds = new RectangleF(0.0f, 0.0f,
                                         drawingBitmap.Width, drawingBitmap.Height);
             var transform = GetTransform(drawingBitmap.Width, drawingBitmap.Height, parameter.ScaleFactor,

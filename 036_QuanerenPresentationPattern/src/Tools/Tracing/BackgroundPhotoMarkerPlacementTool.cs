@@ -5,7 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Quaneren.Core;
 using Quaneren.Core.Geometry;
+using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -237,7 +239,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 				// here, so this never divides by zero.
 				BackgroundPhotoEditor.ChangeScaleDistanceAndFactor(BackgroundPhotoEditor.MarkerPlacementScaleDistance, BackgroundPhotoEditor.MarkerPlacementScaleDistance / distance.Length);
 
-				OnCloseRequested();
+				OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Accept, false));
 			}
 			else
 			{
