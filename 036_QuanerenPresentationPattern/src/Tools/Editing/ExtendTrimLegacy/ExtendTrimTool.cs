@@ -332,8 +332,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             foreach (var destinationSegment in destinationPoly.Segments)
             {
                 // Make sure an intersection occurrs
-                var intersectionCode = destinationSegment.Intersection(sourceEntity.Geometry, ref intersectionPoint);
-                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
+                var intersectionCode = destinationSegment.Intersection(sourceEntity.Geometry, out intersectionPoint);
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasParallel)
                 {
                     continue;
                 }
@@ -349,7 +349,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.OnA:
 
                         results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
 
@@ -387,7 +387,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                         break;
 
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.NotOnAorB:
 
                         if (!isJunctionsEnabled)
                         {
@@ -425,7 +425,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             // before false when descending. Among those, the hit nearest the cursor wins, and a
             // non-junction beats a junction at equal distance since false sorts before true. An
             // empty list gives null.
-            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
+            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.OnA || r.IntersectionCode == IntersectionCode.InputWasCollinear)
                 .ThenBy(r => r.IntersectionDistance)
                 .ThenBy(r => r.IsJunction)
                 .FirstOrDefault();
@@ -489,8 +489,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 var intersectionPoint = default(Point2d);
                 // Only the end segment on the chosen side is tested against each destination
                 // segment for Extend and junction hits.
-                var intersectionCode = s.Intersection(geometry, ref intersectionPoint);
-                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
+                var intersectionCode = s.Intersection(geometry, out intersectionPoint);
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasParallel)
                 {
                     return;
                 }
@@ -499,13 +499,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.OnA:
 
                         collection.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
 
                         break;
 
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.NotOnAorB:
 
                         // IndexOf searches the whole segment list for each hit, so the cost grows
                         // with the segment count of the destination poly.
@@ -527,7 +527,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             });
 
             return results.Concat(collection)
-                .OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
+                .OrderByDescending(r => r.IntersectionCode == IntersectionCode.OnA || r.IntersectionCode == IntersectionCode.InputWasCollinear)
                 .ThenBy(r => r.IntersectionDistance)
                 .ThenBy(r => r.IsJunction)
                 .FirstOrDefault();
@@ -570,9 +570,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             {
                 // A crossing on the curve itself is taken as a Trim, and the extension ray is then
                 // skipped for that segment.
-                var intersectionCode = sourceEntity.Curve.GetIntersectionPoint(destinationSegment, 0.001, ref curveIntersectionPoint);
+                var intersectionCode = sourceEntity.Curve.GetIntersectionPoint(destinationSegment, 0.001, out curveIntersectionPoint);
 
-                if (intersectionCode == IntersectionCode.InputWasCollinear)
+                if (intersectionCode == IntersectionCode.OnAandB)
                 {
                     var curveIntersectionDistance = curveIntersectionPoint.DistanceTo(trackedCanvasPoint);
                     results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Trim, sourceEntity, sourceSideOverride ?? sourceSide, destinationEntity, intersectionCode, curveIntersectionPoint, curveIntersectionDistance));
@@ -582,10 +582,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 // Only the ray on the side nearest the cursor's projection is tested, so a curve
                 // extends from one end per pick.
                 var line = sourceSide == ExtendTrimToolEntitySide.Start ? lines[0] : lines[1];
-                intersectionCode = destinationSegment.Intersection(line, ref intersectionPoint);
+                intersectionCode = destinationSegment.Intersection(line, out intersectionPoint);
 
                 // Make sure an intersection occurrs
-                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasPoint)
+                if (intersectionCode == IntersectionCode.InputWasPoint || intersectionCode == IntersectionCode.InputWasParallel)
                 {
                     continue;
                 }
@@ -594,12 +594,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 switch (intersectionCode)
                 {
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.OnA:
 
                         results.Add(new ExtendTrimToolIntersectionResult(ExtendTrimToolBehavior.Extend, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint, intersectionDistance));
                         break;
 
-                    case IntersectionCode.InputWasCollinear:
+                    case IntersectionCode.NotOnAorB:
 
                         var index = destinationPoly.Segments.IndexOf(destinationSegment);
 
@@ -625,7 +625,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
             // Same ranking as the line overload, with one extra key: a Trim sorts ahead of an
             // Extend before distance is compared.
-            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.InputWasCollinear || r.IntersectionCode == IntersectionCode.InputWasCollinear)
+            return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.OnA || r.IntersectionCode == IntersectionCode.OnAandB)
                 .ThenBy(r => r.Behavior == ExtendTrimToolBehavior.Extend)
 
                 .ThenBy(r => r.IntersectionDistance)
@@ -673,7 +673,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
             // Arc results reuse these codes so they sort like the other overloads: Trim as
             // parallel-collinear, Extend as coincident.
-            var intersectionCode = intersectionPoint.Behavior == ExtendTrimToolBehavior.Extend ? IntersectionCode.InputWasCollinear : IntersectionCode.InputWasCollinear;
+            var intersectionCode = intersectionPoint.Behavior == ExtendTrimToolBehavior.Extend ? IntersectionCode.NotOnAorB : IntersectionCode.InputWasCollinear;
 
             return new ExtendTrimToolIntersectionResult(intersectionPoint.Behavior, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint.Point, intersectionPoint.Distance);
         }
@@ -802,7 +802,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             var sourceEntities = GetSelectedEntities<ContinuousEntity>()
                 .Where(e => !IsClosedEntity(e) && !(e is CircleEntity) && !(e is EllipseEntity) && !(e is RectangleEntity));
 
-            var results = GetIntersectionResults(sourceEntities, SelectionAssistant.ClosestEntity).ToList();
+            var results = GetIntersectionResults(sourceEntities, (ContinuousEntity) SelectionAssistant.ClosestEntity).ToList();
 
             if (results.Count == 0)
             {
@@ -1020,7 +1020,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
             }
             else
             {
-                results = GetIntersectionResults(sourceEntities, SelectionAssistant.ClosestEntity).ToList();
+                results = GetIntersectionResults(sourceEntities, (ContinuousEntity) SelectionAssistant.ClosestEntity).ToList();
             }
 
             if (results.Count == 0)

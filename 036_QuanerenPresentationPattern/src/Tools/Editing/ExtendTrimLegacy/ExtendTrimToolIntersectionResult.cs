@@ -136,7 +136,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                     var newDistanceFromStart = anchorEntity.DistanceFromStart + dLength - extraAnchors * delta;
                     dynamicEntities.Add(
                         anchorEntity.With(
-                            count: newAnchorCount,
+                            anchorCount: newAnchorCount,
                             distanceFromStart: new NonnegativeDouble(newDistanceFromStart, 1e-5)
                         )
                     );
@@ -149,7 +149,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                     var newDistanceFromEnd = newLength - (anchorEntity.DistanceFromStart + (newAnchorCount - 1) * delta);
                     dynamicEntities.Add(
                         anchorEntity.With(
-                            count: newAnchorCount,
+                            anchorCount: newAnchorCount,
                             distanceFromEnd: new NonnegativeDouble(newDistanceFromEnd, 1e-5)
                         )
                     );
