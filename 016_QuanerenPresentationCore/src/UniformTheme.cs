@@ -35,6 +35,12 @@ namespace Quaneren.Presentation.Core
         /// _uriBaseString is a format string whose {0} receives the assembly name. The result must
         /// be an absolute URI, or the Uri constructor throws.
         /// </summary>
+        /// <summary>
+        /// The theme dictionary's address when the base string is a full URI that names no
+        /// assembly, as a program's own theme list gives it.
+        /// </summary>
+        public Uri Uri => GetUri(string.Empty);
+
         internal Uri GetUri(string assemblyName)
         {
             return new Uri(string.Format(_uriBaseString, assemblyName));

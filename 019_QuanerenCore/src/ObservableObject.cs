@@ -52,6 +52,15 @@ namespace Quaneren.Core
 		}
 
 		/// <summary>
+		/// Raises PropertyChanged for the named property; an empty name tells WPF bindings that every
+		/// property may have changed.
+		/// </summary>
+		protected virtual void RaisePropertyChanged(string propertyName)
+		{
+			this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		}
+
+		/// <summary>
 		/// Raises the PropertyChanged event if needed.
 		/// </summary>
 		/// <typeparam name="T"></typeparam>

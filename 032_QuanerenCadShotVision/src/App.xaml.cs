@@ -43,9 +43,9 @@ namespace Quaneren.CadShotVision
         /// </summary>
         public static ReadOnlyCollection<UniformTheme> Themes = new ReadOnlyCollection<UniformTheme>(new[]
         {
-            new UniformTheme("Metro Light", ThemeName.MetroLight.ToString(), "L",
+            new UniformTheme("Metro Light", ThemeName.MetroLight.ToString(), true, "L",
                              "pack://application:,,,/CadShotVision;component/Themes/Light/Theme.xaml"),
-            new UniformTheme("Metro Dark", ThemeName.MetroDark.ToString(), "D",
+            new UniformTheme("Metro Dark", ThemeName.MetroDark.ToString(), false, "D",
                              "pack://application:,,,/CadShotVision;component/Themes/Dark/Theme.xaml"),
         });
 
@@ -74,13 +74,12 @@ namespace Quaneren.CadShotVision
             ImageThemeManager.Default.Themes = Themes;
             // Image markup extensions resolve against these themes and hint paths, so they must be
             // set before any XAML using them loads.
-            BindImageExtension.Themes = Themes;
             BindImageExtension.HintPaths
                               .Add("pack://application:,,,/Quaneren.Presentation.Core;component/Resources/Icons/");
             BindImageExtension.HintPaths
                               .Add("pack://application:,,,/CadShotVision;component/Resources/Icons/");
 
-            EnumDescriptionConverter.Initialize(new[] {"Quaneren"});
+            ResourceManagerHelper.Initialize(new[] {"Quaneren"});
 
             // Unhandled exceptions and crash reports are written to this file.
             Logger.DefaultFileName = ApplicationContainer.ExceptionsFile;
@@ -192,7 +191,7 @@ namespace Quaneren.CadShotVision
 
                 CheckWindowsAccessRights();
 
-                AppUtilities.CheckRenderingHardware(Properties.Resources.CadShot);
+                AppUtilities.CheckRenderingHardware(CadShotVision.Properties.Resources.CadShot);
 
                 CreateApplicationFolder();
 
@@ -213,7 +212,7 @@ namespace Quaneren.CadShotVision
             // have passed.
             MainWindow.DataContext = ApplicationContainer.Default.Resolve<MainWindowContext>();
 
-            AppUtilities.SetupWindow(MainWindow, Settings);
+            AppUtilities.SetupWindow(MainWindow, CadShotVision.Settings.Settings.Default);
             
             MainWindow?.Show();
         }
@@ -288,8 +287,7 @@ namespace Quaneren.CadShotVision
             {
                 UniformMessageBox.ShowError(
                                             string.Format(Common.UI.Properties.Resources.ProgramDataAccessRights, path,
-                                                          Properties.Resources.CadShot),
-                                            SecurityResources.InvalidAccessRights);
+                                                          CadShotVision.Properties.Resources.CadShot));
                 // Thrown after the message so OnStartup shuts the application down.
                 throw new InvalidProgramException();
             }
@@ -310,14 +308,14 @@ namespace Quaneren.CadShotVision
                 var result = Rights.Management.DisplayUnlockDialog(ApplicationContainer.MainWindow);
                 
                 // If the user could not be unlocked, stop here.
-                if (result == UnlockDialogResult.UnLockFailed)
+                if (result == UnlockDialogResult.OwnerWindowClosed)
                 {
                     // Skips the update check when unlocking failed.
                     return;
                 }
 
                 // If unlocked, check for an update
-                if (result == UnlockDialogResult.UnlockSuccess)
+                if (result == UnlockDialogResult.DialogNotShown)
                 {
                     var frequency = CadShotVision.Settings.Settings.Default.UpdateQueryFrequency;
 
@@ -325,7 +323,7 @@ namespace Quaneren.CadShotVision
                     // a scheduled update day, or an update has not been displayed before and
                     // an update is available.
                     
-                    if (UpdateManager.DisplayUpdateNotifications(ApplicationContainer.MainWindow, Rights.Management, ref frequency))
+                    if (UpdateManager.DisplayUpdateNotifications(ApplicationContainer.MainWindow, Rights.Management, frequency))
                     {
                         // The frequency is written back only when the update manager reports it
                         // changed.

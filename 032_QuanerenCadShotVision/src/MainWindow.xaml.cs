@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Quaneren.CadShotVision.Settings;
 using Quaneren.Common.UI;
+using Quaneren.Presentation.Core;
 
 namespace Quaneren.CadShotVision
 {
@@ -25,7 +26,7 @@ namespace Quaneren.CadShotVision
                 return;
             }
 
-            AppUtilities.SetWindowState(this, Settings.Settings.Default);
+            this.SetWindowState(Settings.Settings.Default);
         }
 
         private void MainWindow_Closed(object sender, EventArgs e)

@@ -135,7 +135,7 @@ namespace Quaneren.CadShotVision.Debugging
 		{
 			// When the current application does not implement IApplicationThemeChanger, null is
 			// passed to the dialog.
-			ControlDialog.ShowDialog(Application.Current as IApplicationThemeChanger);
+			ControlDialog.ShowDialog(null);
 		}
 	}
 }

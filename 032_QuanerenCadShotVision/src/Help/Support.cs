@@ -51,10 +51,7 @@ namespace Quaneren.CadShotVision.Help
             {
                 if (_checkForUpdates == null)
                 {
-                    _checkForUpdates = new CheckForUpdates(Rights.Management, Settings.Settings.Default.UpdateQueryFrequency);
-                    // Handler is attached once, when the object is first created, so frequency
-                    // changes are not saved twice.
-                    _checkForUpdates.FrequencyChanged += FrequencyChangedEvent;
+                    _checkForUpdates = new CheckForUpdates(Rights.Management, Settings.Settings.Default);
                 }
                 return _checkForUpdates;
             }

@@ -86,7 +86,7 @@ namespace Quaneren.CadShotVision.IO
           visionSystemDevice.HasProjector() &&
           !ProjectorManager.IsPoweredOn(visionSystemDevice.IpAddressStr))
       {
-        var projectorController = CallabexProjectorsUtilities.StartupSavedProjector(ownerWindow, ApplicationContainer.ApplicationDataPath);
+        var projectorController = CallabexProjectorsUtilities.StartupSavedProjector(ownerWindow, ApplicationContainer.ApplicationDataPath, true);
         // When the saved discovery info differs, the projector controller is saved and returned in
         // place of the prompted device; the cast gives null if it is not a vision system.
         if (CallabexDiscoveryInfo.DevicesNeedsSaving(visionSystemDevice,projectorController))
@@ -110,8 +110,7 @@ namespace Quaneren.CadShotVision.IO
       }
       catch
       {
-        UniformMessageBox.ShowError(string.Format(Quaneren.Core.Properties.Resources.UnableToOpenCallabexUdpPort, 9460),
-          String.Empty, MessageBoxButton.OK);
+        UniformMessageBox.ShowError(string.Format(Quaneren.Core.Properties.Resources.UnableToOpenCallabexUdpPort, 9460), MessageBoxButton.OK);
         
         return;
       }

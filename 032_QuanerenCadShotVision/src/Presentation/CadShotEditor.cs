@@ -15,8 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Quaneren.CadShotVision.Composition;
 using Quaneren.CadShotVision.Presentation.Actions;
-using Quaneren.CadShotVision.Presentation.Extensions;
-using Quaneren.CadShotVision.Presentation.Factories;
 using Quaneren.CadShotVision.Presentation.Helpers;
 using Quaneren.CadShotVision.Presentation.Marking;
 using Quaneren.CadShotVision.Presentation.Parameters;
@@ -33,13 +31,10 @@ using Quaneren.CadShotVision.Tools.Marks;
 using Quaneren.CadShotVision.Tools.Notches;
 using Quaneren.CadShotVision.Tools.Painting;
 using Quaneren.CadShotVision.Tools.Points;
-using Quaneren.CadShotVision.Tools.Tables;
-using Quaneren.CadShotVision.Tools.Text;
-using Quaneren.CadShotVision.Tools.Transition;
+using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Geometry.Extensions;
 using Quaneren.Core.Logging;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Nesting.Pattern;
@@ -48,6 +43,7 @@ using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Editors.Imaging;
 using Quaneren.Presentation.Core.Editors.Parameters;
 using Quaneren.Presentation.Core.Editors.Visuals;
+using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Rendering;
@@ -57,7 +53,6 @@ using Quaneren.Presentation.Core.UndoRedo;
 using Quaneren.Presentation.Imaging;
 using Quaneren.Presentation.Imaging.Actions;
 using Quaneren.Presentation.Imaging.Actions.Reports;
-using Quaneren.Presentation.Imaging.Editors;
 using Quaneren.Presentation.Imaging.Extensions;
 using Quaneren.Presentation.Imaging.States;
 using Canvas = System.Windows.Controls.Canvas;
@@ -66,6 +61,8 @@ using Point = System.Windows.Point;
 using Rectangle2d = Quaneren.Core.Geometry.RectangularBounds;
 using PointElement = Quaneren.CadShotVision.Presentation.Perimeter.Points.PerimeterPointElement;
 using PointVisual = Quaneren.CadShotVision.Presentation.Perimeter.Points.PerimeterPointVisual;
+using PatternElement = Quaneren.CadShotVision.Presentation.Perimeter.PatternElement;
+using EmptyReport = Quaneren.CadShotVision.Presentation.Reports.EmptyReport;
 
 namespace Quaneren.CadShotVision.Presentation
 {
@@ -102,7 +99,7 @@ namespace Quaneren.CadShotVision.Presentation
             DefaultStyleKeyProperty.OverrideMetadata(typeof(CadShotEditor), new FrameworkPropertyMetadata(typeof(CadShotEditor)));
         }
 
-        public CadShotEditor()
+        public CadShotEditor() : base(new Quaneren.Core.Plotting.ToolMap())
         {
             _parameterBuilders = new Dictionary<Type, ParameterBuilder>
                 {
@@ -131,7 +128,7 @@ namespace Quaneren.CadShotVision.Presentation
                     new ZoomSelected(this),
                     new DeselectAllElements(this),
                     new SelectElement(this),
-                    new SelectMultipleElements(this),
+                    new Quaneren.Presentation.Imaging.Actions.SelectMultipleElements(this),
                     new SelectAllElements(this),
                     new MoveElementUp(this),
                     new MoveElementDown(this),
@@ -146,8 +143,8 @@ namespace Quaneren.CadShotVision.Presentation
                     new RemovePerimeterElements(this),
                     new EnableStickyDrag(this),
                     new DisableStickyDrag(this),
-                    new DragElements(this),
-                    new DragNotches(this),
+                    new Actions.DragElements(this),
+                    new Actions.DragNotches(this),
                     new CommitDraggedElements(this),
                     new MarkPatterns(this),
                     new MarkHoles(this),
@@ -449,7 +446,7 @@ namespace Quaneren.CadShotVision.Presentation
             if (!CanEnterTool()) return;
             TryCleanupToolState();
 
-            PickerTool tool = new PickerTool(this);
+            PickerTool tool = new PickerTool(this, null);
             CurrentState = new ColorPicking(tool);
         }
 
@@ -482,11 +479,11 @@ namespace Quaneren.CadShotVision.Presentation
             switch (type)
             {
                 case PaintToolType.Line:
-                    tool = new LineTool(this);
+                    tool = new LineTool(this, null);
                     break;
                 case PaintToolType.Freehand:
                 case PaintToolType.Erase:
-                    tool = new FreehandTool(this);
+                    tool = new FreehandTool(this, null);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -553,7 +550,7 @@ namespace Quaneren.CadShotVision.Presentation
             var croppedBitmap = new CroppedBitmap(rtb, rect);
 
             var layer = new PaintLayer(
-                location: base.GetImagePoint(bounds.Min.ToPoint()).ToPoint(),
+                origin: base.GetImagePoint(bounds.Min.ToPoint()).ToPoint(),
                 bounds: rect.ToImageSpace(this),
                 color: Settings.Settings.Default.SelectedPaintColor,
                 canvasPoints: points,
@@ -631,7 +628,7 @@ namespace Quaneren.CadShotVision.Presentation
             if (!CanEnterTool()) return false;
             TryCleanupToolState();
 
-            var tool = new Tools.Marks.MarkTool(this, type: type);
+            var tool = new Tools.Marks.MarkTool(this, null, type: type);
             CurrentState = new Presentation.States.Marking(tool);
 
             return true;
@@ -1202,7 +1199,7 @@ namespace Quaneren.CadShotVision.Presentation
         {
             // The grid is rebuilt after every change to the elements, so hit testing keeps using
             // current positions.
-            UseSpatialGrid(SafeBuildSpatialGrid(Elements.Values, GetTransformedImageBounds()));
+            SpatialGrid = SafeBuildSpatialGrid(Elements.Values, GetTransformedImageBounds());
 
             // Refresh the spatial grid after building it since it is being rendered and
             // would otherwise keep the spatial grid visual rendered in a way which is not
@@ -1238,13 +1235,11 @@ namespace Quaneren.CadShotVision.Presentation
             // Prevent actions from being able to be processed in the viewer until we're loaded.
             UndoRedoManager.PreventExecutionFrom(this);
 
-            var factory = ResourceManager.Default.GetFactory(this);
-            var factoryDWrite = ResourceManager.Default.GetDirectWriteFactory(this);
-
+            // The canvas draws with the shared Direct2D and DirectWrite factories of ResourceManager.
             var width = View.ActualWidth;
             var height = View.ActualHeight;
 
-            Canvas.StartRenderThread(factory, factoryDWrite, width, height, null);
+            Canvas.StartRenderThread(width, height, null);
 
             Loaded -= ImageEditor_Loaded;
         }
@@ -1280,7 +1275,7 @@ namespace Quaneren.CadShotVision.Presentation
             Dispatcher.BeginInvoke(new System.Action(OnCompleted));
         }
 
-        private void Canvas_ChangesRequested(object sender, ChangesRequestedEvent e)
+        private void Canvas_ChangesRequested(object sender, ChangesRequested e)
         {
             var parameterType = e.Parameter.GetType();
             // Every parameter type sent to RequestChanges must be registered in
@@ -1370,7 +1365,6 @@ namespace Quaneren.CadShotVision.Presentation
 
             Canvas = GetTemplatePart<Quaneren.Presentation.Core.Rendering.Canvas>("PART_Canvas");
             Canvas.Focus();
-            Canvas.CleanupMemoryOnCommitRendering = true;
             Canvas.DebugIdentifier = this;
 
             Canvas.InitialRequested += Canvas_InitialRequested;
@@ -1393,7 +1387,6 @@ namespace Quaneren.CadShotVision.Presentation
             ClearTemplateParts();
             base.Cleanup();
             BindingOperations.ClearAllBindings(this);
-            ResourceManager.Default.Cleanup(this);
             InputEventManager.Register(false);
             _background?.Dispose();
             Elements.Dispose();

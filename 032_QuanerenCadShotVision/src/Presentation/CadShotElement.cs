@@ -1,6 +1,5 @@
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Imaging;
-using Quaneren.Presentation.Core.Messaging;
 
 namespace Quaneren.CadShotVision.Presentation
 {

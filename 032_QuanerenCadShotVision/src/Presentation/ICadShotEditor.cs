@@ -8,6 +8,7 @@ using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Imaging;
 using System;
 using System.Windows;
+using Canvas = System.Windows.Controls.Canvas;
 
 namespace Quaneren.CadShotVision.Presentation
 {

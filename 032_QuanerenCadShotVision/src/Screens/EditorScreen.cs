@@ -464,19 +464,19 @@ namespace Quaneren.CadShotVision.Screens
 
             if (pMarks.Count == 0 && HoleMarks.Count > 0)
             {
-                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.HolesWithoutPatternsError, "", MessageBoxButton.OK, 600);
+                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.HolesWithoutPatternsError, MessageBoxButton.OK);
                 return false;
             }
 
             if (pMarks.Count > 0 && CanMarkTable())
             {
-                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.NoBackgroundError, "", MessageBoxButton.OK, 600);
+                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.NoBackgroundError, MessageBoxButton.OK);
                 return false;
             }
 
             if (String.IsNullOrWhiteSpace(OutputFileName))
             {
-                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.EmptyFileNameError, "", MessageBoxButton.OK, 600);
+                UniformMessageBox.ShowWarning(ApplicationContainer.MainWindow, Properties.Resources.EmptyFileNameError, MessageBoxButton.OK);
                 return false;
             }
 
@@ -531,16 +531,16 @@ namespace Quaneren.CadShotVision.Screens
                     case EngineCancelled:
                         return;
                     case ErrorCallingEngine:
-                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, global::Quaneren.Common.UI.Properties.Resources.EngineErrorCallingRoutine, "", MessageBoxButton.OK);
+                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, global::Quaneren.Common.UI.Properties.Resources.EngineErrorCallingRoutine, MessageBoxButton.OK);
                         break;
                     case EngineInvalidArguments:
-                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Properties.Resources.EngineErrorInvalidArguments, "", MessageBoxButton.OK);
+                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Properties.Resources.EngineErrorInvalidArguments, MessageBoxButton.OK);
                         break;
                     case EngineFileReadError:
-                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Properties.Resources.EngineErrorReadingFile, "", MessageBoxButton.OK);
+                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Properties.Resources.EngineErrorReadingFile, MessageBoxButton.OK);
                         break;
                     case EngineFileWriteError:
-                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, global::Quaneren.Common.UI.Properties.Resources.EngineErrorWritingFile, "", MessageBoxButton.OK);
+                        UniformMessageBox.ShowError(ApplicationContainer.MainWindow, global::Quaneren.Common.UI.Properties.Resources.EngineErrorWritingFile, MessageBoxButton.OK);
                         break;
                     case EngineSuccess:
                         break;
@@ -706,13 +706,13 @@ namespace Quaneren.CadShotVision.Screens
             catch (DirectoryNotFoundException ex)
             {
                 Logger.LogException(ex);
-                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ". The directory is invalid or couldn't be created.", "", MessageBoxButton.OK);
+                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ". The directory is invalid or couldn't be created.", MessageBoxButton.OK);
                 return;
             }
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ".", "", MessageBoxButton.OK);
+                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ".", MessageBoxButton.OK);
                 return;
             }
 
@@ -737,7 +737,7 @@ namespace Quaneren.CadShotVision.Screens
             }
             else
             {
-                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ". The directory is invalid or couldn't be created.", "", MessageBoxButton.OK);
+                UniformMessageBox.ShowError("Error attempting to write file " + outputFilePath + ". The directory is invalid or couldn't be created.", MessageBoxButton.OK);
             }
         }
 
@@ -1225,7 +1225,7 @@ namespace Quaneren.CadShotVision.Screens
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-                UniformMessageBox.ShowError("There was an error attempting to launch PatternSmith.", "Error Launching PatternSmith", MessageBoxButton.OK);
+                UniformMessageBox.ShowError("There was an error attempting to launch PatternSmith.", MessageBoxButton.OK);
             }
         }
 
@@ -1349,7 +1349,7 @@ namespace Quaneren.CadShotVision.Screens
                 }
                 catch
                 {
-                    UniformMessageBox.ShowError(WizardWindow, Properties.Resources.ErrorFindingPerimetersMessage, "", MessageBoxButton.OK);
+                    UniformMessageBox.ShowError(WizardWindow, Properties.Resources.ErrorFindingPerimetersMessage, MessageBoxButton.OK);
                 }
             }
         }

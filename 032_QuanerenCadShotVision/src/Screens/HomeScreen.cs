@@ -217,7 +217,7 @@ namespace Quaneren.CadShotVision.Screens
             }
             catch
             {
-                UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Resources.UnableToScanImage);
+                UniformMessageBox.ShowError(ApplicationContainer.MainWindow, Properties.Resources.UnableToScanImage);
             }
         }
 

@@ -228,7 +228,7 @@ namespace Quaneren.CadShotVision.Screens
 
             // The dialog is modal; the device is looked up again afterwards because calibration
             // may change its address.
-            CallabexCalibrationWizard.ShowDialog(visionSystemDevice, new CadShotCalibrationDataSource(Settings.Settings.Default.VisionSystemSettings, ApplicationContainer.ApplicationDataPath), ApplicationContainer.MainWindow);
+            CallabexCalibrationWizard.ShowDialog(visionSystemDevice, new CadShotCalibrationDataSource(Settings.Settings.Default.VisionSystemSettings, ApplicationContainer.ApplicationDataPath, false), ApplicationContainer.MainWindow);
 
             visionSystemDevice = CallabexDiscoveryUtilities.GetDiscoveredVisionSystem(ApplicationContainer.MainWindow);
             if (visionSystemDevice != null)
@@ -352,10 +352,10 @@ namespace Quaneren.CadShotVision.Screens
         /// </summary>
         public override void Cleanup()
         {
-            PatternColorSettings.ColorChanged -= PatternColorSettings_ColorChanged;
-            HoleColorSettings.ColorChanged -= HoleColorSettings_ColorChanged;
-            TableColorSettings.ColorChanged -= TableColorSettings_ColorChanged;
-            NotchColorSettings.ColorChanged -= NotchColorSettings_ColorChanged;
+            PatternColorSettings.SelectedColorChanged -= PatternColorSettings_ColorChanged;
+            HoleColorSettings.SelectedColorChanged -= HoleColorSettings_ColorChanged;
+            TableColorSettings.SelectedColorChanged -= TableColorSettings_ColorChanged;
+            NotchColorSettings.SelectedColorChanged -= NotchColorSettings_ColorChanged;
             Settings.Settings.Default.Save();
         }
     }

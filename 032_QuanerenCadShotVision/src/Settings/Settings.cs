@@ -29,7 +29,7 @@ namespace Quaneren.CadShotVision.Settings
   /// is described by a static AtomicElement further down, next to its default.
   /// </summary>
   [AtomicInstance]
-  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings, IThemeSettings
+  internal sealed class Settings : UiSettingsBase, IPresentationSettingsSource, IPresentationUnitSettings, IUnitSettings, IThemeSettings, IUpdateQuerySettings
   {
     #region Constants
 
@@ -109,7 +109,25 @@ namespace Quaneren.CadShotVision.Settings
     public Settings()
     {
       VisionSystemSettings.SettingsSource = this;
+      // The help links apply the tooltip delay when it changes, also when every setting is reloaded.
+      PropertyChanged += (sender, e) =>
+      {
+        if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == nameof(ToolTipInitialShowDelay))
+        {
+          ToolTipInitialShowDelayChanged?.Invoke(this, EventArgs.Empty);
+        }
+      };
     }
+
+    /// <summary>
+    /// Raised when <see cref="UiSettingsBase.ToolTipInitialShowDelay"/> changes.
+    /// </summary>
+    public event EventHandler ToolTipInitialShowDelayChanged;
+
+    /// <summary>
+    /// The update checks read the saved query frequency through this.
+    /// </summary>
+    UpdateQueryFrequency IUpdateQuerySettings.UpdateQueryFrequencySetting => UpdateQueryFrequency;
 
     #endregion
 
@@ -627,7 +645,7 @@ namespace Quaneren.CadShotVision.Settings
     public static readonly bool ShortestSegmentLengthUpdateDefault = true;
     public static readonly AtomicElement<bool> ShortestSegmentLengthUpdateElement = new AtomicElement<bool>("_shortestSegmentLengthUpdate", () => ShortestSegmentLengthUpdateDefault,
       new[] { new AtomicVersion<bool>(1, SettingsXmlConstants.V0001.ShortestSegmentLengthUpdate, new AtomicValueConverterMethod<bool>(AtomicReader.ReadAsBoolean), AtomicBuilder.BuildAsIs<bool>) });
-    public static readonly UpdateQueryFrequency UpdateQueryFrequencyDefault = UpdateQueryFrequency.Biweekly;
+    public static readonly UpdateQueryFrequency UpdateQueryFrequencyDefault = UpdateQueryFrequency.Every2Weeks;
     public static readonly AtomicElement<UpdateQueryFrequency> UpdateQueryFrequencyElement = new AtomicElement<UpdateQueryFrequency>("_updateQueryFrequency", () => UpdateQueryFrequencyDefault,
       new[] { new AtomicVersion<UpdateQueryFrequency>(1, SettingsXmlConstants.V0001.UpdateQueryFrequency, new AtomicValueConverterMethod<UpdateQueryFrequency>(AtomicReader.ReadAsEnum<UpdateQueryFrequency>), AtomicBuilder.BuildAsIs<UpdateQueryFrequency>) });
     public static readonly Color PatternMarkColorDefault = Color.FromArgb(255, 105, 237, 74);

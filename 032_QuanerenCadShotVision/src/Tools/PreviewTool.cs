@@ -3,7 +3,6 @@ using Quaneren.CadShotVision.Presentation.Perimeter;
 using Quaneren.CadShotVision.Presentation.Perimeter.Notches;
 using Quaneren.CadShotVision.Presentation.Visuals;
 using Quaneren.Core.Entities;
-using Quaneren.Presentation.Core.Dependencies;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -41,11 +40,11 @@ namespace Quaneren.CadShotVision.Tools
         /// </summary>
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
 
             yield return new MouseProfile(MouseDownId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
 
-            yield return new KeyProfile(BackId, Key.Escape, KeyState.KeyDown, false);
+            yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
 
             yield return new MouseProfile(BackId, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Pressed);
         }

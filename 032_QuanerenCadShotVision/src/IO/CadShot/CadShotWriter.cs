@@ -121,13 +121,15 @@ namespace Quaneren.CadShotVision.IO.CadShot
 
         static PresentationProject MakeNewPresentationProject(Pattern pattern)
         {
-            var materialTemplate = MaterialLibrary.Library.MakeDefaultMaterialTemplate();
+            var materialTemplate = Core.Nesting.MaterialLibrary.Library.GetDefaultMaterialTemplate();
             // Every exported pattern gets the default material template on a roll of width 140
             // with no flaws, and one empty nest.
             var materialInstance = new RollInstance(materialTemplate, new PositiveDouble(140), new List<Core.Nesting.Pattern.Flaw>());
             var simplePattern = pattern;
             var presentationProject = new PresentationProject(new List<Pattern> {simplePattern}, new MaterialCollection(new MaterialTemplateCollection { materialTemplate }, new MaterialInstanceCollection { materialInstance }),
-                new List<Nest>{new Nest(materialInstance, new List<Core.Nesting.Pattern.Copy>())});
+                new List<Nest>{new Nest(materialInstance, new List<Core.Nesting.Pattern.Copy>())},
+                new System.Collections.ObjectModel.ReadOnlyDictionary<Layer, Core.Plotting.ToolReference>(new Dictionary<Layer, Core.Plotting.ToolReference>()),
+                Project.SavedState.NotPersisted);
 
             return presentationProject;
         }

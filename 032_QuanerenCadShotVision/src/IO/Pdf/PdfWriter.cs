@@ -7,6 +7,7 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Data;
+using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.BarCodes;
 using PdfSharp.Pdf;

@@ -10,6 +10,7 @@ using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Imaging;
 using Quaneren.Presentation.Imaging.Actions;
 using Quaneren.Presentation.Imaging.States;
+using Drag = Quaneren.Presentation.Imaging.Actions.Drag;
 
 namespace Quaneren.CadShotVision.Presentation.Actions
 {

@@ -18,6 +18,7 @@ using Quaneren.Presentation.Imaging;
 using Quaneren.Presentation.Imaging.Actions;
 using Quaneren.Presentation.Imaging.States;
 using SharpDX;
+using Drag = Quaneren.Presentation.Imaging.Actions.Drag;
 
 namespace Quaneren.CadShotVision.Presentation.Actions
 {

@@ -31,7 +31,7 @@ namespace Quaneren.CadShotVision.Presentation.Actions
     /// </summary>
     public override void Execute(ProfileData data)
     {
-      if (CadShotEditor.Mode != CadShotEditorMode.Preprocessing)
+      if (CadShotEditor.Mode != CadShotEditorMode.ElementSelection)
       {
         return;
       }

@@ -23,7 +23,7 @@ namespace Quaneren.CadShotVision.Presentation.Actions
         {
             // Color picking only starts in the default mode; the key does nothing in any other
             // mode.
-            if ( CadShotEditor.Mode != CadShotEditorMode.Default )
+            if ( CadShotEditor.Mode != CadShotEditorMode.ElementSelection )
                 return;
 
             CadShotEditor.BeginColorPicking();

@@ -1,6 +1,7 @@
 using System.Linq;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Imaging.Actions;
+using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Imaging.States;
 
 namespace Quaneren.CadShotVision.Presentation.Actions
@@ -22,7 +23,7 @@ namespace Quaneren.CadShotVision.Presentation.Actions
 
     public override void Execute(ProfileData data)
     {
-      if (_editor.Mode != CadShotEditorMode.Preprocessing)
+      if (_editor.Mode != CadShotEditorMode.ElementSelection)
       {
         return;
       }
@@ -41,7 +42,7 @@ namespace Quaneren.CadShotVision.Presentation.Actions
         return;
       }
 
-      Editor.RemoveElements(lines);
+      Editor.RemoveElements(lines, null);
     }
   }
 }

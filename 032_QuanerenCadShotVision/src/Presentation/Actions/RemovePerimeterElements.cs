@@ -1,6 +1,7 @@
 using System.Linq;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Imaging.Actions;
+using Quaneren.Presentation.Core.Editors.States;
 using Quaneren.Presentation.Imaging.States;
 
 namespace Quaneren.CadShotVision.Presentation.Actions

@@ -36,7 +36,7 @@ namespace Quaneren.CadShotVision.Presentation.Marking
         {
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.MarkablesMark;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Circle;
 
         /// <summary>
         /// The shapes are built around the origin and shifted to the location, so one set of
@@ -54,20 +54,20 @@ namespace Quaneren.CadShotVision.Presentation.Marking
             var brush = GetBrush( editor, type );
 
             yield return new RenderDescription(
-                new GeometryElement( editor.Canvas.Factory, new TransformedGeometry( editor.Canvas.Factory, LineBuilder.Make( editor.Canvas.Factory, horizontalLine ), transform ), brush, BasicElementFlags.Visible | BasicElementFlags.Default ) )
+                new GeometryElement( new TransformedGeometry( editor.Canvas.Factory, LineBuilder.Make( horizontalLine ), transform ), brush, BasicElementFlags.None ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
                 ZOrder         = CadShotRenderingZOrders.Mark,
             };
 
             yield return new RenderDescription(
-                new GeometryElement( editor.Canvas.Factory, new TransformedGeometry( editor.Canvas.Factory, LineBuilder.Make( editor.Canvas.Factory, verticalLine ), transform ), brush, BasicElementFlags.Visible | BasicElementFlags.Default ) )
+                new GeometryElement( new TransformedGeometry( editor.Canvas.Factory, LineBuilder.Make( verticalLine ), transform ), brush, BasicElementFlags.None ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
                 ZOrder         = CadShotRenderingZOrders.Mark,
             };
 
-            yield return new RenderDescription( new EllipseElement( new SharpDX.Direct2D1.Ellipse( Vector2.Zero, 10, 10 ), transform, brush, BasicElementFlags.Visible | BasicElementFlags.Default ) )
+            yield return new RenderDescription( new EllipseElement( new SharpDX.Direct2D1.Ellipse( Vector2.Zero, 10, 10 ), transform, brush, -1, BasicElementFlags.None ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
                 ZOrder         = CadShotRenderingZOrders.Mark,

@@ -57,13 +57,13 @@ namespace Quaneren.CadShotVision.Presentation.Marking
             if ( layer.CanvasPoints.Count > 1 )
             {
                 RenderDescriptions.Add( new RenderDescription(
-                                            new GeometryElement( Canvas.Factory,
+                                            new GeometryElement( 
                                                                  new TransformedGeometry( Canvas.Factory,
-                                                                                          PolylineBuilder.Make( Canvas.Factory,
+                                                                                          PolylineBuilder.Make( 
                                                                                                                 new Poly2d( layer.CanvasPoints ) ),
                                                                                           Matrix3x2.Identity ),
-                                                                 Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Outline,
-                                                                 (float) diameter, GeometryStrokeWidthOptions.AlwaysVisible, new StrokeStyle( Canvas.Factory, GetStrokeStyle( layer.BrushType ) ) ) )
+                                                                 Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Stroked,
+                                                                 (float) diameter, GeometryStrokeWidthOptions.UseStrokeWidthFromElement, new StrokeStyle( Canvas.Factory, GetStrokeStyle( layer.BrushType ) ) ) )
                 {
                     RenderingGroup = CadShotEditorMode.ElementSelection,
                     ZOrder         = CadShotRenderingZOrders.Paint,
@@ -93,13 +93,13 @@ namespace Quaneren.CadShotVision.Presentation.Marking
             };
 
             return new RenderDescription(
-                                         new GeometryElement( Canvas.Factory,
+                                         new GeometryElement( 
                                                               new TransformedGeometry( Canvas.Factory,
-                                                                                       PolylineBuilder.Make( Canvas.Factory,
+                                                                                       PolylineBuilder.Make( 
                                                                                                              new Poly2d( polyPoints ) ),
                                                                                        Matrix3x2.Identity ),
-                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Fill,
-                                                              1f, GeometryStrokeWidthOptions.None ) )
+                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Filled,
+                                                              1f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
                 ZOrder         = CadShotRenderingZOrders.Paint,
@@ -112,14 +112,14 @@ namespace Quaneren.CadShotVision.Presentation.Marking
         private RenderDescription MakeCircleCapDescription( Point2d point, double radius )
         {
             return new RenderDescription(
-                                         new GeometryElement( Canvas.Factory,
+                                         new GeometryElement( 
                                                               new TransformedGeometry( Canvas.Factory,
-                                                                                       CircleBuilder.Make( Canvas.Factory,
+                                                                                       CircleBuilder.Make( 
                                                                                                            point.ToVector2(),
                                                                                                            (float) radius ),
                                                                                        Matrix3x2.Identity ),
-                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Fill,
-                                                              1f, GeometryStrokeWidthOptions.None ) )
+                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Filled,
+                                                              1f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
                 ZOrder         = CadShotRenderingZOrders.Paint,
@@ -155,6 +155,6 @@ namespace Quaneren.CadShotVision.Presentation.Marking
 
         public override bool InHitTestableMode( CadShotEditorMode mode ) => false;
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.PatternPoint;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
     }
 }

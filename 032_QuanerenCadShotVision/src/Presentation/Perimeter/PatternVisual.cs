@@ -214,6 +214,6 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter
             return false;
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.All;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Complex;
     }
 }

@@ -1,5 +1,4 @@
 using Quaneren.Presentation.Core.Rendering;
-using Quaneren.Presentation.Core.Reporting;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
 

@@ -1,9 +1,5 @@
 using Quaneren.CadShotVision.Tools.Points;
-using Quaneren.Core.Nesting.Repair;
-using Quaneren.CadShotVision.Presentation.PrePattern;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Imaging.Markers;
-using Quaneren.Presentation.Imaging.TextLabels;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Imaging.States;
 

@@ -1,4 +1,3 @@
-using Quaneren.Core.Corners;
 using Quaneren.Core.Entities;
 using Quaneren.CadShotVision.Presentation.Perimeter;
 using Quaneren.Core.Nesting;
@@ -6,7 +5,6 @@ using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
-using Quaneren.Presentation.Imaging.Nests;
 using Quaneren.Presentation.Imaging.States;
 using SharpDX;
 using System.Linq;

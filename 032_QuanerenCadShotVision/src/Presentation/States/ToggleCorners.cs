@@ -1,8 +1,6 @@
 using Quaneren.CadShotVision.Tools.Corners;
 using Quaneren.CadShotVision.Tools.Points;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Imaging.Markers;
-using Quaneren.Presentation.Imaging.TextLabels;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Imaging.States;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Quaneren.Core.Corners;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Plotting;
@@ -13,8 +12,6 @@ using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
 using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Imaging;
-using Quaneren.Presentation.Imaging.Nests;
-using Quaneren.Vision.ShotCounting;
 using SharpDX;
 using SharpDX.Direct2D1;
 using SharpDX.Mathematics.Interop;
@@ -41,7 +38,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		#region Construction
 
 		protected CadShotVisual(CadShotElement element, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas)
-		  : base(element, editor, editor, null, transform, isVisible, loadOption)
+		  : base(element, editor, editor, transform, isVisible)
 		{
 			// Kept as the typed editor and element so subclasses avoid casting the base members.
 			CadShotEditor = editor;
@@ -52,14 +49,14 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		/// Copy constructor given a tool definition and an existing visual of the element for the load render descriptions option
 		/// </summary>
 		protected CadShotVisual(CadShotElement element, ICadShotEditor editor, IToolDefinition toolDefinition, ElementVisual visual, Matrix3x2 transform, bool isVisible = true)
-		  : base(element, editor, toolDefinition, visual, transform, isVisible)
+		  : base(element, editor, visual, transform, isVisible)
 		{
 			CadShotEditor = editor;
 			CadShotElement = element;
 			// Carries selection over from the visual being replaced; the old visual is then set to
 			// its own state without rendering, so no redraw happens mid-swap.
 			IsSelected = visual.IsSelected;
-			visual.SetVisualState(visual.State, SelectionStateRenderOption.Unrendered);
+			visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
 		}
 
 		#endregion
@@ -87,7 +84,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		/// Returns false and changes nothing when the base rejects the state. Otherwise it restyles
 		/// every description and redraws the canvas only when the option is Rendered.
 		/// </summary>
-		public override bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Rendered)
+		public override bool SetVisualState(VisualAvailabilityState state, SelectionStateRenderOption renderOption = SelectionStateRenderOption.Render)
 		{
 			if (!base.SetVisualState(state, renderOption))
 			{
@@ -110,26 +107,26 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 							// element's own width options.
 							switch (state)
 							{
-								case VisualAvailabilityState.Unselected:
+								case VisualAvailabilityState.Normal:
 									description.IsVisible = true;
-									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Activatable;
+									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
 									break;
 
 								case VisualAvailabilityState.Hidden:
 									description.IsVisible = false;
-									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.Activatable;
+									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromView;
 									break;
 
 								case VisualAvailabilityState.Selected:
 									description.IsVisible = true;
 									geometryElement.StrokeWidth = ActiveStrokeThickness;
-									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.MinimumAndMaximum;
+									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
 									break;
 
-								case VisualAvailabilityState.HoveredOver:
+								case VisualAvailabilityState.Active:
 									description.IsVisible = true;
 									geometryElement.StrokeWidth = AvailableStrokeThickness;
-									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.MinimumAndMaximum;
+									geometryElement.StrokeWidthOptions = GeometryStrokeWidthOptions.UseStrokeWidthFromElementScaled;
 									break;
 
 								default:
@@ -146,7 +143,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 							// off instead of changing width options.
 							switch (state)
 							{
-								case VisualAvailabilityState.Unselected:
+								case VisualAvailabilityState.Normal:
 									description.IsVisible = true;
 									shapeElement.UseStrokeWidthOverride = false;
 									break;
@@ -162,7 +159,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 									shapeElement.UseStrokeWidthOverride = true;
 									break;
 
-								case VisualAvailabilityState.HoveredOver:
+								case VisualAvailabilityState.Active:
 									description.IsVisible = true;
 									shapeElement.StrokeWidth = AvailableStrokeThickness;
 									shapeElement.UseStrokeWidthOverride = true;
@@ -181,11 +178,11 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 			// Unrendered lets callers batch several state changes and render once at the end.
 			switch (renderOption)
 			{
-				case SelectionStateRenderOption.Rendered:
+				case SelectionStateRenderOption.Render:
 					Canvas.Render();
 					break;
 
-				case SelectionStateRenderOption.Unrendered:
+				case SelectionStateRenderOption.DoNotRender:
 					break;
 
 				default:

@@ -1,7 +1,5 @@
-using Quaneren.CadShotVision.Presentation.Notches;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Presentation.Core.Geometry;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Utilities;
 using Quaneren.Presentation.Imaging;

@@ -1,12 +1,6 @@
 using Quaneren.Presentation.Core.Rendering;
 using SharpDX;
 using Point = System.Windows.Point;
-using ITransform = Quaneren.Core.Geometry.ITransform;
-using ITransformProvider = Quaneren.Core.Geometry.ITransformProvider;
-using Quaneren.CadShotVision.Presentation.Markers;
-using Quaneren.CadShotVision.Presentation.PrePattern;
-using Quaneren.CadShotVision.Presentation.TextLabels;
-using Quaneren.Core.Corners;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Rendering.Elements;
@@ -27,10 +21,10 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		internal static RenderDescription CreateEntityDescription(Quaneren.Presentation.Imaging.IEditor editor, Entity entity,
 			SharpDX.Matrix3x2 transform, System.Windows.Media.Color brush)
 		{
-			var geometry = GeometryBuilders.Get(editor.Canvas.Factory, entity, new ToolMap(), transform);
+			var geometry = GeometryBuilders.Get(entity, new ToolMap(), transform);
 			var element = new GeometryElement
 			(
-				editor.Canvas.Factory, geometry, editor.Brushes.User[brush]
+				geometry, editor.Brushes.User[brush]
 			);
 			var description = new RenderDescription
 			(

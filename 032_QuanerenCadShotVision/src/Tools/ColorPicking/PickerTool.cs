@@ -173,15 +173,15 @@ namespace Quaneren.CadShotVision.Tools.ColorPicking
 
         protected override IEnumerable<Profile> GetProfiles()
         {
-            yield return new MouseProfile(MouseDownId, MouseEvent.Down, MouseButtonState.Pressed, MouseButtonState.Released);
-            yield return new MouseProfile(MouseUpId, MouseEvent.Up, MouseButtonState.Released, MouseButtonState.Released);
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+            yield return new MouseProfile(MouseDownId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(MouseUpId, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Released);
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
             // Move with the third button state pressed routes to the same handler as a plain move.
-            yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-            yield return new MouseProfile(MouseDownMoveId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+            yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(MouseDownMoveId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
             yield return new KeyProfile(BackId, Key.Escape, KeyState.Up, false);
             // A press of the second mouse button cancels, the same as Escape.
-            yield return new MouseProfile(BackId, MouseEvent.Down, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(BackId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
         }
 
         protected override Action<ProfileData> GetAction(string id)

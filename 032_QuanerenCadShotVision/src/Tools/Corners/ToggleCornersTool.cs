@@ -49,10 +49,10 @@ namespace Quaneren.CadShotVision.Tools.Corners
 		protected override IEnumerable<Profile> GetProfiles()
 		{
 			// Moves with the right button held also update the hover target.
-			yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-			yield return new MouseProfile(MouseDownId, MouseEvent.Click, MouseButtonState.Pressed, MouseButtonState.Released);
+			yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+			yield return new MouseProfile(MouseDownId, MouseEvent.MouseUp, MouseButtonState.Pressed, MouseButtonState.Released);
 			yield return new KeyProfile(BackId, System.Windows.Input.Key.Escape, KeyState.Down);
-			yield return new MouseProfile(BackId, MouseEvent.Button, MouseButtonState.Released, MouseButtonState.Pressed);
+			yield return new MouseProfile(BackId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
 		}
 
 		protected override Action<ProfileData> GetAction(string id)

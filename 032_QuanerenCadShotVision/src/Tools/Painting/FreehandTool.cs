@@ -78,7 +78,7 @@ namespace Quaneren.CadShotVision.Tools.Painting
             {
                 Fill = Brushes.Transparent,
                 Stroke = new SolidColorBrush(Settings.Settings.Default.SelectedPaintColor),
-                StrokeLineJoin = BrushType == BrushType.Freehand ? PenLineJoin.Round : PenLineJoin.Miter,
+                StrokeLineJoin = BrushType == BrushType.Circle ? PenLineJoin.Round : PenLineJoin.Miter,
                 StrokeThickness = StrokeWidth,
                 Data = _geometry
             };

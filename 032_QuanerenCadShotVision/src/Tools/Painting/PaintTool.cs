@@ -188,15 +188,15 @@ namespace Quaneren.CadShotVision.Tools.Painting
 
 		protected override IEnumerable<Profile> GetProfiles()
 		{
-			yield return new MouseProfile(MouseDownId, MouseEvent.Button, MouseButtonState.Pressed, MouseButtonState.Released);
-			yield return new MouseProfile(MouseUpId, MouseEvent.Click, MouseButtonState.Released, MouseButtonState.Released);
-			yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released);
+			yield return new MouseProfile(MouseDownId, MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released);
+			yield return new MouseProfile(MouseUpId, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Released);
+			yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released);
 			// Moves with the right button held are handled like plain moves, so the cursor keeps
 			// following the pointer.
-			yield return new MouseProfile(MouseMoveId, MouseEvent.Move, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
-			yield return new MouseProfile(MouseDownMoveId, MouseEvent.Move, MouseButtonState.Pressed, MouseButtonState.Released);
+			yield return new MouseProfile(MouseMoveId, MouseEvent.MouseMove, MouseButtonState.Released, MouseButtonState.Released, MouseButtonState.Pressed);
+			yield return new MouseProfile(MouseDownMoveId, MouseEvent.MouseMove, MouseButtonState.Pressed, MouseButtonState.Released);
 			yield return new KeyProfile(BackId, System.Windows.Input.Key.Escape, KeyState.Down);
-			yield return new MouseProfile(BackId, MouseEvent.Button, MouseButtonState.Released, MouseButtonState.Pressed);
+			yield return new MouseProfile(BackId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
 			var result = Quaneren.Presentation.Core.Editors.Actions.StandardActionInputs.GetProfiles("Zoom");
 			foreach (var profile in result)
 				yield return profile;

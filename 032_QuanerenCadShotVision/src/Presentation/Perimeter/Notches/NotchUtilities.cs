@@ -1,6 +1,5 @@
 using Quaneren.CadShotVision.Presentation.Helpers;
 using Quaneren.CadShotVision.Properties;
-using Quaneren.CadShotVision.Utilities;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Notches;
@@ -11,6 +10,8 @@ using Quaneren.Presentation.Imaging;
 using System;
 using System.Linq;
 using System.Windows;
+using Position = Quaneren.Core.Entities.Notches.Position;
+using Style = Quaneren.Core.Entities.Notches.Style;
 
 namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
 {
@@ -90,20 +91,20 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
             var location = editor.Canvas.GetCanvasPoint(point).ToPoint() - pattern.Location;
             // The nearest distance along the entity becomes an absolute linear offset, with the
             // arc length given as the total.
-            var notchDistance = ContinuousEntity.ConvertToNotchDistance(Placement.Absolute, DistanceUnits.Linear,
+            var notchDistance = ContinuousEntity.ConvertToNotchDistance(Placement.Start, DistanceUnits.Native,
                 length, closestEntity.GetNotchDistance(location));
             // New notches take the default layer, a triangle style and the depth and width from
             // settings.
             return new Notch(Project.DefaultNotchLayer,
-                Style.Triangle,
+                Style.V,
                 new PositiveDouble(Settings.Settings.Default.NotchDepth),
                 new NonnegativeDouble(Settings.Settings.Default.NotchWidth, 1e-05),
                 new Position(notchDistance,
-                    Placement.Absolute,
-                    DistanceUnits.Linear,
-                    Side.Left,
+                    Placement.Start,
+                    DistanceUnits.Native,
+                    Side.Internal,
                     length),
-                ExecutionStyle.Automatic);
+                ExecutionStyle.Discrete);
         }
 
         /// <summary>

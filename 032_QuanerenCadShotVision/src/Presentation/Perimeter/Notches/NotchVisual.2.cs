@@ -40,13 +40,13 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
             var rectangle = new RectangleF( (float) element.Location.X - 3, (float) element.Location.Y - 3, 6, 6 );
 
             yield return new RenderDescription( new RectangleElement( rectangle, transform, Editor.Brushes.User[ GetDefaultPerimeterColor() ],
-                                                                      BasicElementFlags.Visible | BasicElementFlags.Default,
-                                                                      GeometryDrawMethod.Outline ),
+                                                                      -1, BasicElementFlags.None,
+                                                                      GeometryDrawMethod.Stroked ),
                 new[]
                 {
                     new AlternateElement( new BypassElement(),
                                           10f,
-                                          LogicComparison.Or )
+                                          LogicComparison.GreaterThan )
                 } )
             {
                 // Tying the handle to the confirmation group keeps it out of other editor modes.
@@ -60,6 +60,6 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
         /// </summary>
         public override bool InHitTestableMode( CadShotEditorMode mode ) => mode == CadShotEditorMode.PerimeterConfirmation;
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.PatternPoint;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
     }
 }

@@ -33,7 +33,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
             this.AddRenderDescriptions(BuildRenderDescriptions(element, parentEntity, Brushes, transform));
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.None;
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Circle;
 
         //Required for indexing in the Perimeter selector.
         public NotchElement NotchElement => (NotchElement) Element;
@@ -58,7 +58,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
                 height: NotchElement.HandleSize,
                 transform: transform,
                 fill: brushes.User[fillColor],
-                flags: BasicElementFlags.ExternallyOwned);
+                flags: BasicElementFlags.None);
 
             // outer circle
             var ellipseRadiusX = position.Depth == 0 ? 3 : (float)(position.Width - NotchElement.HandleSize / 2);
@@ -67,10 +67,10 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
             var circle = new EllipseElement(new Ellipse(position.Location.ToVector2(), ellipseRadiusX, ellipseRadiusY),
                 transform,
                 brushes.User[fillColor],
-                BasicElementFlags.ExternallyOwned);
+                BasicElementFlags.None);
 
             // inner circle
-            var innerCircle = new EllipseElement(new Ellipse(position.Location.ToVector2(), (float)(ellipseRadiusX * InnerCircleScaleFactor), (float)(ellipseRadiusY * InnerCircleScaleFactor)), transform, brushes.User[fillColor], BasicElementFlags.ExternallyOwned);
+            var innerCircle = new EllipseElement(new Ellipse(position.Location.ToVector2(), (float)(ellipseRadiusX * InnerCircleScaleFactor), (float)(ellipseRadiusY * InnerCircleScaleFactor)), transform, brushes.User[fillColor], BasicElementFlags.None);
 
             return new[]
             {
@@ -84,7 +84,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
                     new AlternateElement(
                         new BypassElement(),
                         Settings.Settings.Default.HighResolutionZoomThreshold,
-                        LogicComparison.IsNotEqual)
+                        LogicComparison.GreaterThan)
                 })
                 {
                     RenderingGroup = CadShotEditorMode.PerimeterConfirmation,

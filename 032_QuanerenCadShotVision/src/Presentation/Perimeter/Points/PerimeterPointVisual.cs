@@ -31,10 +31,10 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Points
             bool isVisible = true,
             RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas) : base(element, editor, transform, isVisible, loadOption)
         {
-            this.AddRenderDescriptions(BuildRenderDescriptions(element, Brushes, transform));
+            this.AddRenderDescriptions(BuildRenderDescriptions(element, editor.Brushes, transform));
 
             //Only the corner distance measurements are considered perimeters. The internal ones are obstacles.
-            PerimeterType = element.IsCornerElement ? ElementPerimeterType.Outer : ElementPerimeterType.None;
+            PerimeterType = element.IsCornerElement ? ElementPerimeterType.Circle : ElementPerimeterType.Circle;
         }
 
         //Used for when locations get updated and it's stupid to make another group just to keep an updated respresentation around.
@@ -74,14 +74,14 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Points
                         new RectangleF(elementLocation.X -3, elementLocation.Y - 3, 6, 6),
                         transform,
                         removing ? brushes.User[RemoveFillColor] : brushes.User[fill],
-                        BasicElementFlags.ExternallyOwned,
-                        GeometryDrawMethod.FillAndDraw),
+                        -1, BasicElementFlags.None,
+                        GeometryDrawMethod.FilledAndStroked),
                     new[]
                     {
                         //Bypasses the point if the mode is not appropriate.
                         new AlternateElement(new BypassElement(),
                             10,
-                            LogicComparison.IsNotEqual)
+                            LogicComparison.GreaterThan)
                     })
                 {
                     RenderingGroup = CadShotEditorMode.PerimeterConfirmation,
@@ -94,14 +94,14 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Points
                     new EllipseElement(new Ellipse(elementLocation, PerimeterPointElement.Radius, PerimeterPointElement.Radius),
                         transform,
                         brushes.User[fill],
-                        BasicElementFlags.ExternallyOwned,
-                        GeometryDrawMethod.Fill),
+                        -1, BasicElementFlags.None,
+                        GeometryDrawMethod.Filled),
                     new[]
                     {
                         //Bypasses the point if the mode is not appropriate.
                         new AlternateElement(new BypassElement(),
                             10,
-                            LogicComparison.IsNotEqual)
+                            LogicComparison.GreaterThan)
                     })
                 {
                     RenderingGroup = CadShotEditorMode.PerimeterConfirmation,
@@ -115,14 +115,14 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Points
                         new EllipseElement(new Ellipse(elementLocation, PerimeterPointElement.Radius, PerimeterPointElement.Radius),
                             transform,
                             brushes.User[RemoveFillColor],
-                            BasicElementFlags.ExternallyOwned,
-                            GeometryDrawMethod.Draw),
+                            -1, BasicElementFlags.None,
+                            GeometryDrawMethod.Stroked),
                         new[]
                         {
                             //Bypasses the point if the mode is not appropriate.
                             new AlternateElement(new BypassElement(),
                                 10,
-                                LogicComparison.IsNotEqual)
+                                LogicComparison.GreaterThan)
                         })
                     {
                         RenderingGroup = CadShotEditorMode.PerimeterConfirmation,

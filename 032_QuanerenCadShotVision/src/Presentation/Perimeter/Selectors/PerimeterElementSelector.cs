@@ -57,7 +57,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Selectors
 
             if (ActiveVisual != null)
             {
-                ActiveVisual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.None);
+                ActiveVisual.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
                 ActiveVisual = null;
             }
 
@@ -91,9 +91,9 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Selectors
         private void ActivatePoint(TItem visual)
         {
             // The previously active visual goes back to Normal but stays rendered as selected.
-            ActiveVisual?.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.Selected);
+            ActiveVisual?.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
             ActiveVisual = visual;
-            ActiveVisual.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.None);
+            ActiveVisual.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.DoNotRender);
         }
 
         protected sealed override Guid GetKeyId(TKey item) => item.Id;
