@@ -20,6 +20,7 @@ using Brush = SharpDX.Direct2D1.Brush;
 using Image = System.Windows.Controls.Image;
 using Point = System.Windows.Point;
 using SolidColorBrush = SharpDX.Direct2D1.SolidColorBrush;
+using Quaneren.Presentation.Core.Rendering.Parameters;
 
 namespace Quaneren.Presentation.Core.Rendering
 {
@@ -793,7 +794,16 @@ namespace Quaneren.Presentation.Core.Rendering
                 case ChangesRequested changes:
                     if (!changes.CancellationToken.IsCancellationRequested)
                     {
-                        RaiseRequest(() => ChangesRequested?.Invoke(this, changes));
+                        // A local function runs here, on the render thread, when its turn in the
+                        // queue comes; every other parameter goes to the editor.
+                        if (changes.Parameter is ILocalFunctionParameter localFunction)
+                        {
+                            RaiseRequest(localFunction.Invoke);
+                        }
+                        else
+                        {
+                            RaiseRequest(() => ChangesRequested?.Invoke(this, changes));
+                        }
                     }
                     break;
 
