@@ -164,7 +164,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
                 }
             }
             // Render happens only after all descriptions are updated, so one redraw shows the
-            // whole change; SkipRender leaves the redraw to the caller.
+            // whole change; DoNotRender leaves the redraw to the caller.
             switch (renderOption)
             {
                 case SelectionStateRenderOption.Render:

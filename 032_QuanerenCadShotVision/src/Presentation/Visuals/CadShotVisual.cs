@@ -175,7 +175,7 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 				}
 			}
 
-			// Unrendered lets callers batch several state changes and render once at the end.
+			// DoNotRender lets callers batch several state changes and render once at the end.
 			switch (renderOption)
 			{
 				case SelectionStateRenderOption.Render:
