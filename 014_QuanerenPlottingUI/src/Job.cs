@@ -485,7 +485,7 @@ namespace Quaneren.Plotting.UI {
 
       // The view auto-scrolls only in zoom mode, and only when the pattern is shown.
       if (!_settingsSource.PlottingSettings.AutoScrollPlottingView ||
-          _settingsSource.PlottingSettings.PlottingViewMode != PlottingViewMode.Zoomable ||
+          _settingsSource.PlottingSettings.PlottingViewMode != PlottingViewMode.Scrollable ||
           keyValuePair == null) {
         return;
       }
