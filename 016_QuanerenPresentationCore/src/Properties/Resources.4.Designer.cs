@@ -1855,6 +1855,15 @@ namespace Quaneren.Presentation.Core.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Nest edge spacing.
+        /// </summary>
+        public static string NestEdgeSpacing {
+            get {
+                return ResourceManager.GetString("NestEdgeSpacing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Nest Fab.
         /// </summary>
         public static string NestFab {
