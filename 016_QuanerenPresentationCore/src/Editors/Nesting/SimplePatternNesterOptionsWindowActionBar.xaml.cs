@@ -15,5 +15,17 @@ namespace Quaneren.Presentation.Core.Editors.Nesting
 		{
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// OK closes the options window with a true result, so the dialog hands back its context.
+		/// </summary>
+		private void OkButton_Click(object sender, RoutedEventArgs e)
+		{
+			var window = Window.GetWindow(this);
+			if (window != null)
+			{
+				window.DialogResult = true;
+			}
+		}
     }
 }
