@@ -35,7 +35,7 @@ namespace Quaneren.PatternSmith
     /// </summary>
     [AtomicInstance]
     [Obfuscation(Exclude = true)] // this is read by reflection
-    public partial class AppSettings : UiSettingsBase, IThemeSettings, IUpdateQuerySettings, IAutoSaveSettings
+    public partial class AppSettings : UiSettingsBase, IThemeSettings, IUpdateQuerySettings, IAutoSaveSettings, IRenderingSettings
     {
         #region Constructors
 
@@ -135,7 +135,7 @@ namespace Quaneren.PatternSmith
         {
             AtomicReflectionUtilities.CopyFrom(settings, this);
             AssignSettingsSources();
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Quaneren.PatternSmith
 
         protected override void OnLengthUnitsChanged(LengthUnits oldUnits, LengthUnits newUnits)
         {
-            RaisePropertyChanged(string.Empty);
+            RaisePropertyChanged();
             base.OnLengthUnitsChanged(oldUnits, newUnits);
         }
 
