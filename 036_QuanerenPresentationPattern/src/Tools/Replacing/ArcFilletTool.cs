@@ -707,7 +707,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			}
 		}
 
-		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.OnAandB || code == IntersectionCode.OnAandB || code == IntersectionCode.NotOnAorB || code == IntersectionCode.OnAandB;
+		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.OnA || code == IntersectionCode.OnB || code == IntersectionCode.NotOnAorB || code == IntersectionCode.OnAandB;
 
 		/// <summary>
 		/// Used when the sources do not share a corner. The cursor position decides which end of
