@@ -421,8 +421,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 }
             }
 
-            // Ranking rule: overlapping and parallel-collinear hits sort first, because true sorts
-            // before false when descending. Among those, the hit nearest the cursor wins, and a
+            // Ranking rule: extend hits (on the destination only) and collinear hits sort first,
+            // because true sorts before false when descending. Among those, the hit nearest the cursor wins, and a
             // non-junction beats a junction at equal distance since false sorts before true. An
             // empty list gives null.
             return results.OrderByDescending(r => r.IntersectionCode == IntersectionCode.OnA || r.IntersectionCode == IntersectionCode.InputWasCollinear)
@@ -672,7 +672,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
                 : DetermineSourceSide(sourceEntity, intersectionPoint.Point);
 
             // Arc results reuse these codes so they sort like the other overloads: Trim as
-            // parallel-collinear, Extend as coincident.
+            // collinear, Extend as a junction (on neither segment).
             var intersectionCode = intersectionPoint.Behavior == ExtendTrimToolBehavior.Extend ? IntersectionCode.NotOnAorB : IntersectionCode.InputWasCollinear;
 
             return new ExtendTrimToolIntersectionResult(intersectionPoint.Behavior, sourceEntity, sourceSide, destinationEntity, intersectionCode, intersectionPoint.Point, intersectionPoint.Distance);
