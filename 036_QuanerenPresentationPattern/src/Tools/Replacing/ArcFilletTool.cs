@@ -424,7 +424,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			// The corner is taken as the intersection of the chords from start to end of each
 			// source, not of the curves themselves.
-			var result = Point2d.Intersection(entity1.Start, entity1.End, entity2.Start, entity2.End, ref point, 0.001);
+			var result = Point2d.Intersection(entity1.Start, entity1.End, entity2.Start, entity2.End, out point, 0.001);
 
 			if (result == IntersectionCode.InputWasPoint || result == IntersectionCode.InputWasCollinear || result == IntersectionCode.InputWasParallel) return 0.0;
 
@@ -707,7 +707,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 			}
 		}
 
-		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.OnAandB || code == IntersectionCode.OnAandB || code == IntersectionCode.NotOnAorB || code == IntersectionCode.OnAandB;
+		private static bool HasIntersection(IntersectionCode code) => code == IntersectionCode.OnA || code == IntersectionCode.OnB || code == IntersectionCode.NotOnAorB || code == IntersectionCode.OnAandB;
 
 		/// <summary>
 		/// Used when the sources do not share a corner. The cursor position decides which end of
@@ -766,7 +766,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 			var intersectionPoint = Point2d.Zero;
 
-			var code = line2.Intersection(line1, ref intersectionPoint);
+			var code = line2.Intersection(line1, out intersectionPoint);
 
 			Point2d center;
 
