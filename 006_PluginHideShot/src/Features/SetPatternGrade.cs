@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 using Quaneren.Core;
@@ -63,7 +64,7 @@ namespace Plugin.HideShot.Features
                 }
             }
 
-            Pattern result = pattern.With( extendedProperties: extendedProperties );
+            Pattern result = pattern.With( extendedPatternProperties: extendedProperties );
 
             // With automatic grade colouring on, both fill styles switch to Custom and only
             // non-custom fill colours are copied; the other arguments are passed as null.
@@ -72,7 +73,7 @@ namespace Plugin.HideShot.Features
                 result = result.With( null, null, null, null, null, null, null, null, null, null, null, null,
                                       PatternFillColorStyle.Custom, null, null,
                                       PatternFillColorStyle.Custom, null, true,
-                                      CopyFillColorStyle.CopyNonCustomFillColorOnly );
+                                      CopyFillColorStyle.Custom );
             }
 
             return result;
@@ -123,11 +124,11 @@ namespace Plugin.HideShot.Features
 
             SetPatternGradeReport report = new SetPatternGradeReport( newPatterns );
 
-            IReadOnlyCollection<Pattern> replacementPatterns = newPatterns.AsReadOnly( );
+            ReadOnlyCollection<Pattern> replacementPatterns = newPatterns.AsReadOnly( );
 
             ChangesCompleted += RestoreEditorNoneStateAfterCommittedChangesCompleted;
             NestEditor.ChangesCompleted += RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
-            ReplacePatterns( originalPatterns.AsReadOnly( ), replacementPatterns, report, Quaneren.Presentation.Core.Rendering.GeometryResourceGeneration.Standard );
+            ReplacePatterns( originalPatterns.AsReadOnly( ), replacementPatterns, report, Quaneren.Presentation.Core.Rendering.GeometryResourceGeneration.New );
         }
 
         /// <summary>
@@ -146,7 +147,7 @@ namespace Plugin.HideShot.Features
 
             // The input is materialised once so the originals and replacements line up by
             // position.
-            IReadOnlyCollection<Pattern> originalPatterns = patterns.ToList( ).AsReadOnly( );
+            ReadOnlyCollection<Pattern> originalPatterns = patterns.ToList( ).AsReadOnly( );
 
             List<Pattern> newPatterns = new List<Pattern>( );
             foreach( Pattern pattern in originalPatterns )
@@ -160,10 +161,10 @@ namespace Plugin.HideShot.Features
 
                 newPatterns.Add(
                     pattern.With(
-                               extendedProperties: extendedProperties,
-                               fillColorStyle: patternGroupStillExists ? PatternFillColorStyle.FromPatternGroup : PatternFillColorStyle.Theme,
-                               groupFillColorStyle: patternGroupStillExists ? PatternFillColorStyle.FromPatternGroup : PatternFillColorStyle.Theme,
-                               copyFillColor: patternGroupStillExists ? CopyFillColorStyle.PreserveOriginalCopyColor : CopyFillColorStyle.PatternsNeverCopied
+                               extendedPatternProperties: extendedProperties,
+                               patternFillColorStyle: patternGroupStillExists ? PatternFillColorStyle.Group : PatternFillColorStyle.None,
+                               quotaFillColorStyle: patternGroupStillExists ? PatternFillColorStyle.Group : PatternFillColorStyle.None,
+                               copyFillColorStyle: patternGroupStillExists ? CopyFillColorStyle.None : CopyFillColorStyle.None
                            ) );
             }
 
@@ -171,7 +172,7 @@ namespace Plugin.HideShot.Features
 
             ChangesCompleted += RestoreEditorNoneStateAfterCommittedChangesCompleted;
             NestEditor.ChangesCompleted += RestoreNestEditorNoneStateAfterCommittedChangesCompleted;
-            ReplacePatterns( originalPatterns, newPatterns.AsReadOnly( ), report, Quaneren.Presentation.Core.Rendering.GeometryResourceGeneration.Standard );
+            ReplacePatterns( originalPatterns, newPatterns.AsReadOnly( ), report, Quaneren.Presentation.Core.Rendering.GeometryResourceGeneration.New );
         }
     }
 }
