@@ -1,6 +1,7 @@
 using Quaneren.Core.Entities;
 using Quaneren.Core.Entities.Extensions;
 using Quaneren.Core.Graphs;
+using Quaneren.Core.Plotting.Sorting;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.ExtensionMethods;
 using Quaneren.Presentation.Core.Inputs;
@@ -247,7 +248,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             {
                 var trimmedPath = new EntityCollection(path)
                     .ContinuousEntities
-                    .GetContinuousPath()
+                    .GetContinuousPath(DirectionOptimization.AllowReversal)
                     .ToList()
                     .GetTrimmedOrExtendedEntities(mergeDistance);
 
@@ -309,7 +310,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
                     // skipped rather than looked up.
                     if (EntityVisuals.ContainsKey(entity))
                         ChangeEntityVisibility(EntityVisuals[entity],
-                            isVisible: false, notifyChange: false);
+                            isVisible: false);
                 }
             }
 
