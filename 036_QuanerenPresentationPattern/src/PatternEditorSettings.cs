@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Pattern
 {
 	[Obfuscation(Exclude = true)]
 	[DataContract(IsReference = true)]
-	public partial class PatternEditorSettings : SettingsBase, IEditorSettings
+	public partial class PatternEditorSettings : SettingsBase, IEditorSettings, ISettingsBase
 	{
 		private const double MinimumWindowSize = 10;
 
