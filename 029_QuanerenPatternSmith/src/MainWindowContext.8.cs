@@ -19,6 +19,7 @@ using Quaneren.Core.IO;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;
+using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Plotting;
 using Quaneren.PatternSmith.CadShotMobile;
 using Quaneren.PatternSmith.Composition;
@@ -106,23 +107,23 @@ namespace Quaneren.PatternSmith
             { Resources.CadShotImageFiles, new[] { ".cadshotimage", ".jpg", ".jpeg" } },
         };
 
-        public static string OpenFileFilters => FileUtilities.GetFileExtensionFilters(AllFilesFilterPlacement.Last, true, ImportFilterExtensions);
+        public static string OpenFileFilters => FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.Last, true, ImportFilterExtensions);
 
-        public static string ImportFileFilters => FileUtilities.GetFileExtensionFilters(AllFilesFilterPlacement.Last, true, ImportFilterExtensions);
+        public static string ImportFileFilters => FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.Last, true, ImportFilterExtensions);
 
-        public static string SaveFileFilters => FileUtilities.GetFileExtensionFilters(AllFilesFilterPlacement.None, false,
+        public static string SaveFileFilters => FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.None, false,
             new Dictionary<string, string[]> { { Resources.QuanerenFiles, new[] { ".project" } } });
 
-        public static string ExportFileFilters => FileUtilities.GetFileExtensionFilters(AllFilesFilterPlacement.None, false,
+        public static string ExportFileFilters => FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.None, false,
             new Dictionary<string, string[]>
             {
                 { Resources.DxfFiles, new[] { ".dxf" } },
                 { Resources.CmdFiles, new[] { ".cmd" } },
                 { Resources.LegacyQuanerenFiles, new[] { ".psxml" } },
-                { CoreResources.XmlFiles, new[] { ".xml" } },
+                { Presentation.Core.Properties.Resources.XmlFiles, new[] { ".xml" } },
             });
 
-        public static string ExportNestFileFilters => FileUtilities.GetFileExtensionFilters(AllFilesFilterPlacement.None, false,
+        public static string ExportNestFileFilters => FileUtilities.GetFileExtensionFilters(FileUtilities.AllFilesFilterPlacement.None, false,
             new Dictionary<string, string[]>
             {
                 { Resources.DxfFiles, new[] { ".dxf" } },
@@ -364,7 +365,7 @@ namespace Quaneren.PatternSmith
         {
             var name = Path.GetFileNameWithoutExtension(fileName) + "_" + (index + 1);
             if (addMaterialName)
-                name += "_" + nest.Material.Template.Name;
+                name += "_" + nest.Material.Template.FriendlyName;
             name = new string(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c).ToArray());
             return Path.Combine(Path.GetDirectoryName(fileName) ?? string.Empty, name + Path.GetExtension(fileName));
         }
@@ -400,7 +401,7 @@ namespace Quaneren.PatternSmith
             }
 
             var singleFileName = result.AddMaterialNameToFileName && result.SelectedNests.Count == 1
-                ? Path.Combine(Path.GetDirectoryName(fileName) ?? string.Empty, Path.GetFileNameWithoutExtension(fileName) + "_" + result.SelectedNests[0].Material.Template.Name + Path.GetExtension(fileName))
+                ? Path.Combine(Path.GetDirectoryName(fileName) ?? string.Empty, Path.GetFileNameWithoutExtension(fileName) + "_" + result.SelectedNests[0].Material.Template.FriendlyName + Path.GetExtension(fileName))
                 : fileName;
             write(singleFileName, patterns);
         }

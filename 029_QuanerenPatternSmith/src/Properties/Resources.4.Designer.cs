@@ -640,5 +640,89 @@ namespace Quaneren.PatternSmith.Properties {
             }
         }
         
+    
+        public static string AblFiles {
+            get {
+                return ResourceManager.GetString("AblFiles", resourceCulture);
+            }
+        }
+        
+        public static string CadShotFiles {
+            get {
+                return ResourceManager.GetString("CadShotFiles", resourceCulture);
+            }
+        }
+        
+        public static string CadShotImageFiles {
+            get {
+                return ResourceManager.GetString("CadShotImageFiles", resourceCulture);
+            }
+        }
+        
+        public static string CmdFiles {
+            get {
+                return ResourceManager.GetString("CmdFiles", resourceCulture);
+            }
+        }
+        
+        public static string DxfFiles {
+            get {
+                return ResourceManager.GetString("DxfFiles", resourceCulture);
+            }
+        }
+        
+        public static string ExportFailed {
+            get {
+                return ResourceManager.GetString("ExportFailed", resourceCulture);
+            }
+        }
+        
+        public static string GerberFiles {
+            get {
+                return ResourceManager.GetString("GerberFiles", resourceCulture);
+            }
+        }
+        
+        public static string NtvFiles {
+            get {
+                return ResourceManager.GetString("NtvFiles", resourceCulture);
+            }
+        }
+        
+        public static string PanFiles {
+            get {
+                return ResourceManager.GetString("PanFiles", resourceCulture);
+            }
+        }
+        
+        public static string PatFiles {
+            get {
+                return ResourceManager.GetString("PatFiles", resourceCulture);
+            }
+        }
+        
+        public static string PdfFiles {
+            get {
+                return ResourceManager.GetString("PdfFiles", resourceCulture);
+            }
+        }
+        
+        public static string PostScriptFiles {
+            get {
+                return ResourceManager.GetString("PostScriptFiles", resourceCulture);
+            }
+        }
+        
+        public static string PrintShotNeedsConveyor {
+            get {
+                return ResourceManager.GetString("PrintShotNeedsConveyor", resourceCulture);
+            }
+        }
+        
+        public static string ProjectOpened {
+            get {
+                return ResourceManager.GetString("ProjectOpened", resourceCulture);
+            }
+        }
     }
 }
