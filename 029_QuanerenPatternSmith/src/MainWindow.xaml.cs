@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Quaneren.Core.CallabexDiscovery;
 using Quaneren.PatternSmith.CallabexDiscovery;
 using Quaneren.Vision;
 

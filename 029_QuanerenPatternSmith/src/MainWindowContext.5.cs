@@ -252,7 +252,7 @@ namespace Quaneren.PatternSmith
                 BindImageExtension.Get("Revolver", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Revolver,
-                new Action(() =>
+                new System.Action(() =>
                 {
                     // Leaving project editing mode makes the editing commands' CanExecute false
                     // while the plugin is open. The mode is restored before the null check, so a
@@ -316,7 +316,7 @@ namespace Quaneren.PatternSmith
                 BindImageExtension.Get("Slicer", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Slicer,
-                new Action(() =>
+                new System.Action(() =>
                 {
                     document.EditingMode = EditingMode.UsingExternalEditor;
                     var newPatterns = SlicerDialog.ShowDialog(container, finalPattern, PluginWindow_ContentRendered);
@@ -408,7 +408,7 @@ namespace Quaneren.PatternSmith
                 BindImageExtension.Get("Templates", 48, 48, null) as ImageSource,
                 Resources.EnteringWithSpacedEllipsis,
                 Resources.Templates,
-                new Action(() =>
+                new System.Action(() =>
                 {
                     TemplatesDialog.Show(
                         _templatesContainer,

@@ -190,7 +190,7 @@ namespace Quaneren.PatternSmith
 
             // The toolbox is refreshed on the UI thread because this method runs on the background
             // loading thread. When there is no application or dispatcher, the refresh is skipped.
-            System.Windows.Application.Current?.Dispatcher?.BeginInvoke(new Action(() => _toolboxGroups.Invalidate()));
+            System.Windows.Application.Current?.Dispatcher?.BeginInvoke(new System.Action(() => _toolboxGroups.Invalidate()));
         }
 
         private void AdaptProjectNestLengthsToSelectedPlotter(Core.Project project)
@@ -454,7 +454,7 @@ namespace Quaneren.PatternSmith
                     ApplicationContainer.MainWindow.Activate();
 
                     // Wait for pattern editor to fully switch back in, wait for focus to auto-focus in correct place
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         (DocumentManager.ActiveDocument as ProjectDocument)?.ProjectEditor.View.Focus();
                     }), DispatcherPriority.Background);

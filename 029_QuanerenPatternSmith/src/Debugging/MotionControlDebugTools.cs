@@ -192,8 +192,8 @@ namespace Quaneren.PatternSmith.Debugging
             // "plottable" copy by 220, which keeps all three side by side.
             document.ProjectEditor.AddPatterns(new List<Pattern>
             {
-                pattern.With(persistentId: Guid.NewGuid(), entities: new EntityCollection(converted), location: pattern.Location + new Point2d(pattern.GetBounds().Width * 2.2, 0), name: pattern.Name + " plottable"),
-                pattern.With(persistentId: Guid.NewGuid(), location: pattern.Location + new Point2d(pattern.GetBounds().Width * 1.1, 0), entities: newPattern, name: pattern.Name + " beziers"),
+                pattern.With(persistedId: Guid.NewGuid(), entities: new EntityCollection(converted), location: pattern.Location + new Point2d(pattern.GetBounds().Width * 2.2, 0), name: pattern.Name + " plottable"),
+                pattern.With(persistedId: Guid.NewGuid(), location: pattern.Location + new Point2d(pattern.GetBounds().Width * 1.1, 0), entities: newPattern, name: pattern.Name + " beziers"),
             }.AsReadOnly(), new BasicOperationReport("Convert To PlottableEntity"));
         }
 

@@ -582,10 +582,10 @@ namespace Quaneren.PatternSmith.PatternEditing
 			{
 			switch (result)
 				{
-				case ElementSelectionResult.Closed:
+				case ElementSelectionResult.True:
 					return "ClosedPoly";
 
-				case ElementSelectionResult.Open:
+				case ElementSelectionResult.False:
 					return "OpenPoly";
 
 				case ElementSelectionResult.Mixed:

@@ -70,13 +70,13 @@ namespace Quaneren.PatternSmith.PatternEditing
         {
             switch (result)
             {
-                case ElementSelectionResult.AllElementsAffected:
+                case ElementSelectionResult.True:
                     return "SmoothingOn";
 
-                case ElementSelectionResult.NoElementsAffected:
+                case ElementSelectionResult.False:
                     return "SmoothingOff";
 
-                case ElementSelectionResult.MixedElements:
+                case ElementSelectionResult.Mixed:
                     return "MixedSmoothing";
 
                 default:
@@ -170,13 +170,13 @@ namespace Quaneren.PatternSmith.PatternEditing
         {
             switch (result)
             {
-                case ElementSelectionResult.AllElementsAffected:
+                case ElementSelectionResult.True:
                     return "Grouped";
 
-                case ElementSelectionResult.NoElementsAffected:
+                case ElementSelectionResult.False:
                     return "Ungroup";
 
-                case ElementSelectionResult.MixedElements:
+                case ElementSelectionResult.Mixed:
                     return "MixedGrouped";
 
                 default:

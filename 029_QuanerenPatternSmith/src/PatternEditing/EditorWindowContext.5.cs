@@ -454,7 +454,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                                 .GridCellSpacing), 3),
                         SettingsSource.PatternEditorSettings.IsGridCellSpacingMinimum,
                         SettingsSource.LengthUnits != LengthUnits.Inches);
-                case GridScalingFormulaType.NormalizedInterval:
+                case GridScalingFormulaType.NormalizedIntervals:
                     // GridDensity is used as the key into the density map, so it must be one of
                     // the map's keys.
                     return new NormalizedIntervalScalingFormula(PatternEditorSettings
@@ -575,12 +575,12 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         public bool IsNormalizedIntervalScaling
         {
-            get => SettingsSource.PatternEditorSettings.GridScalingMode == GridScalingFormulaType.NormalizedInterval;
+            get => SettingsSource.PatternEditorSettings.GridScalingMode == GridScalingFormulaType.NormalizedIntervals;
             set
             {
                 if (value)
                 {
-                    SettingsSource.PatternEditorSettings.GridScalingMode = GridScalingFormulaType.NormalizedInterval;
+                    SettingsSource.PatternEditorSettings.GridScalingMode = GridScalingFormulaType.NormalizedIntervals;
                 }
 
                 RaisePropertyChanged(() => IsExponentialScaling);
@@ -634,7 +634,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         public Visibility GridDensityVisibility =>
             GetVisibility(SettingsSource.PatternEditorSettings.GridScalingMode ==
-                          GridScalingFormulaType.NormalizedInterval);
+                          GridScalingFormulaType.NormalizedIntervals);
 
         #endregion
 

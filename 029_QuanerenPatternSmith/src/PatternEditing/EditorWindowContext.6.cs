@@ -189,7 +189,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 SelectedGridColorPreset.OriginColor,
                 SelectedGridColorPreset.LabelColor,
                 SelectedGridColorPreset.AlternateLabelColor,
-                GridColorPresetFlags.None);
+                GridColorPresetFlags.Default);
             preset.IsLockingAllColorSelectionsChanged += GridColorPreset_IsLockingAllColorSelectionsChanged;
             preset.RenameRequested += GridColorPreset_RenameRequested;
             preset.RemoveRequested += GridColorPreset_RemoveRequested;

@@ -222,7 +222,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             // ZoomAll is queued at Background priority so that it runs after the newly added
             // pattern has been laid out and rendered.
-            CurrentDocument.ProjectEditor.Dispatcher.BeginInvoke(new Action(()
+            CurrentDocument.ProjectEditor.Dispatcher.BeginInvoke(new System.Action(()
                                                                  =>
                                                                  {
                                                                      this.CurrentDocument.ProjectEditor.ZoomAll();

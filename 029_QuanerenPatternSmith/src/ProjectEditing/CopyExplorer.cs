@@ -387,7 +387,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             // Queued at Background priority so the grid has applied filtering and layout before
             // the scroll request is handled.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() => RequestBringIntoView?.Invoke(this, new ScrollIntoViewEventArgs(item))),
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() => RequestBringIntoView?.Invoke(this, new ScrollIntoViewEventArgs(item))),
                 DispatcherPriority.Background);
         }
 

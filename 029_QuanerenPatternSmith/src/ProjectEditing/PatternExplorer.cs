@@ -388,7 +388,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 return;
             // Deferred at Background priority so the grid can finish refreshing before the row is
             // scrolled into view.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 RequestBringIntoView?.Invoke(this, new ScrollIntoViewEventArgs(item));
             }), System.Windows.Threading.DispatcherPriority.Background);

@@ -246,20 +246,20 @@ namespace Quaneren.PatternSmith.ProjectEditing
 					switch (ActiveView)
 					{
 						case ProjectEditor _:
-							ProjectEditor.Run<CutPatterns>();
+							ProjectEditor.Run<CutPatterns>(null);
 							break;
 						case NestEditor _:
-							NestEditor.Run<CutCopies>();
+							NestEditor.Run<CutCopies>(null);
 							break;
 					}
 					break;
 
 				case EditorViewSource.ProjectEditor:
-					ProjectEditor.Run<CutPatterns>();
+					ProjectEditor.Run<CutPatterns>(null);
 					break;
 
 				case EditorViewSource.NestEditor:
-					NestEditor.Run<CutCopies>();
+					NestEditor.Run<CutCopies>(null);
 					break;
 			}
 		}
@@ -315,20 +315,20 @@ namespace Quaneren.PatternSmith.ProjectEditing
 					switch (ActiveView)
 					{
 						case ProjectEditor _:
-							ProjectEditor.Run<CopyPatterns>();
+							ProjectEditor.Run<CopyPatterns>(null);
 							break;
 						case NestEditor _:
-							NestEditor.Run<CopyCopies>();
+							NestEditor.Run<CopyCopies>(null);
 							break;
 					}
 					break;
 
 				case EditorViewSource.ProjectEditor:
-					ProjectEditor.Run<CopyPatterns>();
+					ProjectEditor.Run<CopyPatterns>(null);
 					break;
 
 				case EditorViewSource.NestEditor:
-					NestEditor.Run<CopyCopies>();
+					NestEditor.Run<CopyCopies>(null);
 					break;
 			}
 		}
@@ -382,20 +382,20 @@ namespace Quaneren.PatternSmith.ProjectEditing
 					switch (ActiveView)
 					{
 						case ProjectEditor _:
-							ProjectEditor.Run<PastePatterns>();
+							ProjectEditor.Run<PastePatterns>(null);
 							break;
 						case NestEditor _:
-							NestEditor.Run<PasteCopies>();
+							NestEditor.Run<PasteCopies>(null);
 							break;
 					}
 					break;
 
 				case EditorViewSource.ProjectEditor:
-					ProjectEditor.Run<PastePatterns>();
+					ProjectEditor.Run<PastePatterns>(null);
 					break;
 
 				case EditorViewSource.NestEditor:
-					NestEditor.Run<PasteCopies>();
+					NestEditor.Run<PasteCopies>(null);
 					break;
 			}
 		}
@@ -450,18 +450,18 @@ namespace Quaneren.PatternSmith.ProjectEditing
 					switch (ActiveView)
 					{
 						case ProjectEditor _:
-							ProjectEditor.Run<RemovePatterns>();
+							ProjectEditor.Run<RemovePatterns>(null);
 							break;
 						case NestEditor _:
-							NestEditor.Run<RemoveCopies>();
+							NestEditor.Run<RemoveCopies>(null);
 							break;
 					}
 					break;
 				case EditorViewSource.ProjectEditor:
-					ProjectEditor.Run<RemovePatterns>();
+					ProjectEditor.Run<RemovePatterns>(null);
 					break;
 				case EditorViewSource.NestEditor:
-					NestEditor.Run<RemoveCopies>();
+					NestEditor.Run<RemoveCopies>(null);
 					break;
 			}
 		}

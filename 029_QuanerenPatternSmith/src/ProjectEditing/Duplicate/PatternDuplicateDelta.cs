@@ -55,7 +55,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Duplicate
 			// patterns and offsets.
 			var report = new DuplicatePatternsReport(Document.ProjectEditor.Patterns.Selected, _deltaX, _deltaY, false);
 			Document.ProjectEditor.GetFeature<DuplicatePatterns>()
-				.Duplicate(Document.ProjectEditor.Patterns.Selected, p => new Point2d(_deltaX, _deltaY), new Transform2d(), report: report
+				.Duplicate(Document.ProjectEditor.Patterns.Selected, p => new Point2d(_deltaX, _deltaY), new Transform2d(), false, report: report
 			);
 		}
 

@@ -1,3 +1,4 @@
+using Plugin.HideShot.Settings;
 using Quaneren.Common.UI.Colors;
 using Quaneren.Core;
 using Quaneren.Core.CallabexDiscovery;

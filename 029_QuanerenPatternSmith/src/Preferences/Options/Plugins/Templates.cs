@@ -1,3 +1,4 @@
+using Plugin.Templates.UI.Settings;
 using Quaneren.PatternSmith.Properties;
 using ApplicationResources = Quaneren.PatternSmith.Properties.Resources;
 
