@@ -11,5 +11,10 @@ namespace Quaneren.PatternSmith.Plotting.Quotas
         {
             InitializeComponent();
         }
+
+        private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -11,5 +11,10 @@ namespace Quaneren.PatternSmith.Plotting.Recuts
         {
             InitializeComponent();
         }
+
+        private void OptionButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -17,5 +17,10 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
         {
             InitializeComponent ( );
         }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
                 // Options are read fresh and replaced with a modified copy, so each setter changes
                 // only its own flag and keeps the other two as the source currently holds them.
                 _sourcesService.SortingOptionsSource.Update(_sourcesService.SortingOptionsSource.GetOptions()
-                    .With(horizontalVerticalSortingEnabled: value));
+                    .With(horizontalVerticalSortingEnable: value));
             }
         }
         public bool RemoveCommonLines
@@ -48,7 +48,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
             set
             {
                 _sourcesService.SortingOptionsSource.Update(_sourcesService.SortingOptionsSource.GetOptions()
-                    .With(commonLineCleaningEnabled: value));
+                    .With(removeCommonLines: value));
             }
         }
         public bool OmitLinesOnMaterialEdge
