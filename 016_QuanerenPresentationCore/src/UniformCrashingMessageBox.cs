@@ -18,5 +18,18 @@ namespace Quaneren.Presentation.Core
             createDiagnosticFile = false;
             return MessageBox.Show(messageBoxText, caption, button, icon, MessageBoxResult.None, MessageBoxOptions.DefaultDesktopOnly);
         }
+
+        /// <summary>
+        /// The form with the relaunch options under the error text: returns true when the user
+        /// chooses to relaunch. Like the form above it offers neither diagnostics nor the data
+        /// collection switch, so both out values are false.
+        /// </summary>
+        public static bool Show(string logsPath, string messageBoxText, string options, bool offerDataCollection,
+            out bool createDiagnosticFile, out bool enableDataCollection)
+        {
+            enableDataCollection = false;
+            return Show(logsPath, messageBoxText + "\n\n" + options, string.Empty, MessageBoxButton.YesNo, MessageBoxImage.Error,
+                out createDiagnosticFile) == MessageBoxResult.Yes;
+        }
     }
 }
