@@ -79,12 +79,12 @@ namespace Quaneren.PatternSmith.PatternEditing
         public void ChangeSelectedColor(Color color)
         {
             this.Set(() => this.SelectedColor, ref this._selectedColor, color);
-            RaisePropertyChanged(nameof(this.SelectedBrush));
-            RaisePropertyChanged(nameof(this.Red));
-            RaisePropertyChanged(nameof(this.Green));
-            RaisePropertyChanged(nameof(this.Blue));
-            RaisePropertyChanged(nameof(this.Alpha));
-            RaisePropertyChanged(nameof(this.HexCode));
+            RaisePropertyChanged(() => this.SelectedBrush);
+            RaisePropertyChanged(() => this.Red);
+            RaisePropertyChanged(() => this.Green);
+            RaisePropertyChanged(() => this.Blue);
+            RaisePropertyChanged(() => this.Alpha);
+            RaisePropertyChanged(() => this.HexCode);
         }
 
         public Color SelectedColor
