@@ -348,7 +348,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
                 e.Key == Key.PageUp ||
                 e.Key == Key.PageDown)
             {
-                Application.Current.Dispatcher.BeginInvoke(new Action(CommitRotation), DispatcherPriority.Background);
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(CommitRotation), DispatcherPriority.Background);
             }
         }
 
@@ -363,7 +363,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
         private void SliderPreviewMouseUp(MouseButtonEventArgs e)
         {
             if (Math.Abs(_rotation - BackgroundPhoto.ImageRotation) >= SmallRotationChange)
-                Application.Current.Dispatcher.BeginInvoke(new Action(CommitRotation), DispatcherPriority.Background);
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(CommitRotation), DispatcherPriority.Background);
         }
 
         public RelayCommand<MouseButtonEventArgs> SliderPreviewMouseUpCommand
@@ -503,8 +503,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
             // them.
             if (drawingBitmap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
                 drawingBitmap = drawingBitmap.ToRgb();
-            var background = new SharpDX.WIC.Bitmap(ResourceManager.ImagingFactory, drawingBitmap,
-                                                    SharpDX.WIC.BitmapAlphaChannelOption.UsePremultipliedAlpha);
+            // Premultiplied alpha, as the pixels are copied in Format32bppPBGRA.
+            var background = drawingBitmap.ToWicBitmap();
             var bounds = new RectangleF(0.0f, 0.0f,
                                         drawingBitmap.Width, drawingBitmap.Height);
             var transform = GetTransform(drawingBitmap.Width, drawingBitmap.Height, parameter.ScaleFactor,

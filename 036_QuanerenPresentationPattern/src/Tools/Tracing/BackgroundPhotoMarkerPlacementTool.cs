@@ -5,7 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Quaneren.Core;
 using Quaneren.Core.Geometry;
+using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Inputs;
 using Quaneren.Presentation.Core.Inputs.Profiles.Keyboard;
 using Quaneren.Presentation.Core.Inputs.Profiles.Mouse;
@@ -34,7 +36,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 
 		#region Constructor
 
-		public BackgroundPhotoMarkerPlacementTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/background-photo?section=current-scaling", EditingToolFlags.AutomaticallyClosing, selectionVisibilityFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
+		public BackgroundPhotoMarkerPlacementTool(IEditor editor) : base(editor, "https://help.vendor.example/docs/patternsmith-11/pattern-editor/background-photo?section=current-scaling", EditingToolFlags.AutomaticallyClosing, selectionFlags: SelectionVisibilityFlags.AllExceptSnapPoints)
 		{
 			// Undo and redo stay blocked until the tool is either accepted or cleaned up. Both
 			// paths must permit execution again.
@@ -136,7 +138,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 
 			// Deferred so that the markers move after the view has applied its new transform.
 			// Otherwise they would be placed with stale coordinates.
-			Canvas.Dispatcher.BeginInvoke(new Action(() =>
+			Canvas.Dispatcher.BeginInvoke(new System.Action(() =>
 			{
 				if (_activeMarker == _markerA)
 				{
@@ -237,7 +239,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
 				// here, so this never divides by zero.
 				BackgroundPhotoEditor.ChangeScaleDistanceAndFactor(BackgroundPhotoEditor.MarkerPlacementScaleDistance, BackgroundPhotoEditor.MarkerPlacementScaleDistance / distance.Length);
 
-				OnCloseRequested();
+				OnCloseRequested(new CloseToolEventArgs(EditingToolClosedBy.Accept, false));
 			}
 			else
 			{
