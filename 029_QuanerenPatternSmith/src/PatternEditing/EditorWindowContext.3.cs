@@ -41,6 +41,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using ExtendTrimTool = Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimTool;
 
 #endregion
 
@@ -364,7 +365,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 				// report.
 				ReadOnlyCollection<Entity> editedEntities = originalEntities.Select(e => e.With(layer: layer)).ToList().AsReadOnly();
 				if (editedEntities.Count > 0)
-					PatternEditor.ReplaceEntities(originalEntities, editedEntities, new ChangeEntityToolLayerReport(originalEntities, tool), allowDuplicates: false);
+					PatternEditor.ReplaceEntities(originalEntities, editedEntities, new ChangeEntityToolLayerReport(originalEntities, tool), checkDuplicateIds: true);
 				}
 			}
 

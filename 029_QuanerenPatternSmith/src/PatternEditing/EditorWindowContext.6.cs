@@ -486,7 +486,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             {
                 BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
                     location: EditablePattern.BackgroundPhoto.Location + PatternEditor.BackgroundPhotoEditor.ImageDisplacement,
-                    rotation: PatternEditor.BackgroundPhotoEditor.Rotation
+                    imageRotation: PatternEditor.BackgroundPhotoEditor.Rotation
                 );
 
                 EditablePattern = EditablePattern.With(backgroundPhoto: photo);

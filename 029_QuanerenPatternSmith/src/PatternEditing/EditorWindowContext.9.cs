@@ -35,6 +35,10 @@ using Quaneren.Presentation.Pattern.Tools.Replacing;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Quaneren.Presentation.Pattern.Tools.Tracing;
 using Resources = Quaneren.PatternSmith.Properties.Resources;
+using CutEntities = Quaneren.Presentation.Pattern.Features.CutEntities;
+using CopyEntities = Quaneren.Presentation.Pattern.Features.CopyEntities;
+using PasteEntities = Quaneren.Presentation.Pattern.Features.PasteEntities;
+using ConvertSeamToEntities = Quaneren.Presentation.Pattern.Features.ConvertSeamToEntities;
 
 namespace Quaneren.PatternSmith.PatternEditing
 {

@@ -149,7 +149,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 this.EditorWindow.WindowState = WindowState.Normal;
             }
 
-            EditorWindow.SaveWindowState(_settings);
+            EditorWindow.SetWindowState(_settings);
 
             // The pattern is cleared and editor caches are reset before hiding, so the next
             // ShowWindow starts from an empty editor.

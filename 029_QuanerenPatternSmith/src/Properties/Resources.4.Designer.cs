@@ -724,5 +724,11 @@ namespace Quaneren.PatternSmith.Properties {
                 return ResourceManager.GetString("ProjectOpened", resourceCulture);
             }
         }
+
+        public static string ResetSeamPresetsConfirmation {
+            get {
+                return ResourceManager.GetString("ResetSeamPresetsConfirmation", resourceCulture);
+            }
+        }
     }
 }
