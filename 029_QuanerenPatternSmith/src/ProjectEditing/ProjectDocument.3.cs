@@ -200,7 +200,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 		}
 
 		private bool CanResetCopyFlip()
-			=> CanChangeCopyProperties && SelectedCopies.Any(c => c.Flip != FlipStates.Normal);
+			=> CanChangeCopyProperties && SelectedCopies.Any(c => c.Flip != Axis.None);
 
 		private void FlipSelectedPatterns(Axis axis)
 		{
