@@ -569,7 +569,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 			ProjectEditor.SelectedChanged += (s, ea) =>
 			{
 				PatternExplorer.ClearSelectedPatterns();
-				PatternExplorer.AddSelectedPatterns(selectedPatterns);
+				PatternExplorer.SelectPatterns(selectedPatterns);
 				RaisePropertyChanged(() => PatternExplorerVisibility);
 				RaisePropertyChanged(() => PatternPropertiesVisibility);
 				ViewPatternPropertiesOrExplorerCommand.RaiseCanExecuteChanged();

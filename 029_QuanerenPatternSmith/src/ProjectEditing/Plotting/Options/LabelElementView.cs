@@ -50,7 +50,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting.Options
     {
       return element.TextSource == ValueSource.None
         ? element.Header
-        : $"{element.Header}: {element.TextSource.GetEnumDescription()}";
+        : $"{element.Header}: {EnumDescriptionConverter.GetEnumDescription(element.TextSource)}";
     }
   }
 
