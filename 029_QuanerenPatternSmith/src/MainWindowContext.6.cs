@@ -48,7 +48,7 @@ namespace Quaneren.PatternSmith
 					&& document.CanAddPatterns
 					&& document.EditingMode == EditingMode.ProjectEditing
 					&& document.Project.Patterns.Any()
-					&& document.HasAnyTemplatesData();
+					&& TemplatesUtilities.HasAnyTemplatesData(document);
 		}
 
 		private void ShowGenerateTemplatePatternsDialog()
@@ -63,7 +63,7 @@ namespace Quaneren.PatternSmith
 			var selectedPatterns = document.SelectedPatterns.Any()
 					? document.SelectedPatterns
 					: document.Project.Patterns;
-			var template = document.GetTemplateFromDocument(selectedPatterns, out _);
+			var template = TemplatesUtilities.GetTemplateFromDocument(document, selectedPatterns, out _);
 			// A template with no basic data has no variables to vary, so the user is told and no
 			// dialog is shown.
 			if (!template.BasicData.Any())
