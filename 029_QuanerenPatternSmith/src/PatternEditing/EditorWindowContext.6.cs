@@ -189,7 +189,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 SelectedGridColorPreset.OriginColor,
                 SelectedGridColorPreset.LabelColor,
                 SelectedGridColorPreset.AlternateLabelColor,
-                GridColorPresetFlags.None);
+                GridColorPresetFlags.Default);
             preset.IsLockingAllColorSelectionsChanged += GridColorPreset_IsLockingAllColorSelectionsChanged;
             preset.RenameRequested += GridColorPreset_RenameRequested;
             preset.RemoveRequested += GridColorPreset_RemoveRequested;
@@ -486,7 +486,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             {
                 BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
                     location: EditablePattern.BackgroundPhoto.Location + PatternEditor.BackgroundPhotoEditor.ImageDisplacement,
-                    rotation: PatternEditor.BackgroundPhotoEditor.Rotation
+                    imageRotation: PatternEditor.BackgroundPhotoEditor.Rotation
                 );
 
                 EditablePattern = EditablePattern.With(backgroundPhoto: photo);

@@ -149,7 +149,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 this.EditorWindow.WindowState = WindowState.Normal;
             }
 
-            EditorWindow.SaveWindowState(_settings);
+            EditorWindow.SetWindowState(_settings);
 
             // The pattern is cleared and editor caches are reset before hiding, so the next
             // ShowWindow starts from an empty editor.
@@ -222,7 +222,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             // ZoomAll is queued at Background priority so that it runs after the newly added
             // pattern has been laid out and rendered.
-            CurrentDocument.ProjectEditor.Dispatcher.BeginInvoke(new Action(()
+            CurrentDocument.ProjectEditor.Dispatcher.BeginInvoke(new System.Action(()
                                                                  =>
                                                                  {
                                                                      this.CurrentDocument.ProjectEditor.ZoomAll();
