@@ -17,6 +17,13 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
         AboveRibbon,
     }
 
+    /// <summary>Which shortcuts the key tips offer besides letters: none, or the digits 0 to 9.</summary>
+    public enum KeyTipModeShortcuts
+    {
+        None,
+        ZeroToNine,
+    }
+
     [ContentProperty(nameof(Tabs))]
     public class Ribbon : TabControl
     {
