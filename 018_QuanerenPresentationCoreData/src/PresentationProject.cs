@@ -517,6 +517,14 @@ namespace Quaneren.Presentation.Core.Data
 		}
 
 		/// <summary>
+		/// Copies of the pattern placed on the nests, each counted once per ply.
+		/// </summary>
+		public int GetCopyCountPlyAdjusted(Pattern pattern)
+		{
+			return Nests.Sum(nest => nest.Copies.Count(copy => ReferenceEquals(copy.Source, pattern)) * nest.Ply);
+		}
+
+		/// <summary>
 		/// Copies of the pattern placed on the nests, each counted once per ply, plus the copies
 		/// already cut where the condition counts them: always under Always, never under Never,
 		/// and under OnlyHideShotNests only while the current material is a hide.

@@ -72,7 +72,7 @@ namespace Quaneren.PatternSmith.Printing
         private readonly Dictionary<ImageContentType, Dictionary<Nest, System.Windows.Media.ImageSource>> _nestImages = new Dictionary<ImageContentType, Dictionary<Nest, System.Windows.Media.ImageSource>>();
         public Dictionary<Nest, List<UniformNestImageCache>> NestImageDictionary { get; } = new Dictionary<Nest, List<UniformNestImageCache>>();
         private const int WaitForUiUpdateDuration = 10;
-        private readonly PrintDialog _printDialog;
+        private readonly System.Windows.Controls.PrintDialog _printDialog;
         private PrintSettings _currentPrintSettings;
 
         public static readonly object SharedWidthGroup = new object();
@@ -89,7 +89,7 @@ namespace Quaneren.PatternSmith.Printing
 
             Materials = BuildMaterialItems();
             PageSizes = new ObservableCollection<PaperSizeItem>(GetPrinterNamesAndPaperSize());
-            _printDialog = new PrintDialog
+            _printDialog = new System.Windows.Controls.PrintDialog
             {
                 PrintTicket =
                 {
@@ -579,11 +579,11 @@ namespace Quaneren.PatternSmith.Printing
         public ImageQuality SelectedImageQuality
         {
             // The quality choice is available only when the assembly does not target x86, and
-            // Draft is used otherwise. This probably relates to memory needs, but the code does
+            // Low is used otherwise. This probably relates to memory needs, but the code does
             // not say why.
             get => IsImageQualitySelectionEnabled 
                 ? PrintSettings.ImageQuality 
-                : ImageQuality.Draft;
+                : ImageQuality.Low;
             set
             {
                 PrintSettings.ImageQuality = value;
@@ -870,10 +870,10 @@ namespace Quaneren.PatternSmith.Printing
             };
             switch (parameters.ImageQuality)
             {
-                case ImageQuality.Draft:
+                case ImageQuality.Low:
                     RenderOptions.SetBitmapScalingMode(image, BitmapScalingMode.NearestNeighbor);
                     break;
-                case ImageQuality.HighQuality:
+                case ImageQuality.High:
                     RenderOptions.SetBitmapScalingMode(image, BitmapScalingMode.HighQuality);
                     break;
                 default:
@@ -921,10 +921,10 @@ namespace Quaneren.PatternSmith.Printing
             };
             switch (parameters.ImageQuality)
             {
-                case ImageQuality.Draft:
+                case ImageQuality.Low:
                     RenderOptions.SetBitmapScalingMode(image, BitmapScalingMode.NearestNeighbor);
                     break;
-                case ImageQuality.HighQuality:
+                case ImageQuality.High:
                     RenderOptions.SetBitmapScalingMode(image, BitmapScalingMode.HighQuality);
                     break;
                 default:
@@ -1057,7 +1057,7 @@ namespace Quaneren.PatternSmith.Printing
             var result = !_includeOnlySelectedPatterns || pair.Value.IsSelected;
             if (result)
             {
-                pair.Value.PushSelectionState();
+                pair.Value.PushSelectionState(false);
             }
             return result;
         }
@@ -1139,13 +1139,13 @@ namespace Quaneren.PatternSmith.Printing
 
             // High quality renders at 3.125 times the content size. For example, a 700 px wide
             // content area gives ceil(700 * 3.125) = 2188 px. Draft truncates to the content size.
-            var width = parameters.ImageQuality == ImageQuality.HighQuality ? (int)Math.Ceiling(parameters.PageContentSize.Width * HighQualityImageFactor) : (int)parameters.PageContentSize.Width;
-            var height = parameters.ImageQuality == ImageQuality.HighQuality ? (int)Math.Ceiling(parameters.PageContentSize.Height * HighQualityImageFactor) : (int)parameters.PageContentSize.Height;
+            var width = parameters.ImageQuality == ImageQuality.High ? (int)Math.Ceiling(parameters.PageContentSize.Width * HighQualityImageFactor) : (int)parameters.PageContentSize.Width;
+            var height = parameters.ImageQuality == ImageQuality.High ? (int)Math.Ceiling(parameters.PageContentSize.Height * HighQualityImageFactor) : (int)parameters.PageContentSize.Height;
             var scalableBrushes = snapshot.ScalableBrushes.WithStrokeWidthMultiplier(ScalableBrushesStrokeWidthMultiplier);
 
             using (var renderGenerator = new RenderToBitmapGenerator(new Size2(width, height)))
             {
-                renderGenerator.AlternateElementMode = AlternateElementMode.Primary;
+                renderGenerator.AlternateElementMode = AlternateElementMode.Disabled;
                 renderGenerator.IgnoreFillOutlines = true;
                 renderGenerator.PrintFriendlyTextElements = true;
                 renderGenerator.StrokeWidth = ScalableBrushesStrokeWidthMultiplier;
@@ -1305,8 +1305,8 @@ namespace Quaneren.PatternSmith.Printing
                 return;
             }
 
-            var width = parameters.ImageQuality == ImageQuality.HighQuality ? (int)Math.Ceiling(parameters.PageContentSize.Width * HighQualityImageFactor) : (int)parameters.PageContentSize.Width;
-            var height = parameters.ImageQuality == ImageQuality.HighQuality ? (int)Math.Ceiling(parameters.PageContentSize.Height * HighQualityImageFactor) : (int)parameters.PageContentSize.Height;
+            var width = parameters.ImageQuality == ImageQuality.High ? (int)Math.Ceiling(parameters.PageContentSize.Width * HighQualityImageFactor) : (int)parameters.PageContentSize.Width;
+            var height = parameters.ImageQuality == ImageQuality.High ? (int)Math.Ceiling(parameters.PageContentSize.Height * HighQualityImageFactor) : (int)parameters.PageContentSize.Height;
             var nestItems = Materials.SelectMany(m => m.Nests.Where(n => n.IsIncluded));
             var renderingGroups = GetNestRenderingGroups(parameters).ToList();
             var scalableBrushes = snapshot.ScalableBrushes.WithStrokeWidthMultiplier(ScalableBrushesStrokeWidthMultiplier);
@@ -1321,7 +1321,7 @@ namespace Quaneren.PatternSmith.Printing
 
                     using (var renderGenerator = new RenderToBitmapGenerator(new Size2(width, height)))
                     {
-                        renderGenerator.AlternateElementMode = AlternateElementMode.Primary;
+                        renderGenerator.AlternateElementMode = AlternateElementMode.Disabled;
                         renderGenerator.IgnoreFillOutlines = true;
                         renderGenerator.PrintFriendlyTextElements = true;
                         renderGenerator.StrokeWidth = 1.5f;
@@ -1367,7 +1367,7 @@ namespace Quaneren.PatternSmith.Printing
                         // Selection state is pushed around the GetImage call and popped
                         // afterwards. The rendered copies do not show as selected, and the
                         // editor's state is restored when the call returns.
-                        copyVisualDictionary.ForEach(p => p.Value.PushSelectionState());
+                        copyVisualDictionary.ForEach(p => p.Value.PushSelectionState(false));
                         var image = renderGenerator.GetImage(
                             bounds.ToRectangleF(),
                             renderDescriptions,
@@ -1377,7 +1377,7 @@ namespace Quaneren.PatternSmith.Printing
                             renderingGroups,
                             null,
                             8,
-                            parameters.ImageQuality == ImageQuality.HighQuality ? 40 : 20);
+                            parameters.ImageQuality == ImageQuality.High ? 40 : 20);
                         copyVisualDictionary.ForEach(p => p.Value.PopSelectionState());
 
                         labelDescriptionList
