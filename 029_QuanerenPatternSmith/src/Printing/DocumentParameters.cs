@@ -5,6 +5,7 @@ using Quaneren.Core;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Presentation.Core.Controls;
+using Quaneren.Presentation.Core.Editors;
 using Quaneren.Presentation.Core.Printing;
 using Quaneren.Presentation.Nesting;
 using Quaneren.Presentation.Project;
@@ -147,13 +148,23 @@ namespace Quaneren.PatternSmith.Printing
 
         /// <summary>
         /// Releases the snapshots' brushes once the pages are built or the build was cancelled.
+        /// Only cloned brushes belong to the snapshot, and a snapshot that never got its brushes
+        /// has nothing to release; the visuals are the editors' own and stay.
         /// </summary>
         public void Cleanup()
         {
-            ProjectEditorVisualSnapshot?.Dispose();
+            Release(ProjectEditorVisualSnapshot);
             ProjectEditorVisualSnapshot = null;
-            NestEditorVisualSnapshot?.Dispose();
+            Release(NestEditorVisualSnapshot);
             NestEditorVisualSnapshot = null;
+        }
+
+        private static void Release(VisualSnapshot snapshot)
+        {
+            if (snapshot != null && snapshot.HasBrushes && snapshot.IsBrushesCloned)
+            {
+                snapshot.Dispose();
+            }
         }
     }
 }
