@@ -26,6 +26,7 @@ using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Searching;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
+using PlottingToolItem = Quaneren.Presentation.Pattern.PlottingToolItem;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -284,8 +285,8 @@ namespace Quaneren.PatternSmith.PatternEditing
                                                : !string.IsNullOrEmpty(pattern.Name) ? string.Format(Properties.Resources.EditPatternWithName, pattern.Name)
                                                                                     : Properties.Resources.EditPatternWithoutName;
 
-            var report = new PrimeReport(operationName, string.Empty, category: pattern != null ? "Editor" : "New",
-                    actionId: pattern?.PersistentId.ToString() ?? Properties.Resources.NewPattern);
+            var report = new PrimeReport(operationName, string.Empty, imageName: pattern != null ? "Editor" : "New",
+                    details: pattern?.PersistentId.ToString() ?? Properties.Resources.NewPattern);
 
             // Loading goes through the undo manager, so it is recorded as a single action that
             // runs SetPatternAction.
@@ -318,7 +319,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             }
 
             // Background priority lets pending layout finish before the list is asked to scroll.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() => RequestBringIntoView?.Invoke(this, new ScrollIntoViewEventArgs(item))), DispatcherPriority.Background, null);
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() => RequestBringIntoView?.Invoke(this, new ScrollIntoViewEventArgs(item))), DispatcherPriority.Background, null);
         }
 
         public RelayCommand ScrollToSelectedPatternCommand
@@ -392,7 +393,7 @@ namespace Quaneren.PatternSmith.PatternEditing
         {
             // The theme event may arrive off the UI thread, so image and help-text refreshes are
             // marshalled to the dispatcher.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 foreach (var tg in _editingToolGroups)
                 {
@@ -565,7 +566,7 @@ namespace Quaneren.PatternSmith.PatternEditing
         /// The first type listed becomes the group's initial tool, so at least one type must be
         /// passed.
         /// </summary>
-        private void InitializeEditingToolGroup(Action raisePropertyAction, Action<string> setImageAction, params ToolType[] types)
+        private void InitializeEditingToolGroup(System.Action raisePropertyAction, Action<string> setImageAction, params ToolType[] types)
         {
             var group = new ToolGroup(types, types.First(), raisePropertyAction, setImageAction);
             _editingToolGroups.Add(group);

@@ -26,7 +26,6 @@ using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Actions;
 using Quaneren.Presentation.Pattern.Tools.Creating;
 using Quaneren.Presentation.Pattern.Tools.Editing;
-using Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy;
 using Quaneren.Presentation.Pattern.Tools.Guides;
 using Quaneren.Presentation.Pattern.Tools.Optimizing;
 using Quaneren.Presentation.Pattern.Tools.Replacing;
@@ -364,7 +363,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 				// report.
 				ReadOnlyCollection<Entity> editedEntities = originalEntities.Select(e => e.With(layer: layer)).ToList().AsReadOnly();
 				if (editedEntities.Count > 0)
-					PatternEditor.ReplaceEntities(originalEntities, editedEntities, new ChangeEntityToolLayerReport(originalEntities, tool), allowDuplicates: false);
+					PatternEditor.ReplaceEntities(originalEntities, editedEntities, new ChangeEntityToolLayerReport(originalEntities, tool), checkDuplicateIds: true);
 				}
 			}
 

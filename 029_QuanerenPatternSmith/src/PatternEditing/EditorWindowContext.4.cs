@@ -14,6 +14,8 @@ using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Features;
+using GroupEntities = Quaneren.Presentation.Pattern.Features.GroupEntities;
+using UngroupEntities = Quaneren.Presentation.Pattern.Features.UngroupEntities;
 using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Quaneren.PatternSmith.PatternEditing
@@ -339,13 +341,13 @@ namespace Quaneren.PatternSmith.PatternEditing
         /// <summary>
         ///     Is allowed to use the command and is there at least one Fiducial part in the pattern
         /// </summary>
-        public bool IsFiducialOptionsEnabled => IsPatternEditorIdle && PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any();
+        public bool IsFiducialOptionsEnabled => IsPatternEditorIdle && FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any();
 
 
         /// <summary>
         ///     Is allowed to use the command and is there a MasterFiducial part in the pattern
         /// </summary>
-        public bool IsMasterFiducialOptionsEnabled => IsPatternEditorIdle && PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any(FiducialLayer.EntityIsMasterFiducial);
+        public bool IsMasterFiducialOptionsEnabled => IsPatternEditorIdle && FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any(FiducialLayer.EntityIsMasterFiducial);
 
         /// <summary>
         ///     Return the right image for the SetFiducial button  
@@ -376,10 +378,10 @@ namespace Quaneren.PatternSmith.PatternEditing
                 // icon.
                 if (PatternEditor.EntityVisuals.SelectedInteractive.Any() && PatternEditor.EntityVisuals.SelectedInteractive.All(e => FiducialLayer.EntityIsFiducial(e, out _)))
                 {
-                    return Help.Tips.ClearEntityAsFiducial;
+                    return Quaneren.PatternSmith.Help.Tips.ClearEntityAsFiducial;
                 }
 
-                return Help.Tips.SetEntityAsFiducial;
+                return Quaneren.PatternSmith.Help.Tips.SetEntityAsFiducial;
             }
         }
 
@@ -401,7 +403,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 // This is null when nothing is selected, but it is read only in the
                 // single-selection case.
                 var selEntity = PatternEditor.EntityVisuals.SelectedInteractive.FirstOrDefault();
-                var hasMasterFiducial = PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any(FiducialLayer.EntityIsMasterFiducial);
+                var hasMasterFiducial = FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any(FiducialLayer.EntityIsMasterFiducial);
 
                 switch (selCount)
                 {
@@ -424,12 +426,12 @@ namespace Quaneren.PatternSmith.PatternEditing
         /// <summary>
         ///     Returns the resource key for the SetAsMasterFiducial Tooltip
         /// </summary>
-        public ResourceKey SetAsMasterFiducialToolTipKey => IsMasterFiducialRemovable ? Help.Tips.SetEntityAsFiducial : Help.Tips.SetEntityAsMasterFiducial;
+        public ResourceKey SetAsMasterFiducialToolTipKey => IsMasterFiducialRemovable ? Quaneren.PatternSmith.Help.Tips.SetEntityAsFiducial : Quaneren.PatternSmith.Help.Tips.SetEntityAsMasterFiducial;
 
         private void MasterFiducialMouseEnter(object parameter)
         {
             // Only the first master fiducial found gets highlighted.
-            var masterEntity = PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
+            var masterEntity = FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
 
             if (masterEntity == null)
             {
@@ -449,7 +451,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         private void MasterFiducialMouseLeave(object parameter)
         {
-            var masterEntity = PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
+            var masterEntity = FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
 
             if (masterEntity == null)
             {
@@ -474,7 +476,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 return;
             }
 
-            var toSelect = PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().ToList();
+            var toSelect = FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).ToList();
 
             // With no fiducials nothing is selected, and the current selection stays as it is.
             if (!toSelect.Any())
@@ -492,7 +494,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         private bool CanSelectAllFiducials()
         {
-            return PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any() && EditingTool.IsAllowingEntitySelection;
+            return FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any() && EditingTool.IsAllowingEntitySelection;
         }
 
         public RelayCommand SelectAllFiducialsCommand => _selectAllFiducialsCommand ?? (_selectAllFiducialsCommand = new RelayCommand(SelectAllFiducials, CanSelectAllFiducials));
@@ -511,7 +513,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         private bool CanRemoveAllFiducials()
         {
-            return PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any();
+            return FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any();
         }
 
         public RelayCommand RemoveAllFiducialsCommand => _removeAllFiducialsCommand ?? (_removeAllFiducialsCommand = new RelayCommand(RemoveAllFiducials, CanRemoveAllFiducials));
@@ -523,7 +525,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 return;
             }
 
-            var masterFiducialEntity = PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
+            var masterFiducialEntity = FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).FirstOrDefault(FiducialLayer.EntityIsMasterFiducial);
 
             // The master must also be a key in EntityVisuals before it is selected, the same as
             // for alignment parts.
@@ -544,7 +546,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         private bool CanSelectMasterFiducialEntity()
         {
-            return PatternEditor.EntityVisuals.Interactive.GetFiducialEntities().Any(FiducialLayer.EntityIsMasterFiducial);
+            return FiducialLayer.GetFiducialEntities(PatternEditor.EntityVisuals.Interactive).Any(FiducialLayer.EntityIsMasterFiducial);
         }
 
         public RelayCommand SelectMasterFiducialEntityCommand => _selectMasterFiducialEntityCommand ?? (_selectMasterFiducialEntityCommand = new RelayCommand(SelectMasterFiducialEntity, CanSelectMasterFiducialEntity));

@@ -484,9 +484,9 @@ namespace Quaneren.PatternSmith.PatternEditing
             // plus a displacement of (2, -1) gives (12, 4).
             if (PatternEditor.BackgroundPhotoEditor.HasImage)
             {
-                BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
+                Quaneren.Core.Imaging.BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
                     location: EditablePattern.BackgroundPhoto.Location + PatternEditor.BackgroundPhotoEditor.ImageDisplacement,
-                    rotation: PatternEditor.BackgroundPhotoEditor.Rotation
+                    imageRotation: PatternEditor.BackgroundPhotoEditor.Rotation
                 );
 
                 EditablePattern = EditablePattern.With(backgroundPhoto: photo);

@@ -24,6 +24,10 @@ using Quaneren.Presentation.Core.Tools;
 using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Features;
+using CutEntities = Quaneren.Presentation.Pattern.Features.CutEntities;
+using CopyEntities = Quaneren.Presentation.Pattern.Features.CopyEntities;
+using PasteEntities = Quaneren.Presentation.Pattern.Features.PasteEntities;
+using ConvertSeamToEntities = Quaneren.Presentation.Pattern.Features.ConvertSeamToEntities;
 using Quaneren.Presentation.Pattern.Reports;
 using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Actions;
@@ -543,7 +547,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         private void ResetSeamPresets()
         {
-            if (UniformMessageBox.ShowConfirmation(EditorWindow, Resources.ResetSeamPresetsConfirmation, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (UniformMessageBox.ShowConfirmation(EditorWindow, Resources.ResetSeamPresetsToDefaultValues, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                 return;
 
             SeamPresets.WithData(new SeamPresetCollectionData(), ToolMap, SettingsSource, p => ActiveSeamPreset = p, ApplySeamPreset);

@@ -149,7 +149,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                 this.EditorWindow.WindowState = WindowState.Normal;
             }
 
-            EditorWindow.SaveWindowState(_settings);
+            EditorWindow.SetWindowState(_settings);
 
             // The pattern is cleared and editor caches are reset before hiding, so the next
             // ShowWindow starts from an empty editor.
@@ -267,11 +267,12 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             // The pattern is moved so that its bounds center sits at the origin before it goes
             // back to the project. For example, bounds centered at (12, -4) give an offset of
-            // (-12, 4).
+            // (-12, 4). The centre is kept as the entities' place on the background photo, so the
+            // editor puts them back there next time.
             var offset = -this.EditorWindowContext.EditablePattern.GetBounds().Center;
             var originalPattern = this.EditorWindowContext.OriginalPattern;
             Pattern newPattern = this.EditorWindowContext.EditablePattern
-                                     .With(offset: offset)
+                                     .With(entityBackgroundPhotoLocation: -offset)
                                      .CenterEntities(false, false);
 
             // Matching is done by PersistentId, not by reference. A pattern id that is not yet in
@@ -766,9 +767,9 @@ namespace Quaneren.PatternSmith.PatternEditing
             }
             else
             {
-                // The recovered pattern is flagged new and passed as the recovery pattern, so the
-                // editor opens it in place of the stored one.
-                outgoing = pattern.With(entities: entities, isNew: true);
+                // The recovered pattern is passed as the recovery pattern, so the editor opens it in
+                // place of the stored one.
+                outgoing = pattern.With(entities: entities);
             }
 
             var incoming = outgoing;
