@@ -26,7 +26,6 @@ using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Searching;
 using Quaneren.Presentation.Pattern.Tools.Selectors;
-using PlottingToolItem = Quaneren.Presentation.Pattern.PlottingToolItem;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -47,6 +46,7 @@ using System.Windows.Threading;
 using Quaneren.PatternSmith.Help;
 using Quaneren.PatternSmith.Composition;
 using Unity;
+using PlottingToolItem = Quaneren.Presentation.Pattern.PlottingToolItem;
 
 namespace Quaneren.PatternSmith.PatternEditing
 {

@@ -40,6 +40,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using ExtendTrimTool = Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimTool;
 
 #endregion
 

@@ -14,9 +14,9 @@ using Quaneren.Presentation.Core.MarkupExtensions;
 using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Actions;
 using Quaneren.Presentation.Pattern.Features;
+using GalaSoft.MvvmLight.CommandWpf;
 using GroupEntities = Quaneren.Presentation.Pattern.Features.GroupEntities;
 using UngroupEntities = Quaneren.Presentation.Pattern.Features.UngroupEntities;
-using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Quaneren.PatternSmith.PatternEditing
 {
