@@ -484,7 +484,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             // plus a displacement of (2, -1) gives (12, 4).
             if (PatternEditor.BackgroundPhotoEditor.HasImage)
             {
-                BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
+                Quaneren.Core.Imaging.BackgroundPhoto photo = EditablePattern.BackgroundPhoto.With(
                     location: EditablePattern.BackgroundPhoto.Location + PatternEditor.BackgroundPhotoEditor.ImageDisplacement,
                     imageRotation: PatternEditor.BackgroundPhotoEditor.Rotation
                 );
