@@ -26,7 +26,6 @@ using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Presentation.Pattern.Tools.Actions;
 using Quaneren.Presentation.Pattern.Tools.Creating;
 using Quaneren.Presentation.Pattern.Tools.Editing;
-using Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy;
 using Quaneren.Presentation.Pattern.Tools.Guides;
 using Quaneren.Presentation.Pattern.Tools.Optimizing;
 using Quaneren.Presentation.Pattern.Tools.Replacing;
