@@ -48,7 +48,7 @@ namespace Quaneren.Presentation.Project
     [TemplatePart(Name = "PART_View", Type = typeof(Border))]
     [TemplatePart(Name = "PART_Canvas", Type = typeof(Canvas))]
     [TemplatePart(Name = "PART_Overlay", Type = typeof(System.Windows.Controls.Canvas))]
-    public class ProjectEditor : Control, Core.IProjectEditor, IEditor
+    public class ProjectEditor : Control, Core.IProjectEditor, IEditor, Quaneren.Presentation.Core.IView, Quaneren.Presentation.Core.IZoomableView
     {
         public InputEventManager InputEventManager { get; } = new InputEventManager();
 

@@ -33,6 +33,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Plugin.HideShot;
 using Plugin.HideShot.Features;
 using Plugin.HideShot.Perimeter;
+using Quaneren.Presentation.Nesting.Features;
 using Plugin.Templates.UI.Generation;
 using Resources = Quaneren.PatternSmith.Properties.Resources;
 using Unity;

@@ -16,6 +16,7 @@ using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.IO;
+using Quaneren.Core.Imaging;
 using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.MaterialLibrary.Data;

@@ -145,8 +145,8 @@ namespace Quaneren.PatternSmith.Debugging
                 .Select(e => e.Entity)
                 .ToList();
 
-            var profile = new MotionControl.ToolProfile(true, true, 100, 100, 25, 40, 40, 4, 12, new[]{1.0}, new[]{1.0});
-            var toolInstance = new MotionControl.ToolInstance("Steered 1", profile, MotionPoint.Zero, 0, 0, 0);
+            var profile = new MotionControl.Engine.ToolProfile(true, true, 100, 100, 25, 40, 40, 4, 12, new[]{1.0}, new[]{1.0});
+            var toolInstance = new MotionControl.Engine.ToolInstance("Steered 1", profile, MotionPoint.Zero, 0, 0, 0);
 
             var elements = new List<MotionElement>();
 

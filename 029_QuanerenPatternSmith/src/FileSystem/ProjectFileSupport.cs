@@ -95,6 +95,18 @@ namespace Quaneren.PatternSmith.FileSystem
             }
         }
 
+        /// <summary>
+        /// A project opened from a captured image (.jpg / .cadshotimage) gets its preview picture rendered once
+        /// the pattern is in place; a document with no file of its own yet has no archive to take it.
+        /// </summary>
+        public static void AddCapturedImageCartouche(ProjectDocument document, string capturedImageFileName)
+        {
+            if (string.IsNullOrEmpty(document.FileName) || !File.Exists(document.FileName))
+                return;
+
+            RenderDocumentPreviewToProjectArchive(document, null, null, true);
+        }
+
         private static void UpdateDocumentItems(string projectFileName, ProjectDocument document, RecentItemManager recentItemManager, bool inRecovery, bool updateDocName, bool inAutoSave, BitmapSource previewBitmap)
         {
             if (updateDocName)

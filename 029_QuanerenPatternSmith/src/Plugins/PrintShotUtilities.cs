@@ -142,10 +142,7 @@ namespace Quaneren.PatternSmith.Plugins
 				projectDefinition.Project.ToolReferences,
 				projectDefinition.ToolCollectionSource);
 
-			var model = new SlicerModel(pattern, sliceData, slices)
-			{
-				StopOnLargestSliceSize = false,
-			};
+			var model = new SlicerModel(pattern, sliceData, slices);
 
 			var newPatterns = model.PerformSlice(CancellationToken.None);
 

@@ -11,6 +11,7 @@ using Quaneren.Presentation.Pattern.Tools;
 using Quaneren.Common.UI.CallabexDiscovery;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.PatternSmith.Crashing;
+using Quaneren.PatternSmith.DataCollection;
 using Quaneren.PatternSmith.Plotting;
 using Quaneren.PatternSmith.Preferences.Options;
 using Quaneren.PatternSmith.Preferences.Options.ImportExport;

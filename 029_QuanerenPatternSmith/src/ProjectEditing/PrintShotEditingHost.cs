@@ -8,6 +8,7 @@ using Quaneren.Core;
 using Quaneren.PrintedGraphics;
 using Quaneren.PrintedGraphics.Editor;
 using Quaneren.PrintedGraphics.Editor.Tools;
+using Quaneren.PrintedGraphics.Editor.Tools.Separators;
 
 namespace Quaneren.PatternSmith.ProjectEditing
 {

@@ -30,6 +30,7 @@ using Quaneren.Common;
 using Quaneren.Core.Nesting;
 using Plugin.HideShot;
 using Plugin.HideShot.Features;
+using Plugin.HideShot.Painting.State;
 using PatternGrade = Quaneren.Core.Nesting.Grades.Grade;
 using ProjectActions = Quaneren.Presentation.Project.Actions;
 using ProjectFeatures = Quaneren.Presentation.Project.Features;

@@ -368,26 +368,11 @@ namespace Quaneren.PatternSmith.ProjectEditing
             ProjectEditor.AddPatterns(patterns.AsReadOnly(),
                 new TransformPatternReport(oldPattern: oldPattern, newPatterns: patterns));
 
-            // The handler acts only on changes tagged with the automation object name. It is added
-            // on every call and never removed here, so each plot request adds one more
-            // subscription.
-            NestEditor.ChangesCompleted += (nestSender, nestEventArgs) =>
-            {
-                if (nestEventArgs.ObjectName == JobAutomationManager.NestEditorObjectName)
-                {
-                    if (_printshotAutomationManager?.PatternType == PatternTypeForPrintShot.SetupMarksOnConveyor)
-                    {
-                        if (Job.PolarisDriver != null)
-                        {
-                            Job.PolarisDriver.ExecutionStateChanged += PolarisDriver_ExecutionStateChanged;
-                        }
-                    }
-                    else
-                    {
-                        Job.PlottingView.ChangeNest(nest);
-                    }
-                }
-            };
+            // The plotting view follows the nest once the nest editor has taken it in. 014's job
+            // automation names no editor object to tag changes with and has no conveyor mark set-up,
+            // so every completed change refreshes it. The handler is added on every call and never
+            // removed here, so each plot request adds one more subscription.
+            NestEditor.ChangesCompleted += (nestSender, nestEventArgs) => Job.PlottingView.ChangeNest(nest);
 
             // This is added after the handler is attached, so the handler sees the changes this
             // nest causes.

@@ -20,6 +20,10 @@ namespace Quaneren.Presentation.Core.AutomaticCleanup.Configurations
 	{
 		public const string FileName = "AutoReplace.xml";
 		/// <summary>
+		/// The configuration the command line's /optimize runs on loaded projects: the one this class selects by default.
+		/// </summary>
+		public const string OptimizationOnLoadName = "Default";
+		/// <summary>
 		/// Static, so a switch to the common documents folder in SaveConfigFile lasts for the rest
 		/// of the process.
 		/// </summary>

@@ -410,28 +410,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Digitizing
                 // switches to a tool perimeter. The other With arguments are passed as null.
                 if (pattern.HasInvalidDerivedPerimeter(out EntityGroupResult perimResult))
                 {
-                    pattern = pattern.With(
-                        perimeterType:
-                        PerimeterType.Box,
-                        toolReference: null,
-                        perimeterOptions: null,
-                        constraints: null,
-                        extendedProperties: null,
-                        centeredAt: null,
-                        rotateAt: null,
-                        name: null,
-                        optimizeWithin: null,
-                        usePerimeterConstiniuty: null,
-                        avoidInternalEnds: null,
-                        shapeFillColorStyle: null,
-                        shapeFillColor: null,
-                        shapeFillBlend: null,
-                        internalFillColorStyle: null,
-                        internalFillColor: null,
-                        internalFillBlend: null,
-                        copyFillColorStyle: null,
-                        copyFillColor: null,
-                        copyFillBlend: null);
+                    pattern = pattern.With(perimeterType: PerimeterType.Box);
                 }
             }
             else

@@ -1,5 +1,6 @@
 using System.Linq;
 using Quaneren.Core.Geometry;
+using Quaneren.PatternSmith.ProjectEditing.Patterns;
 using Quaneren.PatternSmith.Properties;
 using Quaneren.Presentation.Project;
 using Quaneren.Presentation.Project.Features;

@@ -21,7 +21,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
             // A blank or whitespace name shows a placeholder label.
             Name = string.IsNullOrWhiteSpace ( pattern.Name ) ? Presentation.Core.Properties.Resources.EmptyNameLabel : pattern.Name;
             // The copies are captured once here. Later project changes are not reflected.
-            Copies = projectDefinition.Project.GetCopies ( pattern ).ToList ( );
+            Copies = projectDefinition.Project.Nests.SelectMany ( nest => nest.Copies ).Where ( copy => copy.Source.References ( pattern ) ).ToList ( );
             HasTemplatesData = projectDefinition.TemplatesDataSource.PatternHasAnyTemplatesData ( projectDefinition.FileSource, pattern );
         }
 
@@ -56,7 +56,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Patterns
         public IEnumerable<Presentation.Core.Data.CopyContainer> GetCopyContainers ( )
         {
             return Copies
-                .Select ( ( copy ) => (copy, materialTemplate: _projectDefinition.Project.GetMaterialTemplate ( copy )) )
+                .Select ( ( copy ) => (copy, materialTemplate: _projectDefinition.Project.Nests.First ( n => n.Copies.Contains ( copy ) ).Material.Template) )
                 .Select ( ( a ) => (a.copy, a.materialTemplate, nests: _projectDefinition.Project.GetNests ( a.materialTemplate )) )
                 .Select ( ( a ) => (a.copy, a.materialTemplate, a.nests, nest: a.nests.First ( n => n.Copies.Contains ( a.copy ) )) )
                 .Select ( ( a ) => (a.copy, a.materialTemplate, a.nests, a.nest, nestIndex: a.nests.IndexOf (a.nest)) )

@@ -11,6 +11,18 @@ namespace Quaneren.PatternSmith.ProjectEditing.Plotting
         public PlotOptionsWindow()
         {
             InitializeComponent();
+            ParkPositionBox.ItemsSource = System.Enum.GetValues(typeof(Quaneren.Core.Plotting.MachineParkOptions));
+            ElementOptimizationBox.ItemsSource = System.Enum.GetValues(typeof(Quaneren.Core.Plotting.Sorting.ElementOptimization));
+            CycleOptimizationBox.ItemsSource = System.Enum.GetValues(typeof(Quaneren.Core.Plotting.Sorting.CycleOptimization));
+            MarkingOrderBox.ItemsSource = System.Enum.GetValues(typeof(Quaneren.Core.Plotting.Sorting.MarkSortOrder));
+        }
+
+        /// <summary>
+        /// OK runs ApplyCommand (bound) and closes with a true result.
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }
