@@ -11,6 +11,7 @@ using Quaneren.PatternSmith.ProjectEditing;
 using Quaneren.PatternSmith.Security;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Documents;
+using Quaneren.Presentation.Plotting.Projection;
 using Resources = Quaneren.PatternSmith.Properties.Resources;
 
 namespace Quaneren.PatternSmith.Plotting
@@ -143,8 +144,33 @@ namespace Quaneren.PatternSmith.Plotting
             }
 
             job.Canceled += OnCanceled;
+            if (projector != null)
+                ShowCopiesOnProjector(job, labelPrinting, settings.ProjectorSettings, projector);
             document.Job = job;
             job.Start(true);
+        }
+
+        /// <summary>
+        /// The pickup projector shows the hide's outline and the copies as they are cut, drawn by
+        /// 026's image generator on the job's projector events.
+        /// </summary>
+        private static void ShowCopiesOnProjector(Quaneren.Plotting.UI.Job job, LabelPrintingPlottingDataSource labelPrinting,
+            IVisionProjectorSettings projectorSettings, IProjectorController projector)
+        {
+            var generator = new NestImageGenerator(job.ProjectDefinition, labelPrinting, projectorSettings) { IsConveyor = job.IsConveyor };
+            generator.InitializeImageGenerator(projector);
+
+            job.DisplayHideOnProjectorHandler += (sender, e) => generator.GenerateHideOutline();
+            job.UpdateStaticProjectorHandler += (sender, e) =>
+            {
+                // An empty id marks the end of the table: every copy is shown as cut.
+                if (e.CompletedPattern == Guid.Empty)
+                    generator.AllCopiesCompleteEvent(e.JobStartPoint);
+                else
+                    generator.CopyCompleteEvent(e.JobStartPoint, e.CompletedPattern);
+            };
+            job.UpdateConveyorProjectorImageHandler += (sender, e) =>
+                generator.GenerateAndUploadConveyorImage(e.JobStartPoint, e.XPosition, e.FrameWidth, e.CompletedPatterns);
         }
     }
 }
