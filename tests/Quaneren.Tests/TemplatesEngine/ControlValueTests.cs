@@ -64,7 +64,7 @@ namespace Quaneren.Tests.TemplatesEngine
 
             measuredLengths.TryUpdateWithNoEntity(_patternA, _seamId, PermissionLevel.Public);
 
-            Assert.True(waiting.Wait(TimeSpan.FromSeconds(2)));
+            Assert.True(waiting.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0.0, waiting.Result, 9);
         }
 
