@@ -531,7 +531,7 @@ namespace Quaneren.Presentation.Core.Data
 		/// </summary>
 		public int GetCutAndNestedCopyCount(Pattern pattern, CutCopyRestrictionCondition condition)
 		{
-			var nestedCount = Nests.Sum(nest => nest.Copies.Count(copy => ReferenceEquals(copy.Source, pattern)) * nest.Ply);
+			var nestedCount = GetCopyCountPlyAdjusted(pattern);
 
 			var isCountingCutCopies = condition == CutCopyRestrictionCondition.Always ||
 				(condition == CutCopyRestrictionCondition.OnlyHideShotNests && CurrentMaterialTemplate != null && CurrentMaterialTemplate.IsHideMaterial);
