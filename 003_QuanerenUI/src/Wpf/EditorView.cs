@@ -48,6 +48,7 @@ namespace Quaneren.UI.Wpf
         private readonly Canvas _root = new Canvas { ClipToBounds = true, Background = Brushes.Transparent };
         private readonly Canvas _content = new Canvas();
         private readonly Canvas _entities = new Canvas();
+        private readonly Canvas _photo = new Canvas();
         private readonly Image _image = new Image { Stretch = Stretch.Fill };
         private readonly MatrixTransform _view = new MatrixTransform();
         private readonly MatrixTransform _world = new MatrixTransform();
@@ -66,7 +67,10 @@ namespace Quaneren.UI.Wpf
         {
             _content.RenderTransform = _view;
             _entities.RenderTransform = _world;
-            _content.Children.Add(_image);
+            // The photo comes flipped for a y-up world, so it lies in the world as the entities do.
+            _photo.RenderTransform = _world;
+            _photo.Children.Add(_image);
+            _content.Children.Add(_photo);
             _content.Children.Add(_entities);
             _root.Children.Add(_content);
             Content = _root;
@@ -203,6 +207,8 @@ namespace Quaneren.UI.Wpf
             _image.Source = image;
             _image.Width = size.Width * EntityGraphics.DPI;
             _image.Height = size.Height * EntityGraphics.DPI;
+            Canvas.SetLeft(_image, size.Min.X * EntityGraphics.DPI);
+            Canvas.SetTop(_image, size.Min.Y * EntityGraphics.DPI);
             SetWorld();
             Invalidate();
         }

@@ -12,7 +12,7 @@ namespace Quaneren.CadShot.UI
 {
     /// <summary>
     /// CadShot's main window: the CadShot view with the menus and toolbars of the UISets found in
-    /// the UISet folder beside the program, whose commands the event processor carries out. It
+    /// the UISet folder beside this assembly, whose commands the event processor carries out. It
     /// closes when the processor finishes or cancels; Project holds the patterns found.
     /// </summary>
     public partial class CadShotWindow : Window
@@ -34,7 +34,8 @@ namespace Quaneren.CadShot.UI
             _processor.UISet = _uiSet;
             view.UISet = _uiSet;
 
-            string uiSets = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UISet");
+            // Beside this assembly, where the build puts them: under the COM server the process is the client's.
+            string uiSets = Path.Combine(Path.GetDirectoryName(typeof(CadShotWindow).Assembly.Location), "UISet");
             if (Directory.Exists(uiSets))
                 _processor.LoadUI(uiSets);
             _uiSet.UpdateSetControls(toolBarTray, sidePanel, menu, null);
