@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using Quaneren.Common.UI;
 using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core;
 using Plugin.Templates.UI.Composition;
 using Plugin.Templates.UI.TemplateEditing;
 using Templates.Engine;
@@ -27,6 +28,9 @@ namespace Plugin.Templates.UI
 		{
 			var window = ApplicationContainer.Default.Resolve<TemplatesWindow>();
 			window.DataContext = context;
+			// The context takes the ribbon for its ribbon manager, whose tabs it switches to edit a
+			// variable.
+			(context as IViewObtainer)?.InterfaceWithView("TemplatesWindowRibbon", window.Ribbon);
 			CancelEventHandler onClosing = null;
 			// The handler is declared first and assigned after so the lambda can unsubscribe
 			// itself, so the state is saved and the context cleaned up once only.

@@ -7,7 +7,7 @@ namespace Plugin.Templates.UI
     public partial class TemplatesWindowRibbon
     {
         /// <summary>
-        /// Builds the ribbon's four tabs from markup; each tab is declared empty there.
+        /// Builds the ribbon's four tabs (controls, variables, view, debug) from markup.
         /// </summary>
         public TemplatesWindowRibbon()
         {

@@ -5,7 +5,7 @@ namespace Plugin.Templates.UI
     public partial class TemplatesWindowStatusBar
     {
         /// <summary>
-        /// Builds an empty status bar from markup; the shown XAML binds nothing.
+        /// Builds the status bar from markup; it shows the TemplatesWindowStatusBarContext values.
         /// </summary>
         public TemplatesWindowStatusBar()
         {

@@ -1,4 +1,7 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Threading;
 using Quaneren.Presentation.Core.Controls;
 using Plugin.Templates.UI.Tools.Variables.Importing;
 
@@ -18,5 +21,18 @@ public partial class ImportVariableWindow : UniformWindow
         // Loads the XAML, which creates the private variable panel inside a vertical scroll
         // viewer.
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// A choice made while no conflict remains after the current one (or for all of them) is the
+    /// last. The click runs before the button's command, so the window closes with true once the
+    /// command has recorded that choice.
+    /// </summary>
+    private void Resolution_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is ImportVariablesDialog context && context.NoRemainingConflicts)
+        {
+            Dispatcher.BeginInvoke(new Action(() => DialogResult = true), DispatcherPriority.Input);
+        }
     }
 }
