@@ -8,6 +8,7 @@ using Quaneren.Presentation.Core.DockingInterface;
 using Quaneren.Presentation.Core.Documents;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.PatternSmith.ProjectEditing;
+using Quaneren.PatternSmith.Toolbox;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -26,8 +27,21 @@ namespace Quaneren.PatternSmith
     {
         private static void MainDockSite_WindowRegistered(object sender, DockingWindowEventArgs e)
         {
+            // A document asks for its pattern or nest properties when the user views them from an
+            // editor; the tool window that shows them is brought to the front.
+            if (e.Window.Content is ProjectDocument projectDocument)
+            {
+                projectDocument.PatternActivationRequested += (s, a) => ActivateToolWindow(PatternPropertiesSerializationId);
+                projectDocument.NestPropertiesActivationRequested += (s, a) => ActivateToolWindow(NestPropertiesSerializationId);
+            }
+
             if (e.Window.IsContainerForItem && !e.Window.IsOpen)
                 e.Window.Activate();
+        }
+
+        private static void ActivateToolWindow(string serializationId)
+        {
+            ApplicationContainer.Default.Resolve<DockingManager>(ApplicationContainer.ProjectEditingName).ActivateToolWindow(serializationId);
         }
 
         private static void MainDockSite_WindowActivated(object sender, DockingWindowEventArgs e)
@@ -74,7 +88,12 @@ namespace Quaneren.PatternSmith
             foreach (ContentControl contentControl in e.Windows.Cast<DockingWindow>())
             {
                 if (contentControl.Content is Document document)
+                {
                     documentManager.RaiseClosedEvent(document);
+                    // The closed document leaves the manager, so it is no longer open (nor saved,
+                    // auto-saved or offered) anywhere.
+                    documentManager.Documents.Remove(document);
+                }
 
                 if (dockSite.Documents.Count == 0)
                     documentManager.ActiveDocument = null;
@@ -242,6 +261,8 @@ namespace Quaneren.PatternSmith
             MainDockSite.WindowsClosed += MainDockSite_WindowsClosed;
 
             MainDockSite.MdiKind = AppSettings.Default.MdiKind;
+
+            ToolboxToolWindow.DataContext = ApplicationContainer.Default.Resolve<ToolboxGroups>();
 
             DockingManager = ApplicationContainer.Default.Resolve<DockingManager>(ApplicationContainer.ProjectEditingName);
             DockingManager.DockSite = MainDockSite;

@@ -1,3 +1,4 @@
+using System.Windows;
 using Quaneren.Presentation.Core.Controls;
 
 namespace Quaneren.PatternSmith.ProjectEditing
@@ -13,6 +14,14 @@ namespace Quaneren.PatternSmith.ProjectEditing
     public ProjectChangedWindow()
     {
       InitializeComponent();
+    }
+
+    /// <summary>
+    /// A choice closes the window with a true result; its bound command records the action.
+    /// </summary>
+    private void Choice_Click(object sender, RoutedEventArgs e)
+    {
+      DialogResult = true;
     }
   }
 }

@@ -118,6 +118,12 @@ namespace ActiproSoftware.Windows.Controls.Docking
 
         internal DockingWindow ActiveWindow { get; private set; }
 
+        /// <summary>
+        /// The document last activated: the one the documents area shows while a tool window is
+        /// the active window.
+        /// </summary>
+        internal DocumentWindow PrimaryDocument { get; private set; }
+
         internal MdiArrangement Arrangement { get; private set; } = MdiArrangement.Cascade;
 
         public void CloseAllDocuments()
@@ -262,6 +268,11 @@ namespace ActiproSoftware.Windows.Controls.Docking
                 ActiveWindow = null;
             }
 
+            if (PrimaryDocument == window)
+            {
+                PrimaryDocument = null;
+            }
+
             window.DockSite = null;
         }
 
@@ -316,6 +327,11 @@ namespace ActiproSoftware.Windows.Controls.Docking
             }
 
             ActiveWindow = window;
+            if (window is DocumentWindow document)
+            {
+                PrimaryDocument = document;
+            }
+
             if (window != null)
             {
                 window.IsActive = true;

@@ -148,9 +148,10 @@ namespace ActiproSoftware.Windows.Controls.Docking.Controls
             }
         }
 
-        private static DockingWindow Choose(IList<DockingWindow> windows, DockingWindow active)
+        private DockingWindow Choose(IList<DockingWindow> windows)
         {
-            return windows.FirstOrDefault(w => w == active) ?? windows.FirstOrDefault(w => w.IsSelected) ?? windows.LastOrDefault();
+            return windows.FirstOrDefault(w => w == _site.ActiveWindow) ?? windows.FirstOrDefault(w => w == _site.PrimaryDocument) ??
+                   windows.FirstOrDefault(w => w.IsSelected) ?? windows.LastOrDefault();
         }
 
         private FrameworkElement CreateTabbedDocuments(IList<DockingWindow> documents)
@@ -169,7 +170,7 @@ namespace ActiproSoftware.Windows.Controls.Docking.Controls
                 tabs.Items.Add(document);
             }
 
-            tabs.SelectedItem = Choose(documents, _site.ActiveWindow);
+            tabs.SelectedItem = Choose(documents);
             return tabs;
         }
 
@@ -188,7 +189,7 @@ namespace ActiproSoftware.Windows.Controls.Docking.Controls
 
             items.PreviewMouseLeftButtonDown += StandardDocuments_PreviewMouseLeftButtonDown;
             _standardDocuments = items;
-            SelectStandard(Choose(documents, _site.ActiveWindow));
+            SelectStandard(Choose(documents));
             return items;
         }
 
