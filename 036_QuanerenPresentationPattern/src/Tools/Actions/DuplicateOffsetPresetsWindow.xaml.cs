@@ -17,5 +17,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Accepts the edited presets; Cancel and the close button leave the dialog result false.
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }
