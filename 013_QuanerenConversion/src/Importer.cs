@@ -344,6 +344,13 @@ namespace Quaneren.Conversion
 
             var importer = new PanImporter(importLayers, xmlDoc);
             var patterns = importer.BuildPatterns(stream, fileName, rootMaterialGroup);
+            if (importer.Warnings.Count > 0)
+            {
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    UniformMessageBox.ShowWarning(string.Join(Environment.NewLine, importer.Warnings));
+                }));
+            }
             if (patterns == null || patterns.Count == 0) return null;
 
             // remove illegal file name characters...

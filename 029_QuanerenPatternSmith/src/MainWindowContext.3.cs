@@ -447,13 +447,22 @@ namespace Quaneren.PatternSmith
             return true;
         }
 
-        public void ImportFile(string fileName)
+        public void ImportFile(string fileName) => ImportFile(fileName, true);
+
+        /// <summary>
+        /// The loading options are asked here unless the caller already asked them for this file.
+        /// </summary>
+        private void ImportFile(string fileName, bool showLoadingOptions)
         {
             if (!CanImportOrExport())
             {
                 return;
             }
             IsApplicationMenuOpen = false;
+            if (showLoadingOptions && !ShowLoadingOptions(new[] { fileName }, true))
+            {
+                return;
+            }
             // IsLoading is set before the material library request, so loading shows while the
             // request is pending. RemoveImportingSource clears it once no import is tracked.
             DocumentManager.IsLoading = true;
@@ -613,7 +622,7 @@ namespace Quaneren.PatternSmith
             {
                 if (CanImportFile(fileNames[0]))
                 {
-                    ImportFile(fileNames[0]);
+                    ImportFile(fileNames[0], false);
                 }
                 return;
             }

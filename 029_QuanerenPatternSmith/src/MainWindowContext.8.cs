@@ -70,7 +70,7 @@ namespace Quaneren.PatternSmith
 
         /// <summary>
         /// The type by extension; a project in the autosave folder is an autosave, a DXF written
-        /// in the AAMA dialect is AAMA.
+        /// in the AAMA dialect, or any DXF when the load options say to import DXF as AAMA, is AAMA.
         /// </summary>
         public static SupportedFileType GetSupportedFileType(string fileName)
         {
@@ -80,7 +80,7 @@ namespace Quaneren.PatternSmith
             if (fileType == SupportedFileType.Project && AutoSave.FileNameIsInAutoSaveFolder(fileName))
                 return SupportedFileType.PsAutoSave;
 
-            if (fileType == SupportedFileType.Dxf && File.Exists(fileName) && Importer.IsAamaFile(fileName))
+            if (fileType == SupportedFileType.Dxf && (AppSettings.Default.DxfLoadOptions.ImportDxfAsAama || File.Exists(fileName) && Importer.IsAamaFile(fileName)))
                 return SupportedFileType.Aama;
 
             return fileType;
@@ -162,6 +162,10 @@ namespace Quaneren.PatternSmith
                     return false;
 
                 AppSettings.Default.DxfLoadOptions = options;
+                // The layer choices are kept for the next import, where the dialog starts from them.
+                AppSettings.Default.DxfLayerToolReferences = AppSettings.Default.DxfLayerToolReferences
+                    .Where(r => options.CustomLayerToolReferences.All(c => c.LayerName != r.LayerName))
+                    .Concat(options.CustomLayerToolReferences).ToList();
             }
 
             if (files.Any(f => GetSupportedFileType(f) == SupportedFileType.Cmd) && AppSettings.Default.CmdImportOptions.ShowImportOptionsDialog
@@ -355,12 +359,23 @@ namespace Quaneren.PatternSmith
         }
 
         /// <summary>
-        /// The nests to export and how, from the export nest dialog (shown unless turned off).
+        /// The nests to export and how, from the export nest dialog (shown unless turned off): the
+        /// dialog's selection picks every nest of the current material, the ones ticked in it, or
+        /// the current nest.
         /// </summary>
         private static bool GetExportNests(PresentationProject project, IExportNestFileSettings settings, out ExportNestResult result)
         {
-            return ExportNestDialog.ShowDialog(ApplicationContainer.MainWindow, project, AppSettings.Default.ExportNestSettings, settings, out result)
-                   && result.SelectedNests.Any();
+            if (!ExportNestDialog.ShowDialog(ApplicationContainer.MainWindow, project, AppSettings.Default.ExportNestSettings, settings, out result))
+                return false;
+
+            IReadOnlyList<Nest> nests = result.NestSelection switch
+            {
+                NestSelection.AllNests => project.CurrentMaterialNests.ToList(),
+                NestSelection.CurrentNest => project.CurrentMaterialNests.Where(n => n.References(project.CurrentNest)).ToList(),
+                _ => result.SelectedNests,
+            };
+            result = new ExportNestResult(result.NestSelection, result.NestGap, result.SaveToSeparateFiles, result.AddMaterialNameToFileName, nests);
+            return nests.Any();
         }
 
         private static string GetNestFileName(string fileName, Nest nest, int index, bool addMaterialName)

@@ -105,30 +105,32 @@ namespace Quaneren.Conversion.Cmd
 								   
 		}
 
+		/// <summary>
+		/// A reader of a PAN file's panels: the PAN importer hands it the commands one at a time and
+		/// takes the entities of each panel through TakeEntities.
+		/// </summary>
+		internal CmdImporter(string fileName, CmdImportOptions options) : this()
+		{
+			Reset(fileName, options);
+		}
+
+		internal void Execute(List<string> command, CmdImportOptions options) => ExecuteCommand(command, options);
+
+		/// <summary>
+		/// The entities read since the last call, with the punches on their edges made notches.
+		/// </summary>
+		internal EntityCollection TakeEntities(CmdImportOptions options)
+		{
+			ProcessNotches(options);
+			var entities = _entities;
+			_entities = new EntityCollection();
+			return entities;
+		}
+
 		public List<Pattern> BuildPatterns(Stream stream, string fileName, CmdImportOptions options)
 		{
 			_patterns = new List<Pattern>();
-			_entities = new EntityCollection();
-			_unknownCommandsEncountered = new SortedSet<string>();
-			_errorLog = "";
-
-			_headline = fileName;
-			_panelNumber = "0";
-			_eof = false;
-			_faceUp = true;
-			_version = 3;
-			_currentLocation = Point2d.Zero;
-			_localOrigin = Point2d.Zero;
-			_currentMaterialName = string.Empty;
-            _currentLayer = Project.DefaultCutLayer;
-            _layerMap = new Dictionary<string, Layer>
-            {
-                {"PENME", Project.DefaultPlotLayer},
-                {"CUTME", Project.DefaultCutLayer},
-                {"CUT2", Project.DefaultCut2Layer},
-                {"PUNCH", options.ImportPunchAsNotch ? Project.DefaultNotchLayer : Project.DefaultDrillLayer},
-                {"DRAG", Project.DefaultCutLayer},
-            };
+			Reset(fileName, options);
 
 
             // Lines are grouped into commands: a line starting with '<' closes the previous group
@@ -176,6 +178,35 @@ namespace Quaneren.Conversion.Cmd
 
 			return _patterns;
 		}
+
+		/// <summary>
+		/// Starts a reading: no entities yet, version 3, face up, the origin at zero, cutting.
+		/// </summary>
+		private void Reset(string fileName, CmdImportOptions options)
+		{
+			_entities = new EntityCollection();
+			_unknownCommandsEncountered = new SortedSet<string>();
+			_errorLog = "";
+
+			_headline = fileName;
+			_panelNumber = "0";
+			_eof = false;
+			_faceUp = true;
+			_version = 3;
+			_currentLocation = Point2d.Zero;
+			_localOrigin = Point2d.Zero;
+			_currentMaterialName = string.Empty;
+            _currentLayer = Project.DefaultCutLayer;
+            _layerMap = new Dictionary<string, Layer>
+            {
+                {"PENME", Project.DefaultPlotLayer},
+                {"CUTME", Project.DefaultCutLayer},
+                {"CUT2", Project.DefaultCut2Layer},
+                {"PUNCH", options.ImportPunchAsNotch ? Project.DefaultNotchLayer : Project.DefaultDrillLayer},
+                {"DRAG", Project.DefaultCutLayer},
+            };
+		}
+
 		void AddMessageToLog(string message)
 		{
 			if (_errorLog.IndexOf(message, StringComparison.CurrentCultureIgnoreCase) < 0)

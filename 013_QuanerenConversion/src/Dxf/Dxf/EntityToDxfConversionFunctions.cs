@@ -85,8 +85,8 @@ namespace Quaneren.Conversion.Dxf.Dxf
     private void InitLayerMap(bool lectraFormat)
     {
       _layerMap = new Dictionary<ProcessType, List<DxfLayerProperties>>();
-      // The cutter format uses numbered layer names and has no Crease entry, so Crease entities
-      // only get a layer in the normal format.
+      // The cutter format uses numbered layer names; creases are internal lines there, on the
+      // marking layer.
       if (lectraFormat)
       {
         // Cut Layer 1
@@ -95,13 +95,15 @@ namespace Quaneren.Conversion.Dxf.Dxf
           new DxfLayerProperties("1", EntityColors.Red),
           new DxfLayerProperties("11", EntityColors.Purple)
         };
-        // Mark and Print share this one list instance, so changing it changes both.
+        // Mark, Inkjet, Print and Crease share this one list instance, so changing it changes all.
         _layerMap[ProcessType.Mark] = new List<DxfLayerProperties>
         {
           new DxfLayerProperties("8", EntityColors.Green)
          };
         // Same list reference as Mark, not a copy.
+        _layerMap[ProcessType.Inkjet] = _layerMap[ProcessType.Mark];
         _layerMap[ProcessType.Print] = _layerMap[ProcessType.Mark];
+        _layerMap[ProcessType.Crease] = _layerMap[ProcessType.Mark];
         _layerMap[ProcessType.Drill] = new List<DxfLayerProperties>
         {
           new DxfLayerProperties("13", EntityColors.Brown)
@@ -132,7 +134,8 @@ namespace Quaneren.Conversion.Dxf.Dxf
       {
         new DxfLayerProperties("PLOT", EntityColors.Green)
       };
-      // In the normal format Print gets its own layer.
+      // In the normal format only Inkjet shares Mark's list; Print gets its own layer.
+      _layerMap[ProcessType.Inkjet] = _layerMap[ProcessType.Mark];
       _layerMap[ProcessType.Print] = new List<DxfLayerProperties>
       {
         new DxfLayerProperties("PRINT", EntityColors.LightGreen)

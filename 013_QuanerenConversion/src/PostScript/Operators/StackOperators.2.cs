@@ -100,7 +100,7 @@ namespace Quaneren.Conversion.PostScript.Operators
 		{
 			// int copy -
 			// Duplicates the top int elements on the operand stack. (If int is zero, copy copies nothing.) 
-			// Example - 1 2 3 2 copy 	yields	 1 2 3 2 3 2
+			// Example - 1 2 3 2 copy 	yields	 1 2 3 2 3
 			int count = postScriptContext.PopNonNegativeInteger();
 			if (count == 0)
 			{
@@ -108,11 +108,12 @@ namespace Quaneren.Conversion.PostScript.Operators
 			}
 			List<PostScriptObject> objs = postScriptContext.Pop(count);
 			postScriptContext.Push(objs);
+			var copies = new List<PostScriptObject>(count);
 			for (int i = 0; i < count; i++)
 			{
-				objs.Add(objs[i].Copy());
+				copies.Add(objs[i].Copy());
 			}
-			postScriptContext.Push(objs);
+			postScriptContext.Push(copies);
 		}
 	}
 
