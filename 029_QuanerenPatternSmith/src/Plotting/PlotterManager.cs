@@ -141,6 +141,10 @@ namespace Quaneren.PatternSmith.Plotting
             {
                 PlotterFactory.SaveDevicePool(plotters);
 
+                // The list changes first, so a selector bound to both shows the new selection
+                // among the listed machines.
+                Plotters = plotters;
+
                 // A newly added or edited machine becomes the selection; after a removal the first
                 // remaining machine is selected, or none when the list is empty.
                 if (null != add)
@@ -155,8 +159,6 @@ namespace Quaneren.PatternSmith.Plotting
                 {
                     Plotter = null;
                 }
-
-                Plotters = plotters;
             }
             catch (System.IO.IOException ex)
             {
