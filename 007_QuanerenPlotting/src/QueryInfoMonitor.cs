@@ -17,7 +17,8 @@ namespace Quaneren.Plotting
         #region --- Fields ---
 
         private readonly Action<string> _logCallback;
-        private readonly QueryMachineInfoTask _query;
+        // Set before the base constructor links the channel, which may hand over a reply at once.
+        private readonly QueryMachineInfoTask _query = new QueryMachineInfoTask();
         public readonly TaskCompletionSource<QueryMachineInfoResult> QueryMachineInfoTaskSource = new TaskCompletionSource<QueryMachineInfoResult>();
 
         #endregion
@@ -27,7 +28,6 @@ namespace Quaneren.Plotting
             base(channel, new Dictionary<string, Action<Match>>(), RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace, false)
         {
             _logCallback = logCallback;
-            _query = new QueryMachineInfoTask();
         }
 
         #endregion
