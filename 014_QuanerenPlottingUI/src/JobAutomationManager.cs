@@ -15,6 +15,12 @@ namespace Quaneren.Plotting.UI
 	/// </summary>
 	public class JobAutomationManager : ObservableObject
 	{
+		/// <summary>
+		/// The object name that tags the nest editor's changes made for the automation
+		/// (ChangesCompletedEventArgs.ObjectName).
+		/// </summary>
+		public const string NestEditorObjectName = nameof(JobAutomationManager);
+
 		private readonly Manager _undoManager;
 		private readonly Operation _startingOperation;
 		private IReadOnlyList<Point2d> _userDefinedMasterFiducialLocations;

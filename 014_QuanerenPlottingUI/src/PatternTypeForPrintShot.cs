@@ -9,6 +9,20 @@ namespace Quaneren.Plotting.UI
 		SmallSingle,
 		SmallMultiple,
 		LargeSingle,
-		LargeMultiple
+		LargeMultiple,
+
+		// The names PatternSmith's PrintShot gives the same kinds: a small pattern that separates
+		// into several, a small one plotted whole as one frame, a large one that separates and a
+		// large one that is sliced. Single is the large single pattern.
+		SinglePattern = SmallMultiple,
+		FullFrame = SmallSingle,
+		LargePattern = LargeMultiple,
+		OversizedPattern = LargeSingle,
+		Single = LargeSingle,
+
+		/// <summary>
+		/// Set-up marks plotted on the conveyor; no pattern kind that GetPatternType finds.
+		/// </summary>
+		SetupMarksOnConveyor
 	}
 }

@@ -480,6 +480,11 @@ namespace Quaneren.Presentation.Plotting
             Canvas.RequestChanges(changeParameter);
         }
 
+        /// <summary>
+        /// Draws the copies of the project's current nest again, as the view's first build does.
+        /// </summary>
+        public void DrawPatterns() => Canvas?.RequestInitial(GetInitialRequestedParameter());
+
         private void RequestBuildingSpatialGridVisual()
             => Canvas?.RequestChanges(new BuildSpatialGridVisualParameter<Copy>(SpatialGrid));
 

@@ -256,6 +256,11 @@ namespace Quaneren.Plotting.Drivers
 
         public BroadcastBlock<State> StateBroadcaster { get { return _stateBroadcaster; } }
 
+        /// <summary>
+        /// Raised with each state the driver reaches, on the thread that made the transition.
+        /// </summary>
+        public event EventHandler<EventArgs<State>> ExecutionStateChanged;
+
         public event EventHandler<EventArgs<QuanerenPlottingFaultException>> ControllerErrorEncountered;
 
         private void RaiseControllerErrorEncountered(QuanerenPlottingFaultException exception)
@@ -716,7 +721,11 @@ namespace Quaneren.Plotting.Drivers
             _manager = new StateManager(_stateGraph, LogStateChange, LogTag);
 
             //// Broadcast newly reached states to anybody interested
-            _manager.TransitionCompleted += (sender, args) => _stateBroadcaster.Post(args.NewState);
+            _manager.TransitionCompleted += (sender, args) =>
+            {
+                _stateBroadcaster.Post(args.NewState);
+                ExecutionStateChanged?.Invoke(this, new EventArgs<State>(args.NewState));
+            };
         }
 
         /// <summary>

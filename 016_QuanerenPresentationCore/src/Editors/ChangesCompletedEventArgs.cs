@@ -17,5 +17,11 @@ namespace Quaneren.Presentation.Core.Editors
 
     public object Parameter { get; }
     public bool IsInitialRequested { get; }
+
+    /// <summary>
+    /// The name of the object the changes were made for, where the one who made them gave one
+    /// (PatternSmith's PrintShot looks for its job automation's); null otherwise.
+    /// </summary>
+    public string ObjectName { get; set; }
   }
 }

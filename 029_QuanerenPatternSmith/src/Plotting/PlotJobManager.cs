@@ -95,7 +95,17 @@ namespace Quaneren.PatternSmith.Plotting
             StartJob(document, logFileName);
         }
 
-        private void StartJob(ProjectDocument document, string logFileName)
+        /// <summary>
+        /// Plots the PrintShot nest, the current table, as the first frame of the automation:
+        /// each later conveyor frame asks the document for its copies. joinJob gets the job before
+        /// it starts, for the document to hand it what the run needs.
+        /// </summary>
+        public void PlotPrintShotTable(ProjectDocument document, JobAutomationManager automationManager, Action<Quaneren.Plotting.UI.Job> joinJob)
+        {
+            StartJob(document, null, automationManager, joinJob);
+        }
+
+        private void StartJob(ProjectDocument document, string logFileName, JobAutomationManager automationManager = null, Action<Quaneren.Plotting.UI.Job> joinJob = null)
         {
             var status = CanPlot(document);
             if (status != CanPlotStatus.Available)
@@ -114,8 +124,9 @@ namespace Quaneren.PatternSmith.Plotting
             var options = new JobOptions(
                 forceAbsoluteCoords: false,
                 checkOverlapsAndOutOfBoundsIssues: true,
-                queryForCopies: false,
-                maxPlotterAccelerationPercent: 100);
+                queryForCopies: automationManager != null,
+                maxPlotterAccelerationPercent: 100,
+                jobAutomationManager: automationManager);
 
             Quaneren.Plotting.UI.Job job;
             try
@@ -144,6 +155,7 @@ namespace Quaneren.PatternSmith.Plotting
             }
 
             job.Canceled += OnCanceled;
+            joinJob?.Invoke(job);
             if (projector != null)
                 ShowCopiesOnProjector(job, labelPrinting, settings.ProjectorSettings, projector);
             document.Job = job;

@@ -53,10 +53,10 @@ namespace Quaneren.PatternSmith.Plugins
 			// width.
 			if (pattern.GetBounds().Width < GetDesiredPatternSliceSize(plotter))
 			{
-				return patternCanBeConvertedIntoSinglePattern ? PatternTypeForPrintShot.SmallMultiple : PatternTypeForPrintShot.SmallSingle;
+				return patternCanBeConvertedIntoSinglePattern ? PatternTypeForPrintShot.SinglePattern : PatternTypeForPrintShot.FullFrame;
 			}
 			
-			return patternCanBeConvertedIntoSinglePattern ? PatternTypeForPrintShot.LargeMultiple : PatternTypeForPrintShot.LargeSingle;
+			return patternCanBeConvertedIntoSinglePattern ? PatternTypeForPrintShot.LargePattern : PatternTypeForPrintShot.OversizedPattern;
 		}
 
 		private static int GetReferenceToolIndex(ToolCollection toolCollection, Func<Tool, bool> function)

@@ -17,6 +17,8 @@ using Quaneren.Core.Nesting;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.Core.Patterns;
 using Quaneren.PatternSmith.CallabexDiscovery;
+using Quaneren.PatternSmith.Composition;
+using Unity;
 using Quaneren.PatternSmith.Plotting;
 using Quaneren.PatternSmith.Plugins;
 using Quaneren.Plotting.UI;
@@ -71,8 +73,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
         private void ShowPrintShotErrorMessages(string message)
         {
-            if (Job?.PolarisDriver != null)
-                Quaneren.Plotting.DisplayPrintShotErrorTask.Create(PlotterManager.Plotter.ConnectionInfo, message);
+            Job?.PolarisDriver?.DisplayPrintShotError(message);
             UniformMessageBox.ShowWarning(message, MessageBoxButton.OK);
         }
 
@@ -251,7 +252,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             // The single-image placement is used only when all four conditions hold: one large
             // single pattern, a conveyor, the setting turned on and continuous material.
-            var changeToSingleJob = _printshotAutomationManager != null && _printshotAutomationManager.PatternType == PatternTypeForPrintShot.LargeSingle
+            var changeToSingleJob = _printshotAutomationManager != null && _printshotAutomationManager.PatternType == PatternTypeForPrintShot.Single
                                     && IsConveyor && AppSettings.Default.PrintedGraphicsSettings.PlaceLargeSinglePatternUsingSingleImage
                                     && AppSettings.Default.PrintedGraphicsSettings.MaterialType == MaterialType.Flexible;
 
@@ -368,11 +369,26 @@ namespace Quaneren.PatternSmith.ProjectEditing
             ProjectEditor.AddPatterns(patterns.AsReadOnly(),
                 new TransformPatternReport(oldPattern: oldPattern, newPatterns: patterns));
 
-            // The plotting view follows the nest once the nest editor has taken it in. 014's job
-            // automation names no editor object to tag changes with and has no conveyor mark set-up,
-            // so every completed change refreshes it. The handler is added on every call and never
-            // removed here, so each plot request adds one more subscription.
-            NestEditor.ChangesCompleted += (nestSender, nestEventArgs) => Job.PlottingView.ChangeNest(nest);
+            // The handler acts only on changes tagged with the automation object name. It is added
+            // on every call and never removed here, so each plot request adds one more
+            // subscription.
+            NestEditor.ChangesCompleted += (nestSender, nestEventArgs) =>
+            {
+                if (nestEventArgs.ObjectName == JobAutomationManager.NestEditorObjectName)
+                {
+                    if (_printshotAutomationManager?.PatternType == PatternTypeForPrintShot.SetupMarksOnConveyor)
+                    {
+                        if (Job.PolarisDriver != null)
+                        {
+                            Job.PolarisDriver.ExecutionStateChanged += PolarisDriver_ExecutionStateChanged;
+                        }
+                    }
+                    else
+                    {
+                        Job.PlottingView.DrawPatterns();
+                    }
+                }
+            };
 
             // This is added after the handler is attached, so the handler sees the changes this
             // nest causes.
@@ -381,6 +397,32 @@ namespace Quaneren.PatternSmith.ProjectEditing
             Project.PersistenceState = savedPersistenceState;
 
             CleanupPrintShot();
+
+            // The nest is now the current table and is plotted at once. The job asks for each
+            // later frame's copies, the table is photographed again once the gantry is clear, and
+            // the automation is rolled back when the job has ended.
+            var plotJobManager = ApplicationContainer.Default.Resolve<PlotJobManager>();
+            plotJobManager.PlotPrintShotTable(this, _printshotAutomationManager, job =>
+            {
+                plotJobManager.JobCancelCompleted += PlotJobManager_JobCancelCompleted;
+                job.QueryForNestedCopiesCallback = QueryForNestedCopies;
+                job.GantryCleared += PolarisDriver_GantryClearEvent;
+            });
+        }
+
+        /// <summary>
+        /// Once the set-up marks are plotted on the conveyor, they are photographed and the printed
+        /// graphics editor opens on them.
+        /// </summary>
+        private void PolarisDriver_ExecutionStateChanged(object sender, EventArgs<Core.States.State> e)
+        {
+            if (e.Value != Quaneren.Plotting.Drivers.PolarisDriver.JobCompleted)
+            {
+                return;
+            }
+
+            ((Quaneren.Plotting.Drivers.PolarisDriver)sender).ExecutionStateChanged -= PolarisDriver_ExecutionStateChanged;
+            Dispatch(() => EditPrintedGraphics(GetPrintShotPattern(), false));
         }
 
         private static bool TakeUndistortedImage(out IVisionSystemDevice device)
