@@ -174,6 +174,7 @@ namespace Quaneren.MaterialLibrary.Server
 				var api = GetClientApi(server);
 				api?.ReadMessage(Resources.NoChangesMadeDuringImport,
 					Resources.Confirmation, MessageType.Normal);
+				api?.ReadImportFinished();
 				return;
 			}
 
@@ -196,6 +197,7 @@ namespace Quaneren.MaterialLibrary.Server
 					var api = GetClientApi(server);
 					api?.ReadMessage(Resources.SuccessfullyImportedLibrary,
 						Resources.Confirmation, MessageType.Normal);
+					api?.ReadImportFinished();
 				}
 			}
 
@@ -208,7 +210,8 @@ namespace Quaneren.MaterialLibrary.Server
 
 		private void _libraryManager_LibraryImportFailed(object sender, LibraryImportFailedEventArgs e)
 		{
-			ShowMessage(e.ClientServerInformation, e.Exception.Message, MessageType.Error);
+			// A remote requester's import dialog stays open until it is told the import ended.
+			ShowMessage(e.ClientServerInformation, e.Exception.Message, MessageType.Error)?.ReadImportFinished();
 		}
 
 		#endregion

@@ -168,6 +168,16 @@ namespace Quaneren.MaterialLibrary.Server
             WriteApiMethod(new DiscreteArchiveData(archiveBytes, missingGroupPaths));
         }
 
+        /// <summary>
+        /// Tells the client that its import has ended, whether it succeeded or failed. The name
+        /// alone is sent; the client reads no data after it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ReadImportFinished()
+        {
+            WriteApiMethod();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ReadMaterialLibraryServerStatus(MaterialLibraryServerStatus status)
         {

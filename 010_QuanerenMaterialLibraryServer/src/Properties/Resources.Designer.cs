@@ -236,7 +236,7 @@ namespace Quaneren.MaterialLibrary.Server.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Are you sure you want to remove all empty material groups?.
+        ///   Looks up a localized string similar to Are you sure you want to clear the default material group of every computer?.
         /// </summary>
         public static string ClearMaterialGroupsConfirmation {
             get {
