@@ -47,7 +47,9 @@ public class App : Application, IUniformThemeApp
             // to the normal start path.
             var processes = Process.GetProcessesByName(PatternSmithProcessName);
 
-            if (processes.Any())
+            // A restart (/pid) goes to no running copy: it asks for a new one in place of the one
+            // that named itself.
+            if (LauncherUtilities.GetCurrentInstance(e.Args, processes) != null)
             {
                 var dirName = Path.GetDirectoryName(ProcessHelper.GetProcessPath(Process.GetCurrentProcess()));
 

@@ -49,7 +49,8 @@ namespace Quaneren.MaterialLibrary.Launcher
                 MaterialLibraryStartupTimeout);
             var isLaunchingServer = e.Args.HasArgument("/server");
 
-            if (LauncherUtilities.TryFocusCurrentInstance(this, "MaterialLibrary.Editor") && !isLaunchingServer)
+            // A server launch goes on beside a running editor, so only an editor launch focuses it and quits.
+            if (!isLaunchingServer && LauncherUtilities.TryFocusCurrentInstance(this, "MaterialLibrary.Editor"))
             {
                 return;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -27,7 +28,7 @@ namespace Quaneren.Common.UI.LauncherFramework
         /// Given with the process id when the new instance is to start only once that process has
         /// exited.
         /// </summary>
-        public const string WaitForShutdownArgument = "/waitforshutdown";
+        public const string WaitForShutdownArgument = "/waitForShutdown";
 
         private const int PollMilliseconds = 100;
 
@@ -160,12 +161,30 @@ namespace Quaneren.Common.UI.LauncherFramework
         }
 
         /// <summary>
-        /// When another instance with this name runs, brings it to the front and shuts this
-        /// application down.
+        /// The running instance that a launch with these arguments goes to (handed the files or
+        /// brought to the front): the first of the processes that is not this one. A restart names
+        /// the instance that asked for it ("/pid:N"), which is ending, and asks for a new instance:
+        /// it goes to none, so the new instance starts (once N has ended when "/waitForShutdown" is
+        /// given too) and closes N when it shows.
+        /// </summary>
+        public static Process GetCurrentInstance(string[] arguments, IEnumerable<Process> processes)
+        {
+            if (GetProcessIdFromArguments(arguments) != -1)
+            {
+                return null;
+            }
+
+            var currentId = Process.GetCurrentProcess().Id;
+            return processes.FirstOrDefault(p => p.Id != currentId);
+        }
+
+        /// <summary>
+        /// When another instance with this name runs and this launch is no restart, brings it to the
+        /// front and shuts this application down.
         /// </summary>
         public static bool TryFocusCurrentInstance(Application application, string processName)
         {
-            var process = Process.GetProcessesByName(processName).FirstOrDefault(p => p.Id != Process.GetCurrentProcess().Id);
+            var process = GetCurrentInstance(LaunchArguments, Process.GetProcessesByName(processName));
             if (process == null)
             {
                 return false;
