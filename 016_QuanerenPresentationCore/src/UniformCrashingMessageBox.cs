@@ -20,16 +20,19 @@ namespace Quaneren.Presentation.Core
         }
 
         /// <summary>
-        /// The form with the relaunch options under the error text: returns true when the user
-        /// chooses to relaunch. Like the form above it offers neither diagnostics nor the data
-        /// collection switch, so both out values are false.
+        /// The form with the relaunch question under the error text: returns true when the user
+        /// answers Yes (relaunch). The user also chooses whether a diagnostic file is created and,
+        /// when <paramref name="offerDataCollection"/> is set, whether data collection is turned
+        /// on; otherwise <paramref name="enableDataCollection"/> is false.
         /// </summary>
         public static bool Show(string logsPath, string messageBoxText, string options, bool offerDataCollection,
             out bool createDiagnosticFile, out bool enableDataCollection)
         {
-            enableDataCollection = false;
-            return Show(logsPath, messageBoxText + "\n\n" + options, string.Empty, MessageBoxButton.YesNo, MessageBoxImage.Error,
-                out createDiagnosticFile) == MessageBoxResult.Yes;
+            var window = new UniformCrashingMessageBoxWindow(messageBoxText + "\n\n" + options, offerDataCollection);
+            var relaunch = window.ShowDialog() == true;
+            createDiagnosticFile = window.CreateDiagnosticFile;
+            enableDataCollection = offerDataCollection && window.EnableDataCollection;
+            return relaunch;
         }
     }
 }

@@ -1183,12 +1183,18 @@ namespace Quaneren.Presentation.Core.Properties {
 			}
 		}
 
+		/// <summary>
+		///   Looks up a localized string similar to Do you want to restart {0}?.
+		/// </summary>
 		public static string RelaunchOptions {
 			get {
 				return ResourceManager.GetString("RelaunchOptions", resourceCulture);
 			}
 		}
 
+		/// <summary>
+		///   Looks up a localized string similar to Do you want to restart {0} and recover the unsaved work?.
+		/// </summary>
 		public static string RelaunchOptionsWithRecovery {
 			get {
 				return ResourceManager.GetString("RelaunchOptionsWithRecovery", resourceCulture);
