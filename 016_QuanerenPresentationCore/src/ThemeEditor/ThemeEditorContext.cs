@@ -286,6 +286,8 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 				_resourceRevisions[_selectedTheme].CollectionChanged -= ResourceRevisionCollection_CollectionChanged;
 				_resourceRevisions[value].CollectionChanged += ResourceRevisionCollection_CollectionChanged;
 				AddRevisionsToResources(ResourceRevisions[value]);
+				// Presets added from now on belong to the new theme.
+				_presets.CurrentTheme = value;
 				Set(() => SelectedTheme, ref _selectedTheme, value);
 				// The revisions view is cached per collection. Nulling it makes the next read
 				// build a view over the new theme's revisions.

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Quaneren.Presentation.Core.Command;
@@ -20,6 +22,8 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 
         public static void Show(Window ownerWindow = null)
         {
+            // A host that registered no resource key containers gets this library's own keys.
+            ThemeEditorManager.ContainerTypes ??= new ReadOnlyCollection<Type>(new[] { typeof(Themes.AssetResourceKeys) });
             // Each call builds a new context and window, so several editors can be open at once.
             var context = new ThemeEditorContext(Application.Current);
             var editor = new ThemeEditorWindow { DataContext = context };

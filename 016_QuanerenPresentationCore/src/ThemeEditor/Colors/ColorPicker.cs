@@ -78,6 +78,9 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Colors
                 RaisePropertyChanged( () => Green );
                 RaisePropertyChanged( () => Blue );
                 RaisePropertyChanged( () => Alpha );
+                RaisePropertyChanged( () => Hue );
+                RaisePropertyChanged( () => Saturation );
+                RaisePropertyChanged( () => Lightness );
                 OnSelectedColorChanged();
             }
         }
@@ -159,6 +162,37 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Colors
                 SelectedColor = Color.FromArgb( _selectedColor.A, _selectedColor.R, _selectedColor.G,
                                                      value );
             }
+        }
+
+        /// <summary>
+        /// Gets or sets the hue, as a fraction of a full turn from 0 to 1.
+        /// </summary>
+        public double Hue {
+            get { return HSLColor.FromMediaColor( _selectedColor ).Hue; }
+            set { SelectedColor = HSLColor.FromMediaColor( _selectedColor ).With( hue: Fraction( value ) ).Color; }
+        }
+
+        /// <summary>
+        /// Gets or sets the saturation, from 0 to 1.
+        /// </summary>
+        public double Saturation {
+            get { return HSLColor.FromMediaColor( _selectedColor ).Saturation; }
+            set { SelectedColor = HSLColor.FromMediaColor( _selectedColor ).With( saturation: Fraction( value ) ).Color; }
+        }
+
+        /// <summary>
+        /// Gets or sets the lightness, from 0 to 1.
+        /// </summary>
+        public double Lightness {
+            get { return HSLColor.FromMediaColor( _selectedColor ).Lightness; }
+            set { SelectedColor = HSLColor.FromMediaColor( _selectedColor ).With( lightness: Fraction( value ) ).Color; }
+        }
+
+        /// <summary>
+        /// HSLColor does not clamp its parts, and a part outside 0 to 1 gives a wrong colour.
+        /// </summary>
+        private static double Fraction( double value ) {
+            return Math.Max( 0.0, Math.Min( 1.0, value ) );
         }
         #endregion
     }
