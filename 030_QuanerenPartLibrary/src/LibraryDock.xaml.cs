@@ -77,11 +77,13 @@ namespace Quaneren.PartLibrary
 		}
 
 		/// <summary>
-		/// The tree's selection is the context's selected group.
+		/// The tree's selection is the context's selected group; no selection (the library root)
+		/// is no selected group.
 		/// </summary>
 		private void GroupsTreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-			if (DataContext is LibraryWindowContext context && e.NewValue is Quaneren.Core.Entities.Parts.PartGroup group && !ReferenceEquals(context.SelectedGroup, group))
+			var group = e.NewValue as Quaneren.Core.Entities.Parts.PartGroup;
+			if (DataContext is LibraryWindowContext context && !ReferenceEquals(context.SelectedGroup, group))
 			{
 				context.SelectedGroup = group;
 			}

@@ -438,6 +438,9 @@ namespace Workflow.ProductCreate
                 default:
                     throw new ArgumentOutOfRangeException();
             }
+
+            RaisePropertyChanged(() => ViewModeImageSource);
+            RaisePropertyChanged(() => ViewModeToolTip);
         }
 
         private RelayCommand _toggleViewModeCommand;

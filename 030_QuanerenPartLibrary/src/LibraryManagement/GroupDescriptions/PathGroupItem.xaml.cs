@@ -9,7 +9,7 @@ namespace Quaneren.PartLibrary.LibraryManagement.GroupDescriptions
 	public partial class PathGroupItem : UserControl
 	{
 		/// <summary>
-		/// Loads the markup, which holds only an empty grid.
+		/// Loads the markup: the group path and the part count of a search group's header.
 		/// </summary>
 		public PathGroupItem()
 		{
