@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using Quaneren.Presentation.Core.Controls;
 
@@ -12,5 +13,10 @@ namespace Quaneren.CadShotVision.Settings
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The OK button closes the window as accepted; its command writes the settings back.
+        /// </summary>
+        private void Accept(object sender, RoutedEventArgs e) => DialogResult = true;
     }
 }
