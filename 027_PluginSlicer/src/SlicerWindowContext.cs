@@ -108,6 +108,11 @@ namespace Plugin.Slicer
 
         public SlicerSettings Settings { get; }
 
+        /// <summary>
+        /// The plug-in's help, registered once in its container; the ribbon's Help tab shows it.
+        /// </summary>
+        public Help.Help Help => ApplicationContainer.Default.Resolve<Help.Help>();
+
         public string Title { get; }
 
         public SlicerWindow SlicerWindow { get; set; }

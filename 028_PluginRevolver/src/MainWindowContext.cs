@@ -55,6 +55,11 @@ namespace Plugin.Revolver
 
         public RevolverEditor Editor { get; }
 
+        /// <summary>
+        /// The plug-in's help, registered once in its container; the ribbon's Help tab shows it.
+        /// </summary>
+        public Help.Help Help => ApplicationContainer.Default.Resolve<Help.Help>();
+
         public bool Accept { get; private set; }
 
         public RelayCommand DoneCommand => _doneCommand ?? (_doneCommand = new RelayCommand(Done));
