@@ -72,6 +72,36 @@ namespace Quaneren.Tests.Conversion
         }
 
         /// <summary>
+        /// An Illustrator EPS body that names the Illustrator procsets instead of including them, run
+        /// by the importer's interpreter with the start-up scripts shipped beside the DLL.
+        /// </summary>
+        [Fact]
+        public void IllustratorOperatorsDrawThroughTheStartUpScripts()
+        {
+            // Where PostScriptImporter looks for them.
+            string folder = Path.GetDirectoryName(typeof(PostScriptImporter).Assembly.Location);
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>
+            {
+                Path.Combine(folder, "PostScript\\AIinit.ps"),
+                Path.Combine(folder, "PostScript\\systeminit.ps")
+            });
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "%%IncludeResource: procset Adobe_Illustrator_AI5 1.3 0\n" +
+                "Adobe_Illustrator_AI5 /initialize get exec\n" +
+                "1 XR 0 0 0 1 k 1 w 0 j 0 J 4 M [] 0 d 0 D 0 O 0 R 0 A\n" +
+                "0 0 m 72 0 L 72 72 l 36 100 0 72 v 0 36 0 0 y f\n" +
+                "Adobe_Illustrator_AI5 /terminate get exec\n"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[]
+            {
+                "moveto 0,0", "lineto 72,0", "lineto 72,72", "curveto 72,72 36,100 0,72", "curveto 0,36 0,0 0,0", "closepath", "fill", "newpath"
+            }, graphics.Calls);
+        }
+
+        /// <summary>
         /// Device space is user space here; each call is noted with its points.
         /// </summary>
         private class PathGraphics : PostScriptGraphics
@@ -89,7 +119,7 @@ namespace Quaneren.Tests.Conversion
             public override void Reset() => CurrentMatrix = null;
             public override void MoveToD(Point2d pt) => Note("moveto", CurrentPoint = pt);
             public override void LineToD(Point2d pt) => Note("lineto", CurrentPoint = pt);
-            public override void CurveToD(Point2d pt1, Point2d pt2, Point2d pt3) => Note("curveto", CurrentPoint = pt3);
+            public override void CurveToD(Point2d pt1, Point2d pt2, Point2d pt3) => Note("curveto", pt1, pt2, CurrentPoint = pt3);
             public override void ArcD(Point2d pt, double r, double ts, double te) => Note("arc", pt);
             public override void EllipseArcD(Point2d pt, Point2d pts, Point2d pte) => Note("ellipse", pt);
             public override void ArcNd(Point2d pt, double r, double ts, double te) => Note("arcn", pt);
@@ -97,8 +127,10 @@ namespace Quaneren.Tests.Conversion
             public override void NewPath() => Calls.Add("newpath");
             public override void ClosePath() => Calls.Add("closepath");
             public override void Stroke() => Calls.Add("stroke");
+            public override void Fill() => Calls.Add("fill");
 
-            private void Note(string name, Point2d pt) => Calls.Add(name + " " + System.Math.Round(pt.X, 6) + "," + System.Math.Round(pt.Y, 6));
+            private void Note(string name, params Point2d[] points) =>
+                Calls.Add(name + " " + string.Join(" ", System.Array.ConvertAll(points, pt => System.Math.Round(pt.X, 6) + "," + System.Math.Round(pt.Y, 6))));
         }
 
         private static string Describe(PostScriptObject obj)
