@@ -39,11 +39,13 @@ namespace Quaneren.Tests.MaterialLibrary
         }
 
         /// <summary>
-        /// An application's source object, reading the answers as the Editor does.
+        /// An application's source object, reading the answers as the Editor does; Read keeps the
+        /// import finishes and default groups in the order they came.
         /// </summary>
         private class ApplicationSource
         {
             public MaterialLibraryServerApi Api;
+            public readonly System.Collections.Concurrent.ConcurrentQueue<string> Read = new System.Collections.Concurrent.ConcurrentQueue<string>();
             public string Groups;
             public string DefaultGroup;
             public readonly ManualResetEventSlim HandshakeFinished = new ManualResetEventSlim();
@@ -66,9 +68,17 @@ namespace Quaneren.Tests.MaterialLibrary
             }
 
             [NamedPipeApiMethod]
+            private NamedPipeApiMethodResult ReadImportFinished(NamedPipeBase pipe)
+            {
+                Read.Enqueue(nameof(ReadImportFinished));
+                return NamedPipeApiMethodResult.None;
+            }
+
+            [NamedPipeApiMethod]
             private NamedPipeApiMethodResult ReadDefaultMaterialGroup(NamedPipeBase pipe)
             {
                 DefaultGroup = pipe.ReadString();
+                Read.Enqueue(DefaultGroup);
                 DefaultGroupRead.Set();
                 return new NamedPipeApiMethodResult<string>(null, DefaultGroup);
             }
@@ -119,6 +129,44 @@ namespace Quaneren.Tests.MaterialLibrary
             Assert.Equal("Root\\Fabrics", application.DefaultGroup);
             Assert.DoesNotContain("ReadEnableRenamingGroup", received);
             Assert.Contains("ReadMaterialGroups", received);
+
+            clientPipe.Disconnect();
+            serverPipe.Disconnect(false);
+            clientApi.Cleanup();
+            serverApi.Cleanup();
+        }
+
+        /// <summary>
+        /// The finish is the bare method name: the editor reads no data after it, so the next
+        /// answer on the pipe still parses. Payloads here are strings, because Mono cannot load
+        /// the pipe data contracts (their change events name WPF types).
+        /// </summary>
+        [Fact]
+        public void ImportFinishReachesTheEditorAndTheNextAnswerStillParses()
+        {
+            var information = new NamedPipeClientServerInformation(".", 1, "Tests", "QuanerenTests." + Guid.NewGuid().ToString("N"));
+            var dispatcher = Dispatcher.CurrentDispatcher;
+
+            var serverPipe = new NamedPipeServer(information);
+            var clientApi = new MaterialLibraryClientApi(dispatcher, new object(), serverPipe);
+            var connected = new ManualResetEventSlim();
+            serverPipe.Connected += (s, e) => connected.Set();
+            Assert.True(serverPipe.Start());
+
+            var clientPipe = new NamedPipeClient(information);
+            var editor = new ApplicationSource();
+            var serverApi = new MaterialLibraryServerApi(dispatcher, editor, clientPipe, null);
+            Assert.True(clientPipe.Start());
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)), "The server saw no client.");
+            // What the handshake leaves the server: the editor's own method names.
+            clientApi.SupportedApiMethods = serverApi.ApiMethods.Keys.ToList().AsReadOnly();
+
+            // As the server's import handlers end a remote client's import.
+            clientApi.ReadImportFinished();
+            clientApi.ReadDefaultMaterialGroup("Root\\Fabrics");
+
+            Assert.True(editor.DefaultGroupRead.Wait(TimeSpan.FromSeconds(10)), "The answers did not come back.");
+            Assert.Equal(new[] { "ReadImportFinished", "Root\\Fabrics" }, editor.Read.ToArray());
 
             clientPipe.Disconnect();
             serverPipe.Disconnect(false);

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using PlotterController;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
@@ -140,6 +141,67 @@ namespace Quaneren.Tests.Plotting
                 var result = await driver.ExecuteJobComponentAsync((home, origin) => new[] { "move 0.000000 0.000000", "line 10.000000 0.000000 0.000000" });
 
                 Assert.Equal(PlotResult.Faulted, result);
+            }
+        }
+
+        /// <summary>
+        /// The table controller stand-in (stubs/PlotterController), reached through the plotter's
+        /// connection pointed at this machine, as PatternSmith's plot job runs it.
+        /// </summary>
+        private static ControllerStandIn StartController(bool conveyor, bool sheetFeed)
+        {
+            var controller = new ControllerStandIn(0, conveyor, sheetFeed, kinematix: true, log: TextWriter.Null);
+            controller.Start();
+            return controller;
+        }
+
+        [Fact]
+        public async Task TableJobRunsToCompletedAndReportsItsPattern()
+        {
+            var pattern = Guid.NewGuid();
+            Guid ended = Guid.Empty;
+
+            using (var controller = StartController(conveyor: false, sheetFeed: false))
+            using (var driver = MakeDriver(controller.Port))
+            {
+                driver.PatternEnded += (sender, e) => ended = e.Value;
+
+                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
+                var machineInfo = await driver.QueryMachineInfo();
+                Assert.Equal(ControllerStandIn.FirmwareVersion, machineInfo.FirmwareVersion);
+                Assert.Equal(120f, machineInfo.TableLength);
+
+                var result = await driver.ExecuteJobComponentAsync((home, origin) => new[]
+                {
+                    "start_pattern " + pattern,
+                    "move 0.000000 0.000000",
+                    "line 10.000000 0.000000 0.000000",
+                    "end_pattern " + pattern,
+                });
+
+                Assert.Equal(PlotResult.Completed, result);
+                Assert.Equal(pattern, ended);
+            }
+        }
+
+        [Fact]
+        public async Task GantryClearAfterAConveyorFrameReachesTheSubscriber()
+        {
+            using (var controller = StartController(conveyor: true, sheetFeed: true))
+            using (var driver = MakeDriver(controller.Port))
+            {
+                var gantryClear = new TaskCompletionSource<bool>();
+                driver.GantryClearEvent += (sender, e) => gantryClear.TrySetResult(true);
+
+                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
+                var _ = driver.ExecuteJobComponentAsync((home, origin) => new[]
+                {
+                    "move 0.000000 0.000000",
+                    "line 10.000000 0.000000 0.000000",
+                    "#endconveyorframe 30.000000",
+                }, jobFinalizationMode: PolarisDriver.JobFinalizationMode.ConveyorFrame);
+
+                Assert.Same(gantryClear.Task, await Task.WhenAny(gantryClear.Task, Task.Delay(30000)));
             }
         }
     }
