@@ -62,7 +62,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
         public ObservableCollection<ToolWindow> ToolWindows { get; }
 
         /// <summary>
-        /// The registered documents; removing one unregisters it.
+        /// The registered documents (those declared in XAML are open); removing one unregisters it.
         /// </summary>
         public ObservableCollection<DocumentWindow> Documents { get; }
 
@@ -250,6 +250,12 @@ namespace ActiproSoftware.Windows.Controls.Docking
                 {
                     _registered.Add(window);
                     window.DockSite = this;
+                    if (window is DocumentWindow && !window.IsContainerForItem)
+                    {
+                        // A document declared in XAML shows from the start.
+                        window.IsOpen = true;
+                    }
+
                     WindowRegistered?.Invoke(this, new DockingWindowEventArgs(window));
                 }
 
