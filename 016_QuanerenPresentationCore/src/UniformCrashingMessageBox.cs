@@ -9,14 +9,17 @@ namespace Quaneren.Presentation.Core
     public static class UniformCrashingMessageBox
     {
         /// <summary>
-        /// Shows the crash message and returns the button chosen. This box offers no diagnostics
-        /// option, so <paramref name="createDiagnosticFile"/> is always false.
+        /// Shows the crash message (its text ends with a Yes/No question) under the caption and
+        /// returns Yes or No as chosen; the user also chooses whether a diagnostic file is created.
+        /// No data collection is offered. The window has Yes and No only and shows no icon.
         /// </summary>
         public static MessageBoxResult Show(string logsPath, string messageBoxText, string caption, MessageBoxButton button,
             MessageBoxImage icon, out bool createDiagnosticFile)
         {
-            createDiagnosticFile = false;
-            return MessageBox.Show(messageBoxText, caption, button, icon, MessageBoxResult.None, MessageBoxOptions.DefaultDesktopOnly);
+            var window = new UniformCrashingMessageBoxWindow(messageBoxText, false) { Title = caption };
+            var yes = window.ShowDialog() == true;
+            createDiagnosticFile = window.CreateDiagnosticFile;
+            return yes ? MessageBoxResult.Yes : MessageBoxResult.No;
         }
 
         /// <summary>

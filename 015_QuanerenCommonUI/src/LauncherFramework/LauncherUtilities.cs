@@ -85,8 +85,8 @@ namespace Quaneren.Common.UI.LauncherFramework
         /// <summary>
         /// Hands the launch arguments (files and switches) to a running instance, the one with the
         /// given process id or else the first one with this name, over its pipe
-        /// "pipeName+processId": one message of the arguments joined by '|', two bytes of length
-        /// (high byte first) and the UTF-16 text. The running instance is brought to the front and
+        /// "pipeName+processId": one message of the arguments (<see cref="GetOpenFilesMessage"/>),
+        /// two bytes of length (high byte first) and the UTF-16 text. The running instance is brought to the front and
         /// this application shuts down. A launch that names a process id asks for a new instance,
         /// so nothing is handed on; nor when no instance runs or its pipe does not answer.
         /// </summary>
@@ -113,7 +113,7 @@ namespace Quaneren.Common.UI.LauncherFramework
                     using (var pipe = new NamedPipeClientStream(".", pipeName + "+" + process.Id.ToString(CultureInfo.InvariantCulture), PipeDirection.Out))
                     {
                         pipe.Connect(pipeConnectionTimeout);
-                        var bytes = new UnicodeEncoding().GetBytes(string.Join("|", arguments));
+                        var bytes = new UnicodeEncoding().GetBytes(GetOpenFilesMessage(arguments));
                         var length = Math.Min(bytes.Length, ushort.MaxValue);
                         pipe.WriteByte((byte)(length / 256));
                         pipe.WriteByte((byte)(length & 255));
@@ -131,6 +131,15 @@ namespace Quaneren.Common.UI.LauncherFramework
 
             application.Shutdown();
             return true;
+        }
+
+        /// <summary>
+        /// The arguments joined by '|' as the running instance reads them: an existing file is
+        /// given by its full path, since that instance resolves names in its own folder.
+        /// </summary>
+        public static string GetOpenFilesMessage(string[] arguments)
+        {
+            return string.Join("|", arguments.Select(a => File.Exists(a) ? Path.GetFullPath(a) : a));
         }
 
         /// <summary>

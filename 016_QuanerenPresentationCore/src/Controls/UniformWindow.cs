@@ -34,6 +34,8 @@ namespace Quaneren.Presentation.Core.Controls
             CommandBindings.Add(new CommandBinding(SystemCommands.MaximizeWindowCommand, (s, e) => SystemCommands.MaximizeWindow(this)));
             CommandBindings.Add(new CommandBinding(SystemCommands.RestoreWindowCommand, (s, e) => SystemCommands.RestoreWindow(this)));
             WindowScaleManager.RegisterWindow(this);
+            // Shift+F12 opens the theme editor.
+            PreviewKeyDown += UniformWindow_PreviewKeyDown;
         }
 
         private static void OnApplicationHelp(object sender, ExecutedRoutedEventArgs e)

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.IO;
 using Quaneren.Common.UI.LauncherFramework;
 using Xunit;
 
@@ -48,6 +49,24 @@ namespace Quaneren.Tests.CommonUI
             finally
             {
                 running.Kill();
+            }
+        }
+
+        [Fact]
+        public void FilesHandedToTheRunningInstanceCarryFullPaths()
+        {
+            // The running instance reads the message in its own folder, so a name typed relative
+            // to the launcher's folder must arrive as a full path; switches pass unchanged.
+            var name = Path.GetRandomFileName() + ".ps8";
+            File.WriteAllText(name, string.Empty);
+            try
+            {
+                var message = LauncherUtilities.GetOpenFilesMessage(new[] { "/plot", name });
+                Assert.Equal("/plot|" + Path.Combine(Directory.GetCurrentDirectory(), name), message);
+            }
+            finally
+            {
+                File.Delete(name);
             }
         }
     }
