@@ -9,6 +9,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
+using Quaneren.Core.Geometry;
 using Quaneren.Core.Logging;
 using Quaneren.Core.PatternOptimizationEngine;
 using Quaneren.Core.Plotting;
@@ -298,15 +299,66 @@ namespace Quaneren.PatternSmith.PatternEditing
 
         /// <summary>
         /// A blank pattern joins the pattern collection and is opened; changes to the pattern in
-        /// the editor are saved or discarded first, as on any switch.
+        /// the editor are saved or discarded first, as on any switch. With elements selected, the
+        /// new pattern is made from them as NewPatternDialog chooses instead.
         /// </summary>
         public void NewPattern()
         {
             if (!CanNewPattern())
                 return;
 
+            if (EditablePattern != null && PatternEditor.EntityVisuals.SelectedInteractive.Any())
+            {
+                NewPatternFromSelection();
+                return;
+            }
+
             var item = new PatternCollectionItem(PatternCollectionManager, this, GetNewPattern(null), true, true);
             PatternCollectionManager.AddItem(item);
+        }
+
+        /// <summary>
+        /// The selected elements become a pattern of the project (a derived perimeter when the
+        /// selection is used as perimeter, else a box), are removed here if chosen, and the
+        /// editor then starts a blank pattern, stays, edits the new pattern or closes.
+        /// </summary>
+        private void NewPatternFromSelection()
+        {
+            var dialog = NewPatternDialog.ShowDialog(EditorWindow, PatternEditor);
+            if (dialog == null)
+                return;
+
+            var selected = PatternEditor.EntityVisuals.SelectedInteractive.ToList();
+            var args = new AddPatternToProjectEventArgs(GetPatternFromEntities(new EntityCollection(selected), dialog.PatternName, dialog.IsElementPerimeter, EditablePattern.PerimeterOptions));
+            if (dialog.IsRemovingSelectedEntities)
+                PatternEditor.RemoveEntities(selected, new RemoveEntitiesReport(selected));
+
+            AddPatternToProjectRequested?.Invoke(this, args);
+            PatternCollectionManager.AddItem(new PatternCollectionItem(PatternCollectionManager, this, args.Pattern, false, dialog.Action == NewPatternDialogAction.Edit));
+
+            switch (dialog.Action)
+            {
+                case NewPatternDialogAction.Start:
+                    PatternCollectionManager.AddItem(new PatternCollectionItem(PatternCollectionManager, this, GetNewPattern(null), true, true));
+                    break;
+                case NewPatternDialogAction.CloseEditor:
+                    Done();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Copies of the entities, centred on the origin as PatternExtraction places them; a
+        /// derived perimeter that is open or leaves internals outside falls back to a box.
+        /// </summary>
+        private static Pattern GetPatternFromEntities(EntityCollection entities, string name, bool isElementPerimeter, PerimeterOptions perimeterOptions)
+        {
+            var translation = new Transform2d();
+            translation.Translate(-entities.GetBounds().Center);
+            var pattern = new Pattern(entities.GetTransformedEntities(translation), Guid.Empty, isElementPerimeter ? PerimeterType.Derived : PerimeterType.Box,
+                perimeterOptions, Pattern.DefaultConstraints, name).WithCounterClockwisePerimeter();
+
+            return pattern.HasInvalidDerivedPerimeter(out _) ? pattern.With(perimeterType: PerimeterType.Box) : pattern;
         }
 
         private bool CanNewPattern() => AppSettings.Default.PermissionSettings.AllowAddingPatterns;
