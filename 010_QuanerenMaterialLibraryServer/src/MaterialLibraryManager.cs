@@ -2639,6 +2639,11 @@ namespace Quaneren.MaterialLibrary.Server
           RestoreTemplateOnClient(a.ClientApi,
             a.Data.MaterialIds.Keys.First());
           break;
+
+        case ImportLibraryAction a:
+          // The remote import dialog stays open until it is told the import ended.
+          Dispatch(() => a.ClientApi.ReadImportFinished());
+          break;
       }
     }
 

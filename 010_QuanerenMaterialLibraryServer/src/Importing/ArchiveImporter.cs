@@ -141,12 +141,14 @@ namespace Quaneren.MaterialLibrary.Server.Importing
 
 		/// <summary>
 		/// Imports the materials of one source group into the group at the same path in the
-		/// destination, creating missing groups along that path first.
+		/// destination, creating missing groups along that path first; a created group is a change.
 		/// </summary>
 		private static void ImportGroup(MaterialGroup group, ArchiveImporterParameters parameters, ImportResult result)
 		{
 			var groupPath = MaterialLibraryManager.RemoveRootFromGroupPath(MaterialLibraryManager.GetGroupPath(group));
 			var destinationGroup = parameters.DestinationArchiveManager.Library.Root;
+			// Parents come before their children, so each group the import adds is counted once.
+			if (MaterialLibraryManager.GetMaterialGroup(destinationGroup, groupPath) == null) { result.ChangeCount++; }
 			MaterialLibraryManager.ValidateGroupStructure(destinationGroup, groupPath);
 
 			var destinationMaterialGroup = MaterialLibraryManager.GetMaterialGroup(destinationGroup, groupPath);

@@ -4,14 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using Quaneren.Common.UI.MaterialLibrary;
 using Quaneren.Core;
+using Quaneren.Presentation.Core.ExtensionMethods;
 
 namespace Quaneren.Common.UI.LauncherFramework
 {
     /// <summary>
     /// View model of a launcher's splash window: starts the application beside the launcher with
     /// the launcher's own arguments and tells the splash when the application shows its main
-    /// window (or has ended), so the splash can fade out.
+    /// window (or has ended; a server started with /server once it is idle), so the splash can fade out.
     /// </summary>
     public abstract class LauncherContext : ObservableObject
     {
@@ -50,6 +52,8 @@ namespace Quaneren.Common.UI.LauncherFramework
         private void StartApplication()
         {
             Process process;
+            // A server started with /server shows no window; it counts as started once it is idle.
+            var showsNoWindow = Environment.GetCommandLineArgs().HasArgument(MaterialLibraryCommandLineHelper.LaunchServer);
             try
             {
                 var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ExeName);
@@ -70,6 +74,10 @@ namespace Quaneren.Common.UI.LauncherFramework
                 {
                     while (process != null && !process.HasExited && process.MainWindowHandle == IntPtr.Zero)
                     {
+                        if (showsNoWindow && process.WaitForInputIdle(PollMilliseconds))
+                        {
+                            break;
+                        }
                         System.Threading.Thread.Sleep(PollMilliseconds);
                         process.Refresh();
                     }

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Threading;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.MaterialLibrary.Server;
+using Quaneren.MaterialLibrary.Server.Actions;
 using Quaneren.MaterialLibrary.Server.Importing;
 using Xunit;
 
@@ -52,6 +55,39 @@ namespace Quaneren.Tests.MaterialLibrary
                 Assert.Equal(MaterialLibraryArchiveLoadStatus.Success, loaded.Load(library).Status);
                 Assert.Equal(new[] { "Default", "Fabrics", "Wool", "Cotton", "Organic", "Vinyl" }, loaded.Library.Root.GetAllGroups().Select(g => g.Name));
                 Assert.NotNull(loaded.Library.Root.GetGroupFromPath("Fabrics\\Cotton\\Organic"));
+                loaded.Cleanup();
+            }
+            finally
+            {
+                File.Delete(library);
+                File.Delete(imported);
+            }
+        }
+
+        /// <summary>
+        /// The server's own import (no client pipe) through the library manager's import handler:
+        /// an archive that brings groups alone is a change, so the library file is saved with them.
+        /// The handler is called as the manager's worker does: the worker's ProcessAction does not
+        /// compile under Mono (its rights check calls Dispatcher.Invoke&lt;T&gt;, which Mono's
+        /// WindowsBase lacks), and LoadArchive reads AppSettings, which Mono cannot build.
+        /// </summary>
+        [Fact]
+        public void ServerImportOfGroupsOnlyIsSavedToTheLibraryFile()
+        {
+            var library = NewLibraryFile(Group("Root", Group("Default")));
+            var imported = NewLibraryFile(Group("Root", Group("Vinyl", Group("Matte"))));
+            var manager = new MaterialLibraryManager(Dispatcher.CurrentDispatcher, null, null);
+            try
+            {
+                ((MaterialLibraryArchiveManager)typeof(MaterialLibraryManager)
+                    .GetField("_libraryArchiveManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager)).Load(library);
+                typeof(MaterialLibraryManager).GetMethod("ImportLibrary", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager,
+                    new object[] { new ImportLibraryAction(null, null, ".library", File.ReadAllBytes(imported), MaterialLibraryImportOptions.Skip) });
+                manager.Cleanup();
+
+                var loaded = new MaterialLibraryArchiveManager();
+                loaded.Load(library);
+                Assert.Equal(new[] { "Default", "Vinyl", "Matte" }, loaded.Library.Root.GetAllGroups().Select(g => g.Name));
                 loaded.Cleanup();
             }
             finally
