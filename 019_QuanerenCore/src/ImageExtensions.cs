@@ -100,13 +100,18 @@ namespace Quaneren.Core {
 
         /// <summary>
         /// The Uri is built outside the try, so a null or relative string throws instead of
-        /// returning a failed result.
+        /// returning a failed result, unless ignoreErrors is set.
         /// </summary>
         public static BitmapImageResult LoadAsImage(this string uriString,
             BitmapCreateOptions? createOptionsOverride = null,
             BitmapCacheOption? cacheOptionsOverride = null,
             Action<BitmapImage> configurator = null,
-            bool freezeImage = true) =>
-            new Uri(uriString, UriKind.Absolute).LoadAsImage(createOptionsOverride, cacheOptionsOverride, configurator, freezeImage);
+            bool freezeImage = true,
+            bool ignoreErrors = false)
+        {
+            if (ignoreErrors && !Uri.TryCreate(uriString, UriKind.Absolute, out _))
+                return new BitmapImageResult(new UriFormatException(uriString));
+            return new Uri(uriString, UriKind.Absolute).LoadAsImage(createOptionsOverride, cacheOptionsOverride, configurator, freezeImage);
+        }
     }
 }

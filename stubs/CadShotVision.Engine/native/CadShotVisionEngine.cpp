@@ -333,11 +333,15 @@ namespace
         return true;
     }
 
-    // Points in the runtime's vector<Point> copied out.
+    // Points in the runtime's vector<Point> copied out (the runtime's pointer to an empty vector
+    // throws, so that is not asked for).
     std::vector<Point> ReadPoints(const OpenCv& cv, const Vector& points)
     {
+        size_t count = cv.pointsSize(points.ptr);
+        if (count == 0)
+            return std::vector<Point>();
         Point* first = static_cast<Point*>(cv.pointsPointer(points.ptr));
-        return std::vector<Point>(first, first + cv.pointsSize(points.ptr));
+        return std::vector<Point>(first, first + count);
     }
 
     // Numbers are written with a point whatever the process locale.
@@ -430,7 +434,10 @@ namespace
         if (!detected)
             return false;
 
+        // No markers found: the runtime's pointer to the empty ids would throw.
         size_t count = cv.cornersSize(corners.ptr);
+        if (count == 0 || cv.intsSize(ids.ptr) == 0)
+            return false;
         std::vector<size_t> sizes(count);
         std::vector<std::vector<Point2f>> markers(count);
         std::vector<void*> targets(count);
@@ -667,9 +674,10 @@ namespace
         {
             // A dent between two hull points is a notch when it is about as deep as a notch and its
             // mouth, where the outline leaves the hull's edge, about as wide.
-            const Vec4i* found = static_cast<const Vec4i*>(cv.vec4iPointer(defects.ptr));
-            const size_t n = contour.size();
-            for (size_t i = 0; i < cv.vec4iSize(defects.ptr); i++)
+            // A piece without dents has no defects, and the runtime's pointer to none would throw.
+            const size_t defectCount = cv.vec4iSize(defects.ptr), n = contour.size();
+            const Vec4i* found = defectCount > 0 ? static_cast<const Vec4i*>(cv.vec4iPointer(defects.ptr)) : nullptr;
+            for (size_t i = 0; i < defectCount; i++)
             {
                 const Point& start = contour[found[i].v[0]];
                 const Point& end = contour[found[i].v[1]];
@@ -849,7 +857,8 @@ extern "C"
         }
         if (contourCount > 0)
             cv.contoursCopy(contourVector.ptr, targets.data());
-        const Vec4i* hierarchy = static_cast<const Vec4i*>(cv.vec4iPointer(hierarchyVector.ptr));
+        // An empty photo has no contours, and then no hierarchy to point at.
+        const Vec4i* hierarchy = contourCount > 0 ? static_cast<const Vec4i*>(cv.vec4iPointer(hierarchyVector.ptr)) : nullptr;
 
         const double minimumSpan = minFeatureLen * pixelsPerInch;
         auto isLarge = [&](size_t index)

@@ -39,23 +39,31 @@ namespace Quaneren.Tests.Vision
             return points;
         }
 
-        [Fact]
-        public void FoundOutlinesAreWrittenAroundTheMarkedPiecesWithTheirCentresAndNotches()
+        // At 50 ppi on a white table (or an empty one): a dark 3 x 2 inch rectangle, with a V notch in its
+        // top edge when asked, and a grey L of 3 x 4.8 inches; the engine run on it with the editor's
+        // defaults: sensitivity 5 (25 to the engine), quarter-inch notches, 0.2 and 0.5 inch minimums.
+        private int FindMarkedPieces(bool pieces, bool notch)
         {
-            // At 50 ppi: a dark 3 x 2 inch rectangle with a V notch in its top edge and a grey L of
-            // 3 x 4.8 inches, on a white table.
             var photo = Path.Combine(_folder, "photo.png");
             using (var image = new Mat(400, 600, MatType.CV_8UC3, Scalar.White))
             {
-                Cv2.Rectangle(image, new Rect(100, 100, 150, 100), Scalar.Black, -1);
-                Cv2.FillConvexPoly(image, new[] { new Point(167, 99), new Point(183, 99), new Point(175, 112) }, Scalar.White);
-                Cv2.FillPoly(image, new[] { new[] { new Point(350, 80), new Point(500, 80), new Point(500, 180), new Point(420, 180), new Point(420, 320), new Point(350, 320) } }, new Scalar(60, 60, 60));
+                if (pieces)
+                {
+                    Cv2.Rectangle(image, new Rect(100, 100, 150, 100), Scalar.Black, -1);
+                    Cv2.FillPoly(image, new[] { new[] { new Point(350, 80), new Point(500, 80), new Point(500, 180), new Point(420, 180), new Point(420, 320), new Point(350, 320) } }, new Scalar(60, 60, 60));
+                }
+                if (notch)
+                    Cv2.FillConvexPoly(image, new[] { new Point(167, 99), new Point(183, 99), new Point(175, 112) }, Scalar.White);
                 Cv2.ImWrite(photo, image);
             }
-
-            // The editor's defaults: sensitivity 5 (25 to the engine), quarter-inch notches, 0.2 and 0.5 inch minimums.
-            var result = VisionSystemUtility.FindPerimeter(photo, VisionSystemUtility.FormatFolderPath(_folder), "pattern", 50, 25,
+            return VisionSystemUtility.FindPerimeter(photo, VisionSystemUtility.FormatFolderPath(_folder), "pattern", 50, 25,
                 0.25, 0.25, 0.2, 0.5, 30, 30, 2, new double[] { 175, 150, 380, 250 }, 0, new double[0]);
+        }
+
+        [Fact]
+        public void FoundOutlinesAreWrittenAroundTheMarkedPiecesWithTheirCentresAndNotches()
+        {
+            var result = FindMarkedPieces(true, true);
 
             Assert.Equal(0, result);
             Assert.True(File.Exists(Path.Combine(_folder, "preview.png")));
@@ -95,6 +103,18 @@ namespace Quaneren.Tests.Vision
             Assert.Null(notch);
             Assert.Equal(3, l.Max(p => p.X) - l.Min(p => p.X), 2);
             Assert.Equal(4.8, l.Max(p => p.Y) - l.Min(p => p.Y), 2);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PhotosWithoutPiecesOrWithoutNotchesComeBackWithTheOutlinesThereAre(bool pieces)
+        {
+            // An empty table, or a plain rectangle (no dent while notch finding is on) beside the L.
+            Assert.Equal(0, FindMarkedPieces(pieces, false));
+
+            Assert.Equal(pieces ? 2 : 0, Directory.GetFiles(_folder, "*.psxml").Length);
+            Assert.Equal(2, XElement.Load(Path.Combine(_folder, "center.xml")).Descendants("x").Count());
         }
 
         private static double[,] Multiply(double[,] left, double[,] right)
@@ -142,6 +162,8 @@ namespace Quaneren.Tests.Vision
             var calibration = Path.Combine(_folder, "calibration.yaml");
 
             Assert.Equal(0, VisionSystemUtility.CalibrateCamera(8, 6, 7, 5, false, photo, calibration, 40, 0, null));
+            // Table locations ask for the location markers, which this mat lacks.
+            Assert.Equal(-6, VisionSystemUtility.CalibrateCamera(8, 6, 7, 5, false, photo, Path.Combine(_folder, "markers.yaml"), 40, 0, new double[8]));
 
             Assert.Equal(YamlValidationResult.Success, YamlValidation.ValidateFile(calibration, false));
             var corrected = Path.Combine(_folder, "corrected.jpg");

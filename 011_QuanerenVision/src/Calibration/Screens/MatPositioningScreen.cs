@@ -177,7 +177,7 @@ namespace Quaneren.Vision.Calibration.Screens
             // The image cache is bypassed because each capture is written to the same path. A
             // cached bitmap would otherwise show the old picture.
             return DataSource.CalibrationSettings.CalibrationImagePath
-                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache).Image;
+                    .LoadAsImage(BitmapCreateOptions.IgnoreImageCache, ignoreErrors: true).Image;
         }
 
     }

@@ -128,8 +128,7 @@ namespace Quaneren.CadShotVision.IO.CadShot
             var simplePattern = pattern;
             var presentationProject = new PresentationProject(new List<Pattern> {simplePattern}, new MaterialCollection(new MaterialTemplateCollection { materialTemplate }, new MaterialInstanceCollection { materialInstance }),
                 new List<Nest>{new Nest(materialInstance, new List<Core.Nesting.Pattern.Copy>())},
-                new System.Collections.ObjectModel.ReadOnlyDictionary<Layer, Core.Plotting.ToolReference>(new Dictionary<Layer, Core.Plotting.ToolReference>()),
-                Project.SavedState.NotPersisted);
+                Project.DefaultToolReferenceMap, Project.SavedState.NotPersisted);
 
             return presentationProject;
         }
