@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Input;
 using Quaneren.Common.UI;
+using Quaneren.Core.Entities.Parts;
 using Quaneren.Presentation.Core;
 using Quaneren.Presentation.Core.Controls;
 
@@ -37,6 +38,8 @@ namespace Quaneren.PartLibrary
             // in the other order would lose the final size and position.
             this.SetWindowState(AppSettings.Default);
             AppSettings.Default.Save();
+            // The units new parts take are kept with the library preferences.
+            LibraryPreferences.Default.Save();
             (DataContext as LibraryWindowContext)?.Cleanup();
         }
     }

@@ -308,6 +308,51 @@ namespace Quaneren.PartLibrary
             Save();
         }
 
+        /// <summary>
+        /// A part added through its group's menu gets a selected row when the table shows that
+        /// group, as AddNewPart gives one, and the library is saved. The table's own additions (new
+        /// part, paste, cell edits) raise this too and make their rows right after, so the check
+        /// waits until they are done and leaves a part that has a row.
+        /// </summary>
+        private void Group_PartAdded(object sender, PartTemplateEventArgs e)
+        {
+            var group = (PartGroup)sender;
+            Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
+            {
+                if (PartCollection != null && PartCollection.Any(i => ReferenceEquals(i.Template, e.Template)))
+                    return;
+
+                if (PartCollection != null && ReferenceEquals(group, SelectedGroup))
+                {
+                    var item = new PartTemplateItem(this, group, e.Template) { IsSelected = true };
+                    PartCollection.DeselectAll();
+                    PartCollection.Add(item);
+                    ExpandAllPartsCommand.RaiseCanExecuteChanged();
+                    CollapseAllPartsCommand.RaiseCanExecuteChanged();
+                }
+
+                Save();
+            }), DispatcherPriority.Background);
+        }
+
+        /// <summary>
+        /// A removed part still shown in the table loses its row and the library is saved; the
+        /// table's own removals and cell edits have dropped or replaced the row by then.
+        /// </summary>
+        private void Group_PartRemoved(object sender, PartTemplateEventArgs e)
+        {
+            Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
+            {
+                var item = PartCollection?.FirstOrDefault(i => ReferenceEquals(i.Template, e.Template));
+                if (item == null)
+                    return;
+
+                PartCollection.Remove(item);
+                item.Cleanup();
+                Save();
+            }), DispatcherPriority.Background);
+        }
+
         #endregion Group Event Handlers
 
         #region Group Event Auxiliaries
@@ -328,6 +373,8 @@ namespace Quaneren.PartLibrary
                 group.GroupEditingChanged += Group_GroupEditingChanged;
                 group.GroupIconChanged += Group_GroupIconChanged;
                 group.GroupDropped += Group_GroupDropped;
+                group.PartAdded += Group_PartAdded;
+                group.PartRemoved += Group_PartRemoved;
             }
             else
             {
@@ -338,6 +385,8 @@ namespace Quaneren.PartLibrary
                 group.GroupEditingChanged -= Group_GroupEditingChanged;
                 group.GroupIconChanged -= Group_GroupIconChanged;
                 group.GroupDropped -= Group_GroupDropped;
+                group.PartAdded -= Group_PartAdded;
+                group.PartRemoved -= Group_PartRemoved;
             }
 
             // Recursively register/deregister all groups.
@@ -1221,7 +1270,7 @@ namespace Quaneren.PartLibrary
         {
             if (!CanAddNewPart()) return;
             // Every new part starts with the part number "0001".
-            var part = new PartTemplate("0001", string.Empty, 0.0, string.Empty, string.Empty, PartUnitOfMeasure.Each, LibraryPreferences.Default.LengthUnits);
+            var part = new PartTemplate("0001", string.Empty, 0.0, string.Empty, string.Empty, PartUnitOfMeasure.Each, LibraryPreferences.Default.DefaultLengthUnits);
             // The new item is marked selected before it is added. DeselectAll only touches items
             // already in the collection, so afterwards the new part is the only selected one.
             var item = new PartTemplateItem(this, SelectedGroup, part){IsSelected = true};

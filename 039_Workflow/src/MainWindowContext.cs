@@ -60,6 +60,9 @@ namespace Workflow
       SetupMaterialLibraryClientContext();
       
       CurrentTabContext = ApplicationContainer.Default.Resolve<Orders.Orders>();
+      // The package tab takes the material trees of every order processed, so it subscribes to
+      // the orders now rather than when its tab first opens.
+      ApplicationContainer.Default.Resolve<Package>();
     }
 
     #endregion

@@ -529,7 +529,9 @@ namespace Plugin.Templates.UI.TemplateEditing
 			var control = creating.Manager.CreationTool.GetControl();
 
 			var newPattern = SelectedPattern.CloneTemplatePattern();
-			newPattern.AddControl(control);
+			// A two-point control enters the pattern's controls, which the visuals, saving and
+			// applying variables read.
+			newPattern.AddControl(control, addToPattern: true);
 
 			var report = new AddControlReport(control, creating.Manager.CreationTool.ImageName);
 

@@ -5,7 +5,8 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.MeasuredLength
     public partial class ToolPanelView : UserControl
     {
         /// <summary>
-        /// Panel shown while creating a measured length adjuster. It has no content of its own.
+        /// Panel shown while creating a measured length adjuster: the properties view of the tool,
+        /// where its variable name is set.
         /// </summary>
         public ToolPanelView()
         {
