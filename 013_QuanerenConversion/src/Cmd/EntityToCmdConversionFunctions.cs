@@ -111,6 +111,8 @@ namespace Quaneren.Conversion.Cmd
                 case ProcessType.Drill:
                     return "   <DRILL>";
                 case ProcessType.Punch:
+                case ProcessType.Notch:
+                    // CmdImporter reads a punch on this layer back as a notch.
                     return "   <PUNCH>";
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -355,15 +357,15 @@ namespace Quaneren.Conversion.Cmd
 
             var notchString = new StringBuilder();
             
-            // Inline notches become a two-point segment from vertex to terminus. A punch layer is
-            // cut instead, since a segment cannot be punched. The layer lookup here has no
-            // fallback, so an unmapped layer throws.
+            // Inline notches become a two-point segment from vertex to terminus. A punch or notch
+            // layer is cut instead, since a segment cannot be punched. The layer lookup here has
+            // no fallback, so an unmapped layer throws.
             if (options.CutNotchesInline)
             {
                 notchString.Append("<SEGP>    ");
                 notchString.AppendLine(PointToString(t.Transform(np.Vertex)));
 
-                if (toolMap[entity.Layer].ProcessType == ProcessType.Punch)
+                if (toolMap[entity.Layer].ProcessType == ProcessType.Punch || toolMap[entity.Layer].ProcessType == ProcessType.Notch)
                     notchString.Append("   <CUTME>");
                 else notchString.Append(LayerName(entity, toolMap));
                 

@@ -91,7 +91,8 @@ namespace Quaneren.Conversion.Gbr
         }
 
         /// <summary>
-        /// Punch and Reference emit nothing and leave the stored state as is.
+        /// Punch and Reference emit nothing and leave the stored state as is. The knife is lowered
+        /// with M14 and the pen with D1, the codes GerberImporter reads as cut and plot.
         /// </summary>
         private string DeviceDown(ProcessType tool)
         {
@@ -100,22 +101,23 @@ namespace Quaneren.Conversion.Gbr
             {
                 case ProcessType.Cut:
                 case ProcessType.Crease:
+                case ProcessType.Notch:
                     if (_toolCurrentlyDown == ProcessType.Cut)
                         break;
-                    // Crease shares the knife state with Cut. Switching among them emits
-                    // no new D1 and, in MoveTo, forces a lift because the tool differs from the
+                    // Crease and Notch share the knife state with Cut. Switching among them emits
+                    // no new M14 and, in MoveTo, forces a lift because the tool differs from the
                     // stored Cut.
                     _toolCurrentlyDown = ProcessType.Cut; 
-                    s = $"{"D1"}{"*"}";
+                    s = GerberCommandStrings.CutterDown;
                     break;
                 case ProcessType.Mark:
                 case ProcessType.Inkjet:
                     // Inkjet is stored as Mark, so a second Inkjet stroke compares as Mark and
-                    // skips a repeated M14.
+                    // skips a repeated D1.
                     if(_toolCurrentlyDown == ProcessType.Mark)
                         break;
                     _toolCurrentlyDown = ProcessType.Mark;
-                    s = $"{"M14"}{"*"}";
+                    s = GerberCommandStrings.PenDown;
                     break;
                 case ProcessType.Punch:
                 case ProcessType.Reference:
@@ -132,11 +134,11 @@ namespace Quaneren.Conversion.Gbr
             {
                 case ProcessType.Cut:
                 case ProcessType.Crease:
-                    s = $"{"D2"}{"*"}";
+                    s = GerberCommandStrings.CutterUp;
                     break;                
                 case ProcessType.Mark:
                 case ProcessType.Inkjet:
-                    s = $"{"M15"}{"*"}";
+                    s = GerberCommandStrings.PenUp;
                     break;
                 case ProcessType.Punch:
                 case ProcessType.Reference:
@@ -188,6 +190,7 @@ namespace Quaneren.Conversion.Gbr
             switch (tool)
             {
                 case ProcessType.Punch:
+                case ProcessType.Drill:
                     // macro does not need * at the end of the identifier
                     break;
                 case ProcessType.Reference:
@@ -330,13 +333,13 @@ namespace Quaneren.Conversion.Gbr
             var sb = new StringBuilder();
             // The indexer is used here, unlike the TryGetValue fallback in PlotPoints, so a layer
             // missing from the tool map fails here.
-            if (toolMap[entity.Layer].ProcessType == ProcessType.Punch) {
+            if (toolMap[entity.Layer].ProcessType == ProcessType.Punch || toolMap[entity.Layer].ProcessType == ProcessType.Drill) {
                 var transform = new Transform2d();
                 transform.Rotate(rotation);
                 transform.Translate(offset);
-                // A punch only moves to the point and fires M43; the tool is never lowered or
-                // tracked as down.
-                sb.Append(MoveTo(transform.Transform(pnt.Center), ProcessType.Punch, options));
+                // A punch or drill only moves to the point and fires M43; the tool is never
+                // lowered or tracked as down.
+                sb.Append(MoveTo(transform.Transform(pnt.Center), toolMap[entity.Layer].ProcessType, options));
                 sb.Append("M43*");
             }
             else if (toolMap[entity.Layer].ProcessType == ProcessType.Reference) {

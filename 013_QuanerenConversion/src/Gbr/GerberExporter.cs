@@ -72,8 +72,11 @@ namespace Quaneren.Conversion.Gbr
             switch (toolReference.ProcessType)
             {
                 case ProcessType.Mark:
+                case ProcessType.Inkjet:
                     return _options.IncludeMarkTool;
                 case ProcessType.Cut:
+                case ProcessType.Crease:
+                case ProcessType.Notch:
                     return _options.IncludeCutTool;
                 case ProcessType.Drill:
                     // The second drill tool is the auxiliary drill.

@@ -405,11 +405,15 @@ namespace Quaneren.Conversion.Gbr
 			}
 			switch (tool)
 			{
-				// All mark tools share one offset, as do all cut tools and all drill tools.
+				// All mark tools share one offset, as do all cut tools and all drill tools; inkjet
+				// marks, crease and notches go with the tool that draws them.
 				case ProcessType.Mark:
+				case ProcessType.Inkjet:
 					result = _markOffset;
 					break;
 				case ProcessType.Cut:
+				case ProcessType.Crease:
+				case ProcessType.Notch:
 					result = _cutOffset;
 					break;
 				case ProcessType.Drill:

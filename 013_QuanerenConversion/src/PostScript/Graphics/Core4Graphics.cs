@@ -2,6 +2,7 @@ using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
+using Quaneren.Core.Mathematics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,11 +176,11 @@ namespace Quaneren.Conversion.PostScript.Graphics
 
         public override void ArcNd(Point2d pt, double r, double ts, double te)
         {
-            // Angles arrive in radians and are stored in degrees, so π/2 becomes 90.
+            // Angles arrive in radians; arcn runs clockwise from ts down to te, a negative sweep.
             var entity = new ArcEntity(
                        Project.DefaultPlotLayer,
                        Project.DefaultSecondaryLayers,
-                       new Arc2d(pt, r, ts * 180 / Math.PI, te * 180 / Math.PI),
+                       new Arc2d(pt, r, ts, -(ts - te).ConstrainAngle()),
                        null,
                        new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;
@@ -209,11 +210,11 @@ namespace Quaneren.Conversion.PostScript.Graphics
 
         public override void ArcD(Point2d pt, double r, double ts, double te)
         {
-            // Follows the same steps as ArcNd.
+            // Follows the same steps as ArcNd; arc runs counterclockwise from ts up to te.
             var entity = new ArcEntity(
                 Project.DefaultPlotLayer,
                 Project.DefaultSecondaryLayers,
-                new Arc2d(pt, r, ts * 180 / Math.PI, te * 180 / Math.PI),
+                new Arc2d(pt, r, ts, (te - ts).ConstrainAngle()),
                 null,
                 new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;
