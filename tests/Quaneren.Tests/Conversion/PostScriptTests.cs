@@ -5,6 +5,7 @@ using Quaneren.Conversion.PostScript;
 using Quaneren.Conversion.PostScript.Graphics;
 using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Conversion.PostScript.Procedures;
+using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Xunit;
 
@@ -99,6 +100,27 @@ namespace Quaneren.Tests.Conversion
             {
                 "moveto 0,0", "lineto 72,0", "lineto 72,72", "curveto 72,72 36,100 0,72", "curveto 0,36 0,0 0,0", "closepath", "fill", "newpath"
             }, graphics.Calls);
+        }
+
+        /// <summary>
+        /// An EPS with a quarter arc drawn each way (arc counterclockwise, arcn clockwise), imported
+        /// by the importer into Core arcs: one inch radius, from 0 to 90 degrees and back. Core4Graphics
+        /// puts them on a layer, whose HSLColor holds a WPF brush, so this runs only where
+        /// PresentationCore loads (not under Mono).
+        /// </summary>
+        [Fact]
+        public void QuarterArcsImportAsQuarterArcs()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "arc-" + System.Guid.NewGuid().ToString("N") + ".eps");
+            var eps = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\n" +
+                "newpath 72 0 moveto 0 0 72 0 90 arc closepath stroke\n" +
+                "newpath 0 72 moveto 0 0 72 90 0 arcn closepath stroke\n"));
+
+            var pattern = new PostScriptImporter().ImportPostScript(file, eps);
+            File.Delete(Path.ChangeExtension(file, ".txt"));
+
+            Assert.Equal(new[] { "1 0 90", "1 90 -90" }, pattern.Entities.OfType<ArcEntity>().Select(a =>
+                System.Math.Round(a.Radius, 6) + " " + System.Math.Round(a.StartAngle * 180 / System.Math.PI, 6) + " " + System.Math.Round(a.SweepAngle * 180 / System.Math.PI, 6)));
         }
 
         /// <summary>
