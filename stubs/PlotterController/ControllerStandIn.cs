@@ -1,11 +1,13 @@
 // Stand-in for a device: the table controller of a plotter, which Quaneren.Plotting's Polaris driver
 // (and its machine queries) reach over TCP. No table is attached here. The stand-in listens on
 // 127.0.0.1 and answers the CRLF lines the driver sends the way the controller does, so that a plot
-// job runs from its start to Completed: it reports a ready machine, goes online, starts when the
-// operator would press start, reports each pattern as it is started and ended and each table, frame,
-// pass and conveyor advance as it ends. It moves nothing; the job lines are only written to the log.
+// job runs from its start to Completed: it reports a ready machine (and, as a Kinematix controller,
+// its tool settings), goes online, starts when the operator would press start, reports each pattern
+// as it is started and ended and each table, frame, pass and conveyor advance as it ends, in either
+// of the driver's dialects. It moves nothing; the job lines are only written to the log.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -61,8 +63,9 @@ namespace PlotterController
         }
 
         /// <summary>
-        /// What QUERY_MACHINE_INFO reports: a 120 by 60 table whose whole area is reachable, and that
-        /// asks not to be checked against a firmware list.
+        /// What QUERY_MACHINE_INFO reports: a 120 by 60 table whose whole area is reachable, that
+        /// asks not to be checked against a firmware list and that reports each pattern's start and
+        /// end (JOB_LABEL).
         /// </summary>
         private IEnumerable<string> MachineInfo()
         {
@@ -80,7 +83,22 @@ namespace PlotterController
             yield return "AUTO_UPDATE: No";
             yield return "STEERED: 1";
             yield return "MARKING: 1";
+            yield return "JOB_LABEL: Yes";
             yield return "END_QUERY_MACHINE_INFO";
+        }
+
+        /// <summary>
+        /// What a Kinematix controller reports to QUERY_CONTROLLER_SETTINGS: the settings of the
+        /// free move and of each head the machine info lists (and of the belt on a conveyor): no
+        /// offset, 25 ms up and down, the machine's 45 per second and 160 per second squared, a
+        /// turn of one revolution per second, no reduced acceleration for short elements.
+        /// </summary>
+        private IEnumerable<string> ControllerSettings()
+        {
+            var tools = _conveyor ? new[] { "FREE", "MARK", "STEERED1", "CONVEYOR" } : new[] { "FREE", "MARK", "STEERED1" };
+            foreach (var tool in tools)
+                yield return "TOOL_DETAILS_" + tool + ": 0 0 0 25 25 45 160 160 6.283185 50 50 0 0,1 1,1";
+            yield return "END_QUERY_CONTROLLER_SETTINGS";
         }
 
         private static string YesNo(bool value) => value ? "Yes" : "No";
@@ -134,24 +152,34 @@ namespace PlotterController
 
             private void Answer(string line)
             {
+                // The default dialect writes a command after its numbers ("x y d #endconveyorframe",
+                // "d belt_advance", "5 get_float f. NL"), the Kinematix dialect before them
+                // ("#endconveyorframe x y d"), and a pattern is named by its GUID after the command
+                // or by its number before it: the command is the first word that is not a number.
                 var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                var command = words[0].ToLowerInvariant();
-
-                // Some commands put their argument first: "<number> get_float f. NL" reads a flash
-                // parameter (every one is 0 here), "<id> start_pattern" names the pattern by number.
-                if (words.Length > 1 && words[1].StartsWith("get_float", StringComparison.OrdinalIgnoreCase))
+                var numbers = new List<double>();
+                var at = -1;
+                for (var i = 0; i < words.Length; i++)
                 {
-                    Send("0.000");
+                    if (double.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
+                        numbers.Add(number);
+                    else if (at < 0)
+                        at = i;
+                }
+                if (at < 0)
                     return;
-                }
-                if (words.Length > 1 && (words[1] == "start_pattern" || words[1] == "end_pattern"))
-                {
-                    words = new[] { words[1], words[0] };
-                    command = words[0];
-                }
+                var command = words[at].ToLowerInvariant();
+                var argument = words.Length > 1 ? words[at == 0 ? 1 : 0] : null;
+
+                // A convey command's last number is the distance the belt advances: one number, or
+                // the park point and then the distance (the park point alone conveys nothing).
+                var conveys = numbers.Count % 2 == 1;
 
                 switch (command)
                 {
+                    case "get_float":
+                        Send("0.000");
+                        break;
                     case "machine_status":
                         Send("FAULT 0");
                         break;
@@ -164,6 +192,10 @@ namespace PlotterController
                     case "query_machine_info":
                         foreach (var info in _controller.MachineInfo())
                             Send(info);
+                        break;
+                    case "query_controller_settings" when _controller._kinematix:
+                        foreach (var setting in _controller.ControllerSettings())
+                            Send(setting);
                         break;
                     case "$online":
                     case "$ready":
@@ -181,10 +213,10 @@ namespace PlotterController
                         Send("XY (0.000, 0.000)");
                         break;
                     case "start_pattern":
-                        Send("PATTERN_STARTED: " + words[1]);
+                        Send("PATTERN_STARTED: " + argument);
                         break;
                     case "end_pattern":
-                        Send("PATTERN_ENDED: " + words[1]);
+                        Send("PATTERN_ENDED: " + argument);
                         break;
                     case "#endpass":
                         Send("ENDPASS");
@@ -196,12 +228,18 @@ namespace PlotterController
                         Send("ENDTABLE");
                         break;
                     case "#endconveyorframe":
-                        Convey();
+                    case "belt_advance":
+                        if (conveys)
+                            Convey();
                         Send("ENDCONVEYORFRAME");
                         break;
+                    case "convey_advance":
+                        // The table then ends with its own #endtable.
+                        if (conveys)
+                            Convey();
+                        break;
                     case "#endconveyortable":
-                        // One argument is a convey distance, two are the park point, three both.
-                        if (words.Length == 2 || words.Length == 4)
+                        if (conveys)
                             Convey();
                         Send("ENDTABLE");
                         break;

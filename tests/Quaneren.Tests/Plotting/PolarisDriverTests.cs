@@ -2,11 +2,14 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using PlotterController;
+using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
@@ -104,41 +107,26 @@ namespace Quaneren.Tests.Plotting
             public void ReplacePlotter(Plotter oldPlotter, Plotter newPlotter) { }
         }
 
-        // A Kinematix table: the ExtraTech provider's static tables name entity types, which do
-        // not load without WPF.
-        private static PolarisDriver MakeDriver(int port)
+        // A Kinematix table, as the discovery wizard leaves it with the controller's tool settings:
+        // the default dialect's provider (ExtraTech) names entity types in its static tables, which
+        // do not load without WPF.
+        private static PolarisDriver MakeDriver(int port, QueryControllerSettingsResult controllerSettings, out QuanerenRectangularPlotter plotter)
         {
             var connection = ConnectionInfo.BuildFromManualKinematixPlotterSetup("Table", "SN1", new TcpIPChannelInfo("127.0.0.1", port), QuanerenPlotterType.QuanerenM4);
-            var plotter = (QuanerenRectangularPlotter)PlotterFactory.MakePlotter(new[] { Plotter.DefaultPenMountPoint, Plotter.DefaultSteeredMountPoint }, connection, new QueryMachineInfoResult(), new QueryControllerSettingsResult(), new PositiveDouble(72), new PositiveDouble(120), new PositiveDouble(60), new PositiveDouble(45), new PositiveDouble(30), new PositiveDouble(160));
+            plotter = (QuanerenRectangularPlotter)PlotterFactory.MakePlotter(new[] { Plotter.DefaultPenMountPoint, Plotter.DefaultSteeredMountPoint }, connection, new QueryMachineInfoResult(), controllerSettings, new PositiveDouble(72), new PositiveDouble(120), new PositiveDouble(60), new PositiveDouble(45), new PositiveDouble(30), new PositiveDouble(160));
             var labels = new LabelPrintingPlottingDataSource(plotter, null, false);
             return new PolarisDriver(new Source(), plotter, null, new Settings(), labels, false, false);
-        }
-
-        [Fact]
-        public async Task JobRunsThroughOnlineStartAndEndTable()
-        {
-            using (var controller = new FakeController("#endtable", "ENDTABLE"))
-            using (var driver = MakeDriver(controller.Port))
-            {
-                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
-
-                var result = await driver.ExecuteJobComponentAsync((home, origin) => new[] { "move 0.000000 0.000000", "line 10.000000 0.000000 0.000000" });
-
-                Assert.Equal(PlotResult.Completed, result);
-                Assert.Contains("$Online", controller.Received);
-                Assert.Contains("line 10.000000 0.000000 0.000000", controller.Received);
-            }
         }
 
         [Fact]
         public async Task FaultDuringTheJobEndsItAsFaulted()
         {
             using (var controller = new FakeController("#endtable", "FAULT 5"))
-            using (var driver = MakeDriver(controller.Port))
+            using (var driver = MakeDriver(controller.Port, new QueryControllerSettingsResult(), out _))
             {
                 Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
 
-                var result = await driver.ExecuteJobComponentAsync((home, origin) => new[] { "move 0.000000 0.000000", "line 10.000000 0.000000 0.000000" });
+                var result = await driver.ExecuteJobComponentAsync((home, origin) => PolarisPlottingCommandProvider.MoveTo(10, 0));
 
                 Assert.Equal(PlotResult.Faulted, result);
             }
@@ -146,13 +134,24 @@ namespace Quaneren.Tests.Plotting
 
         /// <summary>
         /// The table controller stand-in (stubs/PlotterController), reached through the plotter's
-        /// connection pointed at this machine, as PatternSmith's plot job runs it.
+        /// connection pointed at this machine, as PatternSmith's plot job runs it: the plotter holds
+        /// the tool settings the discovery wizard asked for and, once the table is ready, the machine
+        /// info the job asks for.
         /// </summary>
         private static ControllerStandIn StartController(bool conveyor, bool sheetFeed)
         {
             var controller = new ControllerStandIn(0, conveyor, sheetFeed, kinematix: true, log: TextWriter.Null);
             controller.Start();
             return controller;
+        }
+
+        private static async Task<(PolarisDriver, QuanerenRectangularPlotter)> ReadyDriver(ControllerStandIn controller)
+        {
+            var settings = await QueryControllerSettingsTask.Create(new TcpIPChannelInfo("127.0.0.1", controller.Port));
+            var driver = MakeDriver(controller.Port, settings.QueryResult, out var plotter);
+            Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
+            plotter.MachineInfo = await driver.QueryMachineInfo();
+            return (driver, plotter);
         }
 
         [Fact]
@@ -162,46 +161,55 @@ namespace Quaneren.Tests.Plotting
             Guid ended = Guid.Empty;
 
             using (var controller = StartController(conveyor: false, sheetFeed: false))
-            using (var driver = MakeDriver(controller.Port))
             {
-                driver.PatternEnded += (sender, e) => ended = e.Value;
-
-                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
-                var machineInfo = await driver.QueryMachineInfo();
-                Assert.Equal(ControllerStandIn.FirmwareVersion, machineInfo.FirmwareVersion);
-                Assert.Equal(120f, machineInfo.TableLength);
-
-                var result = await driver.ExecuteJobComponentAsync((home, origin) => new[]
+                var (driver, plotter) = await ReadyDriver(controller);
+                using (driver)
                 {
-                    "start_pattern " + pattern,
-                    "move 0.000000 0.000000",
-                    "line 10.000000 0.000000 0.000000",
-                    "end_pattern " + pattern,
-                });
+                    driver.PatternEnded += (sender, e) => ended = e.Value;
+                    Assert.Equal(ControllerStandIn.FirmwareVersion, plotter.MachineInfo.FirmwareVersion);
+                    Assert.Equal(120f, plotter.MachineInfo.TableLength);
 
-                Assert.Equal(PlotResult.Completed, result);
-                Assert.Equal(pattern, ended);
+                    // The pattern's lines as the provider writes them around its elements (the
+                    // driver numbers the pattern for the controller).
+                    var provider = new CallabexTableControllerCommandProvider(plotter, new Settings(), false);
+                    var result = await driver.ExecuteJobComponentAsync((home, origin) =>
+                        provider.GetPatternStartInstructions(pattern, "Pattern", plotter.SupportsBeginEndPattern)
+                            .Concat(provider.GetMoveToInstructions(10, 0))
+                            .Concat(provider.GetPatternEndInstructions(pattern, "Pattern", plotter.SupportsBeginEndPattern)));
+
+                    Assert.Equal(PlotResult.Completed, result);
+                    Assert.Equal(pattern, ended);
+                }
             }
         }
 
-        [Fact]
-        public async Task GantryClearAfterAConveyorFrameReachesTheSubscriber()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task ConveyorJobRunsToCompletedAndASheetFeedClearsTheGantry(bool sheetFeed)
         {
-            using (var controller = StartController(conveyor: true, sheetFeed: true))
-            using (var driver = MakeDriver(controller.Port))
+            using (var controller = StartController(conveyor: true, sheetFeed: sheetFeed))
             {
-                var gantryClear = new TaskCompletionSource<bool>();
-                driver.GantryClearEvent += (sender, e) => gantryClear.TrySetResult(true);
-
-                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
-                var _ = driver.ExecuteJobComponentAsync((home, origin) => new[]
+                var (driver, plotter) = await ReadyDriver(controller);
+                using (driver)
                 {
-                    "move 0.000000 0.000000",
-                    "line 10.000000 0.000000 0.000000",
-                    "#endconveyorframe 30.000000",
-                }, jobFinalizationMode: PolarisDriver.JobFinalizationMode.ConveyorFrame);
+                    var gantryClears = 0;
+                    driver.GantryClearEvent += (sender, e) => Interlocked.Increment(ref gantryClears);
 
-                Assert.Same(gantryClear.Task, await Task.WhenAny(gantryClear.Task, Task.Delay(30000)));
+                    // Two frames as the plot job writes them: the first parks at the next frame's
+                    // start and conveys, the last conveys and ends the table.
+                    var result = await driver.ExecuteJobComponentAsync((home, origin) =>
+                    {
+                        var commands = PolarisPlottingCommandProvider.MoveTo(10, 0).ToList();
+                        PolarisDriver.AddConveyorEndPassCommands(commands, PolarisDriver.JobFinalizationMode.ConveyorFrame, 30, Point2d.Zero, 30, Point2d.Zero, new PlotOptions(), plotter);
+                        commands.AddRange(PolarisPlottingCommandProvider.MoveTo(10, 0));
+                        PolarisDriver.AddConveyorEndPassCommands(commands, PolarisDriver.JobFinalizationMode.ConveyorTable, 30, Point2d.Zero, 30, null, new PlotOptions(), plotter);
+                        return commands;
+                    }, jobFinalizationMode: PolarisDriver.JobFinalizationMode.ConveyorTable);
+
+                    Assert.Equal(PlotResult.Completed, result);
+                    Assert.Equal(sheetFeed ? 2 : 0, gantryClears);
+                }
             }
         }
     }
