@@ -484,6 +484,7 @@ namespace Quaneren.PatternSmith
                 if (projectDocument != null)
                 {
                     fileNames.Remove(fileNameToPlot);
+                    projectDocument.RunJobCount = helper.PlotCount;
                     ShowPlotCurrentTableOnDocumentLoaded(projectDocument, false);
                 }
             }
@@ -540,7 +541,15 @@ namespace Quaneren.PatternSmith
                 // Subscribe to DocumentManager.IsLoadingChanged so we can execute this code after everything loads
                 DocumentManager.IsLoadingChanged += delegate
                 {
-                    ShowPlotCurrentTableOnDocumentLoaded(GetProjectDocument(fileNameToPlot), false);
+                    // A project /plottofile also names is plotted by that switch's handler, which
+                    // writes the job's log.
+                    if (plottableFileNames.Contains(fileNameToPlot))
+                        return;
+
+                    var document = GetProjectDocument(fileNameToPlot);
+                    if (document != null && !DocumentManager.IsLoading)
+                        document.RunJobCount = helper.PlotCount;
+                    ShowPlotCurrentTableOnDocumentLoaded(document, false);
                 };
             }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using Quaneren.Presentation.Core;
 using Quaneren.Core.CallabexDiscovery;
 using Quaneren.Security;
@@ -8,6 +10,7 @@ using Quaneren.Plotting;
 using Quaneren.Plotting.UI;
 using Quaneren.PatternSmith.Composition;
 using Quaneren.PatternSmith.ProjectEditing;
+using Quaneren.PatternSmith.ProjectEditing.Plotting.CustomData;
 using Quaneren.PatternSmith.Security;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Core.Documents;
@@ -27,6 +30,7 @@ namespace Quaneren.PatternSmith.Plotting
         private readonly PlotterManager _plotterManager;
         private readonly DataSourcesService _sourcesService;
         private readonly DocumentManager _documentManager;
+        private readonly Dictionary<ProjectDocument, string> _logFileNames = new Dictionary<ProjectDocument, string>();
 
         public PlotJobManager(PlotterManager plotterManager, DataSourcesService sourcesService, DocumentManager documentManager)
         {
@@ -83,16 +87,16 @@ namespace Quaneren.PatternSmith.Plotting
         /// </summary>
         public void PlotCurrentTable(ProjectDocument document)
         {
-            StartJob(document, null);
+            StartJob(document);
         }
 
         /// <summary>
-        /// Plots the current table like PlotCurrentTable and, when the job ends, writes its plot
-        /// log to logFileName.
+        /// The next job plotted on the document (the /plottofile switch's, once the project's
+        /// content is in place) writes its plot log to logFileName when it ends.
         /// </summary>
         public void PlotDocumentToFile(ProjectDocument document, string logFileName)
         {
-            StartJob(document, logFileName);
+            _logFileNames[document] = logFileName;
         }
 
         /// <summary>
@@ -102,10 +106,14 @@ namespace Quaneren.PatternSmith.Plotting
         /// </summary>
         public void PlotPrintShotTable(ProjectDocument document, JobAutomationManager automationManager, Action<Quaneren.Plotting.UI.Job> joinJob)
         {
-            StartJob(document, null, automationManager, joinJob);
+            StartJob(document, automationManager, joinJob);
         }
 
-        private void StartJob(ProjectDocument document, string logFileName, JobAutomationManager automationManager = null, Action<Quaneren.Plotting.UI.Job> joinJob = null)
+        /// <summary>
+        /// The job runs as many times as the document's RunJobCount asks (the /plot#N count),
+        /// which then goes back to once.
+        /// </summary>
+        private void StartJob(ProjectDocument document, JobAutomationManager automationManager = null, Action<Quaneren.Plotting.UI.Job> joinJob = null)
         {
             var status = CanPlot(document);
             if (status != CanPlotStatus.Available)
@@ -113,6 +121,16 @@ namespace Quaneren.PatternSmith.Plotting
                 ShowCantPlotMessage(status);
                 return;
             }
+
+            // The plot options' custom data templates ask for this job's data (its job data file and
+            // label fields); cancelling them plots nothing.
+            if (!CustomPlotDataDialog.ShowDialog(out var customData))
+                return;
+
+            var runCount = document.RunJobCount;
+            document.RunJobCount = 1;
+            _logFileNames.TryGetValue(document, out var logFileName);
+            _logFileNames.Remove(document);
 
             var plotter = _plotterManager.Plotter;
             var settings = AppSettings.Default;
@@ -126,13 +144,13 @@ namespace Quaneren.PatternSmith.Plotting
                 checkOverlapsAndOutOfBoundsIssues: true,
                 queryForCopies: automationManager != null,
                 maxPlotterAccelerationPercent: 100,
-                jobAutomationManager: automationManager);
+                jobAutomationManager: automationManager) { CustomData = customData };
 
             Quaneren.Plotting.UI.Job job;
             try
             {
                 job = new Quaneren.Plotting.UI.Job(_plotterManager, plotter, _plotterManager.VersionList, document, document.Project, _sourcesService,
-                    labelPrinting, settings, settings.ProjectorSettings, settings, document.ProjectEditor, options, projector);
+                    labelPrinting, settings, settings.ProjectorSettings, settings, document.ProjectEditor, options, projector, runCount);
             }
             catch (NullReferenceException)
             {
@@ -147,11 +165,16 @@ namespace Quaneren.PatternSmith.Plotting
             void OnCanceled(object sender, JobCancelEventArgs e)
             {
                 job.Canceled -= OnCanceled;
-                if (logFileName != null)
-                    File.WriteAllLines(logFileName, job.PlotLog);
-                document.Job = null;
-                job.Cleanup();
-                JobCancelCompleted?.Invoke(this, new PlotJobCancelCompletedEventArgs(document, e));
+                // The job leaves its document once every Canceled handler has seen it (PrintShot's
+                // reopens its editor after a failed frame).
+                Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (logFileName != null)
+                        File.WriteAllLines(logFileName, job.PlotLog);
+                    document.Job = null;
+                    job.Cleanup();
+                    JobCancelCompleted?.Invoke(this, new PlotJobCancelCompletedEventArgs(document, e));
+                }));
             }
 
             job.Canceled += OnCanceled;

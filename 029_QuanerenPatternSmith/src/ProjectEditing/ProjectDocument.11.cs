@@ -435,6 +435,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
                 JobChanging?.Invoke(this, value);
                 _job = value;
+                // A job that starts shows its view in the nest editor's place.
+                if (value != null)
+                    ShowJobView = true;
                 RaisePropertyChanged(() => Job);
                 RaisePropertyChanged(() => HasJob);
                 RaisePropertyChanged(() => IsShowingJobView);

@@ -398,6 +398,9 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
             CleanupPrintShot();
 
+            // The master marks the user placed are kept for the automation's later frames.
+            _printshotAutomationManager?.TrySetUserDefinedMasterFiducialLocations(e.MasterFiducialLocations);
+
             // The nest is now the current table and is plotted at once. The job asks for each
             // later frame's copies, the table is photographed again once the gantry is clear, and
             // the automation is rolled back when the job has ended.
