@@ -107,12 +107,13 @@ namespace Quaneren.Tests.Plotting
             public void ReplacePlotter(Plotter oldPlotter, Plotter newPlotter) { }
         }
 
-        // A Kinematix table, as the discovery wizard leaves it with the controller's tool settings:
-        // the default dialect's provider (ExtraTech) names entity types in its static tables, which
-        // do not load without WPF.
-        private static PolarisDriver MakeDriver(int port, QueryControllerSettingsResult controllerSettings, out QuanerenRectangularPlotter plotter)
+        // A Kinematix table, as the discovery wizard leaves it with the controller's tool settings,
+        // or a table of the default dialect.
+        private static PolarisDriver MakeDriver(int port, QueryControllerSettingsResult controllerSettings, out QuanerenRectangularPlotter plotter, bool kinematix = true)
         {
-            var connection = ConnectionInfo.BuildFromManualKinematixPlotterSetup("Table", "SN1", new TcpIPChannelInfo("127.0.0.1", port), QuanerenPlotterType.QuanerenM4);
+            var channel = new TcpIPChannelInfo("127.0.0.1", port);
+            var connection = kinematix ? ConnectionInfo.BuildFromManualKinematixPlotterSetup("Table", "SN1", channel, QuanerenPlotterType.QuanerenM4)
+                                       : ConnectionInfo.BuildFromManualSetup("Table", channel, QuanerenPlotterType.QuanerenM4, QuanerenController.NotKinematix);
             plotter = (QuanerenRectangularPlotter)PlotterFactory.MakePlotter(new[] { Plotter.DefaultPenMountPoint, Plotter.DefaultSteeredMountPoint }, connection, new QueryMachineInfoResult(), controllerSettings, new PositiveDouble(72), new PositiveDouble(120), new PositiveDouble(60), new PositiveDouble(45), new PositiveDouble(30), new PositiveDouble(160));
             var labels = new LabelPrintingPlottingDataSource(plotter, null, false);
             return new PolarisDriver(new Source(), plotter, null, new Settings(), labels, false, false);
@@ -138,17 +139,18 @@ namespace Quaneren.Tests.Plotting
         /// the tool settings the discovery wizard asked for and, once the table is ready, the machine
         /// info the job asks for.
         /// </summary>
-        private static ControllerStandIn StartController(bool conveyor, bool sheetFeed)
+        private static ControllerStandIn StartController(bool conveyor, bool sheetFeed, bool kinematix = true)
         {
-            var controller = new ControllerStandIn(0, conveyor, sheetFeed, kinematix: true, log: TextWriter.Null);
+            var controller = new ControllerStandIn(0, conveyor, sheetFeed, kinematix, log: TextWriter.Null);
             controller.Start();
             return controller;
         }
 
-        private static async Task<(PolarisDriver, QuanerenRectangularPlotter)> ReadyDriver(ControllerStandIn controller)
+        private static async Task<(PolarisDriver, QuanerenRectangularPlotter)> ReadyDriver(ControllerStandIn controller, bool kinematix = true)
         {
-            var settings = await QueryControllerSettingsTask.Create(new TcpIPChannelInfo("127.0.0.1", controller.Port));
-            var driver = MakeDriver(controller.Port, settings.QueryResult, out var plotter);
+            var settings = kinematix ? (await QueryControllerSettingsTask.Create(new TcpIPChannelInfo("127.0.0.1", controller.Port))).QueryResult
+                                     : new QueryControllerSettingsResult();
+            var driver = MakeDriver(controller.Port, settings, out var plotter, kinematix);
             Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
             plotter.MachineInfo = await driver.QueryMachineInfo();
             return (driver, plotter);
@@ -184,13 +186,15 @@ namespace Quaneren.Tests.Plotting
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public async Task ConveyorJobRunsToCompletedAndASheetFeedClearsTheGantry(bool sheetFeed)
+        [InlineData(false, true)]
+        [InlineData(true, true)]
+        [InlineData(false, false)]
+        [InlineData(true, false)]
+        public async Task ConveyorJobRunsToCompletedAndASheetFeedClearsTheGantry(bool sheetFeed, bool kinematix)
         {
-            using (var controller = StartController(conveyor: true, sheetFeed: sheetFeed))
+            using (var controller = StartController(conveyor: true, sheetFeed: sheetFeed, kinematix: kinematix))
             {
-                var (driver, plotter) = await ReadyDriver(controller);
+                var (driver, plotter) = await ReadyDriver(controller, kinematix);
                 using (driver)
                 {
                     var gantryClears = 0;
