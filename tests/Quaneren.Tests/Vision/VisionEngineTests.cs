@@ -1,11 +1,20 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using OpenCvSharp;
+using Quaneren.CadShotVision.Composition;
+using Quaneren.Conversion;
 using Quaneren.Conversion.Psxml;
+using Quaneren.Core;
+using Quaneren.Core.Nesting.MaterialLibrary;
+using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core.Data;
 using Quaneren.Vision;
 using Quaneren.Vision.OpenCVUtilities;
 using Xunit;
@@ -42,9 +51,10 @@ namespace Quaneren.Tests.Vision
         // At 50 ppi on a white table (or an empty one): a dark 3 x 2 inch rectangle, with a V notch in its
         // top edge when asked, and a grey L of 3 x 4.8 inches; the engine run on it with the editor's
         // defaults: sensitivity 5 (25 to the engine), quarter-inch notches, 0.2 and 0.5 inch minimums.
-        private int FindMarkedPieces(bool pieces, bool notch)
+        // The photo and the engine's files go to the test's folder unless given.
+        private int FindMarkedPieces(bool pieces, bool notch, string photo = null, string engineFolder = null)
         {
-            var photo = Path.Combine(_folder, "photo.png");
+            photo = photo ?? Path.Combine(_folder, "photo.png");
             using (var image = new Mat(400, 600, MatType.CV_8UC3, Scalar.White))
             {
                 if (pieces)
@@ -56,7 +66,7 @@ namespace Quaneren.Tests.Vision
                     Cv2.FillConvexPoly(image, new[] { new Point(167, 99), new Point(183, 99), new Point(175, 112) }, Scalar.White);
                 Cv2.ImWrite(photo, image);
             }
-            return VisionSystemUtility.FindPerimeter(photo, VisionSystemUtility.FormatFolderPath(_folder), "pattern", 50, 25,
+            return VisionSystemUtility.FindPerimeter(photo, VisionSystemUtility.FormatFolderPath(engineFolder ?? _folder), "pattern", 50, 25,
                 0.25, 0.25, 0.2, 0.5, 30, 30, 2, new double[] { 175, 150, 380, 250 }, 0, new double[0]);
         }
 
@@ -115,6 +125,46 @@ namespace Quaneren.Tests.Vision
 
             Assert.Equal(pieces ? 2 : 0, Directory.GetFiles(_folder, "*.psxml").Length);
             Assert.Equal(2, XElement.Load(Path.Combine(_folder, "center.xml")).Descendants("x").Count());
+        }
+
+        [Fact]
+        public void CadShotOutputOfTheFoundOutlinesReadsBack()
+        {
+            // As the editor does it: the engine run on the output image into its emptied folder, the
+            // outlines loaded as LoadFoundPerimeters loads them, then the CadShot output (the writer
+            // and its index entries are internal to the program).
+            foreach (var file in Directory.GetFiles(ApplicationContainer.EnginePath))
+                File.Delete(file);
+            Assert.Equal(0, FindMarkedPieces(true, true, ApplicationContainer.OutputImagePath, ApplicationContainer.EnginePath));
+            // The tools the editor's tool source gives on a new machine (saving them needs WPF).
+            var importLayers = new ImportLayers(new ToolCollection(ToolCollectionFileSource.CreateDefaultTools()));
+            var patterns = new List<Pattern>();
+            var infoType = typeof(ApplicationContainer).Assembly.GetType("Quaneren.CadShotVision.IO.OriginalPatternInfo");
+            var indexMap = (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(Guid), infoType));
+            foreach (var index in new[] { 1, 2 })
+            {
+                using (var stream = File.OpenRead(Path.Combine(ApplicationContainer.EnginePath, $"pattern_{index}.psxml")))
+                    patterns.Add(Importer.ImportPsxml(stream, 1, importLayers, new Library().Root).Patterns.Single());
+                indexMap.Add(patterns.Last().PersistentId, Activator.CreateInstance(infoType, BindingFlags.Instance | BindingFlags.Public, null,
+                    new object[] { index - 1, patterns.Last().GetCenter() }, null));
+            }
+            var cadShot = Path.Combine(_folder, "pieces.cadshot");
+
+            typeof(ApplicationContainer).Assembly.GetType("Quaneren.CadShotVision.IO.CadShot.CadShotWriter")
+                .GetMethod("WriteCadShotFile", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { cadShot, patterns, indexMap });
+
+            // Read back as PatternSmith reads a CadShot file: each pattern entry through the PSXML importer.
+            using (var archive = ZipFile.OpenRead(cadShot))
+            {
+                Assert.Equal(2, XElement.Load(archive.GetEntry("center.xml").Open()).Descendants("x").Count());
+                Assert.NotNull(archive.GetEntry("deskewed.jpg"));
+                var read = new[] { 1, 2 }.Select(i => Importer.ImportPsxml(archive.GetEntry($"pattern_{i}.psxml").Open(), 1, importLayers, new Library().Root)
+                    .Patterns.Single().GetBounds()).ToArray();
+                Assert.Equal(2.98, read[0].Width, 1);
+                Assert.Equal(1.98, read[0].Height, 1);
+                Assert.Equal(3, read[1].Width, 1);
+                Assert.Equal(4.8, read[1].Height, 1);
+            }
         }
 
         private static double[,] Multiply(double[,] left, double[,] right)
