@@ -8,9 +8,8 @@ using Xunit;
 namespace Quaneren.Tests.Conversion
 {
     /// <summary>
-    /// A hand-made PAN file and its XML file read by the PAN importer. Panels hold Core entities
-    /// and colours, and patterns layers, none of which can be created under Mono, so the file
-    /// names its sections only and the reading stops short of the patterns.
+    /// A hand-made PAN file and its XML file read by the PAN importer: the file names its sections
+    /// only, so the reading stops short of the patterns.
     /// </summary>
     public class PanImportTests
     {
