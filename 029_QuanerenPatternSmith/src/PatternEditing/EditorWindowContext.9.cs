@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Threading;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
@@ -331,9 +332,26 @@ namespace Quaneren.PatternSmith.PatternEditing
             var selected = PatternEditor.EntityVisuals.SelectedInteractive.ToList();
             var args = new AddPatternToProjectEventArgs(GetPatternFromEntities(new EntityCollection(selected), dialog.PatternName, dialog.IsElementPerimeter, EditablePattern.PerimeterOptions));
             if (dialog.IsRemovingSelectedEntities)
+            {
+                // The editor stays busy until the removal is committed, so the chosen action waits
+                // for the editor's ChangesCompleted.
+                PatternEditor.ChangesCompleted += PatternEditor_RemovalCompleted;
                 PatternEditor.RemoveEntities(selected, new RemoveEntitiesReport(selected));
+            }
 
             AddPatternToProjectRequested?.Invoke(this, args);
+            if (!dialog.IsRemovingSelectedEntities)
+                ActOnNewPatternDialog(dialog, args);
+
+            void PatternEditor_RemovalCompleted(object sender, ChangesCompletedEventArgs e)
+            {
+                PatternEditor.ChangesCompleted -= PatternEditor_RemovalCompleted;
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(() => ActOnNewPatternDialog(dialog, args)), DispatcherPriority.Normal, null);
+            }
+        }
+
+        private void ActOnNewPatternDialog(NewPatternDialog dialog, AddPatternToProjectEventArgs args)
+        {
             PatternCollectionManager.AddItem(new PatternCollectionItem(PatternCollectionManager, this, args.Pattern, false, dialog.Action == NewPatternDialogAction.Edit));
 
             switch (dialog.Action)
