@@ -162,9 +162,16 @@ namespace Quaneren.PatternSmith.Plotting
             if (job.PolarisDriver == null)
                 return;
 
+            if (settings.EnableJobDataFiles)
+                WriteJobDataFiles(job, settings.JobDataFilesFolder, Path.GetFileNameWithoutExtension(document.FileName));
+
             void OnCanceled(object sender, JobCancelEventArgs e)
             {
                 job.Canceled -= OnCanceled;
+                // The job's end writes its last table's summary, as a repeated or next table does.
+                job.JobDataCompleteCallback?.Invoke(e.DidJobStart, e.IsJobCompletedStateReached, job.PolarisDriver.TableElapsed,
+                    job.PolarisDriver.PauseElapsed, job.PolarisDriver.EStopElapsed, job.PolarisDriver.PlotTimeLine.ToList().AsReadOnly(),
+                    job.PolarisDriver.ReadMachineUsageDataFromController);
                 // The job leaves its document once every Canceled handler has seen it (PrintShot's
                 // reopens its editor after a failed frame).
                 Application.Current.Dispatcher.BeginInvoke((Action)(() =>
@@ -183,6 +190,28 @@ namespace Quaneren.PatternSmith.Plotting
                 ShowCopiesOnProjector(job, labelPrinting, settings.ProjectorSettings, projector);
             document.Job = job;
             job.Start(true);
+        }
+
+        /// <summary>
+        /// "Generate job summary files": each table the job runs writes its summary file into the
+        /// folder when it ends. The callbacks may run off the UI thread; UniformMessageBox shows the
+        /// warning on it.
+        /// </summary>
+        private static void WriteJobDataFiles(Quaneren.Plotting.UI.Job job, string folder, string projectName)
+        {
+            var jobDataFile = new JobDataFile(folder, projectName);
+            job.JobDataCollectionCallback = jobDataFile.CollectJobData;
+            job.JobDataCompleteCallback = (jobStarted, succeeded, tableActive, pauseActive, eStopActive, timeLine, readMachineUsage) =>
+            {
+                try
+                {
+                    jobDataFile.WriteJobData(jobStarted, succeeded, tableActive, pauseActive, eStopActive, timeLine, readMachineUsage);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+                {
+                    UniformMessageBox.ShowWarning(Resources.InvalidJobDataFileDirectory);
+                }
+            };
         }
 
         /// <summary>
