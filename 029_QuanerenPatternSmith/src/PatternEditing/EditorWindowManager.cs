@@ -330,7 +330,8 @@ namespace Quaneren.PatternSmith.PatternEditing
 
             // The next pattern to edit is the one the user picked next, if any, otherwise the
             // just-saved pattern. It is then looked up again in the project by id, so editing
-            // continues on the project's own instance and not on a stale copy.
+            // continues on the project's own instance and not on a stale copy. A new blank pattern
+            // is not in the project yet and is edited as it is.
             Pattern p = this.EditorWindowContext.PatternCollectionManager.NextSelectedItem?.Configuration.Pattern ?? e.FinalPattern;
 
             if (p is null)
@@ -338,7 +339,8 @@ namespace Quaneren.PatternSmith.PatternEditing
                 return;
             }
 
-            p = this.CurrentDocument.ProjectDefinition.Project.Patterns.FirstOrDefault(pat => pat.PersistentId == p.PersistentId);
+            p = this.CurrentDocument.ProjectDefinition.Project.Patterns.FirstOrDefault(pat => pat.PersistentId == p.PersistentId)
+                ?? (this.EditorWindowContext.PatternCollectionManager.NextSelectedItem is { IsNewPattern: true } ? p : null);
 
             if (p is null)
             {
