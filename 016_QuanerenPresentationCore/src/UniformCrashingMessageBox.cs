@@ -4,7 +4,7 @@ namespace Quaneren.Presentation.Core
 {
     /// <summary>
     /// The message shown when a program stops on an unhandled exception: the error text (which names
-    /// the log file) with the caller's buttons, on top of every other window.
+    /// the log file) with the window's Yes and No, on top of every other window.
     /// </summary>
     public static class UniformCrashingMessageBox
     {

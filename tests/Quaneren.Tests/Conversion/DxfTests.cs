@@ -16,8 +16,7 @@ namespace Quaneren.Tests.Conversion
 {
     /// <summary>
     /// DXF files as the importer and exporter meet them: written and read through the WW.Cad
-    /// stand-in, and turned into native points and transforms by the importer's own helpers. The
-    /// entity conversion itself builds Core entities, which cannot be created under Mono.
+    /// stand-in, and turned into native points and transforms by the importer's own helpers.
     /// </summary>
     public class DxfTests : IDisposable
     {

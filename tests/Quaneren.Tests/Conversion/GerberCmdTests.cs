@@ -24,8 +24,7 @@ namespace Quaneren.Tests.Conversion
 {
     /// <summary>
     /// A made nest exported as the nest export command writes it (Gerber) and as the pattern
-    /// export writes it (CMD), then imported again by the importers. Its layers hold an HSLColor
-    /// with a WPF brush, so the test runs only where PresentationCore loads (not under Mono).
+    /// export writes it (CMD), then imported again by the importers.
     /// </summary>
     public class GerberCmdTests : IDisposable
     {

@@ -8,8 +8,7 @@ namespace Quaneren.Tests.Conversion
 {
     /// <summary>
     /// The MFC archive reader behind the PAT importer (and the material library's Core 3
-    /// converter): counted strings, class tags with their cache, and point lists. The patterns
-    /// themselves hold layers, which cannot be created under Mono.
+    /// converter): counted strings, class tags with their cache, and point lists.
     /// </summary>
     public class PatArchiveTests
     {

@@ -10,8 +10,7 @@ namespace Quaneren.Tests.Conversion
     /// <summary>
     /// The content-stream lexer and parser generated from PdfStreamLexer.g4 / PdfStreamParser.g4,
     /// read as PdfImporter reads a page: one statement per operator, each its operands followed
-    /// by the operator, which the path visitor takes from the statement's children. The visitor
-    /// itself builds entities, which cannot be created under Mono.
+    /// by the operator, which the path visitor takes from the statement's children.
     /// </summary>
     public class PdfContentStreamTests
     {

@@ -7,8 +7,7 @@ using Xunit;
 namespace Quaneren.Tests.Conversion
 {
     /// <summary>
-    /// Project zips as LoadAsProject opens them. A project itself holds patterns and layers,
-    /// which cannot be created under Mono, so only the archive check before reading is run here.
+    /// Project zips as LoadAsProject opens them: the archive check before reading.
     /// </summary>
     public class ProjectFileTests : IDisposable
     {

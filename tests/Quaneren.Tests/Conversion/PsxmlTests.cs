@@ -9,8 +9,7 @@ namespace Quaneren.Tests.Conversion
 {
     /// <summary>
     /// The PSXML reader's notch and anchor attributes, as the writer (ProjectToPsxmlEntities) puts
-    /// them: a notch style as the first letter of its name, an anchor type as "0" to "2". Patterns
-    /// themselves hold layers, which cannot be created under Mono.
+    /// them: a notch style as the first letter of its name, an anchor type as "0" to "2".
     /// </summary>
     public class PsxmlTests
     {

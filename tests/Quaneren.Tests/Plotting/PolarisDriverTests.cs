@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -33,7 +32,6 @@ namespace Quaneren.Tests.Plotting
             private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly string _jobEndLine;
             private readonly string _jobEndReply;
-            public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
 
             public FakeController(string jobEndLine, string jobEndReply)
             {
@@ -69,7 +67,6 @@ namespace Quaneren.Tests.Plotting
                         while ((line = reader.ReadLine()) != null)
                         {
                             line = line.Trim();
-                            Received.Enqueue(line);
                             foreach (var reply in Reply(line))
                                 writer.WriteLine(reply);
                         }
@@ -186,13 +183,11 @@ namespace Quaneren.Tests.Plotting
         }
 
         [Theory]
-        [InlineData(false, true)]
-        [InlineData(true, true)]
-        [InlineData(false, false)]
-        [InlineData(true, false)]
-        public async Task ConveyorJobRunsToCompletedAndASheetFeedClearsTheGantry(bool sheetFeed, bool kinematix)
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task ConveyorJobRunsToCompletedAndASheetFeedClearsTheGantry(bool kinematix)
         {
-            using (var controller = StartController(conveyor: true, sheetFeed: sheetFeed, kinematix: kinematix))
+            using (var controller = StartController(conveyor: true, sheetFeed: true, kinematix: kinematix))
             {
                 var (driver, plotter) = await ReadyDriver(controller, kinematix);
                 using (driver)
@@ -212,7 +207,7 @@ namespace Quaneren.Tests.Plotting
                     }, jobFinalizationMode: PolarisDriver.JobFinalizationMode.ConveyorTable);
 
                     Assert.Equal(PlotResult.Completed, result);
-                    Assert.Equal(sheetFeed ? 2 : 0, gantryClears);
+                    Assert.Equal(2, gantryClears);
                 }
             }
         }

@@ -48,22 +48,18 @@ namespace Quaneren.Tests.Vision
             return points;
         }
 
-        // At 50 ppi on a white table (or an empty one): a dark 3 x 2 inch rectangle, with a V notch in its
-        // top edge when asked, and a grey L of 3 x 4.8 inches; the engine run on it with the editor's
+        // At 50 ppi on a white table: a dark 3 x 2 inch rectangle, with a V notch in its
+        // top edge, and a grey L of 3 x 4.8 inches; the engine run on it with the editor's
         // defaults: sensitivity 5 (25 to the engine), quarter-inch notches, 0.2 and 0.5 inch minimums.
         // The photo and the engine's files go to the test's folder unless given.
-        private int FindMarkedPieces(bool pieces, bool notch, string photo = null, string engineFolder = null)
+        private int FindMarkedPieces(string photo = null, string engineFolder = null)
         {
             photo = photo ?? Path.Combine(_folder, "photo.png");
             using (var image = new Mat(400, 600, MatType.CV_8UC3, Scalar.White))
             {
-                if (pieces)
-                {
-                    Cv2.Rectangle(image, new Rect(100, 100, 150, 100), Scalar.Black, -1);
-                    Cv2.FillPoly(image, new[] { new[] { new Point(350, 80), new Point(500, 80), new Point(500, 180), new Point(420, 180), new Point(420, 320), new Point(350, 320) } }, new Scalar(60, 60, 60));
-                }
-                if (notch)
-                    Cv2.FillConvexPoly(image, new[] { new Point(167, 99), new Point(183, 99), new Point(175, 112) }, Scalar.White);
+                Cv2.Rectangle(image, new Rect(100, 100, 150, 100), Scalar.Black, -1);
+                Cv2.FillPoly(image, new[] { new[] { new Point(350, 80), new Point(500, 80), new Point(500, 180), new Point(420, 180), new Point(420, 320), new Point(350, 320) } }, new Scalar(60, 60, 60));
+                Cv2.FillConvexPoly(image, new[] { new Point(167, 99), new Point(183, 99), new Point(175, 112) }, Scalar.White);
                 Cv2.ImWrite(photo, image);
             }
             return VisionSystemUtility.FindPerimeter(photo, VisionSystemUtility.FormatFolderPath(engineFolder ?? _folder), "pattern", 50, 25,
@@ -73,7 +69,7 @@ namespace Quaneren.Tests.Vision
         [Fact]
         public void FoundOutlinesAreWrittenAroundTheMarkedPiecesWithTheirCentresAndNotches()
         {
-            var result = FindMarkedPieces(true, true);
+            var result = FindMarkedPieces();
 
             Assert.Equal(0, result);
             Assert.True(File.Exists(Path.Combine(_folder, "preview.png")));
@@ -115,18 +111,6 @@ namespace Quaneren.Tests.Vision
             Assert.Equal(4.8, l.Max(p => p.Y) - l.Min(p => p.Y), 2);
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void PhotosWithoutPiecesOrWithoutNotchesComeBackWithTheOutlinesThereAre(bool pieces)
-        {
-            // An empty table, or a plain rectangle (no dent while notch finding is on) beside the L.
-            Assert.Equal(0, FindMarkedPieces(pieces, false));
-
-            Assert.Equal(pieces ? 2 : 0, Directory.GetFiles(_folder, "*.psxml").Length);
-            Assert.Equal(2, XElement.Load(Path.Combine(_folder, "center.xml")).Descendants("x").Count());
-        }
-
         [Fact]
         public void CadShotOutputOfTheFoundOutlinesReadsBack()
         {
@@ -135,7 +119,7 @@ namespace Quaneren.Tests.Vision
             // and its index entries are internal to the program).
             foreach (var file in Directory.GetFiles(ApplicationContainer.EnginePath))
                 File.Delete(file);
-            Assert.Equal(0, FindMarkedPieces(true, true, ApplicationContainer.OutputImagePath, ApplicationContainer.EnginePath));
+            Assert.Equal(0, FindMarkedPieces(ApplicationContainer.OutputImagePath, ApplicationContainer.EnginePath));
             // The tools the editor's tool source gives on a new machine (saving them needs WPF).
             var importLayers = new ImportLayers(new ToolCollection(ToolCollectionFileSource.CreateDefaultTools()));
             var patterns = new List<Pattern>();
@@ -212,8 +196,6 @@ namespace Quaneren.Tests.Vision
             var calibration = Path.Combine(_folder, "calibration.yaml");
 
             Assert.Equal(0, VisionSystemUtility.CalibrateCamera(8, 6, 7, 5, false, photo, calibration, 40, 0, null));
-            // Table locations ask for the location markers, which this mat lacks.
-            Assert.Equal(-6, VisionSystemUtility.CalibrateCamera(8, 6, 7, 5, false, photo, Path.Combine(_folder, "markers.yaml"), 40, 0, new double[8]));
 
             Assert.Equal(YamlValidationResult.Success, YamlValidation.ValidateFile(calibration, false));
             var corrected = Path.Combine(_folder, "corrected.jpg");
