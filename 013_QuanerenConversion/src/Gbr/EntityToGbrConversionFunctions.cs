@@ -104,16 +104,16 @@ namespace Quaneren.Conversion.Gbr
                 case ProcessType.Notch:
                     if (_toolCurrentlyDown == ProcessType.Cut)
                         break;
-                    // Crease and Notch share the knife state with Cut. Switching among them emits
-                    // no new M14 and, in MoveTo, forces a lift because the tool differs from the
-                    // stored Cut.
+                    // Crease and Notch share the knife state with Cut. As their tool differs from
+                    // the stored Cut, MoveTo lifts before each of their strokes, so M14 is written
+                    // again; only a Cut stroke that goes on where the last ended skips it.
                     _toolCurrentlyDown = ProcessType.Cut; 
                     s = GerberCommandStrings.CutterDown;
                     break;
                 case ProcessType.Mark:
                 case ProcessType.Inkjet:
-                    // Inkjet is stored as Mark, so a second Inkjet stroke compares as Mark and
-                    // skips a repeated D1.
+                    // Inkjet is stored as Mark, so MoveTo lifts before each Inkjet stroke and D1 is
+                    // written again; only a Mark stroke that goes on where the last ended skips it.
                     if(_toolCurrentlyDown == ProcessType.Mark)
                         break;
                     _toolCurrentlyDown = ProcessType.Mark;

@@ -12,9 +12,9 @@ using Xunit;
 namespace Quaneren.Tests.Conversion
 {
     /// <summary>
-    /// The PostScript scanner and interpreter. The importer's graphics (Core4Graphics) builds Core
-    /// entities, which cannot be created under Mono, so the interpreter draws here into graphics
-    /// that note the device-space path calls it receives.
+    /// The PostScript scanner and interpreter, which draws here into graphics that note the
+    /// device-space path calls it receives, and the importer, whose graphics (Core4Graphics) build
+    /// Core entities; their layers load under Mono with the PresentationCore stand-in beside the tests.
     /// </summary>
     public class PostScriptTests
     {
@@ -103,24 +103,26 @@ namespace Quaneren.Tests.Conversion
         }
 
         /// <summary>
-        /// An EPS with a quarter arc drawn each way (arc counterclockwise, arcn clockwise), imported
-        /// by the importer into Core arcs: one inch radius, from 0 to 90 degrees and back. Core4Graphics
-        /// puts them on a layer, whose HSLColor holds a WPF brush, so this runs only where
-        /// PresentationCore loads (not under Mono).
+        /// An EPS path with arcs, imported by the importer into Core arcs (radius in inches, start and
+        /// sweep in degrees): a quarter arc drawn each way (arc counterclockwise, arcn clockwise), the
+        /// same under a mirroring matrix, where both run the other way round in device space, and
+        /// whole circles, also as a hole in a square.
         /// </summary>
-        [Fact]
-        public void QuarterArcsImportAsQuarterArcs()
+        [Theory]
+        [InlineData("72 0 moveto 0 0 72 0 90 arc closepath stroke newpath 0 72 moveto 0 0 72 90 0 arcn", "1 0 90|1 90 -90")]
+        [InlineData("0 400 translate 1 -1 scale 144 72 moveto 72 72 72 0 90 arc closepath stroke newpath 72 144 moveto 72 72 72 90 0 arcn", "1 0 -90|1 -90 90")]
+        [InlineData("336 300 moveto 300 300 36 0 360 arc closepath stroke newpath 250 200 moveto 200 200 50 360 0 arcn", "0.5 0 360|0.694444 0 -360")]
+        [InlineData("0 0 moveto 400 0 lineto 400 400 lineto 0 400 lineto closepath 250 200 moveto 200 200 50 0 360 arc", "0.694444 0 360")]
+        public void ArcsImportWithTheSweepAskedFor(string path, string arcs)
         {
             string file = Path.Combine(Path.GetTempPath(), "arc-" + System.Guid.NewGuid().ToString("N") + ".eps");
-            var eps = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\n" +
-                "newpath 72 0 moveto 0 0 72 0 90 arc closepath stroke\n" +
-                "newpath 0 72 moveto 0 0 72 90 0 arcn closepath stroke\n"));
+            var eps = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\nnewpath " + path + " closepath stroke\n"));
 
             var pattern = new PostScriptImporter().ImportPostScript(file, eps);
             File.Delete(Path.ChangeExtension(file, ".txt"));
 
-            Assert.Equal(new[] { "1 0 90", "1 90 -90" }, pattern.Entities.OfType<ArcEntity>().Select(a =>
-                System.Math.Round(a.Radius, 6) + " " + System.Math.Round(a.StartAngle * 180 / System.Math.PI, 6) + " " + System.Math.Round(a.SweepAngle * 180 / System.Math.PI, 6)));
+            Assert.Equal(arcs, string.Join("|", pattern.Entities.OfType<ArcEntity>().Select(a => System.Math.Round(a.Radius, 6) + " " +
+                System.Math.Round(a.StartAngle * 180 / System.Math.PI, 6) + " " + System.Math.Round(a.SweepAngle * 180 / System.Math.PI, 6))));
         }
 
         /// <summary>

@@ -177,10 +177,11 @@ namespace Quaneren.Conversion.PostScript.Graphics
         public override void ArcNd(Point2d pt, double r, double ts, double te)
         {
             // Angles arrive in radians; arcn runs clockwise from ts down to te, a negative sweep.
+            // Equal angles make a whole circle.
             var entity = new ArcEntity(
                        Project.DefaultPlotLayer,
                        Project.DefaultSecondaryLayers,
-                       new Arc2d(pt, r, ts, -(ts - te).ConstrainAngle()),
+                       new Arc2d(pt, r, ts, (te - ts).ConstrainAngle() - MathUtils.Tau),
                        null,
                        new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;
@@ -214,7 +215,7 @@ namespace Quaneren.Conversion.PostScript.Graphics
             var entity = new ArcEntity(
                 Project.DefaultPlotLayer,
                 Project.DefaultSecondaryLayers,
-                new Arc2d(pt, r, ts, (te - ts).ConstrainAngle()),
+                new Arc2d(pt, r, ts, MathUtils.Tau - (ts - te).ConstrainAngle()),
                 null,
                 new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;

@@ -5,6 +5,7 @@ using System.Linq;
 using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Core;
 using Quaneren.Core.Geometry;
+using Quaneren.Core.Mathematics;
 
 namespace Quaneren.Conversion.PostScript.Graphics
 {
@@ -93,6 +94,12 @@ namespace Quaneren.Conversion.PostScript.Graphics
         /// </summary>
         private void DoArc(Point2d pt, double r, double ts, double te, bool bNeg)
         {
+            // The sweep asked for in user space: arc runs counterclockwise from ts to te, arcn
+            // clockwise, and a difference of 360 degrees or more is a whole circle, which ArcD and
+            // ArcNd take as equal angles. A mirroring matrix reverses the direction in device space.
+            double sweep = bNeg ? ts - te : te - ts;
+            sweep = sweep >= 360 ? 0 : (sweep.ConstrainAngle(false) * Math.PI) / 180f;
+            bNeg ^= CurrentMatrix.Transform.Determinate() < 0;
             ts = (ts * Math.PI) / 180f;
             te = (te * Math.PI) / 180f;
             Point2d b0 = Transform(pt);
@@ -112,15 +119,13 @@ namespace Quaneren.Conversion.PostScript.Graphics
             else
             {
                 Point2d v1 = b1 - b0;
-                Point2d v2 = b2 - b0;
-                // Angles are recomputed in device space, in radians, because rotation or mirroring
-                // in the matrix moves them.
+                // The start angle is recomputed in device space, in radians, because rotation or
+                // mirroring in the matrix moves it.
                 ts = Math.Atan2(v1.Y, v1.X);
-                te = Math.Atan2(v2.Y, v2.X);
                 if (bNeg)
-                    ArcNd(b0, r1, ts, te);
+                    ArcNd(b0, r1, ts, ts - sweep);
                 else
-                    ArcD(b0, r1, ts, te);
+                    ArcD(b0, r1, ts, ts + sweep);
             }
         }
 
