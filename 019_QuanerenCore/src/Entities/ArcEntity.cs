@@ -65,9 +65,9 @@ public class ArcEntity : CurveEntity
 
     /// <summary>
     /// The threshold is just below 2π, so a sweep of 2π minus a rounding error still counts as a
-    /// full circle.
+    /// full circle, drawn either way round.
     /// </summary>
-    public override bool IsClosed => _geometry.SweepAngle >= 6.283184307179586;
+    public override bool IsClosed => Math.Abs(_geometry.SweepAngle) >= 6.283184307179586;
 
     public override Curve2d Curve => Geometry;
 

@@ -106,13 +106,13 @@ namespace Quaneren.Tests.Conversion
         /// An EPS path with arcs, imported by the importer into Core arcs (radius in inches, start and
         /// sweep in degrees): a quarter arc drawn each way (arc counterclockwise, arcn clockwise), the
         /// same under a mirroring matrix, where both run the other way round in device space, and
-        /// whole circles, also as a hole in a square.
+        /// whole circles, closed either way round, also as a hole in a square.
         /// </summary>
         [Theory]
         [InlineData("72 0 moveto 0 0 72 0 90 arc closepath stroke newpath 0 72 moveto 0 0 72 90 0 arcn", "1 0 90|1 90 -90")]
         [InlineData("0 400 translate 1 -1 scale 144 72 moveto 72 72 72 0 90 arc closepath stroke newpath 72 144 moveto 72 72 72 90 0 arcn", "1 0 -90|1 -90 90")]
-        [InlineData("336 300 moveto 300 300 36 0 360 arc closepath stroke newpath 250 200 moveto 200 200 50 360 0 arcn", "0.5 0 360|0.694444 0 -360")]
-        [InlineData("0 0 moveto 400 0 lineto 400 400 lineto 0 400 lineto closepath 250 200 moveto 200 200 50 0 360 arc", "0.694444 0 360")]
+        [InlineData("336 300 moveto 300 300 36 0 360 arc closepath stroke newpath 250 200 moveto 200 200 50 360 0 arcn", "0.5 0 360 closed|0.694444 0 -360 closed")]
+        [InlineData("0 0 moveto 400 0 lineto 400 400 lineto 0 400 lineto closepath 250 200 moveto 200 200 50 0 360 arc", "0.694444 0 360 closed")]
         public void ArcsImportWithTheSweepAskedFor(string path, string arcs)
         {
             string file = Path.Combine(Path.GetTempPath(), "arc-" + System.Guid.NewGuid().ToString("N") + ".eps");
@@ -122,7 +122,7 @@ namespace Quaneren.Tests.Conversion
             File.Delete(Path.ChangeExtension(file, ".txt"));
 
             Assert.Equal(arcs, string.Join("|", pattern.Entities.OfType<ArcEntity>().Select(a => System.Math.Round(a.Radius, 6) + " " +
-                System.Math.Round(a.StartAngle * 180 / System.Math.PI, 6) + " " + System.Math.Round(a.SweepAngle * 180 / System.Math.PI, 6))));
+                System.Math.Round(a.StartAngle * 180 / System.Math.PI, 6) + " " + System.Math.Round(a.SweepAngle * 180 / System.Math.PI, 6) + (a.IsClosed ? " closed" : ""))));
         }
 
         /// <summary>

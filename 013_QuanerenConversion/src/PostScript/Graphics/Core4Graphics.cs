@@ -2,7 +2,6 @@ using Quaneren.Conversion.PostScript.Models;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
-using Quaneren.Core.Mathematics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -177,11 +176,10 @@ namespace Quaneren.Conversion.PostScript.Graphics
         public override void ArcNd(Point2d pt, double r, double ts, double te)
         {
             // Angles arrive in radians; arcn runs clockwise from ts down to te, a negative sweep.
-            // Equal angles make a whole circle.
             var entity = new ArcEntity(
                        Project.DefaultPlotLayer,
                        Project.DefaultSecondaryLayers,
-                       new Arc2d(pt, r, ts, (te - ts).ConstrainAngle() - MathUtils.Tau),
+                       new Arc2d(pt, r, ts, te - ts),
                        null,
                        new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;
@@ -215,7 +213,7 @@ namespace Quaneren.Conversion.PostScript.Graphics
             var entity = new ArcEntity(
                 Project.DefaultPlotLayer,
                 Project.DefaultSecondaryLayers,
-                new Arc2d(pt, r, ts, MathUtils.Tau - (ts - te).ConstrainAngle()),
+                new Arc2d(pt, r, ts, te - ts),
                 null,
                 new DynamicEntityCollection().AsReadOnly());
             Point2d start = entity.Start;

@@ -95,10 +95,10 @@ namespace Quaneren.Conversion.PostScript.Graphics
         private void DoArc(Point2d pt, double r, double ts, double te, bool bNeg)
         {
             // The sweep asked for in user space: arc runs counterclockwise from ts to te, arcn
-            // clockwise, and a difference of 360 degrees or more is a whole circle, which ArcD and
-            // ArcNd take as equal angles. A mirroring matrix reverses the direction in device space.
+            // clockwise, and a difference of 360 degrees or more is a whole circle. A mirroring
+            // matrix reverses the direction in device space.
             double sweep = bNeg ? ts - te : te - ts;
-            sweep = sweep >= 360 ? 0 : (sweep.ConstrainAngle(false) * Math.PI) / 180f;
+            sweep = ((sweep >= 360 ? 360 : sweep.ConstrainAngle(false)) * Math.PI) / 180f;
             bNeg ^= CurrentMatrix.Transform.Determinate() < 0;
             ts = (ts * Math.PI) / 180f;
             te = (te * Math.PI) / 180f;
