@@ -1857,7 +1857,22 @@ namespace Quaneren.Plotting.UI {
       _stateBlockDisposable.Dispose();
       PolarisDriver.Cancelled -= Driver_Canceled;
 
+      // The job's end hands on its last table's data, as a repeated or next table does.
+      CompleteJobData();
+
       Canceled?.Invoke(this, new JobCancelEventArgs(DidJobStart, IsJobCompletedStateReached));
+    }
+
+    private void CompleteJobData() {
+      JobDataCompleteCallback?.Invoke(
+        DidJobStart,
+        IsJobCompletedStateReached,
+        PolarisDriver.TableElapsed,
+        PolarisDriver.PauseElapsed,
+        PolarisDriver.EStopElapsed,
+        PolarisDriver.PlotTimeLine.ToList().AsReadOnly(),
+        PolarisDriver.ReadMachineUsageDataFromController
+      );
     }
 
     public RelayCommand CancelCommand => _cancelCommand ??= new RelayCommand(Cancel);
@@ -1908,15 +1923,7 @@ namespace Quaneren.Plotting.UI {
         return;
       }
 
-      JobDataCompleteCallback?.Invoke(
-        DidJobStart,
-        IsJobCompletedStateReached,
-        PolarisDriver.TableElapsed,
-        PolarisDriver.PauseElapsed,
-        PolarisDriver.EStopElapsed,
-        PolarisDriver.PlotTimeLine.ToList().AsReadOnly(),
-        PolarisDriver.ReadMachineUsageDataFromController
-      );
+      CompleteJobData();
 
       _projector?.SetProjectorImageToBlack();
 
@@ -1974,15 +1981,7 @@ namespace Quaneren.Plotting.UI {
         DispatchRaisePropertyChanged(() => HasQuota);
       }
 
-      JobDataCompleteCallback?.Invoke(
-        DidJobStart,
-        IsJobCompletedStateReached,
-        PolarisDriver.TableElapsed,
-        PolarisDriver.PauseElapsed,
-        PolarisDriver.EStopElapsed,
-        PolarisDriver.PlotTimeLine.ToList().AsReadOnly(),
-        PolarisDriver.ReadMachineUsageDataFromController
-      );
+      CompleteJobData();
 
       ExecutingNextTable?.Invoke(this, EventArgs.Empty);
 

@@ -168,10 +168,6 @@ namespace Quaneren.PatternSmith.Plotting
             void OnCanceled(object sender, JobCancelEventArgs e)
             {
                 job.Canceled -= OnCanceled;
-                // The job's end writes its last table's summary, as a repeated or next table does.
-                job.JobDataCompleteCallback?.Invoke(e.DidJobStart, e.IsJobCompletedStateReached, job.PolarisDriver.TableElapsed,
-                    job.PolarisDriver.PauseElapsed, job.PolarisDriver.EStopElapsed, job.PolarisDriver.PlotTimeLine.ToList().AsReadOnly(),
-                    job.PolarisDriver.ReadMachineUsageDataFromController);
                 // The job leaves its document once every Canceled handler has seen it (PrintShot's
                 // reopens its editor after a failed frame).
                 Application.Current.Dispatcher.BeginInvoke((Action)(() =>
