@@ -43,13 +43,19 @@ namespace Quaneren.Fugue
 			try
 			{
 				string currentDir = Directory.GetCurrentDirectory();
-				// Switches the process-wide current directory while the module runs; it is not
-				// restored if execution throws.
+				// Switches the process-wide current directory while the module runs; it is
+				// restored afterwards, even if execution throws.
 				Directory.SetCurrentDirectory(moduleDomain.BaseDirectory);
 				// Runs synchronously despite the name; the call returns only when the module's
 				// entry point returns.
-				moduleDomain.ExecuteAssembly(path);
-				Directory.SetCurrentDirectory(currentDir);
+				try
+				{
+					moduleDomain.ExecuteAssembly(path);
+				}
+				finally
+				{
+					Directory.SetCurrentDirectory(currentDir);
+				}
 			}
 			catch (Exception){}
 		}

@@ -109,5 +109,25 @@ namespace Quaneren.Tests.OldCadShot
 
             Assert.Equal(new[] { "Echo" }, Discovery.GetModuleDefinitions(data, "manifest.xml").Select(m => m.Name).ToArray());
         }
+
+        [Fact]
+        public void TheCurrentDirectoryIsRestoredWhenAModuleFails()
+        {
+            string install = Path.Combine(_root, "Program Files", "Failing");
+            Directory.CreateDirectory(install);
+            CompilerParameters parameters = new CompilerParameters(new[] { "System.dll" })
+            {
+                GenerateExecutable = true,
+                OutputAssembly = Path.Combine(install, "Failing.exe")
+            };
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+                "public static class Program { public static void Main() { throw new System.InvalidOperationException(\"failed\"); } }");
+            Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning));
+            string before = Directory.GetCurrentDirectory();
+
+            Host.LaunchModuleAsync(parameters.OutputAssembly, "<project/>");
+
+            Assert.Equal(before, Directory.GetCurrentDirectory());
+        }
     }
 }
