@@ -75,9 +75,10 @@ namespace Quaneren.UI
                 if (_pat == null)
                 {
                     _pat = new Core.Pattern();
-                    // Corners are rounded only when the box is ticked and Radius is above zero. An
+                    // Corners are rounded only when the box is ticked and Radius is above zero and
+                    // at most half the smaller side. An
                     // empty radius or a radius of 0 gives the plain rectangle.
-                    if( cornersCheckBox.Checked && Radius > 0) // we want to generate a box with Arcs at the corners.
+                    if( cornersCheckBox.Checked && Radius > 0 && Radius <= Math.Min(BoxWidth, BoxHeight) / 2) // we want to generate a box with Arcs at the corners.
                     {
                         // Each straight side is shortened by Radius at both ends, leaving its
                         // length at BoxWidth - 2*Radius or BoxHeight - 2*Radius. For example,
@@ -450,11 +451,12 @@ namespace Quaneren.UI
         }
 
         /// <summary>
-        /// Only enables the radius box. The Pattern getter reads the check box itself when deciding
+        /// Enables the radius box and clears the cached pattern. The Pattern getter reads the check box itself when deciding
         /// whether to round the corners.
         /// </summary>
         private void cornersCheckBox_CheckedChanged(object sender, EventArgs e)
         {
+            _pat = null;
             if (cornersCheckBox.Checked)
             {
                 radiusTextBox.Enabled = true;
