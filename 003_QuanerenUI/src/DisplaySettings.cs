@@ -131,7 +131,9 @@ namespace Quaneren.UI
                         // A null result leaves the current options and the grid unchanged.
                         if (opts != null)
                         {
+                            _opts.DrawerOptionChanged -= DrawerOptionChanged;
                             _opts = opts;
+                            _opts.DrawerOptionChanged += DrawerOptionChanged;
                             this.propertyGrid1.SelectedObject = _opts;
                             // Assigning new options raises no change event, so the hosts are
                             // updated here directly.
