@@ -1094,7 +1094,8 @@ namespace Quaneren.UI
 
 		public void DeleteSelectedCopies()
 		{
-			List<Copy> selected = new List<Copy>(CurrentTable.Copies.Selected);
+			CopyCollection tableCopies = CurrentTable.Copies;
+			List<Copy> selected = new List<Copy>(tableCopies.Selected);
 			if (selected.Count > 0)
 			{
 				GroupTask task = new GroupTask("Delete Copies");
@@ -1104,15 +1105,15 @@ namespace Quaneren.UI
 					AnonymousTask delete = new AnonymousTask(
 						"Delete Copy", delegate()
 						{
-							if (!CurrentTable.Copies.Contains(c))
-								CurrentTable.Copies.Add(c);
-							CurrentTable.Copies.InvalidateCopies();
+							if (!tableCopies.Contains(c))
+								tableCopies.Add(c);
+							tableCopies.InvalidateCopies();
 						},
 						delegate()
 						{
-							if (CurrentTable.Copies.Contains(c))
-								CurrentTable.Copies.Remove(c);
-							CurrentTable.Copies.InvalidateCopies();
+							if (tableCopies.Contains(c))
+								tableCopies.Remove(c);
+							tableCopies.InvalidateCopies();
 						}
 					);
 					task.AddTask(delete);
