@@ -516,6 +516,9 @@ namespace Quaneren.UI
             else
                 HandleColor = Color.Black;
             InvalidatePens();
+            SelectionPen = null;
+            if (_penNullDevice != null) _penNullDevice.Dispose();
+            _penNullDevice = null;
         }
 
         #region IDisposable Members
