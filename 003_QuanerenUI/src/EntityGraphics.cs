@@ -32,6 +32,7 @@ namespace Quaneren.UI
 			this.DrawerOptions = options;
 			AssignDrawerOptionsHandler();
 			ShowHandles = showHandles;
+			UpdateThickness();
 		}
 		void AssignDrawerOptionsHandler()
 		{
@@ -151,10 +152,10 @@ namespace Quaneren.UI
 				{
 					if (_minimumThickness != value)
 					{
+						var old = Thickness;
 						_minimumThickness = value;
-						// Only a minimum above the current thickness changes the reported value,
-						// so only then is a change raised.
-						if (_minimumThickness > _thickness)
+						// A change is raised only when the reported value changes.
+						if (Thickness != old)
 							OnPropertyChanged(new PropertyChangedEventArgs("Thickness"));
 					}
 				}
