@@ -51,17 +51,20 @@ namespace Quaneren.UI
                 if(entsOrig.Count == 2 && entsOrig.Contains(entHit)) { // Number and placement of edits indicates a trim
                     Entity[] oldEnts = entsOrig.ToArray();
                     entsOrig.Clear();
+                    List<Entity> newEnts = new List<Entity>();
                     // Clones replace the originals through a task so the geometry edits below can
                     // be undone as a single replacement.
                     foreach (Entity ent in oldEnts)
                     {
+                        ContinuousEntity clone = ent.Clone() as ContinuousEntity;
+                        newEnts.Add(clone);
                         if (entHit == ent)
-                            entHit = ent.Clone() as ContinuousEntity;
+                            entHit = clone;
                         else
-                            entsOrig.Add(ent.Clone() as ContinuousEntity);
+                            entsOrig.Add(clone);
                     }
 
-                    Task replaceOldEnts = new ReplaceMultipleEntitiesTask(Pattern.Entities, oldEnts, entsOrig.ToArray());
+                    Task replaceOldEnts = new ReplaceMultipleEntitiesTask(Pattern.Entities, oldEnts, newEnts.ToArray());
                     replaceOldEnts.Redo();
                     Document.AddTask(replaceOldEnts);
 
@@ -72,7 +75,7 @@ namespace Quaneren.UI
                         return;
 
                     //Reextend the first edit, then moves as needed the second edit. 
-                    ContinuousEntity entHit2 = entHit;
+                    ContinuousEntity entHit2 = entsOrig[0];
                     entsOrig[0] = entHit;
                     Poly2d path = new Poly2d(entHit.GetPoly(0.001));
                     // If that end point lies off the clicked entity by more than 0.01, the others
