@@ -38,8 +38,8 @@ namespace Quaneren.UI
                 }
 
                 // A value is assigned only when every object that has the property gives the same
-                // value; otherwise the control gets its default state.
-                if (AllValuesMatch(values))
+                // non-null value; otherwise the control gets its default state.
+                if (AllValuesMatch(values) && values[0] != null)
                     Assign(kvp.Value(), values[0]);
                 else
                     AssignDefault(kvp.Value());
@@ -67,21 +67,25 @@ namespace Quaneren.UI
                 if (!IsValidProperty(p))
                     continue;
 
-                // Class-typed properties from this type's own assembly are searched recursively; a
-                // name already present is not overwritten by a nested one.
+                // Class-typed properties from this type's own assembly, other than this type itself,
+                // are searched recursively; a name already present is not overwritten by a nested one.
                 if (p.PropertyType.IsClass &&
-                    p.PropertyType.Assembly == t.Assembly)
+                    p.PropertyType.Assembly == t.Assembly &&
+                    p.PropertyType != t)
                 {
-                    // A null nested value would make the recursive GetType call throw.
-                    var recursionResults = DeepGetProperties(p.GetValue(o, Type.EmptyTypes));
+                    // A null nested value has no properties to search.
+                    object nested = p.GetValue(o, Type.EmptyTypes);
+                    var recursionResults = nested == null
+                        ? new Dictionary<string, Func<object>>()
+                        : DeepGetProperties(nested);
                     foreach (var kvp in recursionResults)
                         if (!dictionary.ContainsKey(kvp.Key))
                             dictionary.Add(kvp.Key, kvp.Value);
                 }
 
                 if(HasTypeHandler(p.PropertyType))
-                    dictionary.Add(p.Name,
-                        getter ?? (getter = delegate { return p.GetValue(o, Type.EmptyTypes); }));
+                    dictionary[p.Name] =
+                        getter ?? (getter = delegate { return p.GetValue(o, Type.EmptyTypes); });
 
             }
 
@@ -125,7 +129,7 @@ namespace Quaneren.UI
             object value = e.Current;
 
             while (e.MoveNext())
-                if (!value.Equals(e.Current))
+                if (!object.Equals(value, e.Current))
                     return false;
 
             return true;
