@@ -80,6 +80,8 @@ namespace Quaneren.UI
 
             // The existing collection is refilled rather than replaced, so callers holding the
             // Defaults reference see the new contents.
+            if (defaults != null)
+                defaults = new List<Material>(defaults);
             _defaults.Clear();
             if (defaults != null)
                 _defaults.AddRange(defaults);
