@@ -107,12 +107,12 @@ namespace Quaneren.UI
 			else if (newTask is NestTask)
 			{
 				NestTask nt = newTask as NestTask;
-				// Another nest step of the same objects is folded in index by index, using its
-				// offsets with the sign reversed.
+				// Another nest step of the same objects is folded in index by index, by adding its
+				// offsets.
 				if (MoveTask.AllObjectsMatch(_objs, nt._objs))
 				{
 					for (int i = 0; i < _vs.Length; ++i)
-						_vs[i] += -nt._vs[i];
+						_vs[i] += nt._vs[i];
 
 					return this;
 				}
