@@ -37,6 +37,13 @@ namespace Quaneren.UI
       };
     }
 
+    protected override void Dispose (bool disposing)
+    {
+      if (disposing)
+        ColorChanged -= new EventHandler(NumericTextBox_ColorChanged);
+      base.Dispose(disposing);
+    }
+
     private void Current_LengthUnitsChanged (object sender, EventArgs e)
     {
       if (UseCurrentUnits)
