@@ -81,7 +81,7 @@ namespace Quaneren.UI
                             continue;
 
                         var visitProcess = -1.0;
-                        foreach (var progress in VisitPath(Path.Combine(path, subPath), visitDirectory))
+                        foreach (var progress in VisitPath(subPath, visitDirectory))
                         {
                             visitProcess = progress;
                             yield return (progress + operationsComplete) / numberOfOperations;
@@ -109,7 +109,7 @@ namespace Quaneren.UI
 
         private static IEnumerable<double> VisitPath(string path, Func<string, IEnumerable<double>> visitDirectory)
         {
-            if (File.Exists(path) && Path.GetExtension(path) == ".zip")
+            if (File.Exists(path) && String.Compare(Path.GetExtension(path), ".zip", true) == 0)
             {
                 string extractPath;
                 // Picks a random folder under the temp path until one does not exist, so each
