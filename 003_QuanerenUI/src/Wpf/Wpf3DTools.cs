@@ -108,7 +108,7 @@ namespace Quaneren.UI.Wpf
                 group.Children.Add(subMesh);
 
 
-            group.Children.Add(new AmbientLight(Colors.Red));
+            group.Children.Add(new AmbientLight(Colors.White));
             visual.Content = group;
             return visual;
         }
@@ -170,9 +170,9 @@ namespace Quaneren.UI.Wpf
                 BitmapSource subImage = GetSubImage(image, mm);
 
                 // Every cell copies the full texture coordinate and shares the full position list,
-                // but only its own indices are drawn, so only its six coordinates are shifted.
+                // but only its own indices are drawn, so only its four corners are shifted, each once.
                 PointCollection normCoords = new PointCollection(mesh.TextureCoordinates);
-                foreach (var i in quads)
+                foreach (var i in quads.Distinct())
                     normCoords[i] = move(normCoords[i]);
 
                 MeshGeometry3D imageMesh = new MeshGeometry3D();
