@@ -749,7 +749,7 @@ namespace Quaneren.UI.Wpf
                         case "textbox":
                             TextBox tb = new System.Windows.Controls.TextBox()
                             {
-                                Width = GetWidth(u) ?? double.MaxValue
+                                Width = GetWidth(u) ?? double.NaN
                             };
                             tb.ToolTip = CreateToolTip(u, path);
                             ele = tb;
@@ -758,7 +758,7 @@ namespace Quaneren.UI.Wpf
                         case "combobox":
                             ComboBox cb = new System.Windows.Controls.ComboBox()
                             {
-                                Width = GetWidth(u) ?? double.MaxValue
+                                Width = GetWidth(u) ?? double.NaN
                             };
                             cb.ToolTip = CreateToolTip(u, path);
                             ele = cb;
