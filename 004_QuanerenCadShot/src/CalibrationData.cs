@@ -228,8 +228,8 @@ namespace Quaneren.CadShot
 		}
 
 		/// <summary>
-		/// The bytes are built once and cached. Only MaximizeTableBounds clears the cache, so
-		/// property changes made after the first call are not reflected here.
+		/// The bytes are built once and cached. Only MaximizeTableBounds and a web StoreCalibration
+		/// clear the cache, so other property changes made after the first call are not reflected here.
 		/// </summary>
 		public byte[] GetRawData()
 		{
@@ -274,6 +274,7 @@ namespace Quaneren.CadShot
 				using (WebClient client = new WebClient())
 				{
 					client.Headers.Add("Content-Type", "binary/octet-stream");
+					InvalidateRawData();
 					byte[] bytes = client.UploadData(location, "PUT", GetRawData());
 
 					// Any response body from the PUT is treated as a failure; markup tags are
@@ -292,7 +293,7 @@ namespace Quaneren.CadShot
 			XDocument doc = XDocument.Load(fileName);
 			// This query is re-run by each Select below, so ParsePoint runs twice per point; an
 			// unparsable point throws InvalidDataException.
-			var centers = from n in doc.Root.Descendants("v")
+			var centers = from n in doc.Root.Descendants(doc.Root.Name.Namespace + "v")
 						  select ParsePoint(n.Attribute("d").Value);
 
 			this._circleCenterHorizontalCoordinates = centers.Select(p => p.X).ToArray();
@@ -324,6 +325,9 @@ namespace Quaneren.CadShot
 		                y = d;
 		                return spacing;
                     }).Average();
+
+			this.NumberOfCirclesX = this.MaximumHorizontalCircles;
+			this.NumberOfCirclesY = this._circleCenterHorizontalCoordinates.Length / this.MaximumHorizontalCircles;
 
 			// Bounds are truncated to whole pixels and span from the smallest to the largest
 			// centre.
