@@ -267,10 +267,9 @@ namespace Quaneren.CadShot
 
 		static ByteColor SampleBgrColor(byte[] bitmap, int stride, int bytesPerPixel, Point2d point)
 		{
-			// Only the row start is checked against the buffer, so a point left of or beyond the
-			// row end is not caught here.
+			// The point is checked against both image edges, so only pixels inside the source are read.
 			var offsetOfCurrentLine = (int)point.Y * stride;
-			if (offsetOfCurrentLine < bitmap.Length)
+			if (point.Y >= 0 && point.X >= 0 && point.X < stride / bytesPerPixel && offsetOfCurrentLine < bitmap.Length)
 			{
 				var offsetOnCurrentLine = point.X * bytesPerPixel;
 				// Flooring snaps the byte offset back to the first byte of the pixel, so a
@@ -282,7 +281,7 @@ namespace Quaneren.CadShot
 									 bitmap[offsetIntoBitmap + 1],
 									 bitmap[offsetIntoBitmap + 0]);
 			}
-			// Points below the image come back as this fixed colour instead of a pixel from the
+			// Points outside the image come back as this fixed colour instead of a pixel from the
 			// source.
 			return new ByteColor(255, 255, 0);
 		}
