@@ -717,9 +717,6 @@ namespace Quaneren.CadShot.UI
                 Mouse.OverrideCursor = null;
                 return;
             }
-            // The undo history is cleared as soon as a file is chosen, before the file is decoded.
-            View.EditorView.Document.TaskManager.Clear();
-            
             using(FileStream stream = (FileStream)open.OpenFile())
             {
                 if(stream == null)
@@ -729,9 +726,22 @@ namespace Quaneren.CadShot.UI
                 
                 // OnLoad decodes the image fully so that it stays usable after the stream is
                 // disposed.
-                BitmapFrame bitmap =
-                    BitmapFrame.Create(stream, BitmapCreateOptions.None,
-                        BitmapCacheOption.OnLoad);
+                BitmapFrame bitmap;
+                try
+                {
+                    bitmap =
+                        BitmapFrame.Create(stream, BitmapCreateOptions.None,
+                            BitmapCacheOption.OnLoad);
+                }
+                catch(Exception ex)
+                {
+                    MessageBox.Show(ex.GetType()+" reading image: "+ex.Message,
+                        "Import Error", MessageBoxButton.OK,
+                        MessageBoxImage.Error);
+                    this.View.Cursor = backupCursor;
+                    Mouse.OverrideCursor = null;
+                    return;
+                }
                 stream.Close();
                 
                 PixelFormat format = bitmap.Format;
@@ -755,6 +765,9 @@ namespace Quaneren.CadShot.UI
                 // An imported file is not deskewed, so the same bitmap serves as both the original
                 // and the deskewed image.
                 CadShotImage image = new CadShotImage(bitmap, bitmap, cals);
+                // The undo history is cleared only once the chosen file has been decoded and
+                // accepted.
+                View.EditorView.Document.TaskManager.Clear();
                 SetImage(image);
             }
             
@@ -1289,6 +1302,7 @@ namespace Quaneren.CadShot.UI
                             catch(InvalidOperationException ex)
                             {
                                 MessageBox.Show("Calibration failed with error:\n"+ex.Message);
+                                return;
                             }
                             finally
                             {
@@ -1457,7 +1471,10 @@ namespace Quaneren.CadShot.UI
         public void MenuEditDeleteUpdate(object sender,
             CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = this.View.EditorView.NewPattern.Entities.Selected.Any();
+            if(this.View != null)
+            {
+                e.CanExecute = this.View.EditorView.NewPattern.Entities.Selected.Any();
+            }
         }
 
         /// <summary>
