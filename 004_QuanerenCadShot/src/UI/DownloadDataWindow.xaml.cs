@@ -80,6 +80,12 @@ namespace Quaneren.CadShot.UI {
         }
 
         void Close_Click(object sender, RoutedEventArgs e) {
+            // A download in flight is canceled first; its completion then closes the window.
+            if (_client != null) {
+                label.Content = "Canceling...";
+                _client.CancelAsync();
+                return;
+            }
             DialogResult = false;
             Close();
         }
