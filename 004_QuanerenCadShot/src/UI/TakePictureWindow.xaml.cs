@@ -158,13 +158,30 @@ namespace Quaneren.CadShot.UI
 			// jpeg magic header
 			if (data.Length > 2 && data[0] == 0xff && data[1] == 0xd8)
 			{
-				using (MemoryStream ms = new MemoryStream(data))
+				try
 				{
-					this.LoadImage(ms);
+					using (MemoryStream ms = new MemoryStream(data))
+					{
+						this.LoadImage(ms);
+					}
+				}
+				catch (Exception ex)
+				{
+					this.ShowError(ex.Message);
+					return;
 				}
 
 				// The copy is written only after decoding has succeeded.
-				File.WriteAllBytes(Path.Combine(Document.DataPath, @"logs\lastfile.jpg"), data);
+				try
+				{
+					File.WriteAllBytes(Path.Combine(Document.DataPath, @"logs\lastfile.jpg"), data);
+				}
+				catch (IOException)
+				{
+				}
+				catch (UnauthorizedAccessException)
+				{
+				}
 
 				this.DialogResult = true;
 				this.Close();
