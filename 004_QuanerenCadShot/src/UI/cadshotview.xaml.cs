@@ -379,9 +379,13 @@ namespace Quaneren.CadShot.UI
 
                 }
             }
-            // Names without the Edit prefix must be State names, and Enum.Parse throws
-            // ArgumentException for any other text. The bare name Edit also ends up here, because
-            // FromEdit returns an empty string for it, and it parses to State.Edit.
+            // Names without the Edit prefix must be State names; any other text returns false.
+            // The bare name Edit also ends up here, because FromEdit returns an empty string for
+            // it, and it parses to State.Edit.
+            if (!Enum.IsDefined(typeof(State), tool))
+            {
+                return false;
+            }
             State value = (State)Enum.Parse(typeof(State), tool);
             if (SetState(value))
             {
@@ -793,7 +797,8 @@ namespace Quaneren.CadShot.UI
                             // Without Ctrl a new search replaces all existing edges. The removals
                             // run now and go into the same group as the additions, so one undo
                             // brings the old edges back.
-                            if (Keyboard.Modifiers != ModifierKeys.Control && _edges.Count > 0)
+                            bool removedEdges = Keyboard.Modifiers != ModifierKeys.Control && _edges.Count > 0;
+                            if (removedEdges)
                             {
                                 for (int i = 0, count = _edges.Count; i < count; ++i)
                                 {
@@ -817,8 +822,11 @@ namespace Quaneren.CadShot.UI
                                     addEdgeTask.Redo();
                                     findEdgesTaskGroup.AddTask(addEdgeTask);
                                 }
-                                // The group is recorded for undo only when the search returned
-                                // outlines.
+                            }
+                            // The group is recorded for undo when the search returned outlines
+                            // or when existing edges were removed.
+                            if (polys != null || removedEdges)
+                            {
                                 editorView.Document.AddTask(findEdgesTaskGroup);
                             }
 
