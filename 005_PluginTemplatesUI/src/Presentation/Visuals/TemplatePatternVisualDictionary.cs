@@ -232,13 +232,19 @@ namespace Plugin.Templates.UI.Presentation.Visuals
         }
 
         /// <summary>
-        /// The setter replaces the visual without moving the event handler or updating the
-        /// selection lists, so it differs from Remove followed by Add.
+        /// The setter moves the event handler to the new visual and updates the selection lists,
+        /// like Remove followed by Add.
         /// </summary>
         public TemplatePatternVisual this[TemplatePattern key]
         {
             get { return _dictionary[key]; }
-            set { _dictionary[key] = value; }
+            set
+            {
+                if (_dictionary.ContainsKey(key))
+                    UnregisterSelectionEvent(key);
+                _dictionary[key] = value;
+                SetupNewItem(key);
+            }
         }
 
         public ICollection<TemplatePattern> Keys
