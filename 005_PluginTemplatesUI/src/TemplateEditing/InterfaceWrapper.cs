@@ -200,14 +200,22 @@ namespace Plugin.Templates.UI.TemplateEditing
             Editor.SelectControl(control, disableRendering);
 
         /// <summary>
-        /// These two events are declared on the wrapper itself and nothing in this class raises
-        /// them, so a handler added here is not attached to the wrapped editor's events.
+        /// These two events forward to the wrapped editor's events, so a handler added here is
+        /// attached to the wrapped editor's events.
         /// </summary>
-        public event EventHandler SelectedLocationChanged;
-        public event EventHandler SelectedChanged;
+        public event EventHandler SelectedLocationChanged
+        {
+            add => Editor.SelectedLocationChanged += value;
+            remove => Editor.SelectedLocationChanged -= value;
+        }
+        public event EventHandler SelectedChanged
+        {
+            add => Editor.SelectedChanged += value;
+            remove => Editor.SelectedChanged -= value;
+        }
         /// <summary>
-        /// Notifying goes to the wrapped editor, which raises its own events, not the
-        /// SelectedLocationChanged or SelectedChanged declared on this wrapper.
+        /// Notifying goes to the wrapped editor, which raises its own events, reaching handlers
+        /// added through SelectedLocationChanged or SelectedChanged on this wrapper.
         /// </summary>
         public void OnSelectedLocationsChanged() => Editor.OnSelectedLocationsChanged();
         public bool IsOutsideView(Point point) => Editor.IsOutsideView(point);
