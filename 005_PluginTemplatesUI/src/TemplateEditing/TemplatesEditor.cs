@@ -942,7 +942,7 @@ namespace Plugin.Templates.UI.TemplateEditing
 			RectangularBounds bounds)
 		{
 			var visualList = visuals.Values.Cast<IHitTestableVisual>()
-				.Concat(Patterns.Values.SelectMany(v => v.ControlVisuals.GetAllVisuals())).ToList();
+				.Concat(visuals.Values.SelectMany(v => v.ControlVisuals.GetAllVisuals())).ToList();
 			// This can run off the UI thread, so the CanvasStatistics dependency property is read
 			// through the dispatcher.
 			var stats = Dispatcher.Invoke(() => CanvasStatistics);
@@ -1864,6 +1864,9 @@ namespace Plugin.Templates.UI.TemplateEditing
 				Task.WhenAll(parameter.Select(i =>
 					StartFactoryBuildingTask(parameter.TemplateDefinition, parameter.Visuals, i.Key, i.Value,
 						parameter.ResourceGeneration, parameter.Canvas.Viewer.ScaleFactor, true, _settings.ShowSeams))).Result);
+			// A recycled visual puts its descriptions on the canvas while it is built.
+			if (parameter.ResourceGeneration != GeometryResourceGeneration.Recycle)
+				Canvas.AddRenderDescriptions(computated.Values.SelectMany(v => v.AllRenderDescriptions));
 			// Visuals, bounds and the spatial grid are swapped synchronously on the UI thread
 			// before undo is enabled again.
 			ReplacePatternVisualsCompleted(computated, parameter.Keys);
