@@ -102,7 +102,14 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
             var view = (EditVariableExpressionView) d;
             // Lets turning auto-suggestion off close an open suggestion list at once, not only on
             // the next key.
-            view.Settings.EnableAutoSuggestionChanged += view.Settings_EnableAutoSuggestionChanged;
+            if (e.OldValue is TemplatesSettings oldSettings)
+            {
+                oldSettings.EnableAutoSuggestionChanged -= view.Settings_EnableAutoSuggestionChanged;
+            }
+            if (e.NewValue is TemplatesSettings newSettings)
+            {
+                newSettings.EnableAutoSuggestionChanged += view.Settings_EnableAutoSuggestionChanged;
+            }
         }
 
         private void Settings_EnableAutoSuggestionChanged(object sender, System.EventArgs e)
