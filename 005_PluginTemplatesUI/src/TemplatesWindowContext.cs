@@ -873,8 +873,16 @@ namespace Plugin.Templates.UI
                FinalizeEdits(TemplatesFinalizationMode.Generate);
                ApplicationContainer.TemplatesWindow.Close();
             }
+            if (!_engineAvailable)
+            {
+               return;
+            }
             _editor.EngineCompleted += EventHandler;
             RunEngine();
+            if (_engineAvailable)
+            {
+               _editor.EngineCompleted -= EventHandler;
+            }
          }
          else
          {
