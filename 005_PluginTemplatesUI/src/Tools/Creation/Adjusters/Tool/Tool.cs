@@ -18,7 +18,7 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
 {
     /// <summary>
     /// Creation tool for a tool adjuster, which can sit on a pattern entity or on a point that
-    /// belongs to a group. A point takes precedence only when no entity is active at mouse down.
+    /// belongs to a group. A highlighted point takes precedence over an active entity, as on hover.
     /// </summary>
     internal sealed class Tool : AdjusterCreationTool
     {
@@ -138,16 +138,15 @@ namespace Plugin.Templates.UI.Tools.Creation.Adjusters.Tool
 
         protected override void HandleMouseDown(ProfileData data)
         {
-            // If any entities are selected, use them.
-            if (ActiveEntity != null)
+            if (TemplatePointSelector.ActivePoint != null)
             {
-                // This mirrors the hover priority order, entity first and then point, but here the
-                // active entity is checked first.
-                EntityId = ActiveEntity.Entity.PersistentId;
-            }
-            else if (TemplatePointSelector.ActivePoint != null)
-            {
+                // This mirrors the hover priority order, point first and then entity.
                 EntityId = TemplatePointSelector.ActivePoint.Point.Id;
+            }
+            // If any entities are selected, use them.
+            else if (ActiveEntity != null)
+            {
+                EntityId = ActiveEntity.Entity.PersistentId;
             }
             else
             {
