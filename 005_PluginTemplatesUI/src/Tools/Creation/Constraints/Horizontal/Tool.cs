@@ -24,6 +24,6 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Horizontal
             return ControlPositionerType.Vertical;
         }
 
-        public override string Name { get { return Resources.CreateVerticalConstraint; } }
+        public override string Name { get { return Resources.CreateHorizontalConstraint; } }
     }
 }

@@ -24,6 +24,6 @@ namespace Plugin.Templates.UI.Tools.Creation.Constraints.Vertical
             return ControlPositionerType.Horizontal;
         }
 
-        public override string Name { get { return Resources.CreateHorizontalConstraint; } }
+        public override string Name { get { return Resources.CreateVerticalConstraint; } }
     }
 }
