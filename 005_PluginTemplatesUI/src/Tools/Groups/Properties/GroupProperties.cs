@@ -69,7 +69,7 @@ namespace Plugin.Templates.UI.Tools.Groups.Properties
         {
             // Removal is allowed only with exactly one pattern selected and its variables not
             // applied.
-            return Editor.IsOnePatternSelected && !Editor.SelectedPattern.VariablesApplied;
+            return Editor.IsOnePatternSelected && !SelectedPattern.VariablesApplied;
         }
 
         public override void Cleanup()
