@@ -443,14 +443,14 @@ namespace Plugin.Templates.UI.Tools.Variables
 			{
 				case VariableCollectionChangeType.Basic:
 					// The editor's collections are refreshed only when the change affects the
-					// other group of variables; the Both case never refreshes them.
+					// other group of variables, which the Both case always does.
 					update = !_tool.IsBasic;
 					break;
 				case VariableCollectionChangeType.Complex:
 					update = _tool.IsBasic;
 					break;
 				case VariableCollectionChangeType.Both:
-					update = false;
+					update = true;
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("e", e, null);
