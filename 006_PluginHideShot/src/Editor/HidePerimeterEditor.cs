@@ -667,7 +667,8 @@ namespace Plugin.HideShot.Editor
                 BitmapFrame frame = BitmapFrame.Create(image);
                 enc.Frames.Add(frame);
                 enc.Save(outStream);
-                return new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap decoded = new System.Drawing.Bitmap(outStream))
+                    return new System.Drawing.Bitmap(decoded);
             }
         }
 
