@@ -1,5 +1,6 @@
 namespace Quaneren.Plotting.Channels
 {
+	using System;
 	using System.IO.Ports;
 	using System.Threading;
 	using System.Threading.Tasks.Dataflow;
@@ -9,6 +10,8 @@ namespace Quaneren.Plotting.Channels
 	internal sealed class SerialChannel : ActiveChannel
 	{
 		private SerialPort _port;
+
+		private IDisposable _sendLink;
 
 		private readonly SerialChannelInfo _channelInfo;
 
@@ -32,10 +35,22 @@ namespace Quaneren.Plotting.Channels
 			_port.ReceivedBytesThreshold = 1;
 
 			// Use an event driven approach to receiving data.
-			_port.DataReceived += (s, e) => ReceiveBlock.Post(_port.ReadExisting());
+			_port.DataReceived += (s, e) =>
+			{
+				var port = s as SerialPort;
+				try
+				{
+					if (port != null && port.IsOpen)
+						ReceiveBlock.Post(port.ReadExisting());
+				}
+				catch (InvalidOperationException)
+				{
+					// The port was closed while the event was being handled.
+				}
+			};
 
 			// Each command posted to SendBlock is written followed by the port's newline.
-			SendBlock.LinkTo(new ActionBlock<string>(command =>
+			_sendLink = SendBlock.LinkTo(new ActionBlock<string>(command =>
 			{
 				_port.WriteLine(command);
 			}));
@@ -71,6 +86,12 @@ namespace Quaneren.Plotting.Channels
 
 		public override void Disconnect()
 		{
+			if (_sendLink != null)
+			{
+				_sendLink.Dispose();
+				_sendLink = null;
+			}
+
 			if (_port != null)
 			{
 				_port.Dispose();
