@@ -44,7 +44,7 @@ namespace Quaneren.Plotting.Channels
         {
             // Blocks the calling thread for the whole search time, so calling it on the UI thread
             // freezes the UI.
-            var task = FindConnectionsAsync(searchTime, CancellationToken.None, null);
+            var task = Task.Run(() => FindConnectionsAsync(searchTime, CancellationToken.None, null));
             task.Wait();
             return task.Result;
         }
