@@ -270,10 +270,9 @@ namespace Quaneren.Plotting.Drivers
             {
                 if (elements[elementIdx + 1].Element is Command cmd2 && cmd2.CommandTag == 1)
                 {
-                    // A notch needs elements up to elementIdx + 4, yet this check only guarantees
-                    // elementIdx + 3 is in range; reading index elementIdx + 4 depends on the list
-                    // being long enough.
-                    if (elementIdx + 4 <= elements.Count)
+                    // A notch needs elements up to elementIdx + 4, so this check guarantees
+                    // index elementIdx + 4 is in range before it is read.
+                    if (elementIdx + 4 < elements.Count)
                     {
                         // Once a second turn follows the down/up pair, the sequence must complete
                         // as a notch; a partial match returns 0 rather than falling back to a
