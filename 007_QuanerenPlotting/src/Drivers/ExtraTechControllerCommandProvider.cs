@@ -864,6 +864,7 @@ namespace Quaneren.Plotting.Drivers
 				else
 				{
 					result.Add(GetCommandString("tool_speeds", (double)newMaxSpeed));
+					commandState.ToolParamsCurrentSpeed = (double)newMaxSpeed;
 				}
 
 				result.Add(GetBezierPlotInstructions(bezier));
@@ -899,6 +900,7 @@ namespace Quaneren.Plotting.Drivers
 				else
 				{
 					result.Add(GetCommandString("tool_speeds", (double)newMaxSpeed));
+					commandState.ToolParamsCurrentSpeed = (double)newMaxSpeed;
 				}
 				result.Add(GetCommandString("ufspline_pt", bezier.End.X, bezier.End.Y));
 			}
