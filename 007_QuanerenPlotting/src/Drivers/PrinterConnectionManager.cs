@@ -84,6 +84,9 @@ namespace Quaneren.Plotting.Drivers
                 DisposeConnection();
             }
 
+            // Any channel and monitor still alive are closed before new ones replace them.
+            DisposeConnection();
+
             LogEvent("Initializing TIJ connection...");
 
             // Create the printer communication channel
