@@ -232,7 +232,7 @@ namespace Quaneren.Plotting.Drivers
 
                     _printState = value;
 
-                    Monitor.Pulse(_stateLock);
+                    Monitor.PulseAll(_stateLock);
                 }
             }
         }
@@ -273,9 +273,12 @@ namespace Quaneren.Plotting.Drivers
         /// </summary>
         private void SendQuedCommand()
         {
-            if (PrintState == CommandState.IgnoreAllMessages)
+            lock (_stateLock)
             {
-                CommandStateFinished();
+                if (PrintState == CommandState.IgnoreAllMessages)
+                {
+                    CommandStateFinished();
+                }
             }
         }
 
