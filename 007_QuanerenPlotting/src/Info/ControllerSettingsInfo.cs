@@ -213,9 +213,9 @@ namespace Quaneren.Plotting.Info
 
         public bool HasExtendedToolSettings()
         {
-            // Only the free tool is checked, so this assumes TOOL_DETAILS_FREE was received and
-            // carried the extended fields whenever any tool did.
-            return _freeTool.AccelerationFractions != null;
+            // Only the free tool is checked, so this assumes TOOL_DETAILS_FREE carried the
+            // extended fields whenever any tool did; a missing free tool gives false.
+            return _freeTool?.AccelerationFractions != null;
         }
 
         /// <summary>
