@@ -41,7 +41,7 @@ namespace Quaneren.Plotting.Info
         //
         // Product type from the query machine response.
         //
-        public string InternalName;
+        public string InternalName = string.Empty;
 
         /// <summary>
         /// Compares the property bits for a given machine info and a query response, ignoring version numbers.
