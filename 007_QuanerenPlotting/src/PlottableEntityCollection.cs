@@ -158,9 +158,8 @@ namespace Quaneren.Plotting
 				    entity.GetBounds().Max.X > bounds.Max.X)
 				{
 					trimmedEntities.AddRange(
-						from leftTrimmed in entity.SplitX(bounds.Min.X).Right
-						from rightTrimmed in entity.SplitX(bounds.Max.X).Left
-						select entity);
+						from rightTrimmed in entity.SplitX(bounds.Min.X).Right.SplitX(bounds.Max.X).Left
+						select rightTrimmed);
 				}
 				else if (bounds.Contains(entity.GetBounds().Min))
 				{
