@@ -167,8 +167,8 @@ namespace Quaneren.Plotting
                             if (_repeating)
                             {
                                 // Waiting on the token's handle lets a cancel cut the 100 ms pause
-                                // short, but the loop itself does not test the token.
-                                token.WaitHandle.WaitOne(100); // wait 1/10th of a second
+                                // short, and a cancel then ends the loop.
+                                if (token.WaitHandle.WaitOne(100)) { break; } // wait 1/10th of a second
                                 SendCommand(stream, "#GetXY");
                             }
                         }
