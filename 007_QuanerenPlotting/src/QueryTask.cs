@@ -100,13 +100,14 @@ namespace Quaneren.Plotting
                 // start the response timer.
                 if (ParseResponse)
                 {
+                    System.Timers.Timer timer = null;
                     try
                     {
                         LogDebugMessage("Getting Response...");
                         string message;
 
                         // Establish a timer to clean up if the plotter doesn't give a response to the query
-                        var timer = new System.Timers.Timer(Timeout * 5);
+                        timer = new System.Timers.Timer(Timeout * 5);
                         timer.AutoReset = false;
                         // The timer only cancels when nothing was parsed; once a result arrives, a
                         // slow tail of the reply is allowed to finish.
@@ -148,6 +149,11 @@ namespace Quaneren.Plotting
                     }
                     catch (Exception ex)
                     {
+                        if (timer != null)
+                        {
+                            timer.Enabled = false;
+                            timer.Dispose();
+                        }
                         // A failure after partial results is reported to the caller, while a
                         // failure before any result only leaves QueryResult null and
                         // OperationException unset.
