@@ -89,7 +89,7 @@ namespace Quaneren.Plotting.Sorting
                 // With no sorter from the figure pass, a column sorter is used; a non-positive
                 // ColumnWidth falls back to SingleColumnSorter.DefaultColumnWidth so
                 // PositiveDouble always gets a positive value.
-                Sorter conveyorSorter = result.Sorter ?? new ConveyerNearestNeighborSingleColumnSorter(new PositiveDouble(sortOptions.ColumnWidth > 0 ? sortOptions.ColumnWidth : (double)SingleColumnSorter.DefaultColumnWidth), nest.TargetBiteSize, toolMap);
+                Sorter conveyorSorter = result.Sorter ?? new ConveyerNearestNeighborSingleColumnSorter(new PositiveDouble(sortOptions.ColumnWidth > 0 ? sortOptions.ColumnWidth : (double)SingleColumnSorter.DefaultColumnWidth), nest.TargetBiteSize, resolvedToolMap);
                 var localStart = start;
                 // The figure tree is rebuilt frame by frame; localStart is updated inside the
                 // delegate, so frames must be transformed in order for each to start where the
