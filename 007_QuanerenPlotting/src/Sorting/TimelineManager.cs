@@ -590,7 +590,7 @@ namespace Quaneren.Plotting.Sorting
                         else
                         {
                             // A rejected tool is retried in the next pass. If it is never
-                            // accepted, the outer loop ends only when the stack is empty.
+                            // accepted, the outer loop ends once a pass mounts nothing.
                             retryList.Push(tool);
                         }
                     }
@@ -603,6 +603,13 @@ namespace Quaneren.Plotting.Sorting
                     }
 
                     result.AddRange(pattern);
+
+                    // A pass on cleared mount points that mounts nothing means the remaining
+                    // tools cannot be mounted in any later pass either.
+                    if (pattern.Count == 0)
+                    {
+                        break;
+                    }
 
                     //Only need the break if we have more than one set of tools
                     if (!listOfTools.Any())
@@ -695,8 +702,9 @@ namespace Quaneren.Plotting.Sorting
                     }
 
                     result.AddRange(pattern);
-                    //Only need the break if we have more than one set of tools
-                    if (!listOfTools.Any())
+                    //Only need the break if we have more than one set of tools; a pass that mounts
+                    //nothing ends the passes too, as no later pass can mount the rest
+                    if (!listOfTools.Any() || pattern.Count == 0)
                     {
                         break;
                     }
@@ -789,7 +797,8 @@ namespace Quaneren.Plotting.Sorting
                 }
 
                 result.AddRange(pattern);
-                if (!listOfTools.Any())
+                // A pass that mounts nothing ends the passes too: the next would mount nothing either.
+                if (!listOfTools.Any() || pattern.Count == 0)
                 {
                     result.Add(new PassBreak(sortingOptions, ParsingDirective.PerimeterOnly));
                     return SortingResult.Success;
