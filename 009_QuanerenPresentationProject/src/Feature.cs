@@ -57,9 +57,9 @@ namespace Quaneren.Presentation.Project
 				// import fits in view.
 				if ((bounds.Width * bounds.Height) > (project.Width * project.Height))
 				{
-					double importedDiagonal = Math.Sqrt(bounds.Width * 2d + bounds.Height * 2d);
+					double importedDiagonal = Math.Sqrt(bounds.Width * bounds.Width + bounds.Height * bounds.Height);
 
-					double projectDiagonal = Math.Sqrt(project.Width * 2d + project.Height * 2d);
+					double projectDiagonal = Math.Sqrt(project.Width * project.Width + project.Height * project.Height);
 
 					double projectContainedInsideImportedFraction = (importedDiagonal / projectDiagonal);
 
