@@ -101,6 +101,15 @@ namespace Quaneren.Presentation.Project.Features
             catch (OperationCanceledException)
             {
             }
+            catch (AggregateException)
+            {
+                dispatcher?.Invoke(new System.Action(() =>
+                {
+                    UniformMessageBox.ShowError(Core.Properties.Resources.OptimizePatternErrorMessage, MessageBoxButton.OK);
+                    CloseRequested?.Invoke(this, new EventArgs());
+                }));
+                return;
+            }
 
             var (oldPatterns, newPatterns) = DictionaryExtensions.GetSynchronizedCollections(changes);
             // Invoke blocks this worker until OptimizeFinished has run on the UI thread.
