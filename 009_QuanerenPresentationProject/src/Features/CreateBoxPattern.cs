@@ -93,7 +93,7 @@ namespace Quaneren.Presentation.Project.Features
             List<Entity> entities = MakeBoxEntities(result).ToList();
             // A name that is blank after trimming gets no label. The label itself keeps the
             // untrimmed name.
-            string trimmedPatternName = result.PatternName.Trim();
+            string trimmedPatternName = result.PatternName?.Trim() ?? string.Empty;
             bool needToCreateTextEntity = result.CreateTextEntity && trimmedPatternName.Length > 0;
             if (needToCreateTextEntity)
             {
