@@ -22,7 +22,7 @@ namespace Quaneren.Presentation.Project.Features
         private Tool _selectedTextTool;
         /// <summary>
         /// Cached on first read from the current SettingsSource's tool collection; later changes to
-        /// SettingsSource do not rebuild this list, they only raise a change notification for it.
+        /// SettingsSource clear this list so it is rebuilt on next read, and raise a change notification for it.
         /// </summary>
         public IEnumerable<Tool> PatternTools => _patternTools ?? (_patternTools = ProcessTypeUtilities.GetToolsByEntityType(typeof(LineEntity), SettingsSource.ToolCollection).ToList());
         public Tool SelectedPatternTool
@@ -69,6 +69,8 @@ namespace Quaneren.Presentation.Project.Features
             // With no source there is no tool collection to resolve against, so the selections
             // keep their current values.
             if (SettingsSource == null) return;
+            _patternTools = null;
+            _textTools = null;
             RaisePropertyChanged(() => PatternTools);            
             RaisePropertyChanged(() => TextTools);
 
