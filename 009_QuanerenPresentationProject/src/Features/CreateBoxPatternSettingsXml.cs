@@ -64,8 +64,12 @@ namespace Quaneren.Presentation.Project.Features
             public static CreateBoxPatternSettings BuildObject(XElement element, int version,
                 Func<CreateBoxPatternSettings> defaultValueFunction, AtomicErrorRecord errorRecord)
             {
-                // The default value function is passed in but not used here; failures are reported
-                // through the error record.
+                // A missing element yields the default value; other failures are reported through
+                // the error record.
+                if (defaultValueFunction != null && element == null)
+                {
+                    return defaultValueFunction();
+                }
                 return AtomicReader.BuildObject(Builders, element, version, errorRecord);
             }
             #endregion
