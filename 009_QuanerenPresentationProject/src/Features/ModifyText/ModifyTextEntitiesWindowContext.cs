@@ -114,7 +114,8 @@ namespace Quaneren.Presentation.Project.Features.ModifyText
 
         private bool CanAccept()
         {
-            return ItemCount > 0;
+            return ItemCount > 0 && (_type == null || _selectedTool != null
+                || Items.All(i => AvailableTools.Contains(i.SelectedTool)));
         }
 
         #endregion
@@ -146,7 +147,7 @@ namespace Quaneren.Presentation.Project.Features.ModifyText
         /// The warning appears only when the filter has removed every item, which is also when
         /// Accept is disabled.
         /// </summary>
-        public ImageSource WarningIcon => CanAccept() == false
+        public ImageSource WarningIcon => ItemCount == 0
             ? BindImageExtension.Get("Warning", 16, 16, null) as ImageSource
             : null;
 
@@ -175,6 +176,7 @@ namespace Quaneren.Presentation.Project.Features.ModifyText
                 // so it is cleared and must be chosen again.
                 if (_selectedTool != null && !AvailableTools.Contains(_selectedTool))
                     SelectedTool = null;
+                AcceptCommand.RaiseCanExecuteChanged();
             }
         }
         public TextTypePropertyFilter TypePropertyFilter { get; }
@@ -213,7 +215,11 @@ namespace Quaneren.Presentation.Project.Features.ModifyText
         public Tool SelectedTool
         {
             get => _selectedTool;
-            set => Set(() => SelectedTool, ref _selectedTool, value);
+            set
+            {
+                Set(() => SelectedTool, ref _selectedTool, value);
+                AcceptCommand.RaiseCanExecuteChanged();
+            }
         }
         public ToolPropertyFilter ToolPropertyFilter { get; }
 
