@@ -177,11 +177,13 @@ namespace Quaneren.Presentation.Project.Features
                 if (_availableTools != null)
                     return _availableTools;
                 var aggregatedStyle = SelectedNotchStyleItem;
-                // With mixed styles, the smallest compatible tool list among the distinct styles
-                // is used. For example, if one style allows 2 tools and another allows 5, the
-                // 2-tool list is offered.
+                // With mixed styles, only the tools compatible with every one of the distinct
+                // styles are offered.
                 if(aggregatedStyle == null)
-                    _availableTools = GetProperties(n => n.SelectedNotchStyle).Distinct().Select(s => _notchTools.Where(t => Notch.CompatibilityMap[s].Contains(t.ProcessType)).ToList()).OrderBy(l => l.Count).FirstOrDefault();
+                {
+                    var styles = GetProperties(n => n.SelectedNotchStyle).Distinct().ToList();
+                    _availableTools = _notchTools.Where(t => styles.All(s => Notch.CompatibilityMap[s].Contains(t.ProcessType))).ToList();
+                }
                 else
                     _availableTools = _notchTools.Where(t => Notch.CompatibilityMap[aggregatedStyle.Style].Contains(t.ProcessType)).ToList();
                 return _availableTools;
