@@ -93,11 +93,14 @@ namespace Quaneren.Presentation.Project.Features
 				.ProjectSettings
 				.GetChildSettings<ScalePatternsSettings>();
 
-			settings.Factor = Factor;
-			settings.ScaleDynamicEntities = ScaleDynamicEntities;
-			settings.ScalePatternLocations = ScalePatternLocations;
+			if( settings != null )
+			{
+				settings.Factor = Factor;
+				settings.ScaleDynamicEntities = ScaleDynamicEntities;
+				settings.ScalePatternLocations = ScalePatternLocations;
 
-			_editor.PresentationSettingsSource.Save();
+				_editor.PresentationSettingsSource.Save();
+			}
 		}
 
 		public RelayCommand<KeyEventArgs> KeyDownCommand => _keyDownCommand ?? ( _keyDownCommand = new RelayCommand<KeyEventArgs>( KeyDown, false ) );
