@@ -171,12 +171,20 @@ namespace Quaneren.Presentation.Project
 		public void InvertPatternSelection() => ((IProjectEditor) Editor).InvertPatternSelection();
 		public void OnSelectedChanged() => ((IProjectEditor) Editor).OnSelectedChanged();
 		/// <summary>
-		/// These two events are declared on the wrapper itself, not forwarded; handlers added here
-		/// are not attached to the wrapped editor, and nothing in this class raises them.
+		/// These two events are forwarded; handlers added here are attached to the wrapped editor,
+		/// which raises them.
 		/// </summary>
-		public event EventHandler SelectedLocationChanged;
+		public event EventHandler SelectedLocationChanged
+		{
+			add => ((IProjectEditor) Editor).SelectedLocationChanged += value;
+			remove => ((IProjectEditor) Editor).SelectedLocationChanged -= value;
+		}
 		public void OnSelectedLocationsChanged() => ((IProjectEditor) Editor).OnSelectedLocationsChanged();
-		public event EventHandler SelectedRotationChanged;
+		public event EventHandler SelectedRotationChanged
+		{
+			add => ((IProjectEditor) Editor).SelectedRotationChanged += value;
+			remove => ((IProjectEditor) Editor).SelectedRotationChanged -= value;
+		}
 		public void OnSelectedRotationChanged() => ((IProjectEditor) Editor).OnSelectedRotationChanged();
 
 		public bool IsOutsideView( Point point ) => ((IProjectEditor) Editor).IsOutsideView( point );
@@ -208,10 +216,9 @@ namespace Quaneren.Presentation.Project
 		public void AddActions( params Action[] actions ) => Editor.AddActions( actions );
 		public void RemoveActions( params Action[] actions ) => Editor.RemoveActions( actions );
 		/// <summary>
-		/// Clearing is done by forwarding an empty array to RemoveActions, so an empty list passed
-		/// to the wrapped editor must mean "remove all".
+		/// Clearing is forwarded to the wrapped editor's own RemoveAllActions.
 		/// </summary>
-		public void RemoveAllActions() => Editor.RemoveActions( System.Array.Empty< Action >() );
+		public void RemoveAllActions() => Editor.RemoveAllActions();
 		public void AddFeatures( params Feature[] features ) => Editor.AddFeatures( features );
 		public void RemoveFeatures( params Feature[] features ) => Editor.RemoveFeatures( features );
 		public void RemoveAllFeatures() => Editor.RemoveAllFeatures();

@@ -450,7 +450,7 @@ namespace Quaneren.Presentation.Nesting
 		/// </summary>
 		public void AddActions(params Action[] actions) => Editor.AddActions(actions);
 		public void RemoveActions(params Action[] actions) => Editor.RemoveActions(actions);
-		public void RemoveAllActions() => Editor.RemoveActions(Array.Empty<Action>());
+		public void RemoveAllActions() => Editor.RemoveAllActions();
 		public void AddFeatures(params Feature[] features) => Editor.AddFeatures(features);
 		public void RemoveFeatures(params Feature[] features) => Editor.RemoveFeatures(features);
 		/// <summary>
