@@ -73,9 +73,12 @@ namespace Quaneren.Presentation.Project
         public PatternVisual this[Pattern key]
         {
             get => _dictionary[key.PersistentId];
-            // Writes straight to the inner dictionary, bypassing SetupNewItem, so the selection
-            // lists and the event subscription are not updated.
-            set => _dictionary[key.PersistentId] = value;
+            // Replaces through Remove and Add, so the selection lists and the event subscription are updated.
+            set
+            {
+                Remove(key.PersistentId);
+                Add(key.PersistentId, value);
+            }
         }
 
         public IEnumerable<Pattern> Patterns => _dictionary.Values.Select(p => p.Pattern);

@@ -232,8 +232,9 @@ namespace Quaneren.Presentation.Core.Rendering
                     return;
                 }
 
-                // The indexer setter neither sets up the new visual nor unregisters the old one.
-                _dictionary[key] = value;
+                // Replaces through Remove and Add, so the old visual is unregistered and the new one set up.
+                Remove(key);
+                Add(key, value);
             }
         }
 
