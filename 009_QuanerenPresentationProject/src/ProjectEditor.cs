@@ -1189,10 +1189,14 @@ namespace Quaneren.Presentation.Project
             // Patterns, SpatialGrid and the view bounds are swapped on the UI thread in a single
             // step, and only after the render descriptions have been added. Undo and redo are
             // permitted again last.
+            PatternVisualDictionary oldPatterns = null;
+
             Dispatcher?.Invoke(() =>
             {
                 Canvas.Bounds = bounds.ToRectangleF();
                 Canvas.ZoomAll();
+
+                oldPatterns = Patterns;
 
                 Patterns = visuals;
 
@@ -1202,6 +1206,10 @@ namespace Quaneren.Presentation.Project
 
                 UndoRedoManager.PermitExecutionFrom(this);
             });
+
+            // The replaced visuals are released here, on the render thread, where render
+            // descriptions must be disposed.
+            oldPatterns?.Dispose();
 
             WriteVisualBuildErrorsToLogFile(parameter.ProjectDefinition.FileSource.FileName);
         }
@@ -1342,19 +1350,29 @@ namespace Quaneren.Presentation.Project
 
         /// <summary>
         /// This method replaces _factoryCts without cancelling the previous source. Undo and redo
-        /// are not re-permitted here. That happens in ProjectEditor_ChangesCompleted, which the
-        /// dispatched event below triggers.
+        /// are re-permitted here only when the build is cancelled. Otherwise that happens in
+        /// ProjectEditor_ChangesCompleted, which the dispatched event below triggers.
         /// </summary>
         private void NewPatternVisuals(NewPatternsParameter parameter)
         {
             if (parameter.DependencyContainer.ProjectDefinition == null)
                 return;
 
-            _factoryCts = new CancellationTokenSource(ResourceFactory.ResourceWaitTimeout);
+            var factoryCts = new CancellationTokenSource(ResourceFactory.ResourceWaitTimeout);
+            _factoryCts = factoryCts;
 
             PlacementGroups = new PlacementGroups(parameter.DependencyContainer.Project);
 
-            var visuals = GenerateVisuals(parameter.DependencyContainer, parameter.Patterns, _factoryCts.Token, parameter.IsSelected);
+            var visuals = GenerateVisuals(parameter.DependencyContainer, parameter.Patterns, factoryCts.Token, parameter.IsSelected);
+
+            if (factoryCts.Token.IsCancellationRequested)
+            {
+                visuals.Dispose();
+
+                UndoRedoManager.PermitExecutionFrom(this);
+
+                return;
+            }
 
             var descriptions = visuals.Values.SelectMany(v => v.RenderDescriptions).ToList();
 
