@@ -68,9 +68,9 @@ namespace Quaneren.MaterialLibrary.Server.Importing
 
 		public ArchiveImporterParameters With(ZipArchive sourceArchive, Library sourceLibrary)
 		{
-			// The notification source is not passed on, so the returned parameters always have it
-			// null.
-			return new ArchiveImporterParameters(Stream, Options, DestinationArchiveManager, sourceArchive, sourceLibrary);
+			// The notification source is passed on, so the returned parameters keep the caller's
+			// choice.
+			return new ArchiveImporterParameters(Stream, Options, DestinationArchiveManager, sourceArchive, sourceLibrary, NotificationSource);
 		}
 
 		#endregion
