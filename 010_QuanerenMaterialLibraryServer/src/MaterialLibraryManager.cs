@@ -276,7 +276,7 @@ namespace Quaneren.MaterialLibrary.Server
     // ========================================================================
     public static string GetGroupPath(MaterialGroup group)
     {
-      return "Root\\" + group.Path.Select(g => g.Name).Aggregate((n1, n2) => n1 + "\\" + n2);
+      return group.Path.Select(g => g.Name).Aggregate("Root", (n1, n2) => n1 + "\\" + n2);
     }
 
     /// <summary>
@@ -1885,7 +1885,9 @@ namespace Quaneren.MaterialLibrary.Server
       // original file is reloaded so the server keeps a library.
       var source = _libraryArchiveManager.ArchiveFileName;
 
+      _libraryArchiveManager.Save();
       _libraryArchiveManager.Cleanup();
+      _libraryChangeCount = 0;
 
       var e = CopyFile(source, action.Location);
 
