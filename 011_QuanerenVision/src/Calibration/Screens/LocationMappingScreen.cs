@@ -164,8 +164,9 @@ namespace Quaneren.Vision.Calibration.Screens
             _queryCoordinatesTask = QueryCoordinatesTask.Create(DataSource.Plotter, true);
             _queryCoordinatesTask.CoordinatesReported += CoordinatesTask_CoordinatesReported;
             // The dialog takes over the query's own token so its Cancel button stops the plotter
-            // query; cancelToken still belongs to the token source created above.
+            // query; cancelToken follows that same token source.
             progressDialog.ProgressDialog.CancellationToken = _queryCoordinatesTask.CancelToken;
+            cancelToken = _queryCoordinatesTask.CancelToken.Token;
 
             var connectToPlotter = System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
