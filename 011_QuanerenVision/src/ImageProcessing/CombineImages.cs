@@ -75,7 +75,7 @@ public class CombineImages
 		int combinedWidth = minMaxX[deviceCount - 1].maxX;
 		int combinedHeight = transformedImages.Select( i => i.Rows ).Max();
 
-		var combinedImage = new Mat( new Size( combinedWidth, combinedHeight ), images[0].Type() );
+		var combinedImage = new Mat( new Size( combinedWidth, combinedHeight ), images[0].Type(), Scalar.All( 0 ) );
 
 		int maxPreviousX = 0;
 		for ( int imageId = 0; imageId < deviceCount; imageId++ )
@@ -119,7 +119,7 @@ public class CombineImages
 		int combinedHeight = minMaxY[deviceCount - 1].maxY;
 		int combinedWidth = transformedImages.Select( i => i.Cols ).Max();
 
-		var combinedImage = new Mat( new Size( combinedWidth, combinedHeight ), images[0].Type() );
+		var combinedImage = new Mat( new Size( combinedWidth, combinedHeight ), images[0].Type(), Scalar.All( 0 ) );
 
 		int maxPreviousY = 0;
 		for ( int imageId = 0; imageId < deviceCount; imageId++ )
