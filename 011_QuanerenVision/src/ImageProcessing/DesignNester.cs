@@ -823,7 +823,7 @@ namespace Quaneren.Vision.ImageProcessing
 					var relDesignPoint = designPoint.Location - designBounds.Center;
 
 					// If no design mark shares the quadrant, that image mark gets no partner, and
-					// the two returned lists differ in length.
+					// the result is reported as failed.
 					if (Math.Sign(relImagePoint.X) == Math.Sign(relDesignPoint.X) && Math.Sign(relImagePoint.Y) == Math.Sign(relDesignPoint.Y))
 					{
 						orderedDesigns.Add(designPoint);
@@ -832,7 +832,7 @@ namespace Quaneren.Vision.ImageProcessing
 				}
 			}
 			
-			return new ProcessedFiducialResult(true, orderedDesigns, matchedFiducials, null);
+			return new ProcessedFiducialResult(orderedDesigns.Count == matchedFiducials.Count, orderedDesigns, matchedFiducials, null);
 		}
 
 #endregion // Fiducial Matching
