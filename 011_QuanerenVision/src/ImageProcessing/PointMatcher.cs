@@ -185,8 +185,8 @@ namespace Quaneren.Vision.ImageProcessing
             // the algorithm requires that there be no more rows than columns.
             if (_m > _n)
             {
-                // The transpose is permanent: _distances and _m/_n stay transposed afterwards. A
-                // second call to MatchPoints therefore sees the swapped shape.
+                // The transpose is undone once the matching is read back, so a second call to
+                // MatchPoints sees the original shape.
                 TransposeTheMatrix();
                 needsReordering = true; // ...and take a note that we transposed it.
             }
@@ -207,12 +207,12 @@ namespace Quaneren.Vision.ImageProcessing
                 // After transposing, rows are image points and _colMate maps each image point to a
                 // design point. Here each design index is looked up in it, and -1 means no image
                 // point took that design point.
-                if (_distances.Count > 0)
+                if (_n > 0)
                 {
                     // ... we must now do some inside-out indexing to retrieve the requested info.
-                    // The search space size of _distances[0].Count is the width of the original matrix
+                    // The search space size of _n is the width of the original matrix
                     // before we transposed it.
-                    for (int i = 0; i < _distances[0].Count; i++)
+                    for (int i = 0; i < _n; i++)
                     {
                         // Get the position where the value matches the original design point index
                         int correspondence = _colMate.IndexOf(i);
@@ -221,6 +221,9 @@ namespace Quaneren.Vision.ImageProcessing
                         _correspondences.Add(correspondence);
                     }
                 }
+
+                // Restore the original orientation of _distances and _m/_n.
+                TransposeTheMatrix();
             }
             else
             {

@@ -36,6 +36,17 @@ namespace Quaneren.Tests.Vision
         }
 
         [Fact]
+        public void MatchingAgainWithFewerFoundFiducialsPairsTheSameDesignFiducials()
+        {
+            var matcher = new PointMatcher(Design, new[] { Design[2], Design[0] });
+
+            matcher.MatchPoints();
+            matcher.MatchPoints();
+
+            Assert.Equal(new[] { 1, -1, 0, -1, -1 }, matcher.Correspondences);
+        }
+
+        [Fact]
         public void NoFoundFiducialsCannotRegenerateTheCutPaths()
         {
             var nester = new DesignNester(Locations(Design), new EntityCollection());
