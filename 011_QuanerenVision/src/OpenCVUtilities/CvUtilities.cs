@@ -216,10 +216,12 @@ namespace Quaneren.Vision.OpenCVUtilities
                   {
                      var b = bounds[boundsIndex++];
                      var left = (int)( Math.Min( b.BottomLeft().X, b.TopLeft().X ) - boundaryRectangle );
+                     left = Math.Max( 0, Math.Min( left, img.Width - width ) );
                      var bottom = (int)Math.Max( b.TopLeft().Y, b.TopRight().Y );
+                     bottom = Math.Min( img.Height, Math.Max( bottom, maxHeight ) );
                      // Each tile ends at the lower of the marker's top corners and begins the
                      // margin to the left of its left edge; a marker close to the image border
-                     // would make this region fall outside the image.
+                     // has its region shifted so it stays inside the image.
                      newImage[rows * maxHeight, maxHeight * ( rows + 1 ), cols * width, width * ( cols + 1 )] = img[bottom - maxHeight, bottom, left, left + width];
                   }
                }
@@ -228,17 +230,16 @@ namespace Quaneren.Vision.OpenCVUtilities
                // example width 272 gives 2500 / 544 = 4.
                var zoomFactor = Math.Max( 1, (int)Math.Floor( (double)markerScale / ( width * 2 ) ) );
 
-               // The resize target is width by maxHeight times the factor, which is half the
-               // mosaic's width and height times the factor.
-               var size = new Size( width * zoomFactor, maxHeight * zoomFactor );
+               // The resize target is the mosaic's full width and height times the factor.
+               var size = new Size( width * 2 * zoomFactor, maxHeight * 2 * zoomFactor );
                Cv2.Resize( newImage, newImage, size );
 
                //Draw a line in between every marker to indicate proper alignment
-               newImage[maxHeight * zoomFactor / 2 - 2, maxHeight * zoomFactor / 2 + 2, 0, width * zoomFactor]
+               newImage[maxHeight * zoomFactor - 2, maxHeight * zoomFactor + 2, 0, width * 2 * zoomFactor]
                   .SetTo( Scalar.Black );
                // The two black bars are 4 pixels thick and sit in the middle of the resized image,
                // splitting it into the four marker tiles.
-               newImage[0, maxHeight * zoomFactor, width * zoomFactor / 2 - 2, width * zoomFactor / 2 + 2].SetTo( Scalar.Black );
+               newImage[0, maxHeight * 2 * zoomFactor, width * zoomFactor - 2, width * zoomFactor + 2].SetTo( Scalar.Black );
 
                result = Cv2.ImWrite( outputFileName, newImage );
             }
