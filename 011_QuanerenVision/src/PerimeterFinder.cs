@@ -109,6 +109,8 @@ namespace Quaneren.Vision
                                 Cv2.Split(bgrToGray, out Mat[] grayImages);
 
                                 List<Mat> finalImages = bgrImages.Concat(labImages).Concat(grayImages).ToList();
+                                try
+                                {
 
                                 double largestDiff = 0;
                                 int indexOfLargestDiff = -1;
@@ -151,6 +153,12 @@ namespace Quaneren.Vision
                                         Cv2.CvtColor(finalImages[indexOfLargestDiff], colors, ColorConversionCodes.GRAY2BGR, 0);
 
                                         return colors;
+                                }
+                                }
+                                finally
+                                {
+                                        foreach (Mat channel in finalImages)
+                                                channel.Dispose();
                                 }
                         }
                         return image;
