@@ -87,12 +87,15 @@ namespace Quaneren.Vision.Settings
       #region Support Methods
 
       /// <summary>
-      /// defaultValueFunction is accepted but not passed on, so what comes back for a missing or
-      /// unreadable element depends only on AtomicReader.
+      /// When AtomicReader returns nothing for a missing or unreadable element, defaultValueFunction
+      /// (if supplied) provides the value returned instead.
       /// </summary>
       public static VisionSystemSettings BuildObject(XElement element, int version, Func<VisionSystemSettings> defaultValueFunction, AtomicErrorRecord errorRecord)
       {
-        return AtomicReader.BuildObject<VisionSystemSettings>(Builders, element, version, errorRecord);
+        VisionSystemSettings result = AtomicReader.BuildObject<VisionSystemSettings>(Builders, element, version, errorRecord);
+        if (result == null && defaultValueFunction != null)
+          return defaultValueFunction();
+        return result;
       }
 
       #endregion
