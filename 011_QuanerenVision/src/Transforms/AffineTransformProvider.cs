@@ -39,12 +39,23 @@ namespace Quaneren.Vision.Transforms
                     var transformEntry = archive.GetEntry(VisionSystemConstants.SystemTransformFileName);
                     if (transformEntry == null)
                         return;
-                    // The entry's name inside the archive is passed as a file path, so the read
-                    // depends on a file by that name existing on disk.
-                    var transform = Transform2d.ReadFromFile(transformEntry.FullName);
-                    if (transform == null)
-                        return;
-                    FileTransform = transform;
+                    // The entry is copied out of the archive to a temporary file, which is read
+                    // and then removed.
+                    var tempFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + Path.GetExtension(transformEntry.Name));
+                    try
+                    {
+                        using (var entryStream = transformEntry.Open())
+                        using (var tempStream = File.Create(tempFileName))
+                            entryStream.CopyTo(tempStream);
+                        var transform = Transform2d.ReadFromFile(tempFileName);
+                        if (transform == null)
+                            return;
+                        FileTransform = transform;
+                    }
+                    finally
+                    {
+                        File.Delete(tempFileName);
+                    }
                 }
             }
             catch

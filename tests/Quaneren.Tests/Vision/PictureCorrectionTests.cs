@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using OpenCvSharp;
 using Quaneren.Vision;
+using Quaneren.Vision.Transforms;
 using Xunit;
 
 namespace Quaneren.Tests.Vision
@@ -64,6 +66,30 @@ namespace Quaneren.Tests.Vision
                 Assert.True(corrected.At<byte>(75, 40) > 200);
                 Assert.True(corrected.At<byte>(120, 110) > 200);
             }
+        }
+
+        private sealed class ProjectTransformProvider : AffineTransformProvider
+        {
+            public ProjectTransformProvider(string projectFileName) : base(projectFileName, null) { }
+
+            public Quaneren.Core.Geometry.ITransform2d Stored => FileTransform;
+        }
+
+        [Fact]
+        public void TransformStoredInTheProjectArchiveIsRead()
+        {
+            var project = Path.Combine(_folder, "table.project");
+            using (var zip = new ZipArchive(File.Create(project), ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry(VisionSystemConstants.SystemTransformFileName).Open()))
+                foreach (var value in new[] { "2", "0", "5", "0", "2", "7", "0", "0", "1" })
+                    writer.WriteLine(value);
+
+            var stored = new ProjectTransformProvider(project).Stored;
+
+            Assert.NotNull(stored);
+            var point = stored.Transform(1, 1);
+            Assert.Equal(7, point.X, 9);
+            Assert.Equal(9, point.Y, 9);
         }
 
         [Fact]
