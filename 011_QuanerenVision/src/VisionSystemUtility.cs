@@ -314,9 +314,9 @@ namespace Quaneren.Vision
         /// <returns>0 if the image was corrected; otherwise, a non-zero value indicating the error.</returns>
         public int CorrectDistortedImage(string calibrationFileName, string inputFileName, string outputFileName, bool rotate)
         {
-            // The rotation is applied to outputFileName in place, while undistortion reads
-            // inputFileName.
-            if (rotate && !RotateImage(outputFileName))
+            // The rotation is applied to inputFileName in place, before undistortion reads
+            // it.
+            if (rotate && !RotateImage(inputFileName))
                 return 101;
             return UndistortImage(calibrationFileName, inputFileName, outputFileName);
         }
