@@ -196,6 +196,9 @@ namespace Quaneren.Conversion.Cmd
 			_currentLocation = Point2d.Zero;
 			_localOrigin = Point2d.Zero;
 			_currentMaterialName = string.Empty;
+			_currentMaterialYPosition = 0;
+			_foundLeadInOut = false;
+			_foundUValue = false;
             _currentLayer = Project.DefaultCutLayer;
             _layerMap = new Dictionary<string, Layer>
             {
@@ -334,7 +337,7 @@ namespace Quaneren.Conversion.Cmd
                     // as x1, x2, x3, when the are x1, x1, x2.
                     // Note that we don't want to skip, if this is just the second 
                     // line of a 2-line segment.
-                    if (s.IndexOf('>') > 9)
+                    if (s.IndexOf('>') > 9 && ix != commandString.Count)
                         continue;
                 }
 
@@ -923,12 +926,12 @@ namespace Quaneren.Conversion.Cmd
 			}
 
 			var point1 = parameters.points[0];
-			var entryAngle = CallabexMath.ToRadians(parameters.points[1].X * 2.54);
-			var exitAngle = CallabexMath.ToRadians(parameters.points[1].Y * 2.54);
+			var entryAngle = CallabexMath.ToRadians((parameters.points[1] - _localOrigin).X * 2.54);
+			var exitAngle = CallabexMath.ToRadians((parameters.points[1] - _localOrigin).Y * 2.54);
 			var lead = parameters.lead2;
 
-			// A radius below 0.01 adds nothing. A NaN radius also passes this check.
-			if (Math.Abs(lead) < 0.01)
+			// A radius below 0.01 adds nothing. A NaN radius adds nothing either.
+			if (double.IsNaN(lead) || Math.Abs(lead) < 0.01)
 				return;
 
             // Any lead or any non-zero u? Flag it.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Quaneren.Conversion;
 using Quaneren.Conversion.Cmd;
 using Quaneren.Conversion.Gbr;
@@ -92,6 +93,35 @@ namespace Quaneren.Tests.Conversion
             var edge = fromCmd.Entities.OfType<ContinuousEntity>().Single(e => e.Layer == Project.DefaultCutLayer);
             Assert.Single(edge.DynamicEntities.OfType<Notch>());
             Assert.Single(fromCmd.Entities.OfType<PointEntity>(), p => p.Layer == Project.DefaultDrillLayer);
+        }
+
+        [Fact]
+        public void CmdCircleAfterAMaterialCommandStaysAWholeCircle()
+        {
+            // MTRL moves the origin; the circle's second line holds its angles, 0 to 360, which
+            // are no position and do not move with it.
+            var pattern = ImportCmd("<MTRL>    M1",
+                "<CIRC>        10.000    10.000",
+                "   <CUTME>     0.000   360.000     2.540");
+
+            var circle = Assert.IsType<CircleEntity>(Assert.Single(pattern.Entities));
+            Assert.Equal(1, circle.Radius, 6);
+        }
+
+        [Fact]
+        public void CmdSegmentOfTwoLinesKeepsItsEndPointWhenTheLayerFollowsIt()
+        {
+            var pattern = ImportCmd("<SEGP>         0.000     0.000",
+                "              10.160     0.000 <CUTME>");
+
+            var line = Assert.IsType<LineEntity>(Assert.Single(pattern.Entities));
+            Assert.Equal(4, line.A.DistanceTo(line.B), 6);
+        }
+
+        private static Pattern ImportCmd(params string[] lines)
+        {
+            using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n")))
+                return new CmdImporter().BuildPatterns(stream, "test.cmd", new CmdImportOptions()).Single();
         }
 
         private static Point2d P(double x, double y) => new Point2d(x, y);
