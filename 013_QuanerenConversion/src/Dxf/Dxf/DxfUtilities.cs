@@ -86,16 +86,16 @@ namespace Quaneren.Conversion.Dxf.Dxf
 
 
                 case ColorType.ByColorIndex:
-                    // This case reads the layer's color index, not the entity's own.
-                    if (IsDefaultColorIndex(entity.Layer.Color.ColorIndex))
+                    // This case reads the entity's own color index.
+                    if (IsDefaultColorIndex(entity.Color.ColorIndex))
                     {
                         return false;
                     }
 
-                    if (entity.Layer.Color.ColorIndex >= 0 &&
-                        entity.Layer.Color.ColorIndex <= 255)
+                    if (entity.Color.ColorIndex >= 0 &&
+                        entity.Color.ColorIndex <= 255)
                     {
-                        layerName = (entity.Layer.Color.ColorIndex).ToString();
+                        layerName = (entity.Color.ColorIndex).ToString();
                     }
 
                     break;
@@ -173,6 +173,18 @@ namespace Quaneren.Conversion.Dxf.Dxf
                     else if (entity.Color == EntityColors.Purple)
                     {
                         quanerenLayer = Project.DefaultCut2Layer;
+                    }
+                    else if (entity.Color == EntityColors.Indigo)
+                    {
+                        quanerenLayer = Project.DefaultNotchLayer;
+                    }
+                    else if (entity.Color == EntityColors.Brown)
+                    {
+                        quanerenLayer = Project.DefaultDrillLayer;
+                    }
+                    else if (entity.Color == EntityColors.LightGreen)
+                    {
+                        quanerenLayer = Project.DefaultPrintLayer;
                     }
                     else 
                     {
