@@ -265,8 +265,7 @@ namespace Quaneren.Conversion.Dxf
             if (!dxfEllipse.Transform.Equals(Matrix4D.Identity))
             {
                 var transform2d = Utilities.Transform2dFromTransform4d(dxfEllipse.Transform);
-                // The result of this Transform call is not assigned, unlike the other converters,
-                // which use the returned geometry.
+                // An entity is transformed in place, so the result of this call is not needed.
                 combinedEntity.Transform(transform2d);
             }
 
@@ -676,9 +675,10 @@ namespace Quaneren.Conversion.Dxf
 
             if (!dxfPoly.Transform.Equals(Matrix4D.Identity))
             {
-                // Only each vertex's position is transformed, so the bulges of a 2D polyline are
-                // dropped here. The lightweight converters keep their bulges.
-                dxfVertices = new DxfVertex2DCollection(dxfPoly.Vertices.Select(vertex => new DxfVertex2D(dxfPoly.Transform.Transform(vertex.Position))));
+                // Each vertex's position is transformed and its bulge is kept, turned the other way
+                // when the transform mirrors.
+                var bulgeSign = Math.Sign(dxfPoly.Transform.M00 * dxfPoly.Transform.M11 - dxfPoly.Transform.M01 * dxfPoly.Transform.M10);
+                dxfVertices = new DxfVertex2DCollection(dxfPoly.Vertices.Select(vertex => new DxfVertex2D(dxfPoly.Transform.Transform(vertex.Position)) { Bulge = bulgeSign * vertex.Bulge }));
             }
 
             var vertices = CallabexVertex.ToCallabexVertices(dxfVertices, units);
@@ -748,7 +748,8 @@ namespace Quaneren.Conversion.Dxf
 
             if (!dxfPoly.Transform.Equals(Matrix4D.Identity))
             {
-                dxfVertices = new DxfVertex2DCollection(dxfVertices.Select(vertex => new DxfVertex2D(dxfPoly.Transform.Transform(vertex.Position))));
+                var bulgeSign = Math.Sign(dxfPoly.Transform.M00 * dxfPoly.Transform.M11 - dxfPoly.Transform.M01 * dxfPoly.Transform.M10);
+                dxfVertices = new DxfVertex2DCollection(dxfVertices.Select(vertex => new DxfVertex2D(dxfPoly.Transform.Transform(vertex.Position)) { Bulge = bulgeSign * vertex.Bulge }));
             }
 
             var vertices = CallabexVertex.ToCallabexVertices(dxfVertices, units);
@@ -1276,8 +1277,7 @@ namespace Quaneren.Conversion.Dxf
 
         /// <summary>
         /// Rotates the text's bounds box and gives a point offset from the insertion point by the
-        /// center of that box. Unrotated text adds the offset, and rotated text subtracts it after
-        /// scaling it by cos and sin of the angle.
+        /// center of that box. The offset is added for any angle.
         /// </summary>
         public static Point2d FindCenterOfRotatedText(Point3D bottomRight, Bounds2D bounds, double angle, LengthUnits units)
         {
@@ -1288,12 +1288,7 @@ namespace Quaneren.Conversion.Dxf
                 Utilities.ToPoint(matrix.Transform(new Point2D(bounds.Min.X, bounds.Max.Y)), units), Utilities.ToPoint(matrix.Transform(bounds.Max), units)
             });
 
-            if (Math.Abs(angle) < 1e-12)
-            {
-                return Utilities.ToPoint(bottomRight, units) + new Point2d(rect.Center.X, rect.Center.Y);
-            }
-
-            return Utilities.ToPoint(bottomRight, units) - new Point2d(rect.Center.X * Math.Cos(angle), rect.Center.Y * Math.Sin(angle));
+            return Utilities.ToPoint(bottomRight, units) + new Point2d(rect.Center.X, rect.Center.Y);
         }
 
         /// <summary>

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Quaneren.Conversion;
+using Quaneren.Conversion.Dxf;
 using Quaneren.Core;
+using Quaneren.Core.Entities;
 using WW.Cad.IO;
 using WW.Cad.Model;
 using WW.Cad.Model.Entities;
@@ -94,6 +96,50 @@ namespace Quaneren.Tests.Conversion
 
             Assert.True(Importer.IsAamaFile(aama));
             Assert.False(Importer.IsAamaFile(plain));
+        }
+
+        [Fact]
+        public void MirroredPolylineKeepsItsArcOnTheMirroredSide()
+        {
+            // A 2D polyline with extrusion (0, 0, -1): a half circle from (0, 0) to (2, 0) through
+            // (1, -1) in its object coordinate system is one from (0, 0) to (-2, 0) through
+            // (-1, -1) in the world.
+            string path = Write("polyline.dxf",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "POLYLINE", "8", "0", "66", "1", "10", "0", "20", "0", "30", "0", "70", "0",
+                "210", "0", "220", "0", "230", "-1",
+                "0", "VERTEX", "8", "0", "10", "0", "20", "0", "30", "0", "42", "1",
+                "0", "VERTEX", "8", "0", "10", "2", "20", "0", "30", "0",
+                "0", "SEQEND",
+                "0", "ENDSEC", "0", "EOF");
+
+            DxfPolyline2D polyline;
+            using (var stream = File.OpenRead(path))
+                polyline = new DxfReader(stream).Read().Entities.OfType<DxfPolyline2D>().Single();
+
+            var entities = new EntityCollection();
+            ToEntityConversionFunctions.ConvertPolyline(polyline, LengthUnits.Inches, entities, Project.DefaultCutLayer);
+            var arc = Assert.IsType<ArcEntity>(Assert.Single(entities));
+            Assert.Equal(new[] { -1.0, -1.0 }, Native(arc.Middle));
+        }
+
+        [Fact]
+        public void RotatedMultilineTextIsCentredOnItsRotatedBox()
+        {
+            // A text 10 wide and 2 high attached at its bottom left corner to (0, 0) and turned a
+            // quarter turn has its centre at (-1, 5).
+            string path = Write("mtext.dxf",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "MTEXT", "8", "0", "10", "0", "20", "0", "30", "0", "40", "1", "42", "10", "43", "2",
+                "50", "90", "71", "7", "1", "Front",
+                "0", "ENDSEC", "0", "EOF");
+
+            DxfMText text;
+            using (var stream = File.OpenRead(path))
+                text = new DxfReader(stream).Read().Entities.OfType<DxfMText>().Single();
+
+            var center = ToEntityConversionFunctions.FindCenterOfRotatedText(text.InsertionPoint, text.TextBounds, Math.PI / 2, LengthUnits.Inches);
+            Assert.Equal(new[] { -1.0, 5.0 }, Native(center));
         }
 
         private string Write(string name, params string[] lines)

@@ -26,7 +26,7 @@ namespace WW.Cad.Model.Entities
 
         public Point2D Position { get; }
 
-        public double Bulge { get; }
+        public double Bulge { get; set; }
     }
 
     public class DxfVertex2DCollection : List<DxfVertex2D>
