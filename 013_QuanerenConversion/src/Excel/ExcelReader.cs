@@ -38,13 +38,17 @@ namespace Quaneren.Conversion.Excel
             List<TableDataLine> emptyLines = new List<TableDataLine>();
             TableColumnHeaders headers;
 
-            // The file is opened exclusively with up to 3 tries 100 ms apart.
-            using (FileUtilities.OpenStreamResult result = FileUtilities.CallabexOpenStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None, defaultNumberOfTries: 3, defaultDelayBetweenAttempts: 100, returnValueIfFailed: true))
+            // The file is opened for reading, shared, with up to 3 tries 100 ms apart.
+            using (FileUtilities.OpenStreamResult result = FileUtilities.CallabexOpenStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, defaultNumberOfTries: 3, defaultDelayBetweenAttempts: 100, returnValueIfFailed: true))
             {
                 IWorkbook workbook = workbookFunc(result.Stream);
                 ISheet sheet = workbook.GetSheetAt(0);
 
                 IRow headerRow = sheet.GetRow(0);
+                if (headerRow == null)
+                {
+                    return null;
+                }
                 int cellCount = headerRow.LastCellNum;
                 headers = new TableColumnHeaders(ReadLine(headerRow, cellCount, false));
 
@@ -70,14 +74,13 @@ namespace Quaneren.Conversion.Excel
 
         /// <summary>
         /// Data rows keep empty cells as empty strings so columns stay aligned; the header row
-        /// drops them. Indexing starts at the row's first cell, so a row starting at column 2
-        /// yields fewer values.
+        /// drops them. Indexing starts at column 0, so leading blank cells keep their position.
         /// </summary>
         private static string[] ReadLine(IRow row, int cellCount, bool includeEmptyLines)
         {
             var values = new List<string>();
 
-            for (int i = row.FirstCellNum; i < cellCount; i++)
+            for (int i = 0; i < cellCount; i++)
             {
                 ICell cell = row.GetCell(i);
 

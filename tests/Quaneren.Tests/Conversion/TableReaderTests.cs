@@ -63,6 +63,45 @@ namespace Quaneren.Tests.Conversion
             Assert.Equal(4, table.GetLineNumber(1));
         }
 
+        [Fact]
+        public void ExcelFileOpenInASpreadsheetProgramIsRead()
+        {
+            string path = Path.Combine(_folder, "open.xlsx");
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet("Orders");
+            Row(sheet, 0, "Pattern", "Count");
+            Row(sheet, 1, "Front", "2");
+            using (var stream = File.Create(path))
+                workbook.Write(stream);
+
+            // The spreadsheet program holds the file for writing and lets others read it.
+            using (File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+            {
+                var table = ExcelReader.ReadExcelFile(path);
+
+                Assert.Equal(new[] { "Front" }, table.GetColumnValues("Pattern"));
+            }
+        }
+
+        [Fact]
+        public void ExcelRowWithBlankLeadingCellsKeepsItsColumns()
+        {
+            string path = Path.Combine(_folder, "blank.xlsx");
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet("Orders");
+            Row(sheet, 0, "Pattern", "Count", "Note");
+            Row(sheet, 1, "Front", "2", "");
+            // The row has no cell in its first column.
+            sheet.CreateRow(2).CreateCell(1).SetCellValue("4");
+            using (var stream = File.Create(path))
+                workbook.Write(stream);
+
+            var table = ExcelReader.ReadExcelFile(path);
+
+            Assert.Equal(new[] { "Front", "" }, table.GetColumnValues("Pattern"));
+            Assert.Equal(new[] { "2", "4" }, table.GetColumnValues("Count"));
+        }
+
         private static void Row(NPOI.SS.UserModel.ISheet sheet, int index, params string[] values)
         {
             var row = sheet.CreateRow(index);
