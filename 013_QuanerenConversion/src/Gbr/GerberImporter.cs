@@ -138,6 +138,8 @@ namespace Quaneren.Conversion.Gbr
                 }
             }
 
+            DoEndTable();
+
             return _gerberPatterns;
         }
 

@@ -96,6 +96,22 @@ namespace Quaneren.Tests.Conversion
         }
 
         [Fact]
+        public void GerberPatternReadsBackWhenTheFileEndsWithoutTheEndOfTableCode()
+        {
+            // A square cut as pattern N1 by a file that stops without M0.
+            string gbr = Path.Combine(_folder, "open.gbr");
+            File.WriteAllText(gbr, "N1*X0Y0*M14*X400Y0*X400Y400*X0Y400*X0Y0*M15*\n");
+            var templates = new[] { Library.GetDefaultMaterialTemplate() };
+            var importLayers = new ImportLayers(new ToolCollection { new MarkingTool(), new CuttingTool("Knife"), new DrillTool() });
+
+            Pattern pattern;
+            using (var stream = File.OpenRead(gbr))
+                pattern = Importer.BuildFromGerber(gbr, stream, importLayers, new GerberOptions(), 140, templates).Patterns.Single();
+
+            Assert.Equal(Project.DefaultCutLayer, Assert.Single(pattern.Entities).Layer);
+        }
+
+        [Fact]
         public void CmdCircleAfterAMaterialCommandStaysAWholeCircle()
         {
             // MTRL moves the origin; the circle's second line holds its angles, 0 to 360, which
