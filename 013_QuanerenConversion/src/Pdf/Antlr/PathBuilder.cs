@@ -81,7 +81,6 @@ namespace Quaneren.Conversion.Pdf.Antlr
         public virtual void StartNewSubPath()
         {
             _subPathStart = _currentPoint;
-            NextPathIsClipping = false;
         }
 
         public virtual void MoveTo(Point point)
