@@ -1,8 +1,16 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Antlr4.Runtime;
+using Quaneren.Conversion;
+using Quaneren.Conversion.Pdf;
 using Quaneren.Conversion.Pdf.Antlr;
+using Quaneren.Conversion.Pdf.Dialog;
+using Quaneren.Core.Entities;
+using Quaneren.Core.Plotting;
 using Xunit;
 
 namespace Quaneren.Tests.Conversion
@@ -51,6 +59,29 @@ namespace Quaneren.Tests.Conversion
                 "bdc:/OC,/MC0,BDC", "re:0,0,5,-5,re", "sCap:S", "emc:EMC",
                 "bt:BT", "tf:/F1,12,Tf", "tj:(a \\) b),Tj", "tj:[(x)-20(y)],TJ", "et:ET", "bi:BI,/W,1,/H,1,ID xy EI", "rg:1,0,0,RG"
             }, Statements(content));
+        }
+
+        [Fact]
+        public void FractionalOperandsReadTheSameWhereTheDecimalSeparatorIsAComma()
+        {
+            var tools = new ToolCollection { new CuttingTool("Knife") };
+            var layers = new Dictionary<string, PdfLayerItem> { { "", new PdfLayerItem(true, "", false, tools, null) } };
+            var visitor = new PdfStreamVisitor(new ImportLayers(tools), layers, new PdfImportOptions());
+            visitor.Reset();
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                visitor.Visit(Parse("1 0 0 1 0.5 0 cm 0 0 m 1.5 0 l S"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            var line = Assert.IsType<LineEntity>(Assert.Single(visitor.CorePaths));
+            Assert.Equal(new[] { 0.5, 0, 2, 0 }, new[] { line.A.X, line.A.Y, line.B.X, line.B.Y });
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using Antlr4.Runtime.Misc;
@@ -180,12 +181,12 @@ namespace Quaneren.Conversion.Pdf.Antlr
 
         public override object VisitCm(PdfStreamParser.CmContext context)
         {
-            var a = double.Parse(context.children[0].GetText());
-            var b = double.Parse(context.children[1].GetText());
-            var c = double.Parse(context.children[2].GetText());
-            var d = double.Parse(context.children[3].GetText());
-            var e = double.Parse(context.children[4].GetText());
-            var f = double.Parse(context.children[5].GetText());
+            var a = double.Parse(context.children[0].GetText(), CultureInfo.InvariantCulture);
+            var b = double.Parse(context.children[1].GetText(), CultureInfo.InvariantCulture);
+            var c = double.Parse(context.children[2].GetText(), CultureInfo.InvariantCulture);
+            var d = double.Parse(context.children[3].GetText(), CultureInfo.InvariantCulture);
+            var e = double.Parse(context.children[4].GetText(), CultureInfo.InvariantCulture);
+            var f = double.Parse(context.children[5].GetText(), CultureInfo.InvariantCulture);
             // The new matrix is combined with the current one, so nested cm operators accumulate
             // until a Q restores the saved matrix.
             _currentTransformation = _currentTransformation.Multiply(a, b, c, d, e, f);
@@ -420,10 +421,10 @@ namespace Quaneren.Conversion.Pdf.Antlr
         /// </summary>
         private Point PointFromChildren(IList<IParseTree> children, int firstIndex, bool withTransform = true)
         {
-            // double.Parse uses the current culture, so on a culture with a comma decimal
-            // separator operands such as "1.5" do not parse as intended.
-            var x = double.Parse(children[firstIndex].GetText());
-            var y = double.Parse(children[firstIndex + 1].GetText());
+            // Operands are parsed with the invariant culture, so "1.5" reads the same on every
+            // machine regardless of its decimal separator.
+            var x = double.Parse(children[firstIndex].GetText(), CultureInfo.InvariantCulture);
+            var y = double.Parse(children[firstIndex + 1].GetText(), CultureInfo.InvariantCulture);
             var transformedPoint = withTransform ? _currentTransformation.Transform(x, y) : new Point(x, y);
 
             return new Point(transformedPoint.X * Scale, transformedPoint.Y * Scale);
