@@ -60,7 +60,7 @@ namespace Quaneren.Conversion.Pdf.Antlr
                 _path.AppendLine("      <e pt=\"" + ToolToLayerString(CurrentLayer.SelectedTool) + "\" />");
                 // The segment start is the base builder's current point, read before
                 // base.AddBezier moves it to the end point.
-                _path.AppendLine($"      <va d=\"{_currentPoint.X},{_currentPoint.Y} {controlPoint1.X},{controlPoint1.Y} {controlPoint2.X},{controlPoint2.Y} {endPoint.X},{endPoint.Y}\" />");
+                _path.AppendLine(FormattableString.Invariant($"      <va d=\"{_currentPoint.X},{_currentPoint.Y} {controlPoint1.X},{controlPoint1.Y} {controlPoint2.X},{controlPoint2.Y} {endPoint.X},{endPoint.Y}\" />"));
                 _path.AppendLine("    </bez>");
             }
 
@@ -73,7 +73,7 @@ namespace Quaneren.Conversion.Pdf.Antlr
             {
                 _path.AppendLine("    <line>");
                 _path.AppendLine("      <e pt=\"" + ToolToLayerString(CurrentLayer.SelectedTool) + "\" />");
-                _path.AppendLine($"      <va d=\"{_currentPoint.X},{_currentPoint.Y} {point.X},{point.Y}\" />");
+                _path.AppendLine(FormattableString.Invariant($"      <va d=\"{_currentPoint.X},{_currentPoint.Y} {point.X},{point.Y}\" />"));
                 _path.AppendLine("    </line>");
             }
 
