@@ -136,7 +136,7 @@ namespace Quaneren.Conversion.Pdf.Dialog
         {
             foreach (PdfLayerItem layerMapping in layerMappingsFromUser)
             {
-                PdfLayerOptions options = _layerOptions.FirstOrDefault(l => l.LayerName.Equals(layerMapping.LayerName, StringComparison.Ordinal));
+                PdfLayerOptions options = _layerOptions.FirstOrDefault(l => string.Equals(l.LayerName, layerMapping.LayerName, StringComparison.Ordinal));
 
                 if (options == null)
                 {

@@ -189,7 +189,7 @@ namespace Quaneren.Conversion.Pdf.Dialog
         {
             foreach (string layerName in layerNames.OrderBy(s => s))
             {
-                PdfLayerOptions options = layerOptions.FirstOrDefault(o => o.LayerName.Equals(layerName, StringComparison.Ordinal)) ?? new PdfLayerOptions
+                PdfLayerOptions options = layerOptions.FirstOrDefault(o => string.Equals(o.LayerName, layerName, StringComparison.Ordinal)) ?? new PdfLayerOptions
                 {
                     LayerName = layerName, ToolName = "", IsFiducial = false, ShouldImport = false
                 };
