@@ -70,7 +70,7 @@ namespace Quaneren.Conversion.Pdf
             var layerNames = FindLayerNames(document);
             // Distinct because several pages can list the same layer under different resource
             // keys.
-            var layerItems = GetLayerMappingsFromUser(layerNames.Values.Distinct(), _toolCollection, _importOptions, _appDataDir);
+            var layerItems = GetLayerMappingsFromUser(layerNames.Distinct(), _toolCollection, _importOptions, _appDataDir);
 
             // If null was returned, then user cancelled the dialog.
             if (layerItems == null)
@@ -85,15 +85,15 @@ namespace Quaneren.Conversion.Pdf
                 mappingDictionary[item.LayerName] = item;
             }
 
-            PdfStreamVisitor visitor = new PdfStreamVisitor(_importLayers, mappingDictionary, _importOptions);
-            foreach (var reference in layerNames)
-            {
-                visitor.AddLayerName(reference.Key, reference.Value);
-            }
-
             // Each page with paths becomes its own pattern; pages without paths are skipped.
             foreach (PdfPage page in document.Pages)
             {
+                // Resource keys are local to a page, so each page gets a visitor with its own layer names.
+                PdfStreamVisitor visitor = new PdfStreamVisitor(_importLayers, mappingDictionary, _importOptions);
+                foreach (var reference in FindPageLayerNames(page))
+                {
+                    visitor.AddLayerName(reference.Key, reference.Value);
+                }
                 var paths = new EntityCollection(ReadPdfPaths(page, visitor, useLargeCanvasScale ? 10.0 : 1.0));
                 if (paths.Count > 0)
                 {
@@ -144,7 +144,7 @@ namespace Quaneren.Conversion.Pdf
 
         private static IEnumerable<Entity> ReadPdfPaths(PdfPage page, PdfStreamVisitor visitor, double scaleFactor)
         {
-            // The visitor is shared across pages, so its state must be cleared before each page.
+            // The visitor's state is cleared before the page is read.
             visitor.Reset();
             // PDF user space is 1/72 inch per unit; the large-canvas marker multiplies that by 10.
             visitor.Scale = (1.0 / 72) * scaleFactor;
@@ -193,40 +193,17 @@ namespace Quaneren.Conversion.Pdf
         }
 
         /// <summary>
-        /// Maps each page's property resource key to its optional-content group name; entries that
-        /// are not references or have no name are ignored.
+        /// The optional-content group names of all pages. Each page is read on its own, since the
+        /// same resource key can name different layers on different pages.
         /// </summary>
-        private static Dictionary<string, string> FindLayerNames(PdfDocument document)
+        private static List<string> FindLayerNames(PdfDocument document)
         {
             try
             {
-                Dictionary<string, string> layerNames = new Dictionary<string, string>();
+                List<string> layerNames = new List<string>();
                 foreach (var page in document.Pages)
                 {
-                    var dict = page.Resources?.Elements.GetDictionary("/Properties");
-                    if (dict == null)
-                    {
-                        continue;
-                    }
-
-                    foreach (var property in dict)
-                    {
-                        PdfReference reference;
-                        if ((reference = property.Value as PdfReference) != null)
-                        {
-                            PdfDictionary ocg;
-                            if ((ocg = reference.Value as PdfDictionary) != null)
-                            {
-                                string layerName = ocg.Elements.GetString("/Name");
-                                if (!string.IsNullOrEmpty(layerName))
-                                {
-                                    // A key repeated on a later page overwrites the earlier one.
-                                    layerNames[property.Key] = layerName;
-                                }
-                            }
-                        }
-                    }
-
+                    layerNames.AddRange(FindPageLayerNames(page).Values);
                 }
                 return layerNames;
             }
@@ -234,6 +211,31 @@ namespace Quaneren.Conversion.Pdf
             {
                 throw new PdfReadException(Properties.Resources.PdfErrorReadingLayerNames + " " + e.Message);
             }
+        }
+
+        /// <summary>
+        /// Maps the page's property resource keys to their optional-content group names; entries
+        /// that are not references or have no name are ignored.
+        /// </summary>
+        private static Dictionary<string, string> FindPageLayerNames(PdfPage page)
+        {
+            var pageLayerNames = new Dictionary<string, string>();
+            var dict = page.Resources?.Elements.GetDictionary("/Properties");
+            if (dict == null)
+            {
+                return pageLayerNames;
+            }
+
+            foreach (var property in dict)
+            {
+                var ocg = (property.Value as PdfReference)?.Value as PdfDictionary;
+                string layerName = ocg?.Elements.GetString("/Name");
+                if (!string.IsNullOrEmpty(layerName))
+                {
+                    pageLayerNames[property.Key] = layerName;
+                }
+            }
+            return pageLayerNames;
         }
 
         private static IEnumerable<PdfLayerItem> GetLayerMappingsFromUser(IEnumerable<string> layerNames, 
