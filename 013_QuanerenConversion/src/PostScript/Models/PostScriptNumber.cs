@@ -60,10 +60,11 @@ namespace Quaneren.Conversion.PostScript.Models
 			//		[+|-]Integer]
 			var regexInt = new Regex(@"^(?<v>(\+|-)?(\d+))$");
 			m = regexInt.Match(str);
-			if (m.Success)
+			int iInt;
+			if (m.Success && int.TryParse(m.Groups["v"].Value,
+				NumberStyles.Integer, CultureInfo.InvariantCulture, out iInt))
 			{
-				return new PostScriptInteger(int.Parse(m.Groups["v"].Value,
-					NumberStyles.Integer, CultureInfo.InvariantCulture));
+				return new PostScriptInteger(iInt);
 			}
 
 			//		[PostScript - Real
