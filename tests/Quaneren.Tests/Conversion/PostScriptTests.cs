@@ -72,6 +72,19 @@ namespace Quaneren.Tests.Conversion
             }, graphics.Calls);
         }
 
+        [Fact]
+        public void TrigonometryTakesAndGivesAnglesInDegrees()
+        {
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>());
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "0 0 moveto 60 cos 100 mul 30 sin 100 mul lineto 1 1 atan -1 0 atan lineto"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[] { "moveto 0,0", "lineto 50,50", "lineto 45,270" }, graphics.Calls);
+        }
+
         /// <summary>
         /// An Illustrator EPS body that names the Illustrator procsets instead of including them, run
         /// by the importer's interpreter with the start-up scripts shipped beside the DLL.

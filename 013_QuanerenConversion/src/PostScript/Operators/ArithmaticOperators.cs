@@ -14,9 +14,9 @@ namespace Quaneren.Conversion.PostScript.Operators
             // The divisor is on top of the stack, so it is popped first.
             int num2 = postScriptContext.PopInteger();
             int num1 = postScriptContext.PopInteger();
-            // Divides in double and floors, so the result rounds toward negative infinity: -7 idiv
-            // 2 gives -4, not -3.
-            postScriptContext.Push( ( int ) Math.Floor( ( ( double ) num1 / ( double ) num2 ) ) );
+            // Integer division truncates toward zero: -7 idiv
+            // 2 gives -3, not -4.
+            postScriptContext.Push( num1 / num2 );
         }
     }
 
@@ -175,8 +175,8 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            // Math.Round uses banker's rounding, so 2.5 gives 2 and 3.5 gives 4.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Round( num ) ) );
+            // Halves round upward, so 2.5 gives 3 and -2.5 gives -2.
+            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Floor( num + 0.5 ) ) );
         }
     }
 
@@ -219,9 +219,14 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num = postScriptContext.PopDouble();
             double num2 = postScriptContext.PopDouble();
-            // Math.Atan2 takes (y, x), so num is the first argument; the angle is in radians from
-            // -pi to pi.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Atan2( num2, num ) ) );
+            // Math.Atan2 takes (y, x), so num is the first argument; the angle is converted to
+            // degrees from 0 to 360.
+            double angle = Math.Atan2( num2, num ) * 180.0 / Math.PI;
+            if ( angle < 0.0 )
+            {
+                angle += 360.0;
+            }
+            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( angle ) );
         }
     }
 
@@ -236,8 +241,8 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            // The operand is used as radians by Math.Cos.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Cos( num ) ) );
+            // The operand is in degrees and converted to radians for Math.Cos.
+            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Cos( num * Math.PI / 180.0 ) ) );
         }
     }
 
@@ -252,7 +257,8 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Sin( num ) ) );
+            // The operand is in degrees and converted to radians for Math.Sin.
+            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Sin( num * Math.PI / 180.0 ) ) );
         }
     }
 
