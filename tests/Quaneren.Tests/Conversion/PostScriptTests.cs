@@ -85,6 +85,19 @@ namespace Quaneren.Tests.Conversion
             Assert.Equal(new[] { "moveto 0,0", "lineto 50,50", "lineto 45,270" }, graphics.Calls);
         }
 
+        [Fact]
+        public void ForLoopWhoseStepPointsAwayFromTheLimitRunsNoTimes()
+        {
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>());
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "0 0 moveto 0 -1 10 { 0 lineto } for 10 1 0 { 0 lineto } for 5 5 lineto"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[] { "moveto 0,0", "lineto 5,5" }, graphics.Calls);
+        }
+
         /// <summary>
         /// An Illustrator EPS body that names the Illustrator procsets instead of including them, run
         /// by the importer's interpreter with the start-up scripts shipped beside the DLL.

@@ -79,11 +79,11 @@ namespace Quaneren.Conversion.PostScript.Operators
             var first = postScriptContext.PopDouble();
 
             // Test for infinite loop.
-            if (limit != first && Math.Sign(limit - first) != Math.Sign(increment))
+            if (limit != first && Math.Sign(increment) == 0)
             {
-                // Reached when the loop could never meet its limit, for example first 0, limit 10,
-                // increment -1. A zero increment with different first and limit also lands here
-                // because its sign is 0.
+                // Reached when the loop could never meet its limit: a zero increment with different
+                // first and limit lands here because its sign is 0. An increment pointing away from
+                // the limit simply runs zero times below.
                 if (increment < 0)
                 {
                     throw new PostScriptParseException(
