@@ -85,8 +85,34 @@ namespace Quaneren.Conversion.PostScript.Operators
     {
         public override void Execute(PostScriptContext postScriptContext)
         {
-            postScriptContext.CurrentGraphics.SetRGBColor(postScriptContext.PopDouble(), postScriptContext.PopDouble(),
-                                                          postScriptContext.PopDouble());
+            double brightness = postScriptContext.PopDouble();
+            double saturation = postScriptContext.PopDouble();
+            double hue = postScriptContext.PopDouble();
+            double[] rgb = HsbToRgb(hue, saturation, brightness);
+            postScriptContext.CurrentGraphics.SetRGBColor(rgb[0], rgb[1], rgb[2]);
+        }
+
+        private static double[] HsbToRgb(double h, double s, double v)
+        {
+            if (s <= 0)
+            {
+                return new[] { v, v, v };
+            }
+            double h6 = (h - System.Math.Floor(h)) * 6;
+            int i = (int)System.Math.Floor(h6);
+            double f = h6 - i;
+            double p = v * (1 - s);
+            double q = v * (1 - s * f);
+            double t = v * (1 - s * (1 - f));
+            switch (i % 6)
+            {
+                case 0: return new[] { v, t, p };
+                case 1: return new[] { q, v, p };
+                case 2: return new[] { p, v, t };
+                case 3: return new[] { p, q, v };
+                case 4: return new[] { t, p, v };
+                default: return new[] { v, p, q };
+            }
         }
     }
 
