@@ -19,7 +19,7 @@ namespace Quaneren.Conversion.PostScript.Operators
 				case "RunLengthDecode": RunLengthDecode(postScriptContext); break;
 				case "CCITTFaxDecode": EmptyDecode(postScriptContext); break;
 				case "DCTDecode": EmptyDecode(postScriptContext); break;
-				case "LWZDecode": EmptyDecode(postScriptContext); break;
+				case "LZWDecode": EmptyDecode(postScriptContext); break;
 				default:
 					throw new PostScriptParseException(string.Format(CultureInfo.InvariantCulture,
 						"Filter {0} not implemented.", name));
