@@ -108,9 +108,24 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             //Interprets sample data and conditionally renders portions of the current color in the image at a given location
             //Removes the operands but does not cause any changes in rendering.
-            if (!(postScriptContext.Pop() is PostScriptDictionary))//if the last stack item is a data dictionary it is already parsed out
+            PostScriptObject dataSourceObject = postScriptContext.Pop();
+            if (!(dataSourceObject is PostScriptDictionary))//if the last stack item is a data dictionary it is already parsed out
             {
-                postScriptContext.Pop(4);
+                postScriptContext.Pop(2);
+                int height = (int)postScriptContext.PopNumber().DoubleValue;
+                int width = (int)postScriptContext.PopNumber().DoubleValue;
+                PostScriptFile file = dataSourceObject as PostScriptFile;
+                if (file != null)
+                {
+                    int byteCount = (int)Math.Ceiling(width / 8.0) * height;
+                    for (int index = 0; index < byteCount; index++)
+                    {
+                        if (file.Read() < 0)
+                        {
+                            break;
+                        }
+                    }
+                }
             }
         }
     }
@@ -256,7 +271,10 @@ namespace Quaneren.Conversion.PostScript.Operators
             if(matrixOrProc is PostScriptMatrix)
             {
                 pathTransformMatrix = matrixOrProc as PostScriptMatrix;
-                postScriptContext.Pop();
+            }
+            else
+            {
+                postScriptContext.Push(matrixOrProc);
             }
 
             PostScriptGraphicsState gstate = postScriptContext.CurrentGraphics.CurrentState;
