@@ -44,16 +44,16 @@ namespace Quaneren.Conversion.PostScript.Operators
             }
             PostScriptSave ps = obj as PostScriptSave;
 
-            int j = 0;
-            // Walks the same top-down order as save, so saved entry j returns to its slot; it
-            // stops when the saved list runs out.
-            for ( int i = postScriptContext.Dictionaries.Count - 1; i >= 2; i-- )
+            int j = ps.DictionaryStack.Count - 1;
+            // Walks bottom-up from index 2, the reverse of save's order, so saved entry j returns to
+            // its slot even when dictionaries were begun since; it stops when the saved list runs out.
+            for ( int i = 2; i < postScriptContext.Dictionaries.Count; i++ )
             {
-                if ( j >= ps.DictionaryStack.Count )
+                if ( j < 0 )
                 {
                     break;
                 }
-                postScriptContext.Dictionaries[i] = ps.DictionaryStack[j++];
+                postScriptContext.Dictionaries[i] = ps.DictionaryStack[j--];
             }
 
             ImportLog.WriteLine( @"Restored state" );
