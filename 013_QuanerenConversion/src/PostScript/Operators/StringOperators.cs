@@ -57,7 +57,7 @@ namespace Quaneren.Conversion.PostScript.Operators
 			PostScriptString seek = postScriptContext.PopString();
 			PostScriptString strSrc = postScriptContext.PopString();
 
-			if (strSrc.StringValue.StartsWith(seek.StringValue))
+			if (strSrc.StringValue.StartsWith(seek.StringValue, StringComparison.Ordinal))
 			{
 				postScriptContext.Push(new PostScriptSubString(strSrc, seek.Length, strSrc.Length - seek.Length));
 				postScriptContext.Push(new PostScriptSubString(strSrc, 0, seek.Length));
