@@ -27,6 +27,10 @@ namespace Quaneren.Conversion.PostScript.PDF
                 }
             }
             
+            if (haveFirstChar)
+            {
+                stream.WriteByte((byte)(firstDigit * 16));
+            }
             return stream.ToArray();
         }
     }
