@@ -50,9 +50,9 @@ namespace Quaneren.Conversion.PostScript
             if (options == null)
                 options = new PostScriptImportOptions();
 
-            // Everything from the first dot onward is replaced, so "a.b.eps" dumps to "a.txt"; a
-            // name with no dot makes IndexOf return -1 and Substring throws.
-            string dumpFileName = fileName.Substring(0, fileName.IndexOf(".", StringComparison.CurrentCulture)) + ".txt";
+            // Everything from the first dot of the file name onward is replaced, so "a.b.eps" dumps
+            // to "a.txt" in the same folder; a name with no dot just gets ".txt" appended.
+            string dumpFileName = Path.Combine(Path.GetDirectoryName(fileName) ?? string.Empty, Path.GetFileName(fileName).Split('.')[0] + ".txt");
             // Set before anything reads ContextGraphics, because the graphics object takes the
             // options only when it is first created.
             Options = options;

@@ -193,5 +193,28 @@ namespace Quaneren.Tests.Conversion
                     return obj.ToString();
             }
         }
+
+        /// <summary>
+        /// The import log of a file in a folder whose name has a dot goes beside the file, named
+        /// after it.
+        /// </summary>
+        [Fact]
+        public void ImportLogGoesBesideTheFileWhenItsFolderNameHasADot()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ps-" + System.Guid.NewGuid().ToString("N") + ".d");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var eps = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\nnewpath 0 0 moveto 72 0 lineto 72 72 lineto closepath stroke\n"));
+
+                new PostScriptImporter().ImportPostScript(Path.Combine(folder, "shape.eps"), eps);
+
+                Assert.True(File.Exists(Path.Combine(folder, "shape.txt")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
