@@ -346,6 +346,8 @@ namespace Quaneren.Conversion.Project
         }
         foreach (KeyValuePair<Guid, BackgroundPhotoFilePaths> photo in dictionary)
         {
+          try
+          {
           if (!string.IsNullOrEmpty(photo.Value.ImageFileName) && File.Exists(photo.Value.ImageFileName))
           {
             BackgroundPhoto.CreateArchiveEntryWithId(projectArchive, photo.Key, photo.Value.ImageFileName);
@@ -363,6 +365,10 @@ namespace Quaneren.Conversion.Project
                   BackgroundPhoto.CreateArchiveEntryWithIdFromArchivedImage(projectArchive, sourceArchive, photo.Key, photo.Value.ImageFileName);
               }
             }
+          }
+          }
+          catch (Exception)
+          {
           }
         }
       }
@@ -798,9 +804,9 @@ namespace Quaneren.Conversion.Project
       Dictionary<MaterialInstance, MaterialInstance> materialInstanceReplacements = new Dictionary<MaterialInstance, MaterialInstance>();
       foreach (MaterialInstance instance in project.Materials.Instances.ToList<MaterialInstance>())
       {
-        // Instances are matched to changes by the old MaterialId. They are rebuilt as
+        // Instances are matched to changes by their original template. They are rebuilt as
         // RollInstance, so a non-roll instance matched here would throw on the cast.
-        KeyValuePair<MaterialTemplate, MaterialTemplate> keyValuePair = changes.FirstOrDefault(p => p.Key.MaterialId == instance.Template.MaterialId);
+        KeyValuePair<MaterialTemplate, MaterialTemplate> keyValuePair = changes.FirstOrDefault(p => p.Key.Equals(instance.Template));
         if (keyValuePair.Value != null)
         {
           RollInstance rollInstance = (RollInstance) instance;
