@@ -92,7 +92,9 @@ namespace Quaneren.Conversion.Psxml
     /// <returns>Number of errors occured</returns>
     public int GetErrors(List<string> errors)
     {
-      // Only the reader collects errors; in writing mode _domReader is null and this throws.
+      // Only the reader collects errors; in writing mode _domReader is null, so none are reported.
+      if (_ioMode != IoMode.ForReading)
+        return 0;
       errors.AddRange( _domReader.Errors);
       return _domReader.Errors.Count;
     }
@@ -291,7 +293,8 @@ namespace Quaneren.Conversion.Psxml
         }
       }
 
-      // Prefers the first nest that has copies; First() throws when there are no nests at all.
+      // Prefers the first nest that has copies; MaterialNestRead.Read gives every project at least
+      // one nest, so First() always finds one.
       var onSheetNest = materialNestInfo.Nests.FirstOrDefault(n => n.Copies.Any()) ?? materialNestInfo.Nests.First();
       var onSheetMaterialTemplate = onSheetNest?.Material.Template;
       return new PresentationProject(
