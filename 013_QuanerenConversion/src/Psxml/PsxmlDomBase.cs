@@ -455,17 +455,21 @@ namespace Quaneren.Conversion.Psxml
           // query on the branch that creates it.
           if (eltQualified.LocalName == "s" || eltQualified.LocalName == "sa")
           {
-            tempScalars.Clear();
             if( scalarReader!=null)
             {
-              // Passing names here adds one name per scalar, while a point is added per pair, so
-              // names and values can go out of step.
-              scalarReader.Append(eltQualified, tempScalars, names);
+              // Names are added once per point below, not once per scalar.
+              scalarReader.Append(eltQualified, tempScalars, null);
             }
             for (int i = 0; i < tempScalars.Count - 1; i += 2)
             {
               values.Add(new Quaneren.Core.Geometry.Point2d(tempScalars[i], tempScalars[i + 1]));
+              if (names != null)
+              {
+                names.Add("");
+              }
             }
+            // Coordinates may come one per child element, so an unpaired scalar is kept for the next.
+            tempScalars.RemoveRange(0, tempScalars.Count - tempScalars.Count % 2);
           }
           else
           {
@@ -502,14 +506,20 @@ namespace Quaneren.Conversion.Psxml
         {
           if (node.LocalName == "s" || node.LocalName == "sa")
           {
-            tempScalars.Clear();
-            flattened.Append(node, tempScalars, names);
+            // Names are added once per point below, not once per scalar.
+            flattened.Append(node, tempScalars, null);
             // Example: six scalars make two points; 7 or 8 scalars still make two, the rest
-            // dropped.
+            // waits for the next child.
             for (int i = 0; i < tempScalars.Count - 2; i += 3)
             {
               values.Add(new Quaneren.Core.Geometry.Point3d(tempScalars[i], tempScalars[i + 1], tempScalars[i + 2]));
+              if (names != null)
+              {
+                names.Add("");
+              }
             }
+            // Coordinates may come one per child element, so leftover scalars are kept for the next.
+            tempScalars.RemoveRange(0, tempScalars.Count - tempScalars.Count % 3);
           }
           else
           {
