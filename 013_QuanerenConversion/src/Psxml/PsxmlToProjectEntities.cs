@@ -145,8 +145,13 @@ namespace Quaneren.Conversion.Psxml
         private void ConvertPsxmlToEllipseEntity(XmlElement ele, EntityCollection entities, ImportLayers importLayers)
         {
             var psxmlPoints = new List<Point2d>();
-            // At least one point is assumed; psxmlPoints[0] below throws if the ellipse has none.
+            // At least one point is needed for the center; an ellipse with none is logged and skipped.
             _vectReader.GetChildren(ele, psxmlPoints);
+            if (psxmlPoints.Count < 1)
+            {
+                _domReader.LogError(ele, "<va/>", "no center point for an ellipse.");
+                return;
+            }
 
             // Defaults are a unit circle with no rotation when "a", "b" or "t" are absent. The
             // radii are taken as absolute values, so negative input mirrors nothing.
@@ -281,6 +286,8 @@ namespace Quaneren.Conversion.Psxml
             }
             else
             {
+                // Only circles can be fiducial (FiducialLayer.EntityCanBeFiducial), so a partial arc
+                // gets no fiducial layer.
                 entity = new ArcEntity(plotType, new List<Layer>().AsReadOnly(), new Arc2d(psxmlPoints[0], radius, startTheta, sweepTheta, false), seam, excludeFromPerimeter: excludeFromPerimeter);
             }
             var dynamics = new DynamicEntityCollection(BuildPsxmlNotches(eleOptions, entity.GetArcLength(),
