@@ -89,9 +89,12 @@ namespace Quaneren.Conversion.TextFont
             // FileMode.Create overwrites any existing file at the path.
             var outResult = FileUtilities.CallabexOpenStream(_filePath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None);
 
-            DataContractSerializer ser = new DataContractSerializer(font.GetType());
+            using (var outStream = outResult.Stream)
+            {
+                DataContractSerializer ser = new DataContractSerializer(font.GetType());
 
-            ser.WriteObject(outResult.Stream, font);
+                ser.WriteObject(outStream, font);
+            }
         }
 
         /// <summary>
