@@ -43,7 +43,10 @@ namespace Quaneren.Plotting.UI
 		{
 			lock (this)
 			{
-				_window = null;
+				if (ReferenceEquals(sender, _window))
+				{
+					_window = null;
+				}
 			}
 		}
 
