@@ -157,7 +157,7 @@ namespace Quaneren.Plotting.UI.PlotterProperties
 		public Plotter MakePlotter()
 		{
 			// The address is checked first so nothing is built or sent with an invalid entry.
-			if (!ManualTcpIp.IsAddress(TcpIpAddress))
+			if (IsTcpIpChecked && !ManualTcpIp.IsAddress(TcpIpAddress))
 			{
 				UniformMessageBox.ShowError(Resources.InvalidIpAddressError);
 				return null;
@@ -166,7 +166,7 @@ namespace Quaneren.Plotting.UI.PlotterProperties
 			ConnectionInfo connectionInfo =
 				Plotter.ConnectionInfo.With(null, channelInfo: GetChannelInfo());
 
-			Plotter newPlotter = PlotterView.MakePlotter(
+			Plotter newPlotter = PlotterView?.MakePlotter(
 				connectionInfo,
 				Plotter.MachineInfo,
 				Plotter.ControllerSettings);
