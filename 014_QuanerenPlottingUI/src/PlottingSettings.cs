@@ -721,6 +721,7 @@ namespace Quaneren.Plotting.UI
             // Assigns the shared static default object back, not a fresh copy.
             PlottingViewCanvasStatisticsSettings = PlottingViewCanvasStatisticsSettingsDefault;
             PickupViewCanvasStatisticsSettings = PickupViewCanvasStatisticsSettingsDefault;
+            ShowPostPlotDialog = ShowPostPlotDialogDefault;
             ShowPlotLog = ShowPlotLogDefault;
             CheckForEntitiesTooShortForUndercut = CheckForEntitiesTooShortForUndercutDefault;
             ShowTimeToPlot = ShowTimeToPlotDefault;
