@@ -56,9 +56,9 @@ namespace Quaneren.Common.UI.Behaviors
 
 		private static void Selector_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			// The list is read from the event source, which may be a nested element rather than
-			// the selector that raised the event.
-			if (!(e.Source is DependencyObject source))
+			// The list is read from the selector that raised the event; events bubbling up from
+			// nested selectors are ignored here.
+			if (!ReferenceEquals(sender, e.Source) || !(sender is DependencyObject source))
 				return;
 
 			var selectedItems = GetSelectedItems(source);
