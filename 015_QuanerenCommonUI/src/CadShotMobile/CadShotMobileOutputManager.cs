@@ -103,7 +103,10 @@ namespace Quaneren.Common.UI.CadShotMobile
 
             // After an error, watching stops for the rest of the session.
             _cadShotSettingsFileWatcher.EnableRaisingEvents = false;
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached)
+            {
+                System.Diagnostics.Debugger.Break();
+            }
         }
 
         static void CadShotSettingsFileWatcher_Changed(object sender, FileSystemEventArgs e)
