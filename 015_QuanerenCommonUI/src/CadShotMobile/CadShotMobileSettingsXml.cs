@@ -61,7 +61,8 @@ namespace Quaneren.Common.UI.CadShotMobile
             public static CadShotMobileSettings BuildObject(XElement element, int version,
                 Func<CadShotMobileSettings> defaultValueFunction, AtomicErrorRecord errorRecord)
             {
-                return AtomicReader.BuildObject(Builders, element, version, errorRecord);
+                CadShotMobileSettings result = AtomicReader.BuildObject(Builders, element, version, errorRecord);
+                return result ?? (defaultValueFunction == null ? null : defaultValueFunction());
             }
 
             private static CadShotMobileSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
