@@ -76,7 +76,7 @@ namespace Quaneren.Common.UI.CadShotVision
 
             // After an error, watching stops until the process restarts.
             _cadShotSettingsFileWatcher.EnableRaisingEvents = false;
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
         }
 
         /// <summary>
