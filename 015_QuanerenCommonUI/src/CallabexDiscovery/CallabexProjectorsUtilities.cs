@@ -136,6 +136,10 @@ namespace Quaneren.Common.UI.CallabexDiscovery
                     {
                         progressWindow.ShowDialog(progressTask);
                     }
+                    else
+                    {
+                        progressTask.Wait();
+                    }
                 }
 
                 // Exceptions fall through to the recovery prompt below. Only a found device is
