@@ -38,7 +38,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 			// starts.
 			_colorQueue.Add(_selectedColor);
 
-			System.Threading.Tasks.Task.Factory.StartNew(SendDisplayRectangleRequest);
+			_senderTask = System.Threading.Tasks.Task.Factory.StartNew(SendDisplayRectangleRequest);
 		}
 
 		#endregion
@@ -152,6 +152,14 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 			// Ends the sender loop before the projectors are blacked out on cancel, so a late fill
 			// cannot follow the black image.
 			dialogData._colorQueue.CompleteAdding();
+			try
+			{
+				dialogData._senderTask.Wait();
+			}
+			catch (System.AggregateException)
+			{
+				// A failed send is left unobserved here, as before.
+			}
 
 			if (result == true)
 			{
@@ -171,6 +179,8 @@ namespace Quaneren.Common.UI.CallabexDiscovery
 		#region Projector communication
 
 		private readonly BlockingCollection<Color> _colorQueue = new BlockingCollection<Color>();
+
+		private readonly System.Threading.Tasks.Task _senderTask;
 
 		/// <summary>
 		/// Runs on a worker thread. Colours queued in a burst are collapsed to the newest one, so
