@@ -62,7 +62,7 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
 
             // Back and Finish cancel this source, so a result arriving after the user leaves is
             // discarded instead of repopulating the screen.
-            _cancellationToken = new CancellationTokenSource();
+            var cancellationTokenSource = _cancellationToken = new CancellationTokenSource();
 
             Task.Factory.StartNew(() =>
             {
@@ -71,12 +71,12 @@ namespace Quaneren.Common.UI.CallabexDiscovery.Screens
                 var devices = GetDevices(CallabexDiscoveryHost.SelectedDevice, out var newDevice);
                 CallabexDiscoveryHost.SelectedDevice = newDevice;
                 var newHealthStatus =
-                    CallabexDiscoveryHost.SelectedDevice.QueryDeviceHealthStatus(_cancellationToken.Token);
+                    CallabexDiscoveryHost.SelectedDevice.QueryDeviceHealthStatus(cancellationTokenSource.Token);
 
                 // The flag is read before clearing the field, because Back or Finish may cancel at
                 // any moment and the null reset would hide it.
-                var wasCancelled = _cancellationToken.Token.IsCancellationRequested;
-                _cancellationToken = null;
+                var wasCancelled = cancellationTokenSource.Token.IsCancellationRequested;
+                Interlocked.CompareExchange(ref _cancellationToken, null, cancellationTokenSource);
                 if (!wasCancelled)
                 {
                     // Devices and StatusItems are bound collections, so they are only changed on
