@@ -55,9 +55,12 @@ namespace Quaneren.Common.UI.MaterialLibrary
             {
                 sb.Append(string.Format("{0}:{1},", kvp.Key, kvp.Value));
             }
-            // An empty dictionary leaves only the opening quote here, so this removes it and the
-            // result is a single quote character.
-            sb.Remove(sb.Length - 1, 1);
+            // An empty dictionary leaves only the opening quote here, so nothing is removed and the
+            // result is an empty quoted value.
+            if (lengthUnitsDigitCount.Count > 0)
+            {
+                sb.Remove(sb.Length - 1, 1);
+            }
             sb.Append('"');
             return sb.ToString();
         }
