@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
@@ -897,19 +898,38 @@ namespace Quaneren.Common.UI
             return "\"" + escaped + "\"";
         }
 
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private class NetResource
+        {
+            public int Scope;
+            public int Type;
+            public int DisplayType;
+            public int Usage;
+            public string LocalName;
+            public string RemoteName;
+            public string Comment;
+            public string Provider;
+        }
+
+        [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
+        private static extern int WNetAddConnection2(NetResource netResource, string password, string username, int flags);
+
         /// <summary>
-        /// Maps the server's shared folder with the entered credentials as a persistent drive,
-        /// without a console window. The net process is not waited on.
+        /// Maps the server's shared folder with the entered credentials as a persistent drive
+        /// (type 1, a disk; flag 1 keeps it in the user's profile). The password is handed to the
+        /// system, not put on a command line. The mapping is not waited on.
         /// </summary>
         private void MapNetworkDrive()
         {
-            var p = new Process();
-            p.StartInfo.FileName = "net";
-            p.StartInfo.Arguments = "use " + GetAvailableDriveLetter() + ": " + QuoteArgument(@"\\" + SelectedServerNameItem.ServerName + @"\" + MaterialLibrarySharedFolderName + @"\") + @" /user:" + QuoteArgument(Username) + " " +
-                                    QuoteArgument(Password) + " /persistent:yes";
-            p.StartInfo.CreateNoWindow = true;
-            p.StartInfo.UseShellExecute = false;
-            p.Start();
+            var resource = new NetResource
+            {
+                Type = 1,
+                LocalName = GetAvailableDriveLetter() + ":",
+                RemoteName = @"\\" + SelectedServerNameItem.ServerName + @"\" + MaterialLibrarySharedFolderName + @"\"
+            };
+            string username = Username;
+            string password = Password;
+            Task.Run(() => WNetAddConnection2(resource, password, username, 1));
         }
 
         /// <summary>
