@@ -367,6 +367,11 @@ namespace Quaneren.Common.UI.Updates
 			catch (Exception exception)
 			{
 				_logger?.LogException(exception, dumpStack: false);
+
+				if (userRequest)
+				{
+					throw;
+				}
 			}
 
 			return updateFeed;
