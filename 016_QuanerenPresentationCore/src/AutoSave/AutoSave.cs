@@ -124,7 +124,7 @@ public static class AutoSave
     /// </summary>
     private static string GetAutoSaveFileName(Document document)
     {
-        string s = GetAutoSaveFilePrefix(document) + " " + DateTime.Now.ToString(AutoSaveDateTimeFormat) + ".project";
+        string s = GetAutoSaveFilePrefix(document) + " " + DateTime.Now.ToString(AutoSaveDateTimeFormat, CultureInfo.InvariantCulture) + ".project";
         return Path.Combine(_settings.AutoSaveFolder, s);
     }
 

@@ -1,6 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Quaneren.Presentation.Core.AutoSave;
+using Quaneren.Presentation.Core.Documents;
 using Xunit;
 
 namespace Quaneren.Tests.PresentationCore
@@ -17,6 +21,16 @@ namespace Quaneren.Tests.PresentationCore
             public int AutoSaveOldestToKeep => 7;
             public event EventHandler AutoSaveIntervalChanged;
             public event EventHandler AutoSaveFolderChanged;
+        }
+
+        private class Shirt : Document
+        {
+            public Shirt(string fileName) : base(fileName) { }
+            public override string ImageName => "";
+            public override bool CanSave() => true;
+            public override string Description => "";
+            protected override void OnActivated() { }
+            public override void ActivateProperties() { }
         }
 
         [Fact]
@@ -39,6 +53,31 @@ namespace Quaneren.Tests.PresentationCore
             Assert.True(AutoSave.FileNameIsInAutoSaveFolder(Path.Combine(folder.ToUpperInvariant(), "Shirt.project")));
             Assert.False(AutoSave.FileNameIsInAutoSaveFolder(Path.Combine(folder, "Old", "Shirt.project")));
             Assert.False(AutoSave.FileNameIsInAutoSaveFolder("Shirt.project"));
+        }
+
+        [Fact]
+        public void AnAutosaveMadeUnderAHijriCultureSurvivesThePurge()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "AutoSaves " + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            AutoSave.InitializeAutoSave(new Settings { AutoSaveFolder = folder, AutoSaveLastPurgeDate = DateTime.MinValue });
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("ar-SA");
+                var name = (string)typeof(AutoSave).GetMethod("GetAutoSaveFileName", BindingFlags.NonPublic | BindingFlags.Static)
+                                                   .Invoke(null, new object[] { new Shirt("Shirt.project") });
+                File.WriteAllText(name, "");
+
+                AutoSave.PurgeTimerCallback(null);
+
+                Assert.True(File.Exists(name));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
