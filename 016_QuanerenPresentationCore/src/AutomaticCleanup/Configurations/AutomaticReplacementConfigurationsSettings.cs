@@ -81,7 +81,7 @@ namespace Quaneren.Presentation.Core.AutomaticCleanup.Configurations
 
 				// The file is written only when the selected name actually changes, not on every
 				// reselection.
-				if (!oldName.Equals(_data.CurrentConfigName))
+				if (!string.Equals(oldName, _data.CurrentConfigName))
 				{
 					SaveConfigFile();
 				}
