@@ -122,9 +122,22 @@ public class EntityOptimizationProcessDialog : ObservableObject, IProcessNotific
         CancellationToken token = CancellationTokenSource.Token;
         // Progress arrives through this object as IProcessNotificationSource. The setters marshal
         // the values to the UI thread with DispatchSet.
-        Pattern newPattern = patternOptimization.Optimize(new AutoReplaceData(this, 
-                                                                              editingSource.EditablePattern, 
-                                                                              false));
+        Pattern newPattern;
+        try
+        {
+            newPattern = patternOptimization.Optimize(new AutoReplaceData(this, 
+                                                                          editingSource.EditablePattern, 
+                                                                          false));
+        }
+        catch (Exception ex)
+        {
+            Dispatcher.Invoke(() =>
+                              {
+                                  OnCloseRequested(true);
+                                  UniformMessageBox.ShowWarning(editingSource.EditorWindow, ex.Message);
+                              });
+            return;
+        }
         sw.Stop();
         int delayForMinimumTime = MinimumProcessingTime - (int) sw.ElapsedMilliseconds;
         if (delayForMinimumTime > 0)
