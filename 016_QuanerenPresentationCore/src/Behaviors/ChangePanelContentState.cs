@@ -76,9 +76,9 @@ namespace Quaneren.Presentation.Core.Behaviors
                     this.AssociatedObject.IsSelected = true;
                     break;
 
-                // Any other state, such as floating, throws back into the host that raised the
-                // event.
-                default: throw new ArgumentOutOfRangeException();
+                // Any other state, such as floating, leaves the arguments as the caller set
+                // them.
+                default: break;
             }
         }
 
