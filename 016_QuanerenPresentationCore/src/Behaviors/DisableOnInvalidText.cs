@@ -112,14 +112,38 @@ namespace Quaneren.Presentation.Core.Behaviors
                 }
             }
 
-            // If the control is not yet in a window, as before it is loaded, the key is never tied
-            // to a window and is not released on close.
+            // If the control is not yet in a window, as before it is loaded, the key is tied to
+            // its window once the control has loaded.
             var parentWindow = FindAncestor<Window>(obj);
             if (parentWindow == null)
             {
+                if (obj is FrameworkElement pending)
+                {
+                    pending.Loaded -= Element_Loaded;
+                    pending.Loaded += Element_Loaded;
+                }
+
                 return;
             }
 
+            AddWindowKey(parentWindow, key);
+        }
+
+        private static void Element_Loaded(object sender, RoutedEventArgs e)
+        {
+            var element = (FrameworkElement)sender;
+            element.Loaded -= Element_Loaded;
+
+            object key = GetKey(element);
+            var parentWindow = Window.GetWindow(element);
+            if (key != null && parentWindow != null)
+            {
+                AddWindowKey(parentWindow, key);
+            }
+        }
+
+        private static void AddWindowKey(Window parentWindow, object key)
+        {
             if (WindowKeyLookup.ContainsKey(parentWindow))
             {
                 if (!WindowKeyLookup[parentWindow].Contains(key))
