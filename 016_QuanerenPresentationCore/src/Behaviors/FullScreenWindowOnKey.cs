@@ -126,9 +126,10 @@ namespace Quaneren.Presentation.Core.Behaviors
                 return;
             }
 
-            // Later changes only act on behaviors whose stored key equals the new key: None
-            // detaches and removes them, any other key adds another copy.
-            foreach (var behavior in behaviorsOfType.Where(b => b.StoredKey == key))
+            // Later changes only act on behaviors whose stored key equals the old key: None
+            // detaches and removes them, any other key replaces their stored key.
+            var oldKey = (Key)e.OldValue;
+            foreach (var behavior in behaviorsOfType.Where(b => b.StoredKey == oldKey))
             {
                 if (key == Key.None)
                 {
@@ -137,7 +138,7 @@ namespace Quaneren.Presentation.Core.Behaviors
                 }
                 else
                 {
-                    addBehavior();
+                    behavior.StoredKey = key;
                 }
             }
         }
