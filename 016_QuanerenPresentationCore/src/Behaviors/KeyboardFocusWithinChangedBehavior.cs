@@ -16,7 +16,7 @@ namespace Quaneren.Presentation.Core.Behaviors
 		{
 			// The event args are the command parameter, so the command reads NewValue to tell
 			// whether focus arrived or left.
-			if (!Command.CanExecute(e))
+			if (Command == null || !Command.CanExecute(e))
 			{
 				return;
 			}
