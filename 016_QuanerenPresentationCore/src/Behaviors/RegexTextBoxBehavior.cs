@@ -164,15 +164,17 @@ namespace Quaneren.Presentation.Core.Behaviors
 			}
 
 			var text = Convert.ToString(e.DataObject.GetData(DataFormats.Text));
-			// A paste is checked on its own, not combined with the box's current text as typed
-			// input is.
-			var isTooLong = this.MaxLength > 0 && text.Length > this.MaxLength;
+			// A paste is checked combined with the box's current text, replacing any selection,
+			// as typed input is.
+			var box = this.AssociatedObject;
+			var combined = box.Text.Substring(0, box.SelectionStart) + text + box.Text.Substring(box.SelectionStart + box.SelectionLength);
+			var isTooLong = this.MaxLength > 0 && combined.Length > this.MaxLength;
 			var regex = new Regex(GetPattern());
-			if (!isTooLong && regex.IsMatch(text)) return;
+			if (!isTooLong && regex.IsMatch(combined)) return;
 
-		  // Text that fails the length or pattern check is still accepted when IsDouble or
-		  // IsInteger holds for it, so this path bypasses MaxLength.
-		  if (text.IsDouble() || text.IsInteger()) return; //redemption
+		  // Text within the length limit that fails the pattern check is still accepted when
+		  // IsDouble or IsInteger holds for it.
+		  if (!isTooLong && (combined.IsDouble() || combined.IsInteger())) return; //redemption
 
           e.CancelCommand();
 		}
