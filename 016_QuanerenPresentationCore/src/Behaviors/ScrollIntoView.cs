@@ -6,15 +6,16 @@ namespace Quaneren.Presentation.Core.Behaviors
 {
 	/// <summary>
 	/// ListBox counterpart of ScrollIntoViewDataGrid. It brings an existing item container into
-	/// view instead of scrolling by item.
+	/// view, and scrolls by item when no container exists.
 	/// </summary>
 	public class ScrollIntoView : Behavior<ListBox>
 	{
 		private void Context_RequestBringIntoView(object sender, ScrollIntoViewEventArgs e)
 		{
 			// ContainerFromItem gives null for an item without a generated container, such as one
-			// outside a virtualized panel's realized range. Nothing happens then.
+			// outside a virtualized panel's realized range. The list then scrolls to the item itself.
 			var container = AssociatedObject.ItemContainerGenerator.ContainerFromItem(e.Item) as ListBoxItem;
+			if (container == null) AssociatedObject.ScrollIntoView(e.Item);
 			container?.BringIntoView();
 		}
 
