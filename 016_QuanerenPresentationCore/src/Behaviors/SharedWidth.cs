@@ -77,7 +77,8 @@ namespace Quaneren.Presentation.Core.Behaviors
 				return;
 			}
 
-			if(!ElementGroupLookup.ContainsKey(element)) { ElementGroupLookup.Add(element, e.NewValue); }
+			if(e.OldValue != null && GroupElementList.ContainsKey(e.OldValue)) { GroupElementList[e.OldValue].Remove(element); }
+			ElementGroupLookup[element] = e.NewValue;
 
 			if(!GroupElementList.ContainsKey(e.NewValue)) { GroupElementList.Add(e.NewValue, new List<FrameworkElement>()); }
 
@@ -87,6 +88,7 @@ namespace Quaneren.Presentation.Core.Behaviors
 			// once.
 			if(!GroupSizes.ContainsKey(e.NewValue)) { GroupSizes.Add(e.NewValue, 0); }
 			else { element.Width = GroupSizes[e.NewValue]; }
+			element.SizeChanged -= Element_SizeChanged;
 			element.SizeChanged += Element_SizeChanged;
 		}
 
@@ -145,7 +147,8 @@ namespace Quaneren.Presentation.Core.Behaviors
 				return;
 			}
 
-			if(!ElementGroupLookup.ContainsKey(element)) { ElementGroupLookup.Add(element, e.NewValue); }
+			if(e.OldValue != null && GroupElementList.ContainsKey(e.OldValue)) { GroupElementList[e.OldValue].Remove(element); }
+			ElementGroupLookup[element] = e.NewValue;
 
 			if(!GroupElementList.ContainsKey(e.NewValue)) { GroupElementList.Add(e.NewValue, new List<FrameworkElement>()); }
 
@@ -153,6 +156,7 @@ namespace Quaneren.Presentation.Core.Behaviors
 
 			if(!GroupSizes.ContainsKey(e.NewValue)) { GroupSizes.Add(e.NewValue, 0); }
 			else { element.Width = GroupSizes[e.NewValue]; }
+			element.SizeChanged -= DebugElement_SizeChanged;
 			element.SizeChanged += DebugElement_SizeChanged;
 		}
 
