@@ -43,6 +43,10 @@ namespace Quaneren.Presentation.Core.ColorPicking
         /// together with the panel's children in BuildWheel.
         /// </summary>
         private Dictionary<Path, ColorWheelPickerSliceLocation> pathLocations = new Dictionary<Path, ColorWheelPickerSliceLocation>();
+        /// <summary>
+        /// True while SelectSlice assigns SelectedColor, so the change handler does not run.
+        /// </summary>
+        private bool isSelectingSlice;
 
         /// <summary>
         /// Initializes static members of the <see cref="ColorWheelPicker"/> class.
@@ -561,10 +565,17 @@ namespace Quaneren.Presentation.Core.ColorPicking
             // Child order matches the order of GetSliceLocations, so this index also identifies
             // the component value's position in the source.
             SelectedIndex = partWheel.Children.IndexOf(path);
-            // Setting SelectedColor re-enters OnSelectedColorChanged. That method runs
-            // DeselectCurrentSlice again and can raise SliceSelected a second time for the same
-            // slice.
-            SelectedColor = GetColorFromComponent(location.ComponentValue);
+            // Setting SelectedColor would re-enter OnSelectedColorChanged, so that handler is
+            // skipped while this assignment runs.
+            isSelectingSlice = true;
+            try
+            {
+                SelectedColor = GetColorFromComponent(location.ComponentValue);
+            }
+            finally
+            {
+                isSelectingSlice = false;
+            }
 
             if (IsSelectionStrokeBrushEnabled)
             {
@@ -855,10 +866,13 @@ namespace Quaneren.Presentation.Core.ColorPicking
                 {
                     SelectedColor = new HSLColor(Hue, Saturation, Lightness, Alpha);
                 }
-
-                // This is called directly because assigning an equal or unchanged colour raises no
-                // property change, yet the new slices still need their selection restored.
-                OnSelectedColorChanged();
+                else
+                {
+                    // This is called directly because assigning an equal or unchanged colour
+                    // raises no property change, yet the new slices still need their selection
+                    // restored.
+                    OnSelectedColorChanged();
+                }
             }
         }
         
@@ -1403,7 +1417,12 @@ namespace Quaneren.Presentation.Core.ColorPicking
 
         private static void OnSelectedColorChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ((ColorWheelPicker)sender).OnSelectedColorChanged();
+            ColorWheelPicker control = (ColorWheelPicker)sender;
+
+            if (!control.isSelectingSlice)
+            {
+                control.OnSelectedColorChanged();
+            }
         }
 
         private void OnSelectedColorChanged()
