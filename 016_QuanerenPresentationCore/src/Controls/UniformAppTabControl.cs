@@ -9,7 +9,7 @@ namespace Quaneren.Presentation.Core.Controls
 	/// </summary>
 	public class UniformAppTabControl : TabControl
 	{
-		public static readonly DependencyProperty BottomTabsProperty = DependencyProperty.Register("BottomTabs", typeof(bool), typeof(UniformAppTabControl), new PropertyMetadata(false));
+		public static readonly DependencyProperty BottomTabsProperty = DependencyProperty.Register("BottomTabs", typeof(ItemsControl), typeof(UniformAppTabControl), new PropertyMetadata(null));
 		/// <summary>
 		/// Defaults to 0, which leaves the tab strip free to size itself.
 		/// </summary>
