@@ -139,7 +139,7 @@ namespace Quaneren.Presentation.Core.Controls
 		/// <summary>
 		/// Both the template part and Content are needed; this runs from OnApplyTemplate and on
 		/// Content changes, so whichever arrives last builds the popup. Each call creates a new
-		/// popup, and the old one is not closed here.
+		/// popup and closes the old one.
 		/// </summary>
 		private void TryInitializePopup()
 		{
@@ -151,6 +151,8 @@ namespace Quaneren.Presentation.Core.Controls
 			FrameworkElement container = MakeContentContainer(Content, new Thickness(0, 30, 30, 30));
 
 			container.MouseEnter += ContentContainer_MouseEnter;
+
+			ClosePopup();
 
 			_contentPopup = new Popup
 			{
