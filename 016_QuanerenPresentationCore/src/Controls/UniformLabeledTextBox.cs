@@ -107,18 +107,58 @@ namespace Quaneren.Presentation.Core.Controls
 				// next focus tries again.
 				if (be == null) { return; }
 
-				Binding b = be.ParentBinding;
+				Binding b = CopyBinding(be.ParentBinding);
 
 				var valRule = new NumericalTextValidationRule();
 				valRule.ValidationFailed += this.Rule_ValidationFailed;
 				valRule.ValidationSuccess += this.Rule_ValidationSuccess;
 
-				// The rule is added to the shared Binding object, so it applies to every element
-				// that uses that binding.
+				// The rule is added to a copy of the Binding object that only this element uses.
 				b.ValidationRules.Add(valRule);
+				this.SetBinding(TextProperty, b);
 
 				_hasValidationRule = true;
 			}
+		}
+
+		private static Binding CopyBinding(Binding source)
+		{
+			var copy = new Binding
+			{
+				Path = source.Path,
+				XPath = source.XPath,
+				Mode = source.Mode,
+				UpdateSourceTrigger = source.UpdateSourceTrigger,
+				Converter = source.Converter,
+				ConverterParameter = source.ConverterParameter,
+				ConverterCulture = source.ConverterCulture,
+				StringFormat = source.StringFormat,
+				FallbackValue = source.FallbackValue,
+				TargetNullValue = source.TargetNullValue,
+				Delay = source.Delay,
+				BindingGroupName = source.BindingGroupName,
+				BindsDirectlyToSource = source.BindsDirectlyToSource,
+				IsAsync = source.IsAsync,
+				AsyncState = source.AsyncState,
+				NotifyOnSourceUpdated = source.NotifyOnSourceUpdated,
+				NotifyOnTargetUpdated = source.NotifyOnTargetUpdated,
+				NotifyOnValidationError = source.NotifyOnValidationError,
+				ValidatesOnDataErrors = source.ValidatesOnDataErrors,
+				ValidatesOnExceptions = source.ValidatesOnExceptions,
+				ValidatesOnNotifyDataErrors = source.ValidatesOnNotifyDataErrors,
+				UpdateSourceExceptionFilter = source.UpdateSourceExceptionFilter
+			};
+
+			if (source.ElementName != null) { copy.ElementName = source.ElementName; }
+			else if (source.RelativeSource != null) { copy.RelativeSource = source.RelativeSource; }
+			else if (source.Source != null) { copy.Source = source.Source; }
+
+			foreach (var rule in source.ValidationRules)
+			{
+				copy.ValidationRules.Add(rule);
+			}
+
+			return copy;
 		}
 
 		/// <summary>
