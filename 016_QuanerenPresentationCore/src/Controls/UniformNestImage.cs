@@ -50,6 +50,9 @@ namespace Quaneren.Presentation.Core.Controls
         ToolMap _toolMap = null;
         Dictionary<Nest, List<UniformNestImageCache>> _nestImageDictionary = null;
 
+        // The configuration of the most recent request; results of older requests are ignored.
+        UniformNestImageConfiguration _latestConfiguration = null;
+
         static UniformNestImage()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(UniformNestImage), new FrameworkPropertyMetadata(typeof(UniformNestImage)));
@@ -73,6 +76,9 @@ namespace Quaneren.Presentation.Core.Controls
         /// </summary>
         private void AssignBitmapSource(UniformNestImageConfiguration configuration, BitmapSource source)
         {
+            if (!ReferenceEquals(configuration, _latestConfiguration))
+                return;
+
             ImageSource = source;
 
             var dictionary = configuration.DataSource.NestImageDictionary;
@@ -153,6 +159,7 @@ namespace Quaneren.Presentation.Core.Controls
             // A null configuration clears the image.
             if (Configuration is null)
             {
+                _latestConfiguration = null;
                 ImageSource = null;
                 return;
             }
@@ -184,6 +191,7 @@ namespace Quaneren.Presentation.Core.Controls
 
                 if(match != null)
                 {
+                    _latestConfiguration = configuration;
                     ImageSource = match.ImageSource;
                     return;
                 }
@@ -193,6 +201,7 @@ namespace Quaneren.Presentation.Core.Controls
             {
                 // Queued work is not recorded in _task, so IsGeneratingImage stays false on this
                 // path.
+                _latestConfiguration = configuration;
                 ParallelJobManager.Default.QueueWork(GenerateBitmapTask, configuration);
                 return;
             }
@@ -203,6 +212,7 @@ namespace Quaneren.Presentation.Core.Controls
                 return;
             
             _cts = new CancellationTokenSource();
+            _latestConfiguration = configuration;
             _task = Task.Factory.StartNew(GenerateBitmapTask, configuration, _cts.Token);
         }
 
