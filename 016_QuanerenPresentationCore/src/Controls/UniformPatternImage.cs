@@ -29,6 +29,7 @@ namespace Quaneren.Presentation.Core.Controls
     {
         Task _task;
         private CancellationTokenSource _cts = new CancellationTokenSource();
+        private UniformPatternImageConfiguration _requestedConfiguration;
         public static readonly DependencyProperty ConfigurationProperty = DependencyProperty.Register("Configuration", typeof(UniformPatternImageConfiguration), typeof(UniformPatternImage), new PropertyMetadata(null,OnConfigurationChanged));
         public static readonly DependencyProperty ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(UniformPatternImage), new PropertyMetadata(0));
         public static readonly DependencyProperty ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(UniformPatternImage), new PropertyMetadata(0));
@@ -69,7 +70,8 @@ namespace Quaneren.Presentation.Core.Controls
         /// </summary>
         private void AssignBitmapSource(UniformPatternImageConfiguration configuration, BitmapSource source)
         {
-            ImageSource = source;
+            if (ReferenceEquals(configuration, _requestedConfiguration))
+                ImageSource = source;
 
             var dictionary = configuration.DataSource.PatternImageDictionary;
 
@@ -148,6 +150,7 @@ namespace Quaneren.Presentation.Core.Controls
             // A null configuration clears the image.
             if (Configuration is null)
             {
+                _requestedConfiguration = null;
                 ImageSource = null;
                 return;
             }
@@ -177,6 +180,7 @@ namespace Quaneren.Presentation.Core.Controls
 
                 if(match != null)
                 {
+                    _requestedConfiguration = null;
                     ImageSource = match.ImageSource;
                     return;
                 }
@@ -185,6 +189,7 @@ namespace Quaneren.Presentation.Core.Controls
             if(UseParallelJobManager)
             {
                 // Work queued here is not tracked in _task.
+                _requestedConfiguration = configuration;
                 ParallelJobManager.Default.QueueWork(GenerateBitmapTask, configuration);
                 return;
             }
@@ -194,6 +199,7 @@ namespace Quaneren.Presentation.Core.Controls
                 return;
             
             _cts = new CancellationTokenSource();
+            _requestedConfiguration = configuration;
             _task = Task.Factory.StartNew(GenerateBitmapTask, configuration, _cts.Token);
         }
 
