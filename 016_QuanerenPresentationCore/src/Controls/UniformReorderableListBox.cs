@@ -98,7 +98,10 @@ namespace Quaneren.Presentation.Core.Controls
             var containers = Items.Cast<object>().Select(i => (UniformReorderableListBoxItem)ItemContainerGenerator.ContainerFromItem(i));
             foreach (var container in containers)
             {
-                container.IsReorderingEnabled = IsReorderingEnabled;
+                if (container != null)
+                {
+                    container.IsReorderingEnabled = IsReorderingEnabled;
+                }
             }
         }
 
@@ -301,7 +304,10 @@ namespace Quaneren.Presentation.Core.Controls
             var containers = Items.Cast<object>().Select(i => (UniformReorderableListBoxItem)ItemContainerGenerator.ContainerFromItem(i));
             foreach (var container in containers)
             {
-                container.RenderTransform = null;
+                if (container != null)
+                {
+                    container.RenderTransform = null;
+                }
             }
             _bounds.Clear();
             _animations.Clear();
@@ -335,7 +341,10 @@ namespace Quaneren.Presentation.Core.Controls
                 {
                     var item = source[index];
                     var container = (UniformReorderableListBoxItem)ItemContainerGenerator.ContainerFromItem(item);
-                    container.TabIndex = index;
+                    if (container != null)
+                    {
+                        container.TabIndex = index;
+                    }
                 }
             }
 
