@@ -719,7 +719,7 @@ namespace Quaneren.Presentation.Core.Controls
 
                 if (tertiaryVisible)
                 {
-                    var labelString = units.FromNative(i).ToString(CultureInfo.InvariantCulture);
+                    var labelString = Math.Round(units.FromNative(i)).ToString(CultureInfo.InvariantCulture);
                     var label = BuildMarkLabel(viewPosition, labelString, isLastMark && offsetAligned);
                     _partCanvas.Children.Add(label);
                 }
