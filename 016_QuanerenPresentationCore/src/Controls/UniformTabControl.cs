@@ -82,7 +82,7 @@ namespace Quaneren.Presentation.Core.Controls
             }
             else
             {
-                container.IsFirstItem = (Items.IndexOf(container)) == 0;
+                container.IsFirstItem = (Items.IndexOf(item)) == 0;
             }
         }
 
