@@ -438,7 +438,7 @@ namespace Quaneren.Presentation.Core.Controls {
 		/// </summary>
 		private void _control_LostFocus(Object sender, RoutedEventArgs e) {
 			var c=sender as FrameworkElement;
-			if(c!=null && !c.IsFocused && !c.IsKeyboardFocusWithin && !_partPopupButton.IsKeyboardFocused)
+			if(c!=null && !c.IsFocused && !c.IsKeyboardFocusWithin && (_partPopupButton==null || !_partPopupButton.IsKeyboardFocused))
 				IsPopupOpen=false;
 		}
 
@@ -448,7 +448,7 @@ namespace Quaneren.Presentation.Core.Controls {
 		/// </summary>
 		private void _control_LostKeyboardFocus(Object sender, KeyboardFocusChangedEventArgs e) {
 			var c=sender as FrameworkElement;
-			if(c!=null && !c.IsKeyboardFocusWithin && !_partPopupButton.IsKeyboardFocused && FocusManager.GetFocusedElement(c)!=null)
+			if(c!=null && !c.IsKeyboardFocusWithin && (_partPopupButton==null || !_partPopupButton.IsKeyboardFocused) && FocusManager.GetFocusedElement(c)!=null)
 				IsPopupOpen=false;
 		}
 
@@ -705,7 +705,7 @@ namespace Quaneren.Presentation.Core.Controls {
 
 			//Calculate the lower half range
 			//If the value is higher than the center point, the value will be floored to the center point
-			Double lowerHalf=Math.Max(center-value, center);
+			Double lowerHalf=Math.Max(center-value, 0.0);
 			// With min -50, max 50 (center 0) and a width of 200: a value of 20 gives lowerHalf 0,
 			// so the right margin is 100 (the midpoint). A value of -20 gives lowerHalf 20, so the
 			// right margin is 140.
@@ -714,7 +714,7 @@ namespace Quaneren.Presentation.Core.Controls {
 
 			//Calculate the upper half range
 			//If the value is lower than the center point, the value will be floored to the center point
-			Double upperHalf=Math.Max(value-center, center);
+			Double upperHalf=Math.Max(value-center, 0.0);
 			// With the same -50..50 range and a width of 200: a value of 20 gives upperHalf 20, so
 			// the left margin is 140. A value of -20 gives upperHalf 0, so the left margin is 100.
 			Double upperMargin=GetRelativeMargin(upperHalf, totalRange);
