@@ -22,6 +22,8 @@ namespace Quaneren.Presentation.Core.Converters
             {
                 if (value is System.Enum v && parameter is System.Enum p)
                     return v.HasFlag(p);
+                if (value is System.Enum fv && parameter is string s)
+                    return fv.HasFlag((System.Enum)System.Enum.Parse(valueType, s));
             }
 
             //Guard statements
