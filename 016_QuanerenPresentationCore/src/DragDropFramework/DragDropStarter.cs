@@ -180,6 +180,7 @@ namespace Quaneren.Presentation.Core.DragDropFramework
 
         private void AssociatedObject_MouseUp(object sender, MouseButtonEventArgs e)
         {
+            BeginDragDrop = false;
             if (!this.IsEnabled) return;
             AssociatedObject.Cursor = this.GrabCursor;
         }
