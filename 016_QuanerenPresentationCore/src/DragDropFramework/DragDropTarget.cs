@@ -234,7 +234,7 @@ namespace Quaneren.Presentation.Core.DragDropFramework
 				if (element == null)
 				{
 					// On enter, a setter naming an unknown element throws, whereas the exit path
-					// silently stops.
+					// silently skips it.
 					throw new NotSupportedException("Unable to find element with name: " + setter.TargetName);
 				}
 				//If it doesn't match a static or dynamic resource it's a value we can just use as is.
@@ -270,9 +270,8 @@ namespace Quaneren.Presentation.Core.DragDropFramework
 				var element = AssociatedObject.FindName(setter.TargetName) as FrameworkElement;
 				if (element == null)
 				{
-					// Returns without resetting _inShowState, so the remaining setters are skipped
-					// and later FeedbackShared events stay blocked.
-					return;
+					// An unknown element is skipped and the remaining setters still run.
+					continue;
 				}
 				//If it doesn't match a static or dynamic resource it's a value we can just use as is.
 				object resourceKey = TryGetResourceKey(setter.Value);
