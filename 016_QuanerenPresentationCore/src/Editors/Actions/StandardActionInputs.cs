@@ -150,7 +150,7 @@ namespace Quaneren.Presentation.Core.Editors.Actions
                         }, MiddleMouseProfile.Down)
                 },
                 {
-                    "DisablePanning", IncludeAllModifierMouseProfiles("Drag", MouseEvent.MouseUp,
+                    "DisablePanning", IncludeAllModifierMouseProfiles("DisablePanning", MouseEvent.MouseUp,
                         MouseButtonState.Released,
                         MouseButtonState.Released, new Profile[]
                         {
