@@ -13,6 +13,14 @@ namespace Quaneren.Presentation.Core.Editors
             _dispatcher = dispatcher;
         }
 
+        private void Run(Action action)
+        {
+            if (_dispatcher == null)
+                action();
+            else
+                _dispatcher.Invoke(action);
+        }
+
         public int Count { get; private set; }
         public int Counter { get; private set; }
         /// <summary>
@@ -44,7 +52,7 @@ namespace Quaneren.Presentation.Core.Editors
             if (count <= 0)
                 return;
 
-            _dispatcher.Invoke(new Action(() =>
+            Run(new Action(() =>
                 {
                     Count = count;
                     Counter = 0;
@@ -63,7 +71,7 @@ namespace Quaneren.Presentation.Core.Editors
             if (Count == 0)
                 return;
 
-            _dispatcher.Invoke(new Action(() =>
+            Run(new Action(() =>
                 {
                     Count = 0;
                     Counter = 0;
