@@ -34,10 +34,10 @@ namespace Quaneren.Presentation.Core.Editors
             var angleRad = Math.Abs(angle);
             var relativeAngle = includeInitialRotation ? angleRad - InitialCopyRotation.GetInitialCopyRotation(copy.Source) : angleRad;
 
-            // The tolerance is 0.001. The second test accepts an angle just under one step, where
-            // the remainder is close to the step rather than to zero. With a step of pi/2, an
+            // The tolerance is 0.001. The second test accepts an angle just under a multiple of the step, where
+            // the remainder (of either sign) is close to the step rather than to zero. With a step of pi/2, an
             // angle of pi leaves 0 and is accepted.
-            return Math.Abs(relativeAngle % copy.Source.Constraints.Rotation.Step) < 0.001 || Math.Abs(relativeAngle - copy.Source.Constraints.Rotation.Step) < 0.001;
+            return Math.Abs(relativeAngle % copy.Source.Constraints.Rotation.Step) < 0.001 || Math.Abs(Math.Abs(relativeAngle % copy.Source.Constraints.Rotation.Step) - copy.Source.Constraints.Rotation.Step) < 0.001;
         }
 
         public static bool CanRotateCopyBy(Copy copy, AlignmentManager alignmentManager, double delta)
@@ -75,11 +75,11 @@ namespace Quaneren.Presentation.Core.Editors
                 return false;
             }
 
-            // Copies tied to the alignment layer may only turn by a half turn. The comparison with
-            // double.Epsilon needs delta to equal pi almost exactly.
+            // Copies tied to the alignment layer may only turn by a half turn. The comparison
+            // accepts plus or minus pi within a tolerance of 0.001.
             if (alignmentManager.CurrentAlignmentLayer != null && selectedCopies.SelectMany(c => c.GetAlignmentEntities(alignmentManager.CurrentAlignmentLayer)).Any())
             {
-                return Math.Abs(delta - Math.PI) < double.Epsilon;
+                return Math.Abs(Math.Abs(delta) - Math.PI) < 0.001;
             }
 
             // A relative rotation must suit every selected copy's step.
