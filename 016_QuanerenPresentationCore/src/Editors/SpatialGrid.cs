@@ -268,8 +268,8 @@ namespace Quaneren.Presentation.Core.Editors
             }
 
             var p = point - Bounds.Min;
-            int row = (int)Math.Floor(p.Y / CellHeight);
-            int column = (int)Math.Floor(p.X / CellWidth);
+            int row = CellHeight > 0 ? (int)Math.Floor(p.Y / CellHeight) : 0;
+            int column = CellWidth > 0 ? (int)Math.Floor(p.X / CellWidth) : 0;
 
             // A point on the max edge divides to exactly Rows or Columns, which is past the last
             // index.

@@ -36,13 +36,13 @@ namespace Quaneren.Presentation.Core.Editors
         public int MaximumColumns => 100;
 
         /// <summary>
-        /// Gives about one cell per unit of size, rounded up, with Min capping huge values before
+        /// Gives about one cell per unit of size, rounded up to at least one, with Min capping huge values before
         /// the cast. Bounds of 12.3 by 450 give 13 rows and 100 columns, with cells about 0.946
         /// high and 4.5 wide.
         /// </summary>
-        public int DesiredRows => (int) Math.Ceiling(Math.Min(Bounds.Height, int.MaxValue));
+        public int DesiredRows => Math.Max(1, (int) Math.Ceiling(Math.Min(Bounds.Height, int.MaxValue)));
 
-        public int DesiredColumns => (int) Math.Ceiling(Math.Min(Bounds.Width, int.MaxValue));
+        public int DesiredColumns => Math.Max(1, (int) Math.Ceiling(Math.Min(Bounds.Width, int.MaxValue)));
 
         public int Rows => DesiredRows <= MaximumRows ? DesiredRows : MaximumRows;
 
@@ -79,10 +79,10 @@ namespace Quaneren.Presentation.Core.Editors
         /// </summary>
         public void AddToGrid<T>(SpatialGrid<T> grid, T item, RectangularBounds itemBounds)
         {
-            var minr = (int)Math.Floor((itemBounds.Min.Y - Bounds.Min.Y) / CellHeight);
-            var maxr = (int)Math.Floor((itemBounds.Max.Y - Bounds.Min.Y) / CellHeight);
-            var minc = (int)Math.Floor((itemBounds.Min.X - Bounds.Min.X) / CellWidth);
-            var maxc = (int)Math.Floor((itemBounds.Max.X - Bounds.Min.X) / CellWidth);
+            var minr = CellHeight > 0 ? (int)Math.Floor((itemBounds.Min.Y - Bounds.Min.Y) / CellHeight) : 0;
+            var maxr = CellHeight > 0 ? (int)Math.Floor((itemBounds.Max.Y - Bounds.Min.Y) / CellHeight) : 0;
+            var minc = CellWidth > 0 ? (int)Math.Floor((itemBounds.Min.X - Bounds.Min.X) / CellWidth) : 0;
+            var maxc = CellWidth > 0 ? (int)Math.Floor((itemBounds.Max.X - Bounds.Min.X) / CellWidth) : 0;
 
             // Indices are clamped into the grid, so items partly outside the bounds land in the
             // edge cells.
