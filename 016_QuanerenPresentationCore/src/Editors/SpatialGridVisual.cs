@@ -73,7 +73,7 @@ namespace Quaneren.Presentation.Core.Editors
             // outer edges. For a 2x2 grid that leaves one middle line each way.
             int start = skipBounds ? 1 : 0;
             int rowEnd = skipBounds ? spatialGrid.Rows - 1 : spatialGrid.Rows;
-            int columnEnd = skipBounds ? spatialGrid.Rows - 1 : spatialGrid.Rows;
+            int columnEnd = skipBounds ? spatialGrid.Columns - 1 : spatialGrid.Columns;
 
             // The loop bound is inclusive, so the closing edge is drawn as well. A grid with n
             // rows needs n + 1 lines.
