@@ -53,7 +53,10 @@ namespace Quaneren.Presentation.Core.ExtensionMethods
                 encoder.Frames.Add(frame);
                 encoder.Save(ms);
 
-                return new Bitmap(ms);
+                using (var streamBitmap = new Bitmap(ms))
+                {
+                    return new Bitmap(streamBitmap);
+                }
             }
         }
 
