@@ -577,10 +577,10 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Curves
                     "Handle does not belong to entity visual.");
             }
 
-            // Handles at index 3 or below, or within the last four, are rejected because the point
-            // three handles away on either side would be a start or end handle, or would fall
+            // Handles below index 3, or within the last four, are rejected because the point
+            // three handles away on either side would be the snap handle, or would fall
             // outside the list.
-            if (index <= 3 || index >= visual.Handles.Count - 4)
+            if (index < 3 || index >= visual.Handles.Count - 4)
             {
                 throw new InvalidOperationException(
                     "Handle must not be a start or end handle.");
