@@ -172,14 +172,17 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Lines
             }
             // The first and last handles have only one neighbour, so asking for both would index
             // out of range.
-            if (index == 0 || index == visual.Handles.Count - 1)
+            // The trailing snap handle is not a vertex; a closed shape's last vertex wraps to the first.
+            int lastVertex = visual.Handles.Count - 2;
+            bool closed = (visual.Entity as PolyEntity)?.IsClosed == true;
+            if (index == 0 || index > lastVertex || (index == lastVertex && !closed))
             {
                 throw new System.InvalidOperationException("Handle must not be a start or end handle.");
             }
             return new[]
             {
                 visual.Handles[index - 1].Point,
-                visual.Handles[index + 1].Point,
+                visual.Handles[index == lastVertex ? 0 : index + 1].Point,
             };
         }
     }
