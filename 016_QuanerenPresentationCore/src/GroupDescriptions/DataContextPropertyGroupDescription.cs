@@ -51,10 +51,12 @@ namespace Quaneren.Presentation.Core.GroupDescriptions
         /// <returns>True if they match false if they don't match</returns>
         public override bool NamesMatch(object groupName, object itemName)
         {
-            // A null argument passes the cast and fails at the GroupName read; any other type
+            // A null argument passes the cast and matches only another null; any other type
             // fails the cast.
             var itg = (DataContextPropertyGroup)groupName;
             var iti = (DataContextPropertyGroup)itemName;
+            if (itg == null || iti == null)
+                return ReferenceEquals(itg, iti);
 
             // Only the name is compared, since all groups share one context; equality is
             // case-sensitive and ordinal.
