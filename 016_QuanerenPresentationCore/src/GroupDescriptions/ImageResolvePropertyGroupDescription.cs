@@ -51,14 +51,14 @@ namespace Quaneren.Presentation.Core.GroupDescriptions
         /// <returns>True if they match false if they don't match</returns>
         public override bool NamesMatch(object groupName, object itemName)
         {
-            // A null argument passes the cast and fails at the GroupName read; any other type
+            // A null argument passes the cast and matches only another null; any other type
             // fails the cast itself.
             var itg = (ImageResolvePropertyGroup)groupName;
             var iti = (ImageResolvePropertyGroup)itemName;
 
             // Each item gets a new group object, so groups match by name only, with case-sensitive
             // ordinal equality: "Cut" and "cut" form separate groups.
-            return itg.GroupName == iti.GroupName;
+            return itg?.GroupName == iti?.GroupName;
         }
 
         /// <summary>
