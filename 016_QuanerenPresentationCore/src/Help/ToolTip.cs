@@ -239,7 +239,8 @@ namespace Quaneren.Presentation.Core.Help
 		    {
 				// Breaks only when a debugger is attached, so that an unknown help name is caught
 				// during development. Otherwise an empty URL is returned.
-				Debugger.Break ();
+				if (Debugger.IsAttached)
+					Debugger.Break ();
 				return string.Empty;
 			}
 
