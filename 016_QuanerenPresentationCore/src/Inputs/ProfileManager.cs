@@ -309,8 +309,13 @@ namespace Quaneren.Presentation.Core.Inputs
                 return false;
             }
 
-            foreach (Profile p in _groupedProfiles[group])
+            foreach (Profile p in _groupedProfiles[group].ToList())
             {
+                if (!_profileActions.ContainsKey(p))
+                {
+                    continue;
+                }
+
                 ProfileData data = InvokeProfile(p, eventArgs);
                 if (data != null && data.IsHandled)
                 {
