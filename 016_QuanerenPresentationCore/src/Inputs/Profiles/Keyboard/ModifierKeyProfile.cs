@@ -140,12 +140,22 @@ namespace Quaneren.Presentation.Core.Inputs.Profiles.Keyboard
         {
             unchecked
             {
-                int result = base.GetHashCode();
-                // The hash uses the ReadOnlyCollection's reference hash. Equal modifier lists held
-                // in different instances hash differently, so lookups in a dictionary or set
-                // usually treat equal profiles as different.
-                result = (result * 397) ^ (Modifiers != null ? Modifiers.GetHashCode() : 0);
+                int result = base.Key.GetHashCode();
+                result = (result * 397) ^ base.State.GetHashCode();
+                result = (result * 397) ^ Repeat.GetHashCode();
+                // The hash combines each modifier key in order, matching the ordered comparison in
+                // Equals, so equal modifier lists held in different instances hash the same.
+                if (Modifiers != null)
+                {
+                    foreach (Key modifier in Modifiers)
+                    {
+                        result = (result * 397) ^ modifier.GetHashCode();
+                    }
+                }
                 result = (result * 397) ^ (int) ModifierState;
+                // ID is hashed too, so profiles that share a gesture under different IDs (as a
+                // tool's cancel actions do) stay separate keys in the profile manager.
+                result = (result * 397) ^ (ID != null ? ID.GetHashCode() : 0);
 
                 return result;
             }
