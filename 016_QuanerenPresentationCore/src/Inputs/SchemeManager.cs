@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Core.Inputs
 
         private static Scheme Deserialize(string path)
         {
-            using (var input = FileUtilities.CallabexOpenStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None, 3, 100, true))
+            using (var input = FileUtilities.CallabexOpenStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, 3, 100, true))
                 return (Scheme)GetSerializer().ReadObject(input.Stream);
         }
 
