@@ -28,7 +28,7 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
         public bool IsDebugMode
         {
 #if DEBUG
-            get => false;
+            get => true;
 #else
             get => false;
 #endif
