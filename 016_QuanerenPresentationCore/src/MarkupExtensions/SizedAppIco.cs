@@ -36,8 +36,8 @@ namespace Quaneren.Presentation.Core.MarkupExtensions
         {
             var iconImage = BitmapDecoder.Create(new Uri(Source), BitmapCreateOptions.DelayCreation, BitmapCacheOption.Default);
             // Only an exact width match is used; otherwise the smallest frame is chosen.
-            // SingleOrDefault throws if two frames share the requested width.
-            var frame = iconImage.Frames.SingleOrDefault(f => (int)f.Width == Size) ??
+            // If several frames share the requested width, the first of them is used.
+            var frame = iconImage.Frames.FirstOrDefault(f => (int)f.Width == Size) ??
                         iconImage.Frames.OrderBy(f => f.Width).First();
             return frame;
         }
