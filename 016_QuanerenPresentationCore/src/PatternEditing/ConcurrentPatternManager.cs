@@ -46,9 +46,8 @@ namespace Quaneren.Presentation.Core.PatternEditing
 
         public IEnumerable<Entity> RunPostProcesses(IEnumerable<Entity> entities)
         {
-            // Unlike the single-entity overload, a step returning null is not filtered here, so
-            // nulls can reach the collection.
-            return new EntityCollection(entities.Select(e => _postProcesses.Aggregate(e, (e2, p) => p(e2))));
+            // An entity that a step turns into null is left out, as the single-entity paths drop it.
+            return new EntityCollection(entities.Select(e => _postProcesses.Aggregate(e, (e2, p) => p(e2))).Where(e => e != null));
         }
 
         private void AddTask(object state, Func<object, Entity> creation, Action<object, Entity> completion, bool invokeOnCompleted = true)
@@ -109,7 +108,8 @@ namespace Quaneren.Presentation.Core.PatternEditing
             // notification is raised either way.
             var processedEntity = postProcess ? _postProcesses.Aggregate(entity, (e, p) => p(e)) : entity;
 
-            _editingSource.EditablePattern.Entities.Add(processedEntity);
+            if (processedEntity != null)
+                _editingSource.EditablePattern.Entities.Add(processedEntity);
 
             return processedEntity;
         }
@@ -218,7 +218,8 @@ namespace Quaneren.Presentation.Core.PatternEditing
                 // actually added, not the raw creation result.
                 entities[i] = new ConcurrentReplaceEntityContainer(entities[i].Visual, entities[i].OldEntity,
                     RunPostProcesses(entities[i].NewEntity));
-                _editingSource.EditablePattern.Entities.Add(entities[i].NewEntity);
+                if (entities[i].NewEntity != null)
+                    _editingSource.EditablePattern.Entities.Add(entities[i].NewEntity);
             }
 
             finishMethod(entities);
