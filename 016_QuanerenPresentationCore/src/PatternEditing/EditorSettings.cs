@@ -259,6 +259,7 @@ namespace Quaneren.Presentation.Core.PatternEditing
 				_actionRotateSettings.SettingsSource = value;
 				_actionScaleSettings.SettingsSource = value;
 				_actionThinSettings.SettingsSource = value;
+				_actionCircleToPointSettings.SettingsSource = value;
 				_actionMergeSettings.SettingsSource = value;
 				_actionDuplicateSettings.SettingsSource = value;
 				_replaceSplineSettings.SettingsSource = value;
