@@ -1734,7 +1734,7 @@ namespace Quaneren.Presentation.Core.PatternEditing {
         var notches = continuousEntity.DynamicEntities.Select(dynamicEntity => new {
           dynamicEntity,
           notch = dynamicEntity as Notch
-        }).Select(a => a.dynamicEntity == null ? a.dynamicEntity : ((DynamicEntity)a.notch.WithLayer(EditingSource.ReferenceLayer))).ToList();
+        }).Select(a => a.notch == null ? a.dynamicEntity : ((DynamicEntity)a.notch.WithLayer(EditingSource.ReferenceLayer))).ToList();
 
         entity = continuousEntity.With(dynamicEntities: notches.AsReadOnly());
       }
