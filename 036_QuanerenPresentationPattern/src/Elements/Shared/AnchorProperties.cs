@@ -328,11 +328,11 @@ public class AnchorProperties : ObservableObject, IContentFocusable
       var tools = Anchor.CompatibilityMap;
       var selectedType = (AnchorEntityType?)typeOverride ?? SelectedAnchorEntityType;
 
-      // Walks the compatible process types in map order and takes the first tool of the first one;
-      // First throws when a process type has no tool in the collection.
+      // Walks the compatible process types in map order and takes the first tool of the first one
+      // that has a tool in the collection.
       return tools[selectedType]
-         .Select(process => Editor.EditingSource.SettingsSource.ToolCollection.First(t => t.ProcessType == process))
-         .First();
+         .Select(process => Editor.EditingSource.SettingsSource.ToolCollection.FirstOrDefault(t => t.ProcessType == process))
+         .FirstOrDefault(t => t != null);
    }
 
    public Tool SelectedTool

@@ -62,12 +62,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 
         /// <summary>
         /// Follows the order of the style's compatibility list and returns the first tool in the
-        /// collection for the first listed process type. First throws if that type has no tool in
-        /// the collection or the list is empty.
+        /// collection for the first listed process type that has one; null when none has.
         /// </summary>
         private Tool GetFirstCompatibleTool ( )
         {
-            return Anchor.CompatibilityMap[AnchorStyle].Select(processType => SettingsSource.ToolCollection.First( t => t.ProcessType == processType ) ).First( );
+            return Anchor.CompatibilityMap[AnchorStyle].Select(processType => SettingsSource.ToolCollection.FirstOrDefault( t => t.ProcessType == processType ) ).FirstOrDefault( t => t != null );
         }
 
         public Tool SelectedTool

@@ -455,7 +455,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
             return this.CompatibilityMap[this.AnchorEntity]
                 .Select(
                     process =>
-                        Host.EditingSource.SettingsSource.ToolCollection.First(t => t.ProcessType == process))
+                        Host.EditingSource.SettingsSource.ToolCollection.FirstOrDefault(t => t.ProcessType == process))
                 .FirstOrDefault(tool => tool != null);
         }
 
