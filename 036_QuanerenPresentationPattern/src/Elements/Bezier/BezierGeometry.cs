@@ -217,10 +217,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Bezier
 
       Set(() => Length, ref _length, length);
       // The scale factor is the new length over the current chord length. For example, 20 / 10 = 2
-      // doubles the chord along the same direction. A chord of zero length gives a division by
-      // zero here.
-      var f = _length / NativeDelta.Abs();
-      Point2d end = Entity.Start + NativeDelta * f;
+      // doubles the chord along the same direction. A chord of zero length has no direction, so
+      // it is extended along the x axis.
+      var delta = NativeDelta.Abs() == 0 ? new Point2d(1, 0) : NativeDelta;
+      var f = _length / delta.Abs();
+      Point2d end = Entity.Start + delta * f;
       Point2d change = end - Entity.End;
       BezierEntity entity = Entity.With( geometry: new Bezier2d(Entity.Start, Entity.Geometry.StartHandle, 
         Entity.Geometry.EndHandle + change, end ));

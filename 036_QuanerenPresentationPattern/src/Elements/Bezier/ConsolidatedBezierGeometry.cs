@@ -124,11 +124,13 @@ namespace Quaneren.Presentation.Pattern.Elements.Bezier
         /// <summary>
         /// Scales the chord from Start so the straight distance Start to End equals the requested
         /// length. E.g. chord (3,4) of length 5 and length 10 give scale 2 and new End Start+(6,8).
-        /// A zero-length chord divides by zero and yields a non-finite end.
+        /// A zero-length chord has no direction, so it is extended along the x axis.
         /// </summary>
         private static Entity WithLength(BezierEntity entity, double length)
         {
             Point2d vector = GetVector(entity);
+            if (vector.Abs() == 0)
+                vector = new Point2d(1, 0);
             double scale = length / vector.Abs();
             Point2d snippedEnd = entity.Geometry.Start + (vector * scale);
             // The shift of the end is reapplied to the end handle so the end tangent is preserved.

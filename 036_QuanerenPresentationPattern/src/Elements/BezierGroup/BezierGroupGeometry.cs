@@ -505,8 +505,10 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
             Point startPoint = curvePoints[SelectedPointNumber - 1];
             Point endPoint = curvePoints[SelectedPointNumber];
             Point vector = endPoint - startPoint;
-            // The end point slides along the current chord. If the chord length is zero this
-            // divides by zero.
+            // The end point slides along the current chord. A zero-length chord has no direction,
+            // so it is extended along the x axis.
+            if (vector.Abs() == 0)
+                vector = new Point(1, 0);
             double scale = length / vector.Abs();
             Point newEndPoint = startPoint + vector * scale;
             Point deltaPoint = newEndPoint - endPoint;

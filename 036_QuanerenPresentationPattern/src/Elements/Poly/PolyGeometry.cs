@@ -373,8 +373,10 @@ namespace Quaneren.Presentation.Pattern.Elements.Poly
             var points = this.Entity.Points.ToList();
             var primaryPoint = points[this.PrimaryPointNumber - 1];
             var delta = points[this.PrimaryPointNumber] - primaryPoint;
-            // Scales the segment about the primary vertex; a zero-length segment would divide by
-            // zero here.
+            // Scales the segment about the primary vertex; a zero-length segment has no direction,
+            // so it is extended along the x axis.
+            if (delta.Abs() == 0)
+                delta = new Point2d(1, 0);
             var scale = this._length / delta.Abs();
             points[this.PrimaryPointNumber] = points[this.PrimaryPointNumber - 1] + delta * scale;
             var entity = this.Entity.With(geometry: new Poly2d(points));

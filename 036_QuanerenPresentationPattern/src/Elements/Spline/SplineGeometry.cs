@@ -353,7 +353,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
             var origin = points[PrimaryPointNumber - 1];
             var delta = points[PrimaryPointNumber] - origin;
             // Scales the offset so its magnitude equals _length; for example an offset of length 2
-            // with a target of 3 gives ratio 1.5.
+            // with a target of 3 gives ratio 1.5. A zero offset is extended along the x axis.
+            if (delta.Abs() == 0)
+                delta = new Point2d(1, 0);
             var ratio = _length / delta.Abs();
             // Only the secondary point moves; the primary point stays fixed.
             points[PrimaryPointNumber] = points[PrimaryPointNumber - 1] + delta * ratio;

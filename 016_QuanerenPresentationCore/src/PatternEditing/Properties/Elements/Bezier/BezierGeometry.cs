@@ -269,7 +269,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Bezier
         /// <summary>
         /// Scales the chord about the start point to the requested length. For example, a chord of
         /// (3, 4) with value 10 gives factor 2 and a new end at start + (6, 8). A zero-length chord
-        /// makes the factor divide by zero.
+        /// has no direction, so it is extended along the x axis.
         /// </summary>
         private static Entity MakeEntityWithLength(Object state)
         {
@@ -277,6 +277,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Bezier
             var entity = (BezierEntity)source.Visual.Entity;
 
             var currentDelta = entity.End - entity.Start;
+            if (currentDelta.Abs() == 0)
+                currentDelta = new Point2d(1, 0);
             var factor = source.Value/currentDelta.Abs();
             var newEnd = entity.Start + currentDelta*factor;
             var adjustment = newEnd - entity.End;

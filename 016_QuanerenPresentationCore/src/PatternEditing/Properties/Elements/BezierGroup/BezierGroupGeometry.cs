@@ -381,7 +381,11 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.BezierGr
             Point2d startPoint = points[lengthState.Index];
             Point2d endPoint = points[lengthState.Index + 1];
             Point2d roughDiff = endPoint - startPoint;
-            // A zero-length segment makes this factor divide by zero.
+            // A zero-length segment has no direction, so it is extended along the x axis.
+            if (roughDiff.Abs() == 0)
+            {
+                roughDiff = new Point2d(1, 0);
+            }
             double factor = lengthState.Value/roughDiff.Abs();
             // Despite its name, diff is the new end point. Example: start (0,0), end (3,4), length
             // 10 gives (6,8).

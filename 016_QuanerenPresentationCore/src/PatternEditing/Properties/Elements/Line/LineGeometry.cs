@@ -267,10 +267,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Line
                 ShowLengthWarning();
                 value = 0.01;
             }
-            // The current length is the divisor; a zero-length line would divide by zero.
-            var scale = value/entity.Geometry.Length;
+            // The current length is the divisor; a zero-length line has no direction, so it is
+            // extended along the x axis.
+            var v = entity.Geometry.Length == 0 ? new Point2d(1, 0) : entity.Geometry.V;
+            var scale = value/v.Abs();
 
-            return entity.WithGeometry(new Line2d(entity.A, entity.A + entity.Geometry.V*scale));
+            return entity.WithGeometry(new Line2d(entity.A, entity.A + v*scale));
         }
 
         private void ChangeLength(double length)

@@ -331,7 +331,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.Polyline
             var point = array[state2.Index];
             var point2 = array[state2.Index + 1] - point;
             // Scales the current segment to the requested length, so the direction is kept. For
-            // example, a segment of length 4 given Value 10 has num 2.5.
+            // example, a segment of length 4 given Value 10 has num 2.5. A zero-length segment has
+            // no direction, so it is extended along the x axis.
+            if (point2.Abs() == 0)
+                point2 = new Point2d(1, 0);
             double num = state2.Value / point2.Abs();
             array[state2.Index + 1] = array[state2.Index] + point2 * num;
             return polyEntity.With(null, null, new Poly2d(array), null, null, null, null, null, null, null);
