@@ -1165,8 +1165,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
             // Start mode walks from the start offset up to and including the element length. With
             // a length of 100, a start of 0 and a step of 10, this yields 0, 10, ... 100, which is
-            // 11 notches. A step of zero or below never advances, so the loop never ends.
-            while (position <= length)
+            // 11 notches. A step of zero or below yields no distances.
+            while (distance > 0 && position <= length)
             {
                 yield return position;
                 position += distance;
@@ -1182,8 +1182,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
             // Middle offsets are measured from the midpoint, so they run from minus half the
             // length up to plus half. The default middle offset of -length/2 therefore starts at
-            // the element start. A step of zero or below never terminates.
-            while (position <= length / 2)
+            // the element start. A step of zero or below yields no distances.
+            while (distance > 0 && position <= length / 2)
             {
                 yield return position;
                 position += distance;
@@ -1199,8 +1199,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
 
             // End mode counts down the remaining distance and yields length minus it, so results
             // are still measured from the start. With a length of 100, an end offset of 100 and a
-            // step of 30, the yield is 0, 30, 60, 90. A step of zero or below never terminates.
-            while (position >= 0)
+            // step of 30, the yield is 0, 30, 60, 90. A step of zero or below yields no distances.
+            while (distance > 0 && position >= 0)
             {
                 yield return length - position;
                 position -= distance;
@@ -1275,16 +1275,17 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Notches
         /// </summary>
         private static double GetReversedDistance(Notch notch, double length)
         {
-            // The distance is treated as raw length whatever its units, so a Percentage or
-            // Fractional notch is reflected against the arc length as well.
+            // The distance is reflected against the full extent in its own units: the arc length,
+            // 100 for a Percentage notch or 1 for a Fractional notch.
+            var full = notch.Position.DistanceUnits == DistanceUnits.Percentage ? 100.0 : notch.Position.DistanceUnits == DistanceUnits.Fractional ? 1.0 : length;
             switch (notch.Position.Placement)
             {
                 case Placement.Start:
-                    return length - notch.Position.Distance;
+                    return full - notch.Position.Distance;
                 case Placement.Middle:
                     return -notch.Position.Distance;
                 case Placement.End:
-                    return length - notch.Position.Distance;
+                    return full - notch.Position.Distance;
                 default:
                     throw new NotSupportedException("Notch placement not supported.");
             }
