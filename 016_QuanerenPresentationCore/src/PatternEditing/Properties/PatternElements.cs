@@ -43,7 +43,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties
     public override void Cleanup()
     {
       // Deselects every element so that no selection outlives this panel.
-      foreach (var e in Elements.Where(e => e.IsSelected))
+      foreach (var e in Elements.Where(e => e != null && e.IsSelected))
         e.IsSelected = false;
       base.Cleanup();
     }
