@@ -206,7 +206,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Copy
 
             if (id == ConfirmLocationWithMouseId)
             {
-                yield return new MouseProfile(CopyLocationId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
+                yield return new MouseProfile(ConfirmLocationWithMouseId, MouseEvent.MouseDown, MouseButtonState.Released, MouseButtonState.Pressed);
             }
         }
 
