@@ -178,9 +178,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
 
         public string CustomOffset
         {
-            // Once a valid value has been parsed, this returns that number in invariant form
+            // Once a valid value has been parsed, this returns that number in current-culture form
             // rather than the raw text, and it keeps returning it after later invalid input.
-            get => _customOffsetValue == null ? _customOffset : _customOffsetValue.Value.ToString(CultureInfo.InvariantCulture);
+            get => _customOffsetValue == null ? _customOffset : _customOffsetValue.Value.ToString(CultureInfo.CurrentCulture);
             
             set
             {
