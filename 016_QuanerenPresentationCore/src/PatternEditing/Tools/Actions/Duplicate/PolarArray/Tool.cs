@@ -635,8 +635,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Pola
             if ((point - Host.GetOrigin()).Length < 0.001)
                 return;
 
-            // Takes the centre from the tracked pointer, not from the snapped point found above.
-            SetCenter(null);
+            // Takes the centre from the snapped point found above, or the pointer when none was found.
+            var p = Host.CanvasManager.GetPosition(point);
+            _centerX = p.X;
+            _centerY = p.Y;
+
+            RaisePropertyChanged(() => CenterX);
+            RaisePropertyChanged(() => CenterY);
+
+            Host.MoveStickyOverlay(CenterMarker, new Point2d(_centerX, _centerY));
         }
 
         #endregion
