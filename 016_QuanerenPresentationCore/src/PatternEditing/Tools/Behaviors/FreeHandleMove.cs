@@ -94,10 +94,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                 // The handle is moved to the canvas position, while the tracked point itself is
                 // stored as the handle's metadata.
                 HandleInstance.Handle.InvokeVisualMutator(Host.CanvasManager.GetPosition(p));
-                // After this assignment Metadata holds a Point, so from the next step onward the
-                // cast to Notch in TryUpdateNotchStatus yields null.
-                HandleInstance.Handle.Metadata = p;
+                // The status is read while Metadata still holds the notch the mutator stored, before
+                // the tracked point replaces it.
                 TryUpdateNotchStatus();
+                HandleInstance.Handle.Metadata = p;
             });
         }
 
