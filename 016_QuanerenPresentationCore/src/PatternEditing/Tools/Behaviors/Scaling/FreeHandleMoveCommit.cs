@@ -96,7 +96,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
 
             EntityVisual visual = HandleInstance.Handle.Visual;
 
-            CommitScaleSource[] sources = GetContinuousSources(visual).Select(s => new CommitScaleSource(s.Visual, s.Handle, visual, displacement)).ToArray();
+            CommitScaleSource[] sources = (GetContinuousSources(visual) ?? Enumerable.Empty<ContinuousHandleSource>()).Select(s => new CommitScaleSource(s.Visual, s.Handle, visual, displacement)).ToArray();
 
             if (SnappingManager.Scheme == SnappingScheme.Entity)
                 SnappingManager.Disable(false);
