@@ -113,7 +113,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             var list = new List<EntityVisual>();
             var currentStartPoint = startEntity.End;
             var endPoint = endEntity.Start;
-            // Has no step limit, so a closed loop that never reaches endPoint would keep cycling.
+            // Each segment is joined at most once, so a closed loop that never reaches endPoint
+            // runs out of segments and returns an empty list.
             while (!currentStartPoint.IsWithinCircle(endPoint))
             {
                 var entity = entityList.Find(s => s.Start.IsWithinCircle(currentStartPoint));
@@ -122,6 +123,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                     list.Clear();
                     return list;
                 }
+                entityList.Remove(entity);
                 list.Add(GetEntityVisual(entity));
                 currentStartPoint = entity.End;
             }
