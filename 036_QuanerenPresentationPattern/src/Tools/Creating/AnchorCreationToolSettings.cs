@@ -87,6 +87,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 if ( !Anchor.CompatibilityMap[AnchorStyle].Contains( selectedTool.ProcessType ) )
                 {
                     var newSelectedTool = GetFirstCompatibleTool( );
+                    if ( newSelectedTool == null )
+                        return null;
                     SelectedToolReference = new ToolReference( newSelectedTool.ProcessType,
                                                                SettingsSource.ToolCollection.GetToolIndex( newSelectedTool ) );
                     return newSelectedTool;

@@ -432,8 +432,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Anchor
                 if (tool == null || !CompatibilityMap[AnchorEntity].Contains(tool.ProcessType))
                 {
                     var firstTool = this.GetFirstCompatibleTool();
-                    // Replaces a missing or incompatible tool with the first compatible one; a
-                    // null firstTool would throw here.
+                    // Replaces a missing or incompatible tool with the first compatible one; with
+                    // no compatible tool there is nothing to select.
+                    if (firstTool == null)
+                        return null;
                     this.SelectedToolReference = new ToolReference(firstTool.ProcessType, Host.EditingSource.SettingsSource.ToolCollection.GetToolIndex(firstTool));
                     return firstTool;
                 }

@@ -409,8 +409,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Anchors
 				if(selectedTool == null || !CompatibilityMap[AnchorEntity].Contains(selectedTool.ProcessType))
 				{
 					var tool = GetFirstCompatibleTool();
-					// If the collection holds no compatible tool, tool is null and this line
-					// throws.
+					// If the collection holds no compatible tool, tool is null and there is
+					// nothing to select.
+					if(tool == null)
+						return null;
 					SelectedToolReference = new ToolReference(tool.ProcessType, SettingsSource.ToolCollection.GetToolIndex(tool));
 					return tool;
 				}
