@@ -306,6 +306,15 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                 }
                 InitialCreationPoint = canvasPoint;
             }
+
+            // Without an end point only the line preview can be rebuilt.
+            if (_points.Count < 2)
+            {
+                var lineSource = new CoordinateCreationSource(null, Visual.Entity.Layer,
+                    GetCreationPoints().ToList().AsReadOnly(), CoordinateMode.Absolute);
+                Visual = Host.ReplaceVisual(Visual, MakeEntity(lineSource), true);
+                return;
+            }
             
             Point2d midPoint;
             // if there is no default midpoint given, set a default one
@@ -644,7 +653,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
 
                 // Each text setter ignores text that does not parse and leaves the stored value
                 // unchanged. Empty text clears the value.
-                if (double.TryParse(value, out var x))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var x))
                 {
                     _startX = x;
                     RaisePropertyChanged(() => StartX);
@@ -680,7 +689,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                     return;
                 }
 
-                if (double.TryParse(value, out var y))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var y))
                 {
                     _startY = y;
                     RaisePropertyChanged(() => StartY);
@@ -730,12 +739,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
 
                 // EndX only stores the end point. The preview is advanced by ContinueCreation from
                 // EndY.
-                if (double.TryParse(value, out var x))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var x))
                 {
                     _endX = x;
                     RaisePropertyChanged(() => EndX);
                     ReviseVisualEndPoint();
-                    if (_endY.HasValue)
+                    if (_endY.HasValue && _points.Any())
                     {
                         var newPt = new Point2d(_endX.Value, _endY.Value);
                         if (_points.Count == 1)
@@ -768,7 +777,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                     return;
                 }
 
-                if (double.TryParse(value, out var y))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var y))
                 {
                     _endY = y;
                     RaisePropertyChanged(() => EndY);
@@ -777,6 +786,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                     {
                         // Entering the end's Y acts like a click at the typed end, which moves the
                         // mode on to Middle.
+                        if (_creationMode == ArcCreationMode.Middle)
+                        {
+                            SetCreationMode(ArcCreationMode.End);
+                        }
                         ContinueCreation(LastViewPoint, new Point2d(_endX.Value, y));
                     }
                     TryReviseInfo();
@@ -867,7 +880,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                     return;
                 }
 
-                if (double.TryParse(value, out var x))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var x))
                 {
                     _middleX = x;
                     RaisePropertyChanged(() => MiddleX);
@@ -895,7 +908,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
                     return;
                 }
 
-                if (double.TryParse(value, out var y))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var y))
                 {
                     _middleY = y;
                     RaisePropertyChanged(() => MiddleY);
