@@ -252,10 +252,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
 
         protected override bool SnapHandle()
         {
-            var newPoint = GetLastMutationPoint();
-            // The point is read before the base snap runs, and the radius comes from that earlier
-            // point.
             var success = base.SnapHandle();
+            // The point is read after the base snap runs, so the radius comes from the snapped
+            // point.
+            var newPoint = GetLastMutationPoint();
             if( success )
             {
                 SetRadius( (InitialCreationPoint - newPoint).Abs() );
@@ -377,7 +377,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
                     value = "0";
 
                 double parsedX;
-                if( double.TryParse( value, out parsedX ) )
+                if( double.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedX ) )
                 {
                     _centerX = parsedX;
                     RaisePropertyChanged( () => CenterX );
@@ -405,7 +405,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
                     value = "0";
 
                 double parsedY;
-                if( double.TryParse( value, out parsedY ) )
+                if( double.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedY ) )
                 {
                     _centerY = parsedY;
                     RaisePropertyChanged( () => CenterY );
@@ -449,7 +449,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
                 }
 
                 double parsedRadius;
-                if( double.TryParse( value, out parsedRadius ) )
+                if( double.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedRadius ) )
                 {
                     _radius = parsedRadius;
                     RaisePropertyChanged( () => Radius );
@@ -471,7 +471,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
                 }
 
                 double parsedDiameter;
-                if( double.TryParse( value, out parsedDiameter ) )
+                if( double.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDiameter ) )
                 {
                     // Diameter is stored as a radius, so typing 7 gives a radius of 3.5 and the
                     // Diameter getter shows 7 again.
