@@ -457,7 +457,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 
 				double val;
 				// Text that fails to parse is ignored and the stored value stays as it was.
-				if (Double.TryParse(value, out val))
+				if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 				{
 					_centerX = val;
 					RaisePropertyChanged(() => CenterX);
@@ -486,7 +486,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 					value = "0";
 
 				double val;
-				if (Double.TryParse(value, out val))
+				if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 				{
 					_centerY = val;
 					RaisePropertyChanged(() => CenterY);
@@ -528,7 +528,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 				else
 				{
 					double val;
-					if (Double.TryParse(value, out val))
+					if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 					{
 						_radiusA = val;
 						RaisePropertyChanged(() => RadiusA);
@@ -565,7 +565,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 				else
 				{
 					double val;
-					if (Double.TryParse(value, out val))
+					if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 					{
 						_radiusB = val;
 						RaisePropertyChanged(() => RadiusB);
