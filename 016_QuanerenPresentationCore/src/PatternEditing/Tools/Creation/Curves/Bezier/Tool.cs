@@ -535,10 +535,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Bezier
 				case CoordinateMode.RelativePolar:
 					var distance = start.DistanceTo(point);
 					if (distance < 0.01) { distance = 0.01; }
-					// Acos only gives angles from 0 to pi, so a point below the start shows the
-					// same angle as its mirror above. The 0.01 floor on the distance keeps the
-					// division finite when the point is on the start.
-					var angle = Math.Acos((point.X - start.X) / distance);
+					// The angle covers the full circle, so a point below the start keeps its own
+					// angle. The distance has a 0.01 floor when the point is on the start.
+					var angle = Math.Atan2(point.Y - start.Y, point.X - start.X);
 					SetPoint(new Point2d(distance, angle));
 					break;
 			}
