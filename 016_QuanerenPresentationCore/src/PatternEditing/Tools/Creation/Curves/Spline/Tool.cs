@@ -297,7 +297,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Spline
             {
                 return;
             }
-            _points.Remove(_points.Last());
+            _points.RemoveAt(_points.Count - 1);
             ReconstructVisual();
         }
 
@@ -346,9 +346,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Curves.Spline
                     // argument never divides by zero.
                     double distance = start.DistanceTo(point);
                     if (distance < 0.01) distance = 0.01; // fix for getting correct angle
-                    // Acos only returns 0 to π, so a point below start gives the same angle as its
-                    // mirror above.
+                    // Acos only returns 0 to π, so the angle is negated for a point below start.
                     double angle = Math.Acos((point.X - start.X) / distance);
+                    if (point.Y < start.Y) angle = -angle;
                     SetPoint(new Point2d(distance, angle));
                     break;
             }
