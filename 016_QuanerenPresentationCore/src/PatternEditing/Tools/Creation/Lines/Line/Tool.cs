@@ -283,8 +283,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Line
                 var oldStart = GetStartPoint();
                 if (oldStart.HasValue)
                 {
-                    SetCoordinateModePoint(CoordinateMode.Absolute, oldStart.Value,
-                        GetCoordinateModePoint(accruedMode, oldStart.Value, visualPoint));
+                    SetCoordinateModePoint(CoordinateMode.Absolute, oldStart.Value, visualPoint);
                 }
             }
 
