@@ -241,7 +241,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Lines.Polylin
       if (_points.Count < 2)
         return;
 
-      _points.Remove(_points.Last());
+      _points.RemoveAt(_points.Count - 1);
       ReconstructVisual(_points.Last());
     }
 
