@@ -61,8 +61,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
             {
                 if (_elementLength > 0)
                 {
-                    _distanceFromStart = GetBoundedNativeValue(toolSettings.DistanceFromStart);
-                    _distanceFromEnd = GetBoundedNativeValue(toolSettings.DistanceFromEnd);
+                    _distanceFromStart = GetBoundedNativeValue(IsDistanceAsPercent ? GetDistanceValueAsPercent(toolSettings.DistanceFromStart) : toolSettings.DistanceFromStart);
+                    _distanceFromEnd = GetBoundedNativeValue(IsDistanceAsPercent ? GetDistanceValueAsPercent(toolSettings.DistanceFromEnd) : toolSettings.DistanceFromEnd);
                 }
                 else
                 {
@@ -134,7 +134,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches.Evenl
 
         private double GetDistanceValueAsPercent(double value)
         {
-            return value / _elementLength * 100.0;
+            return _elementLength > 0 ? value / _elementLength * 100.0 : GetBoundedPercentValue(value);
         }
 
         private double GetElementDistance(double distance)
