@@ -603,9 +603,9 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
                     return;
                 }
                 double newValue;
-                // TryParse uses the current culture while the getter formats with the invariant
-                // culture, so text shown and text accepted can differ in decimal separator.
-                if ( double.TryParse( value, out newValue ) ) {
+                // TryParse reads the invariant culture first, matching the getter, and falls back
+                // to the current culture for text typed in the local format.
+                if ( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out newValue ) || double.TryParse( value, out newValue ) ) {
                     _centerX = newValue;
                     RaisePropertyChanged( () => CenterX );
                     RebuildPreview();
@@ -626,7 +626,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
                     return;
                 }
                 double newValue;
-                if ( double.TryParse( value, out newValue ) ) {
+                if ( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out newValue ) || double.TryParse( value, out newValue ) ) {
                     _centerY = newValue;
                     RaisePropertyChanged( () => CenterY );
                     RebuildPreview();
@@ -672,7 +672,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
                     return;
                 }
                 double newValue;
-                if (double.TryParse(value, out newValue)) {
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out newValue) || double.TryParse(value, out newValue)) {
                     _cornerRadius = newValue;
                     RaisePropertyChanged(() => CornerRadius);
                     RebuildPreview();
