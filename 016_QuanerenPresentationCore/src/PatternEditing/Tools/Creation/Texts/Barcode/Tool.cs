@@ -393,8 +393,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
         return null;
       }
 
-      // The barcode is always created at angle 0 here, whatever the preview angle.
-      var angle = 0.0;
+      // The barcode is created at the preview angle.
+      var angle = _angle;
 
       // These fixed bounds are separate from BarcodeEntity's limits.
       if (_height < 0.01 || _height > 0.5)
