@@ -165,14 +165,25 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Align.Parallel
                 ClearHoverPreview();
                 Host.UndoRedo.Record();
                 var visualInstance = _visualInstance;
+                Entity newReference = null;
                 Align(visualInstance.Visual, (v, e) => {
                     // The old visual is removed before the replacement adds a new one, so the
                     // shape is not shown twice.
                     Host.RemoveVisual(v);
                     Host.PatternManager.Replace(v.Entity, e, s => (Entity) s,
-                        (s, e2) => Host.AddVisual(e2, true, true));
+                        (s, e2) => {
+                            if (v == _alignmentVisual)
+                                newReference = e2;
+                            Host.AddVisual(e2, true, true);
+                        });
                 });
                 Host.UndoRedo.Stop(Resources.AlignedParallel);
+                _alignmentVisual = newReference == null
+                    ? null
+                    : Host.Visuals.SelectedInteractable.FirstOrDefault(x => x.Entity == newReference);
+                if (_alignmentVisual != null)
+                    SetAlignmentVisualPresentation(_alignmentVisual);
+                SetInstructions();
             }
 
             // The selection change is posted to run after this input has been handled, not run
@@ -239,8 +250,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Align.Parallel
 
         public RelayCommand RotateCommand {
             get {
-                // The command is built with a null action and cannot execute as set up here.
-                return _rotateCommand ?? (_rotateCommand = new RelayCommand((Action)null, false));
+                // The command is built with an empty action and cannot execute as set up here.
+                return _rotateCommand ?? (_rotateCommand = new RelayCommand(() => { }, () => false));
             }
         }
 
