@@ -733,21 +733,26 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
           // single step.
           Host.UndoRedo.Record();
 
-          // Break based on which type of handle is selected.
-          if (IntersectionHandle.Is(_handleInstance.Handle))
+          try
           {
-            BreakVisualAtIntersectionHandle(_handleInstance.Handle);
+            // Break based on which type of handle is selected.
+            if (IntersectionHandle.Is(_handleInstance.Handle))
+            {
+              BreakVisualAtIntersectionHandle(_handleInstance.Handle);
+            }
+            else
+            {
+              BreakVisualAtHandle(_handleInstance.Handle);
+            }
           }
-          else
+          finally
           {
-            BreakVisualAtHandle(_handleInstance.Handle);
+            Host.UndoRedo.Stop(Resources.BreakUndoHeader);
+
+            // Commit the change, then update our visual handles.
+            Host.Dispatcher.BeginInvoke(new Action(Host.OnSelectedChanged));
+            Host.Dispatcher.BeginInvoke(new Action(RebuildIntersectionHandles));
           }
-
-          Host.UndoRedo.Stop(Resources.BreakUndoHeader);
-
-          // Commit the change, then update our visual handles.
-          Host.Dispatcher.BeginInvoke(new Action(Host.OnSelectedChanged));
-          Host.Dispatcher.BeginInvoke(new Action(RebuildIntersectionHandles));
 
           return;
         }
@@ -829,7 +834,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
 
         // Both lines share the handle point, so this is the turning angle at the vertex; a result
         // above π is folded to 2π minus it so the smaller side is compared.
-        var tAngle = GetAngleBetweenLines(p1, p2, p1, p3);
+        var tAngle = Math.Abs(GetAngleBetweenLines(p1, p2, p1, p3));
 
         if (tAngle > PI) tAngle = PI * 2.0 - tAngle;
 
