@@ -320,7 +320,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Length
 
             var scalar = tool.Scalar;
 
-            foreach (var v in tool.LockedVisuals)
+            foreach (var v in tool.LockedVisuals.Where(IsContinuous))
             {
                 // Each locked element is scaled about its own fixed end by the same factor, e.g.
                 // 0.5 halves each one.
