@@ -168,7 +168,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing
             // Commit needs an existing selection; without one, a click goes to Select instead.
             if (!Host.Visuals.SelectedInteractable.Any()) { return; }
 
-            var point = Host.ReleasedPoint;
+            var point = Host.ClickedPoint;
 
             var tempVisuals = new List<EntityVisual>();
             var visual = Host.HitTestVisual(point, tempVisuals);

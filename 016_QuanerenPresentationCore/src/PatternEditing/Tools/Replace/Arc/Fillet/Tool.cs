@@ -450,7 +450,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc.Fillet
 
 		private void Select(ProfileData data)
 		{
-			var position = this.Host.ReleasedPoint;
+			var position = this.Host.ClickedPoint;
 			this._visualInstance.Visual = FasterHitTestVisual(position);
 
 			if (this._visualInstance.Visual == null || this._visualInstance.Visual.IsSelected)
