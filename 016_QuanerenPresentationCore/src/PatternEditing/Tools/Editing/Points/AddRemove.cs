@@ -235,7 +235,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
             _visualInstance.Visual = Host.HitTestVisual(visuals);
 
             var handles = Host.HitTestGeometryHandles(point, visuals).ToList();
-            if (handles.Count > 0 && NotchHandle.IsNot(handles[0]))
+            if (handles.Count > 0 && IsSupported(handles[0]))
             {
                 // Acquire single handle
                 _handleInstance.SetHandles(handles);
