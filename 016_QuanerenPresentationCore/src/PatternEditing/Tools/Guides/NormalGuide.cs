@@ -104,12 +104,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides
         }
 
         /// <summary>
-        /// The order matters: a guide under the release point is removed first, then a guide at the
+        /// The order matters: a guide under the clicked point is removed first, then a guide at the
         /// selected handle, and only when neither exists is a new guide added.
         /// </summary>
         private void AddRemove(ProfileData data)
         {
-            Point releasedPoint = Host.ReleasedPoint;
+            Point releasedPoint = Host.ClickedPoint;
 
             if (Host.Guides.TryRemoveAt(releasedPoint))
             {

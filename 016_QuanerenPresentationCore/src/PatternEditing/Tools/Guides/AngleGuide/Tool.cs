@@ -205,8 +205,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.AngleGuide
     /// <param name="data">Profile data</param>
     private void AddRemove(ProfileData data)
     {
-      // Uses the released point, while the distance guide tool uses the clicked point.
-      var point = Host.ReleasedPoint;
+      // Uses the tracked pointer position, which is where the button went down.
+      var point = Host.TrackedPosition;
 
       var vector = Host.Guides.TryGet(point) as AngleGuideVisual;
 

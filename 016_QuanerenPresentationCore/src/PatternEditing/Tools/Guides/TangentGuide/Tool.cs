@@ -133,12 +133,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Guides.TangentGuide
         }
 
         /// <summary>
-        /// Same removal order as the normal guide: guide at the release point, then guide at the
+        /// Same removal order as the normal guide: guide at the clicked point, then guide at the
         /// selected handle, otherwise add a new one.
         /// </summary>
         private void AddRemove(ProfileData data)
         {
-            Point releasedPoint = Host.ReleasedPoint;
+            Point releasedPoint = Host.ClickedPoint;
             double offset = GetOffset();
 
             if (Host.Guides.TryRemoveAt(releasedPoint))
