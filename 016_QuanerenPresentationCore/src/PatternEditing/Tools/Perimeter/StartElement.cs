@@ -240,7 +240,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Perimeter
         /// </summary>
         private void Select(ProfileData data)
         {
-            var point = Host.ReleasedPoint;
+            var point = Host.TrackedPosition;
             var visual = FasterHitTestVisual(point);
             if (visual == null) return;
             if (!_perimeterVisuals.Contains(visual)) return;
