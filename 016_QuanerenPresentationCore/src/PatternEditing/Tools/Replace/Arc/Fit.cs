@@ -124,27 +124,21 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Arc
 
             Host.UndoRedo.Record();
 
-            // A failed conversion of one shape skips only that shape; Stop and closing happen only
-            // if at least one replacement went through.
-            bool accepted = false;
+            // A failed conversion of one shape skips only that shape; recording is always stopped
+            // and the tool closed afterwards.
             foreach (var source in sources)
             {
                 try
                 {
                     Host.PatternManager.Replace(source.Visual.Entity, source, GetEntityFit, AddToHost);
-                    Host.AddRelic(source.Visual);
-                    accepted = true;
                 }
                 catch
                 {
                 }
             }
 
-            if (accepted)
-            {
-                Host.UndoRedo.Stop(Resources.ArcReplaceUndoHeader);
-                Host.Dispatcher.BeginInvoke(new Action<CloseToolEventArgs>(OnCloseRequested), new CloseToolEventArgs(false));
-            }
+            Host.UndoRedo.Stop(Resources.ArcReplaceUndoHeader);
+            Host.Dispatcher.BeginInvoke(new Action<CloseToolEventArgs>(OnCloseRequested), new CloseToolEventArgs(false));
         }
 
         protected override void AddToHost(object state, Entity entity)
