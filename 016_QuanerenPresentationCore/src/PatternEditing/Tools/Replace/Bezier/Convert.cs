@@ -102,7 +102,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier
       Host.UndoRedo.Record();
       foreach (VisualSource info in commits)
       {
-        Host.AddRelic(info.Visual);
         Host.PatternManager.Replace(info.Visual.Entity, info, GetEntityFit, AddToHost);
       }
       Host.UndoRedo.Stop(Resources.BezierReplaceUndoHeader);

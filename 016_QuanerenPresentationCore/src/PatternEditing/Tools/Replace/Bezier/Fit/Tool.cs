@@ -216,7 +216,6 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Replace.Bezier.Fit
 
             foreach (var source in sources)
             {
-                Host.AddRelic(source.Visual);
                 Host.PatternManager.Replace(source.Visual.Entity, source, GetEntity, AddToHost);
             }
 
