@@ -47,9 +47,10 @@ namespace Quaneren.Presentation.Core.Rendering.Builders
                 primitives = TextEntity.GetPrimitives("_", height, layer).ToList();
             }
 
-            // Unlike the entity overload, null geometries are not filtered out here.
+            // As in the entity overload, null geometries are filtered out here.
             Geometry[] geometries = primitives
                 .Select(p => GeometryBuilders.Get(p, null, Matrix3x2.Identity))
+                .Where(g => g != null)
                 .ToArray();
 
             return (new GeometryGroup(ResourceManager.Direct2DFactory, FillMode.Winding, geometries), primitives);
