@@ -248,7 +248,7 @@ namespace Quaneren.Presentation.Core.Rendering
             // were posted.
             var item = new PrecedingActionItem(this, name, duration, details, stackTrace);
 
-            Application.Current.Dispatcher?.BeginInvoke(new Action(() =>
+            Application.Current?.Dispatcher?.BeginInvoke(new Action(() =>
             {
                 // If at the point we can't add it without going over out maximum, remove the first item.
                 if (ProcessedPrecedingActions.Count >= MaximumProcessedPrecedingActions)
