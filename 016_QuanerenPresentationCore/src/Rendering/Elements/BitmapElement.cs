@@ -98,6 +98,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
 			SourceRectangle = element.SourceRectangle;
 			DestinationRectangle = element.DestinationRectangle;
 			ScaledDestinationRectangle = element.ScaledDestinationRectangle;
+			_lastScaleFactor = element._lastScaleFactor;
 			_interpolationMode = element.InterpolationMode;
 			Flags = element.Flags;
 			_bounds = GetBounds();
