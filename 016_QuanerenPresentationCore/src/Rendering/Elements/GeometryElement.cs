@@ -94,14 +94,14 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         /// <param name="transform">Transform to translate the encased geometry by.</param>
         public GeometryElement(GeometryElement element, Matrix3x2 transform)
         {
-            // Reading Geometry runs the source element's mutate function if one is set, so the
-            // transform is taken from the mutated result in that case.
-            if (element.Geometry.IsDisposed)
+            // The transform is taken from the source element's own geometry, not from a mutated
+            // result that the source element replaces on its next read.
+            if (element.SourceGeometry.IsDisposed)
                 throw new ArgumentException("A geometry element should not be passed a disposed geometry.");
 
             // The transformed geometry wraps the source geometry, so the source element must
             // outlive this clone.
-            _geometry = element.Geometry.Transform(transform);
+            _geometry = element.SourceGeometry.Transform(transform);
             _brush = element.Brush;
             Flags = element.Flags;
             DrawMethod = element.DrawMethod;
