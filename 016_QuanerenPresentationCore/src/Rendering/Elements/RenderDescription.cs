@@ -78,6 +78,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
             // The geometry builder key, shareability and instance id are not copied; the clone
             // starts with the defaults.
             _isVisible = description._isVisible; // I made these private on __purpose__!
+            _isVisibleAlways = description._isVisibleAlways;
             _antialiasMode = description._antialiasMode;
             _flags = description._flags;
             _zOrder = description._zOrder;
