@@ -166,7 +166,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
             _list.Contains(item);
 
         public void CopyTo(RenderDescription[] array, Int32 arrayIndex) =>
-            _list.CopyTo(array, arrayIndex);
+            _list.Concat(_collections.Values.SelectMany(c => c)).ToList().CopyTo(array, arrayIndex);
 
         /// <summary>
         /// Perform an action in a loop over each render description.
