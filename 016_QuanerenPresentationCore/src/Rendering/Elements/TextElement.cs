@@ -23,7 +23,10 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         private readonly IDpiScaleProvider _dpiScaleProvider;
 
         private float _lastScaleFactor;
+        private float _scaledLayoutFactor;
         private RectangleF _bounds = RectangleF.Infinite;
+        private Matrix3x2 _boundsTransform;
+        private RectangleF _boundsLayout;
 
         private float _fontSize;
         private Matrix3x2 _transform;
@@ -110,6 +113,8 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         /// </summary>
         public TextElement(TextElement element, Matrix3x2 transform)
         {
+            _dpiScaleProvider = element._dpiScaleProvider;
+            _textQueryFunction = element._textQueryFunction;
             _transform = transform;
 
             _text = element._text;
@@ -123,7 +128,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
                 element._format.FontWeight,
                 element._format.FontStyle,
                 element._format.FontStretch,
-                element._format.FontSize * (float)DpiScale.PixelsPerDip);
+                _fontSize * (float)DpiScale.PixelsPerDip);
             _horizontalAlignment = element._horizontalAlignment;
             _verticalAlignment = element._verticalAlignment;
             _viewSpaceDisplacement = element._viewSpaceDisplacement;
@@ -236,7 +241,16 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
         public float FontSize
         {
             get => _fontSize;
-            set { Interlocked.Exchange(ref _fontSize, value); LayoutRectangle = CalculateLayoutRectangle(_fontSize * (float)DpiScale.PixelsPerDip, Text); }
+            set
+            {
+                Interlocked.Exchange(ref _fontSize, value);
+                var format = _format;
+                _format = new TextFormat(ResourceManager.DirectWriteFactory, format.FontFamilyName, format.FontWeight, format.FontStyle, format.FontStretch, _fontSize * (float)DpiScale.PixelsPerDip);
+                format.Dispose();
+                // Zeroing the last factor makes the next ScaleText call rebuild the format at the new size.
+                _lastScaleFactor = 0;
+                LayoutRectangle = CalculateLayoutRectangle(_fontSize * (float)DpiScale.PixelsPerDip, Text);
+            }
         }
         
         /// <summary>
@@ -364,9 +378,13 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
                     return transform.TransformRectangle(ScaledLayoutRectangle);
                 }
 
-                // Computed once on first access and then reused.
-                if (_bounds == RectangleF.Infinite)
+                // Computed on first access and reused while the transform and layout stay the same.
+                if (_bounds == RectangleF.Infinite || _boundsTransform != transform || _boundsLayout != LayoutRectangle)
+                {
+                    _boundsTransform = transform;
+                    _boundsLayout = LayoutRectangle;
                     _bounds = transform.TransformRectangle(LayoutRectangle);
+                }
                 
                 return _bounds;
             }
@@ -391,8 +409,8 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
                     // Padding is in screen units, so it is divided by the scale factor to get
                     // layout units. For example, padding 4 at factor 2 inflates the rectangle by
                     // 2.
-                    scaledLayoutRectangle.Inflate(BackgroundPadding.X / _lastScaleFactor,
-                                                  BackgroundPadding.Y / _lastScaleFactor);
+                    scaledLayoutRectangle.Inflate(BackgroundPadding.X / _scaledLayoutFactor,
+                                                  BackgroundPadding.Y / _scaledLayoutFactor);
 
                     return transform.TransformRectangle(scaledLayoutRectangle);
                 }
@@ -438,6 +456,7 @@ namespace Quaneren.Presentation.Core.Rendering.Elements
                 Math.Abs(scaleFactor - _lastScaleFactor) < float.Epsilon)
                 return;
             _lastScaleFactor = scaleFactor;
+            _scaledLayoutFactor = scaleFactor;
 
             // The layout shrinks by the factor. For example, a 100 wide rectangle at factor 2
             // becomes 50 wide.
