@@ -49,9 +49,9 @@ namespace Quaneren.Presentation.Core.Rendering
                 Thread.Sleep(sleepTime);
 
             _frameCounter++;
-            // Only work time is added, not the sleep, so the measurement window closes after 1000
-            // ms of accumulated work.
-            _frameTimeout += timeAfterwork - _startTime;
+            // Work time and sleep are both added, so the measurement window closes after 1000
+            // ms of accumulated frame time.
+            _frameTimeout += _timer.ElapsedMilliseconds - _startTime;
 
             if (_frameTimeout >= 1000)
             {
