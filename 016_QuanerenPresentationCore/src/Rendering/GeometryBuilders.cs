@@ -58,6 +58,7 @@ namespace Quaneren.Presentation.Core.Rendering
             {
                 // Only segment-like entities can extend a path. Any other type is skipped without
                 // error.
+                case NotchPrimitive _:                     break;
                 case LineEntity lineEntity:                LineBuilder.Add(sink, lineEntity); break;
                 case PolyEntity polyEntity:                PolylineBuilder.Add(sink, polyEntity); break;
                 case ArcEntity arcEntity:                  ArcBuilder.Add(sink, arcEntity); break;
