@@ -375,7 +375,7 @@ namespace Quaneren.Presentation.Core.Rendering
 
             // The cell size is converted to native units and then to screen size. For example, a
             // 10-unit cell at scale 2 with 1 pixel per dip gives 20.
-            var cellSizeScaled = LengthUnitsConverter.CurrentConverter.ToNative(cellCalculator.CellSize) * view.ScaleFactor / _canvas.DpiScale.PixelsPerDip;
+            var cellSizeScaled = (LengthUnitsConverter.CurrentConverter?.ToNative(cellCalculator.CellSize) ?? cellCalculator.CellSize) * view.ScaleFactor / _canvas.DpiScale.PixelsPerDip;
 
             if (cellSizeScaled < formattedText.Width)
             {
@@ -576,7 +576,7 @@ namespace Quaneren.Presentation.Core.Rendering
                     alternatingLabelsTest.Add(lineValueRoundedNative);
                 }
 
-                AddRowLabelBackdrop(properties, LengthUnitsConverter.CurrentConverter?.ToNative(newMaximum) ?? newMaximum, renderTopLeft.X, alternatingLabelsTest.Select(s => LengthUnitsConverter.CurrentConverter.FromNative(s)).ToList(), view);
+                AddRowLabelBackdrop(properties, LengthUnitsConverter.CurrentConverter?.ToNative(newMaximum) ?? newMaximum, renderTopLeft.X, alternatingLabelsTest.Select(s => LengthUnitsConverter.CurrentConverter?.FromNative(s) ?? s).ToList(), view);
 
                 properties.CellSize = LengthUnitsConverter.CurrentConverter?.ToNative(cellCalculator.CellSize) ?? cellCalculator.CellSize;
                 properties.MinimumY = LengthUnitsConverter.CurrentConverter?.ToNative(cellCalculator.NewMinimum) ?? cellCalculator.NewMinimum;
