@@ -82,6 +82,7 @@ namespace Quaneren.Presentation.Core.Rendering
             List<SharpDX.Direct2D1.Brush> brushes, ScalableBrushes scalableBrushes = null, ConstantBrushes constantBrushes = null, 
             IEnumerable<object> renderingGroups = null, View? view = null, float viewPaddingX = 8f, float viewPaddingY = 8f)
         {
+            bool isDrawing = false;
             try
             {
                 // When no view is passed in, one is built that fits the bounds inside the padded
@@ -106,6 +107,7 @@ namespace Quaneren.Presentation.Core.Rendering
                 }
 
                 _renderTarget.BeginDraw();
+                isDrawing = true;
                 // The clear colour has zero alpha, so any area left undrawn stays transparent.
                 _renderTarget.Clear(_clearColor);
 
@@ -136,6 +138,7 @@ namespace Quaneren.Presentation.Core.Rendering
                     Canvas.RenderElement(p, description);
                 }
 
+                isDrawing = false;
                 _renderTarget.EndDraw();
                 
                 // A 32bpp BGR target has no alpha channel, so the WPF format has to match it, or
@@ -186,6 +189,16 @@ namespace Quaneren.Presentation.Core.Rendering
             }
             catch (Exception)
             {
+                if (isDrawing)
+                {
+                    try
+                    {
+                        _renderTarget.EndDraw();
+                    }
+                    catch (SharpDXException)
+                    {
+                    }
+                }
             }
 
             return null;
