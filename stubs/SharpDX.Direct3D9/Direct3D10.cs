@@ -46,6 +46,7 @@ namespace SharpDX.Direct3D10
     public enum ResourceOptionFlags
     {
         None = 0,
+        Shared = 0x2,
         GdiCompatible = 0x20,
     }
 

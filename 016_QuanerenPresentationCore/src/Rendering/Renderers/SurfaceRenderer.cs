@@ -139,7 +139,7 @@ namespace Quaneren.Presentation.Core.Rendering.Renderers
                 MipLevels = 1,
                 SampleDescription = new SharpDX.DXGI.SampleDescription(1, 0),
                 Usage = SharpDX.Direct3D10.ResourceUsage.Default,
-                OptionFlags = SharpDX.Direct3D10.ResourceOptionFlags.GdiCompatible,
+                OptionFlags = SharpDX.Direct3D10.ResourceOptionFlags.Shared,
                 CpuAccessFlags = SharpDX.Direct3D10.CpuAccessFlags.None,
                 ArraySize = 1
             };
@@ -205,16 +205,16 @@ namespace Quaneren.Presentation.Core.Rendering.Renderers
 
             var selectedFormat = GetSupportedFormat(_device10);
 
-            if (!_texturesD10.ContainsKey(action.Size))
-            {
-                _texturesD10.Add(action.Size, new SharpDX.Direct3D10.Texture2D(_device10, GetTextureDescription(selectedFormat, action.Size)));
-            }
-
-            // The texture for action.Size is created first, so cleanup may dispose it when the
-            // cache overflows.
+            // Cleanup runs before the texture for action.Size is looked up or created, so it
+            // cannot dispose that texture.
             if (_texturesD10.Count > MaximumTextures)
             {
                 CleanupTexturesD10();
+            }
+
+            if (!_texturesD10.ContainsKey(action.Size))
+            {
+                _texturesD10.Add(action.Size, new SharpDX.Direct3D10.Texture2D(_device10, GetTextureDescription(selectedFormat, action.Size)));
             }
 
             var dxgiSurface = _texturesD10[action.Size].QueryInterface<SharpDX.DXGI.Surface>();
@@ -232,17 +232,17 @@ namespace Quaneren.Presentation.Core.Rendering.Renderers
             // Without a shared handle the Direct3D 9 texture cannot alias the Direct3D 10 one.
             if (handle == IntPtr.Zero) throw new NullReferenceException();
 
+            if (_texturesD9.Count > MaximumTextures)
+            {
+                CleanupTexturesD9();
+            }
+
             if (!_texturesD9.ContainsKey(action.Size))
             {
                 // Passing the handle opens the existing shared texture; A8R8G8B8 has the same byte
                 // layout as B8G8R8A8.
                 _texturesD9.Add(action.Size, new SharpDX.Direct3D9.Texture(_device9, action.Size.Width, action.Size.Height, 1, SharpDX.Direct3D9.Usage.RenderTarget,
                     SharpDX.Direct3D9.Format.A8R8G8B8, SharpDX.Direct3D9.Pool.Default, ref handle));
-            }
-
-            if (_texturesD9.Count > MaximumTextures)
-            {
-                CleanupTexturesD9();
             }
 
             using var surface = _texturesD9[action.Size].GetSurfaceLevel(0);
