@@ -125,12 +125,14 @@ namespace Quaneren.Presentation.Core.Rendering
             {
                 return new View();
             }
-            // For example, a 400 pixel high view and bounds 100 high give a scale of 4. The Y is
-            // flipped and shifted down by the view height; the bounds' origin is not taken out.
+            // For example, a 400 pixel high view and bounds 100 high give a scale of 4. The
+            // top-left of bounds goes to the origin, then Y is flipped and shifted down by the
+            // view height.
             var scale = viewSize.Height / (boundZone.Y);
 
 
             return new View(
+                Matrix3x2.Translation(-bounds.Left, -bounds.Top) *
                 Matrix3x2.Scaling(scale, -scale) *
                 Matrix3x2.Translation(0f, viewSize.Height), DpiScale, _strokeWidth);
         }

@@ -47,8 +47,8 @@ namespace Quaneren.Presentation.Core.Rendering
         }
 
         /// <summary>
-        /// Saved transforms form a queue, so Pop returns the earliest pushed transform, not the
-        /// latest. Pop on an empty queue throws.
+        /// Saved transforms are held in a queue, but Pop returns the latest pushed transform.
+        /// Pop on an empty queue throws.
         /// </summary>
         public void Push()
         {
@@ -57,6 +57,11 @@ namespace Quaneren.Presentation.Core.Rendering
 
         public void Pop()
         {
+            for (var i = 0; i < _transforms.Count - 1; i++)
+            {
+                _transforms.Enqueue(_transforms.Dequeue());
+            }
+
             Transform = _transforms.Dequeue();
         }
 
@@ -222,10 +227,11 @@ namespace Quaneren.Presentation.Core.Rendering
             var h = viewSize.Height - TopPadding - BottomPadding;
             var fY = h / v.Y;
 
-            // This transform has no bounds translation, so the canvas origin, not bounds.Left,
-            // lands at LeftPadding.
-            return new View(Matrix3x2.Scaling(fY, -fY) *
-                Matrix3x2.Translation(LeftPadding, h),
+            // The top-left of bounds goes to the origin, so bounds.Left lands at LeftPadding and
+            // the bounds fill the height between the top and bottom padding.
+            return new View(Matrix3x2.Translation(-bounds.Left, -bounds.Top) *
+                Matrix3x2.Scaling(fY, -fY) *
+                Matrix3x2.Translation(LeftPadding, h + TopPadding),
                 DpiScale, _strokeWidth, true);
         }
 
