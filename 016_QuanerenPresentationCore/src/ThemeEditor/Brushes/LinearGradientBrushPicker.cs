@@ -35,9 +35,11 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Brushes
                 throw new ArgumentNullException("selectedBrush");
             }
 
-            // Index 0 is read directly, so the selected brush must have at least one gradient stop
-            // or this throws.
-            this._picker = new ColorPicker(originalBrush, selectedBrush.GradientStops[0].Color);
+            // The first gradient stop's colour seeds the picker; a brush with no stops starts from
+            // the default colour.
+            this._picker = new ColorPicker(
+                originalBrush,
+                selectedBrush.GradientStops.Count > 0 ? selectedBrush.GradientStops[0].Color : default(Color));
 
             // Items are created through MakeGradientStopItem so each one is wired to the change
             // handlers from the start.

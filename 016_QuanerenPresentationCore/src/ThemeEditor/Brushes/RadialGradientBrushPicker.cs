@@ -37,9 +37,10 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Brushes
             if(selectedBrush == null)
                 throw new ArgumentNullException("selectedBrush");
 
-            // Needs at least one gradient stop: an empty stop collection throws here, because the
-            // shared colour picker starts from the first stop's colour.
-            _picker = new ColorPicker(originalBrush, selectedBrush.GradientStops[0].Color);
+            // The shared colour picker starts from the first stop's colour; a brush with no stops
+            // starts from the default colour.
+            _picker = new ColorPicker(originalBrush,
+                selectedBrush.GradientStops.Count > 0 ? selectedBrush.GradientStops[0].Color : default(Color));
             // Every stop item shares the one picker, so the picker's selected colour is the one
             // that becomes the colour of new stops.
             _gradientStopItems = new ObservableCollection<GradientStopItem>(
