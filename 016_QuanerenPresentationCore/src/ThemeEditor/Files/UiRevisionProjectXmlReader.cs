@@ -343,8 +343,8 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
             if (newResource == null)
                 return null;
 
-            // Any required part missing returns null, and that null still goes into the collection
-            // built by the caller.
+            // Any required part missing returns null, and the caller leaves that revision out of
+            // the collection it builds.
             var result = new ResourceRevision(containingType, resourceKey, resourceKeyFriendlyName, oldResource, newResource);
             return result;
         }
@@ -369,7 +369,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
                     continue;
                 }
                 var resourceRevisions = new ResourceRevisionCollection(revisionsElement.Elements(UiRevisionProjectXmlConstants.Revision).Select(
-                    e => GetRevision(e, containerTypes, errorLogger)));
+                    e => GetRevision(e, containerTypes, errorLogger)).Where(r => r != null));
                 // Two groups naming the same theme depend on how the dictionary handles a repeated
                 // key.
                 result.Add(theme, resourceRevisions);
