@@ -13,6 +13,7 @@ using Quaneren.Presentation.Core.ThemeEditor.Revisions;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Threading;
+using System.Globalization;
 
 namespace Quaneren.Presentation.Core.ThemeEditor.Files
 {
@@ -136,26 +137,26 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
 					if (!Attribute.IsDefined(assembly, typeof(XmlnsDefinitionAttribute)))
 						continue;
 
-					var xmlns =
+					var xmlnsList =
 						assembly.GetCustomAttributes(typeof(XmlnsDefinitionAttribute), false)
 							.OfType<XmlnsDefinitionAttribute>()
-							.FirstOrDefault(a => a.XmlNamespace == xmlNamespace);
+							.Where(a => a.XmlNamespace == xmlNamespace);
 
-					if (xmlns == null)
-						continue;
-
-					if(!string.IsNullOrWhiteSpace(typeName))
+					foreach (var xmlns in xmlnsList)
 					{
-						var type = assembly.GetType(string.Format("{0}.{1}", xmlns.ClrNamespace, typeName));
-						if (type == null)
-							continue;
+						if(!string.IsNullOrWhiteSpace(typeName))
+						{
+							var type = assembly.GetType(string.Format("{0}.{1}", xmlns.ClrNamespace, typeName));
+							if (type == null)
+								continue;
 
-						if (!string.IsNullOrWhiteSpace(propertyName) &&
-							type.GetProperty(propertyName) == null)
-							continue;
+							if (!string.IsNullOrWhiteSpace(propertyName) &&
+								type.GetProperty(propertyName) == null)
+								continue;
+						}
+
+						return xmlns.ClrNamespace;
 					}
-
-					return xmlns.ClrNamespace;
 				}
 				catch (Exception) { }
 			}
@@ -462,8 +463,8 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
 
 			return new XElement(XamlConstants.LinearGradientBrush,
 				GetResourceKeyAttribute(namespaces, revision),
-				new XAttribute(XamlConstants.StartPoint, brush.StartPoint),
-				new XAttribute(XamlConstants.EndPoint, brush.EndPoint),
+				new XAttribute(XamlConstants.StartPoint, brush.StartPoint.ToString(CultureInfo.InvariantCulture)),
+				new XAttribute(XamlConstants.EndPoint, brush.EndPoint.ToString(CultureInfo.InvariantCulture)),
 				GetGradientBrushAttributes(brush),
 				GetGradientStopElements(brush)
 			);
@@ -475,8 +476,8 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
 
 			return new XElement(XamlConstants.RadialGradientBrush,
 				GetResourceKeyAttribute(namespaces, revision),
-				new XAttribute(XamlConstants.GradientOrigin, brush.GradientOrigin),
-				new XAttribute(XamlConstants.Center, brush.Center),
+				new XAttribute(XamlConstants.GradientOrigin, brush.GradientOrigin.ToString(CultureInfo.InvariantCulture)),
+				new XAttribute(XamlConstants.Center, brush.Center.ToString(CultureInfo.InvariantCulture)),
 				new XAttribute(XamlConstants.RadiusX, brush.RadiusX),
 				new XAttribute(XamlConstants.RadiusY, brush.RadiusY),
 				GetGradientBrushAttributes(brush),
