@@ -330,6 +330,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Resources
                 // Replace throw.
                 result = preferences.RemoveTerms.Split(',')
                     .Select(i => i.Trim(' '))
+                    .Where(i => i.Length > 0)
                     .Aggregate(result, (current, term) => current.Replace(term, ""));
             }
 
