@@ -779,7 +779,9 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 		{
 			foreach (ResourceRevision? revision in revisions)
 			{
-				ResourceKeyItem? item = _resourceKeyItems!.FirstOrDefault(i => i.ResourceKeyName == revision.ResourceKey);
+				ResourceKeyItem? item = revision.ContainerType == _selectedContainerType
+					? _resourceKeyItems!.FirstOrDefault(i => i.ResourceKeyName == revision.ResourceKey)
+					: null;
 				if (item != null)
 				{
 					item.Resource = revision.NewResource;
@@ -808,7 +810,9 @@ namespace Quaneren.Presentation.Core.ThemeEditor
 		{
 			foreach (ResourceRevision? revision in revisions)
 			{
-				ResourceKeyItem? item = _resourceKeyItems!.FirstOrDefault(i => i.ResourceKeyName == revision.ResourceKey);
+				ResourceKeyItem? item = revision.ContainerType == _selectedContainerType
+					? _resourceKeyItems!.FirstOrDefault(i => i.ResourceKeyName == revision.ResourceKey)
+					: null;
 				if (item != null)
 				{
 					item.Resource = revision.OldResource;
