@@ -97,9 +97,9 @@ namespace Quaneren.Presentation.Core.Triggers
 				}
 			}
 
-			// While Property is null, no value is written. Property binds two-way by default, so
-			// the assignment goes back to the bound source.
-			if (Property != null)
+			// While Property has no local value or binding, no value is written. Property binds
+			// two-way by default, so the assignment goes back to the bound source.
+			if (ReadLocalValue(PropertyProperty) != DependencyProperty.UnsetValue)
 			{
 				Property = Value;
 			}
