@@ -214,7 +214,7 @@ namespace Quaneren.Presentation.Core.UndoRedo
         /// <param name="cleanupAction">Specify cleanup work when the operation is being evicted.</param>
         public void AddDualAction<T>(T item, Action<T> lastAction, Action<T> nextAction, OperationReport report, CleanupAction cleanupAction = null)
         {
-            Add(Operation.DualAction(item, lastAction, nextAction, report, cleanupAction));
+            Add(Operation.DualAction(item, nextAction, lastAction, report, cleanupAction));
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace Quaneren.Presentation.Core.UndoRedo
         /// <param name="cleanupAction">Specify cleanup work when the operation is being evicted.</param>
         public void AddSingleAction<T>(T oldItem, T newItem, Action<T> action, OperationReport report, CleanupAction cleanupAction = null)
         {
-            Add(Operation.SingleAction(oldItem, newItem, action, report, cleanupAction));
+            Add(Operation.SingleAction(newItem, oldItem, action, report, cleanupAction));
         }
 
         public void AddTransition<T>(T item, Action<T> action, OperationReport report, CleanupAction cleanupAction = null)
