@@ -560,7 +560,7 @@ namespace Quaneren.Presentation.Core.VisualModel
 		/// </summary>
 		public Vector GetVector(Point point1, Point point2)
 		{
-			return new Vector(-(point1.X - point2.X) / ZoomFactor, (point1.Y - point2.Y) / ZoomFactor);
+			return new Vector((point1.X - point2.X) / ZoomFactor, -(point1.Y - point2.Y) / ZoomFactor);
 		}
 
 		#endregion Public Conversion Functions
