@@ -143,9 +143,9 @@ namespace Quaneren.Presentation.Core.VisualModel
                 ExpandBoundsToOutterHandles(manager, ref strokeRenderBounds);
 
 
-                // Max throws on an empty sequence, so this path needs at least one handle.
-                var width = _handles.Max(h => h.Size.Width);
-                var height = _handles.Max(h => h.Size.Height);
+                // With no handles the largest handle size counts as zero.
+                var width = _handles.Select(h => h.Size.Width).DefaultIfEmpty(0).Max();
+                var height = _handles.Select(h => h.Size.Height).DefaultIfEmpty(0).Max();
                 // Inflated by half the largest handle plus GeometryHandle.Tolerance so a click on
                 // a handle poking past the stroke still counts as InBounds.
                 strokeRenderBounds.Inflate(width / 2 + GeometryHandle.Tolerance, height / 2 + GeometryHandle.Tolerance);
@@ -172,6 +172,8 @@ namespace Quaneren.Presentation.Core.VisualModel
 
         public void ForEachDynamicShape(Action<Path> action)
         {
+            if (DynamicEntityShapes == null) return;
+
             // Copied to an array so the action may change the dictionary without breaking the
             // loop.
             foreach (var s in DynamicEntityShapes.Select(p => p.Value).ToArray())
