@@ -212,9 +212,9 @@ namespace Quaneren.Presentation.Core.VisualModel
         private static double? GetArcEntityAngle(ArcEntity entity, GeometryHandle handle)
         {
             if (handle.Property.Equals(ArcHandleProperty.Start))
-                return entity.StartAngle;
+                return entity.Curve.TangentAtT(0.0).Angle;
             if (handle.Property.Equals(ArcHandleProperty.End))
-                return entity.EndAngle;
+                return entity.Curve.TangentAtT(1.0).Angle;
             if (handle.Property.Equals(ArcHandleProperty.Middle))
                 return entity.Curve.TangentAtT(0.5).Angle;
             return 0.0;

@@ -576,9 +576,9 @@ namespace Quaneren.Presentation.Pattern.Visuals
 				// if the point is at the end of the curve
 				// its just the angle of the entity at either end
 				if (point == ArcGeometryPointProperty.Start)
-					return entity.StartAngle;
+					return entity.Curve.TangentAtT(0).Angle;
 				if (point == ArcGeometryPointProperty.End)
-					return entity.EndAngle;
+					return entity.Curve.TangentAtT(1).Angle;
 				if (point == ArcGeometryPointProperty.Midpoint)
 					return entity.Curve.TangentAtT(.5).Angle;
 				
