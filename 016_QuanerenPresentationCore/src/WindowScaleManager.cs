@@ -139,12 +139,10 @@ namespace Quaneren.Presentation.Core
             // just grab the first window's DpiScale and use that to scale everything.
             DpiScale newDpi = VisualTreeHelper.GetDpi(Windows.First().Key);
 
-            // Scale all cached working area dimensions.
-            CurrentWorkingAreaWidth =
-                WindowScaleWrapper.RescaleWidth(CurrentWorkingAreaWidth, CurrentDpiScale, newDpi);
-            // Cached working area is rescaled from the old DPI to the new one rather than re-read.
-            CurrentWorkingAreaHeight =
-                WindowScaleWrapper.RescaleHeight(CurrentWorkingAreaHeight, CurrentDpiScale, newDpi);
+            // Re-read the working area, since resolution or taskbar changes can alter it.
+            Rect workingArea = SystemParameters.WorkArea;
+            CurrentWorkingAreaWidth = workingArea.Width;
+            CurrentWorkingAreaHeight = workingArea.Height;
 
             // Scale all valid windows.
             foreach (KeyValuePair<Window, WindowScaleWrapper> keyValuePair in Windows)
