@@ -29,12 +29,17 @@ namespace Quaneren.PrintedGraphics.Editor.Elements
         /// </summary>
         public ReadOnlyCollection<Point2d> Points { get; }
 
+        private TriangleElement(ReadOnlyCollection<Point2d> points, Point2d location) : base(location)
+        {
+            Points = points;
+        }
+
         /// <inheritdoc />
         public override Element With(Point2d location)
         {
-            // Moving ignores the location and rebuilds from the stored points with closing on. A
-            // closed figure therefore gains its first point once more on every call.
-            return new TriangleElement(Points, true);
+            // Moving keeps the stored points as they are, so open figures stay open and closed
+            // figures keep their single closing point, and applies the new location.
+            return new TriangleElement(Points, location);
         }
     }
 }
