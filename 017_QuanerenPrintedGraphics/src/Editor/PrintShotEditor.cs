@@ -431,7 +431,8 @@ namespace Quaneren.PrintedGraphics.Editor
             // The nest bounds start at the origin and extend by the outline's length in X and its
             // width in Y. The brushes show whether all regenerated entities fit inside.
             var nestBounds = new RectangularBounds(bottomLeft, new Point2d(bottomLeft.X + nestOutline.Length, bottomLeft.Y + nestOutline.Width));
-            (Elements[nestOutline] as NestOutlineVisual)?.UpdateBoundsBrushes(nestBounds.Contains(entities.Entities.Entities.GetBounds()));
+            var allFit = Elements.Keys.OfType<PatternEntities>().Concat(new[] { entities }).All(p => nestBounds.Contains(p.Entities.Entities.GetBounds()));
+            (Elements[nestOutline] as NestOutlineVisual)?.UpdateBoundsBrushes(!allFit);
         }
 
         /// <summary>
@@ -865,8 +866,6 @@ namespace Quaneren.PrintedGraphics.Editor
                     {
                         var patternEntities = new PatternEntities(regeneratedEntities);
                         addElements.Add(patternEntities);
-
-                        UpdateNestOutline(patternEntities);
                     }
                 }
 
@@ -894,6 +893,10 @@ namespace Quaneren.PrintedGraphics.Editor
 
             if (newDescriptions.Any() || removeDescriptions.Any())
                 Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, isDisposing: false);
+
+            var lastPattern = addElements.OfType<PatternEntities>().LastOrDefault();
+            if (lastPattern != null)
+                UpdateNestOutline(lastPattern);
 
             UpdateAlignmentVisual();
             // The base handler is called directly, with null, rather than through the override.
@@ -927,8 +930,6 @@ namespace Quaneren.PrintedGraphics.Editor
                     {
                         var patternEntities = new PatternEntities(regeneratedEntities);
                         addElements.Add(patternEntities);
-
-                        UpdateNestOutline(patternEntities);
                     }
                 }
 
@@ -955,6 +956,10 @@ namespace Quaneren.PrintedGraphics.Editor
 
             if (newDescriptions.Any() || removeDescriptions.Any())
                 Canvas.ReplaceRenderDescriptions(removeDescriptions, newDescriptions, isDisposing: false);
+
+            var lastPattern = addElements.OfType<PatternEntities>().LastOrDefault();
+            if (lastPattern != null)
+                UpdateNestOutline(lastPattern);
 
             UpdateAlignmentVisual();
             // Same as in the master path: the base notification is called directly so the change
