@@ -72,7 +72,7 @@ namespace Plugin.HideShot.Editor.Visuals
             // setting SelectionStateRenderOption.DoNotRender will cause the visual to
             //   update, but no explicit Canvas.Render() is required because we'll
             //   hide it right away anyway
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+            SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             // The new visual takes the old visual's visibility so a replacement appears or stays
             // hidden exactly as before.
             SetVisibility(visual.IsVisible);

@@ -32,7 +32,7 @@ namespace Plugin.HideShot.Editor.Visuals
             // setting SelectionStateRenderOption.DoNotRender will cause the visual to
             //   update, but no explicit Canvas.Render() is required because we'll
             //   hide it right away anyway
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+            SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             // Unlike the marker visual, this copies neither selection nor visibility from the old
             // visual, only refreshes the old one's state.
             IsHitTestable = false;

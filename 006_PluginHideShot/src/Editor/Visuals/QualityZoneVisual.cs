@@ -26,9 +26,9 @@ namespace Plugin.HideShot.Editor.Visuals
             base(element, editor, editor, SharpDX.Matrix3x2.Identity, true)
         {
             AddRenderDescriptions(BuildPerimeterDescriptions(editor, element));
-            // Makes the other visual stop drawing its selected state, so the zone overlay is not
-            // covered by selection highlighting.
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+            // Takes the other visual's state without rendering, so the replacement draws as the old
+            // one did.
+            SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
 
             IsHitTestable = false;
         }

@@ -40,9 +40,9 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
 
             // Transfer state
             IsSelected = visual.IsSelected;
-            // DoNotRender silences the old visual without forcing a canvas render while the swap
-            // is in progress.
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+            // DoNotRender applies the old visual's state to this one without forcing a canvas
+            // render while the swap is in progress.
+            SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             SetVisibility(visual.IsVisible);
         }
 
@@ -198,10 +198,9 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
         public override RectangularBounds GetHitTestableBounds()
         {
             var center = Element.Location;
-            // The hit area is one unit larger than the ring, divided by the zoom. For example, at
-            // ScaleFactor 2 the half-width is 11 / 2 = 5.5 document units, so it follows the
-            // on-screen size.
-            double testRadius = (Radius + 1) / Editor.Canvas.Viewer.ScaleFactor;
+            // The hit area extends one screen unit beyond the ring. For example, at ScaleFactor 2
+            // the half-width is 10 + 1 / 2 = 10.5 document units, so it covers the drawn ring.
+            double testRadius = Radius + 1.0 / Editor.Canvas.Viewer.ScaleFactor;
             return new RectangularBounds(
                 new[]
                 {

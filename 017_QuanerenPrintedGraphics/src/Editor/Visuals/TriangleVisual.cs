@@ -30,7 +30,7 @@ namespace Quaneren.PrintedGraphics.Editor.Visuals
             // It's OK to do this here because the new AddRenderDescriptions doesn't trigger an
             // editor.Canvas.Render() call
             IsSelected = visual.IsSelected;
-            visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+            SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
             SetVisibility(visual.IsVisible);
 
             IsHitTestable = false;

@@ -53,10 +53,10 @@ namespace Quaneren.CadShotVision.Presentation.Visuals
 		{
 			CadShotEditor = editor;
 			CadShotElement = element;
-			// Carries selection over from the visual being replaced; the old visual is then set to
-			// its own state without rendering, so no redraw happens mid-swap.
+			// Carries selection over from the visual being replaced; this visual then takes the
+			// old visual's state without rendering, so no redraw happens mid-swap.
 			IsSelected = visual.IsSelected;
-			visual.SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
+			SetVisualState(visual.State, SelectionStateRenderOption.DoNotRender);
 		}
 
 		#endregion
