@@ -440,12 +440,12 @@ namespace Quaneren.Presentation.Core.Data
 			// When the removed nest is current, the previous nest is chosen if there is one, else
 			// the next, else none. The choice is made before removal, while the neighbours can
 			// still be looked up.
-			if (ReferenceEquals(GetNest(localIndex), _currentNest))
+			if (ReferenceEquals(GetNest(template, localIndex), _currentNest))
 			{
 				if (localIndex > 0)
-					_currentNest = GetNest(localIndex - 1);
+					_currentNest = GetNest(template, localIndex - 1);
 				else if (GetNestCount(template) > 1)
-					_currentNest = GetNest(localIndex + 1);
+					_currentNest = GetNest(template, localIndex + 1);
 				else
 					_currentNest = null; // This was the last template nest
 			}
@@ -493,12 +493,14 @@ namespace Quaneren.Presentation.Core.Data
 
 		public override void ClearNests(MaterialTemplate template)
 		{
-			// Cleared before the base call. A change notification is raised only when the base
-			// call has set a new current nest.
-			_currentNest = null;
+			// Cleared before the base call when it belongs to the template. A change notification
+			// is raised when the current nest ends up different.
+			var previousNest = _currentNest;
+			if (_currentNest != null && ObjectExtensions.References(_currentNest.Material.Template, template))
+				_currentNest = null;
 			base.ClearNests(template);
 
-			if (CurrentNest != null)
+			if (!ReferenceEquals(previousNest, _currentNest))
 				RaisePropertyChanged(() => CurrentNest);
 		}
 
