@@ -90,7 +90,7 @@ namespace Quaneren.Presentation.Core.Data
 
             if (_priorityList == null)
             {
-                _priorityList = DefaultPriorityList;
+                _priorityList = CreateDefaultPriorityList();
             }
 
             // Validation may append missing tools to the list in place. A false result means the
@@ -133,10 +133,17 @@ namespace Quaneren.Presentation.Core.Data
                 if (toolReferences[i].Index != 0 && !toolReferences[i].ProcessType.SupportsMultiMountPoints())
                 {
                     valid = false;
-                    // Removal only affects the local lookup copy. The container's contents keep
-                    // the entry, and the false result causes a save.
+                    // Removal here affects the local lookup copy. The container's contents are
+                    // cleaned after the loop, and the false result causes a save.
                     toolReferences.RemoveAt(i);
                 }
+            }
+
+            if (!valid)
+            {
+                var keptItems = priorityList.Contents.Where(x => !(x is ToolReference r && r.Index != 0 && !r.ProcessType.SupportsMultiMountPoints())).ToList();
+                priorityList.Contents.Clear();
+                priorityList.Contents.AddRange(keptItems);
             }
 
             foreach (Tool tool in _toolCollection.GetToolCollection())
@@ -211,12 +218,17 @@ namespace Quaneren.Presentation.Core.Data
         {
             // The cache is set before deleting the file, so the following GetPriorityList returns
             // this default and does not read from disk.
-            _priorityList = DefaultPriorityList;
+            _priorityList = CreateDefaultPriorityList();
 
             FileUtilities.DeleteFile(XmlFileName);
-            // The default is a shared static instance, so validation appends missing tools to that
-            // same object.
+            // The default is a copy owned by this instance, so validation appends missing tools to
+            // that copy only.
             ValidatePriorityList(GetPriorityList());
+        }
+
+        private static PriorityListContainer CreateDefaultPriorityList()
+        {
+            return new ToolReferencePriorityListContainer(new ToolReferencePriorityList(DefaultPriorityList.Contents.OfType<ProcessListItem>().ToArray()), SortingOptionsFileSource.DefaultSortingOptions);
         }
 
         [Obfuscation(Exclude = true)]

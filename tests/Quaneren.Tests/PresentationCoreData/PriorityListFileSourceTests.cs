@@ -20,7 +20,7 @@ namespace Quaneren.Tests.PresentationCoreData
 
             PriorityListContainer read = new PriorityListFileSource(Folder, null).GetPriorityList();
 
-            Assert.Same(PriorityListFileSource.DefaultPriorityList, read);
+            Assert.Equal(PriorityListFileSource.DefaultPriorityList.Contents, read.Contents);
             Assert.False(File.Exists(PathOf(PriorityListFileSource.FileName)));
         }
     }
