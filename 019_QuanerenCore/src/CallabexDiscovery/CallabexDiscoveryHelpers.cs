@@ -74,6 +74,11 @@ namespace Quaneren.Core.CallabexDiscovery
         /// </summary>
         private static int _commandGroupCount;
 
+        /// <summary>
+        /// Guards the group count and the creation and closing of the shared client.
+        /// </summary>
+        private static readonly object CommandGroupLock = new object();
+
         private static UdpClient _udpClient;
 
         private static void LogException(Exception exception, string additionalMessage)
@@ -102,22 +107,30 @@ namespace Quaneren.Core.CallabexDiscovery
                 });
             }
 
-            // The receive timeout bounds each blocking Receive on this client to 3000 ms.
-            var result = new UdpClient(AddressFamily.InterNetwork)
+            lock (CommandGroupLock)
             {
-                ExclusiveAddressUse = false, //must be false to share UDP
-                Client = { ReceiveTimeout = CallabexDiscoveryReceiveTimeout }
-            };
+                if (_udpClient?.Client != null)
+                {
+                    return _udpClient;
+                }
 
-            // Explicitly reuse an address so that multiple programs can receive the same broadcast.
-            result.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            // Binding to every local address on 9460 with address reuse lets this client coexist
-            // with the per-NIC and unicast sockets that use the same port.
-            result.Client.Bind(new IPEndPoint(IPAddress.Any, 9460));
+                // The receive timeout bounds each blocking Receive on this client to 3000 ms.
+                var result = new UdpClient(AddressFamily.InterNetwork)
+                {
+                    ExclusiveAddressUse = false, //must be false to share UDP
+                    Client = { ReceiveTimeout = CallabexDiscoveryReceiveTimeout }
+                };
 
-            _udpClient = result;
+                // Explicitly reuse an address so that multiple programs can receive the same broadcast.
+                result.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                // Binding to every local address on 9460 with address reuse lets this client coexist
+                // with the per-NIC and unicast sockets that use the same port.
+                result.Client.Bind(new IPEndPoint(IPAddress.Any, 9460));
 
-            return result;
+                _udpClient = result;
+
+                return result;
+            }
         }
 
         private static void CloseUdpClient()
@@ -131,9 +144,12 @@ namespace Quaneren.Core.CallabexDiscovery
 
         private static void DoneWithUdpClient()
         {
-            if (_commandGroupCount == 0)
+            lock (CommandGroupLock)
             {
-                CloseUdpClient();
+                if (_commandGroupCount == 0)
+                {
+                    CloseUdpClient();
+                }
             }
         }
 
@@ -154,18 +170,24 @@ namespace Quaneren.Core.CallabexDiscovery
 
         public static void StartCommandGroup()
         {
-            _commandGroupCount++;
+            lock (CommandGroupLock)
+            {
+                _commandGroupCount++;
+            }
         }
 
         public static void EndCommandGroup()
         {
-            _commandGroupCount--;
-            // Clamps at zero so an unmatched End cannot make the count negative and block later
-            // closes.
-            if (_commandGroupCount <= 0)
+            lock (CommandGroupLock)
             {
-                _commandGroupCount = 0;
-                DoneWithUdpClient();
+                _commandGroupCount--;
+                // Clamps at zero so an unmatched End cannot make the count negative and block later
+                // closes.
+                if (_commandGroupCount <= 0)
+                {
+                    _commandGroupCount = 0;
+                    DoneWithUdpClient();
+                }
             }
         }
 
