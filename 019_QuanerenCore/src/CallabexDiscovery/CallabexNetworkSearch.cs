@@ -48,7 +48,13 @@ public class CallabexNetworkSearch<T>
 		}
 
 		if (_callabexSearchTask != null) {
-			if (!_callabexSearchTask.IsCompleted) _callabexSearchTask.Wait(TimeSpan.FromSeconds(5));
+			if (!_callabexSearchTask.IsCompleted) {
+				try {
+					_callabexSearchTask.Wait(TimeSpan.FromSeconds(5));
+				}
+				catch (AggregateException) {
+				}
+			}
 			_callabexSearchTask = null;
 		}
 
@@ -61,10 +67,10 @@ public class CallabexNetworkSearch<T>
 		DeviceResults.Clear();
 		_cancelToken = new();
 		_callabexSearchTask = CallabexDiscoveryHelpers.FindCallabexDevicesAsync<T>(deviceType, DeviceResults, _cancelToken.Token);
-		// Registered before IsSearching is set, so a fast completion may clear the flag and then
-		// see it set to true again.
-		_callabexSearchTask.ContinueWith(CallabexDiscoveryCompleted);
+		// Set before the completion handler is registered, so a fast completion clears the flag
+		// afterwards.
 		IsSearching = true;
+		_callabexSearchTask.ContinueWith(CallabexDiscoveryCompleted);
 	}
 
 	public event EventHandler CallabexSearchFailedWithException;
