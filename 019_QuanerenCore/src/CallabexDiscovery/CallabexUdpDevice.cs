@@ -901,8 +901,8 @@ namespace Quaneren.Core.CallabexDiscovery
                 {
                     WebClientSupport.SetBinaryFileType(wc);
                     // With the web server, the check counts as passing when the file's URL can be
-                    // opened for writing; any exception means it does not exist.
-                    using (wc.OpenWrite(uri)) { }
+                    // opened for reading; any exception means it does not exist.
+                    using (wc.OpenRead(uri)) { }
                 }
                 return true;
             }
@@ -1049,7 +1049,7 @@ namespace Quaneren.Core.CallabexDiscovery
                             // If the device reports a different offset, the local stream seeks
                             // there and the loop goes on, so data is resent from the device's
                             // position rather than skipped or written twice.
-                            if (nextPos != startPos)
+                            if (nextPos != fos.Stream.Position)
                             {
                                 // clear and reset when out of sync so we start writing where 
                                 // we left off and not over what we just did
