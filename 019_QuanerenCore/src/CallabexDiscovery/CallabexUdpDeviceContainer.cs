@@ -995,6 +995,7 @@ namespace Quaneren.Core.CallabexDiscovery
 			_hasSetPreviousMinX = true;
 
 			// Upload in parallel
+			bool allUploaded = true;
 			Parallel.ForEach(
 				_devices.OfType<IProjectorController>(),
 				controller =>
@@ -1041,10 +1042,14 @@ namespace Quaneren.Core.CallabexDiscovery
 							FileUtilities.CopyFile( tempFileName, Path.Combine( archivePath, Path.GetFileName( tempFileName ) ), false );
 						}
 
-						controller.UploadSingleImage( tempFileName, cancellationToken );
+						if( !controller.UploadSingleImage( tempFileName, cancellationToken ) )
+						{
+							allUploaded = false;
+						}
 					}
 					catch( Exception ex )
 					{
+						allUploaded = false;
 						Logger.LogException( ex );
 					}
 					finally
@@ -1064,9 +1069,8 @@ namespace Quaneren.Core.CallabexDiscovery
 				Logger.LogMessages( "Upload Log", logMessages, logFilePath );
 			}
 
-			// Returns true once every upload has been attempted. Per-device upload results are not
-			// collected.
-			return true;
+			// Returns true once every upload has been attempted and none of them failed or threw.
+			return allUploaded;
 		}
 
 		private class NumberedBitmap
