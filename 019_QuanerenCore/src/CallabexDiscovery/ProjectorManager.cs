@@ -104,8 +104,8 @@ namespace Quaneren.Core.CallabexDiscovery
                 {
                     if (!ActiveProjectors.Any(p => p.HasIpAddress(newProjector.IpAddressStr)))
                     {
-                        // The projector is added before its command is sent, so it stays listed as
-                        // active even if the command fails.
+                        // The projector is added before its command is sent and is taken back out
+                        // if the command fails.
                         ActiveProjectors.Add(newProjector);
 
                         var inactiveProjector = InactiveProjectors.Find(p => p.HasIpAddress(newProjector.IpAddressStr));
@@ -127,7 +127,25 @@ namespace Quaneren.Core.CallabexDiscovery
 
                 // Commands run while the lock is still held, so other callers wait until every
                 // projector has answered or timed out.
-                returnValue =  ProcessProjectorOperations(operations, ProjectorController.ProjectorStateType.ProjectorOn, cancellationToken);
+                var failed = new ConcurrentList<IProjectorController>();
+                Parallel.ForEach(operations, o =>
+                {
+                    var single = new Dictionary<IProjectorController, ProjectorOperation> { { o.Key, o.Value } };
+                    if (!ProcessProjectorOperations(single, ProjectorController.ProjectorStateType.ProjectorOn, cancellationToken))
+                    {
+                        failed.Add(o.Key);
+                    }
+                });
+
+                returnValue = !failed.Any();
+                foreach (var failedProjector in failed)
+                {
+                    ActiveProjectors.Remove(failedProjector);
+                    if (operations[failedProjector] == ProjectorOperation.Display)
+                    {
+                        InactiveProjectors.Add(failedProjector);
+                    }
+                }
             }
 
             CallabexDiscoveryHelpers.EndCommandGroup();
@@ -273,7 +291,13 @@ namespace Quaneren.Core.CallabexDiscovery
         public static bool ShutDownAllProjectors(CancellationToken? cancellationToken = null)
         {
             // Takes a snapshot so the lists can be changed while the snapshot is being iterated.
-            return DeactivateProjectors(ActiveProjectors.Concat(InactiveProjectors).ToList(), true, cancellationToken);
+            List<IProjectorController> snapshot;
+            lock (_projectorLock)
+            {
+                snapshot = ActiveProjectors.Concat(InactiveProjectors).ToList();
+            }
+
+            return DeactivateProjectors(snapshot, true, cancellationToken);
         }
 
         /// <summary>
