@@ -94,7 +94,7 @@ namespace Quaneren.Core
 
         public static IReadOnlyList<ColorFavorability> GetColorsFromTexture(BitmapSource image)
         {
-            return GetDominantColorHsl(GetBytesFromBitmapSource(image), image.PixelWidth, image.PixelHeight);
+            return GetDominantColorHsl(GetBytesFromBitmapSource(image), image.PixelWidth, image.PixelHeight, image.Format.BitsPerPixel / 8);
         }
         
         public static HSLColor GetColorFromTexture(BitmapSource image)
@@ -105,8 +105,8 @@ namespace Quaneren.Core
         
         private static byte[] GetBytesFromBitmapSource(BitmapSource bitmapSource)
         {
-            // The stride assumes there is no row padding; the sampler below also assumes 4 bytes
-            // per pixel.
+            // The stride assumes there is no row padding; the sampler below is given the bytes
+            // per pixel of the source format.
             var stride = bitmapSource.PixelWidth * (bitmapSource.Format.BitsPerPixel / 8);
             var byteArray = new byte[stride * bitmapSource.PixelHeight];
             bitmapSource.CopyPixels(byteArray, stride, 0);
@@ -157,7 +157,7 @@ namespace Quaneren.Core
             {
                 for (var col = initialColumn; col < width; col += rowsToSkipPerIteration)
                 {
-                    // The 4 bytes for each pixel
+                    // The bytes for each pixel
                     var setting = ((row + col) * bytesPerPixel);
 
                     // Setup Red, Green & Blue bytes from the source image
