@@ -122,7 +122,7 @@ namespace Quaneren.Core
 				//we need to account for 0rotation first
 				double dRotationZero = constrains.InitialAngleFromPattern? _owner.Rotation : 0d;
 				if (constrains.Constraint == Constraint.RotationNotAllowed)
-					return dRotationZero;
+					return dRotationZero - ZeroRotation;
 				//determine which rotation constraint to use, and then calculate its effect
 				double dMultiplicityTimesI = System.Math.Round(Rotation / constrains.Angle);
 				double dConstraintAngle = constrains.Angle * dMultiplicityTimesI;
@@ -158,8 +158,8 @@ namespace Quaneren.Core
 				if (_bFlipped != value)
 				{
 					_bFlipped = value;
-					// A flip does not clear _perim, so a perimeter already built for the old flip
-					// is still returned.
+					// A flip also clears _perim, so the perimeter is rebuilt for the new flip.
+					_perim = null;
 					Invalidate();
 				}
 			}
