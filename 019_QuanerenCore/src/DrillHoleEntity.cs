@@ -79,7 +79,7 @@ namespace Quaneren.Core
         Point2d _v;
         [NonSerialized]
         Handle[] _handles = null;
-        MinMax _mmCache = new MinMax();
+        MinMax _mmCache = null;
 
         #endregion
 
@@ -123,8 +123,9 @@ namespace Quaneren.Core
                 if (_v != value)
                 {
                     _v = value;
-                    // A vector change does not invalidate geometry, so a cached MinMax keeps the
-                    // old radius until the origin changes.
+                    // A vector change invalidates geometry, so a cached MinMax picks up the new
+                    // radius.
+                    InvalidateGeometry();
                     OnVectorChanged(EventArgs.Empty);
                 }
             }
