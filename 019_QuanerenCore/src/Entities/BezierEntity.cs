@@ -213,7 +213,8 @@ namespace Quaneren.Core.Entities
                 ExtensionStyles, 
                 Order, 
                 persistentId, 
-                PartTemplateId);
+                PartTemplateId,
+                ExcludeFromPerimeter);
 
         public override bool Transform(ITransform2d tm)
         {
