@@ -400,7 +400,8 @@ namespace Quaneren.Core.Entities
         ExtensionStyles,
         Order,
         persistentId,
-        PartTemplateId);
+        PartTemplateId,
+        ExcludeFromPerimeter);
     }
 
     /// <inheritdoc />
