@@ -256,8 +256,8 @@ namespace Quaneren.Core.Entities
                 // Circle2d has no setter, so a new circle is built keeping the other two values.
                 // When the field is null, a deserialized entity starts with radius 1.0 and
                 // counterclockwise until the other members arrive in turn. The radius is passed as
-                // _geometry.Start, as the shown Circle2d constructor order requires.
-                _geometry = _geometry == null ? new Circle2d(value, 1.0, CircularDirection.Counterclockwise) : new Circle2d(value, _geometry.Start, _geometry.Direction);
+                // _geometry.Radius, as the shown Circle2d constructor order requires.
+                _geometry = _geometry == null ? new Circle2d(value, 1.0, CircularDirection.Counterclockwise) : new Circle2d(value, _geometry.Radius, _geometry.Direction);
                 RaisePropertyChanged(() => Geometry);
                 RaisePropertyChanged(() => Center);
             }
@@ -289,8 +289,8 @@ namespace Quaneren.Core.Entities
             get { return _geometry.Direction; }
             set
             {
-                // Keeps center and radius, passing the radius through Start as in the Center
-                // setter; a null field gets the origin and radius 1.0.
+                // Keeps center and start point, and so the radius; a null field gets the origin and
+                // radius 1.0.
                 _geometry = _geometry == null ? new Circle2d(new Point2d(), 1.0, value) : new Circle2d(_geometry.Center, _geometry.Start, value);
                 RaisePropertyChanged(() => Geometry);
                 RaisePropertyChanged(() => Direction);
