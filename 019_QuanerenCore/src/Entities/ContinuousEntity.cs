@@ -263,7 +263,7 @@ namespace Quaneren.Core.Entities
                         var closeIntersections = Curve2d.AverageCloseIntersections(intersecteeAsCurveEntity.Curve, allIntersections, 1E-3).ToList();
                         var splitType = EntitySplitResult.GetSplitType(allIntersections, tval =>
                         {
-                            var pt = asCurve.Curve.AtT(tval);
+                            var pt = intersecteeAsCurveEntity.Curve.AtT(tval);
                             return pt.IsWithinCircle(Start, tolerance) || pt.IsWithinCircle(End, tolerance);
                         });
                         var splitCurves = intersecteeAsCurveEntity.Curve.Split(closeIntersections.ToArray());
