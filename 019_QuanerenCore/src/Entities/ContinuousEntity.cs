@@ -290,7 +290,7 @@ namespace Quaneren.Core.Entities
                 // A rectangle is split as its poly form.
                 return SplitAtIntersections(otherAsRect.AsPoly, tolerance);
             }
-            Debugger.Break();
+            if (Debugger.IsAttached) Debugger.Break();
             throw new InvalidOperationException("Unrecognized entity type.");
         }
 

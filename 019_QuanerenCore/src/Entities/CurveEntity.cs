@@ -243,7 +243,8 @@ namespace Quaneren.Core.Entities
             }
             // Any entity type not handled above stops in the debugger when one is attached and
             // then throws.
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached)
+                System.Diagnostics.Debugger.Break();
             throw new InvalidOperationException("Unrecognized continuous entity type.");
 
         }

@@ -251,7 +251,7 @@ namespace Quaneren.Core.Entities
                 case RectangleEntity rectangleEntity:
                     return rectangleEntity.AsPoly.Geometry.Intersect(_geometry);
             }
-            Debugger.Break();
+            if (Debugger.IsAttached) Debugger.Break();
             throw new InvalidOperationException("Unrecognized continuous entity type.");
         }
 

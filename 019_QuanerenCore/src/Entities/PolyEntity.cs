@@ -261,7 +261,7 @@ namespace Quaneren.Core.Entities
                 case RectangleEntity rectangleEntity:
                     return _geometry.Intersect(rectangleEntity.AsPoly.Geometry);
             }
-            Debugger.Break();
+            if (Debugger.IsAttached) Debugger.Break();
             throw new InvalidOperationException("Unrecognized continuous entity type.");
         }
 
