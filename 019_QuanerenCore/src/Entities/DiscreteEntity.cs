@@ -139,10 +139,12 @@ namespace Quaneren.Core.Entities
             // is taken from the angle of the resulting vector, so scaling does not affect it.
             var l = tm.Transform(Center, Rotation);
 
-            // Neither cached field is reset here, so earlier absolute primitives and bounds remain
-            // as they were.
+            // Both cached fields are reset here, so absolute primitives and bounds are rebuilt
+            // from the new placement.
             Center = l.A;
             Rotation = l.V.Angle;
+            _absolutePrimitives = null;
+            _bounds = null;
             return true;
         }
     }
