@@ -86,9 +86,10 @@ namespace Quaneren.Core.Entities
                     // test.
                     if (previous != null)
                     {
-                        current = this[j] as ContinuousEntity;
-                        if (current != null)
+                        var next = this[j] as ContinuousEntity;
+                        if (next != null)
                         {
+                            current = next;
                             // 0.011 is the same gap as the default joinTolerance of
                             // GetGroupedEntities. Ends closer than this count as joined, so a tiny
                             // drawing gap does not break the loop.
