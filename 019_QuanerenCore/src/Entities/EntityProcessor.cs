@@ -325,7 +325,7 @@ namespace Quaneren.Core.Entities
             else if (isPoly1)
             {
                 var geom = poly1.Geometry;
-                yield return poly1Point.IsWithinCircle(geom.StartLine.B, .01) ? poly1.With(null, null, GetPolyWithStart(geom, result.Geometry.Start)) : poly1.With(null, null, GetPolyWithEnd(geom, result.Geometry.Start));
+                yield return poly1Point.IsWithinCircle(geom.StartLine.A, .01) ? poly1.With(null, null, GetPolyWithEnd(geom, result.Geometry.Start)) : poly1.With(null, null, GetPolyWithStart(geom, result.Geometry.Start));
             }
             else if (line1 != null)
             {
@@ -347,7 +347,7 @@ namespace Quaneren.Core.Entities
             else if (isPoly2)
             {
                 var geom = poly2.Geometry;
-                yield return poly2Point.IsWithinCircle(geom.EndLine.A, .01) ? poly2.With(null, null, GetPolyWithEnd(geom, result.Geometry.End)) : poly2.With(null, null, GetPolyWithStart(geom, result.Geometry.End));
+                yield return poly2Point.IsWithinCircle(geom.EndLine.B, .01) ? poly2.With(null, null, GetPolyWithStart(geom, result.Geometry.End)) : poly2.With(null, null, GetPolyWithEnd(geom, result.Geometry.End));
             }
             else if (line2 != null)
             {
