@@ -81,7 +81,7 @@ namespace Quaneren.Core.Entities
             t.Scale(arc.Radius);
             // For a whole circle the start and end coincide, so the chord has no usable direction
             // and a different reference is needed.
-            if (Math.Abs(arc.SweepAngle) < 2.0 * Math.PI || !unitStart.IsWithinCircle(Point2d.Zero, 0.011))
+            if (Math.Abs(Math.Abs(arc.SweepAngle) - 2.0 * Math.PI) >= 0.000001 || !unitStart.IsWithinCircle(Point2d.Zero, 0.011))
             {
                 t.Rotate(unitStart.Angle - controlStart.Angle);
             }
@@ -189,7 +189,7 @@ namespace Quaneren.Core.Entities
                 Poly2d poly = simple.GetInterpolatedPoly();
                 // if Polys were more complex then they probably don't convert correctly
                 var be = new BezierGroupEntity(ent.Layer, ent.SecondaryLayers, new BezierGroup2d((BezierGroup2d)new Spline2d(poly, false)),
-                    simple.Seam, simple.DynamicEntities, simple.ExtensionStyles, -1, null, null, false);
+                    simple.Seam, simple.DynamicEntities, simple.ExtensionStyles, simple.Order, null, null, simple.ExcludeFromPerimeter);
                 yield return be;
 
                 yield break;
