@@ -34,7 +34,11 @@ namespace Quaneren.Core.Entities.Extends
             // Hack to set up all points correctly
             var segments = polyEntity.Geometry.Segments.ToList();
             if (startDistance < endDistance)
+            {
                 segments[0] = geometry;
+                if (segments.Count > 1)
+                    segments[1] = new Line2d(geometry.B, segments[1].B);
+            }
             else
                 segments[segments.Count - 1] = geometry;
             // The poly is rebuilt from each segment's start point plus the final end point, so the
