@@ -1359,7 +1359,7 @@ namespace Quaneren.Core.Entities.Extensions {
 						else {
 							var currTmp = sep.currentSeamEntity.WithToeExtension(sep.currentSeamWidth);
 							var nextTmp = sep.nextSeamEntity.WithHeelExtension(sep.nextSeamWidth);
-							if (currTmp.Start.DistanceTo(nextTmp.End) < .020)
+							if (currTmp.End.DistanceTo(nextTmp.Start) < .020)
 								returnPoints.endPoint = sep.nextToCurrentIntersectionPoint;
 							else {
 								returnPoints.endPoint = currTmp.End;
