@@ -745,10 +745,10 @@ namespace Quaneren.Core.Entities.Extensions
                         List<Quaneren.Core.Geometry.Point2d> intersections2 = new List<Quaneren.Core.Geometry.Point2d>(currentEntity.GetIntersectionPoints(thirdEntity));
                         if (intersections2.Count >= 1)
                         {
-                            // The nearness test reuses the first crossing found with the piece
-                            // after next, not the crossing with the third piece.
-                            double distanceToStart = intersections[0].DistanceTo(currentEntity.Start);
-                            double distanceToEnd = intersections[0].DistanceTo(currentEntity.End);
+                            // The nearness test uses the first crossing found with the third
+                            // piece.
+                            double distanceToStart = intersections2[0].DistanceTo(currentEntity.Start);
+                            double distanceToEnd = intersections2[0].DistanceTo(currentEntity.End);
 
                             if (distanceToStart > distanceToEnd) // intersection is closer to the end
                             {
@@ -894,10 +894,10 @@ namespace Quaneren.Core.Entities.Extensions
                         List<Quaneren.Core.Geometry.Point2d> intersections2 = new List<Quaneren.Core.Geometry.Point2d>(redefinedEntity1a.GetIntersectionPoints(redefinedEntity2a));
                         if (intersections2.Count >= 1)
                         {
-                            // As in the trim pass, the nearness test reuses the crossing with the
-                            // piece after next.
-                            double distanceToStart = intersections[0].DistanceTo(currentEntity.Start);
-                            double distanceToEnd = intersections[0].DistanceTo(currentEntity.End);
+                            // As in the trim pass, the nearness test uses the crossing with the
+                            // third piece.
+                            double distanceToStart = intersections2[0].DistanceTo(currentEntity.Start);
+                            double distanceToEnd = intersections2[0].DistanceTo(currentEntity.End);
 
                             if (distanceToStart > distanceToEnd) // intersection is closer to the end
                             {
