@@ -151,11 +151,12 @@ namespace Quaneren.Core.Entities.Notches
             // throws.
             switch (distanceUnits)
             {
-                // Fractional ignores placement: Middle is also clamped to 0..1, so a fractional
-                // Middle position can never lie before the midpoint.
+                // Middle is measured from the midpoint, so it is clamped to -0.5..0.5; Start and
+                // End are clamped to 0..1.
                 case DistanceUnits.Fractional:
-                    if (distance < 0) distance = 0;
-                    if (distance > 1) distance = 1;
+                    double fractionalMin = placement == Placement.Middle ? -0.5 : 0;
+                    if (distance < fractionalMin) distance = fractionalMin;
+                    if (distance > fractionalMin + 1) distance = fractionalMin + 1;
                     break;
                 case DistanceUnits.Percentage:
                     switch (placement)
@@ -245,15 +246,14 @@ namespace Quaneren.Core.Entities.Notches
                     switch (DistanceUnits)
                     {
                         case DistanceUnits.Fractional:
-                            reverseDistance = entityLength - (entityLength / 2 + Distance * (entityLength / 2));
+                            reverseDistance = entityLength - (entityLength / 2 + Distance * entityLength);
                             break;
                         case DistanceUnits.Native:
                             reverseDistance = entityLength - (entityLength / 2 + Distance);
                             break;
                         case DistanceUnits.Percentage:
-                            // Percentage is taken of the whole length here, while Fractional at
-                            // Middle is scaled by half the length; the two cases are not
-                            // interchangeable.
+                            // Percentage is taken of the whole length here, as is Fractional at
+                            // Middle.
                             reverseDistance = entityLength - (entityLength / 2 + Distance / 100 * entityLength);
                             break;
                     }
