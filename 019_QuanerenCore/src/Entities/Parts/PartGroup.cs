@@ -660,7 +660,8 @@ namespace Quaneren.Core.Entities.Parts
             // below the root. The root set does not change, because the part never leaves the
             // tree.
             member.Group.Parts.Remove(droppedTemplate);
-            member.Group.RemoveUniqueIdExcept(droppedTemplate.UniqueId, Root);
+            if (!member.Group.References(Root))
+                member.Group.RemoveUniqueIdExcept(droppedTemplate.UniqueId, Root);
 
             AddUniqueIdExcept(droppedTemplate.UniqueId, Root);
 
@@ -683,7 +684,8 @@ namespace Quaneren.Core.Entities.Parts
             // move unique ID's
             foreach (var id in droppedGroup.GetAllParts().Select(t => t.UniqueId).ToList())
             {
-                droppedGroup.Parent.RemoveUniqueIdExcept(id, Root);
+                if (!droppedGroup.Parent.References(Root))
+                    droppedGroup.Parent.RemoveUniqueIdExcept(id, Root);
                 AddUniqueIdExcept(id, Root);
             }
 
