@@ -32,7 +32,8 @@ namespace Quaneren.Core.Entities
 
             // The cached poly is built right after the fields are set because bounds, lengths,
             // splitting and intersections all delegate to it.
-            AsPoly = new PolyEntity(Layer, SecondaryLayers, GetPoly(new PositiveDouble(0.001)), _seam, DynamicEntities, extensionStyles: extensionStyles);
+            AsPoly = new PolyEntity(Layer, SecondaryLayers, GetPoly(new PositiveDouble(0.001)), _seam, DynamicEntities, extensionStyles: extensionStyles,
+                                    persistentId: PersistentId, partTemplateId: PartTemplateId, excludeFromPerimeter: ExcludeFromPerimeter);
 
             UpdateNotchesFromGeometryChange();
         }
@@ -179,7 +180,7 @@ namespace Quaneren.Core.Entities
         }
 
         public override Point2d EndVector => _polyEntity.EndVector;
-        public override Point2d StartVector => _polyEntity.EndVector;
+        public override Point2d StartVector => _polyEntity.StartVector;
 
         #endregion
 
