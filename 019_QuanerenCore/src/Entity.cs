@@ -295,6 +295,7 @@ namespace Quaneren.Core
           if (entityGraphVertexStack.Count != 0)
           {
             directedEntityStack.Pop();
+            directedEntity2 = directedEntityStack.Peek();
             entityGraphVertex1 = entityGraphVertexStack.Pop();
             num = intStack.Pop();
             ++num;
@@ -409,6 +410,7 @@ namespace Quaneren.Core
             if (graphVertex.Match((dent), dTol))
             {
               directedEntityList3.AddRange((IEnumerable<DirectedEntity>) graphVertex.Rejects);
+              graphVertex.ClearRejects();
               flag = true;
               break;
             }

@@ -322,6 +322,7 @@ namespace Quaneren.Core.Graphs
                         if (v.Match(regP, matchTol))
                         {
                             rejects.AddRange(v.Rejects);
+                            v.ClearRejects();
                             found = true;
                             break;
                         }
