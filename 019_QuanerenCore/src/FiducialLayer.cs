@@ -87,7 +87,7 @@ namespace Quaneren.Core
 
             // If entity is already master and should become master, there is nothing to do
             var isFiducial = EntityIsFiducial(entity, out var fidEntity);
-            var alreadyMaster = EntityIsMasterFiducial(fidEntity);
+            var alreadyMaster = isFiducial && EntityIsMasterFiducial(fidEntity);
             if (isFiducial && isMaster && alreadyMaster)
                 return entity;  // No need to change anything
 
