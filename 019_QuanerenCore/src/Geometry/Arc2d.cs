@@ -570,7 +570,7 @@ namespace Quaneren.Core.Geometry
                 // rescales them to the arc's 0..1.
                 var parameter = result / (Math.Abs(this.SweepAngle) / (2 * Math.PI));
 
-                if (new ClosedInterval<double>(0, Math.Abs(this.SweepAngle) / (2 * Math.PI)).Contains(parameter))
+                if (new ClosedInterval<double>(0, 1).Contains(parameter))
                 {
                     newresults.Add(parameter);
                 }
