@@ -767,11 +767,16 @@ namespace Quaneren.Core.Geometry
                         break;
                     case 3:
                         _curves[idx] = new Bezier2d(bez.Start, bez.StartHandle, bez.EndHandle, pt);
+                        if (idx + 1 < _curves.Count)
+                        {
+                            var nextBez = (Bezier2d)_curves[idx + 1];
+                            _curves[idx + 1] = new Bezier2d(pt, nextBez.StartHandle, nextBez.EndHandle, nextBez.End);
+                        }
                         break;
                 }
 
-                // localIndex is never 0 when i is not 0, so this branch does not run; moving a
-                // junction (slot 3) does not update the next segment's start.
+                // localIndex is never 0 when i is not 0, so this branch does not run; the
+                // junction (slot 3) case above updates the next segment's start.
                 if (localIndex == 0 && idx > 0)
                 {
                     _curves[idx - 1] = new Bezier2d(bez.Start, bez.StartHandle, bez.EndHandle, pt);
@@ -1124,7 +1129,7 @@ namespace Quaneren.Core.Geometry
                         }
                         else
                         {
-                            result.Add(temp.First());
+                            result.Add(new BezierGroup2d((Bezier2d)temp.First()));
                         }
                     }
                     else
