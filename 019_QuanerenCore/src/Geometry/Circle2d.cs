@@ -319,9 +319,9 @@ namespace Quaneren.Core.Geometry
                 //There will be one intersection at the top (or bottom) of the circle
                 double[] toReturn;
                 if (Direction == CircularDirection.Counterclockwise)
-                    toReturn = new double[] { 0.25 - normalizedStartAngle };
+                    toReturn = new double[] { ((0.25 - normalizedStartAngle) % 1 + 1) % 1 };
                 else
-                    toReturn = new double[] { 0.75 + normalizedStartAngle };
+                    toReturn = new double[] { ((0.75 + normalizedStartAngle) % 1 + 1) % 1 };
                 if (I.Contains(toReturn[0]))
                     return toReturn;
             }
@@ -330,9 +330,9 @@ namespace Quaneren.Core.Geometry
             {
                 double[] toReturn;
                 if (Direction == CircularDirection.Counterclockwise)
-                    toReturn = new double[] { 0.75 - normalizedStartAngle };
+                    toReturn = new double[] { ((0.75 - normalizedStartAngle) % 1 + 1) % 1 };
                 else
-                    toReturn = new double[] { 0.25 + normalizedStartAngle };
+                    toReturn = new double[] { ((0.25 + normalizedStartAngle) % 1 + 1) % 1 };
                 if (I.Contains(toReturn[0]))
                     return toReturn;
             }
@@ -450,11 +450,11 @@ namespace Quaneren.Core.Geometry
         protected override List<Curve2d> SplitCore(IEnumerable<double> tvals)
         {
             var curves = new List<Curve2d>();
-            var refAngle = StartAngle;
+            var refAngle = 0.0;
             foreach (var t in tvals)
             {
                 var p = VAtT(t);
-                var angle = p.Angle;
+                var angle = p.Angle - StartAngle;
                 const double tolerance = 0.001;
                 if (this.Direction == CircularDirection.Counterclockwise)
                 {
@@ -478,7 +478,7 @@ namespace Quaneren.Core.Geometry
                         angle -= 2 * Math.PI;
                     }
                 }
-                var toAdd = new Arc2d(Center, Radius, refAngle, angle - refAngle);
+                var toAdd = new Arc2d(Center, Radius, StartAngle + refAngle, angle - refAngle);
                 // Arcs no longer than 0.001 are dropped and the cut angle stays put, so duplicate
                 // or near-duplicate t values do not make empty pieces.
                 if (toAdd.GetArcLength() > 0.001)
