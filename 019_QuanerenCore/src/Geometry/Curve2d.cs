@@ -231,9 +231,9 @@ namespace Quaneren.Core.Geometry
                     // advance to the next segment
                     if (pts[pass].DistanceToSquared(pts[pass + 1]) < lengthLimit)
                     {
-                        // Skips both halves when the first half is already short. The second half
-                        // is then taken to be within range without being checked.
-                        pass = pass + 2;
+                        // Skips the first half when it is already short. The second half is then
+                        // checked on the next iteration.
+                        pass = pass + 1;
                     }
                 }
                 else
