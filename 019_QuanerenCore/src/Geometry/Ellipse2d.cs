@@ -285,8 +285,8 @@ namespace Quaneren.Core.Geometry
             double tValueTotalDistanceStroked = 0;
             double distanceTotalStroked = 0;
 
-            double distanceForThisPoint = width * 2;
-            if ((width > 0 && Direction == CircularDirection.Clockwise) ||
+            double distanceForThisPoint = Math.Abs(width) * 2;
+            if (width == 0 || (width > 0 && Direction == CircularDirection.Clockwise) ||
                 (width < 0 && Direction == CircularDirection.Counterclockwise))
             {
                 //NOTE: This spline expansion is unrealiable, often leading to little spikes, and is less accurate usually. So
@@ -301,7 +301,7 @@ namespace Quaneren.Core.Geometry
             while (tValueTotalDistanceStroked < 0.125)
             {
                 topLeftTValues.Add(tValueTotalDistanceStroked);
-                var distanceThisTime = Math.Min(Math.Min(this.RadiusOfCurvature(tValueTotalDistanceStroked) / 3, width * 3), distanceForThisPoint * 1.5);
+                var distanceThisTime = Math.Min(Math.Min(this.RadiusOfCurvature(tValueTotalDistanceStroked) / 3, Math.Abs(width) * 3), distanceForThisPoint * 1.5);
                 distanceTotalStroked += distanceThisTime;
                 distanceForThisPoint = distanceThisTime;
                 tValueTotalDistanceStroked = TAtDistance(distanceTotalStroked);
@@ -315,7 +315,7 @@ namespace Quaneren.Core.Geometry
             while (tValueTotalDistanceStroked > 0.125)
             {
                 bottomLeftTValues.Add(tValueTotalDistanceStroked);
-                var distanceThisTime = Math.Min(Math.Min(this.RadiusOfCurvature(tValueTotalDistanceStroked) / 3, width * 3), distanceForThisPoint * 1.5);
+                var distanceThisTime = Math.Min(Math.Min(this.RadiusOfCurvature(tValueTotalDistanceStroked) / 3, Math.Abs(width) * 3), distanceForThisPoint * 1.5);
                 distanceTotalStroked -= distanceThisTime;
                 tValueTotalDistanceStroked = TAtDistance(distanceTotalStroked);
             }
