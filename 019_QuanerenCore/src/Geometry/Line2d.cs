@@ -361,10 +361,9 @@ namespace Quaneren.Core.Geometry
             {
                 case IntersectionCode.InputWasParallel:
                 case IntersectionCode.InputWasCollinear:
-                    // For parallel or collinear input, only the ends of the other line are
-                    // measured. Overlapping collinear segments therefore can report a positive
-                    // distance.
-                    return Math.Min(DistanceTo(ln.A), DistanceTo(ln.B));
+                    // For parallel or collinear input, the ends of each line are measured against
+                    // the other line, and the smallest of the four distances is taken.
+                    return Math.Min(Math.Min(ln.DistanceTo(A), ln.DistanceTo(B)), Math.Min(DistanceTo(ln.A), DistanceTo(ln.B)));
 
                     // Hack to deal with roundoff and tolerance errors in the intersection
                     // - want to return the distance to the closest point or end
@@ -520,9 +519,8 @@ namespace Quaneren.Core.Geometry
         /// <param name="lnB">The line to see if we're intersecting with.</param>
         public IEnumerable<double> IntersectionTvals(Line2d lnB)
         {
-            // Always holds exactly one value. When the segments do not cross, the value is 0,
-            // which cannot be told apart from a crossing at A.
-            return new List<double> { Point2d.Intersection(A, B, lnB.A, lnB.B, out Point2d pt, 0.001) == IntersectionCode.OnAandB ? FractionOf(pt) : 0 };
+            // Holds one value when the segments cross, and is empty when they do not.
+            return Point2d.Intersection(A, B, lnB.A, lnB.B, out Point2d pt, 0.001) == IntersectionCode.OnAandB ? new List<double> { FractionOf(pt) } : new List<double>();
         }
 
         /// <summary>
