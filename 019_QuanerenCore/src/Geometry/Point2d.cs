@@ -646,11 +646,11 @@ namespace Quaneren.Core.Geometry
 		
 		internal static Point2d Average(IEnumerable<Point2d> points)
 		{
-			double n = 1;
+			double n = 0;
 			var avg = Point2d.Zero;
 			foreach(var pt in points)
 			{
-				if(Equals(n, 1))
+				if(Equals(n, 0d))
 				{
 					avg = pt;
 				}
@@ -668,9 +668,9 @@ namespace Quaneren.Core.Geometry
 
 		public static double AngleBetween(Point2d a, Point2d b)
 		{
-			// Unsigned angle in [0, pi]; rounding can push the dot product slightly past 1, where
-			// Acos returns NaN.
-			return Acos(a.Unit().Dot(b.Unit()));
+			// Unsigned angle in [0, pi]; the dot product is clamped to [-1, 1] because rounding
+			// can push it slightly past 1.
+			return Acos(Max(-1d, Min(1d, a.Unit().Dot(b.Unit()))));
 		}
 
 		public double ScalarProjection(Point2d other)
