@@ -35,12 +35,12 @@ namespace Quaneren.Core.Geometry
         }
 
         /// <summary>
-        /// Hashing uses the exact point, so near-equal points can hash apart and hashed collections
-        /// may keep both.
+        /// Hashing cannot follow a tolerance, so every point hashes alike and hashed collections
+        /// rely on Equals.
         /// </summary>
         public int GetHashCode(Point2d obj)
         {
-            return obj.GetHashCode();
+            return 0;
         }
     }
 }
