@@ -328,6 +328,9 @@ namespace Quaneren.Core.Geometry
                 // widened to cover both. Otherwise it is dropped and rebuilt on demand.
                 _boundsCache = poly._boundsCache != null ? new RectangularBounds(_boundsCache.Min, _boundsCache.Max, poly._boundsCache.Min, poly.GetBounds().Max) : null;
             }
+            _arcLengthCache = -1.0;
+            _areaCache = -1.0;
+            _hasValidCentroid = false;
             _pts.AddRange(poly);
             RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly));
         }
@@ -404,6 +407,9 @@ namespace Quaneren.Core.Geometry
             {
                 _boundsCache = new RectangularBounds(_boundsCache.Min, _boundsCache.Max, value);
             }
+            _arcLengthCache = -1.0;
+            _areaCache = -1.0;
+            _hasValidCentroid = false;
             _pts.Add(value);
             RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, value));
         }
@@ -415,6 +421,9 @@ namespace Quaneren.Core.Geometry
             {
                 _boundsCache = new RectangularBounds(_boundsCache.Min, _boundsCache.Max, value);
             }
+            _arcLengthCache = -1.0;
+            _areaCache = -1.0;
+            _hasValidCentroid = false;
             _pts.Add(value);
             RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, value));
         }
@@ -1060,8 +1069,10 @@ namespace Quaneren.Core.Geometry
         //==========================================================================
         public void Rotate(double dRads)
         {
-            // Only the bounds cache is cleared; arc length and area do not change under rotation.
+            // Only the bounds and centroid caches are cleared; arc length and area do not change
+            // under rotation.
             _boundsCache = null;
+            _hasValidCentroid = false;
             for (int i = 0; i < Count; ++i)
             {
                 Point2d ptCur = this[i];
@@ -1075,6 +1086,7 @@ namespace Quaneren.Core.Geometry
         public void RotateAbout(Point2d ptAbout, double dRads)
         {
             _boundsCache = null;
+            _hasValidCentroid = false;
             for (int i = 0; i < Count; ++i)
             {
                 Point2d ptCur = this[i];
@@ -1294,10 +1306,8 @@ namespace Quaneren.Core.Geometry
             polyFix.Close();
             double sum = 0.0;
             double angle = 0.0;
-            // A repeated closing point is left out of the vertex walk.
-            int jStart = (poly[0] == poly[poly.Count - 1])
-                             ? poly.Count - 1
-                             : poly.Count;
+            // The vertex walk ends at the closing point of the closed copy.
+            int jStart = polyFix.Count;
             Point2d p0 = poly[0] - ptOrg;
             double d0 = p0.Abs();
             // A first vertex at the centroid has no direction; d0 = 1.0 avoids dividing by near
@@ -1311,7 +1321,7 @@ namespace Quaneren.Core.Geometry
 
             for (int j = 1; j < jStart; ++j)
             {
-                Point2d px = poly[j] - ptOrg;
+                Point2d px = polyFix[j] - ptOrg;
 
                 var pTransform = new Point2d(px.X * cosA + px.Y * sinA,
                                   px.Y * cosA - px.X * sinA);
@@ -1438,7 +1448,7 @@ namespace Quaneren.Core.Geometry
                 }
                 else if ((Count < MaxAreaCrossingCount) && !HasCrossings(this))
                 {
-                    _areaCache = CrossProductArea(this);
+                    _areaCache = Math.Abs(CrossProductArea(this));
                 }
                 else
                 {
@@ -1613,10 +1623,10 @@ namespace Quaneren.Core.Geometry
                 Line2d lA = segs[i];
                 for (int j = i + 2; j < segs.Count; j++)
                 {
-                    // Segment 0 is never tested against the last two segments. Every other pair is
+                    // Segment 0 is never tested against the last segment. Every other pair is
                     // tested only when at least one segment lies between them, so neighbours that
                     // share a corner are not reported.
-                    if (i == 0 && j >= segs.Count - 2)
+                    if (i == 0 && j >= segs.Count - 1)
                     {
                         continue;
                     }
