@@ -332,7 +332,7 @@ namespace Quaneren.Core.Geometry
             _areaCache = -1.0;
             _hasValidCentroid = false;
             _pts.AddRange(poly);
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly));
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly.ToList(), _pts.Count - poly.Count));
         }
         //========================================================================== 
         public void Append(Poly2d poly, int startIndex, int length)
@@ -342,16 +342,15 @@ namespace Quaneren.Core.Geometry
             {
                 _pts.Add(poly[i]);
             }
-            // Skip and Take return a lazy IEnumerable, not an IList, so the args hold that
-            // sequence as a single changed item, read from the source poly when enumerated.
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly.Skip(startIndex).Take(length)));
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly.Skip(startIndex).Take(length).ToList(), _pts.Count - length));
         }
         //==========================================================================
         public void Append(IEnumerable<Point2d> poly)
         {
             InvalidateCaches();
-            _pts.AddRange(poly);
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly));
+            var added = poly.ToList();
+            _pts.AddRange(added);
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added, _pts.Count - added.Count));
         }
         //==========================================================================
 
@@ -374,7 +373,8 @@ namespace Quaneren.Core.Geometry
                     i++;
                 }
             }
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly.Skip(startIndex)));
+            var added = poly.Skip(startIndex).ToList();
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added, _pts.Count - added.Count));
         }
         //==========================================================================
         public void Append(IEnumerable<Point2d> enumerablePoly, int startIndex, int length)
@@ -396,7 +396,8 @@ namespace Quaneren.Core.Geometry
                 }
                 i++;
             }
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, poly.Skip(startIndex).Take(length)));
+            var added = poly.Skip(startIndex).Take(length).ToList();
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added, _pts.Count - added.Count));
         }
         //==========================================================================
         public void Add(Point2d value)
@@ -438,8 +439,9 @@ namespace Quaneren.Core.Geometry
         public void InsertRange(int index, ICollection<Point2d> c)
         {
             InvalidateCaches();
-            _pts.InsertRange(index, c);
-            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, c));
+            var added = new List<Point2d>(c);
+            _pts.InsertRange(index, added);
+            RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added, index));
         }
         //==========================================================================
         public bool Remove(Point2d value)

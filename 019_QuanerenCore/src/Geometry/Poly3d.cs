@@ -107,8 +107,9 @@ namespace Quaneren.Core.Geometry
 		public void InsertRange( int index, ICollection< Point3d > c )
 		{
 			InvalidateCaches();
-			_pts.InsertRange( index, c );
-			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, c ) );
+			var added = new List< Point3d >( c );
+			_pts.InsertRange( index, added );
+			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, added, index ) );
 		}
 
 		/// <summary>
@@ -143,14 +144,18 @@ namespace Quaneren.Core.Geometry
 		public void Append( Poly3d poly )
 		{
 			InvalidateCaches();
-			_pts.AddRange( poly );
-			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, poly ) );
+			var start = _pts.Count;
+			var added = new List< Point3d >( poly );
+			_pts.AddRange( added );
+			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, added, start ) );
 		}
 		public void Append( IEnumerable<Point3d> poly )
 		{
 			InvalidateCaches();
-			_pts.AddRange( poly );
-			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, poly ) );
+			var start = _pts.Count;
+			var added = new List< Point3d >( poly );
+			_pts.AddRange( added );
+			RaiseCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add, added, start ) );
 		}
 
 		public void Add( Point3d value )
@@ -170,7 +175,14 @@ namespace Quaneren.Core.Geometry
 
 		#endregion
 
-		public override int GetHashCode() => _pts.GetHashCode();
+		public override int GetHashCode()
+		{
+			int hash = 17;
+			foreach( var pt in _pts ) {
+				hash = unchecked( hash * 31 + pt.GetHashCode() );
+			}
+			return hash;
+		}
 		public override string ToString()
 		{
 			if( IsEmpty ) {
