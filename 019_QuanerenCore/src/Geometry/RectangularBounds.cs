@@ -32,10 +32,15 @@ namespace Quaneren.Core.Geometry
 
 
         /// <summary>
-        /// Not a data member, so after deserialization this is false even though Min and Max were
-        /// restored.
+        /// Not a data member; after deserialization it is set again from the restored Min and Max.
         /// </summary>
         private bool _hasFirstPoint;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            _hasFirstPoint = _hasFirstPoint || !IsEmpty;
+        }
 
         /// <summary>
         /// An empty bounds is a zero box at the origin with no first point, so the next Include
