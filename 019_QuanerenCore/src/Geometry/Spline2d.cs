@@ -117,6 +117,9 @@ namespace Quaneren.Core.Geometry
 		private void LoadSplineBeziers( IReadOnlyList<Point2d> pts )
 		{
 			IEnumerable<Point2d> resultPointList = CalcBeziers( pts );
+			if( resultPointList == null ) {
+				return;
+			}
 			SetFromPoints( resultPointList );
 		}
 
@@ -220,16 +223,17 @@ namespace Quaneren.Core.Geometry
 			}
 
 			// Fire last point, so we don't cover the end point...
-			newPtSeperationList.RemoveAt( newPtSeperationList.Count - 1 );
-			// The last sample lies on End, which is added separately. If no sample was kept, these
-			// RemoveAt calls throw; if only one was kept, distanceAlongSpline[0] throws.
-			distanceAlongSpline.RemoveAt( distanceAlongSpline.Count - 1 );
+			if( newPtSeperationList.Count > 0 ) {
+				newPtSeperationList.RemoveAt( newPtSeperationList.Count - 1 );
+				// The last sample lies on End, which is added separately.
+				distanceAlongSpline.RemoveAt( distanceAlongSpline.Count - 1 );
+			}
 
 			double adjustForConvexSection = 0;
 			List<double> finalDistanceAlongSpline = new List<double>();
 			int k = 0; // newPtSeperationList index
 
-			Double currentSeperation = distanceAlongSpline[ 0 ];
+			Double currentSeperation = distanceAlongSpline.Count > 0 ? distanceAlongSpline[ 0 ] : 0;
 
 			// Each run keeps the smallest wanted spacing it meets. If the first gap already
 			// exceeds it, points are laid at that spacing; otherwise one point goes where the run
