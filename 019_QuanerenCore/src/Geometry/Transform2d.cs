@@ -526,8 +526,8 @@ namespace Quaneren.Core.Geometry
             if (_mInvCache != null)
             {
                 var result = _matrix;
-                _matrix = _mInvCache._matrix;
-                _mInvCache._matrix = result;
+                _matrix = CopyOf(_mInvCache._matrix);
+                _mInvCache = new Transform2d { _matrix = result };
                 return;
             }
             var inverse = GetInverse();
