@@ -50,9 +50,9 @@ namespace Quaneren.Core.Graphs
                     }
                     else
                     {
-                        // Removing by index while counting up skips the element that moves into
-                        // the removed slot.
-                        for (int i = 0; i < ver.Matches.Count; i++)
+                        // Removing by index while counting down, so no element is skipped when
+                        // one is removed.
+                        for (int i = ver.Matches.Count - 1; i >= 0; i--)
                         {
                             if (ver.Matches[i] == removeDirectedEnt ||
                                 ver.Matches[i] == removeDirectedEnt.OtherEnd)
@@ -147,11 +147,10 @@ namespace Quaneren.Core.Graphs
                         DirectedEntity ent = curr.Matches[i];
                         if (de != ent)
                         {
-                            // An end with no vertex stops the scan of this vertex entirely rather
-                            // than trying the next match.
+                            // An end with no vertex is skipped and the scan tries the next match.
                             if (!_map.ContainsKey(ent.OtherEnd))
                             {
-                                break;
+                                continue;
                             }
                             EntityGraphVertex vertex = _map[ent.OtherEnd];
                             if (!visited.Contains(vertex))
