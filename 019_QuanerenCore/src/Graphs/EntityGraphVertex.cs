@@ -114,12 +114,13 @@ namespace Quaneren.Core.Graphs
             }
 
             var plotLocation = Point2d.Average(Points);
+            var center = Points.OrderBy(p => p.DistanceTo(plotLocation)).First();
             foreach (var match in this._matches)
             {
-                // A match more than 0.011 from the average of all match points is moved to
-                // Rejects; for example, points at 0, 0, and 0.05 average to about 0.0167, so the
-                // third one is rejected.
-                if (match.Point.DistanceTo(plotLocation) > 0.011)
+                // A match more than 0.011 from the match point nearest the average of all match
+                // points is moved to Rejects; for example, points at 0, 0, and 0.05 average to
+                // about 0.0167, so the third one is rejected.
+                if (match.Point.DistanceTo(center) > 0.011)
                 {
                     this.Rejects.Add(match);
                 }
