@@ -136,9 +136,9 @@ namespace Quaneren.Core
 
 		public string ToString(string format, IFormatProvider formatProvider)
 		{
-			// A null format yields an empty string rather than falling back to ToString().
+			// A null format falls back to ToString().
 			if (format == null)
-				return "";
+				return ToString();
 
 			return string.Format(format, _hue, _saturation, _lightness, _alpha);
 		}
@@ -366,9 +366,11 @@ namespace Quaneren.Core
 				if (max.Equals(fR))
 				{
 					// The C# remainder keeps the sign, so when blue exceeds green this is
-					// negative; magenta (255,0,255) gives -60 degrees, which becomes a hue of -1/6
-					// and is not wrapped into [0, 1].
+					// negative; magenta (255,0,255) gives -60 degrees, which is wrapped to 300
+					// degrees so the hue stays in [0, 1].
 					hue = 60 * (((fG - fB) / difference) % 6.0);
+					if (hue < 0)
+						hue += 360.0;
 				}
 				else if (max.Equals(fG))
 				{
@@ -503,26 +505,36 @@ namespace Quaneren.Core
 					strings[3].TryParse(NumberFormatInfo.InvariantInfo, out var alpha) &&
 					interval.Contains(alpha))
 				{
-					// The parsed numbers are passed on as alpha, red, green and blue bytes, so the
-					// result is recomputed from RGB rather than used as HSL directly.
-					color = FromArgb((byte)(255 * alpha), (byte)(255 * hue), (byte)(255 * saturation), (byte)(255 * lightness));
+					// The parsed numbers are used directly as hue, saturation, lightness and alpha.
+					color = new HSLColor(hue, saturation, lightness, alpha);
 
 					return true;
 				}
 			}
 
 			// If the comma form fails, the hex forms are still tried. Invalid hex digits here
-			// throw instead of returning false.
+			// return false.
 			if (str.Length == 7 && str[0] == '#')
 			{
-				color = FromArgb(255, Convert.ToByte(str.Substring(1, 2), 16), Convert.ToByte(str.Substring(3, 2), 16), Convert.ToByte(str.Substring(5, 2), 16));
+				if (!byte.TryParse(str.Substring(1, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var r) ||
+					!byte.TryParse(str.Substring(3, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var g) ||
+					!byte.TryParse(str.Substring(5, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var b))
+					return false;
+
+				color = FromArgb(255, r, g, b);
 
 				return true;
 			}
 			else if (str.Length == 9 && str[0] == '#')
 			{
 				// The nine-character form reads the first byte as alpha: "#AARRGGBB".
-				color = FromArgb(Convert.ToByte(str.Substring(1, 2), 16), Convert.ToByte(str.Substring(3, 2), 16), Convert.ToByte(str.Substring(5, 2), 16), Convert.ToByte(str.Substring(7, 2), 16));
+				if (!byte.TryParse(str.Substring(1, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var a) ||
+					!byte.TryParse(str.Substring(3, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var r) ||
+					!byte.TryParse(str.Substring(5, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var g) ||
+					!byte.TryParse(str.Substring(7, 2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out var b))
+					return false;
+
+				color = FromArgb(a, r, g, b);
 
 				return true;
 			}
