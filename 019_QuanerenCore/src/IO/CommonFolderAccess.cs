@@ -66,6 +66,8 @@ namespace Quaneren.Core.IO
                 return path;
 
             var directoryInfo = Directory.CreateDirectory(path);
+            if (!allUsers)
+                return path;
             // NoPropagateInherit applies the Users rule to this folder and its direct children,
             // but not to anything deeper.
             var securitySettings = directoryInfo.GetAccessControl();
