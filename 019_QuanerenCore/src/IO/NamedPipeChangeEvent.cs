@@ -143,8 +143,8 @@ namespace Quaneren.Core.IO
                XElement("NamedPipeChangeEvent",
                     new XElement("Timestamp", Timestamp.ToString(CultureInfo.InvariantCulture)),
                     new XElement("SimplifiedMessage", SimplifiedMessage),
-                    new XElement("ComputerName", PipeInformation.ComputerName),
-                    new XElement("ApplicationName", PipeInformation.ApplicationName));
+                    new XElement("ComputerName", PipeInformation?.ComputerName),
+                    new XElement("ApplicationName", PipeInformation?.ApplicationName));
         }
 
         #endregion
