@@ -35,6 +35,8 @@ namespace Quaneren.Core.IO {
                 return true;
             } catch (Exception e) {
                 ReportEvent(e.Message, null, NamedPipeEventDirection.None, NamedPipeEventIcon.Error);
+                _stream?.Dispose();
+                _stream = null;
             }
 
             return false;
