@@ -143,18 +143,23 @@ namespace Quaneren.Core.IO
         private static void WriteLengthAsync(Stream stream, int length)
         {
             byte[] lengthBytes = BitConverter.GetBytes(length);
-            stream.WriteAsync(lengthBytes, 0, lengthBytes.Length, CancellationToken.None);
+            stream.WriteAsync(lengthBytes, 0, lengthBytes.Length, CancellationToken.None).GetAwaiter().GetResult();
         }
 
         public static Task WriteAsync(Stream stream, byte[] bytes)
         {
             WriteLengthAsync(stream, bytes.Length);
+            return WritePayloadAsync(stream, bytes);
+        }
+
+        private static async Task WritePayloadAsync(Stream stream, byte[] bytes)
+        {
             for (int index = 0; index < bytes.Length; index += MaximumTransmissionSize)
             {
                 int byteCount = GetReadOrWriteCount(index, bytes.Length);
-                stream.WriteAsync(bytes, index, byteCount, CancellationToken.None);
+                await stream.WriteAsync(bytes, index, byteCount, CancellationToken.None).ConfigureAwait(false);
             }
-            return stream.FlushAsync(CancellationToken.None);
+            await stream.FlushAsync(CancellationToken.None).ConfigureAwait(false);
         }
 
 
