@@ -272,10 +272,10 @@ namespace Quaneren.Core.Imaging
             }
             else if (!string.IsNullOrEmpty(imageFilename) && File.Exists(imageFilename))
             {
-                // The disk file is opened read/write with no sharing, so the copy fails if another
-                // process has it open; that failure throws instead of returning false.
+                // The disk file is opened read-only and shared for reading, like the image stream
+                // above; an open failure throws instead of returning false.
                 source = FileUtilities.CallabexOpenStream(imageFilename, FileMode.Open,
-                    FileAccess.ReadWrite, FileShare.None, 3, 100, false).Stream;
+                    FileAccess.Read, FileShare.Read, 3, 100, false).Stream;
             }
 
             if (source == null) { return false; }
