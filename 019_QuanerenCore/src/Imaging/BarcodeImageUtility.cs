@@ -52,7 +52,7 @@ namespace Quaneren.Core.Imaging
         {
             // Must use the same ECC level as the label bitmap, or the reported version will differ
             // from the one printed.
-            QRCodeData qrCodeData = Generator.CreateQrCode(text, QRCodeGenerator.ECCLevel.M, true);
+            QRCodeData qrCodeData = Generator.CreateQrCode(text, QRCodeGenerator.ECCLevel.M);
             return qrCodeData.Version;
         }
     }
