@@ -166,7 +166,8 @@ namespace Quaneren.Core
         /// <returns>True if the other interval is fully contained</returns>
         public bool Contains(Interval<T> i)
         {
-            return this.Contains(i.A) && this.Contains(i.B);
+            return (this.Contains(i.A) || (i.A.CompareTo(this.A) == 0 && !i.IsClosedA))
+                && (this.Contains(i.B) || (i.B.CompareTo(this.B) == 0 && !i.IsClosedB));
         }
 
         public abstract bool Contains(T t);
@@ -219,7 +220,8 @@ namespace Quaneren.Core
         /// <returns> True if the intervals overlap, false otherwise. </returns>
         public bool Overlaps(Interval<T> I)
         {
-            return this.Contains(I.A) || this.Contains(I.B) || I.Contains(this.A) || I.Contains(this.B);
+            return this.Contains(I.A) || this.Contains(I.B) || I.Contains(this.A) || I.Contains(this.B)
+                || (this.A.CompareTo(I.A) == 0 && this.B.CompareTo(I.B) == 0 && this.A.CompareTo(this.B) < 0);
         }
 
         #endregion Properties
