@@ -110,7 +110,7 @@ namespace Quaneren.Core.Mathematics
 					// 1.8446744073709552E+19 is 2^64, the weight of the high word.
 					return val._high * 1.8446744073709552E+19;
 				}
-				return -(~val._low + ~val._high * 1.8446744073709552E+19);
+				return -((~val._low + 1uL) + ~val._high * 1.8446744073709552E+19);
 			}
 			return val._low + val._high * 1.8446744073709552E+19;
 		}
