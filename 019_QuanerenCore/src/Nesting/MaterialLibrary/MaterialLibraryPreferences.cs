@@ -70,8 +70,9 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			catch (Exception)
 			{
 				// A corrupt or unreadable file falls through to defaults, which then overwrite it
-				// on disk. This message box runs even in SilentMode.
-				MessageBox.Show(Resources.LibraryPreferencesLoadFailedError, Resources.ErrorTitle);
+				// on disk. This message box is skipped in SilentMode.
+				if (!SilentMode)
+					MessageBox.Show(Resources.LibraryPreferencesLoadFailedError, Resources.ErrorTitle);
 			}
 
 			// Create and save the preferences since they don't exist
@@ -97,7 +98,8 @@ namespace Quaneren.Core.Nesting.MaterialLibrary
 			}
 			catch (Exception)
 			{
-				MessageBox.Show(string.Format(Resources.FailedSavingPreferenceTo, FileLocation), Resources.ErrorTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
+				if (!SilentMode)
+					MessageBox.Show(string.Format(Resources.FailedSavingPreferenceTo, FileLocation), Resources.ErrorTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
