@@ -27,7 +27,7 @@ namespace Quaneren.Core.Nesting.Materials
             // for its Width and MaterialPattern members.
             if (pattern == null)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 throw new System.ArgumentException("MaterialPattern cannot be null", "pattern");
             }
 
