@@ -103,6 +103,10 @@ namespace Quaneren.Core
             // The integer part picks the segment and the fraction is the local t; t = 2.25 gives
             // segment 2 at local t 0.25.
             var i = Math.Floor(t);
+            if (i == Size && Size > 0)
+            {
+                i = Size - 1;
+            }
             return new LocalT((int) i, t - i);
         }
 
@@ -128,12 +132,17 @@ namespace Quaneren.Core
         }
 
         /// <summary>
-        /// The base constructor adds segments through its own AddSegment, so _tValues is not filled
-        /// here and holds no entries after this constructor.
+        /// The base constructor adds segments through its own AddSegment, so _tValues is filled
+        /// here with one unit of t per segment.
         /// </summary>
         public CallabexCubic2d(IEnumerable<Point2d> pts)
             : base(pts)
         {
+            _tValues.Add(0.0);
+            for (var s = 1; s <= Size; s++)
+            {
+                _tValues.Add(s);
+            }
         }
 
         public override void Clear()
