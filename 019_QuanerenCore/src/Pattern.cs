@@ -1246,7 +1246,7 @@ namespace Quaneren.Core
             {
                 // Location shifts by the removed centre, so the pattern stays in place. The local
                 // origin shifts the other way, so it keeps pointing at the same geometry.
-                var preservedPatternLocation = preservePatternLocation ? Location + bounds.Center : Location;
+                var preservedPatternLocation = preservePatternLocation ? Location + bounds.Center.Rotate(Rotation) : Location;
                 var preservedLocalOrigin = applyCenterOffsetToLocalOrigin ? LocalOrigin - bounds.Center : LocalOrigin;
                 // The location is given positionally at slot 8 and the local origin at slot 28.
                 pattern = pattern.With(null, null, null, null, null, null, null, preservedPatternLocation, null, null, null, null, null, null, null, null, null, null, null, null,

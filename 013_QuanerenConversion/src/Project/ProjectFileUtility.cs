@@ -677,8 +677,8 @@ namespace Quaneren.Conversion.Project
 
     /// <summary>
     /// Moves each pattern's geometry so its bounds centre at the origin and shifts Location by the
-    /// same amount, so the pattern does not move in project space. Centres within 0.011 of the
-    /// origin are left alone.
+    /// same amount turned through the pattern's rotation, so the pattern does not move in project
+    /// space. Centres within 0.011 of the origin are left alone.
     /// </summary>
     public static void RecenterPatterns(PresentationProject project)
     {
@@ -689,7 +689,7 @@ namespace Quaneren.Conversion.Project
         Point2d center = pattern.GetBounds().Center;
         if (!center.IsWithinCircle(Point2d.Zero, 0.011))
         {
-          replacements.Add(pattern, pattern.CenterEntities().With(location: pattern.Location + center));
+          replacements.Add(pattern, pattern.CenterEntities().With(location: pattern.Location + center.Rotate(pattern.Rotation)));
           offsets.Add(pattern.PersistentId, center);
         }
       }
