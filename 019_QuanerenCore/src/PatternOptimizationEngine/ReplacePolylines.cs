@@ -231,7 +231,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
             else if (postEnt is SplineEntity postSpline)
             {
                 Spline2d spline = postSpline.Geometry;
-                nextLine = new Line2d(spline.ControlPoints.Last(), spline.TangentAtEnd());
+                nextLine = new Line2d(spline.ControlPoints.First(), spline.TangentAtStart());
             }
             else
                 return;
@@ -392,7 +392,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
             // end. This matches the end tangent that the fit expects.
             nextLine = nextLine.Reverse();
 
-            if (Geometry.Point2d.AngleBetween(nextLine.B - nextLine.A, geometry[geometry.Count - 1] - geometry[geometry.Count - 2]).ToDegrees() > maxAngleDeltaDeg)
+            if (Geometry.Point2d.AngleBetween(nextLine.A - nextLine.B, geometry[geometry.Count - 1] - geometry[geometry.Count - 2]).ToDegrees() > maxAngleDeltaDeg)
                 return;
 
             Bezier2d bezier = Bezier2d.Fit(geometry.Start, (point = lastLine.V).Unit(), (point = nextLine.V).Unit(), geometry[geometry.Count - 1]);
