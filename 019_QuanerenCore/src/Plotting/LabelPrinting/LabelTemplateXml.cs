@@ -220,7 +220,10 @@ namespace Quaneren.Core.Plotting.LabelPrinting
                 }
 
                 // When a debugger is attached it stops here before the exception is thrown.
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                {
+                    Debugger.Break();
+                }
                 throw new System.ArgumentOutOfRangeException("element", $"Unsupported element name {e.Name}");
             }
 
