@@ -238,11 +238,11 @@ namespace Quaneren.Core.Plotting
 		public double DistanceBeyondNest => _distanceBeyondNest;
 
 		/// <summary>
-		/// Initializers are skipped on deserialization, so data without CutoffGap reads 0, not
-		/// 0.25.
+		/// Initializers are skipped on deserialization, so OnDeserializing sets the 0.25 default
+		/// before stored data is read.
 		/// </summary>
 		[DataMember(Name = "CutoffGap")]
-		private readonly double _cutoffGap = DefaultCutoffGap;
+		private double _cutoffGap = DefaultCutoffGap;
 		/// <summary>
 		/// Default value for cutoff gap
 		/// </summary>
@@ -270,6 +270,12 @@ namespace Quaneren.Core.Plotting
 		public PlotOptions()
 		{
 			// This repeats the field initializer for the parameterless path.
+			_cutoffGap = DefaultCutoffGap;
+		}
+
+		[OnDeserializing]
+		private void OnDeserializing(StreamingContext c)
+		{
 			_cutoffGap = DefaultCutoffGap;
 		}
 
