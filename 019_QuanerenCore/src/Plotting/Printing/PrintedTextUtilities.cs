@@ -38,14 +38,18 @@ namespace Quaneren.Core.Plotting.Printing
         private static readonly Dictionary<int, PrinterTextInformation> _sPrinterImageInfo =
             new Dictionary<int, PrinterTextInformation>();
 
+        private static readonly Dictionary<int, Tuple<string, double, double, Font, Point2d, PrintLayout>> _sPrinterImageKeys =
+            new Dictionary<int, Tuple<string, double, double, Font, Point2d, PrintLayout>>();
+
         /// <summary>
-        /// Clears both caches. Ids that were handed out earlier can no longer be looked up
+        /// Clears the caches. Ids that were handed out earlier can no longer be looked up
         /// afterwards.
         /// </summary>
         public static void Reset()
         {
             _sPrinterImageData.Clear();
             _sPrinterImageInfo.Clear();
+            _sPrinterImageKeys.Clear();
         }
 
         public static bool TryGetImageCodes(this Guid key, out IReadOnlyList<ImageCodeData> codes)
@@ -66,10 +70,12 @@ namespace Quaneren.Core.Plotting.Printing
 
             var imageHash = GetImageHash(entity, textHeight, font);
 
+            var imageKey = new Tuple<string, double, double, Font, Point2d, PrintLayout>(entity.Text, entity.Rotation,
+                textHeight, font, entity.PrintedScaleFactor, entity.PrintLayout);
+
             var info = new PrinterTextInformation();
-            // On a hash collision between different inputs the cached image is reused, so this
-            // path could print the wrong content.
-            if (_sPrinterImageInfo.TryGetValue(imageHash, out var cachedInfo))
+            // The cached image is reused only when the stored inputs match, not just the hash.
+            if (_sPrinterImageInfo.TryGetValue(imageHash, out var cachedInfo) && imageKey.Equals(_sPrinterImageKeys[imageHash]))
             {
                 info.ImageWidth = cachedInfo.ImageWidth;
                 info.ImageHeight = cachedInfo.ImageHeight;
@@ -89,7 +95,8 @@ namespace Quaneren.Core.Plotting.Printing
                 info.ImageHeight = yPixelLength / 600.0d;
 
                 _sPrinterImageData.Add(info.PrintingId, imageCodes);
-                _sPrinterImageInfo.Add(imageHash, info);
+                _sPrinterImageInfo[imageHash] = info;
+                _sPrinterImageKeys[imageHash] = imageKey;
             }
 
             var xLength = info.ImageWidth / 2;
@@ -339,9 +346,9 @@ namespace Quaneren.Core.Plotting.Printing
                         var code = GetImageCode(buffer, data, bytesPerPixel, xStart, globalMin, xEnd, globalMax);
                         imageCodes.Add(new ImageCodeData(pixelWidth, globalMax - globalMin, code));
 
-                        // Slices start one row after the previous exclusive max, so one row
-                        // between bands is skipped and never encoded.
-                        localMin = localMax + 1;
+                        // Slices start at the previous exclusive max, so no row between bands is
+                        // skipped.
+                        localMin = localMax;
                         localMax = Math.Min(localMin + MaxSlicePixelHeight, pixelHeight);
                     }
                 }
@@ -654,6 +661,8 @@ namespace Quaneren.Core.Plotting.Printing
             var maxX = maxBlackX - minBlackX;
             var maxY = maxBlackY - minBlackY;
 
+            bitmap.UnlockBits(data);
+
             var bitmaps = new List<Bitmap>();
             if (maxY > MaxSlicePixelHeight)
             {
@@ -674,7 +683,6 @@ namespace Quaneren.Core.Plotting.Printing
                 bitmaps.Add(bitmap.Clone(new Rectangle(minBlackX, minBlackY, maxX, maxY), bitmap.PixelFormat));
             }
 
-            bitmap.UnlockBits(data);
             return bitmaps;
         }
     }
