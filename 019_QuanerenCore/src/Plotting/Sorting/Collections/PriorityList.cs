@@ -103,10 +103,8 @@ namespace Quaneren.Core.Plotting.Sorting.Collections
 		public new void AddRange(IEnumerable<ProcessListItem> collection)
 		{
 			var argumentList = collection.ToList();
-			// Only the null check takes effect here. The original list, duplicates included, is
-			// what gets added.
-			ValidatePriorityList(argumentList);
-			base.AddRange(argumentList);
+			// The validated, de-duplicated copy is added rather than the raw input.
+			base.AddRange(ValidatePriorityList(argumentList));
 		}
 
 		/// <inheritdoc />
@@ -120,8 +118,7 @@ namespace Quaneren.Core.Plotting.Sorting.Collections
 		public new void InsertRange(int index, IEnumerable<ProcessListItem> collection)
 		{
 			var argumentList = collection.ToList();
-			ValidatePriorityList(argumentList);
-			base.InsertRange(index, argumentList);
+			base.InsertRange(index, ValidatePriorityList(argumentList));
 		}
 	}
 }

@@ -71,10 +71,22 @@ namespace Quaneren.Core.Plotting.Sorting.Collections
 			// The base check throws on null elements and drops duplicate references.
 			priorityList = PriorityList.ValidatePriorityList(priorityList);
 
+			var processTypes = new List<ProcessTypeProcessListItem>();
 			foreach (var element in priorityList)
 			{
 				// This check repeats the null check the base validation already made.
 				PriorityList.ValidatePriorityElement(element);
+
+				if (element is Tool)
+					throw new ArgumentException("Tools not allowed in process type priority list.");
+
+				var asProcessTypeListItem = element as ProcessTypeProcessListItem;
+				if (asProcessTypeListItem != null)
+				{
+					if (processTypes.Any(e => e.ProcessType == asProcessTypeListItem.ProcessType))
+						throw new ArgumentException("Duplicate process types not allowed in process type priority list.");
+					processTypes.Add(asProcessTypeListItem);
+				}
 			}
 
 			return priorityList;
@@ -115,10 +127,12 @@ namespace Quaneren.Core.Plotting.Sorting.Collections
 		/// <summary cref="T:System.Collections.Generic.List`1"/>
 		public new void AddRange(IEnumerable<ProcessListItem> collection)
 		{
-			// The list validation only checks for null. It does not run the tool or duplicate
-			// checks that Add and Insert apply, and its Distinct result is discarded.
-			ValidateProcessPriorityList(collection);
-			base.AddRange(collection);
+			// The list validation checks the collection itself; each element is then checked
+			// against the current contents, as Add and Insert do.
+			var items = ValidateProcessPriorityList(collection).ToList();
+			foreach (var item in items)
+				ValidateProcessPriorityElement(item);
+			base.AddRange(items);
 		}
 		
 		/// <inheritdoc />
@@ -133,8 +147,10 @@ namespace Quaneren.Core.Plotting.Sorting.Collections
 		/// <summary cref="T:System.Collections.Generic.List`1"/>
 		public new void InsertRange(int index, IEnumerable<ProcessListItem> collection)
 		{
-			ValidateProcessPriorityList(collection);
-			base.InsertRange(index, collection);
+			var items = ValidateProcessPriorityList(collection).ToList();
+			foreach (var item in items)
+				ValidateProcessPriorityElement(item);
+			base.InsertRange(index, items);
 		}
 	};
 }
