@@ -99,9 +99,9 @@ namespace Quaneren.Core.Plotting.Sorting
 
             for (; frameIndex < Count; frameIndex++)
             {
-                // Index 0 is passed because ConveyerFrame moves one step past it, so pass 0 of the
-                // next frame is skipped.
-                if (base[frameIndex].IsPatternInAnUpcomingPass(0, patternId))
+                // Index -1 is passed because ConveyerFrame moves one step past it, so the search
+                // starts at pass 0 of the next frame.
+                if (base[frameIndex].IsPatternInAnUpcomingPass(-1, patternId))
                 {
                     return true;
                 }
