@@ -93,6 +93,7 @@ namespace Quaneren.Core.Plotting.Sorting {
 				}
 			}
 			_bounds = _bounds.Transform(tm);
+			_poly = null;
 		}
 
 		public int GetStartIndex(Point2d pt) {
@@ -645,7 +646,7 @@ namespace Quaneren.Core.Plotting.Sorting {
 		}
 
 		/// <summary>
-		/// Builds the outline polygon once and caches it. The transform does not reset this cache.
+		/// Builds the outline polygon once and caches it. The transform resets this cache.
 		/// </summary>
 		public Poly2d GetPoly() {
 			if (_poly == null) {
