@@ -118,7 +118,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
                         if (oldCompleteDistance > newPotentialCompleteDistance)
                         {
                             entities.RemoveAt(entitiesCount - 1);
-                            entities.Insert(indexOfLastGreaterBelow - 1, possibleOrphan);
+                            entities.Insert(indexOfLastGreaterBelow, possibleOrphan);
                         }
                         else
                         {
