@@ -239,7 +239,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
             // on, and the nearest internal start is farther than every entry point of the start
             // entity.
             if (!markFirst && optimizeOpenCycle && startEntityStartPoints.All(startEntityStartPoint =>
-                nearestInternalStart.DistanceTo(startPoint) <
+                nearestInternalStart.DistanceTo(startPoint) >
                 startEntityStartPoint.DistanceTo(startPoint)))
             {//the internal figure should be run first
                 output.AddRange(GetExternalFigureEntities(figure, startPoint));
