@@ -20,7 +20,7 @@ namespace Quaneren.Core.Plotting.Sorting
         /// </summary>
         /// <param name="sortingOptions">The sorting options.</param>
         public ToolReferencePriorityListContainer(SortingOptions sortingOptions):
-            base(new ToolPriorityList(), ValidateOptions(sortingOptions))
+            base(new ToolReferencePriorityList(Enumerable.Empty<ProcessListItem>()), ValidateOptions(sortingOptions))
         {}
 
         /// <summary>
@@ -110,8 +110,7 @@ namespace Quaneren.Core.Plotting.Sorting
         public override ProcessListContainer WithSortingOptions(SortingOptions sortingOptions)
         {
             // The cast assumes Contents is a ToolReferencePriorityList. Contents built by the
-            // sorting-options-only constructor is a ToolPriorityList, and cloning that throws
-            // InvalidCastException.
+            // sorting-options-only constructor is an empty ToolReferencePriorityList.
             return new ToolReferencePriorityListContainer((ToolReferencePriorityList)Contents, sortingOptions);
         }
     }
