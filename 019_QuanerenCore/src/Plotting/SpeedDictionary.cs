@@ -42,6 +42,10 @@ namespace Quaneren.Core.Plotting
 		/// </summary>
 		public EdgeSpacingDictionary() : base(new Dictionary<MaterialTemplate, NonnegativeDouble>())
 		{ }
+		public void Add(MaterialTemplate key, NonnegativeDouble value)
+		{
+			this.Dictionary.Add(key, value);
+		}
 		/// <summary>
 		/// This wraps the given dictionary without copying it, so changes made through the caller's
 		/// reference show through.
@@ -59,6 +63,10 @@ namespace Quaneren.Core.Plotting
 	{
 		public CopySpacingDictionary() : base(new Dictionary<MaterialTemplate, NonnegativeDouble>())
 		{ }
+		public void Add(MaterialTemplate key, NonnegativeDouble value)
+		{
+			this.Dictionary.Add(key, value);
+		}
 		/// <summary>
 		/// As with EdgeSpacingDictionary, the dictionary is wrapped rather than copied, so outside
 		/// changes remain visible.
