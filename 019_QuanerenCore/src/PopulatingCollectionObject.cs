@@ -76,6 +76,7 @@ namespace Quaneren.Core
             _populatingCount = 0;
             _populatingPercentage = 0;
             _populatingCollections.TryRemove(typeof(T), out _);
+            _populatingCts.Cancel(false);
             _populatingCts = new CancellationTokenSource();
 
             if (collectionChanged)
@@ -89,8 +90,8 @@ namespace Quaneren.Core
         private void PopulateCollection<T>(object state)
         {
             var data = (PopulatingCollectionData<T>)state;
-            // The token is read once at the start, so a reset that makes a new source does not
-            // affect a fill already running.
+            // The token is read once at the start, so a reset cancels the fill already running
+            // and a new source does not affect it.
             var token = _populatingCts.Token;
             
             foreach (var item in data.Source)
@@ -100,6 +101,8 @@ namespace Quaneren.Core
 
                 data.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                 {
+                    if (token.IsCancellationRequested)
+                        return;
                     data.Destination.Add(item);
                     // The float count is divided by the full source size; with 40 items, each
                     // added item adds 2.5 percent.
@@ -116,6 +119,8 @@ namespace Quaneren.Core
             // add.
             data.Dispatcher.Invoke(new Action(() =>
             {
+                if (token.IsCancellationRequested)
+                    return;
                 _populatingFinished = true;
                 _populatingCollections.TryRemove(typeof(T), out _);
                 // This runs on the dispatcher thread and returns it to normal priority after the
