@@ -228,11 +228,11 @@ namespace Quaneren.Core
 		{
 			get
 			{
-				// Returns Guid.Empty unchanged when no ID was set; only the constructor assigns a
-				// new one.
+				// Assigns a new ID on first access when none was set, e.g. for older files without
+				// a stored ID.
 				if (this._id == Guid.Empty)
 				{
-					return (this._id = Guid.Empty);
+					return (this._id = Guid.NewGuid());
 				}
 				return (this._id);
 			}
