@@ -93,7 +93,7 @@ namespace Quaneren.Mathematics
 			}
 			set
 			{
-				_pts[3] = _pts[2] + value;
+				_pts[2] = _pts[3] + value;
 			}
 		}        
 
@@ -272,7 +272,7 @@ namespace Quaneren.Mathematics
 			foreach (double d in tvals)
 			{	Point2d PA, PB, PC, PD;
 				Point2d b = prvs.Subdivide(d, out PA, out PB, out PC, out PD);
-				curves.Add(new Bezier2d(last, a, PB, b));
+				curves.Add(new Bezier2d(last, PA, PB, b));
 				prvs = new Bezier2d(b, PC, PD, P3);
 				last = b;
 				a = PC;
