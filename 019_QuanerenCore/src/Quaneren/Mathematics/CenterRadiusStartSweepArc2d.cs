@@ -126,6 +126,8 @@ namespace Quaneren.Mathematics
             {
                 // Reversal makes the old end the new start and negates the sweep, so the arc
                 // covers the same points.
+                if (value == IsCounterClockwise)
+                    return;
                 double end = EndAngle;
 				_swt = -_swt;
 				_stt = end;
