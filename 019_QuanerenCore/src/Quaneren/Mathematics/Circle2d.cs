@@ -167,12 +167,12 @@ namespace Quaneren.Mathematics
             Point2d xy = new Point2d(b, a);
             // Angles are measured from the start point, so t = 0 at Start. These differences can
             // be negative, which gives t values below 0.
-            double t = xy.Angle - Start.Angle;
+            double t = xy.Angle - _v.Angle;
             insideRadical = t * Radius;
             double start = TAtDistance(insideRadical);
 
             xy = new Point2d(-b, a);
-            t = xy.Angle - Start.Angle;
+            t = xy.Angle - _v.Angle;
             double end = TAtDistance(t * Radius);
 
             if (I.Contains(start))
@@ -194,11 +194,11 @@ namespace Quaneren.Mathematics
         private Point2d VAtT(double t)
         {
             double theta;
-            // Clockwise travel runs t backwards around the circle from angle 0 to 2π.
+            // Clockwise travel runs t backwards around the circle, starting from the start direction.
             if (IsCounterClockwise)
-                theta = t * Math.PI * 2;
+                theta = _v.Angle + t * Math.PI * 2;
             else
-                theta = (1 - t) * Math.PI * 2;
+                theta = _v.Angle + (1 - t) * Math.PI * 2;
 
             return new Point2d(Math.Cos(theta), Math.Sin(theta), Radius);
         }
@@ -307,12 +307,12 @@ namespace Quaneren.Mathematics
                 if (IsCounterClockwise)
                 {
                     arc = new CenterRadiusStartSweepArc2d(Center, Radius, lastAngle.Angle,
-                                                          (here.Angle - lastAngle.Angle));
+                                                          (here.Angle - lastAngle.Angle + Math.PI * 2) % (Math.PI * 2));
                     curves.Add(arc);
                 }
                 else
                 {
-                    arc = new CenterRadiusStartSweepArc2d(Center, Radius, here.Angle, (lastAngle.Angle - here.Angle));
+                    arc = new CenterRadiusStartSweepArc2d(Center, Radius, here.Angle, (lastAngle.Angle - here.Angle + Math.PI * 2) % (Math.PI * 2));
                     curves.Insert(0, arc);
                 }
                 lastAngle = here;
@@ -331,7 +331,7 @@ namespace Quaneren.Mathematics
             // A point a quarter turn ahead of the center is mapped along with the start. Its side
             // relative to the mapped start tells whether the transform mirrors the plane and so
             // reverses the direction.
-            Point2d p = tm.Transform(Center + new Point2d(0, _v.Abs()));
+            Point2d p = tm.Transform(Center + new Point2d(-_v.Y, _v.X));
             Point2d _s = tm.Transform(Center + _v);
             _pt = c;
             double r = c.DistanceTo(s);
