@@ -90,7 +90,7 @@ namespace Quaneren.Mathematics
 
                     double dErr = t * (dInner - dOuter) + dOuter;
 
-                    dTheta += dErr;
+                    dTheta += SweepAngle < 0 ? -dErr : dErr;
 
                     // Ends without adding a point here because the exact end point is already in
                     // the list.
@@ -99,7 +99,7 @@ namespace Quaneren.Mathematics
                         break; //Exactly at StopAngle
                     }
 
-                    if (dTheta > StartAngle + SweepAngle)
+                    if (SweepAngle < 0 ? dTheta < StartAngle + SweepAngle : dTheta > StartAngle + SweepAngle)
                     {
                         // An overshooting step is clipped so the polyline always ends exactly on
                         // the arc end.
@@ -175,7 +175,7 @@ namespace Quaneren.Mathematics
             RoCValue roc = new RoCValue();
 
             double dTheta = StartAngle + SweepAngle * t;
-            double dPhi = dTheta + Rotation;
+            double dPhi = dTheta;
             double dSin = Math.Sin(dPhi);
             double dCos = Math.Cos(dPhi);
 
@@ -285,8 +285,8 @@ namespace Quaneren.Mathematics
                 if (IsCounterClockwise != value)
                 {
                     // Swaps the ends by moving the start to the old end and negating the sweep,
-                    // e.g. start 0 sweep 1 becomes start -1 sweep -1.
-                    StartAngle -= SweepAngle;
+                    // e.g. start 0 sweep 1 becomes start 1 sweep -1.
+                    StartAngle += SweepAngle;
                     SweepAngle *= -1;
                 }
             }
@@ -379,6 +379,14 @@ namespace Quaneren.Mathematics
             // The rotation follows the transformed A axis.
             Rotation = (a - center).Angle;
 
+            // A mirrored B axis reverses the parametric direction.
+            Point2d va = a - center, vb = b - center;
+            if (va.X * vb.Y - va.Y * vb.X < 0)
+            {
+                StartAngle = -StartAngle;
+                SweepAngle = -SweepAngle;
+            }
+
             return true;
         }
 
@@ -390,7 +398,7 @@ namespace Quaneren.Mathematics
             {
                 // The split value is scaled by the sweep, so each new piece starts where the last
                 // one ended.
-                double dRatio = t1 * SweepAngle;
+                double dRatio = StartAngle + t1 * SweepAngle;
 
                 if (IsCounterClockwise)
                 {
