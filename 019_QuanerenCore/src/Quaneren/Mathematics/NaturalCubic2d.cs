@@ -157,8 +157,8 @@ namespace Quaneren.Mathematics
             double x1x2 = (3 * A[i].Y) * tt + (2 * B[i].Y) * t + C[i].Y;
             double x1x3 = Math.Pow(x1x1 * x1x1 + x1x2 * x1x2, 1.5);
 
-            double x2x1 = (12 * BcrossA) * tt + (6 * CcrossA) * t + 2 * CcrossB;
-            double num2 = -((24 * BcrossA) * t + (6 * CcrossA)) * x1x3 / (x2x1 * x2x1);
+            double x2x1 = (6 * BcrossA) * tt + (6 * CcrossA) * t + 2 * CcrossB;
+            double num2 = -((12 * BcrossA) * t + (6 * CcrossA)) * x1x3 / (x2x1 * x2x1);
 
             double num3 = (3 * Math.Sqrt(x1x1 * x1x1 + x1x2 * x1x2) * (x1x1 * ((6 * A[i].X) * t + 2 * B[i].X) + x1x2 * ((6 * (A[i].Y)) * t + 2 * (B[i].Y)))) / x2x1;
 
