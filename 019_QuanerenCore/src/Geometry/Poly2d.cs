@@ -481,7 +481,11 @@ namespace Quaneren.Core.Geometry
         //==========================================================================
         public override Int32 GetHashCode()
         {
-            return (_pts.GetHashCode());
+            // Combines the points in order, so polys that Equals calls equal hash the same.
+            int hash = 17;
+            foreach (Point2d pt in _pts)
+                hash = unchecked(hash * 31 + pt.GetHashCode());
+            return (hash);
         }
         //==========================================================================
         public override string ToString()

@@ -208,7 +208,10 @@ namespace Quaneren.Mathematics
 
         public override int GetHashCode()
         {
-            return _pts.GetHashCode();
+            int hash = 17;
+            foreach (Point2d pt in _pts)
+                hash = unchecked(hash * 31 + pt.GetHashCode());
+            return hash;
         }
 
         public override string ToString()
@@ -223,7 +226,7 @@ namespace Quaneren.Mathematics
         }
         /// <summary>
         /// Equal to any ICollection of points with the same points in the same order, compared with
-        /// !=. GetHashCode uses list identity instead, so equal polys can hash differently.
+        /// !=. GetHashCode combines the points in order, so equal polys hash the same.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -258,10 +261,10 @@ namespace Quaneren.Mathematics
             {
                 return _pts[i];
             }
-            // Setting a point through the indexer does not clear _mmCache, so MinMax can be stale
-            // afterwards. Call Invalidate after editing points this way.
+            // Setting a point through the indexer clears _mmCache, so MinMax is rebuilt on demand.
             set
             {
+                _mmCache = null;
                 _pts[i] = value;
             }
         }
@@ -1139,9 +1142,9 @@ namespace Quaneren.Mathematics
             CosAxis = Ptn1.X / PtnAxis;
             SinAxis = Ptn1.Y / PtnAxis;
 
-            for (int n = 1; n < count; ++n)
+            for (int n = 1; n <= count; ++n)
             {
-                Point2d pt = poly[n] - ptCentroid;
+                Point2d pt = poly[n % count] - ptCentroid;
                 Ptn = new Point2d(
                     pt.X * CosAxis + pt.Y * SinAxis,
                     pt.Y * CosAxis - pt.X * SinAxis
@@ -1169,13 +1172,13 @@ namespace Quaneren.Mathematics
                 Ang = Math.Acos(Cosa);
                 if (Ptn.Y < 0.0) Ang = 2.0 * Math.PI - Ang;
                 // The first angle fixes StartA at 0 or 2*pi, depending on which half-turn the
-                // winding starts in. The last vertex is then forced back onto the same reference,
+                // winding starts in. The closing return to the first vertex is then forced back onto the same reference,
                 // so the sum of sin(Ang - StartA) triangles closes the fan.
                 if (n == 1) //initialise first line so that 0.0<Ang<2PI and simplify code after loop
                 {
                     if (Ang > Math.PI) StartA = 2.0 * Math.PI; else StartA = 0.0;
                 }
-                if (n == count - 1)
+                if (n == count)
                 {
                     if (StartA > Math.PI) Ang = 2.0 * Math.PI; else Ang = 0.0;
                 }
@@ -1310,8 +1313,7 @@ namespace Quaneren.Mathematics
         }
 
         /// <summary>
-        /// Clears the cached box after points were changed through the indexer, which does not
-        /// clear it itself.
+        /// Clears the cached box so it is rebuilt on the next read.
         /// </summary>
         internal void Invalidate()
         {
