@@ -18,8 +18,9 @@ namespace Quaneren.Mathematics
         {
             set
             {
+                var src = new List<Point3d>(value);
                 _pts.Clear();
-                _pts.AddRange(value);
+                _pts.AddRange(src);
             }
             get
             {
@@ -245,7 +246,13 @@ namespace Quaneren.Mathematics
         /// <returns>The Hash Code of the Underlying Point List</returns>
         public override int GetHashCode()
         {
-            return _pts.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                foreach (var p in _pts)
+                    hash = hash * 31 + p.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
@@ -254,7 +261,7 @@ namespace Quaneren.Mathematics
         /// <returns>The String</returns>
         public override string ToString()
         {
-            var bldr = new System.Text.StringBuilder(_pts[0].ToString());
+            var bldr = new System.Text.StringBuilder(_pts.Count > 0 ? _pts[0].ToString() : string.Empty);
 
             for (int i = 1; i < Count; i++)
             {
