@@ -24,8 +24,7 @@ namespace Quaneren.Mathematics
 		public Spline2d(IEnumerable<Point2d> pts, bool isClosed) : base()
 		{
 			Poly2d P = new Poly2d(pts);
-			// Fewer than three points cannot make a spline; note that CalcBeziers also returns
-			// null for exactly three.
+			// Fewer than three points cannot make a spline.
 			if (P.Count < 3)
 				throw new ArgumentException("Not enough points to make a spline!");
 			_bClosed = isClosed;
@@ -215,8 +214,8 @@ namespace Quaneren.Mathematics
 		{
 			Poly2d P = new Poly2d(pts);
 			Poly2d result = new Poly2d();
-			// Three or fewer points give null, which SetFromPoints then receives.
-			if (P.Count <= 3) 
+			// Fewer than three points give null, which SetFromPoints then receives.
+			if (P.Count < 3) 
 				return null;
 			
 				CalcCallabexSpline(P);
@@ -261,7 +260,7 @@ namespace Quaneren.Mathematics
 
 						// Parallel tangents make the cross product zero, so both controls fall
 						// back to the chord midpoint.
-						if (Double.IsNaN(x) || Double.IsNaN(x2))
+						if (Double.IsNaN(x) || Double.IsNaN(x2) || Double.IsInfinity(x) || Double.IsInfinity(x2))
 						{
 							d1 = (a2 - a1) / 2;
 							cp = a1 + d1;
