@@ -69,13 +69,18 @@ namespace Quaneren.Psxml
                 if (ele.LocalName == "s" || ele.LocalName == "sa")
                 {
                     List<double> scalars = new List<double>();
+                    List<string> scalarNames = names != null ? new List<string>() : null;
                     if (sr != null)
-                        sr.Append(ele, scalars, names);
+                        sr.Append(ele, scalars, scalarNames);
 
                     // Scalars are paired in order, so 1 2 3 4 5 gives (1,2) and (3,4); an odd
                     // trailing value is dropped.
                     for (int i = 0; i < scalars.Count - 1; i += 2)
+                    {
                         values.Add(new Point2d(scalars[i], scalars[i + 1]));
+                        if (names != null)
+                            names.Add(scalarNames[i]);
+                    }
                 }
                 else
                     Append(ele, values, names);
@@ -109,13 +114,18 @@ namespace Quaneren.Psxml
                 if (ele.LocalName == "s" || ele.LocalName == "sa")
                 {
                     List<double> scalars = new List<double>();
+                    List<string> scalarNames = names != null ? new List<string>() : null;
                     if (sr != null)
-                        sr.Append(ele, scalars, names);
+                        sr.Append(ele, scalars, scalarNames);
 
                     // Scalars are taken in threes, so 7 values give two points and the last value
                     // is dropped.
                     for (int i = 0; i < scalars.Count - 2; i += 3)
+                    {
                         values.Add(new Point3d( scalars[i], scalars[i + 1], scalars[i + 2] ));
+                        if (names != null)
+                            names.Add(scalarNames[i]);
+                    }
                 }
                 else
                     Append(ele, values, names);
