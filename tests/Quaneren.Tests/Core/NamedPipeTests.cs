@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using Quaneren.Core.IO;
 using Xunit;
@@ -75,6 +77,23 @@ namespace Quaneren.Tests.Core
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public bool RequestStatus(string name) => WriteApiMethod(name);
+        }
+
+        /// <summary>
+        /// Fails when a write starts while the previous one is still running.
+        /// </summary>
+        private class OneWriteAtATimeStream : MemoryStream
+        {
+            private int _busy;
+
+            public override async Task WriteAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
+            {
+                if (Interlocked.Exchange(ref _busy, 1) == 1)
+                    throw new InvalidOperationException("overlapping write");
+                await Task.Delay(20);
+                Write(buffer, offset, count);
+                Interlocked.Exchange(ref _busy, 0);
+            }
         }
 
         /// <summary>
@@ -172,6 +191,27 @@ namespace Quaneren.Tests.Core
                 Assert.Equal("", NamedPipeIO.ReadString(stream));
                 Assert.Equal("Ping", NamedPipeIO.ReadString(stream));
             }
+        }
+
+        [Fact]
+        public void WriteAsyncWritesTheLengthThenThePayloadInOrder()
+        {
+            var stream = new OneWriteAtATimeStream();
+
+            NamedPipeIO.WriteAsync(stream, "Ping").Wait();
+
+            var bytes = stream.ToArray();
+            Assert.Equal(4 + 8, bytes.Length);
+            Assert.Equal(8, BitConverter.ToInt32(bytes, 0));
+            Assert.Equal("Ping", System.Text.Encoding.Unicode.GetString(bytes, 4, 8));
+        }
+
+        [Fact]
+        public void AChangeEventWithoutPipeInformationGivesAnEmptyComputerName()
+        {
+            var element = new NamedPipeChangeEvent(new NamedPipeEventMessageComponent[0], "image").GetElement();
+
+            Assert.Equal(string.Empty, element.Element("ComputerName").Value);
         }
     }
 }

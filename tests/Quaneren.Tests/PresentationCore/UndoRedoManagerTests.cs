@@ -72,5 +72,29 @@ namespace Quaneren.Tests.PresentationCore
             Assert.Equal(0, manager.RedoCount);
             Assert.Equal(new[] { "2", "3", "9" }, manager.Reports.Select(r => r.Title));
         }
+
+        /// <summary>
+        /// An edit already made and only recorded afterwards is reversed by Undo and made again by Redo.
+        /// </summary>
+        [Fact]
+        public void RecordedActionsAreReversedByUndo()
+        {
+            var value = 5;
+            var steps = new List<string>();
+            var manager = new Manager(new PrimeReport("Start", "", "", ""));
+
+            manager.AddSingleAction(1, 5, v => value = v, new BasicOperationReport("Set to 5"));
+            manager.AddDualAction("x", s => steps.Add("undo " + s), s => steps.Add("redo " + s), new BasicOperationReport("Dual"));
+
+            manager.Undo();
+            manager.Undo();
+            Assert.Equal(new[] { "undo x" }, steps);
+            Assert.Equal(1, value);
+
+            manager.Redo();
+            manager.Redo();
+            Assert.Equal(new[] { "undo x", "redo x" }, steps);
+            Assert.Equal(5, value);
+        }
     }
 }

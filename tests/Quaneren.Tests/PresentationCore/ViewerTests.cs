@@ -49,5 +49,21 @@ namespace Quaneren.Tests.PresentationCore
             Assert.Equal(pointUnderCursor.Y, moved.Y, 3);
             Assert.Equal(1.5f * start.ScaleVector.X, zoomed.ScaleVector.X, 3);
         }
+
+        [Fact]
+        public void PopRestoresTheLatestPushedTransform()
+        {
+            var viewer = new Viewer(null);
+            viewer.Transform = Matrix3x2.Translation(1, 0);
+            viewer.Push();
+            viewer.Transform = Matrix3x2.Translation(2, 0);
+            viewer.Push();
+            viewer.Transform = Matrix3x2.Translation(3, 0);
+
+            viewer.Pop();
+            Assert.Equal(Matrix3x2.Translation(2, 0), viewer.Transform);
+            viewer.Pop();
+            Assert.Equal(Matrix3x2.Translation(1, 0), viewer.Transform);
+        }
     }
 }

@@ -1,0 +1,52 @@
+extern alias OldCadShot;
+
+using Quaneren.Core.Geometry;
+using Xunit;
+using OldCopy = OldCadShot::Quaneren.Core.Copy;
+using OldPattern = OldCadShot::Quaneren.Core.Pattern;
+using OldPolyEntity = OldCadShot::Quaneren.Core.PolyEntity;
+using OldDrillHoleEntity = OldCadShot::Quaneren.Core.DrillHoleEntity;
+using OldNestingConstraints = OldCadShot::Quaneren.Core.NestingConstraints;
+using OldConstraint = OldCadShot::Quaneren.Core.Constraint;
+
+namespace Quaneren.Tests.OldCadShot
+{
+    public class ModelTests
+    {
+        [Fact]
+        public void OldCopyWithoutRotationTakesThePatternRotationOnce()
+        {
+            var pattern = new OldPattern { Rotation = 0.5 };
+            pattern.NestingConstraints = new OldNestingConstraints { InitialAngleFromPattern = true, Constraint = OldConstraint.RotationNotAllowed };
+
+            var copy = new OldCopy(pattern);
+
+            Assert.Equal(0.5, copy.ActualRotation, 9);
+        }
+
+        [Fact]
+        public void OldCopyPerimeterFollowsAFlip()
+        {
+            var pattern = new OldPattern();
+            pattern.Entities.Add(new OldPolyEntity(new[] { new Point2d(1, 0), new Point2d(4, 0), new Point2d(4, 2), new Point2d(1, 2), new Point2d(1, 0) }));
+            pattern.MakePerimBox();
+            var copy = new OldCopy(pattern) { ThinPerimeterForNesting = false };
+            var before = copy.MinMax;
+
+            copy.Flipped = !copy.Flipped;
+
+            Assert.Equal(-before.Max.X, copy.MinMax.Min.X, 9);
+        }
+
+        [Fact]
+        public void OldDrillHoleBoundsFollowItsRadius()
+        {
+            var hole = new OldDrillHoleEntity(new Point2d(5, 5), 0.5);
+            Assert.Equal(5.5, hole.MinMax.Max.X, 9);
+
+            hole.Vector = new Point2d(1, 0);
+
+            Assert.Equal(6, hole.MinMax.Max.X, 9);
+        }
+    }
+}
