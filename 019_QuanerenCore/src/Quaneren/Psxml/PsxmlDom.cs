@@ -609,7 +609,7 @@ namespace Quaneren.Psxml
 				if (_mapStrToPat.ContainsKey(strMapID))
 					_dt.LogError(elePat, "n", "Duplicate Pattern ID \"{0}\".", new object[] { strMapID }); 
 
-				_mapStrToPat.Add(strMapID, pat);
+				_mapStrToPat[strMapID] = pat;
 			}
 
 			if (!BuildPSEntities(pat, elePat))
@@ -863,9 +863,9 @@ namespace Quaneren.Psxml
 			}
 
 			ArcEntity arcEnt;
-			// A sweep within 0.0001 of 2π is read as a full circle. Any other sweep is converted
+			// A sweep within 0.0001 of 2π or -2π is read as a full circle. Any other sweep is converted
 			// to a three-point arc through its start, middle and end.
-			if (Math.Abs(d[2] - TWO_PI) < 0.0001)
+			if (Math.Abs(Math.Abs(d[2]) - TWO_PI) < 0.0001)
 			{//this is a full circle
 				arcEnt = new ArcEntity(new Circle2d(pnts[0], d[0], d[2] < 0));
 			}
