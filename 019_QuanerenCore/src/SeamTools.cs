@@ -127,8 +127,8 @@ namespace Quaneren.Core
 					break;
 
 				case JoinStyle.EquiDistantStartToStart:
-					start = from.End;
-					end = to.End;
+					start = from.Start;
+					end = to.Start;
 					break;
 
 				default:
