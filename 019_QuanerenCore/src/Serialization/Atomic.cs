@@ -78,7 +78,7 @@ namespace Quaneren.Core.Serialization
 		private static void RegisterReferencesOnObject([NotNull] XElement element, [NotNull] object instance)
 		{
 			// Only types marked with AtomicInstanceAttribute register as a whole-object reference,
-			// and FindInstance can return them for any resolve request.
+			// and FindInstance returns them for a resolve request of a matching type without a Guid.
 			if (Attribute.GetCustomAttributes(instance.GetType(), typeof(AtomicInstanceAttribute), true).ToList().Count == 0)
 			{
 				return;
@@ -155,19 +155,24 @@ namespace Quaneren.Core.Serialization
 		}
 
 		[CanBeNull]
-		private static object FindInstance([NotNull] XElement element, [NotNull] AtomicResolveAttribute attribute)
+		private static object FindInstance([NotNull] XElement element, [NotNull] AtomicResolveAttribute attribute, [NotNull] Type propertyType)
 		{
-			// Returns the first match in dictionary order. A class reference matches any request
-			// regardless of the requested type or Guid, so which object is injected can depend on
-			// registration order. When the reference has a non-empty Guid, both the type and the
-			// Guid must match; otherwise the type alone decides.
+			// Returns the first match in dictionary order. A class reference matches a request
+			// whose type (or, without one, the property's type) the instance is assignable to and
+			// which asks for no Guid. When the reference has a non-empty Guid, both the type and
+			// the Guid must match; otherwise the type alone decides.
 			foreach (var insts in ReferenceTable[element])
 			{
 				foreach (var reference in insts.Value)
 				{
 					if (reference.IsClassReference)
 					{
-						return insts.Key;
+						if (attribute.Guid == Guid.Empty && (attribute.Type ?? propertyType).IsInstanceOfType(insts.Key))
+						{
+							return insts.Key;
+						}
+
+						continue;
 					}
 
 					if (reference.Attribute.Guid != Guid.Empty)
@@ -221,7 +226,7 @@ namespace Quaneren.Core.Serialization
 			{
 				foreach (var injectedProperty in kvp.Value)
 				{
-					var instance = FindInstance(element, injectedProperty.Attribute);
+					var instance = FindInstance(element, injectedProperty.Attribute, injectedProperty.PropertyInfo.PropertyType);
 					if (instance == null)
 					{
 						// A missing target is logged and the property is left unset, so the load
