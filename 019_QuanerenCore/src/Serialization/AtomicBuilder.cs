@@ -20,7 +20,7 @@ namespace Quaneren.Core.Serialization
             Dictionary<string, string> d = obj as Dictionary<string, string>;
 
             if (d != null)
-                return new XElement(name, d.Select(p => p.Key + ", " + p.Value + "\n").Aggregate((s1, s2) => s1 + s2));
+                return new XElement(name, d.Select(p => p.Key + ", " + p.Value + "\n").Aggregate(string.Empty, (s1, s2) => s1 + s2));
 
             return new XElement(name, obj);
         }
