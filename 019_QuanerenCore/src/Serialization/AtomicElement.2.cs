@@ -74,7 +74,7 @@ namespace Quaneren.Core.Serialization
             return atomicVersion.ObjectConverter(atomicVersion.Name, GetFieldOrPropertyValue(obj), version);
         }
 
-        protected string DefaultValueString => _defaultValueFunction == null ? _defaultValue.ToString() : "(Complex)";
+        protected string DefaultValueString => _defaultValueFunction == null ? (_defaultValue?.ToString() ?? "null") : "(Complex)";
 
         public override void SetValue(XElement element, object obj, int version, AtomicErrorRecord record)
         {
