@@ -297,14 +297,14 @@ namespace Quaneren.Core
             public override IEnumerator<Point2d> GetEnumerator()
             {
                 yield return Start;
-                int step = _bReverse ? -1 : 1;
-                for (int i = StartIndex; i != EndIndex; i += step)
+                int count = Source.Count;
+                int n = _bReverse ? StartIndex - EndIndex : EndIndex - StartIndex;
+                if (n < 0)
+                    n += count;
+                for (int k = 0; k < n; k++)
                 {
-                    if (i > Source.Count)
-                        i = 0;
-                    if (i < 0)
-                        i = Source.Count - 1;
-                    yield return Source[i];
+                    int i = _bReverse ? StartIndex - 1 - k : StartIndex + k;
+                    yield return Source[((i % count) + count) % count];
                 }
                 yield return End;
             }
