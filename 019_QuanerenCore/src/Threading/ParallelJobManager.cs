@@ -52,7 +52,7 @@ namespace Quaneren.Core.Threading
         {
             lock (_lock)
             {
-                return _reusableMemoryBuffers.FirstOrDefault(b => b.ActiveConsumer.References(consumer));
+                return _reusableMemoryBuffers?.FirstOrDefault(b => b.ActiveConsumer.References(consumer));
             }
         }
         
@@ -133,11 +133,20 @@ namespace Quaneren.Core.Threading
             }
 
             // Both fields are cleared through the dispatcher of the current thread, which here is
-            // the loop thread.
+            // the loop thread, unless a job was queued meanwhile.
             Dispatcher.CurrentDispatcher.Invoke(() =>
             {
-                _task = null;
-                _reusableMemoryBuffers = null;
+                lock (_lock)
+                {
+                    if (!_jobs.IsEmpty && !cancellationToken.IsCancellationRequested)
+                    {
+                        // A job queued while the loop was ending gets a new loop.
+                        _task = Task.Factory.StartNew(ProcessJobs, _cts.Token);
+                        return;
+                    }
+                    _task = null;
+                    _reusableMemoryBuffers = null;
+                }
             });
         }
 
@@ -147,26 +156,29 @@ namespace Quaneren.Core.Threading
         /// </summary>
         public void QueueWork(Action<object> action, object parameter)
         {
-            // Starts the loop on the first call, or after an idle loop has ended.
-            if (_task == null)
+            lock (_lock)
             {
-                _cts = new CancellationTokenSource();
-                _task = Task.Factory.StartNew(ProcessJobs, _cts.Token);
-            }
-
-            if ((parameter as IReusableMemoryConsumer).EnableReusableMemoryBuffer && _reusableMemoryBuffers == null)
-            {
-                _reusableMemoryBuffers = new List<ReusableMemoryBuffer>();
-                // Builds one buffer per possible parallel job, e.g. 8 buffers on 8 processors.
-                for (int i = 0; i < _maximumParallelism; i++)
+                // Starts the loop on the first call, or after an idle loop has ended.
+                if (_task == null)
                 {
-                    _reusableMemoryBuffers.Add(new ReusableMemoryBuffer());
+                    _cts = new CancellationTokenSource();
+                    _task = Task.Factory.StartNew(ProcessJobs, _cts.Token);
                 }
+
+                if ((parameter as IReusableMemoryConsumer).EnableReusableMemoryBuffer && _reusableMemoryBuffers == null)
+                {
+                    _reusableMemoryBuffers = new List<ReusableMemoryBuffer>();
+                    // Builds one buffer per possible parallel job, e.g. 8 buffers on 8 processors.
+                    for (int i = 0; i < _maximumParallelism; i++)
+                    {
+                        _reusableMemoryBuffers.Add(new ReusableMemoryBuffer());
+                    }
+                }
+
+                // The task is created cold and only started by the loop once a slot is free.
+                // Completion order does not follow queue order, because ConcurrentBag has no ordering.
+                _jobs.Add(new Task(action, parameter, _cts.Token));
             }
-            
-            // The task is created cold and only started by the loop once a slot is free.
-            // Completion order does not follow queue order, because ConcurrentBag has no ordering.
-            _jobs.Add(new Task(action, parameter, _cts.Token));
         }
 
         /// <summary>
