@@ -215,7 +215,7 @@ namespace Quaneren.Core.Tools
             // An open chain of n arcs has n + 1 distinct endpoints, e.g. 3 arcs joined end to end
             // give 4.
             var alwaysConnected = pointFreq.Count == arcs.Count + 1;
-            if (!allSharedCenters && alwaysConnected)
+            if (!allSharedCenters && (alwaysConnected || pointFreq.Count == arcs.Count))
                 return CombineIntoSpline(entities);
 
             var firstArc = arcs.First();
