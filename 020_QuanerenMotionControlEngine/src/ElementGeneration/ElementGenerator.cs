@@ -251,6 +251,7 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
             bool isToolOn = false;
 
             PrintMode lastPrintedType = PrintMode.NotPrinting;
+            bool inSinglePrintRun = false;
             PrintNozzleRow lastPrintedNozzleRow = PrintNozzleRow.NotPrinting;
             int lastPrintedGlyphIndex = -1;
 
@@ -473,13 +474,15 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
 
                     // Commands 12 and 13 bracket a run of consecutive single prints: they are sent
                     // on entering the run and on leaving it.
-                    if (entity.PrintMode == PrintMode.SinglePrint && lastPrintedType != PrintMode.SinglePrint)
+                    if (entity.PrintMode == PrintMode.SinglePrint && !inSinglePrintRun)
                     {
                         elementGroups[elementGroups.Count - 1].Elements.Add(new MotionElement(new Command(12, entityToolInstanceIndex, ConsumerType.Gantry), null));
+                        inSinglePrintRun = true;
                     }
-                    else if (entity.PrintMode != PrintMode.SinglePrint && lastPrintedType == PrintMode.SinglePrint)
+                    else if (entity.PrintMode != PrintMode.SinglePrint && inSinglePrintRun)
                     {
                         elementGroups[elementGroups.Count - 1].Elements.Add(new MotionElement(new Command(13, entityToolInstanceIndex, ConsumerType.Gantry), null));
+                        inSinglePrintRun = false;
                     }
 
                     if (toolIsUp)
@@ -580,9 +583,9 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
                 InsertFillets(elementGroups, config);
             }
 
-            // This indexes the last group, so it requires at least one group. An empty entity list
-            // would throw here.
-            if (includeJobEndCommand)
+            // This indexes the last group, so it is only added when at least one group exists. An
+            // empty entity list returns an empty job.
+            if (includeJobEndCommand && elementGroups.Count > 0)
                 elementGroups[elementGroups.Count - 1].Elements.Add(new MotionElement(new Command(0, string.Empty, 0, -1), null));
 
             return elementGroups;
