@@ -301,7 +301,7 @@ namespace Quaneren.MotionControl.Engine.Elements
                 
                 // Inner pieces get angle change 0. Only the remainder keeps this curve's
                 // NextElementAngleChange, so only the last piece carries it.
-                parts.Add(new Bezier(currentStart, c1, c2, newEnd, ToolIndex, 0));
+                parts.Add(new Bezier(currentStart, c1, c2, newEnd, ToolIndex, t >= 1 ? NextElementAngleChange : 0));
                 remainder = new Bezier(newEnd, c3, c4, _end, ToolIndex, NextElementAngleChange);
                 divided = t;
             }
