@@ -259,7 +259,7 @@ namespace Quaneren.MotionControl.Engine.Elements {
             data[k] = new BezierTangentVector(arcLength, tangent.Angle, radius);
           }
 
-          var segment = new BezierSegment(data, splits[i].GetArcLength(), maxCurvature, curve.ToolIndex, i < splits.Count - 1 ? 0d : curve.NextElementAngleChange);
+          var segment = new BezierSegment(data, splits[i].GetArcLength(), maxCurvature, curve.ToolIndex, i < splits.Count - 1 || additionalElements.Count > 0 ? 0d : curve.NextElementAngleChange);
           result.Add(segment);
         }
 
