@@ -227,7 +227,7 @@ namespace Quaneren.MotionControl.Engine.MotionGeneration
                             // The exit velocity is limited by the next element only when a next
                             // element exists after the run. If the run reaches the last element,
                             // the exit is zero.
-                            limitByNextElement = !inComplexGeometry || complexIndex < elements.Length - 1;
+                            limitByNextElement = complexIndex < elements.Length;
                             
                             if (!elements[searchIndex].CanTangentElementBeCombined(elements[complexIndex]))
                             {
