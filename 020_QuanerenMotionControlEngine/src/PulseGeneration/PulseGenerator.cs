@@ -298,10 +298,11 @@ namespace Quaneren.MotionControl.Engine.PulseGeneration {
 
 				//need to perform this check afterwards, because we have to make sure that we process the last element.
 				if (_currentElement.Element is Command cmd) {
-					ProcessCommand(cmd);
+					if (cmd.CommandTag != Command.Commands.Stop) {
+						ProcessCommand(cmd);
+					}
 
 					if (cmd.CommandTag == Command.Commands.Stop) {
-						CommandSender.EndJob(this);
 						Log($"[Fill] finished generating pulses");
 						EndGenerationSession(GenerationTime);
 						break;
@@ -309,6 +310,12 @@ namespace Quaneren.MotionControl.Engine.PulseGeneration {
 				}
 
 				GetNextElements();
+
+				// No element is left and no Stop came, so generation ends here.
+				if (_currentElement == null) {
+					EndGenerationSession(GenerationTime);
+					break;
+				}
 			}
 		}
 
