@@ -154,7 +154,9 @@ namespace Quaneren.MotionControl.Engine.Utilities
             // It is also returned separately so callers can use it.
             radiusLimitedMaxVelocity = Math.Min(
                 ClampMaxVelocityFromCentripetalAccelerationLimit(elementRadius, accelLimitedMaxThetaVelocity),
-                ClampMaxVelocityFromThetaVelocityLimit(elementRadius, tool.MaxThetaVelocity));
+                tool.SupportsTheta
+                    ? ClampMaxVelocityFromThetaVelocityLimit(elementRadius, tool.MaxThetaVelocity)
+                    : double.PositiveInfinity);
 
             return Min(tool.MaxVelocity, endMaxVel, radiusLimitedMaxVelocity);
         }
