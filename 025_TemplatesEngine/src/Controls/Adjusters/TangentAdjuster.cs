@@ -161,10 +161,10 @@ namespace Templates.Engine.Controls.Adjusters
         {
             var chordSlope = chord.A.SlopeBetween(chord.B);
             var neighborSlope = neighborTangent.A.SlopeBetween(neighborTangent.B);
-            // A vertical chord can't be extended through the slope, so its end Y is multiplied
+            // A vertical segment can't be extended through the slope, so it is extended along Y
             // instead.
-            chord = double.IsInfinity(chordSlope) ? new Line2d(chord.A, new Point2d(chord.B.X, chord.B.Y * 50)) : new Line2d(chord.A, new Point2d(chord.B.X + 50, chord.B.Y + 50 * chordSlope));
-            neighborTangent = double.IsInfinity(neighborSlope) ? new Line2d(neighborTangent.A, new Point2d(neighborTangent.B.X, neighborTangent.B.Y * 50)) : new Line2d(neighborTangent.A, new Point2d(neighborTangent.B.X + 50, neighborTangent.B.Y + 50 * neighborSlope));
+            chord = Stretch(chord, chordSlope);
+            neighborTangent = Stretch(neighborTangent, neighborSlope);
 
             var intersectionList = neighborTangent.Intersection(chord).ToList();
 
@@ -174,9 +174,9 @@ namespace Templates.Engine.Controls.Adjusters
                 return true;
             }
 
-            // Rotates the line half a turn about the origin and retries the intersection with that
-            // copy.
-            var neighbor180 = neighborTangent.RotateAbout(new Point2d(0, 0), Math.PI);
+            // Rotates the line half a turn about its start point and retries the intersection with
+            // that copy.
+            var neighbor180 = neighborTangent.RotateAbout(neighborTangent.A, Math.PI);
             intersectionList = neighbor180.Intersection(chord).ToList();
 
             if (intersectionList.Any())
@@ -185,7 +185,7 @@ namespace Templates.Engine.Controls.Adjusters
                 return true;
             }
 
-            var chordR = chord.RotateAbout(new Point2d(0, 0), Math.PI);
+            var chordR = chord.RotateAbout(chord.A, Math.PI);
             intersectionList = neighborTangent.Intersection(chordR).ToList();
 
             if (intersectionList.Any())
@@ -205,6 +205,18 @@ namespace Templates.Engine.Controls.Adjusters
             // The zero point means nothing. Callers must check the return value.
             point = Point2d.Zero;
             return false;
+        }
+
+        private static Line2d Stretch(Line2d line, double slope)
+        {
+            if (double.IsInfinity(slope))
+            {
+                return new Line2d(new Point2d(line.A.X, Math.Min(line.A.Y, line.B.Y) - 50), new Point2d(line.A.X, Math.Max(line.A.Y, line.B.Y) + 50));
+            }
+
+            var minX = Math.Min(line.A.X, line.B.X) - 50;
+            var maxX = Math.Max(line.A.X, line.B.X) + 50;
+            return new Line2d(new Point2d(minX, line.A.Y + (minX - line.A.X) * slope), new Point2d(maxX, line.A.Y + (maxX - line.A.X) * slope));
         }
 
         #endregion
