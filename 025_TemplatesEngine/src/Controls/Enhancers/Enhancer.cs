@@ -73,7 +73,7 @@ namespace Templates.Engine.Controls.Enhancers
 
         /// <inheritdoc />
         public override Control With(string variableName = null, double? value = null) =>
-            new ArcFilletEnhancer(NeighboringEntityId1, NeighboringEntityId2, ConnectingPointId, variableName ?? VariableName, value ?? Value);
+            With(NeighboringEntityId1, NeighboringEntityId2, ConnectingPointId, variableName ?? VariableName, value ?? Value);
 
         /// <inheritdoc />
         public abstract Enhancer With(Guid? neighbor1Id = null, Guid? neighbor2Id = null, Guid? connectingPointId = null, string variableName = null, double? value = null);
