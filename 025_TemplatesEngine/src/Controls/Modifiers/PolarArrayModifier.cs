@@ -177,13 +177,13 @@ namespace Templates.Engine.Controls.Modifiers
             var insertionPoint = pattern.TemplatePoints[_insertionPointId];
             var rotationCenterPoint = pattern.TemplatePoints[_rotationCenterPointId];
             var difference = insertionPoint - rotationCenterPoint;
-            // The rotated vectors are differences from the centre, not absolute points, so they
-            // sit near the origin rather than next to the insertion point.
-            var rccwDifference = difference.Rotate(AngleOffset);
-            var rcwDifference = difference.Rotate(-AngleOffset);
+            // The rotated differences from the centre are moved back by the centre so they sit
+            // next to the insertion point.
+            var rccwDifference = rotationCenterPoint + difference.Rotate(AngleOffset);
+            var rcwDifference = rotationCenterPoint + difference.Rotate(-AngleOffset);
 
-            // The bounds cover the insertion point, the centre and the two rotated difference
-            // vectors.
+            // The bounds cover the insertion point, the centre and the two rotated insertion
+            // points.
             return CheckBounds(new RectangularBounds(
                 insertionPoint,
                 rotationCenterPoint,
