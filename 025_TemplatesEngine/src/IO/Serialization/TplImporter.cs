@@ -527,14 +527,25 @@ namespace Templates.Engine.IO.Serialization
             // a reference-layer seam with length 0 and no styles.
             var saveLength = savedFromV11 ? Archive.ReadPsxmlDouble() : 0;
             var seam = new Quaneren.Core.Entities.Seam(Project.DefaultReferenceLayer, 0, Quaneren.Core.Entities.SeamStyle.Extend, Quaneren.Core.Entities.SeamStyle.Extend);
-            if (savedFromV11)
+            // An invalid seam code or plot type is raised only after the geometry is read, so the
+            // stream stays aligned for the next entity.
+            TplParseException deferredError = null;
+            Layer plotType = Project.DefaultPlotLayer;
+            try
             {
-                // Create the entities seam.
-                seam = new Quaneren.Core.Entities.Seam((lastSeamFlags & ((int) SeamFlags.SeamCut2)) == ((int) SeamFlags.SeamCut2) ? Project.DefaultCut2Layer : Project.DefaultCutLayer, saveLength,
-                    GetSeamStyle(seam1Type),
-                    GetSeamStyle(seam2Type));
+                if (savedFromV11)
+                {
+                    // Create the entities seam.
+                    seam = new Quaneren.Core.Entities.Seam((lastSeamFlags & ((int) SeamFlags.SeamCut2)) == ((int) SeamFlags.SeamCut2) ? Project.DefaultCut2Layer : Project.DefaultCutLayer, saveLength,
+                        GetSeamStyle(seam1Type),
+                        GetSeamStyle(seam2Type));
+                }
+                plotType = GetPlotType(type);
             }
-            var plotType = GetPlotType(type);
+            catch (TplParseException e)
+            {
+                deferredError = e;
+            }
             switch (entityType)
 			{
                 case null:
@@ -924,6 +935,9 @@ namespace Templates.Engine.IO.Serialization
                 default:
 					throw new TplParseException($"Unknown entity type: '{entityType}'.");
             }
+
+            if (deferredError != null)
+                throw deferredError;
 
             return entity;			
         }
