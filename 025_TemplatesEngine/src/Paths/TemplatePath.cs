@@ -221,7 +221,7 @@ namespace Templates.Engine.Paths
 			}
 
 			// Neither neighbour carries an angle control, so the path is just the three points.
-			foundDirection = CheckPath( new List<TemplatePoint>() { connectedPoints.First(), pointAtAngle, connectedPoints.Last() }, twoPointControls, out List<TemplatePoint> pathPoints );
+			foundDirection = CheckPath( new List<TemplatePoint>() { connectedPoints.FirstOrDefault( p => p.Id == angleControl.AdjacentPoint1 ) ?? connectedPoints.First(), pointAtAngle, connectedPoints.FirstOrDefault( p => p.Id == angleControl.AdjacentPoint2 ) ?? connectedPoints.Last() }, twoPointControls, out List<TemplatePoint> pathPoints );
 			if ( foundDirection )
 				return pathPoints;
 
@@ -281,8 +281,8 @@ namespace Templates.Engine.Paths
 			Guid nextID = currentAngleControl.AdjacentPoint1 == psi ? currentAngleControl.AdjacentPoint2 : currentAngleControl.AdjacentPoint1;
 
 			// Follows the chain while each next point has its own angle; the first point without
-			// one closes the path.
-			while ( twoPointControls.PointHasAngleControlAttached( nextID ) )
+			// one, or a point already reached, closes the path.
+			while ( twoPointControls.PointHasAngleControlAttached( nextID ) && nextID != startPointId && path.All( p => p.Id != nextID ) )
 			{
 				if ( pso != null )
 					psi = pso.Id;
