@@ -390,7 +390,7 @@ namespace Templates.Engine.Positioners {
         #endregion
 
         /// <summary>
-        /// Counts, over all paths, how often a start point is not an interior point of a path; the
+        /// Counts the positioners whose start point is not an interior point of some path; the
         /// loop stops once it reaches 2, so the result is at most the number of positioners.
         /// </summary>
         internal int PositionersThatStartOutOfPath(IEnumerable<TemplatePath> paths) {
@@ -407,11 +407,15 @@ namespace Templates.Engine.Positioners {
                     return 0;
                 case 2:
                     int returnCount = 0;
+                    bool firstCounted = false;
+                    bool secondCounted = false;
                     foreach (var path in paths) {
-                        if (!path.PointIsInteriorPathPoint(_positioners[0].StartPointId)) {
+                        if (!firstCounted && !path.PointIsInteriorPathPoint(_positioners[0].StartPointId)) {
+                            firstCounted = true;
                             returnCount++;
                         }
-                        if (!path.PointIsInteriorPathPoint(_positioners[1].StartPointId)) {
+                        if (!secondCounted && !path.PointIsInteriorPathPoint(_positioners[1].StartPointId)) {
+                            secondCounted = true;
                             returnCount++;
                         }
                         if (returnCount == 2) {
@@ -440,11 +444,15 @@ namespace Templates.Engine.Positioners {
                     return 0;
                 case 2:
                     int returnCount = 0;
+                    bool firstCounted = false;
+                    bool secondCounted = false;
                     foreach (var path in paths) {
-                        if (path.PointIsInteriorPathPoint(_positioners[0].StartPointId)) {
+                        if (!firstCounted && path.PointIsInteriorPathPoint(_positioners[0].StartPointId)) {
+                            firstCounted = true;
                             returnCount++;
                         }
-                        if (path.PointIsInteriorPathPoint(_positioners[1].StartPointId)) {
+                        if (!secondCounted && path.PointIsInteriorPathPoint(_positioners[1].StartPointId)) {
+                            secondCounted = true;
                             returnCount++;
                         }
                         if (returnCount == 2) {
