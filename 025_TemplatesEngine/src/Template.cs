@@ -112,7 +112,8 @@ namespace Templates.Engine
             {
                 if (!_templatePatterns.Contains(oldPattern))
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
                     throw new InvalidOperationException("Pattern does not exist in pattern collection.");
                 }
                 var newPattern = patterns[oldPattern];
