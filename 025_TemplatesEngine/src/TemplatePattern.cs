@@ -740,7 +740,7 @@ namespace Templates.Engine
                         pointsB.Add(path.PathPoints[i + 2]);
                         // The extender start and the point after it close path A and open path B;
                         // the index skips past them.
-                        i += 3;
+                        i += 2;
                         usePointsB = true;
                     }
                 }
@@ -2357,14 +2357,14 @@ namespace Templates.Engine
                     //if the template point has an entity mapped that isn't being grouped, we don't want to create a group around it.
                     if (!isInterior && !isInsertionPt)
                     {
-                        // Controls tied to a removed point go with it; note that every radius,
-                        // tangent and point adjuster in the pattern is removed, not only those on
-                        // grouped entities.
+                        // Controls tied to a removed point go with it, including radius,
+                        // tangent and point adjusters on entities mapped to that point.
                         RemoveControls(_controls.TwoPointControls.GetAllControlsAtPoint(pt.Key).ToList());
                         RemoveControls(_controls.Enhancers.Where(e => e.ConnectingPointId == pt.Key).ToList());
-                        RemoveControls(_controls.Adjusters.Where(a => a.ControlType == ControlPositionerType.Radius
+                        RemoveControls(_controls.Adjusters.Where(a => (a.ControlType == ControlPositionerType.Radius
                                                                     || a.ControlType == ControlPositionerType.Tangent
-                                                                    || a.ControlType == ControlPositionerType.Point).ToList());
+                                                                    || a.ControlType == ControlPositionerType.Point)
+                                                                    && pt.Value.EntityMaps.HasRelationship(a.ElementId)).ToList());
                         _points.Remove(pt.Key);
                     }
                 }
