@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using Templates.Engine.Controls;
 
 namespace Templates.Engine
@@ -17,6 +18,14 @@ namespace Templates.Engine
         /// Initializes a new instance of the <see cref="TemplatePointDictionary"/> with an empty point dictionary.
         /// </summary>
         public TemplatePointDictionary() { }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TemplatePointDictionary"/> with serialized data.
+        /// </summary>
+        /// <param name="info">The serialization info.</param>
+        /// <param name="context">The streaming context.</param>
+        protected TemplatePointDictionary(SerializationInfo info, StreamingContext context)
+            : base(info, context) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TemplatePointDictionary"/> with the specified points.
