@@ -41,9 +41,9 @@ namespace Templates.Engine.Utilities
 
         public static double FindAngleFromSides(double sideA, double sideB, double sideC)
         {
-            // Returns radians. Acos yields NaN when rounding pushes the ratio outside [-1, 1], or
-            // when a side is zero (0/0). That NaN is reported as 0.
-            var angle = Math.Acos((Math.Pow(sideB, 2) + Math.Pow(sideC, 2) - Math.Pow(sideA, 2)) / (2 * sideB * sideC));
+            // Returns radians. The ratio is clamped to [-1, 1] so rounding cannot push it outside.
+            // A zero side gives 0/0, and that NaN is reported as 0.
+            var angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (Math.Pow(sideB, 2) + Math.Pow(sideC, 2) - Math.Pow(sideA, 2)) / (2 * sideB * sideC))));
 
             if (double.IsNaN(angle)) return 0.0;
             // Acos never exceeds π, so this guard cannot trigger.
@@ -277,8 +277,8 @@ namespace Templates.Engine.Utilities
         public static DistanceComputationResult GetPositionFromHorizontalAndDistance(TemplatePoint currentPoint, double horizontal, double distance, TemplatePoint horizontalStartPoint, TemplatePoint distanceStartPoint, bool isHorizontalRight)
         {
             // The feasibility checks use absolute values and the x-gap between the two start
-            // points. The sqrt below can still be NaN when |x - distanceStartPoint.X| exceeds
-            // |distance|, because x depends on the sign of horizontal and isHorizontalRight.
+            // points. The column gap |x - distanceStartPoint.X| is also checked against |distance|,
+            // because x depends on the sign of horizontal and isHorizontalRight.
             var distanceToHorizontal = Math.Abs(distanceStartPoint.X - horizontalStartPoint.X);
             var absHorizontal = Math.Abs(horizontal);
             var absDistance = Math.Abs(distance);
@@ -293,6 +293,10 @@ namespace Templates.Engine.Utilities
             }
 
             var x = isHorizontalRight ? horizontalStartPoint.X + horizontal : horizontalStartPoint.X - horizontal;
+            if (Math.Abs(x - distanceStartPoint.X) > absDistance)
+            {
+                throw new PositionerComputationException(Resources.PositionerErrorHorizontalTooBigForDistance, currentPoint);
+            }
             // Vertical offset from the distance circle's centre at column x. Example: distance 5
             // and x-gap 3 give sqrt = 4, so y = centre ± 4.
             var sqrt = Math.Sqrt(Math.Pow(distance, 2) - Math.Pow(x - distanceStartPoint.X, 2));
@@ -370,6 +374,10 @@ namespace Templates.Engine.Utilities
             }
 
             var y = isVerticalUp ? verticalStartPoint.Y + vertical : verticalStartPoint.Y - vertical;
+            if (Math.Abs(y - distanceStartPoint.Y) > absDistance)
+            {
+                throw new PositionerComputationException(Resources.PositionerErrorVerticalTooBigForDistance, currentPoint);
+            }
             // Horizontal offset from the distance circle's centre at row y. Example: distance 5
             // and y-gap 4 give sqrt = 3.
             var sqrt = Math.Sqrt(Math.Pow(distance, 2) - Math.Pow(y - distanceStartPoint.Y, 2));
@@ -445,7 +453,7 @@ namespace Templates.Engine.Utilities
                 // distance1 from the first. If the start points coincide, Unit() gets a zero
                 // vector.
                 var unit = (distanceStartPoint2 - distanceStartPoint1).Unit();
-                var pt = distanceStartPoint1 + unit * distance1;
+                var pt = distance2 > distance1 ? distanceStartPoint1 + unit * -distance1 : distanceStartPoint1 + unit * distance1;
                 return new DistanceComputationResult(pt, pt);
             }
 
