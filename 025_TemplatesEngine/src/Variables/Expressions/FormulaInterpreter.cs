@@ -423,8 +423,9 @@ namespace Templates.Engine.Variables.Expressions
 							i += func.Length;
 							var content = ExtractParenthesesContents(newFormula, ref i);
 							// The function is emitted as the RPN of its argument followed by its
-							// name. A pending sign is prefixed to that sub-expression.
-							rpnFormula.Add((negate ? "-" : "") + ConvertAlgebraicToRpn(content) + " " + func);
+							// name. A pending sign negates the function result.
+							rpnFormula.Add(ConvertAlgebraicToRpn(content) + " " + func + (negate ? " -1 *" : ""));
+							TryAddCast();
 							negate = false;
 							found = true;
 							break;
@@ -438,7 +439,7 @@ namespace Templates.Engine.Variables.Expressions
 					var variableOrConstant = newFormula.Substring(startPos, i - startPos);
 					if (negate)
 					{
-						rpnFormula.Add("-" + variableOrConstant);
+						rpnFormula.Add(variableOrConstant + " -1 *");
 					}
 					else
 					{
@@ -509,7 +510,8 @@ namespace Templates.Engine.Variables.Expressions
 								cast = inner;
 								continue;
 							}
-							rpnFormula.Add(ConvertAlgebraicToRpn(inner));
+							rpnFormula.Add(ConvertAlgebraicToRpn(inner) + (negate ? " -1 *" : ""));
+							negate = false;
 							TryAddCast();
 							continue;
 						default:
