@@ -59,13 +59,13 @@ namespace Quaneren.Presentation.Plotting.Actions
             // all copies.
             if (tippedCopy is null)
             {
-                Editor.Canvas.Render();
+                Editor.Canvas?.Render();
                 return;
             }
 
             if (!Editor.Visuals.TryGetValue(tippedCopy, out PlottingVisual tippedVisual))
             {
-                Editor.Canvas.Render();
+                Editor.Canvas?.Render();
                 return;
             }
 
@@ -77,7 +77,7 @@ namespace Quaneren.Presentation.Plotting.Actions
 
             // We don't use an invalidate visual, this is far more lightweight, it produces
             // the same visual, even with the recut bar expanded.
-            Editor.Canvas.Render();            
+            Editor.Canvas?.Render();            
         }
     }
 }
