@@ -166,6 +166,7 @@ namespace Quaneren.Presentation.Plotting
     {
       foreach (var description in visual.RenderDescriptions.Where(d => d.Element is TextElement))
       {
+        description.IsVisible = showLabels;
         if (showLabels)
           ((TextElement)description.Element).Brush = brush;
         else
