@@ -26,6 +26,8 @@ namespace Quaneren.Presentation.Plotting
     {
         private ProjectBrushes _brushes;
 
+        private bool _renderThreadStarted;
+
         public PlottingVisualDictionary Visuals { get; protected set; } = new PlottingVisualDictionary();
 
         public Border View { get; protected set; }
@@ -90,8 +92,15 @@ namespace Quaneren.Presentation.Plotting
         protected virtual void OnProjectDefinitionPropertyChanged(ProjectDefinition oldDefinition, ProjectDefinition newDefinition)
         {
             // A null RenderTarget means the render thread has not started yet; View_Loaded sends
-            // the initial parameters then, so nothing is requested here.
-            if (Canvas?.RenderTarget != null)
+            // the initial parameters then, and is run here when Loaded has already fired.
+            if (Canvas?.RenderTarget == null)
+            {
+                if (IsLoaded && !_renderThreadStarted)
+                {
+                    View_Loaded(this, new RoutedEventArgs());
+                }
+            }
+            else
             {
                 // GetInitialRequestedParameter reads dependency properties, which must happen on
                 // the UI thread, so it is marshalled through the Dispatcher.
@@ -239,6 +248,7 @@ namespace Quaneren.Presentation.Plotting
             // Canvas or ProjectDefinition are ready leaves the handler attached and a later Loaded
             // retries.
             Loaded -= View_Loaded;
+            _renderThreadStarted = true;
 
             // Sizes the first render from View's laid-out size; this runs on Loaded, after layout,
             // so ActualWidth and ActualHeight are already measured.
