@@ -87,7 +87,8 @@ namespace Quaneren.Presentation.Plotting
 				{
 					return View.Brushes.Common[ProjectBrush.PlottingVisualRecutHovered];
 				}
-				if (VisualState == PlottingVisualState.Source)
+				var state = VisualState;
+				if (state == PlottingVisualState.Source)
 				{
 					switch (Copy.Source.CopyFillColorStyle)
 					{
@@ -117,7 +118,7 @@ namespace Quaneren.Presentation.Plotting
 							throw new ArgumentOutOfRangeException();
 					}
 				}
-				return View.Brushes.Common[ToProjectBrush(VisualState)];
+				return View.Brushes.Common[ToProjectBrush(state)];
 			}
 		}
 
