@@ -184,8 +184,16 @@ namespace Quaneren.Presentation.Plotting.Projection
                _displayedCopies.Add(new NumberedCopy(copy));
          }
 
-         var success = GenerateImage(out var minRemainingX, out var maxCompletedX);
-         DoneGeneratingImage();
+         bool success;
+         double minRemainingX, maxCompletedX;
+         try
+         {
+            success = GenerateImage(out minRemainingX, out maxCompletedX);
+         }
+         finally
+         {
+            DoneGeneratingImage();
+         }
          
          if (success)
             success = UploadImage(minRemainingX, maxCompletedX);
@@ -216,8 +224,15 @@ namespace Quaneren.Presentation.Plotting.Projection
          _jobStartPoint = jobStartPoint;
          _xPosition = xPosition;
          _frameWidth = frameWidth;
-         var success = GenerateImage(out _, out _);
-         DoneGeneratingImage();
+         bool success;
+         try
+         {
+            success = GenerateImage(out _, out _);
+         }
+         finally
+         {
+            DoneGeneratingImage();
+         }
 
          return success;
       }
