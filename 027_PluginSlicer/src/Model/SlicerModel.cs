@@ -53,7 +53,7 @@ namespace Plugin.Slicer.Model
       // A passed List<Slice> is kept as is, not copied. The caller and this model then share one
       // list, and later Clear/AddRange calls change it for both.
       _slices = slices == null
-                  ? sliceMethod(pattern, _container.Settings)
+                  ? sliceMethod(pattern, _container.Settings) ?? new List<Slice>()
                   : slices as List<Slice> ?? new List<Slice>(slices);
       _container.Settings.SliceDirectionChanged += Settings_SliceDirectionChanged;
     }
@@ -86,8 +86,12 @@ namespace Plugin.Slicer.Model
       {
         _sliceDirection = settings.SliceDirection;
         var sliceMethod = GetSliceMethod(_container.Settings.LastSliceMethod);
+        var newSlices = sliceMethod(_pattern, _container.Settings);
+        // A null result (too many slices) keeps the current slices, as the window's rebuild does.
+        if (newSlices == null)
+          return;
         _slices.Clear();
-        _slices.AddRange(sliceMethod(_pattern, _container.Settings));
+        _slices.AddRange(newSlices);
       }
     }
 
