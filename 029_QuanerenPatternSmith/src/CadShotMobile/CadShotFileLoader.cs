@@ -270,9 +270,11 @@ namespace Quaneren.PatternSmith.CadShotMobile
         if (ppi != null) {
           using var ppiStream  = new StreamReader(ppi.Open());
           var ppiLine = ppiStream.ReadLine();
-          // The ppi is parsed with the current culture, unlike center.xml, so a decimal comma or
-          // point may fail to parse depending on locale. A failed parse keeps the default scale.
-          if ((ppiLine != null) && double.TryParse(ppiLine, out var ppiValue))
+          // The ppi is parsed with the invariant culture, like center.xml; a value the writer
+          // formatted with a decimal comma is then read with the current culture. A failed parse
+          // keeps the default scale.
+          if ((ppiLine != null) && (double.TryParse(ppiLine, NumberStyles.Float, CultureInfo.InvariantCulture, out var ppiValue)
+              || double.TryParse(ppiLine, NumberStyles.Float, CultureInfo.CurrentCulture, out ppiValue)))
           {
             GetBackgroundImageDimensions(cadShotFileNameBitmap, out var backgroundWidth, out _);
             if (backgroundWidth > 0)
