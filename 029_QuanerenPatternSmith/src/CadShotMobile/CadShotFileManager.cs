@@ -261,6 +261,11 @@ namespace Quaneren.PatternSmith.CadShotMobile
                 {
                     _cadShotMobileDirectoryWatcher = MakeNewWatcher(_cadShotMobileOutputDirectory);
                     RegisterWatcherEvents(_cadShotMobileDirectoryWatcher, true);
+                    if (_cadShotVisionDirectoryWatcher == null)
+                    {
+                        _cadShotVisionDirectoryWatcher = MakeNewWatcher(_cadShotVisionOutputDirectory);
+                        RegisterWatcherEvents(_cadShotVisionDirectoryWatcher, true);
+                    }
                 }
                 else
                 {
@@ -285,6 +290,11 @@ namespace Quaneren.PatternSmith.CadShotMobile
                 {
                     _cadShotVisionDirectoryWatcher = MakeNewWatcher(_cadShotVisionOutputDirectory);
                     RegisterWatcherEvents(_cadShotVisionDirectoryWatcher, true);
+                    if (_cadShotMobileDirectoryWatcher == null)
+                    {
+                        _cadShotMobileDirectoryWatcher = MakeNewWatcher(_cadShotMobileOutputDirectory);
+                        RegisterWatcherEvents(_cadShotMobileDirectoryWatcher, true);
+                    }
                 }
                 else
                 {
