@@ -81,10 +81,10 @@ namespace Quaneren.PatternSmith.Composition
             this.RegisterType<PlotJobManager>(Singleton);
             this.RegisterType<SettingsPersistedPlotterSource>(Singleton);
 
-            // Application.Current.Dispatcher is read here, when the constructor runs, so building
-            // the container outside a WPF application would throw at this point.
-            // GetDefaultContainer still takes that path when Application.Current is null.
-            this.RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current.Dispatcher, MaterialLibraryServerApi.ServerPipeNames, "MaterialLibrary.Server", string.Empty ));
+            // Application.Current.Dispatcher is read here, when the constructor runs. Outside a
+            // WPF application, the dispatcher of the constructing thread is used instead.
+            // GetDefaultContainer takes that path when Application.Current is null.
+            this.RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher, MaterialLibraryServerApi.ServerPipeNames, "MaterialLibrary.Server", string.Empty ));
 
             this.RegisterType<AutomaticReplacementConfigurationsSettings>(Singleton);
 

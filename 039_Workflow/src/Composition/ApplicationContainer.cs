@@ -33,9 +33,9 @@ namespace Workflow.Composition
         public static readonly string MaterialLibraryServerProcessName = "MaterialLibrary.Server";
         public static readonly string MaterialLibraryRootGroupCacheName = "MaterialLibraryRootGroupCache";
         /// <summary>
-        /// Registers through Application.Current.Dispatcher, so constructing outside a running WPF
-        /// application throws, including the fallback path in GetContainer when Application.Current
-        /// is null.
+        /// Registers Application.Current.Dispatcher; outside a running WPF application, as in the
+        /// fallback path in GetContainer when Application.Current is null, the dispatcher of the
+        /// constructing thread is used instead.
         /// </summary>
         public ApplicationContainer()
         {
@@ -46,7 +46,7 @@ namespace Workflow.Composition
             this.RegisterType<ConfigFileSource>(Singleton);
             this.RegisterType<OrderLog>(Singleton);
 
-            this.RegisterInstance(Application.Current.Dispatcher);
+            this.RegisterInstance(Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher);
 
             this.RegisterType<MainWindow>(Singleton);
             this.RegisterType<MainWindowContext>(Singleton);
@@ -57,7 +57,7 @@ namespace Workflow.Composition
             this.RegisterType<History>(Singleton);
             // Registered under a name, so it must be resolved with MaterialLibraryClientContext;
             // an unnamed resolve does not pick up these constructor arguments.
-            this.RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current.Dispatcher, MaterialLibraryServerApi.ServerPipeNames, MaterialLibraryServerProcessName, string.Empty));
+            this.RegisterType<NamedPipeClientContext>(MaterialLibraryClientContext, Singleton, new InjectionConstructor(Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher, MaterialLibraryServerApi.ServerPipeNames, MaterialLibraryServerProcessName, string.Empty));
             this.RegisterType<WorkflowDebugTools>(Singleton);
             this.RegisterType<global::Workflow.Help.Help>(Singleton);
         }
