@@ -51,7 +51,7 @@ namespace Quaneren.PatternSmith.Crashing
         private static readonly List<ProjectRecoveryResult> _results = new List<ProjectRecoveryResult>();
         private static readonly Dictionary<ProjectRecoveryEntity, ProjectDocument> _entityDocuments = new Dictionary<ProjectRecoveryEntity, ProjectDocument>();
         /// <summary>
-        /// Taken from the last entity in the table that had a non-negative pattern index.
+        /// Taken from the active entity in the table when it had a non-negative pattern index.
         /// </summary>
         private static int                             _patternBeingEditedIndex = -1;
         private static EditorWindowContext             _contextForRecoveryPattern;
@@ -133,7 +133,7 @@ namespace Quaneren.PatternSmith.Crashing
             // The extension is removed by string replace, so a name that contains the extension
             // text earlier also loses that part.
             string recoveryFile = string.Format("{0}{1}", info.Name.Replace(info.Extension, ""), ".project");
-            string path = Path.Combine(ApplicationContainer.RecoveryPath, recoveryFile);
+            string path = GetUniqueFileName(Path.GetFileNameWithoutExtension(recoveryFile));
             bool failedRecovery = false;
             // An unchanged project needs no copy; the original file is reopened instead.
             bool loadOriginal = document.Project.PersistenceState == Project.SavedState.Persisted;
@@ -458,7 +458,7 @@ namespace Quaneren.PatternSmith.Crashing
                         }
                     }
                     // check for bad pattern being edited index
-                    if (entity.PatternBeingEditedIndex >= 0)
+                    if (entity.PatternBeingEditedIndex >= 0 && entity == _table.ActiveEntity)
                     {
                         _patternBeingEditedIndex = entity.PatternBeingEditedIndex;
                     }
