@@ -52,9 +52,9 @@ namespace Quaneren.PatternSmith.DataCollection {
             var projectInfoFile = archive.GetEntry("active-project.txt");
             if (projectInfoFile != null) {
               using (var reader = new StreamReader(projectInfoFile.Open())) {
-                // ReadLine returns null for an empty entry, so the project name may end up null
-                // rather than empty.
-                projectFileName = reader.ReadLine();
+                // ReadLine returns null for an empty entry, so that case falls back to an empty
+                // name.
+                projectFileName = reader.ReadLine() ?? string.Empty;
               }
             }
           } catch (Exception ex) {  // either open or read failed, but this is not mission critical.
