@@ -82,10 +82,19 @@ namespace Quaneren.PatternSmith
             // maximum is 65535 bytes.
             int len = highByte * 256 + lowByte;
             var inBuffer = new byte[len];
-            var bytesRead = stream.Read(inBuffer, 0, len);
+            var bytesRead = 0;
+            while (bytesRead < len)
+            {
+                var chunk = stream.Read(inBuffer, bytesRead, len - bytesRead);
+                if (chunk == 0)
+                {
+                    break;
+                }
+                bytesRead += chunk;
+            }
 
-            // Decodes only the bytes the single Read call returned, which may be fewer than the
-            // prefix announced.
+            // Decodes the bytes read, which may be fewer than the prefix announced if the stream
+            // ends early.
             return encoding.GetString(inBuffer, 0, bytesRead);
         }
 
