@@ -335,7 +335,12 @@ namespace Quaneren.PatternSmith
             {
                 foreach (var pattern in project.Patterns.ToList())
                 {
-                    // For capture files, each pattern's background photo is rebuilt with its
+                    if (pattern.BackgroundPhoto == null)
+                    {
+                        continue;
+                    }
+
+                    // For capture files, each pattern's background photo, if any, is rebuilt with its
                     // position set to Point2d.Zero. The null arguments keep the existing values,
                     // so every other pattern property is unchanged.
                     var bkgPhotoCache = pattern.BackgroundPhoto.With(null, null, null, null, Point2d.Zero, null, null);
