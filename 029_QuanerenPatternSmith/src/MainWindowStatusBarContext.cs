@@ -119,8 +119,8 @@ namespace Quaneren.PatternSmith
 
         void ActiveDocument_JobChanging(object sender, Job e)
         {
-            if (e == null)
-                _activeDocument.Job.PlottingView.RecutCountChanged += PlottingView_RecutCountChanged;
+            if (_activeDocument.Job != null)
+                _activeDocument.Job.PlottingView.RecutCountChanged -= PlottingView_RecutCountChanged;
         }
 
         /// <summary>
