@@ -476,10 +476,9 @@ namespace Quaneren.PatternSmith.PatternEditing
                     return null;
                 }
 
-                // Grid labels are always built in inches with the inches digit count, whatever
-                // SettingsSource.LengthUnits is set to.
-                return new GridProperties(GetGridScalingFormulaFromSettings(), false, LengthUnits.Inches,
-                    AppSettings.Default.LengthUnitsDigitCount[LengthUnits.Inches], 
+                // Grid labels are built in SettingsSource.LengthUnits with that unit's digit count.
+                return new GridProperties(GetGridScalingFormulaFromSettings(), false, SettingsSource.LengthUnits,
+                    AppSettings.Default.LengthUnitsDigitCount[SettingsSource.LengthUnits], 
                     new GridLineProperties(GridLineOptions.Both, SelectedGridColorPreset.LineColor,
                         1.0f, null, PatternRenderingZOrders.GridLine),
                     new GridLineProperties(GridLineOptions.Both, SelectedGridColorPreset.OriginColor,
