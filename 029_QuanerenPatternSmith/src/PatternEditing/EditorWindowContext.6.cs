@@ -539,7 +539,7 @@ namespace Quaneren.PatternSmith.PatternEditing
                         return false;
                     }
                     if (UniformMessageBox.ShowConfirmation(this.EditorWindow, Resources.EmptyPatternMessage,
-                            MessageBoxButton.YesNo) == MessageBoxResult.No)
+                            MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                     {
                         return false;
                     }
