@@ -179,6 +179,7 @@ namespace Quaneren.PatternSmith.PatternEditing
             this.SaveGridColorPresets();
             IPresentationSettingsSource settingsSource = this.SettingsSource;
             settingsSource.LengthUnitsChanged -= this.SettingsSource_LengthUnitsChanged;
+            UniformThemeManager.CurrentThemeChanged -= UniformThemeManager_CurrentThemeChanged;
             settingsSource.Save();
             // The base cleanup runs last, after every subscription has been removed.
             base.Cleanup();
