@@ -273,7 +273,7 @@ namespace Quaneren.PatternSmith.PatternEditing
 
     private void Remove()
     {
-      var editablePattern = _manager.EditorWindowContext.EditablePattern;
+      var editablePattern = Equals(Configuration.Pattern.PersistentId, _manager.EditorWindowContext.EditablePattern.PersistentId) ? _manager.EditorWindowContext.EditablePattern : Configuration.Pattern;
 
       var inCollectionPattern = _manager.EditorWindowContext.GetPattern(editablePattern.PersistentId);
       // A pattern that is not yet in the collection and has content is dropped only after the user
