@@ -346,6 +346,16 @@ namespace Quaneren.PatternSmith.Plotting
                     // gives no selection.
                     _persistedPlotterSource.Save(_plotter?.Id ?? Guid.Empty);
                 }
+                else if (!ReferenceEquals(_plotter, value))
+                {
+                    // Same id but a different object: keep the current instance from the list,
+                    // and let open documents pick up its edited settings.
+                    _plotter = value;
+
+                    RaisePropertyChanged(() => Plotter);
+
+                    OnPlotterChanged();
+                }
             }
         }
 
