@@ -141,10 +141,12 @@ namespace Quaneren.PatternSmith.Plugins
             // Cache is checked first; the archive is read only when no cached copy exists for the
             // nest.
             string file = FileUtilities.AppendExtension(Path.Combine(HideShotConstants.PlugInDataPath, nest.PersistentId.ToString()), ".jpg");
+            bool moved = false;
             if (File.Exists(file))
             {
                 //copy image out of app data plugin folder to  hideshot temp folder 
                 File.Copy(file, HideShotConstants.TempImageFileName, true);
+                moved = true;
             }
             else if (FileUtilities.IsProjectArchive(fileName))
             {
@@ -156,12 +158,12 @@ namespace Quaneren.PatternSmith.Plugins
                     if (archiveEntry != null)
                     {
                         archiveEntry.ExtractToFile(HideShotConstants.TempImageFileName, true);
+                        moved = true;
                     }
                 }
             }
-            // Result reflects whatever temp file exists now, which may be left from an earlier
-            // call if neither source had the image.
-            return File.Exists(HideShotConstants.TempImageFileName);
+            // Result is true only when this call wrote the nest's image to the temp file.
+            return moved;
         }
     }
 }
