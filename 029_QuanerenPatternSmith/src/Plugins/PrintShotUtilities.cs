@@ -519,7 +519,7 @@ namespace Quaneren.PatternSmith.Plugins
 					{
 						addFiducial = true;
 					}
-					else if (framePattern.OriginalBounds.Min.X >= fiducial.X && fiducial.X <= framePattern.OriginalBounds.Max.X)
+					else if (framePattern.OriginalBounds.Min.X <= fiducial.X && fiducial.X <= framePattern.OriginalBounds.Max.X)
 					{
 						addFiducial = true;
 					}
