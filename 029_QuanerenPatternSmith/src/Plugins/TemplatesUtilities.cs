@@ -185,9 +185,9 @@ namespace Quaneren.PatternSmith.Plugins
                                     .Count(e => e.PersistentId == entity.PersistentId) > 1) // check for reused ids
                         {
                             var newId = Guid.NewGuid();
-                            // Dictionary.Add throws if the same id appears twice within one
-                            // pattern and both copies are renamed.
-                            entityMap.Add(entity.PersistentId, newId);
+                            // If the same id appears twice within one pattern, both copies are
+                            // renamed and the map keeps the last new id.
+                            entityMap[entity.PersistentId] = newId;
                             return entity.With(null, null, null, newId);
                         }
 
