@@ -111,7 +111,7 @@ namespace Quaneren.PatternSmith.Preferences.SettingsTransfer
 			{
 				// The archive is opened without sharing, so no other process can change it during
 				// import. The calls 3 and 100 are passed through to CallabexOpenStream as given.
-				using (var fileResponse = FileUtilities.CallabexOpenStream(dlg.FileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None, 3, 100, true))
+				using (var fileResponse = FileUtilities.CallabexOpenStream(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.None, 3, 100, true))
 				using (var archive = new ZipArchive(fileResponse.Stream, ZipArchiveMode.Read))
 				{
 					var importWindowContext = ImportExportDialog.ShowImport(archive, preferenceWindow);
