@@ -792,6 +792,7 @@ namespace Quaneren.PatternSmith.Printing
         /// </summary>
         private async Task GenerateProjectSummaryPages(DocumentParameters parameters)
         {
+            var token = _cts.Token;
             var pageContentSize = parameters.ForceProjectSummaryToPortrait ? new Size(parameters.PageContentSize.Height, parameters.PageContentSize.Width) : parameters.PageContentSize;
             var projectSummaryView = new ProjectSummaryView();
             projectSummaryView.Measure(pageContentSize);
@@ -805,7 +806,7 @@ namespace Quaneren.PatternSmith.Printing
             // the candidate rows, whose distinct types decide how many grid headers must fit.
             var maximumItemCount = (int)Math.Floor((availableVerticalSpace - emptyDataGridHeight) / ProjectSummaryDataGridRowHeight);
             var remainingItems = GetProjectSummaryItems(parameters).ToList();
-            while (remainingItems.Count > 0)
+            while (remainingItems.Count > 0 && !token.IsCancellationRequested)
             {
                 var itemGroups = remainingItems.Take(maximumItemCount).GroupBy(i => i.Type).ToList();
                 // The real capacity subtracts one empty-grid height per type present. Example: 700
@@ -952,6 +953,7 @@ namespace Quaneren.PatternSmith.Printing
         {
             try
             {
+                var token = _cts.Token;
                 PageValue = 1;
                 IsProgressIndeterminate = false;
                 Document = new FixedDocument()
@@ -964,6 +966,11 @@ namespace Quaneren.PatternSmith.Printing
                 if (IncludeProjectSummary)
                 {
                     await GenerateProjectSummaryPages(parameters);
+                }
+                if (token.IsCancellationRequested)
+                {
+                    parameters.Cleanup();
+                    return;
                 }
                 PageCount = CalculatePageCount();
                 // Each summary was created while the total was still unknown. Its PageCount is
@@ -983,7 +990,7 @@ namespace Quaneren.PatternSmith.Printing
                 // That happens, for example, when the snapshot had no visuals. PageCount still
                 // counted this page, so footers can then show a total one higher than the real
                 // page count.
-                if (IncludePatterns && _patternImages.ContainsKey(parameters.PatternContentType))
+                if (IncludePatterns && _patternImages.ContainsKey(parameters.PatternContentType) && !token.IsCancellationRequested)
                 {
                     await GeneratePatternsPage(parameters);
                 }
@@ -1000,7 +1007,7 @@ namespace Quaneren.PatternSmith.Printing
                                 continue;
                             }
 
-                            if (_cts.IsCancellationRequested)
+                            if (token.IsCancellationRequested)
                             {
                                 break;
                             }
@@ -1012,14 +1019,17 @@ namespace Quaneren.PatternSmith.Printing
                             await GenerateNestPage(n.Nest, number, parameters);
                         }
 
-                        if (_cts.IsCancellationRequested)
+                        if (token.IsCancellationRequested)
                         {
                             break;
                         }
                     }
                 }
                 parameters.Cleanup();
-                IsUiEnabled = true;
+                if (!token.IsCancellationRequested)
+                {
+                    IsUiEnabled = true;
+                }
             }
             catch (Exception ex)
             {
@@ -1649,10 +1659,20 @@ namespace Quaneren.PatternSmith.Printing
 
             // The document is written to the file the user picked. The success message is shown
             // only if the write finishes without throwing.
-            var xpsDoc = new XpsDocument(dialog.FileName, FileAccess.Write);
-            var xpsDocWriter = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
-            xpsDocWriter.Write(_document);
-            xpsDoc.Close();
+            try
+            {
+                using (var xpsDoc = new XpsDocument(dialog.FileName, FileAccess.Write))
+                {
+                    var xpsDocWriter = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
+                    xpsDocWriter.Write(_document);
+                    xpsDoc.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                UniformMessageBox.ShowError(RequestWindowReferenceProxy.GetWindowReference(false), ex.Message);
+                return;
+            }
             UniformMessageBox.ShowInformation(RequestWindowReferenceProxy.GetWindowReference(false), string.Format(Resources.SuccessSaveFileTo, dialog.FileName));
         }
 
