@@ -147,7 +147,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Digitizing
                 // A seam needs a marking pattern tool. Otherwise the first Through tool is chosen,
                 // and its setter regenerates the preview. If no such tool exists the value is null
                 // and nothing is regenerated.
-                if (value && !_selectedPatternTool.ProcessType.IsMarkingProcess())
+                if (value && _selectedPatternTool != null && !_selectedPatternTool.ProcessType.IsMarkingProcess())
                 {
                     SelectedPatternTool
                         = Tools.FirstOrDefault(
@@ -501,6 +501,7 @@ namespace Quaneren.PatternSmith.ProjectEditing.Digitizing
             _digitizeTask.CoordinatesReported += DigitizeTask_CoordinatesReported;
 
             progressWindow.ProgressDialog.CancellationToken = _digitizeTask.CancelToken;
+            cancelToken = _digitizeTask.CancelToken.Token;
 
             // The background wait ends when the machine connects or the local token is cancelled.
             // It does not wait if the task has already ended or is connected.
