@@ -447,12 +447,14 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 }
                 // A null from the binding is stored as false.
                 var bValue = value ?? false;
+                var patternIds = SelectedPatterns.Select(p => p.PersistentId).ToList();
                 // One-shot handler. It reapplies the same value on the next NestEditor state
-                // change, then unsubscribes itself. SelectedPatterns is read again when the event
-                // fires, so the value is applied to whatever is selected at that moment.
+                // change, then unsubscribes itself. The selection is captured now by id, so the
+                // value is applied to the current versions of the patterns selected when it was set.
                 void OnNestCurrentStateChanged(object sender, StateEventArgs args)
                 {
-                    ProjectEditor.GetFeature<EnforcePatternMaterial>().SetConstraint(SelectedPatterns, bValue, true);
+                    var patterns = Project.Patterns.Where(p => patternIds.Contains(p.PersistentId)).ToList();
+                    ProjectEditor.GetFeature<EnforcePatternMaterial>().SetConstraint(patterns, bValue, true);
                     RaisePropertyChanged(() => SelectedPatternsEnforceMaterial);//Need this so that the pattern's enforcedmaterial state updates
                     NestEditor.CurrentStateChanged -= OnNestCurrentStateChanged;
                 }
