@@ -37,6 +37,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
 {
     public sealed partial class ProjectDocument : ProjectDocumentBase, INestDataQuerySource, IProjectFileSource, IProjectMaterialSource, IPatternOperationContainer
     {
+        private bool _printShotNestChangesHandlerAdded;
+
         private Nest GetPrintShotNest(Quaneren.PrintedGraphics.GraphicsConfirmationHelper helper, Pattern pattern, IReadOnlyList<ImageProcessing.TransformedEntityCollection> entityCollections)
         {
             var copies = new List<Core.Nesting.Pattern.Copy>();
@@ -370,16 +372,24 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 new TransformPatternReport(oldPattern: oldPattern, newPatterns: patterns));
 
             // The handler acts only on changes tagged with the automation object name. It is added
-            // on every call and never removed here, so each plot request adds one more
-            // subscription.
+            // once and then stays attached for later plot requests.
+            if (!_printShotNestChangesHandlerAdded)
+            {
+            _printShotNestChangesHandlerAdded = true;
             NestEditor.ChangesCompleted += (nestSender, nestEventArgs) =>
             {
                 if (nestEventArgs.ObjectName == JobAutomationManager.NestEditorObjectName)
                 {
+                    if (Job == null)
+                    {
+                        return;
+                    }
+
                     if (_printshotAutomationManager?.PatternType == PatternTypeForPrintShot.SetupMarksOnConveyor)
                     {
                         if (Job.PolarisDriver != null)
                         {
+                            Job.PolarisDriver.ExecutionStateChanged -= PolarisDriver_ExecutionStateChanged;
                             Job.PolarisDriver.ExecutionStateChanged += PolarisDriver_ExecutionStateChanged;
                         }
                     }
@@ -389,6 +399,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                     }
                 }
             };
+            }
 
             // This is added after the handler is attached, so the handler sees the changes this
             // nest causes.
@@ -699,7 +710,10 @@ namespace Quaneren.PatternSmith.ProjectEditing
             // After an error, watching stays off until SetupWatcher or SetWatcherEnabled turns it
             // back on.
             _watcher.EnableRaisingEvents = false;
-            Debugger.Break();
+            if (Debugger.IsAttached)
+            {
+                Debugger.Break();
+            }
         }
 
         private void AppSettings_WatchOpenFilesChanged(object sender, EventArgs e)
