@@ -563,11 +563,11 @@ namespace Quaneren.PatternSmith.ProjectEditing
 			// Snapshot the selection before deselecting, because DeselectAllPatterns clears
 			// Selected and the handler below still needs the old list to hand to the explorer.
 			var selectedPatterns = ProjectEditor.Patterns.Selected.ToList();
-			// This handler is added on every call and never removed, so each later SelectedChanged
-			// also re-fills the explorer with the list from every earlier call, in subscription
-			// order.
-			ProjectEditor.SelectedChanged += (s, ea) =>
+			// This handler removes itself on its first run, so it only fills the explorer with the
+			// list from this call.
+			void OnSelectedChanged(object s, EventArgs ea)
 			{
+				ProjectEditor.SelectedChanged -= OnSelectedChanged;
 				PatternExplorer.ClearSelectedPatterns();
 				PatternExplorer.SelectPatterns(selectedPatterns);
 				RaisePropertyChanged(() => PatternExplorerVisibility);
@@ -576,7 +576,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
 				RaisePropertyChanged(() => ViewPatternPropertiesOrExplorerHeader);
 				RaisePropertyChanged(() => ViewPatternPropertiesOrExplorerVisibility);
 				PatternActivationRequested?.Invoke(this, EventArgs.Empty);
-			};
+			}
+			ProjectEditor.SelectedChanged += OnSelectedChanged;
 			// Deselecting raises SelectedChanged, which runs the handler above; it must be
 			// subscribed first or the explorer would not be refilled.
 			ProjectEditor.DeselectAllPatterns();
