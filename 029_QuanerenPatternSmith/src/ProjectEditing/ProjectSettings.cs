@@ -193,8 +193,8 @@ namespace Quaneren.PatternSmith.ProjectEditing
 
         #region DigitizePatternSettings
         /// <summary>
-        /// Unlike the other children, this default is a single static instance, so every project
-        /// starts out pointing at the same object.
+        /// Unlike the other children, this default is a single static instance, but each project
+        /// starts out with its own new object.
         /// </summary>
         public static readonly DigitizePatternSettings DigitizePatternSettingsDefault = new DigitizePatternSettings();
 
@@ -214,7 +214,7 @@ namespace Quaneren.PatternSmith.ProjectEditing
                 )
             );
 
-        private DigitizePatternSettings _digitizePatternSettings = DigitizePatternSettingsDefault;
+        private DigitizePatternSettings _digitizePatternSettings = new DigitizePatternSettings();
 
         public DigitizePatternSettings DigitizePatternSettings
         {
