@@ -67,6 +67,7 @@ namespace Quaneren.PatternSmith.Toolbox
 		{
 			if (!CollectionSource.Replace(_tool, tool))
 				return;
+			var oldTool = _tool;
 			var needsInvalidate = RecursiveRemap(_tool, tool);
 			// When only this tool changed, updating it in place is enough. Otherwise the groups
 			// are rebuilt, since other view models now hold stale tools.
@@ -75,10 +76,10 @@ namespace Quaneren.PatternSmith.Toolbox
 			else
 				_toolboxGroups.Invalidate();
 			_toolboxGroups.RaisePropertiesAndCommands();
-			// _tool may already hold the new tool when Set ran above, so the old and new arguments
-			// passed here can be the same instance.
+			// _tool may already hold the new tool when Set ran above, so the old tool captured
+			// earlier is passed here.
 			foreach (var projectDocument in DocumentManager.Documents.OfType<ProjectDocument>())
-				projectDocument.ProjectEditor.ReplacePlottingTool(_tool, tool, CollectionSource);
+				projectDocument.ProjectEditor.ReplacePlottingTool(oldTool, tool, CollectionSource);
 		}
 
 		public DocumentManager DocumentManager { get; }
@@ -185,6 +186,7 @@ namespace Quaneren.PatternSmith.Toolbox
 			var discreteTool = _tool.WithRemap(tool);
 			if (!CollectionSource.Replace(_tool, discreteTool))
 				return;
+			var oldTool = _tool;
 			var needsInvalidate = RecursiveRemap(_tool, discreteTool);
 			if (!needsInvalidate)
 				Set(() => Tool, ref _tool, discreteTool);
@@ -192,7 +194,7 @@ namespace Quaneren.PatternSmith.Toolbox
 				_toolboxGroups.Invalidate();
 			_toolboxGroups.RaisePropertiesAndCommands();
 			foreach (var projectDocument in DocumentManager.Documents.OfType<ProjectDocument>())
-				projectDocument.ProjectEditor.ReplacePlottingTool(_tool, discreteTool, CollectionSource);
+				projectDocument.ProjectEditor.ReplacePlottingTool(oldTool, discreteTool, CollectionSource);
 		}
 
 		private void ShowRemapPopup()
