@@ -72,7 +72,16 @@ namespace Quaneren.PartLibrary
             var errorList = new AtomicErrorRecord();
 
             // Try to load the XML document
-            var document = XDocument.Load(fileName);
+            XDocument document;
+            try
+            {
+                document = XDocument.Load(fileName);
+            }
+            catch (System.Xml.XmlException)
+            {
+                // A corrupt or partly written file gives default settings
+                return new AppSettings();
+            }
             // An early return here skips the log write further down, so the message added to
             // errorList is never written out.
             if (document.Root == null)

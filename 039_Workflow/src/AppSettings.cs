@@ -114,8 +114,8 @@ namespace Workflow
             var errorRecord = new AtomicErrorRecord();
             try
             {
-                // A malformed file or an I/O failure throws out of Load. The finally block still
-                // writes the log before the exception reaches the caller.
+                // An I/O failure throws out of Load, and a malformed file gives defaults. The
+                // finally block still writes the log in both cases.
                 var document = XDocument.Load(fileName);
                 // An empty or rootless document falls back to defaults, and the reason is logged.
                 if (document.Root == null)
@@ -166,6 +166,11 @@ namespace Workflow
                         errorRecord.Add("Error Saving {0}", ex.Message);
                     }
                 }
+            }
+            catch (System.Xml.XmlException ex)
+            {
+                errorRecord.Add("Failed reading the settings: {0}", ex.Message);
+                return new AppSettings();
             }
             finally
             {
