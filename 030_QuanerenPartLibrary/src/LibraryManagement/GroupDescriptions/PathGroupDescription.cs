@@ -37,13 +37,15 @@ namespace Quaneren.PartLibrary.LibraryManagement.GroupDescriptions
         }
 
         /// <summary>
-        /// Both names must be PathGroupDescription instances with a non-null Path, or the cast or
-        /// comparison throws.
+        /// Names that are not both PathGroupDescription instances match only when equal; otherwise
+        /// both must have a non-null Path, or the comparison throws.
         /// </summary>
         public override bool NamesMatch(object groupName, object itemName)
         {
-            var g = (PathGroupDescription)groupName;
-            var i = (PathGroupDescription)itemName;
+            if (!(groupName is PathGroupDescription g) || !(itemName is PathGroupDescription i))
+            {
+                return Equals(groupName, itemName);
+            }
             // Paths match only with the same groups in the same order.
             return g.Path.SequenceEqual(i.Path);
         }
