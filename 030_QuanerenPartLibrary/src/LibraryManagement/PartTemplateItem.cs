@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
@@ -133,7 +134,7 @@ namespace Quaneren.PartLibrary.LibraryManagement
             var sb = new StringBuilder();
             foreach (var measurement in Measurements)
             {
-                sb.AppendFormat("{0}:{1},", measurement.Name, measurement.Value);
+                sb.AppendFormat(CultureInfo.InvariantCulture, "{0}:{1},", measurement.Name, measurement.Value);
             }
 
             return sb.ToString().TrimEnd(',');
@@ -167,7 +168,8 @@ namespace Quaneren.PartLibrary.LibraryManagement
                 if (parts.Length == 2)
                 {
                     // Add throws on a repeated measurement name in the pasted text.
-                    measurements.Add(parts[0], parts[1].AsDouble(0));
+                    double value;
+                    measurements.Add(parts[0], double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0);
                 }
             }
 
