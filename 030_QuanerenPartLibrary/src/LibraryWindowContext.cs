@@ -1125,7 +1125,8 @@ namespace Quaneren.PartLibrary
             {
                 // The group-by is applied to the current view before the value is stored.
                 // BuildPartCollectionView reapplies the stored value whenever the view is rebuilt.
-                AddGroupByDescription(PartCollectionView, value);
+                if (PartCollectionView != null)
+                    AddGroupByDescription(PartCollectionView, value);
                 Set(() => SelectedGroupBy, ref _selectedGroupBy, value);
                 
             }
@@ -1408,8 +1409,8 @@ namespace Quaneren.PartLibrary
             // Copy cancels a pending cut, so the next paste duplicates parts instead of moving
             // them.
             _cutUniqueIdList.Clear();
-            PartCollection.DisableClipboardCutMode(false);
-            PartCollection.CopySelectedToClipboard();
+            PartCollection?.DisableClipboardCutMode(false);
+            PartCollection?.CopySelectedToClipboard();
             PasteCommand.RaiseCanExecuteChanged();
         }
 
@@ -1447,6 +1448,13 @@ namespace Quaneren.PartLibrary
             {
                 var root = LibraryManager.Default.Library.Root;
                 var allMembers = root.GetAllGroupMembers().ToList();
+
+                if (_cutUniqueIdList.Select(id => allMembers.FirstOrDefault(m => m.Template.UniqueId == id))
+                                    .Any(m => m != null && m.Group.References(SelectedGroup)))
+                {
+                    UniformMessageBox.ShowError("Cut and paste in same group not allowed.");
+                    return;
+                }
 
                 // Cut parts are matched by UniqueId across the whole library and only the first
                 // match is taken. IDs no longer found are skipped.
