@@ -22,6 +22,7 @@ namespace Quaneren.MaterialLibrary.Installer
         private readonly ReadOnlyDictionary<Type, Page> _pages;
         private Type _startPage;
         private Type _lastPage;
+        private Type _previousPage;
         private Page _activePage;
         private RelayCommand _cancelCommand;
 
@@ -99,6 +100,7 @@ namespace Quaneren.MaterialLibrary.Installer
             
             // This is set only after Activate. While a page activates, LastPage still names the
             // page being left, and ProcessingPage relies on that.
+            _previousPage = _lastPage;
             _lastPage = type;
         }
 
@@ -109,7 +111,7 @@ namespace Quaneren.MaterialLibrary.Installer
 
         public void GoToLastPage()
         {
-            GoToPage(_lastPage);
+            GoToPage(_previousPage ?? _lastPage);
         }
 
         public ReadOnlyDictionary<Type, Page> Pages => _pages;
