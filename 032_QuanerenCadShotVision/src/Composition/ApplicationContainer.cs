@@ -68,7 +68,11 @@ namespace Quaneren.CadShotVision.Composition
         /// </summary>
         public static void CleanTemporaryFiles()
         {
-            foreach (string file in Directory.GetFiles(TempPath, "*.*"))
+            string tempPath = TempPath;
+            if (!string.Equals(Path.GetFileName(tempPath), TempFolderName, StringComparison.OrdinalIgnoreCase))
+                return;
+
+            foreach (string file in Directory.GetFiles(tempPath, "*.*"))
             {
                 try
                 {
