@@ -67,6 +67,7 @@ namespace Quaneren.CadShotVision.Help.HelpSystem
         {
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
             AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
+            Settings.Settings.Default.ToolTipInitialShowDelayChanged -= Settings_ToolTipInitialShowDelayChanged;
             base.OnDetaching();
         }
 
