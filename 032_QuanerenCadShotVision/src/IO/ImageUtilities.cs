@@ -23,7 +23,11 @@ namespace Quaneren.CadShotVision.IO
         return null;
       }
       
-      var bitmap = new Bitmap(Image.FromFile(fileName));
+      Bitmap bitmap;
+      using (var source = Image.FromFile(fileName))
+      {
+        bitmap = new Bitmap(source);
+      }
       bitmap.SetResolution(96f, 96f);
       
       return bitmap;
