@@ -12,8 +12,8 @@ namespace Quaneren.CadShotVision.IO.Pdf
 
     internal static XRect ToXRect(this RectangularBounds bounds)
     {
-      // Top is taken from Max.Y, so the rectangle starts at the bounds' upper edge, not at Min.Y.
-      var top = bounds.Max.Y;
+      // Top is taken from Min.Y, so the rectangle spans the bounds from Min.Y to Max.Y.
+      var top = bounds.Min.Y;
 
       return new XRect(bounds.Min.X, top, bounds.Width, bounds.Height);
     }
