@@ -61,6 +61,8 @@ namespace Quaneren.CadShotVision.IO.Pdf
                 // The negative Y scale flips the pattern, since PDF page Y grows downward while
                 // pattern Y grows upward. Scaling comes before translation so the centre offset is
                 // applied in page points.
+                var bounds = pattern.GetBounds().ToXRect();
+                transformation.Translate(new Point2d(-(bounds.X + bounds.Width * 0.5), -(bounds.Y + bounds.Height * 0.5)));
                 transformation.Scale(mScale, -mScale);
                 transformation.Translate(translation);
                 foreach (var originalEntity in pattern.Entities)
