@@ -582,8 +582,8 @@ namespace Quaneren.CadShotVision.Presentation
 
         /// <summary>
         /// The frame is encoded as PNG into memory and a GDI+ Bitmap is built from it. The Bitmap
-        /// constructor needs the stream to stay open for as long as the bitmap exists, so this
-        /// return relies on that behaviour.
+        /// constructor needs the stream to stay open for as long as the bitmap exists, so a copy
+        /// that does not depend on the stream is returned.
         /// </summary>
         private static Bitmap ConvertToDrawingBitmap(BitmapSource image)
         {
@@ -594,7 +594,10 @@ namespace Quaneren.CadShotVision.Presentation
                 encoder.Frames.Add(frame);
                 encoder.Save(ms);
 
-                return new Bitmap(ms);
+                using (var source = new Bitmap(ms))
+                {
+                    return new Bitmap(source);
+                }
             }
         }
 
@@ -1054,10 +1057,8 @@ namespace Quaneren.CadShotVision.Presentation
             foreach (var element in newHelper.Patterns)
             {
                 // Once a helper has stored visuals, they are all added back from its
-                // PatternVisuals, and the loop skips straight to the next pattern. The same stored
-                // set is visited for every pattern in newHelper, so with more than one pattern the
-                // second pass tries to add keys that are already there, which throws the
-                // ArgumentException caught below.
+                // PatternVisuals a single time and the loop ends, since the stored set already
+                // covers every pattern in newHelper.
                 if (newHelper.HasRedone)
                 {
                     foreach (var visual in newHelper.PatternVisuals)
@@ -1074,7 +1075,7 @@ namespace Quaneren.CadShotVision.Presentation
 
                         newRenderDescriptions.AddRange(visual.Value.RenderDescriptions);
                     }
-                    continue;
+                    break;
                 }
                 // Create new visual elements
                 var patternElement = new PatternElement(element);
@@ -1552,20 +1553,24 @@ namespace Quaneren.CadShotVision.Presentation
                         case LineEntity lineEntity:
                             // replace line's points if it contains the associated point, now update the line in the entity cache
                             var lineCornerPoints = pointElements.Where(p => p.ParentEntityId == entity.PersistentId);
+                            var newLineA = lineEntity.A;
+                            var newLineB = lineEntity.B;
                             foreach (var linePoint in lineCornerPoints)
                             {
                                 if (lineEntity.A.IsWithinCircle(linePoint.Location))
                                 {
                                     pattern.Value.HasChanged = true;
-                                    pattern.Value.Entities[i] = (ContinuousEntity)lineEntity.With(geometry: new Line2d(elements[linePoint].Location, lineEntity.B));
+                                    newLineA = elements[linePoint].Location;
+                                    pattern.Value.Entities[i] = (ContinuousEntity)lineEntity.With(geometry: new Line2d(newLineA, newLineB));
                                 }
                                 else if (lineEntity.B.IsWithinCircle(linePoint.Location))
                                 {
                                     pattern.Value.HasChanged = true;
+                                    newLineB = elements[linePoint].Location;
                                     pattern.Value.Entities[i] = (ContinuousEntity)lineEntity.With(
                                         geometry: new Line2d(
-                                            lineEntity.A,
-                                            elements[linePoint].Location));
+                                            newLineA,
+                                            newLineB));
                                 }
                             }
                             break;
