@@ -45,7 +45,7 @@ namespace Quaneren.CadShotVision.Screens
         };
 
         private string _ipAddress;
-        private readonly bool _turnOnProjectorWhenTakingPicture;
+        private bool _turnOnProjectorWhenTakingPicture;
         private UniformTheme _selectedTheme;
 
         private object _view;
@@ -132,6 +132,7 @@ namespace Quaneren.CadShotVision.Screens
             {
                 CallabexProjectorsUtilities.ToggleSavedProjectorPower(ApplicationContainer.MainWindow, ApplicationContainer.ApplicationDataPath,
                     Settings.Settings.Default.ProjectorSettings.TurnOnProjectorWhenTakingPicture);
+                _turnOnProjectorWhenTakingPicture = Settings.Settings.Default.ProjectorSettings.TurnOnProjectorWhenTakingPicture;
             }
 
             Back();
@@ -298,6 +299,7 @@ namespace Quaneren.CadShotVision.Screens
             HoleColorSettings.ResetColors((HSLColor)Settings.Settings.Default.HoleMarkColor);
             TableColorSettings.ResetColors((HSLColor)Settings.Settings.Default.TableMarkColor);
             NotchColorSettings.ResetColors((HSLColor)Settings.Settings.Default.NotchColor);
+            _perimeterPointColor = PointColors.Keys.First(k => PointColors[k] == Settings.Settings.Default.RenderPerimeterPointsWhite);
 
             // An empty property name tells bindings that every property changed, refreshing all
             // values taken from the reset settings.
