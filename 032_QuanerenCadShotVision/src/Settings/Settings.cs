@@ -76,10 +76,9 @@ namespace Quaneren.CadShotVision.Settings
     private bool _automaticallyPlaceTable = AutomaticallyPlaceTableDefault;
     private Point _tableLocation = TableLocationDefault;
     /// <summary>
-    /// This is the same object as the static VisionSystemSettingsDefault, so every Settings
-    /// instance shares one VisionSystemSettings.
+    /// Each Settings instance holds its own VisionSystemSettings.
     /// </summary>
-    private readonly VisionSystemSettings _visionSystemSettings = VisionSystemSettingsDefault;
+    private readonly VisionSystemSettings _visionSystemSettings = new VisionSystemSettings();
     private BrushType _paintToolBrushType = PaintToolBrushTypeDefault;
     private Color _selectedPaintColor = SelectedPaintColorDefault;
     private double _paintBrushSize = PaintBrushSizeDefault;
@@ -93,18 +92,16 @@ namespace Quaneren.CadShotVision.Settings
     private Point _patternLocation = PatternLocationDefault;
     private bool _automaticallyPlacePattern = AutomaticallyPlacePatternDefault;
     /// <summary>
-    /// This is the same object as the static ProjectorSettingsDefault, so every Settings instance
-    /// shares one ProjectorSettings.
+    /// Each Settings instance holds its own ProjectorSettings.
     /// </summary>
-    private readonly ProjectorSettings _projectorSettings = ProjectorSettingsDefault;
+    private readonly ProjectorSettings _projectorSettings = new ProjectorSettings();
 
     #endregion
 
     #region Constructors
 
     /// <summary>
-    /// The vision settings object is shared, so each new instance repoints its SettingsSource to
-    /// itself. The most recently constructed Settings wins.
+    /// Each new instance points the SettingsSource of its vision settings object to itself.
     /// </summary>
     public Settings()
     {
@@ -148,15 +145,24 @@ namespace Quaneren.CadShotVision.Settings
     #region Static Methods
 
     /// <summary>
-    /// Returns a fresh default instance when the file does not exist, has no root element, or has
-    /// no version attribute.
+    /// Returns a fresh default instance when the file does not exist, cannot be parsed, has no root
+    /// element, or has no version attribute.
     /// </summary>
     public static Settings Load(string fileName)
     {
       if (!File.Exists(fileName)) { return new Settings(); }
 
       var errorRecord = new AtomicErrorRecord();
-      var document = XDocument.Load(fileName);
+      XDocument document;
+      try
+      {
+        document = XDocument.Load(fileName);
+      }
+      catch (System.Xml.XmlException e)
+      {
+        errorRecord.Add("{0}", e.Message);
+        return new Settings();
+      }
       if (document.Root == null)
       {
         errorRecord.Add("Missing root element.");
@@ -683,8 +689,7 @@ namespace Quaneren.CadShotVision.Settings
     public static readonly AtomicElement<Point> TableLocationElement = new AtomicElement<Point>("_tableLocation", () => TableLocationDefault,
       new[] { new AtomicVersion<Point>(1, SettingsXmlConstants.V0001.TableLocation, new AtomicValueConverterMethod<Point>(AtomicReader.ReadAsPoint), AtomicBuilder.BuildAsIs<Point>) });
     /// <summary>
-    /// A single shared instance that serves as the default and is also held by every Settings
-    /// object.
+    /// A single shared instance that serves as the default.
     /// </summary>
     public static readonly VisionSystemSettings VisionSystemSettingsDefault = new VisionSystemSettings();
     public static readonly AtomicElement<VisionSystemSettings> VisionSystemSettingsElement = new AtomicElement<VisionSystemSettings>("_visionSystemSettings", () => VisionSystemSettingsDefault,
@@ -728,8 +733,7 @@ namespace Quaneren.CadShotVision.Settings
     public static readonly AtomicElement<bool> AutomaticallyPlacePatternElement = new AtomicElement<bool>("_automaticallyPlacePattern", AutomaticallyPlacePatternDefault,
       new[] { new AtomicVersion<bool>(1, SettingsXmlConstants.V0001.AutomaticallyPlacePattern, new AtomicValueConverterMethod<bool>(AtomicReader.ReadAsBoolean), AtomicBuilder.BuildAsIs<bool>) });
     /// <summary>
-    /// A single shared instance that serves as the default and is also held by every Settings
-    /// object.
+    /// A single shared instance that serves as the default.
     /// </summary>
     public static readonly ProjectorSettings ProjectorSettingsDefault = new ProjectorSettings();
     public static readonly AtomicElement<ProjectorSettings> ProjectorSettingsElement = new AtomicElement<ProjectorSettings>("_projectorSettings", () => ProjectorSettingsDefault,
