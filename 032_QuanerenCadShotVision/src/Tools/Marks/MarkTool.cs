@@ -114,6 +114,7 @@ namespace Quaneren.CadShotVision.Tools.Marks
 				return;
 
 			_fromLeftMouseButtonDown = true;
+			CleanupVisual();
 			// The preview visual is created only on a valid press; drags before that are ignored
 			// because _visual stays null.
 			_visual = Presentation.Marking.MarkVisual.BuildMarkDescriptions(Editor, TrackedPoint, Type).ToList();
