@@ -41,6 +41,7 @@ namespace Quaneren.CadShotVision.Tools.Painting
                 return false;
             }
 
+            _points.Clear();
             _points.Add(MouseDownPoint);
 
             _geometry = new PathGeometry
