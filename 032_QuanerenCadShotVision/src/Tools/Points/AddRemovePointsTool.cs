@@ -82,6 +82,7 @@ namespace Quaneren.CadShotVision.Tools.Points
                 ClosestEntity = null;
                 Pattern = null;
                 CleanupVisual();
+                TryRestoreExistingElementVisuals();
                 return;
             }
 
@@ -168,6 +169,7 @@ namespace Quaneren.CadShotVision.Tools.Points
         public override void Cleanup()
         {
             Editor.PerimeterChanged -= Editor_PerimeterChanged;
+            TryRestoreExistingElementVisuals();
             CleanupRemovalVisual();
             base.Cleanup();
         }
