@@ -110,7 +110,8 @@ namespace Quaneren.MaterialLibrary.Editor {
                 }
 
             }
-            catch (Exception) {
+            catch (Exception ex) {
+                Logger.LogException(ex, ApplicationContainer.ExceptionsFile);
                 Current.Shutdown();
                 return;
             }
