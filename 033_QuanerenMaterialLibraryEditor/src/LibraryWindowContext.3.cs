@@ -374,9 +374,9 @@ namespace Quaneren.MaterialLibrary.Editor
 				SelectedWorkspaceApplicationItem = workspaceApplication;
 			}
 
-			// This assumes the selected application already has a selected workspace; a repeat of
+			// The selected application may have no selected workspace yet; a repeat of
 			// the current id is ignored.
-			if (SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId.Equals(data.WorkspaceId))
+			if (SelectedWorkspaceApplicationItem.SelectedWorkspaceItem?.WorkspaceId.Equals(data.WorkspaceId) == true)
 				return;
 
 			var workspace = SelectedWorkspaceApplicationItem.WorkspaceItems.FirstOrDefault(i => i.WorkspaceId.Equals(data.WorkspaceId));
@@ -397,7 +397,7 @@ namespace Quaneren.MaterialLibrary.Editor
 
 			// Templates for any application or workspace other than the one shown are ignored.
 			if (!SelectedWorkspaceApplicationItem.ApplicationPipeName.Equals(data.PipeName) ||
-				!SelectedWorkspaceApplicationItem.SelectedWorkspaceItem.WorkspaceId.Equals(data.WorkspaceId))
+				SelectedWorkspaceApplicationItem.SelectedWorkspaceItem?.WorkspaceId.Equals(data.WorkspaceId) != true)
 				return;
 
 			BuildWorkspaceMaterialTemplateItems(data.Templates, data.TextureStrips);
