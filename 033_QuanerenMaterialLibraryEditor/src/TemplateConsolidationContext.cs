@@ -197,7 +197,7 @@ namespace Quaneren.MaterialLibrary.Editor
                     SetMultipleProperties(i => i.MaterialId, value);
                     // The texture is stored under the material id, so renaming re-uploads a loaded
                     // texture under the new id.
-                    _updateTextures = TextureSource != null;
+                    _updateTextures |= TextureSource != null;
                 }
             }
         }
@@ -466,6 +466,10 @@ namespace Quaneren.MaterialLibrary.Editor
             try
             {
                 SelectedTextureSource = LoadImage(files[0]);
+
+                FavorableColors = ColorFromImageHelper.GetColorsFromTexture((BitmapSource)SelectedTextureSource).Concat(new[] {ColorFavorability.None}).ToList().AsReadOnly();
+
+                SelectedFavorableColor = FavorableColors.FirstOrDefault(f => f.Color.Equals(Color, .05)) ?? FavorableColors.LastOrDefault();
             }
             catch (Exception ex)
             {
@@ -509,11 +513,11 @@ namespace Quaneren.MaterialLibrary.Editor
             IsShowingTexturePicker = false;
 
             // The texture is flagged for upload only when the picker result is a different object
-            // from the current texture. Accepting without a change leaves HasChanges false. This
-            // assignment replaces any earlier value of HasChanges.
-            _updateTextures = TextureSource.References(SelectedTextureSource) == false;
+            // from the current texture. Accepting without a change leaves HasChanges and a pending
+            // upload as they were.
+            _updateTextures |= TextureSource.References(SelectedTextureSource) == false;
             
-            HasChanges = _updateTextures;
+            HasChanges |= _updateTextures;
 
             TextureSource = SelectedTextureSource;
 
@@ -871,6 +875,8 @@ namespace Quaneren.MaterialLibrary.Editor
             // leaves the context marked as unchanged.
             HasChanges = false;
 
+            string storedSingleId = Items.Count == 1 ? Items.First().Template.MaterialId : null;
+
             DoForEach(i =>
             {
                 // Only items that really changed are sent, so a multi-edit that touches nothing
@@ -923,7 +929,7 @@ namespace Quaneren.MaterialLibrary.Editor
             // edited (CanSetMaterialId), so each id maps to itself. Two items sharing an id would
             // make Add throw.
             if (Items.Count == 1)
-                templateReplacements.Add(Items.First().Template.MaterialId, Items.First().MaterialId);
+                templateReplacements.Add(storedSingleId, Items.First().MaterialId);
             else
             {
                 foreach (TemplateItemBase item in Items)
