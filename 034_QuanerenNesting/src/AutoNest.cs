@@ -220,6 +220,7 @@ namespace Quaneren.Nesting
 
 			Point patternInfo = new Point(), patternParams = new Point();
 			List<PatternParameters> patternParameters = new List<PatternParameters>();
+			List<Pattern> nestedPatterns = new List<Pattern>();
 			foreach (Pattern pattern in patternList) {
 				if (pattern.Constraints.Quota.TotalQuota != 0) {
 					PatternParameters parameters = default(PatternParameters);
@@ -237,7 +238,7 @@ namespace Quaneren.Nesting
 						// An aligned piece may only turn by 180 when rotation is stepped,
 						// otherwise -360 is sent. Either way its alignment line keeps its
 						// direction.
-						parameters.RotationStep = pattern.Constraints.Rotation.Step > 0 ? 180: -360;
+						parameters.RotationStep = pattern.Constraints.Rotation != null && pattern.Constraints.Rotation.Step > 0 ? 180: -360;
 						parameters.RotationTolerance = 0.0;
 
 						double alignmentRotation = AlignmentManager.GetAlignmentRotation(alignmentEntity, alignmentManager.AlignmentDirection);
@@ -354,6 +355,7 @@ namespace Quaneren.Nesting
 					// Ungrouped patterns go to group 1, and grouped ones start at 2.
 					parameters.Group = placementGroupMap.ContainsKey(pattern.Group) ? placementGroupMap[pattern.Group] : 1;
 					patternParameters.Add(parameters);
+					nestedPatterns.Add(pattern);
 				}
 			}
 			// The engine writes its log under the common log path, so the folder must exist before
@@ -375,7 +377,7 @@ namespace Quaneren.Nesting
 				runtime,
 				Path.Combine(Constants.QuanerenCommonLogPath, "scapos-autonest"),
 				message => errorHandler(message),
-				solution => HandleScaposResult(solution, patternList, patternParameters, applicableNests.AsReadOnly(), alignmentManager, resultHandler));
+				solution => HandleScaposResult(solution, nestedPatterns, patternParameters, applicableNests.AsReadOnly(), alignmentManager, resultHandler));
 		}
 
 		public static (List<ObstructionParameters>, Result) GetScaposObstructions(PresentationProject project, AutoNestOption option)
@@ -530,8 +532,8 @@ namespace Quaneren.Nesting
 					for (int copyIndex = 0; copyIndex < nest.totalCopies; copyIndex++) {
 						int patternIndex = nest.polygonIndexReference[copyIndex];
 						// Indexes at or past the pattern list are skipped. Indexes map onto
-						// patternList only if every pattern had a nonzero quota, because
-						// zero-quota patterns get no parameters.
+						// patternList, which holds only the patterns that were given
+						// parameters.
 						if (patternIndex < patternList.Count) {
 							Pattern pattern = patternList[patternIndex];
 							Copy copy = new Copy(pattern, new Point2d(0.0, 0.0), 0.0, Axis.None, Guid.Empty);
