@@ -412,11 +412,11 @@ namespace Quaneren.Nesting
     }
 
     /// <summary>
-    /// &amp;&amp; binds tighter than ||: the first start is always allowed, and a restart needs a
-    /// finished task and a successful obstruction lookup.
+    /// Both the first start and a restart need no run in progress and a successful obstruction
+    /// lookup.
     /// </summary>
     protected override bool CanStart()
-      => _task == null || _task.IsCompleted && _obstructions.result == AutoNest.Result.Success;
+      => (_task == null || _task.IsCompleted) && _obstructions.result == AutoNest.Result.Success;
 
     protected override void Cancel()
     {
