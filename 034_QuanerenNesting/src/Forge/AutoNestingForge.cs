@@ -507,7 +507,7 @@ namespace Quaneren.Nesting.Forge
             }
 
 
-            if (status != CNS.Status.Ok)
+            if (status != CNS.Status.Ok && System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
             }
@@ -632,12 +632,12 @@ namespace Quaneren.Nesting.Forge
                     {
                         _resultHandler.Invoke(forgeTableSelection, out double efficiency);
                         Statistics.Efficiency = efficiency;
-                        // An efficiency of 99 or more is treated as good enough. The run is
-                        // cancelled and reported as Ok.
+                        // An efficiency of 99 or more is treated as good enough. This
+                        // computation is cancelled and reported as Ok; later ply nodes still run.
                         if (efficiency >= 99)
                         {
                             status = CNS.Status.Ok;
-                            CancelComputation();
+                            CNS.CancelComputation(computation);
                             break;
                         }
                     }
