@@ -49,7 +49,7 @@ namespace Quaneren.Nesting.NestFab
                 Version = "1.0", 
                 ID = "VendorID"
             };
-            string units = Properties.Resources.InchesAbbreviation;
+            string units = Properties.Resources.MillimetersAbbreviation;
             switch (currentLengthUnits)
             {
                 case LengthUnits.Yards:
@@ -70,7 +70,7 @@ namespace Quaneren.Nesting.NestFab
             result.Settings.MinSpacing = ToMillimeters(copySpacing);
             // Initial spacing is set to the copy spacing, replacing the default of 0.
             result.Settings.InitialSpacing = ToMillimeters(copySpacing);
-            // All geometry is written in millimetres regardless of the units string chosen above.
+            // All geometry is written in millimetres, the units declared above.
             double width = ToMillimeters(bounds.Width);
             double height = ToMillimeters(bounds.Height);
             int sheetPriority;
