@@ -48,8 +48,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 
 		/// <summary>
 		/// Returns the entity bounds. When an image exists and the setting rotates the background
-		/// too, the image bounds are merged in and the result is shifted so its center sits at the
-		/// origin.
+		/// too, the image bounds are merged in and the combined result is returned in place.
 		/// </summary>
 		public static RectangularBounds GetBounds(BackgroundPhotoEditor editor, IEnumerable<Entity> entities)
 		{
@@ -60,15 +59,7 @@ namespace Quaneren.Presentation.Pattern.Actions
 				return bounds;
 			}
 
-			RectangularBounds combinedBounds = editor.GetBounds().Combine(bounds);
-
-			Transform2d transform = new Transform2d();
-
-			// Moving the combined center to the origin gives a rotation pivot at the center. With
-			// a center of (10, 4), a corner at (12, 6) becomes (2, 2).
-			transform.Translate(-combinedBounds.Center.X, -combinedBounds.Center.Y);
-
-			return combinedBounds.Transform(transform);
+			return editor.GetBounds().Combine(bounds);
 		}
 
 		private void CancelOperation()
