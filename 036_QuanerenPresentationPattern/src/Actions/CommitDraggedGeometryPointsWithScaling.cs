@@ -104,10 +104,12 @@ namespace Quaneren.Presentation.Pattern.Actions
 				.Distinct()
 				.ToReadOnly();
 
-			// One scaled entity is produced per geometry point, not per distinct entity, so this
-			// list can be longer than the old one when points share an entity.
+			// One scaled entity is produced per distinct entity, in the same order as the old
+			// list, so points that share an entity yield a single replacement. Its last point is
+			// used, as the drag preview shows.
 			var newEntities = dragGeometryPointsState.GeometryPoints
-				.Select(p => DragGeometryPointsWithScaling.GetScaledEntity(p, position))
+				.GroupBy(p => p.ParentVisual.Entity)
+				.Select(g => DragGeometryPointsWithScaling.GetScaledEntity(g.Last(), position))
 				.ToReadOnly();
 
 			var report = new CommitDraggedGeometryPointsWithScalingReport(
