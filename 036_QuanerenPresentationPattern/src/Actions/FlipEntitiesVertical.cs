@@ -23,7 +23,7 @@ namespace Quaneren.Presentation.Pattern.Actions {
 
 
         #region Properties
-        public override string Id => nameof(FlipEntitiesHorizontal);
+        public override string Id => nameof(FlipEntitiesVertical);
 
         public override IEnumerable<Profile> Profiles {
             get {
