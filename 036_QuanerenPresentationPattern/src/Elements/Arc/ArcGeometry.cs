@@ -180,10 +180,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 			if (IsEqualAngle(_startAngle, startAngle.ConstrainAngle(true)))
 				return;
 			Set(() => StartAngle, ref _startAngle, startAngle.ConstrainAngle(true));
-			// A value multiplied by its own sign is its absolute value, so the arc is always
-			// rebuilt with a non-negative start angle even though the cached field may be
-			// negative.
-			ArcEntity modifiedEntity = Entity.WithGeometry(new Arc2d(Entity.Center, Entity.Radius, _startAngle * _startAngle.Sign(), Entity.SweepAngle, false));
+			// The arc is rebuilt with the cached start angle, keeping its sign.
+			ArcEntity modifiedEntity = Entity.WithGeometry(new Arc2d(Entity.Center, Entity.Radius, _startAngle, Entity.SweepAngle, false));
 			ArcGeometryReport geometryReport = new ArcGeometryReport(Entity, modifiedEntity);
 			Editor.ReplaceEntity(Entity, modifiedEntity, geometryReport);
 		}
@@ -291,11 +289,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 		private void ChangeOffset(double offset)
 		{
 			// Offsets under MinimumLength in size keep their sign and are raised to that size; a
-			// zero offset stays zero because its sign is zero.
+			// zero offset takes the sign of the current offset.
 			if (IsEqual(_offset, offset))
 				return;
 			if (Math.Abs(offset) < MinimumLength)
-				offset = MinimumLength * Math.Sign(offset);
+				offset = MinimumLength * (offset != 0 ? Math.Sign(offset) : (_offset < 0 ? -1 : 1));
 			Set(() => Offset, ref _offset, offset);
 
 			// Calculate the direction of the arc base-line scaled by the offset
