@@ -274,7 +274,9 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
 
                 if (previousSecondHandle.IsWithinCircle(p, MinimumHandleDistance))
                 {
-                    p = previousSecondHandle + (p - previousSecondHandle).Unit() *
+                    p = previousSecondHandle + ((p - previousSecondHandle).Abs() > 0
+                        ? p - previousSecondHandle
+                        : controlPoints[geometryPointIndex] - previousSecondHandle).Unit() *
                         MinimumHandleDistance;
                 }
                 else
@@ -284,7 +286,9 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
 
                     if (nextFirstHandle.IsWithinCircle(p, MinimumHandleDistance))
                     {
-                        p = nextFirstHandle + (p - nextFirstHandle).Unit() *
+                        p = nextFirstHandle + ((p - nextFirstHandle).Abs() > 0
+                            ? p - nextFirstHandle
+                            : controlPoints[geometryPointIndex] - nextFirstHandle).Unit() *
                             MinimumHandleDistance;
                     }
                 }
