@@ -109,8 +109,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
                 return;
             }
 
-            // The cached sweep is stored after ConstrainAngle. The arc built below uses the raw
-            // value that was passed in.
+            // The cached sweep is stored after ConstrainAngle. The arc built below uses the entered
+            // sweep wrapped to within one turn, so it passes the same check and keeps its direction.
             Set(() => SweepAngle, ref _sweepAngle, sweepAngle.ConstrainAngle(true));
 
             /* A circle can transform into an arc, even if it has been decomposed into a sweep of greater/less than 2 * PI or 2 * -PI, by updating its sweep. 
@@ -121,7 +121,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Circle
              */
 
             var clonedEntity = _sweepAngle > -CallabexMath.TwoPi && _sweepAngle < CallabexMath.TwoPi && Math.Abs(_sweepAngle) > double.Epsilon ?
-                    (Entity) new ArcEntity(Entity.Layer, Entity.SecondaryLayers, new Arc2d(Entity.Center, Entity.Radius, 0.0, sweepAngle), Entity.Seam, Entity.DynamicEntities) :
+                    (Entity) new ArcEntity(Entity.Layer, Entity.SecondaryLayers, new Arc2d(Entity.Center, Entity.Radius, 0.0, sweepAngle % CallabexMath.TwoPi), Entity.Seam, Entity.DynamicEntities) :
                     Entity.Clone();
 
             // Both branches replace the entity, so an unchanged full sweep still swaps the entity
