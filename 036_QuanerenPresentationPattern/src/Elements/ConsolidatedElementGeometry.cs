@@ -133,9 +133,9 @@ namespace Quaneren.Presentation.Pattern.Elements
 
     protected virtual void SettingsSource_LengthUnitsChanged(object sender, EventArgs e)
     {
-      // Raises PropertyChanged for this method's own caller name; bindings showing lengths must
+      // Raises PropertyChanged for all properties; bindings showing lengths must
       // pick up the new unit.
-      RaisePropertyChanged();
+      RaisePropertyChanged(string.Empty);
     }
 
     protected virtual void Editor_GeometryPointSelectionRequested(object sender, GeometryPointSelectionRequestedEventArgs e)
