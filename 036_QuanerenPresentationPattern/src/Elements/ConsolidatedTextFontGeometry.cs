@@ -321,7 +321,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 
                 if (value.Value)
                 {
-                    var original = Entities.OfType<FontEntity>().Cast<Entity>().ToList().AsReadOnly();
+                    var original = Entities.OfType<TextEntity>().Cast<Entity>().ToList().AsReadOnly();
                     var modefied = Entities.OfType<TextEntity>().Select(e => e.ToFontEntity(TextGeometry.GetSupportedLayer<FontEntity>(Editor.EditingSource, e))).Cast<Entity>().ToList().AsReadOnly();
                     var report = new TextGeometryReport(original, modefied, null, TextGeometryReportType.ConvertToFont);
                     Editor.ReplaceEntities(original, modefied, report);
