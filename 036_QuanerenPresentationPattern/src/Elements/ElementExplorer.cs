@@ -276,6 +276,7 @@ namespace Quaneren.Presentation.Pattern.Elements
 			// Otherwise the list is rebuilt from scratch, limited to the first _currentPopulation
 			// entities, so a rebuild keeps how far lazy population had got. Entities without a
 			// visual are skipped, so Collection.Count can be lower than the counter.
+			Collection.ForEach(i => i.Cleanup());
 			Collection.Clear();
 			foreach (Entity entity in Entities.Take(_currentPopulation))
 			{
@@ -391,9 +392,10 @@ namespace Quaneren.Presentation.Pattern.Elements
 					// 3.2. Add to collection.
 					Collection.Add(BuildExplorerItem(visual));
 
-					// 3.3. Increment population.
-					_currentPopulation++;
 				}
+
+				// 3.3. Increment population.
+				_currentPopulation++;
 			}
 			
 			// 4. Check whether something has been populated at all.
@@ -663,6 +665,10 @@ namespace Quaneren.Presentation.Pattern.Elements
 				{
 					// Just set sorting in one go to avoid redundant item position updates.
 					CollectionView.CustomSort = new NaturalSortComparer(sortName, sortDirection);
+				}
+				else
+				{
+					CollectionView.CustomSort = null;
 				}
 			}
 			
