@@ -350,13 +350,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 return;
             }
 
-            // The field is set before the replacement is built, so on a null replacement below the
-            // field keeps the new name while the entity keeps the old one; the raised events then
-            // show the field's value.
-            Set(() => FontFamilyName, ref _fontFamilyName, name);
-            RaisePropertyChanged(() => PreviewFontFamilyName);
-
-            var replacementEntity = Entity.WithFontFamilyName(fontFamilyName: _fontFamilyName);
+            // The field is set only after the replacement is built, so on a null replacement below
+            // the field and the entity both keep the old name; the raised events then show it.
+            var replacementEntity = Entity.WithFontFamilyName(fontFamilyName: name);
 
             if (replacementEntity == null)
             {
@@ -364,6 +360,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Font
                 RaisePropertyChanged(() => PreviewFontFamilyName);
                 return;
             }
+
+            Set(() => FontFamilyName, ref _fontFamilyName, name);
+            RaisePropertyChanged(() => PreviewFontFamilyName);
 
             var operationReport = new TextGeometryReport(Entity, Entity.Font.Name, replacementEntity, replacementEntity.Font.Name, TextGeometryReportType.FontFamilyName);
 
