@@ -35,7 +35,7 @@ public static class PolyGeometryPointBuilder
             if (pointIndex == 0)
             {
                 // Move end point of closed poly entity whenever the start point is moved.
-                newPoints[newPoints.Count - 1] = point;
+                newPoints[newPoints.Count - 1] = updatedPoint.Value;
             }
             else if (pointIndex == newPoints.Count - 1)
             {
