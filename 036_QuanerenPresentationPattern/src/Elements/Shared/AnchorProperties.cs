@@ -197,10 +197,10 @@ public class AnchorProperties : ObservableObject, IContentFocusable
             Editor.EditingSource.ToolMap.GetLayer(SelectedTool),
             SelectedAnchorEntityType,
             Count,
-            new PositiveDouble(Radius),
-            new PositiveDouble(Length),
-            new NonnegativeDouble(DistanceFromStart, 1e-05),
-            new NonnegativeDouble(DistanceFromEnd, 1e-05));
+            new PositiveDouble(Math.Max(0.0195, Radius)),
+            new PositiveDouble(Math.Max(0.0195, Length)),
+            new NonnegativeDouble(Math.Max(0, DistanceFromStart), 1e-05),
+            new NonnegativeDouble(Math.Max(0, DistanceFromEnd), 1e-05));
 
          dynamicEntities.Add(anchor);
          _lastAnchor = anchor;
