@@ -279,7 +279,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             }
             // Collects every entity already holding this alignment layer, plus this entity, so the
             // role moves here and stays unique within the pattern.
-            var oldEntities = this.Editor.EditingSource.EditablePattern.Entities.Where(e => e.HasAlignmentLayer(layer)).Concat(new[] {this.Entity}).ToList().AsReadOnly();
+            var oldEntities = this.Editor.EditingSource.EditablePattern.Entities.Where(e => e.HasAlignmentLayer(layer) && !Equals(e, this.Entity)).Concat(new[] {this.Entity}).ToList().AsReadOnly();
             // Excluding this entity first means that if it already held the layer, it gets the new
             // layer rather than being cleared.
             var newEntities = oldEntities.Except(new[] {this.Entity}).Select(ClearAlignmentLayerFromEntity).Concat(new[] {AddAlignmentLayerToEntity(this.Entity, layer)}).ToList().AsReadOnly();
