@@ -321,9 +321,9 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             get
             {
-                // Entities[0].Seam is read before checking that the first outline has a seam; the
-                // first clause only proves some outline has one.
-                if (!Entities.All(e => !e.HasSeam) &&
+                // The first outline must have a seam before Entities[0].Seam is read; the rest must
+                // each have a seam with the same style.
+                if (Entities[0].HasSeam &&
                     Entities.Skip(1).All(e => e.HasSeam && e.Seam.StartStyle == Entities[0].Seam.StartStyle))
                 {
                     return EnumDescriptionConverter.GetEnumDescription(Entities[0].Seam.StartStyle);
@@ -341,7 +341,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
         {
             get
             {
-                if (!Entities.All(e => !e.HasSeam) &&
+                if (Entities[0].HasSeam &&
                     Entities.Skip(1).All(e => e.HasSeam && e.Seam.EndStyle == Entities[0].Seam.EndStyle))
                 {
                     return EnumDescriptionConverter.GetEnumDescription(Entities[0].Seam.EndStyle);
