@@ -54,6 +54,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 
             CanBeFiducials = canBeFiducials.AsReadOnly();
             NormalFiducials = normalFiducials.AsReadOnly();
+            var fiducialCount = normalFiducials.Count + (MasterFiducial != null ? 1 : 0);
             // If nothing in the selection can be fiducial, the box shows unchecked.
             if (canBeFiducials.Count == 0)
             {
@@ -63,11 +64,11 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             {
                 _option = FiducialOption.No;
             }
-            else if (canBeFiducials.Count != normalFiducials.Count)
+            else if (canBeFiducials.Count != fiducialCount)
             {
                 _option = null;
             }
-            else if (canBeFiducials.Count == normalFiducials.Count)
+            else if (canBeFiducials.Count == fiducialCount)
             {
                 _option = FiducialOption.Yes;
             }
