@@ -546,7 +546,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             // When the notch's current tool cannot process the new style, the first tool in the
             // map with a supported process type is used; if none exists or it has no layer, the
             // notch is left unchanged.
-            if (!supportedProcessTypes.Contains(toolMap[notch.Layer].ProcessType))
+            if (!toolMap.ContainsKey(notch.Layer) || !supportedProcessTypes.Contains(toolMap[notch.Layer].ProcessType))
             {
                 var tool = toolMap.Values.FirstOrDefault(t => supportedProcessTypes.Contains(t.ProcessType));
 
