@@ -301,16 +301,18 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
 			}
 			set
 			{
-				// References is called on the current tool, so the tool must have been set before
-				// the setter runs.
-				if (_selectedTool.References(value)) return;
+				// References is called on the current tool only when one has been set.
+				if (_selectedTool != null && _selectedTool.References(value)) return;
 				Set(() => SelectedTool, ref _selectedTool, value);
-				if (_selectedTool == null) return;
-				// A tool not in the map gives a null layer; the selection falls back to the
-				// reference layer's tool, but ChangeTool still receives that null layer.
+				if (_selectedTool == null || Editor.EditingSource.ToolMap == null) return;
+				// A tool not in the map gives a null layer; the selection and the layer fall back to
+				// the reference layer and its tool.
 				var layer = Editor.EditingSource.ToolMap.GetLayer(_selectedTool);
 				if (layer == null)
+				{
+					layer = Editor.EditingSource.ToolMap.ReferenceLayer;
 					Set(() => SelectedTool, ref _selectedTool, Editor.EditingSource.ToolMap[Editor.EditingSource.ToolMap.ReferenceLayer]);
+				}
 				ChangeTool(layer);
 			}
 		}
