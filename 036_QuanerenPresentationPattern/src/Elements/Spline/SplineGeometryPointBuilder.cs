@@ -62,13 +62,12 @@ namespace Quaneren.Presentation.Pattern.Elements.Spline
             // Moving either one must move the other, or the curve would open up.
             if (pointIndex == 0)
             {
-                // The twin gets the raw point, not the constrained one, so the two ends can differ
-                // whenever the constraint adjusted the position.
-                result.Geometry.SetControlPoint(result.Geometry.GetControlPointCount() - 1, point);
+                // The twin gets the constrained point, so the two ends stay identical.
+                result.Geometry.SetControlPoint(result.Geometry.GetControlPointCount() - 1, pointConstrainedToMinimumLength.Value);
             }
             else if (pointIndex == result.Geometry.GetControlPointCount() - 1)
             {
-                result.Geometry.SetControlPoint(0, point);
+                result.Geometry.SetControlPoint(0, pointConstrainedToMinimumLength.Value);
             }
 
             // Notches are refreshed last so they follow the final geometry, including the mirrored
