@@ -184,19 +184,21 @@ namespace Quaneren.Presentation.Pattern.Elements.Text
         /// </summary>
         private bool ChangeHeight(double height, Tool tool, bool changeToolAfterChangingHeight)
         {
-            if (IsEqual(_height, height))
-            {
-                RaisePropertyChanged(() => Height);
-                return false;
-            }
-
             // Mark tools allow a lower minimum height: 0.0625 instead of 0.125, so a request of
             // 0.1 stays 0.1 with Mark and becomes 0.125 otherwise.
             var capHeightCondition = tool.ProcessType == ProcessType.Mark;
             var textHeightLimit = capHeightCondition ? 0.0625 : 0.125;
 
             // Heights below the limit are raised to it rather than rejected.
-            Set(() => Height, ref _height, Math.Max(height, textHeightLimit));
+            height = Math.Max(height, textHeightLimit);
+
+            if (IsEqual(_height, height))
+            {
+                RaisePropertyChanged(() => Height);
+                return false;
+            }
+
+            Set(() => Height, ref _height, height);
 
             var resultEntity = Entity.With(height: _height);
             var richReport = new TextGeometryReport(Entity, Entity.Height, resultEntity, resultEntity.Height, TextGeometryReportType.Height);
