@@ -165,10 +165,10 @@ namespace Quaneren.Presentation.Pattern
             if (pointIndex == 0)
             {
                 // On a closed poly the first point is also the last, so the start and end angles
-                // are averaged. The plain mean of two angles can point the wrong way when they lie
-                // on either side of the wrap-around.
+                // are averaged. They are averaged as unit vectors, so angles on either side of the
+                // wrap-around still give the bisector.
                 return entity.IsClosed
-                    ? (entity.StartVector.Angle + entity.EndVector.Angle) / 2
+                    ? (entity.StartVector.Unit() + entity.EndVector.Unit()).Angle
                     : entity.StartVector.Angle;
             }
 
