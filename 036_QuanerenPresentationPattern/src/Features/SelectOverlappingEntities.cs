@@ -326,6 +326,14 @@ namespace Quaneren.Presentation.Pattern.Features
 				else if (CheckLineOverlaps(segment, a))
 				{
 					overlapingSegments.Add(segment);
+
+					// A segment inside a that reaches the other end of a completes the chain.
+					if (((foundAOnTwoThers && segment.IsPointOnLineSegment(a.A, 0.00001)) ||
+					     (foundAOnTheny && segment.IsPointOnLineSegment(a.B, 0.00001))) &&
+					    overlapingSegments.Sum(s => s.Length) >= a.Length - 0.00001)
+					{
+						return true;
+					}
 				}
 				else
 				{
