@@ -23,10 +23,10 @@ namespace Quaneren.Presentation.Pattern.Features
 			// Two cases enable the command: nothing is selected while some interactive entity
 			// already carries the secondary alignment layer (running it then clears that layer),
 			// or exactly one alignable entity is selected.
-			bool valid = (this.IsIdle
-						&& count == 0 &&
+			bool valid = this.IsIdle
+						&& ((count == 0 &&
 							 this.EntityVisuals.Interactive.Any(e => e.HasAlignmentLayer(AlignmentLayer.DefaultAlignmentLayer(1))))
-							 || (count == 1 && this.EntityVisuals.SelectedInteractive.First().IsAlignableEntity());
+							 || (count == 1 && this.EntityVisuals.SelectedInteractive.First().IsAlignableEntity()));
 
 			if (valid != this.LastCanExecuteState)
 			{
