@@ -273,7 +273,8 @@ namespace Quaneren.Presentation.Pattern
             // using it.
             if (disallowedEntities.Any())
             {
-                Debugger.Break(); 
+                if (Debugger.IsAttached)
+                    Debugger.Break();
                 
                 // Accepted entities keep their order and come first. Re-identified entities are
                 // appended after them.
