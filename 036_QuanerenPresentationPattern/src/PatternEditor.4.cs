@@ -137,7 +137,10 @@ namespace Quaneren.Presentation.Pattern
             // Visuals are rebuilt only while a build is under way; otherwise the action ends
             // without touching them.
             if (!IsBuildingVisuals)
+            {
+                EndCommittingChanges();
                 return;
+            }
 
             RebuildVisuals(false);
         }
