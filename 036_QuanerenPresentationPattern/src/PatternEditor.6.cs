@@ -123,10 +123,10 @@ namespace Quaneren.Presentation.Pattern {
                 // Check for cancellation.
                 if (parameter.DataSource.CancellationToken.IsCancellationRequested) {
                     // VISUAL STATE: Remove copies from visual state.
-                    Canvas.RemoveRenderDescriptions(newRenderDescriptions);
+                    Canvas.RemoveRenderDescriptions(newRenderDescriptions, true);
                     // Cancellation can arrive after the descriptions were appended above, so they
-                    // are removed again. The generated dictionaries are not assigned to the visual
-                    // state in this case.
+                    // are removed again and disposed on the render thread. The generated
+                    // dictionaries are not assigned to the visual state in this case.
                     return;
                 }
 
@@ -209,10 +209,10 @@ namespace Quaneren.Presentation.Pattern {
                 // Check for cancellation.
                 if (parameter.DataSource.CancellationToken.IsCancellationRequested) {
                     // VISUAL STATE: Remove copies from visual state.
-                    Canvas.RemoveRenderDescriptions(renderDescriptions);
+                    Canvas.RemoveRenderDescriptions(renderDescriptions, true);
 
-                    // The appended path and perimeter descriptions are withdrawn, so the canvas
-                    // matches the visual state, which is left unchanged.
+                    // The appended path and perimeter descriptions are withdrawn and disposed, so
+                    // the canvas matches the visual state, which is left unchanged.
                     return;
                 }
 
@@ -335,6 +335,10 @@ namespace Quaneren.Presentation.Pattern {
                             _relicEntities.SelectMany(v => v.RenderDescriptions));
                     }
                     Canvas.RemoveRenderDescriptions(newRenderDescriptions);
+                    // The generated visuals are disposed on the render thread, which a dispose
+                    // from this dispatcher thread would throw for.
+                    Canvas.RemoveRenderDescriptions(entityVisuals.AllRenderDescriptions.Concat(pathVisuals.AllRenderDescriptions)
+                        .Concat(perimeterVisuals.AllRenderDescriptions), true);
 
                     return;
                 }
