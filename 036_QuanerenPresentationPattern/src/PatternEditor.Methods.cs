@@ -343,7 +343,10 @@ namespace Quaneren.Presentation.Pattern
 
             // The real selection states are cleared after virtual marking, so the two kinds of
             // selection are not held together.
-            EntitySelectionStates.Clear();
+            foreach (var selectedId in EntitySelectionStates.Where(p => p.Value).Select(p => p.Key).ToList())
+            {
+                EntitySelectionStates[selectedId] = false;
+            }
 
             EditingSource.RaiseAllProperties();
 
