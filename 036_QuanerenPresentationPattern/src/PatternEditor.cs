@@ -339,8 +339,8 @@ namespace Quaneren.Presentation.Pattern
 
         /// <summary>
         /// A null source throws, so EditingSource cannot be cleared back to null once the control
-        /// is in use. The handler is added to the new settings source but never removed from an
-        /// earlier one.
+        /// is in use. The handler is added to the new settings source and removed from an earlier
+        /// one.
         /// </summary>
         private void OnEditingSourceChanged(IPatternEditingSource newSource)
         {
@@ -358,6 +358,11 @@ namespace Quaneren.Presentation.Pattern
 
         private static void OnEditingSourceChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            var oldSource = e.OldValue as IPatternEditingSource;
+            if (oldSource?.SettingsSource != null)
+            {
+                oldSource.SettingsSource.SettingsChanged -= ((PatternEditor) sender).SettingsSource_SettingsChanged;
+            }
             ((PatternEditor) sender).OnEditingSourceChanged(e.NewValue as IPatternEditingSource);
         }
 
@@ -587,6 +592,10 @@ namespace Quaneren.Presentation.Pattern
         {
             CancelVisualBuilding();
             ChangesCompleted -= PatternEditor_ChangesCompleted;
+            if (EditingSource?.SettingsSource != null)
+            {
+                EditingSource.SettingsSource.SettingsChanged -= SettingsSource_SettingsChanged;
+            }
             SelectionAssistant.Cleanup();
             DetectionAreaMarquee.Cleanup();
             BindingOperations.ClearAllBindings((DependencyObject)this);
