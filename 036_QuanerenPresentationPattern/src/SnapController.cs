@@ -1909,7 +1909,7 @@ namespace Quaneren.Presentation.Pattern
                     {
                         // The view-space offset is added, so the preview lines up with the offset
                         // marker.
-                        element.Transform += Matrix3x2.Translation(Canvas.Viewer.GetCanvasVector(geometryPoint.ViewSpaceDisplacement));
+                        element.Transform *= Matrix3x2.Translation(Canvas.Viewer.GetCanvasVector(geometryPoint.ViewSpaceDisplacement));
                     }
 
                     if (!description.IsVisible)
