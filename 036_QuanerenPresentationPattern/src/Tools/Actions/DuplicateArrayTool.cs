@@ -475,6 +475,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             // CanAccept.
             if ((_rows == 0) || (_columns == 0) || ((_rows == 1) && (_columns == 1)))
             {
+                _pathVisuals = pathVisuals;
                 return;
             }
 
