@@ -219,11 +219,16 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
 
         private bool EnableChangeCenterState()
         {
-            // The change-center state is refused while a snap mode is active so the two ways of
-            // placing the center never run together.
-            if (IsBusy || SnapController.Mode != null)
+            // Any active snap mode is switched off before the change-center state starts so the
+            // two ways of placing the center never run together.
+            if (IsBusy)
             {
                 return false;
+            }
+
+            if (SnapController.Mode != null)
+            {
+                DisableSnapping();
             }
 
             CurrentState = new DuplicateToolChangePointState();
