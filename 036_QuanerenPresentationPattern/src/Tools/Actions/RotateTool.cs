@@ -369,9 +369,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             var rotation = _rotationPreset ?? _rotation;
             var center = GetCenter(entities);
             // With only one entity, Bounds rotates it about its own bounds centre, which is the
-            // same pivot the selection bounds would give. Element always uses each entity's own
+            // same pivot the selection bounds would give, unless the photo turns along, when the
+            // photo's location is used. Element always uses each entity's own
             // centre, so the point from GetCenter is ignored there.
-            var rotateAboutPoint = _rotateAbout == RotateAbout.Point || (_rotateAbout == RotateAbout.Bounds && entities.Count > 1);
+            var isPivotOnPhoto = EditingSource.EditablePattern.BackgroundPhoto != null && BackgroundPhotoEditor.HasImage && _isRotatingBackgroundPhoto;
+            var rotateAboutPoint = _rotateAbout == RotateAbout.Point || (_rotateAbout == RotateAbout.Bounds && (entities.Count > 1 || isPivotOnPhoto));
             var rotatedEntities = new List<Entity>();
             var untouchedEntities = new List<Entity>();
 
@@ -482,8 +484,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             if (IsBusy)
                 return false;
             var selectedEntities = GetSelectedEntities<Entity>().ToList();
-            // A lone circle has no visible rotation in any mode, so there is nothing to accept.
-            if (selectedEntities.Count == 1 && selectedEntities.First() is CircleEntity)
+            // A lone circle has no visible rotation unless it turns about a picked point, so
+            // otherwise there is nothing to accept.
+            if (_rotateAbout != RotateAbout.Point && selectedEntities.Count == 1 && selectedEntities.First() is CircleEntity)
                 return false;
             if (_rotateAbout == RotateAbout.Element)
             {
