@@ -565,10 +565,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 RaisePropertyChanged(() => LengthPanelVisibility);
                 RaisePropertyChanged(() => RadiusPanelVisibility);
                 // A new style can disable the current tool; the first enabled tool is then chosen
-                // instead. First throws if the style enables no tool at all.
+                // instead, or none if the style enables no tool at all.
                 if (SelectedToolItem == null || !SelectedToolItem.IsEnabled)
                 {
-                    _selectedTool = AvailableToolItems.First(i => i.IsEnabled).Tool;
+                    SelectedTool = AvailableToolItems.FirstOrDefault(i => i.IsEnabled)?.Tool;
                     foreach (ProcessToolItem item in _toolItems) item.IsChecked = false;
                     if (SelectedToolItem != null) SelectedToolItem.IsChecked = true;
                     RaisePropertyChanged(() => SelectedTool);
