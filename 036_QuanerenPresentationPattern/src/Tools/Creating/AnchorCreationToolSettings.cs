@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 // A tool that does not suit the current style is replaced. The replacement is also
                 // written back to the stored reference, so a read can change the saved setting and
                 // raise change notifications.
-                if ( !Anchor.CompatibilityMap[AnchorStyle].Contains( selectedTool.ProcessType ) )
+                if ( selectedTool == null || !Anchor.CompatibilityMap[AnchorStyle].Contains( selectedTool.ProcessType ) )
                 {
                     var newSelectedTool = GetFirstCompatibleTool( );
                     if ( newSelectedTool == null )
