@@ -562,9 +562,9 @@ public sealed class ArcCreationTool : CreationTool
             RaisePropertyChanged(() => EndY);
             RaisePropertyChanged(() => EndPoint);
 
-            // Completing EndY while creating acts like a click at that point and advances to the
-            // Middle step.
-            if (IsCreating)
+            // Completing EndY while creating at the End step acts like a click at that point and
+            // advances to the Middle step.
+            if (IsCreating && Step == ArcCreationToolStep.End)
                 if (EndPoint is not null)
                     ContinueCreation(EndPoint.Value);
 
