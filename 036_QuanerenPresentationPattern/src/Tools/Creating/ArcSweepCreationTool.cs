@@ -822,8 +822,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
         {
             return IsCreating
                    && _step == ArcSweepCreationToolStep.SweepAngle
-                   && Math.Abs(_centerX - _startX) > 0.0195
-                   && Math.Abs(_centerY - _startY) > 0.0195
+                   && (new Point2d(_startX, _startY) - new Point2d(_centerX, _centerY)).Abs() > 0.0195
                    && Math.Abs(_sweepAngle) > 0;
         }
 
