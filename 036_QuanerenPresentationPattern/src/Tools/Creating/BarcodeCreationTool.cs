@@ -468,6 +468,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 			// Build the new RenderDescriptions.
 
 			var entity = BuildEntity(Point2d.Zero, 0);
+			if(entity == null) {
+				return;
+			}
 			var renderDescriptions = GetRenderDescriptions(entity).ToList();
 			// Replace render descriptions in view.
 			renderDescriptions.ForEach(d => {
@@ -475,11 +478,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating {
 				d.Element.Opacity = DiscreteEntityDimmingOpacity;
 				d.Flags = RenderDescriptionFlags.None;
 			});
-			// The first build only registers the still-empty list with the canvas and then fills
-			// it below; later builds swap the old descriptions for the new ones on the canvas
+			// The first build adds the new descriptions to the canvas and then fills the list
+			// below; later builds swap the old descriptions for the new ones on the canvas
 			// before the list is refilled.
 			if(!_previewRenderDescriptions.Any()) {
-				this.Canvas.AddRenderDescriptions(_previewRenderDescriptions);
+				this.Canvas.AddRenderDescriptions(renderDescriptions);
 			} else {
 				this.Canvas.ReplaceRenderDescriptions(_previewRenderDescriptions, renderDescriptions);
 				_previewRenderDescriptions.Clear();
