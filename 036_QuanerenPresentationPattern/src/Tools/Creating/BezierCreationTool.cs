@@ -177,7 +177,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 }
                 else
                 {
-                    _lastEntity = new BezierGroupEntity(GetSelectedPlottingLayer(), ContinuousEntity.EmptySecondaryLayerCollection, controlPoints, Seam.EmptySeam, ContinuousEntity.EmptyDynamicEntityCollection);
+                    _lastEntity = new BezierGroupEntity(GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer, ContinuousEntity.EmptySecondaryLayerCollection, controlPoints, Seam.EmptySeam, ContinuousEntity.EmptyDynamicEntityCollection);
                 }
                 // The entity is committed through an undoable report, and the preview is cleared
                 // before the base exit.
