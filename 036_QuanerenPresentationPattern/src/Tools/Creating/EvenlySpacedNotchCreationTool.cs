@@ -730,7 +730,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             }
         }
 
-        private IEnumerable<Notch> GetNotches()
+        private IEnumerable<Notch> GetNotches(bool isSkippingExisting = true)
         {
             var entity = SelectedEntity;
             if (entity == null)
@@ -768,7 +768,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                 // distance from the start. This stops a second Accept, or a preview over notches
                 // that were already placed, from stacking duplicate notches. The check compares
                 // distances along the entity, not canvas positions.
-                if (entity.DynamicEntities.OfType<Notch>().Select(existing => entity.GetDistanceFromStart(existing)).Any(d => Math.Abs(d - startDistance) < 0.0195))
+                if (isSkippingExisting && entity.DynamicEntities.OfType<Notch>().Select(existing => entity.GetDistanceFromStart(existing)).Any(d => Math.Abs(d - startDistance) < 0.0195))
                     continue;
 
                 yield return n;
@@ -783,13 +783,18 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
             var parameter = notches.Any()
                 ? new RebuildNotchPreviewParameter(Canvas, Brushes, new[] { new NotchBundle(SelectedEntity, notches) }, EditingSource.ToolMap, EditingSource.SettingsSource, DefaultFontFamily, DefaultFontSize, DefaultFontPadding, _isLabelsVisible, _mode == EvenlySpacedNotchCreationMode.RepeatStartingFrom)
                 : new RebuildNotchPreviewParameter();
+            // Notches already on the entity count as fitting, so the warning stays hidden after an
+            // Accept.
+            var isNotFitting = SelectedEntity != null && !notches.Any() && !GetNotches(false).Any();
             switch (_mode)
             {
                 case EvenlySpacedNotchCreationMode.RepeatEvenlyBetween:
-                    RepeatEvenlyWarningVisibility = !notches.Any() && notches.Any() ? Visibility.Visible : Visibility.Collapsed;
+                    RepeatEvenlyWarningVisibility = isNotFitting ? Visibility.Visible : Visibility.Collapsed;
+                    RepeatStartingFromWarningVisibility = Visibility.Collapsed;
                     break;
                 case EvenlySpacedNotchCreationMode.RepeatStartingFrom:
-                    RepeatStartingFromWarningVisibility = !notches.Any() && notches.Any() ? Visibility.Visible : Visibility.Collapsed;
+                    RepeatStartingFromWarningVisibility = isNotFitting ? Visibility.Visible : Visibility.Collapsed;
+                    RepeatEvenlyWarningVisibility = Visibility.Collapsed;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
