@@ -525,7 +525,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 				return;
 			}
 
-			Points.Remove(Points.Last());
+			Points.RemoveAt(Points.Count - 1);
 			RaisePropertyChanged(() => PointNumber);
 			LastCreatedPoint = Points.Last();
 			RebuildVisualPreview();
