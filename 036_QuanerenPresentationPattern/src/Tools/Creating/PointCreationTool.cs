@@ -236,7 +236,7 @@ public sealed class PointCreationTool : CreationTool
 
         // This reveals a preview that was built hidden because the pointer was outside the view
         // when the tool opened.
-        if (!this._previewRenderDescription.IsVisible)
+        if (this._previewRenderDescription is not null && !this._previewRenderDescription.IsVisible)
         {
             this._previewRenderDescription.IsVisible = true;
         }
