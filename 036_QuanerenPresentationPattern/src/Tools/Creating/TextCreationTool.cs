@@ -217,6 +217,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
           // per unit, clamped to 36–100000. For example, a height of 2 gives 144 pt and 0.25 gives
           // 36 pt.
           this.Set<float>((Expression<Func<float>>) (() => this.FontSize), ref this._fontSize, (float) (this._height * 72.0).MinMax(36.0, 100000.0));
+          this.Set<double>((Expression<Func<double>>) (() => this.Height), ref this._height, (double) (this._fontSize / 72f));
           this.Set<double>((Expression<Func<double>>) (() => this.FontScaleX), ref this._fontScaleX, this.GetFontScaleMinMaxed(this._fontScaleX));
           this.Set<double>((Expression<Func<double>>) (() => this.FontScaleY), ref this._fontScaleY, this.GetFontScaleMinMaxed(this._fontScaleY));
         }
