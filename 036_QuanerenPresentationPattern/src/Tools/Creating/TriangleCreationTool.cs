@@ -779,6 +779,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
                     return;
                 }
 
+                // With only the start point placed, the angle is kept for when the base is built.
+                if (Points.Count < 2)
+                {
+                    return;
+                }
+
                 Points[1] = Points[0] + new Point2d(_baseSideLength, 0).Rotate(value);
 
                 var point = GetLastPointFromBaseSide();
