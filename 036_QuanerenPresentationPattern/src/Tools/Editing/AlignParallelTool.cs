@@ -77,6 +77,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             SelectionAssistant.ClosestEntityChanged -= SelectionAssistant_ClosestEntityChanged;
 
+            if (BackgroundPhotoEditor.HasImage && _isRotatingBackgroundPhoto)
+                BackgroundPhotoEditor.RotateImage(_backgroundPhotoRotation, false);
+
             // The highlight styles are reset inside a canvas change so that rendering state is
             // only touched on the canvas side.
             Canvas.RequestChanges(new LocalFunctionParameter(() =>
@@ -547,12 +550,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             // Idle runs before the commit, so the tool leaves the pressed state even when nothing
             // is aligned.
             Idle();
-            if (_selectedSourceEntity is null || SelectionAssistant.ClosestEntity is null)
+            if (_selectedSourceEntity is null || SelectionAssistant.ClosestEntity is null || !IsSupportedEntityForAlignment(SelectionAssistant.ClosestEntity))
                 return;
 
             // The geometry only containing the new entities after the alignment.
             // If a visual preview exists, then use the cache information.
-            var alteredEntities = GeneratedEntityCache ?? GetAlignedEntities(EntityVisuals.SelectedInteractive, _selectedSourceEntity, SelectionAssistant.ClosestEntity).ToReadOnly();
+            var alteredEntities = GeneratedEntityCache ?? GetAlignedEntities(EntityVisuals.SelectedInteractive, _selectedSourceEntity, SelectionAssistant.ClosestEntity, !BackgroundPhotoEditor.HasImage).ToReadOnly();
             if (alteredEntities.Count == 0)
             {
                 GeneratedEntityCache = null;
