@@ -300,7 +300,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
         {
             var line = GetAlignmentLine(entity);
             var rotateAmount = _isAlignmentHorizontal ? 0 : Math.PI / 2.0;
-            return (Math.Abs(line.V.Angle) < 0 ? Math.PI : line.V.Angle) + rotateAmount; 
+            return (Math.Abs(Math.Abs(line.V.Angle) - Math.PI) < 1E-3 ? 0 : line.V.Angle) + rotateAmount; 
         }
 
         private IEnumerable<Entity> GetAlignedEntities(Entity alignmentEntity)
