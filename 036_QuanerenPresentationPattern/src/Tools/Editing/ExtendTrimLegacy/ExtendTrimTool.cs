@@ -297,11 +297,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing.ExtendTrimLegacy
 
                 // An open poly or spline whose ends lie within 0.011 of each other is treated like
                 // a closed shape and cannot serve as a junction.
-                case PolyEntity polyEntity when !polyEntity.IsClosed && !polyEntity.Start.IsWithinCircle(polyEntity.End, 0.011):
+                case PolyEntity polyEntity when polyEntity.IsClosed || polyEntity.Start.IsWithinCircle(polyEntity.End, 0.011):
 
                     return false;
 
-                case SplineEntity splineEntity when !splineEntity.IsClosed && !splineEntity.Start.IsWithinCircle(splineEntity.End, 0.011):
+                case SplineEntity splineEntity when splineEntity.IsClosed || splineEntity.Start.IsWithinCircle(splineEntity.End, 0.011):
 
                     return false;
 
