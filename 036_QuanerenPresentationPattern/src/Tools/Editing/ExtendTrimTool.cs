@@ -1880,7 +1880,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
             var entityVisuals = _specialIntersectionPointVisuals.Count == 2 ? _specialIntersectionPointVisuals : GetDualSelectionPointVisuals(entities);
             // Results shorter than 0.0195 are dropped rather than committed, so one entity may
             // vanish and only the other gets replaced.
-            var after = entityVisuals.Select(v => v.GeneratedEntity).Where(IsMeetingMinimumLengthRequirement).ToList().AsReadOnly();
+            var generatedEntities = entityVisuals.Select(v => v.GeneratedEntity).ToList();
+            if (generatedEntities.Any(e => e == null))
+            {
+                return; // Something went wrong generating them
+            }
+
+            var after = generatedEntities.Where(IsMeetingMinimumLengthRequirement).ToList().AsReadOnly();
             var report = new ExtendTrimToolReport(entities, after);
 
             ReplaceEntities(before, after, report, false, true);
