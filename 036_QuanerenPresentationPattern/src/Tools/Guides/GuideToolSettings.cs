@@ -75,7 +75,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Guides
                 );
         }
 
-        public override Type ToolType => typeof(AngleGuideTool);
+        public override Type ToolType => typeof(DistanceGuideTool);
 
         private double _radius = RadiusDefault;
 
