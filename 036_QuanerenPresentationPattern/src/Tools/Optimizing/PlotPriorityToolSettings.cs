@@ -105,13 +105,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing
 
             set
             {
-                // Unchecking direction mode falls back to selection mode. Any other value,
-                // including setting false while in another mode, switches to direction mode.
+                // Unchecking direction mode falls back to selection mode. Setting true switches
+                // to direction mode; setting false while in another mode is ignored.
                 if (!value && this._toolMode == PlotPriorityToolMode.ChangingElementDirection)
                 {
                     this.IsAssigningPrioritiesBySelection = true;
                 }
-                else
+                else if (value)
                 {
                     this.ToolMode = PlotPriorityToolMode.ChangingElementDirection;
                     this.RaisePropertyChanged(() => this.IsChangingElementDirection);
