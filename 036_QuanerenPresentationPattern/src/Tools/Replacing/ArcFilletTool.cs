@@ -300,8 +300,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 		/// <summary>
 		/// Endpoints closer than 0.011 count as coincident. A degenerate entity, whose own start
-		/// and end coincide, never yields a join. A common point is reported only when both pairs
-		/// of endpoints coincide.
+		/// and end coincide, never yields a join. A common point is reported when any pair of
+		/// endpoints coincides.
 		/// </summary>
 		public static JoinStyle GetJoinStyle(out Point2d commonPoint, Point2d start1, Point2d end1, Point2d start2, Point2d end2)
 		{
@@ -311,25 +311,25 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 				return JoinStyle.None;
 			}
 
-			if (start1.IsWithinCircle(start2, 0.011) && end1.IsWithinCircle(end2, 0.011))
+			if (start1.IsWithinCircle(start2, 0.011))
 			{
 				commonPoint = start1;
 				return JoinStyle.StartToStart;
 			}
 
-			if (start1.IsWithinCircle(end2, 0.011) && end1.IsWithinCircle(start2, 0.011))
+			if (start1.IsWithinCircle(end2, 0.011))
 			{
 				commonPoint = start1;
 				return JoinStyle.StartToEnd;
 			}
 
-			if (end1.IsWithinCircle(start2, 0.011) && start1.IsWithinCircle(end2, 0.011))
+			if (end1.IsWithinCircle(start2, 0.011))
 			{
 				commonPoint = end1;
 				return JoinStyle.EndToStart;
 			}
 
-			if (end1.IsWithinCircle(end2, 0.011) && start1.IsWithinCircle(start2, 0.011))
+			if (end1.IsWithinCircle(end2, 0.011))
 			{
 				commonPoint = end1;
 				return JoinStyle.EndToEnd;
