@@ -1,5 +1,6 @@
 extern alias OldCadShot;
 
+using System.Linq;
 using Quaneren.Core.Geometry;
 using Xunit;
 using OldCopy = OldCadShot::Quaneren.Core.Copy;
@@ -8,6 +9,8 @@ using OldPolyEntity = OldCadShot::Quaneren.Core.PolyEntity;
 using OldDrillHoleEntity = OldCadShot::Quaneren.Core.DrillHoleEntity;
 using OldNestingConstraints = OldCadShot::Quaneren.Core.NestingConstraints;
 using OldConstraint = OldCadShot::Quaneren.Core.Constraint;
+using OldPoly2d = OldCadShot::Quaneren.Mathematics.Poly2d;
+using OldSubPoly = OldCadShot::Quaneren.Core.Table.SubPoly;
 
 namespace Quaneren.Tests.OldCadShot
 {
@@ -47,6 +50,19 @@ namespace Quaneren.Tests.OldCadShot
             hole.Vector = new Point2d(1, 0);
 
             Assert.Equal(6, hole.MinMax.Max.X, 9);
+        }
+
+        [Fact]
+        public void OldSubPolyWrapsPastTheLastPointAndReversesToTheSamePoints()
+        {
+            var square = new OldPoly2d(new Point2d(0, 0), new Point2d(4, 0), new Point2d(4, 4), new Point2d(0, 4));
+            // From the right side round the end of the source to the bottom: points 2, 3 and 0.
+            var part = new OldSubPoly(square, 2, 1, new Point2d(4, 2), new Point2d(2, 0));
+
+            var forward = part.ToArray();
+
+            Assert.Equal(new[] { new Point2d(4, 2), new Point2d(4, 4), new Point2d(0, 4), new Point2d(0, 0), new Point2d(2, 0) }, forward);
+            Assert.Equal(forward.Reverse().ToArray(), part.GetReverse().ToArray());
         }
     }
 }

@@ -110,6 +110,28 @@ namespace Quaneren.Tests.OldCadShot
         }
 
         [Fact]
+        public void RepeatedPatternIdsAndAFullClockwiseSweepAreRead()
+        {
+            // Two patterns under one id, the second holding an arc that sweeps a full turn
+            // clockwise.
+            string xml =
+                "<project xmlns=\"" + Ns + "\" version=\"1.0\">" +
+                "<pattern n=\"p0\"><st d=\"A\" n=\"name\" /><line><va d=\"0,0 6,0\" /></line></pattern>" +
+                "<pattern n=\"p0\"><st d=\"B\" n=\"name\" /><arc><v d=\"5,5\" /><s d=\"2\" n=\"r\" /><s d=\"-6.283185307179586\" n=\"swt\" /></arc></pattern>" +
+                "</project>";
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+
+            Project read = new Project();
+            new PsxmlDom(doc).BuildProject(read);
+
+            Assert.Equal(new[] { "A", "B" }, read.Patterns.Select(p => p.Name).ToArray());
+            ArcEntity arc = read.Patterns[1].Entities.OfType<ArcEntity>().Single();
+            Assert.IsType<Circle2d>(arc.Arc);
+            Assert.Equal(2, arc.Arc.Radius, 9);
+        }
+
+        [Fact]
         public void WritingIsRefusedWithoutSaveRights()
         {
             // No licence file and no binder that verifies one: only opening read-only is allowed.

@@ -1,8 +1,16 @@
 using System;
 using System.Collections.Generic;
+using Quaneren.Core;
+using Quaneren.Core.Entities;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Quaneren.Core.Geometry;
+using Quaneren.Core.Plotting;
+using Quaneren.Presentation.Core.Data;
 using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Elements;
+using Quaneren.Presentation.Pattern.Tools.Creating;
+using Quaneren.Presentation.Pattern.Tools.Optimizing;
 using Xunit;
 
 namespace Quaneren.Tests.PatternEditor
@@ -27,6 +35,20 @@ namespace Quaneren.Tests.PatternEditor
             Assert.Equal(2 * Math.Sign(cursorY), copy.B.Y, 6);
         }
 
+        // At the first point of a closed poly the handle's tangent bisects the closing and the
+        // first segment. Here they run up-left and down-left, so the tangent points left (pi),
+        // although their angles (about +143 and -143 degrees) average to 0.
+        [Fact]
+        public void ClosedPolyTangentAtTheFirstPointBisectsAcrossTheWrapAround()
+        {
+            var triangle = new PolyEntity(Project.DefaultCutLayer, Project.DefaultSecondaryLayers,
+                new[] { new Point2d(0, 0), new Point2d(-4, 3), new Point2d(4, 3), new Point2d(0, 0) });
+
+            var angle = EntityHelpers.GetTangentAngle(triangle, 0);
+
+            Assert.Equal(-1, Math.Cos(angle), 6);
+        }
+
         // Dragging a point of a polyline or spline keeps it at least 0.0195 from its neighbours:
         // too close to one it is pushed away along the drag, and the drag is refused when that
         // push brings it too close to the other neighbour.
@@ -46,6 +68,47 @@ namespace Quaneren.Tests.PatternEditor
             Assert.Null(refused);
             Assert.Equal(0.0195, end.Value.Y, 6);
             Assert.Equal(new Point2d(1, 0.5), free.Value);
+        }
+
+        // The anchor tool's stored reference (Mark 0 by default) may name a tool the collection no
+        // longer has; the settings must then offer the first tool that suits the anchor style.
+        [Fact]
+        public void AnchorSettingsFallBackWhenTheStoredToolIsGone()
+        {
+            var drill = new DrillTool();
+            var source = (IPresentationSettingsSource) new SettingsSourceProxy(new ToolCollection { drill }).GetTransparentProxy();
+            var settings = new AnchorCreationToolSettings { SettingsSource = source };
+
+            Assert.Same(drill, settings.SelectedTool);
+        }
+
+        // Answers ToolCollection with the given tools and every other member with null.
+        private sealed class SettingsSourceProxy : RealProxy
+        {
+            private readonly ToolCollection _tools;
+
+            public SettingsSourceProxy(ToolCollection tools) : base(typeof(IPresentationSettingsSource))
+            {
+                _tools = tools;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage) msg;
+                return new ReturnMessage(call.MethodName == "get_ToolCollection" ? _tools : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        // Unchecking the direction radio button while another mode is active must leave that
+        // mode alone.
+        [Fact]
+        public void PlotPriorityModeIsKeptWhenDirectionIsUnchecked()
+        {
+            var settings = new PlotPriorityToolSettings { IsAssigningPrioritiesByClicking = true };
+
+            settings.IsChangingElementDirection = false;
+
+            Assert.Equal(PlotPriorityToolMode.AssignPriorityByClicking, settings.ToolMode);
         }
     }
 }

@@ -36,6 +36,16 @@ namespace Quaneren.Tests.TemplatesEngine
             Assert.Equal(expected, Evaluate(formula), 9);
         }
 
+        [Theory]
+        [InlineData("-Width*2", -6)]
+        [InlineData("-(2+3)+4", -1)]
+        [InlineData("2*-sqrt(16)", -8)]
+        [InlineData("(ft)sqrt(4)+1", 25)]
+        public void SignsAndCastsApplyToTheVariableGroupOrFunctionTheyPrecede(string formula, double expected)
+        {
+            Assert.Equal(expected, Evaluate(formula, new Variable("Width", "3", false, ValueType.Length, LengthUnits.Inches)), 9);
+        }
+
         [Fact]
         public void GlobalVariablesAreEvaluatedFromBasicDataInTheirOwnUnits()
         {

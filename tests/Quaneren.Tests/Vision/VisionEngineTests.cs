@@ -8,10 +8,13 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using OpenCvSharp;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf.IO;
 using Quaneren.CadShotVision.Composition;
 using Quaneren.Conversion;
 using Quaneren.Conversion.Psxml;
 using Quaneren.Core;
+using Quaneren.Core.Entities;
 using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
@@ -19,6 +22,7 @@ using Quaneren.Vision;
 using Quaneren.Vision.OpenCVUtilities;
 using Xunit;
 using Point2d = Quaneren.Core.Geometry.Point2d;
+using RectangularBounds = Quaneren.Core.Geometry.RectangularBounds;
 
 namespace Quaneren.Tests.Vision
 {
@@ -217,6 +221,31 @@ namespace Quaneren.Tests.Vision
                             Assert.InRange(Math.Abs(centre.Y - centres[(row - 1) * 8 + column].Y), 39, 41);
                     }
             }
+        }
+
+        [Fact]
+        public void PdfOutputIsCentredOnThePageAndDrawsShapesInTheirBounds()
+        {
+            // As the editor's PDF output does it (the writer is internal to the program): the
+            // pattern is scaled to fit its page and centred on it, its entities left in page points.
+            var pattern = new Pattern(new Entity[]
+            {
+                new LineEntity(Project.DefaultCutLayer, Project.DefaultSecondaryLayers, new Point2d(10, 20), new Point2d(30, 20)),
+                new LineEntity(Project.DefaultCutLayer, Project.DefaultSecondaryLayers, new Point2d(30, 20), new Point2d(30, 30))
+            });
+            var pdf = Path.Combine(_folder, "pieces.pdf");
+            var program = typeof(ApplicationContainer).Assembly;
+
+            program.GetType("Quaneren.CadShotVision.IO.Pdf.PdfWriter").GetMethod("WritePdf").Invoke(null, new object[] { pdf, new[] { pattern } });
+
+            var page = PdfReader.Open(pdf, PdfDocumentOpenMode.Import).Pages[0];
+            var points = pattern.Entities.OfType<LineEntity>().SelectMany(l => new[] { l.A, l.B }).ToList();
+            Assert.Equal(page.Width.Point / 2, (points.Min(p => p.X) + points.Max(p => p.X)) / 2, 3);
+            Assert.Equal(page.Height.Point / 2, (points.Min(p => p.Y) + points.Max(p => p.Y)) / 2, 3);
+
+            // Rectangles, ellipses and arcs are drawn in the rectangle their bounds cover.
+            var toXRect = program.GetType("Quaneren.CadShotVision.IO.Pdf.PdfExtensions").GetMethod("ToXRect", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.Equal(new XRect(1, 2, 3, 6), (XRect)toXRect.Invoke(null, new object[] { new RectangularBounds(new Point2d(1, 2), new Point2d(4, 8)) }));
         }
     }
 }
