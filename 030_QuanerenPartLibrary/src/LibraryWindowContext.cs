@@ -1449,6 +1449,8 @@ namespace Quaneren.PartLibrary
                 var root = LibraryManager.Default.Library.Root;
                 var allMembers = root.GetAllGroupMembers().ToList();
 
+                // A cut part whose group references the paste target is refused, and the paste
+                // stops before any part is removed or added.
                 if (_cutUniqueIdList.Select(id => allMembers.FirstOrDefault(m => m.Template.UniqueId == id))
                                     .Any(m => m != null && m.Group.References(SelectedGroup)))
                 {
@@ -1463,14 +1465,6 @@ namespace Quaneren.PartLibrary
                     var member = allMembers.FirstOrDefault(m => m.Template.UniqueId == uniqueId);
                     if (member == null)
                         continue;
-                    
-                    // A cut part whose group references the paste target is refused, and the paste
-                    // stops before its items are added.
-                    if (member.Group.References(SelectedGroup))
-                    {
-                        UniformMessageBox.ShowError("Cut and paste in same group not allowed.");
-                        return;
-                    }
 
                     member.Group.RemovePart(member.Template);
                 }

@@ -269,12 +269,10 @@ namespace Quaneren.MaterialLibrary.Editor
                     Application.Current.Dispatcher?.BeginInvoke(new Action(BrowseTexture));
                 else
                 {
-                    // ColorFavorability.None is always added last. LastOrDefault below therefore
-                    // falls back to "no colour suggestion" when nothing is within 0.05 of the
-                    // current colour.
-                    FavorableColors = ColorFromImageHelper.GetColorsFromTexture((BitmapSource)SelectedTextureSource).Concat(new[] {ColorFavorability.None}).ToList().AsReadOnly();
-
-                    SelectedFavorableColor = FavorableColors.FirstOrDefault(f => f.Color.Equals(Color, .05)) ?? FavorableColors.LastOrDefault();
+                    // ColorFavorability.None is always added last. LastOrDefault in
+                    // UpdateFavorableColors therefore falls back to "no colour suggestion" when
+                    // nothing is within 0.05 of the current colour.
+                    UpdateFavorableColors();
                 }
             }
         }
@@ -347,6 +345,13 @@ namespace Quaneren.MaterialLibrary.Editor
             (_copyColorHexCodeToClipboardCommand = new RelayCommand(CopyColorHexCodeToClipboard));
 
         #region Browse Texture
+
+        private void UpdateFavorableColors()
+        {
+            FavorableColors = ColorFromImageHelper.GetColorsFromTexture((BitmapSource)SelectedTextureSource).Concat(new[] {ColorFavorability.None}).ToList().AsReadOnly();
+
+            SelectedFavorableColor = FavorableColors.FirstOrDefault(f => f.Color.Equals(Color, .05)) ?? FavorableColors.LastOrDefault();
+        }
 
         private static ImageSource LoadImage(string filePath)
         {
@@ -467,9 +472,7 @@ namespace Quaneren.MaterialLibrary.Editor
             {
                 SelectedTextureSource = LoadImage(files[0]);
 
-                FavorableColors = ColorFromImageHelper.GetColorsFromTexture((BitmapSource)SelectedTextureSource).Concat(new[] {ColorFavorability.None}).ToList().AsReadOnly();
-
-                SelectedFavorableColor = FavorableColors.FirstOrDefault(f => f.Color.Equals(Color, .05)) ?? FavorableColors.LastOrDefault();
+                UpdateFavorableColors();
             }
             catch (Exception ex)
             {

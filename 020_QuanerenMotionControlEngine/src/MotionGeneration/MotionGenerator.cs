@@ -224,10 +224,9 @@ namespace Quaneren.MotionControl.Engine.MotionGeneration
                             }
                             
                             complexIndex = searchIndex + 1;
-                            // The exit velocity is limited by the next element only when a next
-                            // element exists after the run. If the run reaches the last element,
-                            // the exit is zero.
-                            limitByNextElement = complexIndex < elements.Length;
+                            // The element at complexIndex exists, so a run that stops before it is
+                            // limited by it. If the run reaches the last element, the exit is zero.
+                            limitByNextElement = true;
                             
                             if (!elements[searchIndex].CanTangentElementBeCombined(elements[complexIndex]))
                             {

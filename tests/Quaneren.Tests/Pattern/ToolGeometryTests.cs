@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Quaneren.Core;
-using Quaneren.Core.Entities;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using Quaneren.Core;
+using Quaneren.Core.Entities;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
