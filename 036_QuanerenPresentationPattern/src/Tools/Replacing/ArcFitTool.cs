@@ -273,6 +273,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 // Cleared after use so the next hover does not fall back to an old marquee set.
                 this._marqueeEntities = null;
             }
+            else if (this.SelectionAssistant.ClosestEntity == null)
+            {
+                // With nothing hovered, CanAccept passed through the kept marquee set.
+                sourceEntities = this._marqueeEntities.ToReadOnly();
+                replacingEntities = this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
+                this._marqueeEntities = null;
+            }
             else
             {
                 sourceEntities = new[] { this.SelectionAssistant.ClosestEntity }.ToReadOnly();

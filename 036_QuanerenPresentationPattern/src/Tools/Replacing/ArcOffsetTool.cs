@@ -279,6 +279,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 replacingEntities = this.GeneratedEntityCache ?? this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
                 this._marqueeEntities = null;
             }
+            else if (this.SelectionAssistant.ClosestEntity == null)
+            {
+                // With nothing hovered, CanAccept passed through the kept marquee set.
+                sourceEntities = this._marqueeEntities.ToReadOnly();
+                replacingEntities = this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
+                this._marqueeEntities = null;
+            }
             else
             {
                 sourceEntities = new[] { this.SelectionAssistant.ClosestEntity }.ToReadOnly();

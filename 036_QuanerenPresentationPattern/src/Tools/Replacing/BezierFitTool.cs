@@ -305,11 +305,18 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 				Idle();
 
 				originalEntities = _marqueeEntities.ToReadOnly();
-				// The fitted result already shown in the preview is reused when present, so the
-				// committed entities match what the user saw at the current tolerance.
-				replaceEntities = GeneratedEntityCache ?? _marqueeEntities.Select(GetFittedEntity).ToReadOnly();
+				// The marquee set is fitted at the current tolerance, so the committed entities
+				// always correspond one to one with the collected originals.
+				replaceEntities = _marqueeEntities.Select(GetFittedEntity).ToReadOnly();
 				// Cleared after both lists are captured, because CanAccept treats a non-empty
 				// marquee set as acceptable.
+				_marqueeEntities = null;
+			}
+			else if (SelectionAssistant.ClosestEntity == null)
+			{
+				// With nothing hovered, CanAccept passed through the kept marquee set.
+				originalEntities = _marqueeEntities.ToReadOnly();
+				replaceEntities = _marqueeEntities.Select(GetFittedEntity).ToReadOnly();
 				_marqueeEntities = null;
 			}
 			else

@@ -193,6 +193,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 newEntities = GeneratedEntityCache ?? _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
                 _marqueeEntities = null;
             }
+            else if (this.SelectionAssistant.ClosestEntity == null)
+            {
+                // With nothing hovered, CanAccept passed through the kept marquee set.
+                oldEntities = _marqueeEntities.ToReadOnly();
+                newEntities = _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
+                _marqueeEntities = null;
+            }
             else
             {
                 oldEntities = new Entity[] { this.SelectionAssistant.ClosestEntity }.ToReadOnly();

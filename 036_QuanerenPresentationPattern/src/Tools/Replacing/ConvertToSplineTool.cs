@@ -238,6 +238,13 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 
 				_marqueeEntities = null;
 			}
+			else if (SelectionAssistant.ClosestEntity == null)
+			{
+				// With nothing hovered, CanAccept passed through the kept marquee set.
+				oldEntities = _marqueeEntities.ToReadOnly();
+				newEntities = _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
+				_marqueeEntities = null;
+			}
 			else
 			{
 				oldEntities = new Entity[] { SelectionAssistant.ClosestEntity }.ToReadOnly();
