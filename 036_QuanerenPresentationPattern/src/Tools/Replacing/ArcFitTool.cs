@@ -267,9 +267,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 this.Idle();
 
                 sourceEntities = this._marqueeEntities.ToReadOnly();
-                // When the preview is off the cache is null, so the arcs are computed here
-                // instead; entries may be null where conversion failed.
-                replacingEntities = this.GeneratedEntityCache ?? this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
+                // The arcs are computed from the marquee set, as the cached preview may hold only a
+                // hovered entity's arc; entries may be null where conversion failed.
+                replacingEntities = this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
                 // Cleared after use so the next hover does not fall back to an old marquee set.
                 this._marqueeEntities = null;
             }

@@ -274,9 +274,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 this.Idle();
 
                 sourceEntities = this._marqueeEntities.ToReadOnly();
-                // With the preview off the cache is null, so the arcs are built here from the
-                // current offset.
-                replacingEntities = this.GeneratedEntityCache ?? this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
+                // The arcs are built here from the marquee set and the current offset, as the
+                // cached preview may hold only a hovered entity's arc.
+                replacingEntities = this._marqueeEntities.Select(this.GetArcEntity).ToReadOnly();
                 this._marqueeEntities = null;
             }
             else if (this.SelectionAssistant.ClosestEntity == null)

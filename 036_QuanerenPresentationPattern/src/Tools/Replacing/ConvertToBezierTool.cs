@@ -188,9 +188,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
                 Idle();
 
                 oldEntities = _marqueeEntities.ToReadOnly();
-                // A cached preview result is used first so the committed geometry matches what was
-                // previewed.
-                newEntities = GeneratedEntityCache ?? _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
+                // The marquee set is converted here, as the cached preview may hold only a hovered
+                // entity's result.
+                newEntities = _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
                 _marqueeEntities = null;
             }
             else if (this.SelectionAssistant.ClosestEntity == null)

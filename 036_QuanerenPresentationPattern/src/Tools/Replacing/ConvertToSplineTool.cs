@@ -232,9 +232,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
 				Idle();
 
 				oldEntities = _marqueeEntities.ToReadOnly();
-				// The cached preview is reused when present, so the committed splines match what
-				// was shown.
-				newEntities = GeneratedEntityCache ?? _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
+				// The cached preview is reused when it was built from the marquee set, so the
+				// committed splines match what was shown.
+				newEntities = !(SelectionAssistant.ClosestEntity is ContinuousEntity) && GeneratedEntityCache != null
+					? GeneratedEntityCache
+					: _marqueeEntities.Select(GetConvertedEntity).ToReadOnly();
 
 				_marqueeEntities = null;
 			}
