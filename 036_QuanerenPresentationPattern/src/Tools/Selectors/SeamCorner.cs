@@ -80,9 +80,9 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 
         public int GetHashCode(SeamCorner obj)
         {
-            // Hashing the exact position can put near-equal corners in different buckets, so
-            // hash-based collections may keep both as separate corners.
-            return obj.Position.GetHashCode();
+            // Near-equal positions can fall either side of any rounding grid, so every corner
+            // shares one hash and Equals alone decides.
+            return 0;
         }
     }
 }
