@@ -714,13 +714,13 @@ namespace Quaneren.Presentation.Pattern.Visuals
 		}
 
 		/// <summary>
-		/// Recomputes the added positions from the point's current tangent angle, without the
+		/// Recomputes the added positions from the point's current tangent angle and the
 		/// displacement. Hits are found by screen distance, so a guide is removed only if it lies
 		/// within the hit distance of those positions.
 		/// </summary>
 		private void RemoveTangentGuideUndoAction(AddRemoveTangentGuideUndoData data)
 		{
-			var point = data.InteractivePoint?.Position ?? Point2d.Zero;
+			var point = (data.InteractivePoint?.Position ?? Point2d.Zero) + data.Displacement;
 			// This test uses > 0.01, while MakeTangentGuides branches on the absolute value. A
 			// negative offset therefore takes the single-point branch here.
 			if (data.Offset > 0.01)
