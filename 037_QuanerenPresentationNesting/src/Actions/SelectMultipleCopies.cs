@@ -63,7 +63,7 @@ namespace Quaneren.Presentation.Nesting.Actions
             SelectedCopy = HitTester.Test(InputEventManager.ClickPoint).FirstOrDefault();
             CanvasStatistics?.HitTest.Stop();
 
-            if (SelectedCopy is null == true)
+            if (SelectedCopy is null == true || CurrentCopies.ContainsKey(SelectedCopy) == false)
             {
                 return;
             }
