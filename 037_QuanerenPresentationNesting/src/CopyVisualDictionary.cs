@@ -115,9 +115,12 @@ namespace Quaneren.Presentation.Nesting {
     }
 
     private void CleanupOldItem(Quaneren.Core.Nesting.Pattern.Copy copy) {
-      // Throws for a key that is not present, so removing a missing copy throws instead of
-      // returning false.
-      _dictionary[copy].IsSelectedChanged -= Visual_IsSelectedChanged;
+      // Does nothing for a key that is not present, so removing a missing copy returns false.
+      if (!_dictionary.TryGetValue(copy, out var visual)) {
+        return;
+      }
+
+      visual.IsSelectedChanged -= Visual_IsSelectedChanged;
       _selected.Remove(copy);
       _unselected.Remove(copy);
     }
@@ -188,9 +191,12 @@ namespace Quaneren.Presentation.Nesting {
 
     public CopyVisual this[Quaneren.Core.Nesting.Pattern.Copy key] {
       get => _dictionary[key];
-      // The setter replaces the visual without moving event subscriptions or the selection lists;
-      // the old visual stays subscribed.
-      set => _dictionary[key] = value;
+      // The setter replaces the visual and moves event subscriptions and the selection lists to it.
+      set {
+        CleanupOldItem(key);
+        _dictionary[key] = value;
+        SetupNewItem(key);
+      }
     }
 
     public ICollection<Quaneren.Core.Nesting.Pattern.Copy> Keys => _dictionary.Keys;
