@@ -73,6 +73,8 @@ namespace Quaneren.Presentation.Nesting
                     }
                 }
 
+                RestoreUndoRedoOperations();
+
                 return;
             }
 
@@ -287,8 +289,11 @@ namespace Quaneren.Presentation.Nesting
             {
                 // Bounds come from the new material visual, so a change in sheet size is reflected
                 // in the view before ZoomAll runs.
-                Canvas.Bounds = material.Bounds.ToRectangleF();
-                ZoomAll();
+                if (parameter.IsCurrentNest)
+                {
+                    Canvas.Bounds = material.Bounds.ToRectangleF();
+                    ZoomAll();
+                }
 
                 SynchronizeNestReferences(parameter.OldNest, parameter.NewNest);
 
