@@ -27,7 +27,10 @@ namespace Quaneren.Presentation.Nesting
         {
             if (ProjectEditor is not null)
             {
-                ProjectEditor.Brushes.RemoveMaterial(data.OldNest.Material.Template);
+                if (Project.Nests.Count(n => n.Material.Template.Equals(data.OldNest.Material.Template)) == 1)
+                {
+                    ProjectEditor.Brushes.RemoveMaterial(data.OldNest.Material.Template);
+                }
                 ProjectEditor.Brushes.TryAddMaterial(data.NewNest.Material.Template, Canvas);
             }
 
@@ -382,7 +385,10 @@ namespace Quaneren.Presentation.Nesting
         {
             UndoRedoManager.PreventExecutionFrom(this);
 
-            foreach (IndexedNest indexedNest in indexedNests)
+            // A nest kept on the material during removal is still in the project and is skipped.
+            List<IndexedNest> missingNests = indexedNests.Where(i => !Project.Nests.Contains(i.Nest)).ToList();
+
+            foreach (IndexedNest indexedNest in missingNests)
             {
                 // Nests are reinserted in the order they were collected, in ascending index order,
                 // so each saved index is valid once the earlier ones are back in place.
@@ -396,7 +402,7 @@ namespace Quaneren.Presentation.Nesting
                 }
             }
 
-            var parameter = new BuildVisualsForNewNests(GetVisualBuildingDependencies(), indexedNests.Select(i => i.Nest));
+            var parameter = new BuildVisualsForNewNests(GetVisualBuildingDependencies(), missingNests.Select(i => i.Nest));
 
             Canvas.RequestChanges(parameter);
 
