@@ -290,8 +290,8 @@ namespace Quaneren.Presentation.Nesting
 
     /// <summary>
     /// Rebuilds a single nest. Old copy visuals are disposed only for the current nest. The
-    /// cancellation token is passed to GenerateVisuals, but this method has no rollback branch, so
-    /// the swap below still runs after a cancellation.
+    /// cancellation token is passed to GenerateVisuals; on a cancellation the new visuals are
+    /// disposed and the swap below is skipped.
     /// </summary>
     private void RebuildVisualsWithMixedChanges(RebuildVisualsWithMixedChanges parameter, CancellationToken cancellationToken)
     {
@@ -314,6 +314,13 @@ namespace Quaneren.Presentation.Nesting
         cancellationToken,
         parameter.CreateCopyVisualWithSelection);
       var grid = BuildSpatialGrid(visuals, parameter.NewNest.GetBounds());
+
+      if (cancellationToken.IsCancellationRequested)
+      {
+        visuals.Dispose();
+        RestoreUndoRedoOperations();
+        return;
+      }
 
       if (parameter.IsCurrentNest)
       {
