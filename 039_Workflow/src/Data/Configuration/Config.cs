@@ -212,6 +212,7 @@ namespace Workflow.Data.Configuration
             int version = AtomicReader.ReadAsInteger(versionAttribute.Value, () => ConfigXmlConstants.CurrentVersion, atomicErrorRecord);
 
             Config config = ConfigXmlReader.BuildObject(xDocument.Root, version, atomicErrorRecord);
+            config?.SetDefaultProductsLocation();
 
             // Collected reader errors go to the log file for every load that reaches this point.
             atomicErrorRecord.WriteToFile(Composition.ApplicationContainer.DefaultAtomicErrorLogFileLocation, Composition.ApplicationContainer.Help.AboutProduct.Version);
