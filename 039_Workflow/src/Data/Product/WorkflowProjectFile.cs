@@ -175,8 +175,8 @@ namespace Workflow.Data.Product
         }
 
         /// <summary>
-        /// Loads the project directly instead of through LoadProject, so no cache lookup or pattern
-        /// and nest linking takes place.
+        /// Loads the project through LoadProject on first use, so the cache lookup and pattern
+        /// and nest linking take place.
         /// </summary>
         public Dictionary<Guid, string> NestList
         {
@@ -186,8 +186,7 @@ namespace Workflow.Data.Product
 
                 if ((_project == null) && CanLoad())
                 {
-                    ToolCollection toolCollection = Composition.ApplicationContainer.Default.Resolve<IToolCollectionSource>().GetToolCollection();
-                    _project = ProjectUtilities.LoadProject(Utilities.Utilities.CreateCompletePatternPath(_relativePath), toolCollection);
+                    LoadProject();
                 }
                 
                 if (_project != null)
