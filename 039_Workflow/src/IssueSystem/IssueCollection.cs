@@ -25,7 +25,7 @@ namespace Workflow.IssueSystem
 		#region Instance Methods
 
 		/// <summary>Implementation of <see cref="IEnumerable{T}" />.</summary>
-		public IEnumerator<Issue> GetEnumerator() { lock( _listLock ) return _list.GetEnumerator(); }
+		public IEnumerator<Issue> GetEnumerator() { lock( _listLock ) return new List<Issue>( _list ).GetEnumerator(); }
 
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
