@@ -107,7 +107,7 @@ namespace Workflow.IssueSystem
 
             RaisePropertyChanged(() => AllIssuesResolved);
 
-            if (!AllIssuesResolved)
+            if (!AllIssuesResolved || _closeWindowTimer != null)
             {
                 return;
             }
