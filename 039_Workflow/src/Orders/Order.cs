@@ -50,6 +50,7 @@ namespace Workflow.Orders {
         /// time, not just within this one.
         /// </summary>
         private static readonly object _fileAccessLock = new object();
+        private static readonly object _processedProductsLock = new object();
         private readonly IOrders _parent;
         private readonly object _materialTreesLock = new object();
         private List<WorkflowProduct> _workflowProducts;
@@ -444,9 +445,10 @@ namespace Workflow.Orders {
                         GenerateMaterialTrees(material);
                     }
 
-                    // Incremented from several threads at once; this code holds no lock while
-                    // doing it.
-                    orderProcessing.ProcessedProducts++;
+                    // Incremented from several threads at once, so the increment is serialised.
+                    lock (_processedProductsLock) {
+                        orderProcessing.ProcessedProducts++;
+                    }
                 });
             } catch (OperationCanceledException) {
                 //Do nothing
