@@ -371,10 +371,10 @@ namespace Workflow.Preferences.ColumnConfiguration
 
             try
             {
-                // Opened exclusively with three tries, 100 apart, so a file held by another
-                // process is retried before giving up.
-                var stream = FileUtilities.CallabexOpenStream(ofd.FileName, FileMode.Open, FileAccess.ReadWrite,
-                   FileShare.None, 3, 100);
+                // Opened for reading, sharing with other processes, with three tries, 100 apart,
+                // so a file held by another process is retried before giving up.
+                var stream = FileUtilities.CallabexOpenStream(ofd.FileName, FileMode.Open, FileAccess.Read,
+                   FileShare.ReadWrite, 3, 100);
 
                 if (stream.Success)
                 {
