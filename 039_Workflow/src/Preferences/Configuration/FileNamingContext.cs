@@ -119,6 +119,9 @@ namespace Workflow.Preferences.Configuration
             }
 
             FileTagItems.OrderChanged += _fileTagItems_OrderChanged;
+
+            RaisePropertyChanged(() => SelectedDateFormat);
+            RaisePropertyChanged(() => FileName);
         }
 
         private void FileTagWrapper_EnabledChanged(object sender, EventArgs e)
