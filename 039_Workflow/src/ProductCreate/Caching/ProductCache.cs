@@ -22,10 +22,9 @@ namespace Workflow.ProductCreate.Caching
 		#region Private/Internal Fields
 
 		/// <summary>
-		/// Starts out as the shared ProductDefault instance, so caches that are never loaded from a
-		/// file share one dictionary.
+		/// Each cache starts out with its own empty dictionary.
 		/// </summary>
-		private readonly ConcurrentDictionary<string, ProductUiContainer> _products = ProductDefault;
+		private readonly ConcurrentDictionary<string, ProductUiContainer> _products = new ConcurrentDictionary<string, ProductUiContainer>();
 
 		/// <summary>
 		/// Full products loaded on demand; these are not saved and not counted in IsCacheDirty.
@@ -247,8 +246,7 @@ namespace Workflow.ProductCreate.Caching
 		#region Serialization
 
 		/// <summary>
-		/// One shared instance is used both as the field initializer and as the serialization
-		/// default.
+		/// One shared instance is used as the serialization default.
 		/// </summary>
 		private static readonly ConcurrentDictionary<string, ProductUiContainer> ProductDefault = new ConcurrentDictionary<string, ProductUiContainer>();
 
