@@ -636,6 +636,11 @@ namespace Workflow.ProductCreate
 
         private void AddAllToCurrentMaterial()
         {
+            if (SelectedProjectFile == null)
+            {
+                return;
+            }
+
             switch (ProductType)
             {
                 case ProductType.PatternBased:
@@ -1052,10 +1057,35 @@ namespace Workflow.ProductCreate
 
             var path = ProjectUtilities.GetProductPath(productImmutable.ProductId);
 
-            // The old file at the same path is deleted before writing, so a failure in Save leaves
-            // no product file at this path.
-            FileUtilities.DeleteFile(path);
-            WorkflowProduct.Save(path, productImmutable);
+            // The old file at the same path is moved aside before writing and restored if the
+            // write fails, so the previously saved product is kept. WorkflowProduct.Save swallows
+            // its errors, so the product is written here where a failure can be seen.
+            var backupPath = path + ".bak";
+            FileUtilities.DeleteFile(backupPath);
+
+            try
+            {
+                if (File.Exists(path))
+                {
+                    File.Move(path, backupPath);
+                }
+
+                new System.Xml.Linq.XDocument(WorkflowProductXmlBuilder.BuildElement(WorkflowProductXmlConstants.Root,
+                    productImmutable, WorkflowProductXmlConstants.CurrentVersion)).Save(path);
+            }
+            catch (Exception ex)
+            {
+                if (File.Exists(backupPath))
+                {
+                    FileUtilities.DeleteFile(path);
+                    File.Move(backupPath, path);
+                }
+
+                UniformMessageBox.ShowError(ex.Message);
+                return false;
+            }
+
+            FileUtilities.DeleteFile(backupPath);
 
             // if user renamed product, delete the old one
             if (!string.IsNullOrEmpty(_originalProductId) && _originalProductId != productImmutable.ProductId)
