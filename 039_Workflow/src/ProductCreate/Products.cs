@@ -806,16 +806,24 @@ namespace Workflow.ProductCreate
                 ProductUiContainer productUi = ProductCache.Default.GetProductContainer(Path.GetFileNameWithoutExtension(productFile));
                 if (productUi == null)
                 {
-                    changedCache = true;
-                    ProductCache.Default.Add(ProductUiContainer.Load(productFile));
+                    ProductUiContainer loaded = ProductUiContainer.Load(productFile);
+                    if (loaded != null)
+                    {
+                        changedCache = true;
+                        ProductCache.Default.Add(loaded);
+                    }
                 }
                 else
                 {
                     var info = new FileInfo(productFile);
                     if (info.LastWriteTime > productUi.LastModifiedTime)
                     {
-                        changedCache = true;
-                        ProductCache.Default.Replace(productUi, ProductUiContainer.Load(productFile));
+                        ProductUiContainer reloaded = ProductUiContainer.Load(productFile);
+                        if (reloaded != null)
+                        {
+                            changedCache = true;
+                            ProductCache.Default.Replace(productUi, reloaded);
+                        }
                     }
                 }
             }
@@ -1001,7 +1009,7 @@ namespace Workflow.ProductCreate
             // are refreshed only once at the end. The count includes only products that saved.
             if (result.Products.Any())
             {
-                _productFileWatcher.EnableRaisingEvents = false;
+                if (_productFileWatcher != null) _productFileWatcher.EnableRaisingEvents = false;
                 int count = 0;
                 foreach (Product product in result.Products)
                 {
@@ -1015,7 +1023,7 @@ namespace Workflow.ProductCreate
                     ProductCache.Default.Add(ProductUiContainer.Load(ProjectUtilities.GetProductPath(product.ProductId)));
                     count++;
                 }
-                _productFileWatcher.EnableRaisingEvents = true;
+                if (_productFileWatcher != null) _productFileWatcher.EnableRaisingEvents = true;
 
                 RefreshFilterTags();
                 UniformMessageBox.ShowInformation(ApplicationContainer.MainWindow,string.Format(Resources.ProductsWereImported,count));
@@ -1167,7 +1175,7 @@ namespace Workflow.ProductCreate
 
             // Each product is saved without the watcher running. Only products whose save
             // succeeded are reloaded from disk into the cache afterwards.
-            _productFileWatcher.EnableRaisingEvents = false;
+            if (_productFileWatcher != null) _productFileWatcher.EnableRaisingEvents = false;
 
             var replaceList = new List<ProductUiContainer>();
 
@@ -1197,7 +1205,7 @@ namespace Workflow.ProductCreate
                                 ProjectUtilities.GetProductPath(productUiContainer.ProductId)));
             }
 
-            _productFileWatcher.EnableRaisingEvents = true;
+            if (_productFileWatcher != null) _productFileWatcher.EnableRaisingEvents = true;
 
             // If no product was saved, the filters are left as they were.
             if (replaceList.Any())
