@@ -1355,8 +1355,8 @@ namespace Workflow.ProductCreate
                 }
 
                 // When no column configuration exists at all, GetColumnConfiguration returns null,
-                // so this lookup would throw; a new variable is pre-assigned to a column only if
-                // one of the same name and group already exists.
+                // so this lookup would throw; a new variable already has its own name as column,
+                // which is set again here when a column of that name and group exists.
                 if (columnConfiguration.ColumnItems.FirstOrDefault(i =>
                         i.ColumnName == newProperty.Name && i.ColumnGroup == newProperty.ColumnType) != null)
                 {

@@ -36,7 +36,7 @@ namespace Workflow.ProductCreate.Properties
     public class TemplatesLengthVariableProperty : TemplatesVariableProperty
     {
         public TemplatesLengthVariableProperty(ColumnItem columnItem, IPropertyParent parent)
-            : base(parent, columnItem.ColumnName, "", "0", true) { }
+            : base(parent, columnItem.ColumnName, columnItem.ColumnName, "0", true) { }
 
         public TemplatesLengthVariableProperty(WorkflowProductTemplatesVariable wfTemplatesVariable, IPropertyParent parent)
             : base(parent, wfTemplatesVariable.Name, wfTemplatesVariable.Column, wfTemplatesVariable.Value.ToString(), wfTemplatesVariable.ReadFromOrder) { }
