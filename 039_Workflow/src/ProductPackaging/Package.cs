@@ -798,10 +798,12 @@ namespace Workflow.ProductPackaging
 			{
 				lock (_autoNestLock)
 				{
-					// Dequeue removes the head, which is this key only when the wait ended because
-					// the key reached the head. A wait cut short by cancel can remove another
-					// operation's key.
-					_autoNestingTasks.Dequeue();
+					// Removes only this key, wherever it sits in the queue, so the order of the
+					// other waiting keys is kept.
+					List<Guid> remainingKeys = _autoNestingTasks.Where(k => k != processingKey).ToList();
+					_autoNestingTasks.Clear();
+					foreach (Guid key in remainingKeys)
+						_autoNestingTasks.Enqueue(key);
 				}
 
 				DropMaterialTaskCanceled(operation);
