@@ -45,6 +45,10 @@ namespace Workflow.Utilities
                 //check if message is for a File IO
                 return !IsFileLocked(ex);
             }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
 
             //If were are able to read and write, then we can move forward with our code
             return true;
@@ -148,6 +152,11 @@ namespace Workflow.Utilities
 
             fileNameOnly = baseName + extension;
 
+            // The length limit is applied to each candidate after its number is chosen, so the
+            // clamped name keeps that number and is the name checked for existence.
+            if (Path.Combine(basePath, fileNameOnly).Length > MaximumFileNameLength)
+                fileNameOnly = ClampFileNameLength(fileNameOnly, basePath, extension, i);
+
             originalPathModified = false;
 
             while (File.Exists(Path.Combine(basePath, fileNameOnly)))
@@ -156,12 +165,9 @@ namespace Workflow.Utilities
 
                 i++;
                 fileNameOnly = $"{baseName}({i}){extension}";
+                if (Path.Combine(basePath, fileNameOnly).Length > MaximumFileNameLength)
+                    fileNameOnly = ClampFileNameLength(fileNameOnly, basePath, extension, i);
             }
-
-            // The length limit is applied only after the unique number is chosen, so the clamped
-            // name keeps that number.
-            if (Path.Combine(basePath, fileNameOnly).Length > MaximumFileNameLength)
-                fileNameOnly = ClampFileNameLength(fileNameOnly, basePath, extension, i);
 
             return Path.Combine(basePath, fileNameOnly);
         }
@@ -238,8 +244,8 @@ namespace Workflow.Utilities
         private static string GetOrderString(IEnumerable<string> orders)
         {
             // Duplicate order numbers are dropped and the rest sorted, e.g. "B","A","B" gives
-            // "A+B"; an empty sequence throws from Aggregate.
-            return orders.Distinct().OrderBy(s => s).Aggregate((s1, s2) => s1 + "+" + s2);
+            // "A+B"; an empty sequence gives an empty string.
+            return string.Join("+", orders.Distinct().OrderBy(s => s));
         }
 
         private static string GetName(FileNaming fileNaming, IFileName info)
