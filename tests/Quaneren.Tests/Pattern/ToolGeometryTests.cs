@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Quaneren.Core;
@@ -11,6 +12,7 @@ using Quaneren.Presentation.Pattern;
 using Quaneren.Presentation.Pattern.Elements;
 using Quaneren.Presentation.Pattern.Tools.Creating;
 using Quaneren.Presentation.Pattern.Tools.Optimizing;
+using Quaneren.Presentation.Pattern.Tools.Selectors;
 using Xunit;
 
 namespace Quaneren.Tests.PatternEditor
@@ -109,6 +111,20 @@ namespace Quaneren.Tests.PatternEditor
             settings.IsChangingElementDirection = false;
 
             Assert.Equal(PlotPriorityToolMode.AssignPriorityByClicking, settings.ToolMode);
+        }
+
+        // The seam style tool finds each corner from both entity orders, A-B at A's start and
+        // B-A at B's end, which lie 0.005 apart but either side of x = 1; Distinct with the
+        // comparer must keep one.
+        [Fact]
+        public void SeamCornersFoundFromBothEntityOrdersAreOneCorner()
+        {
+            var a = new PolyEntity(Project.DefaultCutLayer, Project.DefaultSecondaryLayers, new[] { new Point2d(0.998, 5), new Point2d(10, 5) });
+            var b = new PolyEntity(Project.DefaultCutLayer, Project.DefaultSecondaryLayers, new[] { new Point2d(0, 10), new Point2d(1.003, 5) });
+
+            var corners = new[] { SeamCorner.GetCorner(a, b), SeamCorner.GetCorner(b, a) }.Distinct(new SeamCornerComparer());
+
+            Assert.Single(corners);
         }
     }
 }

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using Workflow.Data.Configuration;
+using Workflow.IssueSystem;
 using Workflow.Orders;
+using Workflow.Orders.Issues;
 using Xunit;
 
 namespace Quaneren.Tests.Workflow
@@ -59,6 +62,25 @@ namespace Quaneren.Tests.Workflow
             {
                 File.Delete(fileName);
             }
+        }
+
+        /// <summary>
+        /// Processing adds issues from its worker threads; an enumeration already under way goes on
+        /// over the issues it started with.
+        /// </summary>
+        [Fact]
+        public void ProcessingIssuesEnumerateWhileAnotherThreadAddsOne()
+        {
+            var issues = new IssueCollection(null) { new FileMissingIssue("TENT-1", "a.awu") };
+
+            using (var enumerator = issues.GetEnumerator())
+            {
+                Assert.True(enumerator.MoveNext());
+                Task.Run(() => issues.Add(new FileMissingIssue("TENT-2", "b.awu"))).Wait();
+
+                Assert.False(enumerator.MoveNext());
+            }
+            Assert.Equal(2, issues.Count);
         }
     }
 }

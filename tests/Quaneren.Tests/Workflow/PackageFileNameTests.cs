@@ -21,6 +21,18 @@ namespace Quaneren.Tests.Workflow
         }
 
         /// <summary>
+        /// A tree whose material name and order numbers the test chooses.
+        /// </summary>
+        private class NamedTree : IFileName
+        {
+            private readonly string[] _orders;
+            public NamedTree(string materialName, params string[] orders) { MaterialName = materialName; _orders = orders; }
+            public string MaterialId => "CAN/01";
+            public string MaterialName { get; }
+            public IEnumerable<string> OrderNumbers() => _orders;
+        }
+
+        /// <summary>
         /// A material tree's project archive is named in the destination folder from the enabled
         /// tags in their order (illegal characters dropped, order numbers sorted without
         /// repeats), and numbered when the name is taken there.
@@ -49,6 +61,49 @@ namespace Quaneren.Tests.Workflow
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// A name too long for the folder is cut to fit; packaging it a second time into the same
+        /// folder must give a new, numbered name rather than the cut name already written there.
+        /// </summary>
+        [Fact]
+        public void TooLongArchiveNameIsNumberedWhenItsCutNameIsTaken()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "destination-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var tags = new FileNaming(new List<FileTag> { new MaterialNameTag(true) });
+                var tree = new NamedTree(new string('m', 300));
+
+                var first = global::Workflow.Utilities.Utilities.GetUniqueFileName(folder, tags, tree, out _, out _);
+                File.WriteAllText(first, "");
+                var second = global::Workflow.Utilities.Utilities.GetUniqueFileName(folder, tags, tree, out var secondChanged, out _);
+
+                Assert.NotEqual(first, second);
+                Assert.False(File.Exists(second));
+                Assert.True(secondChanged);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// With the order tag on and no order numbers, the tag's own name stands in for them.
+        /// </summary>
+        [Fact]
+        public void OrderTagWithoutOrderNumbersFallsBackToTheTagName()
+        {
+            var folder = Path.GetTempPath();
+            var orderTag = new OrderTag(true);
+            var tags = new FileNaming(new List<FileTag> { orderTag, new MaterialIdTag(true) });
+
+            global::Workflow.Utilities.Utilities.GetUniqueFileName(folder, tags, new NamedTree("Canvas"), out _, out var name);
+
+            Assert.StartsWith(orderTag.Name + "-CAN01", name);
         }
     }
 }
