@@ -1057,9 +1057,8 @@ namespace Workflow.ProductCreate
 
             var path = ProjectUtilities.GetProductPath(productImmutable.ProductId);
 
-            // The old file at the same path is moved aside before writing and restored if the
-            // write fails, so the previously saved product is kept. WorkflowProduct.Save swallows
-            // its errors, so the product is written here where a failure can be seen.
+            // The old file at the same path is moved aside before writing and restored if Save
+            // fails, so the previously saved product is kept.
             var backupPath = path + ".bak";
             FileUtilities.DeleteFile(backupPath);
 
@@ -1069,11 +1068,14 @@ namespace Workflow.ProductCreate
                 {
                     File.Move(path, backupPath);
                 }
-
-                new System.Xml.Linq.XDocument(WorkflowProductXmlBuilder.BuildElement(WorkflowProductXmlConstants.Root,
-                    productImmutable, WorkflowProductXmlConstants.CurrentVersion)).Save(path);
             }
             catch (Exception ex)
+            {
+                UniformMessageBox.ShowError(ex.Message);
+                return false;
+            }
+
+            if (!WorkflowProduct.Save(path, productImmutable))
             {
                 if (File.Exists(backupPath))
                 {
@@ -1081,7 +1083,6 @@ namespace Workflow.ProductCreate
                     File.Move(backupPath, path);
                 }
 
-                UniformMessageBox.ShowError(ex.Message);
                 return false;
             }
 

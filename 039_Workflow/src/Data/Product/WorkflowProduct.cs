@@ -163,19 +163,21 @@ namespace Workflow.Data.Product
 
         /// <summary>
         /// Always writes the current format version; any exception is shown to the user and
-        /// swallowed, so callers cannot tell whether the save succeeded.
+        /// swallowed, and false tells the caller that the save failed.
         /// </summary>
-        public static void Save(string fileName, WorkflowProduct product)
+        public static bool Save(string fileName, WorkflowProduct product)
         {
             try
             {
                 XElement root = WorkflowProductXmlBuilder.BuildElement(WorkflowProductXmlConstants.Root, product, WorkflowProductXmlConstants.CurrentVersion);
                 XDocument document = new XDocument(root);
                 document.Save(fileName);
+                return true;
             }
             catch (Exception ex)
             {
                 UniformMessageBox.ShowError(ex.Message);
+                return false;
             }
         }
     }
