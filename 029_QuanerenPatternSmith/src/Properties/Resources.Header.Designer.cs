@@ -5,8 +5,9 @@ namespace Quaneren.PatternSmith.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
-    // The class header of the slices Resources.Designer.cs, Resources.2.Designer.cs and
-    // Resources.3.Designer.cs (they hold the properties only); the values are in Resources.resx.
+    // The class header of the slices Resources.Designer.cs, Resources.StringsMToP.Designer.cs,
+    // Resources.StringsPToS.Designer.cs and Resources.Additions.Designer.cs (they hold the
+    // properties only); the values are in Resources.resx.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
