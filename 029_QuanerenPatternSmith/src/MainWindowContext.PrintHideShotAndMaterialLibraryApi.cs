@@ -320,7 +320,7 @@ namespace Quaneren.PatternSmith
 			return new NamedPipeApiMethodResult<string>(FinishApiHandshake, data);
 		}
 
-		private static void ReadMessage(NamedPipeBase a, MessageData data)
+		private static void ReadMessage(NamedPipeBase pipe, MessageData data)
         {
 			switch(data.MessageType)
             {
@@ -349,7 +349,7 @@ namespace Quaneren.PatternSmith
 			return new NamedPipeApiMethodResult<MessageData>(ReadMessage, data);
         }
 
-		private void ReadMaterialTemplatesFromGroup(NamedPipeBase a, MaterialTemplatesData data) {
+		private void ReadMaterialTemplatesFromGroup(NamedPipeBase pipe, MaterialTemplatesData data) {
 			MaterialLibraryServerApi?.ProcessFunctions("GetDefaultMaterialTemplates", data);
 		}
 
@@ -359,7 +359,7 @@ namespace Quaneren.PatternSmith
 			return new NamedPipeApiMethodResult<MaterialTemplatesData>(ReadMaterialTemplatesFromGroup, data);
 		}
 
-		private void ReadRootMaterialGroupAndDefaultMaterialTemplates(NamedPipeBase a, RootGroupAndDefaultTemplatesData data) {
+		private void ReadRootMaterialGroupAndDefaultMaterialTemplates(NamedPipeBase pipe, RootGroupAndDefaultTemplatesData data) {
 			MaterialLibraryServerApi?.ProcessFunctions("GetRootMaterialGroupAndDefaultMaterialTemplates", data);
 		}
 
@@ -369,7 +369,7 @@ namespace Quaneren.PatternSmith
 			return new NamedPipeApiMethodResult<RootGroupAndDefaultTemplatesData>(ReadRootMaterialGroupAndDefaultMaterialTemplates, data);
 		}
 
-		private void ReadMaterialTextureStrip(NamedPipeBase a, MaterialTextureStripData data) {
+		private void ReadMaterialTextureStrip(NamedPipeBase pipe, MaterialTextureStripData data) {
 			MaterialLibraryServerApi?.ProcessFunctions("GetMaterialTextureStrip", data);
         }
 
