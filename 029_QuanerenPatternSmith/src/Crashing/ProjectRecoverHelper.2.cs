@@ -1,6 +1,0 @@
-using System.Runtime.ExceptionServices;
-using Quaneren.Core.Logging;
-
-namespace Quaneren.PatternSmith.Crashing
-{
-}
