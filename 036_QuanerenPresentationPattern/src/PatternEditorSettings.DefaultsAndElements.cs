@@ -36,7 +36,7 @@ namespace Quaneren.Presentation.Pattern
 		/// </summary>
 		public static readonly Point WindowLocationDefault = new Point();
 
-#if PATTERN_EDITOR_SETTINGS_BY_NAME // the other version's initializers; the static constructor (PatternEditorSettings.4.cs) builds the elements
+#if PATTERN_EDITOR_SETTINGS_BY_NAME // the other version's initializers; the static constructor (PatternEditorSettings.StaticConstruction.cs) builds the elements
 		public static readonly AtomicElement<Point> WindowLocationElement =
 			new AtomicElement<Point>(
 				name: "LocationOfWindow",
