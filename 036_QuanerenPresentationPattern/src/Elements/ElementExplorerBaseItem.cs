@@ -481,8 +481,7 @@ namespace Quaneren.Presentation.Pattern.Elements
       var value = Editor.EditingSource.SettingsSource.LengthConverter.FromNative(length);
       // The number is formatted with the current culture, so the decimal separator follows the
       // user's locale. For example, 1.5 may show as "1,5".
-      var result = value.ToString(LengthUnitsConverter.GetFormat(), CultureInfo.CurrentCulture);
-      return result;
+      return value.ToString(LengthUnitsConverter.GetFormat(), CultureInfo.CurrentCulture);
     }
     #endregion
   }

@@ -51,8 +51,7 @@ namespace Quaneren.Presentation.Pattern.Features
             // entity's current seam properties.
             var seam = new Seam(EditingSource.ToolMap.GetLayer(preset.SelectedTool), preset.Width, seamStyles.Item1, seamStyles.Item2);
 
-            var result = entity.With(actualProcessLayer, seam);
-            return result;
+            return entity.With(actualProcessLayer, seam);
         }
 
         public void Execute(SeamPreset preset)

@@ -35,8 +35,7 @@ namespace Quaneren.Presentation.Pattern.Features
         public static Entity RemoveSeamFromEntity(Entity entity)
         {
             var continuousEntity = (ContinuousEntity)entity;
-            var seamlessEntity = continuousEntity.With(seam: continuousEntity.Seam.WithWidth(0));
-            return seamlessEntity;
+            return continuousEntity.With(seam: continuousEntity.Seam.WithWidth(0));
         }
 
         public override object Execute()

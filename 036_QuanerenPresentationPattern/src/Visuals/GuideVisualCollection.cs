@@ -526,8 +526,7 @@ namespace Quaneren.Presentation.Pattern.Visuals
 		private static double GetAngleAtIndex(BezierGroupEntity entity, int index, int count)
 		{
 			var value = (double) index / (count - 1);
-			var point = entity.Curve.TangentAtT(value).Angle;
-			return point;
+			return entity.Curve.TangentAtT(value).Angle;
 		}
 
 		private static double? GetBezierGroupEntityAngle(IInteractivePoint interactivePoint)

@@ -263,8 +263,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 				null, source, ArcGeometryPointPriority.Middle, -1, null,
 				entity => {
 					var vector = ((ArcEntity) entity).Geometry.TangentAtT(0.5);
-					double angle = vector.Angle;
-					return angle;
+					return vector.Angle;
 				});
 		}
 

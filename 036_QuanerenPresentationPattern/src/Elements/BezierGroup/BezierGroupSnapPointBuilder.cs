@@ -27,8 +27,7 @@ namespace Quaneren.Presentation.Pattern.Elements.BezierGroup
             }
 
             var renderDescription = SnapPointBuilder.BuildSnapPoint(visualBuilder.Editor, midPoint.ToVector2(), brush);
-            var snapPoint = new SnapPoint(visualBuilder, midPoint, Cursors.Cross, renderDescription, default, SnapPointProperty.Midpoint);
-            return snapPoint;
+            return new SnapPoint(visualBuilder, midPoint, Cursors.Cross, renderDescription, default, SnapPointProperty.Midpoint);
         }
 
         /// <summary>

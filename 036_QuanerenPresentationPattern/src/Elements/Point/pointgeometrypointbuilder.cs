@@ -226,8 +226,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Point
                 radius = new NonnegativeDouble(0.0195, 0.00001);
             }
 
-            var entity = pointGeometryPointMutationSource.Entity.With(radius: radius);
-            return entity;
+            return pointGeometryPointMutationSource.Entity.With(radius: radius);
         }
 
         private static GeometryPoint BuildRadius(

@@ -40,8 +40,7 @@ namespace Quaneren.Presentation.Pattern.Elements.Shared
             var notchInfoString = notchBuilder.ToString();
             // The entity line uses a bare "\n" while notch lines use AppendLine, which gives the
             // platform newline; on Windows the text mixes both line endings.
-            var details = $"Entity (PID): {entity.PersistentId}\n" + notchInfoString;
-            return details;
+            return $"Entity (PID): {entity.PersistentId}\n" + notchInfoString;
         }
     }
 }

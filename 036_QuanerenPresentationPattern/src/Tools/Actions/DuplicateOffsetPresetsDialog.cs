@@ -23,8 +23,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             var dialogResult = result ?? false;
             // On cancel the result carries an empty list rather than the original presets.
             var presets = dialogResult ? context.Presets : new ObservableCollection<DuplicateOffsetPreset>();
-            var output = new DuplicateOffsetPresetsDialogResult(dialogResult, presets);
-            return output;
+            return new DuplicateOffsetPresetsDialogResult(dialogResult, presets);
         }
     }
 }

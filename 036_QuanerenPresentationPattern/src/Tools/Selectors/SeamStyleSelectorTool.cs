@@ -106,8 +106,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Selectors
 		private static Entity GetEntityWithSeamStyles( KeyValuePair<ContinuousEntity, SeamCornerStyles> pair )
 		{
 			Seam seam = pair.Key.Seam.WithStartStyle( pair.Value.Start ).WithEndStyle( pair.Value.End );
-			ContinuousEntity entity = pair.Key.With( seam: seam );
-			return entity;
+			return pair.Key.With( seam: seam );
 		}
 
 		private void ChangeSeamStyleOnSelectedCorners( SeamStyle style )
