@@ -72,8 +72,7 @@ namespace Quaneren.Presentation.Plotting
     {
       string shortIdentifier = SpatialGridCellName.GetShortIdentifier(copy.Source.PersistentId);
       string name = string.IsNullOrWhiteSpace(copy.Source.Name) ? Resources.NoNameInBrackets : copy.Source.Name;
-      SpatialGridCellName item = new SpatialGridCellName(shortIdentifier + ": " + name);
-      return item;
+      return new SpatialGridCellName(shortIdentifier + ": " + name);
     }
 
     #endregion

@@ -683,8 +683,7 @@ namespace Quaneren.Presentation.Nesting
             // fixed at 0,0. A length of 1200 on material 1600 high gives (0,0)-(1200,1600).
             var length = nestDataQuerySource.GetMaterialNestingLength(nest);
             var height = materialBounds.Height;
-            var nestBounds = new RectangularBounds(new Point2d(0, 0), new Point2d(length, height));
-            return nestBounds;
+            return new RectangularBounds(new Point2d(0, 0), new Point2d(length, height));
         }
 
 
