@@ -929,7 +929,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Creating
 			// Text on a seam is sized to 80% of the seam width. For example, a width of 0.5 gives
 			// 0.4, and the caller's height is ignored.
 			var desiredHeight2 = entity is ContinuousEntity { HasSeam: true } continuousEntity
-				? continuousEntity.Seam.Width * 0.8 : (double)desiredHeight;
+				? continuousEntity.Seam.Width * 0.8 : desiredHeight;
 
 			var plottingTool = GetPlottingTool(GetSelectedPlottingLayer() ?? EditingSource.ReferenceLayer);
 
