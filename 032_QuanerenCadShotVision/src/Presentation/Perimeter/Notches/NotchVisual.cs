@@ -1,96 +1,65 @@
+using Quaneren.CadShotVision.Presentation;
 using Quaneren.CadShotVision.Presentation.Visuals;
-using Quaneren.CadShotVision.Properties;
+using Quaneren.CadShotVision.Settings;
 using Quaneren.Core.Entities;
-using Quaneren.Core.Entities.Notches;
-using Quaneren.Core.Geometry;
-using SharpDX.Direct2D1;
-using Point = System.Windows.Point;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Rendering.Extensions;
 using Quaneren.Presentation.Imaging;
 using SharpDX;
+using SharpDX.Direct2D1;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Quaneren.CadShotVision.Presentation.Perimeter.Notches
 {
     /// <summary>
-    /// Draws a notch as a rotated square handle with an outer and an inner ellipse, all in
-    /// perimeter confirmation mode.
+    /// Draws one notch on a pattern outline together with a small square handle that is only shown
+    /// and hit-tested while outlines are being confirmed.
     /// </summary>
     public sealed class NotchVisual : CadShotVisual
     {
-        private const int NotchHandleEdgeCount = 10;
-
-        public NotchVisual(
-
-            NotchElement element,
-            ContinuousEntity parentEntity, 
-            ICadShotEditor editor,
-            Matrix3x2 transform,
-            bool isVisible = true,
-            RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas) : base(element, editor, transform, isVisible, loadOption)
+        public NotchVisual( NotchElement element, ContinuousEntity parent, ICadShotEditor editor, Matrix3x2 transform, bool isVisible = true, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas ) : base( element, editor, transform, isVisible, loadOption )
         {
-            this.AddRenderDescriptions(BuildRenderDescriptions(element, parentEntity, Brushes, transform));
+            // The notch shape is built from the parent entity, so the same notch renders
+            // differently on different outlines.
+            AddRenderDescriptions( CreateNotchDescriptions( element.Notch, parent, transform ) );
+
+            AddRenderDescriptions( CreateHandleDescriptions( element, transform ) );
         }
 
-        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Circle;
-
-        //Required for indexing in the Perimeter selector.
-        public NotchElement NotchElement => (NotchElement) Element;
-
-        private const float InnerCircleScaleFactor = 0.3f;
-
-        private static RenderDescription[] BuildRenderDescriptions(
-
-            NotchElement element,
-            ContinuousEntity parentEntity,
-            EditorBrushes brushes, 
-            Matrix3x2 transform)
+        private RenderDescriptions CreateNotchDescriptions( Core.Entities.Notches.Notch notch, ContinuousEntity entity, Matrix3x2 transform )
         {
-            var fillColor = GetNotchColor(element.Notch);
-            var position = parentEntity.GetPosition(element.Notch);
+            return new RenderDescriptions( notch.GetNotchPrimitives( entity )
+                                                .Select( primitive => VisualBuilderHelper.CreateEntityDescription( Editor, primitive, transform, Settings.Settings.Default.NotchColor ) ) );
+        }
 
-            // handle
-            var rectangle = new RectangleElement(
-                center: position.Location,
-                rotation: position.Rotation,
-                width: NotchElement.HandleSize,
-                height: NotchElement.HandleSize,
-                transform: transform,
-                fill: brushes.User[fillColor],
-                flags: BasicElementFlags.None);
+        private IEnumerable<RenderDescription> CreateHandleDescriptions( NotchElement element, Matrix3x2 transform )
+        {
+            // The handle is a 6 by 6 square centred on the notch location; for a notch at (100,
+            // 50) it spans 97..103 by 47..53.
+            var rectangle = new RectangleF( (float) element.Location.X - 3, (float) element.Location.Y - 3, 6, 6 );
 
-            // outer circle
-            var ellipseRadiusX = position.Depth == 0 ? 3 : (float)(position.Width - NotchElement.HandleSize / 2);
-            // Only triangle notches with depth use the depth as the vertical radius; others use 3.
-            var ellipseRadiusY = element.Notch.Style == Style.Triangle && position.Depth > 0 ? (float)position.Depth : 3;
-            var circle = new EllipseElement(new Ellipse(position.Location.ToVector2(), ellipseRadiusX, ellipseRadiusY),
-                transform,
-                brushes.User[fillColor],
-                BasicElementFlags.None);
-
-            // inner circle
-            var innerCircle = new EllipseElement(new Ellipse(position.Location.ToVector2(), (float)(ellipseRadiusX * InnerCircleScaleFactor), (float)(ellipseRadiusY * InnerCircleScaleFactor)), transform, brushes.User[fillColor], BasicElementFlags.None);
-
-            return new[]
+            yield return new RenderDescription( new RectangleElement( rectangle, transform, Editor.Brushes.User[ GetDefaultPerimeterColor() ],
+                                                                      -1, BasicElementFlags.None,
+                                                                      GeometryDrawMethod.Stroked ),
+                new[]
+                {
+                    new AlternateElement( new BypassElement(),
+                                          10f,
+                                          LogicComparison.GreaterThan )
+                } )
             {
-                // rectangular handle
-                new RenderDescription(rectangle) {RenderingGroup = CadShotEditorMode.PerimeterConfirmation, ZOrder = CadShotRenderingZOrders.NotchHandle},
-                // circular outline
-                new RenderDescription(circle) {RenderingGroup = CadShotEditorMode.PerimeterConfirmation, ZOrder = CadShotRenderingZOrders.NotchHandle},
-                // circular filled
-                new RenderDescription(innerCircle, new[]
-                {
-                    new AlternateElement(
-                        new BypassElement(),
-                        Settings.Settings.Default.HighResolutionZoomThreshold,
-                        LogicComparison.GreaterThan)
-                })
-                {
-                    RenderingGroup = CadShotEditorMode.PerimeterConfirmation,
-                    ZOrder = CadShotRenderingZOrders.NotchHandle
-                }
+                // Tying the handle to the confirmation group keeps it out of other editor modes.
+                RenderingGroup = CadShotEditorMode.PerimeterConfirmation,
+                ZOrder         = CadShotRenderingZOrders.Perimeter
             };
         }
+
+        /// <summary>
+        /// Hit testing only in perimeter confirmation matches the rendering group of the handle.
+        /// </summary>
+        public override bool InHitTestableMode( CadShotEditorMode mode ) => mode == CadShotEditorMode.PerimeterConfirmation;
+
+        public override ElementPerimeterType PerimeterType => ElementPerimeterType.Rectangle;
     }
 }
