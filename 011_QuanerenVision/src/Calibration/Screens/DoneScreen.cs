@@ -72,7 +72,7 @@ namespace Quaneren.Vision.Calibration.Screens
         {
             // Passing true also writes the group index and address data, which Forward never does.
             int result = SendCalibrationFileToDevice(true);
-            if (result != 0)
+            if (result != CadShotEngineSuccess)
             {
                 UniformMessageBox.ShowError(WizardWindow, Resources.CalibrationErrorUpdatingDeviceInfo);
                 return;
@@ -121,7 +121,7 @@ namespace Quaneren.Vision.Calibration.Screens
             if (DataSource.CurrentDeviceCalibrationSuccessful)
             {
                 int result = SendCalibrationFileToDevice(false);
-                if (result != 0)
+                if (result != CadShotEngineSuccess)
                 {
                     UniformMessageBox.ShowError(WizardWindow, Resources.CalibrationErrorUpdatingDeviceInfo);
                     return;
@@ -155,9 +155,9 @@ namespace Quaneren.Vision.Calibration.Screens
         private int SendCalibrationFileToDevice(bool finish)
         {
             if (!DataSource.HasDevices)
-                return 0;
+                return CadShotEngineSuccess;
 
-            int result = 0;
+            int result = CadShotEngineSuccess;
             var progressDialog = ProgressDialog.Create(WizardWindow, Resources.SavingCalibrationSettings);
             progressDialog.ProgressDialog.CancellationToken = new CancellationTokenSource();
             var cancelToken = progressDialog.ProgressDialog.CancellationToken.Token;
@@ -165,7 +165,7 @@ namespace Quaneren.Vision.Calibration.Screens
             {
                 // first save the device specific calibration settings
                 if (!DataSource.SaveCalibrationDataToDevice(cancelToken))
-                    result = -7;
+                    result = CadShotEngineErrorUpdatingInfo;
                 // On cancel the group writes are skipped, and the result stays whatever the first
                 // save produced.
                 if (cancelToken.IsCancellationRequested)
@@ -195,7 +195,7 @@ namespace Quaneren.Vision.Calibration.Screens
                         allSent &= DataSource.CurrentDevice.Device.SaveIntToDevice("index", 0, cancelToken);  // remove group index info
 
                     if (!allSent)
-                        result = -7;
+                        result = CadShotEngineErrorUpdatingInfo;
                 }
             }, cancelToken);
 

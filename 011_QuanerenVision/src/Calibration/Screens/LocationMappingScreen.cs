@@ -240,7 +240,7 @@ namespace Quaneren.Vision.Calibration.Screens
         /// </summary>
         private int SaveLocations()
         {
-            int result = 0;
+            int result = CadShotEngineSuccess;
             if (DataSource.CurrentDevice == null)
                 return result;
             if (!DataSource.CalibrationSettings.HasLocationMarkers)
@@ -254,13 +254,13 @@ namespace Quaneren.Vision.Calibration.Screens
                 // Each corner is tried even after an earlier one fails; values go out with three
                 // decimals.
                 if (!DataSource.CurrentDevice.Device.SavePointToDevice("CalibrationTableTopLeft", DataSource.CurrentDevice.TopLeft, "F3", cancelToken))
-                    result = -7;
+                    result = CadShotEngineErrorUpdatingInfo;
                 if (!DataSource.CurrentDevice.Device.SavePointToDevice("CalibrationTableTopRight", DataSource.CurrentDevice.TopRight, "F3", cancelToken))
-                    result = -7;
+                    result = CadShotEngineErrorUpdatingInfo;
                 if (!DataSource.CurrentDevice.Device.SavePointToDevice("CalibrationTableBottomLeft", DataSource.CurrentDevice.BottomLeft, "F3", cancelToken))
-                    result = -7;
+                    result = CadShotEngineErrorUpdatingInfo;
                 if (!DataSource.CurrentDevice.Device.SavePointToDevice("CalibrationTableBottomRight", DataSource.CurrentDevice.BottomRight, "F3", cancelToken))
-                    result = -7;
+                    result = CadShotEngineErrorUpdatingInfo;
             }, cancelToken);
 
             progressDialog.ShowDialog(loadLocations);

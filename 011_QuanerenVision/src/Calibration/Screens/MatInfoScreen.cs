@@ -156,12 +156,12 @@ namespace Quaneren.Vision.Calibration.Screens
                             DataSource.CalibrationSettings);
                 // Only -7 blocks navigation. Any other non-zero result keeps the changed flag set,
                 // so the upload is retried on the next Forward, but the wizard still moves on.
-                if (result == -7)
+                if (result == CadShotEngineErrorUpdatingInfo)
                 {
                     UniformMessageBox.ShowError(Common.UI.Properties.Resources.CalibrationErrorUpdatingDeviceInfo, MessageBoxButton.OK);
                     return;
                 }
-                else if (result == 0)
+                else if (result == CadShotEngineSuccess)
                 {
                     _matInfoChanged = false;
                 }
