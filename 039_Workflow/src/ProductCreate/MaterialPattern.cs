@@ -173,8 +173,7 @@ namespace Workflow.ProductCreate
                 properties.Add(property.ToImmutable());
             }
             
-            var immutable = new WorkflowPattern(Pattern, properties){ SourceFile = _parent.GetRelativePath() };
-            return immutable;
+            return new WorkflowPattern(Pattern, properties){ SourceFile = _parent.GetRelativePath() };
         }
 
         public RelayCommand AddRotationConstraintPropertyCommand

@@ -13,8 +13,7 @@ namespace Workflow.Data.Configuration
         static Dictionary<int, AtomicObjectBuilderMethod<OrderTag>> GetBuilders()
         {
             // Each key must match OrderTagXmlBuilder so every written version can be read back.
-            var builders = new Dictionary<int, AtomicObjectBuilderMethod<OrderTag>> {{1, Build0001}};
-            return builders;
+            return new Dictionary<int, AtomicObjectBuilderMethod<OrderTag>> {{1, Build0001}};
         }
 
         public static OrderTag BuildObject(XElement element, int version, OrderTag defaultValue, AtomicErrorRecord errorRecord)
