@@ -98,10 +98,10 @@ namespace Workflow.ProductCreate
         /// ProductUtilities.IsProductIdValid.
         /// </summary>
         public string MinimumProductIdLengthHintText =>
-            string.Format(Resources.MinimumXCharactersHintText, 3);
+            string.Format(Resources.MinimumXCharactersHintText, ProductUtilities.MinimumProductIdLength);
 
         public string MinimumProductNameLengthHintText =>
-            string.Format(Resources.MinimumXCharactersHintText, 3);
+            string.Format(Resources.MinimumXCharactersHintText, ProductUtilities.MinimumProductNameLength);
 
         #region Product
 

@@ -53,8 +53,8 @@ namespace Workflow.ProductCreate.Copy
         public bool HasAllRequiredData => ProductUtilities.IsProductNameValid(_productName) &&
                                           ProductUtilities.IsProductIdValid(_productId, _currentConfig);
 
-        public string MinimumProductIdLengthHintText => string.Format(Resources.MinimumXCharactersHintText, 3);
-        public string MinimumProductNameLengthHintText => string.Format(Resources.MinimumXCharactersHintText, 3);
+        public string MinimumProductIdLengthHintText => string.Format(Resources.MinimumXCharactersHintText, ProductUtilities.MinimumProductIdLength);
+        public string MinimumProductNameLengthHintText => string.Format(Resources.MinimumXCharactersHintText, ProductUtilities.MinimumProductNameLength);
         public string CopyPatternsNestsLabel => _selectedProduct.ProductType == Data.Product.ProductType.NestBased ? Resources.CopyNests : Resources.CopyPatterns;
 
         public static bool ShowDialog(string productName, string productId, ProductUiContainer selectedProduct, Config currentConfig, out string newProductName, out string newProductId, out bool copyPatternsNests)
