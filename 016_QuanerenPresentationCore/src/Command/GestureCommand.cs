@@ -8,39 +8,20 @@ namespace Quaneren.Presentation.Core.Command
     /// <summary>
     /// Adds Key and Gesture input properties to command
     /// </summary>
-    /// <typeparam name="T">Generic T must be specified with RelayCommand instance</typeparam>
-    public class GestureCommand<T> : RelayCommand<T>
+    public class GestureCommand : RelayCommand
         , IGestureCommand
     {
         /// <summary>
         /// Constructor that takes in commands and key bindings
         /// </summary>
         /// <param name="execute">Execute Action</param>
-        public GestureCommand(Action<T> execute)
-            : base(execute, false)
-        { }
-
-        /// <summary>
-        /// Constructor that takes in execute method and can execute method to determine whether command is enabled or not
-        /// </summary>
-        /// <param name="execute">Execute Action</param>
-        /// <param name="canExecute">CanExecute Func</param>
-        public GestureCommand(Action<T> execute, Func<T, bool> canExecute)
-            : base(execute, canExecute, false)
-        { }
-
-        /// <summary>
-        /// Constructor that takes in commands and key bindings
-        /// </summary>
-        /// <param name="execute">Execute Action</param>
         /// <param name="gestureKey">Keyboard key that causes execute to fire</param>
         /// <param name="gestureModifier">Keyboard modifier that causes execute to fire</param>
-        public GestureCommand(Action<T> execute, Key gestureKey, ModifierKeys gestureModifier = ModifierKeys.None, MouseAction mouseGesture = MouseAction.None)
+        public GestureCommand(Action execute, Key gestureKey = Key.None, ModifierKeys gestureModifier = ModifierKeys.None, MouseAction mouseGesture = MouseAction.None)
             : base(execute, false)
         {
-            // The false given to the base is MVVM Light's keepTargetAlive flag, so the delegates'
-            // targets are held only weakly. The key, modifier and mouse action are stored only for
-            // bindings and display.
+            // Every gesture argument is optional, so a command can be built from the action alone.
+            // The false given to the base is MVVM Light's keepTargetAlive flag.
             GestureKey = gestureKey;
             GestureModifier = gestureModifier;
             MouseGesture = mouseGesture;
@@ -52,12 +33,9 @@ namespace Quaneren.Presentation.Core.Command
         /// <param name="execute">Execute Action</param>
         /// <param name="gestureKey">Keyboard key that causes execute to fire</param>
         /// <param name="gestureModifier">Keyboard modifier that causes execute to fire</param>
-        public GestureCommand(Action<T> execute, Func<T, bool> canExecute, Key gestureKey, ModifierKeys gestureModifier = ModifierKeys.None, MouseAction mouseGesture = MouseAction.None)
+        public GestureCommand(Action execute, Func<bool> canExecute, Key gestureKey = Key.None, ModifierKeys gestureModifier = ModifierKeys.None, MouseAction mouseGesture = MouseAction.None)
             : base(execute, canExecute, false)
         {
-            // Here the key is required as well; the two constructors without gesture arguments
-            // leave key, modifier and mouse action at Key.None, ModifierKeys.None and
-            // MouseAction.None.
             GestureKey = gestureKey;
             GestureModifier = gestureModifier;
             MouseGesture = mouseGesture;
@@ -77,5 +55,34 @@ namespace Quaneren.Presentation.Core.Command
         /// Gets or sets MouseGesture
         /// </summary>
         public MouseAction MouseGesture { get; set; }
+
+        /// <summary>
+        /// Create tooltip from gesture keys
+        /// </summary>
+        public string GestureText
+        {
+            get
+            {
+                // Modifiers appear in the fixed order Shift, Ctrl, Alt, Windows, whatever order
+                // they were combined in. Then comes the mouse action, then the key. Example:
+                // Control|Shift with Key.S gives "Shift+Ctrl+S".
+                String gestureText = "";
+                if (this.GestureModifier.HasFlag(ModifierKeys.Shift))
+                    gestureText += ModifierKeys.Shift + "+";
+                // Control is written as "Ctrl", while the other modifiers use their enum names.
+                if (this.GestureModifier.HasFlag(ModifierKeys.Control))
+                    gestureText += "Ctrl" + "+";
+                if (this.GestureModifier.HasFlag(ModifierKeys.Alt))
+                    gestureText += ModifierKeys.Alt + "+";
+                if (this.GestureModifier.HasFlag(ModifierKeys.Windows))
+                    gestureText += ModifierKeys.Windows + "+";
+                // The key is always appended, so a command with no gestures shows "None". Control
+                // with LeftClick and Key.None gives "Ctrl+LeftClick+None".
+                if (this.MouseGesture != MouseAction.None)
+                    gestureText += this.MouseGesture + "+";
+                gestureText += this.GestureKey;
+                return gestureText;
+            }
+        }
     }
 }

@@ -1,163 +1,96 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Linq;
-using Quaneren.Core.Geometry;
 using Quaneren.Presentation.Core.Rendering;
 using Quaneren.Presentation.Core.Rendering.Builders;
 using Quaneren.Presentation.Core.Rendering.Elements;
-using Quaneren.Presentation.Core.Rendering.Extensions;
-using SharpDX;
-using SharpDX.Direct2D1;
-using SharpDX.DirectWrite;
-using Canvas = Quaneren.Presentation.Core.Rendering.Canvas;
 
 namespace Quaneren.Presentation.Core.Editors
 {
-    /// <summary>
-    /// Builds the lines and depth labels that draw a spatial grid and its subdivisions on the
-    /// canvas.
-    /// </summary>
-    public class SpatialGridVisual<T>
-    {
-        private readonly Canvas _canvas;
-        private readonly SpatialGrid<T> _spatialGrid;
-        private readonly int _brushIndex;
-        private readonly int _backgroundBrushIndex;
-        private readonly int? _zOrderOverride;
-        private const string DefaultFontFamily = "Arial";
-        private const float DefaultFontSize = 22;
+	public class SpatialGridVisual
+	{
+		private readonly Canvas _canvas;
+		private readonly SpatialGridBuilder _builder;
+		private readonly int _brushIndex;
 
-        public SpatialGridVisual(Canvas canvas, SpatialGrid<T> spatialGrid, int brushIndex, int backgroundBrushIndex, int? zOrderOverride = null)
-        {
-            _canvas = canvas ?? throw new ArgumentNullException(nameof(canvas));
-            _spatialGrid = spatialGrid ?? throw new ArgumentNullException(nameof(spatialGrid));
-            _brushIndex = brushIndex;
-            _backgroundBrushIndex = backgroundBrushIndex;
-            _zOrderOverride = zOrderOverride;
+		/// <summary>
+		/// Throws unless the canvas is building render descriptions, so the grid can only be made
+		/// during a change request on that canvas.
+		/// </summary>
+		public SpatialGridVisual(Canvas canvas, SpatialGridBuilder? builder, int brushIndex, RenderDescriptionLoadOption loadOption = RenderDescriptionLoadOption.AddToCanvas)
+		{
+			if (canvas == null)
+				throw new ArgumentNullException(nameof(canvas));
+			if (!canvas.IsRequestingChanges)
+				throw new InvalidOperationException("Creating a spatial grid visual requires the canvas to be building render descriptions.");
 
-            // Render descriptions must be created inside a canvas change request, so they are
-            // rejected here.
-            if (!canvas.IsRequestingChanges)
-            {
-                throw new InvalidOperationException("The creation of a spatial grid visual must be done as a request changes parameter.");
-            }
+			_canvas = canvas;
+			_builder = builder ?? throw new ArgumentNullException(nameof(builder));
+			_brushIndex = brushIndex;
 
-            // The descriptions are built once, so later changes to the grid are not reflected.
-            RenderDescriptions = BuildRenderDescriptions().ToList().AsReadOnly();
-        }
+			// ToList runs the lazy builder once, so every line geometry exists before anything is
+			// added to the canvas or disposed.
+			this.RenderDescriptions = this.BuildRenderDescriptions().ToList().AsReadOnly();
 
-        public ReadOnlyCollection<RenderDescription> RenderDescriptions { get; }
+			if (loadOption == RenderDescriptionLoadOption.AddToCanvas)
+				_canvas.AddRenderDescriptions(this.RenderDescriptions);
+		}
 
-        private RenderDescription BuildRenderDescription(Vector2 a, Vector2 b, int brushIndex)
-        {
-            return new RenderDescription(
-                                         new GeometryElement(
-                                                             LineBuilder.Make(a, b, 0),
-                                                             brushIndex,
-                                                             BasicElementFlags.None,
-                                                             GeometryDrawMethod.Stroked,
-                                                             1,
-                                                             GeometryStrokeWidthOptions.UseStrokeWidthFromView),
-                                         null)
-                   {
-                       AntialiasMode = AntialiasMode.PerPrimitive,
-                       ZOrder = _zOrderOverride.HasValue ? _zOrderOverride.Value - 1 : -2
-                   };
-        }
+		public ReadOnlyCollection<RenderDescription> RenderDescriptions { get; }
 
-        private IEnumerable<RenderDescription> BuildRenderDescriptions(SpatialGrid<T> spatialGrid, int brushIndex, bool skipBounds = false)
-        {
-            // With skipBounds, only interior lines are drawn because the parent already drew the
-            // outer edges. For a 2x2 grid that leaves one middle line each way.
-            int start = skipBounds ? 1 : 0;
-            int rowEnd = skipBounds ? spatialGrid.Rows - 1 : spatialGrid.Rows;
-            int columnEnd = skipBounds ? spatialGrid.Columns - 1 : spatialGrid.Columns;
+		/// <summary>
+		/// Builds one stroked line between the two points, using the stroke width from the view so
+		/// it stays thin at any zoom.
+		/// </summary>
+		private RenderDescription BuildRenderDescription(SharpDX.Vector2 a, SharpDX.Vector2 b)
+		{
+			var geometry = LineBuilder.Make(a, b, 0);
 
-            // The loop bound is inclusive, so the closing edge is drawn as well. A grid with n
-            // rows needs n + 1 lines.
-            for (var row = start; row <= rowEnd; row++)
-            {
-                var y = (float)(spatialGrid.Bounds.Min.Y + (row * spatialGrid.CellHeight));
-                var a = new Vector2((float)spatialGrid.Bounds.Min.X, y);
-                var b = new Vector2((float)(spatialGrid.Bounds.Min.X + spatialGrid.Bounds.Width), y);
+			var element = new GeometryElement(geometry, _brushIndex, BasicElementFlags.None, GeometryDrawMethod.Stroked, 1, GeometryStrokeWidthOptions.UseStrokeWidthFromView, null, 1, null);
 
-                yield return BuildRenderDescription(a, b, brushIndex);
-            }
+			return new RenderDescription(element, null)
+			{
+				AntialiasMode = SharpDX.Direct2D1.AntialiasMode.PerPrimitive,
+			};
+		}
 
-            for (var row = start; row <= columnEnd; row++)
-            {
-                var x = (float)(spatialGrid.Bounds.Min.X + (row * spatialGrid.CellWidth));
-                var a = new Vector2(x, (float)spatialGrid.Bounds.Min.Y);
-                var b = new Vector2(x, (float)(spatialGrid.Bounds.Min.Y + spatialGrid.Bounds.Height));
+		/// <summary>
+		/// Emits Rows + 1 horizontal and Columns + 1 vertical lines so both outer edges are drawn.
+		/// With Rows 3, CellHeight 10 and Min.Y 0, rows sit at y = 0, 10, 20 and 30.
+		/// </summary>
+		private IEnumerable<RenderDescription> BuildRenderDescriptions()
+		{
+			// Create the rows.
+			for (int row = 0; row <= _builder.Rows; ++row)
+			{
+				float y = (float)(_builder.Bounds.Min.Y + (row * _builder.CellHeight));
+				var a = new SharpDX.Vector2((float)_builder.Bounds.Min.X, y);
+				var b = new SharpDX.Vector2((float)(_builder.Bounds.Min.X + _builder.Bounds.Width), y);
 
-                yield return BuildRenderDescription(a, b, brushIndex);
-            }
-        }
+				yield return this.BuildRenderDescription(a, b);
+			}
 
-        private RenderDescription BuildTextRenderDescription(string text, Point2d position)
-        {
-            var description = new RenderDescription(
-                                                    new TextElement(
-                                                                    _canvas,
-                                                                    Matrix3x2.Translation(position.ToVector2()),
-                                                                    text,
-                                                                    DefaultFontFamily,
-                                                                    DefaultFontSize,
-                                                                    _brushIndex,
-                                                                    BasicElementFlags.Scaled | BasicElementFlags.TranslationVectorOnly,
-                                                                    FontWeight.Normal,
-                                                                    FontStyle.Normal,
-                                                                    TextElementHorizontalAlignment.Center,
-                                                                    TextElementVerticalAlignment.Center)
-                                                    {
-                                                        BackgroundFlags = TextElementBackgroundFlags.Filled,
-                                                        BackgroundFillBrush = _backgroundBrushIndex,
-                                                        BackgroundPadding = new Vector2(3, 2)
-                                                    },
-                                                    null);
+			// Create the columns.
+			for (int column = 0; column <= _builder.Columns; ++column)
+			{
+				float x = (float)(_builder.Bounds.Min.X + (column * _builder.CellWidth));
+				var a = new SharpDX.Vector2(x, (float)_builder.Bounds.Min.Y);
+				var b = new SharpDX.Vector2(x, (float)(_builder.Bounds.Min.Y + _builder.Bounds.Height));
 
-            description.AntialiasMode = AntialiasMode.PerPrimitive;
-            // Labels use the override directly, which puts them above the lines.
-            description.ZOrder = _zOrderOverride ?? -1;
+				yield return this.BuildRenderDescription(a, b);
+			}
+		}
 
-            return description;
-        }
-
-        /// <summary>
-        /// The outer frame of the root is drawn first. Nested grids then add only their inner lines
-        /// and labels.
-        /// </summary>
-        private IEnumerable<RenderDescription> BuildRenderDescriptions()
-        {
-            // Render each subdivision and label it with the depth.
-            foreach (var description in BuildRenderDescriptions(_spatialGrid, _brushIndex))
-            {
-                yield return description;
-            }
-
-            foreach (var spatialGrid in _spatialGrid.AllGrids)
-            {
-                for (var i = 0; i < spatialGrid.Rows; ++i)
-                {
-                    for (var j = 0; j < spatialGrid.Columns; ++j)
-                    {
-                        // The label goes at the cell centre. Column 1 of a grid with 10-wide cells
-                        // gives x = 15 from the grid minimum.
-                        var x = (j * spatialGrid.CellWidth) + (spatialGrid.CellWidth / 2);
-                        var y = (i * spatialGrid.CellHeight) + (spatialGrid.CellHeight / 2);
-                        var position = spatialGrid.Bounds.Min + new Point2d(x, y);
-                        yield return BuildTextRenderDescription(spatialGrid.Depth.ToString(CultureInfo.InvariantCulture), position);
-                    }
-                }
-
-                // Render subdivisions without rendering the grid bounds lines.
-                foreach (var description in BuildRenderDescriptions(spatialGrid, _brushIndex, true))
-                {
-                    yield return description;
-                }
-            }
-        }
-    }
+		/// <summary>
+		/// Releases every line this grid created; the instance holds nothing else to release.
+		/// </summary>
+		public void Dispose()
+		{
+			foreach (var renderDescription in this.RenderDescriptions)
+			{
+				renderDescription.Dispose();
+			}
+		}
+	}
 }

@@ -1,19 +1,19 @@
 using System;
+using Quaneren.Presentation.Core.Editors.Nesting;
 
 namespace Quaneren.Presentation.Core.Editors.Parameters
 {
-	public class BuildSpatialGridVisualParameter<T>
+	public class BuildSpatialGridVisualParameter
 	{
 		/// <summary>
-		/// Leaves SpatialGrid null; only the other constructor enforces a grid.
+		/// Requires a builder, so a receiver of this message can always use Builder without a null
+		/// check.
 		/// </summary>
-		public BuildSpatialGridVisualParameter() { }
-
-		public BuildSpatialGridVisualParameter(SpatialGrid<T> spatialGrid)
+		public BuildSpatialGridVisualParameter(SpatialGridBuilder builder)
 		{
-			SpatialGrid = spatialGrid ?? throw new ArgumentNullException(nameof(spatialGrid));
+			Builder = builder ?? throw new ArgumentNullException(nameof(builder));
 		}
 
-		public SpatialGrid<T> SpatialGrid { get; }
+		public SpatialGridBuilder Builder { get; }
 	}
 }
