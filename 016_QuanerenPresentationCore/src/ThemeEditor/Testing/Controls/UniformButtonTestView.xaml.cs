@@ -1,16 +1,16 @@
-using System.Windows;
 using System.Windows.Controls;
 
-namespace Quaneren.Presentation.Core.ThemeEditor.Testing.Controls
+namespace Quaneren.Presentation.Core.ThemeEditor.Testing.Controls;
+/// <summary>
+/// Interaction logic for UniformButtonTestView.xaml
+/// </summary>
+public partial class UniformButtonTestView : UserControl
 {
-    public partial class UniformScrollBarTestView : UserControl
+    /// <summary>
+    /// Builds the buttons declared in the XAML for theme previewing.
+    /// </summary>
+    public UniformButtonTestView()
     {
-        /// <summary>
-        /// Constructs the view from its XAML markup.
-        /// </summary>
-        public UniformScrollBarTestView()
-        {
-            InitializeComponent();
-        }
+        InitializeComponent();
     }
 }
