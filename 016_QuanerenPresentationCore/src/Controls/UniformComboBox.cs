@@ -55,7 +55,7 @@ namespace Quaneren.Presentation.Core.Controls
 
       public object PopupHeaderContent
       {
-         get { return (object)GetValue(PopupHeaderContentProperty); }
+         get { return GetValue(PopupHeaderContentProperty); }
          set { SetValue(PopupHeaderContentProperty, value); }
       }
 

@@ -77,7 +77,7 @@ namespace Quaneren.Presentation.Core.Controls
                 // An ItemsSource that is not an IList is copied into a new list each time a
                 // container is prepared. IndexOf finds the first match, so a duplicate of the
                 // first item is also marked first.
-                var itemsSource = ItemsSource as IList ?? ((IEnumerable)ItemsSource).Cast<object>().ToList();
+                var itemsSource = ItemsSource as IList ?? ItemsSource.Cast<object>().ToList();
                 container.IsFirstItem = (itemsSource.IndexOf(item)) == 0;
             }
             else

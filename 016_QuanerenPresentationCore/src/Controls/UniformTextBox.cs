@@ -82,7 +82,7 @@ namespace Quaneren.Presentation.Core.Controls {
 		///</summary>
 		public static readonly DependencyProperty DisableEmptyReadonlyTextProperty =
 			DependencyProperty.Register("DisableEmptyReadonlyText", typeof(Boolean), typeof(UniformTextBox),
-				new PropertyMetadata((Boolean)true));
+				new PropertyMetadata(true));
 
 		///<summary>
 		/// Gets or sets whether the readonly textbox will be disabled if the text is empty.
@@ -99,21 +99,21 @@ namespace Quaneren.Presentation.Core.Controls {
 		///</summary>
 		public static readonly DependencyProperty SelectAllOnDoubleClickProperty =
 			DependencyProperty.Register("SelectAllOnDoubleClick", typeof(Boolean), typeof(UniformTextBox),
-				new PropertyMetadata((Boolean)true));
+				new PropertyMetadata(true));
 
 		///<summary>
 		/// Identifies <see cref="SelectLineOnTripleClick"/> dependency property.
 		///</summary>
 		public static readonly DependencyProperty SelectLineOnTripleClickProperty =
 			DependencyProperty.Register("SelectLineOnTripleClick", typeof(Boolean), typeof(UniformTextBox),
-				new PropertyMetadata((Boolean)false));
+				new PropertyMetadata(false));
 
 		///<summary>
 		/// Identifies <see cref="SelectAllOnKeyboardFocus"/> dependency property.
 		///</summary>
 		public static readonly DependencyProperty SelectAllOnKeyboardFocusProperty =
 			DependencyProperty.Register("SelectAllOnKeyboardFocus", typeof(Boolean), typeof(UniformTextBox),
-				new PropertyMetadata((Boolean)true));
+				new PropertyMetadata(true));
 
 		///<summary>
 		/// Identifies <see cref="UpdateTextBindingSourceOnKey"/> dependency property.

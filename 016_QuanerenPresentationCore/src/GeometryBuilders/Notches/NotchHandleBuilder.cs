@@ -204,7 +204,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Notches
             var entity = _entity.With(
                 null,
                 null,
-                updated.AsReadOnly()) as ContinuousEntity;
+                updated.AsReadOnly());
 
             IEnumerable<PathFigure> notchFigures = GeometryBuilder.GetPrimitiveFigures(entity
                 .GetDynamicEntityPrimitives(notch).Cast<ContinuousEntity>(), _toolMapSource);

@@ -18,8 +18,8 @@ namespace Quaneren.Presentation.Core.Rendering.Extensions
         {
             // Assumes the row size is a whole number of bytes with no padding; 100 px at 32 bpp
             // gives stride 400.
-            var stride = (int)((bitmapImage.PixelWidth * bitmapImage.Format.BitsPerPixel) / 8);
-            var size = (int)bitmapImage.PixelHeight * stride;
+            var stride = (bitmapImage.PixelWidth * bitmapImage.Format.BitsPerPixel) / 8;
+            var size = bitmapImage.PixelHeight * stride;
             var pixels = new byte[size];
 
             bitmapImage.CopyPixels(pixels, stride, 0);

@@ -137,7 +137,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Editing.Points
                    entity.As<EllipseEntity, Entity>(e => MakePointEntity(e, point)) ??
                    entity.As<SplineEntity, Entity>(e => GetReplacementEntity(e, point)) ??
                    entity.As<BezierEntity, Entity>(e => GetReplacementEntity(e, point)) ??
-                   (Entity)entity.As<BezierGroupEntity, Entity>(e => GetReplacementEntity(e, point));
+                   entity.As<BezierGroupEntity, Entity>(e => GetReplacementEntity(e, point));
             // End of allowed entities
         }
 
