@@ -137,8 +137,7 @@ namespace Quaneren.Presentation.Core.Controls
 
             var containers = Items.Cast<object>().Select(i => (UniformReorderableListBoxItem)ItemContainerGenerator.ContainerFromItem(i));
             var tuples = containers.Select(i => new { Item = i, Position = i.TransformToAncestor(this).Transform(new Point(0, 0)), TotalMargin = GetTotalMargin(i.Margin, isVertical), IsVertical = isVertical });
-            var rects = tuples.Select(a => new Rect(a.Position.X, a.Position.Y, a.IsVertical ? a.Item.ActualWidth : a.Item.ActualWidth + a.TotalMargin, a.IsVertical ? a.Item.ActualHeight + a.TotalMargin : a.Item.ActualHeight));
-            return rects;
+            return tuples.Select(a => new Rect(a.Position.X, a.Position.Y, a.IsVertical ? a.Item.ActualWidth : a.Item.ActualWidth + a.TotalMargin, a.IsVertical ? a.Item.ActualHeight + a.TotalMargin : a.Item.ActualHeight));
         }
 
         protected override void OnDragEnter(DragEventArgs e)

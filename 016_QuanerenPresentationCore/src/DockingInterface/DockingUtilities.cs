@@ -33,8 +33,7 @@ public static class DockingUtilities
 			.Descendants(XName.Get("ToolWindow"))
 			.Select(e =>
 			{
-				var attribute = e.Attribute(XName.Get("SerializationId"));
-				return attribute;
+				return e.Attribute(XName.Get("SerializationId"));
 			})
 			.Where(a => a != null)
 			.Select(a => a.Value)

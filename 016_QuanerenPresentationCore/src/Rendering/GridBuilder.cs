@@ -248,8 +248,7 @@ namespace Quaneren.Presentation.Core.Rendering
                 ViewClip = viewClip
             };
 
-            var renderDescription = new RenderDescription(textElement) { ZOrder = properties.LabelZOrder };
-            return renderDescription;
+            return new RenderDescription(textElement) { ZOrder = properties.LabelZOrder };
         }
 
         // Adds a column label to the stored descriptions

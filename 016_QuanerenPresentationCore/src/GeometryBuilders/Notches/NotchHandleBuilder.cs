@@ -62,8 +62,7 @@ namespace Quaneren.Presentation.Core.GeometryBuilders.Notches
         private static double GetDistanceAsCurve(CurveEntity entity, Point2d point)
         {
             var t = entity.Curve.GetClosestTval(point);
-            var distance = entity.Curve.ArcLengthAtT(t);
-            return distance;
+            return entity.Curve.ArcLengthAtT(t);
         }
 
         /// <summary>

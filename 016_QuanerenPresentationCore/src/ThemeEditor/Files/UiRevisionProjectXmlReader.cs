@@ -295,8 +295,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
             // no-namespace keys.
             if (GetResourceMethods.ContainsKey(name))
             {
-                var result = GetResourceMethods[name].Invoke(resourceElement, errorLogger);
-                return result;
+                return GetResourceMethods[name].Invoke(resourceElement, errorLogger);
             }
             errorLogger.Log(String.Format("Resource name \"{0}\" not supported in element \"{1}\".", name, element.Name));
             return null;
@@ -345,8 +344,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
 
             // Any required part missing returns null, and the caller leaves that revision out of
             // the collection it builds.
-            var result = new ResourceRevision(containingType, resourceKey, resourceKeyFriendlyName, oldResource, newResource);
-            return result;
+            return new ResourceRevision(containingType, resourceKey, resourceKeyFriendlyName, oldResource, newResource);
         }
 
         private static ResourceRevisionDictionary GetResourceRevisions(System.Xml.Linq.XElement element, ObservableCollection<UniformTheme> themes, ReadOnlyCollection<Type> containerTypes, UiRevisionProjectErrorLogger errorLogger)
@@ -483,8 +481,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
                 using (var openStreamResult = FileUtilities.CallabexOpenStream(fileName, FileMode.Open,
                     FileAccess.Read, FileShare.None, 3, 100, true))
                 {
-                    var result = Read(openStreamResult.Stream, themes, containerTypes, errorLogger);
-                    return result;
+                    return Read(openStreamResult.Stream, themes, containerTypes, errorLogger);
                 }
             }
             catch (Exception e)
@@ -511,8 +508,7 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Files
                 // Presets are read after revisions, so their errors follow the revision errors in
                 // the log.
                 var presets = GetPresets(document.Root, themes, errorLogger);
-                var result = new UiRevisionProject(resourceRevisions, presets, null);
-                return result;
+                return new UiRevisionProject(resourceRevisions, presets, null);
             }
             catch (Exception e)
             {

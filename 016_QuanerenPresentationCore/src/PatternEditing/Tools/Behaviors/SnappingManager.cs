@@ -208,8 +208,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
                 return host.Visuals.Interactable.SelectMany(v => GetTangentIntersectionHandles(host, v, l.A));
             }
             
-            IEnumerable<IVisualHandle> snappingHandles = new IVisualHandle[0];
-            return snappingHandles;
+            return new IVisualHandle[0];
         }
 
         private static Point2d? GetPerpendicularPointFromLine(LineEntity entity, Point2d point)

@@ -72,8 +72,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Properties.Elements.BezierGr
             {
                 // The error marker shows when the group has fewer than four control points, which
                 // is also the case for an empty group.
-                var errorsVisibility = _entity.ControlPoints.Count() < 4 ? Visibility.Visible : Visibility.Collapsed;
-                return errorsVisibility;
+                return _entity.ControlPoints.Count() < 4 ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

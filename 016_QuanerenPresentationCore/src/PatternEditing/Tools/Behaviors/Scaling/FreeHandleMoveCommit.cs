@@ -79,8 +79,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors.Scaling
 
             // The visual itself is excluded so it is only translated, while its neighbours at both
             // ends are rescaled.
-            ContinuousHandleSource[] sources = HelperMethods.GetJoinedSources(Host, h1).Concat(HelperMethods.GetJoinedSources(Host, h2)).Where(s => s.Entity != visual.Entity).ToArray();
-            return sources;
+            return HelperMethods.GetJoinedSources(Host, h1).Concat(HelperMethods.GetJoinedSources(Host, h2)).Where(s => s.Entity != visual.Entity).ToArray();
         }
 
         private void CommitEntitySnapping(Point2d displacement)

@@ -32,8 +32,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Notches
         private static ToolSettings Build0001(XElement element, AtomicErrorRecord errorRecord)
         {
             // Fills a settings object from the version 1 property elements.
-            var data = AtomicReader.BuildObject<ToolSettings>(element, 1, errorRecord, null);
-            return data;
+            return AtomicReader.BuildObject<ToolSettings>(element, 1, errorRecord, null);
         }
     }
 }

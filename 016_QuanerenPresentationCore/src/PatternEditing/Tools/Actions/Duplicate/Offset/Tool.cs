@@ -124,8 +124,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Actions.Duplicate.Offs
         /// </summary>
         private double? GetOffset()
         {
-            var offset = Math.Abs(_offset) < 0.001 ? 0.001 : _offset;
-            return offset;
+            return Math.Abs(_offset) < 0.001 ? 0.001 : _offset;
         }
 
         /// <summary>

@@ -170,15 +170,13 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Arc
         private static Entity MakeLineEntity(CoordinateCreationSource source)
         {
             var line = new Line2d(source.Points[0], source.Points[1]);
-            var ent = new Quaneren.Core.Entities.LineEntity(source.Layer, new List<Layer>().AsReadOnly(), line, null, new DynamicEntityCollection().AsReadOnly());
-            return ent;
+            return new Quaneren.Core.Entities.LineEntity(source.Layer, new List<Layer>().AsReadOnly(), line, null, new DynamicEntityCollection().AsReadOnly());
         }
 
         private static Entity MakeArcEntity(CoordinateCreationSource source)
         {
             var arc = new Arc2d(source.Points[0], source.Points[1], source.Points[2]);
-            var ent = new ArcEntity(source.Layer, new List<Layer>().AsReadOnly(), arc, null, new DynamicEntityCollection().AsReadOnly());
-            return ent;
+            return new ArcEntity(source.Layer, new List<Layer>().AsReadOnly(), arc, null, new DynamicEntityCollection().AsReadOnly());
         }
 
         /// <summary>

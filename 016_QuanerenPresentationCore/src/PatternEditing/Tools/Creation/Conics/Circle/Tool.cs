@@ -83,8 +83,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Circle
             {
                 return null;
             }
-            var center = new Point2d( _centerX.Value, _centerY.Value );
-            return center;
+            return new Point2d( _centerX.Value, _centerY.Value );
         }
 
         void SetCenter( Point2d point )

@@ -334,8 +334,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Conics.Ellips
 			// For example, center (10, 10) and pointer (7, 14) give A=3 and B=4.
 			var radiusA = Math.Abs(lastMutationPoint.X - InitialCreationPoint.X);
 			var radiusB = Math.Abs(lastMutationPoint.Y - InitialCreationPoint.Y);
-			var radius = new Point2d(radiusA, radiusB);
-			return radius;
+			return new Point2d(radiusA, radiusB);
 		}
 
 

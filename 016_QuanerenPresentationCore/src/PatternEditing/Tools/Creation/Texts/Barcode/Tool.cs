@@ -271,8 +271,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
       var tResult = poly2d.Transform(transform);
       var transformedPoly2d = (Poly2d)tResult.Result;
 
-      var previewVisual = new PolyEntity(layer, noRefs, transformedPoly2d, seam, emptyCollection);
-      return previewVisual;
+      return new PolyEntity(layer, noRefs, transformedPoly2d, seam, emptyCollection);
     }
 
     protected override void EnterCreation(Point2d point)
@@ -403,8 +402,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
         return null;
       }
 
-      var source = new BarcodeSource(GetLayer(), Text, LastCreatedPoint, _height, _printWithText, angle);
-      return source;
+      return new BarcodeSource(GetLayer(), Text, LastCreatedPoint, _height, _printWithText, angle);
     }
 
     protected override void AddToHost(object state, Entity entity)

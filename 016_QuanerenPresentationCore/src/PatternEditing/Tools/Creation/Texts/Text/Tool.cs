@@ -96,8 +96,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Text
         protected override Entity MakeEntity(object state)
         {
             var source = (TextSource)state;
-            var entity = new TextEntity(source.Layer, new List<Layer>().AsReadOnly(), source.Center, source.Angle, source.Text, source.Height);
-            return entity;
+            return new TextEntity(source.Layer, new List<Layer>().AsReadOnly(), source.Center, source.Angle, source.Text, source.Height);
         }
 
         private static Point2d? GetTangentAtPoint(BezierEntity entity, Point2d point)
