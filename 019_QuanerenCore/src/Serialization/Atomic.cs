@@ -438,7 +438,7 @@ namespace Quaneren.Core.Serialization
 		public static string ReadAsString(string value, [NotNull] Func<string> defaultValueFunction, [NotNull] AtomicErrorRecord record)
 		{
 			// We will not return the default value if the specified string to parse is empty.
-			// This solves issue #703, because a valid string could have been removed from QC.
+			// An empty string is kept because a valid string could have been removed from QC.
 			// For example, the measurement GUID.
 			// It is best if the user is notified that they corrupted their measurement file.
 			// But at the same time, we do not want to crash the whole program in this situation.
