@@ -212,8 +212,7 @@ namespace Quaneren.Conversion.Dxf.Dxf
                 }
                 else
                 {
-                    Core.Layer newCustomLayer = GetCustomLayer(entity.Layer.Name);
-                    return newCustomLayer;
+                    return GetCustomLayer(entity.Layer.Name);
                 }
             }
         }
