@@ -35,7 +35,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             double num1 = postScriptContext.PopDouble();
             // The result is always a real quotient, even for two integers: 4 div 2 gives 2.0 as a
             // number value.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( ( num1 / num2 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( ( num1 / num2 ) ) );
         }
     }
 
@@ -51,7 +51,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num2 = postScriptContext.PopDouble();
             double num1 = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( ( num1 + num2 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( ( num1 + num2 ) ) );
         }
     }
 
@@ -67,7 +67,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num2 = postScriptContext.PopDouble();
             double num1 = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( ( num1 - num2 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( ( num1 - num2 ) ) );
         }
     }
 
@@ -83,7 +83,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num2 = postScriptContext.PopDouble();
             double num1 = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( ( num1 * num2 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( ( num1 * num2 ) ) );
         }
     }
 
@@ -100,7 +100,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             int num2 = postScriptContext.PopInteger();
             int num1 = postScriptContext.PopInteger();
             // C# remainder takes the sign of the dividend: -7 mod 3 gives -1.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( ( num1 % num2 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( ( num1 % num2 ) ) );
         }
     }
 
@@ -115,7 +115,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Abs( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Abs( num ) ) );
         }
     }
 
@@ -130,7 +130,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( -num ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( -num ) );
         }
     }
 
@@ -145,7 +145,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Ceiling( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Ceiling( num ) ) );
         }
     }
 
@@ -160,7 +160,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Floor( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Floor( num ) ) );
         }
     }
 
@@ -176,7 +176,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num = postScriptContext.PopDouble();
             // Halves round upward, so 2.5 gives 3 and -2.5 gives -2.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Floor( num + 0.5 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Floor( num + 0.5 ) ) );
         }
     }
 
@@ -195,11 +195,11 @@ namespace Quaneren.Conversion.PostScript.Operators
             // -2.7 gives -2.
             if ( val > 0.0 )
             {
-                postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Floor( val ) ) );
+                postScriptContext.Push( PostScriptNumber.FromValue( Math.Floor( val ) ) );
             }
             else
             {
-                postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Ceiling( val ) ) );
+                postScriptContext.Push( PostScriptNumber.FromValue( Math.Ceiling( val ) ) );
             }
         }
     }
@@ -226,7 +226,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             {
                 angle += 360.0;
             }
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( angle ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( angle ) );
         }
     }
 
@@ -242,7 +242,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num = postScriptContext.PopDouble();
             // The operand is in degrees and converted to radians for Math.Cos.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Cos( num * Math.PI / 180.0 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Cos( num * Math.PI / 180.0 ) ) );
         }
     }
 
@@ -258,7 +258,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         {
             double num = postScriptContext.PopDouble();
             // The operand is in degrees and converted to radians for Math.Sin.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Sin( num * Math.PI / 180.0 ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Sin( num * Math.PI / 180.0 ) ) );
         }
     }
 
@@ -275,7 +275,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             double num = postScriptContext.PopDouble();
             // Log10 of zero gives negative infinity and of a negative value NaN, which are pushed
             // as they are.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Log10( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Log10( num ) ) );
         }
     }
 
@@ -290,7 +290,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double num = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Log( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Log( num ) ) );
         }
     }
 
@@ -305,7 +305,7 @@ namespace Quaneren.Conversion.PostScript.Operators
         public override void Execute( PostScriptContext postScriptContext )
         {
             double x = postScriptContext.PopDouble();
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Exp( x ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Exp( x ) ) );
         }
     }
 
@@ -322,7 +322,7 @@ namespace Quaneren.Conversion.PostScript.Operators
             double num = postScriptContext.PopDouble();
             
             // A negative operand yields NaN rather than an error.
-            postScriptContext.Push( ( PostScriptNumber ) PostScriptNumber.FromValue( Math.Sqrt( num ) ) );
+            postScriptContext.Push( PostScriptNumber.FromValue( Math.Sqrt( num ) ) );
         }
     }
 
