@@ -848,8 +848,7 @@ namespace Quaneren.Mathematics
                     pts.AddRange(crossings);
                 }
             }
-            ICollection<Point2d> result = pts;
-            return result;
+            return pts;
         }
 
         /// <summary>

@@ -413,8 +413,7 @@ namespace Quaneren.Mathematics
             {
                 if (_pts.Count < 2)
                     throw new InvalidOperationException("There are not enough points on this poly so it does not have an end line.");           
-                var line = new Line3d(_pts[_pts.Count - 2], _pts[_pts.Count - 1]);
-                return line;
+                return new Line3d(_pts[_pts.Count - 2], _pts[_pts.Count - 1]);
             }
         }
 
@@ -427,8 +426,7 @@ namespace Quaneren.Mathematics
             {
                 if (_pts.Count < 2)
                     throw new InvalidOperationException("There are not enough points on this poly so it does not have an end line.");
-                var line = new Line3d(_pts[0], _pts[1]);
-                return line;
+                return new Line3d(_pts[0], _pts[1]);
             }
         }
 
