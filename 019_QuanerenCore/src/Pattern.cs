@@ -77,8 +77,7 @@ namespace Quaneren.Core
             if (PerimeterType == PerimeterType.Box && Entities.ContinuousEntities.Count() > GiveFreePass)
             {
                 var paths = new List<ReadOnlyCollection<ContinuousEntity>>() { new List<ContinuousEntity>(Entities.ContinuousEntities).AsReadOnly() };
-                var ret = new EntityGroupResult(new List<ContinuousEntity>().AsReadOnly(), paths.AsReadOnly(), new List<DiscreteEntity>(Entities.DiscreteEntities).AsReadOnly(), false);
-                return ret;
+                return new EntityGroupResult(new List<ContinuousEntity>().AsReadOnly(), paths.AsReadOnly(), new List<DiscreteEntity>(Entities.DiscreteEntities).AsReadOnly(), false);
             }
 
             return Entities.GetGroupedEntities(_perimeterOptions, cycleDirectionConstraint, groupsToCreate, joinTolerance, filter);

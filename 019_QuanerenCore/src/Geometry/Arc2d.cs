@@ -943,8 +943,7 @@ namespace Quaneren.Core.Geometry
             var max3Pts = Math.Max(dist3Pts1, Math.Max(dist3Pts2, dist3Pts3));
             var min3Pts = Math.Min(dist3Pts1, Math.Min(dist3Pts2, dist3Pts3));
             // The spread of distances to the three points; zero for the true centre.
-            var err3Pts = max3Pts - min3Pts;
-            return err3Pts;
+            return max3Pts - min3Pts;
         }
 
         /// <summary>
@@ -1227,8 +1226,7 @@ namespace Quaneren.Core.Geometry
                 return minimumChords;
             }
             var requiredChordSize = Math.Sqrt(requiredChordLength);
-            var numChords = Math.Max(minimumChords, (int)Math.Ceiling(this.GetArcLength() / requiredChordSize));
-            return numChords;
+            return Math.Max(minimumChords, (int)Math.Ceiling(this.GetArcLength() / requiredChordSize));
         }
 
         private Poly2d GetPoly(PositiveDouble tolerance, int minimumPoints)

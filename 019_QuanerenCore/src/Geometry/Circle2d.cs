@@ -163,8 +163,7 @@ namespace Quaneren.Core.Geometry
             {
                 angle = 2 * Math.PI - angle; //inversion on the angle because direction
             }
-            var t = angle / (2 * Math.PI);
-            return t;
+            return angle / (2 * Math.PI);
         }
 
         /// <summary>
@@ -176,8 +175,7 @@ namespace Quaneren.Core.Geometry
             // Example: R = 10, tolerance 0.1 gives denom 7.96, chord length about 2.82, so
             // ceil(62.83 / 2.82) = 23 chords.
             double denom = (Radius - tolerance / 2) * 8 * tolerance;
-            var numChords_pos = (denom <= 0) ? 4 : Math.Max(4, (int)Math.Ceiling(GetArcLength() / Math.Sqrt(denom)));
-            return numChords_pos;
+            return (denom <= 0) ? 4 : Math.Max(4, (int)Math.Ceiling(GetArcLength() / Math.Sqrt(denom)));
         }
         public override Poly2d GetPoly(PositiveDouble tolerance)
         {
@@ -538,8 +536,7 @@ namespace Quaneren.Core.Geometry
 
         public override Entity GetEntity(Layer layer, ReadOnlyCollection<Layer> secondaryLayers, Seam seam, ReadOnlyCollection <DynamicEntity> dynamicEntities)
         {
-            var ee = new CircleEntity(layer, secondaryLayers, this, seam, dynamicEntities);
-            return ee;
+            return new CircleEntity(layer, secondaryLayers, this, seam, dynamicEntities);
         }
 
         public bool EqualWithTolerance(Circle2d other, double tolerance)

@@ -423,8 +423,7 @@ namespace Quaneren.Core.Geometry
         protected virtual ReadOnlyCollection<double> GetIntersectionTvals(LineCurve2d curve, double tolerance)
         {
             var tvals = IntersectLine(curve.Line, tolerance, LineIntersectionStyle.Segment);
-            ReadOnlyCollection<double> result = new ReadOnlyCollection<double>(tvals);
-            return result;
+            return new ReadOnlyCollection<double>(tvals);
         }
 
         protected virtual ReadOnlyCollection<double> GetIntersectionTvals(Spline2d curve, double tolerance,

@@ -371,8 +371,7 @@ namespace Quaneren.Core.Geometry
 
         public override Entity GetEntity(Layer layer, ReadOnlyCollection<Layer> secondaryLayers, Seam seam, ReadOnlyCollection <DynamicEntity> dynamicEntities)
         {
-            var ee = new EllipseEntity(layer, secondaryLayers, this, seam, dynamicEntities);
-            return ee;
+            return new EllipseEntity(layer, secondaryLayers, this, seam, dynamicEntities);
         }
 
         /// <summary>

@@ -99,12 +99,11 @@ namespace Quaneren.Core.Entities.Extensions {
                     }
                 }
             }
-			var returnValue = new PathResult(
+			return new PathResult(
 				resultList.AsReadOnly(),
                 new ReadOnlyCollection<ContinuousEntity>(entitiesWithSeam),
 				new ReadOnlyDictionary<ContinuousEntity, IReadOnlyCollection<ContinuousEntity>>(seamLookUpCache),
 				new ReadOnlyDictionary<ContinuousEntity, IReadOnlyCollection<ContinuousEntity>>(seamlessLookUpCache));
-            return returnValue;
         }
 
 
