@@ -306,7 +306,7 @@ namespace Quaneren.Core
 
         private byte GetAlpha32BppArgb(int bufferIndex)
         {
-            return (byte)_buffer[bufferIndex + 3];
+            return _buffer[bufferIndex + 3];
         }
 
         private void SetColor32BppArgb(int bufferIndex, Color color)

@@ -53,7 +53,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
             points.Append(second.Geometry.Skip(1));
             var joined = first.WithGeometry(points);
             var dynamics = joined.GetUpdatedNotchesFromDynamicEntities(new ContinuousEntity[] { first, second }).ToList();
-            return (PolyEntity)joined.With(dynamicEntities: dynamics.AsReadOnly());
+            return joined.With(dynamicEntities: dynamics.AsReadOnly());
         }
     }
 }

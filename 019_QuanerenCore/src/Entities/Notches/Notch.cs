@@ -75,7 +75,7 @@ namespace Quaneren.Core.Entities.Notches
       var position = Position.WithSide( side );
       // The External side is always cut inline here, and any other side is cut as a discrete
       // notch.
-      var executionStyle = (ExecutionStyle) ( side == Side.External
+      var executionStyle = ( side == Side.External
         ? ExecutionStyle.Inline
         : ExecutionStyle.Discrete );
       return new Notch( Layer, Style, Depth, Width, position, executionStyle );
