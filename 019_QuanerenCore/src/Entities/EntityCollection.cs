@@ -361,7 +361,7 @@ namespace Quaneren.Core.Entities
         /// But at some point it may be wise to raise the default tolerance to 0.1 instead. </param>
         /// <param name="filter"></param>
         /// <returns>The grouped entities and a boolean indicating if the perimeter was completed or not</returns>
-        public EntityGroupResult GetGroupedEntities(PerimeterOptions perimeterOptions, DirectionConstraint cycleDirectionConstraint = DirectionConstraint.None, CycleGroups groupsToCreate = CycleGroups.All, double joinTolerance = 0.011, Func<Entity, bool> filter = null)
+        public EntityGroupResult GetGroupedEntities(PerimeterOptions perimeterOptions, DirectionConstraint cycleDirectionConstraint = DirectionConstraint.None, CycleGroups groupsToCreate = CycleGroups.All, double joinTolerance = Entity.JoinTolerance, Func<Entity, bool> filter = null)
         {
             //
             // 1. Create two "perimeter cycles". One for the "rightmost endpoints" (outer perimeter)

@@ -184,7 +184,7 @@ namespace Quaneren.Core.Entities
 
             if (_seamEntity == null)
             {
-                var isOpen = !Start.IsWithinCircle(End, 0.011);
+                var isOpen = !Start.IsWithinCircle(End, JoinTolerance);
                 var expanded = _geometry.Expand(Seam.Width, isOpen);
                 _seamEntity = new SplineEntity(Seam.Layer, SecondaryLayers, new Spline2d(expanded, IsClosed), null,
                                                EmptyDynamicEntityCollection, ExtensionStyles);

@@ -429,7 +429,7 @@ namespace Quaneren.Core.PatternOptimizationEngine
         private static EntityCollection BuildPolyLines(Pattern pattern)
         {
             var graphedPattern = pattern
-                .GetGroupedEntities(DirectionConstraint.None, CycleGroups.Continuous, joinTolerance: 0.011);
+                .GetGroupedEntities(DirectionConstraint.None, CycleGroups.Continuous, joinTolerance: Entity.JoinTolerance);
 
             var (pathsA, remA) = JoinLinesAndPolylines.Join(
                 new EntityCollection(graphedPattern.Perimeter));

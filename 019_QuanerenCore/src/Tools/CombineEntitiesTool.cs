@@ -79,7 +79,7 @@ namespace Quaneren.Core.Tools
         {
             // Orders the entities into one connected counter-clockwise perimeter first, so the
             // points below follow the path rather than the input order.
-            var cycle = new EntityCollection(entities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.CounterClockwise, CycleGroups.Continuous, 0.011, null).Perimeter;
+            var cycle = new EntityCollection(entities).GetGroupedEntities(PerimeterOptions.OnlyContinuous, DirectionConstraint.CounterClockwise, CycleGroups.Continuous, Entity.JoinTolerance, null).Perimeter;
             var points = cycle
                 .Select(GetPoints)
                 .Where(c => c != null)

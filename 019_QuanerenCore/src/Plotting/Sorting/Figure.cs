@@ -293,7 +293,7 @@ namespace Quaneren.Core.Plotting.Sorting {
 								figure.SortingOptions, false, null));
 					}
 
-					var grp = new EntityCollection(plainList).GetGroupedEntities(new PerimeterOptions(true), DirectionConstraint.None, CycleGroups.Interior, 0.011);
+					var grp = new EntityCollection(plainList).GetGroupedEntities(new PerimeterOptions(true), DirectionConstraint.None, CycleGroups.Interior, Entity.JoinTolerance);
 
 					results.Add(new Figure(Quaneren.Core.Nesting.Pattern.PlotPatternInfo.ExplodePattern(figure.PatternInfo), new EntityCollection(grp.AllEntities),
 						internalFigures, 
