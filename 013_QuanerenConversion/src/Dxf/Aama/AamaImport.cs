@@ -159,7 +159,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                 }
             }
             //Order entities
-            EntityGroupResult groupResult = returnValue.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.None, CycleGroups.Continuous, 0.011, null);
+            EntityGroupResult groupResult = returnValue.GetGroupedEntities(PerimeterOptions.Everything, DirectionConstraint.None, CycleGroups.Continuous, Entity.JoinTolerance, null);
             EntityCollection partCollection = new EntityCollection(groupResult.Perimeter.Concat<Entity>(groupResult.PathsResult.SelectMany((c) => c).Concat<Entity>(groupResult.DiscreteEntities.Cast<Entity>())));
             // Cut and no-cut point notches are attached in two passes. Each pass replaces the
             // entity it changes, so the second pass builds on the notches already added.
