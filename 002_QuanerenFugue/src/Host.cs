@@ -20,8 +20,7 @@ namespace Quaneren.Fugue
 			setup.ApplicationBase = appBase;
 			setup.ConfigurationFile = path + ".config";
 			var evidence = new System.Security.Policy.Evidence(AppDomain.CurrentDomain.Evidence);
-			var domain = AppDomain.CreateDomain(name, evidence, setup);
-			return domain;
+			return AppDomain.CreateDomain(name, evidence, setup);
 		}
 
 		public static void LaunchModuleAsync(string path)

@@ -554,8 +554,7 @@ namespace Quaneren.CadShot
 			// The stored alpha byte is read to keep the stream aligned and then ignored; loaded
 			// colours are always fully opaque.
 			a = 0xff;
-			var result = new ByteColor(a, r, g, b);
-			return result;
+			return new ByteColor(a, r, g, b);
 		}
 
 		static void WriteColor(BinaryWriter bw, ByteColor c)

@@ -27,8 +27,7 @@ namespace Quaneren.CadShot
 										 image.DeskewedImage.Height / 96.0 / 2.0);
 
 				var offsetFromCenter = point - center;
-				Point2d result = digitizer.FromTable(offsetFromCenter);
-			return result;
+				return digitizer.FromTable(offsetFromCenter);
 		}
 
 		public static Point2d PointFromScreen(Point2d point, BitmapSource image, System.Windows.Controls.Image container)
@@ -351,13 +350,12 @@ namespace Quaneren.CadShot
 
 			// Skips the last dot of each row and the last row, so every quad has a right and a
 			// lower neighbour inside the arrays.
-			var result = Enumerable.Range(0, dotCount)
+			return Enumerable.Range(0, dotCount)
 				.Where(i => (((i + 1) % rowSize) != 0) && (dotCount - i) > rowSize)
 				.Select(i => new DotQuad(new Point2d(xValues[i], yValues[i]),
 						  new Point2d(xValues[i + 1], yValues[i + 1]),
 						  new Point2d(xValues[i + rowSize], yValues[i + rowSize]),
 						  new Point2d(xValues[i + rowSize + 1], yValues[i + rowSize + 1])));
-			return result;
 		}
 
 		static T MaxBy<T>(this System.Collections.Generic.IEnumerable<T> es, Func<T, T, double> f)

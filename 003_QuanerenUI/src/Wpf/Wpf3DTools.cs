@@ -132,8 +132,7 @@ namespace Quaneren.UI.Wpf
             int minY = (int)Math.Floor(mm.Min.Y);
             Int32Rect r = new Int32Rect(minX, minY,
                 (int)Math.Ceiling(mm.Max.X) - minX, (int)Math.Ceiling(mm.Max.Y) - minY);
-            CroppedBitmap cd = new CroppedBitmap(source, r);
-            return cd;
+            return new CroppedBitmap(source, r);
         }
 
         /// <summary>

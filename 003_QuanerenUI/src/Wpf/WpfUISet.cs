@@ -806,11 +806,10 @@ namespace Quaneren.UI.Wpf
             string name = GetTitle(i) ?? GetName(i);
             if (!string.IsNullOrEmpty(name))
             {
-                StackPanel sp = new StackPanel()
+                return new StackPanel()
                 {
                     Children = { new TextBlock(new System.Windows.Documents.Run(name)), ele }
                 };
-                return sp;
             }
             else
                 return ele;
