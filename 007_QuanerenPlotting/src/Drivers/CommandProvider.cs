@@ -398,8 +398,7 @@ namespace Quaneren.Plotting.Drivers
                 isContinuousWithNext = IsContinuousWithNext(entity, nextEntity, maximumAngleForContinuousCut);
             }
 
-            var outEntities = GetExtendedEntities(localEntity, toolMap, template, isContinuousWithPrevious, isContinuousWithNext, machineSupportsSteeredBeziers);
-            return outEntities;
+            return GetExtendedEntities(localEntity, toolMap, template, isContinuousWithPrevious, isContinuousWithNext, machineSupportsSteeredBeziers);
         }
 
         /// <summary>

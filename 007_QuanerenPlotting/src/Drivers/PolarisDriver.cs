@@ -187,8 +187,7 @@ namespace Quaneren.Plotting.Drivers
         {
             get
             {
-                var ret = _tijMonitor?.PrinterInfo;
-                return ret;
+                return _tijMonitor?.PrinterInfo;
             }
         }
         

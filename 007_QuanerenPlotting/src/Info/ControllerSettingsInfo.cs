@@ -129,7 +129,7 @@ namespace Quaneren.Plotting.Info
         public override int GetHashCode()
         {
             // Array fields add their reference hash, not a hash of their contents.
-            int result = XOffset.GetHashCode() ^ YOffset.GetHashCode() ^
+            return XOffset.GetHashCode() ^ YOffset.GetHashCode() ^
                          ThetaAdjustment.GetHashCode() ^
                          UpDelayMs.GetHashCode() ^
                          DownDelayMs.GetHashCode() ^
@@ -142,7 +142,6 @@ namespace Quaneren.Plotting.Info
                          ReducedAccelerationElementLength.GetHashCode() ^
                          (AccelerationElementLengthFractions?.GetHashCode() ?? 0) ^
                          (AccelerationFractions?.GetHashCode() ?? 0);
-            return result;
         }
     }
     #endregion

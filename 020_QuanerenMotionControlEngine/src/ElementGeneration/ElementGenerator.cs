@@ -1030,14 +1030,12 @@ namespace Quaneren.MotionControl.Engine.ElementGeneration
                     var bez = ToBezier(bezier.Geometry, toolIndex, nextElementAngleChange);
                     if (config.SubdivideBeziers)
                     {
-                        IReadOnlyList<Element> list = BezierSegmentFactory.SubdivideBezier(bez, elementTool, config);
-                        return list;
+                        return BezierSegmentFactory.SubdivideBezier(bez, elementTool, config);
                     }
                     return new[] { bez };
 
                 case BezierGroupEntity bezierGroup:
-                    IReadOnlyCollection<Element> result = GetBezierGroupElements(toolIndex, bezierGroup.Geometry, elementTool, nextElementAngleChange, config);
-                    return result;
+                    return GetBezierGroupElements(toolIndex, bezierGroup.Geometry, elementTool, nextElementAngleChange, config);
             }
 
             throw new NotSupportedException($"{entity.Entity.GetType()} is not supported yet.");
