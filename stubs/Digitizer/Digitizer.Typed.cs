@@ -16,14 +16,14 @@ namespace Quaneren.CadShot.Core
         public CallabexColor TableColor
         {
             get => new CallabexColor(TableColorRgb[0], TableColorRgb[1], TableColorRgb[2]);
-            set => SetTableColor((byte)value.R, (byte)value.G, (byte)value.B);
+            set => SetTableColor(value.R, value.G, value.B);
         }
 
         /// <summary>The colour of the pieces that outline searches look for.</summary>
         public CallabexColor PatternColor
         {
             get => new CallabexColor(PatternColorRgb[0], PatternColorRgb[1], PatternColorRgb[2]);
-            set => SetPatternColor((byte)value.R, (byte)value.G, (byte)value.B);
+            set => SetPatternColor(value.R, value.G, value.B);
         }
 
         /// <summary>Takes the table colour as the average of the image inside the box (pixels).</summary>
