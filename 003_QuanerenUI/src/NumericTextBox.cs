@@ -16,7 +16,7 @@ namespace Quaneren.UI
     private LengthUnits _lengthUnits;
     private double _dMin = Double.MinValue;
     private double _dMax = Double.MaxValue;
-    private double _d = 0;
+    private double _value = 0;
     private string _strFormat = "g";
 
     /// <summary>
@@ -165,10 +165,10 @@ namespace Quaneren.UI
    
     public double Value 
     {
-      get { return _d; }
+      get { return _value; }
       set
       {
-        _d = value;
+        _value = value;
         // Value is stored in inches; the text shows it in display units and is parsed back to
         // inches.
         Text = ValueInUnits.ToString(_strFormat);
@@ -202,13 +202,13 @@ namespace Quaneren.UI
       {
         _strFormat = value;
         // Reassigning the value reformats the text with the new format.
-        Value = _d;
+        Value = _value;
       }
     }
 
     public double ValueInUnits
     {
-      get { return Units.FromInches(_d); }
+      get { return Units.FromInches(_value); }
     }
 
     protected override void OnTextChanged (EventArgs e)
@@ -251,19 +251,19 @@ namespace Quaneren.UI
 
     private void UpdateText()
     {
-      double oldValue = _d;
+      double oldValue = _value;
 
-      // Parse writes _d even when the text is invalid or out of range, yet ValueChanged is raised
+      // Parse writes _value even when the text is invalid or out of range, yet ValueChanged is raised
       // only for an in-range change.
-      if (!Parse(Text, out _d))
+      if (!Parse(Text, out _value))
         ForeColor = InvalidNumberColor;
-      else if (_d < Min || _d > Max)
+      else if (_value < Min || _value > Max)
         ForeColor = OutOfRangeColor;
       else
       {
         ForeColor = ValidColor;
 
-        if (oldValue != _d)
+        if (oldValue != _value)
           OnValueChanged(EventArgs.Empty);
       }
     }

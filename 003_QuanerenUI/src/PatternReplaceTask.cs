@@ -16,7 +16,7 @@ namespace Quaneren.UI
 		/// Index of a removed pattern, kept so a later re-add restores its position; -1 until a
 		/// removal has happened.
 		/// </summary>
-		private int _i = -1;
+		private int _removedIndex = -1;
 
 		protected PatternReplaceTask(PatternCollection owner, Pattern oldPattern, Pattern newPattern)
 		{
@@ -31,11 +31,11 @@ namespace Quaneren.UI
 		{
 			if (_old == null)
 			{
-				_owner.AddPattern(_i, _new);
+				_owner.AddPattern(_removedIndex, _new);
 			}
 			else if (_new == null)
 			{
-				_i = _owner.RemovePattern(_old);
+				_removedIndex = _owner.RemovePattern(_old);
 			}
 			else
 			{
