@@ -811,7 +811,7 @@ namespace Templates.Engine.IO.Serialization
                         fontStyle |= FontStyle.Italic;
 
 					// The font size is the Y scale times 72. For example, a scale of 0.5 gives 36.
-					entity = new FontEntity(plotType, Project.DefaultSecondaryLayers, fontCenter, fontAngle, eString, new Font(fontName, (float) (fontScaleY*72), fontStyle), new Point2d(1, 1), true, null);
+					entity = new FontEntity(plotType, Project.DefaultSecondaryLayers, fontCenter, fontAngle, eString, new Font(fontName, (float) (fontScaleY*Quaneren.Core.Constants.POINTS_PER_INCH), fontStyle), new Point2d(1, 1), true, null);
                     break;
                 #endregion
                 #region EInsert/EPlotGroup
