@@ -154,7 +154,7 @@ namespace Quaneren.Vision.Calibration.Screens
                 int result = CalibrationUtilities.UpdateVisionSystemSettings(WizardWindow,
                             new[] { _visionSystem },
                             DataSource.CalibrationSettings);
-                // Only -7 blocks navigation. Any other non-zero result keeps the changed flag set,
+                // Only CadShotEngineErrorUpdatingInfo blocks navigation. Any other non-zero result keeps the changed flag set,
                 // so the upload is retried on the next Forward, but the wizard still moves on.
                 if (result == CadShotEngineErrorUpdatingInfo)
                 {
