@@ -36,9 +36,9 @@ namespace Quaneren.MaterialLibrary.Server
 			var workspaceId = GetFullWorkspaceId(@e.Action.Data.PipeName, @e.Action.Data.WorkspaceId);
 			if (!this._workspaces.ContainsKey(workspaceId)) return;
 
-			// Stops at the first template identical to one already in the workspace, so templates
-			// after it are not sent either. Templates that only share a MaterialId but differ are
-			// still sent, one per call.
+			// Skips each template identical to one already in the workspace; the templates after it
+			// are still sent. Templates that only share a MaterialId but differ are sent too, one
+			// per call.
 			foreach (var template in e.Templates)
 			{
 				var match = this._workspaces[workspaceId].Templates.FirstOrDefault(
@@ -47,7 +47,7 @@ namespace Quaneren.MaterialLibrary.Server
 				{
 					PipeEventLog.Add(@e.Action.Pipe.PipeName, Resources.IdenticalMaterialTemplateInWorkspace,
 						icon: NamedPipeEventIcon.Normal);
-					return;
+					continue;
 				}
 				api.ReadTemplatesAddedToWorkspace(e.Action.Data.WorkspaceId,
 					new [] {template}.ToList().AsReadOnly());
