@@ -157,8 +157,8 @@ namespace Quaneren.MaterialLibrary.Server
         private void NetworkComputerCallback(ComputerNamesFromArpResult result)
         {
             // Counts every callback, including skipped or empty names, so the bar reaches 100 only
-            // once all TotalNames results have arrived. When it does, that final result is never
-            // considered for adding, and detection state is reset so the command can run again.
+            // once all TotalNames results have arrived. When it does, detection state is reset so
+            // the command can run again, and that final result is still considered for adding.
             // Example: with 40 names, the 20th callback gives 50.
             _detectionProgressPercentage = (double)(++_detectionProgressCounter) / result.TotalNames * 100;
             if (_detectionProgressPercentage >= 100)
@@ -168,7 +168,6 @@ namespace Quaneren.MaterialLibrary.Server
                 _isDetectingNetworkComputers = false;
                 RaisePropertyChanged(() => SecurityUsersHeader);
                 DetectNetworkComputersCommand.RaiseCanExecuteChanged();
-                return;
             }
 
             RaisePropertyChanged(() => SecurityUsersHeader);
