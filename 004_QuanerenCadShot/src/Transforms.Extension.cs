@@ -325,8 +325,8 @@ namespace Quaneren.CadShot
 			//Get a bunch of dots off the table
 			var quads = GetCalibrationQuads(calibrationData);
 
-			// With this comparer the kept quad is the one with the lowest Squareness value.
-			var orderedDots = quads.MaxBy((a, b) => b.Squareness - a.Squareness);
+			// With this comparer the kept quad is the one with the highest Squareness value.
+			var orderedDots = quads.MaxBy((a, b) => a.Squareness - b.Squareness);
 
 			var bl = orderedDots.BottomLeft;
 
