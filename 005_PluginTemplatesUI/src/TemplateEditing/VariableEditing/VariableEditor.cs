@@ -448,7 +448,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         {
           if ( setValue ) _value = null;
         }
-        else
+        else if ( result.Type == ExpressionValidityResultType.Valid )
         {
           evaluatedValue = FormulaInterpreter.Evaluate( string.Empty, expression, units, type, _combinedVars,
                                                         evaluatedVars )
