@@ -401,6 +401,7 @@ namespace Plugin.Templates.UI.TemplateEditing.VariableEditing
         case ExpressionValidityResultType.TextVariableFound:
           SetError( string.Format( Resources.InvalidExpressionNoTextVarsAllowed, result.Args ), false );
           break;
+        case ExpressionValidityResultType.Empty:
         case ExpressionValidityResultType.SyntaxError:
           SetError( Resources.InvalidExpressionEvaluationError, false );
           break;
