@@ -1164,10 +1164,10 @@ namespace Quaneren.Plotting.Drivers
                         {
                             LogEvent("ConnectAsync: " + e.Message);
                             _operationException = e;
-                            // After a connect failure execution still continues into the block
-                            // below, so a cancellation or later exception can also take the
-                            // disconnect path.
+                            // The failure state resolves the initialization task, so nothing
+                            // below runs.
                             _manager.Transition(ConnectionFailure, StateManager.FailureStyle.Hard);
+                            return;
                         }
 
                         try
