@@ -22,17 +22,18 @@ namespace Quaneren.Plotting.Sorting
             public MountPoint MountPoint { get; private set; }
 
             /// <summary>
-            /// Shared by both states and reset by Clear or ClearTemp, so the committed and
-            /// temporary states can overwrite each other's constraint.
+            /// Shared by both states: the temporary state may overwrite it, and ClearTemp puts back
+            /// the constraint the point was committed with.
             /// </summary>
             public ToolMountConstraint ToolConstraint { get; private set; }
+            private ToolMountConstraint _inUseConstraint;
 
             // Contains a boolean indicating if the mount point is in use.
             public bool InUse { get; private set; }
             public bool SetInUse(ToolMountConstraint constraint = ToolMountConstraint.Any)
             {
                 if (InUse) return false;
-                ToolConstraint = constraint;
+                ToolConstraint = _inUseConstraint = constraint;
                 InUse = true;
                 return true;
             }
@@ -59,7 +60,7 @@ namespace Quaneren.Plotting.Sorting
             public void ClearTemp()
             {
                 TempInUse = false;
-                ToolConstraint = ToolMountConstraint.Any;
+                ToolConstraint = InUse ? _inUseConstraint : ToolMountConstraint.Any;
             }
 
             public void SyncTemp()
@@ -254,8 +255,8 @@ namespace Quaneren.Plotting.Sorting
 
                 _mountPointItems[indexMpItemSelected].SetTempInUse(tool.ToolMountConstraint);
             }
-            // Only temporary marks are cleared; a swap done during the trial may already have
-            // changed the committed constraint.
+            // Only temporary marks are cleared; committed points get back the constraint they
+            // were mounted with.
             ClearMountPointsTemps();
 
             // Mount the tools as all tools are able to be mounted
