@@ -67,7 +67,7 @@ namespace Quaneren.Presentation.Project.Actions
 
 			// The displacement is the release point in canvas coordinates, so the imported
 			// patterns are placed relative to the drop point.
-			var displacement = Canvas.Viewer.GetCanvasPoint(InputEventManager.ClickPoint.ToVector2()).ToPoint2d();
+			var displacement = Canvas.Viewer.GetCanvasPoint(InputEventManager.ReleasePoint.ToVector2()).ToPoint2d();
 
 			var clones = state.Patterns.Select(p => p.With(location: p.Location + displacement)).ToReadOnly();
 
