@@ -32,8 +32,8 @@ namespace Quaneren.Presentation.Project.Features
 
             var updatedCircle = new Circle2d(entity.Center, radius, entity.Direction);
 
-            // Otherwise the circle gets the new radius and is moved to the reference layer,
-            // keeping centre and direction.
+            // Otherwise the circle gets the new radius and is moved to the reference layer, if one
+            // is given, keeping centre and direction.
             return entity.With(layer: referenceLayer, geometry: updatedCircle);
         }
 
@@ -84,7 +84,7 @@ namespace Quaneren.Presentation.Project.Features
             if (!updatedDiameter.DialogResult || !updatedDiameter.Diameter.HasValue)
                 return;
 
-            var updatedPattern = GetPatternWithNewFiducials(pattern, updatedDiameter.Diameter.Value, fiducialLayer);
+            var updatedPattern = GetPatternWithNewFiducials(pattern, updatedDiameter.Diameter.Value, updatedDiameter.ChangeToReference ? fiducialLayer : null);
 
             if (updatedPattern == null)
                 return;
