@@ -358,14 +358,14 @@ namespace Quaneren.Conversion.Cmd
             var notchString = new StringBuilder();
             
             // Inline notches become a two-point segment from vertex to terminus. A punch or notch
-            // layer is cut instead, since a segment cannot be punched. The layer lookup here has
-            // no fallback, so an unmapped layer throws.
+            // layer is cut instead, since a segment cannot be punched. An unmapped layer gets the
+            // pen tag from LayerName.
             if (options.CutNotchesInline)
             {
                 notchString.Append("<SEGP>    ");
                 notchString.AppendLine(PointToString(t.Transform(np.Vertex)));
 
-                if (toolMap[entity.Layer].ProcessType == ProcessType.Punch || toolMap[entity.Layer].ProcessType == ProcessType.Notch)
+                if (toolMap.ContainsKey(entity.Layer) && (toolMap[entity.Layer].ProcessType == ProcessType.Punch || toolMap[entity.Layer].ProcessType == ProcessType.Notch))
                     notchString.Append("   <CUTME>");
                 else notchString.Append(LayerName(entity, toolMap));
                 
@@ -404,7 +404,7 @@ namespace Quaneren.Conversion.Cmd
             // A point on a drilling layer is written as a single drill hit. Any other process
             // draws its crosshairs and label, placed by the point's own rotation and center first
             // and then by the export transform.
-            if (toolMap[entity.Layer].ProcessType == ProcessType.Drill)
+            if (toolMap.ContainsKey(entity.Layer) && toolMap[entity.Layer].ProcessType == ProcessType.Drill)
             {
                 pointString.Append("<DRIL>    ");
                 pointString.AppendLine(PointToString(t.Transform(pe.Center)));
