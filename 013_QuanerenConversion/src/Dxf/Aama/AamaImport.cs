@@ -99,7 +99,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                         continue;
                     case DxfText _:
                     case DxfMText _:
-                        _conversionDictionary[dxfEntity.GetType()].Invoke(dxfEntity, options.Units, textCollection, updatedOptions, importLayers);
+                        _conversionDictionary[dxfEntity.GetType()].Invoke(dxfEntity, updatedOptions.Units, textCollection, updatedOptions, importLayers);
                         continue;
                     case DxfInsert dxfInsert:
                         EntityCollection blockEntityCollection = new EntityCollection();
@@ -112,7 +112,7 @@ namespace Quaneren.Conversion.Dxf.Aama {
                         // All other top-level geometry that has a converter goes into the same
                         // collection as the text, which becomes the boxed piece.
                         if(_conversionDictionary.TryGetValue(dxfEntity.GetType(), out DxfImport.EntityConversionFunction function))
-                            function(dxfEntity, options.Units, textCollection, updatedOptions, importLayers);
+                            function(dxfEntity, updatedOptions.Units, textCollection, updatedOptions, importLayers);
                         break;
                 }
             }
