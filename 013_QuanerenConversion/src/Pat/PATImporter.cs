@@ -488,6 +488,11 @@ namespace Quaneren.Conversion.Pat
                     }
             }
 
+            // A template update rebuilds this material's nests under the same PersistentId, so the
+            // nest to open is looked up again in Nests.
+            if (returnedNest != null)
+                returnedNest = Nests.First(n => n.PersistentId == returnedNest.PersistentId);
+
             MaterialTemplates.Add(material);
             // Speeds are keyed by the final template. Cut 1 and cut 2 both use maxSpeed2.
             MaxPlotSpeeds.Add(material, new PositiveDouble(maxSpeed1));
