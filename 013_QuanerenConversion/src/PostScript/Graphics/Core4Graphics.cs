@@ -338,8 +338,16 @@ namespace Quaneren.Conversion.PostScript.Graphics
 
         public override void Clip()
         {
-            // Entities of the clip path are moved to the reference layer.
+            // Entities of the clip path are moved to the reference layer, also where ClosePath has
+            // already copied them into Entities.
+            var plotted = this.CurrentPath.ToList();
             Core4Graphics.SetPlotType(this.CurrentPath, Project.DefaultReferenceLayer);
+            for (int index = 0; index < plotted.Count; ++index)
+            {
+                int at = this.Entities.IndexOf(plotted[index]);
+                if (at >= 0)
+                    this.Entities[at] = this.CurrentPath[index];
+            }
             ImportLog.WriteLine("Clipping not implemented!");
         }
 
