@@ -116,9 +116,9 @@ namespace Quaneren.Conversion.PostScript.Operators
     {
         public override void Execute( PostScriptContext postScriptContext )
         {
-            PostScriptMatrix matrix = postScriptContext.PopMatrix();
+            PostScriptMatrix matrix = new PostScriptMatrix();
 
-            matrix.Set( postScriptContext.CurrentGraphics.DefaultMatrix );
+            matrix.Set( postScriptContext.PopMatrix() );
 
             postScriptContext.CurrentGraphics.CurrentMatrix = matrix;
         }
