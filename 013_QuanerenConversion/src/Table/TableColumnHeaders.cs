@@ -7,8 +7,8 @@ namespace Quaneren.Conversion.Table
         private readonly Dictionary<string, int> _columns = new Dictionary<string, int>();
 
         /// <summary>
-        /// Duplicate headers keep the first position, and the index counts only distinct headers,
-        /// so with A, B, A, C the header C maps to 2.
+        /// Duplicate headers keep the first position, and the index counts every header cell,
+        /// so with A, B, A, C the header C maps to 3.
         /// </summary>
         public TableColumnHeaders(string[] headers)
         {
@@ -17,6 +17,7 @@ namespace Quaneren.Conversion.Table
             {
                 if (_columns.ContainsKey(header))
                 {
+                    index++;
                     continue;
                 }
                 _columns.Add(header, index);
