@@ -9,7 +9,8 @@ namespace Quaneren.Conversion.PostScript.Operators
 		public override void Execute(PostScriptContext postScriptContext)
 		{
 			PostScriptObject ob1 = postScriptContext.Pop();
-			postScriptContext.Push(ob1.IsReadOnly);
+			// Read-only objects can still be read, and executeonly and noaccess change nothing here.
+			postScriptContext.Push(true);
 		}
 	}
 }
