@@ -4,8 +4,10 @@ using System.Linq;
 using System.Text;
 using Quaneren.Conversion;
 using Quaneren.Conversion.Dxf;
+using Quaneren.Conversion.Dxf.Aama;
 using Quaneren.Core;
 using Quaneren.Core.Entities;
+using Quaneren.Core.Plotting;
 using WW.Cad.IO;
 using WW.Cad.Model;
 using WW.Cad.Model.Entities;
@@ -140,6 +142,24 @@ namespace Quaneren.Tests.Conversion
 
             var center = ToEntityConversionFunctions.FindCenterOfRotatedText(text.InsertionPoint, text.TextBounds, Math.PI / 2, LengthUnits.Inches);
             Assert.Equal(new[] { -1.0, 5.0 }, Native(center));
+        }
+
+        [Fact]
+        public void AamaLooseLineIsReadInTheUnitsOfTheFile()
+        {
+            // The file says inches (in a comment, as text needs fonts); the caller's options say
+            // millimetres.
+            string path = Write("units.dxf",
+                "999", "UNITS: ENGLISH",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "LINE", "8", "1", "10", "0", "20", "0", "30", "0", "11", "10", "21", "0", "31", "0",
+                "0", "ENDSEC", "0", "EOF");
+            var importLayers = new ImportLayers(new ToolCollection { new MarkingTool(), new CuttingTool("Knife"), new DrillTool() });
+
+            var pattern = AamaImport.BuildPatterns(path, new DxfLoadOptions { Units = LengthUnits.Millimeters, ShowImportOptionsDialog = false }, importLayers).Single();
+
+            var line = Assert.Single(pattern.Entities.OfType<LineEntity>());
+            Assert.Equal(10, line.A.DistanceTo(line.B), 6);
         }
 
         private string Write(string name, params string[] lines)

@@ -134,6 +134,16 @@ namespace Quaneren.Tests.Conversion
             Assert.Equal(4, line.A.DistanceTo(line.B), 6);
         }
 
+        [Fact]
+        public void CmdPointOnALayerWithoutAToolIsDrawnWithThePen()
+        {
+            var point = new PointEntity(new Layer("Unmapped"), Project.DefaultSecondaryLayers, P(1, 1), 0, new NonnegativeDouble(0.25));
+
+            string cmd = new EntityToCmdConversionFunctions().ConversionDictionary[typeof(PointEntity)](point, Point2d.Zero, 0, new ToolReferenceMap(), new CmdExportOptions());
+
+            Assert.Contains("<PENME>", cmd);
+        }
+
         private static Pattern ImportCmd(params string[] lines)
         {
             using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n")))

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using Quaneren.Conversion;
 using Quaneren.Conversion.Pat;
 using Xunit;
 
@@ -38,6 +39,25 @@ namespace Quaneren.Tests.Conversion
             var archive = new CArchive(new MemoryStream(Bytes(w => w.Write((ushort)0x8002))));
 
             Assert.Throws<PatParseException>(() => archive.ReadObjectType());
+        }
+
+        [Fact]
+        public void StripedMaterialKeepsItsOpenedTableAsTheCurrentNest()
+        {
+            // Version 1, no patterns, one vertically striped material whose only table is the
+            // one to open, and no dynamic entities.
+            var reader = new PATImporter(new ImportLayers(new Quaneren.Core.Plotting.ToolCollection()));
+            reader.ProcessPatFile(new MemoryStream(Bytes(w =>
+            {
+                w.Write((ushort)1); w.Write((ushort)0); w.Write(0); w.Write((ushort)1);
+                w.Write((byte)5); w.Write(Encoding.ASCII.GetBytes("Denim"));
+                w.Write(10.0); w.Write(10.0); w.Write(60.0); w.Write(0.0); w.Write(0u);
+                w.Write(1); w.Write(0); w.Write(1); w.Write((byte)0); w.Write((ushort)0);
+                w.Write(1u); w.Write(0u); w.Write(0.0); w.Write(1.0); w.Write(0.0); w.Write(1.0); w.Write(0.0);
+                w.Write((ushort)0);
+            })), (p, i) => "P", 40);
+
+            Assert.Same(Assert.Single(reader.Nests), reader.CurrentNest);
         }
 
         private static byte[] Bytes(System.Action<BinaryWriter> write)

@@ -73,6 +73,19 @@ namespace Quaneren.Tests.Conversion
         }
 
         [Fact]
+        public void SetmatrixMakesACopyOfItsOperandTheCurrentMatrix()
+        {
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>());
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "/m matrix currentmatrix def [2 0 0 2 10 20] setmatrix 1 1 moveto m setmatrix 5 0 translate m setmatrix 1 1 lineto"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[] { "moveto 12,22", "lineto 1,1" }, graphics.Calls);
+        }
+
+        [Fact]
         public void TrigonometryTakesAndGivesAnglesInDegrees()
         {
             var graphics = new PathGraphics();
@@ -96,6 +109,19 @@ namespace Quaneren.Tests.Conversion
 
             Assert.True(loaded);
             Assert.Equal(new[] { "moveto 0,0", "lineto 5,5" }, graphics.Calls);
+        }
+
+        [Fact]
+        public void RcheckReportsStringsReadableWhetherReadOnlyOrNot()
+        {
+            var graphics = new PathGraphics();
+            var context = new PostScriptContext(graphics, new List<string>());
+
+            bool loaded = new PostScriptScanner(context, null).Load(new StringReader(
+                "(abc) rcheck { 1 1 moveto } if (abc) readonly rcheck { 2 2 moveto } if"));
+
+            Assert.True(loaded);
+            Assert.Equal(new[] { "moveto 1,1", "moveto 2,2" }, graphics.Calls);
         }
 
         /// <summary>
@@ -216,5 +242,29 @@ namespace Quaneren.Tests.Conversion
                 Directory.Delete(folder, true);
             }
         }
+
+        #region Clipping
+
+        /// <summary>
+        /// A clip path closed before clip, as is usual, imports on the reference layer; the path
+        /// stroked after it stays on the plot layer. Each closed path is a polyline and its
+        /// closing line.
+        /// </summary>
+        [Fact]
+        public void ClosedClipPathImportsOnTheReferenceLayer()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "clip-" + System.Guid.NewGuid().ToString("N") + ".eps");
+            var eps = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\n" +
+                "newpath 0 0 moveto 144 0 lineto 144 144 lineto 0 144 lineto closepath clip\n" +
+                "newpath 36 36 moveto 108 36 lineto 108 108 lineto closepath stroke\n"));
+
+            var pattern = new PostScriptImporter().ImportPostScript(file, eps);
+            File.Delete(Path.ChangeExtension(file, ".txt"));
+
+            Assert.Equal(2, pattern.Entities.Count(e => e.Layer == Quaneren.Core.Project.DefaultReferenceLayer));
+            Assert.Equal(2, pattern.Entities.Count(e => e.Layer == Quaneren.Core.Project.DefaultPlotLayer));
+        }
+
+        #endregion
     }
 }

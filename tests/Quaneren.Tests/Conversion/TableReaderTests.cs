@@ -43,6 +43,17 @@ namespace Quaneren.Tests.Conversion
         }
 
         [Fact]
+        public void CsvColumnsAfterARepeatedHeaderKeepTheirPlace()
+        {
+            string path = Path.Combine(_folder, "repeated.csv");
+            File.WriteAllText(path, "Pattern,Note,Note,Count\nFront,a,b,2\n");
+
+            var table = CsvReader.Read(path, new[] { "Pattern", "Count" }, new[] { "Count" });
+
+            Assert.Equal(new[] { "2" }, table.GetColumnValues("Count"));
+        }
+
+        [Fact]
         public void ExcelRowsKeepTheirColumnsAndBlankRowsAreSetAside()
         {
             string path = Path.Combine(_folder, "order.xlsx");

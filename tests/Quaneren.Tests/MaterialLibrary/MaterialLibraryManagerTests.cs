@@ -7,6 +7,7 @@ using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Nesting.Materials;
 using Quaneren.MaterialLibrary.Server;
 using Quaneren.MaterialLibrary.Server.Actions;
+using Quaneren.MaterialLibrary.Server.Data;
 using Xunit;
 
 namespace Quaneren.Tests.MaterialLibrary
@@ -29,6 +30,13 @@ namespace Quaneren.Tests.MaterialLibrary
 
             Assert.Equal("Root", MaterialLibraryManager.GetGroupPath(root));
             Assert.Equal("Root\\Fabrics\\Wool", MaterialLibraryManager.GetGroupPath(wool));
+        }
+
+        [Fact]
+        public void SettingTheDefaultGroupNeedsTheEditingRight()
+        {
+            // The manager runs an action only for a client whose rights hold every flag it needs.
+            Assert.Equal(SecurityRights.AllowEditing, new SetDefaultMaterialGroupAction(null, "Root\\Wool").SecurityRights);
         }
 
         [Fact]

@@ -130,6 +130,26 @@ namespace Quaneren.Tests.Plotting
             }
         }
 
+        [Fact]
+        public async Task AnUnreachableTableFailsToConnectWithoutReportingItConnected()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            using (var driver = MakeDriver(port, new QueryControllerSettingsResult(), out _))
+            {
+                var connected = false;
+                driver.TableConnectedEvent += (sender, e) => connected = true;
+
+                Assert.Equal(InitializationResult.ConnectionFailure, await driver.InitializeAsync());
+                await Task.Delay(500);
+
+                Assert.False(connected);
+            }
+        }
+
         /// <summary>
         /// The table controller stand-in (stubs/PlotterController), reached through the plotter's
         /// connection pointed at this machine, as PatternSmith's plot job runs it: the plotter holds

@@ -3,6 +3,8 @@ using Quaneren.Core.Nesting.Pattern;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Sorting;
 using Quaneren.Core.Plotting.Sorting.Collections;
+using Quaneren.Plotting.Plotters;
+using Quaneren.Plotting.Sorting;
 using Xunit;
 
 namespace Quaneren.Tests.Plotting
@@ -40,6 +42,19 @@ namespace Quaneren.Tests.Plotting
             var frames = new ConveyerFrames<int>(new[] { Frame(Guid.NewGuid()), Frame(id) }, options);
 
             Assert.True(frames.IsPatternInAnUpcomingFrame(0, 0, id));
+        }
+
+        [Fact]
+        public void AMountedSteeredToolKeepsItsSlotAfterMoreToolsAreMounted()
+        {
+            var container = new MountPointsContainer(new[] { Plotter.DefaultPenMountPoint, Plotter.DefaultSteeredMountPoint, Plotter.DefaultSteeredMountPoint });
+            NotchTool Steered() => new NotchTool("Steered", NotchTool.DefaultColor, NotchTool.DefaultWidth, null, ToolMountConstraint.Steered1);
+
+            Assert.True(container.MountTool(Steered()));
+            Assert.True(container.MountTools(new Tool[] { new MarkingTool() }));
+
+            // The one steered slot is taken, so a second steered tool waits for the next pass.
+            Assert.False(container.MountTool(Steered()));
         }
     }
 }
