@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml;
 using System.Windows.Data;
 using Quaneren.Core.IO;
 using System.ComponentModel;
@@ -130,6 +131,21 @@ namespace Quaneren.Presentation.Core.FileSystem
             return new DataContractSerializer(typeof(RecentItemCollection), "Recent", "http://www.quaneren.com/xml/recent");
         }
 
+        /// <summary>
+        /// Writes the collection as WriteObject does, with the maximum count as an attribute of
+        /// the root element, because a collection data contract writes only its items.
+        /// </summary>
+        private static void WriteObject(DataContractSerializer serializer, Stream stream, RecentItemCollection collection)
+        {
+            using (var writer = XmlDictionaryWriter.CreateTextWriter(stream, System.Text.Encoding.UTF8, false))
+            {
+                serializer.WriteStartObject(writer, collection);
+                writer.WriteAttributeString("MaximumCount", XmlConvert.ToString(collection._maximumCount));
+                serializer.WriteObjectContent(writer, collection);
+                serializer.WriteEndObject(writer);
+            }
+        }
+
         #endregion
 
         #region Public Methods
@@ -146,7 +162,7 @@ namespace Quaneren.Presentation.Core.FileSystem
             {
                 using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
                 {
-                    serializer.WriteObject(fileResult.Stream, collection);
+                    WriteObject(serializer, fileResult.Stream, collection);
                 }
                 return true;
             }
@@ -162,7 +178,7 @@ namespace Quaneren.Presentation.Core.FileSystem
                 {
                     using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
                     {
-                        serializer.WriteObject(fileResult.Stream, collection);
+                        WriteObject(serializer, fileResult.Stream, collection);
                     }
                     return true;
                 }
@@ -179,10 +195,15 @@ namespace Quaneren.Presentation.Core.FileSystem
             using (var fileResult = FileUtilities.CallabexOpenStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None, defaultDelayBetweenAttempts: 100))
             {
                 var serializer = GetSerializer();
-                var result = (RecentItemCollection)serializer.ReadObject(fileResult.Stream);
+                var reader = XmlDictionaryReader.CreateTextReader(fileResult.Stream, XmlDictionaryReaderQuotas.Max);
+                reader.MoveToContent();
+                var maximumCount = reader.GetAttribute("MaximumCount");
+                var result = (RecentItemCollection)serializer.ReadObject(reader);
                 
-                // The stored MaximumCount is read along with the items, so trimming is applied
-                // against the saved cap, not the default.
+                // The stored MaximumCount is read from the root element's attribute, so trimming is
+                // applied against the saved cap; a file written without it keeps the default.
+                if (maximumCount != null)
+                    result._maximumCount = XmlConvert.ToInt32(maximumCount);
                 result.ConstrainToMaximumCount();
 
                 return result;
