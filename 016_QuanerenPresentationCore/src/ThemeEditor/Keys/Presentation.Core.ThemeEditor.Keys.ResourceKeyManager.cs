@@ -628,11 +628,16 @@ namespace Quaneren.Presentation.Core.ThemeEditor.Keys
 
             var items = _containerDictionary[_selectedContainerType];
 
-            // GetUniqueName fills the "{0}" in "NewName{0}" so the result differs from the
-            // existing names.
-            var nameStr = items.Select(i => i.Name).GetUniqueName("NewName{0}");
-
             var category = lastItem != null ? lastItem.Category : "None";
+
+            // GetUniqueName fills the "{0}" in "NewName{0}" so the result differs from the
+            // existing names; with prefixing on, names that carry the category prefix are compared
+            // without it, so the prefixed name is unique too.
+            var nameStr = items
+                .Select(i => _prefixCategoryToName && category != "None" && i.Name.StartsWith(category, StringComparison.Ordinal)
+                    ? i.Name.Substring(category.Length)
+                    : i.Name)
+                .GetUniqueName("NewName{0}");
 
             // With prefixing on and a real category, the category is prepended; category "Brushes"
             // and "NewName1" give "BrushesNewName1".
