@@ -20,7 +20,8 @@ namespace Quaneren.Presentation.Core.Actions
       }
       catch (System.InvalidOperationException)
       {
-        AssociatedObject.DialogResult = false;
+        // Such a window takes no result at all, so setting another one would throw again; it
+        // is only closed below.
       }
 
       try
