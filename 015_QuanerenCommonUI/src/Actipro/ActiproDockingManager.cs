@@ -111,9 +111,10 @@ namespace Quaneren.Common.UI.Actipro
 			var toolWindow = GetToolWindow(name);
 			if (toolWindow != null)
 			{
-				// Content is cleared before closing so the window no longer holds the view.
-				toolWindow.Content = null;
+				// Content is cleared after closing, so the WindowClosed notification still carries
+				// the view and the window no longer holds it afterwards.
 				toolWindow.Close();
+				toolWindow.Content = null;
 			}
 		}
 
