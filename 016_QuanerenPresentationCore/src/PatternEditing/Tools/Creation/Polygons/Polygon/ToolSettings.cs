@@ -78,6 +78,17 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
                             AtomicReader.ReadAsEnum<PolygonLengthMode>,
                             AtomicBuilder.BuildAsIs<PolygonLengthMode>)
                     });
+
+            LengthModeUpdateDefault = true;
+            LengthModeUpdateElement =
+                new AtomicElement<bool>("_lengthModeUpdate", LengthModeUpdateDefault,
+                    new[]
+                    {
+                        new AtomicVersion<bool>(1,
+                            ToolSettingsXmlConstants.V0001.LengthModeUpdate,
+                            AtomicReader.ReadAsBoolean,
+                            AtomicBuilder.BuildAsIs<bool>)
+                    });
         }
 
         #endregion
@@ -223,12 +234,12 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
 
         #region LengthModeUpdate
 
-        /// <summary>
-        /// This flag is saved through a DataMember name, not through an AtomicElement with a
-        /// versioned XML name like the other settings, and defaults to true.
-        /// </summary>
+        public static readonly bool LengthModeUpdateDefault;
+
+        public static readonly AtomicElement<bool> LengthModeUpdateElement;
+
         [DataMember(Name = "LengthModeUpdate")]
-        private bool _lengthModeUpdate = true;
+        private bool _lengthModeUpdate = LengthModeUpdateDefault;
 
         public bool LengthModeUpdate
         {

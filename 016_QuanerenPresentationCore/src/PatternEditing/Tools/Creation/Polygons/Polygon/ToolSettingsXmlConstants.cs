@@ -3,8 +3,7 @@ using System.Xml.Linq;
 namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Polygon
 {
     /// <summary>
-    /// Saved setting names for the polygon tool. LengthMode has no "Update" name, unlike Sides and
-    /// Length.
+    /// Saved setting names for the polygon tool.
     /// </summary>
     public static class ToolSettingsXmlConstants
     {
@@ -15,6 +14,7 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Polygons.Poly
             public static readonly XName Length = XName.Get("Length");
             public static readonly XName LengthUpdate = XName.Get("LengthUpdate");
             public static readonly XName LengthMode = XName.Get("LengthMode");
+            public static readonly XName LengthModeUpdate = XName.Get("LengthModeUpdate");
         }
     }
 }
