@@ -299,8 +299,10 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Creation.Texts.Barcode
           RaisePropertyChanged(() => Height);
         }
 
-        // Adjusts the current LastCreatedPoint and tangent vector
-        var tangentVector = Point2d.Zero;
+        // The tangent at the clicked point gives the angle and the side the seam offset goes to
+        var tangentVector = visual.Entity.As<LineEntity, Point2d?>(e => e.StartVector) ??
+                            visual.Entity.As<PolyEntity, Point2d?>(e => e.Geometry.GetSegment(e.Geometry.ClosestSegment(point)).V.Unit()) ??
+                            visual.Entity.As<CurveEntity, Point2d?>(e => e.Curve.TangentAtT(e.Curve.GetClosestTval(point))) ?? Point2d.Zero;
         LastCreatedPoint = GetVisualPoint(visual, point, tangentVector, desiredTextHeight);
         _angle = tangentVector.Angle;
       }
