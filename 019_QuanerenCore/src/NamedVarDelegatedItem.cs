@@ -29,10 +29,15 @@ namespace Quaneren.Core
             return (object)this._call(obj, _ni) as U;
         }
 
+        public override U? GetS<U>(object obj)
+        {
+            return (object)this._call(obj, _ni) as U?;
+        }
+
         public override double? Get_s(object obj)
         {
-            // With T as double?, only this getter and Get<U> with a matching type return a value;
-            // the other getters give null.
+            // With T as double?, only this getter, GetS<double> and Get<U> with a matching type
+            // return a value; the other getters give null.
             return (object)this._call(obj, _ni) as double?;
         }
 
