@@ -106,13 +106,13 @@ namespace Quaneren.Core.Nesting.Pattern
         }
 
         /// <summary>
-        /// Enforce is left out, so two quotas that differ only in Enforce compare equal and hash
-        /// the same. Throws when other is null.
+        /// Throws when other is null.
         /// </summary>
         public bool Equals(QuotaConstraint other)
         {
             return BaseQuota == other.BaseQuota &&
-                   Multiplier == other.Multiplier;
+                   Multiplier == other.Multiplier &&
+                   Enforce == other.Enforce;
         }
         public static bool operator ==(QuotaConstraint obj1, QuotaConstraint obj2)
         {
