@@ -7,7 +7,7 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
 
     /// <summary>
     /// Orders figure collections row first, by Y, and then by X within a row, using a 0.1 tolerance
-    /// on Y only. Equal X values never return 0, so the ordering is not antisymmetric.
+    /// on Y only. Equal X values within a row compare as 0.
     /// </summary>
     public class ColumnFigureCollectionComparer : IComparer<FigureCollection>
     {
@@ -69,12 +69,11 @@ namespace Quaneren.Core.Plotting.Sorting.Sorters
                 bVal = b.GetBounds().Max.X;
             }
 
-            // With no tolerance here, two different collections with equal X both get 1 when
-            // Ascending is used.
+            // No tolerance here: only exactly equal X values give 0.
             if (_horizontalOrder == HorizontalOrder.Ascending)
-                return aVal < bVal ? -1 : 1;
+                return aVal.CompareTo(bVal);
             else
-                return aVal < bVal ? 1 : -1;
+                return bVal.CompareTo(aVal);
         }
     }
 }
