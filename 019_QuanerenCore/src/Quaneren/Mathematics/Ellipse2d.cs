@@ -48,8 +48,10 @@ namespace Quaneren.Mathematics
             {
                 Point2d pt = Lhoz.A + Lhoz.V * d1[d1i];
                 // Converts the hit angle to a curve parameter, 0 at the start and 1 at the end of
-                // the sweep.
-                double Theta = (pt.Angle - StartAngle) / SweepAngle;
+                // the sweep. The angle is first taken within one turn from StartAngle in the
+                // sweep's direction, since pt.Angle only runs from -π to π.
+                double dDelta = ((pt.Angle - StartAngle) % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI);
+                double Theta = (SweepAngle < 0 && dDelta > 0 ? dDelta - 2 * Math.PI : dDelta) / SweepAngle;
 
                 if (I.Contains(Theta)) list.Add(Theta);
             }
