@@ -85,10 +85,12 @@ namespace Quaneren.Mathematics
 
                     // t runs from 0 at the axis at angle 0 to 1 at 90 degrees within each
                     // quadrant, so the step blends linearly between the outer and inner limits.
-                    if (dTheta > 3 * dHalfPi) t = 4 - dTheta / dHalfPi;       //Quad-IV
-                    else if (dTheta > Math.PI) t = dTheta / dHalfPi - 2;      //Quad-III
-                    else if (dTheta > dHalfPi) t = 2 - dTheta / dHalfPi;      //Quad-II
-                    else t = dTheta / dHalfPi;                              //Quad-I
+                    // The quadrant is found from the angle taken within 0 to 2π.
+                    double dQuad = (dTheta % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI);
+                    if (dQuad > 3 * dHalfPi) t = 4 - dQuad / dHalfPi;       //Quad-IV
+                    else if (dQuad > Math.PI) t = dQuad / dHalfPi - 2;      //Quad-III
+                    else if (dQuad > dHalfPi) t = 2 - dQuad / dHalfPi;      //Quad-II
+                    else t = dQuad / dHalfPi;                              //Quad-I
 
                     double dErr = t * (dInner - dOuter) + dOuter;
 
