@@ -405,11 +405,11 @@ namespace Templates.Engine.Variables
 
             if (nativeValue == null)
             {
-                // If the expression is unchanged, the evaluated value is carried over. However, if
-                // units also change, the native value is kept as stored and is not rescaled.
-                if (expression != null && expression.Equals(_expression) && _hasValue)
+                // If the expression is unchanged or not given, the evaluated value is carried over.
+                // However, if units also change, the native value is kept as stored and is not rescaled.
+                if ((expression == null || expression.Equals(_expression)) && _hasValue)
                 {
-                    return GetVariable(name ?? Name, expression, NativeValue, tools ?? ToolSet, newType,
+                    return GetVariable(name ?? Name, expression ?? Expression, NativeValue, tools ?? ToolSet, newType,
                         units ?? Units, ExpressionUsesMeasuredLength, true);
                 }
 
