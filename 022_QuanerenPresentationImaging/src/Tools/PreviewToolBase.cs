@@ -34,9 +34,9 @@ namespace Quaneren.Presentation.Imaging.Tools
             // Escape and a right-button release both map to BackId, so either one cancels the
             // tool.
             yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
-            // Fires on mouse up with the left button released and the right button pressed, as
-            // passed here.
-            yield return new MouseProfile(BackId, MouseEvent.MouseUp, System.Windows.Input.MouseButtonState.Released, System.Windows.Input.MouseButtonState.Pressed);
+            // Fires on mouse up when the changed button is the right one; mouse-up profiles are
+            // matched by the changed button, not by button states.
+            yield return new MouseProfile(BackId, MouseEvent.MouseUp, MouseButton.Right);
         }
         #endregion
 
