@@ -75,8 +75,12 @@ namespace Plugin.Slicer {
                 // If we didn't find a perimeter entity, just apply it to the first one we can.  We know it's close because the perimeter measured as closed, so
                 // we can apply it anywhere.
                 if (firstPerimeterEntityFound == null) {
-                    // Throws if no tool reference has the perimeter process type.
-                    perimeterLayer = toolReferences.First((t) => t.Value.ProcessType == ProcessType.Cut).Key;
+                    // If no tool reference has the perimeter process type, the user is told and nothing is sliced.
+                    perimeterLayer = toolReferences.FirstOrDefault((t) => t.Value.ProcessType == ProcessType.Cut).Key;
+                    if (perimeterLayer == null) {
+                        UniformMessageBox.ShowInformation(string.Format(Resources.CantSlicePattern, pattern.Name));
+                        return null;
+                    }
                 }
                 // We found a perimeter, so use that layer
                 else {
