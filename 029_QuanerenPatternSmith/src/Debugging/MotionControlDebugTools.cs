@@ -181,6 +181,11 @@ namespace Quaneren.PatternSmith.Debugging
                 }
             }
 
+            // Each bezier, alone or in a group, is subdivided for the steered tool into the elements
+            // of the "beziers" copy.
+            foreach (var curve in converted.SelectMany(e => e is BezierGroupEntity g ? g.Geometry.Curves.OfType<CoreBezier>() : e is BezierEntity b ? new[] { b.Geometry } : new CoreBezier[0]))
+                elements.AddRange(MotionControl.Engine.Elements.BezierSegmentFactory.SubdivideBezier(ToBezier(curve), toolInstance, config));
+
             // First throws InvalidOperationException when no layer name contains "Mark". The match
             // is case-sensitive.
             var layer = document.Project.Layers.First(l => l.Name.Contains("Mark"));
