@@ -559,11 +559,8 @@ namespace Quaneren.PatternSmith
                 // found by name once loading has created it.
                 DocumentManager.IsLoadingChanged += delegate
                     {
-                        // Don't set count if 0, since it's unspecified - default options are used in this case
-                        if (helper == null || helper.PlotCount == 0)
-                            return;
-
-                        RegisterDocumentPlottingOnLoaded(fileName, helper.PlotCount);
+                        // Don't take the count if 0, since it's unspecified - the default of one run is used in this case
+                        RegisterDocumentPlottingOnLoaded(fileName, helper == null || helper.PlotCount == 0 ? 1 : helper.PlotCount);
                         PlotDocumentToFileOnLoaded(fileName);
                     };
             }
