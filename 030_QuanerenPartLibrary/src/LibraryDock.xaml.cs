@@ -32,7 +32,7 @@ namespace Quaneren.PartLibrary
 			MainDockSite.WindowRegistered += LibraryDock_WindowRegistered;
 		}
 
-		private DockSiteLayoutSerializer _layoutSerializer;
+		private DockSiteLayoutSerializer _layoutSerializer = new DockSiteLayoutSerializer();
 
 		private static void LibraryDock_WindowRegistered(object sender, DockingWindowEventArgs e)
 		{
@@ -68,7 +68,7 @@ namespace Quaneren.PartLibrary
 
 		public void SaveLayout()
 		{
-			// This uses the serializer that LoadLayout creates, so LoadLayout must have run first.
+			// The serializer is made with the dock, so saving works even when LoadLayout failed.
 			using var result = FileUtilities.CallabexOpenStream(ApplicationContainer.DockingFile, FileMode.Create, FileAccess.Write, FileShare.None);
 			if (result.Success)
 			{
