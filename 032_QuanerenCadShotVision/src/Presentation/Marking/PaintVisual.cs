@@ -62,7 +62,7 @@ namespace Quaneren.CadShotVision.Presentation.Marking
                                                                                           PolylineBuilder.Make( 
                                                                                                                 new Poly2d( layer.CanvasPoints ) ),
                                                                                           Matrix3x2.Identity ),
-                                                                 Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Stroked,
+                                                                 Editor.Brushes.User[ layer.Color ], BasicElementFlags.None, GeometryDrawMethod.Stroked,
                                                                  (float) diameter, GeometryStrokeWidthOptions.UseStrokeWidthFromElement, new StrokeStyle( Canvas.Factory, GetStrokeStyle( layer.BrushType ) ) ) )
                 {
                     RenderingGroup = CadShotEditorMode.ElementSelection,
@@ -98,7 +98,7 @@ namespace Quaneren.CadShotVision.Presentation.Marking
                                                                                        PolylineBuilder.Make( 
                                                                                                              new Poly2d( polyPoints ) ),
                                                                                        Matrix3x2.Identity ),
-                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Filled,
+                                                              Editor.Brushes.User[ ( (PaintLayer) CadShotElement ).Color ], BasicElementFlags.None, GeometryDrawMethod.Filled,
                                                               1f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
@@ -118,7 +118,7 @@ namespace Quaneren.CadShotVision.Presentation.Marking
                                                                                                            point.ToVector2(),
                                                                                                            (float) radius ),
                                                                                        Matrix3x2.Identity ),
-                                                              Editor.Brushes.User[ Settings.Settings.Default.SelectedPaintColor ], BasicElementFlags.None, GeometryDrawMethod.Filled,
+                                                              Editor.Brushes.User[ ( (PaintLayer) CadShotElement ).Color ], BasicElementFlags.None, GeometryDrawMethod.Filled,
                                                               1f, GeometryStrokeWidthOptions.UseStrokeWidthFromElement ) )
             {
                 RenderingGroup = CadShotEditorMode.ElementSelection,
