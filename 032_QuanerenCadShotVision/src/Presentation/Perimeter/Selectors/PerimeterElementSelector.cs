@@ -90,7 +90,7 @@ namespace Quaneren.CadShotVision.Presentation.Perimeter.Selectors
 
         private void ActivatePoint(TItem visual)
         {
-            // The previously active visual goes back to Normal but stays rendered as selected.
+            // The previously active visual goes back to Normal, the same as on a miss.
             ActiveVisual?.SetVisualState(VisualAvailabilityState.Normal, SelectionStateRenderOption.DoNotRender);
             ActiveVisual = visual;
             ActiveVisual.SetVisualState(VisualAvailabilityState.Active, SelectionStateRenderOption.DoNotRender);
