@@ -188,13 +188,23 @@ namespace Quaneren.Nesting
                 return;
             }
 
-            // Set only after the job file was written, so a failed write leaves HasStarted
-            // unchanged.
-            HasStarted = true;
             _process = new Process { StartInfo = _processInfo, EnableRaisingEvents = true };
             // Must be attached before Start so that a very short run still raises Exited.
             _process.Exited += _process_Exited;
-            _process.Start();
+            try
+            {
+                _process.Start();
+            }
+            catch
+            {
+                // A process that failed to start is dropped, so CanStart and IsNesting read as
+                // before the attempt.
+                _process = null;
+                throw;
+            }
+            // Set only after the process started, so a failed write or start leaves HasStarted
+            // unchanged.
+            HasStarted = true;
             RaisePropertiesAndEvents();
             ProgressVisibility = Visibility.Visible;
         }
