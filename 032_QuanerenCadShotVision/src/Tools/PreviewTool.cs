@@ -46,7 +46,7 @@ namespace Quaneren.CadShotVision.Tools
 
             yield return new KeyProfile(BackId, Key.Escape, KeyState.Down, false);
 
-            yield return new MouseProfile(BackId, MouseEvent.MouseUp, MouseButtonState.Released, MouseButtonState.Pressed);
+            yield return new MouseProfile(BackId, MouseEvent.MouseUp, MouseButton.Right);
         }
 
         protected override Action<ProfileData> GetAction(string id)
