@@ -71,9 +71,9 @@ namespace Quaneren.MotionControl.Engine
         /// <param name="maxAcceleration">The maximum linear positive acceleration the consumer can attain (in microns/seconds^2)</param>
         /// <param name="maxDeceleration">The maximum linear negative acceleration the consumer can attain (in microns/seconds^2)</param>
         /// <param name="maxVelocity">The maximum linear velocity the consumer can attain (in microns/seconds)</param>
-        /// <param name="maxThetaAcceleration">The maximum theta positive acceleration the consumer can attain (in radians/seconds^2)</param>
-        /// <param name="maxThetaDeceleration">The maximum theta negative acceleration the consumer can attain (in radians/seconds^2)</param>
-        /// <param name="maxThetaVelocity">The maximum theta velocity the consumer can attain (in radians/seconds)</param>
+        /// <param name="maxThetaAcceleration">The maximum theta positive acceleration the consumer can attain (in revolutions/seconds^2)</param>
+        /// <param name="maxThetaDeceleration">The maximum theta negative acceleration the consumer can attain (in revolutions/seconds^2)</param>
+        /// <param name="maxThetaVelocity">The maximum theta velocity the consumer can attain (in revolutions/seconds)</param>
         /// <param name="reducedAccelerationElementLength">Lengths smaller than this value will adjust the accelerations according to fractions specified by <c>accelerationLengthFractions</c>. Used to optimize LOM consumers</param>
         /// <param name="accelerationLengthFractions">Fractions of the LOM optimization threshold. Use <c>0, 1</c> if optimization is disabled</param>
         /// <param name="accelerationFractions">Acceleration fractions of the positive and negative accelerations. Use <c>0, 1</c> if optimization is disabled</param>
@@ -126,17 +126,17 @@ namespace Quaneren.MotionControl.Engine
         public double MaxVelocity { get; set; }
 
         /// <summary>
-        /// The maximum theta positive acceleration the consumer can attain (in radians/seconds^2)
+        /// The maximum theta positive acceleration the consumer can attain (in revolutions/seconds^2)
         /// </summary>
         public double MaxThetaAcceleration { get; }
 
         /// <summary>
-        /// The maximum theta negative acceleration the consumer can attain (in radians/seconds^2)
+        /// The maximum theta negative acceleration the consumer can attain (in revolutions/seconds^2)
         /// </summary>
         public double MaxThetaDeceleration { get; }
 
         /// <summary>
-        /// The maximum theta velocity the consumer can attain (in radians/seconds)
+        /// The maximum theta velocity the consumer can attain (in revolutions/seconds)
         /// </summary>
         public double MaxThetaVelocity { get; }
 
