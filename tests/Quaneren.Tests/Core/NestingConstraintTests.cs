@@ -35,5 +35,13 @@ namespace Quaneren.Tests.Core
             Assert.True(RotationConstraint.FullRotation.CanRotate());
             Assert.Equal(0.3, locked.GetNearestConstrainedRotation(2.0, 0.3));
         }
+
+        [Fact]
+        public void QuotasThatDifferOnlyInEnforceAreNotEqual()
+        {
+            var quota = new QuotaConstraint(2, 3, false);
+
+            Assert.NotEqual(quota, quota.With(enforce: true));
+        }
     }
 }

@@ -66,6 +66,18 @@ namespace Quaneren.Tests.TemplatesEngine
         }
 
         [Fact]
+        public void ARenamedFormulaVariableKeepsItsEvaluatedValue()
+        {
+            var half = new Variable("Half", "Width/2", 5.0, null, ValueType.Length, LengthUnits.Inches, false);
+
+            var renamed = half.With(name: "Middle");
+
+            Assert.True(renamed.HasValue);
+            Assert.Equal("Width/2", renamed.Expression);
+            Assert.Equal(5.0, renamed.NativeValue, 9);
+        }
+
+        [Fact]
         public void AnUnknownVariableIsAnEngineError()
         {
             Assert.Throws<TemplatesEngineException>(() => Evaluate("Width*2", new Variable("Height", "1", false, ValueType.Length, LengthUnits.Inches)));
