@@ -120,16 +120,17 @@ namespace Quaneren.Nesting
       var template = project.CurrentMaterialTemplate as RollTemplate;
       if (template == null) return true;
 
-      if (snappingAxes == Axis.Y
+      if (snappingAxes == Axis.X
           && template.Pattern is PlaidMaterialPattern)
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.ScaposPlaidRequiresHorizontal);
         return false;
       }
 
-      // Axis is tested as flags from here on. Plaid with exactly horizontal snapping has already
-      // returned, so plaid only reaches the later checks when vertical snapping is also on.
-      if ((snappingAxes & Axis.Y) > 0
+      // Axis is tested as flags from here on: Y snaps to horizontal stripes, X to vertical ones.
+      // Plaid with only vertical snapping has already returned, so plaid only reaches the later
+      // checks when horizontal snapping is on.
+      if ((snappingAxes & Axis.X) > 0
           && template.Pattern is VerticalStripeMaterialPattern)
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.NoScaposVerticalStripes);
@@ -137,15 +138,15 @@ namespace Quaneren.Nesting
       }
 
       // Rejects when the offset along a snapped axis is smaller than the edge spacing. Plaid
-      // checks each offset against its own axis; stripes are checked only when vertical snapping
-      // is on.
-      if (((snappingAxes & Axis.Y) > 0
+      // checks each offset against its own axis; stripes are checked only when horizontal
+      // snapping is on.
+      if (((snappingAxes & Axis.X) > 0
         && template.Pattern is PlaidMaterialPattern pattern1 && pattern1.HorizontalOffset < edgeSpacing)
 
-        || ((snappingAxes & Axis.X) > 0
+        || ((snappingAxes & Axis.Y) > 0
         && template.Pattern is PlaidMaterialPattern pattern2 && pattern2.VerticalOffset < edgeSpacing)
 
-        || ((snappingAxes & Axis.X) > 0
+        || ((snappingAxes & Axis.Y) > 0
         && template.Pattern is StripeMaterialPattern pattern3 && pattern3.Offset < edgeSpacing))
       {
         UniformMessageBox.ShowWarning(Presentation.Core.Properties.Resources.StripeOffsetMustBeLessThanEdgeSpacing);
@@ -154,7 +155,7 @@ namespace Quaneren.Nesting
 
       // Reached only for plaid with both axes snapped. The "don't ask again" choice is stored even
       // when the answer is No.
-      if ((snappingAxes & Axis.Y) > 0
+      if ((snappingAxes & Axis.X) > 0
           && template.Pattern is PlaidMaterialPattern
           && _settings.ShowScaposVerticalStripeConfirmation)
       {
