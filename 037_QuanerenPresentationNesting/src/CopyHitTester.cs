@@ -53,9 +53,9 @@ namespace Quaneren.Presentation.Nesting
 			var copyBounds = _editor.Canvas.Viewer.GetViewRectangle(copyVisual.Copy.Source.GetBounds().ToRect().ToRectangleF());
 			var inside = copyVisual.Copy.GetBounds().Contains(point.ToPoint2d());
 
-			// Irregular copies that are at least 5 view units in each direction use a bounding-box
-			// test, which avoids a geometry query.
-			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Derived && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
+			// Box-perimeter copies, whose outline is their bounding box, that are at least 5 view
+			// units in each direction use a bounding-box test, which avoids a geometry query.
+			if (copyVisual.Copy.Source.PerimeterType == PerimeterType.Box && copyBounds.Width >= MinimumViewSize && copyBounds.Height >= MinimumViewSize)
 			{
 				return inside;
 			}
