@@ -349,8 +349,8 @@ namespace Quaneren.Presentation.Nesting
 
     /// <summary>
     /// OldNests and NewNests are paired by index in the swap below, so the two lists must have the
-    /// same length and order. Old visuals of the current nest are disposed before its replacement
-    /// is built.
+    /// same length and order. Old visuals of the current nest, when given, are disposed before its
+    /// replacement is built.
     /// </summary>
     private void RebuildVisualsInManyNestsWithMixedChanges(RebuildVisualsInManyNestsWithMixedChanges parameter, CancellationToken cancellationToken)
     {
@@ -360,7 +360,7 @@ namespace Quaneren.Presentation.Nesting
       foreach (var newN in parameter.NewNests)
       {
         var isCurrentNest = parameter.IsCurrentNest(newN);
-        if (isCurrentNest)
+        if (isCurrentNest && parameter.OldCopyVisuals != null)
         {
           foreach (var copy in parameter.OldCurrentNest.Copies)
           {

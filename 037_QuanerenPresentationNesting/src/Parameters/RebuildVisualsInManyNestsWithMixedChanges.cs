@@ -71,7 +71,7 @@ namespace Quaneren.Presentation.Nesting.Parameters
 			// of it was selected.
 			if (_selectionAction != NewItemSelectionAction.SelectOnlyNew) {
 				// If any one of the old dictionaries contains this, and the visual is selected, then create selected.
-				if (OldCopyVisuals.Any(visuals => visuals.Value.TryGetValue(copy, out oldVisual)) && oldVisual.IsSelected) {
+				if (OldCopyVisuals != null && OldCopyVisuals.Any(visuals => visuals.Value.TryGetValue(copy, out oldVisual)) && oldVisual.IsSelected) {
 					return true;
 				}
 			}
