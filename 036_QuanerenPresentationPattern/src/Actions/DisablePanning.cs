@@ -18,12 +18,12 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Up, false);
                 // Space is registered for every modifier match level, so panning can end whatever
                 // modifier keys are held.
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
-                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Up, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Up, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
+                yield return new ModifierKeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Up, false, ModifierMouseProfile.AllModifiers, ModifierKeyState.Three);
                 yield return new MouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Middle);
                 yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.One);
                 yield return new ModifierMouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Middle, ModifierMouseProfile.AllModifiers, ModifierKeyState.Two);
