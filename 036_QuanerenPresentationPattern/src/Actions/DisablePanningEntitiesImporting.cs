@@ -11,7 +11,7 @@ namespace Quaneren.Presentation.Pattern.Actions
     using Quaneren.Presentation.Pattern.States;
 
     /// <summary>
-    /// Space press or middle mouse-up ends panning during an import, then returns to dragging the
+    /// Space release or middle mouse-up ends panning during an import, then returns to dragging the
     /// imported shapes.
     /// </summary>
     public sealed class DisablePanningEntitiesImporting : Action
@@ -24,7 +24,7 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Down, false);
+                yield return new KeyProfile(this.Id, System.Windows.Input.Key.Space, KeyState.Up, false);
                 yield return new MouseProfile(this.Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Middle);
             }
         }
