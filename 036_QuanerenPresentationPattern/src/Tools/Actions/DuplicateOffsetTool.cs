@@ -125,6 +125,12 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
             set
             {
                 Set(() => SelectedOffsetPreset, ref _selectedOffsetPreset, value);
+                // The chosen preset's distance becomes the offset. The list sends null while the
+                // presets are replaced, which leaves the offset as it is.
+                if (value != null)
+                {
+                    Offset = value.Offset;
+                }
                 RebuildVisualPreview();
                 // Gives focus back to the view so keyboard shortcuts keep working after a choice
                 // in the panel.
