@@ -372,9 +372,10 @@ namespace Quaneren.Presentation.Pattern.Tools.Actions
         private void ClearLengthEntity()
         {
             _lengthEntity = null;
-            // Resetting through the property leaves the factors unchanged, because no length
-            // entity remains to derive a ratio from.
-            NewElementLength = 0;
+            // The field is written directly, as in Editor_SelectedChanged, so the factors stay
+            // unchanged. It then holds the single selected element's length times the X factor,
+            // or 0 when no element remains to measure.
+            Set(() => NewElementLength, ref _newElementLength, (GetSelectedEntityForLength()?.GetArcLength() ?? 0) * _factorX);
             RaisePropertyChanged(() => ElementLength);
             RaisePropertyChanged(() => IsNewElementLengthEnabled);
             ClearSelectedEffect();
