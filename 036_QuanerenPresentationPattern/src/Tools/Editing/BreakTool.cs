@@ -974,6 +974,11 @@ namespace Quaneren.Presentation.Pattern.Tools.Editing
 
                 yield return new ModifierMouseProfile("BreakGeometryPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
                     new[] { Key.LeftShift, Key.RightShift }, ModifierKeyState.One);
+
+                // Ctrl on its own turns on all-point breaking, so a press with it held arms the
+                // break as well.
+                yield return new ModifierMouseProfile("BreakGeometryPressed", MouseEvent.MouseDown, MouseButtonState.Pressed, MouseButtonState.Released,
+                    new[] { Key.LeftCtrl, Key.RightCtrl }, ModifierKeyState.One);
             }
         }
 
