@@ -212,7 +212,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Replacing
             if (!oldEntities.Any() || !newEntities.Any())
                 return;
 
-            var report = new ArcFitToolReport(oldEntities, newEntities);
+            var report = new ConvertToBezierToolReport(oldEntities, newEntities);
 
             ReplaceEntities(oldEntities, newEntities, report, false, IsAutomaticallyClosing);
 
