@@ -641,8 +641,8 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
             RaisePropertyChanged(() => SliderRotation);
             RaisePropertyChanged(() => ScaleDistance);
 
-            // When the referenced file is gone, the message is shown and the method returns,
-            // leaving the current BitmapImage as it was.
+            // When the referenced file is gone, the message is shown and the image is still loaded,
+            // from the copy stored in the project archive when there is one.
             if (showMissingFileMessage && !string.IsNullOrWhiteSpace(BackgroundPhoto.FileName) &&
                 !File.Exists(BackgroundPhoto.FileName))
             {
@@ -650,7 +650,6 @@ namespace Quaneren.Presentation.Pattern.Tools.Tracing
                                             string.Format(Quaneren.Presentation.Core.Properties.Resources
                                                               .FileDoesNotExist,
                                                           BackgroundPhoto.FileName));
-                return;
             }
 
             // Any failure while decoding is shown to the user and leaves the editor with no image.
