@@ -39,24 +39,20 @@ namespace Quaneren.Fugue
 
 		public static void LaunchModuleAsync(string path, AppDomain moduleDomain)
 		{
+			string currentDir = Directory.GetCurrentDirectory();
+			// Switches the process-wide current directory while the module runs; it is
+			// restored afterwards, even if execution throws.
+			Directory.SetCurrentDirectory(moduleDomain.BaseDirectory);
+			// Runs synchronously despite the name; the call returns only when the module's
+			// entry point returns, and a module that cannot be loaded or throws fails the call.
 			try
 			{
-				string currentDir = Directory.GetCurrentDirectory();
-				// Switches the process-wide current directory while the module runs; it is
-				// restored afterwards, even if execution throws.
-				Directory.SetCurrentDirectory(moduleDomain.BaseDirectory);
-				// Runs synchronously despite the name; the call returns only when the module's
-				// entry point returns.
-				try
-				{
-					moduleDomain.ExecuteAssembly(path);
-				}
-				finally
-				{
-					Directory.SetCurrentDirectory(currentDir);
-				}
+				moduleDomain.ExecuteAssembly(path);
 			}
-			catch (Exception){}
+			finally
+			{
+				Directory.SetCurrentDirectory(currentDir);
+			}
 		}
 
 		public static void LaunchModuleAsync(string path, string input)
