@@ -235,16 +235,15 @@ namespace Quaneren.Plotting.Drivers
                 }
             }
 
-            // The end command "E" is sent only inside this branch, so copies that cannot display a
-            // number send no "E".
+            // Copies that cannot display a number print no number, but every label ends with "E".
             if (copy.CanDisplayNumber)
             {
                 var numberCommand = GetLabelNumberCommand(copy.Number, _settings.SelectedLabelTemplate.Size);
 
                 _printerChannel.Send(numberCommand);
-
-                _printerChannel.Send("E\r");
             }
+
+            _printerChannel.Send("E\r");
 
             _logDelegate($"Printed label, {_copiesToPrint.Count} patterns remaining");
         }
