@@ -31,8 +31,8 @@ namespace Quaneren.Presentation.Pattern.Actions
         {
             get
             {
-                // Mouse-up ends this rotation only when Alt is already released; with Alt still
-                // held the release of Alt itself ends it.
+                // Releasing the left button with Alt still held ends this rotation; when Alt is
+                // released first, the release of Alt itself ends it.
                 yield return new ModifierMouseProfile(Id, MouseEvent.MouseUp, System.Windows.Input.MouseButton.Left, new System.Windows.Input.Key[] { System.Windows.Input.Key.LeftAlt, System.Windows.Input.Key.RightAlt }, ModifierKeyState.One);
                 yield return new KeyProfile(Id, System.Windows.Input.Key.LeftAlt, KeyState.Up, false);
                 yield return new KeyProfile(Id, System.Windows.Input.Key.RightAlt, KeyState.Up, false);

@@ -28,8 +28,8 @@ namespace Quaneren.Presentation.Pattern.Elements.Arc
 		/// <param name="position">The translation offset vector.</param>
 		private static void TranslateCenter(GeometryPoint geometryPoint, Vector2 position)
 		{
-			// The handle moves first, so delta is measured against its new position and is
-			// normally zero; the related handles are shifted by that delta.
+			// SetPosition moves only the drawn handle; Position keeps the point the handle was
+			// built at, so delta is the whole drag and the related handles are shifted by it.
 			geometryPoint.SetPosition(position);
 			Vector2 delta = position - geometryPoint.Position.ToVector2();
 			// Start, midpoint and end move together with the center because a center drag keeps
