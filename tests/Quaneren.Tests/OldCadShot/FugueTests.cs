@@ -125,7 +125,8 @@ namespace Quaneren.Tests.OldCadShot
             Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning));
             string before = Directory.GetCurrentDirectory();
 
-            Host.LaunchModuleAsync(parameters.OutputAssembly, "<project/>");
+            // The module's failure reaches the caller.
+            Assert.Throws<InvalidOperationException>(() => Host.LaunchModuleAsync(parameters.OutputAssembly, "<project/>"));
 
             Assert.Equal(before, Directory.GetCurrentDirectory());
         }

@@ -7,12 +7,15 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Threading.Tasks.Dataflow;
 using PlotterController;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
+using Quaneren.Core.Plotting.LabelPrinting;
 using Quaneren.Core.Plotting;
 using Quaneren.Core.Plotting.Printing;
 using Quaneren.Plotting;
+using Quaneren.Plotting.Channels;
 using Quaneren.Plotting.Connections;
 using Quaneren.Plotting.Drivers;
 using Quaneren.Plotting.Info;
@@ -229,6 +232,41 @@ namespace Quaneren.Tests.Plotting
                     Assert.Equal(PlotResult.Completed, result);
                     Assert.Equal(2, gantryClears);
                 }
+            }
+        }
+
+        /// <summary>A channel that keeps what the label printer monitor sends it.</summary>
+        private sealed class RecordingChannel : ActiveChannel
+        {
+            public readonly List<string> Sent = new List<string>();
+
+            public RecordingChannel() : base(new TcpIPChannelInfo("127.0.0.1", 0))
+            {
+                SendBlock.LinkTo(new ActionBlock<string>(s => { lock (Sent) Sent.Add(s); }));
+            }
+
+            public override void Connect(CancellationTokenSource cancelToken, int connectTimeout) { }
+            public override void Connect(CancellationTokenSource cancelToken) { }
+            public override void Disconnect() { }
+            public override void FlushIncommingData() { }
+        }
+
+        private sealed class LabelSettings : ILabelPrintingSettings
+        {
+            public LabelTemplate SelectedLabelTemplate { get; set; } = new LabelTemplate();
+            public int LastLabelConveyDelay { get; set; }
+        }
+
+        [Fact]
+        public void AnUnnumberedCopyIsStillPrintedWithTheLabelEndCommand()
+        {
+            using (var printer = new RecordingChannel())
+            using (var status = new RecordingChannel())
+            using (var monitor = new LabelPrinterMonitor(printer, status, new LabelSettings(), message => { }))
+            {
+                monitor.EnqueueLabels(new[] { new NumberedCopy(new Quaneren.Core.Nesting.Pattern.Copy(new Quaneren.Core.Pattern(), Point2d.Zero)) }, null);
+
+                Assert.True(SpinWait.SpinUntil(() => { lock (printer.Sent) return printer.Sent.Contains("E\r"); }, 2000));
             }
         }
     }
