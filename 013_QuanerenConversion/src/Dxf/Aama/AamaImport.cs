@@ -211,9 +211,9 @@ namespace Quaneren.Conversion.Dxf.Aama {
                     Style notchStyle = _utilities.GetNotchStyle(notchEntity);
                     Point2d notch = Utilities.ToPoint(notchEntity.Position, units);
                     double offSet = Utilities.ToNative(notchEntity.Position.Z, units);
-                    // A zero or negative Z still gives a notch; the width falls back to 0.1 in
-                    // native units, so the side below is always External.
-                    if(offSet <= 0.0) 
+                    // A zero Z still gives a notch; the width falls back to 0.1 in native units.
+                    // A negative Z gives a notch on the Internal side.
+                    if(offSet == 0.0) 
                         offSet = 0.1;
                     // Only outlines within 0.02 of the point get the notch; points farther away
                     // are dropped without notice.
