@@ -503,12 +503,11 @@ namespace Quaneren.Conversion.Pat
 
         /// <summary>
         /// Replaces every instance of the old template with one on the new template, and rebuilds
-        /// the nest that held it. Instances of other templates are removed from MaterialInstances.
+        /// the nest that held it. Instances of other templates stay in MaterialInstances.
         /// </summary>
         private void UpdateToNewMaterialTemplate(MaterialTemplate? oldMaterialTemplate, MaterialTemplate? newMaterialTemplate)
         {
             List<MaterialInstance> oldInstances = MaterialInstances.ToList();
-            MaterialInstances.Clear();
             foreach (var oldMaterialInstance in oldInstances.Where(instance => instance.Template == oldMaterialTemplate))
             {
                 var newMaterialInstance = (RollInstance)oldMaterialInstance.WithTemplate(newMaterialTemplate);
