@@ -565,7 +565,7 @@ namespace Quaneren.Conversion.Pat
             }
 
             // 'Pattern result as an array of points in file.. Don't read into memory, use bytes to find size, but don't use it
-            if (Version > 2)
+            if (Version < 2)
             {
                 Archive.ReadPoly32();
             }
