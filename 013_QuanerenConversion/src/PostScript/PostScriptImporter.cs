@@ -54,8 +54,12 @@ namespace Quaneren.Conversion.PostScript
             // to "a.txt" in the same folder; a name with no dot just gets ".txt" appended.
             string dumpFileName = Path.Combine(Path.GetDirectoryName(fileName) ?? string.Empty, Path.GetFileName(fileName).Split('.')[0] + ".txt");
             // Set before anything reads ContextGraphics, because the graphics object takes the
-            // options only when it is first created.
+            // options only when it is first created. The graphics, context and scanner of an
+            // earlier import are dropped, so they are created again for this file and its options.
             Options = options;
+            _graphics = null;
+            _postScriptContext = null;
+            _scanner = null;
 
             StreamReader templateReader = new StreamReader(stream);
 
