@@ -258,24 +258,25 @@ namespace Quaneren.Mathematics
 		}
 		
 		/// <summary>
-		/// tvals must be ascending and measured on the original curve; each cut is made on the
-		/// remaining piece, so the parameters do not map one to one. The piece after the last cut
-		/// is not added.
+		/// tvals must be ascending and measured on the original curve; each is mapped onto the
+		/// remaining piece before it is cut. The piece after the last cut is not added.
 		/// </summary>
 		protected override void SplitCore(IEnumerable<double> tvals, List<Curve2d> curves)
 		{
 			Bezier2d prvs = new Bezier2d(this);
 			Point2d last = P0;
 			Point2d a = P1;
+			double prevT = 0;
 
 
 			foreach (double d in tvals)
 			{	Point2d PA, PB, PC, PD;
-				Point2d b = prvs.Subdivide(d, out PA, out PB, out PC, out PD);
+				Point2d b = prvs.Subdivide((d - prevT) / (1 - prevT), out PA, out PB, out PC, out PD);
 				curves.Add(new Bezier2d(last, PA, PB, b));
 				prvs = new Bezier2d(b, PC, PD, P3);
 				last = b;
 				a = PC;
+				prevT = d;
 			}
 		}
 	}
