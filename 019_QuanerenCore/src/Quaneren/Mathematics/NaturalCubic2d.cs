@@ -75,17 +75,19 @@ namespace Quaneren.Mathematics
 
         public override double TValE()
         {
-            // Parameter t runs from 0 to Size - 1, one unit per segment; an empty curve gives -1.
-            return Size - 1;
+            // Parameter t runs from 0 to Size, one unit per segment; an empty curve gives 0.
+            return Size;
         }
 
         /// <summary>
         /// The integer part selects the segment and the fraction is the local t, e.g. 2.25 gives
-        /// segment 2 at 0.25.
+        /// segment 2 at 0.25; t = Size gives the last segment at 1.
         /// </summary>
         public override LocalT LocalTVal(double t)
         {
             double f = Math.Floor(t);
+            if (f == Size && Size > 0)
+                f = Size - 1;
             return new LocalT((int)f, t - f);
         }
 
