@@ -789,12 +789,12 @@ namespace Quaneren.Core.Geometry
         }
 
         /// <summary>
-        /// Determines if a given point is anywhere on our infinite line
-        /// slope.
+        /// Determines if a given point is on our line within the segment's bounding box, so a
+        /// point on the infinite line beyond either end is not on it.
         /// </summary>
         /// <param name="point">The point to test.</param>
         /// <param name="tolerance">The tolerance to use for testing</param>
-        /// <returns>Returns true if the point is on our line, false otherwise.</returns>
+        /// <returns>Returns true if the point is on our segment, false otherwise.</returns>
         public bool IsPointOnLine(Point2d point, double tolerance = .00001)
         {
             //Check easy situation
@@ -814,8 +814,7 @@ namespace Quaneren.Core.Geometry
             //Y = A.Y + (B.Y - A.Y) / (B.X - A.X) * (X - A.X)
             // Y = mX + b
             double m = (B.Y - A.Y) / (B.X - A.X);
-            // The bounds test above means this only holds within the segment's box, despite the
-            // summary.
+            // The bounds test above means this only holds within the segment's box.
             double b = A.Y - (m * A.X);
 
             // The tolerance is measured vertically, not perpendicular to the line, so a steep line
