@@ -184,19 +184,31 @@ namespace Quaneren.Presentation.Core.Behaviors
                     return;
                 }
 
-                foreach (ITextValidTextBox textBox in mapping.TextBoxes)
+                // Only this window's text boxes and elements (and those no longer in any window)
+                // are released; another open window with the same key keeps its own, and the
+                // mapping goes once nothing is left in it.
+                foreach (ITextValidTextBox textBox in mapping.TextBoxes.FindAll(t => IsReleasedWith((DependencyObject)t, window)))
                 {
                     textBox.IsTextValidChanged -= TextBox_IsTextValidChanged;
                     TextBoxKeyLookup.Remove(textBox);
+                    mapping.TextBoxes.Remove(textBox);
                 }
 
-                mapping.TextBoxes.Clear();
-                mapping.Elements.Clear();
+                mapping.Elements.RemoveAll(element => IsReleasedWith(element, window));
 
-                KeyMappingLookup.Remove(key);
+                if (mapping.TextBoxes.Count == 0 && mapping.Elements.Count == 0)
+                {
+                    KeyMappingLookup.Remove(key);
+                }
             }
 
             WindowKeyLookup.Remove(window);
+        }
+
+        private static bool IsReleasedWith(DependencyObject obj, Window closedWindow)
+        {
+            Window window = Window.GetWindow(obj);
+            return window == null || window == closedWindow;
         }
 
         public static void UnregisterTextboxes(object key)
