@@ -125,10 +125,10 @@ namespace Quaneren.Presentation.Pattern
                         // ',' characters, so only the part before its opening quote is split.
                         var properties = value.Remove(startIndex: firstDescriptionQuoteIndex)
                                                  .Split(',');
-                        // The substring keeps everything from the opening quote to the end, and
-                        // &apos; is turned back into a quote only here, after the split, so an
-                        // escaped quote never affects where the fields end.
-                        var description = value.Substring(startIndex: firstDescriptionQuoteIndex)
+                        // The substring keeps everything between the opening and the closing
+                        // quote, and &apos; is turned back into a quote only here, after the
+                        // split, so an escaped quote never affects where the fields end.
+                        var description = value.Substring(startIndex: firstDescriptionQuoteIndex + 1).TrimEnd('\'')
                                                  .Replace(oldValue: "&apos;", newValue: "'");
 
                         // Fields are read by position, in the same order the writer above emits
@@ -1333,7 +1333,7 @@ namespace Quaneren.Presentation.Pattern
 						value.Remove(startIndex: firstDescriptionQuoteIndex)
 							.Split(',');
 					var description =
-						value.Substring(startIndex: firstDescriptionQuoteIndex);
+						value.Substring(startIndex: firstDescriptionQuoteIndex + 1);
 
 					// The fields come back by position in the same order the writer emits them.
 					// Keep all four "Last...PlottingToolReference" elements in step with each
@@ -1384,7 +1384,7 @@ namespace Quaneren.Presentation.Pattern
 						value.Remove(startIndex: firstDescriptionQuoteIndex)
 							.Split(',');
 					var description =
-						value.Substring(startIndex: firstDescriptionQuoteIndex);
+						value.Substring(startIndex: firstDescriptionQuoteIndex + 1);
 
 					return new ToolReference(
 						contourColorIndex: Int32.Parse(s: properties[index: 0]),
@@ -1432,7 +1432,7 @@ namespace Quaneren.Presentation.Pattern
 						value.Remove(startIndex: firstDescriptionQuoteIndex)
 							.Split(',');
 					var description =
-						value.Substring(startIndex: firstDescriptionQuoteIndex);
+						value.Substring(startIndex: firstDescriptionQuoteIndex + 1);
 
 					return new ToolReference(
 						contourColorIndex: Int32.Parse(s: properties[index: 0]),
@@ -1477,7 +1477,7 @@ namespace Quaneren.Presentation.Pattern
 							value.Remove(startIndex: firstDescriptionQuoteIndex)
 								.Split(',');
 						var description =
-							value.Substring(startIndex: firstDescriptionQuoteIndex);
+							value.Substring(startIndex: firstDescriptionQuoteIndex + 1);
 
 						return new ToolReference(
 							contourColorIndex: Int32.Parse(s: properties[index: 0]),
