@@ -837,7 +837,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				yield return new ModifierMouseProfile(
 					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					changedButton: MouseButton.Left,
+					changedButton: MouseButton.Right,
 					modifiers: ModifierMouseProfile.AllModifiers,
 					modifierState: ModifierKeyState.One
 				);
@@ -845,7 +845,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				yield return new ModifierMouseProfile(
 					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					changedButton: MouseButton.Left,
+					changedButton: MouseButton.Right,
 					modifiers: ModifierMouseProfile.AllModifiers,
 					modifierState: ModifierKeyState.Two
 				);
@@ -853,7 +853,7 @@ namespace Quaneren.Presentation.Pattern.Tools.Optimizing {
 				yield return new ModifierMouseProfile(
 					id: nameof(RemovePriorityNumberReleased),
 					mouseEvent: MouseEvent.MouseUp,
-					changedButton: MouseButton.Left,
+					changedButton: MouseButton.Right,
 					modifiers: ModifierMouseProfile.AllModifiers,
 					modifierState: ModifierKeyState.Three
 				);
