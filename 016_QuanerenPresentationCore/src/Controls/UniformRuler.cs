@@ -522,6 +522,12 @@ namespace Quaneren.Presentation.Core.Controls
             }
         }
 
+        /// <summary>
+        /// Width of a vertical ruler's canvas. An auto size was just set on Width, and the canvas
+        /// ActualWidth only follows it after the next layout pass.
+        /// </summary>
+        private double CanvasWidth => AutoSize ? Width : _partCanvas.ActualWidth;
+
         private void BuildBorder()
         {
             var border = new Border
@@ -572,10 +578,10 @@ namespace Quaneren.Presentation.Core.Controls
                 case Orientation.Vertical:
                     target.Points = new PointCollection(new[]
                     {
-                        new Point(_partCanvas.ActualWidth, 0),
-                        new Point(_partCanvas.ActualWidth - TargetHeight, -TargetWidth / 2),
-                        new Point(_partCanvas.ActualWidth - TargetHeight, TargetWidth / 2),
-                        new Point(_partCanvas.ActualWidth, 0),
+                        new Point(CanvasWidth, 0),
+                        new Point(CanvasWidth - TargetHeight, -TargetWidth / 2),
+                        new Point(CanvasWidth - TargetHeight, TargetWidth / 2),
+                        new Point(CanvasWidth, 0),
                     });
                     break;
                 default:
@@ -619,17 +625,17 @@ namespace Quaneren.Presentation.Core.Controls
                     switch (VerticalOrigin)
                     {
                         case UniformRulerVerticalOrigin.Top:
-                            mark.X1 = _partCanvas.ActualWidth - length - 1;
+                            mark.X1 = CanvasWidth - length - 1;
                             mark.Y1 = position + EdgeSpacing;
-                            mark.X2 = _partCanvas.ActualWidth - 1;
+                            mark.X2 = CanvasWidth - 1;
                             mark.Y2 = position + EdgeSpacing;
                             break;
                         case UniformRulerVerticalOrigin.Bottom:
-                            mark.X1 = _partCanvas.ActualWidth - length - 1;
+                            mark.X1 = CanvasWidth - length - 1;
                             // With a bottom origin, positions run upward from the lower edge of
                             // the border.
                             mark.Y1 = BorderLength - EdgeSpacing - position;
-                            mark.X2 = _partCanvas.ActualWidth - 1;
+                            mark.X2 = CanvasWidth - 1;
                             mark.Y2 = BorderLength - EdgeSpacing - position;
                             break;
                         default:
@@ -770,7 +776,7 @@ namespace Quaneren.Presentation.Core.Controls
 
         /// <summary>
         /// Rebuilds everything from scratch. The order matters: the size comes first because the
-        /// marker and marks read the canvas ActualWidth, and the offset and marker placement come
+        /// marker and marks read the ruler's width, and the offset and marker placement come
         /// last.
         /// </summary>
         public void Build()
