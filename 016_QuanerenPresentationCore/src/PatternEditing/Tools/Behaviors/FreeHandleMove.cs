@@ -60,8 +60,8 @@ namespace Quaneren.Presentation.Core.PatternEditing.Tools.Behaviors
             {
                 return;
             }
-            // Distance is printed with three decimals, e.g. 1.25 in micron units reads "Notch
-            // distance 1.250 in from start." when the placement is Start.
+            // Distance is printed with three decimals, e.g. 1.25 in native units (inches) reads
+            // "Notch distance 1.250 in from start." when the placement is Start.
             Tool.Status = $"Notch distance {notch.Position.Distance:F3}{GetDistanceUnitString(notch)} from {notch.Position.Placement.ToString().ToLower()}.";
         }
 
