@@ -692,6 +692,7 @@ namespace Quaneren.Plotting.Drivers
                 new Edge(JobCompleted, Canceling, CancelingAction, null),
                 new Edge(Canceling, CancellationTimeout, null, CancellationTimeoutAction),
                 new Edge(Canceling, MachineReady, null, CancelFinishedAction),
+                new Edge(CancellationTimeout, MachineReady, null, null),
 
                 new Edge(JobTimeout, MachineReady, null, null),
                 new Edge(JobTimeout, Disconnecting, BeginDisconnectWithCancelAction, null),
