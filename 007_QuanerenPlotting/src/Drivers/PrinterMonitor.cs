@@ -652,7 +652,9 @@ namespace Quaneren.Plotting.Drivers
             }
             _printerInfo.PrinterHealthy = printerHealthy;
 
-            CommandStateFinished();
+            // Only the query ends here: its caller restores the state it found, so no queued
+            // command goes out before the one in progress is answered.
+            PrintState = CommandState.IgnoreAllMessages;
         }
         
         /// <summary>
@@ -834,6 +836,8 @@ namespace Quaneren.Plotting.Drivers
                 WaitForParse(CommandState.ParseStatus1Cmd);
 
                 PrintState = origState;
+                // Commands queued while idle during the refresh go out now.
+                SendQuedCommand();
             }
         }
         
