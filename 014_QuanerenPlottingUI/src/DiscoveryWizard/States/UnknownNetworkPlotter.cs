@@ -70,7 +70,9 @@ namespace Quaneren.Plotting.UI.DiscoveryWizard.States {
 
         private void Back()
         {
-            this.StateManager.GoToState<Detection>();
+            // QueryMachine, entered from here, goes straight back to the page that started the
+            // query: Detection or the manual address page.
+            this.StateManager.GoToState<QueryMachine>();
         }
 
         public override RelayCommand BackCommand {
