@@ -153,10 +153,13 @@ namespace Quaneren.SharpProbe
             }
         }
 
-        void OnCompleted()
+        void OnCompleted(CancellationToken token)
         {
             Application.Current?.Dispatcher?.BeginInvoke(new Action(() =>
             {
+                // A cancelled run that ends after a new one started leaves the new run's state alone.
+                if (_cts != null && _cts.Token != token)
+                    return;
                 // Clearing _cts is what CanStart and CanSave test, which re-enables Start and
                 // Save.
                 _cts = null;
@@ -172,8 +175,9 @@ namespace Quaneren.SharpProbe
         void ProbeTask(object state)
         {
             var formats = WicPixelFormatIdentity.GetFormats().ToList();
-            // The token is read once, so the loops keep it after Cancel clears _cts.
-            var token = _cts.Token;
+            // The token is this run's own, passed as the task state, so the loops keep it after
+            // Cancel clears _cts or a new run replaces it.
+            var token = (CancellationToken) state;
             WorkCount = CalculateWorkCount(formats);
             WorkProgress = 0.0;
             try
@@ -184,15 +188,14 @@ namespace Quaneren.SharpProbe
             finally
             {
                 // Runs in finally, so the commands are reset even when a check throws.
-                OnCompleted();
+                OnCompleted(token);
             }
         }
 
         void Start()
         {
             _cts = new CancellationTokenSource();
-            // ProbeTask runs off the UI thread. This token only affects whether the task starts;
-            // the loops poll their own copy.
+            // ProbeTask runs off the UI thread. The token is its state, and the loops poll it.
             System.Threading.Tasks.Task.Factory.StartNew(ProbeTask, _cts.Token, System.Threading.Tasks.TaskCreationOptions.AttachedToParent);
             StartCommand.RaiseCanExecuteChanged();
             CancelCommand.RaiseCanExecuteChanged();
