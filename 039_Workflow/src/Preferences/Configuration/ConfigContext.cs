@@ -222,12 +222,11 @@ namespace Workflow.Preferences.Configuration
             {
                 // Create the specified folders
                 var envRoot = string.IsNullOrEmpty(path) ? WorkflowEnvironment.Default.EnvironmentPaths.DestinationsRootPath : path;
-                // Each destination path is combined with the root; if destination.Path is already
-                // absolute, Path.Combine returns it unchanged, so those paths are kept as they
-                // are.
+                // Each destination keeps its folder name under the new root, as the environment
+                // set them up, so a destination already moved under an earlier root moves again.
                 foreach (var destination in Destinations)
                 {
-                    var destPath = System.IO.Path.Combine(envRoot, destination.Path);
+                    var destPath = System.IO.Path.Combine(envRoot, System.IO.Path.GetFileName(destination.Path.TrimEnd(System.IO.Path.DirectorySeparatorChar)));
                     if (!System.IO.Directory.Exists(destPath)) { CommonFolderAccess.CreateFolders(destPath); }
                     destination.Path = destPath;
                 }
