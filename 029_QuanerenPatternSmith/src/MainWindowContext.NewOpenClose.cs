@@ -556,13 +556,17 @@ namespace Quaneren.PatternSmith
             foreach (var fileName in plottableFileNames)
             {
                 // The plot-to-file job waits for IsLoadingChanged because the document is only
-                // found by name once loading has created it.
-                DocumentManager.IsLoadingChanged += delegate
+                // found by name once loading has created it; once found, the handler unsubscribes,
+                // so later loading changes start no further job.
+                EventHandler plotToFileOnLoaded = null;
+                plotToFileOnLoaded = delegate
                     {
                         // Don't take the count if 0, since it's unspecified - the default of one run is used in this case
                         RegisterDocumentPlottingOnLoaded(fileName, helper == null || helper.PlotCount == 0 ? 1 : helper.PlotCount);
-                        PlotDocumentToFileOnLoaded(fileName);
+                        if (PlotDocumentToFileOnLoaded(fileName))
+                            DocumentManager.IsLoadingChanged -= plotToFileOnLoaded;
                     };
+                DocumentManager.IsLoadingChanged += plotToFileOnLoaded;
             }
         }
 
