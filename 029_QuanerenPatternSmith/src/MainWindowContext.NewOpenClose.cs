@@ -486,6 +486,8 @@ namespace Quaneren.PatternSmith
                     fileNames.Remove(fileNameToPlot);
                     projectDocument.RunJobCount = helper.PlotCount;
                     ShowPlotCurrentTableOnDocumentLoaded(projectDocument, false);
+                    // Plotted here, so no plot-on-load handler waits for a later load.
+                    fileNameToPlot = null;
                 }
             }
 
@@ -538,8 +540,10 @@ namespace Quaneren.PatternSmith
             // accepted and a plot file name was validated.
             if (helper != null & askedForCount && !string.IsNullOrEmpty(fileNameToPlot))
             {
-                // Subscribe to DocumentManager.IsLoadingChanged so we can execute this code after everything loads
-                DocumentManager.IsLoadingChanged += delegate
+                // Subscribe to DocumentManager.IsLoadingChanged so we can execute this code after everything loads;
+                // the handler unsubscribes once it has plotted, so later loading changes plot nothing.
+                EventHandler plotOnLoaded = null;
+                plotOnLoaded = delegate
                 {
                     // A project /plottofile also names is plotted by that switch's handler, which
                     // writes the job's log.
@@ -548,9 +552,13 @@ namespace Quaneren.PatternSmith
 
                     var document = GetProjectDocument(fileNameToPlot);
                     if (document != null && !DocumentManager.IsLoading)
+                    {
                         document.RunJobCount = helper.PlotCount;
+                        DocumentManager.IsLoadingChanged -= plotOnLoaded;
+                    }
                     ShowPlotCurrentTableOnDocumentLoaded(document, false);
                 };
+                DocumentManager.IsLoadingChanged += plotOnLoaded;
             }
 
             foreach (var fileName in plottableFileNames)
