@@ -683,9 +683,15 @@ namespace Quaneren.PatternSmith
             {
                 if (closeAfterPlotting)
                 {
-                    // The close handler is added to the shared PlotJobManager on each call and
-                    // never removed, so it also fires on later job cancellations.
-                    ApplicationContainer.Default.Resolve<PlotJobManager>().JobCancelCompleted += (_, _) => CloseCommand.Execute(this);
+                    // The close handler removes itself from the shared PlotJobManager when this
+                    // job ends, so later jobs close nothing.
+                    EventHandler<PlotJobCancelCompletedEventArgs> closeAfterJob = null;
+                    closeAfterJob = (sender, _) =>
+                    {
+                        ((PlotJobManager)sender).JobCancelCompleted -= closeAfterJob;
+                        CloseCommand.Execute(this);
+                    };
+                    ApplicationContainer.Default.Resolve<PlotJobManager>().JobCancelCompleted += closeAfterJob;
                 }
                 document.PlotCurrentTable();
             }
