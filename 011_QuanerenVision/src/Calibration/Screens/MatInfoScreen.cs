@@ -253,10 +253,10 @@ namespace Quaneren.Vision.Calibration.Screens
             get { return CalibrationUtilities.GetConvertedSettingsValue(DataSource.CalibrationSettings.CalibrationMatWidth, TableLengthConverter); }
             set
             {
-                // The text is parsed with the invariant culture, so "12.5" is read as twelve and a
-                // half whatever the locale. It is then converted from the selected units to native
-                // units before storing. An empty entry restores the default.
-                DataSource.CalibrationSettings.CalibrationMatWidth = string.IsNullOrEmpty(value) ? DataSource.CalibrationSettings.DefaultCalibrationMatWidth : (double)TableLengthConverter.ToNative(Double.Parse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture));
+                // The text is parsed with the current culture, the one the getter shows it in, so
+                // the user's decimal separator is accepted. It is then converted from the selected
+                // units to native units before storing. An empty entry restores the default.
+                DataSource.CalibrationSettings.CalibrationMatWidth = string.IsNullOrEmpty(value) ? DataSource.CalibrationSettings.DefaultCalibrationMatWidth : (double)TableLengthConverter.ToNative(Double.Parse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture));
                 RaisePropertyChanged(() => NavigateForwardEnabled);
                 _matInfoChanged = true;
             }
@@ -267,7 +267,7 @@ namespace Quaneren.Vision.Calibration.Screens
             get { return CalibrationUtilities.GetConvertedSettingsValue(DataSource.CalibrationSettings.CalibrationMatHeight, TableLengthConverter); }
             set
             {
-                DataSource.CalibrationSettings.CalibrationMatHeight = string.IsNullOrEmpty(value) ? DataSource.CalibrationSettings.DefaultCalibrationMatHeight : (double)TableLengthConverter.ToNative(Double.Parse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture));
+                DataSource.CalibrationSettings.CalibrationMatHeight = string.IsNullOrEmpty(value) ? DataSource.CalibrationSettings.DefaultCalibrationMatHeight : (double)TableLengthConverter.ToNative(Double.Parse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture));
                 RaisePropertyChanged(() => NavigateForwardEnabled);
                 _matInfoChanged = true;
             }
