@@ -95,15 +95,11 @@ namespace Quaneren.UI
             // Throws if materials is null, after defaults have already been replaced.
             _materials.AddRange(materials);
 
-            // The library is written to disk straight away; XML or IO failures are swallowed, so
-            // the in-memory library can differ from the file.
+            // The library is written to disk straight away; XML or IO failures reach the caller,
+            // so a library that could not be saved is not taken for saved.
             PsxmlDom dom = new PsxmlDom();
-            try {
-                dom.BuildDomMaterials(_materials, _defaults);
-                dom.WriteXml(MaterialFilePath);
-            }
-            catch (System.Xml.XmlException) { }
-            catch (System.IO.IOException) { }        
+            dom.BuildDomMaterials(_materials, _defaults);
+            dom.WriteXml(MaterialFilePath);
         }
 
         // Path to our materials file: <CommonApplicationData>\PatternSmith 8\materials.xml
