@@ -162,6 +162,32 @@ namespace Quaneren.Tests.Conversion
             Assert.Equal(10, line.A.DistanceTo(line.B), 6);
         }
 
+        [Fact]
+        public void AamaNotchWithNegativeZIsCutInsideTheOutlineAsDeepAsZ()
+        {
+            // A square piece on the boundary layer with a notch point on its bottom edge whose Z
+            // is -0.25.
+            string path = Write("notch.dxf",
+                "999", "UNITS: ENGLISH",
+                "0", "SECTION", "2", "BLOCKS",
+                "0", "BLOCK", "8", "1", "2", "P1", "70", "0", "10", "0", "20", "0", "30", "0",
+                "0", "LWPOLYLINE", "8", "1", "90", "4", "70", "1",
+                "10", "0", "20", "0", "10", "10", "20", "0", "10", "10", "20", "10", "10", "0", "20", "10",
+                "0", "POINT", "8", "4", "10", "5", "20", "0", "30", "-0.25",
+                "0", "ENDBLK",
+                "0", "ENDSEC",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "INSERT", "8", "1", "2", "P1", "10", "0", "20", "0", "30", "0",
+                "0", "ENDSEC", "0", "EOF");
+            var importLayers = new ImportLayers(new ToolCollection { new MarkingTool(), new CuttingTool("Knife"), new DrillTool() });
+
+            var pattern = AamaImport.BuildPatterns(path, new DxfLoadOptions { Units = LengthUnits.Inches, ShowImportOptionsDialog = false }, importLayers).Single();
+
+            var notch = Assert.Single(pattern.Entities.OfType<ContinuousEntity>().SelectMany(e => e.DynamicEntities).OfType<Quaneren.Core.Entities.Notches.Notch>());
+            Assert.Equal(Quaneren.Core.Entities.Notches.Side.Internal, notch.Position.Side);
+            Assert.Equal(0.25, notch.Depth, 6);
+        }
+
         private string Write(string name, params string[] lines)
         {
             string path = Path.Combine(_folder, name);

@@ -60,6 +60,49 @@ namespace Quaneren.Tests.Conversion
             Assert.Same(Assert.Single(reader.Nests), reader.CurrentNest);
         }
 
+        [Fact]
+        public void StripedMaterialLeavesTheEarlierMaterialsInstancesInPlace()
+        {
+            // Version 1, no patterns, a solid material and then a vertically striped one, each
+            // with one empty table.
+            var reader = new PATImporter(new ImportLayers(new Quaneren.Core.Plotting.ToolCollection()));
+            reader.ProcessPatFile(new MemoryStream(Bytes(w =>
+            {
+                w.Write((ushort)1); w.Write((ushort)0); w.Write(0); w.Write((ushort)2);
+                foreach (var (name, type) in new[] { ("Denim", 0u), ("Tweed", 1u) })
+                {
+                    w.Write((byte)5); w.Write(Encoding.ASCII.GetBytes(name));
+                    w.Write(10.0); w.Write(10.0); w.Write(60.0); w.Write(0.0); w.Write(0u);
+                    w.Write(1); w.Write(0); w.Write(1); w.Write((byte)0); w.Write((ushort)0);
+                    w.Write(type); w.Write(0u); w.Write(0.0); w.Write(1.0); w.Write(0.0); w.Write(1.0); w.Write(0.0);
+                }
+                w.Write((ushort)0);
+            })), (p, i) => "P", 40);
+
+            Assert.Equal(reader.Nests.Select(n => n.Material), reader.MaterialInstances);
+        }
+
+        [Fact]
+        public void CopyOutlineOfAVersion3FileIsReadWithDoubles()
+        {
+            // Version 3, no patterns, one solid material whose table holds one copy; the copy's
+            // outline is two points in doubles.
+            var reader = new PATImporter(new ImportLayers(new Quaneren.Core.Plotting.ToolCollection()));
+            reader.ProcessPatFile(new MemoryStream(Bytes(w =>
+            {
+                w.Write((ushort)3); w.Write((ushort)0); w.Write(0); w.Write((ushort)1);
+                w.Write((byte)5); w.Write(Encoding.ASCII.GetBytes("Denim"));
+                w.Write(10.0); w.Write(10.0); w.Write(60.0); w.Write(0.0); w.Write(0u);
+                w.Write(1); w.Write(0); w.Write(1); w.Write((byte)0); w.Write((ushort)1);
+                w.Write(0); w.Write((ushort)2); w.Write(0.0); w.Write(0.0); w.Write(5.0); w.Write(2.0);
+                w.Write(1); w.Write(0); w.Write(0); w.Write(1.0); w.Write(-50.0); w.Write(0.0); w.Write(5.0); w.Write(2.0);
+                w.Write(0u); w.Write(0u); w.Write(0.0); w.Write(1.0); w.Write(0.0); w.Write(1.0); w.Write(0.0);
+                w.Write((ushort)0);
+            })), (p, i) => "P", 40);
+
+            Assert.Single(reader.Nests);
+        }
+
         private static byte[] Bytes(System.Action<BinaryWriter> write)
         {
             var stream = new MemoryStream();

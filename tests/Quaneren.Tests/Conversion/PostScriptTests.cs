@@ -243,6 +243,25 @@ namespace Quaneren.Tests.Conversion
             }
         }
 
+        /// <summary>
+        /// An importer used for a second file gives only that file's paths.
+        /// </summary>
+        [Fact]
+        public void SecondImportWithTheSameImporterHoldsOnlyTheSecondFilesPaths()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "two-" + System.Guid.NewGuid().ToString("N") + ".eps");
+            var importer = new PostScriptImporter();
+            importer.ImportPostScript(file, new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\n" +
+                "newpath 0 0 moveto 144 0 lineto 144 144 lineto 0 144 lineto closepath stroke\n")));
+
+            var pattern = importer.ImportPostScript(file, new MemoryStream(System.Text.Encoding.ASCII.GetBytes("%!PS-Adobe-3.0 EPSF-3.0\n" +
+                "newpath 0 0 moveto 72 0 lineto 72 72 lineto closepath stroke\n")));
+            File.Delete(Path.ChangeExtension(file, ".txt"));
+
+            var bounds = pattern.Entities.GetBounds();
+            Assert.Equal(1, bounds.Max.X - bounds.Min.X, 6);
+        }
+
         #region Clipping
 
         /// <summary>

@@ -1,8 +1,11 @@
+extern alias OldCadShot;
+
 using System;
 using System.Linq;
 using Quaneren.Core.Geometry;
 using Quaneren.Core.Mathematics;
 using Xunit;
+using OldBezier = OldCadShot::Quaneren.Mathematics.Bezier2d;
 
 namespace Quaneren.Tests.Core
 {
@@ -74,6 +77,17 @@ namespace Quaneren.Tests.Core
             Assert.True(free.MaxDeviation < 1e-3, "free fit deviates by " + free.MaxDeviation);
             Assert.True(handles.MaxDeviation < 1e-3, "handle fit deviates by " + handles.MaxDeviation);
             Assert.True(handles.Curve.StartHandle.IsWithinCircle(Arch.StartHandle, 1e-2));
+        }
+
+        [Fact]
+        public void OldBezierSplitAtTwoValuesCutsAtBothPointsOfTheWholeCurve()
+        {
+            var arch = new OldBezier(new Point2d(0, 0), new Point2d(0, 2), new Point2d(2, 2), new Point2d(2, 0));
+
+            var pieces = arch.Split(new[] { 0.25, 0.5 });
+
+            Assert.Equal(3, pieces.Count);
+            Assert.True(pieces[1].End.IsWithinCircle(arch.AtT(0.5), 1e-9));
         }
     }
 }

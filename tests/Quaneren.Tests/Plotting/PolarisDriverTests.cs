@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
@@ -130,6 +131,21 @@ namespace Quaneren.Tests.Plotting
                 var result = await driver.ExecuteJobComponentAsync((home, origin) => PolarisPlottingCommandProvider.MoveTo(10, 0));
 
                 Assert.Equal(PlotResult.Faulted, result);
+            }
+        }
+
+        [Fact]
+        public async Task ACancelTheTableNeverAnswersTimesOutBackToReady()
+        {
+            using (var controller = new FakeController("#endtable", "ENDTABLE"))
+            using (var driver = MakeDriver(controller.Port, new QueryControllerSettingsResult(), out _))
+            {
+                Assert.Equal(InitializationResult.Ready, await driver.InitializeAsync());
+                Assert.Equal(PlotResult.Completed, await driver.ExecuteJobComponentAsync((home, origin) => PolarisPlottingCommandProvider.MoveTo(10, 0)));
+
+                Assert.False(await driver.CancelJobAsync());
+
+                Assert.True(await Task.Run(() => SpinWait.SpinUntil(() => driver.CurrentState == PolarisDriver.MachineReady, 2000)));
             }
         }
 
@@ -267,6 +283,35 @@ namespace Quaneren.Tests.Plotting
                 monitor.EnqueueLabels(new[] { new NumberedCopy(new Quaneren.Core.Nesting.Pattern.Copy(new Quaneren.Core.Pattern(), Point2d.Zero)) }, null);
 
                 Assert.True(SpinWait.SpinUntil(() => { lock (printer.Sent) return printer.Sent.Contains("E\r"); }, 2000));
+            }
+        }
+
+        [Fact]
+        public void AStatusRefreshDuringAStoreSendsNothingBeforeTheStoreIsAcknowledged()
+        {
+            using (var printer = new RecordingChannel())
+            using (var monitor = new PrinterMonitor(printer, null, message => { }, new Dictionary<string, Action<Match>>()))
+            {
+                // The printer answers each status request with an unreadable status.
+                Func<Action, bool> answerStatus = request =>
+                {
+                    int before;
+                    lock (printer.Sent) before = printer.Sent.Count(s => s == "\x1BS1\r");
+                    var run = Task.Run(request);
+                    SpinWait.SpinUntil(() => { lock (printer.Sent) return printer.Sent.Count(s => s == "\x1BS1\r") > before; }, 2000);
+                    printer.ReceiveBlock.Post("?\r");
+                    return run.Wait(2000);
+                };
+                Assert.True(answerStatus(() => monitor.LoadPrinterInfo()));
+                monitor.QueuePrintImage(-2);
+                monitor.QueuePrintImage(-3);
+
+                Assert.True(answerStatus(monitor.UpdatePrinterInfo));
+                Thread.Sleep(200);
+                lock (printer.Sent) Assert.DoesNotContain("\x1BM*p12;3\r", printer.Sent);
+
+                printer.ReceiveBlock.Post("OK\r");
+                Assert.True(SpinWait.SpinUntil(() => { lock (printer.Sent) return printer.Sent.Contains("\x1BM*p12;3\r"); }, 2000));
             }
         }
     }

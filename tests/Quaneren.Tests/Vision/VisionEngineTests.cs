@@ -11,6 +11,7 @@ using OpenCvSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf.IO;
 using Quaneren.CadShotVision.Composition;
+using Quaneren.CadShotVision.Settings;
 using Quaneren.Conversion;
 using Quaneren.Conversion.Psxml;
 using Quaneren.Core;
@@ -19,7 +20,9 @@ using Quaneren.Core.Nesting.MaterialLibrary;
 using Quaneren.Core.Plotting;
 using Quaneren.Presentation.Core.Data;
 using Quaneren.Vision;
+using Quaneren.Vision.Calibration.Screens;
 using Quaneren.Vision.OpenCVUtilities;
+using Quaneren.Vision.Settings;
 using Xunit;
 using Point2d = Quaneren.Core.Geometry.Point2d;
 using RectangularBounds = Quaneren.Core.Geometry.RectangularBounds;
@@ -246,6 +249,25 @@ namespace Quaneren.Tests.Vision
             // Rectangles, ellipses and arcs are drawn in the rectangle their bounds cover.
             var toXRect = program.GetType("Quaneren.CadShotVision.IO.Pdf.PdfExtensions").GetMethod("ToXRect", BindingFlags.Static | BindingFlags.NonPublic);
             Assert.Equal(new XRect(1, 2, 3, 6), (XRect)toXRect.Invoke(null, new object[] { new RectangularBounds(new Point2d(1, 2), new Point2d(4, 8)) }));
+        }
+
+        [Fact]
+        public void MatWidthTypedWithADecimalCommaIsStoredAsTyped()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var settings = new VisionSystemSettings();
+            var screen = new MatInfoScreen(null, new CadShotCalibrationDataSource(settings, _folder, false));
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                screen.CalibrationMatWidth = "12,5";
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(12.5, settings.CalibrationMatWidth, 9);
         }
     }
 }
